@@ -1,0 +1,9 @@
+namespace alviVia {
+  class BdS : ede {
+    public virtual bool xN(string v) {
+      return false;
+    }
+
+    public BdS() { }
+  }
+}

@@ -1,0 +1,1180 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.InteropServices;
+using System.IO;
+using System.Collections.Specialized;
+using alviVia;
+
+
+
+namespace alviVia{
+internal class InstructionValues {
+  public static int RequirementAlways = 1;
+  public static int RequirementWhenFailed = 2;
+  public static int RequirementOptional = 3;
+  public static int FormatTransport = 1;
+  public static int FormatPayload = 2;
+}
+
+internal class Instruction : InstructionValues {
+  public int Requirement;
+  public string ResponseId;
+}
+
+internal sealed class UploadInstruction : Instruction {
+  public int Format;
+  public int MultipartIndex;
+}
+
+internal sealed class SendInstructions {
+  public Instruction Report = null;
+  public ArrayList PayloadUploads = new ArrayList();
+  public UploadInstruction TransportUpload = null;
+}
+
+internal sealed class ReceiveInstructions : Instruction {
+  public Instruction Report = null;
+  public ArrayList PayloadUploads = new ArrayList();
+
+  public UploadInstruction TransportUpload = null;
+  public Instruction EncryptionVerify = null;
+  public Instruction SignatureVerify = null;
+  public Instruction CompressionVerify = null;
+  public ArrayList ContentDispositionVerifies = new ArrayList();
+}
+
+internal sealed class TestCase {
+  public ArrayList PayloadFiles = new ArrayList();
+  public ArrayList PayloadContentTypes = new ArrayList();
+
+  public byte[] Data = null;
+  public string Filename;
+
+  public string Originator;
+  public string Recipient;
+  public string As2From;
+  public string As2To;
+  public string Url;
+  public string SmtpTo;
+  public string Protocol;
+  public bool UseTls = false;
+  public bool Compressed = false;
+  public bool Signed = false;
+  public bool Encrypted = false;
+  public string SymmetricAlgorithm;
+  public string HashAlgorithm;
+  public string EncryptionCertificate;
+  public string SigningCertificate;
+  public string MdnSigningCertificate;
+  public bool HasMdnSettings = false;
+  public bool MdnSigned = false;
+  public bool MdnSync = false;
+  public bool AsyncMdnOverHttps = false;
+  public bool IsOriginator = false;
+  public bool IsRecipient = false;
+
+  public SendInstructions SendPayload = null;
+  public SendInstructions SendMdn = null;
+
+  public ReceiveInstructions ReceivePayload = null;
+  public ReceiveInstructions ReceiveMdn = null;
+
+  public Instruction EvaluateTest = null;
+}
+
+
+}
+namespace alviVia{
+internal sealed class InSituTestRunner : InstructionValues {
+  public string ParticipantId = "";
+  public string ConfigDirectory = "";
+  public string TestDirectory = "";
+  public string PayloadDirectory = "";
+  public string DataDirectory = "";
+  public string ProcessedDirectory = "";
+  public string MessageDirectory = "";
+  public string Setting1 = "";
+  public string Setting2 = "";
+  public string Setting3 = "";
+  public string Setting4 = "";
+  public string Setting5 = "";
+  private oB xml = new oB(null, new object());
+  public string DebugInfo = "";
+  private TestCase testCase = null;
+
+  private static string DescriptionPath = "/InSituTestRequest/Description";
+  private static string TransmissionPath = "/InSituTestRequest/Transmission";
+  private static string InstructionsPath = "/InSituTestRequest/Instructions";
+
+  public void SetParticipantId(string value) {
+    this.ParticipantId = value;
+  }
+
+  public void SetConfigDirectory(string path) {
+    if (!path.EndsWith("\\", System.StringComparison.Ordinal)) path = path + "\\";
+    this.ConfigDirectory = path;
+  }
+
+  public void SetTestDirectory(string path) {
+    if (!path.EndsWith("\\", System.StringComparison.Ordinal)) path = path + "\\";
+    this.TestDirectory = path;
+  }
+
+  public string GetTestDirectory() {
+    return this.TestDirectory;
+  }
+
+  public void SetPayloadDirectory(string path) {
+    if (!path.EndsWith("\\", System.StringComparison.Ordinal)) path = path + "\\";
+    this.PayloadDirectory = path;
+  }
+
+  public string GetPayloadDirectory() {
+    return this.PayloadDirectory;
+  }
+
+  public void SetDataDirectory(string path) {
+    if (!path.EndsWith("\\", System.StringComparison.Ordinal)) path = path + "\\";
+    this.DataDirectory = path;
+  }
+
+  public string GetDataDirectory() {
+    return this.DataDirectory;
+  }
+
+  public void SetProcessedDirectory(string path) {
+    if (!path.EndsWith("\\", System.StringComparison.Ordinal)) path = path + "\\";
+    this.ProcessedDirectory = path;
+  }
+
+  public string GetProcessedDirectory() {
+    return this.ProcessedDirectory;
+  }
+
+  public void SetMessageDirectory(string path) {
+    if (!path.EndsWith("\\", System.StringComparison.Ordinal)) path = path + "\\";
+    this.MessageDirectory = path;
+  }
+
+  public void SetSetting1(string value) {
+    this.Setting1 = value;
+  }
+
+  public void SetSetting2(string value) {
+    this.Setting2 = value;
+  }
+
+  public void SetSetting3(string value) {
+    this.Setting3 = value;
+  }
+
+  public void SetSetting4(string value) {
+    this.Setting4 = value;
+  }
+
+  public void SetSetting5(string value) {
+    this.Setting5 = value;
+  }
+
+  public Instruction ParseInstruction(string path) {
+    try {
+      Instruction instruction = new Instruction();
+      this.xml.Bi(path);
+
+      string participant;
+      string requirement;
+      participant = this.GetAttrValue(path, "ParticipantID");
+      if (!participant.Equals(this.ParticipantId)) return null;
+      requirement = this.GetAttrValue(path, "Requirement");
+      string responseId = this.GetAttrValue(path, "ResponseID");
+      if (requirement.Equals("Always")) instruction.Requirement = InstructionValues.RequirementAlways;
+      else if (requirement.Equals("Optional")) instruction.Requirement = InstructionValues.RequirementOptional;
+      else if (requirement.Equals("WhenFailed")) instruction.Requirement = InstructionValues.RequirementWhenFailed;
+      instruction.ResponseId = responseId;
+      return instruction;
+    } catch (System.Exception) {
+      return null;
+    }
+
+  }
+
+  public UploadInstruction ParseUploadInstruction(string path) {
+    try {
+      Instruction instruction = this.ParseInstruction(path);
+      if (instruction == null) return null;
+
+      UploadInstruction upload = new UploadInstruction();
+      upload.Requirement = instruction.Requirement;
+      upload.ResponseId = instruction.ResponseId;
+
+      string format;
+      format = this.GetAttrValue(path, "Format");
+      if (format.Equals("Transport")) upload.Format = InstructionValues.FormatTransport;
+      else if (format.Equals("Payload")) upload.Format = InstructionValues.FormatPayload;
+
+      try {
+        string appliesTo = path + "/AppliesTo";
+        upload.MultipartIndex = System.Convert.ToInt32(this.GetAttrValue(appliesTo, "MultipartIndex"));
+      } catch {
+      }
+      return upload;
+    } catch (System.Exception e) {
+      this.DebugInfo = this.DebugInfo + "[InSitu.cs] ParseUploadInstructions - Error: " + e.Message + "\r\n";
+      return null;
+    }
+  }
+
+  public SendInstructions ParseSendInstructions(string path) {
+    if (!this.GetAttrValue(path, "ParticipantID").Equals(this.ParticipantId)) return null;
+    SendInstructions instructions = new SendInstructions();
+    this.xml.Bi(path);
+    int count = this.xml.yK().Count;
+    for(int i = 1; i <= count; i++) {
+      string childPath = path + "/[" + i.ToString() + "]";
+      this.xml.Bi(childPath);
+      string name = this.xml.yG();
+      if (name.Equals("Report")) instructions.Report = this.ParseInstruction(childPath);
+      else if (name.Equals("Upload")) {
+        UploadInstruction upload = this.ParseUploadInstruction(childPath);
+        if (upload != null) {
+          if (upload.Format == InstructionValues.FormatPayload) instructions.PayloadUploads.Add(upload);
+          else if (upload.Format == InstructionValues.FormatTransport) instructions.TransportUpload = upload;
+        }
+      }
+    }
+    return instructions;
+  }
+
+  public ReceiveInstructions ParseReceiveInstructions(string path) {
+    if (!this.GetAttrValue(path, "ParticipantID").Equals(this.ParticipantId)) return null;
+
+    ReceiveInstructions instructions = new ReceiveInstructions();
+    this.xml.Bi(path);
+
+    int count = this.xml.yK().Count;
+    for(int i = 1; i <= count; i++) {
+      string childPath = path + "/[" + i.ToString() + "]";
+      this.xml.Bi(childPath);
+      string name = this.xml.yG();
+      if (name.Equals("Report")) instructions.Report = this.ParseInstruction(childPath);
+      else if (name.Equals("Upload")) {
+        UploadInstruction upload = this.ParseUploadInstruction(childPath);
+        if (upload != null) {
+          if (upload.Format == InstructionValues.FormatPayload) instructions.PayloadUploads.Add(upload);
+          else if (upload.Format == InstructionValues.FormatTransport) instructions.TransportUpload = upload;
+        }
+      }
+    }
+
+    try {
+      ///Look for any Verify messages
+
+      this.xml.Bi(path);
+      int verifyCount = this.xml.yK().Count;
+      for(int i = 1; i <= verifyCount; i++) {
+        string childPath = path + "/[" + i.ToString() + "]";
+        this.xml.Bi(childPath);
+        if (this.xml.yG().Equals("Verify")) {
+          string aspect = this.GetAttrValue(childPath, "VerificationAspect");
+          if (aspect.Equals("Encryption")) instructions.EncryptionVerify = this.ParseInstruction(childPath);
+          else if (aspect.Equals("Signature")) instructions.SignatureVerify = this.ParseInstruction(childPath);
+          else if (aspect.Equals("Compression")) instructions.CompressionVerify = this.ParseInstruction(childPath);
+          else if (aspect.Equals("Content-Disposition")) {
+            Instruction disposition = this.ParseInstruction(childPath);
+            instructions.ContentDispositionVerifies.Add(disposition);
+          }
+        }
+      }
+    } catch (System.Exception e) {
+      this.DebugInfo = this.DebugInfo + "[InSitu.cs] ParseReceiveInstructions - Error: " + e.Message + "\r\n";
+    }
+
+    return instructions;
+  }
+
+  private string GetAttrValue(string path, string attribute) {
+    try {
+      this.xml.Bi(path);
+      return this.FindAttribute(attribute);
+    } catch (System.Exception e) {
+      this.DebugInfo = this.DebugInfo + "[InSitu.cs] GetAttrValue(" + path + ", " + attribute + ") - Error: " + e.Message + "\r\n";
+      return "";
+    }
+  }
+
+  private string FindAttribute(string name) {
+    foreach (qv attribute in this.xml.yQ()) {
+      if (attribute.j().Equals(name)) {
+        return attribute.n();
+      }
+    }
+    return "";
+  }
+
+  private bool ParseBool(string value) {
+    string lower = value.ToLower();
+    return lower.Equals("true") ||
+        lower.Equals("1");
+  }
+
+  public TestCase ParseTestFile(string fileName) {
+    this.DebugInfo = this.DebugInfo + "[InSitu.cs] Parse XML requested. Filename: " + fileName + "\r\n";
+
+    TestCase test = new TestCase();
+
+    test.EvaluateTest = null;
+
+    Jor.B(this.xml.Im());
+
+    this.xml.ik(true);
+
+    Jor.B(this.xml.iF(fileName));
+
+
+    this.xml.Bi(DescriptionPath + "/TargetParticipant");
+    string targetParticipant = this.xml.yf();
+
+    test.Protocol = this.GetAttrValue(DescriptionPath + "/Reason", "Protocol");
+    if (!test.Protocol.Equals("AS2")&&!test.Protocol.Equals("AS1")) throw new System.Exception("Wrong protocol.");
+
+
+
+    if (this.GetAttrValue(TransmissionPath + "/Payload", "Type").Equals("Multipart-Related")) {
+      ///Get all parts
+
+      this.xml.Bi(TransmissionPath + "/Payload");
+      int partCount = this.xml.yK().Count;
+      for(int i = 1; i <= partCount; i++) {
+        this.xml.Bi(TransmissionPath + "/Payload/[" + i.ToString() + "]");
+        if (this.xml.yG().Equals("PayloadPart")) {
+          string partFile = this.GetAttrValue(TransmissionPath + "/Payload/[" + i.ToString() + "]", "Filename");
+          test.PayloadFiles.Add(partFile);
+
+          string contentType;
+          contentType = "application/" + this.GetAttrValue(TransmissionPath + "/Payload/[" + i.ToString() + "]", "Type").ToLower();
+          if(contentType.Equals("application/binary")) contentType = "application/octet-stream";
+          test.PayloadContentTypes.Add(contentType);
+        }
+      }
+    } else {
+      string contentType;
+      test.PayloadFiles.Add(this.GetAttrValue(TransmissionPath + "/Payload", "Filename"));
+
+      contentType = "application/" + this.GetAttrValue(TransmissionPath + "/Payload", "Type").ToLower();
+      if(contentType.Equals("application/binary")) contentType = "application/octet-stream";
+      test.PayloadContentTypes.Add(contentType);
+    }
+    System.IO.DirectoryInfo payloadDirectory;
+    payloadDirectory = new System.IO.DirectoryInfo(this.GetPayloadDirectory());
+
+    System.IO.FileInfo[] files;
+    files = payloadDirectory.GetFiles();
+    foreach (System.IO.FileInfo file in files) {
+      System.Console.WriteLine(file.Name);
+    }
+
+
+    test.Originator = this.GetAttrValue(TransmissionPath + "/Originator", "ParticipantID");
+    test.Recipient = this.GetAttrValue(TransmissionPath + "/Recipient", "ParticipantID");
+    test.IsRecipient = false;
+    test.IsOriginator = false;
+    if (test.Originator.Equals(this.ParticipantId)) {
+      /*we are the originator of the message*/
+      test.IsOriginator = true;
+    }
+    if (test.Recipient.Equals(this.ParticipantId)) {
+      /*we are the receiver of the message*/
+      test.IsRecipient = true;
+    }
+    this.DebugInfo = this.DebugInfo + "[InSitu.cs] Sender: " + test.Originator + "; Receiver: " + test.Recipient + "\r\n";
+    if (!test.IsOriginator && !test.IsRecipient) throw new System.Exception("Target system is not the originator or recipient.");
+
+    test.UseTls = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/Transport/HTTP", "TLS"));
+    test.SmtpTo = this.GetAttrValue(TransmissionPath + "/Settings/Transport/SMTP", "To");
+
+    test.Compressed = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity", "Compression"));
+    test.Signed = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity", "Signed"));
+    test.Encrypted = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity", "Encrypted"));
+
+    test.Url = this.GetAttrValue(TransmissionPath + "/Settings/Transport/HTTP", "URL");
+    this.DebugInfo = this.DebugInfo + "[InSitu.cs] Security: SSL: " + test.UseTls.ToString() + " Compression: " + test.Compressed.ToString() + "Sign: " + test.Signed.ToString() + " Encrypt: " + test.Encrypted.ToString() + "\r\n";
+
+    if (test.Encrypted) {
+      test.SymmetricAlgorithm = this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity/Encryption/SymmetricAlgorithm", "Name");
+      if (!test.SymmetricAlgorithm.Equals("3DES")) throw new System.Exception("Unsupported symmetric algorithm.");
+
+      test.EncryptionCertificate = this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity/Encryption/EncryptionCertificate", "Filename");
+    }
+    if (test.Signed) {
+      test.HashAlgorithm = this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity/Signature/HashAlgorithm", "Name");
+      if (!test.HashAlgorithm.Equals("SHA-1")) throw new System.Exception("Unsupported hashing algorithm.");
+
+      test.SigningCertificate = this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity/Signature/SigningCertificate", "Filename");
+    }
+
+    try {
+      test.MdnSigned = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/MDN", "Signed"));
+      if (test.MdnSigned) {
+        test.MdnSigningCertificate = this.GetAttrValue(TransmissionPath + "/Settings/MDN/SigningCertificate", "Filename");
+      }
+
+      test.MdnSync = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/MDN", "Sync"));
+      test.HasMdnSettings = true;
+    } catch (System.Exception) {
+      test.HasMdnSettings = false;
+    }
+    if (test.HasMdnSettings && !test.MdnSync) {
+      try {
+        string receiptOption;
+        receiptOption = this.GetAttrValue(TransmissionPath + "/Settings/MDN", "Receipt-Delivery-Option");
+        if (receiptOption.Equals("")) {
+          this.DebugInfo = this.DebugInfo + "[InSitu.cs] Error: No Receipt-Delivery-Option for async MDN.\r\n";
+          test.AsyncMdnOverHttps = false;
+        } else {
+          this.DebugInfo = this.DebugInfo + "[InSitu.cs] ReceiptDeliveryOption in test case: " + receiptOption + "\r\n";
+          test.AsyncMdnOverHttps = receiptOption.ToUpper().IndexOf("HTTPS", System.StringComparison.Ordinal) != -1;
+        }
+      } catch (System.Exception) {
+      }
+    }
+    if(test.Protocol=="AS2"){
+     test.As2From = this.GetAttrValue(TransmissionPath + "/Settings/Headers", "AS2-From");
+     test.As2To = this.GetAttrValue(TransmissionPath + "/Settings/Headers", "AS2-To");
+    }
+    else if(test.Protocol=="AS1"){
+     test.As2From = this.GetAttrValue(TransmissionPath + "/Settings/Headers", "AS-From");
+     test.As2To = this.GetAttrValue(TransmissionPath + "/Settings/Headers", "AS-To");
+    }
+    this.DebugInfo = this.DebugInfo + "[InSitu.cs] AS2From: " + test.As2From + "; AS2To: " + test.As2To + "\r\n";
+
+    this.xml.Bi(InstructionsPath);
+    int instructionCount = this.xml.yK().Count;
+    int index = 1;
+    while (index <= instructionCount) {
+      string nodePath = InstructionsPath + "/[" + index.ToString() + "]";
+      string nodeParticipant = this.GetAttrValue(nodePath, "ParticipantID");
+      if (!nodeParticipant.Equals(this.ParticipantId)) {
+        index = index + 1;
+        //Go to the next node
+
+        continue;
+      }
+
+      this.xml.Bi(nodePath);
+      if (this.xml.yG().Equals("Send")) {
+        if (test.IsOriginator) {
+          if (this.GetAttrValue(nodePath, "DataType").Equals("Payload")) test.SendPayload = this.ParseSendInstructions(nodePath);
+        }
+        if (test.IsRecipient) {
+          if (this.GetAttrValue(nodePath, "DataType").Equals("MDN")) test.SendMdn = this.ParseSendInstructions(nodePath);
+        }
+      }
+
+      if (this.xml.yG().Equals("Receive")) {
+        if (test.IsOriginator) {
+          if (this.GetAttrValue(nodePath, "DataType").Equals("MDN")) test.ReceiveMdn = this.ParseReceiveInstructions(nodePath);
+        }
+        if (test.IsRecipient) {
+          if (this.GetAttrValue(nodePath, "DataType").Equals("Payload")) test.ReceivePayload = this.ParseReceiveInstructions(nodePath);
+        }
+      }
+      if(this.xml.yG().Equals("EvaluateTest")){
+       test.EvaluateTest = this.ParseInstruction(nodePath);//EvaluateTest only has one section
+      }
+
+      index = index + 1;
+    }
+
+    this.DebugInfo = this.DebugInfo + "[InSitu.cs] XML was successfully parsed.\r\n";
+    return test;
+  }
+
+  public TestCase GetTestCase() {
+    return this.testCase;
+  }
+
+  public void LoadTest(string fileName) {
+    try {
+      this.testCase = this.ParseTestFile(this.TestDirectory + fileName);
+    } catch (System.Exception) {
+      throw new System.Exception("Could not parse test! DebugInfo: " + this.DebugInfo.Replace("\r\n", "\t\r\n"));
+    }
+    this.testCase.Filename = fileName;
+  }
+
+  public string GetAs2To() {
+    return this.testCase == null ? "" : this.testCase.As2To;
+  }
+
+  public string GetAs2From() {
+    return this.testCase == null ? "" : this.testCase.As2From;
+  }
+
+  public string MoveTestFile(TestCase test) {
+    string fileName = test.Filename;
+    string errors = "";
+    try {
+      System.IO.File.Copy(this.TestDirectory + fileName, this.ProcessedDirectory + fileName);
+    } catch (System.Exception e) {
+      errors = errors + e.Message;
+    }
+    try {
+      System.IO.File.Delete(this.TestDirectory + fileName);
+    } catch (System.Exception e) {
+      errors = errors + " | " + e.Message;
+    }
+    return errors;
+  }
+
+  public string RunTest(JJJ transfer) {
+    try {
+      JPa profile;
+      profile = new JPa(null, this);
+
+      profile.IZ(this.ConfigDirectory);
+
+      Jor.B(profile.yU("self"));
+
+      if (this.testCase == null) throw new System.Exception("No test case!");
+
+      Jex message = transfer.k();
+      message.B(this.PayloadDirectory + (string)this.testCase.PayloadFiles[0]);
+      message.w(((string)this.testCase.PayloadContentTypes[0]));
+
+      //Add attachements if any
+
+      if (this.testCase.PayloadFiles.Count > 1) {
+        for(int i = 1; i < this.testCase.PayloadFiles.Count; i++) {
+          Jew attachment = new Jew(this.PayloadDirectory + ((string)this.testCase.PayloadFiles[i]));
+
+          transfer.wT().Add(attachment);
+        }
+      }
+      transfer.han = this.testCase.As2From;
+      transfer.hao = this.testCase.As2To;
+      transfer.R(this.MessageDirectory);
+      this.DebugInfo = this.DebugInfo + "[InSitu.cs] Performing test. AS2From: " + transfer.han + "; AS2To = " + transfer.hao + "\r\n";
+      if (profile.nf() == null) throw new System.Exception("Could not load personal information.");
+      transfer.gF(this.testCase.Url);
+      if (this.testCase.UseTls) {
+        transfer.Dr(true);
+      }
+
+      if (this.testCase.Compressed)transfer.o(1);
+
+      if (this.testCase.Signed) {
+        transfer.YU(profile.nO());
+      }
+
+      if (!this.testCase.Encrypted) {
+        transfer.L("");
+      } else {
+        transfer.hbp.B().Clear();
+        transfer.hbp.B().Add(new No(Path.Combine(this.TestDirectory, this.testCase.EncryptionCertificate)));
+      }
+
+      if (this.testCase.HasMdnSettings) {
+        transfer.Yp(transfer.han);
+
+        if (!this.testCase.MdnSigned) {
+          transfer.YY("");
+        } else {
+          transfer.Yo(new No(Path.Combine(this.TestDirectory, this.testCase.MdnSigningCertificate)));
+        }
+
+        if (!this.testCase.MdnSync) {
+          if (this.testCase.AsyncMdnOverHttps) {
+            string asyncMdnUrl;
+            asyncMdnUrl = Jor.o<string>(profile.yf("AsyncMDNSSLUrl"));
+            transfer.YB(asyncMdnUrl);
+          } else {
+            transfer.YB(profile.nS());
+          }
+        }
+      }
+      this.DebugInfo = this.DebugInfo + "[InSitu.cs] Set all InSitu configuration.";
+      transfer.pc(this.testCase);
+      transfer.pR(this);
+    } catch (System.Exception e) {
+      return " ERROR: " + e.Message + "; \r\nDebug Info: " + this.DebugInfo;///Else something went wrong - debug
+
+    }
+    try {
+      ///Now lets see what happens
+
+      Jor.B(transfer.Ly());
+      this.DebugInfo = this.DebugInfo + "[InSitu.cs] InSitu test was successful.";
+      return "OK";
+    } catch (System.Exception e) {
+      return "[InSitu.cs] ERROR in InSitu: " + transfer.U("debuginfo")?.ToString() + " - " + e.Message;
+    }
+  }
+}
+}
+namespace alviVia{
+internal class RequestControl {
+
+  private RequestAdapter request=null;///Interface to the OS specific implementation of input stream
+  ///Dereferences the input stream, etc
+
+  protected RequestControl(){  }
+  public RequestControl(RequestAdapter request){
+    this.request=request;
+  }
+
+  public virtual void Complete() {
+    this.request.Flush();
+  }
+}
+}
+namespace alviVia{
+internal class RequestAdapter {
+  private CoreRequest request = null;
+
+  private NameValueCollection headers = null;
+
+  private SyncOverAsyncStream asyncStream = null;
+
+  protected RequestAdapter() {
+  }
+
+  public RequestAdapter(CoreRequest request, bool allowSynchronousIO) {
+    this.request = request;
+    if (!allowSynchronousIO) {
+      this.asyncStream = new SyncOverAsyncStream(request.GetBody());
+    }
+  }
+
+  public virtual System.IO.Stream GetInputStream() {
+    return this.asyncStream == null ? this.request.GetBody() : this.asyncStream;
+  }
+  public virtual string GetHostAddress() {
+    return this.request.GetHost().GetValue();
+  }
+  public virtual string GetApplicationPath() {
+    return System.Environment.CurrentDirectory;
+  }
+  public virtual NameValueCollection GetHeaders() {
+    if (this.headers == null) this.headers = new NameValueCollection();
+    else this.headers.Clear();
+
+    foreach(System.Collections.Generic.KeyValuePair<string, string> header in this.request.GetHeaders()) {
+      this.headers.Add(header.Key.ToString(), header.Value.ToString());
+    }
+    return this.headers;
+  }
+  public virtual void AddHeader(string name, string value) {
+    this.request.GetHeaders().Add(name, value);
+  }
+
+  public virtual void Flush() {
+    this.request.GetBody().Flush();
+  }
+
+  public virtual System.IO.Stream GetBufferlessInputStream() {
+    return this.GetInputStream();
+  }
+
+  public virtual System.IO.Stream GetInputStream(bool option) {
+    return this.GetInputStream();
+  }
+}
+
+internal sealed class SyncOverAsyncStream : Stream {
+  private Stream inner;
+  private System.Reflection.MethodInfo writeAsync = null;
+  /*Write*/
+
+  private System.Reflection.MethodInfo readAsync = null;
+  /*Read*/
+
+  private System.Reflection.MethodInfo flushAsync = null;
+  /*Flush*/
+
+  public SyncOverAsyncStream(Stream inner) {
+    this.inner = inner;
+    this.writeAsync = inner.GetType().GetMethod("WriteAsync",
+        new System.Type[] {typeof(byte[]), typeof(int), typeof(int)
+      });
+    this.readAsync = inner.GetType().GetMethod("ReadAsync", new System.Type[] {
+      typeof(byte[]), typeof(int), typeof(int)
+    });
+    this.flushAsync = inner.GetType().GetMethod("FlushAsync", new System.Type[] {
+      });
+  }
+
+  public override bool CanRead {
+    get {
+      return this.inner.CanRead;
+    }
+  }
+  public override bool CanSeek {
+    get {
+      return this.inner.CanSeek;
+    }
+  }
+  public override bool CanWrite {
+    get {
+      return this.inner.CanWrite;
+    }
+  }
+  public override long Length {
+    get {
+      return this.inner.Length;
+    }
+  }
+  public override long Position {
+    get {
+      return this.inner.Position;
+    }
+    set {
+      this.inner.Position = value;
+    }
+  }
+  public override void Flush() {
+    InvokeFlush().Wait();
+  }
+  public override long Seek(long offset, System.IO.SeekOrigin origin) {
+    return this.inner.Seek(offset, origin);
+  }
+  public override void SetLength(long length) {
+    this.inner.SetLength(length);
+  }
+  public override void Write(byte[] buffer, int offset, int count) {
+    this.InvokeWrite(buffer, offset, count).Wait();
+  }
+  public override int Read(byte[] buffer, int offset, int count) {
+    System.Threading.Tasks.Task<int> task = this.InvokeRead(buffer, offset, count);
+    task.Wait();
+    return task.Result;
+  }
+  public override int ReadByte() {
+    byte[] buffer = new byte[1];
+    int read = this.Read(buffer, 0, 1);
+    return read == 0 ? -1 : buffer[0];
+  }
+  public System.Threading.Tasks.Task InvokeWrite(byte[] buffer, int offset, int count) {
+    if (this.writeAsync != null) {
+      return this.writeAsync.Invoke(this.inner, new object[] {
+        buffer, offset, count
+        }) as System.Threading.Tasks.Task;
+    } else {
+      throw new Jqo("Not avaliable");
+    }
+  }
+  public System.Threading.Tasks.Task<int> InvokeRead(byte[] buffer, int offset, int count) {
+    if (this.readAsync != null) {
+      return this.readAsync.Invoke(this.inner, new object[] {
+        buffer, offset, count
+        }) as System.Threading.Tasks.Task<int>;
+    } else {
+      throw new Jqo("Not avaliable");
+    }
+  }
+  public System.Threading.Tasks.Task InvokeFlush() {
+    if (this.flushAsync != null) {
+      return this.flushAsync.Invoke(this.inner, new object[] {
+        }) as System.Threading.Tasks.Task;
+    } else {
+      throw new Jqo("Not avaliable");
+    }
+  }
+}
+}
+namespace alviVia{
+internal class ResponseAdapter {
+  private ev response = null;
+
+  private bool allowSynchronousIO = true;
+
+  private SyncOverAsyncStream asyncStream = null;
+
+  protected ResponseAdapter() {
+  }
+
+  public ResponseAdapter(ev response, bool allowSynchronousIO) {
+    this.response = response;
+    this.allowSynchronousIO = allowSynchronousIO;
+    if (!allowSynchronousIO) this.asyncStream = new SyncOverAsyncStream(response.a());
+  }
+
+  public virtual void SetStatusCode(int statusCode) {
+    this.response.j(statusCode);
+  }
+  public virtual int GetStatusCode() {
+    return this.response.D();
+  }
+  public virtual System.IO.Stream GetOutputStream() {
+    return this.asyncStream == null ? this.response.a() : this.asyncStream;
+  }
+
+  public virtual void AddHeader(string name, string value) {
+    this.response.P().t(name, value);
+  }
+  public virtual void Write(byte[] data) {
+    if (this.allowSynchronousIO) {
+      this.response.a().Write(data, 0, data.Length);
+    } else {
+      System.Threading.Tasks.Task task = (System.Threading.Tasks.Task) this.response.a().GetType().GetMethod("WriteAsync",
+          new System.Type[] {
+        typeof(byte[]), typeof(int), typeof(int)
+        }).Invoke(this.response.a(), new object[] {
+        data, 0, data.Length
+      });
+      task.Wait();
+    }
+  }
+  public virtual void Flush() {
+    if (this.allowSynchronousIO) {
+      this.response.a().Flush();
+    } else {
+      System.Threading.Tasks.Task task = (System.Threading.Tasks.Task)
+          this.response.a().GetType().GetMethod("FlushAsync", new System.Type[] {}).Invoke(this.response.a(), new object[] {});
+      task.Wait();
+    }
+  }
+
+  public virtual void Close() {
+    this.response.a().Close();
+  }
+  public virtual void Write(string text) {
+    byte[] data = System.Text.Encoding.UTF8.GetBytes(text);
+    this.Write(data);
+  }
+  public virtual void End() {
+    throw new System.Exception("End() is not supported for CoreCLR.");
+  }
+}
+}
+namespace alviVia{
+internal class WebContext {
+  private ContextHolder holder = null;
+
+  private RequestAdapter request = null;
+
+  private ResponseAdapter response = null;
+
+  private RequestControl control = null;
+
+  protected WebContext() {
+  }
+
+  public WebContext(object context) {
+    if (context != null) {
+      System.Type contextType;
+      contextType = LegacyWebContext.FindType("Microsoft.AspNetCore.Http.HttpContext");
+      if (contextType == null || !contextType.IsAssignableFrom(context.GetType())) {
+        throw new Jqo("Only accept Microsoft.AspNetCore.Http.HttpContext");
+      }
+    }
+    this.holder = new ContextHolder(context);
+
+    bool allowSynchronousIO = false;
+    object features = context.GetType().GetProperty("Features").GetValue(context, null);
+    if (features != null) {
+      try {
+        System.Type featureCollectionType;
+        featureCollectionType = features.GetType().GetInterface("IFeatureCollection");
+        System.Reflection.MethodInfo getMethod;
+        getMethod = featureCollectionType.GetMethod("Get");
+        System.Type bodyControlType;
+        bodyControlType = LegacyWebContext.FindType("Microsoft.AspNetCore.Http.Features.IHttpBodyControlFeature");
+        System.Reflection.MethodInfo getBodyControl;
+        getBodyControl = getMethod.MakeGenericMethod(new System.Type[] {
+          bodyControlType
+          });
+        object bodyControl;
+        bodyControl = getBodyControl.Invoke(features, null);
+        if (bodyControl != null) {
+          System.Reflection.PropertyInfo allowProperty;
+          allowProperty = bodyControlType.GetProperty("AllowSynchronousIO");
+          allowSynchronousIO = (bool)allowProperty.GetValue(bodyControl, null);
+        }
+      } catch {}
+
+      this.request = new RequestAdapter(new CoreRequest(context.GetType().GetProperty("Request").GetValue(context, null)), allowSynchronousIO);
+
+
+      this.response = new ResponseAdapter(new ev(context.GetType().GetProperty("Response").GetValue(context, null)), allowSynchronousIO);
+    }
+
+    this.control = new RequestControl(this.request);
+  }
+
+  public static WebContext GetCurrent() {
+    return LegacyWebContext.Create();
+  }
+
+  public virtual RequestAdapter GetRequest() {
+    return this.request;
+  }
+  public virtual ResponseAdapter GetResponse() {
+    return this.response;
+  }
+  public virtual RequestControl GetControl() {
+    return this.control;
+  }
+}
+}
+namespace alviVia{
+internal class LegacyRequestControl : RequestControl {
+  private object lockObject = new System.Object();
+  private object application = null;
+
+  private System.Reflection.MethodInfo completeRequest=null;
+
+  public LegacyRequestControl(object application) {
+    this.application = application;
+  }
+  public override void Complete() {
+    if (this.application != null) {
+      if (this.completeRequest == null) {
+        lock (this.lockObject) {
+          if (this.completeRequest == null) {
+            System.Reflection.MethodInfo method;
+            method = this.application.GetType().GetMethod("CompleteRequest");
+            this.completeRequest = method;
+          }
+        }
+      }
+      if (this.completeRequest != null) {
+        this.completeRequest.Invoke(this.application, null);
+      }
+    }
+  }
+}
+}
+namespace alviVia{
+internal class LegacyWebContext : WebContext {
+  private static object typeLock = new System.Object();
+  private static System.Type httpContextType = null;
+  private static System.Collections.Concurrent.ConcurrentDictionary<string,
+      System.Type> typeCache = new System.Collections.Concurrent.ConcurrentDictionary<
+      string, System.Type>();
+  public static System.Type FindType(string typeName) {
+    System.Type cached = null;
+    if (LegacyWebContext.typeCache.TryGetValue(typeName, out cached)) {
+      return cached;
+    }
+    foreach (System.Reflection.Assembly assembly in System.AppDomain.CurrentDomain.GetAssemblies()) {
+      System.Type type = assembly.GetType(typeName);
+      if (type != null) {
+        LegacyWebContext.typeCache[typeName]=type;
+        return type;
+      }
+    }
+    return null;
+  }
+
+  private static System.Type GetHttpContextType() {
+    if (LegacyWebContext.httpContextType != null) return LegacyWebContext.httpContextType;
+    lock (LegacyWebContext.typeLock) {
+      if (LegacyWebContext.httpContextType != null) return LegacyWebContext.httpContextType;
+      LegacyWebContext.httpContextType = FindType("System.Web.HttpContext");
+    }
+    return LegacyWebContext.httpContextType;
+  }
+
+  public static LegacyWebContext Create() {
+    LegacyWebContext result = null;
+    System.Type contextType;
+    contextType = LegacyWebContext.GetHttpContextType();
+    if (contextType != null) {
+      object current;
+      current = contextType.GetProperty("Current").GetValue(null, null);
+      if (current != null) {
+        result=new LegacyWebContext(current);
+        object application;
+        application = current.GetType().GetProperty("ApplicationInstance").GetValue(current, null);
+        result.control =new LegacyRequestControl(application);
+        object request;
+        request = current.GetType().GetProperty("Request").GetValue(current, null);
+        result.request =new LegacyRequestAdapter(request);
+        object response;
+        response = current.GetType().GetProperty("Response").GetValue(current, null);
+        result.response =new LegacyResponseAdapter(response);
+      }
+    }
+    return result;
+  }
+
+  private LegacyRequestControl control = null;
+
+  private LegacyRequestAdapter request = null;
+
+  private LegacyResponseAdapter response = null;
+
+  private object context = null;
+
+  public LegacyWebContext(object context) {
+    this.context = context;
+  }
+  public override RequestAdapter GetRequest() {
+    return this.request;
+  }
+  public override ResponseAdapter GetResponse() {
+    return this.response;
+  }
+  public override RequestControl GetControl() {
+    return this.control;
+  }
+}
+}
+namespace alviVia{
+internal class LegacyRequestAdapter : RequestAdapter {
+
+  private object request = null;
+
+  public LegacyRequestAdapter(object request) {
+    this.request = request;
+  }
+  public override string GetHostAddress() {
+    if (this.request != null) {
+      System.Reflection.PropertyInfo property;
+      property = this.request.GetType().GetProperty("UserHostAddress");
+      return (string)property.GetValue(this.request, null);
+    } else return "";
+  }
+
+  public override NameValueCollection GetHeaders() {
+    if (this.request != null) {
+      return (NameValueCollection)this.request.GetType().GetProperty("Headers").GetValue(this.request, null);
+    } else return null;
+  }
+  public override System.IO.Stream GetInputStream() {
+    if (this.request != null) {
+      return (System.IO.Stream)this.request.GetType().GetProperty("InputStream").GetValue(this.request, null);
+    } else return null;
+  }
+  public override string GetApplicationPath() {
+    if (this.request != null) {
+      return (string)this.request.GetType().GetProperty("PhysicalApplicationPath").GetValue(this.request, null);
+    } else return "";
+  }
+  public override System.IO.Stream GetBufferlessInputStream() {
+    if (this.request != null) {
+      return (System.IO.Stream)this.request.GetType().GetMethod("GetBufferlessInputStream", new System.Type[] {}).Invoke(this.request, null);
+    } else return null;
+  }
+}
+}
+namespace alviVia{
+internal class LegacyResponseAdapter : ResponseAdapter {
+  private object response = null;
+
+  public LegacyResponseAdapter(object response) {
+    this.response = response;
+  }
+  public override int GetStatusCode() {
+    if (this.response != null) {
+      return (int)this.response.GetType().GetProperty("StatusCode").GetValue(this.response, null);
+    } else return 0;
+  }
+  public override void SetStatusCode(int statusCode) {
+    if (this.response != null) {
+      this.response.GetType().GetProperty("StatusCode").SetValue(this.response, statusCode, null);
+    }
+  }
+
+  public override System.IO.Stream GetOutputStream() {
+    if (this.response != null) {
+      return (System.IO.Stream)this.response.GetType().GetProperty("OutputStream").GetValue(this.response, null);
+    } else return null;
+  }
+
+  public override void AddHeader(string name, string value) {
+    if (this.response != null) {
+      this.response.GetType().GetMethod("AddHeader", new System.Type[] {typeof(string), typeof(string)}).Invoke(this.response, new object[] {name, value});
+    }
+  }
+
+  public override void Write(byte[] data) {
+    if (this.response != null) {
+      this.response.GetType().GetMethod("BinaryWrite", new System.Type[] {typeof(byte[])}).Invoke(this.response, new object[] {data});
+    }
+  }
+  public override void Flush() {
+    if (this.response != null) {
+      this.response.GetType().GetMethod("Flush").Invoke(this.response, null);
+    }
+  }
+
+
+  public override void End() {
+    if (this.response != null) {
+      this.response.GetType().GetMethod("End").Invoke(this.response, null);
+    }
+  }
+  public override void Write(string text) {
+    if (this.response != null) {
+      this.response.GetType().GetMethod("Write", new System.Type[] {typeof(string)}).Invoke(this.response, new object[] {text});
+    }
+  }
+  public override void Close() {
+    if (this.response != null) {
+      this.response.GetType().GetMethod("Close").Invoke(this.response, null);
+    }
+  }
+}
+}
+namespace alviVia{
+internal class ContextHolder {
+  private object context = null;
+  public ContextHolder(object context) {
+    this.context = context;
+  }
+}
+}
+namespace alviVia{
+internal class CoreRequest {
+  private HostValue host;
+
+
+  private object request=null;
+  private Dictionary<string, string> headers=new Dictionary<string, string>();
+  private Stream body=null;
+  public CoreRequest(object request){
+    this.request=request;
+    if(this.request!=null) {
+      System.Collections.IEnumerable headerList;
+      headerList=this.request.GetType().GetProperty("Headers").GetValue(this.request, null) as System.Collections.IEnumerable;
+      if (headerList != null) {
+        this.headers.Clear();
+        foreach (object header in headerList) {
+          string key;
+          key=header.GetType().GetProperty("Key").GetValue(header, null) as string;
+          string value;
+          value=header.GetType().GetProperty("Value").GetValue(header, null).ToString();
+          this.headers.Add(key, value);
+        }
+      }
+      object hostObject;
+      hostObject=this.request.GetType().GetProperty("Host").GetValue(this.request, null);
+      this.host=new CoreRequest.HostValue(hostObject.GetType().GetProperty("Host").GetValue(hostObject, null) as string);
+      this.body = this.request.GetType().GetProperty("Body").GetValue(this.request, null) as Stream;
+    }
+  }
+  public IDictionary<string, string> GetHeaders() {
+    return this.headers;
+  }
+  public HostValue GetHost() {
+    return this.host;
+  }
+  public sealed class HostValue {
+    private string value="";
+    public HostValue(string value) {
+      this.value=value;
+    }
+    public string GetValue() {
+      return this.value;
+    }
+  }
+
+
+  internal Stream GetBody() {
+    return this.body;
+  }
+}
+}

@@ -1,0 +1,11 @@
+namespace alviVia
+{
+    internal sealed class JBh : JBw
+    {
+        public JBh(object context, object state)
+            : base(context, state)
+        {
+            Ir(5);
+        }
+    }
+}

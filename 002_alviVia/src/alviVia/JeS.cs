@@ -1,0 +1,11 @@
+using System.Resources;
+using Synovel_.System;
+using alviVia;
+
+namespace alviVia{
+internal sealed class JeS : JBg {
+public JeS(object sender, object p) : base(sender, p){
+this.Ir(1);
+}
+}
+}

@@ -1,0 +1,16 @@
+using System.Net.Sockets;
+using alviVia;
+using alviVia.JoC;
+using alviVia.JoF;
+using alviVia.JqO;
+using nsoftware.IPWorksEDI;
+namespace alviVia {
+/// <summary>
+/// Error and progress callbacks.
+/// </summary>
+internal interface Jie
+{
+void v(int code, string description);
+void J(long bytesTransferred, int percentDone);
+}
+}

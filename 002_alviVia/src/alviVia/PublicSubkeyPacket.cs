@@ -1,0 +1,12 @@
+using alviVia;
+
+namespace alviVia {
+	/// <summary>
+	/// Same body as a public key; only the packet tag (14) differs.
+	/// </summary>
+	internal sealed class PublicSubkeyPacket : PublicKeyPacket {
+		public PublicSubkeyPacket() {
+			this.t(14); 
+		}
+	} // PublicSubkeyPacket
+} // namespace alviVia

@@ -1,0 +1,26 @@
+using System;
+using System.ComponentModel;
+using System.Security.Permissions;
+using alviVia;
+/**
+ * Various property sets used by As4server
+ */
+
+namespace nsoftware.IPWorksEDI {
+    /// <summary>
+    /// The Error event args hold the numeric code from the core error and its message text.
+    /// </summary>
+    public class As4serverErrorEventArgs : System.EventArgs {
+     
+     /// <summary>
+     /// Charset is copied from the component when the event fires; ReportEventError leaves it null.
+     /// </summary>
+     internal string Charset;
+    
+     internal int _ErrorCode;
+     public int ErrorCode { get { return _ErrorCode; } }
+     internal string _Description;
+     public string Description { get { return _Description; } }
+    
+  } /* As4serverErrorEventArgs */
+}

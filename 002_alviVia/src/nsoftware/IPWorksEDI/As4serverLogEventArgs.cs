@@ -1,0 +1,22 @@
+using System;
+using System.Security.Permissions;
+using alviVia;
+/**
+ * Various property sets used by As4server
+ */
+
+namespace nsoftware.IPWorksEDI {
+    public class As4serverLogEventArgs : System.EventArgs {
+     
+     /// <summary>
+     /// Charset records the component charset in effect when the log entry fired.
+     /// </summary>
+     internal string Charset;
+    
+     internal string _LogType;
+     public string LogType { get { return _LogType; } }
+     internal string _LogMessage;
+     public string LogMessage { get { return _LogMessage; } }
+    
+  } /* As4serverLogEventArgs */
+}

@@ -1,0 +1,48 @@
+namespace nsoftware.IPWorksEDI {
+  using System;
+  using System.ComponentModel;
+  using nsoftware.IPWorksEDI.ipworksedi;
+
+  /// <summary>
+  /// Licence provider for Vdavalidator; at runtime it prefers a key saved in the licence context
+  /// and copies it onto the component.
+  /// </summary>
+  internal sealed class VdavalidatorExtraValues : LicenseProvider {
+
+    public override System.ComponentModel.License GetLicense(System.ComponentModel.LicenseContext context, Type type, object instance, bool allowExceptions) {
+      RuntimeLicense licenseObj = null;
+      if (context == null)
+        return null;
+
+      if (context.UsageMode == System.ComponentModel.LicenseUsageMode.Runtime) {
+        string savedKey = null;
+        try {
+          savedKey = context.GetSavedLicenseKey(type, null);
+        } catch(System.Security.SecurityException ) { }
+        if (savedKey != null) {
+          licenseObj = new RuntimeLicense(System.Text.Encoding.Default.GetBytes(savedKey + "\0"));
+          // The cast assumes the validated instance is a Vdavalidator; any other type throws here.
+          Vdavalidator control = (Vdavalidator)instance;
+          control.RuntimeLicense = savedKey;
+        }
+
+        if (licenseObj != null)
+          return licenseObj;
+      }
+
+      if (licenseObj == null) {
+        string key = null;
+        int vstate = 0;
+        try {
+          key = LicenseUtil.LicenseKey(34, type, ref vstate);
+        }
+        catch (Exception ) { }
+        if (key != null)
+          context.SetSavedLicenseKey(type, key);
+      }
+
+      // Reached whenever no saved key existed; the returned licence carries no key data.
+      return new RuntimeLicense(null);
+    }
+  }
+}

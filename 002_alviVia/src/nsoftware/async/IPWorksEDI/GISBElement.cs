@@ -1,0 +1,87 @@
+using System;
+using System.ComponentModel;
+using EDIInternal;
+
+namespace nsoftware.@async.IPWorksEDI {
+	/// <summary>
+	/// Name/value pair with settable fields; the getters and setters both turn InternalException
+	/// into IPWorksEDIException.
+	/// </summary>
+	[TypeConverter(typeof(ExpandableObjectConverter))]
+	public class GISBElement : ICloneable, IDisposable, IDescriptive {
+	private GISBElementCore obj = null;
+
+	public GISBElement() { this.obj = new GISBElementCore(); }
+	public GISBElement(string name, string value) { this.obj = new GISBElementCore(name, value); }
+	internal GISBElement(GISBElementCore obj) { this.obj = obj; }
+	internal GISBElementCore Unwrap() { return obj; }
+
+	[DefaultValue("")]
+	public string Name {
+	get {
+		try { return obj.GetName(); }
+		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
+	}
+	set {
+		try { obj.SetName(value); }
+		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
+	}
+	}
+
+	[DefaultValue("")]
+	public string Value {
+	get {
+		try { return obj.GetValue(); }
+		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
+	}
+	set {
+		try { obj.SetValue(value); }
+		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
+	}
+	}
+
+
+	#region IDisposable Members
+
+	/// <summary>
+	/// Disposes the core only if it implements IDisposable; afterwards get, set and Clone all throw
+	/// NullReferenceException.
+	/// </summary>
+	public void Dispose() {
+		if (obj != null && obj is IDisposable) {
+			((IDisposable)obj).Dispose();
+		}
+
+		obj = null;
+	}
+
+	#endregion
+
+	#region ICloneable Members
+
+	/// <summary>
+	/// Clones the core so edits to the copy do not reach this element.
+	/// </summary>
+	public object Clone() {
+		return new GISBElement((GISBElementCore)obj.Clone());
+	}
+
+	#endregion
+
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	public string[] GetDescriptiveProps() {
+		if (obj is IDescriptive) {
+			return ((IDescriptive) obj).GetDescriptiveProps();
+		} else
+			return new string[0];
+	}
+
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	public bool GetShouldSerialize() {
+		if (obj is IDescriptive) {
+			return ((IDescriptive) obj).GetShouldSerialize();
+		} else
+			return false;
+	}
+        }
+}
