@@ -64,9 +64,8 @@ namespace EmailClient
                 entireMessageBuilder.AppendLine(String.Format("From: {0}", mailMessage.From));
             }
 
-            // The header collection is a NameValueCollection, so this cast may not yield key-value
-            // pairs.
-            IEnumerable<KeyValuePair<string, string>> headers = mailMessage.Headers.Cast<KeyValuePair<string, string>>()
+            // The header collection is a NameValueCollection, so its keys are paired with their values.
+            IEnumerable<KeyValuePair<string, string>> headers = mailMessage.Headers.AllKeys.Select(k => new KeyValuePair<string, string>(k, mailMessage.Headers[k]))
                 .Where(x => !SpecialHeaders.Contains(x.Key, StringComparer.InvariantCultureIgnoreCase));
 
             foreach (var header in headers)
