@@ -701,6 +701,8 @@ namespace DBUtility
         {
             Assembly thisExe = Assembly.GetExecutingAssembly();
             ResourceManager resourceManager = new ResourceManager("DBUtility.Resources.DBUtilityStrings", thisExe);
+            // Case is ignored, so RefreshFactTables finds its usage stored as Usage_RefreshFACTTables.
+            resourceManager.IgnoreCase = true;
             // The resource key is "Usage_" plus the action name, for example Usage_CheckVersion;
             // the format receives the executable file name and version as {0} and {1}.
             string usageKey = string.Format(CultureInfo.InvariantCulture, "Usage_{0}", _currentAction.ToString());

@@ -38,7 +38,7 @@ namespace DBUtility.DatabaseHandler
         private const string _initializedTableName = "tbl_Actions";
 
         public SQLServerDatabaseHandler()
-            : base(DBUtility.DatabaseType.SQLServer, new SQLServerDatabaseProperties(), ScriptsDirectory)
+            : base(DatabaseType.SQLServer, new SQLServerDatabaseProperties(), ScriptsDirectory)
         {
             //Nothing else to do.
         }

@@ -242,9 +242,9 @@ namespace DBUtility.DatabaseHandler
                 List<string> statements = this.GetDBStringList(pDatabaseConnection,
                     string.Format("SELECT SQL FROM sqlite_master WHERE tbl_name = '{0}' AND type = 'index' AND SQL NOT NULL", tableName));
 
-                //! Disable the foreign key support
+                //! Disable the foreign key support while it is on, so the DROP below runs no foreign key actions
                 long fkSupport = (long)this.GetDBValue(pDatabaseConnection, "PRAGMA foreign_keys;");
-                if (fkSupport == 0) {
+                if (fkSupport != 0) {
                     this.ExecuteDBTransaction(pDatabaseConnection, "PRAGMA foreign_keys = false;");
                 }
 
@@ -270,8 +270,8 @@ namespace DBUtility.DatabaseHandler
                 // --> http://www.gibraltarsoftware.com/Blog/Entry/sqlite-net_driver_oddity
                 this.ExecuteDBTransaction(pDatabaseConnection, statement); // !
                 
-                // Re-enable the foreign key support
-                if (fkSupport == 0) {
+                // Re-enable the foreign key support if it was on
+                if (fkSupport != 0) {
                     this.ExecuteDBTransaction(pDatabaseConnection, "PRAGMA foreign_keys = true;");
                 }
 
@@ -438,9 +438,8 @@ namespace DBUtility.DatabaseHandler
             string[] content = createStatement.Substring(fromIndex + 1, untilIndex - fromIndex - 1).Split(',');
 
             // Matches a column-level foreign key in the uppercased, space-collapsed text, for
-            // example "COL" INTEGER CONSTRAINT "FK_X" REFERENCES "T" ("ID"). The first three name
-            // classes are [A-Z1-9], so a name containing a 0 does not match there.
-            Regex foreignRegex = new Regex("(\"[A-Z1-9_\\-]+\") [A-Z ]+ CONSTRAINT (\"[A-Z1-9_\\-]+\") REFERENCES (\"[A-Z1-9_\\-]+\" \\(\"[A-Z0-9_\\-]+\"\\))");
+            // example "COL" INTEGER CONSTRAINT "FK_X" REFERENCES "T" ("ID").
+            Regex foreignRegex = new Regex("(\"[A-Z0-9_\\-]+\") [A-Z ]+ CONSTRAINT (\"[A-Z0-9_\\-]+\") REFERENCES (\"[A-Z0-9_\\-]+\" \\(\"[A-Z0-9_\\-]+\"\\))");
             bool createStateMentChanged = false;
 
             foreach (string stmt in content)
@@ -491,16 +490,14 @@ namespace DBUtility.DatabaseHandler
                     fkName = fk.IndexOf('\"', fkName + 1);
                     int fkRef = fk.ToUpper().IndexOf("REFERENCES", fkName + 1);
 
-                    int colNameStart = fk.IndexOf('\"',fkRef);
-                    // This is a length, not an end index: it spans from the opening quote of the
-                    // referenced table name to its closing quote, quotes included.
-                    int colNameEnd = fk.IndexOf('\"',colNameStart+1) - colNameStart + 1;
+                    // The local column is the first quoted name of the definition. This is a
+                    // length, not an end index: it spans its two quotes, quotes included.
+                    int colNameStart = stmt.IndexOf('\"');
+                    int colNameEnd = stmt.IndexOf('\"',colNameStart+1) - colNameStart + 1;
 
-                    string colName = fk.Substring(colNameStart, colNameEnd);
+                    string colName = stmt.Substring(colNameStart, colNameEnd);
 
-                    // The referenced table name found above is used as the local column in FOREIGN
-                    // KEY(...). The table-level constraint is collected and appended after every
-                    // column.
+                    // The table-level constraint is collected and appended after every column.
                     constraints.Add(fk.Substring(0, fkRef) + " FOREIGN KEY (" + colName + ") " + fk.Substring(fkRef) + " ON DELETE CASCADE DEFERRABLE INITIALLY DEFERRED");
 
                     createStateMentChanged = true;

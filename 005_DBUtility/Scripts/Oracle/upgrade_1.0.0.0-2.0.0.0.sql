@@ -1,0 +1,1 @@
+-- Move the objects to the dbo schema: nothing to do on Oracle, where the objects stay in the user's schema.

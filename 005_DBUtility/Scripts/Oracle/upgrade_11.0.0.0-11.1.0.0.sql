@@ -1,0 +1,3 @@
+-- Expand the event name column.
+ALTER TABLE TBL_EVENTS MODIFY (EVENTNAME NVARCHAR2(512))
+/

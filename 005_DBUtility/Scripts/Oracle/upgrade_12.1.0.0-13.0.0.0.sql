@@ -1,0 +1,3 @@
+-- Allow the workspace path to be null.
+ALTER TABLE TBL_WORKSPACES MODIFY (PATH NULL)
+/

@@ -1,0 +1,3 @@
+-- Add an index on workspace actions.
+CREATE INDEX IX_WSAUDIT_ACTIONID ON TBL_WORKSPACEAUDIT (ACTIONID)
+/

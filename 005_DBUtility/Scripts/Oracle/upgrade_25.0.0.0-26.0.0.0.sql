@@ -1,0 +1,3 @@
+-- Add a fingerprint to authentication.
+ALTER TABLE TBL_AUTHENTICATION ADD (FINGERPRINT NVARCHAR2(255) NULL)
+/

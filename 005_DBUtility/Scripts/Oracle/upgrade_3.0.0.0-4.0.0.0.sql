@@ -1,0 +1,3 @@
+-- Drop the result codes table.
+DROP TABLE TBL_RESULTCODES
+/

@@ -1,0 +1,3 @@
+-- Add the node name to transfers.
+ALTER TABLE TBL_TRANSFERS ADD (NODENAME NVARCHAR2(255) NULL)
+/

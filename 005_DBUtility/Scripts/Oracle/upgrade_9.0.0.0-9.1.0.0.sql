@@ -1,0 +1,3 @@
+-- Fix the upgrade event action.
+UPDATE TBL_EVENTS SET ACTIONID = (SELECT ACTIONID FROM TBL_ACTIONS WHERE NAME = 'Upgrade') WHERE EVENTNAME = 'Upgrade'
+/

@@ -1,0 +1,3 @@
+-- Update the event action descriptions.
+UPDATE TBL_ACTIONS SET DESCRIPTION = NAME WHERE DESCRIPTION IS NULL
+/

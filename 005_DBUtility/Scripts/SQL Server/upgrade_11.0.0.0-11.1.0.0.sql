@@ -1,0 +1,3 @@
+-- Expand the event name column.
+ALTER TABLE tbl_Events ALTER COLUMN EventName NVARCHAR(512) NOT NULL
+GO

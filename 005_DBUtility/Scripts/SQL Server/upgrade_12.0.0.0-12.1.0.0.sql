@@ -1,0 +1,1 @@
+-- Fix the Outlook add-in procedure for Oracle: nothing to do on SQL Server.

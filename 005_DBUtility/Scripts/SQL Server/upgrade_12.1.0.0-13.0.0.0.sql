@@ -1,0 +1,3 @@
+-- Allow the workspace path to be null.
+ALTER TABLE tbl_Workspaces ALTER COLUMN Path NVARCHAR(1024) NULL
+GO

@@ -1,0 +1,3 @@
+-- Add a GUID to actions.
+ALTER TABLE tbl_Actions ADD ActionGUID UNIQUEIDENTIFIER NULL
+GO

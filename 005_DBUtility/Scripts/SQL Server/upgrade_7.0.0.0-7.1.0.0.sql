@@ -1,0 +1,1 @@
+-- Fix the MDN column on Oracle: nothing to do on SQL Server.

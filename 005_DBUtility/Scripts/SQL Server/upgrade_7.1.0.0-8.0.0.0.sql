@@ -1,0 +1,1 @@
+-- Add the missing Oracle indexes: nothing to do on SQL Server.

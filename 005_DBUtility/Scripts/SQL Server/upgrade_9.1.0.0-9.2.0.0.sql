@@ -1,0 +1,3 @@
+-- Update the event action descriptions.
+UPDATE tbl_Actions SET Description = Name WHERE Description IS NULL
+GO
