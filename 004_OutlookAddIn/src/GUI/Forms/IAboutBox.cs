@@ -1,0 +1,9 @@
+using System.Windows.Forms;
+
+namespace OutlookAddIn.GUI.Forms
+{
+    public interface IAboutBox
+    {
+        DialogResult ShowDialog();
+    }
+}

@@ -1,0 +1,9 @@
+namespace OutlookAddIn.GUI
+{
+    /// <summary>
+    /// Shows messages over the host's window.
+    /// </summary>
+    public interface IOutlookMessageBox
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace OutlookAddIn.Settings
+{
+    /// <summary>
+    /// The policy the server sets for the user.
+    /// </summary>
+    public interface IServerPolicy
+    {
+    }
+}
