@@ -1,4 +1,3 @@
-using nsoftware.System;
 using System;
 using System.Collections;
 

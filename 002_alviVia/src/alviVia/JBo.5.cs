@@ -1,4 +1,3 @@
-using nsoftware.IPWorksEDI.System;
 
 namespace alviVia
 {

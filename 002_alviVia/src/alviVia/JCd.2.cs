@@ -1020,10 +1020,10 @@ namespace alviVia {
                 mew = new byte[mev];
                 if (compression.Equals("zlib")) {
                     mfd = new Jfq();
-                    l = new byte[64 * 1024];
+                    mkl = new byte[64 * 1024];
                 } else {
                     mfd = null;
-                    l = null;
+                    mkl = null;
                 }
                 mfe = false;
             } catch (System.Security.Cryptography.CryptographicException ce) {

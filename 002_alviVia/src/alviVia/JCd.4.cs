@@ -19,7 +19,7 @@ namespace alviVia
             this.mcf = true;
             this.mcg = null;
             this.mch = string.Empty;
-            this.m = string.Empty;
+            this.mkm = string.Empty;
             this.mci = new Hashtable();
             this.mcj = 0;
             // 1048576 is 1024 * 1024. Like the 32768 below, it can be changed later through
@@ -104,7 +104,7 @@ namespace alviVia
             this.mfb = alviVia.JY.bil;
             this.mfc = false;
             this.mfd = null;
-            this.l = alviVia.JY.bil;
+            this.mkl = alviVia.JY.bil;
             this.mfe = false;
             this.mff = false;
             this.mfg = false;

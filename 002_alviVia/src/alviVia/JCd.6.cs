@@ -28,7 +28,7 @@ namespace alviVia
             mev = 0;
             mex = 0;
             mfb = JY.bil;
-            l = JY.bil;
+            mkl = JY.bil;
             mew = JY.bil;
             mfa = null;
             mfd = null;
@@ -170,7 +170,7 @@ namespace alviVia
             S(false, kexAlgorithms, hostKeyAlgorithms, clientEncryption, clientMac, clientCompression);
             gp = JqY.QZ(kexAlgorithms, "ext-info-c");
             mch = B(z(), kexAlgorithms, "key exchange");
-            m = B(JJ(), hostKeyAlgorithms, "server host key");
+            mkm = B(JJ(), hostKeyAlgorithms, "server host key");
             mdr = B(B(), clientEncryption, "client encryption");
             mdy = B(B(), serverEncryption, "server encryption");
             // When the chosen cipher is an authenticated mode, no separate MAC is negotiated for
@@ -239,7 +239,7 @@ namespace alviVia
                 // A guessed first key exchange packet from the peer is only valid if its first
                 // listed kex and host key algorithms match what was negotiated; otherwise mco
                 // marks that packet to be discarded.
-                if (!JqY.KQ(mch, kexAlgorithms[0]) || !JqY.KQ(m, hostKeyAlgorithms[0]))
+                if (!JqY.KQ(mch, kexAlgorithms[0]) || !JqY.KQ(mkm, hostKeyAlgorithms[0]))
                 {
                     mco = true;
                 }

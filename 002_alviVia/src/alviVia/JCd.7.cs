@@ -372,7 +372,7 @@ internal abstract partial class JCd : Mf
     private async Task ResetBuffersAsync()
     {
         mfd = new Jfq();
-        l = new byte[65536];
+        mkl = new byte[65536];
         mfe = false;
         mfa = new JYg();
         mfb = new byte[65536];

@@ -46,7 +46,7 @@ internal abstract partial class JCd : Mf {
 	protected internal bool mcf = true;
 	protected internal string mcg = null;
 	protected internal string mch = "";
-	protected internal string m = "";
+	protected internal string mkm = "";
 	protected internal Hashtable mci = new Hashtable();
 	protected internal int mcj = 0;
 	private int mck = 1048576;
@@ -129,7 +129,7 @@ internal abstract partial class JCd : Mf {
 	private byte[] mfb = JY.bil;
 	private bool mfc = false;
 	private Jfq mfd = null;
-	private byte[] l = JY.bil;
+	private byte[] mkl = JY.bil;
 	private bool mfe = false;
 	private bool mff = false;
 	private bool mfg = false;

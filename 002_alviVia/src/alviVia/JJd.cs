@@ -153,7 +153,7 @@ internal sealed class JJd : JJw {
 			// With PostToFile set, the request bytes and the response go to that file and the
 			// response is not parsed.
 			if (!IsPostingToFile()) {
-				await a(response);
+				await Ga(response);
 			} else {
 				byte[] data = await gJ("POST");
 				await Jwq.n(data, includeHeaders, response, sn(), postToFile);

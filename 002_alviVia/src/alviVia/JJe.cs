@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using nsoftware.IPWorksEDI;
-using nsoftware.IPWorksEDI.System;
 namespace alviVia
 {
 	internal sealed class JJe : JPv, oK, ae {

@@ -53,7 +53,7 @@ namespace alviVia {
             await hne.M(string.Concat(hnf.y, ":MessageId"), "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/", hnf.hil);
             // RefToMessageId is written only when l is not 1 and j is non-empty; the log line
             // below runs whatever the outcome.
-            if (hnf.l != 1 && !JqY.bL(j)) {
+            if (hnf.hxl != 1 && !JqY.bL(j)) {
                 await hne.M(string.Concat(hnf.y, ":RefToMessageId"), "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/", j);
             }
             hnf.j(2, string.Concat("Building UserMessage with RefToMessageId: ", j));
@@ -116,7 +116,7 @@ namespace alviVia {
             await hne.M(string.Concat(hnf.y, ":Action"), "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/", hnf.tr);
             // When l is 1, ConversationId is written as an empty element. Otherwise it falls back
             // to the message id when tC is empty.
-            if (hnf.l == 1) {
+            if (hnf.hxl == 1) {
 				await hne.M(string.Concat(hnf.y, ":ConversationId"), "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/", string.Empty);
 			} else {
                 await hne.M(string.Concat(hnf.y, ":ConversationId"), "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/", (!JqY.bL(hnf.tC) ? hnf.tC : hnf.hil));
@@ -147,7 +147,7 @@ namespace alviVia {
             await hne.Y(string.Concat(hnf.y, ":PayloadInfo"), "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
             r = null;
             // d set means no payload may go in the SOAP body; r stays null in that case.
-            d = (hnf.hjr || hnf.l == 1);
+            d = (hnf.hjr || hnf.hxl == 1);
             for (int i3 = 0; (hnf.GA() != null && i3 < hnf.hix.Count); i3 = (i3 + 1)) {
                 JeP part = (JeP)hnf.hix [i3];
                 // Parts where dt() is false get no PartInfo and no MIME part; the second loop

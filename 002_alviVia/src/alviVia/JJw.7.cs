@@ -205,12 +205,12 @@ namespace alviVia
 			}
 		}
 
-		public virtual async Task<string> q(string messageId)
+		public virtual async Task<string> Gq(string messageId)
 		{
 			return await lX(messageId + ".msg");
 		}
 
-		public virtual async Task a(string message)
+		public virtual async Task Ga(string message)
 		{
 			string path;
 			if (JqY.bL(Gk()) == false)

@@ -14,7 +14,7 @@ namespace alviVia
       this.hjt.gx(this.hjg);
       this.pu("1.1");
       this.py("IPWorks EDI " + componentName + " Component - www.nsoftware.com");  
-      this.l = 0;
+      this.hxl = 0;
       this.y = "eb3";
       this.hij = "soapenv";
       this.hkg = false;
@@ -363,7 +363,7 @@ namespace alviVia
         throw new Jqo(1219, "Invalid profile value: " + value);
       }
 
-      this.l = value;      
+      this.hxl = value;      
 
       if(value == 1)
       {
@@ -412,7 +412,7 @@ namespace alviVia
 
     public int Gu() 
     {
-      return l;
+      return hxl;
     }
 
     public Joi GA() 
@@ -921,7 +921,7 @@ namespace alviVia
       this.tw = "";
       this.tG = "";     
       this.tf = "";      
-      this.l = 0;         
+      this.hxl = 0;         
       this.hiy.Clear();
       this.hiz.g();
       this.hja.g();
@@ -966,7 +966,7 @@ namespace alviVia
 
     private void BM() 
     {
-      if(this.l == 3) //bdew 
+      if(this.hxl == 3) //bdew 
       {
         this.BG();
       }
@@ -1436,7 +1436,7 @@ namespace alviVia
 
     #region Protected Variables
     protected internal int hik = 0;
-    protected internal int l = 0;
+    protected internal int hxl = 0;
     protected internal string hil = "";
     protected internal string e = ""; 
     protected internal string f = "";

@@ -1021,7 +1021,7 @@ namespace alviVia {
             No hostKey = null;
             // For RSA certificate host keys, gp extracts the plain key, the CA key and a validity
             // result. Certificate parsing never throws; failure shows up as Result False.
-            if (JqY.KQ(((JCd)this).m, "ssh-rsa-cert-v01@openssh.com"))
+            if (JqY.KQ(((JCd)this).mkm, "ssh-rsa-cert-v01@openssh.com"))
             {
                 var host_key2 = this.gp(host_key);
                 hostKey = new No(10, (byte[])alviVia.Jq.O(host_key2, "HostKey"), "", "");
@@ -1029,7 +1029,7 @@ namespace alviVia {
                 trusted = JqY.KQ("true", (string)alviVia.Jq.O(host_key2, "Result"));
                 host_key2 = null;
             }
-            else if (JCd.ON(((JCd)this).m))
+            else if (JCd.ON(((JCd)this).mkm))
             {
                 hostKey = new No(host_key);
                 certSubject = hostKey.YE();
@@ -1106,7 +1106,7 @@ namespace alviVia {
                          oK[0] = true;
                 }
                 String certStatus = "";
-                if (JCd.ON(((JCd)this).m)) {
+                if (JCd.ON(((JCd)this).mkm)) {
                     String[] chainInfo = new String[1];
                     String[] chainStatus = new String[1];
                     uint d_0 = 0;
@@ -1128,7 +1128,7 @@ namespace alviVia {
                 this.currentHostKey = this.serverHostKey;
                 // The event gets the verdict array and may flip it. Its final value decides
                 // whether the connection continues.
-                this.A(host_key, t, ((JCd)this).m, certSubject, certIssuer, certStatus, oK);
+                this.A(host_key, t, ((JCd)this).mkm, certSubject, certIssuer, certStatus, oK);
                 this.currentHostKey = (No)null;
                 if (oK[0] == false) {
                     throw new Jqo(1030, "Server's host key has been rejected by user.");
@@ -1165,7 +1165,7 @@ namespace alviVia {
             this.JB();
             // Certificate host keys are verified with the plain ssh-rsa algorithm against the
             // extracted key.
-            String alg = ((JCd)this).m.Equals("ssh-rsa-cert-v01@openssh.com") ? "ssh-rsa" : ((JCd)this).m;
+            String alg = ((JCd)this).mkm.Equals("ssh-rsa-cert-v01@openssh.com") ? "ssh-rsa" : ((JCd)this).mkm;
             if (!this.i(this.serverHostKey, alg, t1, this.Jl())) {
                 throw new Jqo(1031, "Cannot verify server host key.");
             }

@@ -4,8 +4,6 @@ using System.Collections;
 using System.Text;
 using System.Security.Cryptography.X509Certificates;
 using System.IO;
-using nsoftware.System.Security.Cryptography.X509Certificates;
-using nsoftware.System.Security.Cryptography.Pkcs;
 using nsoftware.IPWorksEDI;
 
 namespace alviVia {

@@ -32,7 +32,7 @@ namespace nsoftware.IPWorksEDI {
     /// <summary>
     /// Used by every Vdawriter wrapper to turn a native error into the public exception type.
     /// </summary>
-    internal IPWorksEDIVdawriterException(EDIInternalException e) : base(e) {
+    internal IPWorksEDIVdawriterException(alviVia.ewr e) : base(e) {
     }
   }
   #endregion
@@ -55,7 +55,7 @@ namespace nsoftware.IPWorksEDI {
     /// <summary>
     /// Turns a native reader error into the public X12 reader exception type.
     /// </summary>
-    internal IPWorksEDIX12readerException(EDIInternalException e) : base(e) {
+    internal IPWorksEDIX12readerException(alviVia.ewr e) : base(e) {
     }
   }
   #endregion

@@ -5,6 +5,7 @@ using nsoftware.IPWorksEDI;
 using System.IO;
 using System.Threading;
 using nsoftware.IPWorksEDIi;
+using EdiCoreException = alviVia.ewr;
 
 namespace nsoftware.IPWorksEDI {
 	/// <summary>
@@ -12,7 +13,7 @@ namespace nsoftware.IPWorksEDI {
 	/// </summary>
 	[DefaultEventAttribute("OnWarning")]
 	[LicenseProviderAttribute(typeof(nsoftware.IPWorksEDI.EdifactreaderExtraValues))]
-	public class Edifactreader : System.ComponentModel.Component, nsoftware.IPWorksEDIi.IIPWorksEDIComponent, nsoftware.IPWorksEDIi.IEdifactreaderEventSink {
+	public class Edifactreader : System.ComponentModel.Component, alviVia.BiY, alviVia.BiP {
 		public delegate void OnEndFunctionalGroupHandler(object sender, EdifactreaderEndFunctionalGroupEventArgs e);
 		public delegate void OnEndInterchangeHandler(object sender, EdifactreaderEndInterchangeEventArgs e);
 		public delegate void OnEndLoopHandler(object sender, EdifactreaderEndLoopEventArgs e);
@@ -46,7 +47,7 @@ namespace nsoftware.IPWorksEDI {
 			return null;
 		}
 
-		private EdifactReaderCore engine;
+		private alviVia.BdC engine;
 		private readonly object syncObj;
 		private string rtk;
 		private static readonly object licenseManagerLock = new object();
@@ -70,16 +71,16 @@ namespace nsoftware.IPWorksEDI {
 			if (container != null) container.Add(this);
 			try {
 				syncObj = new Object();
-				engine = new EdifactReaderCore(this, syncObj);
+				engine = new alviVia.BdC(this, syncObj);
 
 				// Engine defaults. These must be set before any property is read, because every
 				// property forwards straight to the engine.
-				engine.set_ProductName("IPWorksEDI");
-				engine.set_BuildNumber("8797");
-				engine.set_BuildDOM(0);
-				engine.set_InputData("");
-				engine.set_SchemaFormat(0);
-				engine.set_XPath("");
+				engine.u("IPWorksEDI");
+				engine.E("8797");
+				engine.w(0);
+				engine.H("");
+				engine.S(0);
+				engine.M("");
 			}
 			catch(EdiCoreException) {
 			}
@@ -99,7 +100,7 @@ namespace nsoftware.IPWorksEDI {
 				lock (typeof(LicenseManager)) {
 					LicenseContext prevLicCtx = LicenseManager.CurrentContext;
 					try {
-						LicenseManager.CurrentContext = new EdiLicenseContext();
+						LicenseManager.CurrentContext = new alviVia.Jat();
 						// LockContext stops other code from replacing CurrentContext while
 						// Validate runs. The finally block unlocks it and restores the previous
 						// context even if validation throws.
@@ -154,7 +155,7 @@ namespace nsoftware.IPWorksEDI {
 				if (rtk != null && rtk.Length > 0) return rtk;
 				try {
 					int cflags = 0;
-					rtk = LicenseHelper.GetRuntimeKey(63, typeof(Edifactreader), ref cflags);
+					rtk = alviVia.Jai.o(63, typeof(Edifactreader), ref cflags);
 				}
 				catch (Exception) {}
 				// Never returns null. A failed derivation yields an empty string.
@@ -179,7 +180,7 @@ namespace nsoftware.IPWorksEDI {
 			// The key is checked only once per instance. If CheckRuntimeKey throws, rtk_pass stays
 			// false, so the next public call checks again.
 			if (!rtk_pass) {
-				LicenseHelper.CheckRuntimeKey(63, typeof(Edifactreader), rtk);
+				alviVia.Jai.u(63, typeof(Edifactreader), rtk);
 				rtk_pass = true;
 			}
 		}
@@ -227,7 +228,7 @@ namespace nsoftware.IPWorksEDI {
 				EdifactreaderEndFunctionalGroupEventArgs e = new EdifactreaderEndFunctionalGroupEventArgs();
 				// Charset is captured when the event fires, so handlers see the engine's encoding
 				// at that moment.
-				e.Charset = ((ICoreObject)engine).GetCharset();
+				e.Charset = ((alviVia.ewY)engine).H();
 				e._Tag = tag;
 				e._ControlNumber = controlNumber;
 				e._Count = count;
@@ -247,7 +248,7 @@ namespace nsoftware.IPWorksEDI {
 					// failure instead of the exception escaping into engine code.
 					EdiCoreException ex1 = new EdiCoreException(ex, -1, "An unhandled error occurred in the EndFunctionalGroup event handler: " + ex.Message);
 					ReportEventError(ex1);
-					engine.RaiseError(ex1);
+					engine.TT(ex1);
 				}
 			}
 		}
@@ -259,7 +260,7 @@ namespace nsoftware.IPWorksEDI {
 		public void FireEndInterchange(string tag, string controlNumber, string fullSegment) {
 			if (OnEndInterchange != null) {
 				EdifactreaderEndInterchangeEventArgs e = new EdifactreaderEndInterchangeEventArgs();
-				e.Charset = ((ICoreObject)engine).GetCharset();
+				e.Charset = ((alviVia.ewY)engine).H();
 				e._Tag = tag;
 				e._ControlNumber = controlNumber;
 				e._FullSegment = fullSegment;
@@ -271,7 +272,7 @@ namespace nsoftware.IPWorksEDI {
 				catch (Exception ex) {
 					EdiCoreException ex1 = new EdiCoreException(ex, -1, "An unhandled error occurred in the EndInterchange event handler: " + ex.Message);
 					ReportEventError(ex1);
-					engine.RaiseError(ex1);
+					engine.TT(ex1);
 				}
 			}
 		}
@@ -283,7 +284,7 @@ namespace nsoftware.IPWorksEDI {
 		public void FireEndLoop() {
 			if (OnEndLoop != null) {
 				EdifactreaderEndLoopEventArgs e = new EdifactreaderEndLoopEventArgs();
-				e.Charset = ((ICoreObject)engine).GetCharset();
+				e.Charset = ((alviVia.ewY)engine).H();
 				try {
 					if (invoker !=null && invoker != SynchronizationContext.Current){
 						InvokeEvent(OnEndLoop, e);
@@ -292,7 +293,7 @@ namespace nsoftware.IPWorksEDI {
 				catch (Exception ex) {
 					EdiCoreException ex1 = new EdiCoreException(ex, -1, "An unhandled error occurred in the EndLoop event handler: " + ex.Message);
 					ReportEventError(ex1);
-					engine.RaiseError(ex1);
+					engine.TT(ex1);
 				}
 			}
 		}
@@ -304,7 +305,7 @@ namespace nsoftware.IPWorksEDI {
 		public void FireEndTransaction(string tag, string controlNumber, int count, string fullSegment) {
 			if (OnEndTransaction != null) {
 				EdifactreaderEndTransactionEventArgs e = new EdifactreaderEndTransactionEventArgs();
-				e.Charset = ((ICoreObject)engine).GetCharset();
+				e.Charset = ((alviVia.ewY)engine).H();
 				e._Tag = tag;
 				e._ControlNumber = controlNumber;
 				e._Count = count;
@@ -317,7 +318,7 @@ namespace nsoftware.IPWorksEDI {
 				catch (Exception ex) {
 					EdiCoreException ex1 = new EdiCoreException(ex, -1, "An unhandled error occurred in the EndTransaction event handler: " + ex.Message);
 					ReportEventError(ex1);
-					engine.RaiseError(ex1);
+					engine.TT(ex1);
 				}
 			}
 		}
@@ -329,7 +330,7 @@ namespace nsoftware.IPWorksEDI {
 		public void FireError(int errorCode, string description) {
 			if (OnError != null) {
 				EdifactreaderErrorEventArgs e = new EdifactreaderErrorEventArgs();
-				e.Charset = ((ICoreObject)engine).GetCharset();
+				e.Charset = ((alviVia.ewY)engine).H();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -342,7 +343,7 @@ namespace nsoftware.IPWorksEDI {
 					// the handler that just threw is OnError itself and reporting to it again
 					// would re-enter it.
 					EdiCoreException ex1 = new EdiCoreException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-					engine.RaiseError(ex1);
+					engine.TT(ex1);
 				}
 			}
 		}
@@ -354,7 +355,7 @@ namespace nsoftware.IPWorksEDI {
 		public void FireResolveSchema(string transactionCode, string standardVersion) {
 			if (OnResolveSchema != null) {
 				EdifactreaderResolveSchemaEventArgs e = new EdifactreaderResolveSchemaEventArgs();
-				e.Charset = ((ICoreObject)engine).GetCharset();
+				e.Charset = ((alviVia.ewY)engine).H();
 				e._TransactionCode = transactionCode;
 				e._StandardVersion = standardVersion;
 				try {
@@ -365,7 +366,7 @@ namespace nsoftware.IPWorksEDI {
 				catch (Exception ex) {
 					EdiCoreException ex1 = new EdiCoreException(ex, -1, "An unhandled error occurred in the ResolveSchema event handler: " + ex.Message);
 					ReportEventError(ex1);
-					engine.RaiseError(ex1);
+					engine.TT(ex1);
 				}
 			}
 		}
@@ -377,7 +378,7 @@ namespace nsoftware.IPWorksEDI {
 		public void FireSegment(string tag, string name, string loopName, string fullSegment) {
 			if (OnSegment != null) {
 				EdifactreaderSegmentEventArgs e = new EdifactreaderSegmentEventArgs();
-				e.Charset = ((ICoreObject)engine).GetCharset();
+				e.Charset = ((alviVia.ewY)engine).H();
 				e._Tag = tag;
 				e._Name = name;
 				e._LoopName = loopName;
@@ -390,7 +391,7 @@ namespace nsoftware.IPWorksEDI {
 				catch (Exception ex) {
 					EdiCoreException ex1 = new EdiCoreException(ex, -1, "An unhandled error occurred in the Segment event handler: " + ex.Message);
 					ReportEventError(ex1);
-					engine.RaiseError(ex1);
+					engine.TT(ex1);
 				}
 			}
 		}
@@ -402,7 +403,7 @@ namespace nsoftware.IPWorksEDI {
 		public void FireStartFunctionalGroup(string tag, string controlNumber, string fullSegment) {
 			if (OnStartFunctionalGroup != null) {
 				EdifactreaderStartFunctionalGroupEventArgs e = new EdifactreaderStartFunctionalGroupEventArgs();
-				e.Charset = ((ICoreObject)engine).GetCharset();
+				e.Charset = ((alviVia.ewY)engine).H();
 				e._Tag = tag;
 				e._ControlNumber = controlNumber;
 				e._FullSegment = fullSegment;
@@ -414,7 +415,7 @@ namespace nsoftware.IPWorksEDI {
 				catch (Exception ex) {
 					EdiCoreException ex1 = new EdiCoreException(ex, -1, "An unhandled error occurred in the StartFunctionalGroup event handler: " + ex.Message);
 					ReportEventError(ex1);
-					engine.RaiseError(ex1);
+					engine.TT(ex1);
 				}
 			}
 		}
@@ -426,7 +427,7 @@ namespace nsoftware.IPWorksEDI {
 		public void FireStartInterchange(string tag, string controlNumber, string fullSegment) {
 			if (OnStartInterchange != null) {
 				EdifactreaderStartInterchangeEventArgs e = new EdifactreaderStartInterchangeEventArgs();
-				e.Charset = ((ICoreObject)engine).GetCharset();
+				e.Charset = ((alviVia.ewY)engine).H();
 				e._Tag = tag;
 				e._ControlNumber = controlNumber;
 				e._FullSegment = fullSegment;
@@ -438,7 +439,7 @@ namespace nsoftware.IPWorksEDI {
 				catch (Exception ex) {
 					EdiCoreException ex1 = new EdiCoreException(ex, -1, "An unhandled error occurred in the StartInterchange event handler: " + ex.Message);
 					ReportEventError(ex1);
-					engine.RaiseError(ex1);
+					engine.TT(ex1);
 				}
 			}
 		}
@@ -450,7 +451,7 @@ namespace nsoftware.IPWorksEDI {
 		public void FireStartLoop(string name) {
 			if (OnStartLoop != null) {
 				EdifactreaderStartLoopEventArgs e = new EdifactreaderStartLoopEventArgs();
-				e.Charset = ((ICoreObject)engine).GetCharset();
+				e.Charset = ((alviVia.ewY)engine).H();
 				e._Name = name;
 				try {
 					if (invoker !=null && invoker != SynchronizationContext.Current){
@@ -460,7 +461,7 @@ namespace nsoftware.IPWorksEDI {
 				catch (Exception ex) {
 					EdiCoreException ex1 = new EdiCoreException(ex, -1, "An unhandled error occurred in the StartLoop event handler: " + ex.Message);
 					ReportEventError(ex1);
-					engine.RaiseError(ex1);
+					engine.TT(ex1);
 				}
 			}
 		}
@@ -472,7 +473,7 @@ namespace nsoftware.IPWorksEDI {
 		public void FireStartTransaction(string tag, string controlNumber, string code, string fullSegment) {
 			if (OnStartTransaction != null) {
 				EdifactreaderStartTransactionEventArgs e = new EdifactreaderStartTransactionEventArgs();
-				e.Charset = ((ICoreObject)engine).GetCharset();
+				e.Charset = ((alviVia.ewY)engine).H();
 				e._Tag = tag;
 				e._ControlNumber = controlNumber;
 				e._Code = code;
@@ -485,7 +486,7 @@ namespace nsoftware.IPWorksEDI {
 				catch (Exception ex) {
 					EdiCoreException ex1 = new EdiCoreException(ex, -1, "An unhandled error occurred in the StartTransaction event handler: " + ex.Message);
 					ReportEventError(ex1);
-					engine.RaiseError(ex1);
+					engine.TT(ex1);
 				}
 			}
 		}
@@ -497,7 +498,7 @@ namespace nsoftware.IPWorksEDI {
 		public void FireWarning(int warnCode, string message, int segmentNumber, string segmentTag, string technicalErrorCode, string segmentErrorCode, string elementErrorCode, int elementPosition) {
 			if (OnWarning != null) {
 				EdifactreaderWarningEventArgs e = new EdifactreaderWarningEventArgs();
-				e.Charset = ((ICoreObject)engine).GetCharset();
+				e.Charset = ((alviVia.ewY)engine).H();
 				e._WarnCode = warnCode;
 				e._Message = message;
 				e._SegmentNumber = segmentNumber;
@@ -514,7 +515,7 @@ namespace nsoftware.IPWorksEDI {
 				catch (Exception ex) {
 					EdiCoreException ex1 = new EdiCoreException(ex, -1, "An unhandled error occurred in the Warning event handler: " + ex.Message);
 					ReportEventError(ex1);
-					engine.RaiseError(ex1);
+					engine.TT(ex1);
 				}
 			}
 		}
@@ -526,8 +527,8 @@ namespace nsoftware.IPWorksEDI {
 		private void ReportEventError(EdiCoreException ce1) {
 			if (OnError != null) {
 				EdifactreaderErrorEventArgs e1 = new EdifactreaderErrorEventArgs();
-				e1._ErrorCode = ce1.get_ErrorCode();
-				e1._Description = ce1.get_Message();
+				e1._ErrorCode = ce1.E();
+				e1._Description = ce1.P();
 				OnError(this, e1);
 			}
 		}
@@ -565,7 +566,7 @@ namespace nsoftware.IPWorksEDI {
 				// Posting only queues the delegate, so this loop is what makes the event call
 				// synchronous from the engine's point of view.
 				while(!finished){
-					ThreadHelper.Wait(this.syncObj, 10);
+					alviVia.ewz.F(this.syncObj, 10);
 				}
 			}
 		}
@@ -575,7 +576,7 @@ namespace nsoftware.IPWorksEDI {
 		[System.ComponentModel.DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
 		[System.ComponentModel.Description("Gets or sets an object that can be used to synchronize access to this component.")]
 		[System.ComponentModel.Browsable(false)]
-		public Object SyncRoot{ get{ return ((ICoreObject)engine).get_Lock();} set{ engine.set_Lock(value);} }
+		public Object SyncRoot{ get{ return ((alviVia.ewY)engine).M();} set{ engine.Tl(value);} }
 		/// <summary>
 		///   When True, an internal object model of the EDI document is created.
 		/// </summary>
@@ -589,7 +590,7 @@ namespace nsoftware.IPWorksEDI {
 				try {
 					// The engine's integer is cast to the enum without a range check, so an
 					// unlisted value comes back as an unnamed enum value.
-					return (EdifactreaderBuildDOMs) ((int) engine.get_BuildDOM());
+					return (EdifactreaderBuildDOMs) ((int) engine.o());
 				}
 				catch(EdiCoreException caught) {
 					throw new IPWorksEDIEdifactreaderException(caught);
@@ -597,7 +598,7 @@ namespace nsoftware.IPWorksEDI {
 			}
 			set {
 				try {
-					engine.set_BuildDOM(( int ) value);
+					engine.w(( int ) value);
 				}
 				catch(EdiCoreException caught) {
 					throw new IPWorksEDIEdifactreaderException(caught);
@@ -617,7 +618,7 @@ namespace nsoftware.IPWorksEDI {
 		public string EDIStandardVersion {
 			get {
 				try {
-					return engine.get_EDIStandardVersion();
+					return engine.L();
 				}
 				catch(EdiCoreException caught) {
 					throw new IPWorksEDIEdifactreaderException(caught);
@@ -637,7 +638,7 @@ namespace nsoftware.IPWorksEDI {
 		public string ExtraData {
 			get {
 				try {
-					return engine.get_ExtraData();
+					return engine.t();
 				}
 				catch(EdiCoreException caught) {
 					throw new IPWorksEDIEdifactreaderException(caught);
@@ -657,7 +658,7 @@ namespace nsoftware.IPWorksEDI {
 		public string InputData {
 			get {
 				try {
-					return engine.get_InputData();
+					return engine.M();
 				}
 				catch(EdiCoreException caught) {
 					throw new IPWorksEDIEdifactreaderException(caught);
@@ -667,7 +668,7 @@ namespace nsoftware.IPWorksEDI {
 				try {
 					// Engine errors during assignment are rethrown as the component's own
 					// exception type, and this pattern is shared by all setters.
-					engine.set_InputData(value);
+					engine.H(value);
 				
 				}
 				catch(EdiCoreException caught) {
@@ -687,7 +688,7 @@ namespace nsoftware.IPWorksEDI {
 		public string InputFile {
 			get {
 				try {
-					return engine.get_InputFile();
+					return engine.V();
 				}
 				catch(EdiCoreException caught) {
 					throw new IPWorksEDIEdifactreaderException(caught);
@@ -696,7 +697,7 @@ namespace nsoftware.IPWorksEDI {
 			set {
 				try {
 					// Engine errors are wrapped the same way as for InputData.
-					engine.set_InputFile(value);
+					engine.o(value);
 				
 				}
 				catch(EdiCoreException caught) {
@@ -717,7 +718,7 @@ namespace nsoftware.IPWorksEDI {
 		public long Offset {
 			get {
 				try {
-					return engine.get_Offset();
+					return engine.a();
 				}
 				catch(EdiCoreException caught) {
 					throw new IPWorksEDIEdifactreaderException(caught);
@@ -738,7 +739,7 @@ namespace nsoftware.IPWorksEDI {
 				try {
 					// Read through the ISchemaSettings interface, while the setter calls the
 					// engine directly.
-					return (EdifactreaderSchemaFormats) ((int) ((ISchemaSettings) engine).get_SchemaFormat());
+					return (EdifactreaderSchemaFormats) ((int) ((alviVia.BdL)engine).H());
 				}
 				catch(EdiCoreException caught) {
 					throw new IPWorksEDIEdifactreaderException(caught);
@@ -746,7 +747,7 @@ namespace nsoftware.IPWorksEDI {
 			}
 			set {
 				try {
-					engine.set_SchemaFormat(( int ) value);
+					engine.S(( int ) value);
 				
 				}
 				catch(EdiCoreException caught) {
@@ -767,7 +768,7 @@ namespace nsoftware.IPWorksEDI {
 		public int XChildren {
 			get {
 				try {
-					return engine.get_XChildren();
+					return engine.uJ();
 				}
 				catch(EdiCoreException caught) {
 					throw new IPWorksEDIEdifactreaderException(caught);
@@ -789,7 +790,7 @@ namespace nsoftware.IPWorksEDI {
 					// Each read builds a new list object over the engine's current elements, so
 					// keep one reference when iterating instead of reading the property
 					// repeatedly.
-					return new EDIElementList(engine.get_XElements(), true);
+					return new EDIElementList(engine.uY(), true);
 				
 				}
 				catch(EdiCoreException caught) {
@@ -810,7 +811,7 @@ namespace nsoftware.IPWorksEDI {
 		public string XPath {
 			get {
 				try {
-					return engine.get_XPath();
+					return engine.uQ();
 				}
 				catch(EdiCoreException caught) {
 					throw new IPWorksEDIEdifactreaderException(caught);
@@ -820,7 +821,7 @@ namespace nsoftware.IPWorksEDI {
 				try {
 					// Moving the path changes what XSegment, XTag, XElements and the other X
 					// properties report.
-					engine.set_XPath(value);
+					engine.M(value);
 				
 				}
 				catch(EdiCoreException caught) {
@@ -841,7 +842,7 @@ namespace nsoftware.IPWorksEDI {
 		public string XSegment {
 			get {
 				try {
-					return engine.get_XSegment();
+					return engine.uW();
 				}
 				catch(EdiCoreException caught) {
 					throw new IPWorksEDIEdifactreaderException(caught);
@@ -862,7 +863,7 @@ namespace nsoftware.IPWorksEDI {
 		public int XSegmentNumber {
 			get {
 				try {
-					return engine.get_XSegmentNumber();
+					return engine.uu();
 				}
 				catch(EdiCoreException caught) {
 					throw new IPWorksEDIEdifactreaderException(caught);
@@ -883,7 +884,7 @@ namespace nsoftware.IPWorksEDI {
 		public EdifactreaderXSegmentTypes XSegmentType {
 			get {
 				try {
-					return (EdifactreaderXSegmentTypes) ((int) engine.get_XSegmentType());
+					return (EdifactreaderXSegmentTypes) ((int) engine.uf());
 				}
 				catch(EdiCoreException caught) {
 					throw new IPWorksEDIEdifactreaderException(caught);
@@ -904,7 +905,7 @@ namespace nsoftware.IPWorksEDI {
 		public string XTag {
 			get {
 				try {
-					return engine.get_XTag();
+					return engine.uG();
 				}
 				catch(EdiCoreException caught) {
 					throw new IPWorksEDIEdifactreaderException(caught);
@@ -925,7 +926,7 @@ namespace nsoftware.IPWorksEDI {
 		public string XTransactionCode {
 			get {
 				try {
-					return engine.get_XTransactionCode();
+					return engine.n();
 				}
 				catch(EdiCoreException caught) {
 					throw new IPWorksEDIEdifactreaderException(caught);
@@ -943,7 +944,7 @@ namespace nsoftware.IPWorksEDI {
 			// so a key failure is thrown as is and not wrapped as an EDIFACT reader exception.
 			RTKCheck();
 			try {
-				engine.CompileSchema(xsdSchema, binSchema);
+				engine.n(xsdSchema, binSchema);
 			
 			}
 			catch(EdiCoreException caught) {
@@ -954,21 +955,21 @@ namespace nsoftware.IPWorksEDI {
 		public string Config(string configurationString) {
 			// These keys are answered before the key check and never reach the engine. Matching is
 			// exact and case-sensitive, so "nodeid" goes on to the engine instead.
-			if (configurationString == "NodeID") return NodeInfo.GetNodeId();
+			if (configurationString == "NodeID") return alviVia.BhC.F();
 			else if (configurationString == "BuildInfo") return "22.0.8797";
 			else if (configurationString == "MajorVersion") return "22";
-			else if (configurationString == "LicenseInfo") return LicenseHelper.GetLicenseInfo(63, typeof(Edifactreader), rtk, "");
+			else if (configurationString == "LicenseInfo") return alviVia.Jai.E(63, typeof(Edifactreader), rtk, "");
 			// The FIPS setting is recognised case-insensitively after leading whitespace and only
 			// in assignment form. For example, " usefipscompliantapi=true" matches, while
 			// "UseFIPSCompliantAPI" without '=' does not. The mode is applied before the string is
 			// also passed to the engine.
 			if ((configurationString != null) && configurationString.TrimStart().StartsWith("UseFIPSCompliantAPI", System.StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0) {
-				LicenseHelper.ApplyFipsMode(rtk);
+				alviVia.Jai.E(rtk);
 			}
 			// Every key other than the four fixed ones requires a passing key check.
 			RTKCheck();
 			try {
-				return engine.Config(configurationString);
+				return engine.TO(configurationString);
 			}
 			catch(EdiCoreException caught) {
 				throw new IPWorksEDIEdifactreaderException(caught);
@@ -978,7 +979,7 @@ namespace nsoftware.IPWorksEDI {
 		public string DisplaySchemaInfo() {
 			RTKCheck();
 			try {
-				return engine.DisplaySchemaInfo();
+				return engine.JM();
 			}
 			catch(EdiCoreException caught) {
 				throw new IPWorksEDIEdifactreaderException(caught);
@@ -988,7 +989,7 @@ namespace nsoftware.IPWorksEDI {
 		public string DisplayXMLInfo() {
 			RTKCheck();
 			try {
-				return engine.DisplayXMLInfo();
+				return engine.uI();
 			}
 			catch(EdiCoreException caught) {
 				throw new IPWorksEDIEdifactreaderException(caught);
@@ -999,7 +1000,7 @@ namespace nsoftware.IPWorksEDI {
 			RTKCheck();
 			try {
 				// Engine errors are wrapped in the component's exception type.
-				engine.Flush();
+				engine.uD();
 			}
 			catch(EdiCoreException caught) {
 				throw new IPWorksEDIEdifactreaderException(caught);
@@ -1010,7 +1011,7 @@ namespace nsoftware.IPWorksEDI {
 			RTKCheck();
 			try {
 				// The acknowledgment is produced by the engine from what it has parsed.
-				return engine.GenerateAck();
+				return engine.ur();
 			}
 			catch(EdiCoreException caught) {
 				throw new IPWorksEDIEdifactreaderException(caught);
@@ -1022,7 +1023,7 @@ namespace nsoftware.IPWorksEDI {
 			try {
 				// Engine errors are converted to the component's exception type, and the result is
 				// returned as a flag.
-				return engine.HasXPath(XPath);
+				return engine.q(XPath);
 			}
 			catch(EdiCoreException caught) {
 				throw new IPWorksEDIEdifactreaderException(caught);
@@ -1032,7 +1033,7 @@ namespace nsoftware.IPWorksEDI {
 		public void LoadSchema(string fileName) {
 			RTKCheck();
 			try {
-				engine.LoadSchema(fileName);
+				engine.xe(fileName);
 			}
 			catch(EdiCoreException caught) {
 				throw new IPWorksEDIEdifactreaderException(caught);
@@ -1044,7 +1045,7 @@ namespace nsoftware.IPWorksEDI {
 			try {
 				// The Stream is cast explicitly before the call. If the conversion fails, the
 				// resulting exception is not an EdiCoreException, so it passes through unwrapped.
-				engine.LoadSchemaStream((EdiStream)schemaStream);
+				engine.xl(schemaStream);
 			}
 			catch(EdiCoreException caught) {
 				throw new IPWorksEDIEdifactreaderException(caught);
@@ -1056,7 +1057,7 @@ namespace nsoftware.IPWorksEDI {
 			try {
 				// Events fire synchronously from inside this call, through InvokeThrough when it
 				// is set, so handler code runs before Parse returns.
-				engine.Parse();
+				engine.uK();
 			}
 			catch(EdiCoreException caught) {
 				throw new IPWorksEDIEdifactreaderException(caught);
@@ -1068,7 +1069,7 @@ namespace nsoftware.IPWorksEDI {
 			try {
 				// Engine errors raised while resetting are wrapped in the component's exception
 				// type.
-				engine.Reset();
+				engine.uo();
 
 			}
 			catch(EdiCoreException caught) {
@@ -1080,7 +1081,7 @@ namespace nsoftware.IPWorksEDI {
 			RTKCheck();
 			try {
 				// Same cast rule as LoadSchemaStream. Only engine errors are wrapped here.
-				engine.SetInputStream((EdiStream)inputStream);
+				engine.B(inputStream);
 			}
 			catch(EdiCoreException caught) {
 				throw new IPWorksEDIEdifactreaderException(caught);
@@ -1092,7 +1093,7 @@ namespace nsoftware.IPWorksEDI {
 			try {
 				// Returns a flag instead of throwing when the path cannot be reached. Only engine
 				// errors are converted to the component's exception type.
-				return engine.TryXPath(xpath);
+				return engine.k(xpath);
 			}
 			catch(EdiCoreException caught) {
 				throw new IPWorksEDIEdifactreaderException(caught);

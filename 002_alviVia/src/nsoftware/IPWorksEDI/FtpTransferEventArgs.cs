@@ -10,7 +10,7 @@ namespace nsoftware.IPWorksEDI{
   /// Decoded on every read from TextB using Charset, so repeated access returns new strings; null
   /// when no charset was set is handled by ToText.
   /// </summary>
-  public string Text { get { return EncodingUtil.Bytes.ToText(TextB, Charset); } }
+  public string Text { get { return alviVia.BSx.V(TextB, Charset); } }
   internal string Charset = null;
   internal int _Direction = 0;
   internal long _BytesTransferred = 0;

@@ -34,7 +34,7 @@ namespace nsoftware.IPWorksEDI {
     /// Wraps an exception thrown by the inner component so callers only see the public exception
     /// type.
     /// </summary>
-    internal IPWorksEDITradacomswriterException (async.IPWorksEDIException ce) : base(ce) {}
+    internal IPWorksEDITradacomswriterException (alviVia.ewr ce) : base(ce) {}
   }
 
 }

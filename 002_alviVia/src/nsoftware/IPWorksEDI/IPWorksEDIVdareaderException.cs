@@ -26,7 +26,7 @@ namespace nsoftware.IPWorksEDI {
     /// <summary>
     /// Wraps an exception thrown by the inner reader component.
     /// </summary>
-    internal IPWorksEDIVdareaderException (async.IPWorksEDIException ce) : base(ce) {}
+    internal IPWorksEDIVdareaderException (alviVia.ewr ce) : base(ce) {}
   }
 
 }

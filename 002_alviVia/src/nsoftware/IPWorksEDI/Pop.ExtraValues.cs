@@ -31,7 +31,7 @@ namespace nsoftware.IPWorksEDI{
         if (savedLicenseKey != null)
         {
           // The key is encoded with a trailing NUL byte before being handed to ComponentLicense.
-          license = new ComponentLicense(Encoding.Default.GetBytes(savedLicenseKey + "\0"));
+          license = new alviVia.JaN(Encoding.Default.GetBytes(savedLicenseKey + "\0"));
 
           // Assumes the instance is a Pop; any other type throws InvalidCastException.
           Pop cInstance = (Pop)instance;
@@ -47,12 +47,12 @@ namespace nsoftware.IPWorksEDI{
          string licenseKey = null;
          int platform = 0;
          // Lookup failures are swallowed, leaving the key null and nothing saved.
-         try {licenseKey = LicenseLookup.Find(24, type, ref platform);}catch(Exception){}
+         try {licenseKey = alviVia.Jai.o(24, type, ref platform);}catch(Exception){}
          if (licenseKey != null) context.SetSavedLicenseKey(type, licenseKey); 
       }
 
       // Reached with no saved key, even when one was just found and saved.
-      return new ComponentLicense(null);
+      return new alviVia.JaN(null);
     }
 
      

@@ -10,7 +10,7 @@ namespace nsoftware.IPWorksEDI {
   /// </summary>
   internal sealed class TradacomsvalidatorExtraValues : LicenseProvider {
     public override System.ComponentModel.License GetLicense(LicenseContext context, System.Type type, object instance, bool allowExceptions) {
-      nsoftware.async.LicenseDetailsReader ldr = null;
+      alviVia.JaN ldr = null;
       
       if (context == null)
         return null;
@@ -24,7 +24,7 @@ namespace nsoftware.IPWorksEDI {
         if (key != null) {
           // The key is passed with a trailing NUL character, encoded in the platform default code
           // page.
-          ldr = new LicenseDetailsReader(Encoding.Default.GetBytes(key + '\u0000'));
+          ldr = new alviVia.JaN(Encoding.Default.GetBytes(key + '\u0000'));
           // The cast assumes the instance is a Tradacomsvalidator and throws InvalidCastException
           // otherwise.
           Tradacomsvalidator c = (Tradacomsvalidator)instance;
@@ -41,7 +41,7 @@ namespace nsoftware.IPWorksEDI {
         try {
           // Lookup failures are swallowed, so a missing key leaves secureKey null and nothing is
           // saved.
-          secureKey = LicenseKeyManager.getLicenseKey(33, type,
+          secureKey = alviVia.Jai.o(33, type,
             ref flags);
         }
         catch (Exception) {
@@ -51,7 +51,7 @@ namespace nsoftware.IPWorksEDI {
         }
       }
       // Reached whenever no saved runtime key was found, including every design-time call.
-      return new LicenseDetailsReader(null);
+      return new alviVia.JaN(null);
     }
   }
 

@@ -19,12 +19,12 @@ namespace nsoftware.IPWorksEDI {
   /// </remarks>
   [LicenseProvider(typeof(nsoftware.IPWorksEDI.TradacomswriterExtraValues))]
   [DefaultEvent("OnWarning")]
-  public class Tradacomswriter : System.ComponentModel.Component, nsoftware.async.IComponent, nsoftware.async.IComponentEvents {
+  public class Tradacomswriter : System.ComponentModel.Component, alviVia.BNw, alviVia.BiB {
     /// <summary>
     /// Inner engine that does the actual writing. Every public member forwards to it and rethrows
     /// its exceptions as IPWorksEDITradacomswriterException.
     /// </summary>
-    private nsoftware.async.Tradacomswriter obj;
+    private alviVia.BxL obj;
     /// <summary>
     /// Passed to the engine and locked by InvokeEvent while an event is marshalled.
     /// </summary>
@@ -64,15 +64,15 @@ namespace nsoftware.IPWorksEDI {
       if (container != null) container.Add(this);
       try {
         this.syncObj = new object();
-        this.obj = new nsoftware.async.Tradacomswriter(this, this.syncObj);
+        this.obj = new alviVia.BxL(this, this.syncObj);
         // Default settings: file write mode 0, empty output file, and automatic schema format.
-        this.obj.setJavaVM("IPWorksEDI");
-        this.obj.setProductInfo("8797");
-        this.obj.setFileWriteMode(0);
-        this.obj.setOutputFile("");
-        this.obj.setSchemaFormat((int) TradacomswriterSchemaFormats.schemaAutomatic);
+        this.obj.u("IPWorksEDI");
+        ((alviVia.ewY)this.obj).E("8797");
+        this.obj.P(0);
+        this.obj.C("");
+        ((alviVia.BdL)this.obj).S((int) TradacomswriterSchemaFormats.schemaAutomatic);
       }
-      catch (async.IPWorksEDIException) { }
+      catch (alviVia.ewr) { }
 
       // An explicit runtime key skips LicenseManager and is registered in RTKCheck.
       if (rtk != null)
@@ -89,7 +89,7 @@ namespace nsoftware.IPWorksEDI {
           System.ComponentModel.LicenseContext prev = LicenseManager.CurrentContext;
           try
           {
-            LicenseManager.CurrentContext = new nsoftware.async.LateboundLicenseContext();
+            LicenseManager.CurrentContext = new alviVia.Jat();
             LicenseManager.LockContext(licenseManagerLock);
             LicenseManager.Validate(typeof(Tradacomswriter), this);
           }
@@ -126,7 +126,7 @@ namespace nsoftware.IPWorksEDI {
           try
           {
             int flags = 0;
-            rtk = LicenseKeyManager.getLicenseKey(67, typeof(Tradacomswriter), ref flags);
+            rtk = alviVia.Jai.o(67, typeof(Tradacomswriter), ref flags);
           }
           catch (Exception) {
           }
@@ -151,7 +151,7 @@ namespace nsoftware.IPWorksEDI {
       // Registers the key at most once per instance. Later changes to rtk are not re-registered.
       if (!rtk_pass)
       {
-        LicenseKeyManager.setLicenseKey(67, typeof(Tradacomswriter), rtk);
+        alviVia.Jai.u(67, typeof(Tradacomswriter), rtk);
 
         rtk_pass = true;
       }
@@ -199,7 +199,7 @@ namespace nsoftware.IPWorksEDI {
       // The args are built only when a handler is attached.
       if (OnError != null) {
         TradacomswriterErrorEventArgs e = new TradacomswriterErrorEventArgs();
-        e.Charset = obj.getCharset();
+        e.Charset = ((alviVia.ewY)obj).H();
         e._ErrorCode = errorCode;
         e._Description = description;
 
@@ -213,8 +213,8 @@ namespace nsoftware.IPWorksEDI {
           OnError(this, e);
         }
         catch (Exception ex) {
-          async.IPWorksEDIException exception = new nsoftware.async.IPWorksEDIException(ex, -1, "An unhandled error occurred in the Error event handler: "+ex.Message);
-          this.obj.fireThreadException(exception);
+          alviVia.ewr exception = new alviVia.ewr(ex, -1, "An unhandled error occurred in the Error event handler: "+ex.Message);
+          this.obj.TT(exception);
         }
       }
     }
@@ -223,11 +223,11 @@ namespace nsoftware.IPWorksEDI {
     /// Calls handlers directly on the current thread and does not guard against exceptions thrown
     /// by the handlers.
     /// </summary>
-    void ReportEventError(async.IPWorksEDIException ce) {
+    void ReportEventError(alviVia.ewr ce) {
       if (OnError != null) {
         TradacomswriterErrorEventArgs e = new TradacomswriterErrorEventArgs();
-        e._ErrorCode = ce.Code;
-        e._Description = ce.Description;
+        e._ErrorCode = ce.E();
+        e._Description = ce.P();
         OnError(this, e);
       }
     }
@@ -244,7 +244,7 @@ namespace nsoftware.IPWorksEDI {
     public void FireOutput(byte[] outputData) {
       if (OnOutput != null) {
         TradacomswriterOutputEventArgs e = new TradacomswriterOutputEventArgs();
-        e.Charset = obj.getCharset();
+        e.Charset = ((alviVia.ewY)obj).H();
         e._OutputDataB = outputData;
 
         try {
@@ -255,9 +255,9 @@ namespace nsoftware.IPWorksEDI {
           OnOutput(this, e);
         }
         catch (Exception ex) {
-          async.IPWorksEDIException exception = new nsoftware.async.IPWorksEDIException(ex, -1, "An unhandled error occurred in the Output event handler: "+ex.Message);
+          alviVia.ewr exception = new alviVia.ewr(ex, -1, "An unhandled error occurred in the Output event handler: "+ex.Message);
           this.ReportEventError(exception);
-          this.obj.fireThreadException(exception);
+          this.obj.TT(exception);
         }
       }
     }
@@ -274,7 +274,7 @@ namespace nsoftware.IPWorksEDI {
     public void FireWarning(int warnCode, string message, int segmentNumber, string segmentTag, string segmentErrorCode, string elementErrorCode, int elementPosition) {
       if (OnWarning != null) {
         TradacomswriterWarningEventArgs e = new TradacomswriterWarningEventArgs();
-        e.Charset = obj.getCharset();
+        e.Charset = ((alviVia.ewY)obj).H();
         e._WarnCode = warnCode;
         e._Message = message;
         e._SegmentNumber = segmentNumber;
@@ -291,9 +291,9 @@ namespace nsoftware.IPWorksEDI {
           OnWarning(this, e);
         }
         catch (Exception ex) {
-          async.IPWorksEDIException exception = new nsoftware.async.IPWorksEDIException(ex, -1, "An unhandled error occurred in the Warning event handler: "+ex.Message);
+          alviVia.ewr exception = new alviVia.ewr(ex, -1, "An unhandled error occurred in the Warning event handler: "+ex.Message);
           this.ReportEventError(exception);
-          this.obj.fireThreadException(exception);
+          this.obj.TT(exception);
         }
       }
     }
@@ -326,7 +326,7 @@ namespace nsoftware.IPWorksEDI {
         }, null);
 
         while (!finished) {
-          nsoftware.async.AwaitableThreadPool.WaitWithPumping(this.syncObj, 10);
+          alviVia.ewz.F(this.syncObj, 10);
         }
       }
     }
@@ -341,11 +341,11 @@ namespace nsoftware.IPWorksEDI {
       get
       {
         // Delegates to the engine, so the value may differ from syncObj.
-        return obj.getSyncRoot();
+        return ((alviVia.ewY)obj).M();
       }
       set
       {
-        obj.setSyncRoot(value);
+        obj.Tl(value);
       }
     }
 
@@ -364,17 +364,17 @@ namespace nsoftware.IPWorksEDI {
     public TradacomswriterFileWriteModes FileWriteMode {
       get {
         try {
-          return (TradacomswriterFileWriteModes) obj.getFileWriteMode();
+          return (TradacomswriterFileWriteModes) obj.B();
         }
-        catch(async.IPWorksEDIException ex) {
+        catch(alviVia.ewr ex) {
           throw new IPWorksEDITradacomswriterException(ex);
         }
       }
       set {
         try {
-          obj.setFileWriteMode((int)value);
+          obj.P((int)value);
         }
-        catch(async.IPWorksEDIException ex) {
+        catch(alviVia.ewr ex) {
           throw new IPWorksEDITradacomswriterException(ex);
         }
       }
@@ -395,9 +395,9 @@ namespace nsoftware.IPWorksEDI {
       get {
         try {
           // Returns the engine's buffer; this is meaningful while handling the Output event.
-          return obj.getOutputDataB();
+          return obj.w();
         }
-        catch(async.IPWorksEDIException ex) {
+        catch(alviVia.ewr ex) {
           throw new IPWorksEDITradacomswriterException(ex);
         }
       }
@@ -419,9 +419,9 @@ namespace nsoftware.IPWorksEDI {
       get {
         try {
           // Decoded with the engine's current charset.
-          return StringUtilities.BytesToString(obj.getOutputDataB(), obj.getCharset());
+          return alviVia.BSx.V(obj.w(), ((alviVia.ewY)obj).H());
         }
-        catch(async.IPWorksEDIException ex) {
+        catch(alviVia.ewr ex) {
           throw new IPWorksEDITradacomswriterException(ex);
         }
       }
@@ -446,17 +446,17 @@ namespace nsoftware.IPWorksEDI {
     public string OutputFile {
       get {
         try {
-          return obj.getOutputFile();
+          return obj.S();
         }
-        catch(async.IPWorksEDIException ex) {
+        catch(alviVia.ewr ex) {
           throw new IPWorksEDITradacomswriterException(ex);
         }
       }
       set {
         try {
-          obj.setOutputFile(value);
+          obj.C(value);
         }
-        catch(async.IPWorksEDIException ex) {
+        catch(alviVia.ewr ex) {
           throw new IPWorksEDITradacomswriterException(ex);
         }
       }
@@ -485,17 +485,17 @@ namespace nsoftware.IPWorksEDI {
     public TradacomswriterSchemaFormats SchemaFormat {
       get {
         try {
-          return (TradacomswriterSchemaFormats) obj.getSchemaFormat();
+          return (TradacomswriterSchemaFormats) ((alviVia.BdL)obj).H();
         }
-        catch(async.IPWorksEDIException ex) {
+        catch(alviVia.ewr ex) {
           throw new IPWorksEDITradacomswriterException(ex);
         }
       }
       set {
         try {
-          obj.setSchemaFormat((int)value);
+          ((alviVia.BdL)obj).S((int)value);
         }
-        catch(async.IPWorksEDIException ex) {
+        catch(alviVia.ewr ex) {
           throw new IPWorksEDITradacomswriterException(ex);
         }
       }
@@ -521,17 +521,17 @@ namespace nsoftware.IPWorksEDI {
     public TradacomswriterSuffixes Suffix {
       get {
         try {
-          return (TradacomswriterSuffixes) obj.getSuffix();
+          return (TradacomswriterSuffixes) obj.a();
         }
-        catch(async.IPWorksEDIException ex) {
+        catch(alviVia.ewr ex) {
           throw new IPWorksEDITradacomswriterException(ex);
         }
       }
       set {
         try {
-          obj.setSuffix((int)value);
+          obj.a((int)value);
         }
-        catch(async.IPWorksEDIException ex) {
+        catch(alviVia.ewr ex) {
           throw new IPWorksEDITradacomswriterException(ex);
         }
       }
@@ -542,9 +542,9 @@ namespace nsoftware.IPWorksEDI {
       // Every operation first makes sure the runtime key has been registered.
       RTKCheck();
       try {
-        obj.compileSchema(xsdSchema, binSchema);
+        obj.n(xsdSchema, binSchema);
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -553,24 +553,24 @@ namespace nsoftware.IPWorksEDI {
     public string Config(string configurationString) {
       // These keys are answered locally without calling the engine. The comparison is exact and
       // case-sensitive.
-      if (configurationString == "NodeID") return TBConfig.getNodeID();
+      if (configurationString == "NodeID") return alviVia.BhC.F();
       if (configurationString == "BuildInfo") return "22.0.8797";
       if (configurationString == "MajorVersion") return "22";
       if (configurationString == "LicenseInfo")
-        return LicenseKeyManager.getLicenseKeyInfo(67, typeof(Tradacomswriter), rtk, "");
+        return alviVia.Jai.E(67, typeof(Tradacomswriter), rtk, "");
       // Matched case-insensitively with leading whitespace ignored, and only for the assignment
       // form, for example "UseFIPSCompliantAPI=true". The key is re-registered before the engine
       // sees the setting.
       if (configurationString != null && configurationString.TrimStart(null).StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0)
       {
-        LicenseKeyManager.setLicenseKey(rtk);
+        alviVia.Jai.E(rtk);
       }
       RTKCheck();
       try {
         // Any other string, including null, is forwarded to the engine.
-        return obj.config(configurationString);
+        return obj.TO(configurationString);
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -582,9 +582,9 @@ namespace nsoftware.IPWorksEDI {
       
       RTKCheck();
       try {
-        obj.createFunctionalGroupFooter();
+        obj.ic();
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -596,9 +596,9 @@ namespace nsoftware.IPWorksEDI {
       
       RTKCheck();
       try {
-        obj.createInterchangeFooter();
+        obj.iV();
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -610,9 +610,9 @@ namespace nsoftware.IPWorksEDI {
       
       RTKCheck();
       try {
-        obj.createTransactionFooter();
+        obj.iB();
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -621,9 +621,9 @@ namespace nsoftware.IPWorksEDI {
     public string DisplaySchemaInfo(){
       RTKCheck();
       try {
-        return obj.displaySchemaInfo();
+        return obj.JM();
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -635,9 +635,9 @@ namespace nsoftware.IPWorksEDI {
       
       RTKCheck();
       try {
-        obj.endElement();
+        obj.iM();
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -649,9 +649,9 @@ namespace nsoftware.IPWorksEDI {
       
       RTKCheck();
       try {
-        obj.endSegment();
+        obj.ii();
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -663,9 +663,9 @@ namespace nsoftware.IPWorksEDI {
       
       RTKCheck();
       try {
-        obj.flush();
+        obj.z();
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -676,9 +676,9 @@ namespace nsoftware.IPWorksEDI {
     public void LoadSchema(string fileName) {
       RTKCheck();
       try {
-        obj.loadSchema(fileName);
+        obj.xe(fileName);
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -689,9 +689,9 @@ namespace nsoftware.IPWorksEDI {
     public void LoadSchemaStream(System.IO.Stream schemaStream) {
       RTKCheck();
       try {
-        obj.loadSchemaStream(schemaStream);
+        obj.xl((alviVia.BSi)schemaStream);
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -703,9 +703,9 @@ namespace nsoftware.IPWorksEDI {
       
       RTKCheck();
       try {
-        obj.repeatElement();
+        obj.ie();
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -717,9 +717,9 @@ namespace nsoftware.IPWorksEDI {
       
       RTKCheck();
       try {
-        obj.reset();
+        obj.u();
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -734,9 +734,9 @@ namespace nsoftware.IPWorksEDI {
     public void SetOutputStream(System.IO.Stream outputStream) {
       RTKCheck();
       try {
-        obj.setOutputStream(outputStream);
+        obj.wx((alviVia.BSi)outputStream);
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -748,9 +748,9 @@ namespace nsoftware.IPWorksEDI {
       
       RTKCheck();
       try {
-        obj.skipComponent();
+        obj.iN();
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -762,9 +762,9 @@ namespace nsoftware.IPWorksEDI {
       
       RTKCheck();
       try {
-        obj.skipElement();
+        obj.iH();
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -780,9 +780,9 @@ namespace nsoftware.IPWorksEDI {
       
       RTKCheck();
       try {
-        obj.startElement();
+        obj.iD();
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -797,9 +797,9 @@ namespace nsoftware.IPWorksEDI {
       
       RTKCheck();
       try {
-        obj.startFunctionalGroupHeader();
+        obj.it();
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -814,9 +814,9 @@ namespace nsoftware.IPWorksEDI {
       RTKCheck();
       try {
         // The version is passed through unchecked; the engine validates it.
-        obj.startInterchangeHeader(version);
+        obj.ww(version);
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -832,9 +832,9 @@ namespace nsoftware.IPWorksEDI {
     public void StartSegment(string segmentType){
       RTKCheck();
       try {
-        obj.startSegment(segmentType);
+        obj.wO(segmentType);
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -846,9 +846,9 @@ namespace nsoftware.IPWorksEDI {
       
       RTKCheck();
       try {
-        obj.startTransactionHeader(code);
+        obj.wg(code);
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -860,9 +860,9 @@ namespace nsoftware.IPWorksEDI {
       
       RTKCheck();
       try {
-        obj.writeComponentString(value);
+        obj.wM(value);
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -874,9 +874,9 @@ namespace nsoftware.IPWorksEDI {
       
       RTKCheck();
       try {
-        obj.writeElementString(value);
+        obj.wj(value);
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }
@@ -888,9 +888,9 @@ namespace nsoftware.IPWorksEDI {
       
       RTKCheck();
       try {
-        obj.writeTransaction(value);
+        obj.we(value);
       }
-      catch(async.IPWorksEDIException ex) {
+      catch(alviVia.ewr ex) {
         throw new IPWorksEDITradacomswriterException(ex);
       }
     }

@@ -10,7 +10,7 @@ namespace nsoftware.IPWorksEDI {
   /// </summary>
   internal sealed class TradacomswriterExtraValues : LicenseProvider {
     public override System.ComponentModel.License GetLicense(LicenseContext context, System.Type type, object instance, bool allowExceptions) {
-      nsoftware.async.LicenseDetailsReader ldr = null;
+      alviVia.JaN ldr = null;
       
       if (context == null)
         return null;
@@ -23,7 +23,7 @@ namespace nsoftware.IPWorksEDI {
         }
         if (key != null) {
           // The key is NUL-terminated and encoded in the platform default code page.
-          ldr = new LicenseDetailsReader(Encoding.Default.GetBytes(key + '\u0000'));
+          ldr = new alviVia.JaN(Encoding.Default.GetBytes(key + '\u0000'));
           // Throws InvalidCastException if the instance is not a Tradacomswriter.
           Tradacomswriter c = (Tradacomswriter)instance;
           // Stores the key on the component, so later RuntimeLicense reads skip the lookup.
@@ -38,7 +38,7 @@ namespace nsoftware.IPWorksEDI {
         string secureKey = null;
         int flags = 0;
         try {
-          secureKey = LicenseKeyManager.getLicenseKey(67, type,
+          secureKey = alviVia.Jai.o(67, type,
             ref flags);
         }
         catch (Exception) {
@@ -48,7 +48,7 @@ namespace nsoftware.IPWorksEDI {
         }
       }
       // Empty license returned when no saved runtime key exists.
-      return new LicenseDetailsReader(null);
+      return new alviVia.JaN(null);
     }
   }
 

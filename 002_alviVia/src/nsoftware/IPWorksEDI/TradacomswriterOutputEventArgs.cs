@@ -26,7 +26,7 @@ namespace nsoftware.IPWorksEDI {
     /// </summary>
     public string OutputData {
       // The bytes are decoded on every read, so cache the result when reading it repeatedly.
-      get { return StringUtilities.BytesToString(_OutputDataB, Charset); }
+      get { return alviVia.BSx.V(_OutputDataB, Charset); }
     }
 
   }

@@ -10,7 +10,7 @@ namespace nsoftware.IPWorksEDI {
   internal sealed class VdavalidatorExtraValues : LicenseProvider {
 
     public override System.ComponentModel.License GetLicense(System.ComponentModel.LicenseContext context, Type type, object instance, bool allowExceptions) {
-      RuntimeLicense licenseObj = null;
+      alviVia.JaN licenseObj = null;
       if (context == null)
         return null;
 
@@ -20,7 +20,7 @@ namespace nsoftware.IPWorksEDI {
           savedKey = context.GetSavedLicenseKey(type, null);
         } catch(System.Security.SecurityException ) { }
         if (savedKey != null) {
-          licenseObj = new RuntimeLicense(System.Text.Encoding.Default.GetBytes(savedKey + "\0"));
+          licenseObj = new alviVia.JaN(System.Text.Encoding.Default.GetBytes(savedKey + "\0"));
           // The cast assumes the validated instance is a Vdavalidator; any other type throws here.
           Vdavalidator control = (Vdavalidator)instance;
           control.RuntimeLicense = savedKey;
@@ -34,7 +34,7 @@ namespace nsoftware.IPWorksEDI {
         string key = null;
         int vstate = 0;
         try {
-          key = LicenseUtil.LicenseKey(34, type, ref vstate);
+          key = alviVia.Jai.o(34, type, ref vstate);
         }
         catch (Exception ) { }
         if (key != null)
@@ -42,7 +42,7 @@ namespace nsoftware.IPWorksEDI {
       }
 
       // Reached whenever no saved key existed; the returned licence carries no key data.
-      return new RuntimeLicense(null);
+      return new alviVia.JaN(null);
     }
   }
 }

@@ -2,18 +2,19 @@ namespace nsoftware.IPWorksEDI {
   using System;
   using System.ComponentModel;
   using nsoftware.IPWorksEDI.ipworksedi;
+  using EDIInternalException = alviVia.ewr;
 
   /// <summary>
   /// The VDAWriter class generates VDA documents from application data.
   /// </summary>
   [DefaultEvent("OnWarning")]
   [LicenseProvider(typeof(VdawriterExtraValues))]
-  public class Vdawriter : System.ComponentModel.Component, IVdawriterEvents, IEDIComponent {
+  public class Vdawriter : System.ComponentModel.Component, alviVia.BNw, alviVia.BiB {
     /// <summary>
     /// Every property and method forwards to this object, so it must exist before any public member
     /// is used.
     /// </summary>
-    private IPWorksEDI_Vdawriter unmanagedImpl;
+    private alviVia.BxS unmanagedImpl;
     private object syncObj;
     private System.ComponentModel.License runtimeLicense;
 
@@ -50,12 +51,12 @@ namespace nsoftware.IPWorksEDI {
         container.Add(this);
       try {
         syncObj = new object();
-        unmanagedImpl = new IPWorksEDI_Vdawriter(this, syncObj);
-        unmanagedImpl.set_Product("IPWorksEDI");
-        unmanagedImpl.set_Build("8797");
-        unmanagedImpl.set_FileWriteMode(0);
-        unmanagedImpl.set_OutputFile("");
-        unmanagedImpl.set_SchemaFormat(0);
+        unmanagedImpl = new alviVia.BxS(this, syncObj);
+        unmanagedImpl.u("IPWorksEDI");
+        ((alviVia.ewY)unmanagedImpl).E("8797");
+        unmanagedImpl.P(0);
+        unmanagedImpl.C("");
+        ((alviVia.BdL)unmanagedImpl).S(0);
       }
       catch (EDIInternalException) { }
       // An explicit key skips the LicenseManager path entirely and is registered once through
@@ -71,7 +72,7 @@ namespace nsoftware.IPWorksEDI {
           try {
             // The context is swapped, validated and then restored in finally, so other components
             // keep the original context even if validation throws.
-            System.ComponentModel.LicenseManager.CurrentContext = new IPWAspNetLicenseContext();
+            System.ComponentModel.LicenseManager.CurrentContext = new alviVia.Jat();
             System.ComponentModel.LicenseManager.LockContext(licenseManagerLock);
             System.ComponentModel.LicenseManager.Validate(typeof(Vdawriter), this);
           } catch (Exception) {
@@ -112,7 +113,7 @@ namespace nsoftware.IPWorksEDI {
 
         try {
           int opm = 0;
-          rtk = LicenseUtil.LicenseKey(70, typeof(Vdawriter), ref opm);
+          rtk = alviVia.Jai.o(70, typeof(Vdawriter), ref opm);
         }
         catch (Exception) { }
         // Never returns null; a failed lookup yields an empty string.
@@ -132,7 +133,7 @@ namespace nsoftware.IPWorksEDI {
     private void RTKCheck() {
       // Registration happens at most once per instance, however many methods are called.
       if (!rtk_pass) {
-        LicenseUtil.RegisterRTKUsage(70, typeof(Vdawriter), rtk);
+        alviVia.Jai.u(70, typeof(Vdawriter), rtk);
         rtk_pass = true;
       }
     }
@@ -175,7 +176,7 @@ namespace nsoftware.IPWorksEDI {
     public void FireError(int errorCode, string description) {
       if (OnError != null) {
         VdawriterErrorEventArgs e = new VdawriterErrorEventArgs();
-        e.Charset = unmanagedImpl.GetHandlingEncoding();
+        e.Charset = ((alviVia.ewY)unmanagedImpl).H();
         e._ErrorCode = errorCode;
         e._Description = description;
         try
@@ -193,7 +194,7 @@ namespace nsoftware.IPWorksEDI {
           // Exceptions from the Error handler go straight to the native layer; they are not
           // re-raised as an Error event, which avoids recursion.
           EDIInternalException iex = new EDIInternalException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-          unmanagedImpl.UnhandledException(iex);
+          unmanagedImpl.TT(iex);
         }
       }
     }
@@ -210,7 +211,7 @@ namespace nsoftware.IPWorksEDI {
     public void FireOutput(byte[] outputData) {
       if (OnOutput != null) {
         VdawriterOutputEventArgs e = new VdawriterOutputEventArgs();
-        e.Charset = unmanagedImpl.GetHandlingEncoding();
+        e.Charset = ((alviVia.ewY)unmanagedImpl).H();
         e._OutputDataB = outputData;
         try
         {
@@ -226,7 +227,7 @@ namespace nsoftware.IPWorksEDI {
           // Exceptions from other handlers are first reported through OnError, then passed to the
           // native layer.
           ReportEventError(iex);
-          unmanagedImpl.UnhandledException(iex);
+          unmanagedImpl.TT(iex);
         }
       }
     }
@@ -243,7 +244,7 @@ namespace nsoftware.IPWorksEDI {
     public void FireWarning(int warnCode, string message, int segmentNumber, string segmentTag, string segmentErrorCode, string elementErrorCode, int elementPosition) {
       if (OnWarning != null) {
         VdawriterWarningEventArgs e = new VdawriterWarningEventArgs();
-        e.Charset = unmanagedImpl.GetHandlingEncoding();
+        e.Charset = ((alviVia.ewY)unmanagedImpl).H();
         e._WarnCode = warnCode;
         e._Message = message;
         e._SegmentNumber = segmentNumber;
@@ -263,7 +264,7 @@ namespace nsoftware.IPWorksEDI {
         catch (Exception ex) {
           EDIInternalException iex = new EDIInternalException(ex, -1, "An unhandled error occurred in the Warning event handler: " + ex.Message);
           ReportEventError(iex);
-          unmanagedImpl.UnhandledException(iex);
+          unmanagedImpl.TT(iex);
         }
       }
     }
@@ -274,8 +275,8 @@ namespace nsoftware.IPWorksEDI {
     private void ReportEventError(EDIInternalException ce) {
       if (OnError != null) {
         VdawriterErrorEventArgs e = new VdawriterErrorEventArgs();
-        e._ErrorCode = ce.GetCode();
-        e._Description = ce.GetMessage();
+        e._ErrorCode = ce.E();
+        e._Description = ce.P();
         OnError(this, e);
       }
     }
@@ -316,7 +317,7 @@ namespace nsoftware.IPWorksEDI {
         }, null);
 
         while (!finished)
-          SingleThreadControl.Wait(syncObj, 10);
+          alviVia.ewz.F(syncObj, 10);
       }
     }
     #endregion
@@ -329,8 +330,8 @@ namespace nsoftware.IPWorksEDI {
     [Description("Gets or sets an object that can be used to synchronize access to this component.")]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public object SyncRoot {
-      get { return unmanagedImpl.get_SyncRoot(); }
-      set { unmanagedImpl.set_SyncRoot(value); }
+      get { return ((alviVia.ewY)unmanagedImpl).M(); }
+      set { unmanagedImpl.Tl(value); }
     }
 
     /// <summary>
@@ -344,7 +345,7 @@ namespace nsoftware.IPWorksEDI {
     public VdawriterFileWriteModes FileWriteMode {
       get {
         try {
-          return (VdawriterFileWriteModes) unmanagedImpl.get_FileWriteMode();
+          return (VdawriterFileWriteModes) unmanagedImpl.B();
         }
         catch (EDIInternalException ex) {
           throw new IPWorksEDIVdawriterException(ex);
@@ -352,7 +353,7 @@ namespace nsoftware.IPWorksEDI {
       }
       set {
         try {
-          unmanagedImpl.set_FileWriteMode((int) value);
+          unmanagedImpl.P((int) value);
         }
         catch (EDIInternalException ex) {
           throw new IPWorksEDIVdawriterException(ex);
@@ -371,7 +372,7 @@ namespace nsoftware.IPWorksEDI {
     public byte[] OutputDataB {
       get {
         try {
-          return unmanagedImpl.get_OutputData();
+          return unmanagedImpl.w();
         }
         catch (EDIInternalException ex) {
           throw new IPWorksEDIVdawriterException(ex);
@@ -392,7 +393,7 @@ namespace nsoftware.IPWorksEDI {
         try {
           // Decodes the same bytes as OutputDataB using the encoding currently in use by the
           // native object.
-          return IPWorksEDIUtils.NewStringEx(unmanagedImpl.get_OutputData(), unmanagedImpl.GetHandlingEncoding());
+          return alviVia.BSx.V(unmanagedImpl.w(), ((alviVia.ewY)unmanagedImpl).H());
         }
         catch (EDIInternalException ex) {
           throw new IPWorksEDIVdawriterException(ex);
@@ -411,7 +412,7 @@ namespace nsoftware.IPWorksEDI {
     public string OutputFile {
       get {
         try {
-          return unmanagedImpl.get_OutputFile();
+          return unmanagedImpl.S();
         }
         catch (EDIInternalException ex) {
           throw new IPWorksEDIVdawriterException(ex);
@@ -419,7 +420,7 @@ namespace nsoftware.IPWorksEDI {
       }
       set {
         try {
-          unmanagedImpl.set_OutputFile(value);
+          unmanagedImpl.C(value);
         }
         catch (EDIInternalException ex) {
           throw new IPWorksEDIVdawriterException(ex);
@@ -438,7 +439,7 @@ namespace nsoftware.IPWorksEDI {
     public VdawriterSchemaFormats SchemaFormat {
       get {
         try {
-          return (VdawriterSchemaFormats) unmanagedImpl.get_SchemaFormat();
+          return (VdawriterSchemaFormats) ((alviVia.BdL)unmanagedImpl).H();
         }
         catch (EDIInternalException ex) {
           throw new IPWorksEDIVdawriterException(ex);
@@ -446,7 +447,7 @@ namespace nsoftware.IPWorksEDI {
       }
       set {
         try {
-          unmanagedImpl.set_SchemaFormat((int) value);
+          ((alviVia.BdL)unmanagedImpl).S((int) value);
         }
         catch (EDIInternalException ex) {
           throw new IPWorksEDIVdawriterException(ex);
@@ -465,7 +466,7 @@ namespace nsoftware.IPWorksEDI {
     public VdawriterSuffixes Suffix {
       get {
         try {
-          return (VdawriterSuffixes) unmanagedImpl.get_Suffix();
+          return (VdawriterSuffixes) unmanagedImpl.a();
         }
         catch (EDIInternalException ex) {
           throw new IPWorksEDIVdawriterException(ex);
@@ -473,7 +474,7 @@ namespace nsoftware.IPWorksEDI {
       }
       set {
         try {
-          unmanagedImpl.set_Suffix((int) value);
+          unmanagedImpl.a((int) value);
         }
         catch (EDIInternalException ex) {
           throw new IPWorksEDIVdawriterException(ex);
@@ -493,7 +494,7 @@ namespace nsoftware.IPWorksEDI {
       // native errors in IPWorksEDIVdawriterException.
       RTKCheck();
       try {
-        unmanagedImpl.CompileSchema(xsdSchema, binSchema);
+        unmanagedImpl.n(xsdSchema, binSchema);
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -507,7 +508,7 @@ namespace nsoftware.IPWorksEDI {
     public void CreateFunctionalGroupFooter() {
       RTKCheck();
       try {
-        unmanagedImpl.CreateFunctionalGroupFooter();
+        unmanagedImpl.ic();
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -521,7 +522,7 @@ namespace nsoftware.IPWorksEDI {
     public void CreateInterchangeFooter() {
       RTKCheck();
       try {
-        unmanagedImpl.CreateInterchangeFooter();
+        unmanagedImpl.iV();
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -535,7 +536,7 @@ namespace nsoftware.IPWorksEDI {
     public void CreateTransactionFooter() {
       RTKCheck();
       try {
-        unmanagedImpl.CreateTransactionFooter();
+        unmanagedImpl.iB();
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -549,7 +550,7 @@ namespace nsoftware.IPWorksEDI {
     public string DisplaySchemaInfo() {
       RTKCheck();
       try {
-        return unmanagedImpl.DisplaySchemaInfo();
+        return unmanagedImpl.JM();
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -563,7 +564,7 @@ namespace nsoftware.IPWorksEDI {
     public void EndElement() {
       RTKCheck();
       try {
-        unmanagedImpl.EndElement();
+        unmanagedImpl.iM();
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -577,7 +578,7 @@ namespace nsoftware.IPWorksEDI {
     public void EndSegment() {
       RTKCheck();
       try {
-        unmanagedImpl.EndSegment();
+        unmanagedImpl.ii();
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -591,7 +592,7 @@ namespace nsoftware.IPWorksEDI {
     public void Flush() {
       RTKCheck();
       try {
-        unmanagedImpl.Flush();
+        unmanagedImpl.z();
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -606,7 +607,7 @@ namespace nsoftware.IPWorksEDI {
     public void LoadSchema(string fileName) {
       RTKCheck();
       try {
-        unmanagedImpl.LoadSchema(fileName);
+        unmanagedImpl.xe(fileName);
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -623,7 +624,7 @@ namespace nsoftware.IPWorksEDI {
       try {
         // The cast requires the caller's stream to be convertible to IPWorksEDIStream; otherwise
         // it throws InvalidCastException, not the wrapped exception.
-        unmanagedImpl.LoadSchemaStream((IPWorksEDIStream)schemaStream);
+        unmanagedImpl.xl((alviVia.BSi)schemaStream);
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -637,7 +638,7 @@ namespace nsoftware.IPWorksEDI {
     public void RepeatElement() {
       RTKCheck();
       try {
-        unmanagedImpl.RepeatElement();
+        unmanagedImpl.ie();
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -651,7 +652,7 @@ namespace nsoftware.IPWorksEDI {
     public void Reset() {
       RTKCheck();
       try {
-        unmanagedImpl.Reset();
+        unmanagedImpl.u();
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -667,7 +668,7 @@ namespace nsoftware.IPWorksEDI {
       RTKCheck();
       try {
         // Same cast rule as LoadSchemaStream applies to the output stream.
-        unmanagedImpl.SetOutputStream((IPWorksEDIStream)outputStream);
+        unmanagedImpl.wx((alviVia.BSi)outputStream);
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -681,7 +682,7 @@ namespace nsoftware.IPWorksEDI {
     public void SkipComponent() {
       RTKCheck();
       try {
-        unmanagedImpl.SkipComponent();
+        unmanagedImpl.iN();
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -695,7 +696,7 @@ namespace nsoftware.IPWorksEDI {
     public void SkipElement() {
       RTKCheck();
       try {
-        unmanagedImpl.SkipElement();
+        unmanagedImpl.iH();
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -709,7 +710,7 @@ namespace nsoftware.IPWorksEDI {
     public void StartElement() {
       RTKCheck();
       try {
-        unmanagedImpl.StartElement();
+        unmanagedImpl.iD();
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -723,7 +724,7 @@ namespace nsoftware.IPWorksEDI {
     public void StartFunctionalGroupHeader() {
       RTKCheck();
       try {
-        unmanagedImpl.StartFunctionalGroupHeader();
+        unmanagedImpl.it();
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -738,7 +739,7 @@ namespace nsoftware.IPWorksEDI {
     public void StartInterchangeHeader(string version) {
       RTKCheck();
       try {
-        unmanagedImpl.StartInterchangeHeader(version);
+        unmanagedImpl.ww(version);
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -753,7 +754,7 @@ namespace nsoftware.IPWorksEDI {
     public void StartSegment(string segmentType) {
       RTKCheck();
       try {
-        unmanagedImpl.StartSegment(segmentType);
+        unmanagedImpl.wO(segmentType);
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -768,7 +769,7 @@ namespace nsoftware.IPWorksEDI {
     public void StartTransactionHeader(string code) {
       RTKCheck();
       try {
-        unmanagedImpl.StartTransactionHeader(code);
+        unmanagedImpl.wg(code);
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -782,7 +783,7 @@ namespace nsoftware.IPWorksEDI {
     public void WriteComponentString(string value) {
       RTKCheck();
       try {
-        unmanagedImpl.WriteComponentString(value);
+        unmanagedImpl.wM(value);
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -796,7 +797,7 @@ namespace nsoftware.IPWorksEDI {
     public void WriteElementString(string value) {
       RTKCheck();
       try {
-        unmanagedImpl.WriteElementString(value);
+        unmanagedImpl.wj(value);
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -810,7 +811,7 @@ namespace nsoftware.IPWorksEDI {
     public void WriteTransaction(string value) {
       RTKCheck();
       try {
-        unmanagedImpl.WriteTransaction(value);
+        unmanagedImpl.we(value);
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -826,20 +827,20 @@ namespace nsoftware.IPWorksEDI {
     public string Config(string configurationString) {
       // These keys are answered locally and never reach the native object or RTKCheck.
       if (configurationString == "NodeID")
-        return NodeInfo.GetNodeID();
+        return alviVia.BhC.F();
       else if (configurationString == "BuildInfo")
         return "22.0.8797";
       else if (configurationString == "MajorVersion")
         return "22";
       else if (configurationString == "LicenseInfo")
-        return LicenseUtil.LicenseKey(70, typeof(Vdawriter), rtk, "");
+        return alviVia.Jai.E(70, typeof(Vdawriter), rtk, "");
       else if (configurationString != null && configurationString.TrimStart().StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) &&
         configurationString.IndexOf('=') > 0)
-        LicenseUtil.Set_FIPSCompliance(rtk);
+        alviVia.Jai.E(rtk);
 
       RTKCheck();
       try {
-        return unmanagedImpl.get_Config(configurationString);
+        return unmanagedImpl.TO(configurationString);
       }
       catch (EDIInternalException ex) {
         throw new IPWorksEDIVdawriterException(ex);
@@ -863,7 +864,7 @@ namespace nsoftware.IPWorksEDI {
   internal sealed class VdawriterExtraValues : LicenseProvider {
 
     public override System.ComponentModel.License GetLicense(System.ComponentModel.LicenseContext context, Type type, object instance, bool allowExceptions) {
-      RuntimeLicense licenseObj = null;
+      alviVia.JaN licenseObj = null;
       if (context == null)
         return null;
 
@@ -873,7 +874,7 @@ namespace nsoftware.IPWorksEDI {
           savedKey = context.GetSavedLicenseKey(type, null);
         } catch(System.Security.SecurityException ) { }
         if (savedKey != null) {
-          licenseObj = new RuntimeLicense(System.Text.Encoding.Default.GetBytes(savedKey + "\0"));
+          licenseObj = new alviVia.JaN(System.Text.Encoding.Default.GetBytes(savedKey + "\0"));
           // The cast assumes the validated instance is a Vdawriter.
           Vdawriter control = (Vdawriter)instance;
           control.RuntimeLicense = savedKey;
@@ -887,14 +888,14 @@ namespace nsoftware.IPWorksEDI {
         string key = null;
         int vstate = 0;
         try {
-          key = LicenseUtil.LicenseKey(70, type, ref vstate);
+          key = alviVia.Jai.o(70, type, ref vstate);
         }
         catch (Exception ) { }
         if (key != null)
           context.SetSavedLicenseKey(type, key);
       }
 
-      return new RuntimeLicense(null);
+      return new alviVia.JaN(null);
     }
   }
 }

@@ -12,6 +12,6 @@ namespace nsoftware.IPWorksEDI {
     /// <summary>
     /// Decodes on every read using the encoding captured when the event fired.
     /// </summary>
-    public string OutputData { get { return IPWorksEDIUtils.NewStringEx(OutputDataB, Charset); } }
+    public string OutputData { get { return alviVia.BSx.V(OutputDataB, Charset); } }
   }
 }

@@ -4,12 +4,13 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using EdiCore;
+using CoreException = alviVia.Jqo;
 
 namespace nsoftware.async.IPWorksEDI {
   [DefaultEvent("OnWarning")]
   [LicenseProvider(typeof(EdifactreaderExtraValues))]
-  public class Edifactreader : Component, IEdifactreaderEventSink, IComponentEventSink {
-    private EdifactreaderCore obj;
+  public class Edifactreader : Component, alviVia.Jgr, alviVia.Jda {
+    private alviVia.JeN obj;
     private object syncObj;
     private string rtk;
     private License lob;
@@ -64,19 +65,19 @@ namespace nsoftware.async.IPWorksEDI {
       // itself never fails on setup.
       try {
         syncObj = new object();
-        obj = new EdifactreaderCore(this, syncObj);
-        obj.SetProductName("IPWorksEDI");
-        obj.SetBuildNumber("8797");
-        obj.SetBuildDOM(0);
-        obj.SetInputData("");
-        obj.SetSchemaFormat(0);
-        obj.SetXPath("");
+        obj = new alviVia.JeN(this, syncObj);
+        ((alviVia.JY)obj).E("IPWorksEDI");
+        obj.C("8797");
+        obj.P(0);
+        obj.j("");
+        obj.Y(0);
+        obj.S("");
       } catch (CoreException) {
       }
       // There are three licensing paths. Pre-licensed builds skip checks entirely. A key passed in
       // is validated immediately and throws here if invalid. Otherwise the design-time
       // LicenseManager is consulted, and its License object is kept so Dispose can release it.
-      if (ComponentBase.IsPreLicensed()) {
+      if (alviVia.JY.F()) {
         rtk_pass = true;
       } else if (rtk != null) {
         this.rtk = rtk;
@@ -112,7 +113,7 @@ namespace nsoftware.async.IPWorksEDI {
         if (rtk != null && rtk.Length > 0) return rtk;
         try {
           int code = 0;
-          rtk = LicenseHelper.GetRuntimeLicense(63, typeof(Edifactreader), ref code);
+          rtk = alviVia.M.G(63, typeof(Edifactreader), ref code);
         } catch (Exception) {
         }
         return rtk ?? "";
@@ -129,7 +130,7 @@ namespace nsoftware.async.IPWorksEDI {
       // The license is checked at most once per instance. A failed check throws before rtk_pass is
       // set, so the next call checks again.
       if (!rtk_pass) {
-        LicenseHelper.CheckRuntimeLicense(63, typeof(Edifactreader), rtk);
+        alviVia.M.k(63, typeof(Edifactreader), rtk);
         rtk_pass = true;
       }
     }
@@ -190,7 +191,7 @@ namespace nsoftware.async.IPWorksEDI {
         if (reportError) ReportEventError(error);
         // Stored even when reportError is false, so the core can still surface the handler failure
         // after the callback returns.
-        obj.SetEventError(error);
+        obj.N(error);
       }
     }
 
@@ -203,7 +204,7 @@ namespace nsoftware.async.IPWorksEDI {
       // every segment of a large document.
       if (OnEndFunctionalGroup != null) {
         EdifactreaderEndFunctionalGroupEventArgs args = new EdifactreaderEndFunctionalGroupEventArgs();
-        args.Charset = obj.GetCharset();
+        args.Charset = ((alviVia.JY)obj).j();
         args._Tag = tag;
         args._ControlNumber = controlNumber;
         args._Count = count;
@@ -219,7 +220,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireEndInterchange(string tag, string controlNumber, string fullSegment) {
       if (OnEndInterchange != null) {
         EdifactreaderEndInterchangeEventArgs args = new EdifactreaderEndInterchangeEventArgs();
-        args.Charset = obj.GetCharset();
+        args.Charset = ((alviVia.JY)obj).j();
         args._Tag = tag;
         args._ControlNumber = controlNumber;
         args._FullSegment = fullSegment;
@@ -234,7 +235,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireEndLoop() {
       if (OnEndLoop != null) {
         EdifactreaderEndLoopEventArgs args = new EdifactreaderEndLoopEventArgs();
-        args.Charset = obj.GetCharset();
+        args.Charset = ((alviVia.JY)obj).j();
         Dispatch(OnEndLoop, args, "EndLoop", true);
       }
     }
@@ -246,7 +247,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireEndTransaction(string tag, string controlNumber, int count, string fullSegment) {
       if (OnEndTransaction != null) {
         EdifactreaderEndTransactionEventArgs args = new EdifactreaderEndTransactionEventArgs();
-        args.Charset = obj.GetCharset();
+        args.Charset = ((alviVia.JY)obj).j();
         args._Tag = tag;
         args._ControlNumber = controlNumber;
         args._Count = count;
@@ -262,7 +263,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireError(int errorCode, string description) {
       if (OnError != null) {
         EdifactreaderErrorEventArgs args = new EdifactreaderErrorEventArgs();
-        args.Charset = obj.GetCharset();
+        args.Charset = ((alviVia.JY)obj).j();
         args._ErrorCode = errorCode;
         args._Description = description;
         // Passes false so that a failure inside an error handler is stored on the core but not
@@ -278,7 +279,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireResolveSchema(string transactionCode, string standardVersion) {
       if (OnResolveSchema != null) {
         EdifactreaderResolveSchemaEventArgs args = new EdifactreaderResolveSchemaEventArgs();
-        args.Charset = obj.GetCharset();
+        args.Charset = ((alviVia.JY)obj).j();
         args._TransactionCode = transactionCode;
         args._StandardVersion = standardVersion;
         Dispatch(OnResolveSchema, args, "ResolveSchema", true);
@@ -292,7 +293,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireSegment(string tag, string name, string loopName, string fullSegment) {
       if (OnSegment != null) {
         EdifactreaderSegmentEventArgs args = new EdifactreaderSegmentEventArgs();
-        args.Charset = obj.GetCharset();
+        args.Charset = ((alviVia.JY)obj).j();
         args._Tag = tag;
         args._Name = name;
         args._LoopName = loopName;
@@ -308,7 +309,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireStartFunctionalGroup(string tag, string controlNumber, string fullSegment) {
       if (OnStartFunctionalGroup != null) {
         EdifactreaderStartFunctionalGroupEventArgs args = new EdifactreaderStartFunctionalGroupEventArgs();
-        args.Charset = obj.GetCharset();
+        args.Charset = ((alviVia.JY)obj).j();
         args._Tag = tag;
         args._ControlNumber = controlNumber;
         args._FullSegment = fullSegment;
@@ -323,7 +324,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireStartInterchange(string tag, string controlNumber, string fullSegment) {
       if (OnStartInterchange != null) {
         EdifactreaderStartInterchangeEventArgs args = new EdifactreaderStartInterchangeEventArgs();
-        args.Charset = obj.GetCharset();
+        args.Charset = ((alviVia.JY)obj).j();
         args._Tag = tag;
         args._ControlNumber = controlNumber;
         args._FullSegment = fullSegment;
@@ -338,7 +339,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireStartLoop(string name) {
       if (OnStartLoop != null) {
         EdifactreaderStartLoopEventArgs args = new EdifactreaderStartLoopEventArgs();
-        args.Charset = obj.GetCharset();
+        args.Charset = ((alviVia.JY)obj).j();
         args._Name = name;
         Dispatch(OnStartLoop, args, "StartLoop", true);
       }
@@ -351,7 +352,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireStartTransaction(string tag, string controlNumber, string code, string fullSegment) {
       if (OnStartTransaction != null) {
         EdifactreaderStartTransactionEventArgs args = new EdifactreaderStartTransactionEventArgs();
-        args.Charset = obj.GetCharset();
+        args.Charset = ((alviVia.JY)obj).j();
         args._Tag = tag;
         args._ControlNumber = controlNumber;
         args._Code = code;
@@ -367,7 +368,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireWarning(int warnCode, string message, int segmentNumber, string segmentTag, string technicalErrorCode, string segmentErrorCode, string elementErrorCode, int elementPosition) {
       if (OnWarning != null) {
         EdifactreaderWarningEventArgs args = new EdifactreaderWarningEventArgs();
-        args.Charset = obj.GetCharset();
+        args.Charset = ((alviVia.JY)obj).j();
         args._WarnCode = warnCode;
         args._Message = message;
         args._SegmentNumber = segmentNumber;
@@ -387,8 +388,8 @@ namespace nsoftware.async.IPWorksEDI {
     private void ReportEventError(CoreException error) {
       if (OnError != null) {
         EdifactreaderErrorEventArgs args = new EdifactreaderErrorEventArgs();
-        args._ErrorCode = error.GetCode();
-        args._Description = error.GetMessage();
+        args._ErrorCode = error.n();
+        args._Description = error.S();
         OnError(this, args);
       }
     }
@@ -423,7 +424,7 @@ namespace nsoftware.async.IPWorksEDI {
           }
         }, null);
         while (!finished) {
-          CoreThreading.Wait(syncObj, 10);
+          alviVia.Jq.I(syncObj, 10);
         }
       }
     }
@@ -434,10 +435,10 @@ namespace nsoftware.async.IPWorksEDI {
     public object SyncRoot {
       // Passed straight through; the core owns the object used for locking.
       get {
-        return obj.GetSyncRoot();
+        return ((alviVia.JY)obj).k();
       }
       set {
-        obj.SetSyncRoot(value);
+        obj.T(value);
       }
     }
 
@@ -451,7 +452,7 @@ namespace nsoftware.async.IPWorksEDI {
         try {
           // The int from the core is cast without a range check. A value outside the enum yields
           // an unnamed enum value rather than an error.
-          return (EdifactreaderBuildDOMs)obj.GetBuildDOM();
+          return (EdifactreaderBuildDOMs)obj.j();
         } catch (CoreException ex) {
           // Property accessors convert core failures into the component's public exception type so
           // callers catch one exception type.
@@ -460,7 +461,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       set {
         try {
-          obj.SetBuildDOM((int)value);
+          obj.P((int)value);
         } catch (CoreException ex) {
           throw new IPWorksEDIEdifactreaderException(ex);
         }
@@ -476,7 +477,7 @@ namespace nsoftware.async.IPWorksEDI {
     public string EDIStandardVersion {
       get {
         try {
-          return obj.GetEDIStandardVersion();
+          return obj.E();
         } catch (CoreException ex) {
           throw new IPWorksEDIEdifactreaderException(ex);
         }
@@ -492,7 +493,7 @@ namespace nsoftware.async.IPWorksEDI {
     public string ExtraData {
       get {
         try {
-          return obj.GetExtraData();
+          return obj.g();
         } catch (CoreException ex) {
           throw new IPWorksEDIEdifactreaderException(ex);
         }
@@ -507,14 +508,14 @@ namespace nsoftware.async.IPWorksEDI {
     public string InputData {
       get {
         try {
-          return obj.GetInputData();
+          return obj.P();
         } catch (CoreException ex) {
           throw new IPWorksEDIEdifactreaderException(ex);
         }
       }
       set {
         try {
-          obj.SetInputData(value);
+          obj.j(value);
         } catch (CoreException ex) {
           throw new IPWorksEDIEdifactreaderException(ex);
         }
@@ -529,14 +530,14 @@ namespace nsoftware.async.IPWorksEDI {
     public string InputFile {
       get {
         try {
-          return obj.GetInputFile();
+          return obj.t();
         } catch (CoreException ex) {
           throw new IPWorksEDIEdifactreaderException(ex);
         }
       }
       set {
         try {
-          obj.SetInputFile(value);
+          obj.D(value);
         } catch (CoreException ex) {
           throw new IPWorksEDIEdifactreaderException(ex);
         }
@@ -552,7 +553,7 @@ namespace nsoftware.async.IPWorksEDI {
     public long Offset {
       get {
         try {
-          return obj.GetOffset();
+          return obj.F();
         } catch (CoreException ex) {
           throw new IPWorksEDIEdifactreaderException(ex);
         }
@@ -567,14 +568,14 @@ namespace nsoftware.async.IPWorksEDI {
     public EdifactreaderSchemaFormats SchemaFormat {
       get {
         try {
-          return (EdifactreaderSchemaFormats)obj.GetSchemaFormat();
+          return (EdifactreaderSchemaFormats)((alviVia.Jed)obj).j();
         } catch (CoreException ex) {
           throw new IPWorksEDIEdifactreaderException(ex);
         }
       }
       set {
         try {
-          obj.SetSchemaFormat((int)value);
+          obj.Y((int)value);
         } catch (CoreException ex) {
           throw new IPWorksEDIEdifactreaderException(ex);
         }
@@ -590,7 +591,7 @@ namespace nsoftware.async.IPWorksEDI {
     public int XChildren {
       get {
         try {
-          return obj.GetXChildren();
+          return obj.BV();
         } catch (CoreException ex) {
           throw new IPWorksEDIEdifactreaderException(ex);
         }
@@ -606,7 +607,7 @@ namespace nsoftware.async.IPWorksEDI {
         try {
           // Builds a new list wrapper on every read, so keep one reference when iterating instead
           // of reading the property in a loop.
-          return new EDIElementList(obj.GetXElements(), true);
+          return new EDIElementList(obj.BF(), true);
         } catch (CoreException ex) {
           throw new IPWorksEDIEdifactreaderException(ex);
         }
@@ -621,14 +622,14 @@ namespace nsoftware.async.IPWorksEDI {
     public string XPath {
       get {
         try {
-          return obj.GetXPath();
+          return obj.BN();
         } catch (CoreException ex) {
           throw new IPWorksEDIEdifactreaderException(ex);
         }
       }
       set {
         try {
-          obj.SetXPath(value);
+          obj.S(value);
         } catch (CoreException ex) {
           throw new IPWorksEDIEdifactreaderException(ex);
         }
@@ -644,7 +645,7 @@ namespace nsoftware.async.IPWorksEDI {
     public string XSegment {
       get {
         try {
-          return obj.GetXSegment();
+          return obj.BB();
         } catch (CoreException ex) {
           throw new IPWorksEDIEdifactreaderException(ex);
         }
@@ -660,7 +661,7 @@ namespace nsoftware.async.IPWorksEDI {
     public int XSegmentNumber {
       get {
         try {
-          return obj.GetXSegmentNumber();
+          return obj.Bl();
         } catch (CoreException ex) {
           throw new IPWorksEDIEdifactreaderException(ex);
         }
@@ -676,7 +677,7 @@ namespace nsoftware.async.IPWorksEDI {
     public EdifactreaderXSegmentTypes XSegmentType {
       get {
         try {
-          return (EdifactreaderXSegmentTypes)obj.GetXSegmentType();
+          return (EdifactreaderXSegmentTypes)obj.Bj();
         } catch (CoreException ex) {
           throw new IPWorksEDIEdifactreaderException(ex);
         }
@@ -692,7 +693,7 @@ namespace nsoftware.async.IPWorksEDI {
     public string XTag {
       get {
         try {
-          return obj.GetXTag();
+          return obj.Bo();
         } catch (CoreException ex) {
           throw new IPWorksEDIEdifactreaderException(ex);
         }
@@ -708,7 +709,7 @@ namespace nsoftware.async.IPWorksEDI {
     public string XTransactionCode {
       get {
         try {
-          return obj.GetXTransactionCode();
+          return obj.BA();
         } catch (CoreException ex) {
           throw new IPWorksEDIEdifactreaderException(ex);
         }
@@ -732,15 +733,15 @@ namespace nsoftware.async.IPWorksEDI {
         // wrapped.
         if (!disposed) { await CompileSchemaGuard.WaitAsync(cancellationToken); entered = true; }
         // The token is pushed into the shared core for the length of this one call.
-        obj.SetCancellationToken(cancellationToken);
-        await obj.CompileSchemaAsync(xsdSchema, binSchema);
+        ((alviVia.JY)obj).n(cancellationToken);
+        await obj.P(xsdSchema, binSchema);
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
         // Reset to None on every exit path, including failure and cancellation, so a token that
         // was cancelled earlier cannot abort the next operation that runs without a token.
-        obj.SetCancellationToken(CancellationToken.None);
+        ((alviVia.JY)obj).n(CancellationToken.None);
         if (entered && !disposed) CompileSchemaGuard.Release();
       }
     }
@@ -752,29 +753,29 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task<string> Config(string configurationString, CancellationToken cancellationToken) {
       // These fixed keys are answered before the license check and without taking ConfigGuard, so
       // they work even when no runtime license has been validated.
-      if (configurationString == "NodeID") return NodeInfo.GetNodeId();
+      if (configurationString == "NodeID") return alviVia.wB.a();
       if (configurationString == "BuildInfo") return "22.0.8797";
       if (configurationString == "MajorVersion") return "22";
-      if (configurationString == "LicenseInfo") return LicenseHelper.GetLicenseInfo(63, typeof(Edifactreader), rtk, "");
+      if (configurationString == "LicenseInfo") return alviVia.M.W(63, typeof(Edifactreader), rtk, "");
       // Any setting of UseFIPSCompliantAPI needs a separate license check first. Leading
       // whitespace and case are ignored, and an '=' must appear after the first character. For
       // example, " usefipscompliantapi=true" triggers the check, while a bare
       // "UseFIPSCompliantAPI" query does not.
       if (configurationString != null && configurationString.TrimStart().StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0) {
-        LicenseHelper.CheckFipsLicense(rtk);
+        alviVia.M.N(rtk);
       }
       // Every other configuration string, including reads, requires the runtime license.
       RTKCheck();
       bool entered = false;
       try {
         if (!disposed) { await ConfigGuard.WaitAsync(cancellationToken); entered = true; }
-        obj.SetCancellationToken(cancellationToken);
-        return await obj.ConfigAsync(configurationString);
+        ((alviVia.JY)obj).n(cancellationToken);
+        return await obj.U(configurationString);
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((alviVia.JY)obj).n(CancellationToken.None);
         if (entered && !disposed) ConfigGuard.Release();
       }
     }
@@ -788,13 +789,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await DisplaySchemaInfoGuard.WaitAsync(cancellationToken); entered = true; }
-        obj.SetCancellationToken(cancellationToken);
-        return await obj.DisplaySchemaInfoAsync();
+        ((alviVia.JY)obj).n(cancellationToken);
+        return await obj.L();
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((alviVia.JY)obj).n(CancellationToken.None);
         if (entered && !disposed) DisplaySchemaInfoGuard.Release();
       }
     }
@@ -808,13 +809,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await DisplayXMLInfoGuard.WaitAsync(cancellationToken); entered = true; }
-        obj.SetCancellationToken(cancellationToken);
-        return await obj.DisplayXMLInfoAsync();
+        ((alviVia.JY)obj).n(cancellationToken);
+        return await obj.BP();
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((alviVia.JY)obj).n(CancellationToken.None);
         if (entered && !disposed) DisplayXMLInfoGuard.Release();
       }
     }
@@ -828,13 +829,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await FlushGuard.WaitAsync(cancellationToken); entered = true; }
-        obj.SetCancellationToken(cancellationToken);
-        await obj.FlushAsync();
+        ((alviVia.JY)obj).n(cancellationToken);
+        await obj.Bc();
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((alviVia.JY)obj).n(CancellationToken.None);
         if (entered && !disposed) FlushGuard.Release();
       }
     }
@@ -848,13 +849,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await GenerateAckGuard.WaitAsync(cancellationToken); entered = true; }
-        obj.SetCancellationToken(cancellationToken);
-        return await obj.GenerateAckAsync();
+        ((alviVia.JY)obj).n(cancellationToken);
+        return await obj.BK();
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((alviVia.JY)obj).n(CancellationToken.None);
         if (entered && !disposed) GenerateAckGuard.Release();
       }
     }
@@ -868,13 +869,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await HasXPathGuard.WaitAsync(cancellationToken); entered = true; }
-        obj.SetCancellationToken(cancellationToken);
-        return await obj.HasXPathAsync(XPath);
+        ((alviVia.JY)obj).n(cancellationToken);
+        return await obj.H(XPath);
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((alviVia.JY)obj).n(CancellationToken.None);
         if (entered && !disposed) HasXPathGuard.Release();
       }
     }
@@ -888,13 +889,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await LoadSchemaGuard.WaitAsync(cancellationToken); entered = true; }
-        obj.SetCancellationToken(cancellationToken);
-        await obj.LoadSchemaAsync(fileName);
+        ((alviVia.JY)obj).n(cancellationToken);
+        await obj.If(fileName);
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((alviVia.JY)obj).n(CancellationToken.None);
         if (entered && !disposed) LoadSchemaGuard.Release();
       }
     }
@@ -908,15 +909,15 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await LoadSchemaStreamGuard.WaitAsync(cancellationToken); entered = true; }
-        obj.SetCancellationToken(cancellationToken);
+        ((alviVia.JY)obj).n(cancellationToken);
         // A direct cast: a Stream that cannot convert to CoreStream throws InvalidCastException.
         // That exception is not a CoreException, so it is not wrapped.
-        await obj.LoadSchemaStreamAsync((CoreStream)schemaStream);
+        await obj.IJ((alviVia.JaJ)schemaStream);
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((alviVia.JY)obj).n(CancellationToken.None);
         if (entered && !disposed) LoadSchemaStreamGuard.Release();
       }
     }
@@ -930,15 +931,15 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await ParseGuard.WaitAsync(cancellationToken); entered = true; }
-        obj.SetCancellationToken(cancellationToken);
+        ((alviVia.JY)obj).n(cancellationToken);
         // Events fire from inside this call. With InvokeThrough set, each one blocks the parse
         // until its handler has run on that context.
-        await obj.ParseAsync();
+        await obj.Bm();
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((alviVia.JY)obj).n(CancellationToken.None);
         if (entered && !disposed) ParseGuard.Release();
       }
     }
@@ -952,15 +953,15 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); entered = true; }
-        obj.SetCancellationToken(cancellationToken);
+        ((alviVia.JY)obj).n(cancellationToken);
         // Reset has its own guard, so it is not serialized against a Parse running at the same
         // time.
-        await obj.ResetAsync();
+        await obj.Bd();
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((alviVia.JY)obj).n(CancellationToken.None);
         if (entered && !disposed) ResetGuard.Release();
       }
     }
@@ -974,14 +975,14 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await SetInputStreamGuard.WaitAsync(cancellationToken); entered = true; }
-        obj.SetCancellationToken(cancellationToken);
+        ((alviVia.JY)obj).n(cancellationToken);
         // The same direct cast to CoreStream applies here as in LoadSchemaStream.
-        await obj.SetInputStreamAsync((CoreStream)inputStream);
+        await obj.M((alviVia.JaJ)inputStream);
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((alviVia.JY)obj).n(CancellationToken.None);
         if (entered && !disposed) SetInputStreamGuard.Release();
       }
     }
@@ -995,13 +996,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await TryXPathGuard.WaitAsync(cancellationToken); entered = true; }
-        obj.SetCancellationToken(cancellationToken);
-        return await obj.TryXPathAsync(xpath);
+        ((alviVia.JY)obj).n(cancellationToken);
+        return await obj.V(xpath);
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((alviVia.JY)obj).n(CancellationToken.None);
         if (entered && !disposed) TryXPathGuard.Release();
       }
     }

@@ -12,12 +12,12 @@ using System.Runtime.CompilerServices;
 namespace nsoftware.@async.IPWorksEDI {
 	[DefaultEvent("OnWarning")]
 	[LicenseProvider(typeof(TradacomstranslatorExtraValues))]
-	public class Tradacomstranslator : System.ComponentModel.Component,PALicensedEntity,BBoundComponent{
+	public class Tradacomstranslator : System.ComponentModel.Component,alviVia.JdY, alviVia.Jdv{
 		/// <summary>
 		/// This is the inner engine all properties and methods delegate to. It is created with
 		/// syncObj, which also guards event marshalling.
 		/// </summary>
-		private TradacomstranslatorAsync obj;
+		private alviVia.JwM obj;
 		private object syncObj;
 		private string rtk;
 		private System.ComponentModel.License lob;
@@ -111,17 +111,17 @@ namespace nsoftware.@async.IPWorksEDI {
 		// obj stays null and later member access will fail.
 		try{
 			syncObj = new object();
-			obj = new TradacomstranslatorAsync(this, syncObj);
-			((TradacomstranslatorAsync)obj).EventLayer("IPWorksEDI");
-			((TradacomstranslatorAsync)obj).PUConf("8797");
-			((TradacomstranslatorAsync)obj).Overwrite = false;
-			((TradacomstranslatorAsync)obj).SchemaFormat = 0;
-			((TradacomstranslatorAsync)obj).UseSchemaName = false;
-		}catch(IPWorksEDIException){}
+			obj = new alviVia.JwM(this, syncObj);
+			obj.E("IPWorksEDI");
+			obj.C("8797");
+			obj.aW(false);
+			obj.Y(0);
+			obj.aT(false);
+		}catch(alviVia.Jqo){}
 		// License resolution order: designer mode always passes, then an explicit runtime key,
 		// then the ASP context filter, and finally standard LicenseManager validation, which
 		// throws on failure.
-		if(IPWorksEDICommon.DesignerOn){
+		if(alviVia.JY.F()){
 				rtk_pass = true;
 		}else if (rtk != null){
 			this.rtk = rtk;
@@ -133,7 +133,7 @@ namespace nsoftware.@async.IPWorksEDI {
 			lock (typeof(System.ComponentModel.LicenseManager)) {
 				System.ComponentModel.LicenseContext oldContext = System.ComponentModel.LicenseManager.CurrentContext;
 				try {
-					System.ComponentModel.LicenseManager.CurrentContext = new ASPLicenseFilter();
+					System.ComponentModel.LicenseManager.CurrentContext = new alviVia.e();
 					System.ComponentModel.LicenseManager.LockContext(licenseManagerLock);
 					System.ComponentModel.LicenseManager.Validate(typeof(Tradacomstranslator), this);
 				} catch (System.Exception) {
@@ -170,7 +170,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				if (rtk != null && rtk.Length > 0) return rtk;
 				try{
 					int cxhw = 0;
-					rtk = PALicenseKeyAttribute.fromAssembly(68, typeof(Tradacomstranslator), ref cxhw);
+					rtk = alviVia.M.G(68, typeof(Tradacomstranslator), ref cxhw);
 				}catch(Exception){}
 				return rtk ?? "";
 			}
@@ -188,7 +188,7 @@ namespace nsoftware.@async.IPWorksEDI {
 		/// </summary>
 		private void RTKCheck() {
 			if (!rtk_pass) {
-				PALicenseKeyAttribute.Chk(68, typeof(Tradacomstranslator), rtk);
+				alviVia.M.k(68, typeof(Tradacomstranslator), rtk);
 				rtk_pass = true;
 			}
 		}
@@ -202,7 +202,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				lob = null;
 			}
 			if (obj != null)
-				((TradacomstranslatorAsync)obj).Dispose();
+				obj.Dispose();
 		}
 
 		/// <summary>
@@ -248,7 +248,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				return;
 
 			TradacomstranslatorEndFunctionalGroupEventArgs e = new TradacomstranslatorEndFunctionalGroupEventArgs();
-			e.Charset = ((TradacomstranslatorAsync)obj).GetCharset();
+			e.Charset = ((alviVia.JY)obj).j();
 			e._Tag = tag;
 			e._ControlNumber = controlNumber;
 			e._Count = count;
@@ -264,9 +264,9 @@ namespace nsoftware.@async.IPWorksEDI {
 					OnEndFunctionalGroup?.Invoke(this, e);
 				}
 			}catch(Exception ex){
-				IPWorksEDIException gex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the EndFunctionalGroup event handler: "+ex.Message);
+				alviVia.Jqo gex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the EndFunctionalGroup event handler: "+ex.Message);
 				ReportEventError(gex);
-				((TradacomstranslatorAsync)obj).FireAsyncUnhandled(gex);			}
+				obj.N(gex);			}
 		}
 
 		/// <summary>
@@ -280,7 +280,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				return;
 
 			TradacomstranslatorEndInterchangeEventArgs e = new TradacomstranslatorEndInterchangeEventArgs();
-			e.Charset = ((TradacomstranslatorAsync)obj).GetCharset();
+			e.Charset = ((alviVia.JY)obj).j();
 			e._Tag = tag;
 			e._ControlNumber = controlNumber;
 			e._FullSegment = fullSegment;
@@ -292,9 +292,9 @@ namespace nsoftware.@async.IPWorksEDI {
 					OnEndInterchange?.Invoke(this, e);
 				}
 			}catch(Exception ex){
-				IPWorksEDIException gex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the EndInterchange event handler: "+ex.Message);
+				alviVia.Jqo gex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the EndInterchange event handler: "+ex.Message);
 				ReportEventError(gex);
-				((TradacomstranslatorAsync)obj).FireAsyncUnhandled(gex);			}
+				obj.N(gex);			}
 		}
 
 		/// <summary>
@@ -308,7 +308,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				return;
 
 			TradacomstranslatorEndLoopEventArgs e = new TradacomstranslatorEndLoopEventArgs();
-			e.Charset = ((TradacomstranslatorAsync)obj).GetCharset();
+			e.Charset = ((alviVia.JY)obj).j();
 
 			try {
 				if (this.invoker != null && !ReferenceEquals(this.invoker, SynchronizationContext.Current)) {
@@ -317,9 +317,9 @@ namespace nsoftware.@async.IPWorksEDI {
 					OnEndLoop?.Invoke(this, e);
 				}
 			}catch(Exception ex){
-				IPWorksEDIException gex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the EndLoop event handler: "+ex.Message);
+				alviVia.Jqo gex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the EndLoop event handler: "+ex.Message);
 				ReportEventError(gex);
-				((TradacomstranslatorAsync)obj).FireAsyncUnhandled(gex);			}
+				obj.N(gex);			}
 		}
 
 		/// <summary>
@@ -333,7 +333,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				return;
 
 			TradacomstranslatorEndTransactionEventArgs e = new TradacomstranslatorEndTransactionEventArgs();
-			e.Charset = ((TradacomstranslatorAsync)obj).GetCharset();
+			e.Charset = ((alviVia.JY)obj).j();
 			e._Tag = tag;
 			e._ControlNumber = controlNumber;
 			e._Count = count;
@@ -346,9 +346,9 @@ namespace nsoftware.@async.IPWorksEDI {
 					OnEndTransaction?.Invoke(this, e);
 				}
 			}catch(Exception ex){
-				IPWorksEDIException gex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the EndTransaction event handler: "+ex.Message);
+				alviVia.Jqo gex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the EndTransaction event handler: "+ex.Message);
 				ReportEventError(gex);
-				((TradacomstranslatorAsync)obj).FireAsyncUnhandled(gex);			}
+				obj.N(gex);			}
 		}
 
 		/// <summary>
@@ -362,7 +362,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				return;
 
 			TradacomstranslatorErrorEventArgs e = new TradacomstranslatorErrorEventArgs();
-			e.Charset = ((TradacomstranslatorAsync)obj).GetCharset();
+			e.Charset = ((alviVia.JY)obj).j();
 			e._ErrorCode = errorCode;
 			e._Description = description;
 
@@ -373,8 +373,8 @@ namespace nsoftware.@async.IPWorksEDI {
 					OnError?.Invoke(this, e);
 				}
 			}catch(Exception ex){
-				IPWorksEDIException gex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the Error event handler: "+ex.Message);
-				((TradacomstranslatorAsync)obj).FireAsyncUnhandled(gex);			}
+				alviVia.Jqo gex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Error event handler: "+ex.Message);
+				obj.N(gex);			}
 		}
 
 		/// <summary>
@@ -388,7 +388,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				return;
 
 			TradacomstranslatorResolveSchemaEventArgs e = new TradacomstranslatorResolveSchemaEventArgs();
-			e.Charset = ((TradacomstranslatorAsync)obj).GetCharset();
+			e.Charset = ((alviVia.JY)obj).j();
 			e._TransactionCode = transactionCode;
 			e._StandardVersion = standardVersion;
 
@@ -399,9 +399,9 @@ namespace nsoftware.@async.IPWorksEDI {
 					OnResolveSchema?.Invoke(this, e);
 				}
 			}catch(Exception ex){
-				IPWorksEDIException gex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the ResolveSchema event handler: "+ex.Message);
+				alviVia.Jqo gex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the ResolveSchema event handler: "+ex.Message);
 				ReportEventError(gex);
-				((TradacomstranslatorAsync)obj).FireAsyncUnhandled(gex);			}
+				obj.N(gex);			}
 		}
 
 		/// <summary>
@@ -415,7 +415,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				return;
 
 			TradacomstranslatorSegmentEventArgs e = new TradacomstranslatorSegmentEventArgs();
-			e.Charset = ((TradacomstranslatorAsync)obj).GetCharset();
+			e.Charset = ((alviVia.JY)obj).j();
 			e._Tag = tag;
 			e._Name = name;
 			e._LoopName = loopName;
@@ -428,9 +428,9 @@ namespace nsoftware.@async.IPWorksEDI {
 					OnSegment?.Invoke(this, e);
 				}
 			}catch(Exception ex){
-				IPWorksEDIException gex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the Segment event handler: "+ex.Message);
+				alviVia.Jqo gex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Segment event handler: "+ex.Message);
 				ReportEventError(gex);
-				((TradacomstranslatorAsync)obj).FireAsyncUnhandled(gex);			}
+				obj.N(gex);			}
 		}
 
 		/// <summary>
@@ -444,7 +444,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				return;
 
 			TradacomstranslatorStartFunctionalGroupEventArgs e = new TradacomstranslatorStartFunctionalGroupEventArgs();
-			e.Charset = ((TradacomstranslatorAsync)obj).GetCharset();
+			e.Charset = ((alviVia.JY)obj).j();
 			e._Tag = tag;
 			e._ControlNumber = controlNumber;
 			e._FullSegment = fullSegment;
@@ -456,9 +456,9 @@ namespace nsoftware.@async.IPWorksEDI {
 					OnStartFunctionalGroup?.Invoke(this, e);
 				}
 			}catch(Exception ex){
-				IPWorksEDIException gex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the StartFunctionalGroup event handler: "+ex.Message);
+				alviVia.Jqo gex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the StartFunctionalGroup event handler: "+ex.Message);
 				ReportEventError(gex);
-				((TradacomstranslatorAsync)obj).FireAsyncUnhandled(gex);			}
+				obj.N(gex);			}
 		}
 
 		/// <summary>
@@ -472,7 +472,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				return;
 
 			TradacomstranslatorStartInterchangeEventArgs e = new TradacomstranslatorStartInterchangeEventArgs();
-			e.Charset = ((TradacomstranslatorAsync)obj).GetCharset();
+			e.Charset = ((alviVia.JY)obj).j();
 			e._Tag = tag;
 			e._ControlNumber = controlNumber;
 			e._FullSegment = fullSegment;
@@ -484,9 +484,9 @@ namespace nsoftware.@async.IPWorksEDI {
 					OnStartInterchange?.Invoke(this, e);
 				}
 			}catch(Exception ex){
-				IPWorksEDIException gex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the StartInterchange event handler: "+ex.Message);
+				alviVia.Jqo gex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the StartInterchange event handler: "+ex.Message);
 				ReportEventError(gex);
-				((TradacomstranslatorAsync)obj).FireAsyncUnhandled(gex);			}
+				obj.N(gex);			}
 		}
 
 		/// <summary>
@@ -500,7 +500,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				return;
 
 			TradacomstranslatorStartLoopEventArgs e = new TradacomstranslatorStartLoopEventArgs();
-			e.Charset = ((TradacomstranslatorAsync)obj).GetCharset();
+			e.Charset = ((alviVia.JY)obj).j();
 			e._Name = name;
 
 			try {
@@ -510,9 +510,9 @@ namespace nsoftware.@async.IPWorksEDI {
 					OnStartLoop?.Invoke(this, e);
 				}
 			}catch(Exception ex){
-				IPWorksEDIException gex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the StartLoop event handler: "+ex.Message);
+				alviVia.Jqo gex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the StartLoop event handler: "+ex.Message);
 				ReportEventError(gex);
-				((TradacomstranslatorAsync)obj).FireAsyncUnhandled(gex);			}
+				obj.N(gex);			}
 		}
 
 		/// <summary>
@@ -526,7 +526,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				return;
 
 			TradacomstranslatorStartTransactionEventArgs e = new TradacomstranslatorStartTransactionEventArgs();
-			e.Charset = ((TradacomstranslatorAsync)obj).GetCharset();
+			e.Charset = ((alviVia.JY)obj).j();
 			e._Tag = tag;
 			e._ControlNumber = controlNumber;
 			e._Code = code;
@@ -539,9 +539,9 @@ namespace nsoftware.@async.IPWorksEDI {
 					OnStartTransaction?.Invoke(this, e);
 				}
 			}catch(Exception ex){
-				IPWorksEDIException gex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the StartTransaction event handler: "+ex.Message);
+				alviVia.Jqo gex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the StartTransaction event handler: "+ex.Message);
 				ReportEventError(gex);
-				((TradacomstranslatorAsync)obj).FireAsyncUnhandled(gex);			}
+				obj.N(gex);			}
 		}
 
 		/// <summary>
@@ -555,7 +555,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				return;
 
 			TradacomstranslatorWarningEventArgs e = new TradacomstranslatorWarningEventArgs();
-			e.Charset = ((TradacomstranslatorAsync)obj).GetCharset();
+			e.Charset = ((alviVia.JY)obj).j();
 			e._WarnCode = warnCode;
 			e._Message = message;
 			e._SegmentNumber = segmentNumber;
@@ -572,9 +572,9 @@ namespace nsoftware.@async.IPWorksEDI {
 					OnWarning?.Invoke(this, e);
 				}
 			}catch(Exception ex){
-				IPWorksEDIException gex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the Warning event handler: "+ex.Message);
+				alviVia.Jqo gex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Warning event handler: "+ex.Message);
 				ReportEventError(gex);
-				((TradacomstranslatorAsync)obj).FireAsyncUnhandled(gex);			}
+				obj.N(gex);			}
 		}
 
 
@@ -583,10 +583,10 @@ namespace nsoftware.@async.IPWorksEDI {
 		/// Calls OnError directly on the current thread without InvokeThrough marshalling and
 		/// without setting Charset. An exception thrown by that handler is not caught here.
 		/// </summary>
-		private void ReportEventError(IPWorksEDIException ce) {
+		private void ReportEventError(alviVia.Jqo ce) {
 			if(OnError != null) {
 				var e = new TradacomstranslatorErrorEventArgs();
-				e._ErrorCode = ce.Code;
+				e._ErrorCode = ce.n();
 				e._Description = ce.Message;
 				OnError(this, e);
 			}
@@ -622,7 +622,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				// This polls on syncObj in 10 ms slices. If the invoker context is the thread now
 				// holding syncObj, the posted delegate can never run and the wait does not end.
 				while (!finished) {
-					IPWorksEDICommon.WaitSingle(syncObj, 10);
+					alviVia.Jq.I(syncObj, 10);
 				}
 			}
 		}
@@ -635,8 +635,8 @@ namespace nsoftware.@async.IPWorksEDI {
 		public object SyncRoot {
 			// SyncRoot is stored on the inner object, not here, so both getter and setter need a
 			// constructed engine.
-			get { return ((TradacomstranslatorAsync)obj).SyncRoot;  }
-			set { ((TradacomstranslatorAsync)obj).SyncRoot = value; }
+			get { return ((alviVia.JY)obj).k();  }
+			set { obj.T(value); }
 		}
 	#region Properties
 		///<summary>The data to translate.</summary>
@@ -647,17 +647,17 @@ namespace nsoftware.@async.IPWorksEDI {
 		[Category("TRADACOMSTranslator")]
 		[Description("The data to translate.")]
 		public string InputData{
-			// Every property forwards to the engine and converts IPWorksEDIException into the
+			// Every property forwards to the engine and converts alviVia.Jqo into the
 			// component-specific exception type. Other exception types pass through unchanged.
 			get{
 				try{
-				return ((TradacomstranslatorAsync)obj).InputData;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				return obj.B();
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 			set{
 				try{
-				((TradacomstranslatorAsync)obj).InputData = value;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				obj.M(value);
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 		}
 		
@@ -671,13 +671,13 @@ namespace nsoftware.@async.IPWorksEDI {
 		public string InputFile{
 			get{
 				try{
-				return ((TradacomstranslatorAsync)obj).InputFile;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				return obj.V();
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 			set{
 				try{
-				((TradacomstranslatorAsync)obj).InputFile = value;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				obj.a(value);
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 		}
 		
@@ -693,13 +693,13 @@ namespace nsoftware.@async.IPWorksEDI {
 				try{
 				// The enum is cast from the engine's int with no range check, so an unknown engine
 				// value appears as an undefined enum member.
-				return (TradacomstranslatorInputFormats)((TradacomstranslatorAsync)obj).InputFormat;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				return (TradacomstranslatorInputFormats)obj.a();
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 			set{
 				try{
-				((TradacomstranslatorAsync)obj).InputFormat = (int)value;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				obj.B((int)value);
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 		}
 		
@@ -713,13 +713,13 @@ namespace nsoftware.@async.IPWorksEDI {
 		public string OutputData{
 			get{
 				try{
-				return ((TradacomstranslatorAsync)obj).OutputData;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				return obj.F();
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 			set{
 				try{
-				((TradacomstranslatorAsync)obj).OutputData = value;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				obj.S(value);
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 		}
 		
@@ -733,13 +733,13 @@ namespace nsoftware.@async.IPWorksEDI {
 		public string OutputFile{
 			get{
 				try{
-				return ((TradacomstranslatorAsync)obj).OutputFile;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				return obj.H();
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 			set{
 				try{
-				((TradacomstranslatorAsync)obj).OutputFile = value;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				obj.k(value);
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 		}
 		
@@ -753,13 +753,13 @@ namespace nsoftware.@async.IPWorksEDI {
 		public TradacomstranslatorOutputFormats OutputFormat{
 			get{
 				try{
-				return (TradacomstranslatorOutputFormats)((TradacomstranslatorAsync)obj).OutputFormat;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				return (TradacomstranslatorOutputFormats)obj.k();
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 			set{
 				try{
-				((TradacomstranslatorAsync)obj).OutputFormat = (int)value;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				obj.aM((int)value);
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 		}
 		
@@ -773,13 +773,13 @@ namespace nsoftware.@async.IPWorksEDI {
 		public bool Overwrite{
 			get{
 				try{
-				return ((TradacomstranslatorAsync)obj).Overwrite;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				return obj.z();
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 			set{
 				try{
-				((TradacomstranslatorAsync)obj).Overwrite = value;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				obj.aW(value);
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 		}
 		
@@ -793,13 +793,13 @@ namespace nsoftware.@async.IPWorksEDI {
 		public string RenamingRule{
 			get{
 				try{
-				return ((TradacomstranslatorAsync)obj).RenamingRule;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				return obj.u();
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 			set{
 				try{
-				((TradacomstranslatorAsync)obj).RenamingRule = value;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				obj.aN(value);
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 		}
 		
@@ -815,8 +815,8 @@ namespace nsoftware.@async.IPWorksEDI {
 			// Read-only here; the count changes only through the rule-management methods.
 			get{
 				try{
-				return ((TradacomstranslatorAsync)obj).RenamingRuleCount;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				return obj.w();
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 		}
 		
@@ -832,13 +832,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			// the engine.
 			get{
 				try{
-				return ((TradacomstranslatorAsync)obj).RenamingRuleIndex;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				return obj.j();
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 			set{
 				try{
-				((TradacomstranslatorAsync)obj).RenamingRuleIndex = value;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				obj.aa(value);
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 		}
 
@@ -852,13 +852,13 @@ namespace nsoftware.@async.IPWorksEDI {
 		public TradacomstranslatorSchemaFormats SchemaFormat{
 			get{
 				try{
-				return (TradacomstranslatorSchemaFormats)((TradacomstranslatorAsync)obj).SchemaFormat;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				return (TradacomstranslatorSchemaFormats)((alviVia.Jed)obj).j();
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 			set{
 				try{
-				((TradacomstranslatorAsync)obj).SchemaFormat = (int)value;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				obj.Y((int)value);
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 		}
 
@@ -872,13 +872,13 @@ namespace nsoftware.@async.IPWorksEDI {
 		public TradacomstranslatorSuffixes Suffix{
 			get{
 				try{
-				return (TradacomstranslatorSuffixes)((TradacomstranslatorAsync)obj).Suffix;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				return (TradacomstranslatorSuffixes)obj.ii();
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 			set{
 				try{
-				((TradacomstranslatorAsync)obj).Suffix = (int)value;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				obj.ax((int)value);
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 		}
 		
@@ -892,13 +892,13 @@ namespace nsoftware.@async.IPWorksEDI {
 		public bool UseSchemaName{
 			get{
 				try{
-				return ((TradacomstranslatorAsync)obj).UseSchemaName;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				return obj.it();
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 			set{
 				try{
-				((TradacomstranslatorAsync)obj).UseSchemaName = value;
-				}catch(IPWorksEDIException ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
+				obj.aT(value);
+				}catch(alviVia.Jqo ex){ throw new IPWorksEDITradacomstranslatorException(ex); }
 			}
 		}
 	#endregion
@@ -924,15 +924,15 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await AddRenamingRuleGuard.WaitAsync(cancellationToken);
 			try{
-				((TradacomstranslatorAsync)obj).SetCancellationToken(cancellationToken);
-				await ((TradacomstranslatorAsync)obj).AddRenamingRule(rule);
-			} catch (IPWorksEDIException ex) {
+				((alviVia.JY)obj).n(cancellationToken);
+				await obj.ak(rule);
+			} catch (alviVia.Jqo ex) {
 				// This must run before the wrap below, or a cancellation would surface as
 				// IPWorksEDITradacomstranslatorException.
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((TradacomstranslatorAsync)obj).SetCancellationToken(CancellationToken.None);
+				((alviVia.JY)obj).n(CancellationToken.None);
 				// Release checks disposed again. If Dispose ran during the await, the wait was
 				// taken but Release is skipped so the disposed semaphore is not touched.
 				if (!disposed)
@@ -948,26 +948,26 @@ namespace nsoftware.@async.IPWorksEDI {
 		public async Task<string> Config(string configurationString, CancellationToken cancellationToken){
 			// These keys are answered locally before the license check and the guard, so they work
 			// even without a valid runtime license.
-			if (configurationString == "NodeID") return PAMetaData.nodeId();
+			if (configurationString == "NodeID") return alviVia.wB.a();
 			if (configurationString == "BuildInfo") return "22.0.8797";
 			if (configurationString == "MajorVersion") return "22";
-			if (configurationString == "LicenseInfo") return PALicenseKeyAttribute.licenseInfo(68, typeof(Tradacomstranslator), rtk, "");
+			if (configurationString == "LicenseInfo") return alviVia.M.W(68, typeof(Tradacomstranslator), rtk, "");
 			// Only a setting form ("UseFIPSCompliantAPI" followed by '=' after the first
 			// character, case-insensitive) triggers the extra key check. A plain query skips it.
-			if (configurationString != null && configurationString.TrimStart(Array.Empty<char>()).StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0) PALicenseKeyAttribute.check(rtk);
+			if (configurationString != null && configurationString.TrimStart(Array.Empty<char>()).StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0) alviVia.M.N(rtk);
 			// Any other key falls through to the license check and then to the guarded call into
 			// the inner object.
 			RTKCheck(); 
 			if (!disposed)
 				await ConfigGuard.WaitAsync(cancellationToken);
 			try{
-				((TradacomstranslatorAsync)obj).SetCancellationToken(cancellationToken);
-				return await ((TradacomstranslatorAsync)obj).Config(configurationString);
-			} catch (IPWorksEDIException ex) {
+				((alviVia.JY)obj).n(cancellationToken);
+				return await obj.U(configurationString);
+			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((TradacomstranslatorAsync)obj).SetCancellationToken(CancellationToken.None);
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed)
 					ConfigGuard.Release();
 			}
@@ -987,13 +987,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
 			try{
-				((TradacomstranslatorAsync)obj).SetCancellationToken(cancellationToken);
-				return await ((TradacomstranslatorAsync)obj).DisplaySchemaInfo();
-			} catch (IPWorksEDIException ex) {
+				((alviVia.JY)obj).n(cancellationToken);
+				return await obj.L();
+			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((TradacomstranslatorAsync)obj).SetCancellationToken(CancellationToken.None);
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed)
 					DisplaySchemaInfoGuard.Release();
 			}
@@ -1009,13 +1009,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await ExportXMLSchemaGuard.WaitAsync(cancellationToken);
 			try{
-				((TradacomstranslatorAsync)obj).SetCancellationToken(cancellationToken);
-				await ((TradacomstranslatorAsync)obj).ExportXMLSchema(schemaFile);
-			} catch (IPWorksEDIException ex) {
+				((alviVia.JY)obj).n(cancellationToken);
+				await obj.ap(schemaFile);
+			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((TradacomstranslatorAsync)obj).SetCancellationToken(CancellationToken.None);
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed)
 					ExportXMLSchemaGuard.Release();
 			}
@@ -1035,13 +1035,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await GenerateAckGuard.WaitAsync(cancellationToken);
 			try{
-				((TradacomstranslatorAsync)obj).SetCancellationToken(cancellationToken);
-				return await ((TradacomstranslatorAsync)obj).GenerateAck();
-			} catch (IPWorksEDIException ex) {
+				((alviVia.JY)obj).n(cancellationToken);
+				return await obj.iF();
+			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((TradacomstranslatorAsync)obj).SetCancellationToken(CancellationToken.None);
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed)
 					GenerateAckGuard.Release();
 			}
@@ -1061,13 +1061,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await LoadRenamingRulesGuard.WaitAsync(cancellationToken);
 			try{
-				((TradacomstranslatorAsync)obj).SetCancellationToken(cancellationToken);
-				await ((TradacomstranslatorAsync)obj).LoadRenamingRules(ruleFile);
-			} catch (IPWorksEDIException ex) {
+				((alviVia.JY)obj).n(cancellationToken);
+				await obj.ar(ruleFile);
+			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((TradacomstranslatorAsync)obj).SetCancellationToken(CancellationToken.None);
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed)
 					LoadRenamingRulesGuard.Release();
 			}
@@ -1087,13 +1087,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await LoadSchemaGuard.WaitAsync(cancellationToken);
 			try{
-				((TradacomstranslatorAsync)obj).SetCancellationToken(cancellationToken);
-				await ((TradacomstranslatorAsync)obj).LoadSchema(fileName);
-			} catch (IPWorksEDIException ex) {
+				((alviVia.JY)obj).n(cancellationToken);
+				await obj.If(fileName);
+			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((TradacomstranslatorAsync)obj).SetCancellationToken(CancellationToken.None);
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed)
 					LoadSchemaGuard.Release();
 			}
@@ -1109,13 +1109,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await LoadSchemaStreamGuard.WaitAsync(cancellationToken);
 			try{
-				((TradacomstranslatorAsync)obj).SetCancellationToken(cancellationToken);
-				await ((TradacomstranslatorAsync)obj).LoadSchemaStream(schemaStream);
-			} catch (IPWorksEDIException ex) {
+				((alviVia.JY)obj).n(cancellationToken);
+				await obj.IJ((alviVia.JaJ)schemaStream);
+			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((TradacomstranslatorAsync)obj).SetCancellationToken(CancellationToken.None);
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed)
 					LoadSchemaStreamGuard.Release();
 			}
@@ -1135,13 +1135,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await ResetGuard.WaitAsync(cancellationToken);
 			try{
-				((TradacomstranslatorAsync)obj).SetCancellationToken(cancellationToken);
-				await ((TradacomstranslatorAsync)obj).Reset();
-			} catch (IPWorksEDIException ex) {
+				((alviVia.JY)obj).n(cancellationToken);
+				await obj.ym();
+			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((TradacomstranslatorAsync)obj).SetCancellationToken(CancellationToken.None);
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed)
 					ResetGuard.Release();
 			}
@@ -1161,13 +1161,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await SaveRenamingRulesGuard.WaitAsync(cancellationToken);
 			try{
-				((TradacomstranslatorAsync)obj).SetCancellationToken(cancellationToken);
-				await ((TradacomstranslatorAsync)obj).SaveRenamingRules(ruleFile);
-			} catch (IPWorksEDIException ex) {
+				((alviVia.JY)obj).n(cancellationToken);
+				await obj.aJ(ruleFile);
+			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((TradacomstranslatorAsync)obj).SetCancellationToken(CancellationToken.None);
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed)
 					SaveRenamingRulesGuard.Release();
 			}
@@ -1191,13 +1191,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await SetInputStreamGuard.WaitAsync(cancellationToken);
 			try{
-				((TradacomstranslatorAsync)obj).SetCancellationToken(cancellationToken);
-				await ((TradacomstranslatorAsync)obj).SetInputStream(inputStream);
-			} catch (IPWorksEDIException ex) {
+				((alviVia.JY)obj).n(cancellationToken);
+				await obj.ag((alviVia.JaJ)inputStream);
+			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((TradacomstranslatorAsync)obj).SetCancellationToken(CancellationToken.None);
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed)
 					SetInputStreamGuard.Release();
 			}
@@ -1217,13 +1217,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await SetOutputStreamGuard.WaitAsync(cancellationToken);
 			try{
-				((TradacomstranslatorAsync)obj).SetCancellationToken(cancellationToken);
-				await ((TradacomstranslatorAsync)obj).SetOutputStream(outputStream);
-			} catch (IPWorksEDIException ex) {
+				((alviVia.JY)obj).n(cancellationToken);
+				await obj.ad((alviVia.JaJ)outputStream);
+			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((TradacomstranslatorAsync)obj).SetCancellationToken(CancellationToken.None);
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed)
 					SetOutputStreamGuard.Release();
 			}
@@ -1243,13 +1243,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await TranslateGuard.WaitAsync(cancellationToken);
 			try{
-				((TradacomstranslatorAsync)obj).SetCancellationToken(cancellationToken);
-				await ((TradacomstranslatorAsync)obj).Translate();
-			} catch (IPWorksEDIException ex) {
+				((alviVia.JY)obj).n(cancellationToken);
+				await obj.ic();
+			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((TradacomstranslatorAsync)obj).SetCancellationToken(CancellationToken.None);
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed)
 					TranslateGuard.Release();
 			}

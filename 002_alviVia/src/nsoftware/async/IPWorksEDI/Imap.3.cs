@@ -560,152 +560,6 @@ namespace nsoftware.@async.IPWorksEDI{
 #endregion
 
         /// <summary>
-        ///  Add a set of flags to the currently selected message.
-        ///  <para>Use AddMessageFlags to add a set of flags to the selected message</para>
-        /// </summary>
-        /// <param name="flags">Message flags to add. </param>
-        public System.Threading.Tasks.Task AddMessageFlags(string flags) {
-          // This overload passes CancellationToken.None, so its task can never be cancelled and
-          // only reflects success or failure of the call.
-          return this.AddMessageFlags(flags, System.Threading.CancellationToken.None);
-        }
-        /// <summary>
-        /// The work runs synchronously on the caller's thread before the first await. The returned
-        /// task only reports the outcome; cancelling the token does not interrupt the library call.
-        /// </summary>
-        public async System.Threading.Tasks.Task AddMessageFlags(string flags, System.Threading.CancellationToken cancellationToken) {
-          System.Threading.Tasks.TaskCompletionSource<int> task = new System.Threading.Tasks.TaskCompletionSource<int>();
-          // Register runs the callback at once if the token is already cancelled. Otherwise
-          // cancellation can only land while this block runs. The library call below is
-          // synchronous, so a token cancelled before the call makes the task cancelled even though
-          // the operation still executes; TrySetResult then returns false and the await throws
-          // TaskCanceledException.
-          using (cancellationToken.Register(() => { task.TrySetCanceled(); }, useSynchronizationContext: false)) {
-            try{
-            // Exceptions from the library are rethrown as IPWorksEDIImapException without touching
-            // the completion source. Because this method is async, the throw still faults the
-            // returned task.
-            this.obj.eu(flags);
-            } catch(alviVia.Jqo err){
-              throw new IPWorksEDIImapException(err);
-            } catch(Exception e){
-              // Other exceptions are recorded on the completion source and then rethrown
-              // unchanged. The rethrow is what faults the returned task, since the completion
-              // source is never awaited on this path.
-              task.TrySetException(e);
-              throw;
-            }
-            // TrySetResult is used rather than SetResult because a cancellation callback may
-            // already have completed the source, and SetResult would then throw.
-            task.TrySetResult(0);
-          }
-          // This awaits a task that is already complete at this point, so the only possible
-          // outcomes are success or cancellation.
-          await task.Task;
-        }
-
-        /// <summary>
-        ///  Appends a message to a specified mailbox.
-        ///  <para> AppendToMailbox appends the message specified by MessageText to the mailbox specified by Mailbox .</para>
-        /// </summary>
-        public System.Threading.Tasks.Task AppendToMailbox() {
-          return this.AppendToMailbox(System.Threading.CancellationToken.None);
-        }
-        public async System.Threading.Tasks.Task AppendToMailbox(System.Threading.CancellationToken cancellationToken) {
-          System.Threading.Tasks.TaskCompletionSource<int> task = new System.Threading.Tasks.TaskCompletionSource<int>();
-          using (cancellationToken.Register(() => { task.TrySetCanceled(); }, useSynchronizationContext: false)) {
-            try{
-            this.obj.ev();
-            } catch(alviVia.Jqo err){
-              throw new IPWorksEDIImapException(err);
-            } catch(Exception e){
-              task.TrySetException(e);
-              throw;
-            }
-            task.TrySetResult(0);
-          }
-          await task.Task;
-        }
-
-        /// <summary>
-        ///  This method checks the server for new messages.
-        ///  <para> Use CheckMailbox to check the server for new messages.</para>
-        /// </summary>
-        public System.Threading.Tasks.Task CheckMailbox() {
-          return this.CheckMailbox(System.Threading.CancellationToken.None);
-        }
-        public async System.Threading.Tasks.Task CheckMailbox(System.Threading.CancellationToken cancellationToken) {
-          System.Threading.Tasks.TaskCompletionSource<int> task = new System.Threading.Tasks.TaskCompletionSource<int>();
-          using (cancellationToken.Register(() => { task.TrySetCanceled(); }, useSynchronizationContext: false)) {
-            try{
-            this.obj.ew();
-            } catch(alviVia.Jqo err){
-              throw new IPWorksEDIImapException(err);
-            } catch(Exception e){
-              task.TrySetException(e);
-              throw;
-            }
-            task.TrySetResult(0);
-          }
-          await task.Task;
-        }
-
-        /// <summary>
-        ///  This method closes the mailbox, and deletes messages on server marked as Deleted .
-        ///  <para> Use CloseMailbox to close the currently selected mailbox and to delete messages marked as deleted.</para>
-        /// </summary>
-        public System.Threading.Tasks.Task CloseMailbox() {
-          return this.CloseMailbox(System.Threading.CancellationToken.None);
-        }
-        public async System.Threading.Tasks.Task CloseMailbox(System.Threading.CancellationToken cancellationToken) {
-          System.Threading.Tasks.TaskCompletionSource<int> task = new System.Threading.Tasks.TaskCompletionSource<int>();
-          using (cancellationToken.Register(() => { task.TrySetCanceled(); }, useSynchronizationContext: false)) {
-            try{
-            this.obj.ey();
-            } catch(alviVia.Jqo err){
-              throw new IPWorksEDIImapException(err);
-            } catch(Exception e){
-              task.TrySetException(e);
-              throw;
-            }
-            task.TrySetResult(0);
-          }
-          await task.Task;
-        }
-
-        /// <summary>
-        ///  Sets or retrieves a configuration setting.
-        ///  <para> Config allows the user to set or retrieve control's configuration settings.</para>
-        /// </summary>
-        /// <param name="configurationString">Configuration string. </param>
-        public System.Threading.Tasks.Task<string> Config(string configurationString) {
-          return this.Config(configurationString, System.Threading.CancellationToken.None);
-        }
-        /// <summary>
-        /// Same pattern as the other methods, but the library's return value is carried through the
-        /// completion source. If the token was already cancelled, the value is computed and
-        /// discarded, and the await throws instead.
-        /// </summary>
-        public async System.Threading.Tasks.Task<string> Config(string configurationString, System.Threading.CancellationToken cancellationToken) {
-          System.Threading.Tasks.TaskCompletionSource<string> task = new System.Threading.Tasks.TaskCompletionSource<string>();
-          string retval;
-          using (cancellationToken.Register(() => { task.TrySetCanceled(); }, useSynchronizationContext: false)) {
-            try{
-            retval = this.obj.eD(configurationString);
-            } catch(alviVia.Jqo err){
-              throw new IPWorksEDIImapException(err);
-            } catch(Exception e){
-              task.TrySetException(e);
-              throw;
-            }
-            // If a cancellation already completed the source, this result is dropped.
-            task.TrySetResult(retval);
-          }
-
-          return await task.Task;
-        }
-
-        /// <summary>
         ///  Connects to the mail server.
         ///  <para> Use Connect to connect to the server specified in MailServer .</para>
         /// </summary>
@@ -739,22 +593,6 @@ namespace nsoftware.@async.IPWorksEDI{
         public System.Threading.Tasks.Task CopyToMailbox() {
           return this.CopyToMailbox(System.Threading.CancellationToken.None);
         }
-        public async System.Threading.Tasks.Task CopyToMailbox(System.Threading.CancellationToken cancellationToken) {
-          System.Threading.Tasks.TaskCompletionSource<int> task = new System.Threading.Tasks.TaskCompletionSource<int>();
-          using (cancellationToken.Register(() => { task.TrySetCanceled(); }, useSynchronizationContext: false)) {
-            try{
-            this.obj.eF();
-            } catch(alviVia.Jqo err){
-              throw new IPWorksEDIImapException(err);
-            } catch(Exception e){
-              task.TrySetException(e);
-              throw;
-            }
-            task.TrySetResult(0);
-          }
-          await task.Task;
-        }
-
         /// <summary>
         ///  Creates the specified mailbox.
         ///  <para> Use CreateMailbox to create a new mailbox specified in Mailbox .</para>
@@ -762,22 +600,6 @@ namespace nsoftware.@async.IPWorksEDI{
         public System.Threading.Tasks.Task CreateMailbox() {
           return this.CreateMailbox(System.Threading.CancellationToken.None);
         }
-        public async System.Threading.Tasks.Task CreateMailbox(System.Threading.CancellationToken cancellationToken) {
-          System.Threading.Tasks.TaskCompletionSource<int> task = new System.Threading.Tasks.TaskCompletionSource<int>();
-          using (cancellationToken.Register(() => { task.TrySetCanceled(); }, useSynchronizationContext: false)) {
-            try{
-            this.obj.eG();
-            } catch(alviVia.Jqo err){
-              throw new IPWorksEDIImapException(err);
-            } catch(Exception e){
-              task.TrySetException(e);
-              throw;
-            }
-            task.TrySetResult(0);
-          }
-          await task.Task;
-        }
-
         /// <summary>
         ///  Deletes and purges messages from the currently selected mailbox.
         ///  <para> Use DeleteFromMailbox to delete messages specified in the MessageSet property from the selected mailbox.</para>
@@ -785,22 +607,6 @@ namespace nsoftware.@async.IPWorksEDI{
         public System.Threading.Tasks.Task DeleteFromMailbox() {
           return this.DeleteFromMailbox(System.Threading.CancellationToken.None);
         }
-        public async System.Threading.Tasks.Task DeleteFromMailbox(System.Threading.CancellationToken cancellationToken) {
-          System.Threading.Tasks.TaskCompletionSource<int> task = new System.Threading.Tasks.TaskCompletionSource<int>();
-          using (cancellationToken.Register(() => { task.TrySetCanceled(); }, useSynchronizationContext: false)) {
-            try{
-            this.obj.eH();
-            } catch(alviVia.Jqo err){
-              throw new IPWorksEDIImapException(err);
-            } catch(Exception e){
-              task.TrySetException(e);
-              throw;
-            }
-            task.TrySetResult(0);
-          }
-          await task.Task;
-        }
-
         /// <summary>
         ///  Deletes a mailbox from the current mail server.
         ///  <para> Use DeleteMailbox to delete the mailbox specified in the Mailbox property.</para>
@@ -808,22 +614,6 @@ namespace nsoftware.@async.IPWorksEDI{
         public System.Threading.Tasks.Task DeleteMailbox() {
           return this.DeleteMailbox(System.Threading.CancellationToken.None);
         }
-        public async System.Threading.Tasks.Task DeleteMailbox(System.Threading.CancellationToken cancellationToken) {
-          System.Threading.Tasks.TaskCompletionSource<int> task = new System.Threading.Tasks.TaskCompletionSource<int>();
-          using (cancellationToken.Register(() => { task.TrySetCanceled(); }, useSynchronizationContext: false)) {
-            try{
-            this.obj.eI();
-            } catch(alviVia.Jqo err){
-              throw new IPWorksEDIImapException(err);
-            } catch(Exception e){
-              task.TrySetException(e);
-              throw;
-            }
-            task.TrySetResult(0);
-          }
-          await task.Task;
-        }
-
         /// <summary>
         ///  Deletes an access control list from a mailbox.
         ///  <para> Use DeleteMailboxACL to delete an ACL from the mailbox specified in Mailbox .</para>
@@ -832,22 +622,6 @@ namespace nsoftware.@async.IPWorksEDI{
         public System.Threading.Tasks.Task DeleteMailboxACL(string user) {
           return this.DeleteMailboxACL(user, System.Threading.CancellationToken.None);
         }
-        public async System.Threading.Tasks.Task DeleteMailboxACL(string user, System.Threading.CancellationToken cancellationToken) {
-          System.Threading.Tasks.TaskCompletionSource<int> task = new System.Threading.Tasks.TaskCompletionSource<int>();
-          using (cancellationToken.Register(() => { task.TrySetCanceled(); }, useSynchronizationContext: false)) {
-            try{
-            this.obj.eJ(user);
-            } catch(alviVia.Jqo err){
-              throw new IPWorksEDIImapException(err);
-            } catch(Exception e){
-              task.TrySetException(e);
-              throw;
-            }
-            task.TrySetResult(0);
-          }
-          await task.Task;
-        }
-
         /// <summary>
         ///  Disconnects from the mailbox and mail server.
         ///  <para> Use Disconnect to disconnect from the server if the component is connected. </para>
@@ -856,51 +630,11 @@ namespace nsoftware.@async.IPWorksEDI{
           return this.Disconnect(System.Threading.CancellationToken.None);
         }
         /// <summary>
-        /// Like every method here, a token cancelled beforehand still lets the disconnect run; only
-        /// the reported task status changes.
-        /// </summary>
-        public async System.Threading.Tasks.Task Disconnect(System.Threading.CancellationToken cancellationToken) {
-          System.Threading.Tasks.TaskCompletionSource<int> task = new System.Threading.Tasks.TaskCompletionSource<int>();
-          using (cancellationToken.Register(() => { task.TrySetCanceled(); }, useSynchronizationContext: false)) {
-            try{
-            this.obj.eK();
-            } catch(alviVia.Jqo err){
-              throw new IPWorksEDIImapException(err);
-            } catch(Exception e){
-              task.TrySetException(e);
-              throw;
-            }
-            task.TrySetResult(0);
-          }
-          await task.Task;
-        }
-
-        /// <summary>
         ///  Processes events from the internal message queue.
         /// </summary>
         public System.Threading.Tasks.Task DoEvents() {
           return this.DoEvents(System.Threading.CancellationToken.None);
         }
-        /// <summary>
-        /// This processes the library's queued events on the calling thread. Its task completes
-        /// only after that processing returns.
-        /// </summary>
-        public async System.Threading.Tasks.Task DoEvents(System.Threading.CancellationToken cancellationToken) {
-          System.Threading.Tasks.TaskCompletionSource<int> task = new System.Threading.Tasks.TaskCompletionSource<int>();
-          using (cancellationToken.Register(() => { task.TrySetCanceled(); }, useSynchronizationContext: false)) {
-            try{
-            this.obj.eL();
-            } catch(alviVia.Jqo err){
-              throw new IPWorksEDIImapException(err);
-            } catch(Exception e){
-              task.TrySetException(e);
-              throw;
-            }
-            task.TrySetResult(0);
-          }
-          await task.Task;
-        }
-
         /// <summary>
         ///  Select the specified mailbox as readonly.
         ///  <para> Use ExamineMailbox to select the specified Mailbox as readonly.</para>
@@ -908,22 +642,6 @@ namespace nsoftware.@async.IPWorksEDI{
         public System.Threading.Tasks.Task ExamineMailbox() {
           return this.ExamineMailbox(System.Threading.CancellationToken.None);
         }
-        public async System.Threading.Tasks.Task ExamineMailbox(System.Threading.CancellationToken cancellationToken) {
-          System.Threading.Tasks.TaskCompletionSource<int> task = new System.Threading.Tasks.TaskCompletionSource<int>();
-          using (cancellationToken.Register(() => { task.TrySetCanceled(); }, useSynchronizationContext: false)) {
-            try{
-            this.obj.eM();
-            } catch(alviVia.Jqo err){
-              throw new IPWorksEDIImapException(err);
-            } catch(Exception e){
-              task.TrySetException(e);
-              throw;
-            }
-            task.TrySetResult(0);
-          }
-          await task.Task;
-        }
-
         /// <summary>
         ///  Expunge messages marked as Deleted .
         ///  <para> Use ExpungeMailbox to remove from the mail server all messages currently marked as Deleted .</para>
@@ -931,22 +649,6 @@ namespace nsoftware.@async.IPWorksEDI{
         public System.Threading.Tasks.Task ExpungeMailbox() {
           return this.ExpungeMailbox(System.Threading.CancellationToken.None);
         }
-        public async System.Threading.Tasks.Task ExpungeMailbox(System.Threading.CancellationToken cancellationToken) {
-          System.Threading.Tasks.TaskCompletionSource<int> task = new System.Threading.Tasks.TaskCompletionSource<int>();
-          using (cancellationToken.Register(() => { task.TrySetCanceled(); }, useSynchronizationContext: false)) {
-            try{
-            this.obj.eO();
-            } catch(alviVia.Jqo err){
-              throw new IPWorksEDIImapException(err);
-            } catch(Exception e){
-              task.TrySetException(e);
-              throw;
-            }
-            task.TrySetResult(0);
-          }
-          await task.Task;
-        }
-
         /// <summary>
         ///  Fetches one or more messages headers.
         ///  <para> Use FetchMessageHeaders to fetch one or more messages header.</para>
@@ -954,22 +656,6 @@ namespace nsoftware.@async.IPWorksEDI{
         public System.Threading.Tasks.Task FetchMessageHeaders() {
           return this.FetchMessageHeaders(System.Threading.CancellationToken.None);
         }
-        public async System.Threading.Tasks.Task FetchMessageHeaders(System.Threading.CancellationToken cancellationToken) {
-          System.Threading.Tasks.TaskCompletionSource<int> task = new System.Threading.Tasks.TaskCompletionSource<int>();
-          using (cancellationToken.Register(() => { task.TrySetCanceled(); }, useSynchronizationContext: false)) {
-            try{
-            this.obj.eP();
-            } catch(alviVia.Jqo err){
-              throw new IPWorksEDIImapException(err);
-            } catch(Exception e){
-              task.TrySetException(e);
-              throw;
-            }
-            task.TrySetResult(0);
-          }
-          await task.Task;
-        }
-
         /// <summary>
         ///  Fetches information about for one or more messages.
         ///  <para> Use FetchMessageInfo to retrieve information about messages on the server.</para>

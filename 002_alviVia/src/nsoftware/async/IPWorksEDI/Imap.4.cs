@@ -7,6 +7,7 @@ namespace nsoftware.async.IPWorksEDI {
   using System.Threading.Tasks;
   using System.Security.Permissions;
   using nsoftware.IPWorksEDI;
+  using CoreException = alviVia.Jqo;
 
   public partial class Imap : Component, IDisposable {
     /// <summary>
@@ -43,15 +44,15 @@ namespace nsoftware.async.IPWorksEDI {
           // Set inside the try so the finally always clears it, even when obj throws. obj holds a
           // single token for all methods, so overlapping calls to different methods replace each
           // other's token, and whichever finishes first resets it to None for the rest.
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           // After disposal the call completes without reaching obj and without an error.
           if (!disposed) {
-            await obj.AddMessageFlags(flags);
+            await obj.eu(flags);
           }
         } finally { 
           // Cleared before the release, so the next waiter does not start with the token from this
           // call.
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           // Once disposed, the finally leaves the guard alone instead of releasing it.
           if (!disposed) AddMessageFlagsGuard.Release();
         }
@@ -80,12 +81,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await AppendToMailboxGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
-            await obj.AppendToMailbox();
+            await obj.ev();
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) AppendToMailboxGuard.Release();
         }
       } catch (CoreException e) {
@@ -107,12 +108,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await CheckMailboxGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
-            await obj.CheckMailbox();
+            await obj.ew();
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) CheckMailboxGuard.Release();
         }
       } catch (CoreException e) {
@@ -134,12 +135,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await CloseMailboxGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
-            await obj.CloseMailbox();
+            await obj.ey();
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) CloseMailboxGuard.Release();
         }
       } catch (CoreException e) {
@@ -162,25 +163,25 @@ namespace nsoftware.async.IPWorksEDI {
       // These four names are matched exactly and case-sensitively. They are answered here without
       // the license check, the guard or obj, so they still work after disposal. Any other value,
       // including null, goes on to obj.Config.
-      if (configurationString == "NodeID") { return NodeInfo.GetNodeId(); }
+      if (configurationString == "NodeID") { return alviVia.wB.a(); }
       else if (configurationString == "BuildInfo") { return "22.0.8797"; }
       else if (configurationString == "MajorVersion") { return "22"; }
-      else if (configurationString == "LicenseInfo") { return ImapExtraValues.LicenseInfo; }
+      else if (configurationString == "LicenseInfo") { return alviVia.M.W(31, typeof(Imap), rtk, ""); }
       // Leading whitespace and letter case are ignored, and the string must contain '='. For
       // example, "  usefipscompliantapi=true" qualifies and "UseFIPSCompliantAPI" alone does not.
       // This runs before RTKCheck. A null value skips this test and still reaches obj.Config.
-      if (configurationString != null && configurationString.TrimStart().StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0) RuntimeLicense.EnableFips(rtk);
+      if (configurationString != null && configurationString.TrimStart().StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0) alviVia.M.N(rtk);
       RTKCheck();
       try {
         await ConfigGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           // Unlike the void methods there is no disposed check, so a disposed component still
           // forwards the call to obj.
-          string returnValue = await obj.Config(configurationString);
+          string returnValue = await obj.eD(configurationString);
           return returnValue;
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) ConfigGuard.Release();
         }
       } catch (CoreException e) {
@@ -202,12 +203,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await FetchMessagePartHeadersGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.FetchMessagePartHeaders(partId);
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) FetchMessagePartHeadersGuard.Release();
         }
       } catch (CoreException e) {
@@ -226,12 +227,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await FetchMessageTextGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.FetchMessageText();
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) FetchMessageTextGuard.Release();
         }
       } catch (CoreException e) {
@@ -253,12 +254,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await GetMailboxACLGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.GetMailboxACL();
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) GetMailboxACLGuard.Release();
         }
       } catch (CoreException e) {
@@ -281,12 +282,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await InterruptGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.Interrupt();
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) InterruptGuard.Release();
         }
       } catch (CoreException e) {
@@ -308,12 +309,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await ListMailboxesGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.ListMailboxes();
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) ListMailboxesGuard.Release();
         }
       } catch (CoreException e) {
@@ -335,12 +336,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await ListSubscribedMailboxesGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.ListSubscribedMailboxes();
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) ListSubscribedMailboxesGuard.Release();
         }
       } catch (CoreException e) {
@@ -362,13 +363,13 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await LocalizeDateGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           // As in Config, there is no disposed check, so the call reaches obj even after disposal.
           // dateTime is passed as is.
           string returnValue = await obj.LocalizeDate(dateTime);
           return returnValue;
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) LocalizeDateGuard.Release();
         }
       } catch (CoreException e) {
@@ -390,12 +391,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await MoveToMailboxGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.MoveToMailbox();
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) MoveToMailboxGuard.Release();
         }
       } catch (CoreException e) {
@@ -417,12 +418,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await NoopGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.Noop();
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) NoopGuard.Release();
         }
       } catch (CoreException e) {
@@ -444,12 +445,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await RenameMailboxGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.RenameMailbox(newName);
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) RenameMailboxGuard.Release();
         }
       } catch (CoreException e) {
@@ -481,12 +482,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await ResetGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.Reset();
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) ResetGuard.Release();
         }
       } catch (CoreException e) {
@@ -512,12 +513,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await ResetMessageFlagsGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.ResetMessageFlags();
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) ResetMessageFlagsGuard.Release();
         }
       } catch (CoreException e) {
@@ -547,12 +548,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await SearchMailboxGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.SearchMailbox(searchCriteria);
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) SearchMailboxGuard.Release();
         }
       } catch (CoreException e) {
@@ -574,12 +575,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await SelectMailboxGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.SelectMailbox();
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) SelectMailboxGuard.Release();
         }
       } catch (CoreException e) {
@@ -601,12 +602,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await SendCommandGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.SendCommand(command);
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) SendCommandGuard.Release();
         }
       } catch (CoreException e) {
@@ -631,12 +632,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await SetMailboxACLGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.SetMailboxACL(user, rights);
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) SetMailboxACLGuard.Release();
         }
       } catch (CoreException e) {
@@ -662,12 +663,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await SetMessageStreamGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.SetMessageStream(messageStream);
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) SetMessageStreamGuard.Release();
         }
       } catch (CoreException e) {
@@ -693,12 +694,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await StartIdleGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.StartIdle();
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) StartIdleGuard.Release();
         }
       } catch (CoreException e) {
@@ -724,12 +725,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await StopIdleGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.StopIdle();
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) StopIdleGuard.Release();
         }
       } catch (CoreException e) {
@@ -751,12 +752,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await SubscribeMailboxGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.SubscribeMailbox();
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) SubscribeMailboxGuard.Release();
         }
       } catch (CoreException e) {
@@ -782,12 +783,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await UnsetMessageFlagsGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.UnsetMessageFlags();
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) UnsetMessageFlagsGuard.Release();
         }
       } catch (CoreException e) {
@@ -809,12 +810,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await UnsubscribeMailboxGuard.WaitAsync(cancellationToken);
         try {
-          obj.SetCancellationToken(cancellationToken);
+          ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
             await obj.UnsubscribeMailbox();
           }
         } finally { 
-          obj.SetCancellationToken(CancellationToken.None);
+          ((alviVia.JY)obj).n(CancellationToken.None);
           if (!disposed) UnsubscribeMailboxGuard.Release();
         }
       } catch (CoreException e) {

@@ -7,7 +7,6 @@ using System;
 using System.Text;
 using System.ComponentModel;
 using nsoftware.IPWorksEDI;
-using nsoftware.IPWorksEDI.Mllpclient;
 
 namespace nsoftware.async.IPWorksEDI {
   /// <summary>HL7 MLLP communications for clients.</summary>

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using nsoftware.async.IPWorksEDI.alviVia;
 
 using System.IO;
 using System.Threading.Tasks;
@@ -40,7 +39,7 @@ if(context.UsageMode == LicenseUsageMode.Runtime)
 try{
 string gl;
 int ret = 0;
-gl = nsoftware.async.IPWorksEDI.alviVia.M.G(90, type, ref ret);
+gl = alviVia.M.G(90, type, ref ret);
 if(ret == 0){
 	return new RuntimeLicense((Rnifreceiver)instance, gl);
 }
@@ -53,8 +52,8 @@ return new RuntimeLicense((Rnifreceiver)instance, "");
 
 [DefaultEvent("OnError")]
 [LicenseProvider(typeof(RnifreceiverExtraValues))]
-public class Rnifreceiver : Component, nsoftware.async.IPWorksEDI.alviVia.Jgi {
-	private nsoftware.async.IPWorksEDI.alviVia.JMf obj;
+public class Rnifreceiver : Component, alviVia.Jgi {
+	private alviVia.JMf obj;
 	private object syncObj;
 	private string rtk;
 	private License lob;
@@ -121,7 +120,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 		{
 			
 			syncObj = new object();
-			obj = new nsoftware.async.IPWorksEDI.alviVia.JMf(this, syncObj);
+			obj = new alviVia.JMf(this, syncObj);
 			((JY)obj).E("IPWorksEDI");
 			obj.C("8797");
 			obj.Ey("");
@@ -168,7 +167,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 			obj.EB("");
 
 		}
-		catch (nsoftware.async.IPWorksEDI.alviVia.Jqo) {
+		catch (alviVia.Jqo) {
 			
 		}
 		if (JY.F())
@@ -217,7 +216,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 	public string RuntimeLicense {
 		get { 
 			if (rtk != null && rtk.Length > 0) return rtk;
-			try { int r = 0; rtk = nsoftware.async.IPWorksEDI.alviVia.M.G(90, typeof(Rnifreceiver), ref r); } catch (Exception) { }
+			try { int r = 0; rtk = alviVia.M.G(90, typeof(Rnifreceiver), ref r); } catch (Exception) { }
 			return (rtk == null ? "" : rtk); 
 		}
 		set { if (value != null && value.Length > 0) rtk = value;
@@ -226,7 +225,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 	
 	private void RTKCheck() {
 		if (!rtk_pass) {
-			nsoftware.async.IPWorksEDI.alviVia.M.k(90, typeof(Rnifreceiver), rtk); rtk_pass = true;
+			alviVia.M.k(90, typeof(Rnifreceiver), rtk); rtk_pass = true;
 		}
 	}
 	
@@ -338,7 +337,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.lc();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -347,7 +346,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.Ey(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -364,7 +363,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.ls();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -373,7 +372,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.EO(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -390,7 +389,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.lb();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -399,7 +398,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.EP(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -416,7 +415,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.lA();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -425,7 +424,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.Ej(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -440,7 +439,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 		try {
       return new RNIFAttachmentList(obj.eA(),false);
     }
-    catch (nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+    catch (alviVia.Jqo e) {
       throw new IPWorksEDIRnifreceiverException(e);
     }
 		}
@@ -458,7 +457,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.eh();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -467,7 +466,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.EE(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -482,10 +481,10 @@ public Rnifreceiver(IContainer container, string rtk) {
 	public Certificate Certificate {
 		get {
 			try {
-        nsoftware.async.IPWorksEDI.alviVia.No retVal = this.obj.eN();
+        alviVia.No retVal = this.obj.eN();
 				return ( retVal != null) ? new Certificate(retVal) : null;
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -493,7 +492,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 			try {
 				obj.t((value == null)? null: value.Unwrap());
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -515,7 +514,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.eU();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -524,7 +523,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.k(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -541,7 +540,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.ey();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -550,7 +549,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.j(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -567,7 +566,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return (RnifreceiverEncryptionTypes) obj.eQ();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -576,7 +575,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.P((int) value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -593,7 +592,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.lI();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -602,7 +601,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.ES(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -619,7 +618,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.ly();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -628,7 +627,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.EM(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -645,7 +644,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return (RnifreceiverGlobalUsageCodes) obj.lU();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -654,7 +653,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.EX((int) value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -671,7 +670,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.ed();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -680,7 +679,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.i(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -697,7 +696,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.eG();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -706,7 +705,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.g(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -723,7 +722,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.er();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -732,7 +731,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.B(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -749,7 +748,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.ex();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -758,7 +757,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.X(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -775,7 +774,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.ef();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -784,7 +783,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.L(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -801,7 +800,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.eJ();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -810,7 +809,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.n(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -827,7 +826,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.ll();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -836,7 +835,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.EH(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -853,7 +852,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.lN();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -862,7 +861,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.EU(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -879,7 +878,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.lm();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -888,7 +887,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.Ek(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -905,7 +904,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.lT();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -914,7 +913,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.Ei(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -931,7 +930,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.lp();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -940,7 +939,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.Eq(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -957,7 +956,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.lJ();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -966,7 +965,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.Er(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -983,7 +982,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.lh();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -992,7 +991,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.EZ(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1009,7 +1008,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.ld();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1018,7 +1017,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.Ef(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1035,7 +1034,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.lZ();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1044,7 +1043,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.OW(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1061,7 +1060,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.lG();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1070,7 +1069,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.EL(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1087,7 +1086,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.lr();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1096,7 +1095,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.EA(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1113,7 +1112,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.lx();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1122,7 +1121,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.En(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1139,7 +1138,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.eT();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1148,7 +1147,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.M(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1163,7 +1162,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 			try {
         return new QOSSpecificationList(obj.lf(),false);
       }
-      catch (nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+      catch (alviVia.Jqo e) {
         throw new IPWorksEDIRnifreceiverException(e);
       }
 			}
@@ -1177,10 +1176,10 @@ public Rnifreceiver(IContainer container, string rtk) {
 	public Certificate RecipientCert {
 		get {
 			try {
-        nsoftware.async.IPWorksEDI.alviVia.No retVal = this.obj.em();
+        alviVia.No retVal = this.obj.em();
 				return ( retVal != null) ? new Certificate(retVal) : null;
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1188,7 +1187,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 			try {
 				obj.S((value == null)? null: value.Unwrap());
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1210,7 +1209,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.le();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1219,7 +1218,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.EV(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1235,7 +1234,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.Ns();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1244,7 +1243,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.OE((value == null) ? null : (byte[])(((ICloneable)value).Clone()));
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1257,17 +1256,17 @@ public Rnifreceiver(IContainer container, string rtk) {
 	public string Request {
 		get {
 			try {
-				return nsoftware.async.IPWorksEDI.alviVia.Joz.Y(obj.Ns(), ((JY)obj).j());
+				return alviVia.Joz.Y(obj.Ns(), ((JY)obj).j());
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
 		set {
 			try {
-				obj.OE(nsoftware.async.IPWorksEDI.alviVia.Joz.j(value, ((JY)obj).j()));
+				obj.OE(alviVia.Joz.j(value, ((JY)obj).j()));
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1275,9 +1274,9 @@ public Rnifreceiver(IContainer container, string rtk) {
 	
 	public void SetRequest(byte[] value, int offset, int length) {
 		try {
-			obj.OE(nsoftware.async.IPWorksEDI.alviVia.JqY.S(value, offset, length));
+			obj.OE(alviVia.JqY.S(value, offset, length));
 		}
-		catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+		catch(alviVia.Jqo e) {
 			throw new IPWorksEDIRnifreceiverException(e);
 		}
 	}
@@ -1291,7 +1290,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 			try {
         return new HeaderList(obj.Nc(),false);
       }
-      catch (nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+      catch (alviVia.Jqo e) {
         throw new IPWorksEDIRnifreceiverException(e);
       }
 		}
@@ -1308,7 +1307,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.Nb();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1317,7 +1316,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.Oy(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1335,7 +1334,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return (RnifreceiverResponseTypes) obj.eK();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1353,7 +1352,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return (RnifreceiverRNIFVersions) obj.eI();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1370,7 +1369,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.ep();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1379,7 +1378,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.q(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1396,7 +1395,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.eW();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1405,7 +1404,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.E(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1422,7 +1421,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.eZ();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1431,7 +1430,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.EW(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1448,7 +1447,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.lQ();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1457,7 +1456,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.ED(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1474,7 +1473,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.lW();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1483,7 +1482,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.Ec(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1500,7 +1499,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.lK();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1509,7 +1508,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.Et(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1523,10 +1522,10 @@ public Rnifreceiver(IContainer container, string rtk) {
 	public Certificate SignerCert {
 		get {
 			try {
-        nsoftware.async.IPWorksEDI.alviVia.No retVal = this.obj.ee();
+        alviVia.No retVal = this.obj.ee();
 				return ( retVal != null) ? new Certificate(retVal) : null;
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1534,7 +1533,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 			try {
 				obj.D((value == null)? null: value.Unwrap());
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1556,7 +1555,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.eO();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1565,7 +1564,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.V(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1582,7 +1581,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.ev();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1591,7 +1590,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.H(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1608,7 +1607,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.lO();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1617,7 +1616,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.Eg(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1634,7 +1633,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				return obj.lv();
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1643,7 +1642,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 				obj.EB(value);
 				
 			}
-			catch(nsoftware.async.IPWorksEDI.alviVia.Jqo e) {
+			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
 			}
 		}
@@ -1664,7 +1663,7 @@ public async Task<string> Config(string configurationString, CancellationToken c
       return "22";
 		}
 		else if (configurationString == "LicenseInfo") {
-			return nsoftware.async.IPWorksEDI.alviVia.M.W(90, typeof(Rnifreceiver), rtk, "");
+			return alviVia.M.W(90, typeof(Rnifreceiver), rtk, "");
 		}
 		else if (configurationString != null && configurationString.TrimStart().StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0) {
 			M.N(rtk);

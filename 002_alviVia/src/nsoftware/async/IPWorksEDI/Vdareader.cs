@@ -1,4 +1,3 @@
-using IPWorksEDICore;
 using System;
 using System.ComponentModel;
 using System.Threading;
@@ -8,9 +7,9 @@ namespace nsoftware.async.IPWorksEDI
 {
     [DefaultEvent("OnWarning")]
     [LicenseProvider(typeof(VdareaderExtraValues))]
-    public class Vdareader : System.ComponentModel.Component, IVdareaderHost, IPWorksEDIComponent
+    public class Vdareader : System.ComponentModel.Component, alviVia.Jgr, alviVia.Jda
     {
-        private VdareaderInternal obj;
+        private alviVia.Jwt obj;
         private object syncObj;
         private string rtk;
         private System.ComponentModel.License lob;
@@ -47,7 +46,7 @@ namespace nsoftware.async.IPWorksEDI
 
                 // Charset is copied from the internal object onto every event's args so handlers
                 // decode byte fields with the same setting as the parser.
-                e.Charset = obj.Charset;
+                e.Charset = ((alviVia.JY)obj).j();
 
                 e._Tag = tag;
                 e._ControlNumber = controlNumber;
@@ -73,9 +72,9 @@ namespace nsoftware.async.IPWorksEDI
                     // OnError. CheckException then lets the internal object decide how parsing
                     // continues, so a throwing handler does not escape as a raw exception from
                     // here.
-                    IPWorksEDIException ce = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the EndFunctionalGroup event handler: " + ex.Message);
+                    alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the EndFunctionalGroup event handler: " + ex.Message);
                     ReportEventError(ce);
-                    obj.CheckException(ce);
+                    obj.N(ce);
                 }
             }
         }
@@ -89,7 +88,7 @@ namespace nsoftware.async.IPWorksEDI
             if (OnEndInterchange != null) {
                 VdareaderEndInterchangeEventArgs e = new VdareaderEndInterchangeEventArgs();
 
-                e.Charset = obj.Charset;
+                e.Charset = ((alviVia.JY)obj).j();
 
                 e._Tag = tag;
                 e._ControlNumber = controlNumber;
@@ -106,9 +105,9 @@ namespace nsoftware.async.IPWorksEDI
                 }
                 catch(Exception ex)
                 {
-                    IPWorksEDIException ce = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the EndInterchange event handler: " + ex.Message);
+                    alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the EndInterchange event handler: " + ex.Message);
                     ReportEventError(ce);
-                    obj.CheckException(ce);
+                    obj.N(ce);
                 }
             }
         }
@@ -122,7 +121,7 @@ namespace nsoftware.async.IPWorksEDI
             if (OnEndLoop != null) {
                 VdareaderEndLoopEventArgs e = new VdareaderEndLoopEventArgs();
 
-                e.Charset = obj.Charset;
+                e.Charset = ((alviVia.JY)obj).j();
 
                 try
                 {
@@ -135,9 +134,9 @@ namespace nsoftware.async.IPWorksEDI
                 }
                 catch(Exception ex)
                 {
-                    IPWorksEDIException ce = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the EndLoop event handler: " + ex.Message);
+                    alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the EndLoop event handler: " + ex.Message);
                     ReportEventError(ce);
-                    obj.CheckException(ce);
+                    obj.N(ce);
                 }
             }
         }
@@ -151,7 +150,7 @@ namespace nsoftware.async.IPWorksEDI
             if (OnEndTransaction != null) {
                 VdareaderEndTransactionEventArgs e = new VdareaderEndTransactionEventArgs();
 
-                e.Charset = obj.Charset;
+                e.Charset = ((alviVia.JY)obj).j();
 
                 e._Tag = tag;
                 e._ControlNumber = controlNumber;
@@ -169,9 +168,9 @@ namespace nsoftware.async.IPWorksEDI
                 }
                 catch(Exception ex)
                 {
-                    IPWorksEDIException ce = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the EndTransaction event handler: " + ex.Message);
+                    alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the EndTransaction event handler: " + ex.Message);
                     ReportEventError(ce);
-                    obj.CheckException(ce);
+                    obj.N(ce);
                 }
             }
         }
@@ -185,7 +184,7 @@ namespace nsoftware.async.IPWorksEDI
             if (OnError != null) {
                 VdareaderErrorEventArgs e = new VdareaderErrorEventArgs();
 
-                e.Charset = obj.Charset;
+                e.Charset = ((alviVia.JY)obj).j();
 
                 e._ErrorCode = errorCode;
                 e._Description = description;
@@ -204,8 +203,8 @@ namespace nsoftware.async.IPWorksEDI
                     // Unlike the other events, this path does not call ReportEventError. A failing
                     // Error handler would otherwise be re-entered with the report of its own
                     // failure.
-                    IPWorksEDIException ce = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-                    obj.CheckException(ce);
+                    alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
+                    obj.N(ce);
                 }
             }
         }
@@ -219,7 +218,7 @@ namespace nsoftware.async.IPWorksEDI
             if (OnResolveSchema != null) {
                 VdareaderResolveSchemaEventArgs e = new VdareaderResolveSchemaEventArgs();
 
-                e.Charset = obj.Charset;
+                e.Charset = ((alviVia.JY)obj).j();
 
                 e._TransactionCode = transactionCode;
                 e._StandardVersion = standardVersion;
@@ -235,9 +234,9 @@ namespace nsoftware.async.IPWorksEDI
                 }
                 catch(Exception ex)
                 {
-                    IPWorksEDIException ce = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the ResolveSchema event handler: " + ex.Message);
+                    alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the ResolveSchema event handler: " + ex.Message);
                     ReportEventError(ce);
-                    obj.CheckException(ce);
+                    obj.N(ce);
                 }
             }
         }
@@ -251,7 +250,7 @@ namespace nsoftware.async.IPWorksEDI
             if (OnSegment != null) {
                 VdareaderSegmentEventArgs e = new VdareaderSegmentEventArgs();
 
-                e.Charset = obj.Charset;
+                e.Charset = ((alviVia.JY)obj).j();
 
                 e._Tag = tag;
                 e._Name = name;
@@ -269,9 +268,9 @@ namespace nsoftware.async.IPWorksEDI
                 }
                 catch(Exception ex)
                 {
-                    IPWorksEDIException ce = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the Segment event handler: " + ex.Message);
+                    alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Segment event handler: " + ex.Message);
                     ReportEventError(ce);
-                    obj.CheckException(ce);
+                    obj.N(ce);
                 }
             }
         }
@@ -285,7 +284,7 @@ namespace nsoftware.async.IPWorksEDI
             if (OnStartFunctionalGroup != null) {
                 VdareaderStartFunctionalGroupEventArgs e = new VdareaderStartFunctionalGroupEventArgs();
 
-                e.Charset = obj.Charset;
+                e.Charset = ((alviVia.JY)obj).j();
 
                 e._Tag = tag;
                 e._ControlNumber = controlNumber;
@@ -302,9 +301,9 @@ namespace nsoftware.async.IPWorksEDI
                 }
                 catch(Exception ex)
                 {
-                    IPWorksEDIException ce = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the StartFunctionalGroup event handler: " + ex.Message);
+                    alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the StartFunctionalGroup event handler: " + ex.Message);
                     ReportEventError(ce);
-                    obj.CheckException(ce);
+                    obj.N(ce);
                 }
             }
         }
@@ -318,7 +317,7 @@ namespace nsoftware.async.IPWorksEDI
             if (OnStartInterchange != null) {
                 VdareaderStartInterchangeEventArgs e = new VdareaderStartInterchangeEventArgs();
 
-                e.Charset = obj.Charset;
+                e.Charset = ((alviVia.JY)obj).j();
 
                 e._Tag = tag;
                 e._ControlNumber = controlNumber;
@@ -335,9 +334,9 @@ namespace nsoftware.async.IPWorksEDI
                 }
                 catch(Exception ex)
                 {
-                    IPWorksEDIException ce = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the StartInterchange event handler: " + ex.Message);
+                    alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the StartInterchange event handler: " + ex.Message);
                     ReportEventError(ce);
-                    obj.CheckException(ce);
+                    obj.N(ce);
                 }
             }
         }
@@ -351,7 +350,7 @@ namespace nsoftware.async.IPWorksEDI
             if (OnStartLoop != null) {
                 VdareaderStartLoopEventArgs e = new VdareaderStartLoopEventArgs();
 
-                e.Charset = obj.Charset;
+                e.Charset = ((alviVia.JY)obj).j();
 
                 e._Name = name;
 
@@ -366,9 +365,9 @@ namespace nsoftware.async.IPWorksEDI
                 }
                 catch(Exception ex)
                 {
-                    IPWorksEDIException ce = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the StartLoop event handler: " + ex.Message);
+                    alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the StartLoop event handler: " + ex.Message);
                     ReportEventError(ce);
-                    obj.CheckException(ce);
+                    obj.N(ce);
                 }
             }
         }
@@ -382,7 +381,7 @@ namespace nsoftware.async.IPWorksEDI
             if (OnStartTransaction != null) {
                 VdareaderStartTransactionEventArgs e = new VdareaderStartTransactionEventArgs();
 
-                e.Charset = obj.Charset;
+                e.Charset = ((alviVia.JY)obj).j();
 
                 e._Tag = tag;
                 e._ControlNumber = controlNumber;
@@ -400,9 +399,9 @@ namespace nsoftware.async.IPWorksEDI
                 }
                 catch(Exception ex)
                 {
-                    IPWorksEDIException ce = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the StartTransaction event handler: " + ex.Message);
+                    alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the StartTransaction event handler: " + ex.Message);
                     ReportEventError(ce);
-                    obj.CheckException(ce);
+                    obj.N(ce);
                 }
             }
         }
@@ -416,7 +415,7 @@ namespace nsoftware.async.IPWorksEDI
             if (OnWarning != null) {
                 VdareaderWarningEventArgs e = new VdareaderWarningEventArgs();
 
-                e.Charset = obj.Charset;
+                e.Charset = ((alviVia.JY)obj).j();
 
                 e._WarnCode = warnCode;
                 e._Message = message;
@@ -438,9 +437,9 @@ namespace nsoftware.async.IPWorksEDI
                 }
                 catch(Exception ex)
                 {
-                    IPWorksEDIException ce = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the Warning event handler: " + ex.Message);
+                    alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Warning event handler: " + ex.Message);
                     ReportEventError(ce);
-                    obj.CheckException(ce);
+                    obj.N(ce);
                 }
             }
         }
@@ -451,14 +450,14 @@ namespace nsoftware.async.IPWorksEDI
         #endregion
 
         //ErrorEvent
-        private void ReportEventError(IPWorksEDIException ce)
+        private void ReportEventError(alviVia.Jqo ce)
         {
             // Calls OnError directly on the current thread, even when InvokeThrough is set.
             // Charset is left unset on these args, unlike the args built in FireError.
             if (OnError != null)
             {
                 VdareaderErrorEventArgs e = new VdareaderErrorEventArgs();
-                e._ErrorCode = ce.Code;
+                e._ErrorCode = ce.n();
                 e._Description = ce.Message;
                 OnError(this, e);
             }
@@ -497,7 +496,7 @@ namespace nsoftware.async.IPWorksEDI
                 // context never runs posted work, this loop never exits.
                 while (!finished)
                 {
-                    IPWorksEDIUtils.Sleep(syncObj, 10);
+                    alviVia.Jq.I(syncObj, 10);
                 }
             }
         }
@@ -560,22 +559,22 @@ namespace nsoftware.async.IPWorksEDI
                     // syncObj must exist before the internal object is created, because the
                     // internal object and InvokeEvent lock on the same instance.
                     syncObj = new object();
-                    obj = new VdareaderInternal(this, syncObj);
-                    obj.SetProductName("IPWorksEDI");
-                    obj.SetBuildNumber("8797");
+                    obj = new alviVia.Jwt(this, syncObj);
+                    ((alviVia.JY)obj).E("IPWorksEDI");
+                    obj.C("8797");
                     // These are initial internal values. An IPWorksEDIException raised while
                     // applying them is swallowed, so construction continues to the license check.
-                    obj.BuildDOM = 0;
-                    obj.SetInputData("");
-                    obj.SchemaFormat = 0;
-                    obj.SetXPath("");
+                    obj.P(0);
+                    obj.j("");
+                    obj.Y(0);
+                    obj.S("");
                 }
-                catch (IPWorksEDIException)
+                catch (alviVia.Jqo)
                 {}
                 // License precedence: a runtime already in use passes at once, then an explicit
                 // key is checked now, then the LicenseManager path. Only the final else keeps the
                 // returned License object, which MyDispose later disposes.
-                if (IPWorksEDIBase.LicenseRuntimeInUse())
+                if (alviVia.JY.F())
                     rtk_pass = true; //nothing to check
                 else if (rtk != null) {
                     this.rtk = rtk;
@@ -591,7 +590,7 @@ namespace nsoftware.async.IPWorksEDI
                    lock (typeof(System.ComponentModel.LicenseManager)) {
                       System.ComponentModel.LicenseContext oldContext = System.ComponentModel.LicenseManager.CurrentContext;
                       try {
-                         System.ComponentModel.LicenseManager.CurrentContext = new IPWorksEDILicenseContext();
+                         System.ComponentModel.LicenseManager.CurrentContext = new alviVia.e();
                          // The static licenseManagerLock is the key for LockContext and
                          // UnlockContext. The same object must unlock that locked, so it is shared
                          // by every instance.
@@ -615,7 +614,7 @@ namespace nsoftware.async.IPWorksEDI
             private void RTKCheck()
             {
                 if (!rtk_pass){
-                    LicenseHelper.CheckRuntimeLicense(69, typeof(Vdareader), rtk);
+                    alviVia.M.k(69, typeof(Vdareader), rtk);
                     rtk_pass = true;
                 }
             }
@@ -702,7 +701,7 @@ namespace nsoftware.async.IPWorksEDI
                     try
                     {
                         int count = 0;
-                        rtk = LicenseHelper.GetRuntimeLicense(69, typeof(Vdareader), ref count);
+                        rtk = alviVia.M.G(69, typeof(Vdareader), ref count);
                     }
                     catch (Exception)
                     {
@@ -736,8 +735,8 @@ namespace nsoftware.async.IPWorksEDI
             public object SyncRoot {
                 // Forwarded to the internal object, so any lock taken on this object is the one
                 // the internal object uses.
-                get { return obj.SyncRoot; }
-                set { obj.SyncRoot = value; }
+                get { return ((alviVia.JY)obj).k(); }
+                set { obj.T(value); }
             }
 
             [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
@@ -751,12 +750,12 @@ namespace nsoftware.async.IPWorksEDI
                 {
                     try
                     {
-                        // Each wrapper below converts IPWorksEDIException into
+                        // Each wrapper below converts the engine error (alviVia.Jqo) into
                         // IPWorksEDIVdareaderException, so callers catch one exception type per
                         // component. Other exception types pass through unchanged.
-                        return (VdareaderBuildDOMs) obj.BuildDOM;
+                        return (VdareaderBuildDOMs) obj.j();
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -765,9 +764,9 @@ namespace nsoftware.async.IPWorksEDI
                 {
                     try
                     {
-                        obj.BuildDOM = (int) value;
+                        obj.P((int) value);
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -786,9 +785,9 @@ namespace nsoftware.async.IPWorksEDI
                 {
                     try
                     {
-                        return obj.EDIStandardVersion;
+                        return obj.E();
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -807,9 +806,9 @@ namespace nsoftware.async.IPWorksEDI
                 {
                     try
                     {
-                        return obj.ExtraData;
+                        return obj.g();
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -827,9 +826,9 @@ namespace nsoftware.async.IPWorksEDI
                 {
                     try
                     {
-                        return obj.GetInputData();
+                        return obj.P();
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -838,9 +837,9 @@ namespace nsoftware.async.IPWorksEDI
                 {
                     try
                     {
-                        obj.SetInputData(value);
+                        obj.j(value);
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -858,9 +857,9 @@ namespace nsoftware.async.IPWorksEDI
                 {
                     try
                     {
-                        return obj.GetInputFile();
+                        return obj.t();
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -869,9 +868,9 @@ namespace nsoftware.async.IPWorksEDI
                 {
                     try
                     {
-                        obj.SetInputFile(value);
+                        obj.D(value);
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -890,9 +889,9 @@ namespace nsoftware.async.IPWorksEDI
                 {
                     try
                     {
-                        return obj.Offset;
+                        return obj.F();
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -913,9 +912,9 @@ namespace nsoftware.async.IPWorksEDI
                         // The stored integer is cast straight to the enum. A value without a
                         // matching member comes back as an unnamed enum value rather than an
                         // error.
-                        return (VdareaderSchemaFormats) obj.SchemaFormat;
+                        return (VdareaderSchemaFormats) ((alviVia.Jed)obj).j();
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -924,9 +923,9 @@ namespace nsoftware.async.IPWorksEDI
                 {
                     try
                     {
-                        obj.SchemaFormat = (int) value;
+                        obj.Y((int) value);
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -945,9 +944,9 @@ namespace nsoftware.async.IPWorksEDI
                 {
                     try
                     {
-                        return obj.XChildren;
+                        return obj.BV();
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -966,9 +965,9 @@ namespace nsoftware.async.IPWorksEDI
                     {
                         // Builds a new list wrapper on every get, so two reads return different
                         // list objects over the same internal elements.
-                        return new EDIElementList(obj.XElements, true);
+                        return new EDIElementList(obj.BF(), true);
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -986,9 +985,9 @@ namespace nsoftware.async.IPWorksEDI
                 {
                     try
                     {
-                        return obj.GetXPath();
+                        return obj.BN();
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -997,9 +996,9 @@ namespace nsoftware.async.IPWorksEDI
                 {
                     try
                     {
-                        obj.SetXPath(value);
+                        obj.S(value);
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -1018,9 +1017,9 @@ namespace nsoftware.async.IPWorksEDI
                 {
                     try
                     {
-                        return obj.XSegment;
+                        return obj.BB();
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -1039,9 +1038,9 @@ namespace nsoftware.async.IPWorksEDI
                 {
                     try
                     {
-                        return obj.XSegmentNumber;
+                        return obj.Bl();
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -1060,9 +1059,9 @@ namespace nsoftware.async.IPWorksEDI
                 {
                     try
                     {
-                        return (VdareaderXSegmentTypes) obj.XSegmentType;
+                        return (VdareaderXSegmentTypes) obj.Bj();
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -1081,9 +1080,9 @@ namespace nsoftware.async.IPWorksEDI
                 {
                     try
                     {
-                        return obj.XTag;
+                        return obj.Bo();
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -1102,9 +1101,9 @@ namespace nsoftware.async.IPWorksEDI
                 {
                     try
                     {
-                        return obj.XTransactionCode;
+                        return obj.BA();
                     }
-                    catch (IPWorksEDIException ex)
+                    catch (alviVia.Jqo ex)
                     {
                         throw new IPWorksEDIVdareaderException(ex);
                     }
@@ -1133,17 +1132,17 @@ namespace nsoftware.async.IPWorksEDI
                         // The token is stored on the shared internal object rather than passed in.
                         // It must be set after the guard is held so it cannot overwrite the token
                         // of a running call to the same method.
-                        obj.SetCancellationToken(cancellationToken);
-                        await obj.CompileSchemaAsync(xsdSchema, binSchema);
+                        ((alviVia.JY)obj).n(cancellationToken);
+                        await obj.P(xsdSchema, binSchema);
                     }
-                    catch(IPWorksEDIException ex) {
+                    catch (alviVia.Jqo ex) {
                         CheckCancelException(ex);
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
                         // Reset to None in finally so a later call never inherits this call's
                         // token, including a token that has already been cancelled.
-                        obj.SetCancellationToken(CancellationToken.None);
+                        ((alviVia.JY)obj).n(CancellationToken.None);
                         // Once disposed, the semaphore can no longer be used, so the release is
                         // skipped. The same check before WaitAsync means calls made after disposal
                         // run without the guard.
@@ -1165,7 +1164,7 @@ namespace nsoftware.async.IPWorksEDI
                     // These keys are answered before the license check and the guard, so they work
                     // without a passing runtime license and never reach the internal object.
                     if (configurationString == "NodeID")
-                        return NodeInfo.GetNodeId();
+                        return alviVia.wB.a();
                     if (configurationString == "BuildInfo")
                         return "22.0.8797";
                     if (configurationString == "MajorVersion")
@@ -1173,29 +1172,29 @@ namespace nsoftware.async.IPWorksEDI
                     if (configurationString == "LicenseInfo") {
                         // Passes the current rtk, which may be null when no key has been set or
                         // derived yet.
-                        return LicenseHelper.GetLicenseInfo(69, typeof(Vdareader), rtk, "");
+                        return alviVia.M.W(69, typeof(Vdareader), rtk, "");
                     }
                     // Matches only when the setting is being assigned: the name appears after
                     // leading whitespace in any case and an '=' follows it. A bare query of the
                     // name skips this step.
                     if (configurationString != null && configurationString.TrimStart().StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0) {
-                        LicenseHelper.LicenseFIPS(rtk);
+                        alviVia.M.N(rtk);
                     }
                     RTKCheck();
                     if (!disposed)
                         await ConfigGuard.WaitAsync(cancellationToken);
                     try {
-                        obj.SetCancellationToken(cancellationToken);
+                        ((alviVia.JY)obj).n(cancellationToken);
                         // The awaited result is returned inside try, so errors from the internal
                         // call are wrapped, and finally runs after the value is produced.
-                        return await obj.ConfigAsync(configurationString);
+                        return await obj.U(configurationString);
                     }
-                    catch(IPWorksEDIException ex) {
+                    catch (alviVia.Jqo ex) {
                         CheckCancelException(ex);
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        obj.SetCancellationToken(CancellationToken.None);
+                        ((alviVia.JY)obj).n(CancellationToken.None);
                         if (!disposed)
                             ConfigGuard.Release();
                     }
@@ -1215,15 +1214,15 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
                     try {
-                        obj.SetCancellationToken(cancellationToken);
-                        return await obj.DisplaySchemaInfoAsync();
+                        ((alviVia.JY)obj).n(cancellationToken);
+                        return await obj.L();
                     }
-                    catch(IPWorksEDIException ex) {
+                    catch (alviVia.Jqo ex) {
                         CheckCancelException(ex);
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        obj.SetCancellationToken(CancellationToken.None);
+                        ((alviVia.JY)obj).n(CancellationToken.None);
                         if (!disposed)
                             DisplaySchemaInfoGuard.Release();
                     }
@@ -1243,15 +1242,15 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await DisplayXMLInfoGuard.WaitAsync(cancellationToken);
                     try {
-                        obj.SetCancellationToken(cancellationToken);
-                        return await obj.DisplayXMLInfoAsync();
+                        ((alviVia.JY)obj).n(cancellationToken);
+                        return await obj.BP();
                     }
-                    catch(IPWorksEDIException ex) {
+                    catch (alviVia.Jqo ex) {
                         CheckCancelException(ex);
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        obj.SetCancellationToken(CancellationToken.None);
+                        ((alviVia.JY)obj).n(CancellationToken.None);
                         if (!disposed)
                             DisplayXMLInfoGuard.Release();
                     }
@@ -1271,15 +1270,15 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await FlushGuard.WaitAsync(cancellationToken);
                     try {
-                        obj.SetCancellationToken(cancellationToken);
-                        await obj.FlushAsync();
+                        ((alviVia.JY)obj).n(cancellationToken);
+                        await obj.Bc();
                     }
-                    catch(IPWorksEDIException ex) {
+                    catch (alviVia.Jqo ex) {
                         CheckCancelException(ex);
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        obj.SetCancellationToken(CancellationToken.None);
+                        ((alviVia.JY)obj).n(CancellationToken.None);
                         if (!disposed)
                             FlushGuard.Release();
                     }
@@ -1299,15 +1298,15 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await GenerateAckGuard.WaitAsync(cancellationToken);
                     try {
-                        obj.SetCancellationToken(cancellationToken);
-                        return await obj.GenerateAckAsync();
+                        ((alviVia.JY)obj).n(cancellationToken);
+                        return await obj.BK();
                     }
-                    catch(IPWorksEDIException ex) {
+                    catch (alviVia.Jqo ex) {
                         CheckCancelException(ex);
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        obj.SetCancellationToken(CancellationToken.None);
+                        ((alviVia.JY)obj).n(CancellationToken.None);
                         if (!disposed)
                             GenerateAckGuard.Release();
                     }
@@ -1327,15 +1326,15 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await HasXPathGuard.WaitAsync(cancellationToken);
                     try {
-                        obj.SetCancellationToken(cancellationToken);
-                        return await obj.HasXPathAsync(XPath);
+                        ((alviVia.JY)obj).n(cancellationToken);
+                        return await obj.H(XPath);
                     }
-                    catch(IPWorksEDIException ex) {
+                    catch (alviVia.Jqo ex) {
                         CheckCancelException(ex);
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        obj.SetCancellationToken(CancellationToken.None);
+                        ((alviVia.JY)obj).n(CancellationToken.None);
                         if (!disposed)
                             HasXPathGuard.Release();
                     }
@@ -1355,15 +1354,15 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await LoadSchemaGuard.WaitAsync(cancellationToken);
                     try {
-                        obj.SetCancellationToken(cancellationToken);
-                        await obj.LoadSchemaAsync(fileName);
+                        ((alviVia.JY)obj).n(cancellationToken);
+                        await obj.If(fileName);
                     }
-                    catch(IPWorksEDIException ex) {
+                    catch (alviVia.Jqo ex) {
                         CheckCancelException(ex);
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        obj.SetCancellationToken(CancellationToken.None);
+                        ((alviVia.JY)obj).n(CancellationToken.None);
                         if (!disposed)
                             LoadSchemaGuard.Release();
                     }
@@ -1383,18 +1382,18 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await LoadSchemaStreamGuard.WaitAsync(cancellationToken);
                     try {
-                        obj.SetCancellationToken(cancellationToken);
+                        ((alviVia.JY)obj).n(cancellationToken);
                         // The stream must actually be an IPWorksEDIStream. Any other Stream fails
                         // this cast with InvalidCastException, which the catch does not wrap,
                         // though finally still releases the guard.
-                        await obj.LoadSchemaStreamAsync((IPWorksEDIStream)schemaStream);
+                        await obj.IJ((alviVia.JaJ)schemaStream);
                     }
-                    catch(IPWorksEDIException ex) {
+                    catch (alviVia.Jqo ex) {
                         CheckCancelException(ex);
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        obj.SetCancellationToken(CancellationToken.None);
+                        ((alviVia.JY)obj).n(CancellationToken.None);
                         if (!disposed)
                             LoadSchemaStreamGuard.Release();
                     }
@@ -1414,17 +1413,17 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await ParseGuard.WaitAsync(cancellationToken);
                     try {
-                        obj.SetCancellationToken(cancellationToken);
+                        ((alviVia.JY)obj).n(cancellationToken);
                         // Parse shares no guard with Reset or SetInputStream, so those can run
                         // while a parse is in progress, each on the same internal object.
-                        await obj.ParseAsync();
+                        await obj.Bm();
                     }
-                    catch(IPWorksEDIException ex) {
+                    catch (alviVia.Jqo ex) {
                         CheckCancelException(ex);
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        obj.SetCancellationToken(CancellationToken.None);
+                        ((alviVia.JY)obj).n(CancellationToken.None);
                         if (!disposed)
                             ParseGuard.Release();
                     }
@@ -1444,17 +1443,17 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await ResetGuard.WaitAsync(cancellationToken);
                     try {
-                        obj.SetCancellationToken(cancellationToken);
+                        ((alviVia.JY)obj).n(cancellationToken);
                         // Reset has its own guard like every other method, so it does not wait for
                         // an in-progress Parse to finish.
-                        await obj.ResetAsync();
+                        await obj.Bd();
                     }
-                    catch(IPWorksEDIException ex) {
+                    catch (alviVia.Jqo ex) {
                         CheckCancelException(ex);
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        obj.SetCancellationToken(CancellationToken.None);
+                        ((alviVia.JY)obj).n(CancellationToken.None);
                         if (!disposed)
                             ResetGuard.Release();
                     }
@@ -1474,17 +1473,17 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await SetInputStreamGuard.WaitAsync(cancellationToken);
                     try {
-                        obj.SetCancellationToken(cancellationToken);
+                        ((alviVia.JY)obj).n(cancellationToken);
                         // Same cast rule as in LoadSchemaStream: a plain Stream fails with
                         // InvalidCastException, which passes through unwrapped.
-                        await obj.SetInputStreamAsync((IPWorksEDIStream)inputStream);
+                        await obj.M((alviVia.JaJ)inputStream);
                     }
-                    catch(IPWorksEDIException ex) {
+                    catch (alviVia.Jqo ex) {
                         CheckCancelException(ex);
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        obj.SetCancellationToken(CancellationToken.None);
+                        ((alviVia.JY)obj).n(CancellationToken.None);
                         if (!disposed)
                             SetInputStreamGuard.Release();
                     }
@@ -1504,15 +1503,15 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await TryXPathGuard.WaitAsync(cancellationToken);
                     try {
-                        obj.SetCancellationToken(cancellationToken);
-                        return await obj.TryXPathAsync(xpath);
+                        ((alviVia.JY)obj).n(cancellationToken);
+                        return await obj.V(xpath);
                     }
-                    catch(IPWorksEDIException ex) {
+                    catch (alviVia.Jqo ex) {
                         CheckCancelException(ex);
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        obj.SetCancellationToken(CancellationToken.None);
+                        ((alviVia.JY)obj).n(CancellationToken.None);
                         if (!disposed)
                             TryXPathGuard.Release();
                     }

@@ -11,13 +11,13 @@ namespace nsoftware.async.IPWorksEDI{
 ///</summary>
 [DefaultEvent("OnWarning")]
 [LicenseProvider(typeof(VdatranslatorExtraValues))]
-public class Vdatranslator : System.ComponentModel.Component, IPWorksEdi.IVdatranslatorEvents, IPWorksEdi.IComponentEvents {
+public class Vdatranslator : System.ComponentModel.Component, alviVia.JdY, alviVia.Jdv {
   #region Private
   /// <summary>
   /// Core engine that every property, method and event of this wrapper delegates to. It is created
   /// in the constructor; if its setup throws, the error is swallowed and the field may stay null.
   /// </summary>
-  private IPWorksEdi.VdaTranslatorCore obj;
+  private alviVia.Jwx obj;
   /// <summary>
   /// Lock object shared with the core. InvokeEvent holds it while it waits for a posted handler, so
   /// core work and marshalled events never overlap.
@@ -86,19 +86,19 @@ private SemaphoreSlim TranslateGuard = new SemaphoreSlim(1, 1);
     // goes through whatever state obj was left in.
     try {
       syncObj = new System.Object();
-      obj = new IPWorksEdi.VdaTranslatorCore(this, syncObj);
-      obj.SetCCValue("IPWorksEDI");
-      obj.SetBuildNumber("8797");
-      obj.SetOverwrite(false);
-      obj.SetAppliedSchemaFormat(0);
-      obj.SetAppliedUseSchemaName(false);
+      obj = new alviVia.Jwx(this, syncObj);
+      obj.E("IPWorksEDI");
+      obj.C("8797");
+      obj.aW(false);
+      obj.Y(0);
+      obj.aT(false);
     }
-    catch (IPWorksEdi.IPWorksEdiException) {}
+    catch (alviVia.Jqo) {}
 
     #pragma warning restore 219
 
     // This section contains generated code for validating your runtime license.
-    if (IPWorksEdi.ComponentBase.IsLicensed()) {
+    if (alviVia.JY.F()) {
       // The library-wide license check takes priority. When it passes, no key lookup or
       // LicenseManager validation is done for this instance.
       rtk_pass = true;
@@ -115,7 +115,7 @@ private SemaphoreSlim TranslateGuard = new SemaphoreSlim(1, 1);
         try {
           // A temporary runtime context is installed only for this one Validate call. Validation
           // failures in this branch are swallowed, and lob stays null.
-          System.ComponentModel.LicenseManager.CurrentContext = new IPWorksEdi.RuntimeLicenseContext();
+          System.ComponentModel.LicenseManager.CurrentContext = new alviVia.e();
           System.ComponentModel.LicenseManager.LockContext(licenseManagerLock);
           System.ComponentModel.LicenseManager.Validate(typeof(Vdatranslator), this);
         }
@@ -178,7 +178,7 @@ public string RuntimeLicense {
       {
         try {
           int tag_offset = 0;
-          rtk = IPWorksEdi.LicenseHelper.RetrieveLicenseKey(71, typeof(Vdatranslator), ref tag_offset);
+          rtk = alviVia.M.G(71, typeof(Vdatranslator), ref tag_offset);
         }
         catch (System.Exception) {
         }
@@ -203,7 +203,7 @@ private void RTKCheck() {
     // This section contains generated code for validating your runtime license.
     // RTKVersion:22.0.8797, RTKProduct:71
     if (!rtk_pass) {
-      IPWorksEdi.LicenseHelper.RegisterKey(71, typeof(Vdatranslator), rtk);
+      alviVia.M.k(71, typeof(Vdatranslator), rtk);
       rtk_pass = true;
     }
   }
@@ -395,7 +395,7 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
       VdatranslatorEndFunctionalGroupEventArgs e = new VdatranslatorEndFunctionalGroupEventArgs();
       // Every event-args object gets the core's current charset so its string accessors decode
       // consistently.
-      e.Charset = obj.GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._Tag = tag;
       e._ControlNumber = controlNumber;
       e._Count = count;
@@ -413,9 +413,9 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
       catch (Exception ex) {
         // A handler exception never escapes into the core's parsing loop. It is wrapped with code
         // -1 and sent to OnError directly, then to the core's error path.
-        IPWorksEdi.IPWorksEdiException iex = new IPWorksEdi.IPWorksEdiException(ex, -1, "An unhandled error occurred in the EndFunctionalGroup event handler: " + ex.Message);
+        alviVia.Jqo iex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the EndFunctionalGroup event handler: " + ex.Message);
         ReportEventError(iex);
-        obj.FireErrorEvent(iex);
+        obj.N(iex);
       }
     }
   }
@@ -426,7 +426,7 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
   public void FireEndInterchange(string tag, string controlNumber, string fullSegment) {
     if (OnEndInterchange != null) {
       VdatranslatorEndInterchangeEventArgs e = new VdatranslatorEndInterchangeEventArgs();
-      e.Charset = obj.GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._Tag = tag;
       e._ControlNumber = controlNumber;
       e._FullSegment = fullSegment;
@@ -439,9 +439,9 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
         }
       }
       catch (Exception ex) {
-        IPWorksEdi.IPWorksEdiException iex = new IPWorksEdi.IPWorksEdiException(ex, -1, "An unhandled error occurred in the EndInterchange event handler: " + ex.Message);
+        alviVia.Jqo iex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the EndInterchange event handler: " + ex.Message);
         ReportEventError(iex);
-        obj.FireErrorEvent(iex);
+        obj.N(iex);
       }
     }
   }
@@ -452,7 +452,7 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
   public void FireEndLoop() {
     if (OnEndLoop != null) {
       VdatranslatorEndLoopEventArgs e = new VdatranslatorEndLoopEventArgs();
-      e.Charset = obj.GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       try {
         if (invoker != null && !object.ReferenceEquals(invoker, System.Threading.SynchronizationContext.Current)) {
           InvokeEvent(OnEndLoop, e);
@@ -462,9 +462,9 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
         }
       }
       catch (Exception ex) {
-        IPWorksEdi.IPWorksEdiException iex = new IPWorksEdi.IPWorksEdiException(ex, -1, "An unhandled error occurred in the EndLoop event handler: " + ex.Message);
+        alviVia.Jqo iex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the EndLoop event handler: " + ex.Message);
         ReportEventError(iex);
-        obj.FireErrorEvent(iex);
+        obj.N(iex);
       }
     }
   }
@@ -475,7 +475,7 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
   public void FireEndTransaction(string tag, string controlNumber, int count, string fullSegment) {
     if (OnEndTransaction != null) {
       VdatranslatorEndTransactionEventArgs e = new VdatranslatorEndTransactionEventArgs();
-      e.Charset = obj.GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._Tag = tag;
       e._ControlNumber = controlNumber;
       e._Count = count;
@@ -489,9 +489,9 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
         }
       }
       catch (Exception ex) {
-        IPWorksEdi.IPWorksEdiException iex = new IPWorksEdi.IPWorksEdiException(ex, -1, "An unhandled error occurred in the EndTransaction event handler: " + ex.Message);
+        alviVia.Jqo iex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the EndTransaction event handler: " + ex.Message);
         ReportEventError(iex);
-        obj.FireErrorEvent(iex);
+        obj.N(iex);
       }
     }
   }
@@ -506,7 +506,7 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
   public void FireError(int errorCode, string description) {
     if (OnError != null) {
       VdatranslatorErrorEventArgs e = new VdatranslatorErrorEventArgs();
-      e.Charset = obj.GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._ErrorCode = errorCode;
       e._Description = description;
       try {
@@ -519,8 +519,8 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
       }
       catch (Exception ex) {
         // Only forwarded to the core; OnError is not raised a second time.
-        IPWorksEdi.IPWorksEdiException iex = new IPWorksEdi.IPWorksEdiException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-        obj.FireErrorEvent(iex);
+        alviVia.Jqo iex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
+        obj.N(iex);
       }
     }
   }
@@ -531,7 +531,7 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
   public void FireResolveSchema(string transactionCode, string standardVersion) {
     if (OnResolveSchema != null) {
       VdatranslatorResolveSchemaEventArgs e = new VdatranslatorResolveSchemaEventArgs();
-      e.Charset = obj.GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._TransactionCode = transactionCode;
       e._StandardVersion = standardVersion;
       try {
@@ -543,9 +543,9 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
         }
       }
       catch (Exception ex) {
-        IPWorksEdi.IPWorksEdiException iex = new IPWorksEdi.IPWorksEdiException(ex, -1, "An unhandled error occurred in the ResolveSchema event handler: " + ex.Message);
+        alviVia.Jqo iex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the ResolveSchema event handler: " + ex.Message);
         ReportEventError(iex);
-        obj.FireErrorEvent(iex);
+        obj.N(iex);
       }
     }
   }
@@ -556,7 +556,7 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
   public void FireSegment(string tag, string name, string loopName, string fullSegment) {
     if (OnSegment != null) {
       VdatranslatorSegmentEventArgs e = new VdatranslatorSegmentEventArgs();
-      e.Charset = obj.GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._Tag = tag;
       e._Name = name;
       e._LoopName = loopName;
@@ -570,9 +570,9 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
         }
       }
       catch (Exception ex) {
-        IPWorksEdi.IPWorksEdiException iex = new IPWorksEdi.IPWorksEdiException(ex, -1, "An unhandled error occurred in the Segment event handler: " + ex.Message);
+        alviVia.Jqo iex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Segment event handler: " + ex.Message);
         ReportEventError(iex);
-        obj.FireErrorEvent(iex);
+        obj.N(iex);
       }
     }
   }
@@ -583,7 +583,7 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
   public void FireStartFunctionalGroup(string tag, string controlNumber, string fullSegment) {
     if (OnStartFunctionalGroup != null) {
       VdatranslatorStartFunctionalGroupEventArgs e = new VdatranslatorStartFunctionalGroupEventArgs();
-      e.Charset = obj.GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._Tag = tag;
       e._ControlNumber = controlNumber;
       e._FullSegment = fullSegment;
@@ -596,9 +596,9 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
         }
       }
       catch (Exception ex) {
-        IPWorksEdi.IPWorksEdiException iex = new IPWorksEdi.IPWorksEdiException(ex, -1, "An unhandled error occurred in the StartFunctionalGroup event handler: " + ex.Message);
+        alviVia.Jqo iex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the StartFunctionalGroup event handler: " + ex.Message);
         ReportEventError(iex);
-        obj.FireErrorEvent(iex);
+        obj.N(iex);
       }
     }
   }
@@ -609,7 +609,7 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
   public void FireStartInterchange(string tag, string controlNumber, string fullSegment) {
     if (OnStartInterchange != null) {
       VdatranslatorStartInterchangeEventArgs e = new VdatranslatorStartInterchangeEventArgs();
-      e.Charset = obj.GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._Tag = tag;
       e._ControlNumber = controlNumber;
       e._FullSegment = fullSegment;
@@ -622,9 +622,9 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
         }
       }
       catch (Exception ex) {
-        IPWorksEdi.IPWorksEdiException iex = new IPWorksEdi.IPWorksEdiException(ex, -1, "An unhandled error occurred in the StartInterchange event handler: " + ex.Message);
+        alviVia.Jqo iex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the StartInterchange event handler: " + ex.Message);
         ReportEventError(iex);
-        obj.FireErrorEvent(iex);
+        obj.N(iex);
       }
     }
   }
@@ -635,7 +635,7 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
   public void FireStartLoop(string name) {
     if (OnStartLoop != null) {
       VdatranslatorStartLoopEventArgs e = new VdatranslatorStartLoopEventArgs();
-      e.Charset = obj.GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._Name = name;
       try {
         if (invoker != null && !object.ReferenceEquals(invoker, System.Threading.SynchronizationContext.Current)) {
@@ -646,9 +646,9 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
         }
       }
       catch (Exception ex) {
-        IPWorksEdi.IPWorksEdiException iex = new IPWorksEdi.IPWorksEdiException(ex, -1, "An unhandled error occurred in the StartLoop event handler: " + ex.Message);
+        alviVia.Jqo iex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the StartLoop event handler: " + ex.Message);
         ReportEventError(iex);
-        obj.FireErrorEvent(iex);
+        obj.N(iex);
       }
     }
   }
@@ -659,7 +659,7 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
   public void FireStartTransaction(string tag, string controlNumber, string code, string fullSegment) {
     if (OnStartTransaction != null) {
       VdatranslatorStartTransactionEventArgs e = new VdatranslatorStartTransactionEventArgs();
-      e.Charset = obj.GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._Tag = tag;
       e._ControlNumber = controlNumber;
       e._Code = code;
@@ -673,9 +673,9 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
         }
       }
       catch (Exception ex) {
-        IPWorksEdi.IPWorksEdiException iex = new IPWorksEdi.IPWorksEdiException(ex, -1, "An unhandled error occurred in the StartTransaction event handler: " + ex.Message);
+        alviVia.Jqo iex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the StartTransaction event handler: " + ex.Message);
         ReportEventError(iex);
-        obj.FireErrorEvent(iex);
+        obj.N(iex);
       }
     }
   }
@@ -686,7 +686,7 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
   public void FireWarning(int warnCode, string message, int segmentNumber, string segmentTag, string technicalErrorCode, string segmentErrorCode, string elementErrorCode, int elementPosition) {
     if (OnWarning != null) {
       VdatranslatorWarningEventArgs e = new VdatranslatorWarningEventArgs();
-      e.Charset = obj.GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._WarnCode = warnCode;
       e._Message = message;
       e._SegmentNumber = segmentNumber;
@@ -704,9 +704,9 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
         }
       }
       catch (Exception ex) {
-        IPWorksEdi.IPWorksEdiException iex = new IPWorksEdi.IPWorksEdiException(ex, -1, "An unhandled error occurred in the Warning event handler: " + ex.Message);
+        alviVia.Jqo iex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Warning event handler: " + ex.Message);
         ReportEventError(iex);
-        obj.FireErrorEvent(iex);
+        obj.N(iex);
       }
     }
   }
@@ -717,10 +717,10 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
   /// without a charset. If this handler throws, the exception reaches the calling Fire method's
   /// catch block.
   /// </summary>
-  private void ReportEventError(IPWorksEdi.IPWorksEdiException ce) {
+  private void ReportEventError(alviVia.Jqo ce) {
     if (OnError != null) {
       VdatranslatorErrorEventArgs eeArgs = new VdatranslatorErrorEventArgs();
-      eeArgs._ErrorCode = ce.Code;
+      eeArgs._ErrorCode = ce.n();
       eeArgs._Description = ce.Message;
       OnError(this, eeArgs);
     }
@@ -765,7 +765,7 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
 
       // wait until the callback is complete before returning control to the invoked function
       while (doneMre == false) {
-        IPWorksEdi.SyncHelper.Sleep(syncObj,10);
+        alviVia.Jq.I(syncObj,10);
       }
     }
   }
@@ -777,8 +777,8 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
   public object SyncRoot { 
     // Getter and setter both go straight to the core. Replacing the object changes the lock the
     // core uses for its own synchronization.
-    get { return obj.GetSyncObject(); }
-    set { obj.SetSyncObject(value); }
+    get { return ((alviVia.JY)obj).k(); }
+    set { obj.T(value); }
   }
 
   #region HTTPContextAccessor
@@ -827,18 +827,18 @@ private void CheckCancelException(Exception e) {
     // Other exception types pass through unchanged.
     get {
       try  {
-        return obj.GetInputData();
+        return obj.B();
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
     }
     set {
       try  {
-        obj.SetInputData(value);
+        obj.M(value);
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
@@ -853,18 +853,18 @@ private void CheckCancelException(Exception e) {
   public string InputFile {
     get {
       try  {
-        return obj.GetInputFile();
+        return obj.V();
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
     }
     set {
       try  {
-        obj.SetInputFile(value);
+        obj.a(value);
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
@@ -883,18 +883,18 @@ private void CheckCancelException(Exception e) {
       try {
         // The core's integer is cast without range checking, so a value outside the enum reaches
         // the caller as an undefined member.
-        return (VdatranslatorInputFormats) obj.GetInputFormat();
+        return (VdatranslatorInputFormats) obj.a();
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
     }
     set {
       try  {
-        obj.SetInputFormat((int) value);
+        obj.B((int) value);
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
@@ -910,18 +910,18 @@ private void CheckCancelException(Exception e) {
   public string OutputData {
     get {
       try  {
-        return obj.GetOutputData();
+        return obj.F();
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
     }
     set {
       try  {
-        obj.SetOutputData(value);
+        obj.S(value);
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
@@ -936,18 +936,18 @@ private void CheckCancelException(Exception e) {
   public string OutputFile {
     get {
       try  {
-        return obj.GetOutputFile();
+        return obj.H();
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
     }
     set {
       try  {
-        obj.SetOutputFile(value);
+        obj.k(value);
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
@@ -964,18 +964,18 @@ private void CheckCancelException(Exception e) {
   public VdatranslatorOutputFormats OutputFormat {
     get {
       try {
-        return (VdatranslatorOutputFormats) obj.GetOutputFormat();
+        return (VdatranslatorOutputFormats) obj.k();
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
     }
     set {
       try  {
-        obj.SetOutputFormat((int) value);
+        obj.aM((int) value);
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
@@ -992,18 +992,18 @@ private void CheckCancelException(Exception e) {
   public bool Overwrite {
     get {
       try {
-        return obj.GetOverwrite();
+        return obj.z();
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
     }
     set {
       try  {
-        obj.SetOverwrite(value);
+        obj.aW(value);
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
@@ -1022,18 +1022,18 @@ private void CheckCancelException(Exception e) {
   public string RenamingRule {
     get {
       try  {
-        return obj.GetRenamingRules();
+        return obj.u();
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
     }
     set {
       try  {
-        obj.SetRenamingRules(value);
+        obj.aN(value);
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
@@ -1051,9 +1051,9 @@ private void CheckCancelException(Exception e) {
   public int RenamingRuleCount {
     get {
       try {
-        return obj.GetRenamingRulesCount();
+        return obj.w();
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
@@ -1071,18 +1071,18 @@ private void CheckCancelException(Exception e) {
     // Default -1 means no rule is selected.
     get {
       try {
-        return obj.GetRenamingRulesIndex();
+        return obj.j();
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
     }
     set {
       try  {
-        obj.SetRenamingRulesIndex(value);
+        obj.aa(value);
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
@@ -1099,18 +1099,18 @@ private void CheckCancelException(Exception e) {
   public VdatranslatorSchemaFormats SchemaFormat {
     get {
       try {
-        return (VdatranslatorSchemaFormats) obj.GetAppliedSchemaFormat();
+        return (VdatranslatorSchemaFormats) ((alviVia.Jed)obj).j();
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
     }
     set {
       try  {
-        obj.SetAppliedSchemaFormat((int) value);
+        obj.Y((int) value);
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
@@ -1129,18 +1129,18 @@ private void CheckCancelException(Exception e) {
     // option.
     get {
       try {
-        return (VdatranslatorSuffixes) obj.GetAppliedSchemaSuffix();
+        return (VdatranslatorSuffixes) obj.ii();
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
     }
     set {
       try  {
-        obj.SetAppliedSchemaSuffix((int) value);
+        obj.ax((int) value);
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
@@ -1157,18 +1157,18 @@ private void CheckCancelException(Exception e) {
   public bool UseSchemaName {
     get {
       try {
-        return obj.GetAppliedUseSchemaName();
+        return obj.it();
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
     }
     set {
       try  {
-        obj.SetAppliedUseSchemaName(value);
+        obj.aT(value);
       }
-      catch (IPWorksEdiException ex) {
+      catch (alviVia.Jqo ex) {
         throw new IPWorksEDIVdatranslatorException(ex);
       }
 
@@ -1191,20 +1191,20 @@ private void CheckCancelException(Exception e) {
     RTKCheck();
     try {
       // If WaitAsync is cancelled, it throws OperationCanceledException. That is not an
-      // IPWorksEdiException, so it propagates to the caller without wrapping.
+      // alviVia.Jqo, so it propagates to the caller without wrapping.
       if (!disposed) await AddRenamingRuleGuard.WaitAsync(cancellationToken);
       // The token is stored on the shared core rather than passed per call. The token-reset step
       // in finally keeps a later call from inheriting this call's token.
-      obj.SetAsyncToken(cancellationToken);
-      await obj.AddRenamingRuleAsync((String) rule);
+      ((alviVia.JY)obj).n(cancellationToken);
+      await obj.ak((String) rule);
     }
-    catch (IPWorksEdiException ex) {
+    catch (alviVia.Jqo ex) {
       // Cancellation is rethrown as is; every other core error is wrapped.
       CheckCancelException(ex);
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      obj.SetAsyncToken(CancellationToken.None);
+      ((alviVia.JY)obj).n(CancellationToken.None);
       if (!disposed) AddRenamingRuleGuard.Release();
     }
   }
@@ -1217,7 +1217,7 @@ private void CheckCancelException(Exception e) {
     // These four keys are answered locally. They skip RTKCheck, the guard and the core, so they
     // also work after the component is disposed.
     if (configurationString == "NodeID") {
-      return IPWorksEdi.NodeInfo.GetNodeId();
+      return alviVia.wB.a();
     }
     else if (configurationString == "BuildInfo") {
       return "22.0.8797";
@@ -1226,25 +1226,25 @@ private void CheckCancelException(Exception e) {
       return "22";
     }
     else if (configurationString == "LicenseInfo") {
-      return IPWorksEdi.LicenseHelper.GetLicenseInfo(71, typeof(Vdatranslator), this.rtk, "");
+      return alviVia.M.W(71, typeof(Vdatranslator), this.rtk, "");
     }
     else if (configurationString != null && configurationString.TrimStart(System.Array.Empty<char>()).StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0) {
-      IPWorksEdi.LicenseHelper.SetRestricted(this.rtk);
+      alviVia.M.N(this.rtk);
     }
     RTKCheck();
     try {
       // The rest of the Config path follows the same guarded, token-scoped pattern as the other
       // async methods.
       if (!disposed) await ConfigGuard.WaitAsync(cancellationToken);
-      obj.SetAsyncToken(cancellationToken);
-      return await obj.ConfigAsync((String) configurationString);
+      ((alviVia.JY)obj).n(cancellationToken);
+      return await obj.U((String) configurationString);
     }
-    catch (IPWorksEdiException ex) {
+    catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      obj.SetAsyncToken(CancellationToken.None);
+      ((alviVia.JY)obj).n(CancellationToken.None);
       if (!disposed) ConfigGuard.Release();
     }
   }
@@ -1257,15 +1257,15 @@ private void CheckCancelException(Exception e) {
     RTKCheck();
     try {
       if (!disposed) await DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
-      obj.SetAsyncToken(cancellationToken);
-      return await obj.DisplaySchemaInfoAsync();
+      ((alviVia.JY)obj).n(cancellationToken);
+      return await obj.L();
     }
-    catch (IPWorksEdiException ex) {
+    catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      obj.SetAsyncToken(CancellationToken.None);
+      ((alviVia.JY)obj).n(CancellationToken.None);
       if (!disposed) DisplaySchemaInfoGuard.Release();
     }
   }
@@ -1278,15 +1278,15 @@ private void CheckCancelException(Exception e) {
     RTKCheck();
     try {
       if (!disposed) await ExportXMLSchemaGuard.WaitAsync(cancellationToken);
-      obj.SetAsyncToken(cancellationToken);
-      await obj.ExportXMLSchemaAsync((String) schemaFile);
+      ((alviVia.JY)obj).n(cancellationToken);
+      await obj.ap((String) schemaFile);
     }
-    catch (IPWorksEdiException ex) {
+    catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      obj.SetAsyncToken(CancellationToken.None);
+      ((alviVia.JY)obj).n(CancellationToken.None);
       if (!disposed) ExportXMLSchemaGuard.Release();
     }
   }
@@ -1299,15 +1299,15 @@ private void CheckCancelException(Exception e) {
     RTKCheck();
     try {
       if (!disposed) await GenerateAckGuard.WaitAsync(cancellationToken);
-      obj.SetAsyncToken(cancellationToken);
-      return await obj.GenerateAckAsync();
+      ((alviVia.JY)obj).n(cancellationToken);
+      return await obj.iF();
     }
-    catch (IPWorksEdiException ex) {
+    catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      obj.SetAsyncToken(CancellationToken.None);
+      ((alviVia.JY)obj).n(CancellationToken.None);
       if (!disposed) GenerateAckGuard.Release();
     }
   }
@@ -1320,15 +1320,15 @@ private void CheckCancelException(Exception e) {
     RTKCheck();
     try {
       if (!disposed) await LoadRenamingRulesGuard.WaitAsync(cancellationToken);
-      obj.SetAsyncToken(cancellationToken);
-      await obj.LoadRenamingRulesAsync((String) ruleFile);
+      ((alviVia.JY)obj).n(cancellationToken);
+      await obj.ar((String) ruleFile);
     }
-    catch (IPWorksEdiException ex) {
+    catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      obj.SetAsyncToken(CancellationToken.None);
+      ((alviVia.JY)obj).n(CancellationToken.None);
       if (!disposed) LoadRenamingRulesGuard.Release();
     }
   }
@@ -1341,15 +1341,15 @@ private void CheckCancelException(Exception e) {
     RTKCheck();
     try {
       if (!disposed) await LoadSchemaGuard.WaitAsync(cancellationToken);
-      obj.SetAsyncToken(cancellationToken);
-      await obj.LoadSchemaAsync((String) fileName);
+      ((alviVia.JY)obj).n(cancellationToken);
+      await obj.If((String) fileName);
     }
-    catch (IPWorksEdiException ex) {
+    catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      obj.SetAsyncToken(CancellationToken.None);
+      ((alviVia.JY)obj).n(CancellationToken.None);
       if (!disposed) LoadSchemaGuard.Release();
     }
   }
@@ -1362,15 +1362,15 @@ private void CheckCancelException(Exception e) {
     RTKCheck();
     try {
       if (!disposed) await LoadSchemaStreamGuard.WaitAsync(cancellationToken);
-      obj.SetAsyncToken(cancellationToken);
-      await obj.LoadSchemaStreamAsync(schemaStream);
+      ((alviVia.JY)obj).n(cancellationToken);
+      await obj.IJ((alviVia.JaJ)schemaStream);
     }
-    catch (IPWorksEdiException ex) {
+    catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      obj.SetAsyncToken(CancellationToken.None);
+      ((alviVia.JY)obj).n(CancellationToken.None);
       if (!disposed) LoadSchemaStreamGuard.Release();
     }
   }
@@ -1383,15 +1383,15 @@ private void CheckCancelException(Exception e) {
     RTKCheck();
     try {
       if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
-      obj.SetAsyncToken(cancellationToken);
-      await obj.ResetAsync();
+      ((alviVia.JY)obj).n(cancellationToken);
+      await obj.ym();
     }
-    catch (IPWorksEdiException ex) {
+    catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      obj.SetAsyncToken(CancellationToken.None);
+      ((alviVia.JY)obj).n(CancellationToken.None);
       if (!disposed) ResetGuard.Release();
     }
   }
@@ -1404,15 +1404,15 @@ private void CheckCancelException(Exception e) {
     RTKCheck();
     try {
       if (!disposed) await SaveRenamingRulesGuard.WaitAsync(cancellationToken);
-      obj.SetAsyncToken(cancellationToken);
-      await obj.SaveRenamingRulesAsync((String) ruleFile);
+      ((alviVia.JY)obj).n(cancellationToken);
+      await obj.aJ((String) ruleFile);
     }
-    catch (IPWorksEdiException ex) {
+    catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      obj.SetAsyncToken(CancellationToken.None);
+      ((alviVia.JY)obj).n(CancellationToken.None);
       if (!disposed) SaveRenamingRulesGuard.Release();
     }
   }
@@ -1425,15 +1425,15 @@ private void CheckCancelException(Exception e) {
     RTKCheck();
     try {
       if (!disposed) await SetInputStreamGuard.WaitAsync(cancellationToken);
-      obj.SetAsyncToken(cancellationToken);
-      await obj.SetInputStreamAsync(inputStream);
+      ((alviVia.JY)obj).n(cancellationToken);
+      await obj.ag((alviVia.JaJ)inputStream);
     }
-    catch (IPWorksEdiException ex) {
+    catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      obj.SetAsyncToken(CancellationToken.None);
+      ((alviVia.JY)obj).n(CancellationToken.None);
       if (!disposed) SetInputStreamGuard.Release();
     }
   }
@@ -1446,15 +1446,15 @@ private void CheckCancelException(Exception e) {
     RTKCheck();
     try {
       if (!disposed) await SetOutputStreamGuard.WaitAsync(cancellationToken);
-      obj.SetAsyncToken(cancellationToken);
-      await obj.SetOutputStreamAsync(outputStream);
+      ((alviVia.JY)obj).n(cancellationToken);
+      await obj.ad((alviVia.JaJ)outputStream);
     }
-    catch (IPWorksEdiException ex) {
+    catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      obj.SetAsyncToken(CancellationToken.None);
+      ((alviVia.JY)obj).n(CancellationToken.None);
       if (!disposed) SetOutputStreamGuard.Release();
     }
   }
@@ -1471,15 +1471,15 @@ private void CheckCancelException(Exception e) {
     RTKCheck();
     try {
       if (!disposed) await TranslateGuard.WaitAsync(cancellationToken);
-      obj.SetAsyncToken(cancellationToken);
-      await obj.TranslateAsync();
+      ((alviVia.JY)obj).n(cancellationToken);
+      await obj.ic();
     }
-    catch (IPWorksEdiException ex) {
+    catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      obj.SetAsyncToken(CancellationToken.None);
+      ((alviVia.JY)obj).n(CancellationToken.None);
       if (!disposed) TranslateGuard.Release();
     }
   }

@@ -7,13 +7,14 @@ using System.Threading.Tasks;
 
 
 using nsoftware.IPWorksEDI.Core;
+using EDIException = alviVia.Jqo;
 namespace nsoftware.async.IPWorksEDI{
     [LicenseProviderAttribute(typeof(VdavalidatorExtraValues))]
 [DefaultEvent("OnValidationError")]
-public class Vdavalidator : Component, IEventSink, IComponentHost {
+public class Vdavalidator : Component, alviVia.JtP, alviVia.Jdr {
 
 
-private VdavalidatorCore obj;
+private alviVia.JwL obj;
 private string rtk;
 private License lob;
 private static readonly object licenseManagerLock = new object();
@@ -81,18 +82,18 @@ private void CheckCancelException(Exception e) {
 			// syncObj must exist before the core is built, because the core receives it and
 			// InvokeEvent locks on it.
 			syncObj = new object();
-			obj = new VdavalidatorCore(this, syncObj);
-			obj.SetProductName("IPWorksEDI");
-			obj.SetBuildNumber("8797");
-			obj.SetInputData("");
-			obj.SetSchemaFormat(0);
+			obj = new alviVia.JwL(this, syncObj);
+			obj.E("IPWorksEDI");
+			obj.C("8797");
+			obj.j("");
+			obj.Y(0);
 		}
 		catch(EDIException){
 		}
 		// Licence handling order: a deployed build passes outright, then an explicit runtime key
 		// is applied, then the runtime context path described above, and otherwise design-time
 		// validation keeps the returned licence in lob for disposal.
-		if(ComponentCore.IsDeployed())
+		if(alviVia.JY.F())
 			{
 				rtk_pass = true;
 			}
@@ -111,7 +112,7 @@ private void CheckCancelException(Exception e) {
 			{
 				LicenseContext old = LicenseManager.CurrentContext;
 				try {
-				LicenseManager.CurrentContext = new RuntimeLicenseContext(); 
+				LicenseManager.CurrentContext = new alviVia.e(); 
 				LicenseManager.LockContext(licenseManagerLock);
 				LicenseManager.Validate(typeof(Vdavalidator), this); 
 				} catch (System.Exception) {
@@ -145,7 +146,7 @@ private void CheckCancelException(Exception e) {
 		if (rtk != null && rtk.Length > 0) return rtk; 
 		try {
 			int pid = 0;
-			rtk = LicenseHelper.GetString(34, typeof(Vdavalidator), ref pid); 
+			rtk = alviVia.M.G(34, typeof(Vdavalidator), ref pid); 
 		} catch(System.Exception) { }
 		return rtk ?? "";
 		} 
@@ -162,7 +163,7 @@ private void CheckCancelException(Exception e) {
 		{
 			if (!rtk_pass)
 			{
-				LicenseHelper.SetString(34, typeof(Vdavalidator), rtk);
+				alviVia.M.k(34, typeof(Vdavalidator), rtk);
 				rtk_pass = true;
 			}
 
@@ -218,7 +219,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireEndFunctionalGroup(string tag, string controlNumber, int count, string fullSegment) {
 		VdavalidatorEndFunctionalGroupEventArgs e = new VdavalidatorEndFunctionalGroupEventArgs();
-		e.Charset = obj.GetCharset();
+		e.Charset = obj.j();
 		e._Tag = tag;
 		e._ControlNumber = controlNumber;
 		e._Count = count;
@@ -237,7 +238,7 @@ private void CheckCancelException(Exception e) {
 		// flow.
 		EDIException ce = new EDIException(ex, -1, "An unhandled error occurred in the EndFunctionalGroup event handler: " + ex.Message);
 	ReportEventError(ce);
-	obj.FireErrorInfo(ce);
+	obj.N(ce);
 			}
 		}
 	}
@@ -250,7 +251,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireEndInterchange(string tag, string controlNumber, string fullSegment) {
 		VdavalidatorEndInterchangeEventArgs e = new VdavalidatorEndInterchangeEventArgs();
-		e.Charset = obj.GetCharset();
+		e.Charset = obj.j();
 		e._Tag = tag;
 		e._ControlNumber = controlNumber;
 		e._FullSegment = fullSegment;
@@ -263,7 +264,7 @@ private void CheckCancelException(Exception e) {
 			} catch(System.Exception ex) {
 		EDIException ce = new EDIException(ex, -1, "An unhandled error occurred in the EndInterchange event handler: " + ex.Message);
 	ReportEventError(ce);
-	obj.FireErrorInfo(ce);
+	obj.N(ce);
 			}
 		}
 	}
@@ -276,7 +277,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireEndLoop() {
 		VdavalidatorEndLoopEventArgs e = new VdavalidatorEndLoopEventArgs();
-		e.Charset = obj.GetCharset();
+		e.Charset = obj.j();
 		if (OnEndLoop != null) {
 			try {
 			if (invoker != null && invoker != SynchronizationContext.Current)
@@ -286,7 +287,7 @@ private void CheckCancelException(Exception e) {
 			} catch(System.Exception ex) {
 		EDIException ce = new EDIException(ex, -1, "An unhandled error occurred in the EndLoop event handler: " + ex.Message);
 	ReportEventError(ce);
-	obj.FireErrorInfo(ce);
+	obj.N(ce);
 			}
 		}
 	}
@@ -299,7 +300,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireEndTransaction(string tag, string controlNumber, int count, string fullSegment) {
 		VdavalidatorEndTransactionEventArgs e = new VdavalidatorEndTransactionEventArgs();
-		e.Charset = obj.GetCharset();
+		e.Charset = obj.j();
 		e._Tag = tag;
 		e._ControlNumber = controlNumber;
 		e._Count = count;
@@ -313,7 +314,7 @@ private void CheckCancelException(Exception e) {
 			} catch(System.Exception ex) {
 		EDIException ce = new EDIException(ex, -1, "An unhandled error occurred in the EndTransaction event handler: " + ex.Message);
 	ReportEventError(ce);
-	obj.FireErrorInfo(ce);
+	obj.N(ce);
 			}
 		}
 	}
@@ -326,7 +327,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireError(int errorCode, string description) {
 		VdavalidatorErrorEventArgs e = new VdavalidatorErrorEventArgs();
-		e.Charset = obj.GetCharset();
+		e.Charset = obj.j();
 		e._ErrorCode = errorCode;
 		e._Description = description;
 		if (OnError != null) {
@@ -339,7 +340,7 @@ private void CheckCancelException(Exception e) {
 		// Unlike the other events, a failure in the Error handler itself is not sent back through
 		// ReportEventError, which would call the same failing handler again.
 		EDIException ce = new EDIException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-	obj.FireErrorInfo(ce);
+	obj.N(ce);
 			}
 		}
 	}
@@ -352,7 +353,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireResolveSchema(string transactionCode, string standardVersion) {
 		VdavalidatorResolveSchemaEventArgs e = new VdavalidatorResolveSchemaEventArgs();
-		e.Charset = obj.GetCharset();
+		e.Charset = obj.j();
 		e._TransactionCode = transactionCode;
 		e._StandardVersion = standardVersion;
 		if (OnResolveSchema != null) {
@@ -364,7 +365,7 @@ private void CheckCancelException(Exception e) {
 			} catch(System.Exception ex) {
 		EDIException ce = new EDIException(ex, -1, "An unhandled error occurred in the ResolveSchema event handler: " + ex.Message);
 	ReportEventError(ce);
-	obj.FireErrorInfo(ce);
+	obj.N(ce);
 			}
 		}
 	}
@@ -377,7 +378,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireSegment(string tag, string name, string loopName, string fullSegment) {
 		VdavalidatorSegmentEventArgs e = new VdavalidatorSegmentEventArgs();
-		e.Charset = obj.GetCharset();
+		e.Charset = obj.j();
 		e._Tag = tag;
 		e._Name = name;
 		e._LoopName = loopName;
@@ -391,7 +392,7 @@ private void CheckCancelException(Exception e) {
 			} catch(System.Exception ex) {
 		EDIException ce = new EDIException(ex, -1, "An unhandled error occurred in the Segment event handler: " + ex.Message);
 	ReportEventError(ce);
-	obj.FireErrorInfo(ce);
+	obj.N(ce);
 			}
 		}
 	}
@@ -404,7 +405,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireStartFunctionalGroup(string tag, string controlNumber, string fullSegment) {
 		VdavalidatorStartFunctionalGroupEventArgs e = new VdavalidatorStartFunctionalGroupEventArgs();
-		e.Charset = obj.GetCharset();
+		e.Charset = obj.j();
 		e._Tag = tag;
 		e._ControlNumber = controlNumber;
 		e._FullSegment = fullSegment;
@@ -417,7 +418,7 @@ private void CheckCancelException(Exception e) {
 			} catch(System.Exception ex) {
 		EDIException ce = new EDIException(ex, -1, "An unhandled error occurred in the StartFunctionalGroup event handler: " + ex.Message);
 	ReportEventError(ce);
-	obj.FireErrorInfo(ce);
+	obj.N(ce);
 			}
 		}
 	}
@@ -430,7 +431,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireStartInterchange(string tag, string controlNumber, string fullSegment) {
 		VdavalidatorStartInterchangeEventArgs e = new VdavalidatorStartInterchangeEventArgs();
-		e.Charset = obj.GetCharset();
+		e.Charset = obj.j();
 		e._Tag = tag;
 		e._ControlNumber = controlNumber;
 		e._FullSegment = fullSegment;
@@ -443,7 +444,7 @@ private void CheckCancelException(Exception e) {
 			} catch(System.Exception ex) {
 		EDIException ce = new EDIException(ex, -1, "An unhandled error occurred in the StartInterchange event handler: " + ex.Message);
 	ReportEventError(ce);
-	obj.FireErrorInfo(ce);
+	obj.N(ce);
 			}
 		}
 	}
@@ -456,7 +457,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireStartLoop(string name) {
 		VdavalidatorStartLoopEventArgs e = new VdavalidatorStartLoopEventArgs();
-		e.Charset = obj.GetCharset();
+		e.Charset = obj.j();
 		e._Name = name;
 		if (OnStartLoop != null) {
 			try {
@@ -467,7 +468,7 @@ private void CheckCancelException(Exception e) {
 			} catch(System.Exception ex) {
 		EDIException ce = new EDIException(ex, -1, "An unhandled error occurred in the StartLoop event handler: " + ex.Message);
 	ReportEventError(ce);
-	obj.FireErrorInfo(ce);
+	obj.N(ce);
 			}
 		}
 	}
@@ -480,7 +481,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireStartTransaction(string tag, string controlNumber, string code, string fullSegment) {
 		VdavalidatorStartTransactionEventArgs e = new VdavalidatorStartTransactionEventArgs();
-		e.Charset = obj.GetCharset();
+		e.Charset = obj.j();
 		e._Tag = tag;
 		e._ControlNumber = controlNumber;
 		e._Code = code;
@@ -494,7 +495,7 @@ private void CheckCancelException(Exception e) {
 			} catch(System.Exception ex) {
 		EDIException ce = new EDIException(ex, -1, "An unhandled error occurred in the StartTransaction event handler: " + ex.Message);
 	ReportEventError(ce);
-	obj.FireErrorInfo(ce);
+	obj.N(ce);
 			}
 		}
 	}
@@ -507,7 +508,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireValidationError(int errorCode, string message, int segmentNumber, string segmentTag, string technicalErrorCode, string segmentErrorCode, string elementErrorCode, int elementPosition, int line, int column) {
 		VdavalidatorValidationErrorEventArgs e = new VdavalidatorValidationErrorEventArgs();
-		e.Charset = obj.GetCharset();
+		e.Charset = obj.j();
 		e._ErrorCode = errorCode;
 		e._Message = message;
 		e._SegmentNumber = segmentNumber;
@@ -527,7 +528,7 @@ private void CheckCancelException(Exception e) {
 			} catch(System.Exception ex) {
 		EDIException ce = new EDIException(ex, -1, "An unhandled error occurred in the ValidationError event handler: " + ex.Message);
 	ReportEventError(ce);
-	obj.FireErrorInfo(ce);
+	obj.N(ce);
 			}
 		}
 	}
@@ -544,8 +545,8 @@ private void CheckCancelException(Exception e) {
 	private void ReportEventError(EDIException ce) {
 	    if(OnError != null) {
 		    VdavalidatorErrorEventArgs e = new VdavalidatorErrorEventArgs();
-		    e._ErrorCode = ce.GetCode();
-		    e._Description = ce.GetMessage();
+		    e._ErrorCode = ce.n();
+		    e._Description = ce.S();
 		    OnError(this, e);
 		}
 	}
@@ -591,7 +592,7 @@ private void CheckCancelException(Exception e) {
 			// is the one blocked here, this loop never exits.
 			while(!finished)
             {
-            	SyncUtil.Wait(syncObj, 10);
+            	alviVia.Jq.I(syncObj, 10);
             }
 
 		}
@@ -605,8 +606,8 @@ private void CheckCancelException(Exception e) {
 	{
 		// The synchronization root belongs to the core, not to syncObj, which is what InvokeEvent
 		// locks on.
-		get { return obj.GetSyncRoot(); }
-		set { obj.SetSyncRoot(value); }
+		get { return obj.k(); }
+		set { obj.T(value); }
 	}
 	#endregion /* Events */
 
@@ -633,15 +634,15 @@ private void CheckCancelException(Exception e) {
 			// The token is attached to the shared core for this call only. The finally block
 			// restores CancellationToken.None so that a later call cannot be cancelled by a stale
 			// token.
-			obj.ConfigureFromCancellationToken(cancellationToken);
-			await obj.CompileSchema(xsdSchema, binSchema);
+			obj.n(cancellationToken);
+			await obj.P(xsdSchema, binSchema);
 
 		}
 		catch(EDIException ex){
 			CheckCancelException(ex);
 			throw new nsoftware.async.IPWorksEDI.IPWorksEDIVdavalidatorException(ex);
 		} finally {
-			obj.ConfigureFromCancellationToken(CancellationToken.None);
+			obj.n(CancellationToken.None);
 			// Release is skipped after disposal because Dispose has already disposed the
 			// semaphore, and releasing it would throw.
 			if(entered && !disposed) CompileSchemaGuard.Release();
@@ -655,15 +656,15 @@ private void CheckCancelException(Exception e) {
 		// These query keys are answered locally without the guard or RTKCheck. For example,
 		// Config("BuildInfo") returns "22.0.8797" even on a disposed instance.
 		if(configurationString == "NodeID")
-			return SystemInfo.GetMACAddress();
+			return alviVia.wB.a();
 		else if(configurationString == "BuildInfo")
 			return "22.0.8797";
 		else if(configurationString == "MajorVersion")
 			return "22";
 		else if(configurationString == "LicenseInfo")
-			return LicenseHelper.GetLicenseInfo(34, typeof(Vdavalidator), rtk, "");
+			return alviVia.M.W(34, typeof(Vdavalidator), rtk, "");
 		else if (configurationString != null && configurationString.TrimStart().StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0) {
-			LicenseHelper.SetFIPSCompliantSSL(rtk);
+			alviVia.M.N(rtk);
 		}
 		RTKCheck();
 		bool entered = false;
@@ -672,8 +673,8 @@ private void CheckCancelException(Exception e) {
 				await ConfigGuard.WaitAsync(cancellationToken);
 				entered = true;
 			}
-			obj.ConfigureFromCancellationToken(cancellationToken);
-			var result = await obj.Config(configurationString);
+			obj.n(cancellationToken);
+			var result = await obj.U(configurationString);
 			return result;
 
 		}
@@ -681,7 +682,7 @@ private void CheckCancelException(Exception e) {
 			CheckCancelException(ex);
 			throw new nsoftware.async.IPWorksEDI.IPWorksEDIVdavalidatorException(ex);
 		} finally {
-			obj.ConfigureFromCancellationToken(CancellationToken.None);
+			obj.n(CancellationToken.None);
 			if(entered && !disposed) ConfigGuard.Release();
 		}
 	}
@@ -697,8 +698,8 @@ private void CheckCancelException(Exception e) {
 				await DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
 				entered = true;
 			}
-			obj.ConfigureFromCancellationToken(cancellationToken);
-			var result = await obj.DisplaySchemaInfo();
+			obj.n(cancellationToken);
+			var result = await obj.L();
 			return result;
 
 		}
@@ -706,7 +707,7 @@ private void CheckCancelException(Exception e) {
 			CheckCancelException(ex);
 			throw new nsoftware.async.IPWorksEDI.IPWorksEDIVdavalidatorException(ex);
 		} finally {
-			obj.ConfigureFromCancellationToken(CancellationToken.None);
+			obj.n(CancellationToken.None);
 			if(entered && !disposed) DisplaySchemaInfoGuard.Release();
 		}
 	}
@@ -722,8 +723,8 @@ private void CheckCancelException(Exception e) {
 				await DisplayXMLInfoGuard.WaitAsync(cancellationToken);
 				entered = true;
 			}
-			obj.ConfigureFromCancellationToken(cancellationToken);
-			var result = await obj.DisplayXMLInfo();
+			obj.n(cancellationToken);
+			var result = await obj.BP();
 			return result;
 
 		}
@@ -731,7 +732,7 @@ private void CheckCancelException(Exception e) {
 			CheckCancelException(ex);
 			throw new nsoftware.async.IPWorksEDI.IPWorksEDIVdavalidatorException(ex);
 		} finally {
-			obj.ConfigureFromCancellationToken(CancellationToken.None);
+			obj.n(CancellationToken.None);
 			if(entered && !disposed) DisplayXMLInfoGuard.Release();
 		}
 	}
@@ -747,15 +748,15 @@ private void CheckCancelException(Exception e) {
 				await FlushGuard.WaitAsync(cancellationToken);
 				entered = true;
 			}
-			obj.ConfigureFromCancellationToken(cancellationToken);
-			await obj.Flush();
+			obj.n(cancellationToken);
+			await obj.Bc();
 
 		}
 		catch(EDIException ex){
 			CheckCancelException(ex);
 			throw new nsoftware.async.IPWorksEDI.IPWorksEDIVdavalidatorException(ex);
 		} finally {
-			obj.ConfigureFromCancellationToken(CancellationToken.None);
+			obj.n(CancellationToken.None);
 			if(entered && !disposed) FlushGuard.Release();
 		}
 	}
@@ -771,15 +772,15 @@ private void CheckCancelException(Exception e) {
 				await LoadSchemaGuard.WaitAsync(cancellationToken);
 				entered = true;
 			}
-			obj.ConfigureFromCancellationToken(cancellationToken);
-			await obj.LoadSchema(fileName);
+			obj.n(cancellationToken);
+			await obj.If(fileName);
 
 		}
 		catch(EDIException ex){
 			CheckCancelException(ex);
 			throw new nsoftware.async.IPWorksEDI.IPWorksEDIVdavalidatorException(ex);
 		} finally {
-			obj.ConfigureFromCancellationToken(CancellationToken.None);
+			obj.n(CancellationToken.None);
 			if(entered && !disposed) LoadSchemaGuard.Release();
 		}
 	}
@@ -795,17 +796,17 @@ private void CheckCancelException(Exception e) {
 				await LoadSchemaStreamGuard.WaitAsync(cancellationToken);
 				entered = true;
 			}
-			obj.ConfigureFromCancellationToken(cancellationToken);
+			obj.n(cancellationToken);
 			// The stream is cast directly to StreamAdapter, so a stream that is not one fails with
 			// InvalidCastException. That exception is not an EDIException, so it is not wrapped.
-			await obj.LoadSchemaStream((StreamAdapter)schemaStream);
+			await obj.IJ(schemaStream);
 
 		}
 		catch(EDIException ex){
 			CheckCancelException(ex);
 			throw new nsoftware.async.IPWorksEDI.IPWorksEDIVdavalidatorException(ex);
 		} finally {
-			obj.ConfigureFromCancellationToken(CancellationToken.None);
+			obj.n(CancellationToken.None);
 			if(entered && !disposed) LoadSchemaStreamGuard.Release();
 		}
 	}
@@ -821,15 +822,15 @@ private void CheckCancelException(Exception e) {
 				await ResetGuard.WaitAsync(cancellationToken);
 				entered = true;
 			}
-			obj.ConfigureFromCancellationToken(cancellationToken);
-			await obj.Reset();
+			obj.n(cancellationToken);
+			await obj.Bd();
 
 		}
 		catch(EDIException ex){
 			CheckCancelException(ex);
 			throw new nsoftware.async.IPWorksEDI.IPWorksEDIVdavalidatorException(ex);
 		} finally {
-			obj.ConfigureFromCancellationToken(CancellationToken.None);
+			obj.n(CancellationToken.None);
 			if(entered && !disposed) ResetGuard.Release();
 		}
 	}
@@ -845,17 +846,17 @@ private void CheckCancelException(Exception e) {
 				await SetInputStreamGuard.WaitAsync(cancellationToken);
 				entered = true;
 			}
-			obj.ConfigureFromCancellationToken(cancellationToken);
+			obj.n(cancellationToken);
 			// The same direct cast applies here: only StreamAdapter instances are accepted, and
 			// any other stream throws InvalidCastException unwrapped.
-			await obj.SetInputStream((StreamAdapter)inputStream);
+			await obj.M(inputStream);
 
 		}
 		catch(EDIException ex){
 			CheckCancelException(ex);
 			throw new nsoftware.async.IPWorksEDI.IPWorksEDIVdavalidatorException(ex);
 		} finally {
-			obj.ConfigureFromCancellationToken(CancellationToken.None);
+			obj.n(CancellationToken.None);
 			if(entered && !disposed) SetInputStreamGuard.Release();
 		}
 	}
@@ -871,15 +872,15 @@ private void CheckCancelException(Exception e) {
 				await ValidateGuard.WaitAsync(cancellationToken);
 				entered = true;
 			}
-			obj.ConfigureFromCancellationToken(cancellationToken);
-			await obj.Validate();
+			obj.n(cancellationToken);
+			await obj.S();
 
 		}
 		catch(EDIException ex){
 			CheckCancelException(ex);
 			throw new nsoftware.async.IPWorksEDI.IPWorksEDIVdavalidatorException(ex);
 		} finally {
-			obj.ConfigureFromCancellationToken(CancellationToken.None);
+			obj.n(CancellationToken.None);
 			if(entered && !disposed) ValidateGuard.Release();
 		}
 
@@ -905,7 +906,7 @@ private void CheckCancelException(Exception e) {
 	public string EDIStandardVersion {
 		get {
 			try {
-				return obj.GetEDIStandardVersion();
+				return obj.E();
 			
 			}
 			catch(EDIException ex){
@@ -924,7 +925,7 @@ private void CheckCancelException(Exception e) {
 	public string InputData {
 		get {
 			try {
-				return obj.GetInputData();
+				return obj.P();
 			
 			}
 			catch(EDIException ex){
@@ -933,7 +934,7 @@ private void CheckCancelException(Exception e) {
 		}
 		set {
 			try  {
-				obj.SetInputData(value);
+				obj.j(value);
 			
 			}
 			catch(EDIException ex){
@@ -953,7 +954,7 @@ private void CheckCancelException(Exception e) {
 	public string InputFile {
 		get {
 			try {
-				return obj.GetInputFile();
+				return obj.t();
 			
 			}
 			catch(EDIException ex){
@@ -962,7 +963,7 @@ private void CheckCancelException(Exception e) {
 		}
 		set {
 			try  {
-				obj.SetInputFile(value);
+				obj.D(value);
 			
 			}
 			catch(EDIException ex){
@@ -984,7 +985,7 @@ private void CheckCancelException(Exception e) {
 			try {
 				// The core's integer is cast to the enum unchecked; the constructor's initial
 				// value 0 is expected to correspond to schemaAutomatic, the declared default.
-				return (VdavalidatorSchemaFormats)obj.GetSchemaFormat();
+				return (VdavalidatorSchemaFormats)((alviVia.Jed)obj).j();
 			
 			}
 			catch(EDIException ex){
@@ -993,7 +994,7 @@ private void CheckCancelException(Exception e) {
 		}
 		set {
 			try  {
-				obj.SetSchemaFormat((int)value);
+				obj.Y((int)value);
 			
 			}
 			catch(EDIException ex){
@@ -1014,7 +1015,7 @@ private void CheckCancelException(Exception e) {
 			try {
 				// Each read builds a new list wrapper around the core's current errors, so the
 				// value should be held in a local rather than re-read inside a loop.
-				return new ValidationErrorDetailList(obj.GetValidationErrors(), true);
+				return new ValidationErrorDetailList(obj.n(), true);
 			
 			}
 			catch(EDIException ex){

@@ -4,18 +4,19 @@ namespace nsoftware.async.IPWorksEDI {
 	using System.ComponentModel;
 	using System.Threading;
 	using EdiCore;
+	using MsgException = alviVia.Jqo;
 
 	/// <summary>
 	///   The X12translator class translates X12 EDI documents.
 	/// </summary>
 	[DefaultEvent("OnWarning")]
 	[LicenseProvider(typeof(X12translatorExtraValues))]
-	public class X12translator : System.ComponentModel.Component, IX12translatorEvents, IComponentEvents {
+	public class X12translator : System.ComponentModel.Component, alviVia.JdY, alviVia.Jdv {
 		/// <summary>
 		/// The core engine behind every property and method. Both the wrappers and the event args
 		/// read its state, so it is created once in the constructor and never replaced.
 		/// </summary>
-		private MX12translator obj;
+		private alviVia.Jwh obj;
 		/// <summary>
 		/// This lock is shared with the core (it is passed to its constructor) and is held by
 		/// InvokeEvent while it waits. Core code that waits on the same object coordinates with
@@ -82,13 +83,13 @@ namespace nsoftware.async.IPWorksEDI {
 			// values.
 			try {
 				syncObj = new object();
-				obj = new MX12translator(this, syncObj);
+				obj = new alviVia.Jwh(this, syncObj);
 
-				obj.ProductName = "IPWorksEDI";
-				obj.BuildNumber = "8797";
-				obj.Overwrite = false;
-				obj.SchemaFormat = 0;
-				obj.UseSchemaName = false;
+				obj.E("IPWorksEDI");
+				obj.C("8797");
+				obj.aW(false);
+				obj.Y(0);
+				obj.aT(false);
 			}
 			catch (MsgException) {
 			}
@@ -96,7 +97,7 @@ namespace nsoftware.async.IPWorksEDI {
       // Licensing is tried in a fixed order: an already-licensed core, then an explicit runtime
       // key (even an empty one), then the design-time license manager. Only the first path that
       // applies runs.
-      if (JCore.IsLicensed()) {
+      if (alviVia.JY.F()) {
         rtk_pass = true;
 			} else if (rtk != null) {
         this.rtk = rtk;
@@ -108,7 +109,7 @@ namespace nsoftware.async.IPWorksEDI {
         lock (typeof(System.ComponentModel.LicenseManager)) {
           System.ComponentModel.LicenseContext old = System.ComponentModel.LicenseManager.CurrentContext;
           try {
-            System.ComponentModel.LicenseManager.CurrentContext = new DetailedLicenseContext();
+            System.ComponentModel.LicenseManager.CurrentContext = new alviVia.e();
             System.ComponentModel.LicenseManager.LockContext(licenseManagerLock);
             System.ComponentModel.LicenseManager.Validate(typeof(X12translator), this);
           } catch (Exception) {
@@ -151,7 +152,7 @@ namespace nsoftware.async.IPWorksEDI {
 			    int ecount = 0;
 			    // Failure to derive a key is swallowed, and the getter then returns "" rather than
 			    // throwing.
-			    rtk = LicenseCheck.GetRuntimeKey(62, typeof(X12translator), ref ecount);
+			    rtk = alviVia.M.G(62, typeof(X12translator), ref ecount);
 			  } catch (Exception) {}
 			  return rtk ?? "";
 			}
@@ -168,7 +169,7 @@ namespace nsoftware.async.IPWorksEDI {
       if (!rtk_pass) {
         // rtk_pass is set only after Verify returns. If Verify throws, the flag stays false and
         // the check runs again on the next call.
-        LicenseCheck.Verify(62, typeof(X12translator), rtk);
+        alviVia.M.k(62, typeof(X12translator), rtk);
         rtk_pass = true;
       }
     }
@@ -236,7 +237,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				// Every event args object carries the core's current Charset, so handlers decode
 				// strings the same way the core does.
-				e.Charset = ((JCore)obj).Charset;
+				e.Charset = ((alviVia.JY)obj).j();
 
 				e._Tag = tag;
 				e._ControlNumber = controlNumber;
@@ -259,7 +260,7 @@ namespace nsoftware.async.IPWorksEDI {
 					// core.
 					MsgException mex = new MsgException(ex, -1, "An unhandled error occurred in the EndFunctionalGroup event handler: " + ex.Message);
 					ReportEventError(mex);
-					((JCore)obj).FireEvent(mex);
+					obj.N(mex);
 				}
 			}
 		}
@@ -280,7 +281,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnEndInterchange != null) {
 			X12translatorEndInterchangeEventArgs e = new X12translatorEndInterchangeEventArgs();
 
-				e.Charset = ((JCore)obj).Charset;
+				e.Charset = ((alviVia.JY)obj).j();
 
 				e._Tag = tag;
 				e._ControlNumber = controlNumber;
@@ -295,7 +296,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					MsgException mex = new MsgException(ex, -1, "An unhandled error occurred in the EndInterchange event handler: " + ex.Message);
 					ReportEventError(mex);
-					((JCore)obj).FireEvent(mex);
+					obj.N(mex);
 				}
 			}
 		}
@@ -315,7 +316,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnEndLoop != null) {
 			X12translatorEndLoopEventArgs e = new X12translatorEndLoopEventArgs();
 
-				e.Charset = ((JCore)obj).Charset;
+				e.Charset = ((alviVia.JY)obj).j();
 
 				try {
 					if (invoker != null && invoker != SynchronizationContext.Current) {
@@ -327,7 +328,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					MsgException mex = new MsgException(ex, -1, "An unhandled error occurred in the EndLoop event handler: " + ex.Message);
 					ReportEventError(mex);
-					((JCore)obj).FireEvent(mex);
+					obj.N(mex);
 				}
 			}
 		}
@@ -348,7 +349,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnEndTransaction != null) {
 			X12translatorEndTransactionEventArgs e = new X12translatorEndTransactionEventArgs();
 
-				e.Charset = ((JCore)obj).Charset;
+				e.Charset = ((alviVia.JY)obj).j();
 
 				e._Tag = tag;
 				e._ControlNumber = controlNumber;
@@ -364,7 +365,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					MsgException mex = new MsgException(ex, -1, "An unhandled error occurred in the EndTransaction event handler: " + ex.Message);
 					ReportEventError(mex);
-					((JCore)obj).FireEvent(mex);
+					obj.N(mex);
 				}
 			}
 		}
@@ -388,7 +389,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnError != null) {
 			X12translatorErrorEventArgs e = new X12translatorErrorEventArgs();
 
-				e.Charset = ((JCore)obj).Charset;
+				e.Charset = ((alviVia.JY)obj).j();
 
 				e._ErrorCode = errorCode;
 				e._Description = description;
@@ -401,7 +402,7 @@ namespace nsoftware.async.IPWorksEDI {
 				}
 				catch (Exception ex) {
 					MsgException mex = new MsgException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-					((JCore)obj).FireEvent(mex);
+					obj.N(mex);
 				}
 			}
 		}
@@ -422,7 +423,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnResolveSchema != null) {
 			X12translatorResolveSchemaEventArgs e = new X12translatorResolveSchemaEventArgs();
 
-				e.Charset = ((JCore)obj).Charset;
+				e.Charset = ((alviVia.JY)obj).j();
 
 				e._TransactionCode = transactionCode;
 				e._StandardVersion = standardVersion;
@@ -436,7 +437,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					MsgException mex = new MsgException(ex, -1, "An unhandled error occurred in the ResolveSchema event handler: " + ex.Message);
 					ReportEventError(mex);
-					((JCore)obj).FireEvent(mex);
+					obj.N(mex);
 				}
 			}
 		}
@@ -456,7 +457,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnSegment != null) {
 			X12translatorSegmentEventArgs e = new X12translatorSegmentEventArgs();
 
-				e.Charset = ((JCore)obj).Charset;
+				e.Charset = ((alviVia.JY)obj).j();
 
 				e._Tag = tag;
 				e._Name = name;
@@ -472,7 +473,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					MsgException mex = new MsgException(ex, -1, "An unhandled error occurred in the Segment event handler: " + ex.Message);
 					ReportEventError(mex);
-					((JCore)obj).FireEvent(mex);
+					obj.N(mex);
 				}
 			}
 		}
@@ -493,7 +494,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnStartFunctionalGroup != null) {
 			X12translatorStartFunctionalGroupEventArgs e = new X12translatorStartFunctionalGroupEventArgs();
 
-				e.Charset = ((JCore)obj).Charset;
+				e.Charset = ((alviVia.JY)obj).j();
 
 				e._Tag = tag;
 				e._ControlNumber = controlNumber;
@@ -508,7 +509,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					MsgException mex = new MsgException(ex, -1, "An unhandled error occurred in the StartFunctionalGroup event handler: " + ex.Message);
 					ReportEventError(mex);
-					((JCore)obj).FireEvent(mex);
+					obj.N(mex);
 				}
 			}
 		}
@@ -529,7 +530,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnStartInterchange != null) {
 			X12translatorStartInterchangeEventArgs e = new X12translatorStartInterchangeEventArgs();
 
-				e.Charset = ((JCore)obj).Charset;
+				e.Charset = ((alviVia.JY)obj).j();
 
 				e._Tag = tag;
 				e._ControlNumber = controlNumber;
@@ -544,7 +545,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					MsgException mex = new MsgException(ex, -1, "An unhandled error occurred in the StartInterchange event handler: " + ex.Message);
 					ReportEventError(mex);
-					((JCore)obj).FireEvent(mex);
+					obj.N(mex);
 				}
 			}
 		}
@@ -564,7 +565,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnStartLoop != null) {
 			X12translatorStartLoopEventArgs e = new X12translatorStartLoopEventArgs();
 
-				e.Charset = ((JCore)obj).Charset;
+				e.Charset = ((alviVia.JY)obj).j();
 
 				e._Name = name;
 				try {
@@ -577,7 +578,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					MsgException mex = new MsgException(ex, -1, "An unhandled error occurred in the StartLoop event handler: " + ex.Message);
 					ReportEventError(mex);
-					((JCore)obj).FireEvent(mex);
+					obj.N(mex);
 				}
 			}
 		}
@@ -598,7 +599,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnStartTransaction != null) {
 			X12translatorStartTransactionEventArgs e = new X12translatorStartTransactionEventArgs();
 
-				e.Charset = ((JCore)obj).Charset;
+				e.Charset = ((alviVia.JY)obj).j();
 
 				e._Tag = tag;
 				e._ControlNumber = controlNumber;
@@ -614,7 +615,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					MsgException mex = new MsgException(ex, -1, "An unhandled error occurred in the StartTransaction event handler: " + ex.Message);
 					ReportEventError(mex);
-					((JCore)obj).FireEvent(mex);
+					obj.N(mex);
 				}
 			}
 		}
@@ -634,7 +635,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnWarning != null) {
 			X12translatorWarningEventArgs e = new X12translatorWarningEventArgs();
 
-				e.Charset = ((JCore)obj).Charset;
+				e.Charset = ((alviVia.JY)obj).j();
 
 				e._WarnCode = warnCode;
 				e._Message = message;
@@ -654,7 +655,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					MsgException mex = new MsgException(ex, -1, "An unhandled error occurred in the Warning event handler: " + ex.Message);
 					ReportEventError(mex);
-					((JCore)obj).FireEvent(mex);
+					obj.N(mex);
 				}
 			}
 		}
@@ -666,8 +667,8 @@ namespace nsoftware.async.IPWorksEDI {
 		private void ReportEventError(MsgException ce) {
 			if (OnError != null) {
 			X12translatorErrorEventArgs e = new X12translatorErrorEventArgs();
-				e._ErrorCode = ce.GetCode();
-				e._Description = ce.GetDescription();
+				e._ErrorCode = ce.n();
+				e._Description = ce.S();
 				OnError(this, e);
 			}
 		}
@@ -702,7 +703,7 @@ namespace nsoftware.async.IPWorksEDI {
 					finished = true;
 				}
 				}, null);
-				while (!finished) SyncUtil.Wait(syncObj, 10);
+				while (!finished) alviVia.Jq.I(syncObj, 10);
 			}
 		}
 
@@ -713,10 +714,10 @@ namespace nsoftware.async.IPWorksEDI {
       get {
         // Reads go through the JCore view while writes go to the core directly. Both refer to the
         // same underlying object.
-        return ((JCore)obj).SyncRoot;
+        return ((alviVia.JY)obj).k();
       }
       set {
-        obj.SyncRoot = value;
+        obj.T(value);
       }
     }
 
@@ -737,7 +738,7 @@ namespace nsoftware.async.IPWorksEDI {
 					// Every property forwards to the core and rethrows core MsgExceptions as the
 					// component's own exception type. Callers therefore see one exception type for
 					// both properties and methods.
-					return obj.InputData;
+					return obj.B();
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -745,7 +746,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			set {
 				try {
-					obj.InputData = value;
+					obj.M(value);
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -764,7 +765,7 @@ namespace nsoftware.async.IPWorksEDI {
 		public string InputFile {
 			get {
 				try {
-					return obj.InputFile;
+					return obj.V();
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -772,7 +773,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			set {
 				try {
-					obj.InputFile = value;
+					obj.a(value);
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -793,7 +794,7 @@ namespace nsoftware.async.IPWorksEDI {
 				try {
 					// The int from the core is cast without checking. A value outside the enum
 					// yields an undefined enum value rather than an error.
-					return (X12translatorInputFormats) obj.InputFormat;
+					return (X12translatorInputFormats) obj.a();
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -801,7 +802,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			set {
 				try {
-					obj.InputFormat = (int)value;
+					obj.B((int)value);
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -820,7 +821,7 @@ namespace nsoftware.async.IPWorksEDI {
 		public string OutputData {
 			get {
 				try {
-					return obj.OutputData;
+					return obj.F();
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -828,7 +829,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			set {
 				try {
-					obj.OutputData = value;
+					obj.S(value);
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -847,7 +848,7 @@ namespace nsoftware.async.IPWorksEDI {
 		public string OutputFile {
 			get {
 				try {
-					return obj.OutputFile;
+					return obj.H();
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -855,7 +856,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			set {
 				try {
-					obj.OutputFile = value;
+					obj.k(value);
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -874,7 +875,7 @@ namespace nsoftware.async.IPWorksEDI {
 		public X12translatorOutputFormats OutputFormat {
 			get {
 				try {
-					return (X12translatorOutputFormats) obj.OutputFormat;
+					return (X12translatorOutputFormats) obj.k();
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -882,7 +883,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			set {
 				try {
-					obj.OutputFormat = (int)value;
+					obj.aM((int)value);
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -901,7 +902,7 @@ namespace nsoftware.async.IPWorksEDI {
 		public bool Overwrite {
 			get {
 				try {
-					return obj.Overwrite;
+					return obj.z();
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -909,7 +910,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			set {
 				try {
-					obj.Overwrite = value;
+					obj.aW(value);
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -928,7 +929,7 @@ namespace nsoftware.async.IPWorksEDI {
 		public string RenamingRule {
 			get {
 				try {
-					return obj.RenamingRule;
+					return obj.u();
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -936,7 +937,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			set {
 				try {
-					obj.RenamingRule = value;
+					obj.aN(value);
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -955,7 +956,7 @@ namespace nsoftware.async.IPWorksEDI {
 				try {
 					// Read-only. The count changes only through the renaming-rule methods on the
 					// core.
-					return obj.RenamingRuleCount;
+					return obj.w();
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -974,7 +975,7 @@ namespace nsoftware.async.IPWorksEDI {
 		public int RenamingRuleIndex {
 			get {
 				try {
-					return obj.RenamingRuleIndex;
+					return obj.j();
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -982,7 +983,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			set {
 				try {
-					obj.RenamingRuleIndex = value;
+					obj.aa(value);
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -1001,7 +1002,7 @@ namespace nsoftware.async.IPWorksEDI {
 		public X12translatorSchemaFormats SchemaFormat {
 			get {
 				try {
-					return (X12translatorSchemaFormats) obj.SchemaFormat;
+					return (X12translatorSchemaFormats) ((alviVia.Jed)obj).j();
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -1009,7 +1010,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			set {
 				try {
-					obj.SchemaFormat = (int)value;
+					obj.Y((int)value);
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -1028,7 +1029,7 @@ namespace nsoftware.async.IPWorksEDI {
 		public X12translatorSuffixes Suffix {
 			get {
 				try {
-					return (X12translatorSuffixes) obj.Suffix;
+					return (X12translatorSuffixes) obj.ii();
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -1036,7 +1037,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			set {
 				try {
-					obj.Suffix = (int)value;
+					obj.ax((int)value);
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -1055,7 +1056,7 @@ namespace nsoftware.async.IPWorksEDI {
 		public bool UseSchemaName {
 			get {
 				try {
-					return obj.UseSchemaName;
+					return obj.it();
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -1063,7 +1064,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			set {
 				try {
-					obj.UseSchemaName = value;
+					obj.aT(value);
 				}
 				catch (MsgException ex) {
 					throw new IPWorksEDIX12translatorException(ex);
@@ -1089,14 +1090,14 @@ namespace nsoftware.async.IPWorksEDI {
 					// The caller's token also cancels the wait for the guard. The same token is
 					// then stored on the core so it can cancel the running operation.
 					if (!disposed) await AddRenamingRuleGuard.WaitAsync(cancellationToken);
-					((JCore)obj).cancellationToken = cancellationToken;
-					await obj.AddRenamingRuleAsync(rule);
+					((alviVia.JY)obj).n(cancellationToken);
+					await obj.ak(rule);
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((JCore)obj).cancellationToken = CancellationToken.None;
+				((alviVia.JY)obj).n(CancellationToken.None);
 				// The release is skipped after disposal, because the semaphore may already be
 				// disposed.
 				if (!disposed) AddRenamingRuleGuard.Release();
@@ -1108,25 +1109,25 @@ namespace nsoftware.async.IPWorksEDI {
 		public async System.Threading.Tasks.Task<string> Config(string configurationString, System.Threading.CancellationToken cancellationToken) {
 			 // These keys are answered locally, without the licence check or the guard, so they
 			 // work even on an unlicensed or busy instance.
-			 if (configurationString == "NodeID") return NodeInfo.GetNodeId(); if (configurationString == "BuildInfo") return "22.0.8797"; if (configurationString == "MajorVersion") return "22"; if (configurationString == "LicenseInfo") return LicenseCheck.GetLicenseInfo(62, typeof(X12translator), rtk, "");
+			 if (configurationString == "NodeID") return alviVia.wB.a(); if (configurationString == "BuildInfo") return "22.0.8797"; if (configurationString == "MajorVersion") return "22"; if (configurationString == "LicenseInfo") return alviVia.M.W(62, typeof(X12translator), rtk, "");
 			 // An empty array passed to TrimStart trims white space. FIPS is switched on only when
 			 // the key is followed by an '=' that is not the first character. This runs before the
 			 // licence check and still passes the string on to the core.
-			 if (configurationString != null && configurationString.TrimStart(new char[] {}).StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0) { LicenseCheck.EnableFips(this.rtk); }
+			 if (configurationString != null && configurationString.TrimStart(new char[] {}).StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0) { alviVia.M.N(this.rtk); }
 			RTKCheck();
 			try {
 				try {
 					if (!disposed) await ConfigGuard.WaitAsync(cancellationToken);
-					((JCore)obj).cancellationToken = cancellationToken;
+					((alviVia.JY)obj).n(cancellationToken);
 					// All other configuration strings go to the core, which returns the resulting
 					// value as a string.
-					return await obj.ConfigAsync(configurationString);
+					return await obj.U(configurationString);
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((JCore)obj).cancellationToken = CancellationToken.None;
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed) ConfigGuard.Release();
 			}
 		}
@@ -1138,14 +1139,14 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) await DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
-					((JCore)obj).cancellationToken = cancellationToken;
-					return await obj.DisplaySchemaInfoAsync();
+					((alviVia.JY)obj).n(cancellationToken);
+					return await obj.L();
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((JCore)obj).cancellationToken = CancellationToken.None;
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed) DisplaySchemaInfoGuard.Release();
 			}
 		}
@@ -1157,14 +1158,14 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) await ExportXMLSchemaGuard.WaitAsync(cancellationToken);
-					((JCore)obj).cancellationToken = cancellationToken;
-					await obj.ExportXMLSchemaAsync(schemaFile);
+					((alviVia.JY)obj).n(cancellationToken);
+					await obj.ap(schemaFile);
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((JCore)obj).cancellationToken = CancellationToken.None;
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed) ExportXMLSchemaGuard.Release();
 			}
 		}
@@ -1176,14 +1177,14 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) await GenerateAckGuard.WaitAsync(cancellationToken);
-					((JCore)obj).cancellationToken = cancellationToken;
-					return await obj.GenerateAckAsync();
+					((alviVia.JY)obj).n(cancellationToken);
+					return await obj.iF();
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((JCore)obj).cancellationToken = CancellationToken.None;
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed) GenerateAckGuard.Release();
 			}
 		}
@@ -1195,14 +1196,14 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) await LoadRenamingRulesGuard.WaitAsync(cancellationToken);
-					((JCore)obj).cancellationToken = cancellationToken;
-					await obj.LoadRenamingRulesAsync(ruleFile);
+					((alviVia.JY)obj).n(cancellationToken);
+					await obj.ar(ruleFile);
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((JCore)obj).cancellationToken = CancellationToken.None;
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed) LoadRenamingRulesGuard.Release();
 			}
 		}
@@ -1214,14 +1215,14 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) await LoadSchemaGuard.WaitAsync(cancellationToken);
-					((JCore)obj).cancellationToken = cancellationToken;
-					await obj.LoadSchemaAsync(fileName);
+					((alviVia.JY)obj).n(cancellationToken);
+					await obj.If(fileName);
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((JCore)obj).cancellationToken = CancellationToken.None;
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed) LoadSchemaGuard.Release();
 			}
 		}
@@ -1233,16 +1234,16 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) await LoadSchemaStreamGuard.WaitAsync(cancellationToken);
-					((JCore)obj).cancellationToken = cancellationToken;
+					((alviVia.JY)obj).n(cancellationToken);
 					// The caller's Stream is cast to the core stream type before it is handed to
 					// the core.
-					await obj.LoadSchemaStreamAsync((CoreStream)schemaStream);
+					await obj.IJ((alviVia.JaJ)schemaStream);
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((JCore)obj).cancellationToken = CancellationToken.None;
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed) LoadSchemaStreamGuard.Release();
 			}
 		}
@@ -1254,14 +1255,14 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
-					((JCore)obj).cancellationToken = cancellationToken;
-					await obj.ResetAsync();
+					((alviVia.JY)obj).n(cancellationToken);
+					await obj.ym();
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((JCore)obj).cancellationToken = CancellationToken.None;
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed) ResetGuard.Release();
 			}
 		}
@@ -1273,14 +1274,14 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) await SaveRenamingRulesGuard.WaitAsync(cancellationToken);
-					((JCore)obj).cancellationToken = cancellationToken;
-					await obj.SaveRenamingRulesAsync(ruleFile);
+					((alviVia.JY)obj).n(cancellationToken);
+					await obj.aJ(ruleFile);
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((JCore)obj).cancellationToken = CancellationToken.None;
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed) SaveRenamingRulesGuard.Release();
 			}
 		}
@@ -1292,14 +1293,14 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) await SetInputStreamGuard.WaitAsync(cancellationToken);
-					((JCore)obj).cancellationToken = cancellationToken;
-					await obj.SetInputStreamAsync((CoreStream)inputStream);
+					((alviVia.JY)obj).n(cancellationToken);
+					await obj.ag((alviVia.JaJ)inputStream);
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((JCore)obj).cancellationToken = CancellationToken.None;
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed) SetInputStreamGuard.Release();
 			}
 		}
@@ -1311,14 +1312,14 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) await SetOutputStreamGuard.WaitAsync(cancellationToken);
-					((JCore)obj).cancellationToken = cancellationToken;
-					await obj.SetOutputStreamAsync((CoreStream)outputStream);
+					((alviVia.JY)obj).n(cancellationToken);
+					await obj.ad((alviVia.JaJ)outputStream);
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((JCore)obj).cancellationToken = CancellationToken.None;
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed) SetOutputStreamGuard.Release();
 			}
 		}
@@ -1330,17 +1331,17 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) await TranslateGuard.WaitAsync(cancellationToken);
-					((JCore)obj).cancellationToken = cancellationToken;
+					((alviVia.JY)obj).n(cancellationToken);
 					// Events fire during this call, on the core's thread or through InvokeThrough.
 					// Handlers that call back into Translate on the same instance wait on this
 					// guard.
-					await obj.TranslateAsync();
+					await obj.ic();
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((JCore)obj).cancellationToken = CancellationToken.None;
+				((alviVia.JY)obj).n(CancellationToken.None);
 				if (!disposed) TranslateGuard.Release();
 			}
 		}

@@ -1,0 +1,21 @@
+// Copied (issue 6) from src/nsoftware/IPWorksEDI/Htmlmailer.cs: the async public namespace uses HtmlmailerStartTransferEventArgs but lacked it.
+using System;
+namespace nsoftware.@async.IPWorksEDI {
+  using System.ComponentModel;
+  using alviVia;
+  using System.Security.Cryptography.X509Certificates;
+public class HtmlmailerStartTransferEventArgs : System.EventArgs {
+  
+  public int Direction {
+    get { return _Direction; }
+  }
+
+
+internal string Charset = null;
+internal int _Direction = 0;
+
+public HtmlmailerStartTransferEventArgs()
+ {
+ }
+}
+}

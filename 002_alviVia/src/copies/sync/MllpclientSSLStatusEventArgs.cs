@@ -1,0 +1,14 @@
+// Copied (issue 6) from src/nsoftware/async/IPWorksEDI/Imap.6.cs: the sync public namespace uses MllpclientSSLStatusEventArgs but lacked it.
+using System;
+using System.ComponentModel;
+using System.Text;
+namespace nsoftware.IPWorksEDI {
+
+    public class MllpclientSSLStatusEventArgs : EventArgs {
+      internal string Charset = null;
+      public string Message {
+        get { return _Message; }
+        }
+      internal string _Message = null;
+    }
+}

@@ -1,0 +1,10 @@
+// Copied (issue 6) from src/nsoftware/async/IPWorksEDI/Imap.6.cs: the sync public namespace uses MllpclientStartTransferEventArgs but lacked it.
+using System;
+using System.ComponentModel;
+using System.Text;
+namespace nsoftware.IPWorksEDI {
+
+    public class MllpclientStartTransferEventArgs : EventArgs {
+      internal string Charset = null;
+    }
+}
