@@ -79,7 +79,7 @@ namespace alviVia
             this.mef = alviVia.JY.bil;
             this.meb = null;
             this.mec = null;
-            this.G = null;
+            this.mkg = null;
             this.s = null;
             this.meg = 0;
             this.meh = null;

@@ -194,7 +194,7 @@ namespace alviVia
                 meb = B(Jf(), serverMac, "server MAC");
             }
             mdx = B(mcw, clientCompression, "client compression");
-            G = B(mcw, serverCompression, "server compression");
+            mkg = B(mcw, serverCompression, "server compression");
             if (wj != 0)
             {
                 // The marker searched for is the opposite role's name: a client looks for the

@@ -119,7 +119,7 @@ internal abstract partial class JCd : Mf
                 }
 
                 OY("Key exchange complete.");
-                if (mfi && G.Equals("zlib@openssh.com"))
+                if (mfi && mkg.Equals("zlib@openssh.com"))
                 {
                     await EH();
                 }

@@ -103,7 +103,7 @@ internal abstract partial class JCd : Mf {
 	protected internal dv med = null;
 	protected internal byte[] mee = JY.bil;
 	protected internal byte[] mef = JY.bil;
-	public string G = null;
+	public string mkg = null;
 	private System.Security.Cryptography.ICryptoTransform s = null;
 	private int meg = 0;
 	private System.Security.Cryptography.ICryptoTransform meh = null;
@@ -176,7 +176,7 @@ public int H() {
 public int t() {
 	return mfm;
 }
-public string i() {
+public string mki() {
 	return AI();
 }
 public int C() {

@@ -102,7 +102,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
 	/// <summary>
 	/// The signature algorithm.
 	/// </summary>
-	public string O = "";
+	public string hzo = "";
 
 	/// <summary>
 	/// The logger.
@@ -320,7 +320,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
 		hay = 0;
 		har = null;
 		lastMessageId = "";
-		O = "";
+		hzo = "";
 		hbd = "";
 		hbf = false;
 		hbj = "";
@@ -856,7 +856,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
     /// </summary>
 	public string wn()
 	{
-        return O;
+        return hzo;
 	}
 
     /// <summary>
@@ -866,15 +866,15 @@ internal class JJJ : hi, Jeu, JSu, JSf
 	{
         try
         {
-            O = (Jwq.i(value));
+            hzo = (Jwq.i(value));
         }
         catch (Jqo)
         {
             throw new Jqo(601, "Unsupported signature algorithm.");
         }
 
-		if(O.Length > 0)
-			this.YY(O);
+		if(hzo.Length > 0)
+			this.YY(hzo);
 	}
 
     /// <summary>
@@ -1511,13 +1511,13 @@ internal class JJJ : hi, Jeu, JSu, JSf
 
 	void ResolveSignatureAlgorithm()
 	{
-        if (O.Equals(""))
+        if (hzo.Equals(""))
         {
             //we haven't set the Sign Algorithm specifically, so we check the hashing algorithm headers
-            O = E(hap, "sha-256");
+            hzo = E(hap, "sha-256");
         }
 
-        O = O.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+        hzo = hzo.ToLower(System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	public static string E(string input, string defaultValue)
@@ -1584,7 +1584,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
         if (wk() != null || !x.Equals("") && !hap.Equals(""))
 		{
 			//we actually sign, lets figure out how
-            string temp = O.ToLower(System.Globalization.CultureInfo.InvariantCulture);
+            string temp = hzo.ToLower(System.Globalization.CultureInfo.InvariantCulture);
             if (temp.Equals("sha1"))
 			{
                 micAlgorithm = 1;
@@ -3772,7 +3772,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
 				hbp.o(true);
 			}
 
-            hbp.S(O);
+            hbp.S(hzo);
 			outgoingMessage = hbp.h(outgoingMessage, encrypt, compress, sign, tempContent, hbk, micAlgorithm);
 
             // Set the transport headers based on configuration

@@ -84,7 +84,7 @@ namespace alviVia {
 			this.e = "";
 			this.f = "";
 			this.him = "";
-			this.W.M();
+			this.hxw.M();
 			this.hiv.M();
 			this.tU = "";
 			this.to = "";
@@ -302,8 +302,8 @@ namespace alviVia {
 		public virtual bool bs(JaP target, string name) {
 			if (JqY.KQ(name, "AS4From")) {
 				// The first entry's colons become underscores, for example "a:b" becomes "a_b".
-				if (this.W.j() > 0) {
-					string from = this.W.C(0);
+				if (this.hxw.j() > 0) {
+					string from = this.hxw.C(0);
 					from = from.Replace(":", "_");
 					target.mQ(from);
 				}

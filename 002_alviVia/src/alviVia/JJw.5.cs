@@ -223,15 +223,15 @@ namespace alviVia {
 							}
 							fromParty = party;
 							j(2, "Found From element in PartyInfo.");
-							W.R(M(fromParty, "Role", true));
+							hxw.R(M(fromParty, "Role", true));
 							int idIndex = 0;
 							while (idIndex < fromParty.fJ()) {
 								oJ partyId = fromParty.Bl(idIndex);
 								if (partyId.F("PartyId"))
-									W.j(partyId.fT(), k(partyId, "type", false));
+									hxw.j(partyId.fT(), k(partyId, "type", false));
 								idIndex = idIndex + 1;
 							}
-							j(2, "\tPartyId: " + W.w() + ", Role: " + W.P() + ", @type: " + W.g());
+							j(2, "\tPartyId: " + hxw.w() + ", Role: " + hxw.P() + ", @type: " + hxw.g());
 						} else if (party.F("To")) {
 							if (toParty != null) {
 								string message = "Invalid eb message (To element can only occur once).";

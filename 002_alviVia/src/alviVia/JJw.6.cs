@@ -23,7 +23,7 @@ namespace alviVia {
             hnf.j(1, "Started building user message.");
             // From needs at least one party id and a non-empty role; all four checks use error
             // code 1210.
-            if (hnf.Gp() == null || hnf.W.j() == 0 || JqY.bL(hnf.W.P())) {
+            if (hnf.Gp() == null || hnf.hxw.j() == 0 || JqY.bL(hnf.hxw.P())) {
                 throw new Jqo(1210, "Id and Role of AS4From are required.");
             }
             if (hnf.GR() == null || hnf.hiv.j() == 0 || JqY.bL(hnf.hiv.P())) {
@@ -63,17 +63,17 @@ namespace alviVia {
             await hne.Y(string.Concat(hnf.y, ":From"), "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
             int i = 0;
             // One PartyId per entry; the type attribute is skipped when it is empty.
-            while (i < hnf.W.j()) {
+            while (i < hnf.hxw.j()) {
                 await hne.Y(string.Concat(hnf.y, ":PartyId"), "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
-                if (!JqY.bL(hnf.W.o(i))) {
-                    await hne.a("type", "", hnf.W.o(i));
+                if (!JqY.bL(hnf.hxw.o(i))) {
+                    await hne.a("type", "", hnf.hxw.o(i));
                 }
-                await hne.L(hnf.W.C(i));
+                await hne.L(hnf.hxw.C(i));
                 await hne.cn();
                 int num = i;
                 i = num + 1;
             }
-            await hne.M(string.Concat(hnf.y, ":Role"), "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/", hnf.W.P());
+            await hne.M(string.Concat(hnf.y, ":Role"), "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/", hnf.hxw.P());
             await hne.cn();
             await hne.Y(string.Concat(hnf.y, ":To"), "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
             int i1 = 0;

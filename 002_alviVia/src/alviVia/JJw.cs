@@ -318,12 +318,12 @@ namespace alviVia
 
     public Jee Gp() 
     {
-      return this.W;
+      return this.hxw;
     }
 
     public void vq(Jee value) 
     {
-      this.W = value;
+      this.hxw = value;
     }      
 
     public Jee GR() 
@@ -896,7 +896,7 @@ namespace alviVia
       this.hin = false;
       this.f = "";
       this.him = "";
-      this.W.M();
+      this.hxw.M();
       this.hiv.M();
       this.tU = "";
       this.to = "";
@@ -1456,7 +1456,7 @@ namespace alviVia
     protected internal string tG = "";
     protected internal string tp = "";
     protected internal string tH = "";
-    protected internal Jee W = new Jee(true);
+    protected internal Jee hxw = new Jee(true);
     protected internal Jee hiv = new Jee(false);
     protected internal string tU = "";
     protected internal string to = "";

@@ -254,7 +254,7 @@ namespace alviVia
       transformType.H(); 
       transformOption.H();
 
-      S(((JLB)this).h.F(),",",(parts));
+      S(((JLB)this).hzh.F(),",",(parts));
 
       if (parts.t() == 0) throw new Jqo(602, "Transform type must not be empty"); 
       transformType.M(parts.mQ(0));
@@ -302,9 +302,9 @@ namespace alviVia
 		  {
         if (setting.mx())
         {
-          return ((JLB)this).h.F();
+          return ((JLB)this).hzh.F();
         }
-        ((JLB)this).h.M(setting.mJ());
+        ((JLB)this).hzh.M(setting.mJ());
         return "";
 		  }	  
 

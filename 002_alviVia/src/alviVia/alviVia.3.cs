@@ -252,7 +252,7 @@ namespace alviVia {
 		protected internal JLN E;
 		JoP scratch = new JoP();
 		protected internal JoP c = new JoP();
-		protected internal JoP h = new JoP();
+		protected internal JoP hzh = new JoP();
 
 		/// <exclude/>
 		public JLB() : base(null, new object()) {

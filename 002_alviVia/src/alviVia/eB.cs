@@ -324,7 +324,7 @@ namespace alviVia {
             // Remaining attempts are -1 when unlimited. With MaxRetryCount 3 and two failures so
             // far, this is 3 - 2 - 1 = 0.
             int remaining = this.B() <= 0 ? -1 : this.B() - this.retryAttemptCount - 1;
-            this.b(this.i(), this.C(), this.retryAttemptCount + 1, remaining, this.B(), this.a(), 0, 0, cancel);
+            this.b(this.mki(), this.C(), this.retryAttemptCount + 1, remaining, this.B(), this.a(), 0, 0, cancel);
             // A handler that cancels disarms reconnect, and the loop then stops trying.
             if (cancel[0]) {
                 this.reconnectArmed = false;
@@ -1187,7 +1187,7 @@ namespace alviVia {
 
         protected internal override void p() {
             this.OY("Received new key packet from server. Setting server keys.");
-            this.U(this.mdy, this.mea, this.mdz, this.meb, this.mec, base.G);
+            this.U(this.mdy, this.mea, this.mdz, this.meb, this.mec, base.mkg);
         }
 
         /// <summary>
@@ -1534,7 +1534,7 @@ namespace alviVia {
                             if (isKerberos && (principal == null || principal.Length == 0)) {
                                 // With no principal configured, the service principal defaults to
                                 // host/<remote host>@realm.
-                                principal = "host/" + this.i() + "@" + realm;
+                                principal = "host/" + this.mki() + "@" + realm;
                             }
                             if (isKerberos) {
                                 this.OY("Acquiring client Kerberos credentials with service principal '" + principal + "'.");
@@ -1746,7 +1746,7 @@ namespace alviVia {
             }
             // With delayed compression, compression is switched on only after authentication
             // succeeds.
-            if (((JCd)this).G.Equals("zlib@openssh.com")) {
+            if (((JCd)this).mkg.Equals("zlib@openssh.com")) {
                 await this.EH();
             }
             this.OY("Successfully authenticated user for service \"" + service + "\".");
@@ -1872,7 +1872,7 @@ namespace alviVia {
             }
             String principal = this.FV();
             if (isKerberos && ((principal == null) || (principal.Length == 0))) {
-                principal = "host/" + this.i() + "@" + realm;
+                principal = "host/" + this.mki() + "@" + realm;
             }
             if (isKerberos) {
                 OY("Acquiring client Kerberos credentials with service principal '" + principal + "'.");
@@ -1906,7 +1906,7 @@ namespace alviVia {
             }
             String principal = this.FV();
             if (isKerberos && ((principal == null) || (principal.Length == 0))) {
-                principal = "host/" + this.i() + "@" + realm;
+                principal = "host/" + this.mki() + "@" + realm;
             }
             if (isKerberos) {
                 OY("Acquiring client Kerberos credentials with service principal '" + principal + "'.");

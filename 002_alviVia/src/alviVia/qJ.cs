@@ -4,7 +4,7 @@ namespace alviVia {
   internal class qJ : alviVia.Sz {
     protected internal static byte[] fuv = alviVia.JqY.UF("220");
     protected internal static byte[] fuw = alviVia.JqY.UF("250");
-    protected internal static byte[] G = alviVia.JqY.UF("");
+    protected internal static byte[] qzg = alviVia.JqY.UF("");
     private int action = 0;
     
     private int maxHeaderLength = 72;

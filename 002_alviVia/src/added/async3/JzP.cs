@@ -120,17 +120,21 @@ namespace alviVia
         {
             RSAParameters parameters = (RSAParameters)privateKey;
             cz(ref parameters);
-            using (RSA rsa = RSA.Create())
+            HashAlgorithmName h = HashAlgorithmName.SHA1;
+            if (oaep)
+            {
+                if (label != null && label.Length > 0)
+                    throw new ewr(10194, "RSA-OAEP with a label is not supported.");
+                h = HashName(oaepHash);
+                if (!string.IsNullOrEmpty(mgfHash) && HashName(mgfHash) != h)
+                    throw new ewr(10194, "RSA-OAEP with a mask hash other than the OAEP hash is not supported.");
+            }
+            // the CryptoAPI provider knows PKCS#1 v1.5 and OAEP with SHA-1; CNG the other OAEP hashes
+            using (RSA rsa = oaep && h != HashAlgorithmName.SHA1 ? (RSA)new RSACng() : new RSACryptoServiceProvider())
             {
                 rsa.ImportParameters(parameters);
                 if (!oaep) return rsa.Decrypt(data, RSAEncryptionPadding.Pkcs1);
-                if (label != null && label.Length > 0)
-                    throw new ewr(10194, "RSA-OAEP with a label is not supported.");
-                HashAlgorithmName h = HashName(oaepHash);
-                if (!string.IsNullOrEmpty(mgfHash) && HashName(mgfHash) != h)
-                    throw new ewr(10194, "RSA-OAEP with a mask hash other than the OAEP hash is not supported.");
-                if (h == HashAlgorithmName.SHA1) return rsa.Decrypt(data, RSAEncryptionPadding.OaepSHA1);
-                return rsa.Decrypt(data, RSAEncryptionPadding.CreateOaep(h));
+                return rsa.Decrypt(data, h == HashAlgorithmName.SHA1 ? RSAEncryptionPadding.OaepSHA1 : RSAEncryptionPadding.CreateOaep(h));
             }
         }
 

@@ -2,7 +2,11 @@ using System.IO;
 
 namespace alviVia
 {
-    /// <summary>The sync engine's file output stream: a BSi over a FileStream that creates (or appends to) a file.</summary>
+    /// <summary>
+    /// The sync engine's file output stream: a BSi over a file opened for writing, as the
+    /// DataStream twin FileOutputDataStream (FileStream.cs) opens it (created or emptied, or
+    /// appended to; not shared).
+    /// </summary>
     internal sealed class BSC : BSi
     {
         public BSC(string path) : this(path, false)
@@ -13,13 +17,12 @@ namespace alviVia
         {
         }
 
-        public BSC(Bhq file, bool append) : this(file.hI(), append)
+        public BSC(Bhq file, bool append) : this(file.he(), append)
         {
         }
 
-        /// <summary>Opens path for writing: appended to when append, else created or emptied.</summary>
         public BSC(string path, bool append)
-            : base(new FileStream(path, append ? FileMode.Append : FileMode.Create, FileAccess.Write, FileShare.Read))
+            : base(Bhq.B(path, append ? FileMode.Append : FileMode.Create, FileAccess.Write, FileShare.None))
         {
         }
     }

@@ -1,20 +1,21 @@
-using System.Text;
-
 namespace alviVia
 {
-    /// <summary>The sync engine's text builder (chars, over a StringBuilder).</summary>
+    /// <summary>
+    /// The sync engine's text builder under its obfuscated member names: it hands every call on to
+    /// the engine's StringBuffer (StringBuffer.cs), which is the same builder under descriptive names.
+    /// </summary>
     internal sealed class BSL
     {
-        private readonly StringBuilder text;
+        private readonly StringBuffer text;
 
         public BSL()
         {
-            text = new StringBuilder();
+            text = new StringBuffer();
         }
 
         public BSL(int capacity)
         {
-            text = new StringBuilder(capacity);
+            text = new StringBuffer(capacity);
         }
 
         /// <summary>Appends text.</summary>
@@ -47,30 +48,30 @@ namespace alviVia
         /// <summary>The number of chars.</summary>
         public int X()
         {
-            return text.Length;
+            return text.GetLength();
         }
 
         /// <summary>Sets the number of chars: cuts the tail, or pads with '\0'.</summary>
         public void j(int length)
         {
-            text.Length = length;
+            text.SetLength(length);
         }
 
         /// <summary>The char at index.</summary>
         internal char this[int index]
         {
-            get { return text[index]; }
+            get { return text.CharAt(index); }
         }
 
         /// <summary>The text built.</summary>
         public string n()
         {
-            return text.ToString();
+            return text.AsString();
         }
 
         public override string ToString()
         {
-            return text.ToString();
+            return text.AsString();
         }
     }
 }

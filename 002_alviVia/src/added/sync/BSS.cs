@@ -2,15 +2,18 @@ using System.IO;
 
 namespace alviVia
 {
-    /// <summary>The sync engine's file input stream: a BSi over a FileStream opened for reading.</summary>
+    /// <summary>
+    /// The sync engine's file input stream: a BSi over a file opened for reading, as the DataStream
+    /// twin FileInputDataStream (FileStream.cs) opens it (others may keep reading and writing it).
+    /// </summary>
     internal sealed class BSS : BSi
     {
         public BSS(string path)
-            : base(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            : base(Bhq.B(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
         {
         }
 
-        public BSS(Bhq file) : this(file.hI())
+        public BSS(Bhq file) : this(file.he())
         {
         }
     }

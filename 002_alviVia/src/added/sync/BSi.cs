@@ -4,39 +4,39 @@ using System.IO;
 namespace alviVia
 {
     /// <summary>
-    /// The sync engine's stream base, readable and writable in one type: reads return -1 at the
-    /// end. Over a System.IO.Stream (k) each call hands on to it; a derived stream overrides the
-    /// byte-wise vW / vK(int), and the block calls fall back to them.
+    /// The sync engine's stream base, readable and writable in one type; reads return -1 at the
+    /// end. It is the engine's DataStream (BufferBase.cs) under its obfuscated member names: each
+    /// DataStream member hands on to its twin here, so a BSi serves either caller. Over a
+    /// System.IO.Stream (k) the calls go to it; a derived stream overrides the byte-wise vW /
+    /// vK(int), and the block calls fall back to them.
     /// </summary>
-    internal class BSi
+    internal class BSi : DataStream
     {
-        /// <summary>The underlying stream, if any.</summary>
-        public Stream k;
-
-        public BSi()
+        public BSi() : base((Stream)null)
         {
         }
 
-        public BSi(Stream stream)
+        public BSi(Stream stream) : base(stream)
         {
-            k = stream;
+        }
+
+        /// <summary>The underlying stream, if any.</summary>
+        public Stream k
+        {
+            get { return stream; }
         }
 
         /// <summary>Reads one byte; -1 at the end.</summary>
         public virtual int vW()
         {
-            return k == null ? -1 : k.ReadByte();
+            return stream == null ? -1 : base.ReadByte();
         }
 
         /// <summary>Reads up to length bytes into data at offset; the count read, -1 at the end.</summary>
         public virtual int Af(byte[] data, int offset, int length)
         {
             if (length == 0) return 0;
-            if (k != null)
-            {
-                int n = k.Read(data, offset, length);
-                return n > 0 ? n : -1;
-            }
+            if (stream != null) return base.Read(data, offset, length);
             int read = 0;
             while (read < length)
             {
@@ -56,10 +56,10 @@ namespace alviVia
         /// <summary>Skips up to count bytes; the count skipped.</summary>
         public virtual long vW(long count)
         {
-            if (k != null && k.CanSeek)
+            if (stream != null && stream.CanSeek)
             {
-                long skip = Math.Max(0, Math.Min(count, k.Length - k.Position));
-                k.Position += skip;
+                long skip = Math.Max(0, Math.Min(count, stream.Length - stream.Position));
+                stream.Position += skip;
                 return skip;
             }
             long skipped = 0;
@@ -70,21 +70,21 @@ namespace alviVia
         /// <summary>The bytes that can be read without blocking.</summary>
         public virtual int vA()
         {
-            if (k != null && k.CanSeek) return (int)Math.Min(int.MaxValue, Math.Max(0, k.Length - k.Position));
+            if (stream != null && stream.CanSeek) return (int)Math.Min(int.MaxValue, Math.Max(0, stream.Length - stream.Position));
             return 0;
         }
 
         /// <summary>Whether the stream can go back (mark/reset).</summary>
         public virtual bool UU()
         {
-            return k != null && k.CanSeek;
+            return stream != null && stream.CanSeek;
         }
 
         /// <summary>Writes one byte (the low 8 bits of value).</summary>
         public virtual void vK(int value)
         {
-            if (k == null) throw new IOException("The stream cannot be written.");
-            k.WriteByte((byte)value);
+            if (stream == null) throw new IOException("The stream cannot be written.");
+            base.Write(value);
         }
 
         /// <summary>Writes the whole of data.</summary>
@@ -112,9 +112,9 @@ namespace alviVia
         /// <summary>Writes length bytes of data from offset.</summary>
         public virtual void WQ(byte[] data, int offset, int length)
         {
-            if (k != null)
+            if (stream != null)
             {
-                k.Write(data, offset, length);
+                base.Write(data, offset, length);
                 return;
             }
             for (int i = 0; i < length; i++) vK((int)data[offset + i]);
@@ -123,14 +123,31 @@ namespace alviVia
         /// <summary>Flushes written data.</summary>
         public virtual void Uv()
         {
-            if (k != null) k.Flush();
+            if (stream != null) base.Flush();
         }
 
         /// <summary>Closes the stream.</summary>
         public virtual void vQ()
         {
-            if (k != null) k.Close();
+            base.Close();
         }
+
+        // DataStream's names, handed on to the engine's.
+        public override int ReadByte() { return vW(); }
+        public override int Read(byte[] data) { return TJ(data); }
+        public override int Read(byte[] data, int offset, int count) { return Af(data, offset, count); }
+        public override long Skip(long count) { return vW(count); }
+        public override int Available() { return vA(); }
+        public override bool CanSeek() { return UU(); }
+        public override void Write(int value) { vK(value); }
+        public override void Write(long value) { vK(value); }
+        public override void Write(char value) { vK(value); }
+        public override void Write(string text) { vK(text); }
+        public override void Write(byte[] data) { vK(data); }
+        public override void Write(byte[] data, int offset, int count) { WQ(data, offset, count); }
+        public override void Flush() { Uv(); }
+        public override void Close() { vQ(); }
+
         /// <summary>A System.IO.Stream view of a BSi (reads and writes go through it).</summary>
         public static implicit operator Stream(BSi stream)
         {

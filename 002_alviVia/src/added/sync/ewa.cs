@@ -53,10 +53,10 @@ namespace alviVia
             return s.Substring(start);
         }
 
-        /// <summary>s without leading and trailing white space (null stays null).</summary>
+        /// <summary>The text, "" for null.</summary>
         public static string o(string s)
         {
-            return s == null ? null : s.Trim();
+            return s ?? "";
         }
 
         /// <summary>A new random identifier (a GUID in its dashed form).</summary>
@@ -112,12 +112,11 @@ namespace alviVia
             return "";
         }
 
-        /// <summary>Decodes text by format: 3 = URL (%XX and '+'), 8 = hex.</summary>
+        /// <summary>Decodes text by format: 3 = URL escapes (%XX, read as UTF-8).</summary>
         public static string Y(int format, string s)
         {
-            if (format == 8) return Latin1.GetString(w(8, Latin1.GetBytes(s)));
-            if (format == 3) return Uri.UnescapeDataString(s.Replace('+', ' '));
-            throw new ArgumentException("Unsupported encoding format: " + format);
+            if (format == 3) return Uri.UnescapeDataString(s);
+            throw new ewr(2, "Unsupported encoding format: " + format);
         }
 
         // ---- numbers ----
@@ -233,16 +232,16 @@ namespace alviVia
 
         // ---- text and bytes ----
 
-        /// <summary>Text to bytes, one byte per char (ISO-8859-1).</summary>
+        /// <summary>Text to bytes, one byte per char (ISO-8859-1); null stays null.</summary>
         public static byte[] BU(string s)
         {
-            return Latin1.GetBytes(s);
+            return s == null ? null : Latin1.GetBytes(s);
         }
 
-        /// <summary>Bytes to text, one char per byte (ISO-8859-1).</summary>
+        /// <summary>Bytes to text, one char per byte (ISO-8859-1); null stays null.</summary>
         public static string Bq(byte[] data)
         {
-            return Latin1.GetString(data);
+            return data == null ? null : Latin1.GetString(data);
         }
 
         /// <summary>length bytes from offset to text, one char per byte.</summary>
@@ -263,28 +262,28 @@ namespace alviVia
             return Latin1.GetString(data, start, end - start);
         }
 
-        /// <summary>Text to UTF-8 bytes.</summary>
+        /// <summary>Text to UTF-8 bytes; null stays null.</summary>
         public static byte[] By(string s)
         {
-            return Utf8.GetBytes(s);
+            return s == null ? null : Utf8.GetBytes(s);
         }
 
-        /// <summary>Text to UTF-8 bytes.</summary>
+        /// <summary>Text to UTF-8 bytes; null stays null.</summary>
         public static byte[] Bh(string s)
         {
-            return Utf8.GetBytes(s);
+            return s == null ? null : Utf8.GetBytes(s);
         }
 
-        /// <summary>UTF-8 bytes to text.</summary>
+        /// <summary>UTF-8 bytes to text; null stays null.</summary>
         public static string Br(byte[] data)
         {
-            return Utf8.GetString(data);
+            return data == null ? null : Utf8.GetString(data);
         }
 
-        /// <summary>UTF-8 bytes to text.</summary>
+        /// <summary>UTF-8 bytes to text; null stays null.</summary>
         public static string Bg(byte[] data)
         {
-            return Utf8.GetString(data);
+            return data == null ? null : Utf8.GetString(data);
         }
 
         /// <summary>Text to bytes in the named charset (UTF-8 when none is named).</summary>
@@ -353,7 +352,7 @@ namespace alviVia
         /// <summary>Encodes length bytes of data from offset by format (8 = hex); upper-case digits when upper.</summary>
         public static byte[] C(int format, byte[] data, int offset, int length, bool upper)
         {
-            if (format != 8) throw new ArgumentException("Unsupported encoding format: " + format);
+            if (format != 8) throw new ewr(2, "Unsupported encoding format: " + format);
             string digits = upper ? "0123456789ABCDEF" : "0123456789abcdef";
             byte[] hex = new byte[length * 2];
             for (int i = 0; i < length; i++)
@@ -367,12 +366,12 @@ namespace alviVia
         /// <summary>Decodes data by format (8 = hex; an odd last digit is dropped).</summary>
         public static byte[] w(int format, byte[] data)
         {
-            if (format != 8) throw new ArgumentException("Unsupported encoding format: " + format);
+            if (format != 8) throw new ewr(2, "Unsupported encoding format: " + format);
             byte[] bytes = new byte[data.Length / 2];
             for (int i = 0; i < bytes.Length; i++)
             {
                 int hi = HexValue(data[2 * i]), lo = HexValue(data[2 * i + 1]);
-                if (hi < 0 || lo < 0) throw new FormatException("Invalid hex digit.");
+                if (hi < 0 || lo < 0) throw new ewr(2, "Invalid hex digit.");
                 bytes[i] = (byte)(hi << 4 | lo);
             }
             return bytes;

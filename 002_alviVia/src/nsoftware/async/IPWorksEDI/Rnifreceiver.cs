@@ -32,7 +32,7 @@ class RnifreceiverExtraValues : LicenseProvider, ILicenseProvider {
 #if NETSTANDARD && !NETSTANDARD2_0
 public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions) {
 #else
-public License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions) {
+public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions) {
 #endif
 if(context.UsageMode == LicenseUsageMode.Runtime)
 	return null;
