@@ -1,14 +1,16 @@
+// Joined (issue 7): this class is BNo, the name its callers use; SimpleElementDef stays as an alias.
+using SimpleElementDef = alviVia.BNo;
 namespace alviVia
 {
   // simple data element definition, with its lengths and enumerated codes
-  internal sealed class SimpleElementDef : Bxo {
+  internal sealed class BNo : Bxo {
     private Bha codes; // list keeps the order of the codes
     private System.Collections.Hashtable descriptions;
     internal static char[] SeparatorChars;
     private int dataType = 0;
     private int minLength = 0;
     private int maxLength = -1;
-    public SimpleElementDef() {}
+    public BNo() {}
     public override int fZ() {
       return 1;
     }
@@ -129,6 +131,20 @@ namespace alviVia
       items.Add((object)BMS.k("enum", this.JoinCodes('\0')));
       return BMS.QW("sde", items, "");
     }
+    // The names BNo's callers use (issue 7 join); a() and S() hide Bxo's occurrence getters, as
+    // Jc's base.a() and base.S() show.
+    public new int a() { return DataType(); }
+    public void a(int type) { SetDataType(type); }
+    public new int M() { return MinLength(); }
+    public void P(int length) { SetMinLength(length); }
+    public void k(int length) { SetMaxLength(length); }
+    public void D(Bha list) { SetCodes(list); }
+    public void V(System.Collections.Hashtable table) { SetDescriptions(table); }
+    public void S(string code) { AddCode(code); }
+    public new bool S() { return HasCodes(); }
+    public string j(string code) { return GetDescription(code); }
+    public bool n(string code) { return IsValidCode(code); }
+    public void M(string value) { AddCodes(value); }
   }
 
   /// <summary>

@@ -1,4 +1,7 @@
 using System.Text;
+// Joined (issue 7): ElementValue is Bdi and ElementContainer is BdN, the names their callers use.
+using ElementValue = alviVia.Bdi;
+using ElementContainer = alviVia.BdN;
 
 namespace alviVia {
 /// <summary>
@@ -746,14 +749,14 @@ internal class EdiTranslatorBase : egJ, BNJ {
         }
     }
 }
-internal sealed class ElementValue : ElementContainer {
+internal sealed class Bdi : ElementContainer {
     private string value;
     private string name;
     private string description;
     private Bxo schemaElement;
     private bool useDescription;
     private int position;
-    public ElementValue() {
+    public Bdi() {
         this.value = "";
         this.schemaElement = null;
         this.useDescription = false;
@@ -1080,10 +1083,32 @@ internal sealed class ElementValue : ElementContainer {
             }
         }
     }
+    // The names Bdi's callers use (issue 7 join).
+    public void j(Bxo schema) { SetSchema(schema); }
+    public string X() { return GetDisplayName(); }
+    public string w() { return GetElementName(); }
+    public void w(string name) { SetName(name); }
+    public void L(bool enabled) { SetUseDescription(enabled); }
+    public string n() { return GetValue(); }
+    public void n(string newValue) { SetValue(newValue); }
+    public string k(int index) { return GetComponentValue(index); }
+    public void C(int index, string newValue) { SetComponentValue(index, newValue); }
+    public Bxo C() { return GetSchemaElement(); }
+    public void X(Bxo schema) { ApplySchema(schema); }
+    public bool j() { return IsComposite(); }
+    public Bdi M(int index) { return GetComponent(index); }
+    public int M() { return GetComponentCount(); }
+    public int S() { return GetUsedComponentCount(); }
+    public bool t() { return IsOptional(); }
+    public bool u() { return IsEmpty(); }
+    public int g() { return GetDataType(); }
+    public void E(Bdi component) { AddComponent(component); }
+    public void S(Bxa delimiters, bool writeAll, StringBuilder output) { WriteTo(delimiters, writeAll, output); }
+    public void D(Bgd segment, int position, BNJ handler) { Validate(segment, position, handler); }
 }
-internal class ElementContainer : ede {
+internal class BdN : ede {
     private System.Collections.Generic.IList<ElementValue> children = new System.Collections.Generic.List<ElementValue>();
-    public ElementContainer() {
+    public BdN() {
     }
     public void ClearChildren() {
         this.children.Clear();
@@ -1104,6 +1129,11 @@ internal class ElementContainer : ede {
     public void SetChild(ElementValue child, int index) {
         this.children[index] = child;
     }
+    // The names BdN's callers use (issue 7 join).
+    public int i() { return GetChildCount(); }
+    public Bdi o(int index) { return GetChild(index); }
+    public void a(Bdi child) { AddChild(child); }
+    public void M(Bdi child, int index) { SetChild(child, index); }
 }
 internal class EdiPayload : ede {
     private byte[] data = ewo.j;

@@ -3,8 +3,9 @@ using System;
 namespace alviVia {
 	/// <summary>
 	/// An XML element of the async engine's document trees: names, attributes (qv), text, the
-	/// child elements in order, and the start and end offsets of the element in the source text
-	/// (0 for elements built in code). Paths are local names joined by '/'.
+	/// child elements in order, the namespaces it declares (oe), and the offsets of the element
+	/// and of its content in the source text (0 for elements built in code). Paths are local names
+	/// joined by '/'. The parser (oB) fills the offsets and the declarations.
 	/// </summary>
 	internal sealed class oJ {
 		private oJ parent;
@@ -25,6 +26,12 @@ namespace alviVia {
 
 		/// <summary>End offset of the element in the source text.</summary>
 		public int giw;
+
+		/// <summary>Offsets of the content in the source text: after the start tag, and at the end tag.</summary>
+		internal int innerStart, innerEnd;
+
+		/// <summary>The namespace declarations on the element (oe items).</summary>
+		internal readonly Joi namespaces = new Joi();
 
 		public oJ(oJ parent, string namespaceUri, string localName, string prefix, string qualifiedName, Joi attributes, Joi children, int start, int end) {
 			this.parent = parent;
@@ -60,6 +67,11 @@ namespace alviVia {
 			return namespaceUri;
 		}
 
+		/// <summary>The namespace declarations on the element (oe items).</summary>
+		public Joi E() {
+			return namespaces;
+		}
+
 		/// <summary>The element has this local name.</summary>
 		public bool F(string name) {
 			return localName.Equals(name);
@@ -93,6 +105,16 @@ namespace alviVia {
 		/// <summary>End offset of the element in the source text.</summary>
 		public int P() {
 			return giw;
+		}
+
+		/// <summary>Offset of the content in the source text: just after the start tag.</summary>
+		public int u() {
+			return innerStart;
+		}
+
+		/// <summary>Offset of the end of the content in the source text: where the end tag starts.</summary>
+		public int H() {
+			return innerEnd;
 		}
 
 		// ----- tree -----
@@ -142,6 +164,38 @@ namespace alviVia {
 				if (child.F(name)) return child;
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// The absolute path of the element: local names from the root, each with its position
+		/// ("name[2]") where siblings share its name.
+		/// </summary>
+		public string i() {
+			string path = "";
+			for (oJ element = this; element != null; element = element.parent) {
+				string step = element.localName;
+				if (element.parent != null) {
+					int same = 0, position = 0;
+					foreach (oJ sibling in element.parent.children) {
+						if (sibling.localName.Equals(element.localName)) same++;
+						if (object.ReferenceEquals(sibling, element)) position = same;
+					}
+					if (same > 1) step += "[" + position + "]";
+				}
+				path = "/" + step + path;
+			}
+			return path;
+		}
+
+		/// <summary>Releases the element: takes it out of its parent and drops its content.</summary>
+		public void fP() {
+			if (parent != null) parent.children.Remove(this);
+			parent = null;
+			foreach (oJ child in children) child.parent = null;
+			children.Clear();
+			gir.Clear();
+			namespaces.Clear();
+			giu = "";
 		}
 
 		/// <summary>The element at a relative path of local names ("a/b/c"), or null.</summary>

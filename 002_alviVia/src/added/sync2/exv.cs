@@ -474,6 +474,12 @@ namespace alviVia
             }
         }
 
+        /// <summary>The charset named in the Content-Type (null when none is).</summary>
+        public override string Od()
+        {
+            return exP.g(exP.B(contentType), "charset");
+        }
+
         public override object Clone()
         {
             exv copy = (exv)MemberwiseClone();

@@ -1,0 +1,9 @@
+namespace alviVia
+{
+	/// <summary>
+	/// Event sink of the Cargovalidator component: the error and schema-resolution events of Jdh (the engine raises them on its owner).
+	/// </summary>
+	internal interface JdC : Jdh
+	{
+	}
+}
