@@ -169,5 +169,26 @@ namespace alviVia.Tests {
 			ewa.cn(0x010203, number, 0, 3);
 			Assert.Equal(0x010203, ewa.F(number, 0, 3));
 		}
+		[Fact]
+		public void XmlParserKeepsOffsetsNamespacesAndPieces() {
+			// The signing code replaces an element's content by its offsets (C/n), copies whole
+			// elements by theirs (X/w), and reads the root's prefix and namespace (u/t).
+			string xml = "<s:Envelope xmlns:s=\"urn:e\"><s:Body a='1'>x &amp; <![CDATA[<y>]]></s:Body><s:Body/></s:Envelope>";
+			eix parser = new eix(null, new object());
+			parser.vd(xml.Substring(0, 20));
+			Assert.Null(parser.Gc("/Envelope/Body"));
+			parser.vd(xml.Substring(20));
+			eig body = parser.Gc("/Envelope/Body");
+			Assert.Equal("x & <y>", body.fr());
+			Assert.Equal("x &amp; <![CDATA[<y>]]>", parser.Y(body.C(), body.n()));
+			Assert.Equal("<s:Body/>", parser.Y(parser.Gc("/Envelope/[2]").X(), parser.Gc("/Envelope/[2]").w()));
+			Assert.True(parser.Gx("/Envelope/Body[@a='1']"));
+			Assert.False(parser.Gx("/Envelope/Body[3]"));
+			parser.Gz("/Envelope");
+			Assert.Equal("s", parser.hU());
+			Assert.Equal("urn:e", parser.hj().t());
+			Assert.Equal(2, parser.hT());
+			Assert.Equal("urn:e", ((eit)parser.hv()[0]).Y());
+		}
 	}
 }

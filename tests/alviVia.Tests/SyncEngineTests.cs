@@ -159,5 +159,99 @@ namespace alviVia.Tests {
 
 			Assert.Equal("utf-8", exP.g(exP.B("text/plain; charset=\"utf-8\"; format=flowed"), "CHARSET"));
 		}
+			[Fact]
+		public void DigestsAlgorithmNamesAndEncodings() {
+			eiC digest = new eiC("sha-224");
+			digest.k();
+			digest.H(Encoding.ASCII.GetBytes("a"));
+			digest.B(Encoding.ASCII.GetBytes("xbcx"), 1, 2);
+			Assert.Equal("23097d223405d8228642a477bda255b32aadbce4bda0b3f7e36c9da7", ewa.Bt(digest.g()));
+			Assert.Equal("ba7816bf8f01cfea414140de5dae2223b00361a396177a9cb410ff61f20015ad", ewa.Bt(eiC.S("SHA256", Encoding.ASCII.GetBytes("abc"))));
+			Assert.Equal("qZk+NkcGgWq6PiVxeFDCbJzQ2J0=", Encoding.ASCII.GetString(eiC.Y(Encoding.ASCII.GetBytes("abc"))));
+			Assert.Equal("2.16.840.1.101.3.4.1.42", eaL.a("aescbc256"));
+			Assert.Equal("3DES", eaL.o(eaL.a("3des")));
+			Assert.Equal("1.2.3", eaL.a("1.2.3"));
+
+			eLw coder = new eLw(null, new object());
+			coder.M(3);
+			coder.w(Encoding.UTF8.GetBytes("a b*/\u00e9"));
+			coder.tG(2);
+			Assert.Equal("a%20b*%2F%C3%A9", Encoding.ASCII.GetString(coder.Ux()));
+			coder.H(coder.Ux());
+			coder.tG(1);
+			Assert.Equal("a b*/\u00e9", Encoding.UTF8.GetString(coder.Ur()));
+			coder.M(1);
+			coder.B(8);
+			coder.w(new byte[9]);
+			coder.tG(2);
+			Assert.Equal("AAAAAAAA\r\nAAAA", Encoding.ASCII.GetString(coder.Ux()));
+			coder.M(14);
+			coder.w(new byte[] { 251, 255 });
+			coder.tG(2);
+			Assert.Equal("-_8", Encoding.ASCII.GetString(coder.Ux()));
+		}
+			[Fact]
+		public void JsonWriterPutsCommasBetweenItemsAcrossPieces() {
+			exL writer = new exL(null, new object());
+			writer.D();
+			writer.M();
+			writer.C("meta");
+			writer.M();
+			writer.j("type", "ISA", 2);
+			writer.j("text", "a\"b", 2);
+			writer.V();
+			string first = writer.g(true);
+			writer.C("segments");
+			writer.H();
+			writer.M();
+			writer.V();
+			writer.M();
+			writer.V();
+			writer.k();
+			writer.V();
+			Assert.Equal("{\"meta\":{\"type\":\"ISA\",\"text\":\"a\\\"b\"}", first);
+			Assert.Equal(",\"segments\":[{},{}]}", writer.g(true));
+
+			edx steps = new edx("/a/b[@n='x/y']//c", "/");
+			steps.g(true);
+			Assert.Equal("a", steps.E());
+			Assert.Equal("b[@n='x/y']", steps.E());
+			Assert.Equal("c", steps.E());
+			Assert.False(steps.B());
+		}
+			private sealed class JsonEvents : eNJ {
+			public readonly StringBuilder Seen = new StringBuilder();
+			public void UN() { Seen.Append("<doc>"); }
+			public void Um() { Seen.Append("</doc>"); }
+			public void vA(string name) { Seen.Append("<" + name + ">"); }
+			public void vs(string text) { Seen.Append(text); }
+			public void vc(string name) { Seen.Append("</" + name + ">"); }
+			public void FireError(int code, string description) { Seen.Append("!" + code); }
+		}
+
+		[Fact]
+		public void JsonIsParsedInPiecesIntoElementsAndATree() {
+			JsonEvents events = new JsonEvents();
+			exh parser = new exh(events, new object());
+			parser.w(true);
+			parser.B(true);
+			string json = "{\"Release\": \"4010\", \"TransactionSet\": [{\"id\": \"ST\"}, {\"id\": \"B\\u0045G\", \"max\": 1}], \"ok\": true}";
+			for (int i = 0; i < json.Length; i += 7) parser.RG(json.Substring(i, Math.Min(7, json.Length - i)));
+			Assert.Equal("<doc><json><Release>4010</Release><TransactionSet><><id>ST</id></><><id>BEG</id><max>1</max></></TransactionSet><ok>true</ok></json></doc>", events.Seen.ToString());
+			Assert.True(parser.RY("/json/Release"));
+			Assert.Equal("4010", parser.Ey());
+			exK second = parser.RR("/json/TransactionSet").R().V();
+			Assert.Equal("BEG", second.R().GG());
+			Assert.Equal("max", second.R().V().B());
+			Assert.False(parser.RY("/json/Missing"));
+
+			JsonEvents broken = new JsonEvents();
+			exh lenient = new exh(broken, new object());
+			lenient.RG("{\"a\": tru }");
+			Assert.EndsWith("!201", broken.Seen.ToString());
+			exh strict = new exh(null, new object());
+			strict.H(true);
+			Assert.Throws<ewr>(() => strict.RG("[1,,2]"));
+		}
 	}
 }

@@ -8,7 +8,8 @@ namespace alviVia {
 	/// A multipart MIME entity. Built: the parts in nV are written between boundary lines (nU, or
 	/// nn asynchronously), nO gives the body and nJ the headers that go with it. Parsed: np gives
 	/// the headers (their Content-Type names the boundary), nA the body, z (or Y, or H for a body
-	/// that names a file) splits it into parts made by Kf, decoded by their transfer encoding.
+	/// that names a file) splits it into parts made by Kf, decoded by their transfer encoding (a
+	/// body that is not multipart becomes one part with the entity's headers).
 	/// </summary>
 	internal class Cr {
 		private readonly Joi parts = new Joi();
@@ -341,11 +342,20 @@ namespace alviVia {
 			parsedHeaders.Clear();
 			Ya.S(parsedHeaders, headerText);
 			string type = Ya.i(Ya.w(parsedHeaders, "Content-Type"));
-			boundary = hd.n(hd.B(type.IndexOf(';') < 0 ? "" : type.Substring(type.IndexOf(';') + 1)), "boundary");
-			if (boundary.Length == 0) {
-				throw new Jqo(-1, "No MIME boundary in the Content-Type header.");
+			string named = hd.n(hd.B(type), "boundary");
+			if (!type.StartsWith("multipart/", StringComparison.OrdinalIgnoreCase) || named.Length == 0) {
+				// A body that is not multipart is one part with the entity's headers.
+				ue single = Kf();
+				single.X(parsedHeaders, true, false);
+				single.Decode(content);
+				parts.Add(single);
+				return;
 			}
+			boundary = named;
 			byte[] delimiter = Encoding.GetEncoding("iso-8859-1").GetBytes("--" + boundary);
+			if (Find(content, delimiter, 0) < 0) {
+				throw new Jqo(3005, "The MIME boundary was not found in the message body.");
+			}
 			int position = Find(content, delimiter, 0);
 			while (position >= 0) {
 				int lineEnd = position + delimiter.Length;

@@ -5,8 +5,8 @@ using System.Text;
 namespace alviVia {
 	/// <summary>
 	/// Byte buffer of the SSH and TLS packet code, in network byte order: the U* members append
-	/// (bytes, booleans, 16/24/32/64-bit numbers, strings as a 32-bit length and the bytes,
-	/// name-lists), the Y* members and F, n, UT, UQ read from a cursor that starts at 0. A buffer
+	/// (bytes, booleans, 16/24/32/64-bit numbers, strings as a 32-bit length and the bytes),
+	/// the Y* members and F, n, UT, UQ read from a cursor that starts at 0. A buffer
 	/// made from bytes reads them; a new one is empty.
 	/// </summary>
 	internal sealed class Kf {
@@ -188,11 +188,6 @@ namespace alviVia {
 		/// <summary>Appends text as a UTF-8 string.</summary>
 		public void Ur(string text) {
 			Ud(Encoding.UTF8.GetBytes(text));
-		}
-
-		/// <summary>Appends a name-list: the names joined by commas, as a string.</summary>
-		public void Ur(string[] names) {
-			Ur(string.Join(",", names));
 		}
 
 		/// <summary>Appends text in the named charset as a string.</summary>

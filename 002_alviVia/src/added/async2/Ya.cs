@@ -4,9 +4,9 @@ using System.Text;
 namespace alviVia {
 	/// <summary>
 	/// MIME and HTTP header blocks: "Name: value" lines separated by CRLF, where a line starting
-	/// with a space or tab continues the one before (a folded value keeps its CRLF until i
-	/// unfolds it). The static members work on lists of hw (name, value); an instance holds one
-	/// block, set with P and split into headers with g.
+	/// with a space or tab continues the one before (folded lines are joined with a space when
+	/// read). The static members work on lists of hw (name, value); an instance holds one block,
+	/// set with P and split into headers with g.
 	/// </summary>
 	internal sealed class Ya {
 		private string text = "";
@@ -60,7 +60,7 @@ namespace alviVia {
 					break;
 				}
 				if ((line[0] == ' ' || line[0] == '\t') && last != null) {
-					last.C(last.i() + "\r\n" + line);
+					last.C(last.i() + " " + line.Trim());
 					continue;
 				}
 				if (line.IndexOf(':') <= 0) {
@@ -122,7 +122,7 @@ namespace alviVia {
 			return colon < 0 ? "" : line.Substring(colon + 1).TrimStart(' ', '\t');
 		}
 
-		/// <summary>Unfolds a header value: a CRLF before a space or tab is removed; the ends are trimmed.</summary>
+		/// <summary>Unfolds a header value (a CRLF before a space or tab is removed) and trims its ends.</summary>
 		public static string i(string value) {
 			if (value == null) {
 				return "";

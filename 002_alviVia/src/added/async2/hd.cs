@@ -27,8 +27,8 @@ namespace alviVia {
 
 		/// <summary>
 		/// The name=value parameters of a header value, separated by ';'. A value may be quoted
-		/// (a ';' inside quotes does not separate, a backslash escapes the next character); parts
-		/// without '=' (such as the media type itself) are left out.
+		/// (a ';' inside quotes does not separate, a backslash escapes the next character); a part
+		/// without '=' (such as the media type itself) is a parameter with an empty value.
 		/// </summary>
 		public static Joi B(string headerValue) {
 			Joi result = new Joi();
@@ -68,11 +68,8 @@ namespace alviVia {
 
 		private static void Add(Joi list, string text) {
 			int equals = text.IndexOf('=');
-			if (equals <= 0) {
-				return;
-			}
-			string key = text.Substring(0, equals).Trim();
-			string raw = text.Substring(equals + 1).Trim();
+			string key = (equals < 0 ? text : text.Substring(0, equals)).Trim();
+			string raw = equals < 0 ? "" : text.Substring(equals + 1).Trim();
 			if (raw.Length >= 2 && raw[0] == '"' && raw[raw.Length - 1] == '"') {
 				StringBuilder unquoted = new StringBuilder();
 				for (int i = 1; i < raw.Length - 1; i++) {

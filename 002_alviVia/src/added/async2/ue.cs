@@ -7,13 +7,13 @@ namespace alviVia {
 	/// <summary>
 	/// One MIME part: its header lines (a list of hw, the source of truth for the Content-*
 	/// values) and its decoded content, held as bytes, a stream or a file. The transfer encoding
-	/// (0 7bit, the MIME default, which names no header; 1 quoted-printable, 2 base64, 3 8bit,
-	/// 4 binary) is applied when the part is written (Cr) and undone when a part is read (Cr
-	/// parses into these objects).
+	/// (0 7bit, 1 quoted-printable, 2 base64, 3 8bit, 4 binary; -1 none named, the content is
+	/// written as it is) is applied when the part is written (Cr) and undone when a part is read
+	/// (Cr parses into these objects).
 	/// </summary>
 	internal class ue : Jqr {
 		private readonly Joi headers = new Joi();
-		private int encoding;
+		private int encoding = -1;
 		private byte[] data;
 		private JaJ source;
 		private string contentFile = "";
@@ -357,6 +357,7 @@ namespace alviVia {
 
 		internal static string EncodingName(int value) {
 			switch (value) {
+				case 0: return "7bit";
 				case 1: return "quoted-printable";
 				case 2: return "base64";
 				case 3: return "8bit";
@@ -367,7 +368,6 @@ namespace alviVia {
 
 		internal static int Encoding(string name) {
 			switch ((name ?? "").Trim().ToLowerInvariant()) {
-				case "":
 				case "7bit": return 0;
 				case "quoted-printable": return 1;
 				case "base64": return 2;

@@ -23,6 +23,8 @@ namespace alviVia
         public int vyz;
         /// <summary>Where the element's markup ends in the source text.</summary>
         public int B;
+        private int contentStart;
+        private int contentEnd;
 
         public eig(eig parent, string prefix, string localName, string namespaceUri, string qualifiedName,
             Bha attributes, Bha children, int start, int end)
@@ -154,6 +156,37 @@ namespace alviVia
         public int w()
         {
             return B;
+        }
+
+        /// <summary>The name's prefix ("" when there is none).</summary>
+        public string u()
+        {
+            return prefix;
+        }
+
+        /// <summary>The element's namespace URI ("" when there is none).</summary>
+        public string t()
+        {
+            return namespaceUri;
+        }
+
+        /// <summary>Where the element's content starts in the source text (after its start tag).</summary>
+        public int C()
+        {
+            return contentStart;
+        }
+
+        /// <summary>Where the element's content ends in the source text (at its end tag).</summary>
+        public int n()
+        {
+            return contentEnd;
+        }
+
+        /// <summary>Sets the span of the content; the parser (eix) calls it.</summary>
+        internal void SetContent(int start, int end)
+        {
+            contentStart = start;
+            contentEnd = end;
         }
 
         /// <summary>The element's path from the root, as "/name/name/...".</summary>

@@ -94,6 +94,12 @@ namespace alviVia
             headers = value ?? "";
         }
 
+        /// <summary>Sets the message header text (as o).</summary>
+        public void q(string value)
+        {
+            o(value);
+        }
+
         /// <summary>Sets the message body u() parses.</summary>
         public void Y(byte[] value)
         {
@@ -272,6 +278,13 @@ namespace alviVia
         }
 
         // ---- reading ----
+
+        /// <summary>Parses the message whose body is in the file that the text set with Y names (UTF-8).</summary>
+        public void t()
+        {
+            body = File.ReadAllBytes(Encoding.UTF8.GetString(body));
+            u();
+        }
 
         /// <summary>
         /// Splits the body into parts at the boundary the Content-Type names; a body that is not

@@ -252,7 +252,7 @@ namespace nsoftware.@async.IPWorksEDI {
 		public void Dispose() {
            if (obj != null && obj is IDisposable) 
            {
-               ((IDisposable)obj).Dispose();
+               ((IDisposable)(object)obj).Dispose();
            }
            obj = null;
 		}
@@ -268,7 +268,7 @@ namespace nsoftware.@async.IPWorksEDI {
         public string[] GetDescriptiveProps()
         {
            if (obj is JoB)
- 			  return ((JoB)obj).GetDescriptiveProps();
+ 			  return ((JoB)(object)obj).GetDescriptiveProps();
 		   return new string[0];
          }
 
@@ -276,7 +276,7 @@ namespace nsoftware.@async.IPWorksEDI {
         public bool GetShouldSerialize()
         {
            if (obj is JoB)
- 			  return ((JoB)obj).GetShouldSerialize();
+ 			  return ((JoB)(object)obj).GetShouldSerialize();
  		   return false;
         }
 	}

@@ -1,6 +1,9 @@
 using System;
 using System.ComponentModel;
 using EDIInternal;
+using InternalException = alviVia.Jqo;
+using IDescriptive = alviVia.JoB;
+using GISBElementCore = alviVia.JBx;
 
 namespace nsoftware.@async.IPWorksEDI {
 	/// <summary>
@@ -19,7 +22,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[DefaultValue("")]
 	public string Name {
 	get {
-		try { return obj.GetName(); }
+		try { return obj.g(); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	set {
@@ -31,7 +34,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[DefaultValue("")]
 	public string Value {
 	get {
-		try { return obj.GetValue(); }
+		try { return obj.V(); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	set {
@@ -49,7 +52,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	/// </summary>
 	public void Dispose() {
 		if (obj != null && obj is IDisposable) {
-			((IDisposable)obj).Dispose();
+			((IDisposable)(object)obj).Dispose();
 		}
 
 		obj = null;
@@ -71,7 +74,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public string[] GetDescriptiveProps() {
 		if (obj is IDescriptive) {
-			return ((IDescriptive) obj).GetDescriptiveProps();
+			return ((IDescriptive)(object) obj).GetDescriptiveProps();
 		} else
 			return new string[0];
 	}
@@ -79,7 +82,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public bool GetShouldSerialize() {
 		if (obj is IDescriptive) {
-			return ((IDescriptive) obj).GetShouldSerialize();
+			return ((IDescriptive)(object) obj).GetShouldSerialize();
 		} else
 			return false;
 	}

@@ -1,6 +1,8 @@
 using System;
 using System.ComponentModel;
 using EDIInternal;
+using InternalException = alviVia.Jqo;
+using IDescriptive = alviVia.JoB;
 
 namespace nsoftware.@async.IPWorksEDI {
 	/// <summary>
@@ -9,15 +11,15 @@ namespace nsoftware.@async.IPWorksEDI {
 	/// </summary>
 	[TypeConverter(typeof(ExpandableObjectConverter))]
 	public class ValidationErrorDetail : ICloneable, IDisposable, IDescriptive {
-	private ValidationErrorDetailCore obj = null;
+	private alviVia.Jwg obj = null;
 
-	internal ValidationErrorDetail(ValidationErrorDetailCore obj) { this.obj = obj; }
-	internal ValidationErrorDetailCore Unwrap() { return obj; }
+	internal ValidationErrorDetail(alviVia.Jwg obj) { this.obj = obj; }
+	internal alviVia.Jwg Unwrap() { return obj; }
 
 	[DefaultValue(0)]
 	public int Column {
 	get {
-		try { return obj.GetColumn(); }
+		try { return obj.g(); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	}
@@ -25,7 +27,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[DefaultValue("")]
 	public string ElementErrorCode {
 	get {
-		try { return obj.GetElementErrorCode(); }
+		try { return obj.S(); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	}
@@ -33,7 +35,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[DefaultValue(0)]
 	public int ElementPosition {
 	get {
-		try { return obj.GetElementPosition(); }
+		try { return obj.w(); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	}
@@ -41,7 +43,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[DefaultValue(0)]
 	public int ErrorCode {
 	get {
-		try { return obj.GetErrorCode(); }
+		try { return obj.L(); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	}
@@ -49,7 +51,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[DefaultValue(0)]
 	public int Line {
 	get {
-		try { return obj.GetLine(); }
+		try { return obj.q(); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	}
@@ -57,7 +59,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[DefaultValue("")]
 	public string Message {
 	get {
-		try { return obj.GetMessage(); }
+		try { return obj.V(); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	}
@@ -65,7 +67,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[DefaultValue("")]
 	public string SegmentErrorCode {
 	get {
-		try { return obj.GetSegmentErrorCode(); }
+		try { return obj.X(); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	}
@@ -73,7 +75,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[DefaultValue(0)]
 	public int SegmentNumber {
 	get {
-		try { return obj.GetSegmentNumber(); }
+		try { return obj.j(); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	}
@@ -81,7 +83,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[DefaultValue("")]
 	public string SegmentTag {
 	get {
-		try { return obj.GetSegmentTag(); }
+		try { return obj.E(); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	}
@@ -89,7 +91,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[DefaultValue("")]
 	public string TechnicalErrorCode {
 	get {
-		try { return obj.GetTechnicalErrorCode(); }
+		try { return obj.k(); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	}
@@ -102,7 +104,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	/// </summary>
 	public void Dispose() {
 		if (obj != null && obj is IDisposable) {
-			((IDisposable)obj).Dispose();
+			((IDisposable)(object)obj).Dispose();
 		}
 
 		obj = null;
@@ -116,7 +118,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	/// Clones the core, so the copy never shares state with this instance.
 	/// </summary>
 	public object Clone() {
-		return new ValidationErrorDetail((ValidationErrorDetailCore)obj.Clone());
+		return new ValidationErrorDetail((alviVia.Jwg)obj.Clone());
 	}
 
 	#endregion
@@ -124,7 +126,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public string[] GetDescriptiveProps() {
 		if (obj is IDescriptive) {
-			return ((IDescriptive) obj).GetDescriptiveProps();
+			return ((IDescriptive)(object) obj).GetDescriptiveProps();
 		} else
 			return new string[0];
 	}
@@ -132,7 +134,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public bool GetShouldSerialize() {
 		if (obj is IDescriptive) {
-			return ((IDescriptive) obj).GetShouldSerialize();
+			return ((IDescriptive)(object) obj).GetShouldSerialize();
 		} else
 			return false;
 	}
