@@ -46,9 +46,6 @@ namespace alviVia {
 		private string product = "";
 		private string build = "";
 
-		public JY() : this(null) {
-		}
-
 		public JY(object context) {
 			biz = context ?? new object();
 		}
