@@ -403,7 +403,7 @@ namespace alviVia {
             int count = this.a();
             for (int i = 0; i < count; i++) {
                 JeL element = this.Y(i);
-                element.n((Jei) this, i + 1, validator);
+                element.n(this, i + 1, validator);
                 // A trailing delimiter is reported only on the last element, and only when that
                 // element is both gp() and gg().
                 if (!ignoreTrailing && i + 1 == count && element.gp() && element.gg()) {

@@ -1467,8 +1467,8 @@ namespace alviVia
 
         field = segment.q(9);
         value = field.F();
-        if (value.Length != 4 || !BLw.H(value) || !BLw.i(value, BJs.
-          zIw))
+        if (value.Length != 4 || !BLw.H(value) || !BLw.i(value, "HHmm"
+          ))
         {
           throw new ewr(1104,
             "ISA10 contains invalid time.");

@@ -13,7 +13,8 @@ namespace alviVia {
 	/// (R) or interrupted (q) by id; Shutdown (S) closes the listener and every connection.
 	/// </summary>
 	internal class Sr : Md {
-		private readonly Dictionary<object, object> connections = new Dictionary<object, object>();
+		/// <summary>The connections, by connection id.</summary>
+		protected internal readonly Dictionary<object, object> emz = new Dictionary<object, object>();
 		private TcpListener listener;
 		private string localHost = "";
 		private int localPort;
@@ -22,18 +23,32 @@ namespace alviVia {
 		private int lastId;
 
 		public Sr(object component, object settings) : base(settings) {
+			bf();
+		}
+
+		/// <summary>Gives the settings their defaults; servers with other defaults override it.</summary>
+		public virtual void bf() {
+			localHost = "";
+			localPort = 0;
+			keepAlive = false;
+			defaultTimeout = 0;
+		}
+
+		/// <summary>Starts (true) or stops (false) listening.</summary>
+		public virtual Task Qd(bool value) {
+			return value ? g() : q();
 		}
 
 		/// <summary>The connections, by connection id.</summary>
 		public Dictionary<object, object> vv() {
-			return connections;
+			return emz;
 		}
 
 		/// <summary>The connection with this id, or null.</summary>
-		public Mf gk(string connectionId) {
-			lock (connections) {
+		public Mf gk(object connectionId) {
+			lock (emz) {
 				object connection;
-				return connections.TryGetValue(connectionId ?? "", out connection) ? (Mf)connection : null;
+				return connectionId != null && emz.TryGetValue(connectionId, out connection) ? (Mf)connection : null;
 			}
 		}
 
@@ -115,7 +130,8 @@ namespace alviVia {
 				try {
 					await Take(socket).ConfigureAwait(false);
 				} catch (Exception e) {
-					N(e as Jqo ?? new Jqo(e));
+					Jqo error = e as Jqo ?? new Jqo(e);
+					cc("", error.n(), error.Message);
 				}
 			}
 		}
@@ -131,13 +147,14 @@ namespace alviVia {
 			if (keepAlive) socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
 			string id;
 			Mf connection;
-			lock (connections) {
+			lock (emz) {
 				id = (++lastId).ToString();
 				connection = cy(socket, id);
 				connection.cv(defaultTimeout);
-				connections[id] = connection;
+				emz[id] = connection;
 			}
 			await Z(id, 0, "").ConfigureAwait(false);
+			KK(id);
 			Task reading = connection.Receive();
 		}
 
@@ -170,7 +187,7 @@ namespace alviVia {
 		public async Task S() {
 			await q().ConfigureAwait(false);
 			List<object> open;
-			lock (connections) open = new List<object>(connections.Values);
+			lock (emz) open = new List<object>(emz.Values);
 			foreach (Mf connection in open) connection.Close();
 		}
 
@@ -182,10 +199,7 @@ namespace alviVia {
 		/// <summary>Resets the server (Reset): shut down, and the settings back to their defaults.</summary>
 		public virtual async Task U() {
 			await S().ConfigureAwait(false);
-			localHost = "";
-			localPort = 0;
-			keepAlive = false;
-			defaultTimeout = 0;
+			bf();
 		}
 
 		/// <summary>Makes the connection object for an accepted socket; engines override it to make their own.</summary>
@@ -207,9 +221,17 @@ namespace alviVia {
 			return Task.FromResult(0);
 		}
 
+		/// <summary>An error in serving a connection ("" before it has an id; Error). The root has no listener: engines override it.</summary>
+		protected internal virtual void cc(string connectionId, int errorCode, string description) {
+		}
+
+		/// <summary>A connection is ready to send (ReadyToSend). The root has no listener: engines override it.</summary>
+		public virtual void KK(string connectionId) {
+		}
+
 		/// <summary>A connection closed: dropped from the connections, then reported (cs).</summary>
 		internal Task Closed(string connectionId, int statusCode, string description) {
-			lock (connections) connections.Remove(connectionId);
+			lock (emz) emz.Remove(connectionId);
 			return cs(connectionId, statusCode, description);
 		}
 	}

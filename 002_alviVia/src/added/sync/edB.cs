@@ -66,7 +66,7 @@ namespace alviVia
         }
 
         /// <summary>The byte at index.</summary>
-        public int OK(int index)
+        public byte OK(int index)
         {
             return data[index];
         }
