@@ -135,20 +135,19 @@ namespace alviVia.Tests {
 			loose.iw(false);
 			loose.iQ("<a><b>t</a>");
 			Assert.Equal(new string[] { "start |a||<a>", "start |b||<b>", "text t", "end b empty|t|", "end a||</a>" }, loose.Events);
-			// The end of the input closes what is still open when not checked.
-			oB html = new oB(null, new object());
-			await html.U(new Jqu("ValidateLessThanSign=false"));
-			await html.U(new Jqu("HTMLComments=true"));
+			// HTML settings: conditional comments are sections, iu(false) closes what is left open,
+			// and a '<' that starts no markup is text.
 			Recorder sections = new Recorder();
 			await sections.U(new Jqu("HTMLComments=true"));
 			sections.Ib("<p><![if !mso]>a<![endif]><br>");
 			sections.iu(false);
 			Assert.Contains("section if !mso|", sections.Events);
 			Assert.Equal("end p empty|a|", sections.Events[sections.Events.Count - 1]);
-			html.Ib("<p>1 < 2</p>");
-			html.iu(true);
+			oB html = new oB(null, new object());
+			await html.U(new Jqu("ValidateLessThanSign=false"));
+			html.iQ("<p>1 < 2</p>");
 			Assert.Equal("1 < 2", html.Bt("/p").fT());
-			Assert.Equal("True", await html.U(new Jqu("HTMLComments")));
+			Assert.Equal("False", await html.U(new Jqu("ValidateLessThanSign")));
 		}
 
 		[Fact]

@@ -1318,7 +1318,7 @@ namespace alviVia {
 				string bc = this.BuildLoopPath(ab.w());
 				// For EDI input, the original and renamed names are passed to the writer only when
 				// the f check reports a difference between them.
-				if (this.f(an, ab.w()) == 0) {
+				if (f(an, ab.w()) == 0) {
 					this.writer.Y(bc, (string) null, (string) null, am);
 				}
 				else {
@@ -1598,7 +1598,7 @@ namespace alviVia {
 			}
 			ab.Append(am + "    </xs:sequence>\r\n");
 			ab.Append(am + "    <xs:attribute name=\"type\" type=\"xs:string\" fixed=\"Segment\" use=\"required\"/>\r\n");
-			if (this.f(@as, an.es()) != 0) {
+			if (f(@as, an.es()) != 0) {
 				ab.Append(am + "    <xs:attribute name=\"SegmentName\" type=\"xs:string\" fixed=\"" + an.es() + "\" use=\"required\"/>\r\n");
 			}
 			ab.Append(am + "    <xs:attribute name=\"desc\" type=\"xs:string\"/>\r\n");

@@ -54,7 +54,7 @@ namespace alviVia
                 case 12: throw new Jqo(671, message);
                 case 99: throw new Jqo(671, message);
                 default:
-                    O = false;
+                    OFd = false;
                     return;
             }
         }
@@ -71,7 +71,7 @@ namespace alviVia
                 string reasonText = JqY.UC(ihv, 6, textLength);
                 if (reasonText.Length > 0) message = message + " (" + reasonText + ")";
             }
-            O = false;
+            OFd = false;
             throw new Jqo(671, message);
         }
 

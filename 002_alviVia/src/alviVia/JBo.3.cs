@@ -59,7 +59,7 @@ namespace alviVia {
 						}
 						// O is cleared when Ay() is false or the first byte read is 82.
 						if (!Ay() || ihv[0] == 82) {
-							O = false;
+							OFd = false;
 						}
 						break;
 					case 21:

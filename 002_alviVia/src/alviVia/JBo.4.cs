@@ -39,7 +39,7 @@ namespace alviVia {
             // The first pass calls EX; later passes send command 20 instead. The loop repeats only
             // while iig is set after the inner command loop stops.
             while (true) {
-                O = true;
+                OFd = true;
                 iig = false;
                 if (first) {
                     await EX();
@@ -47,7 +47,7 @@ namespace alviVia {
                 } else {
                     await JK(20);
                 }
-                while (O) {
+                while (OFd) {
                     await bT();
                 }
                 if (!iig) {
@@ -104,7 +104,7 @@ namespace alviVia {
                 case 72:
                     // Command 72 calls EL only when iik and O are both clear; otherwise it calls
                     // OS.
-                    if (!iik && !O) {
+                    if (!iik && !OFd) {
                         await EL();
                     } else {
                         await OS();

@@ -15,7 +15,7 @@ namespace alviVia
                 throw new Jqo(671, "Server does not support current OFTP version.");
             }
             this.JM(this.ijx.L());
-            if (!this.ijx.D().Equals(this.T))
+            if (!this.ijx.D().Equals(this.TFd))
             {
                 throw new Jqo(672, "Server supplied an invalid SSID code.");
             }
@@ -89,7 +89,7 @@ namespace alviVia
                 this.ikh = 14.ToString();
                 this.iki = "The client cannot receive files (SSIDSR=S).";
                 await this.bN(51, true);
-                this.O = false;
+                this.OFd = false;
                 return;
             }
             // When iir is set, the values are taken from the incoming packet instead of being
@@ -145,7 +145,7 @@ namespace alviVia
                 this.ikh = "0" + 1.ToString();
                 this.iki = "Invalid file name.";
                 await this.bN(51, true);
-                this.O = false;
+                this.OFd = false;
                 return;
             }
             this.A[0] = localPath;
@@ -368,7 +368,7 @@ namespace alviVia
                 this.bO(this.A[0], this.Q.Jb());
             }
             this.iig = true;
-            this.O = false;
+            this.OFd = false;
             Jq.r(this.biz);
         }
     }

@@ -429,11 +429,11 @@ namespace alviVia {
         }
 
 	public void UF(long value) {
-            this.v = value;
+            this.vFd = value;
         }
 
 	public long JR() {
-            return this.v;
+            return this.vFd;
         }
 
 	protected internal async Task Jq() {

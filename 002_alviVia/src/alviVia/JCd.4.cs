@@ -30,7 +30,7 @@ namespace alviVia
             this.mcn = false;
             this.mco = false;
             // 1073741824 is 1024 * 1024 * 1024, stored as a long.
-            this.v = 1073741824L;
+            this.vFd = 1073741824L;
             this.c = 0L;
             this.mcp = false;
             this.mcq = true;

@@ -300,7 +300,7 @@ internal abstract partial class JCd : Mf
                 // (failure).
                 if (mcq && JqY.KQ(requestType, "winadj@putty.projects.tartarus.org"))
                 {
-                    v = 0L;
+                    vFd = 0L;
                 }
                 else if (isKeepAlive)
                 {

@@ -54,7 +54,7 @@ internal abstract partial class JCd : Mf {
 	protected internal int mcm = 0;
 	protected internal bool mcn = false;
 	protected internal bool mco = false;
-	private long v = 1073741824;
+	private long vFd = 1073741824;
 	private long c = 0;
 	private bool mcp = false;
 	private bool mcq = true;
@@ -149,7 +149,7 @@ internal abstract partial class JCd : Mf {
 	private bool gk = false;
     private int mfu = 1;
     private int wj = 1;
-    private bool gg = false;
+    private bool ggFd = false;
     private Jqz mfv = new Jqz();
     private Jqz mfw = new Jqz();
     private string mfx = "*SSH-1.99-*,*SSH-2.0-*";

@@ -1,5 +1,18 @@
 // Joined (issue 7): this class is BNo, the name its callers use; SimpleElementDef stays as an alias.
 using SimpleElementDef = alviVia.BNo;
+// Joined (issue 7): the SEF schema classes below stand under the names BKg and BKt call them by; the
+// descriptive names stay as aliases.
+using SefCodeList = alviVia.BNa;
+using SefCodeConstraint = alviVia.BNv;
+using SefCodeMask = alviVia.BNr;
+using SefComposite = alviVia.BNz;
+using SefElementEntry = alviVia.BKP;
+using SefDefinition = alviVia.BKe;
+using SefTextNote = alviVia.BKB;
+using SefReader = alviVia.BKd;
+using EntryGroup = alviVia.BKM;
+using CharSetting = alviVia.BKJ;
+using CharMapping = alviVia.BKw;
 namespace alviVia
 {
   // simple data element definition, with its lengths and enumerated codes
@@ -150,12 +163,12 @@ namespace alviVia
   /// <summary>
   /// code list read from a SEF file, with its masks
   /// </summary>
-  internal sealed class SefCodeList : ede {
+  internal sealed class BNa : ede {
     private string name;
     private Bha entries = new Bha();
     private Bha expanded = null;
     private Bha masks = new Bha();
-    public SefCodeList(string listName) {
+    public BNa(string listName) {
       this.name = listName;
     }
     public string Name() {return this.name;}
@@ -197,21 +210,33 @@ namespace alviVia
       }
       return null;
     }
+    // The names BKg and BKt call (issue 7 join).
+    public void S(string code) { AddCode(code); }
+    public void C(BNr mask) { AddMask(mask); }
+    public Bha E() { return Masks(); }
+    public Bha i() { return GetAllCodes(); }
   }
   /// <summary>
   /// structure for an element-specific constraint of a code mask
   /// </summary>
-  internal sealed class SefCodeConstraint : ede {
+  internal sealed class BNv : ede {
     public string Value = "";
     public int Component = 0;
     public int Index = 0;
     public int Position = 0;
     public int Kind = 0;
     public string Label = "";
-    public SefCodeConstraint() {}
+    public BNv() {}
+    // The names BKg and BKt call (issue 7 join).
+    public int i { get { return Kind; } set { Kind = value; } }
+    public string h { get { return Value; } set { Value = value; } }
+    public string Y { get { return Label; } set { Label = value; } }
+    public int R { get { return Component; } set { Component = value; } }
+    public int D { get { return Index; } set { Index = value; } }
+    public int H { get { return Position; } set { Position = value; } }
   }
 
-  internal sealed class SefCodeMask : ede { // structure to store a mask of a code list
+  internal sealed class BNr : ede { // structure to store a mask of a code list
     private SefCodeList parent = null;
     private int position = 0; // position of this mask in the code list
     private int basePosition = 0; // mask whose codes are inherited
@@ -221,7 +246,7 @@ namespace alviVia
     private Bha excludedCodes = new Bha(); // removed from the result
     private Bha constraints = new Bha(); // array of SefCodeConstraint to support element-specific requirements
     private Bha resolved = null; // cache for GetCodes()
-    public SefCodeMask() {}
+    public BNr() {}
     public int Position() {return position;}
     public void SetParent(SefCodeList list) {parent = list;}
     public void SetPosition(int value) {position = value;}
@@ -234,6 +259,16 @@ namespace alviVia
     public void ExcludeCode(string code) {excludedCodes.Add((object)code);}
 
     public void AddConstraint(SefCodeConstraint constraint) {constraints.Add((object)constraint);}
+    // The names BKg and BKt call (issue 7 join).
+    public int M() { return Position(); }
+    public void P(int value) { SetPosition(value); }
+    public void a(int value) { SetBasePosition(value); }
+    public void D(bool value) { SetReplace(value); }
+    public void n(string code, bool always) { AddCode(code, always); }
+    public void V(string code) { ExcludeCode(code); }
+    public void S(BNv constraint) { AddConstraint(constraint); }
+    public Bha a() { return GetCodes(); }
+    public bool n(string value, string label, int component, int index, int position) { return MatchesConstraint(value, label, component, index, position); }
     // return a list of all the codes allowed by this mask
     public Bha GetCodes() {
       // The result is computed once and cached. Codes, exclusions or a base position set after the
@@ -315,30 +350,36 @@ namespace alviVia
   /// <summary>
   /// composite read from a SEF file
   /// </summary>
-  internal sealed class SefComposite : ede {
+  internal sealed class BNz : ede {
     private string name = "";
     private Bha items = new Bha();
     private Bha components = new Bha();
     private Bha labels = new Bha();
-    public SefComposite() {}
-    public SefComposite(string compositeName) { this.name = compositeName;}
+    public BNz() {}
+    public BNz(string compositeName) { this.name = compositeName;}
     public string Name() {return this.name;}
     public Bha Items() {return items;}
     public Bha Components() {return components;}
     public Bha Labels() {return this.labels;}
     public void AddComponent(BKK component) {components.Add((object)component);}
     public void AddLabel(string label) {this.labels.Add((object)label);}
+    // The names BKg and BKt call (issue 7 join).
+    public Bha Y() { return Items(); }
+    public Bha w() { return Components(); }
+    public Bha t() { return Labels(); }
+    public void X(BKK component) { AddComponent(component); }
+    public void w(string label) { AddLabel(label); }
   }
-  internal sealed class SefElementEntry : ede {
+  internal sealed class BKP : ede {
     private int position;
     private int function;
     private string key = "0";
     private string value = "";
-    public SefElementEntry(){
+    public BKP(){
 		key="0";
 		position=0;
 		function=0;}
-    public SefElementEntry(string entryKey, string entryValue, int pos, int special) {
+    public BKP(string entryKey, string entryValue, int pos, int special) {
       key = entryKey;
       value = entryValue;
       position = pos;
@@ -348,8 +389,12 @@ namespace alviVia
     public string Value() {return value;}
     public int Position() {return position;}
     public int Function() {return function;}
+    // The names BKg and BKt call (issue 7 join).
+    public string w() { return Value(); }
+    public int B() { return Position(); }
+    public int D() { return Function(); }
   }
-  internal sealed class CharSetting : ede {
+  internal sealed class BKJ : ede {
     private int code;
     private char character;
     private int offset;
@@ -357,7 +402,7 @@ namespace alviVia
     private int start;
     private int end;
     private string text = "";
-    public CharSetting() {
+    public BKJ() {
       offset = 0;
       count = 1;
       start = -1;
@@ -379,10 +424,25 @@ namespace alviVia
     public void SetEnd(int value) {end = value;}
     public int Count() {return count;}
     public void SetCount(int value) {count = value;}
+    // The names BKg and BKt call (issue 7 join).
+    public void P(char value) { SetCode(value); }
+    public int n() { return Code(); }
+    public void B(char value) { SetCharacter(value); }
+    public char S() { return Character(); }
+    public void M(string value) { SetText(value); }
+    public string g() { return Text(); }
+    public void w(int value) { SetOffset(value); }
+    public int q() { return Offset(); }
+    public void g(int value) { SetStart(value); }
+    public int a() { return Start(); }
+    public void t(int value) { SetEnd(value); }
+    public int E() { return End(); }
+    public void L(int value) { SetCount(value); }
+    public int X() { return Count(); }
   }
 
   // defines a SEF file as read by the SefReader class
-  internal sealed class SefDefinition : ede {
+  internal sealed class BKe : ede {
     private int standard; // 0=X, 1=UN, 3=TD
     private string version; // version number in the file, such as 304B
     private string title = "";
@@ -392,7 +452,7 @@ namespace alviVia
     private System.Collections.Hashtable elements = new System.Collections.Hashtable();
     private System.Collections.Hashtable codeLists = new System.Collections.Hashtable();
     private Bha notes = new Bha();
-    public SefDefinition() {standard = 0;} // default to X
+    public BKe() {standard = 0;} // default to X
     public void SetTitle(string value) {title = value;}
     public int Standard() {return standard;}
     public void SetStandard(string value) {
@@ -435,9 +495,17 @@ namespace alviVia
     public void AddNote(SefTextNote note) {
 		this.notes.Add(note);
 	}
+    // The names BKg and BKt call (issue 7 join).
+    public System.Collections.Hashtable H() { return Sets(); }
+    public int F() { return Standard(); }
+    public string t() { return Version(); }
+    public BKx M(string name) { return GetSegment(name); }
+    public BKP H(string key) { return GetElement(key); }
+    public BNz w(string name) { return GetComposite(name); }
+    public BNa QB(string name) { return GetCodeList(name); }
   }
   // specifically for tracking text notes from parsing SEF files
-  internal sealed class SefTextNote : ede {
+  internal sealed class BKB : ede {
     private int kind;
     private int position;
     private int sequence;
@@ -464,7 +532,22 @@ namespace alviVia
     public void SetNote(string value) {note = value;}
     public void SetLevel(int value) {level = value;}
     public void SetDescription(string value) {description = value;}
-    public SefTextNote() {
+    // The names BKg and BKt call (issue 7 join).
+    // The note's target (set, segment, composite or element) is its key; its kind tells which.
+    public void k(int value) { SetKind(value); }
+    public void g(string value) { SetKey(value); }
+    public void a(string value) { SetKey(value); }
+    public void u(string value) { SetKey(value); }
+    public void n(string value) { SetKey(value); }
+    public void w(string value) { SetText(value); }
+    public void F(int value) { SetLevel(value); }
+    public void R(int value) { SetSequence(value); }
+    public void q(int value) { SetPosition(value); }
+    public void C(int value) { SetElementPosition(value); }
+    public void o(string value) { SetCode(value); }
+    public void S(int value) { SetComponentPosition(value); }
+    public void i(int value) { SetSubPosition(value); }
+    public BKB() {
       kind = 0;
       position = -1;
       sequence = -1;
@@ -474,15 +557,20 @@ namespace alviVia
       level = -1;
     }
   }
-  internal sealed class EntryGroup : BKN {
+  internal sealed class BKM : BKN {
     private int mode = 1;
     private Bha entries = new Bha();
-    public EntryGroup() {
+    public BKM() {
       mode = 1;
       this.t(1);
     }
     public int Mode() {return mode;}
     public void SetMode(int value) {mode = value;}
+    // The names BKg and BKt call (issue 7 join).
+    public int w() { return Mode(); }
+    public void n(int value) { SetMode(value); }
+    public Bha g() { return Entries(); }
+    public void P() { PromoteFirstEntry(); }
     public Bha Entries() {return entries;}
 	public void PromoteFirstEntry() {
       // Nothing happens unless there are at least two entries, and the first must be a BKL.
@@ -498,14 +586,14 @@ namespace alviVia
       }
     }
   }
-  internal sealed class CharMapping : ede {
+  internal sealed class BKw : ede {
     private char first;
     private char second;
     private int value1;
     private int value2;
     private int value3;
     private int value4;
-    public CharMapping() {
+    public BKw() {
       first = '\0';
       second = '\0';
       value1 = 0;
@@ -513,7 +601,7 @@ namespace alviVia
       value3 = 0;
       this.value4 = 0;
     }
-    public CharMapping(char firstChar, char secondChar, int firstValue, int secondValue, int thirdValue, int fourthValue) {
+    public BKw(char firstChar, char secondChar, int firstValue, int secondValue, int thirdValue, int fourthValue) {
       this.first = firstChar;
       this.second = secondChar;
       value1 = firstValue;
@@ -527,12 +615,22 @@ namespace alviVia
 		public int SecondValue() {return value2;}
 		public int ThirdValue() {return value3;}
 		public int FourthValue() {return value4;}
+    // The names BKt calls (issue 7 join).
+		public char pQ() {return FirstChar();}
+		public char pK() {return SecondChar();}
+		public int pI() {return FirstValue();}
+		public int py() {return SecondValue();}
+		public int pe() {return ThirdValue();}
+		public int pl() {return FourthValue();}
   }
-  internal sealed class SefReader : ede { // used to read a SEF file and return a SefDefinition object
+  internal sealed class BKd : ede { // used to read a SEF file and return a SefDefinition object
     private SefDefinition definition; // filled with data from the SEF file
     private int section;
     private int textKind;
-    public SefReader() {section = -1; textKind = -1;}
+    public BKd() {section = -1; textKind = -1;}
+    // The names BKt calls (issue 7 join).
+    public SefDefinition n(string path) { return ReadFile(path); }
+    public SefDefinition i(BSi stream) { return ReadStream(stream); }
     // open the sef file and read into the sef object
     public SefDefinition ReadFile(string path) {
       // The file stream is wrapped by a reader that Parse closes when it finishes.

@@ -35,7 +35,7 @@ internal sealed class JJd : JJw {
 		// response behind.
 		tH = "";
 		hiz.g();
-		N = 0;
+		NFd = 0;
 		request = await a(him, "", "", false, true);
 		try {
 			await PostRequest(request);
@@ -60,7 +60,7 @@ internal sealed class JJd : JJw {
 		lS(co());
 		await Bw();
 		// BD runs only when Bw set N to 1; otherwise the response is taken as it stands.
-		if (N == 1) {
+		if (NFd == 1) {
 			await BD();
 		}
 		lJ(Gh());
@@ -84,7 +84,7 @@ internal sealed class JJd : JJw {
 		}
 		// N is reset only after the post, so code run during PostRequest still sees the earlier
 		// value.
-		N = 0;
+		NFd = 0;
 		if (IsPostingToFile()) {
 			return;
 		}
@@ -113,14 +113,14 @@ internal sealed class JJd : JJw {
 				request.Et();
 			}
 		}
-		N = 0;
+		NFd = 0;
 		if (IsPostingToFile()) {
 			return;
 		}
 		hji = new JaB(cn());
 		lS(co());
 		await Bw();
-		if (N == 1) {
+		if (NFd == 1) {
 			await BD();
 		}
 		lJ(tt);

@@ -35,7 +35,7 @@ namespace alviVia
 		{
 			// Reading happens only while N is below 1, so a second call after the request was read
 			// does nothing.
-			if (N < 1)
+			if (NFd < 1)
 			{
 				Bk();
 
@@ -179,7 +179,7 @@ namespace alviVia
 		{
 			// N of 4 or more means an acknowledgement was already sent; a second one would write
 			// to a finished response.
-			if (N >= 4)
+			if (NFd >= 4)
 			{
 				j(2, "Request was already acknowledged, no Ack will be sent.");
 				return;
@@ -202,7 +202,7 @@ namespace alviVia
 			{
 				// The state is marked acknowledged even if sending fails, so a retry does not
 				// write twice.
-				N = 4;
+				NFd = 4;
 				hjg.E();
 			}
 		}
@@ -210,7 +210,7 @@ namespace alviVia
 		public async System.Threading.Tasks.Task H()
 		{
 			// Processing steps repeat until N reaches 2 before the reply built from hja is sent.
-			while (N < 2)
+			while (NFd < 2)
 				await q();
 
 			await lq(hja);
@@ -328,8 +328,8 @@ namespace alviVia
 
 
 			// N equal to 2 is captured before N is reset, since the reset would lose it.
-			bool wasEmpty = (N == 2);
-			N = 0;
+			bool wasEmpty = (NFd == 2);
+			NFd = 0;
 
 			bool hasPending = false;
 			if (hix != null)
@@ -631,7 +631,7 @@ namespace alviVia
 					response.cI(200);
 
 					// When T is set the acknowledgement has an empty body with Content-Length 0.
-					if (!T)
+					if (!TFd)
 					{
 						response.K("Content-Length", "" + status.Length);
 						response.ce(status);

@@ -484,7 +484,7 @@ namespace alviVia {
 						this.pendingAwaiter = default(System.Runtime.CompilerServices.TaskAwaiter);
 						G = state = -1;
 					}
-					else if (a.N < 3) {
+					else if (a.NFd < 3) {
 						a.j(1, "Creating receipt.");
 						awaiter = a.H(this.hkm, this.t, this.x).GetAwaiter();
 						if (!awaiter.IsCompleted) {
@@ -501,7 +501,7 @@ namespace alviVia {
 					}
 					if (creating) {
 						awaiter.GetResult();
-						a.N = 3;
+						a.NFd = 3;
 						a.j(1, "Finished creating receipt.");
 					}
 				} catch (System.Exception ex) {

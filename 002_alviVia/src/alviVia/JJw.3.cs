@@ -49,11 +49,11 @@ namespace alviVia
 					{
 						if (hkw.mx())
 						{
-							result = (s.T.ToString() ?? "");
+							result = (s.TFd.ToString() ?? "");
 						}
 						else
 						{
-							s.T = hkw.mh();
+							s.TFd = hkw.mh();
 						}
 					}
 					else if (hkw.mQ("WarnOnReceiptFailure"))

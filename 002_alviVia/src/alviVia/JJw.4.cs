@@ -263,13 +263,13 @@ namespace alviVia
 			try
 			{
 				await this.BB();
-				this.N = 1;
+				this.NFd = 1;
 			}
 			catch (Jqo error)
 			{
 				if (error.n() == 1201)
 				{
-					this.N = 1;
+					this.NFd = 1;
 					this.I = error;
 				}
 				else

@@ -48,12 +48,12 @@ namespace alviVia {
 		internal async Task ParseRequestAsync() {
 			// N reaches 2 only after a full parse, so a second call only logs and leaves the
 			// parsed state as it is.
-			if (N >= 2)
+			if (NFd >= 2)
 				j(2, "The request is already parsed and will not be re-parsed.");
 			else {
 				// Reset on every parse. Any of the three id checks below can set it, and a
 				// duplicate is only flagged and logged, never thrown.
-				m = false;
+				mFd = false;
 				if (hii) {
 					// Duplicate detection has nothing to check against without a log directory, so
 					// this fails early with 1218.
@@ -66,21 +66,21 @@ namespace alviVia {
 					if (!JqY.bL(hil)) {
 						int messageIdResult = await o(false, "messageId", hjt.ES());
 						if (messageIdResult == 1) {
-							m = true;
+							mFd = true;
 							j(0, "Duplicate message detected with Id: " + hil);
 						}
 					}
 					if (!JqY.bL(hio)) {
 						int pullMessageIdResult = await o(false, "pullMessageId", hjt.ES());
 						if (pullMessageIdResult == 1) {
-							m = true;
+							mFd = true;
 							j(0, "Duplicate message detected with Id: " + hio);
 						}
 					}
 					if (!JqY.bL(tt)) {
 						int receiptMessageIdResult = await o(false, "receiptMessageId", hjt.ES());
 						if (receiptMessageIdResult == 1) {
-							m = true;
+							mFd = true;
 							j(0, "Duplicate message detected with Id: " + tt);
 						}
 					}
@@ -143,7 +143,7 @@ namespace alviVia {
 				}
 				// N is set before wz runs, so a failure inside wz still leaves the request marked
 				// as parsed.
-				N = 2;
+				NFd = 2;
 				try {
 					await wz();
 				} catch (Jqo ex) {

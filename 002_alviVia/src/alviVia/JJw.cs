@@ -888,7 +888,7 @@ namespace alviVia
     {
       base.Km();   
       
-      this.N = 0;     
+      this.NFd = 0;     
       this.hji = null;
       this.hjj = JY.bil;
       this.hil = "";
@@ -940,7 +940,7 @@ namespace alviVia
       this.x = "";
       this.hid = true;
       this.hii = false;
-      this.m = false;
+      this.mFd = false;
       this.hjf = true;
       this.hjh = 1;
       this.Q = false;
@@ -1429,7 +1429,7 @@ namespace alviVia
     private string s = "SHA256";
     private string d = "";
     private bool hii = false;
-    private bool m = false;
+    private bool mFd = false;
     private string r = "nsoftware";
     private string hij = "soapenv";
     private string y = "eb3";
@@ -1487,7 +1487,7 @@ namespace alviVia
     private byte[] hjj = JY.bil;
     protected internal Joi hjk = new Joi();
     protected internal bool hjl = true; 
-    protected internal bool T = false;   
+    protected internal bool TFd = false;   
     protected internal bool hjm = false;
     protected internal string tf = "";
     
@@ -1504,7 +1504,7 @@ namespace alviVia
     private bool hjr = true;
     private bool hjs = false;
     #region Internal Variables
-    protected internal int N = 0;
+    protected internal int NFd = 0;
     protected internal JwP hjt = null;        
     protected internal Jqo I = null; 
     #endregion

@@ -316,14 +316,14 @@ namespace alviVia {
     }
     else if (be.mQ("CacheJSONSchemas")) {
       
-      if (be.mx()) return alviVia.JtM.jnb.ToString();
+      if (be.mx()) return alviVia.TransactionSchemaParser.UseDictionaryCache.ToString();
       // Static setting, shared by every instance; turning it off also empties the cache.
-      alviVia.JtM.jnb = be.mh();
-      if (!be.mh()) alviVia.JtM.S();
+      alviVia.TransactionSchemaParser.UseDictionaryCache = be.mh();
+      if (!be.mh()) alviVia.TransactionSchemaParser.ClearCache();
       
     }
     else if (be.mQ("ClearSchemaCache")) {
-      alviVia.JtM.S();
+      alviVia.TransactionSchemaParser.ClearCache();
     }
     else if (be.mQ("JSONElementPrefix")) {
       if (be.mx()) return this.M() ?? "";

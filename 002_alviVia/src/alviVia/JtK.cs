@@ -177,8 +177,8 @@ namespace alviVia {
 		}
 
 		public async Task g(string path) {
-			JPt parser = new JPt();
-			JxS schema = await parser.Y(path);
+			Schema parser = new Schema();
+			JxS schema = await parser.ConvertAsync(path);
 			schemas.Add(schema);
 			AddSchemaKey(schema);
 		}

@@ -16,11 +16,11 @@ internal sealed class Jtd : Jqr{
  /// node tree.
  /// </summary>
  public JxS k(string a, JaJ c, string j) {
-  JtB b = JtM.Y(a, c, j);
+  TransactionSchema b = TransactionSchemaParser.Parse(a, c, j);
   JxS m = new JxS();
   m.Y("JSON");
-  m.j(b.B());
-  m.w(b.o());
+  m.j(b.GetDocumentType());
+  m.w(b.GetRelease());
   // The schema name joins three header parts with underscores, for example "A", "B" and "C" give
   // "A_B_C". It must be set only after j and w have run.
   string o = m.H() + "_" + m.D() + "_" + m.i();
@@ -34,20 +34,20 @@ internal sealed class Jtd : Jqr{
  /// way.
  /// </summary>
  public async System.Threading.Tasks.Task<JxS> g(string a, JaJ c, string j) {
-  JtB b = null;
-  b = await JtM.H(a, c, j);
+  TransactionSchema b = null;
+  b = await TransactionSchemaParser.ParseAsync(a, c, j);
   JxS m = new JxS();
   m.Y("JSON");
-  m.j(b.B());
-  m.w(b.o());
+  m.j(b.GetDocumentType());
+  m.w(b.GetRelease());
   string o = m.H() + "_" + m.D() + "_" + m.i();
   m.S(o);
   AddSegments(m, b);
   return m;
  }
- private void AddSegments(Jth parent, JtB template) {
-       for (int i = 0; i < template.V(); i++) {
-  JtT node = template.E(i);
+ private void AddSegments(Jth parent, TransactionSchema template) {
+       for (int i = 0; i < template.GetItemCount(); i++) {
+  Jtt node = template.GetItem(i);
   // A missing top-level node stops the whole conversion with error 1044.
   if (node == null) {
    throw new Jqo(1044, "Cannot find schema.");
@@ -56,7 +56,7 @@ internal sealed class Jtd : Jqr{
  }
  }
 
- private void AddNode(Jth parent, JtB template, Jtt node) {
+ private void AddNode(Jth parent, TransactionSchema template, Jtt node) {
   // A node with children becomes a group: a Jti when w() is false, otherwise a JBC. A node without
   // children becomes a segment.
   if (node.E()) {
@@ -91,7 +91,7 @@ internal sealed class Jtd : Jqr{
    segment.g(node.D());
    segment.M(node.o());
    segment.S(Jwq.w(usedNames, node.S(), false));
-   Jtg definition = template.a(node.S());
+   Jtg definition = template.GetSegment(node.S());
    // Every segment node must have a matching definition in the template, otherwise conversion
    // throws.
    if (definition == null) {
@@ -114,11 +114,11 @@ internal sealed class Jtd : Jqr{
  private void AddElements(JxN segment, Jtg definition) {
   Jwu element = null;
         for (int i = 0; i < definition.Y(); i++) {
-   Jte k = definition.L(i);
+   SchemaElement k = definition.L(i);
    // An element is added k() times, so a count of 0 leaves it out and a count of 3 adds three
    // copies.
-   for (int m = 0; m < k.k(); m++) {
-    if (k.E()) {
+   for (int m = 0; m < k.GetCount(); m++) {
+    if (k.HasComponents()) {
      element = this.BuildComposite(k);
     }
     else {
@@ -132,12 +132,12 @@ internal sealed class Jtd : Jqr{
  /// <summary>
  /// Builds composites recursively. Children repeat by their own k() count, just as in AddElements.
  /// </summary>
- private JJr BuildComposite(Jte source) {
+ private JJr BuildComposite(SchemaElement source) {
   JJr c = new JJr();
-        for (int i = 0; i < source.w(); i++) {
-   Jte j = source.g(i);
-   for (int k = 0; k < j.k(); k++) {
-    if (j.E()) {
+        for (int i = 0; i < source.GetComponentCount(); i++) {
+   SchemaElement j = source.GetComponent(i);
+   for (int k = 0; k < j.GetCount(); k++) {
+    if (j.HasComponents()) {
      c.w(this.BuildComposite(j));
     }
     else {
@@ -145,31 +145,31 @@ internal sealed class Jtd : Jqr{
     }
    }
   }
-  c.V(source.V());
-  c.j(source.o());
-  c.F(source.F());
-  c.o(ToFlag(source.t()));
-  c.B(source.R());
-  c.C(source.n());
+  c.V(source.GetName());
+  c.j(source.GetId());
+  c.F(source.GetDescription());
+  c.o(ToFlag(source.IsRequired()));
+  c.B(source.GetRepeat());
+  c.C(source.GetSyntax());
 
   return c;
  }
 
- private Jtu BuildElement(Jte source) {
+ private Jtu BuildElement(SchemaElement source) {
   Jtu c = new Jtu();
-  c.V(source.V());
-  c.j(source.o());
-  c.F(source.F());
-  c.lW(source.L());
-  c.lA(source.j());
-  c.lQ(Jwq.u(source.Y()));
+  c.V(source.GetName());
+  c.j(source.GetId());
+  c.F(source.GetDescription());
+  c.lW(source.GetMinLength());
+  c.lA(source.GetMaxLength());
+  c.lQ(Jwq.u(source.GetDataType()));
 
-  c.o(ToFlag(source.t()));
-  c.B(source.R());
+  c.o(ToFlag(source.IsRequired()));
+  c.B(source.GetRepeat());
   // Only the first Jtw on the source supplies the join columns and map. Any further ones are not
   // read here.
-  if (source.g() > 0) {
-   Jtw j = source.ff(0);
+  if (source.GetQualifierCount() > 0) {
+   Jtw j = source.GetQualifier(0);
    c.lK(j.ls());
    c.lI(j.lc());
   }

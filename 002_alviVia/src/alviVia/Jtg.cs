@@ -62,16 +62,16 @@ internal sealed class Jtg : Jqr {
     /// Gets the segment element from the specified index.
     /// </summary>
     /// <param name="index">Index to lookup the segment element in.</param>
-    /// <returns>A Jte object.</returns>
-    public Jte L(int index) {
+    /// <returns>A SchemaElement object.</returns>
+    public SchemaElement L(int index) {
         // The index must be between 0 and Y() - 1.
-        return (Jte)this.elements[index];
+        return (SchemaElement)this.elements[index];
     }
     /// <summary>
     /// Adds segment element.
     /// </summary>
-    /// <param name="value">A Jte object containing the segment element to add.</param>
-    public void H(Jte value) {
+    /// <param name="value">A SchemaElement object containing the segment element to add.</param>
+    public void H(SchemaElement value) {
         this.elements.Add(value);
     }
     /// <summary>

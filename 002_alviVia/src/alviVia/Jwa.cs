@@ -496,7 +496,7 @@ namespace alviVia {
 						writer.P(subName);
 						writer.aa();
 						if (subDef != null && includeDescriptions) {
-							WriteDescription(subDef.V(), output, writer);
+							WriteDescription(((Jwu)subDef).V(), output, writer);
 						}
 						subValue = new System.Text.StringBuilder();
 						subValue.Append(subComponent.a());
@@ -534,7 +534,7 @@ namespace alviVia {
 				writer.a("repeat", "false", 2);
 			}
 			if (definition != null && includeDescriptions) {
-				WriteDescription(definition.V(), output, writer);
+				WriteDescription(((Jwu)definition).V(), output, writer);
 			}
 			System.Text.StringBuilder value = new System.Text.StringBuilder();
 			value.Append(element.i());

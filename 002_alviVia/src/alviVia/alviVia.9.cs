@@ -1302,43 +1302,4 @@ namespace alviVia {
             }
         }
     }
-    /* SAX event class for Config */
-    internal sealed class BMt : eix {
-        private BMx target;
-        private Bha values = null;
-        private string fieldName = null;
-        public BMt(BMx config) : base(null, new object()) {
-            target = config;
-        }
-        /// <summary>
-        /// All state is cleared before each parse, so a failed parse leaves nothing for the next
-        /// one.
-        /// </summary>
-        public void n(string xml) {
-            fieldName = null;
-            this.values = null;
-            ds();
-            Gl(false);
-            Gi(xml);
-        }
-        public override void Ar(string uri, string localName, string qualifiedName, bool isEmpty) {
-            if (ewa.UT(localName, "Field")) {
-                this.values = new Bha();
-                fieldName = GD("Name");
-            } else if (ewa.UT(localName, "Value")) {
-                // Each Value adds its Code to the list of the enclosing Field. A Value outside any
-                // Field would find the list null.
-                this.values.Add(GD("Code"));
-            }
-        }
-        public override void Ax(string uri, string localName, string qualifiedName, bool isEmpty) {
-            // When a Field closes, its name and codes are handed to the config, and the state is
-            // cleared for the next field.
-            if (ewa.UT(qualifiedName, "Field")) {
-                target.B(fieldName, this.values);
-                fieldName = null;
-                this.values = null;
-            }
-        }
-    }
 }

@@ -25,7 +25,7 @@ namespace alviVia
         private int y = 0;
         private bool iif = false;
         private bool l = false;
-        private bool O = false;
+        private bool OFd = false;
         private bool iig = false;
         private bool iih = false;
         private bool iii = false;
@@ -83,7 +83,7 @@ namespace alviVia
         private JMe ijz = new JMe();
         private JMJ s = new JMJ();
         private Joi ika = new Joi();
-        private string T = "";
+        private string TFd = "";
 
         private string ikb = "";
         private int ikc = 0;
@@ -397,12 +397,12 @@ namespace alviVia
         }
         public string EW()
         {
-            return T;
+            return TFd;
         }
         public void JU(string value)
         {
 
-            T = value;
+            TFd = value;
         }
         public bool EE()
         {
@@ -556,7 +556,7 @@ namespace alviVia
             iie = 3;
             iif = false;
             l = false;
-            O = false;
+            OFd = false;
             iig = false;
             iih = false;
             iii = false;
@@ -607,7 +607,7 @@ namespace alviVia
             ijy = new JMe();
             ijz = new JMe();
             ika = new Joi();
-            T = "";
+            TFd = "";
             ikb = "";
             ikc = 0;
         }

@@ -176,7 +176,7 @@ namespace alviVia {
 		// ----- conversions -----
 
 		/// <summary>A System.IO.Stream view of a JaJ (reads and writes go through it).</summary>
-		public static explicit operator Stream(JaJ stream) {
+		public static implicit operator Stream(JaJ stream) {
 			if (stream == null) return null;
 			return stream.stream != null && stream.GetType() == typeof(JaJ) ? stream.stream : new Adapter(stream);
 		}

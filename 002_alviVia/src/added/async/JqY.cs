@@ -179,9 +179,9 @@ namespace alviVia {
 			return Ux(value);
 		}
 
-		/// <summary>Text to bytes, one byte per char.</summary>
-		public static byte[] US(string value) {
-			return Ux(value);
+		/// <summary>A decimal integer (int).</summary>
+		public static int US(string value) {
+			return int.Parse(value.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>Bytes to text, one char per byte.</summary>

@@ -1,23 +1,52 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace alviVia {
 	/// <summary>
-	/// Base of the async engines that talk over one TCP connection: whether it is up (Ay), which
-	/// side opened it (t), sending bytes, a stream or a file (Ja, Jw, JJ, bQ), and the connection's
-	/// events, which derived engines override: data in (N) and disconnected (W). A connection
-	/// accepted by a server engine (Sr) starts reading when the server has registered it.
+	/// Base of the async engines that talk over one TCP connection (twin of the sync family's exd):
+	/// the side that opened it (t), the remote host and port (AI / by, tV / Dz), connecting and
+	/// closing (d), TLS through SslStream (SSL start mode bp / bc: 0 automatic, 1 implicit, 2
+	/// explicit, started by the protocol with Fc, 3 none; any server certificate accepted: tt / Dr),
+	/// sending bytes, a stream or a file (Ja, P, Jw, JJ, bQ), and how incoming data is handed to
+	/// the engine: split at the EOL sequence (JD) in line mode (QK), lines longer than bl and
+	/// blocks larger than JH delivered in parts, paused and resumed with JQ. The connection's
+	/// events are virtual methods that derived engines override: data in (N), connected (A),
+	/// disconnected (W), connection status (W with four arguments), log lines (K) and TLS status
+	/// (FireSSLStatus). A connection accepted by a server engine (Sr) starts reading when the
+	/// server has registered it.
 	/// </summary>
 	internal class Mf : Md {
+		private object owner;
 		private Socket socket;
-		private NetworkStream stream;
+		private Stream stream;
+		private SslStream tls;
 		private volatile bool connected;
 		private volatile bool closing;
+		private bool outgoing;
+		private string remoteHost = "";
+		private int remotePort;
+		private int sslStartMode;
+		private bool acceptAnyServerCert;
+		private byte[] eol = JY.bil;
+		private bool lineMode;
+		private int maxLineLength = 2048;
+		private int blockSize = 65536;
+		private int bufferSize;
+		private bool acceptData = true;
+		private TaskCompletionSource<bool> resumed;
+		private readonly MemoryStream pending = new MemoryStream();
+		private readonly SemaphoreSlim delivering = new SemaphoreSlim(1, 1);
 
 		/// <summary>A connection over socket (one a server accepted); owner is the engine it belongs to.</summary>
 		public Mf(object owner, Socket socket, object context) : base(context) {
+			this.owner = owner;
 			this.socket = socket;
 			if (socket != null && socket.Connected) {
 				stream = new NetworkStream(socket, true);
@@ -25,9 +54,187 @@ namespace alviVia {
 			}
 		}
 
+		/// <summary>A client connection of the engine owner, not yet connected (d opens it).</summary>
+		public Mf(object owner, object context) : this(owner, null, context) {
+		}
+
+		/// <summary>Sets the owner (the component) the engine reports to; engines keep it under their own type.</summary>
+		public virtual void G(object owner) {
+			this.owner = owner;
+		}
+
 		/// <summary>Whether the connection is up.</summary>
 		public bool Ay() {
 			return connected;
+		}
+
+		/// <summary>Whether this side opened the connection (a client), rather than accepting it.</summary>
+		public bool t() {
+			return outgoing;
+		}
+
+		/// <summary>The remote host: the one connected to, else the one set.</summary>
+		public virtual string AI() {
+			return remoteHost;
+		}
+
+		/// <summary>Sets the remote host to connect to.</summary>
+		public virtual void by(string value) {
+			remoteHost = value ?? "";
+		}
+
+		/// <summary>The remote port.</summary>
+		public int tV() {
+			return remotePort;
+		}
+
+		/// <summary>Sets the remote port to connect to; not while connected.</summary>
+		public void Dz(int value) {
+			if (value < 0 || value > 65535) throw new Jqo(102, "Invalid port number: " + value + ".");
+			if (connected) throw new Jqo(113, "Cannot change RemotePort while connected.");
+			remotePort = value;
+		}
+
+		/// <summary>The SSL start mode (see the class notes).</summary>
+		public int bp() {
+			return sslStartMode;
+		}
+
+		/// <summary>Sets the SSL start mode.</summary>
+		public void bc(int mode) {
+			sslStartMode = mode;
+		}
+
+		/// <summary>Whether any server certificate is accepted.</summary>
+		public bool tt() {
+			return acceptAnyServerCert;
+		}
+
+		/// <summary>Sets whether any server certificate is accepted.</summary>
+		public void Dr(bool value) {
+			acceptAnyServerCert = value;
+		}
+
+		/// <summary>Sets the EOL sequence that ends a line of incoming data (none: data is handed on as it comes).</summary>
+		public void JD(byte[] value) {
+			eol = value ?? JY.bil;
+		}
+
+		/// <summary>Sets line mode: incoming data is split at the EOL sequence (true) or handed on as it comes (false).</summary>
+		public void QK(bool value) {
+			lineMode = value;
+		}
+
+		/// <summary>Sets the longest line kept while waiting for its EOL; a longer one is handed on in parts.</summary>
+		public virtual void bl(int value) {
+			if (value <= 0) throw new Jqo(102, "Invalid MaxLineLength: " + value + ".");
+			maxLineLength = value;
+		}
+
+		/// <summary>Sets the largest block of data handed on at once.</summary>
+		public void JH(int value) {
+			blockSize = value > 0 ? value : 65536;
+		}
+
+		/// <summary>Sets the socket's send and receive buffer sizes (0: the system's).</summary>
+		public virtual void bN(int value) {
+			bufferSize = value;
+			Socket current = socket;
+			if (current != null && value > 0) {
+				current.SendBufferSize = value;
+				current.ReceiveBufferSize = value;
+			}
+		}
+
+		/// <summary>Pauses (false) or resumes (true) handing incoming data to N; data kept meanwhile is handed on when resumed.</summary>
+		public async Task JQ(bool value) {
+			acceptData = value;
+			if (!value) return;
+			TaskCompletionSource<bool> waiting = Interlocked.Exchange(ref resumed, null);
+			if (waiting != null) waiting.TrySetResult(true);
+			await Deliver(false).ConfigureAwait(false);
+		}
+
+		/// <summary>Forgets an error an earlier exchange recorded, so that it does not end the next one.</summary>
+		public void DR() {
+			biu = null;
+		}
+
+		/// <summary>Opens (true) or closes (false) the connection; abort closes it at once, dropping what is not sent.</summary>
+		public async Task d(bool connect, bool abort) {
+			if (connect) {
+				await Connect().ConfigureAwait(false);
+			} else if (connected || socket != null) {
+				Close(abort);
+			}
+		}
+
+		private async Task Connect() {
+			if (connected) return;
+			if (remoteHost.Length == 0) throw new Jqo(101, "No remote host specified.");
+			W("RemoteHostResolving", 0, "Resolving " + remoteHost + ".", "");
+			IPAddress address;
+			if (!IPAddress.TryParse(remoteHost, out address)) {
+				try {
+					address = (await Dns.GetHostAddressesAsync(remoteHost).ConfigureAwait(false))[0];
+				} catch (SocketException e) {
+					throw new Jqo(e, e.ErrorCode, "Cannot resolve " + remoteHost + ": " + e.Message);
+				}
+			}
+			Socket opened = new Socket(address.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
+			if (bufferSize > 0) opened.SendBufferSize = opened.ReceiveBufferSize = bufferSize;
+			try {
+				Task connecting = Task.Factory.FromAsync(opened.BeginConnect, opened.EndConnect, (EndPoint)new IPEndPoint(address, remotePort), null);
+				int seconds = k();
+				if (seconds > 0 && await Task.WhenAny(connecting, Task.Delay(seconds * w)).ConfigureAwait(false) != connecting) {
+					opened.Close();
+					throw new Jqo(201, "Timeout while connecting to " + remoteHost + ":" + remotePort + ".");
+				}
+				await connecting.ConfigureAwait(false);
+			} catch (SocketException e) {
+				opened.Close();
+				throw new Jqo(e, e.ErrorCode, "Cannot connect to " + remoteHost + ":" + remotePort + ": " + e.Message);
+			}
+			socket = opened;
+			stream = new NetworkStream(opened, true);
+			outgoing = true;
+			closing = false;
+			connected = true;
+			lock (pending) pending.SetLength(0);
+			try {
+				if (sslStartMode == 1) await Fc().ConfigureAwait(false);
+			} catch (Exception) {
+				Close(true);
+				throw;
+			}
+			K(1, "Connected to " + remoteHost + ":" + remotePort + ".", "Info");
+			W("Connected", 0, "OK", "");
+			await A(0, "OK").ConfigureAwait(false);
+			Task reading = Receive();
+		}
+
+		/// <summary>
+		/// Starts TLS on the open connection (implicit at connect, or after the protocol's own
+		/// request): the server's certificate is checked against the system's chain unless any
+		/// is accepted (Dr). Nothing happens when TLS is already on.
+		/// </summary>
+		public async Task Fc() {
+			if (tls != null) return;
+			if (!connected) throw new Jqo(1117, "Action impossible while not connected.");
+			SslStream secured = new SslStream(stream, true, CheckServer);
+			try {
+				await secured.AuthenticateAsClientAsync(remoteHost, new X509CertificateCollection(), SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false).ConfigureAwait(false);
+			} catch (Exception e) when (e is AuthenticationException || e is IOException) {
+				throw new Jqo(e, 270, "TLS handshake failed: " + e.Message);
+			}
+			tls = secured;
+			stream = secured;
+			W("SSLHandshakeComplete", 0, "OK", "");
+			FireSSLStatus("TLS established: " + secured.SslProtocol + ", " + secured.CipherAlgorithm + " " + secured.CipherStrength + " bits.");
+		}
+
+		private bool CheckServer(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors) {
+			return acceptAnyServerCert || errors == SslPolicyErrors.None;
 		}
 
 		/// <summary>Sends data on the connection.</summary>
@@ -35,9 +242,15 @@ namespace alviVia {
 			return bQ(data);
 		}
 
+		/// <summary>Sends count bytes of buffer from offset; kind tells what they carry (1 protocol data, 2 message data) for the log.</summary>
+		public async Task P(byte[] buffer, int offset, int count, int kind) {
+			if (cG() >= 3) K(3, "Sending " + count + " bytes" + (kind == 2 ? " of message data." : "."), "Debug");
+			await bQ(JqY.S(buffer, offset, count)).ConfigureAwait(false);
+		}
+
 		/// <summary>Writes bytes to the connection; engines that wrap the connection (a channel) override it.</summary>
 		public virtual async Task bQ(byte[] data) {
-			NetworkStream output = stream;
+			Stream output = stream;
 			if (!connected || output == null) throw new Jqo(1117, "Action impossible while not connected.");
 			try {
 				int seconds = k();
@@ -79,29 +292,71 @@ namespace alviVia {
 			return Task.FromResult(0);
 		}
 
-		/// <summary>The connection is closed (code 0: closed in order). The root releases the socket; engines override it to report.</summary>
+		/// <summary>The connection opened (Connected). The root has no listener: engines override it.</summary>
+		public virtual Task A(int code, string description) {
+			return Task.FromResult(0);
+		}
+
+		/// <summary>A step of the connection, such as "Connected" (ConnectionStatus). The root has no listener: engines override it.</summary>
+		public virtual void W(string connectionEvent, int code, string description, string extra) {
+		}
+
+		/// <summary>A log line (Log). The root has no listener: engines override it.</summary>
+		public virtual void K(int level, string message, string logType) {
+		}
+
+		/// <summary>A TLS status message (SSLStatus): logged at level 2.</summary>
+		public virtual void FireSSLStatus(string message) {
+			if (cG() >= 2) K(2, message, "SSL");
+		}
+
+		/// <summary>The connection is closed (Disconnected; code 0: closed in order). The root reports the status; engines override it.</summary>
 		public virtual Task W(int code, string description) {
-			connected = false;
-			Socket closed = socket;
-			if (closed != null) closed.Close();
+			W("Disconnected", code, description, "");
+			return Task.FromResult(0);
+		}
+
+		/// <summary>Closes the connection and restores the connection settings (Reset).</summary>
+		public virtual Task U() {
+			Close(true);
+			remoteHost = "";
+			remotePort = 0;
+			sslStartMode = 0;
+			acceptAnyServerCert = false;
+			eol = JY.bil;
+			lineMode = false;
+			maxLineLength = 2048;
+			blockSize = 65536;
+			acceptData = true;
+			lock (pending) pending.SetLength(0);
 			return Task.FromResult(0);
 		}
 
 		/// <summary>Closes the connection; the reading loop then reports the disconnection.</summary>
 		internal void Close() {
+			Close(false);
+		}
+
+		private void Close(bool abort) {
 			closing = true;
+			Socket current = socket;
 			try {
-				if (connected) socket.Shutdown(SocketShutdown.Both);
+				if (connected && current != null) {
+					if (abort) current.LingerState = new LingerOption(true, 0);
+					else current.Shutdown(SocketShutdown.Both);
+				}
 			} catch (SocketException) {
 			} catch (ObjectDisposedException) {
 			}
-			if (socket != null) socket.Close();
+			if (current != null) current.Close();
+			TaskCompletionSource<bool> waiting = Interlocked.Exchange(ref resumed, null);
+			if (waiting != null) waiting.TrySetResult(false);
 		}
 
 		/// <summary>
-		/// Reads the connection until it ends, handing each block to N; an error N raises is kept
-		/// for the next pump step (JY.N). Ends with W: code 0 when the connection was closed in
-		/// order, else the socket's error code and text.
+		/// Reads the connection until it ends, handing the data to N as JD, QK, bl and JH say (see
+		/// Deliver); an error N raises is kept for the next pump step (JY.N). Ends with W: code 0
+		/// when the connection was closed in order, else the socket's error code and text.
 		/// </summary>
 		internal async Task Receive() {
 			byte[] buffer = new byte[16384];
@@ -109,13 +364,16 @@ namespace alviVia {
 			string description = "";
 			try {
 				while (true) {
+					while (!acceptData && connected) {
+						TaskCompletionSource<bool> waiting = new TaskCompletionSource<bool>();
+						resumed = waiting;
+						if (acceptData) break;
+						if (!await waiting.Task.ConfigureAwait(false)) break;
+					}
 					int count = await stream.ReadAsync(buffer, 0, buffer.Length).ConfigureAwait(false);
 					if (count <= 0) break;
-					try {
-						await N(JqY.S(buffer, 0, count), false).ConfigureAwait(false);
-					} catch (Exception e) {
-						N(e as Jqo ?? new Jqo(e));
-					}
+					lock (pending) pending.Write(buffer, 0, count);
+					await Deliver(false).ConfigureAwait(false);
 				}
 			} catch (Exception e) when (e is IOException || e is SocketException || e is ObjectDisposedException) {
 				SocketException socketError = (e as SocketException) ?? (e.InnerException as SocketException);
@@ -124,7 +382,65 @@ namespace alviVia {
 					description = socketError.Message;
 				}
 			}
+			await Deliver(true).ConfigureAwait(false);
+			connected = false;
+			tls = null;
+			Socket closed = socket;
+			if (closed != null) closed.Close();
 			await W(code, description).ConfigureAwait(false);
+		}
+
+		/// <summary>
+		/// Hands kept data to N while data is accepted: in line mode with an EOL, each line without
+		/// its EOL (eol true), or the first bl bytes of a longer one (eol false); else blocks of at
+		/// most JH bytes. At the end of the connection (last) a partial line is handed on too.
+		/// </summary>
+		private async Task Deliver(bool last) {
+			await delivering.WaitAsync().ConfigureAwait(false);
+			try {
+				while (acceptData) {
+					byte[] piece;
+					bool ended = false;
+					lock (pending) {
+						byte[] kept = pending.ToArray();
+						if (kept.Length == 0) return;
+						int take;
+						if (lineMode && eol.Length > 0) {
+							int at = IndexOf(kept, eol);
+							if (at >= 0 && at <= maxLineLength) {
+								ended = true;
+								take = at;
+							} else if (kept.Length >= maxLineLength || last) {
+								take = Math.Min(kept.Length, maxLineLength);
+							} else {
+								return;
+							}
+						} else {
+							take = Math.Min(kept.Length, blockSize);
+						}
+						piece = JqY.S(kept, 0, take);
+						int used = ended ? take + eol.Length : take;
+						pending.SetLength(0);
+						pending.Write(kept, used, kept.Length - used);
+					}
+					try {
+						await N(piece, ended).ConfigureAwait(false);
+					} catch (Exception e) {
+						N(e as Jqo ?? new Jqo(e));
+					}
+				}
+			} finally {
+				delivering.Release();
+			}
+		}
+
+		private static int IndexOf(byte[] data, byte[] value) {
+			for (int start = 0; start + value.Length <= data.Length; start++) {
+				int matched = 0;
+				while (matched < value.Length && data[start + matched] == value[matched]) matched++;
+				if (matched == value.Length) return start;
+			}
+			return -1;
 		}
 	}
 }

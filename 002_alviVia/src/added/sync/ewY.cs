@@ -39,6 +39,27 @@ namespace alviVia
             vdz = context ?? new object();
         }
 
+        /// <summary>Compares two texts ignoring case: 0 when equal.</summary>
+        public static int k(string a, string b)
+        {
+            return string.Compare(a, b, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>Releases the engine (Te(true)).</summary>
+        public void Dispose()
+        {
+            Te(true);
+        }
+
+        /// <summary>
+        /// Teardown; engines override it to close and release what they hold, then call this one,
+        /// which drops a pending handler error.
+        /// </summary>
+        public virtual void Te(bool disposing)
+        {
+            vdv = null;
+        }
+
         /// <summary>Whether the platform's own crypto API (Windows) is available.</summary>
         public static bool P()
         {

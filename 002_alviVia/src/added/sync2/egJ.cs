@@ -26,7 +26,7 @@ namespace alviVia
         }
 
         /// <summary>Sets the timeout of an operation, in seconds (0: none).</summary>
-        public void Tr(int seconds)
+        public virtual void Tr(int seconds)
         {
             timeout = seconds;
         }
@@ -52,6 +52,12 @@ namespace alviVia
             i();
             if (interval > 0) Thread.Sleep(interval);
             else Thread.Yield();
+        }
+
+        /// <summary>Interrupts the operation in progress: the next pump (Tf) throws "Interrupted.".</summary>
+        internal virtual void vs()
+        {
+            TT(new ewr(301, "Interrupted."));
         }
 
         /// <summary>Processes pending events once (Tf with no wait).</summary>
