@@ -39,7 +39,7 @@ namespace DBUtility
         public DbConnection Connection { get; private set; }
 
         /// <summary>
-        /// When set, every executed statement is also written here, formatted for a script.
+        /// The script log of the connection; the upgrade sets it to null.
         /// </summary>
         public TextWriter ScriptLog { get; set; }
 
@@ -123,12 +123,7 @@ namespace DBUtility
             using (DbCommand command = CreateCommand(pStatement, pParameterName, pValue))
             {
                 Logger.Debug("DatabaseConnection.ExecuteNonQuery(): " + command.CommandText);
-                int rows = command.ExecuteNonQuery();
-                if (ScriptLog != null)
-                {
-                    ScriptLog.Write(Handler.FormatStatementForScript(pStatement));
-                }
-                return rows;
+                return command.ExecuteNonQuery();
             }
         }
 

@@ -39,10 +39,6 @@ namespace DBUtility
         /// </summary>
         public static DatabaseManager NewInstance(IDatabaseHandler pHandler, DBUtilityOptions pOptions)
         {
-            if (pHandler == null)
-            {
-                throw new ArgumentNullException("pHandler");
-            }
             return new DatabaseManager(pHandler, pOptions);
         }
 

@@ -96,12 +96,6 @@ namespace Google.Apis.Gmail.v1.Data
         [Newtonsoft.Json.JsonProperty("id")]
         public virtual string Id { get; set; }
 
-        [Newtonsoft.Json.JsonProperty("threadId")]
-        public virtual string ThreadId { get; set; }
-
-        [Newtonsoft.Json.JsonProperty("labelIds")]
-        public virtual IList<string> LabelIds { get; set; }
-
         [Newtonsoft.Json.JsonProperty("raw")]
         public virtual string Raw { get; set; }
 

@@ -29,10 +29,10 @@ namespace Microsoft.Graph
         private readonly TokenCredential credential;
         private readonly string[] scopes;
 
-        public TokenCredentialAuthProvider(TokenCredential tokenCredential, IEnumerable<string> scopes = null)
+        public TokenCredentialAuthProvider(TokenCredential tokenCredential, IEnumerable<string> scopes)
         {
-            credential = tokenCredential ?? throw new ArgumentNullException(nameof(tokenCredential));
-            this.scopes = (scopes ?? new[] { "https://graph.microsoft.com/.default" }).ToArray();
+            credential = tokenCredential;
+            this.scopes = scopes.ToArray();
         }
 
         public async Task AuthenticateRequestAsync(HttpRequestMessage request)
@@ -84,8 +84,8 @@ namespace Microsoft.Graph
             this.client = client;
         }
 
-        public UserSendMailRequestBuilder SendMail(Message Message, bool? SaveToSentItems = null)
-            => new UserSendMailRequestBuilder(requestUrl + "/microsoft.graph.sendMail", client, Message, SaveToSentItems);
+        public UserSendMailRequestBuilder SendMail(Message Message)
+            => new UserSendMailRequestBuilder(requestUrl + "/microsoft.graph.sendMail", client, Message);
     }
 
     public class UserSendMailRequestBuilder
@@ -94,11 +94,11 @@ namespace Microsoft.Graph
         private readonly GraphServiceClient client;
         private readonly UserSendMailRequestBody body;
 
-        public UserSendMailRequestBuilder(string requestUrl, GraphServiceClient client, Message message, bool? saveToSentItems)
+        public UserSendMailRequestBuilder(string requestUrl, GraphServiceClient client, Message message)
         {
             this.requestUrl = requestUrl;
             this.client = client;
-            body = new UserSendMailRequestBody { Message = message, SaveToSentItems = saveToSentItems };
+            body = new UserSendMailRequestBody { Message = message };
         }
 
         public UserSendMailRequest Request() => new UserSendMailRequest(requestUrl, client, body);
@@ -107,7 +107,6 @@ namespace Microsoft.Graph
     public class UserSendMailRequestBody
     {
         public Message Message { get; set; }
-        public bool? SaveToSentItems { get; set; }
     }
 
     public class UserSendMailRequest

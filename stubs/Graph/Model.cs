@@ -23,7 +23,6 @@ namespace Microsoft.Graph
 
     public class EmailAddress
     {
-        public string Name { get; set; }
         public string Address { get; set; }
     }
 

@@ -15,19 +15,16 @@ namespace NDesk.Options
             }
             catch (Mono.Options.OptionException ex)
             {
-                throw new OptionException(ex.Message, ex.OptionName, ex);
+                throw new OptionException(ex.Message, ex);
             }
         }
     }
 
     public class OptionException : System.Exception
     {
-        public OptionException(string message, string optionName, System.Exception innerException)
+        public OptionException(string message, System.Exception innerException)
             : base(message, innerException)
         {
-            OptionName = optionName;
         }
-
-        public string OptionName { get; private set; }
     }
 }
