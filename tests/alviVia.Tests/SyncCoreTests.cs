@@ -190,5 +190,105 @@ namespace alviVia.Tests {
 			Assert.Equal(2, parser.hT());
 			Assert.Equal("urn:e", ((eit)parser.hv()[0]).Y());
 		}
+
+		[Fact]
+		public void RnifDeliveryHeaderRoundTripsThroughTheXmlParser() {
+			// BdB writes the header (prolog, DOCTYPE) and reads it back by absolute and relative
+			// paths ("..", "FreeFormText/"), so eix's tree, cursor and text carry the whole job.
+			BdB header = new BdB(new object());
+			header.P("20261213T120000.000Z");
+			header.j("123456789");
+			header.R("Plant & Dock");
+			header.n("987654321");
+			header.a("track-1");
+			header.B(true);
+			BdB read = new BdB(new object());
+			read.S(header.n(), false);
+			Assert.Equal("20261213T120000.000Z", read.Y());
+			Assert.Equal("123456789", read.w());
+			Assert.Equal("Plant & Dock", read.t());
+			Assert.Equal("987654321", read.u());
+			Assert.Equal("", read.H());
+			Assert.Equal("track-1", read.i());
+			Assert.True(read.k());
+			// A required field that is missing gives 3007; a broken document is an XML error.
+			string noTracking = header.n().Replace("<messageTrackingID>", "<other>").Replace("</messageTrackingID>", "</other>");
+			Assert.Equal(3007, Assert.Throws<ewr>(() => new BdB(new object()).S(noTracking, false)).E());
+			Assert.Throws<ewr>(() => new BdB(new object()).S("<DeliveryHeader><a></DeliveryHeader>", false));
+		}
+
+		// ---- EDI engines (readers and the translator behind the sync EDI components) ----
+
+		/// <summary>Records the reader's events as the component behind it would see them.</summary>
+		private sealed class EdiEvents : BiP {
+			public readonly StringBuilder Seen = new StringBuilder();
+			public void FireError(int code, string description) { Seen.Append("error " + code + ";"); }
+			public void FireWarning(int code, string message, int segmentNumber, string segmentTag, string technicalErrorCode, string segmentErrorCode, string elementErrorCode, int elementPosition) { Seen.Append("warning " + code + ";"); }
+			public void FireResolveSchema(string transactionCode, string standardVersion) { Seen.Append("schema " + transactionCode + " " + standardVersion + ";"); }
+			public void FireStartInterchange(string tag, string controlNumber, string fullSegment) { Seen.Append(tag + " " + controlNumber + ";"); }
+			public void FireStartFunctionalGroup(string tag, string controlNumber, string fullSegment) { Seen.Append(tag + " " + controlNumber + ";"); }
+			public void FireStartTransaction(string tag, string controlNumber, string code, string fullSegment) { Seen.Append(tag + " " + controlNumber + " " + code + ";"); }
+			public void FireStartLoop(string name) { Seen.Append("loop " + name + ";"); }
+			public void FireEndLoop() { Seen.Append("/loop;"); }
+			public void FireEndTransaction(string tag, string controlNumber, int count, string fullSegment) { Seen.Append(tag + " " + controlNumber + " " + count + ";"); }
+			public void FireEndFunctionalGroup(string tag, string controlNumber, int count, string fullSegment) { Seen.Append(tag + " " + controlNumber + " " + count + ";"); }
+			public void FireEndInterchange(string tag, string controlNumber, string fullSegment) { Seen.Append(tag + " " + controlNumber + ";"); }
+			public void FireSegment(string tag, string name, string loopName, string fullSegment) { Seen.Append(fullSegment + ";"); }
+		}
+
+		private static BSi Input(string text) {
+			return new BSi(new MemoryStream(Encoding.ASCII.GetBytes(text)));
+		}
+
+		private static string Isa(string authorization) {
+			return "ISA*00*" + authorization.PadRight(10) + "*00*" + "".PadRight(10) + "*ZZ*" + "SENDER".PadRight(15) + "*ZZ*"
+				+ "RECEIVER".PadRight(15) + "*261213*1200*U*00401*000000007*0*T*>~";
+		}
+
+		[Fact]
+		public void X12InterchangeIsReadEnvelopeByEnvelope() {
+			// The delimiters come from the ISA; the version from GS08; a missing schema is an error
+			// event, not a stop; an interchange cut short is an open transaction set (1015).
+			EdiEvents events = new EdiEvents();
+			Bxu reader = new Bxu(events, new object());
+			reader.z(Input(Isa("") + "GS*IN*SENDER*RECEIVER*20261213*1200*3*X*004010~ST*810*0001~BIG*20261213*A>B~SE*3*0001~GE*1*3~IEA*1*000000007~"));
+			Assert.Equal("ISA 000000007;GS 3;schema 810 004010;error 1005;ST 0001 810;BIG*20261213*A>B~;SE 0001 3;GE 3 1;IEA 000000007;", events.Seen.ToString());
+			Assert.Equal("004010", reader.L());
+			reader.uD();
+			Assert.Contains("<BIG tag=\"BIG\" BIG01=\"20261213\" BIG02=\"A&gt;B\"/>", reader.uI());
+			Bxu cut = new Bxu(null, new object());
+			cut.z(Input(Isa("") + "GS*IN*SENDER*RECEIVER*20261213*1200*3*X*004010~ST*810*0001~BIG*1~"));
+			Assert.Equal(1015, Assert.Throws<ewr>(() => cut.uD()).E());
+		}
+
+		[Fact]
+		public void EdifactTakesDelimitersFromUnaAndHonoursTheReleaseCharacter() {
+			EdiEvents events = new EdiEvents();
+			BdC reader = new BdC(events, new object());
+			reader.z(Input("UNA:*.? ~UNB*UNOA:1*SENDER*RECEIVER*261213:1200*42~UNH*1*INVOIC:D:96A:UN~BGM*380*INV?*1~UNT*3*1~UNZ*1*42~"));
+			Assert.Equal("UNB 42;schema INVOIC D96A;error 1005;UNH 1 INVOIC;BGM*380*INV?*1~;UNT 1 3;UNZ 42;", events.Seen.ToString());
+			Assert.Contains("BGM02=\"INV*1\"", reader.uI());
+		}
+
+		[Fact]
+		public void X12TranslatesToXmlAndBack() {
+			// X12 -> XML (the XML format writes the tags) -> X12 (eix hands the XML to the format
+			// as its owner); ISA16 keeps the component separator, '&' survives the XML.
+			string x12 = Isa("AUTHORIZED") + "GS*IN*SENDER*RECEIVER*20261213*1200*3*X*004010~ST*810*0001~BIG*20261213*INV&1~SE*3*0001~GE*1*3~IEA*1*000000007~";
+			Bxf toXml = new Bxf(null, new object());
+			toXml.X(x12);
+			toXml.t(3);
+			toXml.u(0);
+			toXml.oa();
+			string xml = toXml.n();
+			Assert.Contains("<BIG02>INV&amp;1</BIG02>", xml);
+			Assert.Contains("<ISA16 desc=\"Component Element Separator\">&gt;</ISA16>", xml);
+			Bxf toX12 = new Bxf(null, new object());
+			toX12.X(xml);
+			toX12.t(0);
+			toX12.u(3);
+			toX12.oa();
+			Assert.Equal(x12, toX12.n().Replace("\r", "").Replace("\n", ""));
+		}
 	}
 }

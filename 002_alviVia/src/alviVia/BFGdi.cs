@@ -743,7 +743,7 @@ internal sealed class BBa : BBo {
 }
 
 internal sealed class BBv : BBY, BBr {
-  protected internal Bha k = new Bha();
+  protected internal Bha kFd = new Bha();
   protected internal edM xvv = new edM();
 
   internal BBv() {
@@ -751,15 +751,15 @@ internal sealed class BBv : BBY, BBr {
   }
 
   public int w() {
-    return k.Count;
+    return kFd.Count;
   }
   public void n(string method, string source, bool keepWhitespace, bool normalizeLineBreaks, string inclusivePrefixes, bool keepCData) {
     BBa processor = new BBa(this, new object());
-    k.Add(processor);
-    BBa added = (BBa)k[k.Count-1];
+    kFd.Add(processor);
+    BBa added = (BBa)kFd[kFd.Count-1];
     ((BBq)added).w((BBr)this);
     added.S(k());
-    ((BBq)added).X(k.Count-1);
+    ((BBq)added).X(kFd.Count-1);
     added.B(false);
     added.u(source);
     added.P(ParseMethod(method));
@@ -772,12 +772,12 @@ internal sealed class BBv : BBY, BBr {
     }
   }
   public override void dc() {
-    k.Clear();
+    kFd.Clear();
     xvv.k();
   }
   public void n(string data, bool last) {
-    if (k.Count > 0) {
-      BBo first = (BBo)k[0];
+    if (kFd.Count > 0) {
+      BBo first = (BBo)kFd[0];
       first.w(data, last);
     }
     if (last) {
@@ -789,7 +789,7 @@ internal sealed class BBv : BBY, BBr {
   }
   public void IK(int index, string data) {
     if (index < this.w()-1) {
-      BBo next = (BBo)k[index+1];
+      BBo next = (BBo)kFd[index+1];
       next.w(data, false);
     }
     else {
@@ -798,7 +798,7 @@ internal sealed class BBv : BBY, BBr {
   }
   public void xb(int index) {
     if (index < this.w()-1) {
-      BBo next = (BBo)k[index+1];
+      BBo next = (BBo)kFd[index+1];
       next.w("", true);
     }
   }
@@ -823,9 +823,9 @@ internal sealed class BBv : BBY, BBr {
 
   protected internal void P() {
     if (k() == null) return;
-    B(this.Jv("The pipe contains {0} XML processors.",k.Count));
-    for (int i = 0;i < k.Count;i++) {
-      BBo processor = (BBo)k[i];
+    B(this.Jv("The pipe contains {0} XML processors.",kFd.Count));
+    for (int i = 0;i < kFd.Count;i++) {
+      BBo processor = (BBo)kFd[i];
       B(this.Jv("Input for processor {0}:",i));
       B(processor.E());
       processor.R("");

@@ -43,7 +43,7 @@ namespace alviVia {
     }
 
     protected internal override void fU() {
-      base.z = "";
+      base.zFd = "";
       RY = "";
       RR = "";
       base.fU();
@@ -331,12 +331,12 @@ namespace alviVia {
       else if (setting.S("InSitu-File")) {
         ycw = new Bhe();
         ycw.Y(Rl);
-        ycw.H(Rj);
+        ycw.H(RjFd);
         ycw.M(RS);
         ycw.D(Rk);
-        ycw.F(Ro);
-        ycw.t(RN);
-        ycw.B(RT);
+        ycw.F(RoFd);
+        ycw.t(RNFd);
+        ycw.B(RTFd);
         ycw.X(inSituEmail);
         ycw.L(inSituMailServer);
         ycw.n(this.inSituCert);

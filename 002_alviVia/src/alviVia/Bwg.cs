@@ -101,7 +101,7 @@ namespace alviVia
 		protected internal override void fU() 
 		{
 			// The AS3 header names have to be in place before base.fU builds the headers.
-			z = "AS3-From";
+			zFd = "AS3-From";
 			RY = "AS3-To";
 			RR = "AS3-Version";
 			base.fU();

@@ -64,7 +64,7 @@ namespace alviVia {
         public string yce = "";
 
         protected internal string ycf = "";
-        protected internal string z = "AS2-From";
+        protected internal string zFd = "AS2-From";
         protected internal string RY = "AS2-To";
         protected internal string RR = "AS2-Version";
         protected internal string RG = "EDIINT-Features";
@@ -101,11 +101,11 @@ namespace alviVia {
         protected internal edB d = null;
 
         protected internal string Rl = "";
-        protected internal string Rj = "";
+        protected internal string RjFd = "";
         protected internal string RS = "";
-        protected internal string RT = "";
-        protected internal string Ro = "";
-        protected internal string RN = "";
+        protected internal string RTFd = "";
+        protected internal string RoFd = "";
+        protected internal string RNFd = "";
         protected internal string Rk = "";
         protected BhJ ycv = null;
         protected Bhe ycw = null;
@@ -144,7 +144,7 @@ namespace alviVia {
             reservedHeaders[i++] = "Pragma";
             reservedHeaders[i++] = "Date";
             reservedHeaders[i++] = RY;
-            reservedHeaders[i++] = z;
+            reservedHeaders[i++] = zFd;
             reservedHeaders[i++] = RR;
             reservedHeaders[i++] = RG;
             reservedHeaders[i++] = "Subject";
@@ -518,7 +518,7 @@ namespace alviVia {
                 Bha headers = new Bha();
                 eLh.n(headers, ybn.j());
 
-                ybj = Sw(eax.M(headers, z));
+                ybj = Sw(eax.M(headers, zFd));
                 G = Sw(eax.M(headers, RY));
                 if (Rl != null && Rl.Length > 0) {
                     LoadInSituTest();
@@ -1043,7 +1043,7 @@ namespace alviVia {
 
             if (!RY.Equals("")) {
                 hdr += eax.B(RY, SN(ybj));
-                hdr += eax.B(z, SN(G));
+                hdr += eax.B(zFd, SN(G));
                 hdr += eax.B(RR, ybk);
                 hdr += eax.B(RG, RX);
 
@@ -1699,12 +1699,12 @@ namespace alviVia {
         {
             ycw = new Bhe();
 
-            ycw.H(Rj);
+            ycw.H(RjFd);
             ycw.M(RS);
             ycw.D(Rk);
-            ycw.F(Ro);
-            ycw.t(RN);
-            ycw.B(RT);
+            ycw.F(RoFd);
+            ycw.t(RNFd);
+            ycw.B(RTFd);
 
             ycw.Y(Rl);
 
@@ -1810,7 +1810,7 @@ namespace alviVia {
                 binarySignature = option.Op();
             }
             else if (option.S("Data-Dir")) {
-                Rj = option.OJ();
+                RjFd = option.OJ();
             }
             else if (option.S("DebugInfo")) {
                 return ycf;
@@ -1845,24 +1845,24 @@ namespace alviVia {
                 B(option.Of());
             }
             else if (option.S("InSitu-Archive-Dir")) {
-                RN = option.OJ();
+                RNFd = option.OJ();
             }
             else if (option.S("InSitu-File")) {
                 ycw = new Bhe();
 
                 ycw.Y(Rl);
-                ycw.H(Rj);
+                ycw.H(RjFd);
                 ycw.M(RS);
                 ycw.D(Rk);
-                ycw.F(Ro);
-                ycw.t(RN);
-                ycw.B(RT);
+                ycw.F(RoFd);
+                ycw.t(RNFd);
+                ycw.B(RTFd);
 
                 ycw.HM(option.OJ());
                 ycf = ycf + "[AS2Sender, InSitu] -- InSitu log info from parsing test: \r\n" + ycw.zcn;
             }
             else if (option.S("InSitu-Log-Dir")) {
-                RT = option.OJ();
+                RTFd = option.OJ();
             }
             else if (option.S("InSitu-MyId")) {
                 Rl = option.OJ();
@@ -1888,7 +1888,7 @@ namespace alviVia {
                 return ycw.HK(this);
             }
             else if (option.S("InSitu-Status-Dir")) {
-                Ro = option.OJ();
+                RoFd = option.OJ();
             }
             else if (option.S("LogOptions")) {
                 if (option.Or()) {
@@ -2441,7 +2441,7 @@ namespace alviVia {
                 ybt.w();
             }
 
-            if (!z.Equals("")) {
+            if (!zFd.Equals("")) {
                 if (G.Equals("")) {
                     throw new ewr(651, "You must set AS2From before posting.");
                 }

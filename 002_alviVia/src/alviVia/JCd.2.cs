@@ -312,7 +312,7 @@ namespace alviVia {
 	/// <summary>
 	/// Gives the exponent in hex, or an empty string when none has been set.
 	/// </summary>
-	public string JY() {
+	public string XHex() {
             if (mda != null)
                 return mda.V(16);
             return "";
@@ -327,27 +327,27 @@ namespace alviVia {
                     mcy = new L("FFFFFFFFFFFFFFFFC90FDAA22168C234C4C6628B80DC1CD129024E088A67CC74020BBEA63B139B22514A08798E3404DDEF9519B3CD3A431B302B0A6DF25F14374FE1356D6D51C245E485B576625E7EC6F44C42E9A637ED6B0BFF5CB6F406B7EDEE386BFB5A899FA5AE9F24117C4B1FE649286651ECE65381FFFFFFFFFFFFFFFF", 16);
                     mcz = new L("2", 10);
                     bits = 1024;
-                    P = dL.F("SHA1");
+                    PFd = dL.F("SHA1");
                 } else if (mch.Equals(JCi.U) || mch.Equals(JCi.mlx)) {
                     mcy = new L("FFFFFFFFFFFFFFFFC90FDAA22168C234C4C6628B80DC1CD129024E088A67CC74020BBEA63B139B22514A08798E3404DDEF9519B3CD3A431B302B0A6DF25F14374FE1356D6D51C245E485B576625E7EC6F44C42E9A637ED6B0BFF5CB6F406B7EDEE386BFB5A899FA5AE9F24117C4B1FE649286651ECE45B3DC2007CB8A163BF0598DA48361C55D39A69163FA8FD24CF5F83655D23DCA3AD961C62F356208552BB9ED529077096966D670C354E4ABC9804F1746C08CA18217C32905E462E36CE3BE39E772C180E86039B2783A2EC07A28FB5C55DF06F4C52C9DE2BCBF6955817183995497CEA956AE515D2261898FA051015728E5A8AACAA68FFFFFFFFFFFFFFFF", 16);
                     mcz = new L("2", 10);
                     bits = 2048;
-                    P = dL.F("SHA1");
+                    PFd = dL.F("SHA1");
                 } else if (mch.Equals(JCi.A) || mch.Equals(JCi.O)) {
                     mcy = new L("FFFFFFFFFFFFFFFFC90FDAA22168C234C4C6628B80DC1CD129024E088A67CC74020BBEA63B139B22514A08798E3404DDEF9519B3CD3A431B302B0A6DF25F14374FE1356D6D51C245E485B576625E7EC6F44C42E9A637ED6B0BFF5CB6F406B7EDEE386BFB5A899FA5AE9F24117C4B1FE649286651ECE45B3DC2007CB8A163BF0598DA48361C55D39A69163FA8FD24CF5F83655D23DCA3AD961C62F356208552BB9ED529077096966D670C354E4ABC9804F1746C08CA18217C32905E462E36CE3BE39E772C180E86039B2783A2EC07A28FB5C55DF06F4C52C9DE2BCBF6955817183995497CEA956AE515D2261898FA051015728E5A8AACAA68FFFFFFFFFFFFFFFF", 16);
                     mcz = new L("2", 10);
                     bits = 2048;
-                    P = dL.F("SHA256");
+                    PFd = dL.F("SHA256");
                 } else if (mch.Equals(JCi.mlu) || mch.Equals(JCi.mlw)) {
                     mcy = new L("FFFFFFFFFFFFFFFFC90FDAA22168C234C4C6628B80DC1CD129024E088A67CC74020BBEA63B139B22514A08798E3404DDEF9519B3CD3A431B302B0A6DF25F14374FE1356D6D51C245E485B576625E7EC6F44C42E9A637ED6B0BFF5CB6F406B7EDEE386BFB5A899FA5AE9F24117C4B1FE649286651ECE45B3DC2007CB8A163BF0598DA48361C55D39A69163FA8FD24CF5F83655D23DCA3AD961C62F356208552BB9ED529077096966D670C354E4ABC9804F1746C08CA18217C32905E462E36CE3BE39E772C180E86039B2783A2EC07A28FB5C55DF06F4C52C9DE2BCBF6955817183995497CEA956AE515D2261898FA051015728E5A8AAAC42DAD33170D04507A33A85521ABDF1CBA64ECFB850458DBEF0A8AEA71575D060C7DB3970F85A6E1E4C7ABF5AE8CDB0933D71E8C94E04A25619DCEE3D2261AD2EE6BF12FFA06D98A0864D87602733EC86A64521F2B18177B200CBBE117577A615D6C770988C0BAD946E208E24FA074E5AB3143DB5BFCE0FD108E4B82D120A92108011A723C12A787E6D788719A10BDBA5B2699C327186AF4E23C1A946834B6150BDA2583E9CA2AD44CE8DBBBC2DB04DE8EF92E8EFC141FBECAA6287C59474E6BC05D99B2964FA090C3A2233BA186515BE7ED1F612970CEE2D7AFB81BDD762170481CD0069127D5B05AA993B4EA988D8FDDC186FFB7DC90A6C08F4DF435C934063199FFFFFFFFFFFFFFFF", 16);
                     mcz = new L("2", 10);
                     bits = 4096;
-                    P = dL.F("SHA512");
+                    PFd = dL.F("SHA512");
                 } else if (mch.Equals(JCi.p)) {
                     mcy = new L("FFFFFFFFFFFFFFFFC90FDAA22168C234C4C6628B80DC1CD129024E088A67CC74020BBEA63B139B22514A08798E3404DDEF9519B3CD3A431B302B0A6DF25F14374FE1356D6D51C245E485B576625E7EC6F44C42E9A637ED6B0BFF5CB6F406B7EDEE386BFB5A899FA5AE9F24117C4B1FE649286651ECE45B3DC2007CB8A163BF0598DA48361C55D39A69163FA8FD24CF5F83655D23DCA3AD961C62F356208552BB9ED529077096966D670C354E4ABC9804F1746C08CA18217C32905E462E36CE3BE39E772C180E86039B2783A2EC07A28FB5C55DF06F4C52C9DE2BCBF6955817183995497CEA956AE515D2261898FA051015728E5A8AAAC42DAD33170D04507A33A85521ABDF1CBA64ECFB850458DBEF0A8AEA71575D060C7DB3970F85A6E1E4C7ABF5AE8CDB0933D71E8C94E04A25619DCEE3D2261AD2EE6BF12FFA06D98A0864D87602733EC86A64521F2B18177B200CBBE117577A615D6C770988C0BAD946E208E24FA074E5AB3143DB5BFCE0FD108E4B82D120A92108011A723C12A787E6D788719A10BDBA5B2699C327186AF4E23C1A946834B6150BDA2583E9CA2AD44CE8DBBBC2DB04DE8EF92E8EFC141FBECAA6287C59474E6BC05D99B2964FA090C3A2233BA186515BE7ED1F612970CEE2D7AFB81BDD762170481CD0069127D5B05AA993B4EA988D8FDDC186FFB7DC90A6C08F4DF435C93402849236C3FAB4D27C7026C1D4DCB2602646DEC9751E763DBA37BDF8FF9406AD9E530EE5DB382F413001AEB06A53ED9027D831179727B0865A8918DA3EDBEBCF9B14ED44CE6CBACED4BB1BDB7F1447E6CC254B332051512BD7AF426FB8F401378CD2BF5983CA01C64B92ECF032EA15D1721D03F482D7CE6E74FEF6D55E702F46980C82B5A84031900B1C9E59E7C97FBEC7E8F323A97A7E36CC88BE0F1D45B7FF585AC54BD407B22B4154AACC8F6D7EBF48E1D814CC5ED20F8037E0A79715EEF29BE32806A1D58BB7C5DA76F550AA3D8A1FBFF0EB19CCB1A313D55CDA56C9EC2EF29632387FE8D76E3C0468043E8F663F4860EE12BF2D5B0B7474D6E694F91E6DBE115974A3926F12FEE5E438777CB6A932DF8CD8BEC4D073B931BA3BC832B68D9DD300741FA7BF8AFC47ED2576F6936BA424663AAB639C5AE4F5683423B4742BF1C978238F16CBE39D652DE3FDB8BEFC848AD922222E04A4037C0713EB57A81A23F0C73473FC646CEA306B4BCBC8862F8385DDFA9D4B7FA2C087E879683303ED5BDD3A062B3CF5B3A278A66D2A13F83F44F82DDF310EE074AB6A364597E899A0255DC164F31CC50846851DF9AB48195DED7EA1B1D510BD7EE74D73FAF36BC31ECFA268359046F4EB879F924009438B481C6CD7889A002ED5EE382BC9190DA6FC026E479558E4475677E9AA9E3050E2765694DFC81F56E880B96E7160C980DD98EDD3DFFFFFFFFFFFFFFFFF", 16);
                     mcz = new L("2", 10);
                     bits = 8192;
-                    P = dL.F("SHA512");
+                    PFd = dL.F("SHA512");
                 } else if (mch.Equals(JCi.mlv) || mch.Equals(JCi.f) || mch.Equals(JCi.mly)) {
                     // For group exchange, the first size in JCi.mmg that is at least mde is
                     // chosen. With sizes 1024, 2048 and 4096 and mde = 3000, this gives 4096.
@@ -380,9 +380,9 @@ namespace alviVia {
                     bits = mcy.D();
                     try {
                         if (mch.Equals(JCi.f)) {
-                            P = dL.F("SHA256");
+                            PFd = dL.F("SHA256");
                         } else {
-                            P = dL.F("SHA1");
+                            PFd = dL.F("SHA1");
                         }
                     } catch (System.Security.Cryptography.CryptographicException groupEx) {
                         throw new Jqo(1034, "Cannot set diffie-hellman group: " + Jqo.B(groupEx));
@@ -555,14 +555,14 @@ namespace alviVia {
             }
             try {
                 if (altExchange | computed) {
-                    mdi = P.ComputeHash(hashInput.k());
+                    mdi = PFd.ComputeHash(hashInput.k());
                 } else {
                     // Under t() JP.h receives mdc before mdb; otherwise the order is reversed. The
                     // same swap is repeated in DeriveKeyFips.
                     if (t()) {
-                        mdi = JP.h(mdc, mdb, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName(P), hashInput.k(), null);
+                        mdi = JP.h(mdc, mdb, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName(PFd), hashInput.k(), null);
                     } else {
-                        mdi = JP.h(mdb, mdc, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName(P), hashInput.k(), null);
+                        mdi = JP.h(mdb, mdc, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName(PFd), hashInput.k(), null);
                     }
                 }
             } catch (System.Security.Cryptography.CryptographicException ex) {
@@ -626,7 +626,7 @@ namespace alviVia {
                 hashInput.Ud(O.V());
             }
             try {
-                mdi = P.ComputeHash(hashInput.k());
+                mdi = PFd.ComputeHash(hashInput.k());
             } catch (System.Security.Cryptography.CryptographicException e) {
                 throw new Jqo(1011, "Failed to generate exchange hash: " + Jqo.B(e));
             }
@@ -694,12 +694,12 @@ namespace alviVia {
 
                 byte[] temp = null;
                 if (flag) {
-                    temp = P.ComputeHash(buffer.k());
+                    temp = PFd.ComputeHash(buffer.k());
                 } else {
                     if (t()) {
-                        temp = JP.h(mdc, mdb, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName (P), mbuffer.k(), buffer.k());
+                        temp = JP.h(mdc, mdb, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName (PFd), mbuffer.k(), buffer.k());
                     } else {
-                        temp = JP.h(mdb, mdc, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName (P), mbuffer.k(), buffer.k());
+                        temp = JP.h(mdb, mdc, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName (PFd), mbuffer.k(), buffer.k());
                     }
                 }
 
@@ -714,12 +714,12 @@ namespace alviVia {
                     // all output so far, but not the letter or mdj.
                     buffer.C(outBytes, 0, len);
                     if (flag) {
-                        temp = P.ComputeHash(buffer.k());
+                        temp = PFd.ComputeHash(buffer.k());
                     } else {
                         if (t()) {
-                            temp = JP.h(mdc, mdb, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName (P), mbuffer.k(), buffer.k());
+                            temp = JP.h(mdc, mdb, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName (PFd), mbuffer.k(), buffer.k());
                         } else {
-                            temp = JP.h(mdb, mdc, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName (P), mbuffer.k(), buffer.k());
+                            temp = JP.h(mdb, mdc, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName (PFd), mbuffer.k(), buffer.k());
                         }
                     }
 
@@ -749,7 +749,7 @@ namespace alviVia {
                     buffer.UC((byte)letter);
                     buffer.UU(mdj);
 
-                    byte[] temp = P.ComputeHash(buffer.k());
+                    byte[] temp = PFd.ComputeHash(buffer.k());
 
                     int len = System.Math.Min(temp.Length, length);
                     System.Array.Copy(temp, 0, outBytes, 0, len);
@@ -758,7 +758,7 @@ namespace alviVia {
                         buffer.Ud(me);
                         buffer.UU(ssh2Session);
                         buffer.C(outBytes, 0, len);
-                        temp = P.ComputeHash(buffer.k());
+                        temp = PFd.ComputeHash(buffer.k());
                         System.Array.Copy(temp, 0, outBytes, len, System.Math.Min(length - len, temp.Length));
                         // len can pass length on the last block. The loop still ends because it
                         // tests len < outBytes.Length.

@@ -53,7 +53,7 @@ namespace alviVia
             this.mdf = 1024;
             this.mdg = 8192;
             this.mdh = false;
-            this.P = null;
+            this.PFd = null;
             this.mdi = null;
             this.mdj = null;
             this.mdk = string.Empty;
@@ -265,7 +265,7 @@ namespace alviVia
             // value. Setter branches fall through to the empty-string return at the end.
             if(setting.mQ("X"))
                 if(setting.mx())
-                    return this.JY();
+                    return this.XHex();
                 else
                     this.Uj(setting.mJ());
             else if(setting.mQ("SendLocalKeysAfterRemoteKeys"))

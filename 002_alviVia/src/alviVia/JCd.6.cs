@@ -47,7 +47,7 @@ namespace alviVia
             mdb = null;
             mdc = null;
             O = null;
-            P = null;
+            PFd = null;
             mdi = null;
             mdj = null;
             mdk = "";

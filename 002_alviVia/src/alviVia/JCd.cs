@@ -76,7 +76,7 @@ internal abstract partial class JCd : Mf {
 	protected internal int mdf = 1024;
 	protected internal int mdg = 8192;
 	protected internal bool mdh = false;
-	protected internal System.Security.Cryptography.HashAlgorithm P = null;
+	protected internal System.Security.Cryptography.HashAlgorithm PFd = null;
 	protected internal byte[] mdi = null;
 	protected internal byte[] mdj = null;
 	protected internal string mdk = "";

@@ -70,7 +70,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
 	/// <summary>
 	/// The AS2 version.
 	/// </summary>
-	public string T = "1.2";
+	public string TFd = "1.2";
 
 	/// <summary>
 	/// The address for the Disposition-Notification-To header; requests an MDN when set.
@@ -313,7 +313,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
 		P = new Jex();
 		han = "";
 		hao = "";
-		T = "1.2";
+		TFd = "1.2";
 		x = "";
 		hap = "signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256, sha1";
 		p = "";
@@ -386,7 +386,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
     /// </summary>
 	public string L()
 	{
-		return T;
+		return TFd;
 	}
 
     /// <summary>
@@ -394,7 +394,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
     /// </summary>
 	public void D(string value)
 	{
-		T = value;
+		TFd = value;
 	}
 
     /// <summary>
@@ -1471,7 +1471,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
 		{
 			temp += JSx.X(aM, pD(hao));
 			temp += JSx.X(Z, pD(han));
-			temp += JSx.X(aa, T);
+			temp += JSx.X(aa, TFd);
 			temp += JSx.X(aN, aW);
 
 			int i;

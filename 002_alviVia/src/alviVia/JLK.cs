@@ -10,7 +10,7 @@ namespace alviVia
     public bool jtp;
     public JoP d = new JoP();
     public JoP jtl = new JoP();
-    public JoP g = new JoP();
+    public JoP gFd = new JoP();
     public JoP O = new JoP();
     public JLL jtm = new JLL();
     public JoP P = new JoP();
@@ -28,7 +28,7 @@ namespace alviVia
     public override void IO()
     {
       d.H();
-      g.H();
+      gFd.H();
       jtl.H();
       O.H();
       P.H();
@@ -63,7 +63,7 @@ namespace alviVia
       {
         B(parser, this.ff(rootPath.F(), ""), "MimeType", jtn);
       }
-      B(parser, this.ff(rootPath.F(), "/EncryptionMethod"), "Algorithm", g);
+      B(parser, this.ff(rootPath.F(), "/EncryptionMethod"), "Algorithm", gFd);
       if (isKey)
       {
         B(parser, this.ff(rootPath.F(), "/EncryptionMethod/DigestMethod"), "Algorithm", jtl);
@@ -133,12 +133,12 @@ namespace alviVia
       }
       output.j(" >");
 
-      if (g.L() > 0)
+      if (gFd.L() > 0)
       {
         if (jtp)
         {
           JoP algorithm = new JoP();
-          algorithm.M(g.F());
+          algorithm.M(gFd.F());
           if (JLB.g(algorithm.F(), ""))
           {
             if (JLB.g(jtl.F(), "") || JLB.g(jtl.F(), ""))
@@ -170,7 +170,7 @@ namespace alviVia
         }
         else
         {
-          output.j(this.ff("<EncryptionMethod Algorithm='{0}'/>", g.F()));
+          output.j(this.ff("<EncryptionMethod Algorithm='{0}'/>", gFd.F()));
         }
       }
 
@@ -216,7 +216,7 @@ namespace alviVia
     {
       JLK copy = new JLK();
       copy.d.M(d.F());
-      copy.g.M(g.F());
+      copy.gFd.M(gFd.F());
       copy.jtl.M(jtl.F());
       copy.M.M(this.M.F());
       copy.U.M(U.F());

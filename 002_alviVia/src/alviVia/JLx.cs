@@ -14,7 +14,7 @@ namespace alviVia
     protected internal int j;
     protected internal long Y;
     protected internal int jtd;
-    protected internal int L;
+    protected internal int LFd;
     protected internal int d;
 
     #region Properties and methods
@@ -108,10 +108,10 @@ namespace alviVia
 
     public int lI()
     {
-        return this.L;
+        return this.LFd;
     }
 
-    public void le(int value) { this.L = value; }
+    public void le(int value) { this.LFd = value; }
 
 
 
@@ -136,10 +136,10 @@ namespace alviVia
     public void l(long offset, int start, int end, int fraction, int operation, bool[] flags)
     {
       Y = offset;
-      this.L = start;
+      this.LFd = start;
       d = end;
 
-      jtd = this.L + (d-this.L)*fraction/100;
+      jtd = this.LFd + (d-this.LFd)*fraction/100;
       bG(Y,jtd,operation,flags);
     }
 
@@ -219,7 +219,7 @@ namespace alviVia
       j = 1;
       Y = 0;
       jtd = 0;
-      this.L = 0;
+      this.LFd = 0;
       d = 0;
 
       F(this);
@@ -238,7 +238,7 @@ namespace alviVia
       j = 1;
       Y = 0;
       jtd = 0;
-      this.L = 0;
+      this.LFd = 0;
       d = 0;
 
       F(this);

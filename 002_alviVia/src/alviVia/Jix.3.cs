@@ -376,7 +376,7 @@ namespace alviVia {
         int num = Jiu.YB(b) / 8;
         packetBody.V();
         Jiu.H(packetBody, num);
-        Joi list2 = this.t;
+        Joi list2 = this.tFd;
         int num2 = 0;
 
         for (int i = 0; i < list2.Count; i++) {

@@ -345,7 +345,7 @@ namespace alviVia
       int keyLength = Jiu.YB(algorithm) / 8;
       sessionKey.V();
       Jiu.H(sessionKey, keyLength);
-      Joi recipients = this.t;
+      Joi recipients = this.tFd;
       int recipientCount = 0;
       for (int i = 0; i < recipients.Count; i++) {
         Jig recipient = (Jig)recipients[i];

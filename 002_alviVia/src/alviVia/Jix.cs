@@ -13,7 +13,7 @@ namespace alviVia
         private bool kbs;
         private bool kbt;
         private Joi kbq = new Joi();
-        private Joi t = new Joi();
+        private Joi tFd = new Joi();
         private Joi x = new Joi();
         private Joi kbr = new Joi();
         private bool G;
@@ -244,7 +244,7 @@ namespace alviVia
 
         public Joi ax()
         {
-            return this.t;
+            return this.tFd;
         }
 
         public Joi aS()
@@ -460,7 +460,7 @@ namespace alviVia
             this.G = false;
             this.f = false;
 
-            this.t.Clear();
+            this.tFd.Clear();
             this.kbq.Clear();
             this.x.Clear();
             this.kbr.Clear();
@@ -797,7 +797,7 @@ namespace alviVia
             {
                 byte symmetricAlgorithm = 0;
 
-                Joi signKeys = this.t;
+                Joi signKeys = this.tFd;
                 for( int i = 0; i < signKeys.Count; i++ )
                 {
                     Jig key = ( Jig ) ( signKeys[i] );

@@ -555,10 +555,10 @@ namespace alviVia {
 				signerKey = new Jig(this.homeDir);
 				recipientKey = new Jig(this.homeDir);
 			}
-			signerKey.D(this.passphrase);
-			signerKey.S(this.userId);
+			signerKey.SetPassphrase(this.passphrase);
+			signerKey.SelectKey(this.userId);
 			engine.aT().Add(signerKey);
-			recipientKey.S(this.recipientUserId);
+			recipientKey.SelectKey(this.recipientUserId);
 			// The recipient key object is added to two engine lists, so one user id applies to
 			// both.
 			engine.ax().Add(recipientKey);
@@ -664,7 +664,7 @@ namespace alviVia {
 		/// </summary>
 		public void bI(string keyUserId, string keyId) {
 			if (JqY.bL(this.userId) && this.pgp.aT().Count > 0) {
-				((Jig)this.pgp.aT()[0]).S(keyUserId);
+				((Jig)this.pgp.aT()[0]).SelectKey(keyUserId);
 			}
 			if (this.listener != null) {
 				this.listener.bI(keyUserId, keyId);
@@ -675,7 +675,7 @@ namespace alviVia {
 		/// </summary>
 		public void cp(string keyUserId, string keyId, string extra) {
 			if (JqY.bL(this.recipientUserId) && this.pgp.aS().Count > 0) {
-				((Jig)this.pgp.aS()[0]).S(keyUserId);
+				((Jig)this.pgp.aS()[0]).SelectKey(keyUserId);
 			}
 			if (this.listener != null) {
 				this.listener.cp(keyUserId, keyId, extra);

@@ -936,22 +936,22 @@ namespace alviVia {
                 if (this.mch.Equals("ecdh-sha2-nistp256") || this.mch.Equals(JCi.J))
                 {
                     dL.j(keyPair, 0);
-                    ((JCd)this).P = dL.F("SHA256");
+                    ((JCd)this).PFd = dL.F("SHA256");
                 }
                 else if (this.mch.Equals("ecdh-sha2-nistp384"))
                 {
                     dL.j(keyPair, 1);
-                    ((JCd)this).P = dL.F("SHA384");
+                    ((JCd)this).PFd = dL.F("SHA384");
                 }
                 else if (this.mch.Equals("ecdh-sha2-nistp521"))
                 {
                     dL.j(keyPair, 2);
-                    ((JCd)this).P = dL.F("SHA512");
+                    ((JCd)this).PFd = dL.F("SHA512");
                 }
                 else if (this.mch.Equals("curve25519-sha256") || this.mch.Equals("curve25519-sha256@libssh.org") || this.mch.Equals(JCi.x))
                 {
                     dL.j(keyPair, 5);
-                    ((JCd)this).P = dL.F("SHA256");
+                    ((JCd)this).PFd = dL.F("SHA256");
                 }
                 // The curve chosen above sets both the key pair and the exchange hash. A name not
                 // listed leaves the hash unset.
@@ -984,10 +984,10 @@ namespace alviVia {
             try {
                 if (this.mch.Equals(JCi.f))
                 {
-                    ((JCd)this).P = dL.F("SHA256");
+                    ((JCd)this).PFd = dL.F("SHA256");
                 } else
                 {
-                    ((JCd)this).P = dL.F("SHA1");
+                    ((JCd)this).PFd = dL.F("SHA1");
                 }
             }
             catch (CryptographicException ex)

@@ -334,7 +334,7 @@ namespace alviVia
 				{
 					encryptedKey.e.mI(element.M());
 				}
-				encryptedKey.g.M(this.settings.lN() ? "http://www.w3.org/2001/04/xmlenc#rsa-oaep-mgf1p" : "http://www.w3.org/2001/04/xmlenc#rsa-1_5");
+				encryptedKey.gFd.M(this.settings.lN() ? "http://www.w3.org/2001/04/xmlenc#rsa-oaep-mgf1p" : "http://www.w3.org/2001/04/xmlenc#rsa-1_5");
 				if (this.mgfHashAlgorithm.L() > 0)
 				{
 					JoP mgfUri = new JoP();
@@ -387,7 +387,7 @@ namespace alviVia
 					this.encryptedData.jtm.a.M(this.settings.lm());
 				}
 			}
-			this.t(algorithm, this.encryptedData.g);
+			this.t(algorithm, this.encryptedData.gFd);
 			this.u(this.currentType, this.encryptedData.O);
 			this.encryptedData.jtp = false;
 			JoP dataXml = new JoP();

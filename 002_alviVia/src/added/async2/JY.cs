@@ -90,6 +90,16 @@ namespace alviVia {
 			return biz;
 		}
 
+		/// <summary>Sets the context object (the component's SyncRoot).</summary>
+		public void T(object context) {
+			biz = context ?? new object();
+		}
+
+		/// <summary>Releases the engine (m(true)).</summary>
+		public void Dispose() {
+			m(true);
+		}
+
 		/// <summary>Name of the product the engine works for.</summary>
 		public void E(string name) {
 			product = name ?? "";

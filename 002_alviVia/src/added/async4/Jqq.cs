@@ -10,6 +10,7 @@ namespace alviVia {
 	internal sealed class Jqq {
 		private readonly string fallback;
 		private string name;
+		private bool named;
 		private Encoding encoding;
 
 		/// <param name="utf8">The charset used until one is set: UTF-8 (true) or ISO-8859-1, one byte per char (false).</param>
@@ -24,6 +25,11 @@ namespace alviVia {
 			return name;
 		}
 
+		/// <summary>The charset name set with w ("" while none is, and the one given at construction is used).</summary>
+		public string mJ() {
+			return named ? name : "";
+		}
+
 		/// <summary>Sets the charset by name ("" for the one given at construction).</summary>
 		public void w(string charset) {
 			string wanted = string.IsNullOrEmpty(charset) ? fallback : charset.Trim();
@@ -33,6 +39,7 @@ namespace alviVia {
 				throw new Jqo(0, "Unsupported charset: " + wanted);
 			}
 			name = wanted;
+			named = !string.IsNullOrEmpty(charset);
 		}
 
 		/// <summary>text as bytes.</summary>
@@ -119,6 +126,16 @@ namespace alviVia {
 			return encoding.GetString(bytes);
 		}
 
+		/// <summary>The header line prefix + value, its value encoded (RFC 2047) in this charset when it needs to be, folded at maxLength (see X).</summary>
+		public string k(string prefix, string value, int maxLength) {
+			return X(prefix, value, maxLength, mJ());
+		}
+
+		/// <summary>The header line as it is, folded at white space at maxLength chars (see X).</summary>
+		public string P(string line, int maxLength) {
+			return Fold(line ?? "", maxLength);
+		}
+
 		/// <summary>
 		/// The header line prefix + value: a value with chars beyond ASCII goes as encoded words
 		/// (base64 in charset, UTF-8 when ""), and the line is folded at white space so that no
@@ -132,7 +149,11 @@ namespace alviVia {
 				string cs = string.IsNullOrEmpty(charset) ? "UTF-8" : charset;
 				value = "=?" + cs + "?B?" + Convert.ToBase64String(Encoding.GetEncoding(cs).GetBytes(value)) + "?=";
 			}
-			string line = prefix + value;
+			return Fold(prefix + value, maxLength);
+		}
+
+		/// <summary>line folded at white space (CRLF before the space) so that no line passes maxLength chars where it can be helped.</summary>
+		private static string Fold(string line, int maxLength) {
 			if (line.Length <= maxLength) return line;
 			StringBuilder folded = new StringBuilder();
 			int lineStart = 0;

@@ -12,14 +12,14 @@ namespace alviVia {
 	/// <summary>
 	/// Base of the async engines that talk over one TCP connection (twin of the sync family's exd):
 	/// the side that opened it (t), the remote host and port (AI / by, tV / Dz), connecting and
-	/// closing (d), TLS through SslStream (SSL start mode bp / bc: 0 automatic, 1 implicit, 2
-	/// explicit, started by the protocol with Fc, 3 none; any server certificate accepted: tt / Dr),
+	/// closing (d), TLS through SslStream (SSL start mode bp / bc: 0 automatic, decided by the
+	/// protocol, 1 implicit, 2 explicit, started by the protocol with Fc, 3 none, the default; Fs / DD; any server certificate accepted: tt / Dr),
 	/// sending bytes, a stream or a file (Ja, P, Jw, JJ, bQ), and how incoming data is handed to
 	/// the engine: split at the EOL sequence (JD) in line mode (QK), lines longer than bl and
 	/// blocks larger than JH delivered in parts, paused and resumed with JQ. The connection's
 	/// events are virtual methods that derived engines override: data in (N), connected (A),
 	/// disconnected (W), connection status (W with four arguments), log lines (K) and TLS status
-	/// (FireSSLStatus). A connection accepted by a server engine (Sr) starts reading when the
+	/// (FireSSLStatus, which with the server certificate check reaches an owner that is an ae). A connection accepted by a server engine (Sr) starts reading when the
 	/// server has registered it.
 	/// </summary>
 	internal class Mf : Md {
@@ -32,13 +32,16 @@ namespace alviVia {
 		private bool outgoing;
 		private string remoteHost = "";
 		private int remotePort;
-		private int sslStartMode;
+		private string localHost = "";
+		private int sslStartMode = 3;
+		private int sslProvider;
 		private bool acceptAnyServerCert;
 		private byte[] eol = JY.bil;
 		private bool lineMode;
 		private int maxLineLength = 2048;
 		private int blockSize = 65536;
 		private int bufferSize;
+		private bool keepAlive;
 		private bool acceptData = true;
 		private TaskCompletionSource<bool> resumed;
 		private readonly MemoryStream pending = new MemoryStream();
@@ -93,6 +96,40 @@ namespace alviVia {
 			if (value < 0 || value > 65535) throw new Jqo(102, "Invalid port number: " + value + ".");
 			if (connected) throw new Jqo(113, "Cannot change RemotePort while connected.");
 			remotePort = value;
+		}
+
+		/// <summary>The local address of the connection, else the one set to connect from ("" for any).</summary>
+		public string AQ() {
+			Socket current = socket;
+			if (connected && current != null && current.LocalEndPoint is IPEndPoint) return ((IPEndPoint)current.LocalEndPoint).Address.ToString();
+			return localHost;
+		}
+
+		/// <summary>Sets the local address to connect from ("" for any); not while connected.</summary>
+		public void bK(string value) {
+			if (connected) throw new Jqo(113, "Cannot change LocalHost while connected.");
+			localHost = value ?? "";
+		}
+
+		/// <summary>Whether TLS is used: any SSL start mode but none (3).</summary>
+		public bool Fs() {
+			return sslStartMode != 3;
+		}
+
+		/// <summary>Turns TLS on (the automatic start mode, unless another is set) or off (start mode none).</summary>
+		public void DD(bool value) {
+			if (!value) sslStartMode = 3;
+			else if (sslStartMode == 3) sslStartMode = 0;
+		}
+
+		/// <summary>The TLS provider (0 automatic, 1 platform, 2 internal); TLS runs on the platform's SslStream.</summary>
+		public int Fz() {
+			return sslProvider;
+		}
+
+		/// <summary>Sets the TLS provider.</summary>
+		public void Da(int provider) {
+			sslProvider = provider;
 		}
 
 		/// <summary>The SSL start mode (see the class notes).</summary>
@@ -160,6 +197,11 @@ namespace alviVia {
 			biu = null;
 		}
 
+		/// <summary>Reports an error that does not stop the operation (Error event).</summary>
+		public void d(Jqo error) {
+			FireError(error.n(), error.Message);
+		}
+
 		/// <summary>Opens (true) or closes (false) the connection; abort closes it at once, dropping what is not sent.</summary>
 		public async Task d(bool connect, bool abort) {
 			if (connect) {
@@ -183,7 +225,13 @@ namespace alviVia {
 			}
 			Socket opened = new Socket(address.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 			if (bufferSize > 0) opened.SendBufferSize = opened.ReceiveBufferSize = bufferSize;
+			if (keepAlive) opened.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
 			try {
+				if (localHost.Length > 0) {
+					IPAddress local;
+					if (!IPAddress.TryParse(localHost, out local)) local = Dns.GetHostAddresses(localHost)[0];
+					opened.Bind(new IPEndPoint(local, 0));
+				}
 				Task connecting = Task.Factory.FromAsync(opened.BeginConnect, opened.EndConnect, (EndPoint)new IPEndPoint(address, remotePort), null);
 				int seconds = k();
 				if (seconds > 0 && await Task.WhenAny(connecting, Task.Delay(seconds * w)).ConfigureAwait(false) != connecting) {
@@ -233,8 +281,17 @@ namespace alviVia {
 			FireSSLStatus("TLS established: " + secured.SslProtocol + ", " + secured.CipherAlgorithm + " " + secured.CipherStrength + " bits.");
 		}
 
+		/// <summary>
+		/// The server's certificate is accepted when its chain checks out or any is accepted; an
+		/// owner that hears TLS events (ae) sees it and may change the decision (SSLServerAuthentication).
+		/// </summary>
 		private bool CheckServer(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors) {
-			return acceptAnyServerCert || errors == SslPolicyErrors.None;
+			bool[] accept = { acceptAnyServerCert || errors == SslPolicyErrors.None };
+			ae listener = owner as ae;
+			if (listener != null && certificate != null) {
+				listener.FireSSLServerAuthentication(certificate.GetRawCertData(), certificate.Subject, certificate.Issuer, errors == SslPolicyErrors.None ? "OK" : errors.ToString(), accept);
+			}
+			return accept[0];
 		}
 
 		/// <summary>Sends data on the connection.</summary>
@@ -305,9 +362,10 @@ namespace alviVia {
 		public virtual void K(int level, string message, string logType) {
 		}
 
-		/// <summary>A TLS status message (SSLStatus): logged at level 2.</summary>
+		/// <summary>A TLS status message (SSLStatus): handed to an owner that hears TLS events (ae).</summary>
 		public virtual void FireSSLStatus(string message) {
-			if (cG() >= 2) K(2, message, "SSL");
+			ae listener = owner as ae;
+			if (listener != null) listener.FireSSLStatus(message);
 		}
 
 		/// <summary>The connection is closed (Disconnected; code 0: closed in order). The root reports the status; engines override it.</summary>
@@ -316,20 +374,40 @@ namespace alviVia {
 			return Task.FromResult(0);
 		}
 
-		/// <summary>Closes the connection and restores the connection settings (Reset).</summary>
+		/// <summary>Closes the connection, restores the connection settings and then the engine's defaults (bf) (Reset).</summary>
 		public virtual Task U() {
 			Close(true);
 			remoteHost = "";
 			remotePort = 0;
-			sslStartMode = 0;
+			localHost = "";
+			sslStartMode = 3;
+			sslProvider = 0;
 			acceptAnyServerCert = false;
+			keepAlive = false;
+			lock (pending) pending.SetLength(0);
+			bf();
+			return Task.FromResult(0);
+		}
+
+		/// <summary>Gives the engine's settings their defaults: here how incoming data is handed on; engines override it with their own.</summary>
+		public virtual void bf() {
 			eol = JY.bil;
 			lineMode = false;
 			maxLineLength = 2048;
 			blockSize = 65536;
 			acceptData = true;
-			lock (pending) pending.SetLength(0);
-			return Task.FromResult(0);
+		}
+
+		/// <summary>Whether the connection is ready to send (ReadyToSend): while it is up; engines with a session override it.</summary>
+		public virtual bool Ae() {
+			return connected;
+		}
+
+		/// <summary>Sets whether the connection sends TCP keep-alive probes.</summary>
+		public void JO(bool value) {
+			keepAlive = value;
+			Socket current = socket;
+			if (current != null && connected) current.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, value);
 		}
 
 		/// <summary>Closes the connection; the reading loop then reports the disconnection.</summary>

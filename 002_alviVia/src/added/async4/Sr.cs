@@ -10,7 +10,8 @@ namespace alviVia {
 	/// connections, asks the engine whether to take each one (h), makes the engine's connection
 	/// object for it (cy), keeps it under a connection id (vv / gk) with the default timeout and
 	/// keep-alive set, and reports it connected (Z) and disconnected (cs). Connections are closed
-	/// (R) or interrupted (q) by id; Shutdown (S) closes the listener and every connection.
+	/// (R) or interrupted (q) by id; Shutdown (S) closes the listener and every connection. The SSL
+	/// start mode of accepted connections is kept (bp / bc).
 	/// </summary>
 	internal class Sr : Md {
 		/// <summary>The connections, by connection id.</summary>
@@ -20,6 +21,7 @@ namespace alviVia {
 		private int localPort;
 		private bool keepAlive;
 		private int defaultTimeout;
+		private int sslStartMode = 3;
 		private int lastId;
 
 		public Sr(object component, object settings) : base(settings) {
@@ -32,6 +34,7 @@ namespace alviVia {
 			localPort = 0;
 			keepAlive = false;
 			defaultTimeout = 0;
+			sslStartMode = 3;
 		}
 
 		/// <summary>Starts (true) or stops (false) listening.</summary>
@@ -70,6 +73,16 @@ namespace alviVia {
 		/// <summary>Sets whether accepted connections keep alive.</summary>
 		public void be(bool value) {
 			keepAlive = value;
+		}
+
+		/// <summary>The SSL start mode of accepted connections (0 automatic, 1 implicit, 2 explicit, 3 none, the default).</summary>
+		public int bp() {
+			return sslStartMode;
+		}
+
+		/// <summary>Sets the SSL start mode of accepted connections.</summary>
+		public void bc(int mode) {
+			sslStartMode = mode;
 		}
 
 		/// <summary>Whether the server is listening.</summary>

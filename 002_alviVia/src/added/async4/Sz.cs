@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading.Tasks;
 
 namespace alviVia {
@@ -30,6 +32,9 @@ namespace alviVia {
 		/// <summary>The progress of the transfer in each direction (0 upload, 1 download).</summary>
 		protected internal readonly Progress[] eph = { new Progress(), new Progress() };
 
+		/// <summary>The authentication mechanism the engine logs in with (AuthMechanism).</summary>
+		protected internal int epf;
+
 		private readonly Queue<string> replies = new Queue<string>();
 		private readonly MemoryStream partial = new MemoryStream();
 
@@ -48,6 +53,21 @@ namespace alviVia {
 			}
 		}
 
+		/// <summary>The authentication mechanism (AuthMechanism).</summary>
+		public int n() {
+			return epf;
+		}
+
+		/// <summary>Sets the authentication mechanism; engines with one that needs more override it.</summary>
+		public virtual void KQ(int mechanism) {
+			epf = mechanism;
+		}
+
+		/// <summary>Interrupts the operation in progress (Interrupt): its next step throws "Interrupted.".</summary>
+		public virtual Task bv() {
+			return cd();
+		}
+
 		/// <summary>Sets the local file of a transfer; setting one drops the upload stream.</summary>
 		public virtual void QO(string value) {
 			i = value ?? "";
@@ -59,6 +79,11 @@ namespace alviVia {
 			v = stream;
 			if (stream != null) i = "";
 			return Task.FromResult(0);
+		}
+
+		/// <summary>Sets the file a message's attachment is read from.</summary>
+		public void o(string fileName) {
+			epc = fileName ?? "";
 		}
 
 		/// <summary>The size of the attachment file epc in bytes (0 when there is none).</summary>
@@ -98,11 +123,6 @@ namespace alviVia {
 		/// <summary>Starts an operation: an error an earlier one recorded no longer counts.</summary>
 		internal virtual void bO() {
 			DR();
-		}
-
-		/// <summary>Reports an error that does not stop the operation (Error event).</summary>
-		public void d(Jqo error) {
-			FireError(error.n(), error.Message);
 		}
 
 		/// <summary>Sends command (unless null) ended by eol, then waits for the server's reply line (epb).</summary>
@@ -159,6 +179,24 @@ namespace alviVia {
 			} catch (IOException e) {
 				throw new Jqo(e, 304, e.Message);
 			}
+		}
+
+		/// <summary>
+		/// The CRAM-MD5 answer (RFC 2195) to a challenge as the server sends it (base64 text):
+		/// user, a space and the hex HMAC-MD5 of the decoded challenge keyed with password, base64 encoded.
+		/// </summary>
+		public byte[] X(byte[] challenge, string user, string password) {
+			byte[] decoded;
+			try {
+				decoded = Convert.FromBase64String(Encoding.ASCII.GetString(challenge).Trim());
+			} catch (FormatException e) {
+				throw new Jqo(e, 161, "Invalid CRAM-MD5 challenge.");
+			}
+			byte[] digest;
+			using (HMACMD5 hmac = new HMACMD5(bit.k(password ?? ""))) digest = hmac.ComputeHash(decoded);
+			StringBuilder answer = new StringBuilder(user ?? "").Append(' ');
+			foreach (byte b in digest) answer.Append(b.ToString("x2"));
+			return Encoding.ASCII.GetBytes(Convert.ToBase64String(bit.k(answer.ToString())));
 		}
 
 		/// <summary>A line of the protocol went out (0), came in (1) or is a note (2) (PITrail). The root has no listener: engines override it.</summary>

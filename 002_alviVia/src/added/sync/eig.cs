@@ -83,8 +83,13 @@ namespace alviVia
         /// <summary>Releases the tree below this element and detaches it from its parent.</summary>
         public void fh()
         {
-            foreach (eig child in children) child.fh();
+            Bha released = children;
             children = new Bha();
+            foreach (eig child in released)
+            {
+                child.parent = null;
+                child.fh();
+            }
             if (parent != null)
             {
                 parent.children.Remove(this);

@@ -22,8 +22,8 @@ namespace alviVia
         /// <summary>The attributes (eiB) of the element at the cursor or of the current event.</summary>
         public Bha m = new Bha();
 
-        // The engine that owns the parse (BLM, etS, ...); the events reach it once eNx declares its callbacks.
-        private object owner;
+        // The engine that owns the parse (BLM, etS, BwP): every token goes on to it.
+        private eNx owner;
         private bool buildTree = true, keepWhitespace = true, checkCharacters = true, namespaces = true;
         private string input = "";
         private int position;
@@ -34,14 +34,17 @@ namespace alviVia
 
         public eix(object owner, object context) : base(context)
         {
-            this.owner = owner;
+            this.owner = owner as eNx;
         }
 
         // ---- settings ----
 
         /// <summary>Whether the element tree is kept (on by default); events are raised either way.</summary>
         public void Gl(bool value) { buildTree = value; }
-        /// <summary>Whether whitespace-only text is reported and kept (on by default).</summary>
+        /// <summary>
+        /// Whether whitespace-only text is reported and kept (on by default). Off, it is not reported as text, and it
+        /// is kept only as the whole content of an element without child elements (a value of spaces).
+        /// </summary>
         public void GV(bool value) { keepWhitespace = value; }
         /// <summary>Whether characters XML does not allow are rejected (on by default).</summary>
         public void D(bool value) { checkCharacters = value; }
@@ -140,12 +143,23 @@ namespace alviVia
 
         // ---- events ----
 
+        // By default each event goes on to the owner when it is an eNx; derived parsers override them.
+
         /// <summary>An element starts; f and m are the element and its attributes.</summary>
-        public virtual void Ar(string namespaceUri, string localName, string qualifiedName, bool isEmpty) { }
+        public virtual void Ar(string namespaceUri, string localName, string qualifiedName, bool isEmpty)
+        {
+            if (owner != null) owner.AU(namespaceUri, localName, qualifiedName, isEmpty);
+        }
         /// <summary>An element ends; f is the element, hd() its text.</summary>
-        public virtual void Ax(string namespaceUri, string localName, string qualifiedName, bool isEmpty) { }
+        public virtual void Ax(string namespaceUri, string localName, string qualifiedName, bool isEmpty)
+        {
+            if (owner != null) owner.Ad(namespaceUri, localName, qualifiedName, isEmpty);
+        }
         /// <summary>Text inside the current element.</summary>
-        public virtual void vG(string text) { }
+        public virtual void vG(string text)
+        {
+            if (owner != null) owner.Oe(text);
+        }
 
         // ---- the tree and the cursor ----
 
@@ -329,24 +343,40 @@ namespace alviVia
                 }
                 if (StartsWith("<?"))
                 {
+                    int start = position;
                     if (!Skip("?>")) return;
+                    string text = input.Substring(start + 2, position - start - 4);
+                    if (owner == null) continue;
+                    if (text.StartsWith("xml", StringComparison.Ordinal) && (text.Length == 3 || char.IsWhiteSpace(text[3]))) owner.Ol(text);
+                    else owner.Om(text);
                 }
                 else if (StartsWith("<!--"))
                 {
+                    int start = position;
                     if (!Skip("-->")) return;
+                    if (owner != null) owner.OT(input.Substring(start + 4, position - start - 7));
                 }
                 else if (StartsWith("<![CDATA["))
                 {
                     int end = IndexOf("]]>", position);
                     if (end < 0) return;
-                    Characters(input.Substring(position + 9, end - position - 9));
+                    Characters(input.Substring(position + 9, end - position - 9), true);
                     position = end + 3;
                 }
                 else if (StartsWith("<!"))
                 {
                     int end = DeclarationEnd();
                     if (end < 0) return;
+                    string text = input.Substring(position + 2, end - position - 3);
                     position = end;
+                    if (owner == null) continue;
+                    if (text.StartsWith("[", StringComparison.Ordinal)) owner.Qr(text.Trim('[', ']', ' ', '\t', '\r', '\n'), "");
+                    else if (text.StartsWith("DOCTYPE", StringComparison.OrdinalIgnoreCase))
+                    {
+                        string[] words = text.Substring(7).Split(new char[] { ' ', '\t', '\r', '\n', '[' }, StringSplitOptions.RemoveEmptyEntries);
+                        owner.Qd(words.Length > 0 ? words[0] : "", text);
+                    }
+                    else owner.OO(text);
                 }
                 else
                 {
@@ -474,6 +504,7 @@ namespace alviVia
         {
             int level = open.Count - 1;
             node.k = texts[level].ToString();
+            if (!keepWhitespace && node.fO() > 0 && node.k.Trim().Length == 0) node.k = "";
             node.SetContent(node.C(), contentEnd);
             node.B = end;
             open.RemoveAt(level);
@@ -486,8 +517,19 @@ namespace alviVia
 
         private void Characters(string text)
         {
+            Characters(text, false);
+        }
+
+        /// <summary>Text of the current element; a CDATA section reaches the owner as a marked section, not as text.</summary>
+        private void Characters(string text, bool cdata)
+        {
             if (text.Length == 0) return;
-            if (!keepWhitespace && text.Trim().Length == 0) return;
+            if (!keepWhitespace && text.Trim().Length == 0)
+            {
+                if (owner != null) owner.ON(text);
+                if (open.Count > 0) texts[texts.Count - 1].Append(text);
+                return;
+            }
             if (open.Count == 0)
             {
                 if (text.Trim().Trim('\uFEFF').Length > 0) throw new ewr(1000, "XML error: text outside the document element.");
@@ -498,7 +540,8 @@ namespace alviVia
                     if (c < 0x20 && c != '\t' && c != '\n' && c != '\r') throw new ewr(1000, "XML error: invalid character (code " + (int)c + ").");
             texts[texts.Count - 1].Append(text);
             f = open[open.Count - 1];
-            vG(text);
+            if (cdata && owner != null) owner.Qr("CDATA", text);
+            else vG(text);
         }
 
         private static string Prefix(string qualifiedName)
@@ -518,8 +561,8 @@ namespace alviVia
             return "";
         }
 
-        /// <summary>Replaces the predefined entities and character references.</summary>
-        private static string Decode(string text)
+        /// <summary>Replaces the entities (the owner's replacement first, then the predefined ones) and character references.</summary>
+        private string Decode(string text)
         {
             if (text.IndexOf('&') < 0) return text;
             StringBuilder result = new StringBuilder(text.Length);
@@ -528,7 +571,10 @@ namespace alviVia
                 int semicolon = text[index] == '&' ? text.IndexOf(';', index) : -1;
                 if (semicolon < 0) { result.Append(text[index]); continue; }
                 string name = text.Substring(index + 1, semicolon - index - 1);
-                if (name == "lt") result.Append('<');
+                string[] replacement = new string[1];
+                if (owner != null && name.Length > 0 && name[0] != '#') owner.QG(name, replacement);
+                if (replacement[0] != null) result.Append(replacement[0]);
+                else if (name == "lt") result.Append('<');
                 else if (name == "gt") result.Append('>');
                 else if (name == "amp") result.Append('&');
                 else if (name == "quot") result.Append('"');

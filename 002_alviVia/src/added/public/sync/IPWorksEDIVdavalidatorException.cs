@@ -28,5 +28,10 @@ namespace nsoftware.IPWorksEDI {
     internal IPWorksEDIVdavalidatorException(ewr e)
       : base(e) {
     }
+
+    // Vdavalidator re-throws a public error under its own type: same code and message, the original inside.
+    internal IPWorksEDIVdavalidatorException(IPWorksEDIException e)
+      : base(e, e.Code, e.Message) {
+    }
   }
 }

@@ -244,10 +244,15 @@ namespace alviVia
             if (una.Length > 8) value.B(una[8]);
         }
 
-        /// <summary>Writes an element value, with the release character before each delimiter in it.</summary>
+        /// <summary>
+        /// Writes an element value, with the release character before each delimiter in it. An element of one
+        /// character at most (X12's ISA11 and ISA16, which hold the repetition and component separators) is
+        /// written as it is: the header is read by position, so its delimiter needs no release character.
+        /// </summary>
         public static void E(BNo definition, string value, Bxa delimiters, StringBuilder output)
         {
-            delimiters.M(value, output);
+            if (definition != null && definition.Js() == 1 && value != null && value.Length == 1) output.Append(value);
+            else delimiters.M(value, output);
         }
 
         /// <summary>Appends count copies of a character (nothing when count is 0 or less).</summary>

@@ -10,17 +10,16 @@ namespace alviVia
     /// </summary>
     internal class BdL : EdiTranslatorBase
     {
-        /// <summary>The EDI standard codes of M() and xI.</summary>
+        /// <summary>
+        /// The format codes of M() and xI (BLe.Jd()) that the writer tests. EdiX12 is the code of the XML format
+        /// (BLM, 2): the writer casts the format to BLM and writes the XML tags under it. X12 itself is 0.
+        /// </summary>
         protected internal static class peerType
         {
-            public const int EdiX12 = 0;
             public const int EdiEdifact = 1;
-            public const int EdiXml = 2;
-            public const int EdiTradacoms = 3;
-            public const int EdiVda = 4;
+            public const int EdiX12 = 2;
             public const int EdiHl7 = 5;
             public const int EdiJson = 6;
-            public const int EdiNcpdp = 7;
         }
 
         public BdL(object context) : base(context)
@@ -137,6 +136,12 @@ namespace alviVia
 
         /// <summary>The loaded schema for a transaction (null when none is loaded).</summary>
         public BKY k(string transaction) { return FindSchema(transaction); }
+
+        /// <summary>Compiles an XSD schema into a binary schema file (the components' CompileSchema).</summary>
+        public void n(string xsd, string bin) { ConvertSchema(xsd, bin); }
+
+        /// <summary>The loaded schemas, described (the components' DisplaySchemaInfo).</summary>
+        public string JM() { return PrintSchemas(); }
 
         /// <summary>A setting's one-character value.</summary>
         internal char C(ewq setting) { return GetCharValue(setting); }
