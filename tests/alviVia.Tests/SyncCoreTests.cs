@@ -217,6 +217,87 @@ namespace alviVia.Tests {
 			Assert.Throws<ewr>(() => new BdB(new object()).S("<DeliveryHeader><a></DeliveryHeader>", false));
 		}
 
+		private const string IsaHeader = "ISA*00*          *00*          *ZZ*SENDER         *ZZ*RECEIVER       *261213*1230*U*00401*000000001*0*T*>~";
+
+		[Fact]
+		public void X12InterchangeHeaderSetsDelimitersVersionAndChecksDateAndTime() {
+			// The X12 rules (BKo) read the ISA's fixed layout: element separator, terminator, the
+			// component separator from ISA16 and the version from ISA12; ISA09 is a YYMMDD date and
+			// ISA10 an HHMM time.
+			BKo x12 = new BKo();
+			Bgd header = x12.Il(new BLB(), IsaHeader);
+			x12.fA(header);
+			Assert.Equal("00401", x12.JJ());
+			Assert.Equal("000000001", x12.xZ(header));
+			Assert.Equal('*', x12.B().t());
+			Assert.Equal('>', x12.B().g());
+			Assert.Equal('~', x12.B().V());
+			Assert.Equal(1104, Assert.Throws<ewr>(() => x12.fA(new BKo().Il(new BLB(), IsaHeader.Replace("*1230*", "*2561*")))).E());
+			Assert.Equal(1103, Assert.Throws<ewr>(() => x12.fA(new BKo().Il(new BLB(), IsaHeader.Replace("*261213*", "*261340*")))).E());
+		}
+
+		[Fact]
+		public void SefSchemaBecomesSegmentsWithElementLimitsAndCodes() {
+			// A SEF file read by the SEF reader (BKd, BKg) and converted (BKt): element lengths come
+			// from .ELMS unless the segment's reference narrows them (;min:max), codes from .CODES.
+			string path = Path.GetTempFileName();
+			File.WriteAllText(path, ".INI\r\nTEST,,004 010,X,X12\r\n.SETS\r\n810=[ST,M][BIG,M]\r\n.SEGS\r\nST=[143,M][329,M]\r\nBIG=[373,M][76,O;2:5]\r\n.ELMS\r\n143=ID,3,3\r\n329=AN,4,9\r\n373=DT,8,8\r\n76=AN,1,22\r\n.CODES\r\n143=810=850\r\n");
+			try {
+				BKY[] sets = new BKt().M(path);
+				Assert.Single(sets);
+				Assert.Equal(2, sets[0].E());
+				BKC st = (BKC)sets[0].D(0);
+				Assert.Equal("ST", st.JO());
+				BNo st01 = (BNo)(object)st.u(0);
+				Assert.Equal(3, st01.M());
+				Assert.Equal(3, st01.Js());
+				Assert.True(st01.n("810"));
+				Assert.False(st01.n("999"));
+				BNo big02 = (BNo)(object)((BKC)sets[0].D(1)).u(1);
+				Assert.Equal(2, big02.M());
+				Assert.Equal(5, big02.Js());
+			} finally {
+				File.Delete(path);
+			}
+		}
+
+		private sealed class PartnerEvents : BLi {
+			public readonly StringBuilder Seen = new StringBuilder();
+			public void FireError(int errorCode, string description) { Seen.Append("error " + errorCode + ";"); }
+			public void FirePartner(string name, string value) { Seen.Append(name + " " + value + ";"); }
+			public void FireProperty(string name, string value) { Seen.Append(name + "=" + value + ";"); }
+			public void FirePartnerDirectory(string name, string[] path) { }
+		}
+
+		[Fact]
+		public void As2PartnerProfilesAreSavedListedAndLoaded() {
+			// The profile manager engine (BwP) keeps each partner in an encoded folder of the data
+			// directory as XML read back through eix; listing fires one event per partner.
+			string dir = Path.Combine(Path.GetTempPath(), "as2profiles" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			try {
+				PartnerEvents events = new PartnerEvents();
+				BwP manager = new BwP(events, new object());
+				Assert.Equal(602, Assert.Throws<ewr>(() => manager.hW("Acme & Co")).E());
+				manager.z(dir);
+				manager.cj("Acme & Co");
+				manager.cS("http://acme.test/as2");
+				manager.R("Note", "<b>");
+				manager.hW("Acme & Co");
+				Assert.True(File.Exists(Path.Combine(dir, "Acme %26 Co", "partner.cfg")));
+				BwP reader = new BwP(events, new object());
+				reader.z(dir);
+				reader.BU();
+				Assert.Equal(1, reader.F());
+				Assert.Equal("Acme & Co http://acme.test/as2;", events.Seen.ToString());
+				reader.hp("Acme & Co");
+				Assert.Equal("<b>", reader.hd("Note"));
+				Assert.Equal(606, Assert.Throws<ewr>(() => reader.hp("Nobody")).E());
+			} finally {
+				Directory.Delete(dir, true);
+			}
+		}
+
 		// ---- EDI engines (readers and the translator behind the sync EDI components) ----
 
 		/// <summary>Records the reader's events as the component behind it would see them.</summary>
@@ -241,7 +322,7 @@ namespace alviVia.Tests {
 		}
 
 		private static string Isa(string authorization) {
-			return "ISA*00*" + authorization.PadRight(10) + "*00*" + "".PadRight(10) + "*ZZ*" + "SENDER".PadRight(15) + "*ZZ*"
+			return "ISA*00*" + authorization.PadRight(10) + "*00*" + authorization.PadRight(10) + "*ZZ*" + "SENDER".PadRight(15) + "*ZZ*"
 				+ "RECEIVER".PadRight(15) + "*261213*1200*U*00401*000000007*0*T*>~";
 		}
 

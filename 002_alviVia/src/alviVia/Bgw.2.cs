@@ -355,10 +355,16 @@ public void uK() {
                         this.i(inputFile);
                 }
                 else {
-                        // Unlike the file and stream paths, this path does not reset state, does
-                        // not call the parser's start or end steps and does not select "/". The
-                        // data is fed into whatever state the parser already holds.
+                        // Like the file and stream paths: a new parse, bracketed by the parser's
+                        // start and end steps (VDA's implied envelope, HL7's implied trailers).
+                        this.CheckBusy();
+                        this.ResetParseState();
+                        parser.cE();
                         n(inputData);
+                        parser.cS();
+                        if (this.IsDomEnabled()) {
+                                this.M("/");
+                        }
                 }
         }
 }

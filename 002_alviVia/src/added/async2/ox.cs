@@ -50,7 +50,7 @@ namespace alviVia {
 			}
 		}
 
-		private static HashAlgorithm Create(string algorithm) {
+		internal static HashAlgorithm Create(string algorithm) {
 			switch ((algorithm ?? "").ToLowerInvariant()) {
 				case "md5": return MD5.Create();
 				case "sha1": case "sha-1": return SHA1.Create();

@@ -253,6 +253,9 @@ namespace alviVia {
 				if (sslStartMode == 1) await Fc().ConfigureAwait(false);
 			} catch (Exception) {
 				Close(true);
+				connected = false;
+				stream = null;
+				socket = null;
 				throw;
 			}
 			K(1, "Connected to " + remoteHost + ":" + remotePort + ".", "Info");

@@ -245,14 +245,22 @@ namespace alviVia
         }
 
         /// <summary>
-        /// Writes an element value, with the release character before each delimiter in it. An element of one
-        /// character at most (X12's ISA11 and ISA16, which hold the repetition and component separators) is
-        /// written as it is: the header is read by position, so its delimiter needs no release character.
+        /// Writes an element value, with the release character before each delimiter in it. A header element that
+        /// declares the delimiters (fixed length and made only of them: X12's ISA11 and ISA16, HL7's encoding
+        /// characters in FHS, BHS and MSH) is written as it is: the header is read by position.
         /// </summary>
         public static void E(BNo definition, string value, Bxa delimiters, StringBuilder output)
         {
-            if (definition != null && definition.Js() == 1 && value != null && value.Length == 1) output.Append(value);
+            if (definition != null && value != null && value.Length > 0 && value.Length == definition.M() && value.Length == definition.Js() && DelimitersOnly(value, delimiters))
+                output.Append(value);
             else delimiters.M(value, output);
+        }
+
+        private static bool DelimitersOnly(string value, Bxa delimiters)
+        {
+            foreach (char c in value)
+                if (!delimiters.D(c)) return false;
+            return true;
         }
 
         /// <summary>Appends count copies of a character (nothing when count is 0 or less).</summary>

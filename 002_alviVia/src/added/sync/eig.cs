@@ -52,10 +52,10 @@ namespace alviVia
             return children.Count;
         }
 
-        /// <summary>The child element at index.</summary>
+        /// <summary>The child element at index (null when there is none: BLM reads an empty Meta so).</summary>
         public eig w(int index)
         {
-            return (eig)children[index];
+            return index >= 0 && index < children.Count ? (eig)children[index] : null;
         }
 
         /// <summary>The first child element (null when there is none).</summary>

@@ -41,10 +41,7 @@ namespace alviVia
 
         /// <summary>Whether the element tree is kept (on by default); events are raised either way.</summary>
         public void Gl(bool value) { buildTree = value; }
-        /// <summary>
-        /// Whether whitespace-only text is reported and kept (on by default). Off, it is not reported as text, and it
-        /// is kept only as the whole content of an element without child elements (a value of spaces).
-        /// </summary>
+        /// <summary>Whether whitespace-only text is reported and kept (on by default).</summary>
         public void GV(bool value) { keepWhitespace = value; }
         /// <summary>Whether characters XML does not allow are rejected (on by default).</summary>
         public void D(bool value) { checkCharacters = value; }
@@ -504,7 +501,6 @@ namespace alviVia
         {
             int level = open.Count - 1;
             node.k = texts[level].ToString();
-            if (!keepWhitespace && node.fO() > 0 && node.k.Trim().Length == 0) node.k = "";
             node.SetContent(node.C(), contentEnd);
             node.B = end;
             open.RemoveAt(level);
@@ -527,7 +523,6 @@ namespace alviVia
             if (!keepWhitespace && text.Trim().Length == 0)
             {
                 if (owner != null) owner.ON(text);
-                if (open.Count > 0) texts[texts.Count - 1].Append(text);
                 return;
             }
             if (open.Count == 0)
