@@ -102,6 +102,12 @@ namespace alviVia
             return vdu.V();
         }
 
+        /// <summary>The charset name of the engine's text, as H() (etS asks for it under this name).</summary>
+        public string V()
+        {
+            return vdu.V();
+        }
+
         /// <summary>The length of a name (0 for null).</summary>
         public int L(string name)
         {
