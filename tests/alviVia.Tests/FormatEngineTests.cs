@@ -33,7 +33,7 @@ namespace alviVia.Tests {
 			public void FireOutput(byte[] outputData) { }
 			public void FireWarning(int warnCode, string message, int segmentNumber, string segmentTag, string segmentErrorCode, string elementErrorCode, int elementPosition) { Events.Add("warning " + message); }
 			public void FireWarning(int warnCode, string message, int segmentNumber, string segmentTag, string technicalErrorCode, string segmentErrorCode, string elementErrorCode, int elementPosition) { Events.Add("warning " + message); }
-			public void FireValidationError(int errorCode, string message, int segmentNumber, string segmentTag, string technicalErrorCode, string segmentErrorCode, string elementErrorCode, int elementPosition, int line, int column) { Events.Add("invalid " + segmentNumber + " " + segmentTag + ": " + message); if (segmentTag == "BIG") Events.Add(Environment.StackTrace); }
+			public void FireValidationError(int errorCode, string message, int segmentNumber, string segmentTag, string technicalErrorCode, string segmentErrorCode, string elementErrorCode, int elementPosition, int line, int column) { Events.Add("invalid " + segmentNumber + " " + segmentTag + ": " + message); }
 			public void FireResolveSchema(string transactionCode, string standardVersion) { Events.Add("schema " + transactionCode + " " + standardVersion); }
 			public void FireStartInterchange(string tag, string controlNumber, string fullSegment) { Events.Add("interchange " + tag + " " + controlNumber); }
 			public void FireStartFunctionalGroup(string tag, string controlNumber, string fullSegment) { Events.Add("group " + tag + " " + controlNumber); }
@@ -157,6 +157,20 @@ namespace alviVia.Tests {
 			validator.H(TradacomsDoc.Replace("MTR=3", "MTR=4"));
 			validator.uK();
 			Assert.Contains("invalid 4 MTR: MTR01 has an invalid total count number. Actual count was 3", owner.Events);
+			Assert.Equal(1, validator.L().Count);
+		}
+
+		[Fact]
+		public void VdaDocumentWithoutARequiredRecordIsInvalid() {
+			Owner owner = new Owner();
+			Bxh validator = new Bxh(owner, new object());
+			// A SEF schema of the message: records 511, 512 and 519, each required once.
+			validator.xe(TempFile(".INI\r\nVDA4905,,01,X,,Delivery schedule\r\n.SETS\r\n511=[511,M][512,M][519,M]\r\n" +
+				".SEGS\r\n511=[5111,M]\r\n512=[5121,M]\r\n519=[5191,M]\r\n.ELMS\r\n5111=AN,1,125\r\n5121=AN,1,125\r\n5191=AN,1,125\r\n"));
+			validator.H(VdaDoc.Remove(130, 130));
+			validator.uK();
+			Assert.DoesNotContain(owner.Events, e => e.StartsWith("schema ", StringComparison.Ordinal));
+			Assert.Contains("invalid 4 519: The segment 512 with tag 512 is required, but was not found.(Error processing segment: 519)", owner.Events);
 			Assert.Equal(1, validator.L().Count);
 		}
 
@@ -325,30 +339,25 @@ namespace alviVia.Tests {
 		}
 
 
-		[Fact]
-		public void ExploreSef() {
-			Owner owner = new Owner();
-			Bxh validator = new Bxh(owner, new object());
-			validator.xe(TempFile(".INI\r\nVDA4905,,01,X,,VDA 4905\r\n.SETS\r\n511=[511,M][512,M][519,M]\r\n.SEGS\r\n511=[5111,M]\r\n512=[5121,M]\r\n519=[5191,M]\r\n.ELMS\r\n5111=AN,1,125\r\n5121=AN,1,125\r\n5191=AN,1,125\r\n"));
-			owner.Events.Add(validator.JM());
-			validator.H(VdaDoc.Remove(130, 130));
-			try { validator.uK(); } catch (Exception e) { owner.Events.Add("EXC " + e); }
-			File.WriteAllLines("/tmp/fmt/sef.txt", owner.Events);
-		}
-
+		// ---- the rules these jobs rest on ----
 
 		[Fact]
-		public void ExploreSef2() {
+		public void SefSchemaChecksElementLengthsAndSegmentOrder() {
 			Owner owner = new Owner();
 			BxY validator = new BxY(owner, new object());
-			validator.xe(TempFile(".INI\r\n810,,004 010,X,X12-4010,Invoice\r\n.SETS\r\n810=[ST,M][BIG,M][REF,,12][SE,M]\r\n.SEGS\r\nST=[143,M][329,M]\r\nBIG=[373,M][324,M]\r\nREF=[128,M][127]\r\nSE=[96,M][329,M]\r\n.ELMS\r\n143=ID,3,3\r\n329=AN,4,9\r\n373=DT,8,8\r\n324=AN,1,22\r\n96=N0,1,10\r\n128=ID,2,3\r\n127=AN,1,30\r\n"));
-			owner.Events.Add(validator.JM());
+			validator.xe(TempFile(".INI\r\n810,,004 010,X,X12-4010,Invoice\r\n.SETS\r\n810=[ST,M][BIG,M][REF,,12][SE,M]\r\n" +
+				".SEGS\r\nST=[143,M][329,M]\r\nBIG=[373,M][324,M]\r\nREF=[128,M][127]\r\nSE=[96,M][329,M]\r\n" +
+				".ELMS\r\n143=ID,3,3\r\n329=AN,4,9\r\n373=DT,8,8\r\n324=AN,1,22\r\n96=N0,1,10\r\n128=ID,2,3\r\n127=AN,1,30\r\n"));
+			// The schema is filed under the version cut to five characters and the set name.
+			Assert.Contains("X12_00401_810", validator.JM());
+			Assert.Contains("REF[0,12]", validator.JM());
 			validator.H(X12Doc.Replace("BIG*20261213*INV1", "BIG*2026121*INV1~REF*VN*1~NTE*X").Replace("SE*3", "SE*5"));
-			try { validator.uK(); } catch (Exception e) { owner.Events.Add("EXC " + e); }
-			File.WriteAllLines("/tmp/fmt/sef2.txt", owner.Events);
+			validator.uK();
+			Assert.DoesNotContain(owner.Events, e => e.StartsWith("schema ", StringComparison.Ordinal));
+			Assert.Contains("invalid 4 BIG: Value for field BIG01 has length (7) outside of range [8,8].", owner.Events);
+			Assert.Contains(owner.Events, e => e.StartsWith("invalid 6 NTE: ", StringComparison.Ordinal));
+			Assert.DoesNotContain(owner.Events, e => e.StartsWith("invalid 5 REF", StringComparison.Ordinal));
 		}
-
-		// ---- the rules these jobs rest on ----
 
 		[Fact]
 		public void WriterRefusesASegmentOutsideATransaction() {
