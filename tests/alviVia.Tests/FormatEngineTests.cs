@@ -249,9 +249,7 @@ namespace alviVia.Tests {
 			writer.wj("0430");
 			writer.wj("NEW-ORDERS");
 			writer.iV();
-			string text = Written(writer);
-			Assert.StartsWith(TradacomsDoc.Substring(0, TradacomsDoc.IndexOf("MTR", StringComparison.Ordinal)) + "MTR=3", text);
-			Assert.Contains("'END=1", text);
+			Assert.Equal(TradacomsDoc, Written(writer));
 		}
 
 		[Fact]
@@ -287,9 +285,8 @@ namespace alviVia.Tests {
 			writer.wj("");
 			Composite(writer, "DOE", "JOHN");
 			writer.iB();
-			string text = Written(writer);
-			Assert.StartsWith("MSH|", text);
-			Assert.EndsWith("|SENDAPP|SENDFAC|RCVAPP|RCVFAC|20261213120000||ADT^A01|MSG1|P|2.5\rPID|1||12345||DOE^JOHN\r", text);
+			// The encoding characters in MSH.2 are written as they are, not escaped.
+			Assert.Equal("MSH|^~\\&|SENDAPP|SENDFAC|RCVAPP|RCVFAC|20261213120000||ADT^A01|MSG1|P|2.5\rPID|1||12345||DOE^JOHN\r", Written(writer));
 		}
 
 		// ---- translators: to XML and back ----
@@ -316,8 +313,7 @@ namespace alviVia.Tests {
 			string[] result = RoundTrip(o => new Bxt(o, new object()), 4, TradacomsDoc, new Owner());
 			Assert.Contains("<MHD02.1>ORDHDR</MHD02.1>", result[0]);
 			Assert.Contains("<MTR01>3</MTR01>", result[0]);
-			string back = result[1].Replace("\r\n", "");
-			Assert.StartsWith(TradacomsDoc.Substring(0, TradacomsDoc.IndexOf("MTR", StringComparison.Ordinal)) + "MTR=3", back);
+			Assert.Equal(TradacomsDoc, result[1].Replace("\r\n", ""));
 		}
 
 		[Fact]
@@ -333,9 +329,7 @@ namespace alviVia.Tests {
 			string[] result = RoundTrip(o => new Bgu(o, new object()), 6, Hl7Doc, new Owner());
 			Assert.Contains("<MSH.10 desc=\"Message Control ID\">MSG1</MSH.10>", result[0]);
 			Assert.Contains("<PID05.2>JOHN</PID05.2>", result[0]);
-			Assert.Contains("|SENDAPP|SENDFAC|RCVAPP|RCVFAC|20261213120000||ADT^A01|MSG1|P|2.5", result[1]);
-			Assert.Contains("PID|1||12345||DOE^JOHN\r", result[1]);
-			Assert.Contains("FTS|1|DONE", result[1]);
+			Assert.Equal(Hl7Doc, result[1].Replace("\r\n", ""));
 		}
 
 

@@ -24,7 +24,7 @@ namespace alviVia {
 		private bool mimeVersion;
 		private bool unfoldedHeaders;
 		private int maxParts;
-		private string tempFolder = "";
+		private string charset = "";
 
 		/// <summary>The owner and context are those of the component that uses the entity.</summary>
 		public Cr(object owner, object context) {
@@ -33,10 +33,6 @@ namespace alviVia {
 		/// <summary>Makes a part while parsing; derived entities make their own kind.</summary>
 		protected internal virtual ue Kf() {
 			return new ue(false, this);
-		}
-
-		internal string TempFolder {
-			get { return tempFolder; }
 		}
 
 		// ----- settings -----
@@ -93,9 +89,9 @@ namespace alviVia {
 			}
 		}
 
-		/// <summary>The folder for content written to files.</summary>
-		public void v(string folder) {
-			tempFolder = folder ?? "";
+		/// <summary>The charset named in the Content-Type of text parts that name none.</summary>
+		public void v(string value) {
+			charset = value ?? "";
 		}
 
 		/// <summary>Most parts read when parsing (0: no limit).</summary>
@@ -210,6 +206,11 @@ namespace alviVia {
 				Write(result, "\r\n");
 			}
 			foreach (ue part in parts) {
+				string partType = part.B();
+				if (charset.Length > 0 && partType.StartsWith("text/", StringComparison.OrdinalIgnoreCase)
+					&& part.Kp().Length == 0) {
+					part.w(partType + "; charset=\"" + charset + "\"");
+				}
 				Write(result, "--" + boundary + "\r\n");
 				string lines = part.HeaderText();
 				if (lines.Length > 0) {

@@ -34,8 +34,8 @@ namespace alviVia {
 
 		/// <summary>The context object of the component: the engine and its events lock on it.</summary>
 		protected internal object biz;
-		/// <summary>Charset of the engine's text.</summary>
-		protected internal Charset bit = new Charset();
+		/// <summary>Charset of the engine's text (UTF-8 while none is set).</summary>
+		protected internal Jqq bit = new Jqq(true);
 		/// <summary>Error recorded while an operation runs (N), raised when it ends (V).</summary>
 		protected internal Jqo biu;
 		/// <summary>Whether the engine was disposed.</summary>
@@ -110,9 +110,14 @@ namespace alviVia {
 			build = number ?? "";
 		}
 
-		/// <summary>The charset set for the engine's text ("" while none is).</summary>
+		/// <summary>The charset name of the engine's text (the one used: UTF-8 while none is set).</summary>
 		public string j() {
-			return bit.mJ();
+			return bit.mf();
+		}
+
+		/// <summary>The charset name of the engine's text, as j().</summary>
+		public string w() {
+			return bit.mf();
 		}
 
 		/// <summary>Sets the charset of the engine's text.</summary>
@@ -121,7 +126,7 @@ namespace alviVia {
 		}
 
 		/// <summary>The charset of the engine's text.</summary>
-		public Charset a() {
+		public Jqq a() {
 			return bit;
 		}
 
@@ -140,10 +145,10 @@ namespace alviVia {
 			token = value;
 		}
 
-		/// <summary>Records an error of the running operation; the first one is kept.</summary>
-		public void N(Jqo error) {
-			if (biu == null) {
-				biu = error;
+		/// <summary>Records an error of the running operation (a Jqo, or one made around it); the first one is kept.</summary>
+		public virtual void N(Exception error) {
+			if (biu == null && error != null) {
+				biu = error as Jqo ?? new Jqo(error);
 			}
 		}
 
@@ -198,40 +203,6 @@ namespace alviVia {
 				biq = setting.mh();
 			}
 			return "";
-		}
-
-		/// <summary>
-		/// Charset of an engine's text: mJ is the name set ("" while none is), mf the one used
-		/// (UTF-8 while none is set).
-		/// </summary>
-		internal sealed class Charset {
-			private string name = "";
-			private Encoding encoding = new UTF8Encoding(false);
-
-			public string mJ() {
-				return name;
-			}
-
-			public string mf() {
-				return name.Length > 0 ? name : encoding.WebName;
-			}
-
-			public void w(string charset) {
-				name = charset ?? "";
-				encoding = name.Length > 0 ? Encoding.GetEncoding(name) : new UTF8Encoding(false);
-			}
-
-			public byte[] k(string text) {
-				return text == null ? bil : encoding.GetBytes(text);
-			}
-
-			public string i(byte[] data) {
-				return data == null ? "" : encoding.GetString(data);
-			}
-
-			public string P(byte[] data, int offset, int count) {
-				return encoding.GetString(data, offset, count);
-			}
 		}
 	}
 }

@@ -1,10 +1,15 @@
+using System;
+using System.Globalization;
 using System.Security.Cryptography;
 
 namespace alviVia {
 	/// <summary>
 	/// Crypto factory of the async engine (static): F gives a hash by name ("SHA1", "sha256",
 	/// "SHA-512", "md5" ...; ox names them), L the value of a hash whose final block has been
-	/// transformed, j the random number generator. The .NET classes do the work.
+	/// transformed (or sets an HMAC key), E a hash's size in bits, q an HMAC by name ("HMACSHA256",
+	/// "hmacsha1" ...), n a block cipher by name ("aes", "aes128-cbc", "3des", "des", "rc2") with
+	/// its mode (C), padding (Y), key size (d / D) and block size (o), j the random number
+	/// generator, rx / rr random bytes. The .NET classes do the work.
 	/// </summary>
 	internal static class dL {
 		/// <summary>A new hash of the named algorithm.</summary>
@@ -17,9 +22,93 @@ namespace alviVia {
 			return hash.Hash;
 		}
 
+		/// <summary>Sets the key of an HMAC.</summary>
+		public static void L(KeyedHashAlgorithm mac, byte[] key) {
+			mac.Key = key;
+		}
+
+		/// <summary>The size of a hash's value, in bits.</summary>
+		public static int E(HashAlgorithm hash) {
+			return hash.HashSize;
+		}
+
+		/// <summary>A new HMAC of the named algorithm ("HMACSHA1", "hmacsha256", "HMACMD5" ...).</summary>
+		public static KeyedHashAlgorithm q(string algorithm) {
+			KeyedHashAlgorithm mac = null;
+			try {
+				mac = KeyedHashAlgorithm.Create(algorithm.ToUpper(CultureInfo.InvariantCulture));
+			}
+			catch (Exception) {
+			}
+			if (mac == null) {
+				throw new Jqo(702, "Could not create MAC algorithm: " + algorithm + ".");
+			}
+			return mac;
+		}
+
+		/// <summary>
+		/// A new block cipher of the named algorithm: AES (also "aes128-cbc" and the like), triple
+		/// DES, DES or RC2.
+		/// </summary>
+		public static SymmetricAlgorithm n(string algorithm) {
+			string name = algorithm.ToLower(CultureInfo.InvariantCulture);
+			if (name.StartsWith("aes", StringComparison.Ordinal) && name.IndexOf("gcm", StringComparison.Ordinal) < 0 || name.StartsWith("rijndael", StringComparison.Ordinal)) {
+				return Aes.Create();
+			}
+			if (name.StartsWith("3des", StringComparison.Ordinal) || name.StartsWith("tripledes", StringComparison.Ordinal) || name.StartsWith("des-ede3", StringComparison.Ordinal)) {
+				return TripleDES.Create();
+			}
+			if (name.StartsWith("des", StringComparison.Ordinal)) {
+				return DES.Create();
+			}
+			if (name.StartsWith("rc2", StringComparison.Ordinal)) {
+				return RC2.Create();
+			}
+			throw new Jqo(702, "Could not create symmetric algorithm: " + algorithm + ".");
+		}
+
+		/// <summary>Sets the cipher mode of a block cipher.</summary>
+		public static void C(SymmetricAlgorithm algorithm, CipherMode mode) {
+			algorithm.Mode = mode;
+		}
+
+		/// <summary>Sets the padding of a block cipher.</summary>
+		public static void Y(SymmetricAlgorithm algorithm, PaddingMode padding) {
+			algorithm.Padding = padding;
+		}
+
+		/// <summary>Sets the key size of a block cipher, in bits.</summary>
+		public static void d(SymmetricAlgorithm algorithm, int bits) {
+			algorithm.KeySize = bits;
+		}
+
+		/// <summary>The key size of a block cipher, in bits.</summary>
+		public static int D(SymmetricAlgorithm algorithm) {
+			return algorithm.KeySize;
+		}
+
+		/// <summary>The block size of a block cipher, in bits.</summary>
+		public static int o(SymmetricAlgorithm algorithm) {
+			return algorithm.BlockSize;
+		}
+
 		/// <summary>The cryptographic random number generator.</summary>
 		public static RandomNumberGenerator j() {
 			return RandomNumberGenerator.Create();
+		}
+
+		/// <summary>count cryptographically random bytes.</summary>
+		public static byte[] rx(int count) {
+			byte[] data = new byte[count];
+			rr(data);
+			return data;
+		}
+
+		/// <summary>Fills data with cryptographically random bytes.</summary>
+		public static void rr(byte[] data) {
+			using (RandomNumberGenerator random = RandomNumberGenerator.Create()) {
+				random.GetBytes(data);
+			}
 		}
 	}
 }

@@ -19,7 +19,6 @@ namespace alviVia {
 		private string contentFile = "";
 		private string fileName = "";
 		private string partName = "";
-		private readonly Cr owner;
 		private bool raw;
 		/// <summary>Whether the content is held in memory (or a stream) rather than in a file (g).</summary>
 		protected internal bool few = true;
@@ -36,7 +35,6 @@ namespace alviVia {
 
 		/// <summary>A part made while a message is parsed; with undecoded set, its content is kept in its transfer encoding until Cr.C decodes it.</summary>
 		public ue(bool undecoded, Cr message) {
-			owner = message;
 			raw = undecoded;
 		}
 
@@ -306,11 +304,10 @@ namespace alviVia {
 			return contentFile;
 		}
 
-		/// <summary>Writes the content to a temporary file (in the message's temp folder, if any) and returns its path.</summary>
+		/// <summary>Writes the content to a temporary file and returns its path.</summary>
 		public async Task<string> R() {
 			if (contentFile.Length == 0 || !File.Exists(contentFile)) {
-				string folder = owner != null && owner.TempFolder.Length > 0 ? owner.TempFolder : Path.GetTempPath();
-				string path = Path.Combine(folder, "mime" + Guid.NewGuid().ToString("N") + ".tmp");
+				string path = Path.Combine(Path.GetTempPath(), "mime" + Guid.NewGuid().ToString("N") + ".tmp");
 				byte[] content = E();
 				using (FileStream file = new FileStream(path, FileMode.CreateNew, FileAccess.Write, FileShare.None, 4096, true)) {
 					await file.WriteAsync(content, 0, content.Length);

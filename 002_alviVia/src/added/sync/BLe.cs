@@ -191,12 +191,16 @@ namespace alviVia
             }
         }
 
-        private static void FillTrailer(BKC definition, string tag, int count, string controlNumber, Bgd segment)
+        /// <summary>
+        /// Sets the count and, where the standard's trailers carry one (those whose control numbers are
+        /// checked, Jp), the control number: TRADACOMS's MTR, EOB and END hold the count alone.
+        /// </summary>
+        private void FillTrailer(BKC definition, string tag, int count, string controlNumber, Bgd segment)
         {
             segment.j(definition);
             if (segment.S() == null) segment.n(tag);
             segment.n(0, count);
-            segment.S(1, controlNumber);
+            if (Jp()) segment.S(1, controlNumber);
         }
 
         /// <summary>The namespace of the XML form.</summary>

@@ -219,7 +219,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireEndFunctionalGroup(string tag, string controlNumber, int count, string fullSegment) {
 		VdavalidatorEndFunctionalGroupEventArgs e = new VdavalidatorEndFunctionalGroupEventArgs();
-		e.Charset = obj.j();
+		e.Charset = ((alviVia.JY)obj).j();
 		e._Tag = tag;
 		e._ControlNumber = controlNumber;
 		e._Count = count;
@@ -251,7 +251,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireEndInterchange(string tag, string controlNumber, string fullSegment) {
 		VdavalidatorEndInterchangeEventArgs e = new VdavalidatorEndInterchangeEventArgs();
-		e.Charset = obj.j();
+		e.Charset = ((alviVia.JY)obj).j();
 		e._Tag = tag;
 		e._ControlNumber = controlNumber;
 		e._FullSegment = fullSegment;
@@ -277,7 +277,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireEndLoop() {
 		VdavalidatorEndLoopEventArgs e = new VdavalidatorEndLoopEventArgs();
-		e.Charset = obj.j();
+		e.Charset = ((alviVia.JY)obj).j();
 		if (OnEndLoop != null) {
 			try {
 			if (invoker != null && invoker != SynchronizationContext.Current)
@@ -300,7 +300,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireEndTransaction(string tag, string controlNumber, int count, string fullSegment) {
 		VdavalidatorEndTransactionEventArgs e = new VdavalidatorEndTransactionEventArgs();
-		e.Charset = obj.j();
+		e.Charset = ((alviVia.JY)obj).j();
 		e._Tag = tag;
 		e._ControlNumber = controlNumber;
 		e._Count = count;
@@ -327,7 +327,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireError(int errorCode, string description) {
 		VdavalidatorErrorEventArgs e = new VdavalidatorErrorEventArgs();
-		e.Charset = obj.j();
+		e.Charset = ((alviVia.JY)obj).j();
 		e._ErrorCode = errorCode;
 		e._Description = description;
 		if (OnError != null) {
@@ -353,7 +353,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireResolveSchema(string transactionCode, string standardVersion) {
 		VdavalidatorResolveSchemaEventArgs e = new VdavalidatorResolveSchemaEventArgs();
-		e.Charset = obj.j();
+		e.Charset = ((alviVia.JY)obj).j();
 		e._TransactionCode = transactionCode;
 		e._StandardVersion = standardVersion;
 		if (OnResolveSchema != null) {
@@ -378,7 +378,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireSegment(string tag, string name, string loopName, string fullSegment) {
 		VdavalidatorSegmentEventArgs e = new VdavalidatorSegmentEventArgs();
-		e.Charset = obj.j();
+		e.Charset = ((alviVia.JY)obj).j();
 		e._Tag = tag;
 		e._Name = name;
 		e._LoopName = loopName;
@@ -405,7 +405,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireStartFunctionalGroup(string tag, string controlNumber, string fullSegment) {
 		VdavalidatorStartFunctionalGroupEventArgs e = new VdavalidatorStartFunctionalGroupEventArgs();
-		e.Charset = obj.j();
+		e.Charset = ((alviVia.JY)obj).j();
 		e._Tag = tag;
 		e._ControlNumber = controlNumber;
 		e._FullSegment = fullSegment;
@@ -431,7 +431,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireStartInterchange(string tag, string controlNumber, string fullSegment) {
 		VdavalidatorStartInterchangeEventArgs e = new VdavalidatorStartInterchangeEventArgs();
-		e.Charset = obj.j();
+		e.Charset = ((alviVia.JY)obj).j();
 		e._Tag = tag;
 		e._ControlNumber = controlNumber;
 		e._FullSegment = fullSegment;
@@ -457,7 +457,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireStartLoop(string name) {
 		VdavalidatorStartLoopEventArgs e = new VdavalidatorStartLoopEventArgs();
-		e.Charset = obj.j();
+		e.Charset = ((alviVia.JY)obj).j();
 		e._Name = name;
 		if (OnStartLoop != null) {
 			try {
@@ -481,7 +481,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireStartTransaction(string tag, string controlNumber, string code, string fullSegment) {
 		VdavalidatorStartTransactionEventArgs e = new VdavalidatorStartTransactionEventArgs();
-		e.Charset = obj.j();
+		e.Charset = ((alviVia.JY)obj).j();
 		e._Tag = tag;
 		e._ControlNumber = controlNumber;
 		e._Code = code;
@@ -508,7 +508,7 @@ private void CheckCancelException(Exception e) {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public void FireValidationError(int errorCode, string message, int segmentNumber, string segmentTag, string technicalErrorCode, string segmentErrorCode, string elementErrorCode, int elementPosition, int line, int column) {
 		VdavalidatorValidationErrorEventArgs e = new VdavalidatorValidationErrorEventArgs();
-		e.Charset = obj.j();
+		e.Charset = ((alviVia.JY)obj).j();
 		e._ErrorCode = errorCode;
 		e._Message = message;
 		e._SegmentNumber = segmentNumber;
@@ -799,7 +799,7 @@ private void CheckCancelException(Exception e) {
 			obj.n(cancellationToken);
 			// The stream is cast directly to StreamAdapter, so a stream that is not one fails with
 			// InvalidCastException. That exception is not an EDIException, so it is not wrapped.
-			await obj.IJ(schemaStream);
+			await obj.IJ((alviVia.JaJ)schemaStream);
 
 		}
 		catch(EDIException ex){
@@ -849,7 +849,7 @@ private void CheckCancelException(Exception e) {
 			obj.n(cancellationToken);
 			// The same direct cast applies here: only StreamAdapter instances are accepted, and
 			// any other stream throws InvalidCastException unwrapped.
-			await obj.M(inputStream);
+			await obj.M((alviVia.JaJ)inputStream);
 
 		}
 		catch(EDIException ex){

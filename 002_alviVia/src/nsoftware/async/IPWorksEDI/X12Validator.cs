@@ -258,7 +258,7 @@ namespace nsoftware.@async.IPWorksEDI {
 		public void FireEndFunctionalGroup(string tag, string controlNumber, int count, string fullSegment) {
 			if (EndFunctionalGroup != null) {
 				X12validatorEndFunctionalGroupEventArgs e = new X12validatorEndFunctionalGroupEventArgs();
-				e.Charset = obj.j();
+				e.Charset = ((alviVia.JY)obj).j();
 				e._Tag = tag;
 				e._ControlNumber = controlNumber;
 				e._Count = count;
@@ -316,7 +316,7 @@ namespace nsoftware.@async.IPWorksEDI {
 		public void FireEndInterchange(string tag, string controlNumber, string fullSegment) {
 			if (EndInterchange != null) {
 				X12validatorEndInterchangeEventArgs e = new X12validatorEndInterchangeEventArgs();
-				e.Charset = obj.j();
+				e.Charset = ((alviVia.JY)obj).j();
 				e._Tag = tag;
 				e._ControlNumber = controlNumber;
 				e._FullSegment = fullSegment;
@@ -370,7 +370,7 @@ namespace nsoftware.@async.IPWorksEDI {
 		public void FireEndLoop() {
 			if (EndLoop != null) {
 				X12validatorEndLoopEventArgs e = new X12validatorEndLoopEventArgs();
-				e.Charset = obj.j();
+				e.Charset = ((alviVia.JY)obj).j();
 
 				try {
 					if (invoker != null && invoker != System.Threading.SynchronizationContext.Current) {
@@ -421,7 +421,7 @@ namespace nsoftware.@async.IPWorksEDI {
 		public void FireEndTransaction(string tag, string controlNumber, int count, string fullSegment) {
 			if (EndTransaction != null) {
 				X12validatorEndTransactionEventArgs e = new X12validatorEndTransactionEventArgs();
-				e.Charset = obj.j();
+				e.Charset = ((alviVia.JY)obj).j();
 				e._Tag = tag;
 				e._ControlNumber = controlNumber;
 				e._Count = count;
@@ -476,7 +476,7 @@ namespace nsoftware.@async.IPWorksEDI {
 		public void FireError(int errorCode, string description) {
 			if (Error != null) {
 				X12validatorErrorEventArgs e = new X12validatorErrorEventArgs();
-				e.Charset = obj.j();
+				e.Charset = ((alviVia.JY)obj).j();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 
@@ -530,7 +530,7 @@ namespace nsoftware.@async.IPWorksEDI {
 		public void FireResolveSchema(string transactionCode, string standardVersion) {
 			if (ResolveSchema != null) {
 				X12validatorResolveSchemaEventArgs e = new X12validatorResolveSchemaEventArgs();
-				e.Charset = obj.j();
+				e.Charset = ((alviVia.JY)obj).j();
 				e._TransactionCode = transactionCode;
 				e._StandardVersion = standardVersion;
 
@@ -583,7 +583,7 @@ namespace nsoftware.@async.IPWorksEDI {
 		public void FireSegment(string tag, string name, string loopName, string fullSegment) {
 			if (Segment != null) {
 				X12validatorSegmentEventArgs e = new X12validatorSegmentEventArgs();
-				e.Charset = obj.j();
+				e.Charset = ((alviVia.JY)obj).j();
 				e._Tag = tag;
 				e._Name = name;
 				e._LoopName = loopName;
@@ -638,7 +638,7 @@ namespace nsoftware.@async.IPWorksEDI {
 		public void FireStartFunctionalGroup(string tag, string controlNumber, string fullSegment) {
 			if (StartFunctionalGroup != null) {
 				X12validatorStartFunctionalGroupEventArgs e = new X12validatorStartFunctionalGroupEventArgs();
-				e.Charset = obj.j();
+				e.Charset = ((alviVia.JY)obj).j();
 				e._Tag = tag;
 				e._ControlNumber = controlNumber;
 				e._FullSegment = fullSegment;
@@ -692,7 +692,7 @@ namespace nsoftware.@async.IPWorksEDI {
 		public void FireStartInterchange(string tag, string controlNumber, string fullSegment) {
 			if (StartInterchange != null) {
 				X12validatorStartInterchangeEventArgs e = new X12validatorStartInterchangeEventArgs();
-				e.Charset = obj.j();
+				e.Charset = ((alviVia.JY)obj).j();
 				e._Tag = tag;
 				e._ControlNumber = controlNumber;
 				e._FullSegment = fullSegment;
@@ -746,7 +746,7 @@ namespace nsoftware.@async.IPWorksEDI {
 		public void FireStartLoop(string name) {
 			if (StartLoop != null) {
 				X12validatorStartLoopEventArgs e = new X12validatorStartLoopEventArgs();
-				e.Charset = obj.j();
+				e.Charset = ((alviVia.JY)obj).j();
 				e._Name = name;
 
 				try {
@@ -798,7 +798,7 @@ namespace nsoftware.@async.IPWorksEDI {
 		public void FireStartTransaction(string tag, string controlNumber, string code, string fullSegment) {
 			if (StartTransaction != null) {
 				X12validatorStartTransactionEventArgs e = new X12validatorStartTransactionEventArgs();
-				e.Charset = obj.j();
+				e.Charset = ((alviVia.JY)obj).j();
 				e._Tag = tag;
 				e._ControlNumber = controlNumber;
 				e._Code = code;
@@ -853,7 +853,7 @@ namespace nsoftware.@async.IPWorksEDI {
 		public void FireValidationError(int errorCode, string message, int segmentNumber, string segmentTag, string technicalErrorCode, string segmentErrorCode, string elementErrorCode, int elementPosition, int line, int column) {
 			if (ValidationError != null) {
 				X12validatorValidationErrorEventArgs e = new X12validatorValidationErrorEventArgs();
-				e.Charset = obj.j();
+				e.Charset = ((alviVia.JY)obj).j();
 				e._ErrorCode = errorCode;
 				e._Message = message;
 				e._SegmentNumber = segmentNumber;
@@ -1200,7 +1200,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				if (!disposed) await LoadSchemaStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
 
 				obj.n(cancellationToken);
-				await obj.IJ(schemaStream).ConfigureAwait(false);
+				await obj.IJ((alviVia.JaJ)schemaStream).ConfigureAwait(false);
 
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1250,7 +1250,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				if (!disposed) await SetInputStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
 
 				obj.n(cancellationToken);
-				await obj.M(inputStream).ConfigureAwait(false);
+				await obj.M((alviVia.JaJ)inputStream).ConfigureAwait(false);
 
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
