@@ -142,6 +142,28 @@ namespace alviVia.Tests {
 			engine.i();
 		}
 		[Fact]
+		public void DisposingAConnectionEngineClosesItsConnection() {
+			// A component disposes its engine through the core's Dispose, which must reach the
+			// connection's teardown (exd.Te overrides ewY.Te): the peer then reads the end of the stream.
+			System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			listener.Start();
+			try {
+				Bga client = new Bga(null, new object());
+				client.Os("127.0.0.1");
+				client.Ur(((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
+				client.OW(true);
+				using (System.Net.Sockets.TcpClient peer = listener.AcceptTcpClient()) {
+					peer.ReceiveTimeout = 5000;
+					((ewY)client).Dispose();
+					Assert.False(client.vJ());
+					Assert.Equal(0, peer.GetStream().Read(new byte[1], 0, 1));
+				}
+			} finally {
+				listener.Stop();
+			}
+		}
+
+		[Fact]
 		public void ByteStringAndTextHelpersKeepEngineConventions() {
 			// No compiled engine file drives edM yet; these are the rules its callers rely on.
 			edM text = new edM();

@@ -30,6 +30,12 @@ namespace alviVia
             this.code = i(inner);
         }
 
+        /// <summary>Wraps another exception under a new message, keeping its code when it is an engine error.</summary>
+        public ewr(Exception inner, string message) : base(message, inner)
+        {
+            this.code = i(inner);
+        }
+
         /// <summary>The error code.</summary>
         public int E()
         {

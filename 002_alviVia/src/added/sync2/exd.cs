@@ -655,9 +655,10 @@ namespace alviVia
         }
 
         /// <summary>Tears the connection down, without a graceful close (disposing is true when the owner is disposed).</summary>
-        public virtual void Te(bool disposing)
+        public override void Te(bool disposing)
         {
             V(false, true);
+            base.Te(disposing);
         }
 
         /// <summary>Closes any connection and restores the defaults.</summary>

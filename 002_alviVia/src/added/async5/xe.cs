@@ -1,0 +1,586 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+
+namespace alviVia
+{
+    /// <summary>
+    /// The async engine's crypto provider (twin of the sync eJf): one object is a symmetric cipher
+    /// (s sets it up: name, key, IV, decrypting, mode, padding, platform flag, "Name=value," overrides;
+    /// P encrypts and S decrypts, chunk by chunk until the final call; L, Y and E do AES-GCM) or a hash
+    /// (M picks it by name, x feeds it, P gives the digest, z copies it). The statics answer what an
+    /// algorithm name allows (Jd block size, Jw default key size, Gw/GM valid sizes), give random
+    /// bytes (JP) and derive keys with PBKDF2 (n). Block transforms are handed on to .NET (AES,
+    /// Rijndael, DES, TripleDES, RC2); the chaining modes (CBC, ECB, OFB, full-block CFB as OpenPGP
+    /// uses it, CTR), the paddings, RC4 and GCM are done here on top of them.
+    /// </summary>
+    internal class xe
+    {
+        // ---- what a name allows ----
+
+        private static string Norm(string name)
+        {
+            string n = (name ?? "").Trim().ToLowerInvariant().Replace("-", "").Replace("_", "");
+            switch (n)
+            {
+                case "tripledes": case "3des": case "des3": case "desede": return "3des";
+                case "aes": case "aes128": case "aes192": case "aes256": return "aes";
+                case "aesgcm": return "aesgcm";
+                default: return n;
+            }
+        }
+
+        private static SymmetricAlgorithm Create(string name, bool platform)
+        {
+            switch (Norm(name))
+            {
+                case "aes":
+                case "aesgcm":
+                    return platform ? (SymmetricAlgorithm)new AesCryptoServiceProvider() : new AesManaged();
+                case "rijndael": return new RijndaelManaged();
+                case "des": return new DESCryptoServiceProvider();
+                case "3des": return new TripleDESCryptoServiceProvider();
+                case "rc2": return new RC2CryptoServiceProvider();
+                default: return null;
+            }
+        }
+
+        private static SymmetricAlgorithm Known(string name)
+        {
+            SymmetricAlgorithm algorithm = Create(name, false);
+            if (algorithm == null && Norm(name) != "rc4") throw new Jqo(101, "Unsupported algorithm: " + name + ".");
+            return algorithm;
+        }
+
+        /// <summary>The algorithm's block size in bits (8 for the stream cipher RC4).</summary>
+        public static int Jd(string name)
+        {
+            using (SymmetricAlgorithm algorithm = Known(name))
+                return algorithm == null ? 8 : algorithm.BlockSize;
+        }
+
+        /// <summary>The algorithm's default key size in bits.</summary>
+        public static int Jw(string name)
+        {
+            switch (Norm(name))
+            {
+                case "aes": case "aesgcm": case "rijndael": return 256;
+                case "des": return 64;
+                case "3des": return 192;
+                case "rc2": case "rc4": return 128;
+                default: throw new Jqo(101, "Unsupported algorithm: " + name + ".");
+            }
+        }
+
+        /// <summary>Whether the key size (bits) is valid for the algorithm.</summary>
+        public static bool Gw(string name, int keySize)
+        {
+            using (SymmetricAlgorithm algorithm = Known(name))
+                return algorithm == null ? keySize >= 40 && keySize <= 2048 && keySize % 8 == 0 : algorithm.ValidKeySize(keySize);
+        }
+
+        /// <summary>Whether the block size (bits) is valid for the algorithm.</summary>
+        public static bool GM(string name, int blockSize)
+        {
+            using (SymmetricAlgorithm algorithm = Known(name))
+            {
+                if (algorithm == null) return blockSize == 8;
+                foreach (KeySizes sizes in algorithm.LegalBlockSizes)
+                {
+                    for (int size = sizes.MinSize; size <= sizes.MaxSize; size += Math.Max(sizes.SkipSize, 1))
+                    {
+                        if (size == blockSize) return true;
+                        if (sizes.SkipSize == 0) break;
+                    }
+                }
+                return false;
+            }
+        }
+
+        private static readonly RandomNumberGenerator Random = RandomNumberGenerator.Create();
+
+        /// <summary>count cryptographically random bytes.</summary>
+        public static byte[] JP(int count)
+        {
+            byte[] bytes = new byte[Math.Max(count, 0)];
+            Random.GetBytes(bytes);
+            return bytes;
+        }
+
+        /// <summary>PBKDF2 (RFC 2898) with the HMAC the name gives ("HMAC-SHA256", "HMACSHA1", ...): length bytes.</summary>
+        public static byte[] n(string hmacName, byte[] password, byte[] salt, int iterations, int length)
+        {
+            string hash = Norm(hmacName).Replace("hmac", "");
+            HashAlgorithmName hashName;
+            switch (hash)
+            {
+                case "": case "sha1": hashName = HashAlgorithmName.SHA1; break;
+                case "sha256": hashName = HashAlgorithmName.SHA256; break;
+                case "sha384": hashName = HashAlgorithmName.SHA384; break;
+                case "sha512": hashName = HashAlgorithmName.SHA512; break;
+                case "md5": hashName = HashAlgorithmName.MD5; break;
+                default: throw new Jqo(101, "Unsupported key derivation algorithm: " + hmacName + ".");
+            }
+            // Rfc2898DeriveBytes wants a salt of at least 8 bytes; an empty salt is zero-padded alike for every run.
+            byte[] s = salt == null || salt.Length == 0 ? new byte[8] : salt;
+            using (Rfc2898DeriveBytes kdf = new Rfc2898DeriveBytes(password ?? new byte[0], s, Math.Max(iterations, 1), hashName))
+                return kdf.GetBytes(length);
+        }
+
+        // ---- symmetric cipher ----
+
+        private string cipherName;
+        private ICryptoTransform block;     // the raw block encryption (ECB, no padding)
+        private ICryptoTransform unblock;   // the raw block decryption (ECB, no padding)
+        private int blockBytes;
+        private CipherMode mode;
+        private PaddingMode padding;
+        private byte[] register;            // CBC/CFB/OFB feedback, CTR counter
+        private byte[] keystream;           // OFB/CTR/CFB pending key stream, RC4 state
+        private int keystreamUsed;
+        private readonly MemoryStream pending = new MemoryStream();
+        private byte[] rc4;
+        private int rc4i, rc4j;
+
+        /// <summary>
+        /// Sets up the cipher. decrypting says which way the object will mostly go (P encrypts and S
+        /// decrypts whatever it says); flags 1 asks for the platform AES; overrides may set
+        /// "BlockSize=n," for Rijndael.
+        /// </summary>
+        public void s(string name, byte[] key, byte[] iv, bool decrypting, CipherMode cipherMode, PaddingMode paddingMode, int flags, string overrides)
+        {
+            cipherName = Norm(name);
+            mode = cipherMode;
+            padding = paddingMode;
+            pending.SetLength(0);
+            keystream = null;
+            keystreamUsed = 0;
+            if (cipherName == "rc4")
+            {
+                InitRc4(key);
+                blockBytes = 1;
+                return;
+            }
+            if (overrides != null && overrides.IndexOf("AESXTS", StringComparison.OrdinalIgnoreCase) >= 0)
+                throw new Jqo(101, "The XTS cipher mode is not supported.");
+            SymmetricAlgorithm algorithm = Create(name, flags == 1);
+            if (algorithm == null) throw new Jqo(101, "Unsupported algorithm: " + name + ".");
+            int blockSize = Override(overrides, "BlockSize");
+            if (blockSize > 0) algorithm.BlockSize = blockSize;
+            if ((int)cipherMode == 5) throw new Jqo(101, "The CTS cipher mode is not supported.");
+            if ((int)cipherMode < 0 || (int)cipherMode > 5) throw new Jqo(101, "Invalid CipherMode.");
+            blockBytes = algorithm.BlockSize / 8;
+            algorithm.Mode = CipherMode.ECB;
+            algorithm.Padding = PaddingMode.None;
+            algorithm.Key = key;
+            algorithm.IV = new byte[blockBytes];
+            block = algorithm.CreateEncryptor();
+            unblock = algorithm.CreateDecryptor();
+            register = new byte[blockBytes];
+            if (iv != null) Array.Copy(iv, register, Math.Min(iv.Length, blockBytes));
+        }
+
+        private static int Override(string overrides, string name)
+        {
+            if (string.IsNullOrEmpty(overrides)) return 0;
+            foreach (string part in overrides.Split(','))
+            {
+                int eq = part.IndexOf('=');
+                int value;
+                if (eq > 0 && part.Substring(0, eq).Trim().Equals(name, StringComparison.OrdinalIgnoreCase) && int.TryParse(part.Substring(eq + 1).Trim(), out value))
+                    return value;
+            }
+            return 0;
+        }
+
+        /// <summary>Encrypts length bytes; until the final call only whole blocks come out.</summary>
+        public byte[] P(byte[] data, int offset, int length, bool final)
+        {
+            return Process(data, offset, length, final, true);
+        }
+
+        /// <summary>Decrypts length bytes; until the final call only whole blocks come out.</summary>
+        public byte[] S(byte[] data, int offset, int length, bool final)
+        {
+            return Process(data, offset, length, final, false);
+        }
+
+        private bool Stream()
+        {
+            return cipherName == "rc4" || mode == CipherMode.CFB || mode == CipherMode.OFB || (int)mode == 0;
+        }
+
+        private byte[] Process(byte[] data, int offset, int length, bool final, bool encrypt)
+        {
+            if (cipherName == null) throw new Jqo(101, "The cipher is not set up.");
+            if (Stream())
+            {
+                byte[] output = new byte[length];
+                for (int i = 0; i < length; i++) output[i] = StreamByte(data[offset + i], encrypt);
+                return output;
+            }
+            pending.Write(data, offset, length);
+            byte[] all = pending.ToArray();
+            int usable = all.Length - all.Length % blockBytes;
+            // Decrypting with padding keeps the last whole block back until the final call removes the padding.
+            if (!final && !encrypt && padding != PaddingMode.None && usable == all.Length && usable > 0) usable -= blockBytes;
+            byte[] work;
+            if (final)
+            {
+                if (encrypt) work = Pad(all);
+                else
+                {
+                    if (all.Length % blockBytes != 0) throw new Jqo(105, "The data to decrypt is not a whole number of blocks.");
+                    work = all;
+                }
+                pending.SetLength(0);
+            }
+            else
+            {
+                work = new byte[usable];
+                Array.Copy(all, work, usable);
+                pending.SetLength(0);
+                pending.Write(all, usable, all.Length - usable);
+            }
+            byte[] result = new byte[work.Length];
+            for (int at = 0; at < work.Length; at += blockBytes) Block(work, at, result, encrypt);
+            return final && !encrypt ? Unpad(result) : result;
+        }
+
+        private void Block(byte[] input, int at, byte[] output, bool encrypt)
+        {
+            byte[] one = new byte[blockBytes];
+            Array.Copy(input, at, one, 0, blockBytes);
+            if (mode == CipherMode.CBC)
+            {
+                if (encrypt)
+                {
+                    for (int i = 0; i < blockBytes; i++) one[i] ^= register[i];
+                    byte[] c = Transform(block, one);
+                    Array.Copy(c, 0, output, at, blockBytes);
+                    register = c;
+                }
+                else
+                {
+                    byte[] p = Transform(unblock, one);
+                    for (int i = 0; i < blockBytes; i++) output[at + i] = (byte)(p[i] ^ register[i]);
+                    register = one;
+                }
+            }
+            else
+            {
+                Array.Copy(Transform(encrypt ? block : unblock, one), 0, output, at, blockBytes);
+            }
+        }
+
+        private static byte[] Transform(ICryptoTransform transform, byte[] input)
+        {
+            byte[] output = new byte[input.Length];
+            transform.TransformBlock(input, 0, input.Length, output, 0);
+            return output;
+        }
+
+        /// <summary>One byte through a stream mode: RC4, OFB, CTR or full-block CFB.</summary>
+        private byte StreamByte(byte input, bool encrypt)
+        {
+            if (cipherName == "rc4")
+            {
+                rc4i = (rc4i + 1) & 0xFF;
+                rc4j = (rc4j + rc4[rc4i]) & 0xFF;
+                byte t = rc4[rc4i]; rc4[rc4i] = rc4[rc4j]; rc4[rc4j] = t;
+                return (byte)(input ^ rc4[(rc4[rc4i] + rc4[rc4j]) & 0xFF]);
+            }
+            if (keystream == null || keystreamUsed == blockBytes)
+            {
+                keystream = Transform(block, register);
+                keystreamUsed = 0;
+                if (mode == CipherMode.OFB) register = (byte[])keystream.Clone();
+                else if ((int)mode == 0)
+                {
+                    for (int i = blockBytes - 1; i >= 0; i--) if (++register[i] != 0) break;
+                }
+            }
+            byte output = (byte)(input ^ keystream[keystreamUsed]);
+            if (mode == CipherMode.CFB) register[keystreamUsed] = encrypt ? output : input;
+            keystreamUsed++;
+            return output;
+        }
+
+        private void InitRc4(byte[] key)
+        {
+            rc4 = new byte[256];
+            for (int i = 0; i < 256; i++) rc4[i] = (byte)i;
+            for (int i = 0, j = 0; i < 256; i++)
+            {
+                j = (j + rc4[i] + key[i % key.Length]) & 0xFF;
+                byte t = rc4[i]; rc4[i] = rc4[j]; rc4[j] = t;
+            }
+            rc4i = rc4j = 0;
+        }
+
+        private byte[] Pad(byte[] data)
+        {
+            int fill = blockBytes - data.Length % blockBytes;
+            if (padding == PaddingMode.None)
+            {
+                if (data.Length % blockBytes != 0) throw new Jqo(105, "The data is not a whole number of blocks and no padding is set.");
+                return data;
+            }
+            if (padding == PaddingMode.Zeros && fill == blockBytes) return data;
+            byte[] padded = new byte[data.Length + fill];
+            Array.Copy(data, padded, data.Length);
+            if (padding == PaddingMode.PKCS7) for (int i = data.Length; i < padded.Length; i++) padded[i] = (byte)fill;
+            else if (padding == PaddingMode.ANSIX923) padded[padded.Length - 1] = (byte)fill;
+            else if (padding == PaddingMode.ISO10126)
+            {
+                byte[] random = JP(fill);
+                Array.Copy(random, 0, padded, data.Length, fill);
+                padded[padded.Length - 1] = (byte)fill;
+            }
+            return padded;
+        }
+
+        private byte[] Unpad(byte[] data)
+        {
+            if (padding == PaddingMode.None || padding == PaddingMode.Zeros || data.Length == 0) return data;
+            int fill = data[data.Length - 1];
+            if (fill < 1 || fill > blockBytes || fill > data.Length) throw new Jqo(105, "Padding is invalid and cannot be removed.");
+            if (padding == PaddingMode.PKCS7)
+                for (int i = data.Length - fill; i < data.Length; i++) if (data[i] != fill) throw new Jqo(105, "Padding is invalid and cannot be removed.");
+            byte[] result = new byte[data.Length - fill];
+            Array.Copy(data, result, result.Length);
+            return result;
+        }
+
+        // ---- AES-GCM (NIST SP 800-38D) ----
+
+        private byte[] gcmIv, gcmAad = new byte[0];
+        private int gcmTagBytes = 16;
+
+        /// <summary>Sets the GCM nonce, the tag length in bytes (0: no tag) and the additional authenticated data.</summary>
+        public void L(byte[] iv, int tagBytes, byte[] aad)
+        {
+            gcmIv = iv ?? new byte[0];
+            gcmTagBytes = tagBytes;
+            gcmAad = aad ?? new byte[0];
+            pending.SetLength(0);
+        }
+
+        /// <summary>GCM encryption: the data is gathered; the final call gives the ciphertext and then the tag.</summary>
+        public byte[] Y(byte[] data, int offset, int length, bool final)
+        {
+            pending.Write(data, offset, length);
+            if (!final) return new byte[0];
+            byte[] plain = pending.ToArray();
+            pending.SetLength(0);
+            byte[] cipher = Gctr(plain);
+            byte[] tag = Tag(cipher);
+            byte[] result = new byte[cipher.Length + gcmTagBytes];
+            Array.Copy(cipher, result, cipher.Length);
+            Array.Copy(tag, 0, result, cipher.Length, gcmTagBytes);
+            return result;
+        }
+
+        /// <summary>GCM decryption: the data (ending with the tag) is gathered; the final call checks the tag and gives the plaintext.</summary>
+        public byte[] E(byte[] data, int offset, int length, bool final)
+        {
+            pending.Write(data, offset, length);
+            if (!final) return new byte[0];
+            byte[] all = pending.ToArray();
+            pending.SetLength(0);
+            if (all.Length < gcmTagBytes) throw new Jqo(128, "No AuthTag found!");
+            byte[] cipher = new byte[all.Length - gcmTagBytes];
+            Array.Copy(all, cipher, cipher.Length);
+            byte[] tag = Tag(cipher);
+            int diff = 0;
+            for (int i = 0; i < gcmTagBytes; i++) diff |= tag[i] ^ all[cipher.Length + i];
+            if (diff != 0) throw new Jqo(129, "The authentication tag does not match: the data or the key is wrong.");
+            return Gctr(cipher);
+        }
+
+        private byte[] H()
+        {
+            return Transform(block, new byte[16]);
+        }
+
+        private byte[] J0()
+        {
+            if (gcmIv.Length == 12)
+            {
+                byte[] j = new byte[16];
+                Array.Copy(gcmIv, j, 12);
+                j[15] = 1;
+                return j;
+            }
+            return Ghash(H(), new byte[0], gcmIv);
+        }
+
+        private byte[] Gctr(byte[] input)
+        {
+            byte[] counter = J0();
+            byte[] output = new byte[input.Length];
+            for (int at = 0; at < input.Length; at += 16)
+            {
+                for (int i = 15; i >= 12; i--) if (++counter[i] != 0) break;
+                byte[] stream = Transform(block, counter);
+                for (int i = 0; i < 16 && at + i < input.Length; i++) output[at + i] = (byte)(input[at + i] ^ stream[i]);
+            }
+            return output;
+        }
+
+        private byte[] Tag(byte[] cipher)
+        {
+            byte[] s = Ghash(H(), gcmAad, cipher);
+            byte[] e = Transform(block, J0());
+            for (int i = 0; i < 16; i++) s[i] ^= e[i];
+            return s;
+        }
+
+        /// <summary>GHASH over A and C, each zero-padded to 16 bytes, then their bit lengths.</summary>
+        private static byte[] Ghash(byte[] h, byte[] a, byte[] c)
+        {
+            byte[] y = new byte[16];
+            foreach (byte[] part in new[] { a, c })
+            {
+                for (int at = 0; at < part.Length; at += 16)
+                {
+                    for (int i = 0; i < 16 && at + i < part.Length; i++) y[i] ^= part[at + i];
+                    y = Multiply(y, h);
+                }
+            }
+            byte[] lengths = new byte[16];
+            long aBits = (long)a.Length * 8, cBits = (long)c.Length * 8;
+            for (int i = 0; i < 8; i++)
+            {
+                lengths[7 - i] = (byte)(aBits >> (8 * i));
+                lengths[15 - i] = (byte)(cBits >> (8 * i));
+            }
+            for (int i = 0; i < 16; i++) y[i] ^= lengths[i];
+            return Multiply(y, h);
+        }
+
+        private static byte[] Multiply(byte[] x, byte[] y)
+        {
+            byte[] z = new byte[16];
+            byte[] v = (byte[])y.Clone();
+            for (int i = 0; i < 128; i++)
+            {
+                if ((x[i / 8] & (0x80 >> (i % 8))) != 0) for (int k = 0; k < 16; k++) z[k] ^= v[k];
+                bool lsb = (v[15] & 1) != 0;
+                for (int k = 15; k > 0; k--) v[k] = (byte)((v[k] >> 1) | (v[k - 1] << 7));
+                v[0] >>= 1;
+                if (lsb) v[0] ^= 0xE1;
+            }
+            return z;
+        }
+
+        // ---- hash ----
+
+        private string hashName;
+        private readonly MemoryStream hashed = new MemoryStream();
+        private byte[] digest;
+
+        /// <summary>Picks the hash by name (MD5, SHA1, RIPEMD160, SHA224, SHA256, SHA384, SHA512); fips 1 refuses MD5 and RIPEMD160.</summary>
+        public void M(string name, int fips)
+        {
+            string n = Norm(name);
+            if (fips == 1 && (n == "md5" || n == "ripemd160")) throw new Jqo(126, name + " is not a FIPS compliant algorithm.");
+            if (n != "sha224" && CreateHash(n) == null) throw new Jqo(101, "Unsupported hash algorithm: " + name + ".");
+            hashName = n;
+            hashed.SetLength(0);
+            digest = null;
+        }
+
+        private static HashAlgorithm CreateHash(string n)
+        {
+            switch (n)
+            {
+                case "md5": return MD5.Create();
+                case "sha1": case "sha": return SHA1.Create();
+                case "ripemd160": return new RIPEMD160Managed();
+                case "sha256": return SHA256.Create();
+                case "sha384": return SHA384.Create();
+                case "sha512": return SHA512.Create();
+                default: return null;
+            }
+        }
+
+        /// <summary>Feeds length bytes to the hash; the final call computes the digest.</summary>
+        public void x(byte[] data, int offset, int length, bool final)
+        {
+            if (hashName == null) throw new Jqo(101, "The hash is not set up.");
+            hashed.Write(data, offset, length);
+            if (!final) return;
+            byte[] all = hashed.ToArray();
+            hashed.SetLength(0);
+            if (hashName == "sha224") digest = Sha224.Compute(all);
+            else using (HashAlgorithm hash = CreateHash(hashName)) digest = hash.ComputeHash(all);
+        }
+
+        /// <summary>The digest of the last final call.</summary>
+        public byte[] P()
+        {
+            if (digest == null) throw new Jqo(101, "The hash is not computed yet.");
+            return digest;
+        }
+
+        /// <summary>A copy of the hash with what was fed so far, to be finished apart.</summary>
+        public xe z()
+        {
+            xe copy = new xe();
+            copy.hashName = hashName;
+            byte[] fed = hashed.ToArray();
+            copy.hashed.Write(fed, 0, fed.Length);
+            copy.digest = digest;
+            return copy;
+        }
+            /// <summary>SHA-224 (FIPS 180-4): SHA-256 with its own initial values, cut to 28 bytes; .NET has none.</summary>
+        private static class Sha224
+        {
+            private static readonly uint[] K = {
+                0x428a2f98, 0x71374491, 0xb5c0fbcf, 0xe9b5dba5, 0x3956c25b, 0x59f111f1, 0x923f82a4, 0xab1c5ed5,
+                0xd807aa98, 0x12835b01, 0x243185be, 0x550c7dc3, 0x72be5d74, 0x80deb1fe, 0x9bdc06a7, 0xc19bf174,
+                0xe49b69c1, 0xefbe4786, 0x0fc19dc6, 0x240ca1cc, 0x2de92c6f, 0x4a7484aa, 0x5cb0a9dc, 0x76f988da,
+                0x983e5152, 0xa831c66d, 0xb00327c8, 0xbf597fc7, 0xc6e00bf3, 0xd5a79147, 0x06ca6351, 0x14292967,
+                0x27b70a85, 0x2e1b2138, 0x4d2c6dfc, 0x53380d13, 0x650a7354, 0x766a0abb, 0x81c2c92e, 0x92722c85,
+                0xa2bfe8a1, 0xa81a664b, 0xc24b8b70, 0xc76c51a3, 0xd192e819, 0xd6990624, 0xf40e3585, 0x106aa070,
+                0x19a4c116, 0x1e376c08, 0x2748774c, 0x34b0bcb5, 0x391c0cb3, 0x4ed8aa4a, 0x5b9cca4f, 0x682e6ff3,
+                0x748f82ee, 0x78a5636f, 0x84c87814, 0x8cc70208, 0x90befffa, 0xa4506ceb, 0xbef9a3f7, 0xc67178f2 };
+
+            private static uint R(uint x, int n) { return (x >> n) | (x << (32 - n)); }
+
+            public static byte[] Compute(byte[] data)
+            {
+                uint[] h = { 0xc1059ed8, 0x367cd507, 0x3070dd17, 0xf70e5939, 0xffc00b31, 0x68581511, 0x64f98fa7, 0xbefa4fa4 };
+                long bits = (long)data.Length * 8;
+                int total = ((data.Length + 8) / 64 + 1) * 64;
+                byte[] m = new byte[total];
+                Array.Copy(data, m, data.Length);
+                m[data.Length] = 0x80;
+                for (int i = 0; i < 8; i++) m[total - 1 - i] = (byte)(bits >> (8 * i));
+                uint[] w = new uint[64];
+                for (int at = 0; at < total; at += 64)
+                {
+                    for (int t = 0; t < 16; t++) w[t] = (uint)(m[at + 4 * t] << 24 | m[at + 4 * t + 1] << 16 | m[at + 4 * t + 2] << 8 | m[at + 4 * t + 3]);
+                    for (int t = 16; t < 64; t++)
+                        w[t] = (R(w[t - 2], 17) ^ R(w[t - 2], 19) ^ (w[t - 2] >> 10)) + w[t - 7] + (R(w[t - 15], 7) ^ R(w[t - 15], 18) ^ (w[t - 15] >> 3)) + w[t - 16];
+                    uint a = h[0], b = h[1], c = h[2], d = h[3], e = h[4], f = h[5], g = h[6], hh = h[7];
+                    for (int t = 0; t < 64; t++)
+                    {
+                        uint t1 = hh + (R(e, 6) ^ R(e, 11) ^ R(e, 25)) + ((e & f) ^ (~e & g)) + K[t] + w[t];
+                        uint t2 = (R(a, 2) ^ R(a, 13) ^ R(a, 22)) + ((a & b) ^ (a & c) ^ (b & c));
+                        hh = g; g = f; f = e; e = d + t1; d = c; c = b; b = a; a = t1 + t2;
+                    }
+                    h[0] += a; h[1] += b; h[2] += c; h[3] += d; h[4] += e; h[5] += f; h[6] += g; h[7] += hh;
+                }
+                byte[] result = new byte[28];
+                for (int i = 0; i < 7; i++)
+                {
+                    result[4 * i] = (byte)(h[i] >> 24); result[4 * i + 1] = (byte)(h[i] >> 16);
+                    result[4 * i + 2] = (byte)(h[i] >> 8); result[4 * i + 3] = (byte)h[i];
+                }
+                return result;
+            }
+        }
+    }
+}
