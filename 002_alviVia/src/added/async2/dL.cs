@@ -8,8 +8,8 @@ namespace alviVia {
 	/// "SHA-512", "md5" ...; ox names them), L the value of a hash whose final block has been
 	/// transformed (or sets an HMAC key), E a hash's size in bits, q an HMAC by name ("HMACSHA256",
 	/// "hmacsha1" ...), n a block cipher by name ("aes", "aes128-cbc", "3des", "des", "rc2") with
-	/// its mode (C), padding (Y), key size (d / D) and block size (o), j the random number
-	/// generator, rx / rr random bytes. The .NET classes do the work.
+	/// its mode (C), padding (Y), key size (d / D) and block size (o; j / w of a transform), j the
+	/// random number generator, rx / rr / g random bytes. The .NET classes do the work.
 	/// </summary>
 	internal static class dL {
 		/// <summary>A new hash of the named algorithm.</summary>
@@ -92,6 +92,16 @@ namespace alviVia {
 			return algorithm.BlockSize;
 		}
 
+		/// <summary>The block size of a cipher transform, in bytes.</summary>
+		public static int j(ICryptoTransform transform) {
+			return transform.InputBlockSize;
+		}
+
+		/// <summary>The block size of a cipher transform, in bytes.</summary>
+		public static int w(ICryptoTransform transform) {
+			return transform.InputBlockSize;
+		}
+
 		/// <summary>The cryptographic random number generator.</summary>
 		public static RandomNumberGenerator j() {
 			return RandomNumberGenerator.Create();
@@ -102,6 +112,12 @@ namespace alviVia {
 			byte[] data = new byte[count];
 			rr(data);
 			return data;
+		}
+
+		/// <summary>Fills count bytes of data from offset with cryptographically random bytes.</summary>
+		public static void g(byte[] data, int offset, int count) {
+			byte[] random = rx(count);
+			Buffer.BlockCopy(random, 0, data, offset, count);
 		}
 
 		/// <summary>Fills data with cryptographically random bytes.</summary>
