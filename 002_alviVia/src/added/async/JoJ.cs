@@ -26,6 +26,11 @@ namespace alviVia {
 			data.V(bytes, bytes == null ? 0 : bytes.Length);
 		}
 
+		/// <summary>Decodes the base64 text held into its bytes (JMa: an XML-encryption CipherValue).</summary>
+		public void M() {
+			data.k();
+		}
+
 		/// <summary>Sets the content to the first count bytes of bytes.</summary>
 		public void Ql(byte[] bytes, int count) {
 			data.V(bytes, count);

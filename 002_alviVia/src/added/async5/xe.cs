@@ -474,6 +474,84 @@ namespace alviVia
             return z;
         }
 
+        // ---- RSA and DSA (handed on to .NET) ----
+
+        private RSACryptoServiceProvider rsa;
+        private DSACryptoServiceProvider dsa;
+
+        /// <summary>A new RSA key pair of the given size (bits), private parts included.</summary>
+        public static RSAParameters L(int bits)
+        {
+            using (RSACryptoServiceProvider key = new RSACryptoServiceProvider(bits))
+                return key.ExportParameters(true);
+        }
+
+        /// <summary>A new DSA key pair of the given size (bits), private parts included.</summary>
+        public static DSAParameters C(int bits)
+        {
+            using (DSACryptoServiceProvider key = new DSACryptoServiceProvider(bits))
+                return key.ExportParameters(true);
+        }
+
+        /// <summary>Takes an RSA key (public, or with the private exponent).</summary>
+        public void M(RSAParameters parameters)
+        {
+            rsa = new RSACryptoServiceProvider();
+            rsa.ImportParameters(parameters);
+        }
+
+        /// <summary>Takes a DSA key (public, or with the private value X).</summary>
+        public void S(DSAParameters parameters)
+        {
+            dsa = new DSACryptoServiceProvider();
+            dsa.ImportParameters(parameters);
+        }
+
+        private static string HashOid(string hashName)
+        {
+            string n = Norm(hashName);
+            if (n == "sha224") return "2.16.840.1.101.3.4.2.4";
+            string oid = CryptoConfig.MapNameToOID(n == "sha" ? "SHA1" : n.ToUpperInvariant());
+            if (oid == null) throw new Jqo(101, "Unsupported hash algorithm: " + hashName + ".");
+            return oid;
+        }
+
+        /// <summary>RSA PKCS#1 v1.5 signature of a hash made with hashName.</summary>
+        public byte[] n(byte[] hash, string hashName)
+        {
+            return rsa.SignHash(hash, HashOid(hashName));
+        }
+
+        /// <summary>Whether signature is the RSA PKCS#1 v1.5 signature of the hash made with hashName.</summary>
+        public bool i(byte[] signature, byte[] hash, string hashName)
+        {
+            return rsa.VerifyHash(hash, HashOid(hashName), signature);
+        }
+
+        /// <summary>RSA PKCS#1 v1.5 encryption.</summary>
+        public byte[] w(byte[] data)
+        {
+            return rsa.Encrypt(data, false);
+        }
+
+        /// <summary>RSA PKCS#1 v1.5 decryption.</summary>
+        public byte[] g(byte[] data)
+        {
+            return rsa.Decrypt(data, false);
+        }
+
+        /// <summary>DSA signature (r || s) of a hash; the hash name only names what made it.</summary>
+        public byte[] f(byte[] hash, string hashName)
+        {
+            return dsa.CreateSignature(hash);
+        }
+
+        /// <summary>Whether signature (r || s) is the DSA signature of the hash.</summary>
+        public bool D(byte[] signature, byte[] hash, string hashName)
+        {
+            return dsa.VerifySignature(hash, signature);
+        }
+
         // ---- hash ----
 
         private string hashName;
