@@ -147,7 +147,7 @@ namespace alviVia.Tests {
 			await writer.wj();
 			await writer.ww();
 			string text = Encoding.ASCII.GetString(writer.k());
-			Assert.StartsWith("MSH|", text);
+			Assert.StartsWith("MSH|^~\\&|SENDAPP|", text);
 			Assert.EndsWith("|SENDAPP|SENDFAC|RCVAPP|RCVFAC|20261213120000||ADT^A01|MSG1|P|2.5\rPID|1||12345||DOE^JOHN\r", text);
 		}
 
@@ -169,7 +169,7 @@ namespace alviVia.Tests {
 			Assert.Contains("<PID05.2>JOHN</PID05.2>", result[0]);
 			Assert.Contains("<FTS.2>DONE</FTS.2>", result[0]);
 			string back = result[1].Replace("\r\n", "");
-			Assert.Contains("|SENDAPP|SENDFAC|RCVAPP|RCVFAC|20261213120000||ADT^A01|MSG1|P|2.5\rPID|1||12345||DOE^JOHN\rFTS|1|DONE\r", back);
+			Assert.Contains("FHS|^~\\&|SENDAPP\rMSH|^~\\&|SENDAPP|SENDFAC|RCVAPP|RCVFAC|20261213120000||ADT^A01|MSG1|P|2.5\rPID|1||12345||DOE^JOHN\rFTS|1|DONE\r", back);
 		}
 
 		[Fact]

@@ -287,7 +287,9 @@ namespace alviVia {
 		/// <summary>
 		/// Writes a simple element value: a value shorter than the minimum length of its definition
 		/// is padded, numbers (type 4) with leading zeros and identifiers and text (types 1 and 3)
-		/// with trailing spaces; then every delimiter in it gets the release character.
+		/// with trailing spaces; then every delimiter in it gets the release character. A header
+		/// element that declares the delimiters (fixed length and made only of them, as HL7's encoding
+		/// characters in FHS, BHS and MSH) is written as it is, as the sync twin BLe.E does.
 		/// </summary>
 		public static void k(Jtu definition, string value, Jwf delimiters, StringBuilder output) {
 			string text = value ?? "";
@@ -299,7 +301,20 @@ namespace alviVia {
 					text = text.PadRight(definition.Y(), ' ');
 				}
 			}
+			if (definition != null && text.Length > 0 && text.Length == definition.Y() && text.Length == definition.yy() && DelimitersOnly(text, delimiters)) {
+				output.Append(text);
+				return;
+			}
 			delimiters.w(text, output);
+		}
+
+		private static bool DelimitersOnly(string text, Jwf delimiters) {
+			foreach (char c in text) {
+				if (!delimiters.F(c)) {
+					return false;
+				}
+			}
+			return true;
 		}
 	}
 }
