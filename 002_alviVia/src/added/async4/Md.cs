@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -103,11 +104,13 @@ namespace alviVia {
 			return cT(0);
 		}
 
-		/// <summary>The pump of async operations: D's checks, then a wait of interval milliseconds (or a yield).</summary>
+		/// <summary>
+		/// The pump of async operations: D's checks, then a wait of interval milliseconds (at least
+		/// one, so that a loop waiting on the pump for a reply does not spin on the processor).
+		/// </summary>
 		internal virtual async Task cT(int interval) {
 			Check();
-			if (interval > 0) await Task.Delay(interval).ConfigureAwait(false);
-			else await Task.Yield();
+			await Task.Delay(Math.Max(interval, 1)).ConfigureAwait(false);
 		}
 	}
 }

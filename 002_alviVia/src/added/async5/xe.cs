@@ -5,14 +5,17 @@ using System.Security.Cryptography;
 namespace alviVia
 {
     /// <summary>
-    /// The async engine's crypto provider (twin of the sync eJf): one object is a symmetric cipher
-    /// (s sets it up: name, key, IV, decrypting, mode, padding, platform flag, "Name=value," overrides;
-    /// P encrypts and S decrypts, chunk by chunk until the final call; L, Y and E do AES-GCM) or a hash
-    /// (M picks it by name, x feeds it, P gives the digest, z copies it). The statics answer what an
-    /// algorithm name allows (Jd block size, Jw default key size, Gw/GM valid sizes), give random
-    /// bytes (JP) and derive keys with PBKDF2 (n). Block transforms are handed on to .NET (AES,
-    /// Rijndael, DES, TripleDES, RC2); the chaining modes (CBC, ECB, OFB, full-block CFB as OpenPGP
-    /// uses it, CTR), the paddings, RC4 and GCM are done here on top of them.
+    /// The async engine's crypto provider (twin of the sync eJf). One object does one job, chosen by
+    /// how it is set up: a symmetric cipher (s: name, key, IV, decrypting, mode, padding, platform
+    /// flag, "Name=value," overrides; P encrypts and S decrypts, chunk by chunk until the final call;
+    /// L, Y and E do AES-GCM), a hash (M picks it by name, x feeds it, P gives the digest, z copies
+    /// it), an RSA key (M: n signs, i verifies, w encrypts, g decrypts; PKCS#1 v1.5), a DSA key (S:
+    /// f signs, D verifies; r||s) or an EC key (Y: q / o sign, V / u verify for ECDSA / Ed25519).
+    /// The statics answer what a cipher name allows (Jd block size, Jw default key size, Gw/GM valid
+    /// sizes), make keys (L RSA, C DSA, a EC), give random bytes (JP) and derive keys with PBKDF2 (n).
+    /// Block transforms, RSA, DSA and hashes are handed on to .NET (AES, Rijndael, DES, TripleDES,
+    /// RC2); the chaining modes (CBC, ECB, OFB, full-block CFB as OpenPGP uses it, CTR), the
+    /// paddings, RC4 and GCM are done here on top of them; the EC parts go to BouncyCastle.
     /// </summary>
     internal class xe
     {
@@ -552,18 +555,97 @@ namespace alviVia
             return dsa.VerifySignature(hash, signature);
         }
 
+        // ---- elliptic curves (BouncyCastle; .NET Framework under Mono has none) ----
+
+        private dv ecKey;
+
+        /// <summary>Takes an EC key.</summary>
+        public void Y(dv key)
+        {
+            ecKey = key;
+        }
+
+        /// <summary>ECDSA: signs a digest; r || s, each dv.C() bytes.</summary>
+        public byte[] q(byte[] digest)
+        {
+            Org.BouncyCastle.Crypto.Signers.ECDsaSigner signer = new Org.BouncyCastle.Crypto.Signers.ECDsaSigner();
+            signer.Init(true, new Org.BouncyCastle.Crypto.Parameters.ECPrivateKeyParameters(new Org.BouncyCastle.Math.BigInteger(1, ecKey.U), ecKey.Domain()));
+            Org.BouncyCastle.Math.BigInteger[] rs = signer.GenerateSignature(digest);
+            int size = ecKey.C();
+            byte[] result = new byte[size * 2];
+            byte[] r = rs[0].ToByteArrayUnsigned(), s = rs[1].ToByteArrayUnsigned();
+            Buffer.BlockCopy(r, 0, result, size - r.Length, r.Length);
+            Buffer.BlockCopy(s, 0, result, size * 2 - s.Length, s.Length);
+            return result;
+        }
+
+        /// <summary>ECDSA: whether signature (r || s) signs the digest.</summary>
+        public bool V(byte[] digest, byte[] signature)
+        {
+            Org.BouncyCastle.Crypto.Signers.ECDsaSigner verifier = new Org.BouncyCastle.Crypto.Signers.ECDsaSigner();
+            verifier.Init(false, new Org.BouncyCastle.Crypto.Parameters.ECPublicKeyParameters(ecKey.Q(), ecKey.Domain()));
+            int half = signature.Length / 2;
+            return verifier.VerifySignature(digest, new Org.BouncyCastle.Math.BigInteger(1, signature, 0, half), new Org.BouncyCastle.Math.BigInteger(1, signature, half, signature.Length - half));
+        }
+
+        /// <summary>Ed25519: signs the whole digest as the message; 64 bytes.</summary>
+        public byte[] o(byte[] digest)
+        {
+            byte[] signature = new byte[Org.BouncyCastle.Math.EC.Rfc8032.Ed25519.SignatureSize];
+            Org.BouncyCastle.Math.EC.Rfc8032.Ed25519.Sign(ecKey.dbs, 0, digest, 0, digest.Length, signature, 0);
+            return signature;
+        }
+
+        /// <summary>Ed25519: whether the 64-byte signature signs the digest.</summary>
+        public bool u(byte[] digest, byte[] signature)
+        {
+            if (signature.Length != Org.BouncyCastle.Math.EC.Rfc8032.Ed25519.SignatureSize || ecKey.dbr == null || ecKey.dbr.Length != Org.BouncyCastle.Math.EC.Rfc8032.Ed25519.PublicKeySize) return false;
+            return Org.BouncyCastle.Math.EC.Rfc8032.Ed25519.Verify(signature, 0, ecKey.dbr, 0, digest, 0, digest.Length);
+        }
+
+        /// <summary>A new key pair on the curve.</summary>
+        public static dv a(int curve)
+        {
+            dv key = new dv();
+            key.I = curve;
+            if (key.z())
+            {
+                key.dbs = JP(Org.BouncyCastle.Math.EC.Rfc7748.X25519.ScalarSize);
+                key.dbr = new byte[Org.BouncyCastle.Math.EC.Rfc7748.X25519.PointSize];
+                Org.BouncyCastle.Math.EC.Rfc7748.X25519.ScalarMultBase(key.dbs, 0, key.dbr, 0);
+            }
+            else if (key.nA())
+            {
+                key.dbs = JP(Org.BouncyCastle.Math.EC.Rfc8032.Ed25519.SecretKeySize);
+                key.dbr = new byte[Org.BouncyCastle.Math.EC.Rfc8032.Ed25519.PublicKeySize];
+                Org.BouncyCastle.Math.EC.Rfc8032.Ed25519.GeneratePublicKey(key.dbs, 0, key.dbr, 0);
+            }
+            else
+            {
+                Org.BouncyCastle.Crypto.Generators.ECKeyPairGenerator generator = new Org.BouncyCastle.Crypto.Generators.ECKeyPairGenerator();
+                generator.Init(new Org.BouncyCastle.Crypto.Parameters.ECKeyGenerationParameters(key.Domain(), new Org.BouncyCastle.Security.SecureRandom()));
+                Org.BouncyCastle.Crypto.AsymmetricCipherKeyPair pair = generator.GenerateKeyPair();
+                int size = key.C();
+                key.U = Org.BouncyCastle.Utilities.BigIntegers.AsUnsignedByteArray(size, ((Org.BouncyCastle.Crypto.Parameters.ECPrivateKeyParameters)pair.Private).D);
+                Org.BouncyCastle.Math.EC.ECPoint q = ((Org.BouncyCastle.Crypto.Parameters.ECPublicKeyParameters)pair.Public).Q.Normalize();
+                key.A = Org.BouncyCastle.Utilities.BigIntegers.AsUnsignedByteArray(size, q.AffineXCoord.ToBigInteger());
+                key.dbq = Org.BouncyCastle.Utilities.BigIntegers.AsUnsignedByteArray(size, q.AffineYCoord.ToBigInteger());
+            }
+            return key;
+        }
+
         // ---- hash ----
 
         private string hashName;
         private readonly MemoryStream hashed = new MemoryStream();
         private byte[] digest;
 
-        /// <summary>Picks the hash by name (MD5, SHA1, RIPEMD160, SHA224, SHA256, SHA384, SHA512); fips 1 refuses MD5 and RIPEMD160.</summary>
+        /// <summary>Picks the hash by name (MD5, SHA1, RIPEMD160, SHA224, SHA256, SHA384, SHA512; the digests of ox); fips 1 refuses MD5 and RIPEMD160.</summary>
         public void M(string name, int fips)
         {
             string n = Norm(name);
             if (fips == 1 && (n == "md5" || n == "ripemd160")) throw new Jqo(126, name + " is not a FIPS compliant algorithm.");
-            if (n != "sha224" && CreateHash(n) == null) throw new Jqo(101, "Unsupported hash algorithm: " + name + ".");
+            using (HashAlgorithm check = CreateHash(n)) if (check == null) throw new Jqo(101, "Unsupported hash algorithm: " + name + ".");
             hashName = n;
             hashed.SetLength(0);
             digest = null;
@@ -573,12 +655,9 @@ namespace alviVia
         {
             switch (n)
             {
-                case "md5": return MD5.Create();
-                case "sha1": case "sha": return SHA1.Create();
                 case "ripemd160": return new RIPEMD160Managed();
-                case "sha256": return SHA256.Create();
-                case "sha384": return SHA384.Create();
-                case "sha512": return SHA512.Create();
+                case "sha": return ox.Create("sha1");
+                case "md5": case "sha1": case "sha224": case "sha256": case "sha384": case "sha512": return ox.Create(n);
                 default: return null;
             }
         }
@@ -591,8 +670,7 @@ namespace alviVia
             if (!final) return;
             byte[] all = hashed.ToArray();
             hashed.SetLength(0);
-            if (hashName == "sha224") digest = Sha224.Compute(all);
-            else using (HashAlgorithm hash = CreateHash(hashName)) digest = hash.ComputeHash(all);
+            using (HashAlgorithm hash = CreateHash(hashName)) digest = hash.ComputeHash(all);
         }
 
         /// <summary>The digest of the last final call.</summary>
@@ -611,54 +689,6 @@ namespace alviVia
             copy.hashed.Write(fed, 0, fed.Length);
             copy.digest = digest;
             return copy;
-        }
-            /// <summary>SHA-224 (FIPS 180-4): SHA-256 with its own initial values, cut to 28 bytes; .NET has none.</summary>
-        private static class Sha224
-        {
-            private static readonly uint[] K = {
-                0x428a2f98, 0x71374491, 0xb5c0fbcf, 0xe9b5dba5, 0x3956c25b, 0x59f111f1, 0x923f82a4, 0xab1c5ed5,
-                0xd807aa98, 0x12835b01, 0x243185be, 0x550c7dc3, 0x72be5d74, 0x80deb1fe, 0x9bdc06a7, 0xc19bf174,
-                0xe49b69c1, 0xefbe4786, 0x0fc19dc6, 0x240ca1cc, 0x2de92c6f, 0x4a7484aa, 0x5cb0a9dc, 0x76f988da,
-                0x983e5152, 0xa831c66d, 0xb00327c8, 0xbf597fc7, 0xc6e00bf3, 0xd5a79147, 0x06ca6351, 0x14292967,
-                0x27b70a85, 0x2e1b2138, 0x4d2c6dfc, 0x53380d13, 0x650a7354, 0x766a0abb, 0x81c2c92e, 0x92722c85,
-                0xa2bfe8a1, 0xa81a664b, 0xc24b8b70, 0xc76c51a3, 0xd192e819, 0xd6990624, 0xf40e3585, 0x106aa070,
-                0x19a4c116, 0x1e376c08, 0x2748774c, 0x34b0bcb5, 0x391c0cb3, 0x4ed8aa4a, 0x5b9cca4f, 0x682e6ff3,
-                0x748f82ee, 0x78a5636f, 0x84c87814, 0x8cc70208, 0x90befffa, 0xa4506ceb, 0xbef9a3f7, 0xc67178f2 };
-
-            private static uint R(uint x, int n) { return (x >> n) | (x << (32 - n)); }
-
-            public static byte[] Compute(byte[] data)
-            {
-                uint[] h = { 0xc1059ed8, 0x367cd507, 0x3070dd17, 0xf70e5939, 0xffc00b31, 0x68581511, 0x64f98fa7, 0xbefa4fa4 };
-                long bits = (long)data.Length * 8;
-                int total = ((data.Length + 8) / 64 + 1) * 64;
-                byte[] m = new byte[total];
-                Array.Copy(data, m, data.Length);
-                m[data.Length] = 0x80;
-                for (int i = 0; i < 8; i++) m[total - 1 - i] = (byte)(bits >> (8 * i));
-                uint[] w = new uint[64];
-                for (int at = 0; at < total; at += 64)
-                {
-                    for (int t = 0; t < 16; t++) w[t] = (uint)(m[at + 4 * t] << 24 | m[at + 4 * t + 1] << 16 | m[at + 4 * t + 2] << 8 | m[at + 4 * t + 3]);
-                    for (int t = 16; t < 64; t++)
-                        w[t] = (R(w[t - 2], 17) ^ R(w[t - 2], 19) ^ (w[t - 2] >> 10)) + w[t - 7] + (R(w[t - 15], 7) ^ R(w[t - 15], 18) ^ (w[t - 15] >> 3)) + w[t - 16];
-                    uint a = h[0], b = h[1], c = h[2], d = h[3], e = h[4], f = h[5], g = h[6], hh = h[7];
-                    for (int t = 0; t < 64; t++)
-                    {
-                        uint t1 = hh + (R(e, 6) ^ R(e, 11) ^ R(e, 25)) + ((e & f) ^ (~e & g)) + K[t] + w[t];
-                        uint t2 = (R(a, 2) ^ R(a, 13) ^ R(a, 22)) + ((a & b) ^ (a & c) ^ (b & c));
-                        hh = g; g = f; f = e; e = d + t1; d = c; c = b; b = a; a = t1 + t2;
-                    }
-                    h[0] += a; h[1] += b; h[2] += c; h[3] += d; h[4] += e; h[5] += f; h[6] += g; h[7] += hh;
-                }
-                byte[] result = new byte[28];
-                for (int i = 0; i < 7; i++)
-                {
-                    result[4 * i] = (byte)(h[i] >> 24); result[4 * i + 1] = (byte)(h[i] >> 16);
-                    result[4 * i + 2] = (byte)(h[i] >> 8); result[4 * i + 3] = (byte)h[i];
-                }
-                return result;
-            }
         }
     }
 }

@@ -1,0 +1,152 @@
+using System;
+using System.Security.Cryptography;
+using alviVia;
+using Xunit;
+
+namespace alviVia.Tests {
+	/// <summary>
+	/// Rules of the async certificate and crypto classes of issue 7 (src/added/async5): a certificate
+	/// kept in an engine's settings (JPa) comes back as the same certificate, a subject picks one
+	/// certificate out of a store, and the cipher modes the OpenPGP and XML encryption code use
+	/// (full-block CFB fed in pieces, CBC with padding, AES-GCM with its tag) give the standard results,
+	/// and EC signatures (ECDSA P-256, Ed25519) verify only what they sign.
+	/// </summary>
+	public class AsyncCryptoTests {
+		// Two self-signed RSA certificates, PEM; their names are encoded CN first, so they read "O=Test, CN=...".
+		private const string TwoCertificates =
+			"-----BEGIN CERTIFICATE-----\n" +
+			"MIICLDCCAZWgAwIBAgIUT7i7f74UUxcE7dkcnfTIo0QUX+wwDQYJKoZIhvcNAQEL\n" +
+			"BQAwJzEWMBQGA1UEAwwNZmlyc3QuZXhhbXBsZTENMAsGA1UECgwEVGVzdDAgFw0y\n" +
+			"NjEyMTMxOTQ0NTBaGA8yMTI2MTExOTE5NDQ1MFowJzEWMBQGA1UEAwwNZmlyc3Qu\n" +
+			"ZXhhbXBsZTENMAsGA1UECgwEVGVzdDCBnzANBgkqhkiG9w0BAQEFAAOBjQAwgYkC\n" +
+			"gYEA5TPnIxFC3yYjt2qgq1xtLE3TGm4aK373gyMf+VhQkXX5g3PSIoOeq+seldoQ\n" +
+			"qRdyYgKKOjkTXDRxqwmnRhyCUF/g02c/hgTcHl7MK6Old0/rTCF4wsCBdXxFqkXa\n" +
+			"ihKef1FkVJz/dBsMmw92INDKFsZto+v2t+fQIxXORk0FNnkCAwEAAaNTMFEwHQYD\n" +
+			"VR0OBBYEFFZqkO9tDAloc5qXOq3a220bTMwyMB8GA1UdIwQYMBaAFFZqkO9tDAlo\n" +
+			"c5qXOq3a220bTMwyMA8GA1UdEwEB/wQFMAMBAf8wDQYJKoZIhvcNAQELBQADgYEA\n" +
+			"HX0KA50VQ+Xba0MVsNUXJCO6FyiwfZnXKsBufdWjW30YAvfyK1GhPw9fz6W2h/oZ\n" +
+			"wQtFwSqvAmHhqwO3iVg18iWZBWd0KzGgOvb9z/qQomm5xJROkf1kUtLuU/e7u06f\n" +
+			"jFvJZ+ynP2y1XJi5nNzqh+eJjLQ2tbdN2Pd8WcdbMUk=\n" +
+			"-----END CERTIFICATE-----\n" +
+			"-----BEGIN CERTIFICATE-----\n" +
+			"MIICLjCCAZegAwIBAgIUIkbvf/VZjxBjg8WYk5ht/1b3hdYwDQYJKoZIhvcNAQEL\n" +
+			"BQAwKDEXMBUGA1UEAwwOc2Vjb25kLmV4YW1wbGUxDTALBgNVBAoMBFRlc3QwIBcN\n" +
+			"MjYxMjEzMTk0NDUwWhgPMjEyNjExMTkxOTQ0NTBaMCgxFzAVBgNVBAMMDnNlY29u\n" +
+			"ZC5leGFtcGxlMQ0wCwYDVQQKDARUZXN0MIGfMA0GCSqGSIb3DQEBAQUAA4GNADCB\n" +
+			"iQKBgQDmMVKwowx4zzVHKW7VwXQc9V9N0s0hUTJNxcnrHwLU3P0vYzJVoZUzM0BJ\n" +
+			"Uc4/RZj8hjGp9mBkWrMQN0oaHeGDaoBQMD52c6wSOcWWalq5X2DdDNw8mwq2yUGJ\n" +
+			"GrB6uAvNPKg/V2svDZt/v/U+exXnXqeGxsLi9vK5RjjfCJrAdwIDAQABo1MwUTAd\n" +
+			"BgNVHQ4EFgQUOvkyKvvAVDH+/5hTKSvMMlAg9xowHwYDVR0jBBgwFoAUOvkyKvvA\n" +
+			"VDH+/5hTKSvMMlAg9xowDwYDVR0TAQH/BAUwAwEB/zANBgkqhkiG9w0BAQsFAAOB\n" +
+			"gQDTuUnsfiwaQ/xBGzeRVnW1NH+ysSPAN8Fl+PKEYmzul1W8o31h/+LLnfjLBIt1\n" +
+			"tp5Rw8g5QqLiuLVX++tbOPOT2rogZLqzxqdJJ5Y5qgYG7i32mWGjNKoZpdHRKjK2\n" +
+			"yww3NRQ6ecq7VCslvQiQNAHHL3a5obBd2EVo2GVJtBATLg==\n" +
+			"-----END CERTIFICATE-----\n";
+
+		private static byte[] Hex(string hex) {
+			return JqY.UM(hex);
+		}
+
+		[Fact]
+		public void CertificateKeptInSettingsComesBackAsTheSameCertificate() {
+			No second = new No(9, TwoCertificates, "", "CN=second.example");
+			JPa settings = new JPa(null, new object());
+			settings.yK(second);
+			No again = settings.nM();
+			Assert.Equal("O=Test, CN=second.example", again.YE());
+			Assert.Equal(second.oc(), again.oc());
+			Assert.Equal(second.YU(), again.YU());
+			Assert.Equal(1, again.oY());
+		}
+
+		[Fact]
+		public void SubjectPicksOneCertificateOutOfTheStore() {
+			No store = new No(9, TwoCertificates, "", "*");
+			Assert.Equal("O=Test, CN=first.example", store.YE());
+			No[] all = store.n();
+			Assert.Equal(2, all.Length);
+			Assert.Equal("O=Test, CN=second.example", all[1].YE());
+			Assert.Equal("O=Test, CN=second.example", new No(9, TwoCertificates, "", "second").YE());
+			Assert.False(store.Yb());
+			Jqo missing = Assert.Throws<Jqo>(() => new No(9, TwoCertificates, "", "CN=third.example"));
+			Assert.Contains("third.example", missing.Message);
+		}
+
+		[Fact]
+		public void CfbFedInPiecesGivesTheStandardCiphertextAndBack() {
+			// NIST SP 800-38A F.3.13, AES-128 CFB128, first two blocks.
+			byte[] key = Hex("2b7e151628aed2a6abf7158809cf4f3c"), iv = Hex("000102030405060708090a0b0c0d0e0f");
+			byte[] plain = Hex("6bc1bee22e409f96e93d7e117393172aae2d8a571e03ac9c9eb76fac45af8e51");
+			xe cipher = new xe();
+			cipher.s("aes", key, iv, false, CipherMode.CFB, PaddingMode.None, 0, "");
+			byte[] head = cipher.P(plain, 0, 5, false), tail = cipher.P(plain, 5, plain.Length - 5, true);
+			byte[] encrypted = new byte[plain.Length];
+			Array.Copy(head, encrypted, 5);
+			Array.Copy(tail, 0, encrypted, 5, tail.Length);
+			Assert.Equal(Hex("3b3fd92eb72dad20333449f8e83cfb4ac8a64537a0b3a93fcde3cdad9f1ce58b"), encrypted);
+			xe back = new xe();
+			back.s("aes", key, iv, true, CipherMode.CFB, PaddingMode.None, 0, "");
+			Assert.Equal(plain, back.S(encrypted, 0, encrypted.Length, true));
+		}
+
+		[Fact]
+		public void CbcDecryptionKeepsThePaddedBlockUntilTheEnd() {
+			byte[] key = new byte[24], iv = new byte[8], plain = new byte[20];
+			for (int i = 0; i < plain.Length; i++) plain[i] = (byte)(i * 7);
+			byte[] encrypted;
+			using (TripleDES reference = TripleDES.Create()) {
+				key = reference.Key;
+				reference.IV = iv;
+				encrypted = reference.CreateEncryptor().TransformFinalBlock(plain, 0, plain.Length);
+			}
+			xe cipher = new xe();
+			cipher.s("3des", key, iv, true, CipherMode.CBC, PaddingMode.PKCS7, 0, "");
+			byte[] first = cipher.S(encrypted, 0, 16, false);
+			Assert.Equal(8, first.Length);
+			byte[] rest = cipher.S(encrypted, 16, encrypted.Length - 16, true);
+			byte[] all = new byte[first.Length + rest.Length];
+			Array.Copy(first, all, first.Length);
+			Array.Copy(rest, 0, all, first.Length, rest.Length);
+			Assert.Equal(plain, all);
+		}
+
+		[Fact]
+		public void GcmGivesTheStandardTagAndRefusesAChangedCiphertext() {
+			// GCM specification test case 2: AES-128, zero key, zero 96-bit IV, one zero block.
+			xe cipher = new xe();
+			cipher.s("aes-gcm", new byte[16], new byte[12], false, CipherMode.ECB, PaddingMode.None, 0, "");
+			cipher.L(new byte[12], 16, new byte[0]);
+			Assert.Empty(cipher.Y(new byte[16], 0, 16, false));
+			byte[] sealedData = cipher.Y(new byte[0], 0, 0, true);
+			Assert.Equal(Hex("0388dace60b6a392f328c2b971b2fe78ab6e47d42cec13bdf53a67b21257bddf"), sealedData);
+			xe opener = new xe();
+			opener.s("aes-gcm", new byte[16], new byte[12], true, CipherMode.ECB, PaddingMode.None, 0, "");
+			opener.L(new byte[12], 16, new byte[0]);
+			Assert.Equal(new byte[16], opener.E(sealedData, 0, sealedData.Length, true));
+			sealedData[0] ^= 1;
+			opener.L(new byte[12], 16, new byte[0]);
+			Assert.Throws<Jqo>(() => opener.E(sealedData, 0, sealedData.Length, true));
+		}
+
+		[Fact]
+		public void EcSignaturesVerifyOnlyTheDigestTheySign() {
+			byte[] digest = ox.Y("sha256", JqY.Ux("signed text")), other = ox.Y("sha256", JqY.Ux("other text"));
+			foreach (int curve in new[] { 0, 3 }) {
+				dv key = xe.a(curve);
+				xe signer = new xe();
+				signer.Y(key);
+				byte[] signature = key.nA() ? signer.o(digest) : signer.q(digest);
+				Assert.Equal(curve == 3 ? 64 : 2 * key.C(), signature.Length);
+				dv publicKey = new dv();
+				publicKey.I = curve;
+				publicKey.A = key.A;
+				publicKey.dbq = key.dbq;
+				publicKey.dbr = key.dbr;
+				xe verifier = new xe();
+				verifier.Y(publicKey);
+				Assert.True(key.nA() ? verifier.u(digest, signature) : verifier.V(digest, signature));
+				Assert.False(key.nA() ? verifier.u(other, signature) : verifier.V(other, signature));
+			}
+		}
+	}
+}
