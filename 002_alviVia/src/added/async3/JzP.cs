@@ -57,6 +57,19 @@ namespace alviVia
             lock (random) random.GetBytes(buffer);
         }
 
+        /// <summary>The unsigned big-endian bytes of a big integer (its sign byte dropped).</summary>
+        public static byte[] cj(JaY value)
+        {
+            byte[] bytes = value.i();
+            if (bytes.Length > 1 && bytes[0] == 0)
+            {
+                byte[] unsigned = new byte[bytes.Length - 1];
+                Array.Copy(bytes, 1, unsigned, 0, unsigned.Length);
+                return unsigned;
+            }
+            return bytes;
+        }
+
         /// <summary>A new buffer of the given length filled with random bytes.</summary>
         public static byte[] ci(int length)
         {

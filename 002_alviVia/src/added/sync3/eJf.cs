@@ -667,7 +667,10 @@ namespace alviVia
         public byte[] o(byte[] digest)
         {
             byte[] signature = new byte[Ed25519.SignatureSize];
-            Ed25519.Sign(ecKey.uzr, 0, digest, 0, digest.Length, signature, 0);
+            // the seed comes from an OpenPGP integer, whose leading zero bytes are dropped
+            byte[] seed = new byte[Ed25519.SecretKeySize];
+            Buffer.BlockCopy(ecKey.uzr, 0, seed, seed.Length - ecKey.uzr.Length, ecKey.uzr.Length);
+            Ed25519.Sign(seed, 0, digest, 0, digest.Length, signature, 0);
             return signature;
         }
 
@@ -701,7 +704,10 @@ namespace alviVia
             if (ecKey.L())
             {
                 byte[] z = new byte[X25519.PointSize];
-                if (!X25519.CalculateAgreement(ecKey.uzr, 0, peer.W, 0, z, 0))
+                // little-endian; the high zero bytes an OpenPGP integer drops come back at the end
+                byte[] scalar = ecKey.uzr;
+                if (scalar.Length < X25519.ScalarSize) Array.Resize(ref scalar, X25519.ScalarSize);
+                if (!X25519.CalculateAgreement(scalar, 0, peer.W, 0, z, 0))
                     throw new CryptographicException("Invalid Curve25519 point.");
                 return z;
             }

@@ -14,7 +14,6 @@ namespace alviVia.Tests {
 	/// first commit's MLLP client engine (JBf) as the Mllpclient component joins it, against a
 	/// peer on 127.0.0.1: connecting to the remote host and port, sending a frame and waiting for
 	/// the commit acknowledgement, a negative one, and sending while not connected.
-	/// Pending: JBf compiles once JY has N(Exception) (see the report of issue 7).
 	/// </summary>
 	public class AsyncNetworkTests {
 		/// <summary>The component side of the client engine: records what the engine reports.</summary>
@@ -40,24 +39,23 @@ namespace alviVia.Tests {
 
 		/// <summary>
 		/// A peer that answers each frame it reads (up to end block and CR) with the next reply
-		/// byte, keeping the frames; it runs on a pool thread, as its reads block.
+		/// byte, keeping the frames; it runs off the test's context with asynchronous reads.
 		/// </summary>
 		private static Task<List<byte[]>> Peer(TcpListener listener, params byte[] replies) {
-			return Task.Run(() => {
+			return Task.Run(async () => {
 				List<byte[]> frames = new List<byte[]>();
-				using (TcpClient client = listener.AcceptTcpClient()) {
+				using (TcpClient client = await listener.AcceptTcpClientAsync()) {
 					NetworkStream stream = client.GetStream();
-					stream.ReadTimeout = 10000;
+					byte[] one = new byte[1];
 					foreach (byte reply in replies) {
 						MemoryStream frame = new MemoryStream();
-						int b;
-						while ((b = stream.ReadByte()) >= 0) {
-							frame.WriteByte((byte)b);
+						while (await stream.ReadAsync(one, 0, 1) > 0) {
+							frame.WriteByte(one[0]);
 							byte[] sofar = frame.ToArray();
 							if (sofar.Length >= 2 && sofar[sofar.Length - 2] == 28 && sofar[sofar.Length - 1] == 13) break;
 						}
 						frames.Add(frame.ToArray());
-						stream.Write(new byte[] { 11, reply, 28, 13 }, 0, 4);
+						await stream.WriteAsync(new byte[] { 11, reply, 28, 13 }, 0, 4);
 					}
 				}
 				return frames;
