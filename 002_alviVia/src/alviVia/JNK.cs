@@ -398,7 +398,7 @@ namespace alviVia{
 			j = JNN.S(chunkBuffer, base.H(), false);//final check for 0
 			// The header sets the new length and whether more chunks follow.
 			R(j);
-			i(JNN.M(chunkBuffer[0]));
+			this.i(JNN.M(chunkBuffer[0]));
 		}
 
 		private async Task readChunkHeaderAsync() {
@@ -418,7 +418,7 @@ namespace alviVia{
 			}
 			j = JNN.S(chunkBuffer, base.H(), false);//final check for 0
 			R(j);
-			i(JNN.M(chunkBuffer[0]));
+			this.i(JNN.M(chunkBuffer[0]));
 		}
 
 		private void putPreludeAndChunk(JoP A) {

@@ -80,9 +80,9 @@ namespace alviVia {
 			return Latin1.GetString(data, offset, length - offset);
 		}
 
-		/// <summary>The byte at index.</summary>
-		public int wM(int index) {
-			return data[index];
+		/// <summary>The byte at index, as a character (JLr.B and Jiu.Ya take a char).</summary>
+		public char wM(int index) {
+			return (char)data[index];
 		}
 
 		/// <summary>Sets the byte at index.</summary>

@@ -32,6 +32,28 @@ namespace alviVia {
 			return hash.HashSize;
 		}
 
+		/// <summary>An asymmetric algorithm by name: ElGamal (gu) or ECDH.</summary>
+		public static AsymmetricAlgorithm t(string algorithm) {
+			switch ((algorithm ?? "").ToLowerInvariant()) {
+				case "elgamal":
+					return new gu();
+				case "ecdh":
+					return ECDiffieHellman.Create();
+			}
+			throw new Jqo(702, "Could not create asymmetric algorithm: " + algorithm + ".");
+		}
+
+		/// <summary>The unsigned big-endian bytes of a big integer (its sign byte dropped).</summary>
+		public static byte[] rG(L value) {
+			byte[] bytes = value.V();
+			if (bytes.Length > 1 && bytes[0] == 0) {
+				byte[] unsigned = new byte[bytes.Length - 1];
+				Array.Copy(bytes, 1, unsigned, 0, unsigned.Length);
+				return unsigned;
+			}
+			return bytes;
+		}
+
 		/// <summary>A new HMAC of the named algorithm ("HMACSHA1", "hmacsha256", "HMACMD5" ...).</summary>
 		public static KeyedHashAlgorithm q(string algorithm) {
 			KeyedHashAlgorithm mac = null;
