@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Security.Cryptography;
 using alviVia;
 using Xunit;
@@ -147,6 +148,48 @@ namespace alviVia.Tests {
 				Assert.True(key.nA() ? verifier.u(digest, signature) : verifier.V(digest, signature));
 				Assert.False(key.nA() ? verifier.u(other, signature) : verifier.V(other, signature));
 			}
+		}
+
+		[Fact]
+		public void KeyPacketWrittenAndReadBackKeepsItsKeyIdAndFingerprint() {
+			// An RSA key with a leading zero byte on its modulus; the packet stores it without.
+			RSAParameters rsa = new RSAParameters();
+			rsa.Modulus = Hex("00c1d2e3f405162738495a6b7c8d9eafb0c1d2e3f405162738495a6b7c8d9eaf01");
+			rsa.Exponent = Hex("010001");
+			JNa key = new JNa();
+			key.S(0x5f000000);
+			key.Ns(rsa);
+			byte[] body = key.R();
+			// Version 4, creation time, algorithm 1, then n and e as MPIs (bit count first).
+			Assert.Equal(Hex("045f00000001" + "0100" + "c1d2e3f405162738495a6b7c8d9eafb0c1d2e3f405162738495a6b7c8d9eaf01" + "0011010001"), body);
+			JNa read = new JNa();
+			read.i(body, body.Length);
+			Assert.Equal(1, read.w());
+			Assert.Equal(0x5f000000L * 1000L, read.C());
+			Assert.Equal(rsa.Exponent, read.j());
+			Assert.Equal(((RSAParameters)key.Ud()).Modulus, ((RSAParameters)read.Ud()).Modulus);
+			// v4 fingerprint: SHA-1 over 0x99, the two-byte body length and the body; key id: its last 8 bytes.
+			byte[] hashed = new byte[body.Length + 3];
+			hashed[0] = 0x99; hashed[2] = (byte)body.Length;
+			Array.Copy(body, 0, hashed, 3, body.Length);
+			byte[] expected = SHA1.Create().ComputeHash(hashed);
+			JoP print = new JoP(), keyId = new JoP();
+			read.n(print);
+			read.L(keyId);
+			Assert.Equal(expected, print.t());
+			Assert.Equal(expected.Skip(12).ToArray(), keyId.t());
+			// A subkey copied from it keeps its own tag and the same key; a changed key changes the fingerprint.
+			JNv subkey = new JNv();
+			subkey.k(read);
+			Assert.Equal(14, subkey.D());
+			JoP subPrint = new JoP();
+			subkey.n(subPrint);
+			Assert.Equal(expected, subPrint.t());
+			read.q(3);
+			JoP v3Print = new JoP();
+			read.n(v3Print);
+			Assert.Equal(16, v3Print.L());
+			Assert.Equal(108, Assert.Throws<Jqo>(() => read.q(5)).n());
 		}
 	}
 }

@@ -55,5 +55,27 @@ namespace alviVia.Tests {
 				Assert.Equal(new[] { "request 127.0.0.1", "connected", "start", "data MSH|^~\\&|A|B", "end", "ackout", "disconnected" }, owner.Events.ToArray());
 			}
 		}
+
+		[Fact]
+		public void ShutdownClosesEveryConnectionAndStopsListening() {
+			ServerOwner owner = new ServerOwner();
+			Bgr server = new Bgr(owner, new object());
+			server.OZ(0);
+			server.X();
+			System.Net.Sockets.TcpClient peer = new System.Net.Sockets.TcpClient("127.0.0.1", server.Uy());
+			try {
+				for (int i = 0; i < 200 && server.gp().Count == 0; i++) { server.vc(); Thread.Sleep(10); }
+				Assert.Equal(1, server.gp().Count);
+				((exB) server).V();
+				Assert.False(((exf) server).S());
+				Assert.Equal(0, server.gp().Count);
+				peer.Client.ReceiveTimeout = 5000;
+				Assert.Equal(0, peer.Client.Receive(new byte[1])); // the server closed its end
+			} finally {
+				peer.Close();
+				server.vm();
+			}
+			lock (owner.Events) Assert.Equal(new[] { "request 127.0.0.1", "connected", "disconnected" }, owner.Events.ToArray());
+		}
 	}
 }

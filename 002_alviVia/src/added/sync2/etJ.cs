@@ -14,6 +14,19 @@ namespace alviVia
         public etJ(object server, Socket socket, object context, string connectionId) : base(server, context)
         {
             A = connectionId ?? "";
+            exB listener = server as exB;
+            if (listener != null)
+            {
+                // The connection starts with the server's settings: timeout, keep-alive and TLS
+                // (as the server side, asking the client for a certificate when set).
+                Tr(listener.Y());
+                if (listener.vf()) socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
+                nC(listener.Ei());
+                Of(listener.UA());
+                Op(listener.UQ());
+                tlsServer = true;
+                tlsAskClient = listener.vI();
+            }
             Os(ewz.C(socket));
             Ur(ewz.a(socket));
             Uf(socket);

@@ -14,6 +14,9 @@ namespace alviVia
     {
         private readonly Hashtable connections = new Hashtable();
         private int lastId;
+        private int defaultTimeout = 60;
+        private bool keepAlive;
+        private bool authenticateClients;
 
         public exB(object owner, object context) : base(context)
         {
@@ -49,6 +52,62 @@ namespace alviVia
             exd connection = j(connectionId);
             if (connection == null) throw new ewr(126, "Invalid connection Id.");
             connection.OW(false);
+        }
+
+        /// <summary>Interrupts the operation in progress on the connection with the id.</summary>
+        public void R(string connectionId)
+        {
+            exd connection = j(connectionId);
+            if (connection == null) throw new ewr(126, "Invalid connection Id.");
+            connection.OZ();
+        }
+
+        /// <summary>Shuts down: stops listening and closes every connection.</summary>
+        public new void V()
+        {
+            R();
+            foreach (string id in new ArrayList(connections.Keys))
+            {
+                ((exd)connections[id]).OW(false);
+                connections.Remove(id);
+                WA(id, 0, "Disconnected.");
+            }
+        }
+
+        /// <summary>The timeout, in seconds, each incoming connection starts with (0: none).</summary>
+        public int Y()
+        {
+            return defaultTimeout;
+        }
+
+        /// <summary>Sets the timeout, in seconds, each incoming connection starts with (0: none).</summary>
+        public void a(int seconds)
+        {
+            defaultTimeout = seconds;
+        }
+
+        /// <summary>Whether incoming connections send TCP keep-alives.</summary>
+        public bool vf()
+        {
+            return keepAlive;
+        }
+
+        /// <summary>Sets whether incoming connections send TCP keep-alives.</summary>
+        public void Ov(bool enabled)
+        {
+            keepAlive = enabled;
+        }
+
+        /// <summary>Whether TLS connections ask the client for a certificate.</summary>
+        public bool vI()
+        {
+            return authenticateClients;
+        }
+
+        /// <summary>Sets whether TLS connections ask the client for a certificate.</summary>
+        public void Tp(bool ask)
+        {
+            authenticateClients = ask;
         }
 
         /// <summary>Makes the engine's object for an accepted connection.</summary>

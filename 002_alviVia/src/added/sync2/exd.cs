@@ -35,6 +35,8 @@ namespace alviVia
         protected internal string vor = "";
         /// <summary>The TLS state: 0 none, 2 negotiated.</summary>
         protected internal int vqp;
+        /// <summary>Whether TLS runs as the server side (a connection a server accepted), and whether it then asks the client for a certificate.</summary>
+        protected internal bool tlsServer, tlsAskClient;
         /// <summary>When the connection was last active (see Tx).</summary>
         protected DateTime idleSince = DateTime.UtcNow;
         private string tlsHost = "";
@@ -345,13 +347,15 @@ namespace alviVia
 
         private void StartTls()
         {
-            tls = new SslStream(stream, false, CheckServer);
-            X509CertificateCollection mine = new X509CertificateCollection();
             X509Certificate2 own = ToX509(sslCert);
+            tls = tlsServer ? new SslStream(stream, false, (sender, certificate, chain, errors) => true) : new SslStream(stream, false, CheckServer);
+            X509CertificateCollection mine = new X509CertificateCollection();
             if (own != null) mine.Add(own);
             try
             {
-                tls.AuthenticateAsClient(H(), mine, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false);
+                if (!tlsServer) tls.AuthenticateAsClient(H(), mine, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false);
+                else if (own == null) throw new ewr(270, "No server certificate (SSLCert) for TLS.");
+                else tls.AuthenticateAsServer(own, tlsAskClient, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false);
             }
             catch (AuthenticationException ex)
             {
@@ -640,6 +644,12 @@ namespace alviVia
                 if (matched == part.Length) return start;
             }
             return -1;
+        }
+
+        /// <summary>Connects to the remote host (protocol engines add their own steps).</summary>
+        public virtual void vT()
+        {
+            OW(true);
         }
 
         /// <summary>Processes pending events (the connection's data and events).</summary>
