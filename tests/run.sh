@@ -22,7 +22,10 @@ runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tool
 passed=0; failed=0
 for dll in tests/*.Tests/bin/Debug/net48/*.Tests.dll; do
   [ -f "$dll" ] || continue
-  out=$(timeout 900 mono "$runner" "$dll" -noappdomain 2>&1)
+  # One test class at a time: the engines' socket tests block threads, and in parallel Mono's thread pool
+  # has been seen to stall. A run that still stalls is ended after 5 minutes and tried once more.
+  out=$(timeout 300 mono "$runner" "$dll" -noappdomain -parallel none 2>&1)
+  if [ $? -eq 124 ]; then echo "$dll: stalled, run again"; out=$(timeout 300 mono "$runner" "$dll" -noappdomain -parallel none 2>&1); fi
   echo "$out"
   sum=$(echo "$out" | grep -E "Total: [0-9]+, Errors: [0-9]+, Failed: [0-9]+, Skipped: [0-9]+" | tail -1)
   if [ -z "$sum" ]; then failed=$((failed + 1)); echo "no summary from $dll"; continue; fi

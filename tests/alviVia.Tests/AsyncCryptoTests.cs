@@ -191,5 +191,31 @@ namespace alviVia.Tests {
 			Assert.Equal(16, v3Print.L());
 			Assert.Equal(108, Assert.Throws<Jqo>(() => read.q(5)).n());
 		}
+
+		[Fact]
+		public void KeyNameIsTheKeygripGnuPGGivesTheKeyFile() {
+			// Public-key packet bodies exported by GnuPG 2.2 (Ed25519, NIST P-256) with the fingerprint and
+			// keygrip it lists (gpg --with-keygrip); the key file of a secret key is named by the keygrip.
+			string[,] keys = {
+				{ "046b1ef96b16092b06010401da470f01010740d9481ec7e2e76bb8dd4bbf8161c4118ecb8dfa1486ad1ac6774ee6f5d00a4d47",
+				  "B188EC03EEDCA2E3AA9A22ED59F3390B213038A4", "5710E7D6FE3E9A6346D9B4AF40E4F30A50CDF60E" },
+				{ "046b1ef94f13082a8648ce3d03010702030471d1f2b1e4e6a3b3a14936dbd815a45eed23ef047f6d85ee899998aab7de19377e3f365c1cbd2b3c4d947a2a515d883e6529d3b40ebd073becb75ee848aa2d7a",
+				  "D4A1318ABA34B69BE3D38079A2502687D197B09D", "0648A33EE63DC032C6D7EC7403D7ABDA574C4FC7" } };
+			for (int index = 0; index < 2; index++) {
+				byte[] body = Hex(keys[index, 0]);
+				JNa key = new JNa();
+				key.i(body, body.Length);
+				JoP print = new JoP(), grip = new JoP();
+				key.n(print);
+				key.B(grip);
+				Assert.Equal(Hex(keys[index, 1]), print.t());
+				Assert.Equal(keys[index, 2], grip.F());
+				// Read into a key object and written back, the packet is the same.
+				JNa again = new JNa();
+				again.S((int)(key.C() / 1000));
+				again.Ns(key.Ud());
+				Assert.Equal(body, again.R());
+			}
+		}
 	}
 }

@@ -474,7 +474,7 @@ namespace alviVia {
 			}
 		}
 		
-		public void ye(nsoftware.IPWorksEDI.hP value) {
+		public void ye(hP value) {
 			if (this.transport != null) {
 				this.transport.DK(value);
 			}

@@ -44,6 +44,9 @@ namespace alviVia {
 		private bool keepAlive;
 		private bool acceptData = true;
 		private TaskCompletionSource<bool> resumed;
+		private volatile bool reading;
+		private volatile bool upgrading;
+		private TaskCompletionSource<byte[]> handover;
 		private readonly MemoryStream pending = new MemoryStream();
 		private readonly SemaphoreSlim delivering = new SemaphoreSlim(1, 1);
 
@@ -272,16 +275,95 @@ namespace alviVia {
 		public async Task Fc() {
 			if (tls != null) return;
 			if (!connected) throw new Jqo(1117, "Action impossible while not connected.");
-			SslStream secured = new SslStream(stream, true, CheckServer);
+			Stream plain = stream;
+			bool handOver = reading;
+			if (handOver) {
+				// The reading loop waits on the plain connection: the next bytes it gets are the
+				// server's first handshake bytes, which it hands to the handshake and then stops.
+				handover = new TaskCompletionSource<byte[]>();
+				upgrading = true;
+				plain = new Handover(stream, handover.Task);
+			}
+			SslStream secured = new SslStream(plain, true, CheckServer);
 			try {
 				await secured.AuthenticateAsClientAsync(remoteHost, new X509CertificateCollection(), SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false).ConfigureAwait(false);
 			} catch (Exception e) when (e is AuthenticationException || e is IOException) {
 				throw new Jqo(e, 270, "TLS handshake failed: " + e.Message);
+			} finally {
+				upgrading = false;
 			}
 			tls = secured;
 			stream = secured;
 			W("SSLHandshakeComplete", 0, "OK", "");
 			FireSSLStatus("TLS established: " + secured.SslProtocol + ", " + secured.CipherAlgorithm + " " + secured.CipherStrength + " bits.");
+			if (handOver) {
+				Task restarted = Receive();
+			}
+		}
+
+		/// <summary>
+		/// The plain connection under a TLS handshake started while the reading loop waits on it:
+		/// reads first return the bytes that loop hands over, then go to the connection; writes go
+		/// straight to it.
+		/// </summary>
+		private sealed class Handover : Stream {
+			private readonly Stream inner;
+			private readonly Task<byte[]> first;
+			private byte[] kept;
+			private int offset;
+			private bool taken;
+
+			public Handover(Stream inner, Task<byte[]> first) {
+				this.inner = inner;
+				this.first = first;
+			}
+
+			public override async Task<int> ReadAsync(byte[] buffer, int index, int count, CancellationToken token) {
+				if (!taken) {
+					kept = await first.ConfigureAwait(false);
+					taken = true;
+				}
+				if (kept != null && offset < kept.Length) {
+					int n = Math.Min(count, kept.Length - offset);
+					Buffer.BlockCopy(kept, offset, buffer, index, n);
+					offset += n;
+					return n;
+				}
+				return await inner.ReadAsync(buffer, index, count, token).ConfigureAwait(false);
+			}
+
+			public override int Read(byte[] buffer, int index, int count) {
+				return ReadAsync(buffer, index, count, CancellationToken.None).GetAwaiter().GetResult();
+			}
+
+			public override Task WriteAsync(byte[] buffer, int index, int count, CancellationToken token) {
+				return inner.WriteAsync(buffer, index, count, token);
+			}
+
+			public override void Write(byte[] buffer, int index, int count) {
+				inner.Write(buffer, index, count);
+			}
+
+			public override Task FlushAsync(CancellationToken token) {
+				return inner.FlushAsync(token);
+			}
+
+			public override void Flush() {
+				inner.Flush();
+			}
+
+			public override bool CanRead { get { return true; } }
+			public override bool CanWrite { get { return true; } }
+			public override bool CanSeek { get { return false; } }
+			public override long Length { get { throw new NotSupportedException(); } }
+			public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
+			public override long Seek(long offset, SeekOrigin origin) { throw new NotSupportedException(); }
+			public override void SetLength(long value) { throw new NotSupportedException(); }
+
+			protected override void Dispose(bool disposing) {
+				if (disposing) inner.Dispose();
+				base.Dispose(disposing);
+			}
 		}
 
 		/// <summary>
@@ -443,6 +525,7 @@ namespace alviVia {
 			byte[] buffer = new byte[16384];
 			int code = 0;
 			string description = "";
+			reading = true;
 			try {
 				while (true) {
 					while (!acceptData && connected) {
@@ -452,6 +535,12 @@ namespace alviVia {
 						if (!await waiting.Task.ConfigureAwait(false)) break;
 					}
 					int count = await stream.ReadAsync(buffer, 0, buffer.Length).ConfigureAwait(false);
+					if (upgrading) {
+						// A TLS handshake started meanwhile (Fc): these bytes are its; it reads on.
+						reading = false;
+						handover.TrySetResult(JqY.S(buffer, 0, Math.Max(count, 0)));
+						return;
+					}
 					if (count <= 0) break;
 					lock (pending) pending.Write(buffer, 0, count);
 					await Deliver(false).ConfigureAwait(false);
@@ -462,6 +551,11 @@ namespace alviVia {
 					code = socketError.ErrorCode;
 					description = socketError.Message;
 				}
+			}
+			reading = false;
+			if (upgrading) {
+				handover.TrySetResult(JY.bil);
+				return;
 			}
 			await Deliver(true).ConfigureAwait(false);
 			connected = false;

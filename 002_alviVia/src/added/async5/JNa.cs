@@ -10,17 +10,17 @@ namespace alviVia {
 		private int version;
 		private long creationTime;
 		private int validDays;
-		protected internal byte algorithm;
-		protected internal int curveId;
+		private byte algorithm;
+		private int curveId;
 		private JoJ fingerprint = new JoJ();
-		protected internal JoP modulus = new JoP();
-		protected internal JoP exponent = new JoP();
+		private JoP modulus = new JoP();
+		private JoP exponent = new JoP();
 		protected internal JoP knl = new JoP();
 		protected internal JoP knm = new JoP();
-		protected internal JoP generator = new JoP();
-		protected internal JoP publicValue = new JoP();
-		protected internal JoP ecPoint = new JoP();
-		protected internal JoP kdfParameters = new JoP();
+		private JoP generator = new JoP();
+		private JoP publicValue = new JoP();
+		private JoP ecPoint = new JoP();
+		private JoP kdfParameters = new JoP();
 
 		public JNa() {
 			// New keys are version 4 RSA stamped with the current time (milliseconds, as E() reads
@@ -250,11 +250,74 @@ namespace alviVia {
 			Jiu.o(dir, name.F(), output);
 		}
 
-		/// <summary>Name of the key: its key id in hex.</summary>
+		/// <summary>
+		/// Name of the key: its keygrip in hex, the name GnuPG 2 gives the key's file in
+		/// private-keys-v1.d. RSA hashes n; DSA, ElGamal and EC keys hash each parameter as
+		/// "(1:" name length ":" bytes ")" (libgcrypt's rule; EC: p a b g n q, no cofactor).
+		/// </summary>
 		public void B(JoP output) {
-			JoP keyId = new JoP();
-			L(keyId);
-			Jiu.i(keyId.t(), keyId.L(), output);
+			JoP data = new JoP();
+			switch (w()) {
+			case 1:
+			case 2:
+			case 3:
+				data.w(Signed(modulus.t()));
+				break;
+			case 17:
+				Grip(data, 'p', Signed(knl.t()));
+				Grip(data, 'q', Signed(knm.t()));
+				Grip(data, 'g', Signed(generator.t()));
+				Grip(data, 'y', Signed(publicValue.t()));
+				break;
+			case 16:
+				Grip(data, 'p', Signed(knl.t()));
+				Grip(data, 'g', Signed(generator.t()));
+				Grip(data, 'y', Signed(publicValue.t()));
+				break;
+			default:
+				dv ec = Ud() as dv;
+				if (ec == null) throw UnsupportedAlgorithm();
+				if (ec.nA() || ec.z()) {
+					// libgcrypt's tables for the two 25519 curves (a and b as it writes them), with
+					// the point without its 0x40 prefix.
+					Grip(data, 'p', JqY.UM("7FFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFFED"));
+					Grip(data, 'a', JqY.UM(ec.nA() ? "01" : "01DB41"));
+					Grip(data, 'b', JqY.UM(ec.nA() ? "2DFC9311D490018C7338BF8688861767FF8FF5B2BEBE27548A14B235ECA6874A" : "01"));
+					Grip(data, 'g', JqY.UM(ec.nA()
+						? "04216936D3CD6E53FEC0A4E231FDD6DC5C692CC7609525A7B2C9562D608F25D51A6666666666666666666666666666666666666666666666666666666666666658"
+						: "04000000000000000000000000000000000000000000000000000000000000000920AE19A1B8A086B4E01EDD2C7748D14C923D4D7E6D7C61B229E9C5A27ECED3D9"));
+					Grip(data, 'n', JqY.UM("1000000000000000000000000000000014DEF9DEA2F79CD65812631A5CF5D3ED"));
+					Grip(data, 'q', Jiu.L(ecPoint.t()));
+					break;
+				}
+				Org.BouncyCastle.Crypto.Parameters.ECDomainParameters domain = ec.Domain();
+				Grip(data, 'p', domain.Curve.Field.Characteristic.ToByteArrayUnsigned());
+				Grip(data, 'a', domain.Curve.A.ToBigInteger().ToByteArrayUnsigned());
+				Grip(data, 'b', domain.Curve.B.ToBigInteger().ToByteArrayUnsigned());
+				Grip(data, 'g', domain.G.GetEncoded(false));
+				Grip(data, 'n', domain.N.ToByteArrayUnsigned());
+				Grip(data, 'q', ecPoint.t());
+				break;
+			}
+			xe hash = Jiu.P(2);
+			Jiu.t(hash, data.t(), data.L());
+			JoJ grip = new JoJ();
+			Jiu.M(hash, grip);
+			Jiu.i(grip.i(), grip.F(), output);
+		}
+
+		private static void Grip(JoP data, char name, byte[] value) {
+			data.j("(1:" + name + value.Length + ":");
+			data.w(value);
+			data.j(")");
+		}
+
+		// An MPI as GnuPG stores it: a leading zero byte when the top bit is set.
+		private static byte[] Signed(byte[] value) {
+			if (value.Length == 0 || (value[0] & 0x80) == 0) return value;
+			byte[] result = new byte[value.Length + 1];
+			System.Array.Copy(value, 0, result, 1, value.Length);
+			return result;
 		}
 
 		/// <summary>Copies only the public part of source (a secret key's secret part is dropped).</summary>
