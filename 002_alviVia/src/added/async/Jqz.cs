@@ -104,7 +104,7 @@ namespace alviVia {
 		}
 
 		/// <summary>The byte at index.</summary>
-		public int nn(int index) {
+		public byte nn(int index) {
 			return data[index];
 		}
 
