@@ -1,0 +1,69 @@
+#!/usr/bin/env bash
+# fix002.sh - fixed-point compile of 002_alviVia (issue 6). Re-runnable; takes 10-40 seconds.
+#
+# Usage:  002_alviVia/tools/fix002.sh [--dry] [--copies] [REPO]        (REPO defaults to this repository)
+#   Compiles together every .cs file of 002_alviVia/src at the FIRST commit (minus the repeats listed in EXCLUDE
+#   below) and under src/copies/** (issue 6's cross-namespace copies), which go in only if they compile, plus every
+#   file now under 002_alviVia/src/added/** (issue 7's new classes), which must compile, with full diagnostics
+#   (method bodies too). Every file with an error is dropped (all pieces of a partial type go in or out together),
+#   and the compile is repeated until it is clean. Then:
+#     - 002_alviVia/FirstCommitFiles.props gets the surviving first-commit files (imported by alviVia.csproj,
+#       which adds src/added/**/*.cs by glob itself). --dry: leave the props and OUT_OF_BUILD.md untouched.
+#     - 002_alviVia/OUT_OF_BUILD.md gets the files still out, grouped by reason, with the counts (--dry: not written).
+#     - /tmp/fix002/summary.txt : counts, missing names ranked by how many out files wait for them, and the out
+#       files grouped by their most-waited-for missing name (what each left-out file waits for).
+#       /tmp/fix002/errors.txt : every error of every out file; in.txt / out.txt / out.tsv : the lists.
+#   --copies: first (re)write src/copies/<sync|async>/<Name>.cs: every event-args class, handler delegate, enum,
+#     exception or licence provider that one public namespace uses but lacks while the other declares it, copied
+#     from that sibling (family names ewr<->Jqo, JaN<->w, Jai.o<->M.G, BSx.V/L<->Joz.Y/j translated). src/copies is rewritten
+#     from scratch; a copy whose name is later written under src/added is skipped (re-run --copies to delete it).
+#   Exit 1 if a file under src/added does not compile (the glob would break the real build): fix it first.
+#   After it, check with: dotnet build 002_alviVia/alviVia.csproj -v q -nologo
+# Keep REFS in step with the <Reference> items of alviVia.csproj (and the package line below with its PackageReferences).
+set -euo pipefail
+DRY=""; COPIES=""
+while [ $# -gt 0 ]; do case "$1" in --dry) DRY=--dry; shift;; --copies) COPIES=--copies; shift;; *) break;; esac; done
+REPO=${1:-$(cd "$(dirname "$0")/../.." && pwd)}
+PROJ=$REPO/002_alviVia
+OUT=${FIX002_OUT:-/tmp/fix002}
+TOOL=$(cd "$(dirname "$0")" && pwd)/fix002
+REFDIR=$(ls -d ~/.nuget/packages/microsoft.netframework.referenceassemblies.net48/1.0.3/build/.NETFramework/v4.8)
+REFS="mscorlib System System.Core System.Xml System.Data System.Drawing System.Windows.Forms System.Security System.Web System.Design System.Runtime.Serialization System.IO.Compression System.Configuration System.Net.Http Microsoft.CSharp System.Numerics"
+# Repeats built once elsewhere (report section 1C): left out on purpose, never candidates.
+EXCLUDE="src/nsoftware/IPWorksEDI/IPWorksEDICargotranslator.cs
+src/nsoftware/IPWorksEDI/CargovalidatorEventArgs.cs"
+
+# Public files still written in the descriptive dialect (report section 7; the EDI reader/validator/translator/writer
+# ones, and the ValidationErrorDetail/GISBElement/EDIElement wrappers, were pointed at their obfuscated siblings in
+# issue 6): grouped apart in OUT_OF_BUILD.md.
+DIALECT="nsoftware/IPWorksEDI/Ftp.cs
+nsoftware/IPWorksEDI/IPWorksEDI.cs
+nsoftware/IPWorksEDI/Mllpclient.cs
+nsoftware/IPWorksEDI/Rnifreceiver.cs
+nsoftware/IPWorksEDI/Http.cs
+nsoftware/IPWorksEDIZen220r/Receiver.cs
+nsoftware/async/IPWorksEDI/Gisbreceiver.cs
+nsoftware/async/IPWorksEDI/Mllpclient.cs
+nsoftware/async/IPWorksEDI/As4client.cs
+nsoftware/async/IPWorksEDI/Rnifreceiver.cs
+nsoftware/async/IPWorksEDI/DirEntry.cs
+nsoftware/async/IPWorksEDI/DirEntryList.cs
+nsoftware/async/SynoVel/Imap.cs"
+mkdir -p "$OUT"
+if [ ! -f "$TOOL/bin/fix002.dll" ] || [ -n "$(find "$TOOL" -maxdepth 1 -name "*.cs" -newer "$TOOL/bin/fix002.dll")" ]; then
+  dotnet build "$TOOL/fix002.csproj" -c Release -o "$TOOL/bin" -v q -nologo >&2
+fi
+FIRST=$(git -C "$REPO" rev-list --max-parents=0 HEAD | tail -1)
+git -C "$REPO" ls-tree -r --name-only "$FIRST" -- 002_alviVia/src | grep '\.cs$' | sed 's#^002_alviVia/##' \
+  | grep -vxF -f <(echo "$EXCLUDE") > "$OUT/candidates.txt"
+args=(--proj "$PROJ" --list "$OUT/candidates.txt" --refdir "$REFDIR" --props "$PROJ/FirstCommitFiles.props" --out "$OUT"
+      --define TRACE --define DEBUG --define NETFRAMEWORK --define NET48)
+for r in $REFS; do args+=(--ref "$r"); done
+# NuGet packages of alviVia.csproj (a path without ".dll": the tool adds it; an absolute path overrides --refdir)
+args+=(--ref "$(ls -d ~/.nuget/packages/bouncycastle.cryptography/2.7.0/lib/net461)/BouncyCastle.Cryptography")
+[ -n "$DRY" ] && args+=(--dry)
+[ -n "$COPIES" ] && args+=(--copies)
+[ -z "$DRY" ] && args+=(--md "$PROJ/OUT_OF_BUILD.md")
+echo "$DIALECT" > "$OUT/dialect.txt"; args+=(--pubstyle "$OUT/dialect.txt")
+dotnet "$TOOL/bin/fix002.dll" "${args[@]}"
+echo "excluded as repeats: $(echo "$EXCLUDE" | wc -l); summary: $OUT/summary.txt"
