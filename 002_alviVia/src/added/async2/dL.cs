@@ -54,6 +54,19 @@ namespace alviVia {
 			return bytes;
 		}
 
+		/// <summary>
+		/// Brings RSA key parameters to the lengths the .NET RSA classes take (modulus and exponent
+		/// without leading zeros, D as long as the modulus, the CRT values half as long); JzP.cz does it.
+		/// </summary>
+		public static void rD(ref RSAParameters parameters) {
+			JzP.cz(ref parameters);
+		}
+
+		/// <summary>Brings DSA key parameters to the lengths the .NET DSA classes take (JzP.cM).</summary>
+		public static void ry(ref DSAParameters parameters) {
+			JzP.cM(ref parameters);
+		}
+
 		/// <summary>A new HMAC of the named algorithm ("HMACSHA1", "hmacsha256", "HMACMD5" ...).</summary>
 		public static KeyedHashAlgorithm q(string algorithm) {
 			KeyedHashAlgorithm mac = null;

@@ -40,6 +40,127 @@ namespace alviVia
             return (Domain().Curve.FieldSize + 7) / 8;
         }
 
+        /// <summary>
+        /// Takes a key from a CNG key blob (BCRYPT_ECCKEY_BLOB: a little-endian magic and coordinate
+        /// length, then x, y and, in a private blob, d). The ECDSA and ECDH magics of P-256, P-384
+        /// and P-521 are read.
+        /// </summary>
+        public void w(byte[] blob)
+        {
+            if (blob == null || blob.Length < 8) throw new Jqo(144, "Invalid CNG key blob.");
+            int magic = BitConverter.ToInt32(blob, 0), size = BitConverter.ToInt32(blob, 4);
+            // "ECS1".."ECS6" (ECDSA) and "ECK1".."ECK6" (ECDH): odd public, even private, 1/2 P-256, 3/4 P-384, 5/6 P-521
+            int kind = (magic >> 24) - '1';
+            if (((magic & 0xFFFFFF) != 0x534345 && (magic & 0xFFFFFF) != 0x4B4345) || kind < 0 || kind > 5)
+                throw new Jqo(144, "Unsupported CNG key blob.");
+            bool isPrivate = kind % 2 == 1;
+            if (size <= 0 || blob.Length < 8 + size * (isPrivate ? 3 : 2)) throw new Jqo(144, "Invalid CNG key blob.");
+            I = kind / 2;
+            A = Part(blob, 8, size);
+            dbq = Part(blob, 8 + size, size);
+            U = isPrivate ? Part(blob, 8 + 2 * size, size) : null;
+            dbs = null;
+            dbr = null;
+        }
+
+        private static byte[] Part(byte[] data, int offset, int length)
+        {
+            byte[] part = new byte[length];
+            Buffer.BlockCopy(data, offset, part, 0, length);
+            return part;
+        }
+
+        /// <summary>
+        /// Checks the key before it is loaded. On the Weierstrass curves a public point must lie on
+        /// the curve (in its prime-order subgroup) and a private scalar in 1..n-1; the raw curves
+        /// need keys of their length. With strict, a key holding both parts must have them match.
+        /// </summary>
+        public void L(bool strict)
+        {
+            if (I >= 3 && I <= 6)
+            {
+                int size = US(I);
+                if (dbr != null && dbr.Length != size) throw new System.Security.Cryptography.CryptographicException("Invalid ECC public key.");
+                if (dbs != null && dbs.Length != (I == 4 ? Org.BouncyCastle.Math.EC.Rfc8032.Ed448.SecretKeySize : size)) throw new System.Security.Cryptography.CryptographicException("Invalid ECC private key.");
+                if (!strict || dbr == null || dbs == null) return;
+                byte[] derived = new byte[size];
+                switch (I)
+                {
+                    case 3: Org.BouncyCastle.Math.EC.Rfc8032.Ed25519.GeneratePublicKey(dbs, 0, derived, 0); break;
+                    case 4: Org.BouncyCastle.Math.EC.Rfc8032.Ed448.GeneratePublicKey(dbs, 0, derived, 0); break;
+                    case 5: Org.BouncyCastle.Math.EC.Rfc7748.X25519.ScalarMultBase(dbs, 0, derived, 0); break;
+                    default: Org.BouncyCastle.Math.EC.Rfc7748.X448.ScalarMultBase(dbs, 0, derived, 0); break;
+                }
+                if (!Org.BouncyCastle.Utilities.Arrays.FixedTimeEquals(derived, dbr)) throw new System.Security.Cryptography.CryptographicException("The ECC private key does not match the public key.");
+                return;
+            }
+            if (U == null && (A == null || dbq == null)) return;
+            ECDomainParameters domain = Domain();
+            ECPoint given = null;
+            if (A != null && dbq != null)
+            {
+                try
+                {
+                    given = domain.Curve.CreatePoint(new Org.BouncyCastle.Math.BigInteger(1, A), new Org.BouncyCastle.Math.BigInteger(1, dbq));
+                }
+                catch (ArgumentException ex)
+                {
+                    throw new System.Security.Cryptography.CryptographicException("Invalid ECC public key.", ex);
+                }
+                if (given.IsInfinity || !given.IsValid()) throw new System.Security.Cryptography.CryptographicException("The ECC public key is not a point of the curve.");
+            }
+            if (U == null) return;
+            Org.BouncyCastle.Math.BigInteger d = new Org.BouncyCastle.Math.BigInteger(1, U);
+            if (d.SignValue <= 0 || d.CompareTo(domain.N) >= 0) throw new System.Security.Cryptography.CryptographicException("Invalid ECC private key.");
+            if (strict && given != null && !domain.G.Multiply(d).Normalize().Equals(given))
+                throw new System.Security.Cryptography.CryptographicException("The ECC private key does not match the public key.");
+        }
+
+        private static readonly string[] CurveNames =
+        {
+            "secp256r1", "secp384r1", "secp521r1", "Ed25519", "Ed448", "Curve25519", "Curve448",
+            null, null, null, "secp256k1", null, null, null, "BrainpoolP256r1", null, "BrainpoolP384r1", "BrainpoolP512r1",
+        };
+
+        /// <summary>The name of a curve code; "" for an unknown code.</summary>
+        public static string Ub(int curve)
+        {
+            return curve >= 0 && curve < CurveNames.Length && CurveNames[curve] != null ? CurveNames[curve] : "";
+        }
+
+        /// <summary>The curve code of a name (case ignored; also X25519, X448, P-256, P-384, P-521); -1 when unknown.</summary>
+        public static int UO(string name)
+        {
+            string n = (name ?? "").Trim().ToLowerInvariant();
+            switch (n)
+            {
+                case "x25519": return 5;
+                case "x448": return 6;
+                case "p-256": case "p256": case "prime256v1": return 0;
+                case "p-384": case "p384": return 1;
+                case "p-521": case "p521": return 2;
+            }
+            for (int i = 0; i < CurveNames.Length; i++)
+                if (CurveNames[i] != null && CurveNames[i].ToLowerInvariant() == n) return i;
+            return -1;
+        }
+
+        /// <summary>The key size of a curve code in bytes (of a coordinate, or of a raw public key); 0 for an unknown code.</summary>
+        public static int US(int curve)
+        {
+            switch (curve)
+            {
+                case 3: return Org.BouncyCastle.Math.EC.Rfc8032.Ed25519.PublicKeySize;
+                case 4: return Org.BouncyCastle.Math.EC.Rfc8032.Ed448.PublicKeySize;
+                case 5: return Org.BouncyCastle.Math.EC.Rfc7748.X25519.PointSize;
+                case 6: return Org.BouncyCastle.Math.EC.Rfc7748.X448.PointSize;
+            }
+            if (Ub(curve).Length == 0) return 0;
+            dv key = new dv();
+            key.I = curve;
+            return key.C();
+        }
+
         /// <summary>The public point; derived from U when only that is set.</summary>
         internal ECPoint Q()
         {

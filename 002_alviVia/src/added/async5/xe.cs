@@ -9,8 +9,10 @@ namespace alviVia
     /// how it is set up: a symmetric cipher (s: name, key, IV, decrypting, mode, padding, platform
     /// flag, "Name=value," overrides; P encrypts and S decrypts, chunk by chunk until the final call;
     /// L, Y and E do AES-GCM), a hash (M picks it by name, x feeds it, P gives the digest, z copies
-    /// it), an RSA key (M: n signs, i verifies, w encrypts, g decrypts; PKCS#1 v1.5), a DSA key (S:
-    /// f signs, D verifies; r||s) or an EC key (Y: q / o sign, V / u verify for ECDSA / Ed25519).
+    /// it), an RSA key (M or B: n signs, i verifies, w encrypts, g decrypts; PKCS#1 v1.5; f / S sign and
+    /// verify with PSS too, j / d encrypt and decrypt with OAEP too), a DSA key (S:
+    /// f signs, D verifies; r||s) or an EC key (Y or p: q / o / R sign, V / u verify for ECDSA / Ed25519; w / n EdDSA with
+    /// context or prehash; Y / l derive an ECDH secret).
     /// The statics answer what a cipher name allows (Jd block size, Jw default key size, Gw/GM valid
     /// sizes), make keys (L RSA, C DSA, a EC), give random bytes (JP) and derive keys with PBKDF2 (n).
     /// Block transforms, RSA, DSA and hashes are handed on to .NET (AES, Rijndael, DES, TripleDES,
@@ -555,6 +557,112 @@ namespace alviVia
             return dsa.VerifySignature(hash, signature);
         }
 
+        /// <summary>
+        /// Takes the RSA key of a certificate through its platform handle (Windows), holding the
+        /// certificate's own key object, for a key that is not exported as parameters.
+        /// </summary>
+        public void B(IntPtr handle)
+        {
+            System.Security.Cryptography.X509Certificates.X509Certificate2 certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(handle);
+            RSACryptoServiceProvider key = (certificate.HasPrivateKey ? certificate.PrivateKey : certificate.PublicKey.Key) as RSACryptoServiceProvider;
+            if (key == null) throw new Jqo(144, "The certificate has no RSA key.");
+            rsa = key;
+        }
+
+        /// <summary>Drops every key the object holds (RSA, DSA, EC).</summary>
+        public void D()
+        {
+            rsa = null;
+            dsa = null;
+            ecKey = null;
+        }
+
+        /// <summary>The BouncyCastle digest of a hash name (MD5, SHA1, SHA224 ... SHA512, RIPEMD160); empty falls back to fallback.</summary>
+        private static Org.BouncyCastle.Crypto.IDigest Digest(string hashName, string fallback)
+        {
+            string n = Norm(string.IsNullOrEmpty(hashName) ? fallback : hashName);
+            switch (n)
+            {
+                case "md5": return new Org.BouncyCastle.Crypto.Digests.MD5Digest();
+                case "": case "sha": case "sha1": return new Org.BouncyCastle.Crypto.Digests.Sha1Digest();
+                case "sha224": return new Org.BouncyCastle.Crypto.Digests.Sha224Digest();
+                case "sha256": return new Org.BouncyCastle.Crypto.Digests.Sha256Digest();
+                case "sha384": return new Org.BouncyCastle.Crypto.Digests.Sha384Digest();
+                case "sha512": return new Org.BouncyCastle.Crypto.Digests.Sha512Digest();
+                case "ripemd160": return new Org.BouncyCastle.Crypto.Digests.RipeMD160Digest();
+                default: throw new Jqo(101, "Unsupported hash algorithm: " + hashName + ".");
+            }
+        }
+
+        private Org.BouncyCastle.Crypto.AsymmetricKeyParameter RsaKey(bool priv)
+        {
+            if (rsa == null) throw new Jqo(144, "No RSA key is set.");
+            RSAParameters p = rsa.ExportParameters(priv);
+            return priv ? (Org.BouncyCastle.Crypto.AsymmetricKeyParameter)Org.BouncyCastle.Security.DotNetUtilities.GetRsaKeyPair(p).Private : Org.BouncyCastle.Security.DotNetUtilities.GetRsaPublicKey(p);
+        }
+
+        private byte[] Oaep(byte[] data, bool encrypt, byte[] label, string hashName, string mgf1Hash)
+        {
+            Org.BouncyCastle.Crypto.Encodings.OaepEncoding oaep = new Org.BouncyCastle.Crypto.Encodings.OaepEncoding(new Org.BouncyCastle.Crypto.Engines.RsaBlindedEngine(),
+                Digest(hashName, "sha1"), Digest(mgf1Hash, hashName), label == null || label.Length == 0 ? null : label);
+            oaep.Init(encrypt, RsaKey(!encrypt));
+            return oaep.ProcessBlock(data, 0, data.Length);
+        }
+
+        /// <summary>RSA decryption: OAEP (label, hash, MGF1 hash; empty MGF1 hash follows hashName) or PKCS#1 v1.5.</summary>
+        public byte[] d(byte[] data, bool oaep, byte[] label, string hashName, string mgf1Hash)
+        {
+            return oaep ? Oaep(data, false, label, hashName, mgf1Hash) : g(data);
+        }
+
+        /// <summary>RSA encryption: OAEP (label, hash, MGF1 hash; empty MGF1 hash follows hashName) or PKCS#1 v1.5.</summary>
+        public byte[] j(byte[] data, bool oaep, byte[] label, string hashName, string mgf1Hash)
+        {
+            return oaep ? Oaep(data, true, label, hashName, mgf1Hash) : w(data);
+        }
+
+        private Org.BouncyCastle.Crypto.Signers.PssSigner Pss(bool sign, string hashName, string mgf1Hash, int saltLength)
+        {
+            Org.BouncyCastle.Crypto.IDigest content = Digest(hashName, "sha1");
+            Org.BouncyCastle.Crypto.Signers.PssSigner pss = Org.BouncyCastle.Crypto.Signers.PssSigner.CreateRawSigner(new Org.BouncyCastle.Crypto.Engines.RsaBlindedEngine(),
+                content, Digest(mgf1Hash, hashName), saltLength < 0 ? content.GetDigestSize() : saltLength, Org.BouncyCastle.Crypto.Signers.PssSigner.TrailerImplicit);
+            pss.Init(sign, RsaKey(sign));
+            return pss;
+        }
+
+        /// <summary>RSA signature of a hash made with hashName: PSS (MGF1 hash, salt length; -1 is the hash length) or PKCS#1 v1.5.</summary>
+        public byte[] f(byte[] hash, string hashName, bool pss, string mgf1Hash, int saltLength)
+        {
+            if (!pss) return n(hash, hashName);
+            Org.BouncyCastle.Crypto.Signers.PssSigner signer = Pss(true, hashName, mgf1Hash, saltLength);
+            signer.BlockUpdate(hash, 0, hash.Length);
+            return signer.GenerateSignature();
+        }
+
+        /// <summary>
+        /// Whether signature is the RSA signature of the hash: PSS, or PKCS#1 v1.5, where
+        /// checkDigestInfo false also takes a block that holds the bare hash or a DigestInfo of another form.
+        /// </summary>
+        public bool S(byte[] signature, byte[] hash, string hashName, bool pss, string mgf1Hash, int saltLength, bool checkDigestInfo)
+        {
+            if (pss)
+            {
+                Org.BouncyCastle.Crypto.Signers.PssSigner verifier = Pss(false, hashName, mgf1Hash, saltLength);
+                verifier.BlockUpdate(hash, 0, hash.Length);
+                return verifier.VerifySignature(signature);
+            }
+            if (checkDigestInfo) return i(signature, hash, hashName);
+            Org.BouncyCastle.Crypto.Encodings.Pkcs1Encoding pkcs1 = new Org.BouncyCastle.Crypto.Encodings.Pkcs1Encoding(new Org.BouncyCastle.Crypto.Engines.RsaBlindedEngine());
+            pkcs1.Init(false, RsaKey(false));
+            byte[] block;
+            try { block = pkcs1.ProcessBlock(signature, 0, signature.Length); }
+            catch (Org.BouncyCastle.Crypto.InvalidCipherTextException) { return false; }
+            if (block.Length < hash.Length) return false;
+            int diff = 0;
+            for (int k = 0; k < hash.Length; k++) diff |= block[block.Length - hash.Length + k] ^ hash[k];
+            return diff == 0;
+        }
+
         // ---- elliptic curves (BouncyCastle; .NET Framework under Mono has none) ----
 
         private dv ecKey;
@@ -634,6 +742,166 @@ namespace alviVia
             return key;
         }
 
+        /// <summary>The EC key the object holds.</summary>
+        public dv vn()
+        {
+            return ecKey;
+        }
+
+        /// <summary>Takes an EC key; the CNG flag asks for the Windows key store, which is not here, so the key is held as is.</summary>
+        public void p(dv key, int cng)
+        {
+            Y(key);
+        }
+
+        /// <summary>A new key pair on the curve (the CNG flag as in p).</summary>
+        public static dv x(int curve, int cng)
+        {
+            return a(curve);
+        }
+
+        /// <summary>ECDSA signature of a digest: format 0 is r || s, any other DER SEQUENCE { r, s }.</summary>
+        public byte[] R(byte[] digest, int format)
+        {
+            byte[] raw = q(digest);
+            if (format == 0) return raw;
+            int half = raw.Length / 2;
+            return new Org.BouncyCastle.Asn1.DerSequence(new Org.BouncyCastle.Asn1.DerInteger(new Org.BouncyCastle.Math.BigInteger(1, raw, 0, half)),
+                new Org.BouncyCastle.Asn1.DerInteger(new Org.BouncyCastle.Math.BigInteger(1, raw, half, half))).GetDerEncoded();
+        }
+
+        private void CheckEd25519()
+        {
+            if (ecKey == null || !ecKey.nA()) throw new Jqo(144, "The key is not an EdDSA (Ed25519) key.");
+        }
+
+        /// <summary>
+        /// EdDSA signature (64 bytes): prehashed takes data as the SHA-512 digest (Ed25519ph);
+        /// otherwise an empty context gives plain Ed25519 and any other Ed25519ctx.
+        /// </summary>
+        public byte[] w(byte[] data, bool prehashed, byte[] context)
+        {
+            CheckEd25519();
+            if (ecKey.dbs == null) throw new Jqo(144, "Cannot sign without a private key.");
+            byte[] signature = new byte[Org.BouncyCastle.Math.EC.Rfc8032.Ed25519.SignatureSize];
+            byte[] ctx = context ?? new byte[0];
+            if (prehashed) Org.BouncyCastle.Math.EC.Rfc8032.Ed25519.SignPrehash(ecKey.dbs, 0, ctx, data, 0, signature, 0);
+            else if (ctx.Length == 0) Org.BouncyCastle.Math.EC.Rfc8032.Ed25519.Sign(ecKey.dbs, 0, data, 0, data.Length, signature, 0);
+            else Org.BouncyCastle.Math.EC.Rfc8032.Ed25519.Sign(ecKey.dbs, 0, ctx, data, 0, data.Length, signature, 0);
+            return signature;
+        }
+
+        /// <summary>Whether signature is the EdDSA signature of data, chosen as in w; a missing or wrong-sized key or signature is false.</summary>
+        public bool n(byte[] data, byte[] signature, bool prehashed, byte[] context)
+        {
+            CheckEd25519();
+            if (signature == null || signature.Length != Org.BouncyCastle.Math.EC.Rfc8032.Ed25519.SignatureSize || ecKey.dbr == null || ecKey.dbr.Length != Org.BouncyCastle.Math.EC.Rfc8032.Ed25519.PublicKeySize) return false;
+            byte[] ctx = context ?? new byte[0];
+            if (prehashed) return data.Length == 64 && Org.BouncyCastle.Math.EC.Rfc8032.Ed25519.VerifyPrehash(signature, 0, ecKey.dbr, 0, ctx, data, 0);
+            if (ctx.Length == 0) return Org.BouncyCastle.Math.EC.Rfc8032.Ed25519.Verify(signature, 0, ecKey.dbr, 0, data, 0, data.Length);
+            return Org.BouncyCastle.Math.EC.Rfc8032.Ed25519.Verify(signature, 0, ecKey.dbr, 0, ctx, data, 0, data.Length);
+        }
+
+        /// <summary>The raw ECDH shared secret of the held private key and the peer's public key (the x coordinate; X25519 on Curve25519).</summary>
+        private byte[] Agree(dv peer)
+        {
+            if (ecKey == null) throw new Jqo(144, "No ECC key is set.");
+            if (peer == null || peer.I != ecKey.I) throw new Jqo(144, "The peer key is not on the same curve.");
+            if (ecKey.z())
+            {
+                byte[] z = new byte[Org.BouncyCastle.Math.EC.Rfc7748.X25519.PointSize];
+                if (ecKey.dbs == null || peer.dbr == null || !Org.BouncyCastle.Math.EC.Rfc7748.X25519.CalculateAgreement(ecKey.dbs, 0, peer.dbr, 0, z, 0))
+                    throw new CryptographicException("Invalid Curve25519 key.");
+                return z;
+            }
+            if (ecKey.nA()) throw new Jqo(144, "An EdDSA key cannot agree a secret.");
+            if (ecKey.U == null) throw new CryptographicException("Cannot derive a secret without a private key.");
+            Org.BouncyCastle.Crypto.Agreement.ECDHBasicAgreement agreement = new Org.BouncyCastle.Crypto.Agreement.ECDHBasicAgreement();
+            agreement.Init(new Org.BouncyCastle.Crypto.Parameters.ECPrivateKeyParameters(new Org.BouncyCastle.Math.BigInteger(1, ecKey.U), ecKey.Domain()));
+            return Org.BouncyCastle.Utilities.BigIntegers.AsUnsignedByteArray(ecKey.C(),
+                agreement.CalculateAgreement(new Org.BouncyCastle.Crypto.Parameters.ECPublicKeyParameters(peer.Q(), peer.Domain())));
+        }
+
+        private static byte[] Finish(Org.BouncyCastle.Crypto.IDigest digest, params byte[][] parts)
+        {
+            foreach (byte[] part in parts) if (part != null) digest.BlockUpdate(part, 0, part.Length);
+            byte[] result = new byte[digest.GetDigestSize()];
+            digest.DoFinal(result, 0);
+            return result;
+        }
+
+        private static readonly string[] KdfHashes = { "sha1", "sha224", "sha256", "sha384", "sha512", "ripemd160" };
+
+        /// <summary>
+        /// ECDH with the peer's public key, then the key derivation method: 0-5 hash
+        /// (prepend || Z || append) and 6-11 HMAC of the same with hmacKey (Z when it is empty), each
+        /// with SHA1, SHA224, SHA256, SHA384, SHA512, RIPEMD160 in that order (the order of the
+        /// engine's hash and MAC ids); 12 the TLS 1.2 PRF (label, 64-byte seed; 48 bytes); 99 the raw Z.
+        /// </summary>
+        public byte[] Y(dv peer, int method, byte[] prepend, byte[] append, byte[] hmacKey)
+        {
+            if (method == 12)
+            {
+                if (prepend == null || append == null || prepend.Length == 0 || append.Length == 0) throw new CryptographicException("TLSSeed and TLSLabel must be set.");
+                if (append.Length != 64) throw new CryptographicException("TLSSeed must be 64 bytes long.");
+            }
+            byte[] z = Agree(peer);
+            if (method == 99) return z;
+            if (method == 12) return TlsPrf(z, prepend, append, 48);
+            if (method < 0 || method > 11) throw new Jqo(101, "Invalid key derivation method: " + method + ".");
+            Org.BouncyCastle.Crypto.IDigest digest = Digest(KdfHashes[method % 6], null);
+            if (method < 6) return Finish(digest, prepend, z, append);
+            Org.BouncyCastle.Crypto.Macs.HMac hmac = new Org.BouncyCastle.Crypto.Macs.HMac(digest);
+            hmac.Init(new Org.BouncyCastle.Crypto.Parameters.KeyParameter(hmacKey == null || hmacKey.Length == 0 ? z : hmacKey));
+            foreach (byte[] part in new[] { prepend, z, append }) if (part != null) hmac.BlockUpdate(part, 0, part.Length);
+            byte[] result = new byte[hmac.GetMacSize()];
+            hmac.DoFinal(result, 0);
+            return result;
+        }
+
+        /// <summary>The TLS 1.2 PRF (RFC 5246, P_SHA256) of secret, label || seed: length bytes.</summary>
+        private static byte[] TlsPrf(byte[] secret, byte[] label, byte[] seed, int length)
+        {
+            byte[] labelSeed = new byte[label.Length + seed.Length];
+            Buffer.BlockCopy(label, 0, labelSeed, 0, label.Length);
+            Buffer.BlockCopy(seed, 0, labelSeed, label.Length, seed.Length);
+            byte[] output = new byte[length];
+            using (HMACSHA256 hmac = new HMACSHA256(secret))
+            {
+                byte[] a = labelSeed;
+                for (int at = 0; at < length; )
+                {
+                    a = hmac.ComputeHash(a);
+                    byte[] chunk = hmac.ComputeHash(Concat(a, labelSeed));
+                    int take = Math.Min(chunk.Length, length - at);
+                    Buffer.BlockCopy(chunk, 0, output, at, take);
+                    at += take;
+                }
+            }
+            return output;
+        }
+
+        private static byte[] Concat(byte[] first, byte[] second)
+        {
+            byte[] both = new byte[first.Length + second.Length];
+            Buffer.BlockCopy(first, 0, both, 0, first.Length);
+            Buffer.BlockCopy(second, 0, both, first.Length, second.Length);
+            return both;
+        }
+
+        /// <summary>
+        /// ECDH with the peer's public key, then the one-step (concatenation) KDF of NIST SP 800-56A:
+        /// one round, hash(00000001 || Z || AlgorithmID || PartyUInfo || PartyVInfo || SuppPubInfo || SuppPrivInfo).
+        /// </summary>
+        public byte[] l(dv peer, string hashName, byte[] algorithmId, byte[] partyUInfo, byte[] partyVInfo, byte[] suppPubInfo, byte[] suppPrivInfo)
+        {
+            if (algorithmId == null || algorithmId.Length == 0) throw new CryptographicException("AlgorithmID must be specified.");
+            if (partyUInfo == null || partyUInfo.Length == 0) throw new CryptographicException("PartyUInfo must be specified.");
+            if (partyVInfo == null || partyVInfo.Length == 0) throw new CryptographicException("PartyVInfo must be specified.");
+            byte[] z = Agree(peer);
+            return Finish(Digest(hashName, null), new byte[] { 0, 0, 0, 1 }, z, algorithmId, partyUInfo, partyVInfo, suppPubInfo, suppPrivInfo);
+        }
+
         // ---- hash ----
 
         private string hashName;
@@ -649,6 +917,12 @@ namespace alviVia
             hashName = n;
             hashed.SetLength(0);
             digest = null;
+        }
+
+        /// <summary>Picks the hash by name, as M does without the FIPS check.</summary>
+        public void P(string name)
+        {
+            M(name, 0);
         }
 
         private static HashAlgorithm CreateHash(string n)
