@@ -28,7 +28,7 @@ namespace alviVia
 			}
 			for (BwY line = schema.O; line != null; line = line.E)
 			{
-				if (!schema.w())
+				if (!line.w())
 				{
 					throw new ewr(1000, "No element schema found");
 				}
@@ -38,7 +38,7 @@ namespace alviVia
 			files.Add(schema.B);
 			if (codes == null)
 			{
-				string codesPath = Path.Combine(new Bhq(path).px(), "codes.json");
+				string codesPath = Path.Combine(new Bhq(path).px() ?? "", "codes.json");
 				if (new Bhq(codesPath).pp())
 				{
 					codes = Bwq.o(codesPath);

@@ -55,7 +55,9 @@ namespace alviVia
 			{
 				this.line = savedLine;
 				this.offset = savedOffset;
-				B(backtrack.OI(savedMark));
+				byte[] replay = backtrack.OI(savedMark);
+				position -= replay.Length;
+				B(replay);
 				backtrack.Oc(savedMark);
 			}
 			if (marks.Count == 0)

@@ -1,7 +1,8 @@
 namespace alviVia
 {
-    /// <summary>Marks the public sync Cargo-IMP translator component (no members are called through it).</summary>
+    /// <summary>The owner of the sync Cargo-IMP translator engine (Bwo): the public translator component, told of errors.</summary>
     internal interface BLY
     {
+        void FireError(int errorCode, string description);
     }
 }

@@ -1,7 +1,9 @@
 namespace alviVia
 {
-    /// <summary>Marks the public sync Cargo-IMP writer component (no members are called through it).</summary>
+    /// <summary>The owner of the sync Cargo-IMP writer engine (Bwr): the public writer component, told of errors and of each piece written.</summary>
     internal interface BLo
     {
+        void FireError(int errorCode, string description);
+        void FireOutput(byte[] outputData);
     }
 }

@@ -1,7 +1,8 @@
 namespace alviVia
 {
-    /// <summary>Marks the public sync Cargo-IMP validator component (no members are called through it).</summary>
+    /// <summary>The owner of the sync Cargo-IMP validator engine (Bwa): the public validator component, told of errors.</summary>
     internal interface BLq
     {
+        void FireError(int errorCode, string description);
     }
 }
