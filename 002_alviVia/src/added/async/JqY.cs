@@ -321,6 +321,11 @@ namespace alviVia {
 			return result;
 		}
 
+		/// <summary>A length as one octet (the dom2 / dom4 prefix of an EdDSA context).</summary>
+		public static byte[] UC(int value) {
+			return new byte[] { (byte)value };
+		}
+
 		/// <summary>value as count big-endian bytes.</summary>
 		public static byte[] QO(int value, int count) {
 			return KT(value, count);

@@ -7,9 +7,11 @@ namespace alviVia {
 	/// Crypto factory of the async engine (static): F gives a hash by name ("SHA1", "sha256",
 	/// "SHA-512", "md5" ...; ox names them), L the value of a hash whose final block has been
 	/// transformed (or sets an HMAC key), E a hash's size in bits, q an HMAC by name ("HMACSHA256",
-	/// "hmacsha1" ...), n a block cipher by name ("aes", "aes128-cbc", "3des", "des", "rc2") with
-	/// its mode (C), padding (Y), key size (d / D) and block size (o; j / w of a transform), j the
-	/// random number generator, rx / rr / g random bytes. The .NET classes do the work.
+	/// "hmacsha1" ...; tP), n a block cipher by name ("aes", "aes128-cbc", "aes-gcm", "3des", "des",
+	/// "rc2") with its mode (C), padding (Y), key size (d / D) and block size (o; j / w of a
+	/// transform), j the random number generator, rx / rr / g random bytes; F with five arguments
+	/// derives a key from an ECDH secret, US / UO write and read a DER ECDSA signature. The .NET
+	/// classes do the work (BouncyCastle for HMAC and DER).
 	/// </summary>
 	internal static class dL {
 		/// <summary>A new hash of the named algorithm.</summary>
@@ -67,39 +69,166 @@ namespace alviVia {
 			JzP.cM(ref parameters);
 		}
 
-		/// <summary>A new HMAC of the named algorithm ("HMACSHA1", "hmacsha256", "HMACMD5" ...).</summary>
+		/// <summary>A new HMAC (tP) of the named algorithm ("HMACSHA1", "hmacsha256", "HMACMD5", "HMACSHA224" ...).</summary>
 		public static KeyedHashAlgorithm q(string algorithm) {
-			KeyedHashAlgorithm mac = null;
 			try {
-				mac = KeyedHashAlgorithm.Create(algorithm.ToUpper(CultureInfo.InvariantCulture));
+				return new tP(algorithm.ToUpper(CultureInfo.InvariantCulture));
 			}
 			catch (Exception) {
-			}
-			if (mac == null) {
 				throw new Jqo(702, "Could not create MAC algorithm: " + algorithm + ".");
 			}
-			return mac;
+		}
+
+		private static readonly string[] KdfHashes = { "SHA1", "SHA224", "SHA256", "SHA384", "SHA512", "RIPEMD160" };
+
+		/// <summary>
+		/// A shared secret z put through a key derivation method: 0-5 the hash of prepend || z ||
+		/// append, 6-11 its HMAC keyed with hmacKey (z when that is empty), with SHA1, SHA224, SHA256,
+		/// SHA384, SHA512 and RIPEMD160 in that order.
+		/// </summary>
+		public static byte[] F(int method, byte[] prepend, byte[] z, byte[] append, byte[] hmacKey) {
+			if (method < 0 || method > 11) throw new Jqo(101, "Invalid key derivation method: " + method + ".");
+			string name = KdfHashes[method % 6];
+			HashAlgorithm hash;
+			if (method >= 6) hash = q("HMAC" + name);
+			else if (name == "RIPEMD160") hash = RIPEMD160.Create();
+			else hash = F(name);
+			if (method >= 6) ((tP)hash).H(hmacKey == null || hmacKey.Length == 0 ? z : hmacKey);
+			foreach (byte[] part in new[] { prepend, z }) {
+				if (part != null) hash.TransformBlock(part, 0, part.Length, null, 0);
+			}
+			hash.TransformFinalBlock(append ?? new byte[0], 0, append == null ? 0 : append.Length);
+			return L(hash);
+		}
+
+		/// <summary>An ECDSA signature's r and s (big-endian) as DER: SEQUENCE { INTEGER r, INTEGER s }.</summary>
+		public static byte[] US(byte[] r, byte[] s) {
+			return new Org.BouncyCastle.Asn1.DerSequence(new Org.BouncyCastle.Asn1.DerInteger(new Org.BouncyCastle.Math.BigInteger(1, r)),
+				new Org.BouncyCastle.Asn1.DerInteger(new Org.BouncyCastle.Math.BigInteger(1, s))).GetDerEncoded();
 		}
 
 		/// <summary>
-		/// A new block cipher of the named algorithm: AES (also "aes128-cbc" and the like), triple
-		/// DES, DES or RC2.
+		/// Reads a DER ECDSA signature (as US writes it) into r (d) and s (w); false, with signature
+		/// left alone, when it is not exactly that encoding (a raw r || s).
+		/// </summary>
+		public static bool UO(byte[] signature, wC result) {
+			try {
+				Org.BouncyCastle.Asn1.Asn1Sequence sequence = Org.BouncyCastle.Asn1.Asn1Sequence.GetInstance(Org.BouncyCastle.Asn1.Asn1Object.FromByteArray(signature));
+				if (sequence.Count != 2) return false;
+				Org.BouncyCastle.Math.BigInteger r = Org.BouncyCastle.Asn1.DerInteger.GetInstance(sequence[0]).Value;
+				Org.BouncyCastle.Math.BigInteger s = Org.BouncyCastle.Asn1.DerInteger.GetInstance(sequence[1]).Value;
+				if (r.SignValue < 0 || s.SignValue < 0 || !Org.BouncyCastle.Utilities.Arrays.AreEqual(sequence.GetDerEncoded(), signature)) return false;
+				result.d = r.ToByteArrayUnsigned();
+				result.w = s.ToByteArrayUnsigned();
+				return true;
+			}
+			catch (Exception) {
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// A new block cipher of the named algorithm: AES (also "aes128-cbc" and the like), AES-GCM
+		/// (wu: "aes-gcm", "aes256-gcm" ...), triple DES, DES or RC2.
 		/// </summary>
 		public static SymmetricAlgorithm n(string algorithm) {
 			string name = algorithm.ToLower(CultureInfo.InvariantCulture);
+			if (name.StartsWith("aes", StringComparison.Ordinal) && name.IndexOf("gcm", StringComparison.Ordinal) >= 0) {
+				return new wu();
+			}
 			if (name.StartsWith("aes", StringComparison.Ordinal) && name.IndexOf("gcm", StringComparison.Ordinal) < 0 || name.StartsWith("rijndael", StringComparison.Ordinal)) {
-				return Aes.Create();
+				return new Cipher(Aes.Create());
 			}
 			if (name.StartsWith("3des", StringComparison.Ordinal) || name.StartsWith("tripledes", StringComparison.Ordinal) || name.StartsWith("des-ede3", StringComparison.Ordinal)) {
-				return TripleDES.Create();
+				return new Cipher(TripleDES.Create());
 			}
 			if (name.StartsWith("des", StringComparison.Ordinal)) {
-				return DES.Create();
+				return new Cipher(DES.Create());
 			}
 			if (name.StartsWith("rc2", StringComparison.Ordinal)) {
-				return RC2.Create();
+				return new Cipher(RC2.Create());
 			}
 			throw new Jqo(702, "Could not create symmetric algorithm: " + algorithm + ".");
+		}
+
+		/// <summary>
+		/// A .NET block cipher whose decryptor hands out every whole block it is given, as the
+		/// engine's streaming callers (dr) count on; the .NET decryptor keeps the last block back
+		/// while padding is on, so here it runs without padding and the final block is unpadded.
+		/// </summary>
+		private sealed class Cipher : SymmetricAlgorithm {
+			private readonly SymmetricAlgorithm inner;
+
+			public Cipher(SymmetricAlgorithm inner) {
+				this.inner = inner;
+				LegalBlockSizesValue = inner.LegalBlockSizes;
+				LegalKeySizesValue = inner.LegalKeySizes;
+				BlockSizeValue = inner.BlockSize;
+				KeySizeValue = inner.KeySize;
+				FeedbackSizeValue = inner.FeedbackSize;
+				ModeValue = inner.Mode;
+				PaddingValue = inner.Padding;
+			}
+
+			private SymmetricAlgorithm Inner(PaddingMode padding) {
+				inner.BlockSize = BlockSize;
+				inner.Mode = Mode;
+				inner.Padding = padding;
+				inner.FeedbackSize = FeedbackSize;
+				return inner;
+			}
+
+			public override ICryptoTransform CreateEncryptor(byte[] rgbKey, byte[] rgbIV) {
+				return Inner(Padding).CreateEncryptor(rgbKey, rgbIV);
+			}
+
+			public override ICryptoTransform CreateDecryptor(byte[] rgbKey, byte[] rgbIV) {
+				ICryptoTransform transform = Inner(PaddingMode.None).CreateDecryptor(rgbKey, rgbIV);
+				return Padding == PaddingMode.None || Padding == PaddingMode.Zeros ? transform : new Unpadding(transform, Padding == PaddingMode.PKCS7);
+			}
+
+			public override void GenerateKey() {
+				KeyValue = rx(KeySizeValue / 8);
+			}
+
+			public override void GenerateIV() {
+				IVValue = rx(BlockSizeValue / 8);
+			}
+		}
+
+		/// <summary>A decryptor without padding whose final block loses the padding its last byte counts.</summary>
+		private sealed class Unpadding : ICryptoTransform {
+			private readonly ICryptoTransform inner;
+			private readonly bool pkcs7;
+
+			public Unpadding(ICryptoTransform inner, bool pkcs7) {
+				this.inner = inner;
+				this.pkcs7 = pkcs7;
+			}
+
+			public int InputBlockSize { get { return inner.InputBlockSize; } }
+			public int OutputBlockSize { get { return inner.OutputBlockSize; } }
+			public bool CanTransformMultipleBlocks { get { return inner.CanTransformMultipleBlocks; } }
+			public bool CanReuseTransform { get { return false; } }
+
+			public int TransformBlock(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset) {
+				return inner.TransformBlock(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+			}
+
+			public byte[] TransformFinalBlock(byte[] inputBuffer, int inputOffset, int inputCount) {
+				byte[] block = inner.TransformFinalBlock(inputBuffer, inputOffset, inputCount);
+				int pad = block.Length == 0 ? 0 : block[block.Length - 1];
+				bool bad = pad < 1 || pad > InputBlockSize || pad > block.Length;
+				for (int i = 1; pkcs7 && !bad && i < pad; i++) bad = block[block.Length - 1 - i] != pad;
+				if (bad) throw new CryptographicException("Padding is invalid and cannot be removed.");
+				byte[] plain = new byte[block.Length - pad];
+				Buffer.BlockCopy(block, 0, plain, 0, plain.Length);
+				return plain;
+			}
+
+			public void Dispose() {
+				inner.Dispose();
+			}
 		}
 
 		/// <summary>Sets the cipher mode of a block cipher.</summary>

@@ -17,7 +17,7 @@ namespace alviVia
     /// Certificate helpers of the async engine: the keys of a certificate (No). The public key comes
     /// from the certificate itself; the private key is read again from the store the certificate was
     /// loaded from (PFX, PEM, XML key or a system store). PFX and PEM stores are read with BouncyCastle,
-    /// system stores and XML keys with the .NET classes.
+    /// system stores and XML keys with the .NET classes. gK writes a key (KC) as PKCS#8 PEM.
     /// </summary>
     internal class Na
     {
@@ -156,6 +156,50 @@ namespace alviVia
             byte[] padded = new byte[size];
             Buffer.BlockCopy(raw, 0, padded, size - raw.Length, raw.Length);
             return padded;
+        }
+
+        // ---- writing keys ----
+
+        /// <summary>
+        /// A key (KC) as PEM text in the given format; "PKCS8" is a PKCS#8 PRIVATE KEY when the key
+        /// holds its private part, else a PUBLIC KEY (SubjectPublicKeyInfo). Key types 3 (EC, W) and
+        /// 4 (raw curves, dki).
+        /// </summary>
+        public static string gK(KC key, string format)
+        {
+            if (!string.Equals(format, "PKCS8", StringComparison.OrdinalIgnoreCase))
+                throw new Jqo(121, "Unsupported key format: " + format + ".");
+            AsymmetricKeyParameter parameters;
+            if (key.dkh == 3) parameters = EcKey(key.W);
+            else if (key.dkh == 4) parameters = RawKey(key.dki);
+            else throw new Jqo(121, "Unsupported key type: " + key.dkh + ".");
+            byte[] der = parameters.IsPrivate
+                ? PrivateKeyInfoFactory.CreatePrivateKeyInfo(parameters).GetDerEncoded()
+                : SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(parameters).GetDerEncoded();
+            return JqY.UQ(JqY.QU(der, parameters.IsPrivate ? "PRIVATE KEY" : "PUBLIC KEY"));
+        }
+
+        private static AsymmetricKeyParameter EcKey(dv key)
+        {
+            DerObjectIdentifier oid = Org.BouncyCastle.Asn1.X9.ECNamedCurveTable.GetOid(dv.Ub(key.I));
+            if (oid == null) throw new Jqo(121, "Unknown ecc algorithm: " + key.I + ".");
+            if (key.t()) return new ECPrivateKeyParameters("EC", new BigInteger(1, key.U), oid);
+            return new ECPublicKeyParameters("EC", key.Q(), oid);
+        }
+
+        private static AsymmetricKeyParameter RawKey(dv key)
+        {
+            bool secret = key.t();
+            byte[] raw = secret ? key.dbs : key.dbr;
+            if (raw == null) throw new Jqo(121, "The key is empty.");
+            switch (key.I)
+            {
+                case 3: return secret ? (AsymmetricKeyParameter)new Ed25519PrivateKeyParameters(raw) : new Ed25519PublicKeyParameters(raw);
+                case 4: return secret ? (AsymmetricKeyParameter)new Ed448PrivateKeyParameters(raw) : new Ed448PublicKeyParameters(raw);
+                case 5: return secret ? (AsymmetricKeyParameter)new X25519PrivateKeyParameters(raw) : new X25519PublicKeyParameters(raw);
+                case 6: return secret ? (AsymmetricKeyParameter)new X448PrivateKeyParameters(raw) : new X448PublicKeyParameters(raw);
+                default: throw new Jqo(121, "Unknown ecc algorithm: " + key.I + ".");
+            }
         }
 
         // ---- settings and names ----

@@ -8,11 +8,13 @@ using Xunit;
 namespace alviVia.Tests {
 	/// <summary>
 	/// The async TRADACOMS and VDA engines of 0ias.cs (readers JwB, Jwt; validators Jww, JwL on the
-	/// validator base JBw), driven through the Task-based members their components call (the
-	/// components themselves stay behind the licence check). Documents as in FormatEngineTests.
+	/// validator base JBw, whose errors are Jwg of 0ias.cs, as are those of the EDIFACT validator Jeh),
+	/// driven through the Task-based members their components call (the components themselves stay
+	/// behind the licence check). Documents as in FormatEngineTests.
 	/// </summary>
 	public class AsyncTradacomsVdaTests {
 		private const string TradacomsDoc = "STX=ANA:1+5000000000000:SENDER+5010000000000:RECEIVER+261213:120000+1'MHD=1+ORDHDR:9'TYP=0430+NEW-ORDERS'MTR=3'END=1'";
+		private const string EdifactDoc = "UNA:+.? 'UNB+UNOA:3+SENDER+RECEIVER+261213:1200+1'UNH+1+ORDERS:D:96A:UN'BGM+220+PO1+9'UNT+3+1'UNZ+1+1'";
 		private static readonly string VdaDoc = Record("511" + "01" + "123456789" + "876543210" + "00001" + "00002" + "261213") + Record("5120112345 ABCDEFGH") + Record("51901000000200");
 
 		/// <summary>A VDA record: 128 characters, zero-filled, one a line.</summary>
@@ -75,6 +77,18 @@ namespace alviVia.Tests {
 			await validator.Bc();
 			Assert.Contains("invalid 4 MTR: MTR01 has an invalid total count number. Actual count was 3", owner.Events);
 			Assert.Equal(1, validator.n().Count);
+		}
+
+		[Fact]
+		public async Task EdifactDocumentWithWrongCountIsInvalid() {
+			Owner owner = new Owner();
+			Jeh validator = new Jeh(owner, new object());
+			validator.j(EdifactDoc.Replace("UNT+3", "UNT+4"));
+			await validator.S();
+			await validator.Bc();
+			Assert.Contains("invalid 4 UNT: UNT01 has an invalid total count number. Actual count was 3", owner.Events);
+			Assert.Equal(1, validator.n().Count);
+			Assert.Equal("UNT", ((Jwg)validator.n()[0]).E());
 		}
 	}
 }

@@ -1,0 +1,85 @@
+using System;
+using System.Security.Cryptography;
+using Org.BouncyCastle.Crypto.Engines;
+using Org.BouncyCastle.Crypto.Modes;
+using Org.BouncyCastle.Crypto.Parameters;
+
+namespace alviVia {
+	/// <summary>
+	/// An AES-GCM transform of wu that streams whole blocks: encrypting, e gives the tag after the
+	/// final block; decrypting, l takes the expected tag before it, and the final block fails when
+	/// the tag differs. Decryption runs the counter mode with one encrypting GCM and takes the tag
+	/// of the ciphertext from a second one fed the plaintext, so each block comes out at once.
+	/// BouncyCastle's GCM does the work.
+	/// </summary>
+	internal sealed class tt : ICryptoTransform {
+		private readonly bool encrypting;
+		private readonly GcmBlockCipher cipher = new GcmBlockCipher(new AesEngine());
+		private readonly GcmBlockCipher check;
+		private byte[] tag;
+
+		public tt(bool encrypting, byte[] key, byte[] iv, int tagBits) {
+			this.encrypting = encrypting;
+			AeadParameters parameters = new AeadParameters(new KeyParameter(key), tagBits, iv);
+			cipher.Init(true, parameters);
+			if (!encrypting) {
+				check = new GcmBlockCipher(new AesEngine());
+				check.Init(true, parameters);
+			}
+		}
+
+		/// <summary>The tag, once the final block is encrypted.</summary>
+		public byte[] e() {
+			return tag;
+		}
+
+		/// <summary>The tag the decrypted data must have.</summary>
+		public void l(byte[] expected) {
+			tag = expected;
+		}
+
+		public int InputBlockSize {
+			get { return 16; }
+		}
+
+		public int OutputBlockSize {
+			get { return 16; }
+		}
+
+		public bool CanTransformMultipleBlocks {
+			get { return true; }
+		}
+
+		public bool CanReuseTransform {
+			get { return false; }
+		}
+
+		public int TransformBlock(byte[] inputBuffer, int inputOffset, int inputCount, byte[] outputBuffer, int outputOffset) {
+			int count = cipher.ProcessBytes(inputBuffer, inputOffset, inputCount, outputBuffer, outputOffset);
+			if (!encrypting) check.ProcessBytes(outputBuffer, outputOffset, count, new byte[count], 0);
+			return count;
+		}
+
+		public byte[] TransformFinalBlock(byte[] inputBuffer, int inputOffset, int inputCount) {
+			byte[] output = new byte[cipher.GetOutputSize(inputCount)];
+			int count = cipher.ProcessBytes(inputBuffer, inputOffset, inputCount, output, 0);
+			count += cipher.DoFinal(output, count);
+			// the encrypting GCM appends its tag
+			int length = count - cipher.GetMac().Length;
+			byte[] result = new byte[length];
+			Array.Copy(output, result, length);
+			if (encrypting) {
+				tag = cipher.GetMac();
+				return result;
+			}
+			byte[] final = new byte[check.GetOutputSize(length)];
+			check.DoFinal(final, check.ProcessBytes(result, 0, length, final, 0));
+			if (tag == null || !Org.BouncyCastle.Utilities.Arrays.FixedTimeEquals(check.GetMac(), tag))
+				throw new CryptographicException("The GCM tag does not match.");
+			return result;
+		}
+
+		public void Dispose() {
+		}
+	}
+}
