@@ -38,7 +38,7 @@ namespace alviVia {
 
 		/// <summary>Appends all of bytes.</summary>
 		public void g(byte[] bytes) {
-			data.E(bytes);
+			data.w(bytes);
 		}
 
 		/// <summary>Appends the first count bytes of bytes.</summary>

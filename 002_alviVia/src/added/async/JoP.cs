@@ -148,8 +148,9 @@ namespace alviVia {
 			Append(bytes, 0, count);
 		}
 
-		/// <summary>Appends all of bytes.</summary>
+		/// <summary>Sets the content to bytes (the callers set a value with it, as the sync twin's B does).</summary>
 		public void E(byte[] bytes) {
+			length = 0;
 			if (bytes != null) Append(bytes, 0, bytes.Length);
 		}
 
@@ -160,7 +161,7 @@ namespace alviVia {
 
 		/// <summary>Appends all of bytes.</summary>
 		public void w(byte[] bytes) {
-			E(bytes);
+			if (bytes != null) Append(bytes, 0, bytes.Length);
 		}
 
 		/// <summary>Appends one byte.</summary>
