@@ -71,7 +71,7 @@ namespace alviVia
             // Clear the state left by any earlier conversion before reading new input.
             hqd.Clear();
 			c.Clear();
-			l.i((JJS)null);
+			l.i((byte[])null);
 
             switch (this.inputFormat)
             {

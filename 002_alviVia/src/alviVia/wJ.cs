@@ -293,7 +293,7 @@ namespace alviVia
 				{
 					if (this.buffer[nBufferSize + this.position] == b)
 					{
-						return JqY.UC(this.buffer, this.position, nBufferSize - this.position + 1);
+						return JqY.UC(this.buffer, this.position, nBufferSize + 1);
 					}
 				}
 				else

@@ -342,7 +342,7 @@ namespace nsoftware.@async.IPWorksEDI {
 		public void Dispose() {
            if (obj != null && obj is IDisposable) 
            {
-               ((IDisposable)obj).Dispose();
+               ((IDisposable)(object)obj).Dispose();
            }
            obj = null;
 		}
@@ -361,7 +361,7 @@ namespace nsoftware.@async.IPWorksEDI {
            // Design-time helpers forward to the wrapped object when it supports them. Otherwise
            // they report no properties and no serialization.
            if (obj is JoB)
- 			  return ((JoB)obj).GetDescriptiveProps();
+ 			  return ((JoB)(object)obj).GetDescriptiveProps();
 		   return new string[0];
          }
 
@@ -369,7 +369,7 @@ namespace nsoftware.@async.IPWorksEDI {
         public bool GetShouldSerialize()
         {
            if (obj is JoB)
- 			  return ((JoB)obj).GetShouldSerialize();
+ 			  return ((JoB)(object)obj).GetShouldSerialize();
  		   return false;
         }
 	}
