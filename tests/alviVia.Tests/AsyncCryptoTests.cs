@@ -10,7 +10,7 @@ namespace alviVia.Tests {
 	/// kept in an engine's settings (JPa) comes back as the same certificate, a subject picks one
 	/// certificate out of a store, and the cipher modes the OpenPGP and XML encryption code use
 	/// (full-block CFB fed in pieces, CBC with padding, AES-GCM with its tag) give the standard results,
-	/// and EC signatures (ECDSA P-256, Ed25519) verify only what they sign.
+	/// EC signatures (ECDSA P-256, Ed25519) verify only what they sign, and ECIES messages (ez) open only unchanged.
 	/// </summary>
 	public class AsyncCryptoTests {
 		// Two self-signed RSA certificates, PEM; their names are encoded CN first, so they read "O=Test, CN=...".
@@ -216,6 +216,32 @@ namespace alviVia.Tests {
 				again.Ns(key.Ud());
 				Assert.Equal(body, again.R());
 			}
+		}
+
+		private static async System.Threading.Tasks.Task<byte[]> Ecies(ez engine, byte[] input, bool encrypt) {
+			engine.B(input);
+			Jae output = new Jae();
+			await engine.GV(output);
+			if (encrypt) await engine.a(); else await engine.g();
+			return output.i();
+		}
+
+		[Fact]
+		public async System.Threading.Tasks.Task EciesMessagesOpenWithThePrivateKeyAndNotWhenChanged() {
+			ez sender = new ez(null, new object());
+			await sender.GR(0);
+			sender.Gn(sender.L());
+			byte[] first = new byte[1000], second = new byte[50];
+			new Random(1).NextBytes(first); new Random(2).NextBytes(second);
+			byte[] firstSealed = await Ecies(sender, first, true);
+			// A second message through the same object is sealed on its own, not joined to the first.
+			byte[] secondSealed = await Ecies(sender, second, true);
+			ez receiver = new ez(null, new object());
+			receiver.GQ(sender.L());
+			Assert.Equal(first, await Ecies(receiver, firstSealed, false));
+			Assert.Equal(second, await Ecies(receiver, secondSealed, false));
+			firstSealed[firstSealed.Length - 1] ^= 1;
+			await Assert.ThrowsAnyAsync<Exception>(() => Ecies(receiver, firstSealed, false));
 		}
 	}
 }
