@@ -128,13 +128,13 @@ internal sealed class Jxu : Jwz {
       // Validate date and time.
       JeL ax1 = c.Y(8);
       string x = ax1.C();
-      if (x.Length != 6 || !Jwq.P(x) || !Jwq.V(x, "JPe18")) {
+      if (x.Length != 6 || !Jwq.P(x) || !Jwq.V(x, "yyMMdd")) {
         throw new Jqo(1103, "ISA09 contains invalid date.");
       }
 
       ax1 = c.Y(9);
       x = ax1.C();
-      if (x.Length != 4 || !Jwq.P(x) || !Jwq.V(x, "JPe18")) {
+      if (x.Length != 4 || !Jwq.P(x) || !Jwq.V(x, "HHmm")) {
         throw new Jqo(1104, "ISA10 contains invalid time.");
       }
         

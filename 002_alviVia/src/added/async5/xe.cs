@@ -16,7 +16,7 @@ namespace alviVia
     /// The statics answer what a cipher name allows (Jd block size, Jw default key size, Gw/GM valid
     /// sizes), make keys (L RSA, C DSA, a EC), give random bytes (JP) and derive keys with PBKDF2 (n).
     /// Block transforms, RSA, DSA and hashes are handed on to .NET (AES, Rijndael, DES, TripleDES,
-    /// RC2); the chaining modes (CBC, ECB, OFB, full-block CFB as OpenPGP uses it, CTR), the
+    /// RC2; CAST5, Blowfish, Twofish and IDEA to BouncyCastle's engines); the chaining modes (CBC, ECB, OFB, full-block CFB as OpenPGP uses it, CTR), the
     /// paddings, RC4 and GCM are done here on top of them; the EC parts go to BouncyCastle.
     /// </summary>
     internal class xe
@@ -46,8 +46,68 @@ namespace alviVia
                 case "des": return new DESCryptoServiceProvider();
                 case "3des": return new TripleDESCryptoServiceProvider();
                 case "rc2": return new RC2CryptoServiceProvider();
+                case "cast5": return new EngineAlgorithm(() => new Org.BouncyCastle.Crypto.Engines.Cast5Engine(), 64, 128, 40, 128, 8);
+                case "blowfish": return new EngineAlgorithm(() => new Org.BouncyCastle.Crypto.Engines.BlowfishEngine(), 64, 128, 32, 448, 8);
+                case "twofish": return new EngineAlgorithm(() => new Org.BouncyCastle.Crypto.Engines.TwofishEngine(), 128, 256, 128, 256, 64);
+                case "idea": return new EngineAlgorithm(() => new Org.BouncyCastle.Crypto.Engines.IdeaEngine(), 64, 128, 128, 128, 0);
                 default: return null;
             }
+        }
+
+        /// <summary>
+        /// An OpenPGP block cipher that .NET lacks (CAST5, the default of secret-key packets,
+        /// Blowfish, Twofish, IDEA) as a SymmetricAlgorithm whose block transform is BouncyCastle's
+        /// engine; the modes are done here as for the others.
+        /// </summary>
+        private sealed class EngineAlgorithm : SymmetricAlgorithm
+        {
+            private readonly Func<Org.BouncyCastle.Crypto.IBlockCipher> engine;
+
+            public EngineAlgorithm(Func<Org.BouncyCastle.Crypto.IBlockCipher> engine, int blockBits, int keyBits, int minKey, int maxKey, int step)
+            {
+                this.engine = engine;
+                LegalBlockSizesValue = new[] { new KeySizes(blockBits, blockBits, 0) };
+                LegalKeySizesValue = new[] { new KeySizes(minKey, maxKey, step) };
+                BlockSizeValue = blockBits;
+                KeySizeValue = keyBits;
+            }
+
+            public override ICryptoTransform CreateEncryptor(byte[] key, byte[] iv) { return new EngineTransform(engine(), key, true); }
+            public override ICryptoTransform CreateDecryptor(byte[] key, byte[] iv) { return new EngineTransform(engine(), key, false); }
+            public override void GenerateKey() { KeyValue = JP(KeySizeValue / 8); }
+            public override void GenerateIV() { IVValue = new byte[BlockSizeValue / 8]; }
+        }
+
+        private sealed class EngineTransform : ICryptoTransform
+        {
+            private readonly Org.BouncyCastle.Crypto.IBlockCipher cipher;
+
+            public EngineTransform(Org.BouncyCastle.Crypto.IBlockCipher cipher, byte[] key, bool encrypt)
+            {
+                this.cipher = cipher;
+                cipher.Init(encrypt, new Org.BouncyCastle.Crypto.Parameters.KeyParameter(key));
+            }
+
+            public int InputBlockSize { get { return cipher.GetBlockSize(); } }
+            public int OutputBlockSize { get { return cipher.GetBlockSize(); } }
+            public bool CanTransformMultipleBlocks { get { return true; } }
+            public bool CanReuseTransform { get { return true; } }
+
+            public int TransformBlock(byte[] input, int offset, int count, byte[] output, int outputOffset)
+            {
+                for (int done = 0; done < count; done += cipher.GetBlockSize())
+                    cipher.ProcessBlock(input, offset + done, output, outputOffset + done);
+                return count;
+            }
+
+            public byte[] TransformFinalBlock(byte[] input, int offset, int count)
+            {
+                byte[] output = new byte[count];
+                TransformBlock(input, offset, count, output, 0);
+                return output;
+            }
+
+            public void Dispose() { }
         }
 
         private static SymmetricAlgorithm Known(string name)
