@@ -558,9 +558,22 @@ namespace alviVia
                 return key.ExportParameters(true);
         }
 
-        /// <summary>Takes an RSA key (public, or with the private exponent).</summary>
+        /// <summary>Takes an RSA key (public, or with the private exponent; the CRT values missing beside P and Q are derived).</summary>
         public void M(RSAParameters parameters)
         {
+            if (parameters.D != null && parameters.P != null && parameters.Q != null && (parameters.DP == null || parameters.DQ == null || parameters.InverseQ == null))
+            {
+                Org.BouncyCastle.Math.BigInteger d = new Org.BouncyCastle.Math.BigInteger(1, parameters.D);
+                Org.BouncyCastle.Math.BigInteger p = new Org.BouncyCastle.Math.BigInteger(1, parameters.P);
+                Org.BouncyCastle.Math.BigInteger q = new Org.BouncyCastle.Math.BigInteger(1, parameters.Q);
+                int half = (parameters.Modulus.Length + 1) / 2;
+                parameters.P = Org.BouncyCastle.Utilities.BigIntegers.AsUnsignedByteArray(half, p);
+                parameters.Q = Org.BouncyCastle.Utilities.BigIntegers.AsUnsignedByteArray(half, q);
+                parameters.DP = Org.BouncyCastle.Utilities.BigIntegers.AsUnsignedByteArray(half, d.Mod(p.Subtract(Org.BouncyCastle.Math.BigInteger.One)));
+                parameters.DQ = Org.BouncyCastle.Utilities.BigIntegers.AsUnsignedByteArray(half, d.Mod(q.Subtract(Org.BouncyCastle.Math.BigInteger.One)));
+                parameters.InverseQ = Org.BouncyCastle.Utilities.BigIntegers.AsUnsignedByteArray(half, q.ModInverse(p));
+                parameters.D = Org.BouncyCastle.Utilities.BigIntegers.AsUnsignedByteArray(parameters.Modulus.Length, d);
+            }
             rsa = new RSACryptoServiceProvider();
             rsa.ImportParameters(parameters);
         }
