@@ -275,9 +275,9 @@ namespace alviVia {
 			Buffer.BlockCopy(source, 0, target, offset, source.Length);
 		}
 
-		/// <summary>Zeroes the bytes (a secret no longer needed).</summary>
+		/// <summary>Reverses the bytes in place (byte order; the sync twin is ewa.lt).</summary>
 		public static void bj(byte[] value) {
-			if (value != null) Array.Clear(value, 0, value.Length);
+			if (value != null) Array.Reverse(value);
 		}
 
 		/// <summary>Same length and bytes (two nulls are equal).</summary>
