@@ -7,6 +7,7 @@ namespace alviVia {
       private Joi keys;
       private JoP text;
       private bool decodeOption;
+      private JiS x;
       internal JNx()
          : base() {
 
@@ -332,7 +333,7 @@ namespace alviVia {
                key = (Jig)sourceKeys[index];
                if (m.L() == 0 || m.z("*")) {
                   m.H();
-                  key.V(m);
+                  key.UserId(m);
                }
                await MergeKey(key, m);
             }
@@ -363,7 +364,7 @@ namespace alviVia {
                key = (Jig)sourceKeys[index];
                if ((l.L() == 0) || (l.z("*"))) {
                   l.H();
-                  key.V(l);
+                  key.UserId(l);
                }
                await MergeKey(key, l);
             }
@@ -400,20 +401,20 @@ namespace alviVia {
          for (int index = 0; index < keys.Count; index++) {
             key = (Jig)keys[index];
             message.M("Saving key: ");
-            key.V(message);
+            key.UserId(message);
             LogInfo(message.F());
             // kind is a bitmask: 1 = public, 2 = secret, 3 = both in one file. A key lacking the
             // requested part is notified but adds no packet.
             if ((kind & 1) != 0) {
                NotifyKey(key, true, false);
-               if (key.t()) {
-                  packets.Add(await key.BV());
+               if (key.PublicKeyExists()) {
+                  packets.Add(await key.PublicKeyPartAsync());
                }
             }
             if ((kind & 2) != 0) {
                NotifyKey(key, false, true);
-               if (key.P()) {
-                  packets.Add(await key.BF());
+               if (key.SecretKeyExists()) {
+                  packets.Add(await key.SecretKeyPartAsync());
                }
             }
          }
@@ -448,7 +449,7 @@ namespace alviVia {
             } catch (Exception ex) {
                JoP error = new JoP();
                error.M("Cannot save private key: ");
-               key.k(error);
+               key.ShortKeyId(error);
                error.j(". ");
                error.j(Jqo.B(ex));
                x.FireError(117, error.F());
@@ -503,7 +504,7 @@ namespace alviVia {
                LogDetail("Found a revocation certification");
                key = new Jig();
                keys.Add(key);
-               key.PP(packet);
+               key.SetPublicKey(packet);
                key.PU(x);
             } else {
                if (merge) {
@@ -519,13 +520,13 @@ namespace alviVia {
                // Secret packets fill the secret part of the key. Public packets fill the public
                // part and, when keyPath is given, also record that path on the key.
                if (packet.P()) {
-                  key.Pa(packet);
+                  key.SetSecretKey(packet);
                   NotifyKey(key, false, true);
                } else {
                   if (!Jiu.YD(keyPath)) {
                      key.PG(keyPath);
                   }
-                  key.PP(packet);
+                  key.SetPublicKey(packet);
                   NotifyKey(key, true, false);
                }
             }
@@ -539,24 +540,24 @@ namespace alviVia {
       /// </summary>
       private async Task MergeKey(Jig key, JoP userId) {
          JoP name = new JoP();
-         key.k(name);
+         key.ShortKeyId(name);
          Jig existing = w(name.F());
          if (existing == null) {
-            if (key.q()) {
+            if (key.IsRevocationCertificate()) {
                throw new Jqo(114, "Cannot find the key to revoke.");
             }
             keys.Add(key);
-         } else if (key.q()) {
+         } else if (key.IsRevocationCertificate()) {
             await existing.X(key);
          } else {
             int parts = 0;
-            if (key.t()) {
+            if (key.PublicKeyExists()) {
                parts |= 1;
-               existing.PP(await key.BV());
+               existing.SetPublicKey(await key.PublicKeyPartAsync());
             }
-            if (key.P()) {
+            if (key.SecretKeyExists()) {
                parts |= 2;
-               existing.Pa(await key.BF());
+               existing.SetSecretKey(await key.SecretKeyPartAsync());
             }
             existing.PS(parts);
          }
@@ -591,7 +592,7 @@ namespace alviVia {
          if (pattern.z("*")) return (Jig)keys[0];
          for (int index = 0; index < keys.Count; index++) {
             Jig key = (Jig)keys[index];
-            if (key.Pe(c) || key.PV(c)) {
+            if (key.Pe(c) || key.UidFound(c)) {
                LogDetail("Key is found");
                return key;
             }

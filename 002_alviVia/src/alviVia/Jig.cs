@@ -2,7 +2,7 @@ namespace alviVia
 {
     using System;
 
-    internal sealed class Jig : Jqr
+    internal sealed partial class Jig : Jqr
     {
         private const int SECRET_KEY_NONE = 0;
         private const int SECRET_KEY_PENDING = 1;
@@ -18,6 +18,7 @@ namespace alviVia
         private JNx keyring;
         private Jia secretKeysMgr;
         private int secretKeyState;
+        private JiS W;
         public Jig() : base()
         {
             _passphrase = new JoP();
@@ -58,7 +59,7 @@ namespace alviVia
             }
             CopyKey(subkey);
         }
-        public async System.Threading.Tasks.Task InitializeAsync(string publicKeyFilepath, string secretKeyFilepath, string secretKeyPassphrase, string requestId)
+        public async System.Threading.Tasks.Task w(string publicKeyFilepath, string secretKeyFilepath, string secretKeyPassphrase, string requestId)
         {
             _requestId.M(requestId);
             clearKeyring();
@@ -72,7 +73,7 @@ namespace alviVia
             CopyKey(subkey);
         }
 
-        public void Initialize(byte[] publicKeysData, int publickKeysSize, String requestId)
+        public void n(byte[] publicKeysData, int publickKeysSize, String requestId)
         {
             _requestId.M(requestId);
             clearKeyring();
@@ -197,17 +198,17 @@ namespace alviVia
                 CopyKey(subkey);
             }
         }
-        public void preferences0(JoP sb)
+        public void j(JoP sb)
         {
             JNw key = PublicSecretKey(true);
             key.NW(sb);
         }
-        public void preferences1(JoP sb)
+        public void i(JoP sb)
         {
             JNw key = PublicSecretKey(true);
             key.NQ(sb);
         }
-        public void preferences2(JoP sb)
+        public void n(JoP sb)
         {
             JNw key = PublicSecretKey(true);
             key.NK(sb);
@@ -221,7 +222,7 @@ namespace alviVia
             JNw key = await SecretKeyPartAsync();
             return key == null && publicKey == null;
         }
-        public void DecryptSessionKey(byte symmetricAlgId, JNi symmetricKey, int keyIdMode)
+        public void i(byte symmetricAlgId, JNi symmetricKey, int keyIdMode)
         {
             checkStatus();
             if (!SecretKeyExists())
@@ -231,7 +232,7 @@ namespace alviVia
 
             SecretKeyPart().w(symmetricAlgId, symmetricKey, RequireKeyId(keyIdMode), keyIdMode);
         }
-        public async System.Threading.Tasks.Task DecryptSessionKeyAsync(byte symmetricAlgId, JNi symmetricKey, int keyIdMode)
+        public async System.Threading.Tasks.Task E(byte symmetricAlgId, JNi symmetricKey, int keyIdMode)
         {
             checkStatus();
             if (!SecretKeyExists())
@@ -242,7 +243,7 @@ namespace alviVia
             JNw privatekey = await SecretKeyPartAsync();
             privatekey.w(symmetricAlgId, symmetricKey, RequireKeyId(keyIdMode), keyIdMode);
         }
-        public void Sign(xe input, byte hashAlgorithm, JKP signature, int keyIdMode, bool textMode)
+        public void i(xe input, byte hashAlgorithm, JKP signature, int keyIdMode, bool textMode)
         {
             checkStatus();
             if (input == null)
@@ -259,7 +260,7 @@ namespace alviVia
             this.RequestPassphrase(buffer);
             this.SecretKeyPart().I(input, hashAlgorithm, buffer.F(), signature, RequireKeyId(keyIdMode), keyIdMode, textMode);
         }
-        public async System.Threading.Tasks.Task SignAsync(xe input, byte hashAlgorithm, JKP signature, int keyIdMode, bool textMode)
+        public async System.Threading.Tasks.Task S(xe input, byte hashAlgorithm, JKP signature, int keyIdMode, bool textMode)
         {
             checkStatus();
             if (input == null)
@@ -278,7 +279,7 @@ namespace alviVia
             privatekey.I(input, hashAlgorithm, buffer.F(), signature, RequireKeyId(keyIdMode), keyIdMode, textMode);
         }
 
-        public bool Verify(JKP symKey, String pswd, xe input)
+        public bool S(JKP symKey, String pswd, xe input)
         {
             checkStatus();
             if (symKey == null || input == null)
@@ -293,7 +294,7 @@ namespace alviVia
             return this.PublicKeyPart().H(symKey, pswd, input);
         }
 
-        public async System.Threading.Tasks.Task<bool> VerifyAsync(JKP symKey, String pswd, xe input)
+        public async System.Threading.Tasks.Task<bool> j(JKP symKey, String pswd, xe input)
         {
             checkStatus();
             if (symKey == null || input == null)
@@ -307,7 +308,7 @@ namespace alviVia
             JNw pub = await PublicKeyPartAsync();
             return pub.H(symKey, pswd, input);
         }
-        internal Jig RequireKey(String requestId)
+        internal Jig M(String requestId)
         {
             if (keyring == null)
             {
@@ -316,7 +317,7 @@ namespace alviVia
 
             return LookupKey(requestId);
         }
-        internal void Decrypt(JNo file)
+        internal void L(JNo file)
         {
             checkStatus();
             if (file == null)
@@ -332,7 +333,7 @@ namespace alviVia
             RequestPassphrase(buffer);
             SecretKeyPart().w(file, buffer.F());
         }
-        internal async System.Threading.Tasks.Task DecryptAsync(JNo file)
+        internal async System.Threading.Tasks.Task t(JNo file)
         {
             checkStatus();
             if (file == null)
@@ -350,7 +351,7 @@ namespace alviVia
             JNw privatekey = await SecretKeyPartAsync();
             privatekey.w(file, buffer.F());
         }
-        internal void Encrypt(JNo file, int keyIdMode)
+        internal void n(JNo file, int keyIdMode)
         {
             checkStatus();
             if (file == null)
@@ -365,7 +366,7 @@ namespace alviVia
             PublicKeyPart().u(file, RequireKeyId(keyIdMode), keyIdMode);
         }
 
-        internal async System.Threading.Tasks.Task EncryptAsync(JNo file, int keyIdMode)
+        internal async System.Threading.Tasks.Task i(JNo file, int keyIdMode)
         {
             checkStatus();
             if (file == null)
@@ -642,7 +643,7 @@ namespace alviVia
                 rebuiltSecret.NI(rebuiltPublic);
             }
         }
-        internal async System.Threading.Tasks.Task ApplyRevocationCertificateAsync(Jig certificate)
+        internal async System.Threading.Tasks.Task X(Jig certificate)
         {
             if (!certificate.IsRevocationCertificate() || !certificate.PublicKeyExists())
             {
@@ -807,7 +808,7 @@ namespace alviVia
         {
             publicKey = key;
         }
-        internal void SetSecretKeyPath(String path)
+        internal void PG(String path)
         {
             _secretKeyPath.M(path);
             if (_secretKeyPath.L() > 0)
@@ -819,7 +820,7 @@ namespace alviVia
                 secretKeyState = SECRET_KEY_NONE;
             }
         }
-        internal async System.Threading.Tasks.Task SaveSecretKeyFilesAsync(string directory)
+        internal async System.Threading.Tasks.Task Pf(string directory)
         {
             JoP targetPath = new JoP();
             JoP sourcePath = new JoP();
@@ -894,15 +895,15 @@ namespace alviVia
         {
             secretKey = key;
         }
-        internal void SetMonitor(JiS monitor)
+        internal void PU(JiS monitor)
         {
             W = monitor;
         }
-        internal void SetSecretKeysManager(Jia mgr)
+        internal void PD(Jia mgr)
         {
             secretKeysMgr = mgr;
         }
-        internal bool MatchesUserId(String uidString)
+        internal bool Pe(String uidString)
         {
             if (secretKey != null && secretKey.Ny(uidString))
             {
@@ -929,7 +930,7 @@ namespace alviVia
 
             return false;
         }
-        internal void RemoveSharedParts(int mode)
+        internal void PS(int mode)
         {
             if (PublicKeyExists() && SecretKeyExists())
             {

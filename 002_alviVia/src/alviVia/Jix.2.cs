@@ -121,7 +121,7 @@ internal sealed partial class Jix : Jia, Jii, JiN {
 			bool verified = false;
 			verified = key.S(signature, keyId.F(), hasher);
 			status = verified ? 0 : 1;
-			if (verified && key.Bo().Ns(keyId.F())) status = 3;
+			if (verified && key.PublicKeyPart().Ns(keyId.F())) status = 3;
 		}
 		// With e set, a missing key or a failed check is fatal; otherwise the status is only
 		// reported.
@@ -970,7 +970,7 @@ internal sealed partial class Jix : Jia, Jii, JiN {
 		int count = 0;
 		for (int i = 0; i < keys.Count; i++) {
 			Jig key = (Jig)keys[i];
-			if (key.P()) {
+			if (key.SecretKeyExists()) {
 				count++;
 				if (onePass) {
 					JNi onePassPacket;

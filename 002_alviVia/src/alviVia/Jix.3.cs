@@ -159,7 +159,7 @@ namespace alviVia {
       for (int i = 0; i < list2.Count; i++) {
         Jig bis = (Jig)(list2[i]);
 
-        if (bis.P()) {
+        if (bis.SecretKeyExists()) {
           xe privateKey = Jiu.P(b);
           bytes.S(1);
           list3.Add(privateKey);
@@ -208,7 +208,7 @@ namespace alviVia {
       for (int i = 0; i < list2.Count; i++) {
         Jig bis = (Jig)(list2[i]);
 
-        if (bis.P()) {
+        if (bis.SecretKeyExists()) {
           JKP bix = new JKP();
           bis.PD(this);
           // list3[i] is the hash state fed with every input chunk above, so this loop must walk
@@ -284,7 +284,7 @@ namespace alviVia {
       for (int i = 0; i < list2.Count; i++) {
         Jig bis = (Jig)(list2[i]);
 
-        if (bis.P()) {
+        if (bis.SecretKeyExists()) {
           JNi sIGPacket = new JNi();
           bis.i(b, sIGPacket, kde);
           xe privateKey = Jiu.P(b);
@@ -384,7 +384,7 @@ namespace alviVia {
 
           // Keys where either t() or P() holds get a copy of the session key. If no key qualifies,
           // the session key is never used and code 123 is thrown.
-          if (bis.t() || bis.P()) {
+          if (bis.PublicKeyExists() || bis.SecretKeyExists()) {
             num2++;
             JNo pKEPacket = new JNo();
             pKEPacket.o(b);
@@ -403,19 +403,19 @@ namespace alviVia {
       for (int i = 0; i < list.Count; i++) {
         Jig bis = (Jig)(list[i]);
         // An exact match is taken only if Bo() is non-null.
-        if (bis.Pe(str) && (bis.Bo() != null)) return bis;
+        if (bis.Pe(str) && (bis.PublicKeyPart() != null)) return bis;
       }
 
       JoP stringBuffer = new JoP();
       for (int i = 0; i < list.Count; i++) {
         Jig bis = (Jig)(list[i]);
-        stringBuffer.M(bis.B());
+        stringBuffer.M(bis.RequestId());
         // The second pass only considers entries where z("*") holds for B(), and it uses the entry
         // that M(str) returns.
         if (!stringBuffer.z("*")) continue;
 
         bis = bis.M(str);
-        if (bis != null && bis.Bo() != null) return bis;
+        if (bis != null && bis.PublicKeyPart() != null) return bis;
       }
 
       return null;
@@ -425,7 +425,7 @@ namespace alviVia {
       Joi list = kbq;
       for (int i = 0; i < list.Count; i++) {
         Jig bis = (Jig)(list[i]);
-        if (bis.Pe(str) && bis.P()) return bis;
+        if (bis.Pe(str) && bis.SecretKeyExists()) return bis;
       }
 
       // Without flag, only exact matches that satisfy P() are returned.
@@ -433,11 +433,11 @@ namespace alviVia {
       JoP stringBuffer = new JoP();
       for (int i = 0; i < list.Count; i++) {
         Jig bis = (Jig)(list[i]);
-        stringBuffer.M(bis.B());
+        stringBuffer.M(bis.RequestId());
         if (!stringBuffer.z("*")) continue;
 
         bis = bis.M(str);
-        if (bis != null && bis.P()) return bis;
+        if (bis != null && bis.SecretKeyExists()) return bis;
       }
 
       return null;
@@ -452,7 +452,7 @@ namespace alviVia {
     }
 
     private void Dp(string f) {
-      if (this.f("pubring.gpg", f) == 0) {
+      if (JY.f("pubring.gpg", f) == 0) {
         kcl.H();
       }
       else {

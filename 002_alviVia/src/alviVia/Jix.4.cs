@@ -21,7 +21,7 @@ namespace alviVia {
 			return result;
 		}
 
-		private async Task<string> ApplyConfigAsync(Jqu setting) {
+		protected internal override async Task<string> U(Jqu setting) {
 			if (setting.mQ("DetachedSignatureData") && !setting.mx()) {
 				this.DD(setting.mJ());
 			} else if (setting.mQ("VersionHeader")) {
@@ -207,7 +207,7 @@ namespace alviVia {
 			return "";
 		}
 
-		internal async Task ProcessAsync(int operation) {
+		internal async Task Dy(int operation) {
 			if (this.c != 0) throw new Jqo(129, Jiu.YP(129));
 
 			Jqo error = null;
@@ -276,7 +276,7 @@ namespace alviVia {
 			}
 		}
 
-		internal async Task OpenStreamsAsync() {
+		internal async Task Na() {
 			JoP message = new JoP();
 
 			this.kcm = this.kcn = 0L;
@@ -364,7 +364,7 @@ namespace alviVia {
 			}
 		}
 
-		internal async Task CloseStreamsAsync(bool failed) {
+		internal async Task DF(bool failed) {
 			JoP message = new JoP();
 
 			if (this.kbx.L() > 0) {

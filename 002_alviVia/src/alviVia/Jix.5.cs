@@ -12,7 +12,7 @@ namespace alviVia
 		/// path; otherwise the armored or binary message is read from the input. Mode 8 stops at
 		/// encrypted data, modes 5 and 7 decrypt, modes 6 and 7 verify.
 		/// </summary>
-		private async Task DecodeAsync()
+		private async Task NT()
 		{
 			bool detached = false;
 			bool decodedArmoredMessage = false;
@@ -46,12 +46,12 @@ namespace alviVia
 					{
 						throw new Jqo(119, "Not a signature message.");
 					}
-					await Y(armor.q(), armor.n());
+					await VerifyDetachedSignatureAsync(armor.q(), armor.n());
 				}
 				else
 				{
 					Da("Detached signature is not ASCII armored");
-					await Y(kce.t(), kce.L());
+					await VerifyDetachedSignatureAsync(kce.t(), kce.L());
 				}
 				// The signature buffer is cleared once its packets are read, so it is not
 				// processed again.

@@ -6,7 +6,7 @@ namespace alviVia {
 
     internal sealed partial class Jix : Jia, Jii, JiN {
 
-        internal async Task VerifyClearSignatureAsync(Jid reader) {
+        internal async Task DU(Jid reader) {
             JoP message = new JoP();
             JoP hashHeader = new JoP();
             hashHeader.M(reader.R());
@@ -119,7 +119,7 @@ namespace alviVia {
                 status = verified ? 0 : 1;
                 bool flagged = verified;
                 if (flagged) {
-                    JNw keyInfo = await key.BV();
+                    JNw keyInfo = await key.PublicKeyPartAsync();
                     flagged = keyInfo.Ns(keyId.F());
                 }
                 if (flagged) status = 3;
@@ -195,7 +195,7 @@ namespace alviVia {
             }
         }
 
-        internal async Task DecodeMessageAsync() {
+        internal async Task NS() {
             JoP data = new JoP();
             bool detached = false;
             // A detached signature is used only when kce is not empty and c is 6 or 7; otherwise

@@ -7,7 +7,7 @@ namespace alviVia
 {
 	internal sealed partial class Jix : Jia, Jii, JiN
 	{
-		private async Task WriteMessageAsync()
+		private async Task Nk()
 		{
 			bool sign = c == 3 || c == 4;
 			if (sign && kbt)
@@ -343,7 +343,7 @@ namespace alviVia
 			for (int i = 0; i < signingKeys.Count; ++i)
 			{
 				Jig key = (Jig)signingKeys[i];
-				if (!key.P())
+				if (!key.SecretKeyExists())
 				{
 					continue;
 				}

@@ -12,7 +12,7 @@ namespace alviVia
     /// packet list passes through sign, compress and encrypt in that order, so each stage wraps the
     /// output of the one before it.
     /// </summary>
-    public async Task DI() {
+    public async Task Nd() {
       // Modes 3 and 4 sign; modes 2 and 4 encrypt, so mode 4 does both.
       bool sign = this.c == 3 || this.c == 4;
       if (sign && this.kbt) {
@@ -137,7 +137,7 @@ namespace alviVia
       JoP usable = new JoP();
       for (int i = 0; i < keys.Count; i++) {
         Jig key = (Jig)keys[i];
-        if (key.P()) {
+        if (key.SecretKeyExists()) {
           xe hash = Jiu.P(hashAlgorithm);
           usable.S((byte)1);
           hashes.Add(hash);
@@ -175,7 +175,7 @@ namespace alviVia
       }
       for (int i = 0; i < keys.Count; i++) {
         Jig key = (Jig)keys[i];
-        if (key.P()) {
+        if (key.SecretKeyExists()) {
           JKP signature = new JKP();
           key.PD(this);
           await key.S((xe)hashes[i], hashAlgorithm, signature, this.kde, this.Z);
@@ -254,7 +254,7 @@ namespace alviVia
       packets.Add(literal);
       for (int i = 0; i < keys.Count; i++) {
         Jig key = (Jig)keys[i];
-        if (key.P()) {
+        if (key.SecretKeyExists()) {
           JNi onePass = new JNi();
           await key.E(hashAlgorithm, onePass, this.kde);
           xe hash = Jiu.P(hashAlgorithm);
@@ -350,7 +350,7 @@ namespace alviVia
       for (int i = 0; i < recipients.Count; i++) {
         Jig recipient = (Jig)recipients[i];
         // Each recipient that passes t() or P() gets its own copy of the same session key.
-        if (recipient.t() || recipient.P()) {
+        if (recipient.PublicKeyExists() || recipient.SecretKeyExists()) {
           recipientCount++;
           JNo encryptedKey = new JNo();
           encryptedKey.o(algorithm);
@@ -370,13 +370,13 @@ namespace alviVia
     /// whose B() contains "*" are only tried after that, through M(userId). Returns null when
     /// nothing matches.
     /// </summary>
-    public async Task<Jig> Dt(string userId) {
+    public async Task<Jig> Dv(string userId) {
       Joi keys = this.x;
       for (int i = 0; i < keys.Count; i++) {
         Jig key = (Jig)keys[i];
         bool found = key.Pe(userId);
         if (found) {
-          JNw loaded = await key.BV();
+          JNw loaded = await key.PublicKeyPartAsync();
           found = loaded != null;
           loaded = null;
         }
@@ -387,12 +387,12 @@ namespace alviVia
       JoP pattern = new JoP();
       for (int i = 0; i < keys.Count; i++) {
         Jig key = (Jig)keys[i];
-        pattern.M(key.B());
+        pattern.M(key.RequestId());
         if (!pattern.z("*")) continue;
         key = key.M(userId);
         bool found = key != null;
         if (found) {
-          JNw loaded = await key.BV();
+          JNw loaded = await key.PublicKeyPartAsync();
           found = loaded != null;
           loaded = null;
         }

@@ -754,7 +754,7 @@ namespace alviVia
                 for( int i = 0; i < encryptKeys.Count; i++ )
                 {
                     Jig key = ( Jig ) ( encryptKeys[i] );
-                    if( !key.P() )
+                    if( !key.SecretKeyExists() )
                     {
                         continue;
                     }
@@ -801,7 +801,7 @@ namespace alviVia
                 for( int i = 0; i < signKeys.Count; i++ )
                 {
                     Jig key = ( Jig ) ( signKeys[i] );
-                    if( !key.t() && !key.P() )
+                    if( !key.PublicKeyExists() && !key.SecretKeyExists() )
                     {
                         continue;
                     }
