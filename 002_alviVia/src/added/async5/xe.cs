@@ -561,7 +561,9 @@ namespace alviVia
         /// <summary>Takes an RSA key (public, or with the private exponent; the CRT values missing beside P and Q are derived).</summary>
         public void M(RSAParameters parameters)
         {
-            if (parameters.D != null && parameters.P != null && parameters.Q != null && (parameters.DP == null || parameters.DQ == null || parameters.InverseQ == null))
+            // .NET takes the private values only at their full lengths (D as long as the modulus, the rest half
+            // of it); a key read from packets gives them without leading zero bytes, and may lack DP, DQ, InverseQ.
+            if (parameters.D != null && parameters.P != null && parameters.Q != null)
             {
                 Org.BouncyCastle.Math.BigInteger d = new Org.BouncyCastle.Math.BigInteger(1, parameters.D);
                 Org.BouncyCastle.Math.BigInteger p = new Org.BouncyCastle.Math.BigInteger(1, parameters.P);

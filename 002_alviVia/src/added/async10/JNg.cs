@@ -91,7 +91,7 @@ namespace alviVia {
 			Jiu.k(output, 0, 4);
 			Jiu.k(output, 0, 4);
 			for (int index = 0; keys != null && index < keys.Count; index++) {
-				JNw key = await ((Jig)keys[index]).BV();
+				JNw key = await ((Jig)keys[index]).PublicKeyPartAsync();
 				if (key == null || key.w()) continue;
 				Blob(key, now, output);
 			}

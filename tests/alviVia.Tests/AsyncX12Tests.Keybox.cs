@@ -17,7 +17,7 @@ namespace alviVia.Tests {
 			byte[] ring = SecretKeyring("Edi Partner <edi@example.com>", "secret", out fingerprint);
 			JNx keyring = new JNx();
 			keyring.WZ(ring, ring.Length);
-			(await keyring.w("edi@example.com").BF()).Nl("secret");
+			(await keyring.w("edi@example.com").SecretKeyPartAsync()).Nl("secret");
 			string folder = Path.Combine(Path.GetTempPath(), "kbx" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			try {
@@ -27,9 +27,9 @@ namespace alviVia.Tests {
 				JNx read = new JNx();
 				await read.S(folder, null, null);
 				Jig key = read.w("edi@example.com");
-				JNw publicKey = await key.BV();
+				JNw publicKey = await key.PublicKeyPartAsync();
 				Assert.Equal(BitConverter.ToString(fingerprint).Replace("-", ""), publicKey.L());
-				JNw secret = await key.BF();
+				JNw secret = await key.SecretKeyPartAsync();
 				secret.Nl("secret");
 				Func<string, xe> hashOf = text => { xe hash = Jiu.P(8); byte[] bytes = Encoding.ASCII.GetBytes(text); Jiu.F(hash, bytes, bytes.Length); return hash; };
 				JKP signature = new JKP();
