@@ -7,8 +7,7 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// The keybox layout of the async keyring (JNx with JNg and JNw): waits for JNx, Jig, JiS and JNg
-	/// (rename to .cs once JNx.cs is in the build).
+	/// The keybox layout of the async keyring (JNx with JNg and JNw).
 	/// </summary>
 	public partial class AsyncX12Tests {
 		[Fact]

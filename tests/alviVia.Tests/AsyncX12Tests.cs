@@ -9,8 +9,8 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// The async X12 engines (JwK, JwC, Jwh in hjewm7q.cs) wait on the async OpenPGP chain, which is
-	/// not all in yet (their tests wait in AsyncX12Tests.X12.cs.pending); what of it is in is tested here: the secret-key packet (JNr) sealed under a
+	/// The async OpenPGP chain the async X12 engines (JwK, JwC, Jwh in hjewm7q.cs; tested in
+	/// AsyncX12Tests.X12.cs) are built on: the secret-key packet (JNr) sealed under a
 	/// passphrase and opened again (JNq.I), its key file of a keybox keyring (JNq), the
 	/// compressed-data packet (Jiv) with each OpenPGP compression, and the transferable key (JNw):
 	/// keyrings read and written, signatures, session keys, and keys changed (checked against

@@ -299,7 +299,7 @@ namespace alviVia {
                     mut = 0L;
                 }
 
-                await Juq.E(input, output, muo, mut);
+                await LzwCodec.CompressAsync(input, output, muo, mut);
             }
             catch (IOException ex) {
                 throw new Jqo(150, ex.Message);
@@ -655,7 +655,7 @@ namespace alviVia {
                     mut = 0L;
                 }
 
-                await Juq.t(input, output, muo, mut);
+                await LzwCodec.DecompressAsync(input, output, muo, mut);
             }
             catch (IOException ex)
             {
@@ -719,7 +719,7 @@ namespace alviVia {
                     mut = 0L;
                 }
 
-                Juq.H(input, output, muo, mut);
+                LzwCodec.Decompress(input, output, muo, mut);
             }
             catch (IOException ex) {
                 throw new Jqo(ex);

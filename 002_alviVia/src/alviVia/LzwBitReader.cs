@@ -21,7 +21,7 @@ public void AlignToCodeGroup(int a){int b=a*8;BitPosition=BitPosition-1+b-(BitPo
 private byte[]ComputeBlock(byte[]a,byte[]b,int c){byte[]d=new byte[b.Length+4];System.Array.Copy((System.Array)b,0,(System.Array)d,0,b.Length);d[b.Length+3]=(byte)c;byte[]f=d;byte[]
 g=new byte[20];for(int l=1;!(l>Iterations);l++){f=HmacSha1(a,f);for(int m=0;m<f.Length;m++)g[m]^=f[m];}return g;}public byte[]DeriveBytes(int
  a){int b=20;int c=1+(a-1)/b;int d=b*c-a;int f=b-d;byte[]g=new byte[a];for(int m=0;m<c;m++){byte[]o=ComputeBlock(Password,Salt,m+1);int p=b;if(m+1==c)p=f;System.Array.Copy((System.Array)o,
-(int)(0),(System.Array)g,20*m,p);}return g;}}internal sealed class ArchiveEntry{public string Name="";public string SecondaryName="";public bool FirstFlag=false;public bool SecondFlag=false;public
- string Text;public long FirstValue;public long SecondValue;public long ThirdValue;public long FourthValue;public byte[]Mode;public ArchiveEntry(){Mode=new byte[8];byte[]a=new byte[3];a[0]=54;a[1]=52;a[2]=52;this.SetMode(a);}internal 
-void SetMode(byte[] a){Juf.M(a,Mode);}internal void AddExecutePermission(){if(Mode[4]-48>0)Mode[4]=(byte)(48+(Mode[4]-48|1));if(Mode[5]-48>0)Mode[5]=(byte)(48+(Mode[5]-48|1));if(
-Mode[6]-48>0)Mode[6]=(byte)(48+(Mode[6]-48|1));}}}
+(int)(0),(System.Array)g,20*m,p);}return g;}}internal sealed class Juv{public string J="";public string y="";public bool I=false;public bool f=false;public
+ string v;public long P;public long s;public long c;public long h;public byte[]j;public Juv(){j=new byte[8];byte[]a=new byte[3];a[0]=54;a[1]=52;a[2]=52;this.SetMode(a);}internal 
+void SetMode(byte[] a){Juf.M(a,j);}internal void n(){if(j[4]-48>0)j[4]=(byte)(48+(j[4]-48|1));if(j[5]-48>0)j[5]=(byte)(48+(j[5]-48|1));if(
+j[6]-48>0)j[6]=(byte)(48+(j[6]-48|1));}}}

@@ -41,10 +41,9 @@ namespace alviVia {
 			return Path.GetDirectoryName(fv());
 		}
 
-		/// <summary>The parent directory, or null at the root.</summary>
+		/// <summary>The same file or directory by its absolute path (JuK lists a folder's entries through it).</summary>
 		public Jox fO() {
-			string parent = w();
-			return parent == null ? null : new Jox(parent);
+			return new Jox(fv());
 		}
 
 		/// <summary>The path is absolute.</summary>

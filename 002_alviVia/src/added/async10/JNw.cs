@@ -320,6 +320,33 @@ namespace alviVia {
 			}
 		}
 
+		/// <summary>The public-key algorithm id of the primary key (0 without one).</summary>
+		public int X() {
+			return key == null ? 0 : key.w();
+		}
+
+		/// <summary>
+		/// The fewest hash bits a signature of the key needs: the size of q for DSA, of the curve for
+		/// ECDSA; 0 (no minimum) for the other algorithms.
+		/// </summary>
+		public int M() {
+			if (key == null) return 0;
+			switch (key.w()) {
+			case 17:
+				return new BcBigInteger(1, key.Ub()).BitLength;
+			case 19:
+				dv ec = key.Ud() as dv;
+				return ec == null ? 0 : ec.C() * 8;
+			default:
+				return 0;
+			}
+		}
+
+		/// <summary>The flags of the features subpacket of the primary user id's self-signature (0 when none).</summary>
+		public int S() {
+			return userIds.Count > 0 ? ((JNJ)userIds[0]).k() : 0;
+		}
+
 		/// <summary>The owner trust read with the key (0 when the keyring held none).</summary>
 		public int C() {
 			return trust;

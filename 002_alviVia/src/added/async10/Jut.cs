@@ -6,16 +6,24 @@ using Org.BouncyCastle.Utilities.Bzip2;
 namespace alviVia {
 	/// <summary>
 	/// Writes what it is given bzip2-compressed (OpenPGP compression algorithm 3, BZip2) into a
-	/// sink, with the block size (1 to 9, in 100 kB) given; QN finishes the data and closes the sink.
-	/// Jiv (the compressed-data packet) writes through it and gives null as the third value; Jur
-	/// (the tar component, out of the build) gives itself there, for progress it does not take yet.
-	/// BouncyCastle's CBZip2OutputStream does the work.
+	/// sink, with the block size (1 to 9, in 100 kB) given; QN finishes the data and closes the sink
+	/// unless M(false) asked it to leave it open. Jiv (the compressed-data packet) writes through it
+	/// and gives null as the third value; the tar component Jur gives itself there when it writes to
+	/// its progress event, and then gets every compressed byte too (JfC.AQ). BouncyCastle's
+	/// CBZip2OutputStream does the work.
 	/// </summary>
 	internal sealed class Jut : JaJ {
+		private readonly Jfi.Output output;
 		private readonly CBZip2OutputStream compressor;
 
 		public Jut(JaJ sink, int blockSize, object owner) {
-			compressor = new CBZip2OutputStream((Stream)sink, blockSize < 1 ? 1 : blockSize > 9 ? 9 : blockSize);
+			output = new Jfi.Output(sink, owner as JfC);
+			output.CloseSink = true;
+			compressor = new CBZip2OutputStream(output, blockSize < 1 ? 1 : blockSize > 9 ? 9 : blockSize);
+		}
+
+		public void M(bool closeSink) {
+			output.CloseSink = closeSink;
 		}
 
 		public override void O(byte[] buffer, int offset, int count) {

@@ -79,6 +79,13 @@ namespace alviVia {
 			}
 		}
 
+		/// <summary>The HMAC (q) of data under key, e.g. k("hmacsha1", password, block) for PBKDF2 (Pbkdf2).</summary>
+		public static byte[] k(string algorithm, byte[] key, byte[] data) {
+			KeyedHashAlgorithm mac = q(algorithm);
+			L(mac, key);
+			return mac.ComputeHash(data);
+		}
+
 		private static readonly string[] KdfHashes = { "SHA1", "SHA224", "SHA256", "SHA384", "SHA512", "RIPEMD160" };
 
 		/// <summary>

@@ -11,6 +11,7 @@ namespace alviVia
 	internal class JYr
 	{
 		private readonly Stream stream;
+		private readonly bool owned = true;
 
 		public JYr(byte[] data)
 		{
@@ -23,6 +24,28 @@ namespace alviVia
 			this.stream = write
 				? new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite)
 				: new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+		}
+
+		public JYr(Jox file, string mode) : this(file.fX(), mode)
+		{
+		}
+
+		/// <summary>
+		/// Over an engine stream: the stream itself when it can seek, else a copy of what is left of
+		/// it. The caller's stream stays open (S does not close it), so the file can be read again.
+		/// </summary>
+		public JYr(JaJ source)
+		{
+			Stream inner = source.a;
+			if (inner == null || !inner.CanSeek)
+			{
+				MemoryStream copy = new MemoryStream();
+				((Stream)source).CopyTo(copy);
+				copy.Position = 0;
+				inner = copy;
+			}
+			this.stream = inner;
+			this.owned = false;
 		}
 
 		/// <summary>The next byte, or -1 at the end.</summary>
@@ -108,10 +131,10 @@ namespace alviVia
 			this.stream.SetLength(length);
 		}
 
-		/// <summary>Closes the file.</summary>
+		/// <summary>Closes the file (one opened over a caller's stream stays open).</summary>
 		public void S()
 		{
-			this.stream.Dispose();
+			if (this.owned) this.stream.Dispose();
 		}
 	}
 }

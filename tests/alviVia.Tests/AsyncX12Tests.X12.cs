@@ -7,9 +7,8 @@ using Xunit;
 namespace alviVia.Tests {
 	/// <summary>
 	/// The async X12 engines as their components drive them: the writer (JwC) writes an interchange,
-	/// the reader (JwK) reads it back, the translator (Jwh) turns it into XML and back. They are
-	/// declared in hjewm7q.cs, which waits for the async OpenPGP chain (see AsyncX12Tests.cs):
-	/// rename this file to .cs once hjewm7q.cs is in the build.
+	/// the reader (JwK) reads it back, the translator (Jwh) turns it into XML and back (declared in
+	/// hjewm7q.cs).
 	/// </summary>
 	public partial class AsyncX12Tests {
 		private const string X12Doc = "ISA*00*AUTHINFO01*00*SECINFO001*ZZ*SENDER         *ZZ*RECEIVER       *261213*1200*U*00401*000000001*0*T*>~" +
