@@ -10,9 +10,10 @@ using Xunit;
 namespace alviVia.Tests {
 	/// <summary>
 	/// The async format engines behind the public EDIFACT and HL7 components: readers (JBJ: JeN, JBN),
-	/// writers (JBg: JeS, JBS) and translators (JBM: JeK, JBK), driven through the Task-based members
-	/// their components call (the components themselves stay behind the licence check). The EDIFACT
-	/// reader's own jobs are in AsyncEdiTests. Schemas, where a test needs one, are tiny SEF files.
+	/// writers (JBg: JeS, JBS), translators (JBM: JeK, JBK) and the HL7 validator (JBw: JBh), driven
+	/// through the Task-based members their components call (the components themselves stay behind the
+	/// licence check). The EDIFACT reader's own jobs are in AsyncEdiTests. Schemas, where a test needs
+	/// one, are tiny SEF files. Owner, Composite and RoundTrip serve AsyncTradacomsVdaTests too.
 	/// </summary>
 	public class AsyncFormatEngineTests {
 		private const string EdifactDoc = "UNA:+.? 'UNB+UNOA:3+SENDER+RECEIVER+261213:1200+1'UNH+1+ORDERS:D:96A:UN'BGM+220+PO1+9'UNT+3+1'UNZ+1+1'";
@@ -23,13 +24,14 @@ namespace alviVia.Tests {
 			".SEGS\r\nUNH=[0062,M][S009,M]\r\nBGM=[1001,M][1004][1225,M]\r\nUNT=[0074,M][0062,M]\r\n.COMS\r\nS009=[0065,M][0052,M][0054,M][0051,M]\r\n" +
 			".ELMS\r\n0062=AN,1,14\r\n0065=ID,1,6\r\n0052=ID,1,3\r\n0054=ID,1,3\r\n0051=ID,1,2\r\n1001=AN,1,3\r\n1004=AN,1,35\r\n1225=ID,1,3\r\n0074=N0,1,6\r\n";
 
-		/// <summary>The owner of every reader (Jda), translator (Jdv) and writer (Jdz): records the events it is given.</summary>
-		private sealed class Owner : Jda, Jdv, Jdz {
+		/// <summary>The owner of every reader (Jda), translator (Jdv), writer (Jdz) and validator (Jdr): records the events it is given.</summary>
+		internal sealed class Owner : Jda, Jdv, Jdz, Jdr {
 			public readonly List<string> Events = new List<string>();
 			public void FireError(int errorCode, string description) { Events.Add("error " + errorCode); }
 			public void FireOutput(byte[] data) { }
 			public void FireWarning(int warnCode, string message, int segmentNumber, string segmentTag, string technicalErrorCode, string segmentErrorCode, int elementPosition) { Events.Add("warning " + message); }
 			public void FireWarning(int warnCode, string message, int segmentNumber, string segmentTag, string technicalErrorCode, string segmentErrorCode, string elementErrorCode, int elementPosition) { Events.Add("warning " + message); }
+			public void FireValidationError(int errorCode, string message, int segmentNumber, string segmentTag, string technicalErrorCode, string segmentErrorCode, string elementErrorCode, int elementPosition, int componentPosition, int repetition) { Events.Add("invalid " + segmentNumber + " " + segmentTag + ": " + message); }
 			public void FireResolveSchema(string transactionCode, string standardVersion) { Events.Add("schema " + transactionCode + " " + standardVersion); }
 			public void FireStartInterchange(string tag, string controlNumber, string fullSegment) { Events.Add("interchange " + tag + " " + controlNumber); }
 			public void FireStartFunctionalGroup(string tag, string controlNumber, string fullSegment) { Events.Add("group " + tag + " " + controlNumber); }
@@ -49,7 +51,7 @@ namespace alviVia.Tests {
 		}
 
 		/// <summary>StartElement, WriteComponentString for each component, EndElement.</summary>
-		private static async Task Composite(JBg writer, params string[] components) {
+		internal static async Task Composite(JBg writer, params string[] components) {
 			await writer.wV();
 			foreach (string c in components) await writer.vW(c);
 			await writer.wC();
@@ -77,7 +79,7 @@ namespace alviVia.Tests {
 		}
 
 		/// <summary>EDI to XML with one translator, and the XML back to EDI with a second one.</summary>
-		private static async Task<string[]> RoundTrip(Func<Owner, JBM> make, int ediFormat, string edi, Owner owner) {
+		internal static async Task<string[]> RoundTrip(Func<Owner, JBM> make, int ediFormat, string edi, Owner owner) {
 			JBM toXml = make(owner);
 			toXml.B(ediFormat);
 			toXml.aM(0);
@@ -102,6 +104,19 @@ namespace alviVia.Tests {
 			await reader.Bc();
 			Assert.Equal(new[] { "interchange FHS ", "schema ADT_A01 2.5", "error 1005", "transaction MSH MSG1 ADT_A01",
 				"segment PID|1||12345||DOE^JOHN\r", "end transaction TXE 0", "end interchange FTS" }, owner.Events);
+		}
+
+		// ---- validator ----
+
+		[Fact]
+		public async Task Hl7FileWithoutTrailerCommentIsInvalid() {
+			Owner owner = new Owner();
+			JBh validator = new JBh(owner, new object());
+			validator.j(Hl7Doc.Replace("FTS|1|DONE", "FTS|1"));
+			await validator.S();
+			await validator.Bc();
+			Assert.Contains("invalid 4 FTS: Data Element FTS.2 is required, but it's missing.", owner.Events);
+			Assert.Equal(1, validator.n().Count);
 		}
 
 		// ---- writers ----

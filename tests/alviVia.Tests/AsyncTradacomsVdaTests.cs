@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using System.Threading.Tasks;
 using alviVia;
 using Xunit;
@@ -8,9 +9,10 @@ using Xunit;
 namespace alviVia.Tests {
 	/// <summary>
 	/// The async TRADACOMS and VDA engines of 0ias.cs (readers JwB, Jwt; validators Jww, JwL on the
-	/// validator base JBw, whose errors are Jwg of 0ias.cs, as are those of the EDIFACT validator Jeh),
-	/// driven through the Task-based members their components call (the components themselves stay
-	/// behind the licence check). Documents as in FormatEngineTests.
+	/// validator base JBw, whose errors are Jwg of 0ias.cs, as are those of the EDIFACT validator Jeh;
+	/// writers Jwd, Jwi; translators JwM, Jwx), driven through the Task-based members their components
+	/// call (the components themselves stay behind the licence check). Documents as in FormatEngineTests;
+	/// the writer and translator helpers are those of AsyncFormatEngineTests.
 	/// </summary>
 	public class AsyncTradacomsVdaTests {
 		private const string TradacomsDoc = "STX=ANA:1+5000000000000:SENDER+5010000000000:RECEIVER+261213:120000+1'MHD=1+ORDHDR:9'TYP=0430+NEW-ORDERS'MTR=3'END=1'";
@@ -89,6 +91,74 @@ namespace alviVia.Tests {
 			Assert.Contains("invalid 4 UNT: UNT01 has an invalid total count number. Actual count was 3", owner.Events);
 			Assert.Equal(1, validator.n().Count);
 			Assert.Equal("UNT", ((Jwg)validator.n()[0]).E());
+		}
+
+		[Fact]
+		public async Task VdaDocumentWithoutARequiredRecordIsInvalid() {
+			Owner owner = new Owner();
+			JwL validator = new JwL(owner, new object());
+			// A SEF schema of the message: records 511, 512 and 519, each required once.
+			string schema = Path.GetTempFileName();
+			File.WriteAllText(schema, ".INI\r\nVDA4905,,01,X,,Delivery schedule\r\n.SETS\r\n511=[511,M][512,M][519,M]\r\n" +
+				".SEGS\r\n511=[5111,M]\r\n512=[5121,M]\r\n519=[5191,M]\r\n.ELMS\r\n5111=AN,1,125\r\n5121=AN,1,125\r\n5191=AN,1,125\r\n");
+			await validator.If(schema);
+			validator.j(VdaDoc.Remove(130, 130));
+			await validator.S();
+			await validator.Bc();
+			Assert.DoesNotContain(owner.Events, e => e.StartsWith("schema ", StringComparison.Ordinal));
+			Assert.Contains("invalid 4 519: The segment 512 with tag 512 is required, but was not found.(Error processing segment: 519)", owner.Events);
+			Assert.Equal(1, validator.n().Count);
+		}
+
+		[Fact]
+		public async Task TradacomsDocumentIsWritten() {
+			Jwd writer = new Jwd(new Owner(), new object());
+			await writer.vl("");
+			await AsyncFormatEngineTests.Composite(writer, "ANA", "1");
+			await AsyncFormatEngineTests.Composite(writer, "5000000000000", "SENDER");
+			await AsyncFormatEngineTests.Composite(writer, "5010000000000", "RECEIVER");
+			await AsyncFormatEngineTests.Composite(writer, "261213", "120000");
+			await writer.vI("1");
+			await writer.vO("ORDHDR");
+			await writer.vI("1");
+			await AsyncFormatEngineTests.Composite(writer, "ORDHDR", "9");
+			await writer.vn("TYP");
+			await writer.vI("0430");
+			await writer.vI("NEW-ORDERS");
+			await writer.wx();
+			await writer.ww();
+			Assert.Equal(TradacomsDoc, Encoding.ASCII.GetString(writer.k()));
+		}
+
+		[Fact]
+		public async Task VdaDocumentIsWritten() {
+			Jwi writer = new Jwi(new Owner(), new object());
+			writer.D(3);
+			await writer.vl("");
+			await writer.vO("511");
+			foreach (string record in VdaDoc.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries)) {
+				await writer.vn(record.Substring(0, 3));
+				await writer.vI(record.Substring(3));
+			}
+			await writer.wx();
+			await writer.ww();
+			Assert.Equal(VdaDoc, Encoding.ASCII.GetString(writer.k()));
+		}
+
+		[Fact]
+		public async Task TradacomsDocumentIsTranslatedToXmlAndBack() {
+			string[] result = await AsyncFormatEngineTests.RoundTrip(o => new JwM(o, new object()), 4, TradacomsDoc, new AsyncFormatEngineTests.Owner());
+			Assert.Contains("<MHD02.1>ORDHDR</MHD02.1>", result[0]);
+			Assert.Contains("<MTR01>3</MTR01>", result[0]);
+			Assert.Equal(TradacomsDoc, result[1].Replace("\r\n", ""));
+		}
+
+		[Fact]
+		public async Task VdaDocumentIsTranslatedToXmlAndBack() {
+			string[] result = await AsyncFormatEngineTests.RoundTrip(o => new Jwx(o, new object()), 5, VdaDoc, new AsyncFormatEngineTests.Owner());
+			Assert.Contains("<CtrlNum desc=\"Control Number\">00002</CtrlNum>", result[0]);
+			Assert.Contains("<S512 type=\"Segment\" SegmentName=\"512\">", result[0]);
+			Assert.Equal(VdaDoc, result[1]);
 		}
 	}
 }

@@ -7,20 +7,21 @@ using Xunit;
 namespace alviVia.Tests {
 	/// <summary>
 	/// The async X12 engines as their components drive them: the writer (JwC) writes an interchange,
-	/// the reader (JwK) reads it back, the translator (Jwh) turns it into XML and back (declared in
-	/// hjewm7q.cs).
+	/// the reader (JwK) reads it back, the translator (Jwh) turns it into XML and back, the validator
+	/// (JwS) reports a wrong control number (declared in hjewm7q.cs).
 	/// </summary>
 	public partial class AsyncX12Tests {
 		private const string X12Doc = "ISA*00*AUTHINFO01*00*SECINFO001*ZZ*SENDER         *ZZ*RECEIVER       *261213*1200*U*00401*000000001*0*T*>~" +
 			"GS*IN*SENDER*RECEIVER*20261213*1200*1*X*004010~ST*810*0001~BIG*20261213*INV1~SE*3*0001~GE*1*1~IEA*1*000000001~";
 
-		/// <summary>The owner of the reader (Jda), translator (Jdv) and writer (Jdz): records the events it is given.</summary>
-		private sealed class Owner : Jda, Jdv, Jdz {
+		/// <summary>The owner of the reader (Jda), translator (Jdv), writer (Jdz) and validator (Jdr): records the events it is given.</summary>
+		private sealed class Owner : Jda, Jdv, Jdz, Jdr {
 			public readonly List<string> Events = new List<string>();
 			public void FireError(int errorCode, string description) { Events.Add("error " + errorCode); }
 			public void FireOutput(byte[] data) { }
 			public void FireWarning(int warnCode, string message, int segmentNumber, string segmentTag, string technicalErrorCode, string segmentErrorCode, int elementPosition) { Events.Add("warning " + message); }
 			public void FireWarning(int warnCode, string message, int segmentNumber, string segmentTag, string technicalErrorCode, string segmentErrorCode, string elementErrorCode, int elementPosition) { Events.Add("warning " + message); }
+			public void FireValidationError(int errorCode, string message, int segmentNumber, string segmentTag, string technicalErrorCode, string segmentErrorCode, string elementErrorCode, int elementPosition, int componentPosition, int repetition) { Events.Add("invalid " + segmentNumber + " " + segmentTag + ": " + message); }
 			public void FireResolveSchema(string transactionCode, string standardVersion) { Events.Add("schema " + transactionCode + " " + standardVersion); }
 			public void FireStartInterchange(string tag, string controlNumber, string fullSegment) { Events.Add("interchange " + tag + " " + controlNumber); }
 			public void FireStartFunctionalGroup(string tag, string controlNumber, string fullSegment) { Events.Add("group " + tag + " " + controlNumber); }
@@ -76,6 +77,18 @@ namespace alviVia.Tests {
 			toEdi.M(toXml.F());
 			await toEdi.ic();
 			Assert.Equal(X12Doc, toEdi.F().Replace("\r\n", ""));
+		}
+
+		[Fact]
+		public async Task X12DocumentWithWrongGroupControlNumberIsInvalid() {
+			Owner owner = new Owner();
+			JwS validator = new JwS(owner, new object());
+			validator.j(X12Doc.Replace("GE*1*1", "GE*1*2"));
+			await validator.S();
+			await validator.Bc();
+			Assert.Contains("invalid 6 GE: GE02 has an invalid control number. Expected value was: 1", owner.Events);
+			Assert.Equal(1, validator.n().Count);
+			Assert.Equal("GE", ((Jwg)validator.n()[0]).E());
 		}
 	}
 }

@@ -622,18 +622,24 @@ namespace alviVia {
             }
         }
         /// <summary>
-        /// Unlike the file and stream paths, this does not reset parse state or call the parser's
-        /// start and finish steps, so text can be fed in several chunks across calls.
+        /// Like the file and stream paths: a new parse, bracketed by the parser's start and finish
+        /// steps (VDA's implied envelope, HL7's implied trailers).
         /// </summary>
         protected internal async System.Threading.Tasks.Task k(string data) {
             CheckNotBusy();
+            ResetParseState();
             busy = true;
             try {
+                await parser.j();
                 // Counts characters, not bytes, so multi-byte input gives a smaller value than its
                 // size in bytes.
                 for (int index = 0; index < data.Length; index++) {
                     await parser.F(data[index]);
                     bytesParsed++;
+                }
+                await parser.a();
+                if (IsBuildingDom()) {
+                    S("/");
                 }
             } finally {
                 busy = false;

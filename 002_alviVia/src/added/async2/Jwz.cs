@@ -7,8 +7,8 @@ namespace alviVia {
 	/// delimiters, the version read from or written to the envelope, the qualifier flag and the six
 	/// envelope tags in I: interchange header, group header, transaction header, transaction
 	/// trailer, group trailer and interchange trailer. A format that has no such segment leaves its
-	/// tag empty. The trailers written here hold the count in element 0 and the control number of
-	/// the matching header in element 1.
+	/// tag empty. The trailers written here hold the count in element 0 and, where the format checks
+	/// control numbers (ee), the control number of the matching header in element 1.
 	/// </summary>
 	internal abstract class Jwz {
 		protected internal string[] I = new string[] { "", "", "", "", "", "" };
@@ -207,9 +207,9 @@ namespace alviVia {
 			}
 		}
 
-		private static void Fill(JBe trailer, int count, string control) {
+		private void Fill(JBe trailer, int count, string control) {
 			trailer.C(0, count.ToString());
-			if (control != null && control.Length > 0) {
+			if (ee() && control != null && control.Length > 0) {
 				trailer.C(1, control);
 			}
 		}
