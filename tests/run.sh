@@ -18,6 +18,12 @@ if [ -f stubs/CloudStandIn/start.sh ]; then
   . stubs/CloudStandIn/start.sh || { echo "0 passed, 1 failed"; exit 1; }
   [ -n "${CLOUD_STANDIN_PID:-}" ] && pids+=("$CLOUD_STANDIN_PID")
 fi
+# The local protocol servers the 002 tests talk to (FTP, SSH, mail): each script starts one on a free port,
+# exports its settings and adds its pids.
+for s in tests/servers/*.sh; do
+  [ -f "$s" ] || continue
+  . "$s" || { echo "$s: server did not start"; echo "0 passed, 1 failed"; exit 1; }
+done
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 passed=0; failed=0
 for dll in tests/*.Tests/bin/Debug/net48/*.Tests.dll; do
