@@ -63,7 +63,7 @@ internal class ReturnHeader {
 				// already present fails rather than replacing it.
 				var headersInterface = headers.GetType().GetInterface("IDictionary`2");
 				var addMethod = headersInterface.GetMethod("Add");
-				var stringValuesType = Utils.getType("Microsoft.Extensions.Primitives.StringValues");
+				var stringValuesType = Bhx.k("Microsoft.Extensions.Primitives.StringValues");
 				// Header values must be StringValues, which is built by name here.
 				var stringValuesInstance = Activator.CreateInstance(stringValuesType, new object[] {wu});
 				addMethod.Invoke(headers, new object[] {ws, stringValuesInstance});
