@@ -164,7 +164,7 @@ namespace alviVia {
     }
 }
 namespace alviVia {
-    internal sealed class Nq : Jqr {
+    internal class Nq : Jqr {
         private string name = "";
 
         private byte[] data = new byte[0];

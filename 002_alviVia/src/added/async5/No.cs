@@ -473,6 +473,16 @@ namespace alviVia
             return new byte[0];
         }
 
+        /// <summary>The certificate's extensions, each as an Nq (OID, DER value, critical flag).</summary>
+        public Joi Ys()
+        {
+            Joi extensions = new Joi();
+            if (Cert() == null) return extensions;
+            foreach (X509Extension extension in cert.Extensions)
+                extensions.Add(new Nq(extension.Oid.Value, extension.RawData, extension.Critical));
+            return extensions;
+        }
+
         /// <summary>The certificate's DER encoding.</summary>
         public byte[] YU()
         {

@@ -1,7 +1,7 @@
 namespace alviVia
 {
     /// <summary>An X.509 certificate extension: its OID, DER value and critical flag.</summary>
-    internal sealed class egM : ede
+    internal class egM : ede
     {
         private readonly string oid;
         private readonly byte[] value;
