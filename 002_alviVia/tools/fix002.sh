@@ -37,7 +37,6 @@ src/nsoftware/IPWorksEDI/CargovalidatorEventArgs.cs"
 # ones, and the ValidationErrorDetail/GISBElement/EDIElement wrappers, were pointed at their obfuscated siblings in
 # issue 6): grouped apart in OUT_OF_BUILD.md.
 DIALECT="nsoftware/IPWorksEDI/Ftp.cs
-nsoftware/IPWorksEDI/IPWorksEDI.cs
 nsoftware/IPWorksEDI/Mllpclient.cs
 nsoftware/IPWorksEDI/Rnifreceiver.cs
 nsoftware/IPWorksEDI/Http.cs

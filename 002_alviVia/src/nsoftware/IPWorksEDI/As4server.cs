@@ -1498,4 +1498,47 @@ public class IPWorksEDIAs4serverException : System.ApplicationException {
     else base.HResult = -2147221504;
   }
 }
+	internal sealed class As4serverExtraValues : LicenseProvider {
+		/// <summary>
+		/// Resolves the licence for As4server. At run time a key saved in the licence context wins;
+		/// otherwise a key is derived and saved for later runs. The method always returns a licence
+		/// object and returns null only when there is no context.
+		/// </summary>
+		public override System.ComponentModel.License GetLicense(System.ComponentModel.LicenseContext context, Type type, object instance, bool allowExceptions) {
+			JaN nokLicense = null;
+			if (context == null)
+				return null;
+			if (context.UsageMode == LicenseUsageMode.Runtime) {
+				string key = null;
+				try {
+					key = context.GetSavedLicenseKey(type, null);
+				} catch (System.Security.SecurityException) {}
+				if (key != null) {
+					// The key is given a trailing NUL before encoding, so the licence receives a
+					// terminated byte string.
+					nokLicense = new JaN(System.Text.Encoding.Default.GetBytes(key + "\0"));
+					As4server c = (As4server)instance;
+					// Copying the saved key into the instance means later checks on the component
+					// use the same key.
+					c.RuntimeLicense = key;
+				}
+				if (nokLicense != null)
+					return nokLicense;
+			}
+			// This is reached at design time, and at run time when no key was saved.
+			if (nokLicense == null) {
+				string key = null;
+				int res = 0;
+				try {
+					// Any failure to derive a key is swallowed, and nothing is saved when the key
+					// is null.
+					key = Jai.o(85, type, ref res);
+				} catch (Exception) { }
+				if (key != null)
+					context.SetSavedLicenseKey(type, key);
+			}
+			// The returned licence carries no key data, so this step never blocks construction.
+			return new JaN(null);
+		}
+	}
 }

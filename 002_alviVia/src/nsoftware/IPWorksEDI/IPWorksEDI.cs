@@ -6,52 +6,8 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters;
 using System.IO;
 using System.Security.Permissions;
-using EdiSystem;
+using alviVia;
 namespace nsoftware.IPWorksEDI {
-	internal sealed class As4serverExtraValues : LicenseProvider {
-		/// <summary>
-		/// Resolves the licence for As4server. At run time a key saved in the licence context wins;
-		/// otherwise a key is derived and saved for later runs. The method always returns a licence
-		/// object and returns null only when there is no context.
-		/// </summary>
-		public override System.ComponentModel.License GetLicense(System.ComponentModel.LicenseContext context, Type type, object instance, bool allowExceptions) {
-			NoKLicense nokLicense = null;
-			if (context == null)
-				return null;
-			if (context.UsageMode == LicenseUsageMode.Runtime) {
-				string key = null;
-				try {
-					key = context.GetSavedLicenseKey(type, null);
-				} catch (System.Security.SecurityException) {}
-				if (key != null) {
-					// The key is given a trailing NUL before encoding, so the licence receives a
-					// terminated byte string.
-					nokLicense = new NoKLicense(System.Text.Encoding.Default.GetBytes(key + "\0"));
-					As4server c = (As4server)instance;
-					// Copying the saved key into the instance means later checks on the component
-					// use the same key.
-					c.RuntimeLicense = key;
-				}
-				if (nokLicense != null)
-					return nokLicense;
-			}
-			// This is reached at design time, and at run time when no key was saved.
-			if (nokLicense == null) {
-				string key = null;
-				int res = 0;
-				try {
-					// Any failure to derive a key is swallowed, and nothing is saved when the key
-					// is null.
-					key = LicenseChecker.GetRuntimeKey(85, type, ref res);
-				} catch (Exception) { }
-				if (key != null)
-					context.SetSavedLicenseKey(type, key);
-			}
-			// The returned licence carries no key data, so this step never blocks construction.
-			return new NoKLicense(null);
-		}
-	}
-
 	/// <summary>Thrown when IPWorks EDI encounters an error.</summary>
 	[System.Serializable()]
 	public class IPWorksEDICargoreaderException : IPWorksEDIException {
@@ -73,7 +29,7 @@ namespace nsoftware.IPWorksEDI {
 		/// Wraps an internal engine exception and keeps its code and message for callers of
 		/// Cargoreader.
 		/// </summary>
-		internal IPWorksEDICargoreaderException(JavaException e) : base(e) {}
+		internal IPWorksEDICargoreaderException(ewr e) : base(e) {}
 	}
 
 	/// <summary>
@@ -125,7 +81,7 @@ namespace nsoftware.IPWorksEDI {
 	/// <summary>The Cargoreader component is used to parse Cargo-Imp messages.</summary>
 	[LicenseProvider(typeof(CargoreaderExtraValues))]
 	[DefaultEvent("OnResolveSchema")]
-	public class Cargoreader : Component, IPWorksEDIImplementation {
+	public class Cargoreader : Component, BLq, BLf {
 		private static readonly object licenseManagerLock = new object();
 		private static object GetHttpContext() {
 			// Any failure while looking up the context is treated as having no context.
@@ -140,7 +96,7 @@ namespace nsoftware.IPWorksEDI {
 		public delegate void OnErrorHandler(object sender, CargoreaderErrorEventArgs e);
 		public delegate void OnResolveSchemaHandler(object sender, CargoreaderResolveSchemaEventArgs e);
 
-		private IPWorksEDIKit obj;
+		private BwK obj;
 		private object syncObj;
 		private string rtk;
 		private System.ComponentModel.License lob;
@@ -159,11 +115,11 @@ namespace nsoftware.IPWorksEDI {
 				container.Add(this);
 			try {
 				this.syncObj = new object();
-				this.obj = new IPWorksEDIKit(this, this.syncObj);
-				((Watcher)obj).SetProductName("IPWorksEDI");
-				obj.SetBuildNumber("8797");
-				obj.cargoreaderSetInputData("");
-			} catch (JavaException) {}
+				this.obj = new BwK(this, this.syncObj);
+				((ewY)obj).u("IPWorksEDI");
+				obj.E("8797");
+				obj.u("");
+			} catch (ewr) {}
 			if (rtk != null) {
 				this.rtk = rtk;
 				RTKCheck();
@@ -173,7 +129,7 @@ namespace nsoftware.IPWorksEDI {
 				lock (typeof(LicenseManager)) {
 					LicenseContext licenseContext = LicenseManager.CurrentContext;
 					try {
-						LicenseManager.CurrentContext = new NoKLicenseContext();
+						LicenseManager.CurrentContext = new Jat();
 						LicenseManager.LockContext(licenseManagerLock);
 						LicenseManager.Validate(typeof(Cargoreader), this);
 					} catch (Exception) {
@@ -210,7 +166,7 @@ namespace nsoftware.IPWorksEDI {
 				if (this.rtk != null && this.rtk.Length > 0) return this.rtk;
 				try {
 					int res = 0;
-					this.rtk = LicenseChecker.GetRuntimeKey(60, typeof(Cargoreader), ref res);
+					this.rtk = Jai.o(60, typeof(Cargoreader), ref res);
 				} catch (Exception) {}
 				// Returns an empty string rather than null when no key could be derived.
 				return this.rtk ?? "";
@@ -230,7 +186,7 @@ namespace nsoftware.IPWorksEDI {
 			// The key is checked once per instance, and later calls skip the check after the first
 			// success. If the check throws, the flag stays false and the next call tries again.
 			if (!rtk_pass) {
-				LicenseChecker.CheckRuntimeKey(60, typeof(Cargoreader), rtk);
+				Jai.u(60, typeof(Cargoreader), rtk);
 				rtk_pass = true;
 			}
 		}
@@ -259,7 +215,7 @@ namespace nsoftware.IPWorksEDI {
 		public void FireError(int errorCode, string description) {
 			if (OnError != null) {
 				CargoreaderErrorEventArgs e = new CargoreaderErrorEventArgs();
-				e.Charset = ((Watcher)(object)obj).Charset;
+				e.Charset = ((ewY)(object)obj).H();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -272,8 +228,8 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					// An exception from a handler is wrapped with code -1 and handed back to the
 					// engine rather than escaping here.
-					JavaException je__ = new JavaException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-					obj.doThrowJavaException(je__);
+					ewr je__ = new ewr(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
+					obj.TT(je__);
 				}
 			}
 		}
@@ -287,7 +243,7 @@ namespace nsoftware.IPWorksEDI {
 		public void FireResolveSchema(string messageIdentifier, string version) {
 			if (OnResolveSchema != null) {
 				CargoreaderResolveSchemaEventArgs e = new CargoreaderResolveSchemaEventArgs();
-				e.Charset = ((Watcher)(object)obj).Charset;
+				e.Charset = ((ewY)(object)obj).H();
 				e._MessageIdentifier = messageIdentifier;
 				e._Version = version;
 				try {
@@ -295,11 +251,11 @@ namespace nsoftware.IPWorksEDI {
 						InvokeEvent(OnResolveSchema, e);
 					} else OnResolveSchema(this, e);
 				} catch (Exception ex) {
-					JavaException je__ = new JavaException(ex, -1, "An unhandled error occurred in the ResolveSchema event handler: " + ex.Message);
+					ewr je__ = new ewr(ex, -1, "An unhandled error occurred in the ResolveSchema event handler: " + ex.Message);
 					// A failure in this handler is first reported through OnError and then handed
 					// to the engine.
 					ReportEventError(je__);
-					obj.doThrowJavaException(je__);
+					obj.TT(je__);
 				}
 			}
 		}
@@ -308,11 +264,11 @@ namespace nsoftware.IPWorksEDI {
 		/// Invokes OnError directly on the current thread, without InvokeThrough. Charset is left
 		/// unset.
 		/// </summary>
-		private void ReportEventError(JavaException ce) {
+		private void ReportEventError(ewr ce) {
 			if (OnError != null) {
 				CargoreaderErrorEventArgs e = new CargoreaderErrorEventArgs();
-				e._ErrorCode = ce.getCode();
-				e._Description = ce.getMessage();
+				e._ErrorCode = ce.E();
+				e._Description = ce.P();
 				OnError(this, e);
 			}
 		}
@@ -357,7 +313,7 @@ namespace nsoftware.IPWorksEDI {
 				// does not end.
 				while (!finished)
             	{
-                	SyncUtil.Wait(syncObj, 10);
+                	ewz.F(syncObj, 10);
             	}
 			}
 		}
@@ -370,11 +326,11 @@ namespace nsoftware.IPWorksEDI {
 		public object SyncRoot {
 			get
 			{
-				return ((Watcher)(object)obj).getSyncObject();
+				return ((ewY)(object)obj).M();
 			}
 			set
 			{
-				obj.setSyncObject(value);
+				obj.Tl(value);
 			}
 		}
 
@@ -387,8 +343,8 @@ namespace nsoftware.IPWorksEDI {
 			get {
 				try {
 					// Each read builds a new list over the engine's current errors.
-					return new CargoErrorList(obj.cargoreaderGetErrors(), true);
-				} catch (JavaException jex) {
+					return new CargoErrorList(obj.g(), true);
+				} catch (ewr jex) {
 					throw new IPWorksEDICargoreaderException(jex);
 				}
 			}
@@ -406,15 +362,15 @@ namespace nsoftware.IPWorksEDI {
 		public string InputData {
 			get {
 				try {
-					return obj.cargoreaderGetInputData();
-				} catch (JavaException jex) {
+					return obj.n();
+				} catch (ewr jex) {
 					throw new IPWorksEDICargoreaderException(jex);
 				}
 			}
 			set {
 				try {
-					obj.cargoreaderSetInputData(value);
-				} catch (JavaException jex) {
+					obj.u(value);
+				} catch (ewr jex) {
 					throw new IPWorksEDICargoreaderException(jex);
 				}
 			}
@@ -429,15 +385,15 @@ namespace nsoftware.IPWorksEDI {
 		public string InputFile {
 			get {
 				try {
-					return obj.cargoreaderGetInputFile();
-				} catch (JavaException jex) {
+					return obj.S();
+				} catch (ewr jex) {
 					throw new IPWorksEDICargoreaderException(jex);
 				}
 			}
 			set {
 				try {
-					obj.cargoreaderSetInputFile(value);
-				} catch (JavaException jex) {
+					obj.Y(value);
+				} catch (ewr jex) {
 					throw new IPWorksEDICargoreaderException(jex);
 				}
 			}
@@ -452,8 +408,8 @@ namespace nsoftware.IPWorksEDI {
 			get {
 				try {
 					// Each read builds a new list over the engine's current values.
-					return new CargoValueList(obj.cargoreaderGetValues(), true);
-				} catch (JavaException jex) {
+					return new CargoValueList(obj.q(), true);
+				} catch (ewr jex) {
 					throw new IPWorksEDICargoreaderException(jex);
 				}
 			}
@@ -467,19 +423,19 @@ namespace nsoftware.IPWorksEDI {
 			// These queries are answered here without the runtime key check and without calling
 			// the engine.
 			if (configurationString == "NodeID")
-				return NodeInfo.getNodeIDA();
+				return BhC.F();
 			else if (configurationString == "BuildInfo")
 				return "22.0.8797";
 			else if (configurationString == "MajorVersion")
 				return "22";
 			else if (configurationString == "LicenseInfo")
-				return LicenseChecker.GetLicenseInfo(60, typeof(Cargoreader), rtk, "");
+				return Jai.E(60, typeof(Cargoreader), rtk, "");
 			else if (configurationString != null && configurationString.TrimStart(null).StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0)
-				LicenseChecker.CheckFipsLicense(rtk);
+				Jai.E(rtk);
 			RTKCheck();
 			try {
-				return obj.config(configurationString);
-			} catch (JavaException jex) {
+				return obj.TO(configurationString);
+			} catch (ewr jex) {
 				throw new IPWorksEDICargoreaderException(jex);
 			}
 		}
@@ -489,8 +445,8 @@ namespace nsoftware.IPWorksEDI {
 		public void LoadSchema(string fileName) {
 			RTKCheck();
 			try {
-				obj.cargoreaderLoadSchema(fileName);
-			} catch (JavaException jex) {
+				obj.D(fileName);
+			} catch (ewr jex) {
 				throw new IPWorksEDICargoreaderException(jex);
 			}
 		}
@@ -499,8 +455,8 @@ namespace nsoftware.IPWorksEDI {
 		public void Parse() {
 			RTKCheck();
 			try {
-				obj.cargoreaderParse();
-			} catch (JavaException jex) {
+				obj.a();
+			} catch (ewr jex) {
 				throw new IPWorksEDICargoreaderException(jex);
 			}
 		}
@@ -509,8 +465,8 @@ namespace nsoftware.IPWorksEDI {
 		public void Reset() {
 			RTKCheck();
 			try {
-				obj.cargoreaderReset();
-			} catch (JavaException jex) {
+				obj.fh();
+			} catch (ewr jex) {
 				throw new IPWorksEDICargoreaderException(jex);
 			}
 		}
@@ -522,8 +478,8 @@ namespace nsoftware.IPWorksEDI {
 			try {
 				// The stream is cast to EdiStream, so a stream that cannot be converted fails
 				// here, before the engine sees it.
-				obj.cargoreaderSetInputStream((EdiStream) inputStream);
-			} catch (JavaException jex) {
+				obj.o((BSi) inputStream);
+			} catch (ewr jex) {
 				throw new IPWorksEDICargoreaderException(jex);
 			}
 		}
@@ -539,7 +495,7 @@ namespace nsoftware.IPWorksEDI {
 	/// </summary>
 	internal sealed class CargoreaderExtraValues : LicenseProvider {
 		public override System.ComponentModel.License GetLicense(System.ComponentModel.LicenseContext context, Type type, object instance, bool allowExceptions) {
-			NoKLicense nokLicense = null;
+			JaN nokLicense = null;
 			if (context == null)
 				return null;
 			if (context.UsageMode == LicenseUsageMode.Runtime) {
@@ -548,7 +504,7 @@ namespace nsoftware.IPWorksEDI {
 					key = context.GetSavedLicenseKey(type, null);
 				} catch (System.Security.SecurityException) {}
 				if (key != null) {
-					nokLicense = new NoKLicense(System.Text.Encoding.Default.GetBytes(key + "\0"));
+					nokLicense = new JaN(System.Text.Encoding.Default.GetBytes(key + "\0"));
 					Cargoreader c = (Cargoreader)instance;
 					c.RuntimeLicense = key;
 				}
@@ -561,13 +517,13 @@ namespace nsoftware.IPWorksEDI {
 				try {
 					// Derivation failures are swallowed, and a null key leaves the context
 					// unchanged.
-					key = LicenseChecker.GetRuntimeKey(60, type, ref res);
+					key = Jai.o(60, type, ref res);
 				} catch (Exception) { }
 				if (key != null)
 					context.SetSavedLicenseKey(type, key);
 			}
 			// Always succeeds with a licence that holds no key data.
-			return new NoKLicense(null);
+			return new JaN(null);
 		}
 	}
 }
