@@ -47,6 +47,8 @@ namespace alviVia
         private string statusLine = "";
         private string responseHeaders = "";
         private MemoryStream responseBody = new MemoryStream();
+        private eLi proxy = new eLi();
+        private Bha cookies = new Bha();
 
         public etf(object owner, object context) : base(owner, context)
         {
@@ -123,6 +125,14 @@ namespace alviVia
 
         public void Rj(string value) { url = value ?? ""; }
 
+        /// <summary>The proxy settings.</summary>
+        public eLi cz() { return proxy; }
+
+        public void RT(eLi value) { proxy = value ?? new eLi(); }
+
+        /// <summary>The cookies (nsoftware.IPWorksEDI.HTTPCookie): those the server set, and those added; sent with the requests they match.</summary>
+        public Bha hQ() { return cookies; }
+
         // ---- reply ----
 
         /// <summary>The status line of the reply.</summary>
@@ -189,6 +199,10 @@ namespace alviVia
             if (pragma.Length > 0) head.Append("Pragma: ").Append(pragma).Append("\r\n");
             if (user.Length > 0 && authScheme == 0)
                 head.Append("Authorization: Basic ").Append(Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + password))).Append("\r\n");
+            string cookieLine = "";
+            foreach (nsoftware.IPWorksEDI.HTTPCookie cookie in cookies)
+                if (cookie.Matches(address.Host, address.AbsolutePath)) cookieLine += (cookieLine.Length > 0 ? "; " : "") + cookie;
+            if (cookieLine.Length > 0) head.Append("Cookie: ").Append(cookieLine).Append("\r\n");
             if (startByte > 0) head.Append("Range: bytes=").Append(startByte).Append("-\r\n");
             bool posting = method == "POST";
             if (posting && contentType.Length > 0 && otherHeaders.IndexOf("Content-Type:", StringComparison.OrdinalIgnoreCase) < 0)
@@ -474,7 +488,18 @@ namespace alviVia
                 else if (ewa.UT(name, "Path")) path = value;
                 else if (ewa.UT(name, "Secure")) secure = true;
             }
-            d(parts[0].Substring(0, equals).Trim(), parts[0].Substring(equals + 1).Trim(), expires, domain, path, secure);
+            nsoftware.IPWorksEDI.HTTPCookie cookie = new nsoftware.IPWorksEDI.HTTPCookie(parts[0].Substring(0, equals).Trim(), parts[0].Substring(equals + 1).Trim());
+            cookie.expires = expires;
+            cookie.domain = domain;
+            cookie.path = path;
+            cookie.secure = secure;
+            for (int i = cookies.Count - 1; i >= 0; i--)
+            {
+                nsoftware.IPWorksEDI.HTTPCookie old = (nsoftware.IPWorksEDI.HTTPCookie)cookies[i];
+                if (old.name == cookie.name && old.domain == domain && old.path == path) cookies.RemoveAt(i);
+            }
+            cookies.Add(cookie);
+            d(cookie.name, cookie.value, expires, domain, path, secure);
         }
 
         // ---- events (the engines override them) ----
