@@ -1,5 +1,5 @@
 using System;
-using nsoftware.SynoVel;
+using nsoftware.SynoVel; using BBo = alviVia.XmlFilterProcessor; using BBq = alviVia.XmlStreamProcessor; using BBY = alviVia.XmlHelperBase;
 namespace alviVia {
 internal sealed class BBa : BBo {	
   // Canonicalization state
@@ -375,16 +375,16 @@ internal sealed class BBa : BBo {
     }
   }
   private int DecodeReference(string text,int start,edM decoded) {
-    if (start+5 < this.L(text) && BBY.C(j(text, start, start+6),"&apos;")) {
+    if (start+5 < this.L(text) && BBY.TextEquals(j(text, start, start+6),"&apos;")) {
       decoded.E("'");
       return start+6;
     }
-    if (start+5 < this.L(text) && BBY.C(j(text,start,start+6),"&quot;")) {
+    if (start+5 < this.L(text) && BBY.TextEquals(j(text,start,start+6),"&quot;")) {
       decoded.E("\"");
       return start+6;
     }
     if (!(start+3 < this.L(text))) return -1;
-    if (BBY.C(j(text,start,start+3),"&#x")) {
+    if (BBY.TextEquals(j(text,start,start+3),"&#x")) {
       int end = F(text, ";", start+3);
       if (end < 0) return -1;
       int code = 0;
@@ -408,7 +408,7 @@ internal sealed class BBa : BBo {
       decoded.aM((char)code);
       return end+1;
     }
-    else if (BBY.C(j(text,start,start+2),"&#")) {
+    else if (BBY.TextEquals(j(text,start,start+2),"&#")) {
       int end = F(text, ";", start+2);
       if (end < 0) return -1;
       int code = 0;
@@ -473,7 +473,7 @@ internal sealed class BBa : BBo {
     output.M("<");
     output.M(name);
     for (int i = 0; i < namespaceNames.S(); i++) {
-      if (BBY.C(namespaceNames.Td(i), "")) {
+      if (BBY.TextEquals(namespaceNames.Td(i), "")) {
         continue;
       }
       output.M(" ");
@@ -841,15 +841,15 @@ internal class BMP : BBY {
   public BMP(object owner, object sync) : base(owner, sync) {
   }
   protected internal bool k() {
-    return BBY.C(I.j(), "AES128")
-        || BBY.C(I.j(), "AES192")
-        || BBY.C(I.j(), "AES256")
+    return BBY.TextEquals(I.j(), "AES128")
+        || BBY.TextEquals(I.j(), "AES192")
+        || BBY.TextEquals(I.j(), "AES256")
         || P();
   }
   protected internal bool P() {
-    return BBY.C(I.j(), "AES128GCM")
-        || BBY.C(I.j(), "AES192GCM")
-        || BBY.C(I.j(), "AES256GCM");
+    return BBY.TextEquals(I.j(), "AES128GCM")
+        || BBY.TextEquals(I.j(), "AES192GCM")
+        || BBY.TextEquals(I.j(), "AES256GCM");
   }
 
 }
@@ -901,7 +901,7 @@ internal sealed class BMJ : BMP {
         aesCipher.S(6);
       }
     }
-    else if (BBY.C(I.j(), "DES")) {
+    else if (BBY.TextEquals(I.j(), "DES")) {
       if (ewY.vdr) throw new ewr("DES is not supported in FIPS compliant mode.");
       desCipher = new BBt(null,new object());
       desCipher.Y(4);
@@ -935,7 +935,7 @@ internal sealed class BMJ : BMP {
       aesCipher.nY(destination);
       aesCipher.BN();
     }
-    else if (BBY.C(I.j(), "DES")) {
+    else if (BBY.TextEquals(I.j(), "DES")) {
       if (ewY.vdr) throw new ewr("DES is not supported in FIPS compliant mode.");
       desCipher.n(iv);
       desCipher.nS(source);
@@ -983,7 +983,7 @@ internal sealed class BMJ : BMP {
     if (k()) {
       aesCipher.n(iv);
     }
-    else if (BBY.C(I.j(), "DES")) {
+    else if (BBY.TextEquals(I.j(), "DES")) {
       if (ewY.vdr) throw new ewr("DES is not supported in FIPS compliant mode.");
       desCipher.n(iv);
     }
@@ -996,7 +996,7 @@ internal sealed class BMJ : BMP {
     if (k()) {
       decrypted = aesCipher.w(data, final);
     }
-    else if (BBY.C(I.j(), "DES")) {
+    else if (BBY.TextEquals(I.j(), "DES")) {
       if (ewY.vdr) throw new ewr("DES is not supported in FIPS compliant mode.");
       decrypted = desCipher.w(data, final);
     }
@@ -1064,7 +1064,7 @@ internal sealed class BMe : BMP {
         aesCipher.S(6);
       }
     }
-    else if (BBY.C(I.j(), "DES")) {
+    else if (BBY.TextEquals(I.j(), "DES")) {
       if (ewY.vdr) throw new ewr("DES is not supported in FIPS compliant mode.");
       desCipher = new BBt(null,new object());
       desCipher.P(key.Or());
@@ -1087,7 +1087,7 @@ internal sealed class BMe : BMP {
       aesCipher.nY(destination);
       aesCipher.Bj();
     }
-    else if (BBY.C(I.j(), "DES")) {
+    else if (BBY.TextEquals(I.j(), "DES")) {
       if (ewY.vdr) throw new ewr("DES is not supported in FIPS compliant mode.");
       if (writeIv) destination.vK(desCipher.B());
       desCipher.nS(source);
@@ -1123,7 +1123,7 @@ internal sealed class BMe : BMP {
     {
       encrypted = aesCipher.j(data, final);
     }
-    else if (BBY.C(I.j(), "DES")) {
+    else if (BBY.TextEquals(I.j(), "DES")) {
       if (ewY.vdr) throw new ewr("DES is not supported in FIPS compliant mode.");
       encrypted = desCipher.j(data, final);
     }
@@ -1161,7 +1161,7 @@ internal sealed class BMe : BMP {
     if (k()) {
       size = 128;
     }
-    if (BBY.C(algorithm, "DES") || BBY.C(algorithm, "3DES")) {
+    if (BBY.TextEquals(algorithm, "DES") || BBY.TextEquals(algorithm, "3DES")) {
       size = 64;
     }
     if (this.P()) {

@@ -18,9 +18,9 @@ namespace alviVia {
             }
         }
 
-        public void SetFilters(string list) {
+        public void w(string list) {
             edd items = new edd();
-            this.SplitList(list, ",", items);
+            this.o(list, ",", items);
             this.filters.Clear();
             for(int i = 0; i < items.S(); i++) {
                 BBf filter = new BBf();
@@ -33,20 +33,20 @@ namespace alviVia {
          * PUBLIC METHODS
          */
         
-        public int GetDepth() {
+        public int F() {
             return this.nodeStack.Count;
         }
 
-        public string GetValue(string name) {
+        public string g(string name) {
             this.valueBuffer.k();
             if(this.nodeStack.Count > 0) {
-                BBh node = this.CurrentNode();
+                BBh node = this.n();
                 node.n(name, this.valueBuffer);
             }
             return this.valueBuffer.j();
         }
 
-        public string FindValue(string name, bool includeCurrent) {
+        public string E(string name, bool includeCurrent) {
             this.valueBuffer.k();
             int start = includeCurrent ? this.nodeStack.Count - 1 : this.nodeStack.Count - 2;
             for(int i = start; i >= 0; i--) {
@@ -57,7 +57,7 @@ namespace alviVia {
             return this.valueBuffer.j();
         }
 
-        public string FindValueFrom(string name, int index) {
+        public string P(string name, int index) {
             this.valueBuffer.k();
             for(int i = index; i >= 0; i--) {
                 BBh node = (BBh)this.nodeStack[i];
@@ -67,18 +67,18 @@ namespace alviVia {
             return this.valueBuffer.j();
         }
 
-        public void CollectParentValues(edd items) {
+        public void P(edd items) {
             for(int i = this.nodeStack.Count - 2; i >= 0; i--) {
                 BBh node = (BBh)this.nodeStack[i];
                 node.B(items, true);
             }
         }
 
-        public BBh CurrentNode() {
+        public BBh n() {
             if (this.nodeStack.Count == 0) return null; else return (BBh)BSw.fx(this.nodeStack);
         }
 
-        public BBh GetNode(int index) {
+        public BBh j(int index) {
             if (this.nodeStack.Count == 0) return null; else return (BBh)this.nodeStack[index];
         }
 
@@ -114,7 +114,7 @@ namespace alviVia {
             for(int i = 0; i < names.S(); i++) {
                 string attrName = names.Td(i);
                 string attrValue = values.Td(i);
-                if(this.StringEquals(attrName, "")) {
+                if(this.t(attrName, "")) {
                     node.a(attrName, attrValue);
                 }
                 else {
@@ -163,22 +163,22 @@ namespace alviVia {
             if (eventType == 1) {
                 BBh node = new BBh();
                 this.nodeStack.Add(node);
-                BBh current = this.CurrentNode();
+                BBh current = this.n();
                 this.FillNode(current,name);
                 if(this.ApplyFilters(current))
                     current.o(true);
                 if(!this.IsSuppressed()) {
-                    this.EmitNode(eventType,markup,data,name,extra);
+                    this.be(eventType,markup,data,name,extra);
                 }
             }
             else if(eventType == 2) {
-                if(!this.IsSuppressed()) this.EmitNode(eventType,markup,data,name,extra);
-                BBh current = this.CurrentNode();
+                if(!this.IsSuppressed()) this.be(eventType,markup,data,name,extra);
+                BBh current = this.n();
                 if(current.V()) this.activeFilter.k();
                 this.nodeStack.RemoveAt(this.nodeStack.Count-1);
             }
             else {
-                if(!this.IsSuppressed()) this.EmitNode(eventType,markup,data,name,extra);
+                if(!this.IsSuppressed()) this.be(eventType,markup,data,name,extra);
             }
         }
     }

@@ -4,7 +4,7 @@ namespace alviVia {
     protected internal BBz serializer = null;
     private edM textBuffer = new edM();
     protected internal edM valueBuffer = new edM();
-    protected internal edM workBuffer = new edM();
+    protected internal edM J = new edM();
 
     public XmlHelperBase() : base(null,new object()) {
         serializer = null;
@@ -35,7 +35,7 @@ namespace alviVia {
             name.E(uri);
     }
 
-    public void GetDigestName(string uri, edM name) {
+    public void L(string uri, edM name) {
         if(TextEquals(uri, "http://www.w3.org/2000/09/xmldsig#sha1"))
             name.E("SHA1");
         else if(TextEquals(uri, "http://www.w3.org/2001/04/xmldsig-more#sha224"))
@@ -76,7 +76,7 @@ namespace alviVia {
             uri.E("http://www.w3.org/2001/04/xmldsig-more#rsa-md5");
     }
 
-    public void GetSignatureMethodUri(string name, edM uri) {
+    public void w(string name, edM uri) {
         if(TextEquals(name, "RSA-SHA1"))
             uri.E("http://www.w3.org/2000/09/xmldsig#rsa-sha1");
         else if(TextEquals(name, "RSA-SHA224"))
@@ -105,7 +105,7 @@ namespace alviVia {
             uri.E("http://www.w3.org/2009/xmldsig11#ecdsa-sha512");
     }
 
-    public static void GetDigestUri(string name, edM uri) {
+    public void M(string name, edM uri) {
         if(TextEquals(name, "SHA224"))
             uri.E("http://www.w3.org/2001/04/xmldsig-more#sha224");
         else if(TextEquals(name, "SHA256"))
@@ -139,7 +139,7 @@ namespace alviVia {
             return "3DES";
     }
 
-    public void SplitQualifiedName(string qualifiedName, edM prefix, edM localName) {
+    public void B(string qualifiedName, edM prefix, edM localName) {
         localName.E(qualifiedName);
         prefix.E(qualifiedName);
         
@@ -157,7 +157,7 @@ namespace alviVia {
         }
     }
 
-    public void SplitList(string text, string separator, edd items) {
+    public void o(string text, string separator, edd items) {
         edM item = new edM();
         edx tokenizer = new edx();
         items.C();
@@ -176,37 +176,37 @@ namespace alviVia {
         return buffer.aT(other);
     }
 
-    public bool TextMatches(string value, string other) {
+    public bool X(string value, string other) {
         edM buffer = new edM();
         buffer.E(value);
         return buffer.aW(other);
     }
 
-    public bool StringEquals(string value, string other) {
+    public bool t(string value, string other) {
         textBuffer.E(value);
         return textBuffer.aS(other);
     }
 
-    public string FormatText(string format, string arg0) {
+    public string a(string format, string arg0) {
         textBuffer.E(format);
         textBuffer.w("{0}", arg0);
         return textBuffer.j();
     }
 
-    public string FormatText(string format, string arg0, string arg1) {
+    public string a(string format, string arg0, string arg1) {
         textBuffer.E(format);
         textBuffer.w("{0}", arg0);
         textBuffer.w("{1}", arg1);
         return textBuffer.j();
     }
 
-    public string Append(string text, string suffix) {
+    public string D(string text, string suffix) {
         textBuffer.E(text);
         textBuffer.M(suffix);
         return textBuffer.j();
     }
 
-    public string SubstringFrom(string text, int start) {
+    public string z(string text, int start) {
         textBuffer.E(text);
         if(start >= textBuffer.n()) {
             textBuffer.k();
@@ -216,19 +216,19 @@ namespace alviVia {
         return textBuffer.j();
     }
 
-    public string SubstringRange(string text, int start, int end) {
+    public string j(string text, int start, int end) {
         textBuffer.E(text);
         textBuffer.S(start, end);
         return textBuffer.j();
     }
 
-    public string FormatNumber(string format, int number) {
+    public string Jv(string format, int number) {
         edM buffer = new edM();
         buffer.S(number);
-        return FormatText(format, buffer.j());
+        return a(format, buffer.j());
     }
 
-    public int IndexOf(string text, string search, int start) {
+    public int F(string text, string search, int start) {
         textBuffer.E(text);
         return textBuffer.k(search, start);
     }
@@ -242,9 +242,9 @@ namespace alviVia {
      * GETTERS AND SETTERS
      */
 
-    public BBz GetSerializer() { return this.serializer; }
+    public BBz k() { return this.serializer; }
 
-    public void SetSerializer(BBz value) { this.serializer = value; }
+    public void S(BBz value) { this.serializer = value; }
 
     /*
      * LOGGING
@@ -254,15 +254,15 @@ namespace alviVia {
         if(this.serializer != null) this.serializer.e(message, level);
     }
 
-    public void LogInfo(string message) {
+    public void B(string message) {
         this.Log(message, 2);
     }
 
-    public void LogDebug(string message) {
+    public void E(string message) {
         this.Log(message, 3);
     }
 
-    public void ToggleValue(edw target, int value) {
+    public void Jy(edw target, int value) {
         if(target.Of() == value)
             target.Ox();
         else

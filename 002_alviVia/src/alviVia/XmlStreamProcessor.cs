@@ -67,25 +67,25 @@ namespace alviVia {
      * GETTERS & SETTERS
      */
     
-    public string GetInputData() {
+    public string E() {
         return inputData.j();
     }
     public bool GetOverwrite() {
         return overwrite;
     }
-    public void SetInputData(string data) {
+    public void R(string data) {
         inputData.E(data);
     }
-    public void SetListenerId(int id) {
+    public void X(int id) {
         listenerId = id;
     }
-    public void SetKeepOutputData(bool keep) {
+    public void B(bool keep) {
         keepOutputData = keep;
     }
-    public void SetSaveInput(bool save) {
+    public void a(bool save) {
         saveInput = save;
     }
-    public void SetListener(BBr value) {
+    public void w(BBr value) {
         listener = value;
     }
 
@@ -93,12 +93,12 @@ namespace alviVia {
      * PUBLIC WRITING METHODS
      */
     
-    public void ParseText(string text, bool last) {
+    public void w(string text, bool last) {
         SaveInput(text, last);
         this.ProcessString(text, this.L(text), last);
     }
 
-    public void ParseInput() {
+    public void j() {
         BBz activeSerializer;
         if(this.inputStream != null) {
             int available = -1;
@@ -112,7 +112,7 @@ namespace alviVia {
                 return;
             }
         }
-        activeSerializer = this.GetSerializer();
+        activeSerializer = this.k();
         if(activeSerializer != null && (activeSerializer.c() && !activeSerializer.k())) {
             ParseFromSerializer();
         }
@@ -176,7 +176,7 @@ namespace alviVia {
     }
 
     private void ParseFromSerializer() {
-        BBz source = this.GetSerializer();
+        BBz source = this.k();
         if(source == null) return;
         bool[] done = new bool[2];
         done[0] = false;
@@ -217,7 +217,7 @@ namespace alviVia {
                     catch(Exception) {
                     }
                     this.inputCopyStream = null;
-                    throw new ewr(607, FormatText("Failed to write XML to file \"{0}\": {1}.", path, ewr.n(ex)));
+                    throw new ewr(607, a("Failed to write XML to file \"{0}\": {1}.", path, ewr.n(ex)));
                 }
             }
             else {
@@ -275,11 +275,11 @@ namespace alviVia {
      */
     
     protected internal virtual void HandleNode(int eventType, string markup, string data, string name, string extra) {
-        EmitNode(eventType, markup, data, name, extra);
+        be(eventType, markup, data, name, extra);
     }
 
-    protected internal virtual void EmitNode(int eventType, string markup, string data, string name, string extra) {
-        EmitMarkup(eventType, markup);
+    protected internal virtual void be(int eventType, string markup, string data, string name, string extra) {
+        IQ(eventType, markup);
     }
 
     protected internal virtual void ProcessChars(char[] chars, int count, bool last) {
@@ -293,17 +293,17 @@ namespace alviVia {
         this.charsProcessed += count;
         this.M(chars, offset, count);
         if(last)
-            this.FinishParse();
+            this.fI();
     }
 
-    protected internal virtual void EmitMarkup(int eventType, string markup) {
-        this.WriteOutput(markup);
+    protected internal virtual void IQ(int eventType, string markup) {
+        this.P(markup);
     }
 
-    protected internal virtual void FinishParse() {
+    protected internal virtual void fI() {
         base.UZ();
         this.CloseOutput();
-        BBz activeSerializer = this.GetSerializer();
+        BBz activeSerializer = this.k();
         if(activeSerializer != null && activeSerializer.n() && activeSerializer.b()) {
             bool[] done = new bool[2];
             done[0] = true;
@@ -326,7 +326,7 @@ namespace alviVia {
         this.charsProcessed = 0L;
     }
 
-    protected internal void WriteOutput(string text) {
+    protected internal void P(string text) {
         if(this.writeOutput) {
             if(this.outputStream != null) {
                 try {
@@ -334,12 +334,12 @@ namespace alviVia {
                     this.outputStream.Uv();
                 }
                 catch(Exception ex) {
-                    throw new ewr(607, this.FormatText("Failed to write XML to output stream \"{0}\".", ewr.n(ex)));
+                    throw new ewr(607, this.a("Failed to write XML to output stream \"{0}\".", ewr.n(ex)));
                 }
                 if(this.keepOutputData) outputData.M(text);
                 return;
             } else {
-                BBz activeSerializer = this.GetSerializer();
+                BBz activeSerializer = this.k();
                 if(activeSerializer != null && activeSerializer.n() && activeSerializer.b()) {
                     bool[] done = new bool[2];
                     done[0] = false;
@@ -360,7 +360,7 @@ namespace alviVia {
                     }
                     catch(Exception ex) {
                         this.CloseOutput();
-                        throw new ewr(607, this.FormatText("Failed to write XML to file \"{0}\": {1}.", outputFile.j(), ewr.n(ex)));
+                        throw new ewr(607, this.a("Failed to write XML to file \"{0}\": {1}.", outputFile.j(), ewr.n(ex)));
                     }
                     if(this.keepOutputData)
                         this.outputData.M(text);

@@ -24,8 +24,8 @@ namespace alviVia
 
         // The engine that owns the parse (BLM, etS, BwP): every token goes on to it.
         private eNx owner;
-        private bool buildTree = true, keepWhitespace = true, checkCharacters = true, namespaces = true;
-        private string input = "";
+        private bool buildTree = true, keepWhitespace = true, checkCharacters = true, namespaces = true, entities = true;
+        private string input = "", token = "";
         private int position;
         private string path = "";
         private readonly List<eig> open = new List<eig>();
@@ -45,24 +45,32 @@ namespace alviVia
         public void GV(bool value) { keepWhitespace = value; }
         /// <summary>Whether characters XML does not allow are rejected (on by default).</summary>
         public void D(bool value) { checkCharacters = value; }
-        /// <summary>Whether prefixes are resolved to namespaces (on by default); off, names stay as written.</summary>
-        public void Gn(bool value) { namespaces = value; }
+        /// <summary>Whether names are reported as written (off by default); on, no prefix is resolved to a namespace.</summary>
+        public void Gn(bool value) { namespaces = !value; }
+        /// <summary>Whether entity and character references are replaced (on by default).</summary>
+        public void k(bool value) { entities = value; }
         /// <summary>The charset of files and streams read (UTF-8, or the byte order mark's, when none is set).</summary>
         public void B(string charset) { vdu.g(charset); }
         /// <summary>Sets the document element (for writing with GQ).</summary>
         public void B(eig root) { vzp = root; f = root; }
 
         /// <summary>Clears the input and the tree, and restores the default settings.</summary>
-        public void ds()
+        public virtual void ds()
         {
             dc();
-            buildTree = keepWhitespace = checkCharacters = namespaces = true;
+            buildTree = keepWhitespace = checkCharacters = namespaces = entities = true;
         }
 
         /// <summary>Clears the input and the tree.</summary>
-        public void dc()
+        public virtual void dc()
         {
-            input = "";
+            t();
+        }
+
+        /// <summary>Starts the input again: clears the parse state and the tree (the settings stay).</summary>
+        public void t()
+        {
+            input = token = "";
             position = 0;
             path = "";
             open.Clear();
@@ -81,7 +89,7 @@ namespace alviVia
         // ---- input ----
 
         /// <summary>Parses a piece of input; the document may continue in later pieces.</summary>
-        public void vd(string text)
+        public virtual void vd(string text)
         {
             input += text;
             Parse(false);
@@ -99,6 +107,12 @@ namespace alviVia
         {
             Parse(true);
             if (strict && open.Count > 0) throw new ewr(1000, "XML error: element " + open[open.Count - 1].S() + " is not closed.");
+        }
+
+        /// <summary>Ends the input (GA, strict); the stream processors override it.</summary>
+        public virtual void UZ()
+        {
+            GA(true);
         }
 
         /// <summary>Parses a whole document given as text.</summary>
@@ -157,6 +171,33 @@ namespace alviVia
         {
             if (owner != null) owner.Oe(text);
         }
+
+        /// <summary>The XML declaration (the text between "&lt;?" and "?&gt;").</summary>
+        public virtual void vr(string text) { if (owner != null) owner.Ol(text); }
+        /// <summary>A processing instruction (the text between "&lt;?" and "?&gt;").</summary>
+        public virtual void vf(string text) { if (owner != null) owner.Om(text); }
+        /// <summary>A comment (the text between "&lt;!--" and "--&gt;").</summary>
+        public virtual void vJ(string text) { if (owner != null) owner.OT(text); }
+        /// <summary>A marked section: ("CDATA", data), or an HTML conditional ("if ...", "").</summary>
+        public virtual void KQ(string name, string data) { if (owner != null) owner.Qr(name, data); }
+        /// <summary>A DOCTYPE: the root name and the declaration as written between "&lt;!" and "&gt;".</summary>
+        public virtual void KA(string name, string text) { if (owner != null) owner.Qd(name, text); }
+        /// <summary>Any other "&lt;!...&gt;" declaration (the text between "&lt;!" and "&gt;").</summary>
+        public virtual void vp(string text) { if (owner != null) owner.OO(text); }
+        /// <summary>White space only text that is not kept.</summary>
+        public virtual void vx(string text) { if (owner != null) owner.ON(text); }
+        /// <summary>A named entity reference: what is put into value replaces it.</summary>
+        public virtual void KW(string name, BSL value)
+        {
+            if (owner == null) return;
+            string[] replacement = new string[1];
+            owner.QG(name, replacement);
+            if (replacement[0] != null) value.fx(replacement[0]);
+        }
+        /// <summary>Whether c is XML white space (space, tab, CR, LF).</summary>
+        public static bool wG(char c) { return c == ' ' || c == '\t' || c == '\r' || c == '\n'; }
+        /// <summary>The current token as written.</summary>
+        public string cn() { return token; }
 
         // ---- the tree and the cursor ----
 
@@ -334,7 +375,8 @@ namespace alviVia
                     int next = IndexOf("<", position);
                     if (next < 0 && !final) return;
                     int end = next < 0 ? input.Length : next;
-                    Characters(Decode(input.Substring(position, end - position)));
+                    token = input.Substring(position, end - position);
+                    Characters(Decode(token));
                     position = end;
                     continue;
                 }
@@ -343,20 +385,22 @@ namespace alviVia
                     int start = position;
                     if (!Skip("?>")) return;
                     string text = input.Substring(start + 2, position - start - 4);
-                    if (owner == null) continue;
-                    if (text.StartsWith("xml", StringComparison.Ordinal) && (text.Length == 3 || char.IsWhiteSpace(text[3]))) owner.Ol(text);
-                    else owner.Om(text);
+                    token = input.Substring(start, position - start);
+                    if (text.StartsWith("xml", StringComparison.Ordinal) && (text.Length == 3 || char.IsWhiteSpace(text[3]))) vr(text);
+                    else vf(text);
                 }
                 else if (StartsWith("<!--"))
                 {
                     int start = position;
                     if (!Skip("-->")) return;
-                    if (owner != null) owner.OT(input.Substring(start + 4, position - start - 7));
+                    token = input.Substring(start, position - start);
+                    vJ(input.Substring(start + 4, position - start - 7));
                 }
                 else if (StartsWith("<![CDATA["))
                 {
                     int end = IndexOf("]]>", position);
                     if (end < 0) return;
+                    token = input.Substring(position, end + 3 - position);
                     Characters(input.Substring(position + 9, end - position - 9), true);
                     position = end + 3;
                 }
@@ -365,15 +409,15 @@ namespace alviVia
                     int end = DeclarationEnd();
                     if (end < 0) return;
                     string text = input.Substring(position + 2, end - position - 3);
+                    token = input.Substring(position, end - position);
                     position = end;
-                    if (owner == null) continue;
-                    if (text.StartsWith("[", StringComparison.Ordinal)) owner.Qr(text.Trim('[', ']', ' ', '\t', '\r', '\n'), "");
+                    if (text.StartsWith("[", StringComparison.Ordinal)) KQ(text.Trim('[', ']', ' ', '\t', '\r', '\n'), "");
                     else if (text.StartsWith("DOCTYPE", StringComparison.OrdinalIgnoreCase))
                     {
                         string[] words = text.Substring(7).Split(new char[] { ' ', '\t', '\r', '\n', '[' }, StringSplitOptions.RemoveEmptyEntries);
-                        owner.Qd(words.Length > 0 ? words[0] : "", text);
+                        KA(words.Length > 0 ? words[0] : "", text);
                     }
-                    else owner.OO(text);
+                    else vp(text);
                 }
                 else
                 {
@@ -383,6 +427,7 @@ namespace alviVia
                         if (final) throw new ewr(1000, "XML error: unterminated tag at offset " + position + ".");
                         return;
                     }
+                    token = input.Substring(position, end - position);
                     if (input[position + 1] == '/') EndTag(input.Substring(position + 2, end - position - 3).Trim(), position, end);
                     else StartTag(position, end);
                     position = end;
@@ -467,11 +512,11 @@ namespace alviVia
             Bha attributes = new Bha();
             foreach (string[] attribute in raw)
             {
-                string prefix = Prefix(attribute[0]);
+                string prefix = namespaces ? Prefix(attribute[0]) : "";
                 string uri = namespaces && prefix.Length > 0 && prefix != "xmlns" ? Namespace(prefix) : "";
                 attributes.Add(new eiB(attribute[0], prefix, uri, attribute[1]));
             }
-            string elementPrefix = Prefix(qualifiedName);
+            string elementPrefix = namespaces ? Prefix(qualifiedName) : "";
             string localName = namespaces ? qualifiedName.Substring(elementPrefix.Length == 0 ? 0 : elementPrefix.Length + 1) : qualifiedName;
             string namespaceUri = namespaces ? Namespace(elementPrefix) : "";
             eig node = new eig(null, elementPrefix, localName, namespaceUri, qualifiedName, attributes, null, start, end);
@@ -487,7 +532,11 @@ namespace alviVia
             f = node;
             m = attributes;
             Ar(namespaceUri, localName, qualifiedName, empty);
-            if (empty) Close(node, end, end, true);
+            if (empty)
+            {
+                token = "";
+                Close(node, end, end, true);
+            }
         }
 
         private void EndTag(string qualifiedName, int start, int end)
@@ -522,7 +571,7 @@ namespace alviVia
             if (text.Length == 0) return;
             if (!keepWhitespace && text.Trim().Length == 0)
             {
-                if (owner != null) owner.ON(text);
+                vx(text);
                 return;
             }
             if (open.Count == 0)
@@ -535,7 +584,7 @@ namespace alviVia
                     if (c < 0x20 && c != '\t' && c != '\n' && c != '\r') throw new ewr(1000, "XML error: invalid character (code " + (int)c + ").");
             texts[texts.Count - 1].Append(text);
             f = open[open.Count - 1];
-            if (cdata && owner != null) owner.Qr("CDATA", text);
+            if (cdata) KQ("CDATA", text);
             else vG(text);
         }
 
@@ -559,16 +608,16 @@ namespace alviVia
         /// <summary>Replaces the entities (the owner's replacement first, then the predefined ones) and character references.</summary>
         private string Decode(string text)
         {
-            if (text.IndexOf('&') < 0) return text;
+            if (!entities || text.IndexOf('&') < 0) return text;
             StringBuilder result = new StringBuilder(text.Length);
             for (int index = 0; index < text.Length; index++)
             {
                 int semicolon = text[index] == '&' ? text.IndexOf(';', index) : -1;
                 if (semicolon < 0) { result.Append(text[index]); continue; }
                 string name = text.Substring(index + 1, semicolon - index - 1);
-                string[] replacement = new string[1];
-                if (owner != null && name.Length > 0 && name[0] != '#') owner.QG(name, replacement);
-                if (replacement[0] != null) result.Append(replacement[0]);
+                BSL replacement = new BSL();
+                if (name.Length > 0 && name[0] != '#') KW(name, replacement);
+                if (replacement.X() > 0) result.Append(replacement.n());
                 else if (name == "lt") result.Append('<');
                 else if (name == "gt") result.Append('>');
                 else if (name == "amp") result.Append('&');

@@ -30,7 +30,7 @@ namespace alviVia
         /// <summary>The error an event handler raised, pending until i() throws it.</summary>
         protected internal ewr vdv;
 
-        private bool managedCrypto = true;
+        protected internal bool vea = true;
         private string product = "";
         private string build = "";
 
@@ -69,13 +69,13 @@ namespace alviVia
         /// <summary>Whether the managed (.NET) crypto classes are used rather than the platform's API.</summary>
         public bool D()
         {
-            return managedCrypto;
+            return vea;
         }
 
         /// <summary>Chooses the managed crypto classes (true) or the platform's API (false).</summary>
         public void P(bool managed)
         {
-            managedCrypto = managed;
+            vea = managed;
         }
 
         /// <summary>The context (sync root).</summary>
