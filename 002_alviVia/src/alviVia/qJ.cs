@@ -136,6 +136,7 @@ namespace alviVia {
       this.authorizationIdentity = "";
       this.messageIdAlgorithm = "SHA1";
       this.JD(alviVia.JY.bin);
+      this.QK(true);
       try {
         this.bl(4096);
         this.Dz(25);

@@ -105,6 +105,13 @@ namespace alviVia {
 			return entries;
 		}
 
+		/// <summary>The names of the entries of the directory that filter takes (null when it is not one).</summary>
+		public string[] S(Jot filter) {
+			string[] names = fK();
+			if (names == null || filter == null) return names;
+			return Array.FindAll(names, name => filter.cT(this, name));
+		}
+
 		/// <summary>The entries of the directory (null when it is not one).</summary>
 		public Jox[] fb() {
 			if (!Directory.Exists(path)) return null;

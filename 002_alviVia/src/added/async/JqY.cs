@@ -410,11 +410,13 @@ namespace alviVia {
 			return Convert.FromBase64String(base64);
 		}
 
-		/// <summary>Encodes data by format: 1 = base64, 6 = MD5 digest, 8 = hex (lower case).</summary>
+		/// <summary>Encodes data by format: 1 = base64, 6 = MD5, 7 = SHA-1, 15 = SHA-256 digest, 8 = hex (lower case).</summary>
 		public static byte[] QT(int format, byte[] data) {
 			switch (format) {
 				case 1: return Qy(data, false);
 				case 6: using (MD5 md5 = MD5.Create()) return md5.ComputeHash(data);
+				case 7: using (SHA1 sha1 = SHA1.Create()) return sha1.ComputeHash(data);
+				case 15: using (SHA256 sha256 = SHA256.Create()) return sha256.ComputeHash(data);
 			}
 			return o(format, data, 0, data.Length, false);
 		}

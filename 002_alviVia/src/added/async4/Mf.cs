@@ -22,7 +22,7 @@ namespace alviVia {
 	/// (FireSSLStatus, which with the server certificate check reaches an owner that is an ae). A connection accepted by a server engine (Sr) starts reading when the
 	/// server has registered it.
 	/// </summary>
-	internal class Mf : Md {
+	internal partial class Mf : Md {
 		private object owner;
 		private Socket socket;
 		private Stream stream;
@@ -371,7 +371,8 @@ namespace alviVia {
 		/// owner that hears TLS events (ae) sees it and may change the decision (SSLServerAuthentication).
 		/// </summary>
 		private bool CheckServer(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors) {
-			bool[] accept = { acceptAnyServerCert || errors == SslPolicyErrors.None };
+			if (certificate != null) serverCert = new No(certificate.GetRawCertData());
+			bool[] accept = { acceptAnyServerCert || errors == SslPolicyErrors.None || Accepted(certificate) };
 			ae listener = owner as ae;
 			if (listener != null && certificate != null) {
 				listener.FireSSLServerAuthentication(certificate.GetRawCertData(), certificate.Subject, certificate.Issuer, errors == SslPolicyErrors.None ? "OK" : errors.ToString(), accept);

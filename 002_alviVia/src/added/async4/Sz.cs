@@ -16,7 +16,7 @@ namespace alviVia {
 	/// protocol events that the engines override: PITrail, StartTransfer, Transfer (x) and
 	/// EndTransfer.
 	/// </summary>
-	internal class Sz : Mf {
+	internal partial class Sz : Mf {
 		/// <summary>The port of the protocol, used when no remote port was set.</summary>
 		protected internal int p;
 		/// <summary>The local file of a transfer ("" for none).</summary>
@@ -39,6 +39,8 @@ namespace alviVia {
 		private readonly MemoryStream partial = new MemoryStream();
 
 		public Sz(object owner, object context) : base(owner, context) {
+			bh();
+			bc(cex);
 		}
 
 		/// <summary>The progress of a transfer: its total size in bytes (x) and the percentage done (n).</summary>

@@ -1,0 +1,67 @@
+using System.Security.Cryptography.X509Certificates;
+using System.Threading.Tasks;
+
+namespace alviVia {
+	/// <summary>
+	/// The client settings of Mf that the components hand through: the firewall (DK / tE), the
+	/// client certificate (bb / bZ), a server certificate accepted whatever its chain says (bA /
+	/// As), the certificate the server showed on the last connection (Ab), the socket buffer
+	/// size (Hr) and DoEvents (m).
+	/// </summary>
+	internal partial class Mf {
+		private hP firewall;
+		private No clientCert;
+		private No acceptedCert;
+		private No serverCert;
+
+		/// <summary>The firewall settings.</summary>
+		public hP tE() {
+			return firewall;
+		}
+
+		/// <summary>Sets the firewall settings.</summary>
+		public void DK(hP value) {
+			firewall = value;
+		}
+
+		/// <summary>The client certificate.</summary>
+		public No bZ() {
+			return clientCert;
+		}
+
+		/// <summary>Sets the client certificate.</summary>
+		public void bb(No value) {
+			clientCert = value;
+		}
+
+		/// <summary>The server certificate accepted even when its chain does not check out.</summary>
+		public No As() {
+			return acceptedCert;
+		}
+
+		/// <summary>Sets the server certificate accepted even when its chain does not check out.</summary>
+		public void bA(No value) {
+			acceptedCert = value;
+		}
+
+		/// <summary>The certificate the server showed on the last TLS connection (null before one).</summary>
+		public No Ab() {
+			return serverCert;
+		}
+
+		/// <summary>The socket's send and receive buffer size (0: the system's).</summary>
+		public int Hr() {
+			return bufferSize;
+		}
+
+		/// <summary>Processes pending events once (DoEvents): one step of the pump (cT).</summary>
+		public Task m() {
+			return cT(0);
+		}
+
+		private bool Accepted(X509Certificate certificate) {
+			if (acceptedCert == null || certificate == null) return false;
+			return JqY.Qr(acceptedCert.M(), certificate.GetRawCertData());
+		}
+	}
+}
