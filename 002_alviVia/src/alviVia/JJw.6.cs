@@ -8,7 +8,7 @@ namespace alviVia {
 	/// AS4 SOAP Message.
 	/// </summary>
 	internal abstract partial class JJw : alviVia.hi, Jeu, Jgh
-	{
+	{ private sealed partial class giq {
 		#pragma warning disable
 		#region SOAP 
         /// <summary>
@@ -387,5 +387,5 @@ namespace alviVia {
         }
 		#endregion
 		#pragma warning restore
-	}
+	} }
 }

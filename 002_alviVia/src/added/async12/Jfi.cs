@@ -25,6 +25,10 @@ namespace alviVia {
 		private long size;
 		private bool finished;
 
+		/// <summary>A member without name or comment (JJw compresses payloads so).</summary>
+		public Jfi(JaJ sink) : this(sink, "UTF-8", null) {
+		}
+
 		public Jfi(JaJ sink, string encoding, object owner) {
 			this.output = new Output(sink, owner as JfC);
 			this.encoding = encoding;

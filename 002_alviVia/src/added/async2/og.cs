@@ -85,6 +85,13 @@ namespace alviVia {
 			await Task.FromResult(0);
 		}
 
+		/// <summary>Writes an element that holds only text.</summary>
+		public async Task M(string name, string ns, string value) {
+			await Y(name, ns);
+			await L(value);
+			await cn();
+		}
+
 		/// <summary>Writes text.</summary>
 		public async Task L(string text) {
 			CloseStartTag();

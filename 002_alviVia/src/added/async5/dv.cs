@@ -328,6 +328,15 @@ namespace alviVia
             null, null, null, "secp256k1", null, null, null, "BrainpoolP256r1", null, "BrainpoolP384r1", "BrainpoolP512r1",
         };
 
+        /// <summary>The object identifier of the key's curve ("" for an unknown one).</summary>
+        public string H()
+        {
+            string name = Ub(I);
+            if (name.Length == 0) return "";
+            Org.BouncyCastle.Asn1.DerObjectIdentifier oid = ECNamedCurveTable.GetOid(name);
+            return oid == null ? "" : oid.Id;
+        }
+
         /// <summary>The name of a curve code; "" for an unknown code.</summary>
         public static string Ub(int curve)
         {

@@ -6,9 +6,10 @@ namespace alviVia {
 	/// its root part (OD, the SOAP envelope), the attachment parts (Ec) and the MIME boundary
 	/// between them (ED); JwJ streams them out. M reads the body of one part from a multipart
 	/// reader. Written so far: the members 0ias.cs and JMq.cs call, and the settings JJw sets
-	/// (ported from BxM; the sync name of each is in the comment beside it).
+	/// (ported from BxM; the sync name of each is in the comment beside it); the message's work is in
+	/// src/added/async-as4/JwP.Message.cs.
 	/// </summary>
-	internal sealed class JwP : JY {
+	internal sealed partial class JwP : JY {
 		private JMq rootPart = null;
 		private readonly Joi parts = new Joi();
 		private readonly JoP boundary = new JoP();
@@ -55,6 +56,7 @@ namespace alviVia {
 		private readonly JoP soapHeaderId = new JoP();
 
 		public JwP(object owner, object context) : base(context) {
+			events = owner as Jgh;
 		}
 
 		public void gx(JeC v) { logFile = v; }            // fy
