@@ -12,7 +12,7 @@ namespace alviVia
     /// point and uzr the raw private key (Curve25519 little-endian); on the others H is the private
     /// scalar (big-endian) and the public point is set and read encoded (o, Y).
     /// </summary>
-    internal class JzK
+    internal partial class JzK
     {
         public int uzs;
         public byte[] W;

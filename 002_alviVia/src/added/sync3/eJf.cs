@@ -24,7 +24,7 @@ namespace alviVia
     /// (the EC parts, the other PGP ciphers, GCM, copying a running hash, SHA-224) goes to
     /// BouncyCastle.
     /// </summary>
-    internal class eJf
+    internal partial class eJf
     {
         private static readonly RandomNumberGenerator random = RandomNumberGenerator.Create();
 
