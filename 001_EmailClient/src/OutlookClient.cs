@@ -53,8 +53,7 @@ namespace EmailClient
         }
 
         /// <summary>
-        /// The email is passed by reference but never reassigned here. Headers must not be null,
-        /// even though the collected headers are not attached to the message.
+        /// The email is passed by reference but never reassigned here. Headers must not be null.
         /// </summary>
         public bool SendEmail(ref Email cSmtpMessage)
         {
@@ -153,6 +152,7 @@ namespace EmailClient
                 CcRecipients = ccRecipients,
                 BccRecipients = bccRecipients,
                 Attachments = attachments,
+                InternetMessageHeaders = headers,
             };
 
             // Send the email

@@ -32,10 +32,7 @@ namespace GoogleDriveClient
     {
         public bool useProxy;                   // proxy enabled
         public string host;                     // proxy host name or IP
-        /// <summary>
-        /// A short holds ports only up to 32767, so higher port numbers cannot be stored here.
-        /// </summary>
-        public short port;                      // proxy port number
+        public int port;                        // proxy port number
         public string username;                 // proxy user name. Not used, should be blank
         public string password;                 // proxy password. Not used, should be blank
     }

@@ -43,9 +43,6 @@ namespace GoogleDriveClient
                                               HttpClientFactory = new ProxySupportedHttpClientFactory( config.proxy ),
                                               DefaultExponentialBackOffPolicy = Google.Apis.Http.ExponentialBackOffPolicy.RecommendedOrDefault } );
 
-                // This runs after the initializer has applied config.timeout, so the service
-                // client ends up with a five-minute timeout.
-                m_service.HttpClient.Timeout = new TimeSpan( 0, 5/*minutes*/, 0 );
                 m_cache.Init( config, m_service );
 
                 // The root is looked up only in the cached tree. A folder created outside this
@@ -97,8 +94,7 @@ namespace GoogleDriveClient
                 return files.ConvertAll( x =>
                 {
                     ListingEntry f = makeEntry( x );
-                    // fullpath holds the listed folder's name, not a full path.
-                    f.fullpath = dir.Name;
+                    f.fullpath = ( isRootPath( path ) ? "/" : path ) + x.Name + ( f.isFolder ? "/" : "" );
 
                     return f;
                 } );

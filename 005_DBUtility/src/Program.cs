@@ -388,9 +388,7 @@ namespace DBUtility
 
             if (DatabaseType.SQLServer != databaseHandler.DatabaseType)
             {
-                // This message is shared with the refresh action and is logged for purge requests
-                // too.
-                Logger.Info("Refresh Fact Tables is only available for SQL Server.");
+                Logger.Info("Purge ARM Data is only available for SQL Server.");
                 return;
             }
 
@@ -498,8 +496,8 @@ namespace DBUtility
             }
             string resultFilename = pOptions.GetOption(DBUtilityOption.ResultFile);
 
-            // Any previous result is deleted first so a stale state is never read after a run that
-            // stops early.
+            // A previous result file is replaced here; a run that stops before recording its state
+            // leaves the previous file in place.
             if (File.Exists(resultFilename))
             {
                 Logger.Debug("DBUtility.RecordDatabaseState(): Deleting existing result file: " + resultFilename);

@@ -16,7 +16,7 @@ static class Program
         {
             jsonCreds = File.ReadAllText( Environment.GetEnvironmentVariable( "GOOGLE_SERVICE_ACCOUNT_JSON" ) ),
             folderID = Environment.GetEnvironmentVariable( "CLOUD_STANDIN_DRIVE_ROOT" ),
-            proxy = new ProxyConfig { useProxy = true, host = "127.0.0.1", port = short.Parse( Environment.GetEnvironmentVariable( "CLOUD_STANDIN_PORT" ) ) },
+            proxy = new ProxyConfig { useProxy = true, host = "127.0.0.1", port = int.Parse( Environment.GetEnvironmentVariable( "CLOUD_STANDIN_PORT" ) ) },
             timeout = new TimeoutConfig()
         };
         string top = "/example-" + DateTime.UtcNow.ToString( "yyyyMMdd-HHmmss" ) + "/";

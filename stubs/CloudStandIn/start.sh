@@ -11,7 +11,7 @@ cloud_standin_start() {
     exe=$(ls -t "$here"/bin/*/net48/CloudStandIn.exe 2>/dev/null | head -1)
     [ -n "$exe" ] || { echo "CloudStandIn.exe is not built: build Program.sln first" >&2; return 1; }
 
-    # The first free port from 18443 (ProxyConfig holds the port in a short, so it stays under 32768).
+    # The first free port from 18443.
     port=${CLOUD_STANDIN_PORT:-18443}
     while (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null; do port=$((port + 1)); done
     dir=$(mktemp -d /tmp/cloud-standin.XXXXXX)

@@ -14,6 +14,7 @@ namespace Microsoft.Graph
         public IEnumerable<Recipient> CcRecipients { get; set; }
         public IEnumerable<Recipient> BccRecipients { get; set; }
         public MessageAttachmentsCollectionPage Attachments { get; set; }
+        public IEnumerable<InternetMessageHeader> InternetMessageHeaders { get; set; }
     }
 
     public class Recipient

@@ -57,6 +57,20 @@ namespace DBUtility.Tests
         }
 
         [Fact]
+        public void UpgradeSchemaReplaysPendingStatementsAndSavesTheFailedOnes()
+        {
+            string database = Job.NewLegacyDatabase();
+            string directory = Path.GetDirectoryName(database);
+            // On SQLite a line of three spaces ends a statement, and the next one starts with five spaces.
+            File.WriteAllText(Path.Combine(directory, "EFT_ARM_0.0.0.0_1.sql"), "INSERT INTO Missing VALUES (1)\n   \n     INSERT INTO Site (Name) VALUES ('Replayed')\n   \n");
+
+            Assert.Equal(0, Job.Run(SQLite("UpgradeSchema", database, "-appDataDir=" + directory)));
+
+            Assert.Equal(2L, Job.Scalar(database, "SELECT COUNT(*) FROM Site"));
+            Assert.Equal("INSERT INTO Missing VALUES (1)\n   \n", File.ReadAllText(Directory.GetFiles(directory, "EFT_ARM_0.0.0.0_*.sql").Single()));
+        }
+
+        [Fact]
         public void UpgradeFromAVersionOffTheChainFails()
         {
             string database = Job.NewDatabase("CREATE TABLE SchemaVersion (Version TEXT)", "INSERT INTO SchemaVersion VALUES ('0.5.0.0')");
@@ -93,8 +107,7 @@ namespace DBUtility.Tests
             Assert.Contains("-- Database state: older (version 0.0.0.0, required 1.0.0.0)", preview);
             Assert.Contains("-- Checking the upgrade from version 0.0.0.0 to 1.0.0.0", preview);
             Assert.Contains("-- PASS: no checks are required.", preview);
-            // The SQLite handler reports its unchecked user as a failure.
-            Assert.Contains("DatabaseState=2" + Environment.NewLine + "HasPrerequisitesFailure=True", Result(database));
+            Assert.Contains("DatabaseState=2" + Environment.NewLine + "HasPrerequisitesFailure=False", Result(database));
             Assert.Equal(1L, Job.Scalar(database, "SELECT COUNT(*) FROM sqlite_master"));
         }
 
@@ -166,7 +179,7 @@ namespace DBUtility.Tests
             Assert.Equal(0, Job.Run(out output, SQLite("RefreshFactTables", database)));
             Assert.Contains("only available for SQL Server", output);
             Assert.Equal(0, Job.Run(out output, SQLite("PurgeARMData", database, "-retentionDays=3")));
-            Assert.Contains("only available for SQL Server", output);
+            Assert.Contains("Purge ARM Data is only available for SQL Server", output);
             Assert.False(File.Exists(Job.ResultFile(database)));
         }
 

@@ -69,6 +69,7 @@ public class EmailClientJobs
         Email email = NewEmail(subject, "<html><body><img src=\"cid:logo\"/></body></html>",
             new EmailClient.Attachment("logo.png", "image/png", "logo", Pdf, true),
             new EmailClient.Attachment("report.pdf", "application/pdf", null, Pdf, false));
+        email.Headers.Add("X-Job-Id", "42");
         Assert.True(Outlook().SendEmail(ref email));
 
         JObject sent = JObject.Parse(Received("graph-*.json", subject));
@@ -84,6 +85,7 @@ public class EmailClientJobs
         Assert.Equal(new[] { "#microsoft.graph.fileAttachment", "logo.png", "image/png", "logo", "True", Convert.ToBase64String(Pdf) },
             new[] { "@odata.type", "name", "contentType", "contentId", "isInline", "contentBytes" }.Select(k => (string)attachments[0][k]));
         Assert.Equal(new[] { "report.pdf", null, "False" }, new[] { "name", "contentId", "isInline" }.Select(k => (string)attachments[1][k]));
+        Assert.Equal(new[] { "X-Job-Id", "42" }, new[] { "name", "value" }.Select(k => (string)message["internetMessageHeaders"].Single()[k]));
     }
 
     [Fact]

@@ -4,8 +4,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading.Tasks;
 using GoogleDriveClient;
 using Xunit;
 using Client = GoogleDriveClient.GoogleDriveClient;
@@ -19,7 +22,7 @@ public class GoogleDriveClientTests : IDisposable
     {
         jsonCreds = File.ReadAllText( Environment.GetEnvironmentVariable( "GOOGLE_SERVICE_ACCOUNT_JSON" ) ),
         folderID = folderId,
-        proxy = new ProxyConfig { useProxy = true, host = "127.0.0.1", port = short.Parse( Environment.GetEnvironmentVariable( "CLOUD_STANDIN_PORT" ) ) },
+        proxy = new ProxyConfig { useProxy = true, host = "127.0.0.1", port = int.Parse( Environment.GetEnvironmentVariable( "CLOUD_STANDIN_PORT" ) ) },
         timeout = new TimeoutConfig()
     };
 
@@ -141,6 +144,25 @@ public class GoogleDriveClientTests : IDisposable
         Assert.Equal( new object[] { top + "dir/g.bin", "g.bin", false, 42L }, new object[] { file.fullpath, file.name, file.isFolder, file.fileSize } );
         Assert.Equal( new object[] { top + "dir/", "dir", true }, new object[] { folder.fullpath, folder.name, folder.isFolder } );
         Assert.Throws<ArgumentException>( () => client.GetObjectAttributes( top + "none.bin" ) );
+        // A listing gives each entry the full path GetObjectAttributes gives it, under the root too.
+        Assert.Equal( new[] { file.fullpath }, client.GetListing( top + "dir/" ).Select( e => e.fullpath ) );
+        Assert.Equal( new[] { folder.fullpath, top }, new[] { Entry( top, "dir" ).fullpath, Entry( "/", top.Trim( '/' ) ).fullpath } );
+    }
+
+    // A proxy that never answers: Init fails after the caller's timeout (a client id of its own keeps the shared cache).
+    [Fact]
+    public void InitGivesUpAfterTheCallersTimeout()
+    {
+        var silent = new TcpListener( IPAddress.Loopback, 0 );
+        silent.Start();
+        InitConfig config = Config( Environment.GetEnvironmentVariable( "CLOUD_STANDIN_DRIVE_ROOT" ) );
+        config.jsonCreds = config.jsonCreds.Replace( "\"client_id\": \"", "\"client_id\": \"9" );
+        config.proxy.port = ( (IPEndPoint)silent.LocalEndpoint ).Port;
+        config.timeout.timeout = 2;
+        Task init = Task.Run( () => new Client().Init( config ) );
+        Assert.Equal( 0, Task.WaitAny( init, Task.Delay( 60000 ) ) );
+        Assert.True( init.IsFaulted );
+        silent.Stop();
     }
 
     // Names go into the list query quoted, with backslashes and quotes escaped.

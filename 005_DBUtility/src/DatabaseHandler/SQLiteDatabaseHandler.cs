@@ -168,7 +168,7 @@ namespace DBUtility.DatabaseHandler
         public override bool ValidateCurrentUser(DatabaseConnection pDatabaseConnection, DatabaseVersion pCurrentVersion)
         {
             //we are not validating the current user for now. Keep track of whether or not the sqlite-net.dll is capable of granting us this information.
-            return true;
+            return false;
         }
 
         public override void CleanSchema(DatabaseConnection pDatabaseConnection)

@@ -127,15 +127,13 @@ namespace DBUtility.Upgrade
                         continue;
                     }
 
-                    // Only IOException is caught here; any other exception from execution aborts
-                    // the whole replay and the upgrade.
                     foreach (string query in queries)
                     {
                         try
                         {
                             localConn.ExecuteNonQuery(query);
                         }
-                        catch (IOException iox)
+                        catch (System.Data.Common.DbException iox)
                         {
                             Logger.Warn("UpgradeProcessor.ProcessSQLFiles(): process sql failed: " + iox.ToString());
                             // Each failed statement is saved with its separator so the saved file
