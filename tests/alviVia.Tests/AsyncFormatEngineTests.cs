@@ -185,6 +185,9 @@ namespace alviVia.Tests {
 			Assert.Contains("<FTS.2>DONE</FTS.2>", result[0]);
 			string back = result[1].Replace("\r\n", "");
 			Assert.Contains("FHS|^~\\&|SENDAPP\rMSH|^~\\&|SENDAPP|SENDFAC|RCVAPP|RCVFAC|20261213120000||ADT^A01|MSG1|P|2.5\rPID|1||12345||DOE^JOHN\rFTS|1|DONE\r", back);
+			// A standalone message (no file batch) comes back as it was.
+			string message = "MSH|^~\\&|SENDAPP|SENDFAC|RCVAPP|RCVFAC|20261213120000||ADT^A01|MSG1|P|2.5\rPID|1||12345||DOE^JOHN\r";
+			Assert.Equal(message, (await RoundTrip(o => new JBK(o, new object()), 6, message, new Owner()))[1].Replace("\r\n", ""));
 		}
 
 		[Fact]

@@ -58,7 +58,7 @@ namespace alviVia.Tests {
 		}
 
 		/// <summary>EDI to XML with one translator, and the XML back to EDI with a second one.</summary>
-		private static string[] RoundTrip(Func<Owner, Bgt> make, int ediFormat, string edi, Owner owner) {
+		private static string[] RoundTrip(Func<Owner, Bgt> make, int ediFormat, string edi, Owner owner, string setting = null) {
 			Bgt toXml = make(owner);
 			toXml.t(ediFormat);
 			toXml.u(0);
@@ -67,6 +67,7 @@ namespace alviVia.Tests {
 			Bgt toEdi = make(owner);
 			toEdi.t(0);
 			toEdi.u(ediFormat);
+			if (setting != null) toEdi.TO(setting);
 			toEdi.X(toXml.n());
 			toEdi.oa();
 			return new[] { toXml.n(), toEdi.n() };
@@ -298,6 +299,11 @@ namespace alviVia.Tests {
 			Assert.Contains("<ISA06 desc=\"Interchange Sender ID\">SENDER         </ISA06>", result[0]);
 			Assert.Contains("<BIG type=\"Segment\">\r\n<BIG01>20261213</BIG01>\r\n<BIG02>INV1</BIG02>\r\n</BIG>", result[0].Replace("\r\n", "\n").Replace("\n", "\r\n"));
 			Assert.Equal(X12Doc, result[1].Replace("\r\n", ""));
+			// Blank ISA02 and ISA04 come back padded to their fixed length.
+			string blank = X12Doc.Replace("AUTHINFO01", "          ").Replace("SECINFO001", "          ");
+			Assert.Equal(blank, RoundTrip(o => new Bxf(o, new object()), 3, blank, new Owner())[1].Replace("\r\n", ""));
+			// With PreserveWhitespace a blank element keeps its spaces (BIG02 has no minimum length here).
+			Assert.Contains("BIG*20261213*   ~", RoundTrip(o => new Bxf(o, new object()), 3, blank.Replace("INV1", "   "), new Owner(), "PreserveWhitespace=true")[1]);
 		}
 
 		[Fact]

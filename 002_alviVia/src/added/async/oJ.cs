@@ -134,9 +134,9 @@ namespace alviVia {
 			return children.Count;
 		}
 
-		/// <summary>The child element at index.</summary>
+		/// <summary>The child element at index, or null when there is none.</summary>
 		public oJ Bl(int index) {
-			return (oJ)children[index];
+			return index >= 0 && index < children.Count ? (oJ)children[index] : null;
 		}
 
 		/// <summary>The first child element, or null.</summary>

@@ -249,12 +249,16 @@ namespace alviVia
         }
 
         /// <summary>
-        /// Writes an element value, with the release character before each delimiter in it. A header element that
+        /// Writes an element value, padded to the minimum length of its definition (numbers, type 4, with leading
+        /// zeros; identifiers and text, types 1 and 3, with trailing spaces, as the async twin Jwz.k does), with the
+        /// release character before each delimiter in it. A header element that
         /// declares the delimiters (fixed length and made only of them: X12's ISA11 and ISA16, HL7's encoding
         /// characters in FHS, BHS and MSH) is written as it is: the header is read by position.
         /// </summary>
         public static void E(BNo definition, string value, Bxa delimiters, StringBuilder output)
         {
+            if (definition != null && (value ?? "").Length < definition.M())
+                value = definition.a() == 4 ? (value ?? "").PadLeft(definition.M(), '0') : definition.a() == 1 || definition.a() == 3 ? (value ?? "").PadRight(definition.M()) : value;
             if (definition != null && value != null && value.Length > 0 && value.Length == definition.M() && value.Length == definition.Js() && DelimitersOnly(value, delimiters))
                 output.Append(value);
             else delimiters.M(value, output);

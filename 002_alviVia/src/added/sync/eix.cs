@@ -41,10 +41,10 @@ namespace alviVia
 
         /// <summary>Whether the element tree is kept (on by default); events are raised either way.</summary>
         public void Gl(bool value) { buildTree = value; }
-        /// <summary>Whether whitespace-only text is reported and kept (on by default).</summary>
-        public void GV(bool value) { keepWhitespace = value; }
         /// <summary>Whether characters XML does not allow are rejected (on by default).</summary>
-        public void D(bool value) { checkCharacters = value; }
+        public void GV(bool value) { checkCharacters = value; }
+        /// <summary>Whether whitespace-only text is reported and kept (on by default).</summary>
+        public void D(bool value) { keepWhitespace = value; }
         /// <summary>Whether prefixes are resolved to namespaces (on by default); off, names stay as written.</summary>
         public void Gn(bool value) { namespaces = value; }
         /// <summary>The charset of files and streams read (UTF-8, or the byte order mark's, when none is set).</summary>
