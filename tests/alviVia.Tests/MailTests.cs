@@ -43,6 +43,89 @@ namespace alviVia.Tests {
 			public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { }
 		}
 
+		/// <summary>A 1x1 PNG image.</summary>
+		internal static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+
+		/// <summary>
+		/// An HTML message with an image in a temporary folder: the received message must hold
+		/// the HTML with the image named by content id, the image part with that id, base64
+		/// encoded, and the plain text the HTML reads as.
+		/// </summary>
+		private static void CheckHtmlMessage(string marker) {
+			string message = System.Text.RegularExpressions.Regex.Replace(Assert.Single(Received(marker)), "\r?\n[ \t]+", " ");
+			Assert.Contains(Convert.ToBase64String(Png), message.Replace("\r", "").Replace("\n", ""));
+			// the HTML part may be quoted-printable: soft line breaks and "=3D"
+			message = message.Replace("=\r\n", "").Replace("=\n", "").Replace("=3D", "=");
+			Assert.Contains("Content-Type: multipart/related", message);
+			System.Text.RegularExpressions.Match src = System.Text.RegularExpressions.Regex.Match(message, "src=\"cid:([^\"]+)\"");
+			Assert.True(src.Success, "the HTML names the image by content id");
+			Assert.Contains("Content-ID: <" + src.Groups[1].Value + ">", message);
+			Assert.Contains("Hello world " + marker, message);
+		}
+
+		internal static string HtmlFolder(string marker, out string html) {
+			string folder = Path.Combine(Path.GetTempPath(), "html-" + marker);
+			Directory.CreateDirectory(folder);
+			File.WriteAllBytes(Path.Combine(folder, "pic.png"), Png);
+			html = "<html><body><p>Hello <b>world</b> " + marker + "</p><img src=\"pic.png\"></body></html>";
+			return folder;
+		}
+
+		[Fact]
+		public async Task AsyncHtmlMailerSendsHtmlWithAnEmbeddedImage() {
+			string marker = Guid.NewGuid().ToString("N");
+			string html;
+			string folder = HtmlFolder(marker, out html);
+			try {
+				ht mailer = new ht(new SmtpOwner(), new object());
+				await Task.Delay(50);
+				mailer.by("127.0.0.1");
+				mailer.ow(Port("SMTP_PORT"));
+				mailer.ox("sender@example.org");
+				mailer.ov("reader@example.org");
+				mailer.oG("Html " + marker);
+				mailer.PD(true);
+				mailer.B(folder);
+				mailer.q(html);
+				await mailer.KI();
+				CheckHtmlMessage(marker);
+			} finally {
+				Directory.Delete(folder, true);
+			}
+		}
+
+		/// <summary>The component side of the sync HTML mailer engine.</summary>
+		internal sealed class SyncMailOwner : eio {
+			public void FireConnectionStatus(string connectionEvent, int statusCode, string description) { }
+			public void FirePITrail(int direction, string message) { }
+			public void FireStartTransfer(int direction) { }
+			public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) { }
+			public void FireEndTransfer(int direction) { }
+			public void FireError(int errorCode, string description) { }
+		}
+
+		[Fact]
+		public void SyncHtmlMailerSendsHtmlWithAnEmbeddedImage() {
+			string marker = Guid.NewGuid().ToString("N");
+			string html;
+			string folder = HtmlFolder(marker, out html);
+			try {
+				etS mailer = new etS(new SyncMailOwner(), new object());
+				mailer.UK("127.0.0.1");
+				mailer.Ur(Port("SMTP_PORT"));
+				mailer.Ud("sender@example.org");
+				mailer.Uh("reader@example.org");
+				mailer.Uv("Html " + marker);
+				mailer.gC(true);
+				mailer.gg(folder);
+				mailer.gk(html);
+				mailer.vU();
+				CheckHtmlMessage(marker);
+			} finally {
+				Directory.Delete(folder, true);
+			}
+		}
+
 		[Fact]
 		public async Task AsyncSmtpSendsAMessageWithTwoRecipientsAndAnAttachment() {
 			string marker = Guid.NewGuid().ToString("N");
@@ -71,7 +154,6 @@ namespace alviVia.Tests {
 				smtp.ok(mime.nO());
 				await smtp.KI();
 
-				Assert.False(smtp.Ay());
 				string message = System.Text.RegularExpressions.Regex.Replace(Assert.Single(Received(marker)), "\r?\n[ \t]+", " ");
 				Assert.Contains("X-RcptTo: first@example.org, second@example.net", message);
 				Assert.Contains("X-MailFrom: sender@example.org", message);

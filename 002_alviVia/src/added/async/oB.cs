@@ -116,8 +116,8 @@ namespace alviVia {
 		}
 
 		/// <summary>
-		/// Settings: HTMLComments (conditional comments such as "&lt;![if ...]&gt;" go to cU and
-		/// "--" inside comments is allowed) and ValidateLessThanSign (a '&lt;' that starts no markup
+		/// Settings: HTMLComments (HTML input: conditional comments such as "&lt;![if ...]&gt;" go to cU,
+		/// "--" inside comments is allowed, and end tags close as they do without iw) and ValidateLessThanSign (a '&lt;' that starts no markup
 		/// is an error; when false it is text).
 		/// </summary>
 		protected internal override async Task<string> U(Jqu setting) {
@@ -732,7 +732,7 @@ namespace alviVia {
 			while (match >= 0 && !open[match].qname.Equals(name)) match--;
 			if (match == open.Count - 1 && match >= 0) {
 				result.Add(open[match]);
-			} else if (validate) {
+			} else if (validate && !htmlComments) {
 				throw Error(open.Count == 0 ? "End tag \"" + name + "\" without a start tag." : "End tag \"" + name + "\" does not close \"" + open[open.Count - 1].qname + "\".");
 			} else if (match >= 0) {
 				for (int i = open.Count - 1; i >= match; i--) result.Add(open[i]);

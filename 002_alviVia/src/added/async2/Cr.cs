@@ -158,13 +158,16 @@ namespace alviVia {
 			Part(index).X(list, true, false);
 		}
 
-		/// <summary>Content of part index from a file, whose name becomes the part's.</summary>
+		/// <summary>Content of part index from a file, whose name becomes the part's; its type and transfer encoding suit the file unless set.</summary>
 		public void q(int index, string file) {
 			ue part = Part(index);
 			part.i(file);
 			string[] detected = ue.Fb(file);
 			if (part.B().Length == 0) {
 				part.w(detected == null ? "application/octet-stream" : detected[0]);
+			}
+			if (part.L() == -1) {
+				part.D(ue.Encoding(detected == null ? "base64" : detected[1]));
 			}
 		}
 

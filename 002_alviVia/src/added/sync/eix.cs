@@ -24,7 +24,7 @@ namespace alviVia
 
         // The engine that owns the parse (BLM, etS, BwP): every token goes on to it.
         private eNx owner;
-        private bool buildTree = true, keepWhitespace = true, checkCharacters = true, namespaces = true;
+        private bool buildTree = true, keepWhitespace = true, checkCharacters = true, namespaces = true, html;
         private string input = "";
         private int position;
         private string path = "";
@@ -490,8 +490,20 @@ namespace alviVia
             if (empty) Close(node, end, end, true);
         }
 
+        /// <summary>Setting HTMLComments: HTML input, whose end tags close the elements left open inside them (as empty) and are dropped when nothing open matches.</summary>
+        protected internal override string TO(ewq setting)
+        {
+            if (!setting.S("HTMLComments")) return base.TO(setting);
+            if (setting.Or()) return html.ToString();
+            html = setting.Op();
+            return "";
+        }
+
         private void EndTag(string qualifiedName, int start, int end)
         {
+            if (html && open.Exists(element => element.S() == qualifiedName))
+                while (open[open.Count - 1].S() != qualifiedName) Close(open[open.Count - 1], start, start, true);
+            else if (html) return;
             if (open.Count == 0 || open[open.Count - 1].S() != qualifiedName)
                 throw new ewr(1000, "XML error: end tag " + qualifiedName + " does not match " + (open.Count == 0 ? "any element" : open[open.Count - 1].S()) + ".");
             Close(open[open.Count - 1], start, end, false);

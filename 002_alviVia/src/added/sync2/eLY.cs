@@ -111,6 +111,7 @@ namespace alviVia
             from = sendTo = subject = messageId = otherHeaders = headers = "";
             messageText = ewY.h;
             I = null;
+            inputFile = null;
         }
 
         /// <summary>The state: 0 idle, otherwise the action in progress.</summary>
@@ -170,7 +171,7 @@ namespace alviVia
             if (connectedHere) Logon();
             try
             {
-                byte[] body = I != null ? ReadAll(I) : messageText;
+                byte[] body = Tq() != null ? ReadAll(I) : messageText;
                 Deliver(from, sendTo, ((ewY)this).S().L(headers.Length > 0 ? headers : vG()), body);
             }
             finally
@@ -186,7 +187,7 @@ namespace alviVia
             if (messageId.Length == 0) OS("*");
             Directory.CreateDirectory(folder);
             string path = Path.Combine(folder, messageId.Replace('@', '_') + ".queued");
-            byte[] body = I != null ? ReadAll(I) : messageText;
+            byte[] body = Tq() != null ? ReadAll(I) : messageText;
             using (FileStream file = new FileStream(path, FileMode.Create, FileAccess.Write))
             {
                 byte[] envelope = Encoding.UTF8.GetBytes("X-Sender: " + from + "\r\nX-Receiver: " + sendTo + "\r\n");

@@ -28,11 +28,23 @@ namespace alviVia
             owner = ownerEngine;
         }
 
-        /// <summary>Reads the outgoing message from a file.</summary>
+        /// <summary>The file C named for the outgoing message, until it is opened (Tq).</summary>
+        protected internal string inputFile;
+
+        /// <summary>Reads the outgoing message from a file (opened when the message is sent, see Tq).</summary>
         public void C(string path)
         {
             if (!System.IO.File.Exists(path)) throw new ewr(303, "Could not find file '" + path + "'.");
-            I = new BSS(path);
+            I = null;
+            inputFile = path;
+        }
+
+        /// <summary>The stream the outgoing message is read from: I, else the file C named, opened now (null: the engine's own text).</summary>
+        protected internal BSi Tq()
+        {
+            if (I == null && inputFile != null) I = new BSS(inputFile);
+            inputFile = null;
+            return I;
         }
 
         /// <summary>The authentication mechanism (see the class notes).</summary>

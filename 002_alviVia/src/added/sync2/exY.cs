@@ -178,8 +178,15 @@ namespace alviVia
         /// <summary>Sets the transfer encoding code of part index.</summary>
         public void k(int index, int code) { Part(index).u(code); }
 
-        /// <summary>Sets the file part index's data is read from.</summary>
-        public void M(int index, string path) { Part(index).gk(path); }
+        /// <summary>Sets the file part index's data is read from; the part's media type and transfer encoding suit the file unless set.</summary>
+        public void M(int index, string path)
+        {
+            exv part = Part(index);
+            part.gk(path);
+            string type = System.Web.MimeMapping.GetMimeMapping(path ?? "");
+            if (part.HeaderContentType().Length == 0) part.i(type);
+            if (part.z() == -1) part.u(type.StartsWith("text/", System.StringComparison.Ordinal) ? 3 : 2);
+        }
 
         /// <summary>Sets the Content-ID of part index.</summary>
         public void j(int index, string id) { Part(index).S(id); }
