@@ -38,12 +38,10 @@ src/nsoftware/IPWorksEDI/CargovalidatorEventArgs.cs"
 # issue 6): grouped apart in OUT_OF_BUILD.md.
 DIALECT="nsoftware/IPWorksEDI/Ftp.cs
 nsoftware/IPWorksEDI/IPWorksEDI.cs
-nsoftware/IPWorksEDI/Mllpclient.cs
 nsoftware/IPWorksEDI/Rnifreceiver.cs
 nsoftware/IPWorksEDI/Http.cs
 nsoftware/IPWorksEDIZen220r/Receiver.cs
 nsoftware/async/IPWorksEDI/Gisbreceiver.cs
-nsoftware/async/IPWorksEDI/Mllpclient.cs
 nsoftware/async/IPWorksEDI/As4client.cs
 nsoftware/async/IPWorksEDI/Rnifreceiver.cs
 nsoftware/async/IPWorksEDI/DirEntry.cs

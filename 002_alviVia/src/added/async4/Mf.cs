@@ -42,6 +42,11 @@ namespace alviVia {
 		private int blockSize = 65536;
 		private int bufferSize;
 		private bool keepAlive;
+		private int localPort;
+		private hP firewall;
+		private No acceptServerCert;
+		private No ownCert;
+		private No serverCert;
 		private bool acceptData = true;
 		private TaskCompletionSource<bool> resumed;
 		private volatile bool reading;
@@ -112,6 +117,57 @@ namespace alviVia {
 		public void bK(string value) {
 			if (connected) throw new Jqo(113, "Cannot change LocalHost while connected.");
 			localHost = value ?? "";
+		}
+
+		/// <summary>The local port to connect from (0: any).</summary>
+		public int AK() {
+			Socket current = socket;
+			if (connected && current != null && current.LocalEndPoint is IPEndPoint) return ((IPEndPoint)current.LocalEndPoint).Port;
+			return localPort;
+		}
+
+		/// <summary>Sets the local port to connect from (0: any); not while connected.</summary>
+		public void bI(int value) {
+			if (value < 0 || value > 65535) throw new Jqo(102, "Invalid port number: " + value + ".");
+			if (connected) throw new Jqo(113, "Cannot change LocalPort while connected.");
+			localPort = value;
+		}
+
+		/// <summary>Whether the connection sends TCP keep-alive probes.</summary>
+		public bool Al() {
+			return keepAlive;
+		}
+
+		/// <summary>The firewall settings (kept for the connection; the firewall object carries no traversal settings yet).</summary>
+		public hP tE() {
+			return firewall;
+		}
+
+		public void DK(hP value) {
+			firewall = value;
+		}
+
+		/// <summary>A server certificate accepted whatever its chain says (SSLAcceptServerCert).</summary>
+		public No bZ() {
+			return acceptServerCert;
+		}
+
+		public void bb(No value) {
+			acceptServerCert = value;
+		}
+
+		/// <summary>The certificate this side presents in the TLS handshake (SSLCert).</summary>
+		public No As() {
+			return ownCert;
+		}
+
+		public void bA(No value) {
+			ownCert = value;
+		}
+
+		/// <summary>The server's certificate of the last TLS handshake (SSLServerCert).</summary>
+		public No Ab() {
+			return serverCert;
 		}
 
 		/// <summary>Whether TLS is used: any SSL start mode but none (3).</summary>
@@ -230,10 +286,10 @@ namespace alviVia {
 			if (bufferSize > 0) opened.SendBufferSize = opened.ReceiveBufferSize = bufferSize;
 			if (keepAlive) opened.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
 			try {
-				if (localHost.Length > 0) {
-					IPAddress local;
-					if (!IPAddress.TryParse(localHost, out local)) local = Dns.GetHostAddresses(localHost)[0];
-					opened.Bind(new IPEndPoint(local, 0));
+				if (localHost.Length > 0 || localPort > 0) {
+					IPAddress local = address.AddressFamily == AddressFamily.InterNetworkV6 ? IPAddress.IPv6Any : IPAddress.Any;
+					if (localHost.Length > 0 && !IPAddress.TryParse(localHost, out local)) local = Dns.GetHostAddresses(localHost)[0];
+					opened.Bind(new IPEndPoint(local, localPort));
 				}
 				Task connecting = Task.Factory.FromAsync(opened.BeginConnect, opened.EndConnect, (EndPoint)new IPEndPoint(address, remotePort), null);
 				int seconds = k();
@@ -285,8 +341,10 @@ namespace alviVia {
 				plain = new Handover(stream, handover.Task);
 			}
 			SslStream secured = new SslStream(plain, true, CheckServer);
+			X509CertificateCollection own = new X509CertificateCollection();
+			if (ownCert != null && ownCert.X509() != null) own.Add(ownCert.X509());
 			try {
-				await secured.AuthenticateAsClientAsync(remoteHost, new X509CertificateCollection(), SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false).ConfigureAwait(false);
+				await secured.AuthenticateAsClientAsync(remoteHost, own, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false).ConfigureAwait(false);
 			} catch (Exception e) when (e is AuthenticationException || e is IOException) {
 				throw new Jqo(e, 270, "TLS handshake failed: " + e.Message);
 			} finally {
@@ -299,6 +357,20 @@ namespace alviVia {
 			if (handOver) {
 				Task restarted = Receive();
 			}
+		}
+
+		/// <summary>The server side of the TLS handshake on an accepted connection, with the server's certificate.</summary>
+		internal async Task Serve(X509Certificate2 own, bool askClient) {
+			if (own == null) throw new Jqo(270, "No server certificate (SSLCert) for TLS.");
+			SslStream secured = new SslStream(stream, true, (sender, certificate, chain, errors) => true);
+			try {
+				await secured.AuthenticateAsServerAsync(own, askClient, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false).ConfigureAwait(false);
+			} catch (Exception e) when (e is AuthenticationException || e is IOException) {
+				throw new Jqo(e, 270, "TLS handshake failed: " + e.Message);
+			}
+			tls = secured;
+			stream = secured;
+			FireSSLStatus("TLS established: " + secured.SslProtocol + ", " + secured.CipherAlgorithm + " " + secured.CipherStrength + " bits.");
 		}
 
 		/// <summary>
@@ -371,7 +443,9 @@ namespace alviVia {
 		/// owner that hears TLS events (ae) sees it and may change the decision (SSLServerAuthentication).
 		/// </summary>
 		private bool CheckServer(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors) {
-			bool[] accept = { acceptAnyServerCert || errors == SslPolicyErrors.None };
+			if (certificate != null) serverCert = new No(certificate.GetRawCertData());
+			bool[] accept = { acceptAnyServerCert || errors == SslPolicyErrors.None
+				|| (certificate != null && acceptServerCert != null && acceptServerCert.X509() != null && JqY.Qr(acceptServerCert.X509().GetRawCertData(), certificate.GetRawCertData())) };
 			ae listener = owner as ae;
 			if (listener != null && certificate != null) {
 				listener.FireSSLServerAuthentication(certificate.GetRawCertData(), certificate.Subject, certificate.Issuer, errors == SslPolicyErrors.None ? "OK" : errors.ToString(), accept);
@@ -465,6 +539,7 @@ namespace alviVia {
 			remoteHost = "";
 			remotePort = 0;
 			localHost = "";
+			localPort = 0;
 			sslStartMode = 3;
 			sslProvider = 0;
 			acceptAnyServerCert = false;

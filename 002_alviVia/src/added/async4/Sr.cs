@@ -22,6 +22,8 @@ namespace alviVia {
 		private bool keepAlive;
 		private int defaultTimeout;
 		private int sslStartMode = 3;
+		private bool authenticateClients;
+		private No sslCert;
 		private int lastId;
 
 		public Sr(object component, object settings) : base(settings) {
@@ -35,6 +37,7 @@ namespace alviVia {
 			keepAlive = false;
 			defaultTimeout = 0;
 			sslStartMode = 3;
+			authenticateClients = false;
 		}
 
 		/// <summary>Starts (true) or stops (false) listening.</summary>
@@ -83,6 +86,35 @@ namespace alviVia {
 		/// <summary>Sets the SSL start mode of accepted connections.</summary>
 		public void bc(int mode) {
 			sslStartMode = mode;
+		}
+
+		/// <summary>Whether accepted connections use TLS: any SSL start mode but none (3).</summary>
+		public bool Fs() {
+			return sslStartMode != 3;
+		}
+
+		/// <summary>Turns TLS on (the automatic start mode, unless another is set) or off (start mode none).</summary>
+		public void DD(bool value) {
+			if (!value) sslStartMode = 3;
+			else if (sslStartMode == 3) sslStartMode = 0;
+		}
+
+		/// <summary>Whether the TLS handshake asks the client for a certificate.</summary>
+		public bool Ac() {
+			return authenticateClients;
+		}
+
+		public void bW(bool value) {
+			authenticateClients = value;
+		}
+
+		/// <summary>The server's certificate for TLS (with its private key).</summary>
+		public No As() {
+			return sslCert;
+		}
+
+		public void bA(No value) {
+			sslCert = value;
 		}
 
 		/// <summary>Whether the server is listening.</summary>
@@ -165,6 +197,16 @@ namespace alviVia {
 				connection = cy(socket, id);
 				connection.cv(defaultTimeout);
 				emz[id] = connection;
+			}
+			// Automatic and implicit TLS start at once: the server side of the handshake.
+			if (sslStartMode == 0 || sslStartMode == 1) {
+				try {
+					await connection.Serve(sslCert == null ? null : sslCert.X509(), authenticateClients).ConfigureAwait(false);
+				} catch (Jqo) {
+					lock (emz) emz.Remove(id);
+					connection.Close();
+					throw;
+				}
 			}
 			await Z(id, 0, "").ConfigureAwait(false);
 			KK(id);

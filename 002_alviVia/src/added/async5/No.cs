@@ -288,6 +288,12 @@ namespace alviVia
             return upper;
         }
 
+        /// <summary>The certificate as .NET holds it (with its private key when the store has one).</summary>
+        internal X509Certificate2 X509()
+        {
+            return Cert();
+        }
+
         private X509Certificate2 Cert()
         {
             if (cert == null && xmlKey == null) Load();

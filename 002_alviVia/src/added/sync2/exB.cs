@@ -15,7 +15,6 @@ namespace alviVia
         private readonly Hashtable connections = new Hashtable();
         private int lastId;
         private int defaultTimeout = 60;
-        private bool keepAlive;
         private bool authenticateClients;
 
         public exB(object owner, object context) : base(context)
@@ -84,18 +83,6 @@ namespace alviVia
         public void a(int seconds)
         {
             defaultTimeout = seconds;
-        }
-
-        /// <summary>Whether incoming connections send TCP keep-alives.</summary>
-        public bool vf()
-        {
-            return keepAlive;
-        }
-
-        /// <summary>Sets whether incoming connections send TCP keep-alives.</summary>
-        public void Ov(bool enabled)
-        {
-            keepAlive = enabled;
         }
 
         /// <summary>Whether TLS connections ask the client for a certificate.</summary>

@@ -47,6 +47,8 @@ namespace alviVia
         private byte[] pending = new byte[0];
         private bool openPending;
         private bool adopted;
+        private int localPort;
+        private bool keepAlive;
         private etK firewall = new etK();
         private bool sslEnabled;
         private int sslProvider;
@@ -96,6 +98,30 @@ namespace alviVia
         }
 
         public void Oh(string host) { vor = host ?? ""; }
+
+        /// <summary>The local port the connection is made from (0: any).</summary>
+        public virtual int Uy()
+        {
+            if (client != null && client.Client != null && client.Client.LocalEndPoint is IPEndPoint)
+                return ((IPEndPoint)client.Client.LocalEndPoint).Port;
+            return localPort;
+        }
+
+        /// <summary>Sets the local port the connection is made from (0: any); not while connected.</summary>
+        public virtual void OZ(int port)
+        {
+            if (vJ()) throw new ewr(113, "Cannot change LocalPort while connected.");
+            localPort = port;
+        }
+
+        /// <summary>Whether the connection sends TCP keep-alives.</summary>
+        public bool vf() { return keepAlive; }
+
+        public void Ov(bool enabled)
+        {
+            keepAlive = enabled;
+            if (client != null && client.Client != null) client.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, enabled);
+        }
 
         /// <summary>The firewall settings.</summary>
         public etK OM() { return firewall; }
@@ -192,9 +218,10 @@ namespace alviVia
             bool viaFirewall = firewall.k() != 0 && firewall.w().Length > 0;
             string host = viaFirewall ? firewall.w() : remoteHost;
             int port = viaFirewall ? firewall.n() : remotePort;
-            TcpClient connection = vor.Length > 0
-                ? new TcpClient(new IPEndPoint(Dns.GetHostAddresses(vor)[0], 0))
+            TcpClient connection = vor.Length > 0 || localPort > 0
+                ? new TcpClient(new IPEndPoint(vor.Length > 0 ? Dns.GetHostAddresses(vor)[0] : IPAddress.Any, localPort))
                 : new TcpClient();
+            if (keepAlive) connection.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
             try
             {
                 IAsyncResult attempt = connection.BeginConnect(host, port, null, null);
@@ -676,7 +703,8 @@ namespace alviVia
         {
             Disconnect(0, "Reset.");
             remoteHost = vor = "";
-            remotePort = 0;
+            remotePort = localPort = 0;
+            keepAlive = false;
             firewall = new etK();
             sslEnabled = acceptAny = false;
             sslProvider = sslStartMode = 0;

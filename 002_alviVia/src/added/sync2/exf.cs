@@ -61,13 +61,13 @@ namespace alviVia
         }
 
         /// <summary>The local port: the one listened on while listening, else the one set (0: any free port).</summary>
-        public int Uy()
+        public override int Uy()
         {
             return listener != null ? ((IPEndPoint)listener.LocalEndpoint).Port : localPort;
         }
 
         /// <summary>Sets the local port to listen on (0: any free port).</summary>
-        public void OZ(int port)
+        public override void OZ(int port)
         {
             if (listener != null) throw new ewr(106, "Cannot change LocalPort while listening.");
             localPort = port;

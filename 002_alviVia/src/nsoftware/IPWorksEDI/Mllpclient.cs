@@ -12,9 +12,9 @@ namespace nsoftware.IPWorksEDI {
 	/// </summary>
 	[DefaultEvent("OnTransfer")]
 	[LicenseProvider(typeof(MllpclientExtraValues))]
-	public class Mllpclient : System.ComponentModel.Component, IPWorksEDIInternal.IMllpclientEvents, IPWorksEDIInternal.IComponentHost {
+	public class Mllpclient : System.ComponentModel.Component, alviVia.BiL {
 
-		private ipworksediImplMllpclient obj;
+		private alviVia.Bga obj;
 
 		private object syncObj;
 		private string rtk;
@@ -150,15 +150,15 @@ namespace nsoftware.IPWorksEDI {
 				// syncObj is shared with the engine and is also the monitor used by InvokeEvent.
 				// It must exist before the engine is constructed.
 				syncObj = new object();
-				obj = new ipworksediImplMllpclient(this, syncObj);
-				obj.setProductName("IPWorksEDI");
-				obj.setBuildNumber("8797");
-				obj.setKeepAlive(false);
-				obj.setLocalPort(0);
-				obj.setRemoteHost("");
-				obj.setRemotePort(0);
-				obj.setTimeout(60);
-			} catch (ipworksediException) {
+				obj = new alviVia.Bga(this, syncObj);
+				obj.u("IPWorksEDI");
+				obj.E("8797");
+				obj.Ov(false);
+				obj.OZ(0);
+				obj.Os("");
+				obj.Ur(0);
+				obj.Tr(60);
+			} catch (alviVia.ewr) {
 			}
 			// An explicit key takes priority. It is checked at once and is not passed through
 			// LicenseManager.
@@ -176,7 +176,7 @@ namespace nsoftware.IPWorksEDI {
 				lock (typeof(System.ComponentModel.LicenseManager)) {
 					System.ComponentModel.LicenseContext prevLicenseContext = System.ComponentModel.LicenseManager.CurrentContext;
 					try {
-						System.ComponentModel.LicenseManager.CurrentContext = new ipworksediLicenseContext();
+						System.ComponentModel.LicenseManager.CurrentContext = new alviVia.Jat();
 						System.ComponentModel.LicenseManager.LockContext(licenseManagerLock);
 						System.ComponentModel.LicenseManager.Validate(typeof(Mllpclient), this);
 					} catch (System.Exception) {
@@ -229,7 +229,7 @@ namespace nsoftware.IPWorksEDI {
 					return rtk;
 				try {
 					int code = 0;
-					rtk = ipworksediLicense.getRuntimeKey(83, typeof(Mllpclient), ref code);
+					rtk = alviVia.Jai.o(83, typeof(Mllpclient), ref code);
 				} catch (Exception) {
 				}
 				return rtk ?? "";
@@ -252,7 +252,7 @@ namespace nsoftware.IPWorksEDI {
 		/// </summary>
 		private void RTKCheck() {
 			if (!rtk_pass) {
-				ipworksediLicense.checkRuntimeKey(83, typeof(Mllpclient), rtk);
+				alviVia.Jai.u(83, typeof(Mllpclient), rtk);
 				rtk_pass = true;
 			}
 		}
@@ -268,8 +268,8 @@ namespace nsoftware.IPWorksEDI {
 		public bool Connected {
 			get {
 				try {
-					return obj.getConnected();
-				} catch (ipworksediException ex) {
+					return obj.vJ();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -279,8 +279,8 @@ namespace nsoftware.IPWorksEDI {
 				try {
 					// Assigning true connects and assigning false disconnects, with the same
 					// effect as Connect() and Disconnect().
-					obj.setConnected(value);
-				} catch (ipworksediException ex) {
+					obj.OW(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -296,13 +296,13 @@ namespace nsoftware.IPWorksEDI {
 		public Firewall Firewall {
 			get {
 				try {
-					ipworksediFirewall firewall = obj.getFirewall();
+					alviVia.etK firewall = obj.OM();
 					// Each read wraps the engine's object in a new Firewall instance. Changes to
 					// the returned wrapper reach the engine only if the wrapper shares that
 					// underlying object, so assigning the property back is the reliable way to
 					// apply changes.
 					return firewall != null ? new Firewall(firewall) : null;
-				} catch (ipworksediException ex) {
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -310,8 +310,8 @@ namespace nsoftware.IPWorksEDI {
 				try {
 					// Null clears the firewall settings. Otherwise the wrapped engine object is
 					// passed in.
-					obj.setFirewall(value != null ? value.Unwrap() : null);
-				} catch (ipworksediException ex) {
+					obj.UV(value != null ? value.Unwrap() : null);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -332,8 +332,8 @@ namespace nsoftware.IPWorksEDI {
 		public byte[] InputDataB {
 			get {
 				try {
-					return obj.getInputData();
-				} catch (ipworksediException ex) {
+					return obj.E();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -341,8 +341,8 @@ namespace nsoftware.IPWorksEDI {
 				try {
 					// The caller's array is cloned, so changing it after assignment does not
 					// change the data queued for sending. Null is passed through unchanged.
-					obj.setInputData(value != null ? (byte[])value.Clone() : null);
-				} catch (ipworksediException ex) {
+					obj.V(value != null ? (byte[])value.Clone() : null);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -359,8 +359,8 @@ namespace nsoftware.IPWorksEDI {
 		public string InputData {
 			get {
 				try {
-					return ipworksediText.decode(obj.getInputData(), ((ipworksediBase)obj).getCharset());
-				} catch (ipworksediException ex) {
+					return alviVia.BSx.V(obj.E(), ((alviVia.ewY)obj).H());
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -369,8 +369,8 @@ namespace nsoftware.IPWorksEDI {
 					// Text is encoded with the engine's current charset. The InputData getter
 					// decodes with the same charset, so changing the charset between set and get
 					// can alter the text that comes back.
-					obj.setInputData(ipworksediText.encode(value, ((ipworksediBase)obj).getCharset()));
-				} catch (ipworksediException ex) {
+					obj.V(alviVia.BSx.L(value, ((alviVia.ewY)obj).H()));
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -382,8 +382,8 @@ namespace nsoftware.IPWorksEDI {
 		/// </summary>
 		public void SetInputData(byte[] value, int offset, int length) {
 			try {
-				obj.setInputData(ipworksediBytes.copyRange(value, offset, length));
-			} catch (ipworksediException ex) {
+				obj.V(alviVia.ewa.B(value, offset, length));
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIMllpclientException(ex);
 			}
 		}
@@ -399,15 +399,15 @@ namespace nsoftware.IPWorksEDI {
 		public string InputFilename {
 			get {
 				try {
-					return obj.getInputFilename();
-				} catch (ipworksediException ex) {
+					return obj.M();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
 			set {
 				try {
-					obj.setInputFilename(value);
-				} catch (ipworksediException ex) {
+					obj.n(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -424,15 +424,15 @@ namespace nsoftware.IPWorksEDI {
 		public bool KeepAlive {
 			get {
 				try {
-					return obj.getKeepAlive();
-				} catch (ipworksediException ex) {
+					return obj.vf();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
 			set {
 				try {
-					obj.setKeepAlive(value);
-				} catch (ipworksediException ex) {
+					obj.Ov(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -449,15 +449,15 @@ namespace nsoftware.IPWorksEDI {
 		public string LocalHost {
 			get {
 				try {
-					return obj.getLocalHost();
-				} catch (ipworksediException ex) {
+					return obj.UI();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
 			set {
 				try {
-					obj.setLocalHost(value);
-				} catch (ipworksediException ex) {
+					obj.Oh(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -474,15 +474,15 @@ namespace nsoftware.IPWorksEDI {
 		public int LocalPort {
 			get {
 				try {
-					return obj.getLocalPort();
-				} catch (ipworksediException ex) {
+					return obj.Uy();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
 			set {
 				try {
-					obj.setLocalPort(value);
-				} catch (ipworksediException ex) {
+					obj.OZ(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -501,8 +501,8 @@ namespace nsoftware.IPWorksEDI {
 				try {
 					// Returns the engine's array as it is, without the copy that the InputDataB
 					// setter makes.
-					return obj.getOutputData();
-				} catch (ipworksediException ex) {
+					return obj.H();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -519,8 +519,8 @@ namespace nsoftware.IPWorksEDI {
 		public string OutputData {
 			get {
 				try {
-					return ipworksediText.decode(obj.getOutputData(), ((ipworksediBase)obj).getCharset());
-				} catch (ipworksediException ex) {
+					return alviVia.BSx.V(obj.H(), ((alviVia.ewY)obj).H());
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -537,15 +537,15 @@ namespace nsoftware.IPWorksEDI {
 		public string OutputFilename {
 			get {
 				try {
-					return obj.getOutputFilename();
-				} catch (ipworksediException ex) {
+					return obj.g();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
 			set {
 				try {
-					obj.setOutputFilename(value);
-				} catch (ipworksediException ex) {
+					obj.o(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -562,15 +562,15 @@ namespace nsoftware.IPWorksEDI {
 		public string RemoteHost {
 			get {
 				try {
-					return obj.getRemoteHost();
-				} catch (ipworksediException ex) {
+					return obj.Ue();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
 			set {
 				try {
-					obj.setRemoteHost(value);
-				} catch (ipworksediException ex) {
+					obj.Os(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -587,15 +587,15 @@ namespace nsoftware.IPWorksEDI {
 		public int RemotePort {
 			get {
 				try {
-					return obj.getRemotePort();
-				} catch (ipworksediException ex) {
+					return obj.Ok();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
 			set {
 				try {
-					obj.setRemotePort(value);
-				} catch (ipworksediException ex) {
+					obj.Ur(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -614,19 +614,19 @@ namespace nsoftware.IPWorksEDI {
 		public Certificate SSLAcceptServerCert {
 			get {
 				try {
-					ipworksediCertificate cert = obj.getSSLAcceptServerCert();
+					alviVia.etP cert = obj.UW();
 					// As with Firewall, each read creates a new Certificate wrapper around the
 					// engine's certificate, and null means none is set.
 					return cert != null ? new Certificate(cert) : null;
-				} catch (ipworksediException ex) {
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
 			set {
 				try {
 					// Assigning null removes the pinned certificate.
-					obj.setSSLAcceptServerCert(value != null ? value.Unwrap() : null);
-				} catch (ipworksediException ex) {
+					obj.OJ(value != null ? value.Unwrap() : null);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -650,16 +650,16 @@ namespace nsoftware.IPWorksEDI {
 		public Certificate SSLCert {
 			get {
 				try {
-					ipworksediCertificate cert = obj.getSSLCert();
+					alviVia.etP cert = obj.UQ();
 					return cert != null ? new Certificate(cert) : null;
-				} catch (ipworksediException ex) {
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
 			set {
 				try {
-					obj.setSSLCert(value != null ? value.Unwrap() : null);
-				} catch (ipworksediException ex) {
+					obj.Op(value != null ? value.Unwrap() : null);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -681,15 +681,15 @@ namespace nsoftware.IPWorksEDI {
 		public bool SSLEnabled {
 			get {
 				try {
-					return obj.getSSLEnabled();
-				} catch (ipworksediException ex) {
+					return obj.Ei();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
 			set {
 				try {
-					obj.setSSLEnabled(value);
-				} catch (ipworksediException ex) {
+					obj.nC(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -706,9 +706,9 @@ namespace nsoftware.IPWorksEDI {
 		public Certificate SSLServerCert {
 			get {
 				try {
-					ipworksediCertificate cert = obj.getSSLServerCert();
+					alviVia.etP cert = obj.UK();
 					return cert != null ? new Certificate(cert) : null;
-				} catch (ipworksediException ex) {
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -735,15 +735,15 @@ namespace nsoftware.IPWorksEDI {
 					// The getter reads through the socket base class while the setter calls the
 					// engine directly. Both refer to the same timeout, in seconds, with a default
 					// of 60.
-					return ((ipworksediSocketBase)obj).getTimeout();
-				} catch (ipworksediException ex) {
+					return ((alviVia.egJ)obj).B();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
 			set {
 				try {
-					obj.setTimeout(value);
-				} catch (ipworksediException ex) {
+					obj.Tr(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -762,15 +762,15 @@ namespace nsoftware.IPWorksEDI {
 				try {
 					// This is a direct cast of the engine's integer, so a value with no named
 					// MllpclientVersions member comes back as an unnamed enum value.
-					return (MllpclientVersions)obj.getVersion();
-				} catch (ipworksediException ex) {
+					return (MllpclientVersions)obj.C();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
 			set {
 				try {
-					obj.setVersion((int)value);
-				} catch (ipworksediException ex) {
+					obj.M((int)value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}
 			}
@@ -787,13 +787,13 @@ namespace nsoftware.IPWorksEDI {
 			// These names are answered before the key check, so they work without a runtime key.
 			// All other strings go through RTKCheck. Matching is exact and case-sensitive.
 			if (configurationString == "NodeID")
-				return ipworksediNode.getNodeId();
+				return alviVia.BhC.F();
 			if (configurationString == "BuildInfo")
 				return "22.0.8797";
 			if (configurationString == "MajorVersion")
 				return "22";
 			if (configurationString == "LicenseInfo")
-				return ipworksediLicense.getLicenseInfo(83, typeof(Mllpclient), rtk, "");
+				return alviVia.Jai.E(83, typeof(Mllpclient), rtk, "");
 
 			// A FIPS setting requires an extra licence check only when it is an assignment. The
 			// name must start the string (leading whitespace allowed, any case) and an '=' must
@@ -802,12 +802,12 @@ namespace nsoftware.IPWorksEDI {
 			if (configurationString != null
 				&& configurationString.TrimStart().StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase)
 				&& configurationString.IndexOf('=') > 0) {
-				ipworksediLicense.checkFipsLicense(rtk);
+				alviVia.Jai.E(rtk);
 			}
 			RTKCheck();
 			try {
-				return obj.config(configurationString);
-			} catch (ipworksediException ex) {
+				return obj.TO(configurationString);
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIMllpclientException(ex);
 			}
 		}
@@ -818,8 +818,8 @@ namespace nsoftware.IPWorksEDI {
 		public void Connect() {
 			RTKCheck();
 			try {
-				obj.connect();
-			} catch (ipworksediException ex) {
+				obj.vT();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIMllpclientException(ex);
 			}
 		}
@@ -830,8 +830,8 @@ namespace nsoftware.IPWorksEDI {
 		public void Disconnect() {
 			RTKCheck();
 			try {
-				obj.disconnect();
-			} catch (ipworksediException ex) {
+				obj.OW(false);
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIMllpclientException(ex);
 			}
 		}
@@ -842,8 +842,8 @@ namespace nsoftware.IPWorksEDI {
 		public void DoEvents() {
 			RTKCheck();
 			try {
-				obj.doEvents();
-			} catch (ipworksediException ex) {
+				obj.vc();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIMllpclientException(ex);
 			}
 		}
@@ -854,8 +854,8 @@ namespace nsoftware.IPWorksEDI {
 		public void Interrupt() {
 			RTKCheck();
 			try {
-				obj.interrupt();
-			} catch (ipworksediException ex) {
+				obj.OZ();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIMllpclientException(ex);
 			}
 		}
@@ -866,8 +866,8 @@ namespace nsoftware.IPWorksEDI {
 		public void Reset() {
 			RTKCheck();
 			try {
-				obj.reset();
-			} catch (ipworksediException ex) {
+				obj.vm();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIMllpclientException(ex);
 			}
 		}
@@ -878,8 +878,8 @@ namespace nsoftware.IPWorksEDI {
 		public void Send() {
 			RTKCheck();
 			try {
-				obj.send();
-			} catch (ipworksediException ex) {
+				obj.X();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIMllpclientException(ex);
 			}
 		}
@@ -890,11 +890,9 @@ namespace nsoftware.IPWorksEDI {
 		public void SetInputStream(System.IO.Stream inputStream) {
 			RTKCheck();
 			try {
-				// The cast succeeds only for a stream that is an ipworksediStream or that has an
-				// explicit conversion to it. Any other Stream fails with an InvalidCastException,
-				// which the catch clause does not convert.
-				obj.setInputStream((ipworksediStream)inputStream);
-			} catch (ipworksediException ex) {
+				// The engine's stream type (BSi) converts from any Stream.
+				obj.w((alviVia.BSi)inputStream);
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIMllpclientException(ex);
 			}
 		}
@@ -905,9 +903,8 @@ namespace nsoftware.IPWorksEDI {
 		public void SetOutputStream(System.IO.Stream outputStream) {
 			RTKCheck();
 			try {
-				// The same cast rule as SetInputStream applies to the output stream.
-				obj.setOutputStream((ipworksediStream)outputStream);
-			} catch (ipworksediException ex) {
+				obj.F((alviVia.BSi)outputStream);
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIMllpclientException(ex);
 			}
 		}
@@ -963,7 +960,7 @@ namespace nsoftware.IPWorksEDI {
 			if (ackInHandler != null)
 			{
 				MllpclientAckInEventArgs e = new MllpclientAckInEventArgs();
-				e.Charset = ((ipworksediBase)obj).getCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				e._Accepted = accepted;
 				try
 				{
@@ -981,9 +978,9 @@ namespace nsoftware.IPWorksEDI {
 					// The exception is built with code -1 and the handler's message. It is
 					// reported to OnError first and then handed to the engine, which decides
 					// whether the running operation fails.
-					ipworksediException ee = new ipworksediException(ex, -1, "An unhandled error occurred in the AckIn event handler: " + ex.Message);
+					alviVia.ewr ee = new alviVia.ewr(ex, -1, "An unhandled error occurred in the AckIn event handler: " + ex.Message);
 					ReportEventError(ee);
-					obj.throwEvent(ee);
+					obj.TT(ee);
 				}
 			}
 		}
@@ -1008,7 +1005,7 @@ namespace nsoftware.IPWorksEDI {
 			if (ackOutHandler != null)
 			{
 				MllpclientAckOutEventArgs e = new MllpclientAckOutEventArgs();
-				e.Charset = ((ipworksediBase)obj).getCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				e._Accept = accept[0];
 				try
 				{
@@ -1019,9 +1016,9 @@ namespace nsoftware.IPWorksEDI {
 				}
 				catch(Exception ex)
 				{
-					ipworksediException ee = new ipworksediException(ex, -1, "An unhandled error occurred in the AckOut event handler: " + ex.Message);
+					alviVia.ewr ee = new alviVia.ewr(ex, -1, "An unhandled error occurred in the AckOut event handler: " + ex.Message);
 					ReportEventError(ee);
-					obj.throwEvent(ee);
+					obj.TT(ee);
 				}
 				// This write-back happens after the try/catch. So if the handler throws after
 				// changing Accept, the changed value is still returned to the engine.
@@ -1044,7 +1041,7 @@ namespace nsoftware.IPWorksEDI {
 			if (connectedHandler != null)
 			{
 				MllpclientConnectedEventArgs e = new MllpclientConnectedEventArgs();
-				e.Charset = ((ipworksediBase)obj).getCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				e._StatusCode = statusCode;
 				e._Description = description;
 				try
@@ -1056,9 +1053,9 @@ namespace nsoftware.IPWorksEDI {
 				}
 				catch(Exception ex)
 				{
-					ipworksediException ee = new ipworksediException(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
+					alviVia.ewr ee = new alviVia.ewr(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
 					ReportEventError(ee);
-					obj.throwEvent(ee);
+					obj.TT(ee);
 				}
 			}
 		}
@@ -1078,7 +1075,7 @@ namespace nsoftware.IPWorksEDI {
 			if (connectionStatusHandler != null)
 			{
 				MllpclientConnectionStatusEventArgs e = new MllpclientConnectionStatusEventArgs();
-				e.Charset = ((ipworksediBase)obj).getCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -1091,9 +1088,9 @@ namespace nsoftware.IPWorksEDI {
 				}
 				catch(Exception ex)
 				{
-					ipworksediException ee = new ipworksediException(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
+					alviVia.ewr ee = new alviVia.ewr(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
 					ReportEventError(ee);
-					obj.throwEvent(ee);
+					obj.TT(ee);
 				}
 			}
 		}
@@ -1113,7 +1110,7 @@ namespace nsoftware.IPWorksEDI {
 			if (disconnectedHandler != null)
 			{
 				MllpclientDisconnectedEventArgs e = new MllpclientDisconnectedEventArgs();
-				e.Charset = ((ipworksediBase)obj).getCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				e._StatusCode = statusCode;
 				e._Description = description;
 				try
@@ -1125,9 +1122,9 @@ namespace nsoftware.IPWorksEDI {
 				}
 				catch(Exception ex)
 				{
-					ipworksediException ee = new ipworksediException(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
+					alviVia.ewr ee = new alviVia.ewr(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
 					ReportEventError(ee);
-					obj.throwEvent(ee);
+					obj.TT(ee);
 				}
 			}
 		}
@@ -1147,7 +1144,7 @@ namespace nsoftware.IPWorksEDI {
 			if (endTransferHandler != null)
 			{
 				MllpclientEndTransferEventArgs e = new MllpclientEndTransferEventArgs();
-				e.Charset = ((ipworksediBase)obj).getCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				try
 				{
 					if (invoker != null && invoker != SynchronizationContext.Current)
@@ -1157,9 +1154,9 @@ namespace nsoftware.IPWorksEDI {
 				}
 				catch(Exception ex)
 				{
-					ipworksediException ee = new ipworksediException(ex, -1, "An unhandled error occurred in the EndTransfer event handler: " + ex.Message);
+					alviVia.ewr ee = new alviVia.ewr(ex, -1, "An unhandled error occurred in the EndTransfer event handler: " + ex.Message);
 					ReportEventError(ee);
-					obj.throwEvent(ee);
+					obj.TT(ee);
 				}
 			}
 		}
@@ -1183,7 +1180,7 @@ namespace nsoftware.IPWorksEDI {
 			if (errorHandler != null)
 			{
 				MllpclientErrorEventArgs e = new MllpclientErrorEventArgs();
-				e.Charset = ((ipworksediBase)obj).getCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try
@@ -1195,8 +1192,8 @@ namespace nsoftware.IPWorksEDI {
 				}
 				catch(Exception ex)
 				{
-					ipworksediException ee = new ipworksediException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-					obj.throwEvent(ee);
+					alviVia.ewr ee = new alviVia.ewr(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
+					obj.TT(ee);
 				}
 			}
 		}
@@ -1216,7 +1213,7 @@ namespace nsoftware.IPWorksEDI {
 			if (logHandler != null)
 			{
 				MllpclientLogEventArgs e = new MllpclientLogEventArgs();
-				e.Charset = ((ipworksediBase)obj).getCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				e._LogLevel = logLevel;
 				e._Message = message;
 				e._LogType = logType;
@@ -1229,9 +1226,9 @@ namespace nsoftware.IPWorksEDI {
 				}
 				catch(Exception ex)
 				{
-					ipworksediException ee = new ipworksediException(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
+					alviVia.ewr ee = new alviVia.ewr(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
 					ReportEventError(ee);
-					obj.throwEvent(ee);
+					obj.TT(ee);
 				}
 			}
 		}
@@ -1256,7 +1253,7 @@ namespace nsoftware.IPWorksEDI {
 			if (sslServerAuthenticationHandler != null)
 			{
 				MllpclientSSLServerAuthenticationEventArgs e = new MllpclientSSLServerAuthenticationEventArgs();
-				e.Charset = ((ipworksediBase)obj).getCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -1271,9 +1268,9 @@ namespace nsoftware.IPWorksEDI {
 				}
 				catch(Exception ex)
 				{
-					ipworksediException ee = new ipworksediException(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
+					alviVia.ewr ee = new alviVia.ewr(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
 					ReportEventError(ee);
-					obj.throwEvent(ee);
+					obj.TT(ee);
 				}
 				// Copied back even when the handler threw, so a verdict set before the exception
 				// is kept.
@@ -1296,7 +1293,7 @@ namespace nsoftware.IPWorksEDI {
 			if (sslStatusHandler != null)
 			{
 				MllpclientSSLStatusEventArgs e = new MllpclientSSLStatusEventArgs();
-				e.Charset = ((ipworksediBase)obj).getCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				e._Message = message;
 				try
 				{
@@ -1307,9 +1304,9 @@ namespace nsoftware.IPWorksEDI {
 				}
 				catch(Exception ex)
 				{
-					ipworksediException ee = new ipworksediException(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
+					alviVia.ewr ee = new alviVia.ewr(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
 					ReportEventError(ee);
-					obj.throwEvent(ee);
+					obj.TT(ee);
 				}
 			}
 		}
@@ -1329,7 +1326,7 @@ namespace nsoftware.IPWorksEDI {
 			if (startTransferHandler != null)
 			{
 				MllpclientStartTransferEventArgs e = new MllpclientStartTransferEventArgs();
-				e.Charset = ((ipworksediBase)obj).getCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				try
 				{
 					if (invoker != null && invoker != SynchronizationContext.Current)
@@ -1339,9 +1336,9 @@ namespace nsoftware.IPWorksEDI {
 				}
 				catch(Exception ex)
 				{
-					ipworksediException ee = new ipworksediException(ex, -1, "An unhandled error occurred in the StartTransfer event handler: " + ex.Message);
+					alviVia.ewr ee = new alviVia.ewr(ex, -1, "An unhandled error occurred in the StartTransfer event handler: " + ex.Message);
 					ReportEventError(ee);
-					obj.throwEvent(ee);
+					obj.TT(ee);
 				}
 			}
 		}
@@ -1361,7 +1358,7 @@ namespace nsoftware.IPWorksEDI {
 			if (transferHandler != null)
 			{
 				MllpclientTransferEventArgs e = new MllpclientTransferEventArgs();
-				e.Charset = ((ipworksediBase)obj).getCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				e._BytesTransferred = bytesTransferred;
 				// The data array is passed to the handler as it is, without a copy.
 				// bytesTransferred is the running total.
@@ -1375,9 +1372,9 @@ namespace nsoftware.IPWorksEDI {
 				}
 				catch(Exception ex)
 				{
-					ipworksediException ee = new ipworksediException(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
+					alviVia.ewr ee = new alviVia.ewr(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
 					ReportEventError(ee);
-					obj.throwEvent(ee);
+					obj.TT(ee);
 				}
 			}
 		}
@@ -1388,11 +1385,11 @@ namespace nsoftware.IPWorksEDI {
 		/// even when InvokeThrough is set, so an Error handler may run on the engine's thread
 		/// rather than on the synchronisation context.
 		/// </summary>
-		private void ReportEventError(ipworksediException ce) {
+		private void ReportEventError(alviVia.ewr ce) {
 			if (errorHandler != null) {
 				MllpclientErrorEventArgs ee = new MllpclientErrorEventArgs();
-				ee._ErrorCode = ce.getCode();
-				ee._Description = ce.getMessage();
+				ee._ErrorCode = ce.E();
+				ee._Description = ce.P();
 				errorHandler(this, ee);
 			}
 		}
@@ -1438,7 +1435,7 @@ namespace nsoftware.IPWorksEDI {
 		        finished = true;
 		      }
 		    }, null);
-		    while (!finished) ipworksediThread.wait(syncObj, 10);
+		    while (!finished) alviVia.ewz.F(syncObj, 10);
 		  }
 		}
 
@@ -1447,8 +1444,8 @@ namespace nsoftware.IPWorksEDI {
 		public object SyncRoot {
 			// The lock object comes from the engine. Replacing it changes what callers synchronise
 			// on, but not the syncObj that InvokeEvent locks.
-			get { return ((ipworksediBase)obj).getSyncRoot(); }
-			set { obj.setSyncRoot(value); }
+			get { return ((alviVia.ewY)obj).M(); }
+			set { obj.Tl(value); }
 		}
 		#endregion
 	}

@@ -12,12 +12,12 @@ namespace nsoftware.async.IPWorksEDI {
   /// <summary>HL7 MLLP communications for clients.</summary>
   [LicenseProvider(typeof(MllpclientExtraValues))]
   [DefaultEvent("OnTransfer")]
-  public class Mllpclient : Component, IMllpclientEvents, IComponentEvents {
+  public class Mllpclient : Component, alviVia.Jgd {
     private enum ExtraValuesE {
       RuntimeLicense = 83
     }
 
-    private MllpclientImpl obj;
+    private alviVia.JBf obj;
     private object syncObj;
     private string rtk;
     private static readonly object licenseManagerLock = new object();
@@ -103,19 +103,19 @@ namespace nsoftware.async.IPWorksEDI {
 
       try {
         syncObj = new Object();
-        obj = new MllpclientImpl(this, syncObj);
-        obj.SetProductCode("IPWorksEDI");
-        obj.SetBuildNumber("8797");
-        obj.SetKeepAlive(false);
-        obj.SetLocalPort(0);
-        obj.SetRemoteHost("");
-        obj.SetRemotePort(0);
-        obj.SetTimeout(60);
+        obj = new alviVia.JBf(this, syncObj);
+        obj.E("IPWorksEDI");
+        ((alviVia.JY)obj).C("8797");
+        obj.JO(false);
+        obj.bI(0);
+        obj.by("");
+        obj.Dz(0);
+        obj.cv(60);
       }
-      catch (IPWorksEDIException) {
+      catch (alviVia.Jqo) {
       }
 
-      if (ipworksedi_impl.IsRuntime())
+      if (alviVia.JY.F())
         rtk_pass = true;
       else if (rtk != null) {
         // runtime license case
@@ -125,7 +125,7 @@ namespace nsoftware.async.IPWorksEDI {
         lock (typeof(LicenseManager)) {
           LicenseContext tempCtx = LicenseManager.CurrentContext;
           try {
-            LicenseManager.CurrentContext = new HttpRuntimeLicenseContext();
+            LicenseManager.CurrentContext = new alviVia.e();
             LicenseManager.LockContext(licenseManagerLock);
             LicenseManager.Validate(typeof(Mllpclient), this);
           } catch (System.Exception) {
@@ -163,7 +163,7 @@ namespace nsoftware.async.IPWorksEDI {
           return rtk;
         try {
           int secretIndex = 0;
-          rtk = Licensing.resolveRTK((int) ExtraValuesE.RuntimeLicense, typeof(Mllpclient), ref secretIndex);
+          rtk = alviVia.M.G((int) ExtraValuesE.RuntimeLicense, typeof(Mllpclient), ref secretIndex);
         } catch (Exception) {
         }
         return rtk == null ? "" : rtk;
@@ -180,7 +180,7 @@ namespace nsoftware.async.IPWorksEDI {
     {
       if (!rtk_pass)
       {
-        Licensing.checkRTK((int) ExtraValuesE.RuntimeLicense, typeof(Mllpclient), rtk);
+        alviVia.M.k((int) ExtraValuesE.RuntimeLicense, typeof(Mllpclient), rtk);
         rtk_pass = true;
       }
     }
@@ -248,7 +248,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireAckIn(bool accepted) {
       if (rbu != null) {
         MllpclientAckInEventArgs e = new MllpclientAckInEventArgs();
-        e.Charset = ((ipworksedi_impl)obj).GetClientCharset();
+        e.Charset = ((alviVia.JY)obj).j();
         e._Accepted = accepted;
         try {
           if ((invoker != null) && (invoker != System.Threading.SynchronizationContext.Current)) {
@@ -257,9 +257,9 @@ namespace nsoftware.async.IPWorksEDI {
             rbu(this, e);
           }
         } catch (Exception ex) {
-          IPWorksEDIException cex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the AckIn event handler: " + ex.Message);
+          alviVia.Jqo cex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the AckIn event handler: " + ex.Message);
           ReportEventError(cex);
-          obj.FireError(cex);
+          obj.N(cex);
         }
       }
     }
@@ -288,7 +288,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireAckOut(bool[] accept) {
       if (rbv != null) {
         MllpclientAckOutEventArgs e = new MllpclientAckOutEventArgs();
-        e.Charset = ((ipworksedi_impl)obj).GetClientCharset();
+        e.Charset = ((alviVia.JY)obj).j();
         e._Accept = accept[0];
         try {
           if ((invoker != null) && (invoker != System.Threading.SynchronizationContext.Current)) {
@@ -297,9 +297,9 @@ namespace nsoftware.async.IPWorksEDI {
             rbv(this, e);
           }
         } catch (Exception ex) {
-          IPWorksEDIException cex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the AckOut event handler: " + ex.Message);
+          alviVia.Jqo cex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the AckOut event handler: " + ex.Message);
           ReportEventError(cex);
-          obj.FireError(cex);
+          obj.N(cex);
         }
         accept[0] = e._Accept;
       }
@@ -329,7 +329,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireConnected(int statusCode, string description) {
       if (rbw != null) {
         MllpclientConnectedEventArgs e = new MllpclientConnectedEventArgs();
-        e.Charset = ((ipworksedi_impl)obj).GetClientCharset();
+        e.Charset = ((alviVia.JY)obj).j();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -339,9 +339,9 @@ namespace nsoftware.async.IPWorksEDI {
             rbw(this, e);
           }
         } catch (Exception ex) {
-          IPWorksEDIException cex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
+          alviVia.Jqo cex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
           ReportEventError(cex);
-          obj.FireError(cex);
+          obj.N(cex);
         }
       }
     }
@@ -370,7 +370,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireConnectionStatus(string connectionEvent, int statusCode, string description) {
       if (rbx != null) {
         MllpclientConnectionStatusEventArgs e = new MllpclientConnectionStatusEventArgs();
-        e.Charset = ((ipworksedi_impl)obj).GetClientCharset();
+        e.Charset = ((alviVia.JY)obj).j();
         e._ConnectionEvent = connectionEvent;
         e._StatusCode = statusCode;
         e._Description = description;
@@ -381,9 +381,9 @@ namespace nsoftware.async.IPWorksEDI {
             rbx(this, e);
           }
         } catch (Exception ex) {
-          IPWorksEDIException cex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
+          alviVia.Jqo cex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
           ReportEventError(cex);
-          obj.FireError(cex);
+          obj.N(cex);
         }
       }
     }
@@ -412,7 +412,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireDisconnected(int statusCode, string description) {
       if (rby != null) {
         MllpclientDisconnectedEventArgs e = new MllpclientDisconnectedEventArgs();
-        e.Charset = ((ipworksedi_impl)obj).GetClientCharset();
+        e.Charset = ((alviVia.JY)obj).j();
         e._StatusCode = statusCode;
         e._Description = description;
         try {
@@ -422,9 +422,9 @@ namespace nsoftware.async.IPWorksEDI {
             rby(this, e);
           }
         } catch (Exception ex) {
-          IPWorksEDIException cex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
+          alviVia.Jqo cex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
           ReportEventError(cex);
-          obj.FireError(cex);
+          obj.N(cex);
         }
       }
     }
@@ -453,7 +453,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireEndTransfer() {
       if (rbz != null) {
         MllpclientEndTransferEventArgs e = new MllpclientEndTransferEventArgs();
-        e.Charset = ((ipworksedi_impl)obj).GetClientCharset();
+        e.Charset = ((alviVia.JY)obj).j();
         try {
           if ((invoker != null) && (invoker != System.Threading.SynchronizationContext.Current)) {
             InvokeEvent(rbz, e);
@@ -461,9 +461,9 @@ namespace nsoftware.async.IPWorksEDI {
             rbz(this, e);
           }
         } catch (Exception ex) {
-          IPWorksEDIException cex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the EndTransfer event handler: " + ex.Message);
+          alviVia.Jqo cex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the EndTransfer event handler: " + ex.Message);
           ReportEventError(cex);
-          obj.FireError(cex);
+          obj.N(cex);
         }
       }
     }
@@ -492,7 +492,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireError(int errorCode, string description) {
       if (rca != null) {
         MllpclientErrorEventArgs e = new MllpclientErrorEventArgs();
-        e.Charset = ((ipworksedi_impl)obj).GetClientCharset();
+        e.Charset = ((alviVia.JY)obj).j();
         e._ErrorCode = errorCode;
         e._Description = description;
         try {
@@ -502,8 +502,8 @@ namespace nsoftware.async.IPWorksEDI {
             rca(this, e);
           }
         } catch (Exception ex) {
-          IPWorksEDIException cex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-          obj.FireError(cex);
+          alviVia.Jqo cex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
+          obj.N(cex);
         }
       }
     }
@@ -532,7 +532,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireLog(int logLevel, string message, string logType) {
       if (rcb != null) {
         MllpclientLogEventArgs e = new MllpclientLogEventArgs();
-        e.Charset = ((ipworksedi_impl)obj).GetClientCharset();
+        e.Charset = ((alviVia.JY)obj).j();
         e._LogLevel = logLevel;
         e._Message = message;
         e._LogType = logType;
@@ -543,9 +543,9 @@ namespace nsoftware.async.IPWorksEDI {
             rcb(this, e);
           }
         } catch (Exception ex) {
-          IPWorksEDIException cex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
+          alviVia.Jqo cex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
           ReportEventError(cex);
-          obj.FireError(cex);
+          obj.N(cex);
         }
       }
     }
@@ -574,7 +574,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
       if (rcc != null) {
         MllpclientSSLServerAuthenticationEventArgs e = new MllpclientSSLServerAuthenticationEventArgs();
-        e.Charset = ((ipworksedi_impl)obj).GetClientCharset();
+        e.Charset = ((alviVia.JY)obj).j();
         e._CertEncodedB = certEncoded;
         e._CertSubject = certSubject;
         e._CertIssuer = certIssuer;
@@ -587,9 +587,9 @@ namespace nsoftware.async.IPWorksEDI {
             rcc(this, e);
           }
         } catch (Exception ex) {
-          IPWorksEDIException cex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
+          alviVia.Jqo cex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
           ReportEventError(cex);
-          obj.FireError(cex);
+          obj.N(cex);
         }
         accept[0] = e._Accept;
       }
@@ -619,7 +619,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireSSLStatus(string message) {
       if (rcd != null) {
         MllpclientSSLStatusEventArgs e = new MllpclientSSLStatusEventArgs();
-        e.Charset = ((ipworksedi_impl)obj).GetClientCharset();
+        e.Charset = ((alviVia.JY)obj).j();
         e._Message = message;
         try {
           if ((invoker != null) && (invoker != System.Threading.SynchronizationContext.Current)) {
@@ -628,9 +628,9 @@ namespace nsoftware.async.IPWorksEDI {
             rcd(this, e);
           }
         } catch (Exception ex) {
-          IPWorksEDIException cex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
+          alviVia.Jqo cex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
           ReportEventError(cex);
-          obj.FireError(cex);
+          obj.N(cex);
         }
       }
     }
@@ -659,7 +659,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireStartTransfer() {
       if (rce != null) {
         MllpclientStartTransferEventArgs e = new MllpclientStartTransferEventArgs();
-        e.Charset = ((ipworksedi_impl)obj).GetClientCharset();
+        e.Charset = ((alviVia.JY)obj).j();
         try {
           if ((invoker != null) && (invoker != System.Threading.SynchronizationContext.Current)) {
             InvokeEvent(rce, e);
@@ -667,9 +667,9 @@ namespace nsoftware.async.IPWorksEDI {
             rce(this, e);
           }
         } catch (Exception ex) {
-          IPWorksEDIException cex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the StartTransfer event handler: " + ex.Message);
+          alviVia.Jqo cex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the StartTransfer event handler: " + ex.Message);
           ReportEventError(cex);
-          obj.FireError(cex);
+          obj.N(cex);
         }
       }
     }
@@ -698,7 +698,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireTransfer(long bytesTransferred, byte[] data) {
       if (rcf != null) {
         MllpclientTransferEventArgs e = new MllpclientTransferEventArgs();
-        e.Charset = ((ipworksedi_impl)obj).GetClientCharset();
+        e.Charset = ((alviVia.JY)obj).j();
         e._BytesTransferred = bytesTransferred;
         e._DataB = data;
         try {
@@ -708,19 +708,19 @@ namespace nsoftware.async.IPWorksEDI {
             rcf(this, e);
           }
         } catch (Exception ex) {
-          IPWorksEDIException cex = new IPWorksEDIException(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
+          alviVia.Jqo cex = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
           ReportEventError(cex);
-          obj.FireError(cex);
+          obj.N(cex);
         }
       }
     }
 
-    private void ReportEventError(IPWorksEDIException ce)
+    private void ReportEventError(alviVia.Jqo ce)
     {
       if (rca != null)
       {
         MllpclientErrorEventArgs e = new MllpclientErrorEventArgs();
-        e._ErrorCode = ce.ErrorCode;
+        e._ErrorCode = ce.n();
         e._Description = ce.Message;
         rca(this, e);
       }
@@ -748,7 +748,7 @@ namespace nsoftware.async.IPWorksEDI {
             }
           }, null
         );
-        while (!finished) { ThreadUtils.Wait(syncObj, 10); }
+        while (!finished) { alviVia.Jq.I(syncObj, 10); }
       }
     }
     #endregion
@@ -759,8 +759,8 @@ namespace nsoftware.async.IPWorksEDI {
     [Browsable(false)]
     [Description("Gets or sets an object that can be used to synchronize access to this component.")]
     public object SyncRoot {
-      get {return obj.SyncRoot;}
-      set {obj.SyncRoot = value;}
+      get {return ((alviVia.JY)obj).k();}
+      set {((alviVia.JY)obj).T(value);}
     }
     #region Mllpclient Properties
   
@@ -773,8 +773,8 @@ namespace nsoftware.async.IPWorksEDI {
     public bool Connected {
       get {
         try {
-          return obj.GetConnected();
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          return obj.Ay();
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
     }
 
@@ -786,14 +786,14 @@ namespace nsoftware.async.IPWorksEDI {
     public Firewall Firewall {
       get {
         try {
-          nsoftware.IPWorksEDI.Mllpclient.Firewall val = obj.GetFirewall();
+          alviVia.hP val = obj.tE();
           return (val == null)?null:new Firewall(val);
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
       set {
         try {
-          obj.SetFirewall((value==null)?null:value.Unwrap());
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          obj.DK((value==null)?null:value.Unwrap());
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
     }
     [EditorBrowsableAttribute(EditorBrowsableState.Never)]
@@ -807,13 +807,13 @@ namespace nsoftware.async.IPWorksEDI {
     public byte[] InputDataB {
       get {
         try {
-          return obj.GetInputDataB();
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          return obj.R();
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
       set {
         try {
-          obj.SetInputDataB((value==null)?null:(byte[])value.Clone());
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          obj.k((value==null)?null:(byte[])value.Clone());
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
     }
 
@@ -827,20 +827,20 @@ namespace nsoftware.async.IPWorksEDI {
     public string InputData {
       get {
         try {
-          return EncodingUtils.GetString(obj.GetInputDataB(), ((ipworksedi_impl)obj).GetClientCharset());
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          return alviVia.Joz.Y(obj.R(), ((alviVia.JY)obj).j());
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
       set {
         try {
-          obj.SetInputDataB(EncodingUtils.GetBytes(value, ((ipworksedi_impl)obj).GetClientCharset()));
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          obj.k(alviVia.Joz.j(value, ((alviVia.JY)obj).j()));
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
     }
 
     public void SetInputData(byte[] value, int offset, int length) {
       try {
-        obj.SetInputDataB(MiscUtils.CopyBytes(value, offset, length));
-      } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+        obj.k(alviVia.JqY.S(value, offset, length));
+      } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
     }
 
     /// <summary>The path of a file containing HL7 data to send.</summary>
@@ -852,13 +852,13 @@ namespace nsoftware.async.IPWorksEDI {
     public string InputFilename {
       get {
         try {
-          return obj.GetInputFilename();
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          return obj.F();
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
       set {
         try {
-          obj.SetInputFilename(value);
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          obj.B(value);
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
     }
 
@@ -871,13 +871,13 @@ namespace nsoftware.async.IPWorksEDI {
     public bool KeepAlive {
       get {
         try {
-          return obj.GetKeepAlive();
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          return obj.Al();
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
       set {
         try {
-          obj.SetKeepAlive(value);
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          obj.JO(value);
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
     }
 
@@ -890,13 +890,13 @@ namespace nsoftware.async.IPWorksEDI {
     public string LocalHost {
       get {
         try {
-          return obj.GetLocalHost();
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          return obj.AQ();
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
       set {
         try {
-          obj.SetLocalHost(value);
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          obj.bK(value);
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
     }
 
@@ -909,13 +909,13 @@ namespace nsoftware.async.IPWorksEDI {
     public int LocalPort {
       get {
         try {
-          return obj.GetLocalPort();
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          return obj.AK();
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
       set {
         try {
-          obj.SetLocalPort(value);
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          obj.bI(value);
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
     }
 
@@ -928,8 +928,8 @@ namespace nsoftware.async.IPWorksEDI {
     public byte[] OutputDataB {
       get {
         try {
-          return obj.GetOutputDataB();
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          return obj.V();
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
     }
 
@@ -943,8 +943,8 @@ namespace nsoftware.async.IPWorksEDI {
     public string OutputData {
       get {
         try {
-          return EncodingUtils.GetString(obj.GetOutputDataB(), ((ipworksedi_impl)obj).GetClientCharset());
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          return alviVia.Joz.Y(obj.V(), ((alviVia.JY)obj).j());
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
     }
 
@@ -958,13 +958,13 @@ namespace nsoftware.async.IPWorksEDI {
     public string OutputFilename {
       get {
         try {
-          return obj.GetOutputFilename();
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          return obj.Y();
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
       set {
         try {
-          obj.SetOutputFilename(value);
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          obj.M(value);
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
     }
 
@@ -978,13 +978,13 @@ namespace nsoftware.async.IPWorksEDI {
     public string RemoteHost {
       get {
         try {
-          return obj.GetRemoteHost();
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          return obj.AI();
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
       set {
         try {
-          obj.SetRemoteHost(value);
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          obj.by(value);
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
     }
 
@@ -998,13 +998,13 @@ namespace nsoftware.async.IPWorksEDI {
     public int RemotePort {
       get {
         try {
-          return obj.GetRemotePort();
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          return obj.tV();
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
       set {
         try {
-          obj.SetRemotePort(value);
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          obj.Dz(value);
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
     }
 
@@ -1018,14 +1018,14 @@ namespace nsoftware.async.IPWorksEDI {
     public Certificate SSLAcceptServerCert {
       get {
         try {
-          nsoftware.IPWorksEDI.Mllpclient.Certificate val = obj.GetSSLAcceptServerCert();
+          alviVia.No val = obj.bZ();
           return (val == null)?null:new Certificate(val);
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
       set {
         try {
-          obj.SetSSLAcceptServerCert((value==null)?null:value.Unwrap());
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          obj.bb((value==null)?null:value.Unwrap());
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
     }
     [EditorBrowsableAttribute(EditorBrowsableState.Never)]
@@ -1041,14 +1041,14 @@ namespace nsoftware.async.IPWorksEDI {
     public Certificate SSLCert {
       get {
         try {
-          nsoftware.IPWorksEDI.Mllpclient.Certificate val = obj.GetSSLCert();
+          alviVia.No val = obj.As();
           return (val == null)?null:new Certificate(val);
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
       set {
         try {
-          obj.SetSSLCert((value==null)?null:value.Unwrap());
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          obj.bA((value==null)?null:value.Unwrap());
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
     }
     [EditorBrowsableAttribute(EditorBrowsableState.Never)]
@@ -1064,13 +1064,13 @@ namespace nsoftware.async.IPWorksEDI {
     public bool SSLEnabled {
       get {
         try {
-          return obj.GetSSLEnabled();
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          return obj.Fs();
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
       set {
         try {
-          obj.SetSSLEnabled(value);
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          obj.DD(value);
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
     }
 
@@ -1083,9 +1083,9 @@ namespace nsoftware.async.IPWorksEDI {
     public Certificate SSLServerCert {
       get {
         try {
-          nsoftware.IPWorksEDI.Mllpclient.Certificate val = obj.GetSSLServerCert();
+          alviVia.No val = obj.Ab();
           return (val == null)?null:new Certificate(val);
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
     }
     [EditorBrowsableAttribute(EditorBrowsableState.Never)]
@@ -1100,13 +1100,13 @@ namespace nsoftware.async.IPWorksEDI {
     public int Timeout {
       get {
         try {
-          return obj.GetTimeout();
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          return ((alviVia.Md)obj).k();
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
       set {
         try {
-          obj.SetTimeout(value);
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          obj.cv(value);
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
     }
 
@@ -1119,13 +1119,13 @@ namespace nsoftware.async.IPWorksEDI {
     public MllpclientVersions Version {
       get {
         try {
-          return (MllpclientVersions) obj.GetVersion();
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          return (MllpclientVersions) obj.L();
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
       set {
         try {
-          obj.SetVersion((int) value);
-        } catch(IPWorksEDIException e) { throw new IPWorksEDIMllpclientException(e); }
+          obj.i((int) value);
+        } catch(alviVia.Jqo e) { throw new IPWorksEDIMllpclientException(e); }
       }
     }
 
@@ -1150,7 +1150,7 @@ namespace nsoftware.async.IPWorksEDI {
       string _retval = default(string);
       switch (configurationString) {
         case "NodeID":
-          _retval = MachineID.GetMachineID();
+          _retval = alviVia.wB.a();
           return _retval;
         case "BuildInfo":
           _retval = "22.0.8797";
@@ -1159,24 +1159,24 @@ namespace nsoftware.async.IPWorksEDI {
           _retval = "22";
           return _retval;
         case "LicenseInfo":
-          _retval = Licensing.FetchLicInfo((int)ExtraValuesE.RuntimeLicense, typeof(Mllpclient), rtk, "");
+          _retval = alviVia.M.W((int)ExtraValuesE.RuntimeLicense, typeof(Mllpclient), rtk, "");
           return _retval;
       }
       if ((configurationString?.TrimStart()?.StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) == true
          && configurationString.IndexOf('=') > 0))
-        Licensing.SetUseFIPS(rtk);
+        alviVia.M.N(rtk);
       RTKCheck();
       try {
         if (!disposed) 
           await ConfigGuard.WaitAsync(cancellationToken);
-        obj.WithCancel(cancellationToken);
-        _retval = await obj.Config(configurationString);
+        ((alviVia.JY)obj).n(cancellationToken);
+        _retval = await obj.U(configurationString);
         return _retval;
-      } catch(IPWorksEDIException e) {
+      } catch(alviVia.Jqo e) {
         CheckCancelException(e);
         throw new IPWorksEDIMllpclientException(e);
       } finally {
-        obj.WithCancel(System.Threading.CancellationToken.None);
+        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
         if (!disposed) ConfigGuard.Release();
       }
     }
@@ -1193,13 +1193,13 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         if (!disposed) 
           await ConnectGuard.WaitAsync(cancellationToken);
-        obj.WithCancel(cancellationToken);
-        await obj.Connect();
-      } catch(IPWorksEDIException e) {
+        ((alviVia.JY)obj).n(cancellationToken);
+        await obj.d(true, false);
+      } catch(alviVia.Jqo e) {
         CheckCancelException(e);
         throw new IPWorksEDIMllpclientException(e);
       } finally {
-        obj.WithCancel(System.Threading.CancellationToken.None);
+        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
         if (!disposed) ConnectGuard.Release();
       }
     }
@@ -1215,13 +1215,13 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         if (!disposed) 
           await DisconnectGuard.WaitAsync(cancellationToken);
-        obj.WithCancel(cancellationToken);
-        await obj.Disconnect();
-      } catch(IPWorksEDIException e) {
+        ((alviVia.JY)obj).n(cancellationToken);
+        await obj.d(false, false);
+      } catch(alviVia.Jqo e) {
         CheckCancelException(e);
         throw new IPWorksEDIMllpclientException(e);
       } finally {
-        obj.WithCancel(System.Threading.CancellationToken.None);
+        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
         if (!disposed) DisconnectGuard.Release();
       }
     }
@@ -1237,13 +1237,13 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         if (!disposed) 
           await DoEventsGuard.WaitAsync(cancellationToken);
-        obj.WithCancel(cancellationToken);
-        await obj.DoEvents();
-      } catch(IPWorksEDIException e) {
+        ((alviVia.JY)obj).n(cancellationToken);
+        await obj.bT();
+      } catch(alviVia.Jqo e) {
         CheckCancelException(e);
         throw new IPWorksEDIMllpclientException(e);
       } finally {
-        obj.WithCancel(System.Threading.CancellationToken.None);
+        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
         if (!disposed) DoEventsGuard.Release();
       }
     }
@@ -1259,13 +1259,13 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         if (!disposed) 
           await InterruptGuard.WaitAsync(cancellationToken);
-        obj.WithCancel(cancellationToken);
-        await obj.Interrupt();
-      } catch(IPWorksEDIException e) {
+        ((alviVia.JY)obj).n(cancellationToken);
+        await obj.cd();
+      } catch(alviVia.Jqo e) {
         CheckCancelException(e);
         throw new IPWorksEDIMllpclientException(e);
       } finally {
-        obj.WithCancel(System.Threading.CancellationToken.None);
+        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
         if (!disposed) InterruptGuard.Release();
       }
     }
@@ -1285,13 +1285,13 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         if (!disposed) 
           await ResetGuard.WaitAsync(cancellationToken);
-        obj.WithCancel(cancellationToken);
-        await obj.Reset();
-      } catch(IPWorksEDIException e) {
+        ((alviVia.JY)obj).n(cancellationToken);
+        await obj.U();
+      } catch(alviVia.Jqo e) {
         CheckCancelException(e);
         throw new IPWorksEDIMllpclientException(e);
       } finally {
-        obj.WithCancel(System.Threading.CancellationToken.None);
+        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
         if (!disposed) ResetGuard.Release();
       }
     }
@@ -1308,13 +1308,13 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         if (!disposed) 
           await SendGuard.WaitAsync(cancellationToken);
-        obj.WithCancel(cancellationToken);
-        await obj.Send();
-      } catch(IPWorksEDIException e) {
+        ((alviVia.JY)obj).n(cancellationToken);
+        await obj.k();
+      } catch(alviVia.Jqo e) {
         CheckCancelException(e);
         throw new IPWorksEDIMllpclientException(e);
       } finally {
-        obj.WithCancel(System.Threading.CancellationToken.None);
+        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
         if (!disposed) SendGuard.Release();
       }
     }
@@ -1335,13 +1335,13 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         if (!disposed) 
           await SetInputStreamGuard.WaitAsync(cancellationToken);
-        obj.WithCancel(cancellationToken);
-        await obj.SetInputStream((JavaHelper.DataStream) inputStream);
-      } catch(IPWorksEDIException e) {
+        ((alviVia.JY)obj).n(cancellationToken);
+        await obj.R((alviVia.JaJ) inputStream);
+      } catch(alviVia.Jqo e) {
         CheckCancelException(e);
         throw new IPWorksEDIMllpclientException(e);
       } finally {
-        obj.WithCancel(System.Threading.CancellationToken.None);
+        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
         if (!disposed) SetInputStreamGuard.Release();
       }
     }
@@ -1361,13 +1361,13 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         if (!disposed) 
           await SetOutputStreamGuard.WaitAsync(cancellationToken);
-        obj.WithCancel(cancellationToken);
-        await obj.SetOutputStream((JavaHelper.DataStream) outputStream);
-      } catch(IPWorksEDIException e) {
+        ((alviVia.JY)obj).n(cancellationToken);
+        await obj.V((alviVia.JaJ) outputStream);
+      } catch(alviVia.Jqo e) {
         CheckCancelException(e);
         throw new IPWorksEDIMllpclientException(e);
       } finally {
-        obj.WithCancel(System.Threading.CancellationToken.None);
+        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
         if (!disposed) SetOutputStreamGuard.Release();
       }
     }
