@@ -22,7 +22,7 @@ namespace alviVia {
 	/// (FireSSLStatus, which with the server certificate check reaches an owner that is an ae). A connection accepted by a server engine (Sr) starts reading when the
 	/// server has registered it.
 	/// </summary>
-	internal class Mf : Md {
+	internal partial class Mf : Md {
 		private object owner;
 		private Socket socket;
 		private Stream stream;
@@ -43,10 +43,6 @@ namespace alviVia {
 		private int bufferSize;
 		private bool keepAlive;
 		private int localPort;
-		private hP firewall;
-		private No acceptServerCert;
-		private No ownCert;
-		private No serverCert;
 		private bool acceptData = true;
 		private TaskCompletionSource<bool> resumed;
 		private volatile bool reading;
@@ -136,38 +132,6 @@ namespace alviVia {
 		/// <summary>Whether the connection sends TCP keep-alive probes.</summary>
 		public bool Al() {
 			return keepAlive;
-		}
-
-		/// <summary>The firewall settings (kept for the connection; the firewall object carries no traversal settings yet).</summary>
-		public hP tE() {
-			return firewall;
-		}
-
-		public void DK(hP value) {
-			firewall = value;
-		}
-
-		/// <summary>A server certificate accepted whatever its chain says (SSLAcceptServerCert).</summary>
-		public No bZ() {
-			return acceptServerCert;
-		}
-
-		public void bb(No value) {
-			acceptServerCert = value;
-		}
-
-		/// <summary>The certificate this side presents in the TLS handshake (SSLCert).</summary>
-		public No As() {
-			return ownCert;
-		}
-
-		public void bA(No value) {
-			ownCert = value;
-		}
-
-		/// <summary>The server's certificate of the last TLS handshake (SSLServerCert).</summary>
-		public No Ab() {
-			return serverCert;
 		}
 
 		/// <summary>Whether TLS is used: any SSL start mode but none (3).</summary>
@@ -341,10 +305,8 @@ namespace alviVia {
 				plain = new Handover(stream, handover.Task);
 			}
 			SslStream secured = new SslStream(plain, true, CheckServer);
-			X509CertificateCollection own = new X509CertificateCollection();
-			if (ownCert != null && ownCert.X509() != null) own.Add(ownCert.X509());
 			try {
-				await secured.AuthenticateAsClientAsync(remoteHost, own, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false).ConfigureAwait(false);
+				await secured.AuthenticateAsClientAsync(remoteHost, ClientCertificates(), SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false).ConfigureAwait(false);
 			} catch (Exception e) when (e is AuthenticationException || e is IOException) {
 				throw new Jqo(e, 270, "TLS handshake failed: " + e.Message);
 			} finally {
@@ -444,8 +406,7 @@ namespace alviVia {
 		/// </summary>
 		private bool CheckServer(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors) {
 			if (certificate != null) serverCert = new No(certificate.GetRawCertData());
-			bool[] accept = { acceptAnyServerCert || errors == SslPolicyErrors.None
-				|| (certificate != null && acceptServerCert != null && acceptServerCert.X509() != null && JqY.Qr(acceptServerCert.X509().GetRawCertData(), certificate.GetRawCertData())) };
+			bool[] accept = { acceptAnyServerCert || errors == SslPolicyErrors.None || Accepted(certificate) };
 			ae listener = owner as ae;
 			if (listener != null && certificate != null) {
 				listener.FireSSLServerAuthentication(certificate.GetRawCertData(), certificate.Subject, certificate.Issuer, errors == SslPolicyErrors.None ? "OK" : errors.ToString(), accept);
