@@ -24,7 +24,7 @@ namespace alviVia
 
         // The engine that owns the parse (BLM, etS, BwP): every token goes on to it.
         private eNx owner;
-        private bool buildTree = true, keepWhitespace = true, checkCharacters = true, namespaces = true, entities = true;
+        private bool buildTree = true, keepWhitespace = true, checkCharacters = true, namespaces = true, entities = true, html;
         private string input = "", token = "";
         private int position;
         private string path = "";
@@ -41,10 +41,10 @@ namespace alviVia
 
         /// <summary>Whether the element tree is kept (on by default); events are raised either way.</summary>
         public void Gl(bool value) { buildTree = value; }
-        /// <summary>Whether whitespace-only text is reported and kept (on by default).</summary>
-        public void GV(bool value) { keepWhitespace = value; }
         /// <summary>Whether characters XML does not allow are rejected (on by default).</summary>
-        public void D(bool value) { checkCharacters = value; }
+        public void GV(bool value) { checkCharacters = value; }
+        /// <summary>Whether whitespace-only text is reported and kept (on by default).</summary>
+        public void D(bool value) { keepWhitespace = value; }
         /// <summary>Whether names are reported as written (off by default); on, no prefix is resolved to a namespace.</summary>
         public void Gn(bool value) { namespaces = !value; }
         /// <summary>Whether entity and character references are replaced (on by default).</summary>
@@ -539,8 +539,20 @@ namespace alviVia
             }
         }
 
+        /// <summary>Setting HTMLComments: HTML input, whose end tags close the elements left open inside them (as empty) and are dropped when nothing open matches.</summary>
+        protected internal override string TO(ewq setting)
+        {
+            if (!setting.S("HTMLComments")) return base.TO(setting);
+            if (setting.Or()) return html.ToString();
+            html = setting.Op();
+            return "";
+        }
+
         private void EndTag(string qualifiedName, int start, int end)
         {
+            if (html && open.Exists(element => element.S() == qualifiedName))
+                while (open[open.Count - 1].S() != qualifiedName) Close(open[open.Count - 1], start, start, true);
+            else if (html) return;
             if (open.Count == 0 || open[open.Count - 1].S() != qualifiedName)
                 throw new ewr(1000, "XML error: end tag " + qualifiedName + " does not match " + (open.Count == 0 ? "any element" : open[open.Count - 1].S()) + ".");
             Close(open[open.Count - 1], start, end, false);
