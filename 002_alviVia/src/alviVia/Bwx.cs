@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Security.Cryptography.X509Certificates;
 using System.Runtime.InteropServices;
 
+using BBY = alviVia.XmlHelperBase;
 namespace alviVia {
 internal abstract class Bwx : etf, Bdo, Bif
   {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
+using BBY = alviVia.XmlHelperBase;
 namespace alviVia {
 	internal sealed class BxM : ewY {
 

@@ -400,6 +400,7 @@ namespace alviVia {
 			} else {
 				reader.k(true);
 				await reader.R(JqY.Ux("--" + boundary.F()));
+				await reader.C();
 				rootPart = await gw(startId);
 				if (rootPart == null) Fail(1225, "Cannot find body part.");
 				Jqz content = new Jqz();
