@@ -2886,12 +2886,12 @@ namespace alviVia {
 
                     ewz.i(fHdr, retFHdr);
 
-                    Bhq retFBdy = new Bhq(dir + ".body");
-                    if (retFBdy.pp()) {
-                        retFBdy.ph();
+                    Bhq retFBody = new Bhq(dir + ".body");
+                    if (retFBody.pp()) {
+                        retFBody.ph();
                     }
 
-                    ewz.i(fBdy, retFBdy);
+                    ewz.i(fBdy, retFBody);
 
                     Bhq retFInf = new Bhq(dir + ".info");
                     if (retFInf.pp()) {

@@ -11,7 +11,7 @@ namespace alviVia
     {
         private static readonly RandomNumberGenerator random = RandomNumberGenerator.Create();
 
-        /// <summary>A symmetric cipher by name: 3des, des, rc2, rc4, aes (case and dashes ignored).</summary>
+        /// <summary>A symmetric cipher by name: 3des, des, rc2, rc4, aes, aes-gcm (case and dashes ignored).</summary>
         public static SymmetricAlgorithm a(string name)
         {
             switch (Normalise(name))
@@ -21,6 +21,7 @@ namespace alviVia
                 case "rc2": return RC2.Create();
                 case "rc4": case "arcfour": return new Rc4();
                 case "aes": case "rijndael": return Aes.Create();
+                case "aesgcm": return new Jrg();
             }
             throw new ewr(10194, "Unsupported encryption algorithm: " + name);
         }

@@ -9,6 +9,12 @@ namespace alviVia
     internal class Bha : ArrayList
     {
         /// <summary>Sets the count: cuts the tail off, or pads with nulls.</summary>
+        /// <summary>The number of items.</summary>
+        public int B()
+        {
+            return Count;
+        }
+
         public void j(int count)
         {
             if (count < Count) RemoveRange(count, Count - count);

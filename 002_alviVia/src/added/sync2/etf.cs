@@ -117,6 +117,9 @@ namespace alviVia
 
         public void Ro(byte[] value) { postData = value ?? ewY.h; }
 
+        /// <summary>Whether a post stream of unknown length can be sent as it is (no: the client sends a length, so engines buffer such a stream first).</summary>
+        public bool hi() { return false; }
+
         /// <summary>Sets a stream posted by w instead of the post data (null: the post data).</summary>
         public void Y(BSi stream) { postStream = stream; }
 
@@ -207,8 +210,11 @@ namespace alviVia
             bool posting = method == "POST";
             if (posting && contentType.Length > 0 && otherHeaders.IndexOf("Content-Type:", StringComparison.OrdinalIgnoreCase) < 0)
                 head.Append("Content-Type: ").Append(contentType).Append("\r\n");
-            if (posting && postStream == null && otherHeaders.IndexOf("Content-Length:", StringComparison.OrdinalIgnoreCase) < 0)
-                head.Append("Content-Length: ").Append(postData.Length).Append("\r\n");
+            if (posting && otherHeaders.IndexOf("Content-Length:", StringComparison.OrdinalIgnoreCase) < 0)
+            {
+                if (postStream == null) head.Append("Content-Length: ").Append(postData.Length).Append("\r\n");
+                else if (postStream.k != null && postStream.k.CanSeek) head.Append("Content-Length: ").Append(postStream.k.Length - postStream.k.Position).Append("\r\n");
+            }
             string more = otherHeaders.Trim('\r', '\n');
             if (more.Length > 0) head.Append(more).Append("\r\n");
             head.Append("Connection: close\r\n\r\n");

@@ -290,6 +290,17 @@ namespace alviVia
         /// Splits the body into parts at the boundary the Content-Type names; a body that is not
         /// multipart becomes one part with the message's headers.
         /// </summary>
+        /// <summary>The most parts read (0: no limit).</summary>
+        public int M()
+        {
+            return maxParts;
+        }
+
+        public void g(int value)
+        {
+            maxParts = value;
+        }
+
         public void u()
         {
             parts.Clear();

@@ -552,6 +552,30 @@ namespace alviVia
             using (RSACryptoServiceProvider rsa = Rsa()) return rsa.Encrypt(data, false);
         }
 
+        private RSA platformKey;
+
+        /// <summary>Takes the private key of a certificate held by the platform (its handle).</summary>
+        public void L(IntPtr certificateHandle)
+        {
+            System.Security.Cryptography.X509Certificates.X509Certificate2 cert = new System.Security.Cryptography.X509Certificates.X509Certificate2(certificateHandle);
+            platformKey = cert.PrivateKey as RSA;
+            if (platformKey == null) throw new ewr(10192, "Unable to decrypt data (No private keys)");
+        }
+
+        /// <summary>Decrypts a key with the platform key taken by L(IntPtr): PKCS#1 v1.5, or OAEP with the hash.</summary>
+        public byte[] P(byte[] data, bool oaep, byte[] label, string oaepHash, string mgfHash)
+        {
+            if (!oaep) return platformKey.Decrypt(data, RSAEncryptionPadding.Pkcs1);
+            switch ((oaepHash ?? "").ToLowerInvariant().Replace("-", ""))
+            {
+                case "": case "sha1": return platformKey.Decrypt(data, RSAEncryptionPadding.OaepSHA1);
+                case "sha256": return platformKey.Decrypt(data, RSAEncryptionPadding.OaepSHA256);
+                case "sha384": return platformKey.Decrypt(data, RSAEncryptionPadding.OaepSHA384);
+                case "sha512": return platformKey.Decrypt(data, RSAEncryptionPadding.OaepSHA512);
+                default: throw new ewr(10194, "Unsupported OAEP hash algorithm: " + oaepHash);
+            }
+        }
+
         /// <summary>Signs a digest made with the named hash.</summary>
         public byte[] L(byte[] digest, string hashName)
         {
