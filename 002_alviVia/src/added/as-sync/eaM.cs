@@ -111,7 +111,7 @@ namespace alviVia
             }
             catch (Exception ex)
             {
-                throw new ewr(ex, 10196, "The signed data could not be read: " + ex.Message);
+                throw new eaK(ex, 10196, "The signed data could not be read: " + ex.Message);
             }
             Verify(signed, content);
             if (copy != null) copy.WQ(content, 0, content.Length);
@@ -129,7 +129,7 @@ namespace alviVia
             }
             catch (Exception ex)
             {
-                throw new ewr(ex, 10196, "The signature could not be read: " + ex.Message);
+                throw new eaK(ex, 10196, "The signature could not be read: " + ex.Message);
             }
             Verify(signed, content);
             eaw result = new eaw();
@@ -146,7 +146,7 @@ namespace alviVia
         {
             byte[] mark = ewa.BU("--" + boundary);
             int first = edB.H(body, mark);
-            if (first < 0) throw new ewr(10196, "The MIME boundary was not found in the signed message.");
+            if (first < 0) throw new eaK(10196, "The MIME boundary was not found in the signed message.");
             int start = LineEnd(body, first + mark.Length);
             int second = Find(body, ewa.BU("\r\n--" + boundary), start);
             int skip = 2;
@@ -155,7 +155,7 @@ namespace alviVia
                 second = Find(body, ewa.BU("\n--" + boundary), start);
                 skip = 1;
             }
-            if (second < 0) throw new ewr(10196, "The signature part was not found in the signed message.");
+            if (second < 0) throw new eaK(10196, "The signature part was not found in the signed message.");
             content = new byte[second - start];
             Buffer.BlockCopy(body, start, content, 0, content.Length);
             int partStart = LineEnd(body, second + skip + mark.Length);
@@ -198,14 +198,14 @@ namespace alviVia
             carried = new Bha();
             foreach (X509Certificate cert in inside) carried.Add(new etP(cert.GetEncoded()));
             ICollection<SignerInformation> signers = signed.GetSignerInfos().GetSigners();
-            if (signers.Count == 0) throw new ewr(10196, "The signed data has no signer.");
+            if (signers.Count == 0) throw new eaK(10196, "The signed data has no signer.");
             foreach (SignerInformation info in signers)
             {
                 X509Certificate cert = Match(info.SignerID, given.Count > 0 ? given : inside);
                 if (cert == null)
                 {
                     if (owner != null) owner.FireError(10201, "The signer's certificate was not found.");
-                    throw new ewr(10201, "The signer's certificate was not found or does not match the one given.");
+                    throw new eaK(10201, "The signer's certificate was not found or does not match the one given.");
                 }
                 bool valid;
                 try
@@ -214,9 +214,9 @@ namespace alviVia
                 }
                 catch (Exception ex)
                 {
-                    throw new ewr(ex, 10196, "The signature does not verify: " + ex.Message);
+                    throw new eaK(ex, 10196, "The signature does not verify: " + ex.Message);
                 }
-                if (!valid) throw new ewr(10196, "The signature does not verify.");
+                if (!valid) throw new eaK(10196, "The signature does not verify.");
                 if (signer == null)
                 {
                     signer = new etP(cert.GetEncoded());
@@ -257,7 +257,7 @@ namespace alviVia
                 case "2.16.840.1.101.3.4.2.1": return "sha-256";
                 case "2.16.840.1.101.3.4.2.2": return "sha-384";
                 case "2.16.840.1.101.3.4.2.3": return "sha-512";
-                default: throw new ewr(10194, "Unsupported digest algorithm " + oid + ".");
+                default: throw new eaK(10194, "Unsupported digest algorithm " + oid + ".");
             }
         }
 

@@ -202,10 +202,12 @@ namespace alviVia
             return Na.gX(a, b);
         }
 
-        /// <summary>An encoded X.500 name as text.</summary>
+        /// <summary>An encoded X.500 name as text, most specific part first, as the certificate (etP) gives its names.</summary>
         public static string B(byte[] name)
         {
-            return Na.V(name);
+            string[] parts = Na.V(name).Split(new[] { ", " }, StringSplitOptions.RemoveEmptyEntries);
+            Array.Reverse(parts);
+            return string.Join(", ", parts);
         }
 
         /// <summary>The name of an algorithm identifier.</summary>

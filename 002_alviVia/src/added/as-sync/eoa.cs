@@ -20,7 +20,7 @@ namespace alviVia
     /// headers is compressed (CMS compressed data, application/pkcs7-mime; smime-type=compressed-data), signed
     /// (multipart/signed with a detached application/pkcs7-signature) and encrypted (CMS enveloped data,
     /// application/pkcs7-mime; smime-type=enveloped-data), each step wrapping the MIME entity of the one before;
-    /// compression comes before signing unless ng(false). k() gives the outer headers of the result, Y() the
+    /// compression comes before signing unless ng(false). With base64, the CMS parts (pkcs7-mime bodies) are sent base64, else binary; the signature part is base64 unless ne(true). k() gives the outer headers of the result, Y() the
     /// message integrity check (base64) of the entity that was signed, or of the content when nothing is
     /// signed. The CMS structures are made with BouncyCastle.
     /// </summary>
@@ -140,7 +140,7 @@ namespace alviVia
             {
                 mic = Digest(micHash, entity);
                 micDone = true;
-                entity = Compress(entity, out entityHeaders);
+                entity = Compress(entity, base64, out entityHeaders);
             }
             if (sign)
             {
@@ -148,15 +148,10 @@ namespace alviVia
                 micDone = true;
                 entity = Sign(entity, out entityHeaders, micHash);
             }
-            if (compress && !compressFirst && sign) entity = Compress(entity, out entityHeaders);
+            if (compress && !compressFirst && sign) entity = Compress(entity, base64, out entityHeaders);
             if (!micDone) mic = Digest(micHash, entity);
-            if (encrypt) entity = Encrypt(entity, out entityHeaders);
+            if (encrypt) entity = Encrypt(entity, base64, out entityHeaders);
             byte[] body = Body(entity);
-            if (base64)
-            {
-                body = ewa.n(body, 0, body.Length, true);
-                entityHeaders = Replace(entityHeaders, "Content-Transfer-Encoding", "base64");
-            }
             headers = entityHeaders;
             return new BSK(body);
         }
@@ -218,14 +213,6 @@ namespace alviVia
             return body;
         }
 
-        private static string Replace(string entityHeaders, string name, string value)
-        {
-            StringBuilder result = new StringBuilder();
-            foreach (string line in entityHeaders.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries))
-                if (!line.StartsWith(name + ":", StringComparison.OrdinalIgnoreCase)) result.Append(line).Append("\r\n");
-            return result.Append(name).Append(": ").Append(value).Append("\r\n").ToString();
-        }
-
         private string MicHash(int micAlgorithm, bool sign)
         {
             switch (micAlgorithm)
@@ -259,12 +246,18 @@ namespace alviVia
             }
         }
 
-        private byte[] Compress(byte[] entity, out string entityHeaders)
+        private byte[] Compress(byte[] entity, bool base64, out string entityHeaders)
         {
             CmsCompressedData compressed = new CmsCompressedDataGenerator().Generate(new CmsProcessableByteArray(entity), CmsCompressedDataGenerator.ZLib);
-            entityHeaders = "Content-Type: application/pkcs7-mime; smime-type=compressed-data; name=\"smime.p7z\"\r\n"
-                + "Content-Transfer-Encoding: binary\r\nContent-Disposition: attachment; filename=\"smime.p7z\"\r\n";
-            return Entity(entityHeaders, compressed.GetEncoded());
+            return Pkcs7Mime("compressed-data", "smime.p7z", compressed.GetEncoded(), base64, out entityHeaders);
+        }
+
+        /// <summary>An application/pkcs7-mime entity of the CMS structure, its body base64 or binary.</summary>
+        private static byte[] Pkcs7Mime(string smimeType, string name, byte[] der, bool base64, out string entityHeaders)
+        {
+            entityHeaders = "Content-Type: application/pkcs7-mime; smime-type=" + smimeType + "; name=\"" + name + "\"\r\n"
+                + "Content-Transfer-Encoding: " + (base64 ? "base64" : "binary") + "\r\nContent-Disposition: attachment; filename=\"" + name + "\"\r\n";
+            return Entity(entityHeaders, base64 ? ewa.n(der, 0, der.Length, true) : der);
         }
 
         private CmsSignedData SignedData(byte[] entity)
@@ -318,7 +311,7 @@ namespace alviVia
             stream.Write(data, 0, data.Length);
         }
 
-        private byte[] Encrypt(byte[] entity, out string entityHeaders)
+        private byte[] Encrypt(byte[] entity, bool base64, out string entityHeaders)
         {
             if (recipients.Count == 0) throw new ewr(10199, "An encryption certificate was not specified.");
             CmsEnvelopedDataGenerator generator = new CmsEnvelopedDataGenerator();
@@ -353,9 +346,7 @@ namespace alviVia
             {
                 throw new ewr(ex, 10220, "Unable to encrypt: " + ex.Message);
             }
-            entityHeaders = "Content-Type: application/pkcs7-mime; smime-type=enveloped-data; name=\"smime.p7m\"\r\n"
-                + "Content-Transfer-Encoding: binary\r\nContent-Disposition: attachment; filename=\"smime.p7m\"\r\n";
-            return Entity(entityHeaders, enveloped.GetEncoded());
+            return Pkcs7Mime("enveloped-data", "smime.p7m", enveloped.GetEncoded(), base64, out entityHeaders);
         }
 
         private static X509Certificate Bc(etP cert)

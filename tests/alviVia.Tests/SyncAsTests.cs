@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using alviVia;
+using Xunit;
+
+namespace alviVia.Tests {
+	/// <summary>
+	/// The sync AS2 engines: the sender's engine (Bww, behind As2sender) posts a signed and encrypted EDI document
+	/// over 127.0.0.1 to a web host the test plays, which hands the request to the receiver's engine (BwJ, behind
+	/// As2receiver); the receiver decrypts and verifies it and answers with a signed MDN, which the sender
+	/// verifies against the message's MIC.
+	/// </summary>
+	public class SyncAsTests {
+		internal const string Edi = "ISA*00*          *00*          *ZZ*SENDER         *ZZ*RECEIVER       *240101*1200*U*00401*000000001*0*P*>~\r\nIEA*0*000000001~\r\n";
+
+		/// <summary>Serves one POST: the receiver engine processes it, and its MDN is the response.</summary>
+		internal sealed class Host : IDisposable {
+			private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			private readonly Thread thread;
+			public readonly Func<string, byte[], KeyValuePair<string, byte[]>> Handle;
+			public Exception Error;
+			public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
+
+			public Host(Func<string, byte[], KeyValuePair<string, byte[]>> handle) {
+				Handle = handle;
+				listener.Start();
+				thread = new Thread(Serve);
+				thread.Start();
+			}
+
+			private void Serve() {
+				try {
+					using (TcpClient client = listener.AcceptTcpClient()) {
+						NetworkStream stream = client.GetStream();
+						StringBuilder head = new StringBuilder();
+						while (!head.ToString().EndsWith("\r\n\r\n", StringComparison.Ordinal)) {
+							int b = stream.ReadByte();
+							if (b < 0) throw new IOException("request ended early");
+							head.Append((char)b);
+						}
+						string[] lines = head.ToString().Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+						StringBuilder headers = new StringBuilder();
+						int length = 0;
+						for (int i = 1; i < lines.Length; i++) {
+							headers.Append(lines[i]).Append("\r\n");
+							if (lines[i].StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)) length = int.Parse(lines[i].Substring(15).Trim());
+						}
+						byte[] body = new byte[length];
+						for (int read = 0; read < length;) read += stream.Read(body, read, length - read);
+						KeyValuePair<string, byte[]> reply = Handle(headers.ToString(), body);
+						string replyHead = "HTTP/1.1 200 OK\r\n" + reply.Key.TrimEnd('\r', '\n') + "\r\nContent-Length: " + reply.Value.Length + "\r\nConnection: close\r\n\r\n";
+						byte[] bytes = Encoding.ASCII.GetBytes(replyHead);
+						stream.Write(bytes, 0, bytes.Length);
+						stream.Write(reply.Value, 0, reply.Value.Length);
+					}
+				} catch (Exception ex) {
+					Error = ex;
+				}
+			}
+
+			public void Dispose() {
+				listener.Stop();
+				thread.Join(10000);
+			}
+		}
+
+		private static Bww Sender(string url) {
+			Bww sender = new Bww(null, new object());
+			sender.S("SenderOrg");
+			sender.C("ReceiverOrg");
+			sender.Rj(url);
+			sender.bY(new etP(3, AsTestCerts.SenderPfx, "pw", "*"));
+			sender.ak().Add(new etP(AsTestCerts.ReceiverDer));
+			sender.UF(new etP(AsTestCerts.ReceiverDer));
+			sender.UM("mdn@sender.example");
+			sender.Uw("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256");
+			sender.M(new BdK(Encoding.ASCII.GetBytes(Edi), "application/edi-x12", "test.edi"));
+			return sender;
+		}
+
+		private static KeyValuePair<string, byte[]> Receive(string headers, byte[] body, List<BwJ> received) {
+			return Receive(headers, body, received, false);
+		}
+
+		private static KeyValuePair<string, byte[]> Receive(string headers, byte[] body, List<BwJ> received, bool change) {
+			if (change) body[body.Length / 2] ^= 0x55;
+			BwJ receiver = new BwJ(null, new object());
+			receiver.j(new etP(3, AsTestCerts.ReceiverPfx, "pw", "*"));
+			receiver.hc(new etP(AsTestCerts.SenderDer));
+			receiver.hE(headers);
+			receiver.hb(body);
+			received.Add(receiver);
+			try {
+				receiver.fJ();
+			} catch (ewr) {
+				if (!change) throw; // ProcessRequest reports the failure after it has made the receipt
+			}
+			Bgo mdn = receiver.af();
+			return new KeyValuePair<string, byte[]>(mdn.j(), mdn.w());
+		}
+
+		[Fact]
+		public void As2SignedEncryptedMessageGetsAVerifiedSignedMdn() {
+			List<BwJ> received = new List<BwJ>();
+			using (Host host = new Host((h, b) => Receive(h, b, received))) {
+				Bww sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
+				sender.Wk();
+				Assert.Null(host.Error);
+				BwJ receiver = received[0];
+				Assert.Equal(Edi, Encoding.ASCII.GetString(receiver.aT().L()));
+				Bgo mdn = sender.ap();
+				Assert.True(mdn.M()); // signed
+				Assert.Contains("processed", mdn.L());
+				Assert.DoesNotContain("error", mdn.L().ToLowerInvariant());
+				Assert.Equal(sender.ax().Split(',')[0], mdn.X().Split(',')[0].Trim());
+			}
+		}
+
+		[Fact]
+		public void As2ChangedMessageGetsAFailedMdn() {
+			List<BwJ> received = new List<BwJ>();
+			using (Host host = new Host((h, b) => Receive(h, b, received, true))) {
+				Bww sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
+				Assert.Throws<ewr>(() => sender.Wk());
+				Assert.Null(host.Error);
+				Assert.NotEqual(0, received[0].NE()); // the receiver records the failure
+				Bgo mdn = sender.ap();
+				Assert.True(mdn.M());
+				Assert.Contains("processed/error: integrity-check-failed", mdn.L().ToLowerInvariant());
+			}
+		}
+	}
+}
