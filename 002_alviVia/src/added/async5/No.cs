@@ -288,6 +288,12 @@ namespace alviVia
             return upper;
         }
 
+        /// <summary>The certificate as .NET holds it (with its private key when the store has one).</summary>
+        internal X509Certificate2 X509()
+        {
+            return Cert();
+        }
+
         private X509Certificate2 Cert()
         {
             if (cert == null && xmlKey == null) Load();
@@ -471,6 +477,16 @@ namespace alviVia
                 if (ski != null) return JqY.UM(ski.SubjectKeyIdentifier);
             }
             return new byte[0];
+        }
+
+        /// <summary>The certificate's extensions, each as an Nq (OID, DER value, critical flag).</summary>
+        public Joi Ys()
+        {
+            Joi extensions = new Joi();
+            if (Cert() == null) return extensions;
+            foreach (X509Extension extension in cert.Extensions)
+                extensions.Add(new Nq(extension.Oid.Value, extension.RawData, extension.Critical));
+            return extensions;
         }
 
         /// <summary>The certificate's DER encoding.</summary>
