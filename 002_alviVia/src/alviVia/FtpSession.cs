@@ -25,43 +25,43 @@ namespace alviVia
 
         private string textA;
 
-        private hB channel;
+        private hB Y;
 
-        private int counterA;
+        private int dlg;
 
         internal int J;
 
-        private string numberText;
+        private string dlh;
 
-        private string[] itemsA;
+        private string[] dli;
 
         private string[] itemsB;
 
-        private bool flagH;
+        private bool dlk;
 
-        private bool flagI;
+        private bool dll;
 
-        private string userName;
+        private string dlm;
 
-        private string textB;
+        private string dln;
 
-        private string textC;
+        private string dlo;
 
-        private int counterB;
+        private int y;
 
-        private string userPassword;
+        private string p;
 
-        private string userAccount;
+        private string dlp;
 
         private bool flagJ;
 
-        private string textD;
+        private string dlr;
 
         private string remoteFile;
 
         private string textE;
 
-        private bool flagK;
+        private bool dlt;
 
         private bool flagL;
 
@@ -69,61 +69,61 @@ namespace alviVia
 
         private bool flagN;
 
-        private bool flagO;
+        private bool dlv;
 
-        private bool flagP;
+        private bool dlw;
 
-        private bool flagQ;
+        private bool dlx;
 
-        private bool flagR;
+        private bool dly;
 
         private bool flagS;
 
-        private string textF;
+        private string s;
 
-        private int indexA;
+        private int dlz;
 
-        private string timestampFormat;
+        private string d;
 
-        private string textG;
+        private string dma;
 
-        private hM entry;
+        private hM h;
 
-        private Jqa customListingRegex;
+        private Jqa dmb;
 
         private string customListingFormat;
 
-        private int customIndex1;
+        private int dmc;
 
-        private int customIndex2;
+        private int dmd;
 
-        private int customIndex0;
+        private int dme;
 
-        private int customIndex3;
+        private int dmf;
 
-        private string customTypeValue;
+        private string dmg;
 
-        private Jqa unixListingRegex;
+        private Jqa dmh;
 
-        private Jqa dosListingRegex;
+        private Jqa dmi;
 
-        private Jqa altListingRegex;
+        private Jqa I;
 
-        private oK container;
+        private oK dmj;
 
-        private he helper;
+        private he dmk;
 
-        private bool flagT;
+        private bool iR;
 
-        private Joi store;
+        private Joi dml;
 
-        private bool flagU;
+        private bool dmm;
 
         private bool flagV;
 
-        private bool flagW;
+        private bool dmo;
 
-        private int levelValue;
+        private int dmp;
 
         private bool flagX;
 
@@ -131,7 +131,7 @@ namespace alviVia
 
         private bool flagZ;
 
-        private string textH;
+        private string dmt;
 
         private string textI;
 
@@ -158,65 +158,65 @@ namespace alviVia
             flagF = true;
             flagG = true;
             textA = "";
-            channel = null;
-            counterA = 0;
+            Y = null;
+            dlg = 0;
             J = 0;
-            numberText = "0";
-            itemsA = new string[0];
+            dlh = "0";
+            dli = new string[0];
             itemsB = new string[0];
-            flagH = false;
-            flagI = false;
-            userName = "";
-            textB = "";
-            textC = "";
-            counterB = 0;
-            userPassword = "";
-            userAccount = "";
+            dlk = false;
+            dll = false;
+            dlm = "";
+            dln = "";
+            dlo = "";
+            y = 0;
+            p = "";
+            dlp = "";
             flagJ = false;
-            textD = "";
+            dlr = "";
             remoteFile = "";
             textE = "";
-            flagK = false;
+            dlt = false;
             flagL = false;
             flagM = true;
             flagN = false;
-            flagO = false;
-            flagP = false;
-            flagQ = false;
-            flagR = false;
+            dlv = false;
+            dlw = false;
+            dlx = false;
+            dly = false;
             flagS = true;
-            textF = "";
-            indexA = -1;
-            timestampFormat = "M/d/yyyy hh:mm:ss tt";
-            textG = "";
-            entry = null;
-            customListingRegex = null;
+            s = "";
+            dlz = -1;
+            d = "M/d/yyyy hh:mm:ss tt";
+            dma = "";
+            h = null;
+            dmb = null;
             customListingFormat = "";
-            customIndex1 = -1;
-            customIndex2 = -1;
-            customIndex0 = -1;
-            customIndex3 = -1;
-            customTypeValue = "";
+            dmc = -1;
+            dmd = -1;
+            dme = -1;
+            dmf = -1;
+            dmg = "";
             // Default listing patterns. In the first, group 1 is the entry type (d, l or -), group
             // 2 the size, group 3 the date text and group 4 the rest of the line as the name, so
             // names containing spaces survive. ResetState rebuilds the same three patterns.
-            unixListingRegex = new Jqa(@"([dl\-])(?:(?:[r\-][w\-][xst\-]){3})\s+\d*\s+(?:\S+\s+){0,2}\S+\s+(\d+)\s+((?:(?:[ \d]\d\s+[A-Z\u00C0-\u00ff][a-z\u00C0-\u00ff][a-z\u00C0-\u00ff])|(?:[A-Z\u00C0-\u00ff][a-z\u00C0-\u00ff][a-z\u00C0-\u00ff]\s+[ \d]\d)|(?:\d?\d\w\s+[ \d]\d\w))\s+(?:(?:\d\d\d\d\w?)|(?:\d{1,2}:\d\d(?:\s+(?:AM|PM))?)))\s+(.*)", 5);
+            dmh = new Jqa(@"([dl\-])(?:(?:[r\-][w\-][xst\-]){3})\s+\d*\s+(?:\S+\s+){0,2}\S+\s+(\d+)\s+((?:(?:[ \d]\d\s+[A-Z\u00C0-\u00ff][a-z\u00C0-\u00ff][a-z\u00C0-\u00ff])|(?:[A-Z\u00C0-\u00ff][a-z\u00C0-\u00ff][a-z\u00C0-\u00ff]\s+[ \d]\d)|(?:\d?\d\w\s+[ \d]\d\w))\s+(?:(?:\d\d\d\d\w?)|(?:\d{1,2}:\d\d(?:\s+(?:AM|PM))?)))\s+(.*)", 5);
             // Group 1 is the date and time, group 2 either "<DIR>" or the size, group 3 the name.
-            dosListingRegex = new Jqa(@"(\d\d-\d\d-\d\d(?:\d\d)?\s+\d\d:\d\d(?:AM|PM)?)\s+(<DIR>|\d+)\s+(.*)", 5);
+            dmi = new Jqa(@"(\d\d-\d\d-\d\d(?:\d\d)?\s+\d\d:\d\d(?:AM|PM)?)\s+(<DIR>|\d+)\s+(.*)", 5);
             // Group 1 is the size, group 2 the date, group 3 the name.
-            altListingRegex = new Jqa(@"[I-][AC-][R-][T-][E-][M-][U-][N-][P-]-(?:TCP|FTP)\s+[A]\s+[^\s]+\s+\d+\s+(\d+)\s+([A-Z][a-z][a-z]\s?\d\d\s+\d\d:\d\d)\s+(.*)", 5);
-            this.container = null;
-            helper = null;
-            flagT = true;
-            store = new Joi();
-            flagU = true;
+            I = new Jqa(@"[I-][AC-][R-][T-][E-][M-][U-][N-][P-]-(?:TCP|FTP)\s+[A]\s+[^\s]+\s+\d+\s+(\d+)\s+([A-Z][a-z][a-z]\s?\d\d\s+\d\d:\d\d)\s+(.*)", 5);
+            this.dmj = null;
+            dmk = null;
+            iR = true;
+            dml = new Joi();
+            dmm = true;
             flagV = false;
-            flagW = false;
-            levelValue = 7;
+            dmo = false;
+            dmp = 7;
             flagX = false;
             flagY = false;
             flagZ = true;
-            textH = "";
+            dmt = "";
             textI = "";
             flagExtra = false;
             counterC = 0;
@@ -227,37 +227,37 @@ namespace alviVia
 
         public override void G(object obj)
         {
-            if (obj is oK) container = (oK)obj;
+            if (obj is oK) dmj = (oK)obj;
 
             base.G(obj);
         }
 
         private void Initialize()
         {
-            helper = new he(this, biz);
+            dmk = new he(this, biz);
             // The previous channel is released with m(true) before a new one replaces it, so
             // repeated calls do not leave the old one behind.
-            if (channel != null)
+            if (Y != null)
             {
-                channel.m(true);
-                channel = null;
+                Y.m(true);
+                Y = null;
             }
-            channel = new hB(this, biz);
+            Y = new hB(this, biz);
             Dz(21);
             JD(JY.bin);
             QK(true);
-            counterA = 0;
+            dlg = 0;
             J = 0;
-            flagI = false;
+            dll = false;
             flagM = true;
             flagB = false;
             flagC = true;
-            flagO = flagP = false;
-            flagQ = false;
+            dlv = dlw = false;
+            dlx = false;
             flagS = true;
-            flagR = false;
+            dly = false;
             flagJ = false;
-            flagK = false;
+            dlt = false;
             // This clears login, file and listing state. by("") then fails to parse, which leaves
             // the address empty.
             ResetState();
@@ -269,9 +269,9 @@ namespace alviVia
         /// </summary>
         public override void m(bool disposing)
         {
-            if (channel != null)
+            if (Y != null)
             {
-                channel.Dispose();
+                Y.Dispose();
             }
             base.m(disposing);
         }
@@ -476,11 +476,11 @@ namespace alviVia
             }
         }
 
-        public bool Ey() => flagU;
+        public bool Ey() => dmm;
 
         public void hv(bool value)
         {
-            flagU = value;
+            dmm = value;
         }
 
         public bool EP() => flagV;
@@ -490,18 +490,18 @@ namespace alviVia
             flagV = value;
         }
 
-        private bool isFlagQ() => flagQ;
+        private bool isFlagQ() => dlx;
 
         private void setFlagQ(bool value)
         {
-            flagQ = value;
+            dlx = value;
         }
 
         public override void cv(int value)
         {
-            if (channel != null)
+            if (Y != null)
             {
-                channel.cv(value);
+                Y.cv(value);
             }
             base.cv(value);
         }
@@ -509,24 +509,24 @@ namespace alviVia
         public override void bl(int value)
         {
             base.bl(value);
-            channel.bl(value);
+            Y.bl(value);
         }
 
         public override void bN(int value)
         {
             base.bN(value);
-            channel.bN(value);
+            Y.bN(value);
         }
 
         /// <summary>
         /// Returns login, file names and listing patterns to their constructor defaults. flagB,
-        /// flagC, flagI, flagJ, flagK, flagM, flagO through flagS, J and counterA are not touched
+        /// flagC, dll, flagJ, dlt, flagM, dlv through flagS, J and dlg are not touched
         /// here; Initialize sets those itself.
         /// </summary>
         private void ResetState()
         {
-            userName = userPassword = userAccount = base.i = textD = remoteFile = "";
-            flagU = true;
+            dlm = p = dlp = base.i = dlr = remoteFile = "";
+            dmm = true;
             flagV = false;
             statusFlag = false;
             flagA = false;
@@ -535,39 +535,39 @@ namespace alviVia
             flagF = true;
             flagG = true;
             textA = "";
-            numberText = "0";
-            itemsA = new string[0];
+            dlh = "0";
+            dli = new string[0];
             itemsB = new string[0];
-            flagH = false;
-            textB = "";
-            textC = "";
-            counterB = 0;
+            dlk = false;
+            dln = "";
+            dlo = "";
+            y = 0;
             textE = "";
             flagL = false;
             flagN = false;
-            textF = "";
-            indexA = -1;
-            timestampFormat = "M/d/yyyy hh:mm:ss tt";
-            textG = "";
-            entry = null;
-            customListingRegex = null;
+            s = "";
+            dlz = -1;
+            d = "M/d/yyyy hh:mm:ss tt";
+            dma = "";
+            h = null;
+            dmb = null;
             customListingFormat = "";
-            customIndex1 = -1;
-            customIndex2 = -1;
-            customIndex0 = -1;
-            customIndex3 = -1;
-            customTypeValue = "";
-            unixListingRegex = new Jqa(@"([dl\-])(?:(?:[r\-][w\-][xst\-]){3})\s+\d*\s+(?:\S+\s+){0,2}\S+\s+(\d+)\s+((?:(?:[ \d]\d\s+[A-Z\u00C0-\u00ff][a-z\u00C0-\u00ff][a-z\u00C0-\u00ff])|(?:[A-Z\u00C0-\u00ff][a-z\u00C0-\u00ff][a-z\u00C0-\u00ff]\s+[ \d]\d)|(?:\d?\d\w\s+[ \d]\d\w))\s+(?:(?:\d\d\d\d\w?)|(?:\d{1,2}:\d\d(?:\s+(?:AM|PM))?)))\s+(.*)", 5);
-            dosListingRegex = new Jqa(@"(\d\d-\d\d-\d\d(?:\d\d)?\s+\d\d:\d\d(?:AM|PM)?)\s+(<DIR>|\d+)\s+(.*)", 5);
-            altListingRegex = new Jqa(@"[I-][AC-][R-][T-][E-][M-][U-][N-][P-]-(?:TCP|FTP)\s+[A]\s+[^\s]+\s+\d+\s+(\d+)\s+([A-Z][a-z][a-z]\s?\d\d\s+\d\d:\d\d)\s+(.*)", 5);
-            flagT = true;
-            store = new Joi();
-            flagW = false;
-            levelValue = 7;
+            dmc = -1;
+            dmd = -1;
+            dme = -1;
+            dmf = -1;
+            dmg = "";
+            dmh = new Jqa(@"([dl\-])(?:(?:[r\-][w\-][xst\-]){3})\s+\d*\s+(?:\S+\s+){0,2}\S+\s+(\d+)\s+((?:(?:[ \d]\d\s+[A-Z\u00C0-\u00ff][a-z\u00C0-\u00ff][a-z\u00C0-\u00ff])|(?:[A-Z\u00C0-\u00ff][a-z\u00C0-\u00ff][a-z\u00C0-\u00ff]\s+[ \d]\d)|(?:\d?\d\w\s+[ \d]\d\w))\s+(?:(?:\d\d\d\d\w?)|(?:\d{1,2}:\d\d(?:\s+(?:AM|PM))?)))\s+(.*)", 5);
+            dmi = new Jqa(@"(\d\d-\d\d-\d\d(?:\d\d)?\s+\d\d:\d\d(?:AM|PM)?)\s+(<DIR>|\d+)\s+(.*)", 5);
+            I = new Jqa(@"[I-][AC-][R-][T-][E-][M-][U-][N-][P-]-(?:TCP|FTP)\s+[A]\s+[^\s]+\s+\d+\s+(\d+)\s+([A-Z][a-z][a-z]\s?\d\d\s+\d\d:\d\d)\s+(.*)", 5);
+            iR = true;
+            dml = new Joi();
+            dmo = false;
+            dmp = 7;
             flagX = false;
             flagY = false;
             flagZ = true;
-            textH = "";
+            dmt = "";
             textI = "";
             counterC = 0;
             flagExtra = false;
@@ -583,7 +583,7 @@ namespace alviVia
 
         /// <summary>
         /// The format is "i0,i1,i2,i3[=value]|pattern". For example, "4,1,2,0=d|..." gives
-        /// customIndex0 4, customIndex1 1, customIndex2 2, customIndex3 0 and customTypeValue "d".
+        /// dme 4, dmc 1, dmd 2, dmf 0 and dmg "d".
         /// The split is at the first '|', so the pattern itself may contain '|'.
         /// </summary>
         public void hb(string value)
@@ -592,7 +592,7 @@ namespace alviVia
             // values.
             if (value == null || value.Length == 0)
             {
-                customListingRegex = null;
+                dmb = null;
             }
             else
             {
@@ -600,17 +600,17 @@ namespace alviVia
                 string[] indexes = JqY.F(JqY.UO(value, 0, separator), ",", true);
                 // Fewer than four indexes, or a non-numeric one, throws out of this method, and
                 // customListingFormat then keeps its previous value.
-                customIndex0 = int.Parse(indexes[0]);
-                customIndex1 = int.Parse(indexes[1]);
-                customIndex2 = int.Parse(indexes[2]);
+                dme = int.Parse(indexes[0]);
+                dmc = int.Parse(indexes[1]);
+                dmd = int.Parse(indexes[2]);
                 string[] typeParts = JqY.F(indexes[3], "=", true);
-                customIndex3 = int.Parse(typeParts[0]);
-                customTypeValue = "";
+                dmf = int.Parse(typeParts[0]);
+                dmg = "";
                 if (typeParts.Length > 1)
                 {
-                    customTypeValue = typeParts[1];
+                    dmg = typeParts[1];
                 }
-                customListingRegex = new Jqa(JqY.KW(value, separator + 1), 5);
+                dmb = new Jqa(JqY.KW(value, separator + 1), 5);
             }
             customListingFormat = value;
         }
@@ -625,21 +625,21 @@ namespace alviVia
         /// </summary>
         public void hW(string value)
         {
-            userName = value != null ? value : "";
+            dlm = value != null ? value : "";
         }
-        public string EM() => userName;
+        public string EM() => dlm;
 
         public void hG(string value)
         {
-            userPassword = value != null ? value : "";
+            p = value != null ? value : "";
         }
-        public string EV() => userPassword;
+        public string EV() => p;
 
         public void hT(string value)
         {
-            userAccount = value != null ? value : "";
+            dlp = value != null ? value : "";
         }
-        public string EH() => userAccount;
+        public string EH() => dlp;
 
         public void hd(string value)
         {

@@ -7,21 +7,21 @@ namespace alviVia{
 		internal async Task RunBaseActionAsync() {
 			await cd();
 		}
-		internal async Task RunAction4Async()
+		internal async Task L()
 		{
 			await hy(4);
 		}
-		internal async Task RunAction7Async(string value) {
+		internal async Task cj(string value) {
 			dlr = value;
 			await hy(7);
 		}
-		internal async Task RunAction8Async() {
+		internal async Task EE() {
 			await hy(8);
 		}
-		internal async Task RunAction3Async() {
+		internal async Task B() {
 			await hy(3);
 		}
-		internal async Task RunAction9Async() {
+		internal async Task q() {
 			await hy(9);
 		}
 		internal async Task RunAction17Async(string value) {
@@ -29,7 +29,7 @@ namespace alviVia{
 			this.v = value != null ? value : "";
 			await hy(17);
 		}
-		internal async Task RunAction5Async() {
+		internal async Task n() {
 			await hy(5);
 		}
 		internal async Task EnsureConnectedAsync() {
@@ -41,28 +41,28 @@ namespace alviVia{
 				await OW();
 			}
 		}
-		internal async Task RunAction13Async() {
+		internal async Task bU() {
 			await hy(13);
 		}
-		internal async Task RunAction10Async(string value) {
+		internal async Task cE(string value) {
 			hd(value);
 			await hy(10);
 		}
-		internal async Task RunAction11Async(string value) {
+		internal async Task cS(string value) {
 			hd(value);
 			await hy(11);
 		}
-		internal async Task RunAction2Async() {
+		internal async Task EO() {
 			await hy(2);
 		}
-		internal async Task WriteFromAsync(JaJ stream) {
+		internal async Task ca(JaJ stream) {
 			await w(stream);
 			// base.i is cleared only when a stream was passed; a null stream leaves it unchanged.
 			if (stream != null) {
 				base.i = "";
 			}
 		}
-		internal async Task ReadIntoAsync(JaJ stream) {
+		internal async Task cM(JaJ stream) {
 			a(stream);
 			if (stream != null) {
 				base.i = "";

@@ -42,7 +42,7 @@ namespace alviVia {
 			}
 
 			Y.DJ(true);
-			Y.H(o());
+			Y.H(t());
 
 			bool verify = dlv;
 			bool verifyxfer = dlw;
@@ -144,7 +144,7 @@ namespace alviVia {
 							if (dly) {
 								str7 = j(AI(), JqY.E(".", strArray, 0, 4));
 							} else {
-								if (N) {
+								if (dlu) {
 									str7 = AI();
 								} else {
 									str7 = JqY.E(".", strArray, 0, 4);

@@ -76,7 +76,7 @@ namespace alviVia {
     await this.hy(17);
   }
 
-  private async Task RunDefaultOperationAsync() {
+  internal async Task EW() {
     await this.hy(0);
   }
 

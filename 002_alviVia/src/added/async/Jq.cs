@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 
 namespace alviVia {
 	/// <summary>
@@ -44,10 +45,11 @@ namespace alviVia {
 		// ----- waits -----
 
 		/// <summary>Waits on lockObject for at most milliseconds, or until r(lockObject) signals it.</summary>
-		public static void I(object lockObject, int milliseconds) {
+		public static Task I(object lockObject, int milliseconds) {
 			lock (lockObject) {
 				Monitor.Wait(lockObject, milliseconds);
 			}
+			return Task.FromResult(0);
 		}
 
 		/// <summary>Wakes every thread waiting in I on lockObject.</summary>

@@ -20,6 +20,14 @@ namespace alviVia
 			this.fileTime = fileTime;
 		}
 
+		/// <summary>An empty entry.</summary>
+		public Kv() : this("", "", false, false, 0, "")
+		{
+		}
+
+		/// <summary>A copy of the entry.</summary>
+		public object Clone() { return MemberwiseClone(); }
+
 		/// <summary>The raw listing line.</summary>
 		public string B() { return this.dirEntry; }
 

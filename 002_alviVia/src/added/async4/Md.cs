@@ -12,7 +12,7 @@ namespace alviVia {
 	/// the error an event handler raised (see JY.N / V) or the interrupt, so either stops the
 	/// operation. Engines with a connection override cT to service it.
 	/// </summary>
-	internal class Md : JY {
+	internal partial class Md : JY {
 		/// <summary>The default timeout of an operation, in seconds.</summary>
 		protected internal int d = 60;
 		/// <summary>Milliseconds in a second (timeouts are set in seconds and counted in milliseconds).</summary>

@@ -22,7 +22,7 @@ namespace alviVia {
 	/// (FireSSLStatus, which with the server certificate check reaches an owner that is an ae). A connection accepted by a server engine (Sr) starts reading when the
 	/// server has registered it.
 	/// </summary>
-	internal class Mf : Md {
+	internal partial class Mf : Md {
 		private object owner;
 		private Socket socket;
 		private Stream stream;
@@ -215,7 +215,10 @@ namespace alviVia {
 		}
 
 		private async Task Connect() {
-			if (connected) return;
+			if (connected) {
+				if (adopted) await OpenAdopted().ConfigureAwait(false);
+				return;
+			}
 			if (remoteHost.Length == 0) throw new Jqo(101, "No remote host specified.");
 			W("RemoteHostResolving", 0, "Resolving " + remoteHost + ".", "");
 			IPAddress address;
@@ -263,6 +266,10 @@ namespace alviVia {
 			}
 			K(1, "Connected to " + remoteHost + ":" + remotePort + ".", "Info");
 			W("Connected", 0, "OK", "");
+			if (OpensInBackground()) {
+				Task background = OpenedInBackground();
+				return;
+			}
 			await A(0, "OK").ConfigureAwait(false);
 			Task reading = Receive();
 		}
@@ -286,7 +293,7 @@ namespace alviVia {
 			}
 			SslStream secured = new SslStream(plain, true, CheckServer);
 			try {
-				await secured.AuthenticateAsClientAsync(remoteHost, new X509CertificateCollection(), SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false).ConfigureAwait(false);
+				await secured.AuthenticateAsClientAsync(tlsHost.Length > 0 ? tlsHost : remoteHost, new X509CertificateCollection(), SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false).ConfigureAwait(false);
 			} catch (Exception e) when (e is AuthenticationException || e is IOException) {
 				throw new Jqo(e, 270, "TLS handshake failed: " + e.Message);
 			} finally {
@@ -371,7 +378,8 @@ namespace alviVia {
 		/// owner that hears TLS events (ae) sees it and may change the decision (SSLServerAuthentication).
 		/// </summary>
 		private bool CheckServer(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors) {
-			bool[] accept = { acceptAnyServerCert || errors == SslPolicyErrors.None };
+			serverCert = certificate == null ? null : new No(certificate.GetRawCertData());
+			bool[] accept = { acceptAnyServerCert || errors == SslPolicyErrors.None || Accepts(certificate) };
 			ae listener = owner as ae;
 			if (listener != null && certificate != null) {
 				listener.FireSSLServerAuthentication(certificate.GetRawCertData(), certificate.Subject, certificate.Issuer, errors == SslPolicyErrors.None ? "OK" : errors.ToString(), accept);

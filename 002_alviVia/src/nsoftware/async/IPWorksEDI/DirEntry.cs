@@ -1,6 +1,9 @@
 using System;
 using System.ComponentModel;
 using EDIInternal;
+using InternalException = alviVia.Jqo;
+using IDescriptive = alviVia.JoB;
+using DirEntryCore = alviVia.Kv;
 
 namespace nsoftware.@async.IPWorksEDI {
 	/// <summary>
@@ -20,7 +23,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[DefaultValue("")]
 	public string Entry {
 	get {
-		try { return obj.GetEntry(); }
+		try { return obj.B(); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	}
@@ -28,7 +31,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[DefaultValue("")]
 	public string FileName {
 	get {
-		try { return obj.GetFileName(); }
+		try { return obj.o(); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	}
@@ -36,7 +39,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[DefaultValue(0)]
 	public long FileSize {
 	get {
-		try { return obj.GetFileSize(); }
+		try { return obj.F(); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	}
@@ -44,7 +47,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[DefaultValue("")]
 	public string FileTime {
 	get {
-		try { return obj.GetFileTime(); }
+		try { return obj.P(); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	}
@@ -52,7 +55,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[DefaultValue(false)]
 	public bool IsDir {
 	get {
-		try { return obj.GetIsDir(); }
+		try { return obj.V(); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	}
@@ -60,7 +63,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[DefaultValue(false)]
 	public bool IsSymlink {
 	get {
-		try { return obj.GetIsSymlink(); }
+		try { return obj.j(); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	}
@@ -73,7 +76,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	/// </summary>
 	public void Dispose() {
 		if (obj != null && obj is IDisposable) {
-			((IDisposable)obj).Dispose();
+			((IDisposable)(object)obj).Dispose();
 		}
 
 		obj = null;
@@ -95,7 +98,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public string[] GetDescriptiveProps() {
 		if (obj is IDescriptive) {
-			return ((IDescriptive) obj).GetDescriptiveProps();
+			return ((IDescriptive)(object) obj).GetDescriptiveProps();
 		} else
 			return new string[0];
 	}
@@ -103,7 +106,7 @@ namespace nsoftware.@async.IPWorksEDI {
 	[EditorBrowsable(EditorBrowsableState.Never)]
 	public bool GetShouldSerialize() {
 		if (obj is IDescriptive) {
-			return ((IDescriptive) obj).GetShouldSerialize();
+			return ((IDescriptive)(object) obj).GetShouldSerialize();
 		} else
 			return false;
 	}

@@ -2,6 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using EDIInternal;
+using Wrapper = alviVia.JaK;
+using EnumeratorWrapper = alviVia.Jah;
+using InternalList = alviVia.Joi;
+using DirEntryCore = alviVia.Kv;
 
 namespace nsoftware.@async.IPWorksEDI {
  /// <summary>

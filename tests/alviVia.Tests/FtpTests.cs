@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using alviVia;
+using Xunit;
+
+namespace alviVia.Tests {
+	/// <summary>
+	/// The async FTP engine (hJ) behind the public Ftp component, driven through the members the
+	/// component calls, against the local server of tests/servers/ftp.sh (FTP_PORT, FTP_USER,
+	/// FTP_PASSWORD, FTP_ROOT): plain and with explicit TLS.
+	/// </summary>
+	public class FtpTests {
+		/// <summary>The component's side of the engine: records its events and accepts the test server's certificate.</summary>
+		private sealed class Owner : oK {
+			public readonly List<string> Names = new List<string>();
+			public readonly List<string> Trail = new List<string>();
+			public int Certificates;
+			public void FireConnectionStatus(string connectionEvent, int statusCode, string description) { }
+			public void FireDirList(string dirEntry, string fileName, bool isDir, long fileSize, string fileTime) { Names.Add(fileName + (isDir ? "/" : "") + " " + fileSize); }
+			public void FireEndTransfer(int direction) { }
+			public void FireError(int errorCode, string description) { }
+			public void FirePITrail(int direction, string message) { lock (Trail) Trail.Add(direction + " " + message); }
+			public void FireStartTransfer(int direction) { }
+			public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) { }
+			public void FireSSLStatus(string message) { }
+			public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { Certificates++; accept[0] = true; }
+		}
+
+		private static string Env(string name) {
+			string value = Environment.GetEnvironmentVariable(name);
+			Assert.False(string.IsNullOrEmpty(value), name + " is not set: start tests/servers/ftp.sh");
+			return value;
+		}
+
+		private static hJ Client(Owner owner, bool tls, bool passive = true, string password = null) {
+			hJ ftp = new hJ(owner, new object());
+			ftp.by("127.0.0.1");
+			ftp.Dz(int.Parse(Env("FTP_PORT")));
+			ftp.hW(Env("FTP_USER"));
+			ftp.hG(password ?? Env("FTP_PASSWORD"));
+			ftp.hj(passive);
+			ftp.cv(20);
+			if (tls) ftp.bc(2);
+			return ftp;
+		}
+
+		[Theory]
+		[InlineData(false, true)]
+		[InlineData(true, true)]
+		[InlineData(false, false)]
+		public async Task FilesGoUpAndDownAndAreListedRenamedAndDeleted(bool tls, bool passive) {
+			Owner owner = new Owner();
+			hJ ftp = Client(owner, tls, passive);
+			string folder = "dir-" + Guid.NewGuid().ToString("N");
+			Directory.CreateDirectory(Path.Combine(Env("FTP_ROOT"), folder));
+			string local = Path.Combine(Path.GetTempPath(), "ftp-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(local);
+			byte[][] contents = { new byte[70000], System.Text.Encoding.ASCII.GetBytes("line one\r\nline two\n") };
+			new Random(5).NextBytes(contents[0]);
+			await ftp.AA();
+			await ftp.cn(2);
+			await ftp.z("/" + folder);
+			Assert.Equal("/" + folder, await ftp.V());
+			for (int n = 0; n < 2; n++) {
+				File.WriteAllBytes(Path.Combine(local, "up" + n), contents[n]);
+				ftp.QO(Path.Combine(local, "up" + n));
+				ftp.hd("file" + n + ".bin");
+				await ftp.EO();
+			}
+			ftp.hd("");
+			await ftp.n();
+			Assert.Equal(new[] { "file0.bin 70000", "file1.bin 19" }, owner.Names.OrderBy(x => x));
+			for (int n = 0; n < 2; n++) {
+				ftp.hn(true);
+				ftp.QO(Path.Combine(local, "down" + n));
+				ftp.hd("file" + n + ".bin");
+				await ftp.X();
+				Assert.Equal(contents[n], File.ReadAllBytes(Path.Combine(local, "down" + n)));
+			}
+			ftp.hd("file0.bin");
+			await ftp.cj("renamed.bin");
+			Assert.Equal(70000L, await ftp.H());
+			await ftp.ci("file1.bin");
+			Assert.Equal(new[] { "renamed.bin" }, Directory.GetFiles(Path.Combine(Env("FTP_ROOT"), folder)).Select(Path.GetFileName));
+			await ftp.q();
+			Assert.False(ftp.Ay());
+			Assert.Equal(tls, owner.Certificates > 0);
+			Assert.Equal(tls, owner.Trail.Contains("0 PROT P"));
+			Assert.Equal(passive, owner.Trail.Contains("0 PASV"));
+		}
+
+		[Fact]
+		public async Task WrongPasswordIsRefused() {
+			hJ ftp = Client(new Owner(), false, true, "not-the-password");
+			Jqo refused = await Assert.ThrowsAsync<Jqo>(() => ftp.AA());
+			Assert.Equal(530, refused.n());
+		}
+
+		[Fact]
+		public async Task MissingFileIsReported() {
+			hJ ftp = Client(new Owner(), false);
+			await ftp.cn(2);
+			ftp.QO(Path.Combine(Path.GetTempPath(), "ftp-missing-" + Guid.NewGuid().ToString("N")));
+			ftp.hd("no-such-file.bin");
+			Jqo missing = await Assert.ThrowsAsync<Jqo>(() => ftp.X());
+			Assert.Equal(550, missing.n());
+			Assert.False(await ftp.i());
+		}
+	}
+}
