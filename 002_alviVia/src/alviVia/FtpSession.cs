@@ -131,13 +131,13 @@ namespace alviVia
 
         private bool flagZ;
 
-        private string dmt;
+        private string textH;
 
         private string textI;
 
         private bool flagExtra;
 
-        private int counterC;
+        private int dmt;
 
         public byte[] b;
 
@@ -216,10 +216,10 @@ namespace alviVia
             flagX = false;
             flagY = false;
             flagZ = true;
-            dmt = "";
+            textH = "";
             textI = "";
             flagExtra = false;
-            counterC = 0;
+            dmt = 0;
             b = JY.bil;
             G(container);
             Initialize();
@@ -567,9 +567,9 @@ namespace alviVia
             flagX = false;
             flagY = false;
             flagZ = true;
-            dmt = "";
+            textH = "";
             textI = "";
-            counterC = 0;
+            dmt = 0;
             flagExtra = false;
         }
 

@@ -21,7 +21,6 @@ namespace alviVia {
 		private bool closeAfter;
 		private bool dataFlag;
 		private bool keepFlag;
-		private string mode = "";
 
 		public CY(object context) : base(null, context) {
 		}
@@ -85,10 +84,10 @@ namespace alviVia {
 			return Task.FromResult(0);
 		}
 
-		/// <summary>The local port waited on (0 while not listening).</summary>
-		public int AK() {
+		/// <summary>The local port: the one waited on while listening.</summary>
+		public new int AK() {
 			TcpListener current = listener;
-			return current == null ? 0 : ((IPEndPoint)current.LocalEndpoint).Port;
+			return current == null ? base.AK() : ((IPEndPoint)current.LocalEndpoint).Port;
 		}
 
 		/// <summary>Whether the connection is idle: neither open nor waiting to be opened.</summary>
@@ -139,8 +138,5 @@ namespace alviVia {
 			keepFlag = value;
 		}
 
-		public void bI(string value) {
-			mode = value ?? "";
-		}
 	}
 }

@@ -1,36 +1,32 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
-using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 
 namespace alviVia {
 	/// <summary>
 	/// What the FTP engine (hJ) and its data connection (hB) use of a connection: the local address
-	/// as set (cco), the firewall (ccx), IPv6 (FH), the remote IP address (tw), the TLS certificates
-	/// (the one accepted, bZ; the server's, Ab; the client's, As), the host name TLS checks (DX), the
+	/// as set (cco), the firewall (ccx), IPv6 (FH), the remote IP address (tw), the host name TLS checks (DX), the
 	/// TLS options a data connection takes over from its control connection (kept as set), and a
 	/// socket a listener accepted (Dv), opened like a connected one.
 	/// </summary>
 	internal partial class Mf {
-		/// <summary>The firewall settings.</summary>
-		protected internal hP ccx;
 		private bool adopted;
 		private bool ipv6;
 		private string tlsHost = "";
-		private No acceptedCert;
-		private No serverCert;
-		private No clientCert;
 		private object session;
 		private readonly int[] tlsOptions = new int[11];
+
+		/// <summary>The firewall settings (tE).</summary>
+		protected internal hP ccx {
+			get { return firewall; }
+		}
 
 		/// <summary>The local address as set ("" for any).</summary>
 		protected internal string cco {
 			get { return localHost; }
 		}
 
-		public hP tE() { return ccx; }
-		public void DK(hP value) { ccx = value; }
 		public bool FH() { return ipv6; }
 		public void QI(bool value) { ipv6 = value; }
 
@@ -41,18 +37,8 @@ namespace alviVia {
 			return remote == null ? "" : remote.Address.ToString();
 		}
 
-		/// <summary>The server certificate accepted whatever the chain check says (SSLAcceptServerCert).</summary>
-		public No bZ() { return acceptedCert; }
-		public void bb(No value) { acceptedCert = value; }
-		/// <summary>The certificate the server presented (SSLServerCert).</summary>
-		public No Ab() { return serverCert; }
-		/// <summary>The client certificate (SSLCert).</summary>
-		public No As() { return clientCert; }
-		public void bA(No value) { clientCert = value; }
 		/// <summary>The host name the server certificate is checked against ("": the remote host).</summary>
 		public void DX(string host) { tlsHost = host ?? ""; }
-		/// <summary>The largest block handed on or sent at once.</summary>
-		public int Hr() { return blockSize; }
 		/// <summary>The TLS session of the connection, for a data connection to take over.</summary>
 		public new object V() { return tls ?? session; }
 		public void X(object value) { session = value; }
@@ -79,15 +65,6 @@ namespace alviVia {
 		public int Fg() { return tlsOptions[9]; }
 		public void Qb(int value) { tlsOptions[9] = value; }
 		public void Qy(int value) { tlsOptions[10] = value; }
-
-		private bool Accepts(X509Certificate certificate) {
-			if (acceptedCert == null || certificate == null) return false;
-			byte[] accepted = acceptedCert.M();
-			byte[] presented = certificate.GetRawCertData();
-			if (accepted.Length != presented.Length) return false;
-			for (int i = 0; i < accepted.Length; i++) if (accepted[i] != presented[i]) return false;
-			return true;
-		}
 
 		/// <summary>Takes over a socket a listener accepted; d(true, ...) then opens it as a connected one.</summary>
 		internal void Dv(Socket accepted) {

@@ -42,10 +42,6 @@ namespace alviVia {
 			return EW();
 		}
 
-		public Task m() {
-			return bT();
-		}
-
 		public Task cz(string command) {
 			return hQ(command);
 		}

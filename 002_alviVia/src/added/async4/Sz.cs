@@ -39,6 +39,8 @@ namespace alviVia {
 		private readonly MemoryStream partial = new MemoryStream();
 
 		public Sz(object owner, object context) : base(owner, context) {
+			bh();
+			bc(cex);
 		}
 
 		/// <summary>The progress of a transfer: its total size in bytes (x) and the percentage done (n).</summary>
