@@ -235,7 +235,10 @@ namespace alviVia {
 		}
 
 		private async Task Connect() {
-			if (connected) return;
+			if (connected) {
+				if (adopted) await OpenAdopted().ConfigureAwait(false);
+				return;
+			}
 			if (remoteHost.Length == 0) throw new Jqo(101, "No remote host specified.");
 			W("RemoteHostResolving", 0, "Resolving " + remoteHost + ".", "");
 			IPAddress address;
@@ -283,6 +286,10 @@ namespace alviVia {
 			}
 			K(1, "Connected to " + remoteHost + ":" + remotePort + ".", "Info");
 			W("Connected", 0, "OK", "");
+			if (OpensInBackground()) {
+				Task background = OpenedInBackground();
+				return;
+			}
 			await A(0, "OK").ConfigureAwait(false);
 			Task reading = Receive();
 		}
@@ -306,7 +313,7 @@ namespace alviVia {
 			}
 			SslStream secured = new SslStream(plain, true, CheckServer);
 			try {
-				await secured.AuthenticateAsClientAsync(remoteHost, ClientCertificates(), SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false).ConfigureAwait(false);
+				await secured.AuthenticateAsClientAsync(tlsHost.Length > 0 ? tlsHost : remoteHost, ClientCertificates(), SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false).ConfigureAwait(false);
 			} catch (Exception e) when (e is AuthenticationException || e is IOException) {
 				throw new Jqo(e, 270, "TLS handshake failed: " + e.Message);
 			} finally {
