@@ -3,9 +3,9 @@ using System.Threading.Tasks;
 
 namespace alviVia {
 	/// <summary>
-	/// The client settings of Mf that the components hand through: the firewall (DK / tE), the
-	/// client certificate (bb / bZ), a server certificate accepted whatever its chain says (bA /
-	/// As), the certificate the server showed on the last connection (Ab), the socket buffer
+	/// The client settings of Mf that the components hand through: the firewall (DK / tE), a
+	/// server certificate accepted whatever its chain says (bb / bZ: SSLAcceptServerCert), the
+	/// client certificate (bA / As: SSLCert), the certificate the server showed on the last connection (Ab), the socket buffer
 	/// size (Hr) and DoEvents (m).
 	/// </summary>
 	internal partial class Mf {
@@ -24,24 +24,31 @@ namespace alviVia {
 			firewall = value;
 		}
 
-		/// <summary>The client certificate.</summary>
-		public No bZ() {
-			return clientCert;
-		}
-
-		/// <summary>Sets the client certificate.</summary>
-		public void bb(No value) {
-			clientCert = value;
-		}
-
 		/// <summary>The server certificate accepted even when its chain does not check out.</summary>
-		public No As() {
+		public No bZ() {
 			return acceptedCert;
 		}
 
 		/// <summary>Sets the server certificate accepted even when its chain does not check out.</summary>
-		public void bA(No value) {
+		public void bb(No value) {
 			acceptedCert = value;
+		}
+
+		/// <summary>The client certificate.</summary>
+		public No As() {
+			return clientCert;
+		}
+
+		/// <summary>Sets the client certificate.</summary>
+		public void bA(No value) {
+			clientCert = value;
+		}
+
+		/// <summary>The client certificate (with its private key) for the TLS handshake.</summary>
+		private X509CertificateCollection ClientCertificates() {
+			X509CertificateCollection own = new X509CertificateCollection();
+			if (clientCert != null && clientCert.X509() != null) own.Add(clientCert.X509());
+			return own;
 		}
 
 		/// <summary>The certificate the server showed on the last TLS connection (null before one).</summary>
