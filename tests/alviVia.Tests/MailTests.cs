@@ -10,7 +10,7 @@ using Xunit;
 namespace alviVia.Tests {
 	/// <summary>
 	/// The mail engines of both trees against the local servers that tests/servers/*.sh start
-	/// (SMTP_PORT/SMTP_ROOT: aiosmtpd keeping a maildir).
+	/// (SMTP_PORT/SMTP_ROOT: aiosmtpd keeping a maildir; IMAP_PORT/POP_PORT/MAIL_ROOT: Dovecot).
 	/// </summary>
 	public class MailTests {
 		internal static int Port(string name) {
@@ -124,6 +124,87 @@ namespace alviVia.Tests {
 			} finally {
 				Directory.Delete(folder, true);
 			}
+		}
+
+		/// <summary>Hands a message to the IMAP/POP server's mailbox of user (the server's own delivery tool).</summary>
+		internal static void Deliver(string user, string mailbox, string message) {
+			string root = Environment.GetEnvironmentVariable("MAIL_ROOT");
+			Assert.False(string.IsNullOrEmpty(root), "MAIL_ROOT is not set: tests/run.sh starts the mail servers (tests/servers)");
+			System.Diagnostics.ProcessStartInfo start = new System.Diagnostics.ProcessStartInfo("doveadm",
+				"-c " + Path.Combine(root, "dovecot.conf") + " save -u " + user + " -m " + mailbox) {
+				UseShellExecute = false, RedirectStandardInput = true, RedirectStandardError = true
+			};
+			using (System.Diagnostics.Process save = System.Diagnostics.Process.Start(start)) {
+				save.StandardInput.Write(message.Replace("\r\n", "\n"));
+				save.StandardInput.Close();
+				string error = save.StandardError.ReadToEnd();
+				save.WaitForExit();
+				Assert.True(save.ExitCode == 0, error);
+			}
+		}
+
+		internal static string Mail(string subject, string body) {
+			return "From: Sender <sender@example.org>\r\nTo: First <first@example.org>, second@example.net\r\nCc: third@example.com\r\n"
+				+ "Subject: " + subject + "\r\nDate: Sun, 13 Dec 2026 10:00:00 +0000\r\n\r\n" + body + "\r\n";
+		}
+
+		/// <summary>The component side of the async POP engine.</summary>
+		internal sealed class PopOwner : @or {
+			public readonly List<string> Listed = new List<string>();
+			public readonly List<string> Headers = new List<string>();
+			public void FireConnectionStatus(string connectionEvent, int statusCode, string description) { }
+			public void FireError(int errorCode, string description) { }
+			public void FirePITrail(int direction, string message) { }
+			public void FireHeader(string field, string value) { Headers.Add(field + ": " + value); }
+			public void FireMessageList(int messageNumber, string messageUID, int messageSize) { Listed.Add(messageNumber + " " + messageSize); }
+			public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text, bool EOL) { }
+			public void FireSSLStatus(string message) { }
+			public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { }
+		}
+
+		[Fact]
+		public async Task AsyncPopListsRetrievesAndDeletes() {
+			string user = "pop" + Guid.NewGuid().ToString("N");
+			Deliver(user, "INBOX", Mail("First", "one"));
+			Deliver(user, "INBOX", Mail("Second", "two\r\n.dotted"));
+			PopOwner owner = new PopOwner();
+			uN pop = new uN(owner, new object());
+			pop.KJ("127.0.0.1");
+			pop.Kp(Port("POP_PORT"));
+			pop.Kh(user);
+			pop.KZ("secret");
+			await pop.AA();
+			Assert.Equal(2, pop.Ri());
+			await pop.n();
+			Assert.Equal(2, owner.Listed.Count);
+			pop.Is(2);
+			await pop.i();
+			Assert.Equal("two\r\n.dotted\r\n", pop.Rc());
+			Assert.Equal("Second", pop.RB());
+			Assert.Contains("Subject: Second", owner.Headers);
+			Assert.Equal(new[] { "first@example.org", "second@example.net", "third@example.com" }, pop.z().Cast<Cv>().Select(r => r.i()));
+			Assert.Equal(1, pop.z().Cast<Cv>().Count(r => r.V() == 1));
+			pop.Is(1);
+			await pop.F();
+			await pop.AW();
+			await pop.AA();
+			Assert.Equal(1, pop.Ri());
+			await pop.i();
+			Assert.Equal("Second", pop.RB());
+			await pop.AW();
+		}
+
+		[Fact]
+		public async Task AsyncPopRefusesAWrongPassword() {
+			uN pop = new uN(new PopOwner(), new object());
+			pop.KJ("127.0.0.1");
+			pop.Kp(Port("POP_PORT"));
+			pop.Kh("pop" + Guid.NewGuid().ToString("N"));
+			pop.KZ("wrong");
+			Jqo refused = await Assert.ThrowsAsync<Jqo>(() => pop.AA());
+			Assert.Contains("-ERR", refused.Message);
+			for (int i = 0; i < 500 && pop.Ay(); i++) await Task.Delay(10);
+			Assert.False(pop.Ay());
 		}
 
 		[Fact]

@@ -2,6 +2,7 @@
 # config on two free 127.0.0.1 ports, plain logins over the local connection. Any user name logs in with the
 # password "secret"; each user's mail is the maildir $MAIL_ROOT/home/<user>/Maildir, which tests fill with
 # `doveadm -c $MAIL_ROOT/dovecot.conf save -u <user> -m <mailbox>` (the message on standard input).
+# A refused login makes the server hold the next login from 127.0.0.1 for a few seconds (Dovecot's auth penalty).
 # Exports IMAP_PORT, POP_PORT and MAIL_ROOT and adds its pid to pids.
 MAIL_ROOT=$(mktemp -d /tmp/dovecot-test.XXXXXX)
 chmod 755 "$MAIL_ROOT"

@@ -149,7 +149,7 @@ namespace alviVia {
     
     public override void KQ(int ab) {
       if ((ab == 6)) {
-        base.O = true;
+        base.epi = true;
       }
       base.KQ(ab);
     }

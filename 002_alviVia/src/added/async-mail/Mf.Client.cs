@@ -1,3 +1,5 @@
+using System.Net;
+using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 
@@ -35,12 +37,12 @@ namespace alviVia {
 		}
 
 		/// <summary>The client certificate.</summary>
-		public No As() {
+		public virtual No As() {
 			return clientCert;
 		}
 
 		/// <summary>Sets the client certificate.</summary>
-		public void bA(No value) {
+		public virtual void bA(No value) {
 			clientCert = value;
 		}
 
@@ -52,13 +54,35 @@ namespace alviVia {
 		}
 
 		/// <summary>The certificate the server showed on the last TLS connection (null before one).</summary>
-		public No Ab() {
+		public virtual No Ab() {
 			return serverCert;
 		}
 
 		/// <summary>The socket's send and receive buffer size (0: the system's).</summary>
 		public int Hr() {
 			return bufferSize;
+		}
+
+		private bool useIPv6;
+
+		/// <summary>Whether a host name is connected to by its IPv6 address when it has one (UseIPv6).</summary>
+		public bool FH() {
+			return useIPv6;
+		}
+
+		/// <summary>Sets whether a host name is connected to by its IPv6 address when it has one.</summary>
+		public void QI(bool value) {
+			useIPv6 = value;
+		}
+
+		/// <summary>The address of a host to connect to: its first, or with UseIPv6 its first IPv6 one.</summary>
+		private IPAddress Pick(IPAddress[] addresses) {
+			if (useIPv6) {
+				foreach (IPAddress address in addresses) {
+					if (address.AddressFamily == AddressFamily.InterNetworkV6) return address;
+				}
+			}
+			return addresses[0];
 		}
 
 		/// <summary>Processes pending events once (DoEvents): one step of the pump (cT).</summary>

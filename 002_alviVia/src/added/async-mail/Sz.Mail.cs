@@ -13,7 +13,7 @@ namespace alviVia {
 	/// </summary>
 	internal partial class Sz {
 		/// <summary>Whether the login is integrated (Kerberos, AuthMechanism 6).</summary>
-		protected internal new bool O;
+		protected internal bool epi;
 		/// <summary>The SSL start mode of the engine's protocol (bh sets it).</summary>
 		protected internal int cex = 3;
 		/// <summary>The bytes sent so far in the current transfer.</summary>

@@ -241,7 +241,7 @@ namespace alviVia {
 			IPAddress address;
 			if (!IPAddress.TryParse(remoteHost, out address)) {
 				try {
-					address = (await Dns.GetHostAddressesAsync(remoteHost).ConfigureAwait(false))[0];
+					address = Pick(await Dns.GetHostAddressesAsync(remoteHost).ConfigureAwait(false));
 				} catch (SocketException e) {
 					throw new Jqo(e, e.ErrorCode, "Cannot resolve " + remoteHost + ": " + e.Message);
 				}

@@ -1,7 +1,13 @@
 namespace alviVia
 {
-    /// <summary>Marks the sync mail-receiving engines and the POP component; no members are called through it.</summary>
-    internal interface eNM
+    /// <summary>
+    /// What the sync POP client (eLL) reports to its owner (the Pop component, or the AS1 engines
+    /// BMr and BMz): the SMTP client's events (eNd), each header of a retrieved message and each
+    /// entry of a message list.
+    /// </summary>
+    internal interface eNM : eNd
     {
+        void FireHeader(string field, string value);
+        void FireMessageList(int messageNumber, string messageUID, int messageSize);
     }
 }
