@@ -1,10 +1,14 @@
 namespace alviVia
 {
-	/// <summary>A name and value pair (a form field of a GISB request).</summary>
-	internal sealed class JBx
+	/// <summary>A name and value pair (a form field of a GISB request), g / a the name, V / o the value.</summary>
+	internal sealed class JBx : Jqr
 	{
-		private readonly string name;
-		private readonly string value;
+		private string name = "";
+		private string value = "";
+
+		public JBx()
+		{
+		}
 
 		public JBx(string name, string value)
 		{
@@ -18,10 +22,20 @@ namespace alviVia
 			return this.name;
 		}
 
+		public void a(string value)
+		{
+			this.name = value ?? "";
+		}
+
 		/// <summary>The value.</summary>
 		public string V()
 		{
 			return this.value;
+		}
+
+		public void o(string value)
+		{
+			this.value = value ?? "";
 		}
 	}
 }

@@ -26,7 +26,7 @@ namespace nsoftware.@async.IPWorksEDI {
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	set {
-		try { obj.SetName(value); }
+		try { obj.a(value); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	}
@@ -38,7 +38,7 @@ namespace nsoftware.@async.IPWorksEDI {
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	set {
-		try { obj.SetValue(value); }
+		try { obj.o(value); }
 		catch (InternalException ex) { throw new IPWorksEDIException(ex); }
 	}
 	}
