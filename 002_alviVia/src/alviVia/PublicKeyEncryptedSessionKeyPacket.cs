@@ -7,7 +7,7 @@ namespace alviVia {
 	/// Holds one encrypted session key: version, recipient key ID, public-key algorithm and one or
 	/// two cipher fields whose meaning depends on that algorithm.
 	/// </summary>
-	internal sealed class PublicKeyEncryptedSessionKeyPacket : BJx {
+	internal sealed class BJf : BJx {
 		// member fields
 		private int version;
 		private int publicKeyAlgorithm;
@@ -17,7 +17,7 @@ namespace alviVia {
 		private edM field2 = new edM();
 		private edw sessionKey = new edw();
 
-		public PublicKeyEncryptedSessionKeyPacket() {
+		public BJf() {
 			// Packet tag 1; new packets start as version 3 with algorithm 1 and symmetric
 			// algorithm 3 until the setters change them.
 			this.t(1);

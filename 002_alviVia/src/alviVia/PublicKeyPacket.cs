@@ -6,7 +6,7 @@ namespace alviVia {
 	/// Public key or subkey body for versions 2 to 4, holding RSA, DSA, ElGamal or EC key material
 	/// plus a cached fingerprint.
 	/// </summary>
-	internal class PublicKeyPacket : BJx {
+	internal class BJY : BJx {
 		// member fields
 		private int version;
 		private long creationTime;
@@ -16,14 +16,14 @@ namespace alviVia {
 		private edw fingerprint = new edw();
 		protected internal edM modulus = new edM();
 		protected internal edM exponent = new edM();
-		protected internal edM primeP = new edM();
-		protected internal edM primeQ = new edM();
+		protected internal edM b = new edM();
+		protected internal edM O = new edM();
 		protected internal edM generator = new edM();
 		protected internal edM publicValue = new edM();
 		protected internal edM ecPoint = new edM();
 		protected internal edM kdfParameters = new edM();
 
-		public PublicKeyPacket() {
+		public BJY() {
 			// Tag 6; subkeys change it to 14. New keys are version 4 RSA stamped with the current
 			// time, with no curve yet (-1).
 			this.t(6);
@@ -34,31 +34,31 @@ namespace alviVia {
 			curveId = -1;
 		}
 
-		public int GetVersion() {
-				this.M();
+		public int S() {
+				base.M();
 				return version;
 		}
 
 
-		public long GetCreationTime() {
-				this.M();
+		public long C() {
+				base.M();
 				return creationTime;
 		}
 
 
 		public int GetValidDays() {
-				this.M();
+				base.M();
 				return validDays;
 		}
 
 
-		public byte GetAlgorithm() {
-				this.M();
+		public byte w() {
+				base.M();
 				return algorithm;
 		}
 
 
-		public void SetAlgorithm(byte f) {
+		public void a(byte f) {
 				if (!(algorithm == f)) {
 					algorithm = f;
 					this.z();
@@ -66,14 +66,14 @@ namespace alviVia {
 		}
 
 
-		public byte[] GetModulus() {
-				this.M();
+		public byte[] M() {
+				base.M();
 				return modulus.Y();
 		}
 
 
 		public int GetModulusLength() {
-				this.M();
+				base.M();
 				return modulus.n();
 		}
 
@@ -84,14 +84,14 @@ namespace alviVia {
 		}
 
 
-		public byte[] GetExponent() {
-				this.M();
+		public byte[] j() {
+				base.M();
 				return exponent.Y();
 		}
 
 
 		public int GetExponentLength() {
-				this.M();
+				base.M();
 				return exponent.n();
 		}
 
@@ -102,50 +102,50 @@ namespace alviVia {
 		}
 
 
-		public byte[] GetP() {
-				this.M();
-				return primeP.Y();
+		public byte[] US() {
+				base.M();
+				return b.Y();
 		}
 
 
-		public int GetPLength() {
-				this.M();
-				return primeP.n();
+		public int UC() {
+				base.M();
+				return b.n();
 		}
 
 
 		public void SetP(byte[] f, int l) {
-				primeP.F(f, l);
+				b.F(f, l);
 				this.z();
 		}
 
 
-		public byte[] GetQ() {
-				this.M();
-				return primeQ.Y();
+		public byte[] UY() {
+				base.M();
+				return O.Y();
 		}
 
 
-		public int GetQLength() {
-				this.M();
-				return primeQ.n();
+		public int Uw() {
+				base.M();
+				return O.n();
 		}
 
 
 		public void SetQ(byte[] f, int l) {
-				primeQ.F(f, l);
+				O.F(f, l);
 				this.z();
 		}
 
 
 		public byte[] GetG() {
-				this.M();
+				base.M();
 				return generator.Y();
 		}
 
 
 		public int GetGLength() {
-				this.M();
+				base.M();
 				return generator.n();
 		}
 
@@ -157,13 +157,13 @@ namespace alviVia {
 
 
 		public byte[] GetY() {
-				this.M();
+				base.M();
 				return publicValue.Y();
 		}
 
 
 		public int GetYLength() {
-				this.M();
+				base.M();
 				return publicValue.n();
 		}
 
@@ -175,7 +175,7 @@ namespace alviVia {
 
 
 		public int GetCurveId() {
-				this.M();
+				base.M();
 				return curveId;
 		}
 
@@ -191,13 +191,13 @@ namespace alviVia {
 
 
 		public byte[] GetEcPoint() {
-				this.M();
+				base.M();
 				return ecPoint.Y();
 		}
 
 
 		public int GetEcPointLength() {
-				this.M();
+				base.M();
 				return ecPoint.n();
 		}
 
@@ -209,38 +209,38 @@ namespace alviVia {
 
 
 		public byte[] GetKdfParameters() {
-				this.M();
+				base.M();
 				return this.kdfParameters.Y();
 		}
 
 
 		public int GetKdfParametersLength() {
-				this.M();
+				base.M();
 				return this.kdfParameters.n();
 		}
 
 
-		public virtual int GetBodyLength() {
+		public virtual int fK() {
 			return this.i();
 		}
 
-		public object GetKeyParameters() {
-			CheckVersion(GetVersion());
-			switch (this.GetAlgorithm()) {
+		public object bL() {
+			CheckVersion(S());
+			switch (this.w()) {
 			case 1: //PublicKeyAlgorithmTag.RSA_ENCRYPT_OR_SIGN = 1
 			case 2: //PublicKeyAlgorithmTag.RSA_ENCRYPT = 2
 			case 3: //PublicKeyAlgorithmTag.RSA_SIGN = 3
-				return new RSAParameters() { Modulus = this.GetModulus(), Exponent = this.GetExponent() };
+				return new RSAParameters() { Modulus = this.M(), Exponent = this.j() };
 
 			case 17: //PublicKeyAlgorithmTag.DSA = 17
-				return new DSAParameters() { Y = this.GetY(), P = this.GetP(), G = this.GetG(), Q = this.GetQ() };
+				return new DSAParameters() { Y = this.GetY(), P = this.US(), G = this.GetG(), Q = this.UY() };
 
 			case 16: //PublicKeyAlgorithmTag.ELGAMAL: = 16
 				if (ewY.vdr) {
 					throw new ewr(109, "ElGamal is not a FIPS compliant algorithm.");
 				}
 				ePx elGamalKeyPar = new ePx();
-				elGamalKeyPar.t = this.GetP();
+				elGamalKeyPar.t = this.US();
 				elGamalKeyPar.i = this.GetG();
 				elGamalKeyPar.B = this.GetY();
 				return elGamalKeyPar;
@@ -262,12 +262,12 @@ namespace alviVia {
 			}
 			edM msg = new edM();
 			msg.E("Unsupport public-key algorithms: ");
-			msg.M(BBJ.HH(this.GetAlgorithm()));
+			msg.M(BBJ.HH(this.w()));
 			throw new ewr(109, msg.j());
 		}
 
 
-		public virtual void SetKeyParameters(object f) {
+		public virtual void xc(object f) {
 			if (f is RSAParameters) {
 				RSAParameters rsaPar = (RSAParameters)f;
 				// Leading zero bytes are removed from the modulus so the stored integer has no
@@ -280,7 +280,7 @@ namespace alviVia {
 
 				this.SetModulus(rsaPar.Modulus, rsaPar.Modulus.Length);
 				this.SetExponent(rsaPar.Exponent, rsaPar.Exponent.Length);
-				this.SetAlgorithm((byte)1);
+				this.a((byte)1);
 			}
 			else if (f is DSAParameters) {
 				DSAParameters dsaPar = (DSAParameters)f;
@@ -288,7 +288,7 @@ namespace alviVia {
 				this.SetP(dsaPar.P, dsaPar.P.Length);
 				this.SetG(dsaPar.G, dsaPar.G.Length);
 				this.SetQ(dsaPar.Q, dsaPar.Q.Length);
-				this.SetAlgorithm((byte)17);
+				this.a((byte)17);
 			}
 			else if (f is ePx) {
 				if (ewY.vdr) {
@@ -299,7 +299,7 @@ namespace alviVia {
 				this.SetP(elGamalPar.t, elGamalPar.t.Length);
 				this.SetG(elGamalPar.i, elGamalPar.i.Length);
 				this.SetY(elGamalPar.B, elGamalPar.B.Length);
-				this.SetAlgorithm((byte)16);
+				this.a((byte)16);
 			}
 			else if (f is JzK) {
 				JzK ecPar = (JzK)f;
@@ -309,19 +309,19 @@ namespace alviVia {
 					byte[] point = BBJ.a(ecPar.W);
 					this.SetEcPoint(point, point.Length);
 					// The curve ID is not set in this branch, only the point and algorithm.
-					this.SetAlgorithm(ecPar.L() ? (byte) 18 : (byte) 22);
+					this.a(ecPar.L() ? (byte) 18 : (byte) 22);
 				}
 				else {
 					this.SetCurveId(ecPar.uzs);
 					byte[] point = ecPar.Y(false);
 					this.SetEcPoint(point, point.Length);
-					this.SetAlgorithm((byte)19);
+					this.a((byte)19);
 				}
 			}
 			else {
 				edM msg = new edM();
 				msg.E("Unsupport public-key algorithms: ");
-				msg.M(BBJ.HH(this.GetAlgorithm()));
+				msg.M(BBJ.HH(this.w()));
 				throw new ewr(109, msg.j());
 			}
 		}
@@ -331,22 +331,22 @@ namespace alviVia {
 		/// Version 4 key IDs are the last 8 bytes of the fingerprint; older versions use the low 8
 		/// bytes of the RSA modulus.
 		/// </summary>
-		public void GetKeyId(edM f) {
-				this.CheckVersion(this.GetVersion());
+		public void w(edM f) {
+				this.CheckVersion(this.S());
 				edM l = new edM();
-				if (this.GetVersion() == 4) {
-					this.GetFingerprint(l);
+				if (this.S() == 4) {
+					this.S(l);
 					l.ac(l.n() - 8);
 					f.i(l.Y(), 8);
 				}
 				else {
-					this.M();
+					base.M();
 					f.i(this.modulus.aO(this.modulus.n() - 8), 8);
 				}
 		}
 
 
-		public void GetKeyFileName(string f, edM l) {
+		public void M(string f, edM l) {
 				edM name = new edM();
 				this.GetKeyName(name);
 				name.M(".key");
@@ -355,34 +355,34 @@ namespace alviVia {
 
 
 		public void GetKeyName(edM f) {
-				object l = this.GetKeyParameters();
+				object l = this.bL();
 				BJw.Y(l, f);
 		}
 
 
-		public void GetFingerprint(edM f) {
-				this.CheckVersion(this.GetVersion());
+		public void S(edM f) {
+				this.CheckVersion(this.S());
 				// The fingerprint is cached and recomputed only when empty or after the packet
 				// changed.
 				if (fingerprint.Of() <= 0 || this.cE()) {
 					edM data = new edM();
-					if (this.GetVersion() == 4) {
+					if (this.S() == 4) {
 						// Version 4 hashes 0x99, a 2-byte body length, then the body; for a
 						// 270-byte body the prefix is 99 01 0E.
 						data.aa(0x99);
-						BJx.w(data, this.GetBodyLength(), 2);
+						BJx.w(data, this.fK(), 2);
 					}
 
 					// Version 4 selects hash 2, older versions hash 1, over modulus and exponent
 					// only.
-					eJf hash = BBJ.j(this.GetVersion() == 4 ? 2 : 1);
+					eJf hash = BBJ.j(this.S() == 4 ? 2 : 1);
 					try {
-						if (this.GetVersion() == 4) {
-							data.i(this.n(), this.GetBodyLength());
+						if (this.S() == 4) {
+							data.i(this.n(), this.fK());
 						}
-						else if (this.GetVersion() == 2 || this.GetVersion() == 3) {
-							data.i(this.GetModulus(), this.GetModulusLength());
-							data.i(this.GetExponent(), this.GetExponentLength());
+						else if (this.S() == 2 || this.S() == 3) {
+							data.i(this.M(), this.GetModulusLength());
+							data.i(this.j(), this.GetExponentLength());
 						}
 
 						BBJ.P(hash, data.Y(), data.n());
@@ -427,13 +427,13 @@ namespace alviVia {
 				BJx.P(l, exponent.Y(), exponent.n());
 				break;
 			case 17: //PublicKeyAlgorithmTag.DSA = 17
-				BJx.P(l, primeP.Y(), primeP.n());
-				BJx.P(l, primeQ.Y(), primeQ.n());
+				BJx.P(l, b.Y(), b.n());
+				BJx.P(l, O.Y(), O.n());
 				BJx.P(l, generator.Y(), generator.n());
 				BJx.P(l, publicValue.Y(), publicValue.n());
 				break;
 			case 16: //PublicKeyAlgorithmTag.ELGAMAL: = 16
-				BJx.P(l, primeP.Y(), primeP.n());
+				BJx.P(l, b.Y(), b.n());
 				BJx.P(l, generator.Y(), generator.n());
 				BJx.P(l, publicValue.Y(), publicValue.n());
 				break;
@@ -483,20 +483,20 @@ namespace alviVia {
 				this.C(this.exponent);
 				return;
 			case 17: //PublicKeyAlgorithmTag.DSA = 17
-				this.primeP.k();
-				this.primeQ.k();
+				this.b.k();
+				this.O.k();
 				this.generator.k();
 				this.publicValue.k();
-				this.C(this.primeP);
-				this.C(this.primeQ);
+				this.C(this.b);
+				this.C(this.O);
 				this.C(this.generator);
 				this.C(this.publicValue);
 				return;
 			case 16: //PublicKeyAlgorithmTag.ELGAMAL: = 16
-				this.primeP.k();
+				this.b.k();
 				this.generator.k();
 				this.publicValue.k();
-				this.C(this.primeP);
+				this.C(this.b);
 				this.C(this.generator);
 				this.C(this.publicValue);
 				return;
@@ -530,41 +530,41 @@ namespace alviVia {
 
 			this.v.M("\r\n\tKeyId: ");
 			edM keyid = new edM();
-			this.GetKeyId(keyid);
+			this.w(keyid);
 			BBJ.g(keyid.Y(), keyid.n(), this.v);
 
 			this.v.M("\r\n\tFingerPrint: ");
 			keyid.k();
-			this.GetFingerprint(keyid);
+			this.S(keyid);
 			BBJ.g(keyid.Y(), keyid.n(), this.v);
 
 			this.v.M("\r\n\tVersion: ");
-			this.v.S(this.GetVersion());
+			this.v.S(this.S());
 
 			this.v.M("\r\n\tCreated Time: ");
-			BBJ.i(this.GetCreationTime(), "dd-MMM-yyyy HH:mm:ss", this.v);
+			BBJ.i(this.C(), "dd-MMM-yyyy HH:mm:ss", this.v);
 
-			if (this.GetVersion() == 2 || this.GetVersion() == 3) {
+			if (this.S() == 2 || this.S() == 3) {
 				this.v.M("\r\n\tExpire Days: ");
 				this.v.S(this.GetValidDays());
 			}
 
 			this.v.M("\r\n\tAlgorithm: ");
-			this.v.M(BBJ.HH(this.GetAlgorithm()));
-			switch (this.GetAlgorithm()) {
+			this.v.M(BBJ.HH(this.w()));
+			switch (this.w()) {
 			case 1: //PublicKeyAlgorithmTag.RSA_ENCRYPT_OR_SIGN = 1
 			case 2: //PublicKeyAlgorithmTag.RSA_ENCRYPT = 2
 			case 3: //PublicKeyAlgorithmTag.RSA_SIGN = 3
 				this.v.M("\r\n\tn: ");
-				BBJ.g(this.GetModulus(), this.GetModulusLength(), this.v);
+				BBJ.g(this.M(), this.GetModulusLength(), this.v);
 				this.v.M("\r\n\te: ");
-				BBJ.g(this.GetExponent(), this.GetExponentLength(), this.v);
+				BBJ.g(this.j(), this.GetExponentLength(), this.v);
 				return this.v.j();
 			case 17: //PublicKeyAlgorithmTag.DSA = 17
 				this.v.M("\r\n\tp: ");
-				BBJ.g(this.GetP(), this.GetPLength(), this.v);
+				BBJ.g(this.US(), this.UC(), this.v);
 				this.v.M("\r\n\tq: ");
-				BBJ.g(this.GetQ(), this.GetQLength(), this.v);
+				BBJ.g(this.UY(), this.Uw(), this.v);
 				this.v.M("\r\n\tg: ");
 				BBJ.g(this.GetG(), this.GetGLength(), this.v);
 				this.v.M("\r\n\ty: ");
@@ -572,7 +572,7 @@ namespace alviVia {
 				return this.v.j();
 			case 16: //PublicKeyAlgorithmTag.ELGAMAL: = 16
 				this.v.M("\r\n\tp: ");
-				BBJ.g(this.GetP(), this.GetPLength(), this.v);
+				BBJ.g(this.US(), this.UC(), this.v);
 				this.v.M("\r\n\tg: ");
 				BBJ.g(this.GetG(), this.GetGLength(), this.v);
 				this.v.M("\r\n\ty: ");
@@ -594,10 +594,10 @@ namespace alviVia {
 		}
 
 
-		public void CopyFrom(PublicKeyPacket f) {
+		public void Y(BJY f) {
 				// For the tags 5 and 7 the body length is passed on; for other tags -1 is used.
-				if (f.S() == 7 || f.S() == 5) {
-					cn(f, f.GetBodyLength());
+				if (((BJx)f).S() == 7 || ((BJx)f).S() == 5) {
+					cn(f, f.fK());
 				}
 				else {
 					cn(f, -1);
@@ -610,8 +610,8 @@ namespace alviVia {
 				this.fingerprint.u(f.fingerprint);
 				this.modulus.ag(f.modulus);
 				this.exponent.ag(f.exponent);
-				this.primeP.ag(f.primeP);
-				this.primeQ.ag(f.primeQ);
+				this.b.ag(f.b);
+				this.O.ag(f.O);
 				this.generator.ag(f.generator);
 				this.publicValue.ag(f.publicValue);
 				this.curveId = f.curveId;
@@ -620,7 +620,7 @@ namespace alviVia {
 		}
 
 
-		public virtual void CloneFrom(PublicKeyPacket f) {
+		public virtual void TU(BJY f) {
 				this.n(f);
 				this.version = f.version;
 				this.creationTime = f.creationTime;
@@ -629,8 +629,8 @@ namespace alviVia {
 				this.fingerprint.u(f.fingerprint);
 				this.modulus.ag(f.modulus);
 				this.exponent.ag(f.exponent);
-				this.primeP.ag(f.primeP);
-				this.primeQ.ag(f.primeQ);
+				this.b.ag(f.b);
+				this.O.ag(f.O);
 				this.generator.ag(f.generator);
 				this.publicValue.ag(f.publicValue);
 				this.curveId = f.curveId;

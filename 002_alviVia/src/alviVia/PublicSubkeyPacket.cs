@@ -4,8 +4,8 @@ namespace alviVia {
 	/// <summary>
 	/// Same body as a public key; only the packet tag (14) differs.
 	/// </summary>
-	internal sealed class PublicSubkeyPacket : PublicKeyPacket {
-		public PublicSubkeyPacket() {
+	internal sealed class BJq : BJY {
+		public BJq() {
 			this.t(14); 
 		}
 	} // PublicSubkeyPacket
