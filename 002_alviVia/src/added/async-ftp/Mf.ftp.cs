@@ -6,13 +6,12 @@ using System.Threading.Tasks;
 namespace alviVia {
 	/// <summary>
 	/// What the FTP engine (hJ) and its data connection (hB) use of a connection: the local address
-	/// as set (cco), the firewall (ccx), IPv6 (FH), the remote IP address (tw), the host name TLS checks (DX), the
+	/// as set (cco), the firewall (ccx), the remote IP address (tw), the host name TLS checks (DX), the
 	/// TLS options a data connection takes over from its control connection (kept as set), and a
 	/// socket a listener accepted (Dv), opened like a connected one.
 	/// </summary>
 	internal partial class Mf {
 		private bool adopted;
-		private bool ipv6;
 		private string tlsHost = "";
 		private object session;
 		private readonly int[] tlsOptions = new int[11];
@@ -26,9 +25,6 @@ namespace alviVia {
 		protected internal string cco {
 			get { return localHost; }
 		}
-
-		public bool FH() { return ipv6; }
-		public void QI(bool value) { ipv6 = value; }
 
 		/// <summary>The IP address of the remote end ("" while not connected).</summary>
 		public string tw() {
