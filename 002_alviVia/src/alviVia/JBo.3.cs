@@ -4,7 +4,7 @@ namespace alviVia {
 	using System;
 
 	internal sealed partial class JBo : Sz {
-		public async System.Threading.Tasks.Task RunStepAsync(int step) {
+		public async System.Threading.Tasks.Task JK(int step) {
 			// The current state is saved so it can be put back in the finally block, whatever step
 			// ran or failed.
 			int savedState = f;
@@ -102,7 +102,7 @@ namespace alviVia {
 			}
 		}
 
-		public async System.Threading.Tasks.Task ProcessIncomingAsync() {
+		public async System.Threading.Tasks.Task EB() {
 			iii = true;
 			await JQ(true);
 			await cT(0);
@@ -120,7 +120,7 @@ namespace alviVia {
 			}
 		}
 
-		public async System.Threading.Tasks.Task SendAsync(byte[] data) {
+		public async System.Threading.Tasks.Task JX(byte[] data) {
 			await B(data);
 			bT(0, data);
 		}

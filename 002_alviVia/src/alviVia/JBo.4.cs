@@ -4,7 +4,7 @@ using nsoftware.IPWorksEDI;
 
 namespace alviVia {
     internal sealed partial class JBo : Sz {
-        public override async Task a(No item) {
+        public async Task a(No item) {
             try {
                 await JMd.t(item, ika);
             } catch (Exception ex) {
@@ -16,7 +16,7 @@ namespace alviVia {
             }
         }
 
-        internal sealed override async Task Jc() {
+        internal async Task Ef() {
             await bN(80, false);
             await EB();
             if (ihv[0] == 72) {
@@ -34,7 +34,7 @@ namespace alviVia {
             return await k(message, "", false);
         }
 
-        internal sealed override async Task JV() {
+        internal async Task EL() {
             bool first = true;
             // The first pass calls EX; later passes send command 20 instead. The loop repeats only
             // while iig is set after the inner command loop stops.
@@ -69,7 +69,7 @@ namespace alviVia {
             }
         }
 
-        internal sealed override async Task OZ()
+        internal async Task EX()
         {
             switch (ihv[0]) {
                 case 50:

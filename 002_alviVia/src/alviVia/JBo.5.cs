@@ -3,7 +3,7 @@ namespace alviVia
 {
     internal sealed partial class JBo : Sz
     {
-        private async System.Threading.Tasks.Task HandleStartSessionAsync()
+        private async System.Threading.Tasks.Task OD()
         {
             this.ijx.j(this.ihv, 0);
             // A version mismatch is fatal only when c is set; otherwise the server's version is
@@ -46,7 +46,7 @@ namespace alviVia
             }
         }
 
-        private async System.Threading.Tasks.Task HandleAuthenticationChallengeAsync()
+        private async System.Threading.Tasks.Task Ot()
         {
             // The challenge length comes from bytes 1 and 2 of the packet, and the challenge
             // itself starts at byte 3.
@@ -79,7 +79,7 @@ namespace alviVia
             await this.EX();
         }
 
-        private async System.Threading.Tasks.Task HandleStartFileAsync()
+        private async System.Threading.Tasks.Task OS()
         {
             this.Q.n(this.ihv, 0, this.iie);
             this.ikh = "";
@@ -213,7 +213,7 @@ namespace alviVia
             return System.IO.Path.GetFullPath(path).StartsWith(basePath, System.StringComparison.OrdinalIgnoreCase);
         }
 
-        private async System.Threading.Tasks.Task HandleCommandFlagAsync()
+        private async System.Threading.Tasks.Task OH()
         {
             string text = JqY.UC(this.ihv, 1, 1);
             if (text.Equals("Y") || this.r)
@@ -222,7 +222,7 @@ namespace alviVia
             }
         }
 
-        private async System.Threading.Tasks.Task HandleEndFilePositiveAsync()
+        private async System.Threading.Tasks.Task OU()
         {
             this.ijz.X(this.ihv, 0, this.iie);
             this.M(this.ijz.X());
@@ -242,14 +242,14 @@ namespace alviVia
                     throw new Jqo(682, "Received hash did not match original hash.");
                 }
                 JSx jSx = new JSx(new JMB(this), new object());
-                jSx.Uw(bWJ: false);
+                jSx.Uw(false);
                 jSx.UF(array3);
                 jSx.F(this.ijq);
                 await jSx.R();
             }
         }
 
-        private async System.Threading.Tasks.Task HandleEndFileNegativeAsync()
+        private async System.Threading.Tasks.Task Ok()
         {
             this.ijz.w(this.ihv, 0, this.iie);
             this.M(this.ijz.X());
@@ -265,7 +265,7 @@ namespace alviVia
                     throw new Jqo(682, "Received hash did not match original hash.");
                 }
                 JSx jSx = new JSx(new JMB(this), new object());
-                jSx.Uw(bWJ: false);
+                jSx.Uw(false);
                 jSx.UF(array3);
                 jSx.F(this.ijq);
                 await jSx.R();
@@ -278,7 +278,7 @@ namespace alviVia
             }
         }
 
-        private async System.Threading.Tasks.Task HandleDataBufferAsync()
+        private async System.Threading.Tasks.Task OB()
         {
             // This check runs before any bytes are written, so an existing local file is not
             // partly overwritten.
@@ -325,7 +325,7 @@ namespace alviVia
             }
         }
 
-        private async System.Threading.Tasks.Task HandleEndOfFileAsync()
+        private async System.Threading.Tasks.Task OX()
         {
             // JO runs before the file is closed, matching the cM calls made for each data record.
             if (this.Eq() && !this.OE())

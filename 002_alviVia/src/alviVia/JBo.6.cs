@@ -9,7 +9,7 @@ namespace alviVia {
         /// writes a new file, deletes the previous one and moves currentPath forward, so
         /// currentPath always names the newest surviving file.
         /// </summary>
-        private async Task<string> ProcessResultFileAsync(string targetPath, string currentPath) {
+        private async Task<string> bm(string targetPath, string currentPath) {
             Jaw input = null;
             Jad output = null;
             bool failed = false;
@@ -189,7 +189,7 @@ namespace alviVia {
         /// Opens the sink on the first call. Later calls reuse ijj until CloseTargetFileAsync
         /// clears it.
         /// </summary>
-        private async Task WriteFileDataAsync(byte[] buffer, int offset, int count) {
+        private async Task R(byte[] buffer, int offset, int count) {
             try {
                 // A caller-supplied stream goes through the secure-message decoder, which performs
                 // the stages inline. Each stage is disabled when OE() is set.
@@ -244,7 +244,7 @@ namespace alviVia {
         /// Two-state framing. State 0 collects a 4-byte header into ihw. State 1 collects the body
         /// into ihv.
         /// </summary>
-        private async Task ProcessReceivedDataAsync(byte[] data, bool isLast) {
+        public override async Task N(byte[] data, bool isLast) {
             try {
                 switch (ihz) {
                     case 0:
@@ -305,7 +305,7 @@ namespace alviVia {
         /// A stream owned by the caller is closed here only when cdk is set, and only if no writer
         /// wrapped it.
         /// </summary>
-        private async Task CloseTargetFileAsync(int code, string description) {
+        public override async Task W(int code, string description) {
             if (ijj != null) {
                 try {
                     ijj.QN();

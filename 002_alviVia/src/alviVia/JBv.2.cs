@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace alviVia {
 	internal sealed partial class JBv : Ku {
-		private async Task HandleMessageAsync(){
+		private async Task Up(){
 			int messageType;
 			// The byte at index 4 of imx selects the handshake message type; each case returns
 			// after handling its own type, and unknown types fall through with no action.
@@ -161,14 +161,14 @@ namespace alviVia {
 
 		}
 
-		internal async Task SendRecordAsync(JBr record){
+		internal async Task ld(JBr record){
 			JBr W;
 			W = record;
 			W.B();
-			await l(W.Y(), 1).ConfigureAwait(false);
+			await P(W.Y(), 0, W.Y().Length, 1).ConfigureAwait(false);
 			H(1, W.Y());
 		}
-		internal async Task<JaJ> ProcessAsync(JaJ message){
+		internal async Task<JaJ> lP(JaJ message){
 			if (Ut())
 				return message;
 			JaJ result;

@@ -11,7 +11,7 @@ internal sealed partial class JBv : Ku{
 	/// deletes the previous stage's file and reopens its own output as the source for the next
 	/// stage. When moveToProcessed is set, the returned source is null.
 	/// </summary>
-	public async Task<JaJ> rsf(JaJ source, string fileName, bool moveToProcessed){
+	public async Task<JaJ> Y(JaJ source, string fileName, bool moveToProcessed){
 			string basePath = "";
 			string currentFile = "";
 			if (Ux() || Uf()){
@@ -109,7 +109,7 @@ internal sealed partial class JBv : Ku{
 			}
 			return source;
 		}
-	public async Task lP(){
+	public async Task Ur(){
 			iny = 0L;
 			string transferId = nW();
 			h(1, new string[]{ins}, m, transferId, ioz.C(), ioz.E());
@@ -229,7 +229,7 @@ internal sealed partial class JBv : Ku{
 			await lK(84); 
 			
 		}
-	public async Task nwj(int code, string reasonText){
+	public async Task t(int code, string reasonText){
 			JBr packet = new JBr(true);
 			ipe.k(code);
 			ipe.P(reasonText);

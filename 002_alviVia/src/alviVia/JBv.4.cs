@@ -9,7 +9,7 @@ namespace alviVia
         /// <param name="targetPath">Path of the original file, which receives the final result.</param>
         /// <param name="currentPath">Path of the file to process.</param>
         /// <returns>Path of the resulting file.</returns>
-        internal async Task<string> DecodeFileAsync(string targetPath, string currentPath)
+        internal async Task<string> w(string targetPath, string currentPath)
         {
             // Each stage below (decrypt, decompress, verify) writes a new file and then deletes
             // its input. currentPath always names the newest file, so a later stage reads what the
@@ -68,7 +68,7 @@ namespace alviVia
                         input = new Jaw(currentPath);
                         output = new Jad(decompressedPath);
                         Jhr decompressor = new Jhr((JSf)null, this.biz, output);
-                        decompressor.O(this.O());
+                        decompressor.O(((Md)this).O());
                         decompressor.H(false);
                         decompressor.C(false);
                         decompressor.o(false);
@@ -228,7 +228,7 @@ namespace alviVia
         /// <param name="buffer">Data to write.</param>
         /// <param name="offset">Start of the data in the buffer.</param>
         /// <param name="count">Number of bytes to write.</param>
-        internal async Task WriteDataAsync(byte[] buffer, int offset, int count)
+        internal async Task M(byte[] buffer, int offset, int count)
         {
             try
             {
@@ -238,7 +238,7 @@ namespace alviVia
                 if (this.inz == null && this.ipo != null)
                 {
                     Jhr parser = new Jhr(new JMB(this), this.biz, this.ipo);
-                    parser.O(this.O());
+                    parser.O(((Md)this).O());
                     parser.H(!this.Ut() && this.UJ());
                     parser.D(!this.Ut() && this.Uf());
                     parser.C(!this.Ut() && this.UM());
@@ -300,7 +300,7 @@ namespace alviVia
 
         /// <param name="data">Valid packet data.</param>
         /// <param name="isLast">Passed on when the output is closed.</param>
-        private async Task ProcessPacketAsync(byte[] data, bool isLast)
+        public override async Task N(byte[] data, bool isLast)
         {
             try
             {
@@ -373,7 +373,7 @@ namespace alviVia
             await this.C(data, isLast);
         }
 
-        internal async Task CloseOutputAsync(int code, string description)
+        public override async Task W(int code, string description)
         {
             try
             {
@@ -412,7 +412,7 @@ namespace alviVia
             }
         }
 
-        internal async Task ReadHeaderAsync()
+        internal async Task AV()
         {
             // Reading starts by asking for a 4-byte packet header.
             this.JH(4);

@@ -4,7 +4,7 @@ namespace alviVia
 	using System.Collections;
 	using System.Threading.Tasks;
 
-	internal sealed class JMt : Sr
+	internal sealed partial class JMt : Sr
 	{
 
         private JgL owner = null;

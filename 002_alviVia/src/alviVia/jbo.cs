@@ -657,14 +657,14 @@ namespace alviVia
         }
         private int Oy()
         {
-            if (v != null)
+            if (base.v != null)
             {
                 try
                 {
                     // An upload stream, when present, takes precedence over the file path in ija.
                     // A failure is reported through FireError and not thrown, so the transfer
                     // carries on with size 0.
-                    return v.Qe() / 1024;
+                    return base.v.Qe() / 1024;
                 }
                 catch (Exception streamError)
                 {

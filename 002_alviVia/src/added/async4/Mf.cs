@@ -22,7 +22,7 @@ namespace alviVia {
 	/// (FireSSLStatus, which with the server certificate check reaches an owner that is an ae). A connection accepted by a server engine (Sr) starts reading when the
 	/// server has registered it.
 	/// </summary>
-	internal class Mf : Md {
+	internal partial class Mf : Md {
 		private object owner;
 		private Socket socket;
 		private Stream stream;

@@ -22,6 +22,7 @@ namespace alviVia {
 		private bool keepAlive;
 		private int defaultTimeout;
 		private int sslStartMode = 3;
+		private int backlog = 5;
 		private int lastId;
 
 		public Sr(object component, object settings) : base(settings) {
@@ -85,6 +86,16 @@ namespace alviVia {
 			sslStartMode = mode;
 		}
 
+		/// <summary>The most connections waiting to be accepted (ConnectionBacklog).</summary>
+		public int n() {
+			return backlog;
+		}
+
+		/// <summary>Sets the most connections waiting to be accepted (used by the next g).</summary>
+		public void S(int value) {
+			backlog = value;
+		}
+
 		/// <summary>Whether the server is listening.</summary>
 		public bool i() {
 			return listener != null;
@@ -124,7 +135,7 @@ namespace alviVia {
 			}
 			TcpListener started = new TcpListener(address, localPort);
 			try {
-				started.Start();
+				started.Start(backlog);
 			} catch (SocketException e) {
 				throw new Jqo(e, e.ErrorCode, "Cannot listen on port " + localPort + ": " + e.Message);
 			}
@@ -167,6 +178,7 @@ namespace alviVia {
 				emz[id] = connection;
 			}
 			await Z(id, 0, "").ConfigureAwait(false);
+			await connection.A(0, "OK").ConfigureAwait(false);
 			KK(id);
 			Task reading = connection.Receive();
 		}

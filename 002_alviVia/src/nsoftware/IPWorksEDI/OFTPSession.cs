@@ -1,13 +1,13 @@
 using System;
 using System.Threading.Tasks;
 
-namespace nsoftware.IPWorksEDI {
+namespace alviVia {
 
-	internal sealed partial class OFTPSession : Ku
+	internal sealed partial class JBv : Ku
 	{
 		private static bool isUnixPathSeparator = '/' == Jox.fp();
 
-		private void ProcessCommand(int direction, byte[] command)
+		private void H(int direction, byte[] command)
 		{
 			int commandCode = command[4];
 			bool incoming = direction == 0;
@@ -130,7 +130,7 @@ namespace nsoftware.IPWorksEDI {
 		/// imw.cS. Only when none is set is imw.n asked for one. Kinds 0 and 1 read the same
 		/// fields. The result is null when nothing is set and imw is null.
 		/// </summary>
-		private async Task<No> GetCertificate(int kind)
+		private async Task<No> j(int kind)
 		{
 			No certificate = null;
 			switch (kind)
@@ -168,12 +168,12 @@ namespace nsoftware.IPWorksEDI {
 			return certificate;
 		}
 
-		private async Task ChangeDirection()
+		public async Task nM()
 		{
 			await lK(82);
 		}
 
-		private async Task ValidateSecurity(int stage)
+		private async Task lF(int stage)
 		{
 			if (stage == 0 && nJ())
 			{
@@ -181,10 +181,10 @@ namespace nsoftware.IPWorksEDI {
 					throw new Jqo(688, "SecureAuthentication is only supported when using OFTP version 2.0.");
 				// Authentication accepts either certificate kind 1 or kind 10, and kind 10 is
 				// tried only when kind 1 yields none.
-				bool missingCertificate = await GetCertificate(1) == null;
+				bool missingCertificate = await j(1) == null;
 				if (missingCertificate)
 				{
-					missingCertificate = await GetCertificate(10) == null;
+					missingCertificate = await j(10) == null;
 				}
 				if (missingCertificate)
 					throw new Jqo(689, "Certificate must be set for secure authentication.");
@@ -208,7 +208,7 @@ namespace nsoftware.IPWorksEDI {
 					bool missingSigningCertificate = UM();
 					if (missingSigningCertificate)
 					{
-						missingSigningCertificate = await GetCertificate(3) == null;
+						missingSigningCertificate = await j(3) == null;
 					}
 					if (missingSigningCertificate)
 						throw new Jqo(689, "Certificate must be set in order to sign the file.");
@@ -219,7 +219,7 @@ namespace nsoftware.IPWorksEDI {
 			}
 		}
 
-		private async Task SendFile(string fileName, string userData, string fileDescription)
+		public async Task C(string fileName, string userData, string fileDescription)
 		{
 			await lF(1);
 			// bU runs only when c is false and X has already left 0.
@@ -245,7 +245,7 @@ namespace nsoftware.IPWorksEDI {
 			await lc(7);
 		}
 
-		private async Task StartFileTransfer(string datasetName, string dateTime, string fileTime, string userData, string destination, int recordSize, string originator, string fileFormat, string description)
+		public async Task I(string datasetName, string dateTime, string fileTime, string userData, string destination, int recordSize, string originator, string fileFormat, string description)
 		{
 			ipc.Y(datasetName);
 			ipc.w(dateTime, inc);
@@ -266,7 +266,7 @@ namespace nsoftware.IPWorksEDI {
 			}
 		}
 
-		private async Task EndSession()
+		public async Task UA()
 		{
 			await lc(8);
 		}
