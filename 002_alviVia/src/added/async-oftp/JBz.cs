@@ -58,9 +58,9 @@ namespace alviVia {
 		public string L() { return fileName; }
 		public void n(string value) { fileName = value; }
 		public string E() { return originator; }
-		public void E(string value) { originator = value; }
+		public void i(string value) { originator = value; }
 		public string C() { return destination; }
-		public void i(string value) { destination = value; }
+		public void E(string value) { destination = value; }
 		public string t() { return description; }
 		public void S(string value) { description = value; }
 		public string X() { return signedEerpRequest; }
