@@ -41,7 +41,7 @@ internal sealed class Btz : BtY {
   private edM initiatingPartnerId = new edM();
   private edM partnerLocationId = new edM();
   private bool knownInitiatingPartner = true;
-  private Bto attachmentSource = null;
+  private ResponseBody attachmentSource = null;
   private int attachmentStartIndex = 0;
   private string attachmentContext = "";
   private bool writeXmlDeclaration = true;
@@ -136,7 +136,7 @@ internal sealed class Btz : BtY {
   /// Where incoming attachments are looked up while reading the second layout. Matching scans the
   /// parts of source from startIndex onward, and every matched part is given context.
   /// </summary>
-  public void E(Bto source, int startIndex, string context) {
+  public void E(ResponseBody source, int startIndex, string context) {
     attachmentSource = source;
     attachmentStartIndex = startIndex;
     attachmentContext = context;

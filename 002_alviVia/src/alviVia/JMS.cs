@@ -92,7 +92,7 @@ namespace alviVia
         /// A present field is consumed and gives true. A missing optional field gives false. A
         /// missing required field throws error 3007 with the header name.
         /// </summary>
-        protected internal bool Y(string fieldName, bool required)
+        protected internal bool Y(string fieldName, bool required = true)
         {
             if (this.iz(fieldName))
             {
@@ -118,7 +118,7 @@ namespace alviVia
         /// <summary>
         /// The closing field is always required, even when the opening field is optional.
         /// </summary>
-        protected internal void X(JoP target, string fieldName, string closingField, bool required)
+        protected internal void X(JoP target, string fieldName, string closingField = "..", bool required = true)
         {
             this.S(target, fieldName, required);
             this.Y(closingField, true);

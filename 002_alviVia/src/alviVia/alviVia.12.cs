@@ -14,7 +14,7 @@ namespace alviVia
 
 	#region OftpBuffer
 	
-	internal  sealed class OftpBuffer
+	internal sealed partial class Bte
 	{
 		protected internal static RandomNumberGenerator RandomGenerator;
 		public static int CombineBytes(byte high, byte low)
@@ -22,7 +22,7 @@ namespace alviVia
 			return (high & 255) << 8 | low & 255;
 		}
 
-		static OftpBuffer()
+		static Bte()
 		{
 			RandomGenerator = null;
 			try
@@ -40,7 +40,7 @@ namespace alviVia
 
 		protected internal int position = 0;
 
-		internal OftpBuffer(bool reserveHeader)
+		internal Bte(bool reserveHeader)
 		{
 			if (reserveHeader)
 			{
@@ -234,7 +234,7 @@ namespace alviVia
 	
 	#region VirtualFileStart
 	
-	internal sealed class VirtualFileStart
+	internal sealed partial class BtB
 	{
 		private string fileName;
 
@@ -277,7 +277,7 @@ namespace alviVia
 		private int envelopingFormat;
 
 		private eiC hasher;
-		public VirtualFileStart()
+		public BtB()
 		{
 			Reset();
 		}
@@ -785,7 +785,7 @@ namespace alviVia
 			}
 		}
 
-		public void Write(OftpBuffer packet, int version)
+		public void Write(Bte packet, int version)
 		{
 			packet.WriteString("H");
 			packet.WriteAlpha(fileName, 26, "Virtual Filename");
@@ -833,7 +833,7 @@ namespace alviVia
 	
 	#region StartSession
 	
-	internal sealed class StartSession
+	internal sealed partial class BtM
 	{
 		private string code;
 
@@ -858,7 +858,7 @@ namespace alviVia
 		private int credit;
 
 		private byte[] terminator;
-		public StartSession()
+		public BtM()
 		{
 			Reset();
 		}
@@ -1037,7 +1037,7 @@ namespace alviVia
 			terminator = ewa.B(data, offset + 60, 1);
 		}
 
-		public void Write(OftpBuffer packet)
+		public void Write(Bte packet)
 		{
 			packet.WriteString("X");
 			packet.WriteString("" + level);
@@ -1073,12 +1073,12 @@ namespace alviVia
 	
 	#region EndSession
 	
-	internal sealed class EndSession
+	internal sealed partial class Btw
 	{
 		private int reasonCode;
 
 		private string reasonText;
-		public EndSession()
+		public Btw()
 		{
 			Reset();
 		}
@@ -1099,7 +1099,7 @@ namespace alviVia
 			reasonText = value;
 		}
 
-		public void Write(OftpBuffer packet, int version)
+		public void Write(Bte packet, int version)
 		{
 			string codeText = reasonCode == 0 ? "00" : Bti.k(reasonCode);
 			if (version == 3)
@@ -1131,7 +1131,7 @@ namespace alviVia
 	
 	#region EndToEndResponse
 	
-	internal sealed class EndToEndResponse
+	internal sealed partial class Btd
 	{
 		private string fileName;
 
@@ -1156,7 +1156,7 @@ namespace alviVia
 		private int reasonCode;
 
 		private bool signCreator;
-		public EndToEndResponse()
+		public Btd()
 		{
 			Reset();
 		}
@@ -1184,7 +1184,7 @@ namespace alviVia
 
 		public string FormatFileDate(string format)
 		{
-			return VirtualFileStart.FormatDateTime(fileDate, fileTime, format);
+			return BtB.FormatDateTime(fileDate, fileTime, format);
 		}
 
 		public string GetDestination()
@@ -1250,7 +1250,7 @@ namespace alviVia
 
 		public void SetFileDateTime(string timestamp, int version)
 		{
-			string normalized = VirtualFileStart.NormalizeTimestamp(timestamp, version);
+			string normalized = BtB.NormalizeTimestamp(timestamp, version);
 			if (!(version < 2))
 			{
 				fileDate = ewa.Bl(normalized, 0, 8);
@@ -1325,7 +1325,7 @@ namespace alviVia
 
 		public byte[] GetSignedData(int version)
 		{
-			OftpBuffer data = new OftpBuffer(false);
+			Bte data = new Bte(false);
 			data.WriteAlpha(fileName, 26, "Virtual File Name");
 			if (!(version < 2))
 			{
@@ -1369,11 +1369,11 @@ namespace alviVia
 				RequireBytes(data, offset + 106, 2);
 			if (version == 3 && data[offset + 107] != 0)
 			{
-				int hashLength = OftpBuffer.CombineBytes(data[offset + 106], data[offset + 107]);
+				int hashLength = Bte.CombineBytes(data[offset + 106], data[offset + 107]);
 				RequireBytes(data, offset + 108, hashLength + 2);
 				fileHash = ewa.B(data, offset + 108, hashLength);
 				int signatureOffset = offset + 108 + hashLength;
-				int signatureLength = OftpBuffer.CombineBytes(data[signatureOffset], data[signatureOffset + 1]);
+				int signatureLength = Bte.CombineBytes(data[signatureOffset], data[signatureOffset + 1]);
 				RequireBytes(data, signatureOffset + 2, signatureLength);
 				signature = ewa.B(data, signatureOffset + 2, signatureLength);
 			}
@@ -1405,17 +1405,17 @@ namespace alviVia
 			if (version == 3 && data[offset + 131 + textLength + 1] != 0)
 			{
 				int current = offset + 131 + textLength;
-				int hashLength = OftpBuffer.CombineBytes(data[current], data[current + 1]);
+				int hashLength = Bte.CombineBytes(data[current], data[current + 1]);
 				RequireBytes(data, current + 2, hashLength + 2);
 				fileHash = ewa.B(data, current + 2, hashLength);
 				current = current + 2 + hashLength;
-				int signatureLength = OftpBuffer.CombineBytes(data[current], data[current + 1]);
+				int signatureLength = Bte.CombineBytes(data[current], data[current + 1]);
 				RequireBytes(data, current + 2, signatureLength);
 				signature = ewa.B(data, current + 2, signatureLength);
 			}
 		}
 
-		public void CopyFrom(VirtualFileStart start)
+		public void CopyFrom(BtB start)
 		{
 			fileName = start.GetFileName();
 			fileDate = start.GetFileDate();
@@ -1426,7 +1426,7 @@ namespace alviVia
 			fileHash = start.GetFileHash();
 		}
 
-		public void WriteEerp(OftpBuffer packet, int version, etP certificate, object owner, bool useStoredSignature)
+		public void WriteEerp(Bte packet, int version, etP certificate, object owner, bool useStoredSignature)
 		{
 			packet.WriteString("E");
 			packet.WriteAlpha(fileName, 26, "Virtual File Name");
@@ -1492,7 +1492,7 @@ namespace alviVia
 			}
 		}
 
-		public void WriteNerp(OftpBuffer packet, int version, etP certificate, object owner, bool useStoredSignature)
+		public void WriteNerp(Bte packet, int version, etP certificate, object owner, bool useStoredSignature)
 		{
 			if (creator.Length == 0)
 				creator = originator;
@@ -1572,18 +1572,18 @@ namespace alviVia
 	
 	#region SmimeEventAdapter
 	
-	internal sealed class SmimeEventAdapter : eaf
+	internal sealed partial class Btg : eaf
 	{
 		private Bgz primaryOwner = null;
 
 		private BtJ secondaryOwner = null;
-		public SmimeEventAdapter(Bgz owner)
+		public Btg(Bgz owner)
 		{
 			primaryOwner = owner;
 			secondaryOwner = null;
 		}
 
-		public SmimeEventAdapter(BtJ owner)
+		public Btg(BtJ owner)
 		{
 			primaryOwner = null;
 			secondaryOwner = owner;

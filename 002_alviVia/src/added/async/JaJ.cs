@@ -11,6 +11,9 @@ namespace alviVia {
 	/// Reads return -1 at the end of the data.
 	/// </summary>
 	internal class JaJ {
+		/// <summary>The "binary" transfer encoding of a MIME part's content (see ue.D).</summary>
+		public const int Binary = 4;
+
 		private readonly Stream stream;
 
 		public JaJ() {
