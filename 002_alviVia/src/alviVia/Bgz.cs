@@ -6,7 +6,7 @@ using System.Security;
 using System.IO;
 
 namespace alviVia {
-  internal sealed class Bgz : exM {
+  internal sealed partial class Bgz : exM {
 
     private byte[] packet = ewY.h;
     private byte[] header = new byte[4];
@@ -1043,7 +1043,7 @@ namespace alviVia {
     }
 
     private void SendRaw(byte[] data) {
-      this.L(data);
+      this.UY(data);
       TracePacket(0, data);
     }
 

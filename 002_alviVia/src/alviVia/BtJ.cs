@@ -1089,7 +1089,7 @@ namespace alviVia {
       }
       private void SendPacket(Bte data) {
          data.o();
-         Qh(data.B(), 1);
+         UY(data.B());
          TrackPacket(1, data.B());
       }
       private BSi PrepareSendStream(BSi input) {

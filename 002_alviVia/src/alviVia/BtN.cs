@@ -9,7 +9,7 @@ namespace alviVia{
 	/// <summary>
 	///   Accepts connections, sends, and receives files over OFTP.
 	/// </summary>
-	internal sealed class BtN: exB {
+	internal sealed partial class BtN: exB {
 		#region Private Members
 
 		private Bih component = null;

@@ -38,5 +38,29 @@ namespace alviVia
         {
             return A;
         }
+
+        /// <summary>The connection opened (it is announced on the first pump); the session starts (ve).</summary>
+        public override void QO(int code, string description)
+        {
+            base.QO(code, description);
+            ve();
+        }
+
+        /// <summary>Starts the session on the accepted connection. The root has no protocol: engines override it.</summary>
+        public virtual void ve()
+        {
+        }
+
+        /// <summary>Sets the stream a file sent on this connection is read from.</summary>
+        public virtual void Th(BSi stream)
+        {
+            I = stream;
+        }
+
+        /// <summary>Whether the connection is ready to send (ReadyToSend): while it is open; engines with a session override it.</summary>
+        public virtual bool Ul()
+        {
+            return vJ();
+        }
     }
 }

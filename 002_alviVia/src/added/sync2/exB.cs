@@ -23,6 +23,12 @@ namespace alviVia
         }
 
         /// <summary>The connections, by id.</summary>
+        protected internal IDictionary s
+        {
+            get { return connections; }
+        }
+
+        /// <summary>The connections, by id.</summary>
         public IDictionary gp()
         {
             return connections;
@@ -131,6 +137,17 @@ namespace alviVia
         {
         }
 
+        /// <summary>Serving a connection failed; the root reports it through FireError.</summary>
+        protected internal virtual void WW(string connectionId, int errorCode, string description)
+        {
+            FireError(errorCode, description);
+        }
+
+        /// <summary>A connection is ready to send (ReadyToSend). The root has no listener: engines override it.</summary>
+        public virtual void Ox(string connectionId)
+        {
+        }
+
         /// <summary>Takes an incoming connection when the engine accepts it; listening goes on.</summary>
         protected internal override bool OK(Socket socket)
         {
@@ -157,7 +174,7 @@ namespace alviVia
                 }
                 catch (ewr ex)
                 {
-                    FireError(ex.E(), ex.Message);
+                    WW((string)entry.Key, ex.E(), ex.Message);
                 }
                 if (!connection.vJ()) closed.Add(entry.Key);
             }

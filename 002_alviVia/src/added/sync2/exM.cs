@@ -47,6 +47,18 @@ namespace alviVia
             authMechanism = mechanism;
         }
 
+        /// <summary>Starts an action: an error an earlier one recorded no longer counts.</summary>
+        public void Oh()
+        {
+            vdv = null;
+        }
+
+        /// <summary>Ends an action: an error recorded meanwhile is thrown (and cleared).</summary>
+        public void Op()
+        {
+            i();
+        }
+
         /// <summary>Closes the connection (without a protocol goodbye).</summary>
         public void vZ()
         {

@@ -397,6 +397,18 @@ namespace alviVia
             Av("Disconnected", code, description, "");
         }
 
+        /// <summary>Ends TLS on the connection (its closing alert goes out) before the connection itself closes.</summary>
+        public void EL()
+        {
+            try
+            {
+                if (tls != null) tls.Close();
+            }
+            catch (IOException)
+            {
+            }
+        }
+
         /// <summary>Closes the connection without events.</summary>
         private void Drop()
         {

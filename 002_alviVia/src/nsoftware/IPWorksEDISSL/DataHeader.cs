@@ -1,6 +1,7 @@
 using System;
 using nsoftware.IPWorksEDISSL;
 using nsoftware.IPWorksEDI;
+using alviVia;
 
 namespace nsoftware.IPWorksEDISSL {
 internal sealed class DataHeader {

@@ -1,5 +1,6 @@
 using nsoftware.IPWorksEDISSL;
 using nsoftware.IPWorksEDI;
+using alviVia;
 
 namespace nsoftware.IPWorksEDISSL {
 internal sealed class SMIMEHandler : JSf {
