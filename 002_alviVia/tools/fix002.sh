@@ -58,6 +58,7 @@ args=(--proj "$PROJ" --list "$OUT/candidates.txt" --refdir "$REFDIR" --props "$P
 for r in $REFS; do args+=(--ref "$r"); done
 # NuGet packages of alviVia.csproj (a path without ".dll": the tool adds it; an absolute path overrides --refdir)
 args+=(--ref "$(ls -d ~/.nuget/packages/bouncycastle.cryptography/2.7.0/lib/net461)/BouncyCastle.Cryptography")
+args+=(--ref "$(ls -d ~/.nuget/packages/sharpcompress/0.34.2/lib/net462)/SharpCompress" --ref "$(ls -d ~/.nuget/packages/system.memory/4.5.5/lib/net461)/System.Memory")
 [ -n "$DRY" ] && args+=(--dry)
 [ -n "$COPIES" ] && args+=(--copies)
 [ -z "$DRY" ] && args+=(--md "$PROJ/OUT_OF_BUILD.md")

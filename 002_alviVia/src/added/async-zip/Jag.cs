@@ -39,12 +39,6 @@ namespace alviVia
 			return stream.Position;
 		}
 
-		/// <summary>The length of the file.</summary>
-		public long V()
-		{
-			return stream.Length;
-		}
-
 		/// <summary>Cuts or extends the file to the length.</summary>
 		public void a(long length)
 		{
@@ -68,14 +62,6 @@ namespace alviVia
 		{
 			if (count == 0) return 0;
 			int read = await stream.ReadAsync(buffer, offset, count).ConfigureAwait(false);
-			return read == 0 ? -1 : read;
-		}
-
-		/// <summary>Reads up to count bytes at once; the number read, or -1 at the end.</summary>
-		public int T(byte[] buffer, int offset, int count)
-		{
-			if (count == 0) return 0;
-			int read = stream.Read(buffer, offset, count);
 			return read == 0 ? -1 : read;
 		}
 

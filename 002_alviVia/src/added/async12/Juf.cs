@@ -5,7 +5,11 @@ namespace alviVia {
 	/// packed size (-1 while unknown), B/L the DOS attribute bits, OK the stream the data comes from
 	/// instead of a file (nothing in the program hands an entry one, so it is null: the data comes
 	/// from the file), M/a the modification time (ticks), Oh/On the symlink and Oi/OO the hardlink
-	/// target, Ox/Op the tar mode field.
+	/// target, Ox/Op the tar mode field; for zip entries (JfB, of the zip component Jfe): E/i the
+	/// comment, OQ/Ob the password, Oe whether it is encrypted, OR/Or the AES strength and S/g AES keys
+	/// of its own, V(long) the CRC, Y the compression level (-1: the component's), OS the AES salt,
+	/// Oh(string) the hash of the data, OE the stream to extract to (null: a file), i/M(bool) whether
+	/// it is in the archive, R/n whether its data is read (from its file or stream).
 	/// </summary>
 	internal class Juf {
 		private string fileName = "";
@@ -18,6 +22,18 @@ namespace alviVia {
 		private string symlink = "";
 		private string hardlink = "";
 		private byte[] mode;
+		private string comment = "";
+		private string password = "";
+		private bool encrypted;
+		private int strength;
+		private bool uniqueKeys;
+		private long crc;
+		protected int level = -1;
+		protected byte[] salt;
+		protected string hash = "";
+		private JaJ output;
+		private bool archived;
+		private bool read = true;
 
 		public Juf() {
 		}
@@ -113,6 +129,82 @@ namespace alviVia {
 
 		public void Op(byte[] value) {
 			mode = value;
+		}
+
+		public string E() {
+			return comment;
+		}
+
+		public void i(string value) {
+			comment = value ?? "";
+		}
+
+		public string OQ() {
+			return password;
+		}
+
+		public void Ob(string value) {
+			password = value ?? "";
+		}
+
+		public void Oe(bool value) {
+			encrypted = value;
+		}
+
+		public int OR() {
+			return strength;
+		}
+
+		public void Or(int value) {
+			strength = value;
+		}
+
+		public bool S() {
+			return uniqueKeys;
+		}
+
+		public void g(bool value) {
+			uniqueKeys = value;
+		}
+
+		public void V(long value) {
+			crc = value;
+		}
+
+		public int Y() {
+			return level;
+		}
+
+		public byte[] OS() {
+			return salt;
+		}
+
+		public void Oh(string value) {
+			hash = value ?? "";
+		}
+
+		public JaJ OE() {
+			return output;
+		}
+
+		public bool i() {
+			return archived;
+		}
+
+		public void M(bool value) {
+			archived = value;
+		}
+
+		public bool R() {
+			return read;
+		}
+
+		public void n(bool value) {
+			read = value;
+		}
+
+		public virtual object Clone() {
+			return MemberwiseClone();
 		}
 	}
 }

@@ -1,0 +1,7 @@
+namespace alviVia
+{
+	/// <summary>The deflate compressor JYg is the zip component's compressor of method 8 (Jfe.o).</summary>
+	internal sealed partial class JYg : JfM
+	{
+	}
+}
