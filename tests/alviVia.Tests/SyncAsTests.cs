@@ -134,5 +134,52 @@ namespace alviVia.Tests {
 				Assert.Contains("processed/error: integrity-check-failed", mdn.L().ToLowerInvariant());
 			}
 		}
+
+		internal static int FtpPort() {
+			string port = Environment.GetEnvironmentVariable("FTP_PORT");
+			Assert.False(string.IsNullOrEmpty(port), "FTP_PORT is not set: tests/run.sh starts the FTP server (tests/servers/ftp.sh)");
+			return int.Parse(port);
+		}
+
+		[Fact]
+		public void As3SignedEncryptedMessageOverFtpGetsAVerifiedSignedMdn() {
+			string name = "as3-" + Guid.NewGuid().ToString("N");
+			Bwg sender = new Bwg(null, new object());
+			sender.Os("127.0.0.1");
+			sender.xp(FtpPort());
+			sender.xf(Environment.GetEnvironmentVariable("FTP_USER"));
+			sender.xJ(Environment.GetEnvironmentVariable("FTP_PASSWORD"));
+			sender.xe("SenderOrg");
+			sender.xl("ReceiverOrg");
+			sender.bY(new etP(3, AsTestCerts.SenderPfx, "pw", "*"));
+			((Bww)sender).ak().Add(new etP(AsTestCerts.ReceiverDer));
+			sender.UF(new etP(AsTestCerts.ReceiverDer));
+			sender.UM("mdn@sender.example");
+			sender.Uw("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256");
+			sender.M(new BdK(Encoding.ASCII.GetBytes(Edi), "application/edi-x12", "test.edi"));
+			sender.xI(name + ".msg");
+
+			Bwd receiver = new Bwd(null, new object());
+			receiver.BN("127.0.0.1");
+			receiver.BF(FtpPort());
+			receiver.BV(Environment.GetEnvironmentVariable("FTP_USER"));
+			receiver.Bj(Environment.GetEnvironmentVariable("FTP_PASSWORD"));
+			receiver.j(new etP(3, AsTestCerts.ReceiverPfx, "pw", "*"));
+			receiver.hc(new etP(AsTestCerts.SenderDer));
+			receiver.i();
+			receiver.o(name + ".msg");
+			receiver.fJ();
+			receiver.V(name + ".mdn");
+			receiver.n();
+			Assert.Equal(Edi, Encoding.ASCII.GetString(receiver.aT().L()));
+
+			sender.xK(name + ".mdn");
+			sender.NB();
+			sender.B();
+			Bgo mdn = ((Bww)sender).ap();
+			Assert.True(mdn.M());
+			Assert.Contains("processed", mdn.L());
+			Assert.DoesNotContain("error", mdn.L().ToLowerInvariant());
+		}
 	}
 }

@@ -12,11 +12,14 @@ namespace alviVia
     /// </summary>
     internal class egJ : ewY
     {
-        private int timeout = 60;
+        /// <summary>The default timeout of an operation, in seconds.</summary>
+        protected internal int vff = 60;
+        private int timeout;
         private bool trace;
 
         public egJ(object context) : base(context)
         {
+            timeout = vff;
         }
 
         /// <summary>The timeout of an operation, in seconds (0: none).</summary>

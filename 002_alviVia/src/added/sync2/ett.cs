@@ -382,6 +382,19 @@ namespace alviVia
         {
             string text = ((ewY)this).S().C(line).TrimEnd('\r', '\n');
             if (owner != null) owner.FirePITrail(1, text);
+            // A line that comes after a complete reply not yet taken (150 and 226 read together) starts the next one.
+            if (replyComplete)
+            {
+                later.Enqueue(text);
+                return;
+            }
+            Parse(text);
+        }
+
+        private readonly System.Collections.Generic.Queue<string> later = new System.Collections.Generic.Queue<string>();
+
+        private void Parse(string text)
+        {
             if (replyCode == null)
             {
                 if (text.Length < 3) return;
@@ -404,6 +417,7 @@ namespace alviVia
             reply.Length = 0;
             replyCode = null;
             replyComplete = false;
+            later.Clear();
             UY(((ewY)this).S().L(line + "\r\n"));
             return Reply();
         }
@@ -422,6 +436,7 @@ namespace alviVia
             reply.Length = 0;
             replyCode = null;
             replyComplete = false;
+            while (!replyComplete && later.Count > 0) Parse(later.Dequeue());
             return code;
         }
 

@@ -311,6 +311,16 @@ namespace alviVia
         public void u()
         {
             parts.Clear();
+            if (string.IsNullOrEmpty(headers))
+            {
+                // a whole message given as the body: its header block comes off the front
+                int end = edB.H(body, ewY.c);
+                if (end > 0 && eor.F(ewa.B(body, 0, end), true))
+                {
+                    headers = Latin1.GetString(body, 0, end + 2);
+                    body = ewa.B(body, end + 4, body.Length - end - 4);
+                }
+            }
             string type = fv();
             string named = exP.g(exP.B(type), "boundary");
             if (!fe().StartsWith("multipart/", StringComparison.OrdinalIgnoreCase) || string.IsNullOrEmpty(named))
