@@ -194,6 +194,51 @@ namespace alviVia.Tests {
 			await pop.AW();
 		}
 
+		/// <summary>The component side of the sync POP engine.</summary>
+		internal sealed class SyncPopOwner : eNM {
+			public readonly List<string> Listed = new List<string>();
+			public readonly List<string> Headers = new List<string>();
+			public void FireConnectionStatus(string connectionEvent, int statusCode, string description) { }
+			public void FireError(int errorCode, string description) { }
+			public void FirePITrail(int direction, string message) { }
+			public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text, bool eot) { }
+			public void FireSSLStatus(string message) { }
+			public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { }
+			public void FireHeader(string field, string value) { Headers.Add(field + ": " + value); }
+			public void FireMessageList(int messageNumber, string messageUID, int messageSize) { Listed.Add(messageNumber + " " + messageSize); }
+		}
+
+		[Fact]
+		public void SyncPopListsRetrievesAndDeletes() {
+			string user = "pop" + Guid.NewGuid().ToString("N");
+			Deliver(user, "INBOX", Mail("First", "one"));
+			Deliver(user, "INBOX", Mail("Second", "two\r\n.dotted"));
+			SyncPopOwner owner = new SyncPopOwner();
+			eLL pop = new eLL(owner, new object());
+			pop.t("127.0.0.1");
+			pop.H(Port("POP_PORT"));
+			pop.D(user);
+			pop.M("secret");
+			pop.vT();
+			Assert.Equal(2, pop.Ri());
+			pop.V();
+			Assert.Equal(2, owner.Listed.Count);
+			pop.P(2);
+			pop.E();
+			Assert.Equal("two\r\n.dotted\r\n", pop.RK());
+			Assert.Equal("Second", pop.Rp());
+			Assert.Contains("Subject: Second", owner.Headers);
+			Assert.Equal(new[] { "first@example.org", "second@example.net", "third@example.com" }, pop.Ow().Cast<eLR>().Select(r => r.i()));
+			pop.P(1);
+			pop.B();
+			pop.vZ();
+			pop.vT();
+			Assert.Equal(1, pop.Ri());
+			pop.E();
+			Assert.Equal("Second", pop.Rp());
+			pop.vZ();
+		}
+
 		[Fact]
 		public async Task AsyncPopRefusesAWrongPassword() {
 			uN pop = new uN(new PopOwner(), new object());

@@ -21,7 +21,7 @@ namespace alviVia
     /// the next pump, so the protocol can set up its side first. The events are virtual methods
     /// the protocol engines override.
     /// </summary>
-    internal class exd : egJ
+    internal partial class exd : egJ
     {
         /// <summary>Whether a stream handed to UH is closed once it has been sent.</summary>
         public bool l = true;
@@ -218,13 +218,14 @@ namespace alviVia
             bool viaFirewall = firewall.k() != 0 && firewall.w().Length > 0;
             string host = viaFirewall ? firewall.w() : remoteHost;
             int port = viaFirewall ? firewall.n() : remotePort;
+            IPAddress v6 = V6(host);
             TcpClient connection = vor.Length > 0 || localPort > 0
-                ? new TcpClient(new IPEndPoint(vor.Length > 0 ? Dns.GetHostAddresses(vor)[0] : IPAddress.Any, localPort))
-                : new TcpClient();
+                ? new TcpClient(new IPEndPoint(vor.Length > 0 ? Dns.GetHostAddresses(vor)[0] : v6 != null ? IPAddress.IPv6Any : IPAddress.Any, localPort))
+                : v6 != null ? new TcpClient(AddressFamily.InterNetworkV6) : new TcpClient();
             if (keepAlive) connection.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
             try
             {
-                IAsyncResult attempt = connection.BeginConnect(host, port, null, null);
+                IAsyncResult attempt = v6 != null ? connection.BeginConnect(v6, port, null, null) : connection.BeginConnect(host, port, null, null);
                 if (!attempt.AsyncWaitHandle.WaitOne(timeout > 0 ? timeout : Timeout.Infinite))
                     throw new ewr(301, "Timeout while connecting to " + host + ":" + port + ".");
                 connection.EndConnect(attempt);
