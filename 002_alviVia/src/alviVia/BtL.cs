@@ -373,7 +373,7 @@ internal sealed class BtL
  }
  if (decode)
   {
- byte[] decoded = ewa.Br(data);
+ string decoded = ewa.Br(data);
  return new System.Security.Cryptography.X509Certificates.X509Certificate2(decoded,password);
  }
  else

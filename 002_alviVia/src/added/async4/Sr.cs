@@ -22,6 +22,7 @@ namespace alviVia {
 		private bool keepAlive;
 		private int defaultTimeout;
 		private int sslStartMode = 3;
+		private int backlog = 5;
 		private bool authenticateClients;
 		private No sslCert;
 		private int lastId;
@@ -86,6 +87,16 @@ namespace alviVia {
 		/// <summary>Sets the SSL start mode of accepted connections.</summary>
 		public void bc(int mode) {
 			sslStartMode = mode;
+		}
+
+		/// <summary>The most connections waiting to be accepted (ConnectionBacklog).</summary>
+		public int n() {
+			return backlog;
+		}
+
+		/// <summary>Sets the most connections waiting to be accepted (used by the next g).</summary>
+		public void S(int value) {
+			backlog = value;
 		}
 
 		/// <summary>Whether accepted connections use TLS: any SSL start mode but none (3).</summary>
@@ -156,7 +167,7 @@ namespace alviVia {
 			}
 			TcpListener started = new TcpListener(address, localPort);
 			try {
-				started.Start();
+				started.Start(backlog);
 			} catch (SocketException e) {
 				throw new Jqo(e, e.ErrorCode, "Cannot listen on port " + localPort + ": " + e.Message);
 			}
@@ -209,6 +220,7 @@ namespace alviVia {
 				}
 			}
 			await Z(id, 0, "").ConfigureAwait(false);
+			await connection.A(0, "OK").ConfigureAwait(false);
 			KK(id);
 			Task reading = connection.Receive();
 		}
