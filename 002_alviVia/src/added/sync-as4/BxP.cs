@@ -311,7 +311,7 @@ namespace alviVia
         }
 
         /// <summary>Encrypts a stream into another (the IV first).</summary>
-        public static void j(BSi source, BSi target, string algorithm, edw key)
+        public static void D(BSi source, BSi target, string algorithm, edw key)
         {
             BMe cipher = new BMe();
             cipher.S(null, key, cipher.GetCipherName(algorithm));
@@ -319,7 +319,7 @@ namespace alviVia
         }
 
         /// <summary>Decrypts a stream (the IV first) into another.</summary>
-        public static void D(BSi source, BSi target, string algorithm, edw key)
+        public static void j(BSi source, BSi target, string algorithm, edw key)
         {
             BMJ cipher = new BMJ();
             cipher.QW(null, key, cipher.GetCipherName(algorithm));

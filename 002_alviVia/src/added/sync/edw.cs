@@ -42,12 +42,10 @@ namespace alviVia
             length = 0;
         }
 
-        /// <summary>Sets the length: cuts the tail, or pads with zero bytes.</summary>
-        public void R(int size)
+        /// <summary>Drops the first count bytes (the XML ciphers' consumed input, XmlHelperBase.Jy).</summary>
+        public void R(int count)
         {
-            Ensure(size);
-            if (size > length) Array.Clear(data, length, size - length);
-            length = size;
+            C(count);
         }
 
         /// <summary>Drops the first count bytes (consumed input).</summary>

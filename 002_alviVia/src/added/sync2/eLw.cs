@@ -69,17 +69,27 @@ namespace alviVia
             else throw new ewr(501, "Unknown coding direction " + direction + ".");
         }
 
-        /// <summary>Encodes what the source stream holds into the output stream.</summary>
+        /// <summary>Encodes what the source stream holds into the output stream (with no source, w → Ux in memory).</summary>
         public void UG()
         {
+            if (source == null)
+            {
+                tG(2);
+                return;
+            }
             byte[] result = Encode(ReadAll(source));
             output.WQ(result, 0, result.Length);
             output.Uv();
         }
 
-        /// <summary>Decodes what the source stream holds into the output stream.</summary>
+        /// <summary>Decodes what the source stream holds into the output stream (with no source, H → Ur in memory).</summary>
         public void Ud()
         {
+            if (source == null)
+            {
+                tG(1);
+                return;
+            }
             byte[] result = Decode(ReadAll(source));
             output.WQ(result, 0, result.Length);
             output.Uv();

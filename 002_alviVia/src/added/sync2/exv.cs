@@ -102,8 +102,14 @@ namespace alviVia
             return encoding;
         }
 
-        /// <summary>The Content-Transfer-Encoding value ("" when none is written).</summary>
+        /// <summary>The Content-Type with its parameters (Btr takes a part's boundary and start from it).</summary>
         public string M()
+        {
+            return contentType;
+        }
+
+        /// <summary>The Content-Transfer-Encoding value ("" when none is written).</summary>
+        private string TransferEncoding()
         {
             switch (encoding)
             {
@@ -201,7 +207,7 @@ namespace alviVia
             string type = contentType;
             if (name.Length > 0 && exP.g(exP.B(type), "name") == null) type += "; name=\"" + name + "\"";
             if (type.Length > 0) Line(text, "Content-Type", type, fold);
-            if (M().Length > 0) Line(text, "Content-Transfer-Encoding", M(), fold);
+            if (TransferEncoding().Length > 0) Line(text, "Content-Transfer-Encoding", TransferEncoding(), fold);
             if (contentId.Length > 0) Line(text, "Content-ID", contentId, fold);
             string disp = disposition;
             if (vuh.Length > 0 && disp.Length > 0 && exP.g(exP.B(disp), "filename") == null) disp += "; filename=\"" + Path.GetFileName(vuh) + "\"";

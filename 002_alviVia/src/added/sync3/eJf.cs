@@ -286,7 +286,7 @@ namespace alviVia
         {
             switch (name)
             {
-                case "aes": case "rijndael": return new AesEngine();
+                case "aes": case "rijndael": case "aesgcm": return new AesEngine();
                 case "des": return new DesEngine();
                 case "3des": case "tripledes": case "desede": return new DesEdeEngine();
                 case "rc2": return new RC2Engine();
