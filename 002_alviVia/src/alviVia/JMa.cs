@@ -353,19 +353,20 @@ internal sealed class JMa
     public static int S(string b)
         {
             int bits = 0;
-            if (JqY.KQ(b, "") || JqY.KQ(b, ""))
+            string name = new JLB(null, new object()).Y(b);
+            if (JqY.KQ(name, "AES256") || JqY.KQ(name, "AES256GCM"))
             {
                 bits = 256;
-            } else if (JqY.KQ(b, "") || JqY.KQ(b, ""))
+            } else if (JqY.KQ(name, "AES128") || JqY.KQ(name, "AES128GCM"))
             {
                 bits = 128;
-            } else if (JqY.KQ(b, "") || JqY.KQ(b, ""))
+            } else if (JqY.KQ(name, "AES192") || JqY.KQ(name, "AES192GCM"))
             {
                 bits = 192;
-            } else if (JqY.KQ(b, ""))
+            } else if (JqY.KQ(name, "3DES"))
             {
                 bits = 192;
-            } else if (JqY.KQ(b, ""))
+            } else if (JqY.KQ(name, "DES"))
             {
                 bits = 64;
             } else

@@ -10,7 +10,7 @@ namespace alviVia {
 	/// The canonicalization stage of the async XML-signature pipe (JLg): JLM parses the input and
 	/// passes every token on; this stage keeps the document as written and, when it ends, writes
 	/// the canonical form of the element at the XPath set with o (the whole document when it is
-	/// empty or "/") through fr, so the pipe hands it to the next stage or collects it. Method (B):
+	/// empty or "/"; "@Id=x" the element whose Id is x, nothing when there is none) through fr, so the pipe hands it to the next stage or collects it. Method (B):
 	/// 0 C14N, 1 C14N with comments, 2 exclusive C14N, 3 exclusive with comments, 4 and 5 C14N 1.1
 	/// (done by the C14N 1.0 transform of System.Security, which differs only for xml:id/xml:base).
 	/// </summary>
@@ -100,7 +100,11 @@ namespace alviVia {
 				for (int i = signatures.Count - 1; i >= 0; i--) signatures[i].ParentNode.RemoveChild(signatures[i]);
 			}
 			XmlDocument input = doc;
-			if (xpath.Length > 0 && xpath != "/") input = Subset(Select(doc));
+			if (xpath.Length > 0 && xpath != "/") {
+				XmlElement selected = Select(doc);
+				if (selected == null) return "";
+				input = Subset(selected);
+			}
 			Transform transform;
 			switch (method) {
 				case 2: transform = new XmlDsigExcC14NTransform(false, inclusivePrefixes); break;
@@ -117,7 +121,15 @@ namespace alviVia {
 
 		/// <summary>The element at the XPath, found in this parser's own tree and taken by position from doc.</summary>
 		private XmlElement Select(XmlDocument doc) {
-			oJ found = Bt(xpath);
+			oJ found;
+			if (xpath.StartsWith("@")) {
+				// "@name=value": the first element with that attribute value (none: nothing to write)
+				int equals = xpath.IndexOf('=');
+				found = equals < 0 ? null : Marked(gjp, xpath.Substring(1, equals - 1), xpath.Substring(equals + 1).Trim('\'', '"'));
+				if (found == null) return null;
+			} else {
+				found = Bt(xpath);
+			}
 			if (found == null) throw new Jqo(207, "Invalid XPath: " + xpath);
 			List<int> steps = new List<int>();
 			for (oJ node = found; node.ff() != null; node = node.ff()) steps.Insert(0, node.ff().fO().IndexOf(node));
@@ -132,6 +144,18 @@ namespace alviVia {
 				}
 			}
 			return element;
+		}
+
+		private static oJ Marked(oJ element, string name, string value) {
+			if (element == null) return null;
+			foreach (qv attribute in element.gir) {
+				if (attribute.H(name) && attribute.n() == value) return element;
+			}
+			foreach (oJ child in element.fO()) {
+				oJ found = Marked(child, name, value);
+				if (found != null) return found;
+			}
+			return null;
 		}
 
 		/// <summary>
