@@ -29,9 +29,10 @@ OUT=${FIX002_OUT:-/tmp/fix002}
 TOOL=$(cd "$(dirname "$0")" && pwd)/fix002
 REFDIR=$(ls -d ~/.nuget/packages/microsoft.netframework.referenceassemblies.net48/1.0.3/build/.NETFramework/v4.8)
 REFS="mscorlib System System.Core System.Xml System.Data System.Drawing System.Windows.Forms System.Security System.Web System.Design System.Runtime.Serialization System.IO.Compression System.Configuration System.Net.Http Microsoft.CSharp System.Numerics"
-# Repeats built once elsewhere (report section 1C): left out on purpose, never candidates.
+# Repeats built once elsewhere (report section 1B/1C): left out on purpose, never candidates.
 EXCLUDE="src/nsoftware/IPWorksEDI/IPWorksEDICargotranslator.cs
-src/nsoftware/IPWorksEDI/CargovalidatorEventArgs.cs"
+src/nsoftware/IPWorksEDI/CargovalidatorEventArgs.cs
+src/nsoftware/async/SynoVel/Imap.cs"
 
 # Public files still written in the descriptive dialect (report section 7; the EDI reader/validator/translator/writer
 # ones, and the ValidationErrorDetail/GISBElement/EDIElement wrappers, were pointed at their obfuscated siblings in
@@ -44,8 +45,7 @@ nsoftware/async/IPWorksEDI/Gisbreceiver.cs
 nsoftware/async/IPWorksEDI/As4client.cs
 nsoftware/async/IPWorksEDI/Rnifreceiver.cs
 nsoftware/async/IPWorksEDI/DirEntry.cs
-nsoftware/async/IPWorksEDI/DirEntryList.cs
-nsoftware/async/SynoVel/Imap.cs"
+nsoftware/async/IPWorksEDI/DirEntryList.cs"
 mkdir -p "$OUT"
 if [ ! -f "$TOOL/bin/fix002.dll" ] || [ -n "$(find "$TOOL" -maxdepth 1 -name "*.cs" -newer "$TOOL/bin/fix002.dll")" ]; then
   dotnet build "$TOOL/fix002.csproj" -c Release -o "$TOOL/bin" -v q -nologo >&2

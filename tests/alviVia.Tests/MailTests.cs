@@ -252,6 +252,74 @@ namespace alviVia.Tests {
 			Assert.False(pop.Ay());
 		}
 
+		/// <summary>A message with a text part and a base64 attachment (its content: Attachment).</summary>
+		internal static string Multipart(string subject) {
+			return "From: Sender <sender@example.org>\r\nTo: reader@example.org\r\nSubject: " + subject + "\r\nMIME-Version: 1.0\r\n"
+				+ "Content-Type: multipart/mixed; boundary=\"b1\"\r\n\r\n--b1\r\nContent-Type: text/plain\r\n\r\nSee the file.\r\n"
+				+ "--b1\r\nContent-Type: application/octet-stream; name=\"data.bin\"\r\nContent-Transfer-Encoding: base64\r\n"
+				+ "Content-Disposition: attachment; filename=\"data.bin\"\r\n\r\n" + Convert.ToBase64String(Attachment) + "\r\n--b1--\r\n";
+		}
+
+		internal static readonly byte[] Attachment = { 0, 1, 2, 250, 13, 10, 46, 255 };
+
+		/// <summary>The component side of the async IMAP engine.</summary>
+		internal sealed class ImapOwner : oC {
+			public readonly List<string> Mailboxes = new List<string>();
+			public readonly List<string> Parts = new List<string>();
+			public void FireConnectionStatus(string connectionEvent, int statusCode, string description) { }
+			public void FireError(int errorCode, string description) { }
+			public void FirePITrail(int direction, string message) { }
+			public void FireStartTransfer(int direction) { }
+			public void FireTransfer(int direction, long bytesTransferred, int percentDone, string text) { }
+			public void FireEndTransfer(int direction) { }
+			public void FireHeader(string field, string value) { }
+			public void FireIdleInfo(string message, bool[] cancel) { }
+			public void FireMailboxACL(string mailbox, string user, string rights) { }
+			public void FireMailboxList(string mailbox, string separator, string flags) { Mailboxes.Add(mailbox); }
+			public void FireMessageInfo(string messageId, string subject, string messageDate, string from, string flags, long size) { }
+			public void FireMessagePart(string partId, long size, string contentType, string filename, string contentEncoding, string parameters, string multipartMode, string contentId, string contentDisposition) { Parts.Add(partId + " " + contentType + " " + filename); }
+			public void FireSSLStatus(string message) { }
+			public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { }
+		}
+
+		[Fact]
+		public async Task AsyncImapListsSelectsFetchesAndMoves() {
+			string user = "imap" + Guid.NewGuid().ToString("N");
+			Deliver(user, "INBOX", Multipart("Report"));
+			ImapOwner owner = new ImapOwner();
+			Sa imap = new Sa(owner, new object());
+			imap.BN("127.0.0.1");
+			imap.Bj(Port("IMAP_PORT"));
+			imap.Br(user);
+			imap.Bs("secret");
+			imap.eE();
+			imap.BV("Archive");
+			await imap.j();
+			imap.BV("*");
+			await imap.ListMailboxes();
+			Assert.Contains("INBOX", owner.Mailboxes);
+			Assert.Contains("Archive", imap.Yg().Cast<Sm>().Select(m => m.j()));
+			imap.BV("INBOX");
+			await imap.SelectMailbox();
+			Assert.Equal(1, imap.oo());
+			imap.Bm("1");
+			imap.eQ();
+			Assert.Equal("Report", imap.ow());
+			Assert.Equal(new[] { " multipart/mixed ", "1 text/plain ", "2 application/octet-stream data.bin" }, owner.Parts);
+			imap.BP(true);
+			imap.eR("2");
+			Assert.Equal(Attachment, imap.UQ());
+			imap.BV("Archive");
+			await imap.MoveToMailbox();
+			imap.BV("INBOX");
+			await imap.SelectMailbox();
+			Assert.Equal(0, imap.oo());
+			imap.BV("Archive");
+			await imap.SelectMailbox();
+			Assert.Equal(1, imap.oo());
+			await imap.AW();
+		}
+
 		[Fact]
 		public async Task AsyncSmtpSendsAMessageWithTwoRecipientsAndAnAttachment() {
 			string marker = Guid.NewGuid().ToString("N");

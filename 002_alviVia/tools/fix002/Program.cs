@@ -249,9 +249,9 @@ static class P
         sb.AppendLine();
         sb.AppendLine("Written by 002_alviVia/tools/fix002.sh (fixed-point compile; re-run it after adding classes). Do not edit by hand.");
         sb.AppendLine();
-        sb.AppendLine($"- First-commit .cs files: {fc + 2} in all; 2 left out as repeats; of the other {fc}: **{fin} in the build, {fc - fin} out**.");
+        sb.AppendLine($"- First-commit .cs files: {fc + 3} in all; 3 left out as repeats; of the other {fc}: **{fin} in the build, {fc - fin} out**.");
         sb.AppendLine($"- Copies written from the other public namespace (src/copies): {cin} in, {cc - cin} out. Files under src/added (new classes): all in.");
-        sb.AppendLine("- Left out as repeats (built once elsewhere): src/nsoftware/IPWorksEDI/IPWorksEDICargotranslator.cs (repeats CargotranslatorErrorEventArgs.cs, CargotranslatorResolveSchemaEventArgs.cs, IPWorksEDICargotranslatorException.cs), src/nsoftware/IPWorksEDI/CargovalidatorEventArgs.cs (repeats CargovalidatorErrorEventArgs.cs, CargovalidatorResolveSchemaEventArgs.cs).");
+        sb.AppendLine("- Left out as repeats (built once elsewhere): src/nsoftware/IPWorksEDI/IPWorksEDICargotranslator.cs (repeats CargotranslatorErrorEventArgs.cs, CargotranslatorResolveSchemaEventArgs.cs, IPWorksEDICargotranslatorException.cs), src/nsoftware/IPWorksEDI/CargovalidatorEventArgs.cs (repeats CargovalidatorErrorEventArgs.cs, CargovalidatorResolveSchemaEventArgs.cs), src/nsoftware/async/SynoVel/Imap.cs (a piece of the async Imap under another namespace that repeats ten of its methods, FetchMessageInfo to MoveToMailbox, in the descriptive dialect; the async Imap pieces hold them all).");
         sb.AppendLine();
         sb.AppendLine("Each out file is listed once, under its first reason; \"waits for\" names the missing types it uses (names declared nowhere in the build or in out files).");
         foreach (var cat in outs.GroupBy(f => Reason(f).cat).OrderBy(g => g.Key, StringComparer.Ordinal))

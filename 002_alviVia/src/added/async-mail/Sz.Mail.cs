@@ -25,6 +25,11 @@ namespace alviVia {
 		internal virtual void bh() {
 		}
 
+		/// <summary>The local file of a transfer (LocalFile).</summary>
+		public new string g() {
+			return i;
+		}
+
 		/// <summary>The last reply of the server (LastReply).</summary>
 		public string S() {
 			return epb;

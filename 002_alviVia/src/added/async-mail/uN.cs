@@ -64,8 +64,6 @@ namespace alviVia {
 
 		public bool RQ() { return includeHeaders; }
 		public void Ib(bool value) { includeHeaders = value; }
-		/// <summary>The local file the message is written to ("" for none).</summary>
-		public new string g() { return base.i; }
 		/// <summary>The mail server.</summary>
 		public string Rv() { return AI(); }
 		public void KJ(string value) { by(value); }

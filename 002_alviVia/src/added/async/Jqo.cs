@@ -28,6 +28,11 @@ namespace alviVia {
 		}
 
 		/// <summary>Error code.</summary>
+		/// <summary>The error code (as n()).</summary>
+		public int Code {
+			get { return n(); }
+		}
+
 		public int n() {
 			return code;
 		}

@@ -10,6 +10,7 @@ using Microsoft.Win32;
 namespace nsoftware.@async.IPWorksEDI {
 
 using alviVia;
+using ErrorException = alviVia.Jqo;
 
     public partial class Imap : System.ComponentModel.Component, alviVia.oC, alviVia.ae {
  #region Event Handling
@@ -615,7 +616,7 @@ using alviVia;
         try {
           // A new MailboxList wrapper is built on each read, with true as its second argument.
           // MessageHeaders passes false to HeaderList instead.
-          return new MailboxList((alviVia.BN)obj.Yg(), true);
+          return new MailboxList(obj.Yg(), true);
         } catch(ErrorException e) {
           throw new IPWorksEDIImapException(e);
         }
@@ -699,7 +700,7 @@ using alviVia;
         try {
           // The text view decodes the same bytes MessageB returns, using the current charset.
           // Changing the charset changes the text returned for the same bytes.
-          return EncodingHelper.GetString(obj.UQ(), ((alviVia.JY)obj).j());
+          return alviVia.Joz.Y(obj.UQ(), ((alviVia.JY)obj).j());
         } catch(ErrorException e) {
           throw new IPWorksEDIImapException(e);
         }
@@ -708,7 +709,7 @@ using alviVia;
         try {
           // The string is encoded with the current charset and stored in the same place as
           // MessageB, so setting either one replaces the other.
-          obj.lU(EncodingHelper.GetBytes(value, ((alviVia.JY)obj).j()));
+          obj.lU(alviVia.Joz.j(value, ((alviVia.JY)obj).j()));
         } catch(ErrorException e) {
           throw new IPWorksEDIImapException(e);
         }

@@ -284,7 +284,7 @@ namespace nsoftware.async.IPWorksEDI {
         try {
           ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
-            await obj.Interrupt();
+            await obj.bv();
           }
         } finally { 
           ((alviVia.JY)obj).n(CancellationToken.None);
@@ -484,7 +484,7 @@ namespace nsoftware.async.IPWorksEDI {
         try {
           ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
-            await obj.Reset();
+            await obj.U();
           }
         } finally { 
           ((alviVia.JY)obj).n(CancellationToken.None);
@@ -754,7 +754,7 @@ namespace nsoftware.async.IPWorksEDI {
         try {
           ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
-            await obj.SubscribeMailbox();
+            await obj.Yp();
           }
         } finally { 
           ((alviVia.JY)obj).n(CancellationToken.None);
@@ -785,7 +785,7 @@ namespace nsoftware.async.IPWorksEDI {
         try {
           ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
-            await obj.UnsetMessageFlags();
+            await obj.Yt();
           }
         } finally { 
           ((alviVia.JY)obj).n(CancellationToken.None);
@@ -812,7 +812,7 @@ namespace nsoftware.async.IPWorksEDI {
         try {
           ((alviVia.JY)obj).n(cancellationToken);
           if (!disposed) {
-            await obj.UnsubscribeMailbox();
+            await obj.YR();
           }
         } finally { 
           ((alviVia.JY)obj).n(CancellationToken.None);

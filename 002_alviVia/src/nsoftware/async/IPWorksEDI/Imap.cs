@@ -292,7 +292,7 @@ namespace nsoftware.@async.IPWorksEDI {
       if (OnConnectionStatus == null) return;
 
       ImapConnectionStatusEventArgs e = new ImapConnectionStatusEventArgs();
-      e.Charset = imapi.j();
+      e.Charset = ((alviVia.JY)imapi).j();
       e._ConnectionEvent = connectionEvent;
       e._StatusCode = statusCode;
       e._Description = description;
@@ -323,7 +323,7 @@ namespace nsoftware.@async.IPWorksEDI {
       if (OnEndTransfer == null) return;
 
       ImapEndTransferEventArgs e = new ImapEndTransferEventArgs();
-      e.Charset = imapi.j();
+      e.Charset = ((alviVia.JY)imapi).j();
       e._Direction = direction;
       try {
         if (invoker != null && invoker != SynchronizationContext.Current) InvokeEvent(OnEndTransfer, e);
@@ -347,7 +347,7 @@ namespace nsoftware.@async.IPWorksEDI {
       if (OnError == null) return;
 
       ImapErrorEventArgs e = new ImapErrorEventArgs();
-      e.Charset = imapi.j();
+      e.Charset = ((alviVia.JY)imapi).j();
       e._ErrorCode = errorCode;
       e._Description = description;
       try {
@@ -373,7 +373,7 @@ namespace nsoftware.@async.IPWorksEDI {
       if (OnHeader == null) return;
 
       ImapHeaderEventArgs e = new ImapHeaderEventArgs();
-      e.Charset = imapi.j();
+      e.Charset = ((alviVia.JY)imapi).j();
       e._Field = field;
       e._Value = value;
       try {
@@ -400,7 +400,7 @@ namespace nsoftware.@async.IPWorksEDI {
       if (OnIdleInfo == null) return;
 
       ImapIdleInfoEventArgs e = new ImapIdleInfoEventArgs();
-      e.Charset = imapi.j();
+      e.Charset = ((alviVia.JY)imapi).j();
       // Message and the initial Cancel value are copied into the args before dispatch, so the
       // handler can inspect Cancel and change it.
       e._Message = message;
@@ -431,7 +431,7 @@ namespace nsoftware.@async.IPWorksEDI {
       if (OnMailboxACL == null) return;
 
       ImapMailboxACLEventArgs e = new ImapMailboxACLEventArgs();
-      e.Charset = imapi.j();
+      e.Charset = ((alviVia.JY)imapi).j();
       e._Mailbox = mailbox;
       e._User = user;
       e._Rights = rights;
@@ -457,7 +457,7 @@ namespace nsoftware.@async.IPWorksEDI {
       if (OnMailboxList == null) return;
 
       ImapMailboxListEventArgs e = new ImapMailboxListEventArgs();
-      e.Charset = imapi.j();
+      e.Charset = ((alviVia.JY)imapi).j();
       e._Mailbox = mailbox;
       e._Separator = separator;
       e._Flags = flags;
@@ -483,7 +483,7 @@ namespace nsoftware.@async.IPWorksEDI {
       if (OnMessageInfo == null) return;
 
       ImapMessageInfoEventArgs e = new ImapMessageInfoEventArgs();
-      e.Charset = imapi.j();
+      e.Charset = ((alviVia.JY)imapi).j();
       e._MessageId = messageId;
       e._Subject = subject;
       e._MessageDate = messageDate;

@@ -1,0 +1,36 @@
+using System;
+
+namespace alviVia
+{
+    /// <summary>
+    /// What an IMAP FETCH told of one message (the public MessageInfo): its number or UID (j),
+    /// subject (q), date (D), sender (E), flags (B) and size (n).
+    /// </summary>
+    internal sealed class Sn : ICloneable
+    {
+        private readonly string id, subject, date, from, flags;
+        private readonly long size;
+
+        public Sn(string id, string subject, string date, string from, string flags, long size)
+        {
+            this.id = id ?? "";
+            this.subject = subject ?? "";
+            this.date = date ?? "";
+            this.from = from ?? "";
+            this.flags = flags ?? "";
+            this.size = size;
+        }
+
+        public string j() { return id; }
+        public string q() { return subject; }
+        public string D() { return date; }
+        public string E() { return from; }
+        public string B() { return flags; }
+        public long n() { return size; }
+
+        public object Clone()
+        {
+            return MemberwiseClone();
+        }
+    }
+}
