@@ -320,6 +320,63 @@ namespace alviVia.Tests {
 			await imap.AW();
 		}
 
+		/// <summary>The component side of the sync IMAP engine.</summary>
+		internal sealed class SyncImapOwner : eiv {
+			public readonly List<string> Mailboxes = new List<string>();
+			public readonly List<string> Parts = new List<string>();
+			public void FireConnectionStatus(string connectionEvent, int statusCode, string description) { }
+			public void FireError(int errorCode, string description) { }
+			public void FirePITrail(int direction, string message) { }
+			public void FireSSLStatus(string message) { }
+			public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { }
+			public void FireStartTransfer(int direction) { }
+			public void FireTransfer(int direction, long bytesTransferred, int percentDone, string text) { }
+			public void FireEndTransfer(int direction) { }
+			public void FireHeader(string field, string value) { }
+			public void FireIdleInfo(string message, bool[] cancel) { }
+			public void FireMailboxACL(string mailbox, string user, string rights) { }
+			public void FireMailboxList(string mailbox, string separator, string flags) { Mailboxes.Add(mailbox); }
+			public void FireMessageInfo(string messageId, string subject, string messageDate, string from, string flags, long size) { }
+			public void FireMessagePart(string partId, long size, string contentType, string filename, string contentEncoding, string parameters, string multipartMode, string contentId, string contentDisposition) { Parts.Add(partId + " " + contentType + " " + filename); }
+		}
+
+		[Fact]
+		public void SyncImapListsSelectsFetchesAndMoves() {
+			string user = "imap" + Guid.NewGuid().ToString("N");
+			Deliver(user, "INBOX", Multipart("Report"));
+			SyncImapOwner owner = new SyncImapOwner();
+			exJ imap = new exJ(owner, new object());
+			imap.fO("127.0.0.1");
+			imap.fv(Port("IMAP_PORT"));
+			imap.fj(user);
+			imap.fw("secret");
+			imap.vT();
+			imap.fe("Archive");
+			imap.M();
+			imap.fe("*");
+			imap.iB();
+			Assert.Equal(new[] { "Archive", "INBOX" }, owner.Mailboxes.OrderBy(m => m));
+			imap.fe("INBOX");
+			imap.iN();
+			Assert.Equal(1, imap.Bi());
+			imap.fr("1");
+			imap.it();
+			Assert.Equal("Report", imap.BO());
+			Assert.Equal(new[] { " multipart/mixed ", "1 text/plain ", "2 application/octet-stream data.bin" }, owner.Parts);
+			imap.fd(true);
+			imap.w("2");
+			Assert.Equal(Attachment, imap.Vi());
+			imap.fe("Archive");
+			imap.iV();
+			imap.fe("INBOX");
+			imap.iN();
+			Assert.Equal(0, imap.Bi());
+			imap.fe("Archive");
+			imap.iN();
+			Assert.Equal(1, imap.Bi());
+			imap.vZ();
+		}
+
 		[Fact]
 		public async Task AsyncSmtpSendsAMessageWithTwoRecipientsAndAnAttachment() {
 			string marker = Guid.NewGuid().ToString("N");

@@ -21,12 +21,10 @@ namespace alviVia
     {
         private readonly Queue<string> lines = new Queue<string>();
         private readonly MemoryStream partial = new MemoryStream();
-        private string lastReply = "";
         private string greeting = "";
         private int state;
         private string user = "";
         private string password = "";
-        private string localFile = "";
         private bool includeHeaders;
         private int maxLines;
         private int messageNumber = 1;
@@ -50,9 +48,6 @@ namespace alviVia
 
         public bool Rh() { return includeHeaders; }
         public void vv(bool value) { includeHeaders = value; }
-        /// <summary>The local file the message is written to ("" for none).</summary>
-        public new string H() { return localFile; }
-        public void Oc(string value) { localFile = value ?? ""; }
         /// <summary>The mail server.</summary>
         public string OY() { return Ue(); }
         public void t(string value) { Os(value); }
@@ -69,8 +64,6 @@ namespace alviVia
         public void M(string value) { password = value ?? ""; }
         public string Rl() { return user; }
         public void D(string value) { user = value ?? ""; }
-        /// <summary>The last reply of the server (LastReply).</summary>
-        public new string D() { return lastReply; }
         /// <summary>Whether no action is running.</summary>
         public bool OS() { return state == 0; }
         /// <summary>Sets the stream the next retrieved message is written to (SetMessageStream).</summary>

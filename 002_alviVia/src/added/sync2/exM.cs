@@ -7,7 +7,7 @@ namespace alviVia
     /// password, 1 CRAM-MD5, 2 NTLM, 3 APOP, 4 PLAIN, 5 DIGEST-MD5, 6 Kerberos, 7 XOAUTH2) and the
     /// engine that owns it (TZ).
     /// </summary>
-    internal class exM : exd
+    internal partial class exM : exd
     {
         /// <summary>The stream the outgoing message is read from (null: the engine's own text).</summary>
         protected internal BSi I;
