@@ -41,10 +41,10 @@ namespace alviVia
 
         /// <summary>Whether the element tree is kept (on by default); events are raised either way.</summary>
         public void Gl(bool value) { buildTree = value; }
-        /// <summary>Whether whitespace-only text is reported and kept (on by default).</summary>
-        public void GV(bool value) { keepWhitespace = value; }
         /// <summary>Whether characters XML does not allow are rejected (on by default).</summary>
-        public void D(bool value) { checkCharacters = value; }
+        public void GV(bool value) { checkCharacters = value; }
+        /// <summary>Whether whitespace-only text is reported and kept (on by default).</summary>
+        public void D(bool value) { keepWhitespace = value; }
         /// <summary>Whether names are reported as written (off by default); on, no prefix is resolved to a namespace.</summary>
         public void Gn(bool value) { namespaces = !value; }
         /// <summary>Whether entity and character references are replaced (on by default).</summary>
