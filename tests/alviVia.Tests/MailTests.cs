@@ -78,7 +78,6 @@ namespace alviVia.Tests {
 			string folder = HtmlFolder(marker, out html);
 			try {
 				ht mailer = new ht(new SmtpOwner(), new object());
-				await Task.Delay(50);
 				mailer.by("127.0.0.1");
 				mailer.ow(Port("SMTP_PORT"));
 				mailer.ox("sender@example.org");
