@@ -205,9 +205,7 @@ namespace alviVia
         /// <summary>An encoded X.500 name as text, most specific part first, as the certificate (etP) gives its names.</summary>
         public static string B(byte[] name)
         {
-            string[] parts = Na.V(name).Split(new[] { ", " }, StringSplitOptions.RemoveEmptyEntries);
-            Array.Reverse(parts);
-            return string.Join(", ", parts);
+            return Na.V(name);
         }
 
         /// <summary>The name of an algorithm identifier.</summary>

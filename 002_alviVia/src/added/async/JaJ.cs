@@ -63,6 +63,11 @@ namespace alviVia {
 		}
 
 		/// <summary>Reads up to count bytes into buffer at offset; the number read, or -1 at the end.</summary>
+		public Task<int> l(byte[] buffer, int offset, int count) {
+			return l(buffer, offset, count, CancellationToken.None);
+		}
+
+		/// <summary>Reads up to count bytes into buffer at offset; the number read, or -1 at the end.</summary>
 		public Task<int> k(byte[] buffer, int offset, int count) {
 			return l(buffer, offset, count, CancellationToken.None);
 		}

@@ -297,6 +297,11 @@ namespace alviVia {
 
 		// ----- numbers in bytes (big-endian) -----
 
+		/// <summary>The bytes that base64 text (as bytes) stands for (white space ignored).</summary>
+		public static byte[] L(byte[] base64) {
+			return Convert.FromBase64String(F().GetString(base64));
+		}
+
 		/// <summary>The count bytes at offset as an unsigned big-endian number.</summary>
 		public static int L(byte[] value, int offset, int count) {
 			int result = 0;

@@ -297,5 +297,34 @@ namespace alviVia {
 				random.GetBytes(data);
 			}
 		}
+
+		/// <summary>
+		/// Signs a digest made with hashName: an EC key (dv) gives a DER ECDSA signature; an RSA key (RSAParameters)
+		/// a PSS (MGF1 hash, salt length; -1 the hash length) or PKCS#1 v1.5 signature, of a DigestInfo unless
+		/// wrapDigestInfo is false, then of the bare digest.
+		/// </summary>
+		public static byte[] v(object key, byte[] digest, string hashName, bool pss, string mgf1Hash, int saltLength, bool ec, bool wrapDigestInfo) {
+			xe signer = new xe();
+			if (ec) {
+				signer.Y((dv)key);
+				return signer.R(digest, 1);
+			}
+			RSAParameters parameters = (RSAParameters)key;
+			if (pss || wrapDigestInfo) {
+				signer.M(parameters);
+				return signer.f(digest, hashName, pss, mgf1Hash, saltLength);
+			}
+			Org.BouncyCastle.Crypto.Encodings.Pkcs1Encoding raw = new Org.BouncyCastle.Crypto.Encodings.Pkcs1Encoding(new Org.BouncyCastle.Crypto.Engines.RsaBlindedEngine());
+			raw.Init(true, Org.BouncyCastle.Security.DotNetUtilities.GetRsaKeyPair(parameters).Private);
+			return raw.ProcessBlock(digest, 0, digest.Length);
+		}
+
+		/// <summary>Decrypts a content key with an RSA private key (RSAParameters): OAEP (label, hash, MGF1 hash) or PKCS#1 v1.5.</summary>
+		public static byte[] o(object privateKey, byte[] data, bool oaep, byte[] label, string hashName, string mgf1Hash) {
+			if (!(privateKey is RSAParameters)) throw new Jqo(10194, "Only RSA key transport is supported.");
+			xe rsa = new xe();
+			rsa.M((RSAParameters)privateKey);
+			return rsa.d(data, oaep, label, hashName, mgf1Hash);
+		}
 	}
 }

@@ -644,6 +644,22 @@ namespace alviVia
             rsa = key;
         }
 
+        /// <summary>Takes the EC key of a certificate through its platform handle (Windows).</summary>
+        public void u(IntPtr handle)
+        {
+            System.Security.Cryptography.X509Certificates.X509Certificate2 certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(handle);
+            ECDsa key = System.Security.Cryptography.X509Certificates.ECDsaCertificateExtensions.GetECDsaPrivateKey(certificate);
+            if (key == null) throw new Jqo(144, "The certificate has no EC key.");
+            ECParameters p = key.ExportParameters(true);
+            dv result = new dv();
+            string curve = p.Curve.Oid.FriendlyName ?? p.Curve.Oid.Value;
+            result.I = curve == "nistP384" || curve == "1.3.132.0.34" ? 1 : curve == "nistP521" || curve == "1.3.132.0.35" ? 2 : 0;
+            result.A = p.Q.X;
+            result.dbq = p.Q.Y;
+            result.U = p.D;
+            ecKey = result;
+        }
+
         /// <summary>Drops every key the object holds (RSA, DSA, EC).</summary>
         public void D()
         {

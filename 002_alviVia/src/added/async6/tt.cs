@@ -12,14 +12,16 @@ namespace alviVia {
 	/// of the ciphertext from a second one fed the plaintext, so each block comes out at once.
 	/// BouncyCastle's GCM does the work.
 	/// </summary>
-	internal sealed class tt : ICryptoTransform {
+	internal class tt : ICryptoTransform {
 		private readonly bool encrypting;
-		private readonly GcmBlockCipher cipher = new GcmBlockCipher(new AesEngine());
-		private readonly GcmBlockCipher check;
+		private GcmBlockCipher cipher = new GcmBlockCipher(new AesEngine());
+		private GcmBlockCipher check;
 		private byte[] tag;
+		private readonly byte[] key;
 
 		public tt(bool encrypting, byte[] key, byte[] iv, int tagBits) {
 			this.encrypting = encrypting;
+			this.key = key;
 			AeadParameters parameters = new AeadParameters(new KeyParameter(key), tagBits, iv);
 			cipher.Init(true, parameters);
 			if (!encrypting) {
@@ -31,6 +33,19 @@ namespace alviVia {
 		/// <summary>The tag, once the final block is encrypted.</summary>
 		public byte[] e() {
 			return tag;
+		}
+
+		/// <summary>Starts again with the nonce, the additional authenticated data and the tag (of tagBits bits) the decrypted data must have.</summary>
+		public void A(byte[] nonce, byte[] associatedData, byte[] expected, int tagBits) {
+			AeadParameters parameters = new AeadParameters(new KeyParameter(key), tagBits, nonce, associatedData);
+			// new ciphers: one GCM may not be set up twice to encrypt with the same key and nonce
+			cipher = new GcmBlockCipher(new AesEngine());
+			cipher.Init(true, parameters);
+			if (check != null) {
+				check = new GcmBlockCipher(new AesEngine());
+				check.Init(true, parameters);
+			}
+			tag = expected;
 		}
 
 		/// <summary>The tag the decrypted data must have.</summary>

@@ -35,6 +35,13 @@ namespace alviVia {
 			return new tt(true, rgbKey, rgbIV, tagBits);
 		}
 
+		/// <summary>A decrypting transform of the key and nonce, the AAD and the expected tag set (Ji.t in FIPS mode, else wK.ee).</summary>
+		public ICryptoTransform b(byte[] key, byte[] nonce, byte[] associatedData, byte[] expectedTag) {
+			tt transform = JY.biq ? (tt)new Ji.t(key, nonce, tagBits) : new wK.ee(key, nonce, tagBits);
+			if (associatedData != null || expectedTag != null) transform.A(nonce, associatedData, expectedTag, tagBits);
+			return transform;
+		}
+
 		public override ICryptoTransform CreateDecryptor(byte[] rgbKey, byte[] rgbIV) {
 			return new tt(false, rgbKey, rgbIV, tagBits);
 		}

@@ -278,7 +278,7 @@ namespace alviVia
             { "2.5.4.4", "SN" }, { "2.5.4.42", "G" }, { "0.9.2342.19200300.100.1.25", "DC" },
         };
 
-        /// <summary>An encoded X.500 name as text, in its encoded order, with the attribute names a certificate's names use.</summary>
+        /// <summary>An encoded X.500 name as text, most specific part first (as the certificate, No, gives its names), with the attribute names a certificate's names use.</summary>
         public static string V(byte[] name)
         {
             if (name == null || name.Length == 0) return "";
@@ -286,7 +286,7 @@ namespace alviVia
             System.Collections.Generic.IList<DerObjectIdentifier> oids = parsed.GetOidList();
             System.Collections.Generic.IList<string> values = parsed.GetValueList();
             System.Text.StringBuilder text = new System.Text.StringBuilder();
-            for (int i = 0; i < oids.Count; i++)
+            for (int i = oids.Count - 1; i >= 0; i--)
             {
                 if (text.Length > 0) text.Append(", ");
                 string key;
