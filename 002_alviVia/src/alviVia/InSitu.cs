@@ -10,43 +10,43 @@ using alviVia;
 
 
 namespace alviVia{
-internal class InstructionValues {
+internal class eM {
   public static int RequirementAlways = 1;
-  public static int RequirementWhenFailed = 2;
+  public static int B = 2;
   public static int RequirementOptional = 3;
-  public static int FormatTransport = 1;
+  public static int o = 1;
   public static int FormatPayload = 2;
 }
 
-internal class Instruction : InstructionValues {
-  public int Requirement;
-  public string ResponseId;
+internal class ew : eM {
+  public int I;
+  public string W;
 }
 
-internal sealed class UploadInstruction : Instruction {
-  public int Format;
-  public int MultipartIndex;
+internal sealed class ed : ew {
+  public int v;
+  public int c;
 }
 
-internal sealed class SendInstructions {
-  public Instruction Report = null;
-  public ArrayList PayloadUploads = new ArrayList();
-  public UploadInstruction TransportUpload = null;
+internal sealed class eg {
+  public ew P = null;
+  public ArrayList j = new ArrayList();
+  public ed e = null;
 }
 
-internal sealed class ReceiveInstructions : Instruction {
-  public Instruction Report = null;
-  public ArrayList PayloadUploads = new ArrayList();
+internal sealed class et : ew {
+  public ew P = null;
+  public ArrayList s = new ArrayList();
 
-  public UploadInstruction TransportUpload = null;
-  public Instruction EncryptionVerify = null;
-  public Instruction SignatureVerify = null;
-  public Instruction CompressionVerify = null;
-  public ArrayList ContentDispositionVerifies = new ArrayList();
+  public new ed I = null;
+  public ew J = null;
+  public ew e = null;
+  public ew B = null;
+  public ArrayList c = new ArrayList();
 }
 
-internal sealed class TestCase {
-  public ArrayList PayloadFiles = new ArrayList();
+internal sealed class ex {
+  public ArrayList Y = new ArrayList();
   public ArrayList PayloadContentTypes = new ArrayList();
 
   public byte[] Data = null;
@@ -54,40 +54,40 @@ internal sealed class TestCase {
 
   public string Originator;
   public string Recipient;
-  public string As2From;
-  public string As2To;
+  public string G;
+  public string U;
   public string Url;
   public string SmtpTo;
-  public string Protocol;
+  public string D;
   public bool UseTls = false;
-  public bool Compressed = false;
-  public bool Signed = false;
-  public bool Encrypted = false;
+  public bool c = false;
+  public bool h = false;
+  public bool n = false;
   public string SymmetricAlgorithm;
   public string HashAlgorithm;
   public string EncryptionCertificate;
-  public string SigningCertificate;
-  public string MdnSigningCertificate;
-  public bool HasMdnSettings = false;
-  public bool MdnSigned = false;
-  public bool MdnSync = false;
-  public bool AsyncMdnOverHttps = false;
+  public string j;
+  public string p;
+  public bool b = false;
+  public bool i = false;
+  public bool E = false;
+  public bool boy = false;
   public bool IsOriginator = false;
   public bool IsRecipient = false;
 
-  public SendInstructions SendPayload = null;
-  public SendInstructions SendMdn = null;
+  public eg boz = null;
+  public eg bpa = null;
 
-  public ReceiveInstructions ReceivePayload = null;
-  public ReceiveInstructions ReceiveMdn = null;
+  public et bpb = null;
+  public et d = null;
 
-  public Instruction EvaluateTest = null;
+  public ew P = null;
 }
 
 
 }
 namespace alviVia{
-internal sealed class InSituTestRunner : InstructionValues {
+internal sealed class eL : eM {
   public string ParticipantId = "";
   public string ConfigDirectory = "";
   public string TestDirectory = "";
@@ -101,32 +101,32 @@ internal sealed class InSituTestRunner : InstructionValues {
   public string Setting4 = "";
   public string Setting5 = "";
   private oB xml = new oB(null, new object());
-  public string DebugInfo = "";
-  private TestCase testCase = null;
+  public string bpj = "";
+  private ex testCase = null;
 
   private static string DescriptionPath = "/InSituTestRequest/Description";
   private static string TransmissionPath = "/InSituTestRequest/Transmission";
   private static string InstructionsPath = "/InSituTestRequest/Instructions";
 
-  public void SetParticipantId(string value) {
+  public void P(string value) {
     this.ParticipantId = value;
   }
 
-  public void SetConfigDirectory(string path) {
+  public void B(string path) {
     if (!path.EndsWith("\\", System.StringComparison.Ordinal)) path = path + "\\";
     this.ConfigDirectory = path;
   }
 
-  public void SetTestDirectory(string path) {
+  public void M(string path) {
     if (!path.EndsWith("\\", System.StringComparison.Ordinal)) path = path + "\\";
     this.TestDirectory = path;
   }
 
-  public string GetTestDirectory() {
+  public string E() {
     return this.TestDirectory;
   }
 
-  public void SetPayloadDirectory(string path) {
+  public void w(string path) {
     if (!path.EndsWith("\\", System.StringComparison.Ordinal)) path = path + "\\";
     this.PayloadDirectory = path;
   }
@@ -135,25 +135,25 @@ internal sealed class InSituTestRunner : InstructionValues {
     return this.PayloadDirectory;
   }
 
-  public void SetDataDirectory(string path) {
+  public void g(string path) {
     if (!path.EndsWith("\\", System.StringComparison.Ordinal)) path = path + "\\";
     this.DataDirectory = path;
   }
 
-  public string GetDataDirectory() {
+  public string j() {
     return this.DataDirectory;
   }
 
-  public void SetProcessedDirectory(string path) {
+  public void t(string path) {
     if (!path.EndsWith("\\", System.StringComparison.Ordinal)) path = path + "\\";
     this.ProcessedDirectory = path;
   }
 
-  public string GetProcessedDirectory() {
+  public string D() {
     return this.ProcessedDirectory;
   }
 
-  public void SetMessageDirectory(string path) {
+  public void L(string path) {
     if (!path.EndsWith("\\", System.StringComparison.Ordinal)) path = path + "\\";
     this.MessageDirectory = path;
   }
@@ -178,9 +178,9 @@ internal sealed class InSituTestRunner : InstructionValues {
     this.Setting5 = value;
   }
 
-  public Instruction ParseInstruction(string path) {
+  public ew ParseInstruction(string path) {
     try {
-      Instruction instruction = new Instruction();
+      ew instruction = new ew();
       this.xml.Bi(path);
 
       string participant;
@@ -189,10 +189,10 @@ internal sealed class InSituTestRunner : InstructionValues {
       if (!participant.Equals(this.ParticipantId)) return null;
       requirement = this.GetAttrValue(path, "Requirement");
       string responseId = this.GetAttrValue(path, "ResponseID");
-      if (requirement.Equals("Always")) instruction.Requirement = InstructionValues.RequirementAlways;
-      else if (requirement.Equals("Optional")) instruction.Requirement = InstructionValues.RequirementOptional;
-      else if (requirement.Equals("WhenFailed")) instruction.Requirement = InstructionValues.RequirementWhenFailed;
-      instruction.ResponseId = responseId;
+      if (requirement.Equals("Always")) instruction.I = eM.RequirementAlways;
+      else if (requirement.Equals("Optional")) instruction.I = eM.RequirementOptional;
+      else if (requirement.Equals("WhenFailed")) instruction.I = eM.B;
+      instruction.W = responseId;
       return instruction;
     } catch (System.Exception) {
       return null;
@@ -200,57 +200,57 @@ internal sealed class InSituTestRunner : InstructionValues {
 
   }
 
-  public UploadInstruction ParseUploadInstruction(string path) {
+  public ed ParseUploadInstruction(string path) {
     try {
-      Instruction instruction = this.ParseInstruction(path);
+      ew instruction = this.ParseInstruction(path);
       if (instruction == null) return null;
 
-      UploadInstruction upload = new UploadInstruction();
-      upload.Requirement = instruction.Requirement;
-      upload.ResponseId = instruction.ResponseId;
+      ed upload = new ed();
+      upload.I = instruction.I;
+      upload.W = instruction.W;
 
       string format;
       format = this.GetAttrValue(path, "Format");
-      if (format.Equals("Transport")) upload.Format = InstructionValues.FormatTransport;
-      else if (format.Equals("Payload")) upload.Format = InstructionValues.FormatPayload;
+      if (format.Equals("Transport")) upload.v = eM.o;
+      else if (format.Equals("Payload")) upload.v = eM.FormatPayload;
 
       try {
         string appliesTo = path + "/AppliesTo";
-        upload.MultipartIndex = System.Convert.ToInt32(this.GetAttrValue(appliesTo, "MultipartIndex"));
+        upload.c = System.Convert.ToInt32(this.GetAttrValue(appliesTo, "MultipartIndex"));
       } catch {
       }
       return upload;
     } catch (System.Exception e) {
-      this.DebugInfo = this.DebugInfo + "[InSitu.cs] ParseUploadInstructions - Error: " + e.Message + "\r\n";
+      this.bpj = this.bpj + "[InSitu.cs] ParseUploadInstructions - Error: " + e.Message + "\r\n";
       return null;
     }
   }
 
-  public SendInstructions ParseSendInstructions(string path) {
+  public eg ParseSendInstructions(string path) {
     if (!this.GetAttrValue(path, "ParticipantID").Equals(this.ParticipantId)) return null;
-    SendInstructions instructions = new SendInstructions();
+    eg instructions = new eg();
     this.xml.Bi(path);
     int count = this.xml.yK().Count;
     for(int i = 1; i <= count; i++) {
       string childPath = path + "/[" + i.ToString() + "]";
       this.xml.Bi(childPath);
       string name = this.xml.yG();
-      if (name.Equals("Report")) instructions.Report = this.ParseInstruction(childPath);
+      if (name.Equals("Report")) instructions.P = this.ParseInstruction(childPath);
       else if (name.Equals("Upload")) {
-        UploadInstruction upload = this.ParseUploadInstruction(childPath);
+        ed upload = this.ParseUploadInstruction(childPath);
         if (upload != null) {
-          if (upload.Format == InstructionValues.FormatPayload) instructions.PayloadUploads.Add(upload);
-          else if (upload.Format == InstructionValues.FormatTransport) instructions.TransportUpload = upload;
+          if (upload.v == eM.FormatPayload) instructions.j.Add(upload);
+          else if (upload.v == eM.o) instructions.e = upload;
         }
       }
     }
     return instructions;
   }
 
-  public ReceiveInstructions ParseReceiveInstructions(string path) {
+  public et ParseReceiveInstructions(string path) {
     if (!this.GetAttrValue(path, "ParticipantID").Equals(this.ParticipantId)) return null;
 
-    ReceiveInstructions instructions = new ReceiveInstructions();
+    et instructions = new et();
     this.xml.Bi(path);
 
     int count = this.xml.yK().Count;
@@ -258,12 +258,12 @@ internal sealed class InSituTestRunner : InstructionValues {
       string childPath = path + "/[" + i.ToString() + "]";
       this.xml.Bi(childPath);
       string name = this.xml.yG();
-      if (name.Equals("Report")) instructions.Report = this.ParseInstruction(childPath);
+      if (name.Equals("Report")) instructions.P = this.ParseInstruction(childPath);
       else if (name.Equals("Upload")) {
-        UploadInstruction upload = this.ParseUploadInstruction(childPath);
+        ed upload = this.ParseUploadInstruction(childPath);
         if (upload != null) {
-          if (upload.Format == InstructionValues.FormatPayload) instructions.PayloadUploads.Add(upload);
-          else if (upload.Format == InstructionValues.FormatTransport) instructions.TransportUpload = upload;
+          if (upload.v == eM.FormatPayload) instructions.s.Add(upload);
+          else if (upload.v == eM.o) instructions.I = upload;
         }
       }
     }
@@ -278,17 +278,17 @@ internal sealed class InSituTestRunner : InstructionValues {
         this.xml.Bi(childPath);
         if (this.xml.yG().Equals("Verify")) {
           string aspect = this.GetAttrValue(childPath, "VerificationAspect");
-          if (aspect.Equals("Encryption")) instructions.EncryptionVerify = this.ParseInstruction(childPath);
-          else if (aspect.Equals("Signature")) instructions.SignatureVerify = this.ParseInstruction(childPath);
-          else if (aspect.Equals("Compression")) instructions.CompressionVerify = this.ParseInstruction(childPath);
+          if (aspect.Equals("Encryption")) instructions.J = this.ParseInstruction(childPath);
+          else if (aspect.Equals("Signature")) instructions.e = this.ParseInstruction(childPath);
+          else if (aspect.Equals("Compression")) instructions.B = this.ParseInstruction(childPath);
           else if (aspect.Equals("Content-Disposition")) {
-            Instruction disposition = this.ParseInstruction(childPath);
-            instructions.ContentDispositionVerifies.Add(disposition);
+            ew disposition = this.ParseInstruction(childPath);
+            instructions.c.Add(disposition);
           }
         }
       }
     } catch (System.Exception e) {
-      this.DebugInfo = this.DebugInfo + "[InSitu.cs] ParseReceiveInstructions - Error: " + e.Message + "\r\n";
+      this.bpj = this.bpj + "[InSitu.cs] ParseReceiveInstructions - Error: " + e.Message + "\r\n";
     }
 
     return instructions;
@@ -299,7 +299,7 @@ internal sealed class InSituTestRunner : InstructionValues {
       this.xml.Bi(path);
       return this.FindAttribute(attribute);
     } catch (System.Exception e) {
-      this.DebugInfo = this.DebugInfo + "[InSitu.cs] GetAttrValue(" + path + ", " + attribute + ") - Error: " + e.Message + "\r\n";
+      this.bpj = this.bpj + "[InSitu.cs] GetAttrValue(" + path + ", " + attribute + ") - Error: " + e.Message + "\r\n";
       return "";
     }
   }
@@ -319,12 +319,12 @@ internal sealed class InSituTestRunner : InstructionValues {
         lower.Equals("1");
   }
 
-  public TestCase ParseTestFile(string fileName) {
-    this.DebugInfo = this.DebugInfo + "[InSitu.cs] Parse XML requested. Filename: " + fileName + "\r\n";
+  public ex Je(string fileName) {
+    this.bpj = this.bpj + "[InSitu.cs] Parse XML requested. Filename: " + fileName + "\r\n";
 
-    TestCase test = new TestCase();
+    ex test = new ex();
 
-    test.EvaluateTest = null;
+    test.P = null;
 
     Jor.B(this.xml.Im());
 
@@ -336,8 +336,8 @@ internal sealed class InSituTestRunner : InstructionValues {
     this.xml.Bi(DescriptionPath + "/TargetParticipant");
     string targetParticipant = this.xml.yf();
 
-    test.Protocol = this.GetAttrValue(DescriptionPath + "/Reason", "Protocol");
-    if (!test.Protocol.Equals("AS2")&&!test.Protocol.Equals("AS1")) throw new System.Exception("Wrong protocol.");
+    test.D = this.GetAttrValue(DescriptionPath + "/Reason", "Protocol");
+    if (!test.D.Equals("AS2")&&!test.D.Equals("AS1")) throw new System.Exception("Wrong protocol.");
 
 
 
@@ -350,7 +350,7 @@ internal sealed class InSituTestRunner : InstructionValues {
         this.xml.Bi(TransmissionPath + "/Payload/[" + i.ToString() + "]");
         if (this.xml.yG().Equals("PayloadPart")) {
           string partFile = this.GetAttrValue(TransmissionPath + "/Payload/[" + i.ToString() + "]", "Filename");
-          test.PayloadFiles.Add(partFile);
+          test.Y.Add(partFile);
 
           string contentType;
           contentType = "application/" + this.GetAttrValue(TransmissionPath + "/Payload/[" + i.ToString() + "]", "Type").ToLower();
@@ -360,7 +360,7 @@ internal sealed class InSituTestRunner : InstructionValues {
       }
     } else {
       string contentType;
-      test.PayloadFiles.Add(this.GetAttrValue(TransmissionPath + "/Payload", "Filename"));
+      test.Y.Add(this.GetAttrValue(TransmissionPath + "/Payload", "Filename"));
 
       contentType = "application/" + this.GetAttrValue(TransmissionPath + "/Payload", "Type").ToLower();
       if(contentType.Equals("application/binary")) contentType = "application/octet-stream";
@@ -388,66 +388,66 @@ internal sealed class InSituTestRunner : InstructionValues {
       /*we are the receiver of the message*/
       test.IsRecipient = true;
     }
-    this.DebugInfo = this.DebugInfo + "[InSitu.cs] Sender: " + test.Originator + "; Receiver: " + test.Recipient + "\r\n";
+    this.bpj = this.bpj + "[InSitu.cs] Sender: " + test.Originator + "; Receiver: " + test.Recipient + "\r\n";
     if (!test.IsOriginator && !test.IsRecipient) throw new System.Exception("Target system is not the originator or recipient.");
 
     test.UseTls = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/Transport/HTTP", "TLS"));
     test.SmtpTo = this.GetAttrValue(TransmissionPath + "/Settings/Transport/SMTP", "To");
 
-    test.Compressed = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity", "Compression"));
-    test.Signed = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity", "Signed"));
-    test.Encrypted = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity", "Encrypted"));
+    test.c = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity", "Compression"));
+    test.h = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity", "Signed"));
+    test.n = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity", "Encrypted"));
 
     test.Url = this.GetAttrValue(TransmissionPath + "/Settings/Transport/HTTP", "URL");
-    this.DebugInfo = this.DebugInfo + "[InSitu.cs] Security: SSL: " + test.UseTls.ToString() + " Compression: " + test.Compressed.ToString() + "Sign: " + test.Signed.ToString() + " Encrypt: " + test.Encrypted.ToString() + "\r\n";
+    this.bpj = this.bpj + "[InSitu.cs] Security: SSL: " + test.UseTls.ToString() + " Compression: " + test.c.ToString() + "Sign: " + test.h.ToString() + " Encrypt: " + test.n.ToString() + "\r\n";
 
-    if (test.Encrypted) {
+    if (test.n) {
       test.SymmetricAlgorithm = this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity/Encryption/SymmetricAlgorithm", "Name");
       if (!test.SymmetricAlgorithm.Equals("3DES")) throw new System.Exception("Unsupported symmetric algorithm.");
 
       test.EncryptionCertificate = this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity/Encryption/EncryptionCertificate", "Filename");
     }
-    if (test.Signed) {
+    if (test.h) {
       test.HashAlgorithm = this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity/Signature/HashAlgorithm", "Name");
       if (!test.HashAlgorithm.Equals("SHA-1")) throw new System.Exception("Unsupported hashing algorithm.");
 
-      test.SigningCertificate = this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity/Signature/SigningCertificate", "Filename");
+      test.j = this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity/Signature/SigningCertificate", "Filename");
     }
 
     try {
-      test.MdnSigned = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/MDN", "Signed"));
-      if (test.MdnSigned) {
-        test.MdnSigningCertificate = this.GetAttrValue(TransmissionPath + "/Settings/MDN/SigningCertificate", "Filename");
+      test.i = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/MDN", "Signed"));
+      if (test.i) {
+        test.p = this.GetAttrValue(TransmissionPath + "/Settings/MDN/SigningCertificate", "Filename");
       }
 
-      test.MdnSync = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/MDN", "Sync"));
-      test.HasMdnSettings = true;
+      test.E = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/MDN", "Sync"));
+      test.b = true;
     } catch (System.Exception) {
-      test.HasMdnSettings = false;
+      test.b = false;
     }
-    if (test.HasMdnSettings && !test.MdnSync) {
+    if (test.b && !test.E) {
       try {
         string receiptOption;
         receiptOption = this.GetAttrValue(TransmissionPath + "/Settings/MDN", "Receipt-Delivery-Option");
         if (receiptOption.Equals("")) {
-          this.DebugInfo = this.DebugInfo + "[InSitu.cs] Error: No Receipt-Delivery-Option for async MDN.\r\n";
-          test.AsyncMdnOverHttps = false;
+          this.bpj = this.bpj + "[InSitu.cs] Error: No Receipt-Delivery-Option for async MDN.\r\n";
+          test.boy = false;
         } else {
-          this.DebugInfo = this.DebugInfo + "[InSitu.cs] ReceiptDeliveryOption in test case: " + receiptOption + "\r\n";
-          test.AsyncMdnOverHttps = receiptOption.ToUpper().IndexOf("HTTPS", System.StringComparison.Ordinal) != -1;
+          this.bpj = this.bpj + "[InSitu.cs] ReceiptDeliveryOption in test case: " + receiptOption + "\r\n";
+          test.boy = receiptOption.ToUpper().IndexOf("HTTPS", System.StringComparison.Ordinal) != -1;
         }
       } catch (System.Exception) {
       }
     }
-    if(test.Protocol=="AS2"){
-     test.As2From = this.GetAttrValue(TransmissionPath + "/Settings/Headers", "AS2-From");
-     test.As2To = this.GetAttrValue(TransmissionPath + "/Settings/Headers", "AS2-To");
+    if(test.D=="AS2"){
+     test.G = this.GetAttrValue(TransmissionPath + "/Settings/Headers", "AS2-From");
+     test.U = this.GetAttrValue(TransmissionPath + "/Settings/Headers", "AS2-To");
     }
-    else if(test.Protocol=="AS1"){
-     test.As2From = this.GetAttrValue(TransmissionPath + "/Settings/Headers", "AS-From");
-     test.As2To = this.GetAttrValue(TransmissionPath + "/Settings/Headers", "AS-To");
+    else if(test.D=="AS1"){
+     test.G = this.GetAttrValue(TransmissionPath + "/Settings/Headers", "AS-From");
+     test.U = this.GetAttrValue(TransmissionPath + "/Settings/Headers", "AS-To");
     }
-    this.DebugInfo = this.DebugInfo + "[InSitu.cs] AS2From: " + test.As2From + "; AS2To: " + test.As2To + "\r\n";
+    this.bpj = this.bpj + "[InSitu.cs] AS2From: " + test.G + "; AS2To: " + test.U + "\r\n";
 
     this.xml.Bi(InstructionsPath);
     int instructionCount = this.xml.yK().Count;
@@ -465,54 +465,54 @@ internal sealed class InSituTestRunner : InstructionValues {
       this.xml.Bi(nodePath);
       if (this.xml.yG().Equals("Send")) {
         if (test.IsOriginator) {
-          if (this.GetAttrValue(nodePath, "DataType").Equals("Payload")) test.SendPayload = this.ParseSendInstructions(nodePath);
+          if (this.GetAttrValue(nodePath, "DataType").Equals("Payload")) test.boz = this.ParseSendInstructions(nodePath);
         }
         if (test.IsRecipient) {
-          if (this.GetAttrValue(nodePath, "DataType").Equals("MDN")) test.SendMdn = this.ParseSendInstructions(nodePath);
+          if (this.GetAttrValue(nodePath, "DataType").Equals("MDN")) test.bpa = this.ParseSendInstructions(nodePath);
         }
       }
 
       if (this.xml.yG().Equals("Receive")) {
         if (test.IsOriginator) {
-          if (this.GetAttrValue(nodePath, "DataType").Equals("MDN")) test.ReceiveMdn = this.ParseReceiveInstructions(nodePath);
+          if (this.GetAttrValue(nodePath, "DataType").Equals("MDN")) test.d = this.ParseReceiveInstructions(nodePath);
         }
         if (test.IsRecipient) {
-          if (this.GetAttrValue(nodePath, "DataType").Equals("Payload")) test.ReceivePayload = this.ParseReceiveInstructions(nodePath);
+          if (this.GetAttrValue(nodePath, "DataType").Equals("Payload")) test.bpb = this.ParseReceiveInstructions(nodePath);
         }
       }
       if(this.xml.yG().Equals("EvaluateTest")){
-       test.EvaluateTest = this.ParseInstruction(nodePath);//EvaluateTest only has one section
+       test.P = this.ParseInstruction(nodePath);//P only has one section
       }
 
       index = index + 1;
     }
 
-    this.DebugInfo = this.DebugInfo + "[InSitu.cs] XML was successfully parsed.\r\n";
+    this.bpj = this.bpj + "[InSitu.cs] XML was successfully parsed.\r\n";
     return test;
   }
 
-  public TestCase GetTestCase() {
+  public ex GetTestCase() {
     return this.testCase;
   }
 
-  public void LoadTest(string fileName) {
+  public void JB(string fileName) {
     try {
-      this.testCase = this.ParseTestFile(this.TestDirectory + fileName);
+      this.testCase = this.Je(this.TestDirectory + fileName);
     } catch (System.Exception) {
-      throw new System.Exception("Could not parse test! DebugInfo: " + this.DebugInfo.Replace("\r\n", "\t\r\n"));
+      throw new System.Exception("Could not parse test! DebugInfo: " + this.bpj.Replace("\r\n", "\t\r\n"));
     }
     this.testCase.Filename = fileName;
   }
 
-  public string GetAs2To() {
-    return this.testCase == null ? "" : this.testCase.As2To;
+  public string S() {
+    return this.testCase == null ? "" : this.testCase.U;
   }
 
-  public string GetAs2From() {
-    return this.testCase == null ? "" : this.testCase.As2From;
+  public string M() {
+    return this.testCase == null ? "" : this.testCase.G;
   }
 
-  public string MoveTestFile(TestCase test) {
+  public string JM(ex test) {
     string fileName = test.Filename;
     string errors = "";
     try {
@@ -528,7 +528,7 @@ internal sealed class InSituTestRunner : InstructionValues {
     return errors;
   }
 
-  public string RunTest(JJJ transfer) {
+  public string Jw(JJJ transfer) {
     try {
       JPa profile;
       profile = new JPa(null, this);
@@ -540,52 +540,52 @@ internal sealed class InSituTestRunner : InstructionValues {
       if (this.testCase == null) throw new System.Exception("No test case!");
 
       Jex message = transfer.k();
-      message.B(this.PayloadDirectory + (string)this.testCase.PayloadFiles[0]);
+      message.B(this.PayloadDirectory + (string)this.testCase.Y[0]);
       message.w(((string)this.testCase.PayloadContentTypes[0]));
 
       //Add attachements if any
 
-      if (this.testCase.PayloadFiles.Count > 1) {
-        for(int i = 1; i < this.testCase.PayloadFiles.Count; i++) {
-          Jew attachment = new Jew(this.PayloadDirectory + ((string)this.testCase.PayloadFiles[i]));
+      if (this.testCase.Y.Count > 1) {
+        for(int i = 1; i < this.testCase.Y.Count; i++) {
+          Jew attachment = new Jew(this.PayloadDirectory + ((string)this.testCase.Y[i]));
 
           transfer.wT().Add(attachment);
         }
       }
-      transfer.han = this.testCase.As2From;
-      transfer.hao = this.testCase.As2To;
+      transfer.han = this.testCase.G;
+      transfer.hao = this.testCase.U;
       transfer.R(this.MessageDirectory);
-      this.DebugInfo = this.DebugInfo + "[InSitu.cs] Performing test. AS2From: " + transfer.han + "; AS2To = " + transfer.hao + "\r\n";
+      this.bpj = this.bpj + "[InSitu.cs] Performing test. AS2From: " + transfer.han + "; AS2To = " + transfer.hao + "\r\n";
       if (profile.nf() == null) throw new System.Exception("Could not load personal information.");
       transfer.gF(this.testCase.Url);
       if (this.testCase.UseTls) {
         transfer.Dr(true);
       }
 
-      if (this.testCase.Compressed)transfer.o(1);
+      if (this.testCase.c)transfer.o(1);
 
-      if (this.testCase.Signed) {
+      if (this.testCase.h) {
         transfer.YU(profile.nO());
       }
 
-      if (!this.testCase.Encrypted) {
+      if (!this.testCase.n) {
         transfer.L("");
       } else {
         transfer.hbp.B().Clear();
         transfer.hbp.B().Add(new No(Path.Combine(this.TestDirectory, this.testCase.EncryptionCertificate)));
       }
 
-      if (this.testCase.HasMdnSettings) {
+      if (this.testCase.b) {
         transfer.Yp(transfer.han);
 
-        if (!this.testCase.MdnSigned) {
+        if (!this.testCase.i) {
           transfer.YY("");
         } else {
-          transfer.Yo(new No(Path.Combine(this.TestDirectory, this.testCase.MdnSigningCertificate)));
+          transfer.Yo(new No(Path.Combine(this.TestDirectory, this.testCase.p)));
         }
 
-        if (!this.testCase.MdnSync) {
-          if (this.testCase.AsyncMdnOverHttps) {
+        if (!this.testCase.E) {
+          if (this.testCase.boy) {
             string asyncMdnUrl;
             asyncMdnUrl = Jor.o<string>(profile.yf("AsyncMDNSSLUrl"));
             transfer.YB(asyncMdnUrl);
@@ -594,18 +594,18 @@ internal sealed class InSituTestRunner : InstructionValues {
           }
         }
       }
-      this.DebugInfo = this.DebugInfo + "[InSitu.cs] Set all InSitu configuration.";
+      this.bpj = this.bpj + "[InSitu.cs] Set all InSitu configuration.";
       transfer.pc(this.testCase);
       transfer.pR(this);
     } catch (System.Exception e) {
-      return " ERROR: " + e.Message + "; \r\nDebug Info: " + this.DebugInfo;///Else something went wrong - debug
+      return " ERROR: " + e.Message + "; \r\nDebug Info: " + this.bpj;///Else something went wrong - debug
 
     }
     try {
       ///Now lets see what happens
 
       Jor.B(transfer.Ly());
-      this.DebugInfo = this.DebugInfo + "[InSitu.cs] InSitu test was successful.";
+      this.bpj = this.bpj + "[InSitu.cs] InSitu test was successful.";
       return "OK";
     } catch (System.Exception e) {
       return "[InSitu.cs] ERROR in InSitu: " + transfer.U("debuginfo")?.ToString() + " - " + e.Message;

@@ -27,12 +27,12 @@ namespace alviVia {
 		}
 
 		/// <summary>The server certificate accepted even when its chain does not check out.</summary>
-		public No bZ() {
+		public virtual No bZ() {
 			return acceptedCert;
 		}
 
 		/// <summary>Sets the server certificate accepted even when its chain does not check out.</summary>
-		public void bb(No value) {
+		public virtual void bb(No value) {
 			acceptedCert = value;
 		}
 

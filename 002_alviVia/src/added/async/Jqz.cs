@@ -108,6 +108,11 @@ namespace alviVia {
 			return data[index];
 		}
 
+		/// <summary>The bytes as text, one char per byte.</summary>
+		public string L() {
+			return JqY.UQ(H());
+		}
+
 		/// <summary>A copy of the bytes held.</summary>
 		public byte[] H() {
 			return C(0, count);
