@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.Threading.Tasks;
+using alviVia;
+using Xunit;
+
+namespace alviVia.Tests {
+	/// <summary>
+	/// The async AS2 engines: the sender's engine (JJJ, behind the async As2sender) posts a signed and encrypted EDI
+	/// document over 127.0.0.1 to a web host the test plays, which hands the request to the receiver's engine (JPv,
+	/// behind the async As2receiver); the receiver decrypts and verifies it and answers with a signed MDN, which the
+	/// sender verifies against the message's MIC.
+	/// </summary>
+	public class AsyncAsTests {
+		private static JJJ Sender(string url) {
+			JJJ sender = new JJJ(null, new object());
+			sender.B("SenderOrg");
+			sender.Y("ReceiverOrg");
+			sender.gF(url);
+			sender.YU(new No(3, AsTestCerts.SenderPfx, "pw", "*"));
+			sender.wc().Add(new No(AsTestCerts.ReceiverDer));
+			sender.Yo(new No(AsTestCerts.ReceiverDer));
+			sender.Yp("mdn@sender.example");
+			sender.YY("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256");
+			sender.k().M(Encoding.ASCII.GetBytes(SyncAsTests.Edi));
+			sender.k().w("application/edi-x12");
+			return sender;
+		}
+
+		private static KeyValuePair<string, byte[]> Receive(string headers, byte[] body, List<JPv> received, bool change) {
+			if (change) body[body.Length / 2] ^= 0x55;
+			JPv receiver = new JPv(null, new object());
+			receiver.B(new No(3, AsTestCerts.ReceiverPfx, "pw", "*"));
+			receiver.xy(new No(AsTestCerts.SenderDer));
+			receiver.xv(headers);
+			receiver.xT(body);
+			received.Add(receiver);
+			try {
+				receiver.yA().GetAwaiter().GetResult();
+			} catch (Jqo) {
+				if (!change) throw; // ProcessRequest reports the failure after it has made the receipt
+			}
+			JBu mdn = receiver.Yp();
+			return new KeyValuePair<string, byte[]>(mdn.o(), mdn.B());
+		}
+
+		[Fact]
+		public async Task As2SignedEncryptedMessageGetsAVerifiedSignedMdn() {
+			List<JPv> received = new List<JPv>();
+			using (SyncAsTests.Host host = new SyncAsTests.Host((h, b) => Receive(h, b, received, false))) {
+				JJJ sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
+				await sender.Ly();
+				Assert.Null(host.Error);
+				Assert.Equal(SyncAsTests.Edi, Encoding.ASCII.GetString(received[0].n().t()));
+				JBu mdn = sender.wd();
+				Assert.True(mdn.X()); // signed
+				Assert.Contains("processed", mdn.n());
+				Assert.DoesNotContain("error", mdn.n().ToLowerInvariant());
+				Assert.Equal(sender.ww().Split(',')[0].Trim(), mdn.M().Split(',')[0].Trim());
+			}
+		}
+	}
+}
