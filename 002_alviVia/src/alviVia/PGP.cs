@@ -24,6 +24,7 @@ namespace alviVia
         private Bha k;
         private edM xrs;
         private bool Y;
+        private BPu xrt;
         
         /// <summary>
         /// <include file="OpenPGP.xml" path="docs/Class[@name='Keyring']/Constructor/*"/>

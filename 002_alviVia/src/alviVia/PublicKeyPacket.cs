@@ -114,7 +114,7 @@ namespace alviVia {
 		}
 
 
-		public void SetP(byte[] f, int l) {
+		public void E(byte[] f, int l) {
 				b.F(f, l);
 				this.z();
 		}
@@ -132,7 +132,7 @@ namespace alviVia {
 		}
 
 
-		public void SetQ(byte[] f, int l) {
+		public void S(byte[] f, int l) {
 				O.F(f, l);
 				this.z();
 		}
@@ -285,9 +285,9 @@ namespace alviVia {
 			else if (f is DSAParameters) {
 				DSAParameters dsaPar = (DSAParameters)f;
 				this.SetY(dsaPar.Y, dsaPar.Y.Length);
-				this.SetP(dsaPar.P, dsaPar.P.Length);
+				this.E(dsaPar.P, dsaPar.P.Length);
 				this.SetG(dsaPar.G, dsaPar.G.Length);
-				this.SetQ(dsaPar.Q, dsaPar.Q.Length);
+				this.S(dsaPar.Q, dsaPar.Q.Length);
 				this.a((byte)17);
 			}
 			else if (f is ePx) {
@@ -296,7 +296,7 @@ namespace alviVia {
 				}
 
 				ePx elGamalPar = (ePx)f;
-				this.SetP(elGamalPar.t, elGamalPar.t.Length);
+				this.E(elGamalPar.t, elGamalPar.t.Length);
 				this.SetG(elGamalPar.i, elGamalPar.i.Length);
 				this.SetY(elGamalPar.B, elGamalPar.B.Length);
 				this.a((byte)16);

@@ -25,6 +25,13 @@ namespace alviVia
             throw new ewr(10194, "Unsupported encryption algorithm: " + name);
         }
 
+        /// <summary>A public-key cipher by name: "ElGamal" (ePg).</summary>
+        public static object cn(string name)
+        {
+            if (Normalise(name) == "elgamal") return new ePg();
+            throw new ewr(109, "Unsupported public-key algorithm: " + name);
+        }
+
         /// <summary>A hash by name: md5, sha1, sha256, sha384, sha512, ripemd160 (also as "SHA-256" or a URI ending in #name).</summary>
         public static HashAlgorithm F(string name)
         {
