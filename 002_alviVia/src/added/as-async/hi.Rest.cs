@@ -556,6 +556,7 @@ namespace alviVia
                 if (old.name == cookie.name && old.domain == cookie.domain && old.path == cookie.path) duc.RemoveAt(i);
             }
             duc.Add(cookie);
+            b(cookie.name, cookie.value, cookie.expires, cookie.domain, cookie.path, cookie.secure);
         }
 
         // ---- a reply read as a stream (f) ----
