@@ -352,6 +352,7 @@ namespace alviVia
 				}
 				else
 				{
+					current.w();
 					await current.g(JqY.Ux(text));
 					current.M();
 					result = current.V();

@@ -358,46 +358,46 @@ namespace alviVia {
 		/// <exclude/>
 		public void M(string name, JoP result) {
 			if (g(name, "RSA-SHA1")) {
-				result.M("");
+				result.M("http://www.w3.org/2000/09/xmldsig#rsa-sha1");
 			} else if (g(name, "RSA-SHA224")) {
-				result.M("");
+				result.M("http://www.w3.org/2001/04/xmldsig-more#rsa-sha224");
 			} else if (g(name, "RSA-SHA256")) {
-				result.M("");
+				result.M("http://www.w3.org/2001/04/xmldsig-more#rsa-sha256");
 			} else if (g(name, "RSA-SHA384")) {
-				result.M("");
+				result.M("http://www.w3.org/2001/04/xmldsig-more#rsa-sha384");
 			} else if (g(name, "RSA-SHA512")) {
-				result.M("");
+				result.M("http://www.w3.org/2001/04/xmldsig-more#rsa-sha512");
 			} else if (g(name, "RSA-MD5")) {
-				result.M("");
+				result.M("http://www.w3.org/2001/04/xmldsig-more#rsa-md5");
 			} else if (g(name, "DSA-SHA1")) {
-				result.M("");
+				result.M("http://www.w3.org/2000/09/xmldsig#dsa-sha1");
 			} else if (g(name, "HMAC-SHA1")) {
-				result.M("");
+				result.M("http://www.w3.org/2000/09/xmldsig#hmac-sha1");
 			} else if (g(name, "ECDSA-SHA1")) {
-				result.M("");
+				result.M("http://www.w3.org/2009/xmldsig11#ecdsa-sha1");
 			} else if (g(name, "ECDSA-SHA224")) {
-				result.M("");
+				result.M("http://www.w3.org/2009/xmldsig11#ecdsa-sha224");
 			} else if (g(name, "ECDSA-SHA256")) {
-				result.M("");
+				result.M("http://www.w3.org/2009/xmldsig11#ecdsa-sha256");
 			} else if (g(name, "ECDSA-SHA384")) {
-				result.M("");
+				result.M("http://www.w3.org/2009/xmldsig11#ecdsa-sha384");
 			} else if (g(name, "ECDSA-SHA512")) {
-				result.M("");
+				result.M("http://www.w3.org/2009/xmldsig11#ecdsa-sha512");
 			}
 		}
 
 		/// <exclude/>
 		public static void S(string name, JoP result) {
 			if (g(name, "SHA224")) {
-				result.M("");
+				result.M("http://www.w3.org/2009/xmlenc11#mgf1sha224");
 			} else if (g(name, "SHA256")) {
-				result.M("");
+				result.M("http://www.w3.org/2009/xmlenc11#mgf1sha256");
 			} else if (g(name, "SHA384")) {
-				result.M("");
+				result.M("http://www.w3.org/2009/xmlenc11#mgf1sha384");
 			} else if (g(name, "SHA512")) {
-				result.M("");
+				result.M("http://www.w3.org/2009/xmlenc11#mgf1sha512");
 			} else
-				result.M("");
+				result.M("http://www.w3.org/2009/xmlenc11#mgf1sha1");
 		}
 
 		/// <exclude/>

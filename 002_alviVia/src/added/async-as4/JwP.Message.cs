@@ -374,7 +374,7 @@ namespace alviVia {
 		/// <summary>Reads the message from the input stream: its parts and the SOAP envelope (D).</summary>
 		public async Task EV() {
 			JaJ input = inputStream;
-			if (pv("Incoming")) input = new JaJ(new Jwe(input, logFile, ".in", httpHeaders));
+			if (pv("Incoming")) input = new JaJ(new Incoming(input, logFile, httpHeaders));
 			multipartReader = new uP(input, JY.g);
 			uP reader = multipartReader;
 			if (partHeaders.Length == 0) {
@@ -1177,6 +1177,42 @@ namespace alviVia {
 			input.R(JqY.Ux(created));
 			input.R(JqY.Ux(secret));
 			return JMa.a(input.H(), "SHA1");
+		}
+
+		/// <summary>The input read through while what is read is logged (".in"), after the headers (the reading twin of Jwe, as eov is of Bxd).</summary>
+		private sealed class Incoming : System.IO.Stream {
+			private readonly System.IO.Stream inner;
+			private readonly JSC log;
+
+			public Incoming(JaJ inner, JSC log, string headers) {
+				this.inner = inner;
+				this.log = log;
+				if (string.IsNullOrEmpty(headers)) return;
+				byte[] text = JqY.Ux(headers.EndsWith("\r\n\r\n", StringComparison.Ordinal) ? headers : headers.TrimEnd('\r', '\n') + "\r\n\r\n");
+				log.cy(".in", text, 0, text.Length);
+			}
+
+			public override int Read(byte[] buffer, int offset, int count) {
+				int read = inner.Read(buffer, offset, count);
+				if (read > 0) log.cy(".in", buffer, offset, read);
+				return read;
+			}
+
+			public override async Task<int> ReadAsync(byte[] buffer, int offset, int count, System.Threading.CancellationToken token) {
+				int read = await inner.ReadAsync(buffer, offset, count, token);
+				if (read > 0) log.cy(".in", buffer, offset, read);
+				return read;
+			}
+
+			public override bool CanRead { get { return true; } }
+			public override bool CanSeek { get { return false; } }
+			public override bool CanWrite { get { return false; } }
+			public override void Flush() { }
+			public override long Length { get { throw new NotSupportedException(); } }
+			public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
+			public override long Seek(long offset, System.IO.SeekOrigin origin) { throw new NotSupportedException(); }
+			public override void SetLength(long value) { throw new NotSupportedException(); }
+			public override void Write(byte[] buffer, int offset, int count) { throw new NotSupportedException(); }
 		}
 
 		// ---- events and the log ----

@@ -16,11 +16,10 @@ namespace alviVia
             dug = new uK();
         }
 
-        /// <summary>Posts what the stream holds to the URL (sh); the reply is kept as for o.</summary>
-        public async System.Threading.Tasks.Task Ga(JaJ data)
+        /// <summary>The stream the next post (o) sends.</summary>
+        public System.Threading.Tasks.Task Ga(JaJ data)
         {
-            await w(data);
-            await o(sh());
+            return w(data);
         }
 
         /// <summary>The data a request posts when no stream is set (gL).</summary>
