@@ -28,9 +28,14 @@ namespace alviVia.Tests {
 			client.Gn().Add(new No(AsTestCerts.ReceiverDer));
 			client.vq(new Jee("org:sender", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/initiator"));
 			client.vJ(new Jee("org:receiver", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/responder"));
+			client.vc(Key(AsTestCerts.SenderPfx));
 			client.vD(Service);
 			client.vP("urn:test:deliver");
 			return client;
+		}
+
+		private static JeP Payload(string xml) {
+			return new JeP(Encoding.UTF8.GetBytes(xml), "application/xml");
 		}
 
 		/// <summary>A server decrypting and signing with the receiver's key and checking the sender's signatures.</summary>
@@ -54,6 +59,7 @@ namespace alviVia.Tests {
 			private readonly string folder;
 			private readonly Func<JJg, Task>[] handlers;
 			private readonly Thread thread;
+			public Func<byte[], byte[]> Change = body => body;
 			public readonly List<JJg> Servers = new List<JJg>();
 			public Exception Error;
 			public int Port { get { return ((IPEndPoint)listener.LocalEndpoint).Port; } }
@@ -92,6 +98,7 @@ namespace alviVia.Tests {
 					}
 					byte[] body = new byte[length];
 					for (int read = 0; read < length; ) read += stream.Read(body, read, length - read);
+					body = Change(body);
 					string request = Path.Combine(folder, Guid.NewGuid().ToString("N") + ".req");
 					string response = request + ".rsp";
 					using (FileStream file = File.Create(request)) {
@@ -149,6 +156,56 @@ namespace alviVia.Tests {
 				Assert.Equal(client.Gc(), received.Gc());
 				Assert.True(client.hjt.Oj());
 				Assert.Contains("Receipt", client.wG().n());
+			}
+		}
+
+		[Fact]
+		public async Task PulledMessageComesBackSignedAndEncrypted() {
+			using (Host host = new Host(Folder(), async server => {
+				await server.q();
+				server.vq(new Jee("org:receiver", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/initiator"));
+				server.vJ(new Jee("org:sender", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/responder"));
+				server.vD(Service);
+				server.vP("urn:test:waiting");
+				server.GA().Add(Payload("<Invoice>7</Invoice>"));
+				await server.B();
+			})) {
+				JJd client = Client(host.Port);
+				await client.i();
+				host.Dispose();
+				Assert.Null(host.Error);
+				Assert.True(host.Servers[0].hjt.Oj());
+				Assert.True(client.hjt.Oj());
+				Assert.True(client.hjt.Oc());
+				Assert.Equal("urn:test:waiting", client.wk());
+				Assert.Equal("<Invoice>7</Invoice>", Encoding.UTF8.GetString(((JeP)client.GA()[0]).j()));
+			}
+		}
+
+		[Fact]
+		public async Task ChangedSignatureIsRefusedWithAnEbmsError() {
+			using (Host host = new Host(Folder(), async server => {
+				try {
+					await server.q();
+				} catch (Jqo) {
+				}
+				await server.B();
+			})) {
+				host.Change = body => {
+					string text = Encoding.GetEncoding(28591).GetString(body);
+					int at = text.IndexOf("<ds:SignatureValue>", StringComparison.Ordinal) + 19;
+					return Encoding.GetEncoding(28591).GetBytes(text.Substring(0, at) + (text[at] == 'A' ? 'B' : 'A') + text.Substring(at + 1));
+				};
+				JJd client = Client(host.Port);
+				client.GA().Add(Payload("<Order><Id>43</Id></Order>"));
+				Jqo refused = await Assert.ThrowsAsync<Jqo>(() => client.n());
+				host.Dispose();
+				Assert.Null(host.Error);
+				Assert.Contains("EBMS:0101", refused.Message);
+				Assert.False(host.Servers[0].hjt.Oj());
+				JeJ error = (JeJ)host.Servers[0].Gx()[0];
+				Assert.Equal("EBMS:0101", error.Y());
+				Assert.Equal("FailedAuthentication", error.t());
 			}
 		}
 	}
