@@ -8,9 +8,9 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// The async FTP engine (hJ) behind the public Ftp component, driven through the members the
-	/// component calls, against the local server of tests/servers/ftp.sh (FTP_PORT, FTP_USER,
-	/// FTP_PASSWORD, FTP_ROOT): plain and with explicit TLS.
+	/// The FTP engines behind the public Ftp components (async hJ, sync ett), driven through the
+	/// members the components call, against the local server of tests/servers/ftp.sh (FTP_PORT,
+	/// FTP_USER, FTP_PASSWORD, FTP_ROOT): plain and with explicit TLS, passive and active.
 	/// </summary>
 	public class FtpTests {
 		/// <summary>The component's side of the engine: records its events and accepts the test server's certificate.</summary>
@@ -27,6 +27,21 @@ namespace alviVia.Tests {
 			public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) { }
 			public void FireSSLStatus(string message) { }
 			public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { Certificates++; accept[0] = true; }
+		}
+
+		/// <summary>The sync component's side of the engine.</summary>
+		private sealed class SyncOwner : eiq {
+			public readonly List<string> Names = new List<string>();
+			public readonly List<string> Trail = new List<string>();
+			public void FireConnectionStatus(string connectionEvent, int statusCode, string description) { }
+			public void FireError(int errorCode, string description) { }
+			public void FireDirList(string dirEntry, string fileName, bool isDir, long fileSize, string fileTime) { Names.Add(fileName + " " + fileSize); }
+			public void FireStartTransfer(int direction) { }
+			public void FireEndTransfer(int direction) { }
+			public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) { }
+			public void FirePITrail(int direction, string message) { Trail.Add(direction + " " + message); }
+			public void FireSSLStatus(string message) { }
+			public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { accept[0] = true; }
 		}
 
 		private static string Env(string name) {
@@ -108,6 +123,57 @@ namespace alviVia.Tests {
 			Jqo missing = await Assert.ThrowsAsync<Jqo>(() => ftp.X());
 			Assert.Equal(550, missing.n());
 			Assert.False(await ftp.i());
+		}
+	
+		[Theory]
+		[InlineData(false, true)]
+		[InlineData(true, false)]
+		public void SyncFilesGoUpAndDownAndAreListedRenamedAndDeleted(bool tls, bool passive) {
+			SyncOwner owner = new SyncOwner();
+			ett ftp = new ett(owner, new object());
+			ftp.Os("127.0.0.1");
+			ftp.Ur(int.Parse(Env("FTP_PORT")));
+			ftp.Bs(Env("FTP_USER"));
+			ftp.Be(Env("FTP_PASSWORD"));
+			ftp.BU(passive);
+			ftp.Tr(20);
+			if (tls) ftp.Of(2);
+			string folder = "sync-" + Guid.NewGuid().ToString("N");
+			Directory.CreateDirectory(Path.Combine(Env("FTP_ROOT"), folder));
+			string local = Path.Combine(Path.GetTempPath(), "ftp-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(local);
+			byte[][] contents = { new byte[50000], System.Text.Encoding.ASCII.GetBytes("one\r\ntwo\n") };
+			new Random(7).NextBytes(contents[0]);
+			ftp.By(2);
+			ftp.Br("/" + folder);
+			ftp.C();
+			Assert.Equal("/" + folder, ftp.Lq());
+			for (int n = 0; n < 2; n++) {
+				File.WriteAllBytes(Path.Combine(local, "up" + n), contents[n]);
+				ftp.Oc(Path.Combine(local, "up" + n));
+				ftp.Bq("file" + n + ".bin");
+				ftp.LL();
+			}
+			ftp.Bq("");
+			ftp.i();
+			Assert.Equal(new[] { "file0.bin 50000", "file1.bin 9" }, owner.Names.OrderBy(x => x));
+			Assert.Equal(2, ftp.LC().Count);
+			for (int n = 0; n < 2; n++) {
+				ftp.Bv(true);
+				ftp.Oc(Path.Combine(local, "down" + n));
+				ftp.Bq("file" + n + ".bin");
+				ftp.M();
+				Assert.Equal(contents[n], File.ReadAllBytes(Path.Combine(local, "down" + n)));
+			}
+			ftp.Bq("file0.bin");
+			ftp.BE("renamed.bin");
+			Assert.Equal(50000L, ftp.LG());
+			ftp.BB("file1.bin");
+			Assert.Equal(new[] { "renamed.bin" }, Directory.GetFiles(Path.Combine(Env("FTP_ROOT"), folder)).Select(Path.GetFileName));
+			ftp.u();
+			Assert.False(ftp.vJ());
+			Assert.Equal(tls, owner.Trail.Contains("0 PROT P"));
+			Assert.Equal(passive, owner.Trail.Contains("0 PASV"));
 		}
 	}
 }

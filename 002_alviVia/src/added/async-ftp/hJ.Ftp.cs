@@ -224,7 +224,11 @@ namespace alviVia {
 						hd(dlr);
 						break;
 					case 9:
-						await hE("QUIT").ConfigureAwait(false);
+						try {
+							await hE("QUIT").ConfigureAwait(false);
+						} catch (Jqo) {
+							// The server may close the connection as it answers QUIT.
+						}
 						K = false;
 						await r(false).ConfigureAwait(false);
 						while (Ay()) await hx(10).ConfigureAwait(false);

@@ -15,6 +15,5 @@ namespace alviVia
         void FirePITrail(int direction, string message);
         void FireSSLStatus(string message);
         void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept);
-        void Iy(string logType, byte[] logMessage);
     }
 }

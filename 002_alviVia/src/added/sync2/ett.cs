@@ -14,7 +14,7 @@ namespace alviVia
     /// replies are reported to the owner (eiq) as PITrail, transfers as Start/Transfer/EndTransfer,
     /// listings as DirList.
     /// </summary>
-    internal sealed class ett : exd
+    internal sealed partial class ett : exd
     {
         /// <summary>The last text received on the data connection.</summary>
         internal byte[] vin = ewY.h;
@@ -124,6 +124,7 @@ namespace alviVia
             }
             int code = Command("USER", user);
             if (code == 331) code = Command("PASS", password);
+            if (code == 332 || (code == 230 && account.Length > 0)) code = Command("ACCT", account);
             Check(code);
             loggedOn = true;
             if (remotePath.Length > 0) Check(Command("CWD", remotePath));
@@ -205,13 +206,14 @@ namespace alviVia
         {
             if (localFile.Length == 0)
             {
-                Transfer("RETR", remoteFile, 1, null, null);
+                Transfer("RETR", remoteFile, downloadStream != null ? 3 : 1, null, downloadStream);
                 return;
             }
+            if (!overwrite && StartByte() == 0 && File.Exists(localFile)) throw new ewr(1108, "Cannot download file: LocalFile exists and Overwrite is set to false.");
             BSC target;
             try
             {
-                target = new BSC(localFile);
+                target = new BSC(localFile, StartByte() > 0);
             }
             catch (IOException ex)
             {
@@ -230,12 +232,23 @@ namespace alviVia
         /// <summary>Uploads the local file to the remote file (STOR).</summary>
         public void LL()
         {
+            Store("STOR");
+        }
+
+        private void Store(string verb)
+        {
+            if (localFile.Length == 0 && uploadStream != null)
+            {
+                Transfer(verb, verb == "STOU" ? "" : remoteFile, 2, uploadStream, null);
+                return;
+            }
             if (!File.Exists(localFile)) throw new ewr(303, "Could not read LocalFile: file not found: " + localFile);
             BSS source = new BSS(localFile);
             expectedSize = new FileInfo(localFile).Length;
+            if (StartByte() > 0) source.SetPosition(StartByte());
             try
             {
-                Transfer("STOR", remoteFile, 2, source, null);
+                Transfer(verb, verb == "STOU" ? "" : remoteFile, 2, source, null);
             }
             finally
             {
@@ -306,6 +319,7 @@ namespace alviVia
         /// <summary>Reports a directory entry.</summary>
         public void j(string dirEntry, string fileName, bool isDir, long fileSize, string fileTime)
         {
+            dirList.Add(new etg(dirEntry, fileName, isDir, false, fileSize, fileTime));
             if (owner != null) owner.FireDirList(dirEntry, fileName, isDir, fileSize, fileTime);
         }
 
@@ -348,7 +362,8 @@ namespace alviVia
 
         public override void Ws(int level, string message, string logType)
         {
-            if (owner != null) owner.Iy(logType, ewa.BU(message));
+            Bdo log = owner as Bdo;
+            if (log != null) log.Iy(logType, ewa.BU(message));
         }
 
         // ---- control connection ----
@@ -358,6 +373,7 @@ namespace alviVia
         {
             if (greeted) return;
             greeted = true;
+            lines.Clear();
             try
             {
                 IPAddress[] addresses = Dns.GetHostAddresses(Ue());
@@ -373,15 +389,25 @@ namespace alviVia
         public override void QU(int code, string description)
         {
             greeted = loggedOn = protectData = false;
+            reply.Length = 0;
             replyCode = null;
             replyComplete = false;
         }
+
+        /// <summary>Reply lines received and not yet taken by Reply (one read may bring lines of two replies).</summary>
+        private readonly System.Collections.Generic.Queue<string> lines = new System.Collections.Generic.Queue<string>();
 
         /// <summary>A reply line: collected until the reply is complete (the code then a space, RFC 959 4.2).</summary>
         public override void Qv(byte[] line, bool complete)
         {
             string text = ((ewY)this).S().C(line).TrimEnd('\r', '\n');
             if (owner != null) owner.FirePITrail(1, text);
+            lines.Enqueue(text);
+        }
+
+        /// <summary>Adds a received line to the reply being read.</summary>
+        private void Take(string text)
+        {
             if (replyCode == null)
             {
                 if (text.Length < 3) return;
@@ -401,9 +427,6 @@ namespace alviVia
             if (!vJ()) throw new ewr(1117, "Action impossible while not connected.");
             string line = argument == null ? verb : verb + " " + argument;
             if (owner != null) owner.FirePITrail(0, maskSensitive && verb == "PASS" ? "PASS **********" : line);
-            reply.Length = 0;
-            replyCode = null;
-            replyComplete = false;
             UY(((ewY)this).S().L(line + "\r\n"));
             return Reply();
         }
@@ -413,6 +436,11 @@ namespace alviVia
         {
             while (!replyComplete)
             {
+                if (lines.Count > 0)
+                {
+                    Take(lines.Dequeue());
+                    continue;
+                }
                 if (!vJ()) throw new ewr(1120, "Connection dropped by remote host.");
                 Tf(100);
                 Wait();
@@ -482,6 +510,12 @@ namespace alviVia
                 data.n(0);
                 if (passive) OpenPassive();
                 else OpenActive();
+                if (mode >= 4) dirList.Clear();
+                if (mode <= 3 && StartByte() > 0)
+                {
+                    int restart = Command("REST", StartByte().ToString());
+                    if (restart != 350) Check(restart);
+                }
                 int code = Command(verb, argument.Length > 0 ? argument : null);
                 Check(code);
                 data.i();

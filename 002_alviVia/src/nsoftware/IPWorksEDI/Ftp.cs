@@ -5,8 +5,8 @@ using nsoftware.IPWorksEDI;
 namespace nsoftware.IPWorksEDI{
 	[DefaultEvent("OnTransfer")]
 	[LicenseProvider(typeof(FtpExtraValues))]
-	public class Ftp:System.ComponentModel.Component, EdiCore.IFtpEventSink, EdiCore.IComponentOwner {
-		private EdiCore.FtpEngine obj;
+	public class Ftp:System.ComponentModel.Component, alviVia.eiq, alviVia.eoi {
+		private alviVia.ett obj;
 		private object syncObj;
 		private string rtk;
 		private License license;
@@ -115,23 +115,23 @@ namespace nsoftware.IPWorksEDI{
 			// already had.
 			try {
 				syncObj = new object();
-				obj = new EdiCore.FtpEngine(this, syncObj);
-				obj.SetProductName("IPWorksEDI");
-				obj.SetBuild("8797");
-				obj.SetAccount("");
-				obj.SetLocalFile("");
-				obj.SetOverwrite(false);
-				obj.SetPassive(true);
-				obj.SetPassword("");
-				obj.SetRemoteFile("");
-				obj.SetRemoteHost("");
-				obj.SetRemotePath("");
-				obj.SetSSLProvider(0);
-				obj.SetSSLStartMode(3);
-				obj.SetTimeout(60);
-				obj.SetTransferMode(0);
-				obj.SetUser("");
-			} catch (EdiCore.EngineException) {
+				obj = new alviVia.ett(this, syncObj);
+				obj.u("IPWorksEDI");
+				obj.E("8797");
+				obj.Bt("");
+				obj.Oc("");
+				obj.Bv(false);
+				obj.BU(true);
+				obj.Be("");
+				obj.Bq("");
+				obj.Os("");
+				obj.Br("");
+				obj.nY(0);
+				obj.Of(3);
+				obj.Tr(60);
+				obj.By(0);
+				obj.Bs("");
+			} catch (alviVia.ewr) {
 			}
 			// An explicit runtime key takes priority and is checked at once, so a bad key fails in
 			// the constructor rather than on the first method call.
@@ -149,7 +149,7 @@ namespace nsoftware.IPWorksEDI{
 						// A validation failure on this path is swallowed: the component is still
 						// constructed and license stays null.
 						try {
-							LicenseManager.CurrentContext = new EdiCore.RuntimeLicenseContext();
+							LicenseManager.CurrentContext = new alviVia.Jat();
 							LicenseManager.LockContext(licenseManagerLock);
 							LicenseManager.Validate(typeof(Ftp), this);
 						} catch (Exception) {
@@ -195,7 +195,7 @@ namespace nsoftware.IPWorksEDI{
 					int status = 0;
 					// Failures of the lookup are ignored. The getter then returns "" instead of
 					// throwing, which the designer relies on when it reads the property.
-					rtk = EdiCore.LicenseHelper.GetRuntimeKey(17, typeof(Ftp), ref status);
+					rtk = alviVia.Jai.o(17, typeof(Ftp), ref status);
 				} catch (Exception) {
 				}
 				return rtk ?? "";
@@ -216,7 +216,7 @@ namespace nsoftware.IPWorksEDI{
 		/// </summary>
 		private void RTKCheck() {
 			if (!rtk_pass) {
-				EdiCore.LicenseHelper.CheckRuntimeKey(17, typeof(Ftp), rtk);
+				alviVia.Jai.u(17, typeof(Ftp), rtk);
 				rtk_pass = true;
 			}
 		}
@@ -253,7 +253,7 @@ namespace nsoftware.IPWorksEDI{
 			if (OnConnectionStatus != null)
 			{
 				FtpConnectionStatusEventArgs e = new FtpConnectionStatusEventArgs();
-				e.Charset = ((EdiCore.IEngineInfo)obj).GetCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -274,9 +274,9 @@ namespace nsoftware.IPWorksEDI{
                     // A handler exception is not thrown back into the engine directly. It is
                     // wrapped with code -1, reported through OnError and then handed to the
                     // engine, which decides whether the operation fails.
-                    var exception = new EdiCore.EngineException(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
+                    var exception = new alviVia.ewr(ex, -1, "An unhandled error occurred in the ConnectionStatus event handler: " + ex.Message);
                     ReportEventError(exception);
-                    obj.HandleEventError(exception);
+                    obj.TT(exception);
 				}
 
 			}
@@ -287,7 +287,7 @@ namespace nsoftware.IPWorksEDI{
 			if (OnDirList != null)
 			{
 				FtpDirListEventArgs e = new FtpDirListEventArgs();
-				e.Charset = ((EdiCore.IEngineInfo)obj).GetCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				e._DirEntry = dirEntry;
 				e._FileName = fileName;
 				e._IsDir = isDir;
@@ -303,9 +303,9 @@ namespace nsoftware.IPWorksEDI{
 				}
 				catch (Exception ex)
 				{
-                    var exception = new EdiCore.EngineException(ex, -1, "An unhandled error occurred in the DirList event handler: " + ex.Message);
+                    var exception = new alviVia.ewr(ex, -1, "An unhandled error occurred in the DirList event handler: " + ex.Message);
                     ReportEventError(exception);
-                    obj.HandleEventError(exception);
+                    obj.TT(exception);
 				}
 
 			}
@@ -316,7 +316,7 @@ namespace nsoftware.IPWorksEDI{
 			if (OnEndTransfer != null)
 			{
 				FtpEndTransferEventArgs e = new FtpEndTransferEventArgs();
-				e.Charset = ((EdiCore.IEngineInfo)obj).GetCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				e._Direction = direction;
 
 				try {
@@ -328,9 +328,9 @@ namespace nsoftware.IPWorksEDI{
 				}
 				catch (Exception ex)
 				{
-                    var exception = new EdiCore.EngineException(ex, -1, "An unhandled error occurred in the EndTransfer event handler: " + ex.Message);
+                    var exception = new alviVia.ewr(ex, -1, "An unhandled error occurred in the EndTransfer event handler: " + ex.Message);
                     ReportEventError(exception);
-                    obj.HandleEventError(exception);
+                    obj.TT(exception);
 				}
 
 			}
@@ -341,7 +341,7 @@ namespace nsoftware.IPWorksEDI{
 			if (OnError != null)
 			{
 				FtpErrorEventArgs e = new FtpErrorEventArgs();
-				e.Charset = ((EdiCore.IEngineInfo)obj).GetCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 
@@ -357,8 +357,8 @@ namespace nsoftware.IPWorksEDI{
 					// Unlike the other Fire methods, this does not call ReportEventError. A
 					// failing Error handler would otherwise raise OnError again from inside
 					// itself.
-					var exception = new EdiCore.EngineException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-					obj.HandleEventError(exception);
+					var exception = new alviVia.ewr(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
+					obj.TT(exception);
 				}
 
 			}
@@ -369,7 +369,7 @@ namespace nsoftware.IPWorksEDI{
 			if (OnPITrail != null)
 			{
 				FtpPITrailEventArgs e = new FtpPITrailEventArgs();
-				e.Charset = ((EdiCore.IEngineInfo)obj).GetCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				e._Direction = direction;
 				e._Message = message;
 
@@ -382,9 +382,9 @@ namespace nsoftware.IPWorksEDI{
 				}
 				catch (Exception ex)
 				{
-                    var exception = new EdiCore.EngineException(ex, -1, "An unhandled error occurred in the PITrail event handler: " + ex.Message);
+                    var exception = new alviVia.ewr(ex, -1, "An unhandled error occurred in the PITrail event handler: " + ex.Message);
                     ReportEventError(exception);
-                    obj.HandleEventError(exception);
+                    obj.TT(exception);
 				}
 
 			}
@@ -395,7 +395,7 @@ namespace nsoftware.IPWorksEDI{
 			if (OnSSLServerAuthentication != null)
 			{
 				FtpSSLServerAuthenticationEventArgs e = new FtpSSLServerAuthenticationEventArgs();
-				e.Charset = ((EdiCore.IEngineInfo)obj).GetCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -411,9 +411,9 @@ namespace nsoftware.IPWorksEDI{
 				}
 				catch (Exception ex)
 				{
-                    var exception = new EdiCore.EngineException(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
+                    var exception = new alviVia.ewr(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
                     ReportEventError(exception);
-                    obj.HandleEventError(exception);
+                    obj.TT(exception);
 				}
 
 				// The handler's Accept value is copied back even when the handler threw, so any
@@ -427,7 +427,7 @@ namespace nsoftware.IPWorksEDI{
 			if (OnSSLStatus != null)
 			{
 				FtpSSLStatusEventArgs e = new FtpSSLStatusEventArgs();
-				e.Charset = ((EdiCore.IEngineInfo)obj).GetCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				e._Message = message;
 
 				try {
@@ -439,9 +439,9 @@ namespace nsoftware.IPWorksEDI{
 				}
 				catch (Exception ex)
 				{
-                    var exception = new EdiCore.EngineException(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
+                    var exception = new alviVia.ewr(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
                     ReportEventError(exception);
-                    obj.HandleEventError(exception);
+                    obj.TT(exception);
 				}
 
 			}
@@ -452,7 +452,7 @@ namespace nsoftware.IPWorksEDI{
 			if (OnStartTransfer != null)
 			{
 				FtpStartTransferEventArgs e = new FtpStartTransferEventArgs();
-				e.Charset = ((EdiCore.IEngineInfo)obj).GetCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				e._Direction = direction;
 
 				try {
@@ -464,9 +464,9 @@ namespace nsoftware.IPWorksEDI{
 				}
 				catch (Exception ex)
 				{
-                    var exception = new EdiCore.EngineException(ex, -1, "An unhandled error occurred in the StartTransfer event handler: " + ex.Message);
+                    var exception = new alviVia.ewr(ex, -1, "An unhandled error occurred in the StartTransfer event handler: " + ex.Message);
                     ReportEventError(exception);
-                    obj.HandleEventError(exception);
+                    obj.TT(exception);
 				}
 
 			}
@@ -477,7 +477,7 @@ namespace nsoftware.IPWorksEDI{
 			if (OnTransfer != null)
 			{
 				FtpTransferEventArgs e = new FtpTransferEventArgs();
-				e.Charset = ((EdiCore.IEngineInfo)obj).GetCharset();
+				e.Charset = ((alviVia.ewY)obj).H();
 				e._Direction = direction;
 				e._BytesTransferred = bytesTransferred;
 				e._PercentDone = percentDone;
@@ -492,9 +492,9 @@ namespace nsoftware.IPWorksEDI{
 				}
 				catch (Exception ex)
 				{
-                    var exception = new EdiCore.EngineException(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
+                    var exception = new alviVia.ewr(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
                     ReportEventError(exception);
-                    obj.HandleEventError(exception);
+                    obj.TT(exception);
 				}
 
 			}
@@ -506,13 +506,13 @@ namespace nsoftware.IPWorksEDI{
         /// Charset unset on the arguments. With no Error handler attached, the failure is reported
         /// only to the engine.
         /// </summary>
-        private void ReportEventError(EdiCore.EngineException ce)
+        private void ReportEventError(alviVia.ewr ce)
         {
             if (OnError != null)
             {
                 FtpErrorEventArgs e = new FtpErrorEventArgs();
-                e._ErrorCode = ce.GetCode();
-                e._Description = ce.GetMessage();
+                e._ErrorCode = ce.E();
+                e._Description = ce.P();
                 OnError(this, e);
             }
         }
@@ -554,7 +554,7 @@ namespace nsoftware.IPWorksEDI{
 				// If the invoker context never processes posted work, for example a UI thread that
 				// is itself blocked on this component, this loop never exits.
 				while (!finished) {
-					EdiCore.SyncHelper.Wait(syncObj, 10);
+					alviVia.ewz.F(syncObj, 10);
 				}
 			}
 		}
@@ -566,10 +566,10 @@ namespace nsoftware.IPWorksEDI{
 			// The lock object lives in the engine. Setting it replaces the object the engine
 			// synchronizes on, and the value is not kept in this wrapper.
 			get {
-				return ((EdiCore.IEngineInfo)obj).GetSyncRoot();
+				return ((alviVia.ewY)obj).M();
 			}
 			set {
-				obj.SetSyncRoot(value);
+				obj.Tl(value);
 			}
 		}
 
@@ -583,15 +583,15 @@ namespace nsoftware.IPWorksEDI{
 			// IPWorksEDIFtpException; the same holds for every property below.
 			get {
 				try {
-					return obj.GetAccount();
-				} catch (EdiCore.EngineException ex) {
+					return obj.Ls();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetAccount(value);
-				} catch (EdiCore.EngineException ex) {
+					obj.Bt(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -611,8 +611,8 @@ namespace nsoftware.IPWorksEDI{
 			}
 			set {
 				try {
-					obj.SetCommand(value);
-				} catch (EdiCore.EngineException ex) {
+					obj.lB(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -626,15 +626,15 @@ namespace nsoftware.IPWorksEDI{
 		public bool Connected {
 			get {
 				try {
-					return obj.GetConnected();
-				} catch (EdiCore.EngineException ex) {
+					return obj.vJ();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetConnected(value);
-				} catch (EdiCore.EngineException ex) {
+					obj.OW(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -649,8 +649,8 @@ namespace nsoftware.IPWorksEDI{
 			// on to the result rather than reading the property inside a loop.
 			get {
 				try {
-					return new DirEntryList(obj.GetDirList(), true);
-				} catch (EdiCore.EngineException ex) {
+					return new DirEntryList(obj.LC(), true);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -666,8 +666,8 @@ namespace nsoftware.IPWorksEDI{
 		public bool FileExists {
 			get {
 				try {
-					return obj.GetFileExists();
-				} catch (EdiCore.EngineException ex) {
+					return obj.Ly();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -683,8 +683,8 @@ namespace nsoftware.IPWorksEDI{
 		public long FileSize {
 			get {
 				try {
-					return obj.GetFileSize();
-				} catch (EdiCore.EngineException ex) {
+					return obj.Lz();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -700,8 +700,8 @@ namespace nsoftware.IPWorksEDI{
 		public string FileTime {
 			get {
 				try {
-					return obj.GetFileTime();
-				} catch (EdiCore.EngineException ex) {
+					return obj.LA();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -714,18 +714,18 @@ namespace nsoftware.IPWorksEDI{
 		public Firewall Firewall {
 			get {
 				try {
-					EdiCore.FirewallData data = obj.GetFirewall();
+					alviVia.etK data = obj.OM();
 					// The engine may hold no firewall settings. null is passed through in both
 					// directions, and the setter sends null to the engine when the value is null.
 					return data != null ? new Firewall(data) : null;
-				} catch (EdiCore.EngineException ex) {
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetFirewall(value != null ? value.Unwrap() : null);
-				} catch (EdiCore.EngineException ex) {
+					obj.UV(value != null ? value.Unwrap() : null);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -745,8 +745,8 @@ namespace nsoftware.IPWorksEDI{
 		public bool Idle {
 			get {
 				try {
-					return obj.GetIdle();
-				} catch (EdiCore.EngineException ex) {
+					return obj.LB();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -761,8 +761,8 @@ namespace nsoftware.IPWorksEDI{
 		public string LastReply {
 			get {
 				try {
-					return obj.GetLastReply();
-				} catch (EdiCore.EngineException ex) {
+					return obj.D();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -776,15 +776,15 @@ namespace nsoftware.IPWorksEDI{
 		public string LocalFile {
 			get {
 				try {
-					return obj.GetLocalFile();
-				} catch (EdiCore.EngineException ex) {
+					return obj.H();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetLocalFile(value);
-				} catch (EdiCore.EngineException ex) {
+					obj.Oc(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -798,15 +798,15 @@ namespace nsoftware.IPWorksEDI{
 		public string LocalHost {
 			get {
 				try {
-					return obj.GetLocalHost();
-				} catch (EdiCore.EngineException ex) {
+					return obj.UI();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetLocalHost(value);
-				} catch (EdiCore.EngineException ex) {
+					obj.Oh(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -820,15 +820,15 @@ namespace nsoftware.IPWorksEDI{
 		public bool Overwrite {
 			get {
 				try {
-					return obj.GetOverwrite();
-				} catch (EdiCore.EngineException ex) {
+					return obj.Lu();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetOverwrite(value);
-				} catch (EdiCore.EngineException ex) {
+					obj.Bv(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -842,15 +842,15 @@ namespace nsoftware.IPWorksEDI{
 		public bool Passive {
 			get {
 				try {
-					return obj.GetPassive();
-				} catch (EdiCore.EngineException ex) {
+					return obj.Lt();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetPassive(value);
-				} catch (EdiCore.EngineException ex) {
+					obj.BU(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -864,15 +864,15 @@ namespace nsoftware.IPWorksEDI{
 		public string Password {
 			get {
 				try {
-					return obj.GetPassword();
-				} catch (EdiCore.EngineException ex) {
+					return obj.Lr();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetPassword(value);
-				} catch (EdiCore.EngineException ex) {
+					obj.Be(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -886,15 +886,15 @@ namespace nsoftware.IPWorksEDI{
 		public string RemoteFile {
 			get {
 				try {
-					return obj.GetRemoteFile();
-				} catch (EdiCore.EngineException ex) {
+					return obj.Lp();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetRemoteFile(value);
-				} catch (EdiCore.EngineException ex) {
+					obj.Bq(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -908,15 +908,15 @@ namespace nsoftware.IPWorksEDI{
 		public string RemoteHost {
 			get {
 				try {
-					return obj.GetRemoteHost();
-				} catch (EdiCore.EngineException ex) {
+					return obj.Ue();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetRemoteHost(value);
-				} catch (EdiCore.EngineException ex) {
+					obj.Os(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -931,15 +931,15 @@ namespace nsoftware.IPWorksEDI{
 		public string RemotePath {
 			get {
 				try {
-					return obj.GetRemotePath();
-				} catch (EdiCore.EngineException ex) {
+					return obj.Lq();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetRemotePath(value);
-				} catch (EdiCore.EngineException ex) {
+					obj.Br(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -957,15 +957,15 @@ namespace nsoftware.IPWorksEDI{
 		public int RemotePort {
 			get {
 				try {
-					return obj.GetRemotePort();
-				} catch (EdiCore.EngineException ex) {
+					return obj.Ok();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetRemotePort(value);
-				} catch (EdiCore.EngineException ex) {
+					obj.Ur(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -979,16 +979,16 @@ namespace nsoftware.IPWorksEDI{
 		public Certificate SSLAcceptServerCert {
 			get {
 				try {
-					EdiCore.CertificateData data = obj.GetSSLAcceptServerCert();
+					alviVia.etP data = obj.UW();
 					return data != null ? new Certificate(data) : null;
-				} catch (EdiCore.EngineException ex) {
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetSSLAcceptServerCert(value != null ? value.Unwrap() : null);
-				} catch (EdiCore.EngineException ex) {
+					obj.OJ(value != null ? value.Unwrap() : null);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -1007,16 +1007,16 @@ namespace nsoftware.IPWorksEDI{
 		public Certificate SSLCert {
 			get {
 				try {
-					EdiCore.CertificateData data = obj.GetSSLCert();
+					alviVia.etP data = obj.UQ();
 					return data != null ? new Certificate(data) : null;
-				} catch (EdiCore.EngineException ex) {
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetSSLCert(value != null ? value.Unwrap() : null);
-				} catch (EdiCore.EngineException ex) {
+					obj.Op(value != null ? value.Unwrap() : null);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -1035,15 +1035,15 @@ namespace nsoftware.IPWorksEDI{
 		public bool SSLEnabled {
 			get {
 				try {
-					return obj.GetSSLEnabled();
-				} catch (EdiCore.EngineException ex) {
+					return obj.Ei();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetSSLEnabled(value);
-				} catch (EdiCore.EngineException ex) {
+					obj.nC(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -1057,15 +1057,15 @@ namespace nsoftware.IPWorksEDI{
 		public FtpSSLProviders SSLProvider {
 			get {
 				try {
-					return (FtpSSLProviders)obj.GetSSLProvider();
-				} catch (EdiCore.EngineException ex) {
+					return (FtpSSLProviders)obj.Er();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetSSLProvider((int)value);
-				} catch (EdiCore.EngineException ex) {
+					obj.nY((int)value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -1079,9 +1079,9 @@ namespace nsoftware.IPWorksEDI{
 		public Certificate SSLServerCert {
 			get {
 				try {
-					EdiCore.CertificateData data = obj.GetSSLServerCert();
+					alviVia.etP data = obj.UK();
 					return data != null ? new Certificate(data) : null;
-				} catch (EdiCore.EngineException ex) {
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -1100,15 +1100,15 @@ namespace nsoftware.IPWorksEDI{
 		public FtpSSLStartModes SSLStartMode {
 			get {
 				try {
-					return (FtpSSLStartModes)obj.GetSSLStartMode();
-				} catch (EdiCore.EngineException ex) {
+					return (FtpSSLStartModes)obj.UA();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetSSLStartMode((int)value);
-				} catch (EdiCore.EngineException ex) {
+					obj.Of((int)value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -1126,15 +1126,15 @@ namespace nsoftware.IPWorksEDI{
 		public string StartByte {
 			get {
 				try {
-					return obj.GetStartByte();
-				} catch (EdiCore.EngineException ex) {
+					return obj.Lx();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetStartByte(value);
-				} catch (EdiCore.EngineException ex) {
+					obj.Bz(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -1150,15 +1150,15 @@ namespace nsoftware.IPWorksEDI{
 				try {
 					// Timeout is read through the ITimeoutOwner interface, while it is written
 					// through the engine's own setter.
-					return ((EdiCore.ITimeoutOwner)obj).GetTimeout();
-				} catch (EdiCore.EngineException ex) {
+					return ((alviVia.egJ)obj).B();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetTimeout(value);
-				} catch (EdiCore.EngineException ex) {
+					obj.Tr(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -1172,15 +1172,15 @@ namespace nsoftware.IPWorksEDI{
 		public FtpTransferModes TransferMode {
 			get {
 				try {
-					return (FtpTransferModes)obj.GetTransferMode();
-				} catch (EdiCore.EngineException ex) {
+					return (FtpTransferModes)obj.Lw();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetTransferMode((int)value);
-				} catch (EdiCore.EngineException ex) {
+					obj.By((int)value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -1194,15 +1194,15 @@ namespace nsoftware.IPWorksEDI{
 		public string User {
 			get {
 				try {
-					return obj.GetUser();
-				} catch (EdiCore.EngineException ex) {
+					return obj.Lj();
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
 			set {
 				try {
-					obj.SetUser(value);
-				} catch (EdiCore.EngineException ex) {
+					obj.Bs(value);
+				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}
 			}
@@ -1215,8 +1215,8 @@ namespace nsoftware.IPWorksEDI{
 		public void Abort() {
 			RTKCheck();
 			try {
-				obj.Abort();
-			} catch (EdiCore.EngineException ex) {
+				obj.F();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1224,8 +1224,8 @@ namespace nsoftware.IPWorksEDI{
 		public void Append() {
 			RTKCheck();
 			try {
-				obj.Append();
-			} catch (EdiCore.EngineException ex) {
+				obj.LD();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1233,8 +1233,8 @@ namespace nsoftware.IPWorksEDI{
 		public void ChangeRemotePath(string remotePath) {
 			RTKCheck();
 			try {
-				obj.ChangeRemotePath(remotePath);
-			} catch (EdiCore.EngineException ex) {
+				obj.g(remotePath);
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1246,8 +1246,8 @@ namespace nsoftware.IPWorksEDI{
 		public void ChangeTransferMode(int transferMode) {
 			RTKCheck();
 			try {
-				obj.ChangeTransferMode(transferMode);
-			} catch (EdiCore.EngineException ex) {
+				obj.BF(transferMode);
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1255,8 +1255,8 @@ namespace nsoftware.IPWorksEDI{
 		public bool CheckFileExists() {
 			RTKCheck();
 			try {
-				return obj.CheckFileExists();
-			} catch (EdiCore.EngineException ex) {
+				return obj.LF();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1266,22 +1266,22 @@ namespace nsoftware.IPWorksEDI{
 		/// runtime key. LicenseInfo reports on whatever rtk holds, including null.
 		/// </summary>
 		public string Config(string configurationString) {
-			if (configurationString == "NodeID") return EdiCore.NodeInfo.GetNodeId();
+			if (configurationString == "NodeID") return alviVia.BhC.F();
 			else if (configurationString == "BuildInfo") return "22.0.8797";
 			else if (configurationString == "MajorVersion") return "22";
-			else if (configurationString == "LicenseInfo") return EdiCore.LicenseHelper.GetLicenseInfo(17, typeof(Ftp), rtk, "");
+			else if (configurationString == "LicenseInfo") return alviVia.Jai.E(17, typeof(Ftp), rtk, "");
 			// FIPS mode must be prepared before the engine sees the setting, so this happens ahead
 			// of RTKCheck and obj.Config. It matches only a "UseFIPSCompliantAPI" prefix followed
 			// by '=' at index greater than zero, ignoring case and leading whitespace.
 			if (configurationString != null && configurationString.TrimStart().StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0) {
-				EdiCore.LicenseHelper.PrepareFipsMode(rtk);
+				alviVia.Jai.E(rtk);
 			}
 			// All other configuration strings need a valid runtime key. Engine errors are rethrown
 			// as IPWorksEDIFtpException, like every method below.
 			RTKCheck();
 			try {
-				return obj.Config(configurationString);
-			} catch (EdiCore.EngineException ex) {
+				return obj.TO(configurationString);
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1289,8 +1289,8 @@ namespace nsoftware.IPWorksEDI{
 		public void Connect() {
 			RTKCheck();
 			try {
-				obj.Connect();
-			} catch (EdiCore.EngineException ex) {
+				obj.C();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1298,8 +1298,8 @@ namespace nsoftware.IPWorksEDI{
 		public void DeleteFile(string fileName) {
 			RTKCheck();
 			try {
-				obj.DeleteFile(fileName);
-			} catch (EdiCore.EngineException ex) {
+				obj.BB(fileName);
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1307,8 +1307,8 @@ namespace nsoftware.IPWorksEDI{
 		public void Disconnect() {
 			RTKCheck();
 			try {
-				obj.Disconnect();
-			} catch (EdiCore.EngineException ex) {
+				obj.OW(false);
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1316,8 +1316,8 @@ namespace nsoftware.IPWorksEDI{
 		public void DoEvents() {
 			RTKCheck();
 			try {
-				obj.DoEvents();
-			} catch (EdiCore.EngineException ex) {
+				obj.vc();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1325,8 +1325,8 @@ namespace nsoftware.IPWorksEDI{
 		public void Download() {
 			RTKCheck();
 			try {
-				obj.Download();
-			} catch (EdiCore.EngineException ex) {
+				obj.M();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1334,8 +1334,8 @@ namespace nsoftware.IPWorksEDI{
 		public void Interrupt() {
 			RTKCheck();
 			try {
-				obj.Interrupt();
-			} catch (EdiCore.EngineException ex) {
+				obj.OZ();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1343,8 +1343,8 @@ namespace nsoftware.IPWorksEDI{
 		public void ListDirectory() {
 			RTKCheck();
 			try {
-				obj.ListDirectory();
-			} catch (EdiCore.EngineException ex) {
+				obj.a();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1352,8 +1352,8 @@ namespace nsoftware.IPWorksEDI{
 		public void ListDirectoryLong() {
 			RTKCheck();
 			try {
-				obj.ListDirectoryLong();
-			} catch (EdiCore.EngineException ex) {
+				obj.i();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1361,8 +1361,8 @@ namespace nsoftware.IPWorksEDI{
 		public void Logoff() {
 			RTKCheck();
 			try {
-				obj.Logoff();
-			} catch (EdiCore.EngineException ex) {
+				obj.u();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1370,8 +1370,8 @@ namespace nsoftware.IPWorksEDI{
 		public void Logon() {
 			RTKCheck();
 			try {
-				obj.Logon();
-			} catch (EdiCore.EngineException ex) {
+				obj.C();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1379,8 +1379,8 @@ namespace nsoftware.IPWorksEDI{
 		public void MakeDirectory(string newDir) {
 			RTKCheck();
 			try {
-				obj.MakeDirectory(newDir);
-			} catch (EdiCore.EngineException ex) {
+				obj.BC(newDir);
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1388,8 +1388,8 @@ namespace nsoftware.IPWorksEDI{
 		public long QueryFileSize() {
 			RTKCheck();
 			try {
-				return obj.QueryFileSize();
-			} catch (EdiCore.EngineException ex) {
+				return obj.LG();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1397,8 +1397,8 @@ namespace nsoftware.IPWorksEDI{
 		public string QueryFileTime() {
 			RTKCheck();
 			try {
-				return obj.QueryFileTime();
-			} catch (EdiCore.EngineException ex) {
+				return obj.LH();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1406,8 +1406,8 @@ namespace nsoftware.IPWorksEDI{
 		public string QueryRemotePath() {
 			RTKCheck();
 			try {
-				return obj.QueryRemotePath();
-			} catch (EdiCore.EngineException ex) {
+				return obj.Lq();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1415,8 +1415,8 @@ namespace nsoftware.IPWorksEDI{
 		public void RemoveDirectory(string dirName) {
 			RTKCheck();
 			try {
-				obj.RemoveDirectory(dirName);
-			} catch (EdiCore.EngineException ex) {
+				obj.BD(dirName);
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1424,8 +1424,8 @@ namespace nsoftware.IPWorksEDI{
 		public void RenameFile(string newName) {
 			RTKCheck();
 			try {
-				obj.RenameFile(newName);
-			} catch (EdiCore.EngineException ex) {
+				obj.BE(newName);
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1433,8 +1433,8 @@ namespace nsoftware.IPWorksEDI{
 		public void Reset() {
 			RTKCheck();
 			try {
-				obj.Reset();
-			} catch (EdiCore.EngineException ex) {
+				obj.vm();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1442,8 +1442,8 @@ namespace nsoftware.IPWorksEDI{
 		public void SendCommand(string command) {
 			RTKCheck();
 			try {
-				obj.SendCommand(command);
-			} catch (EdiCore.EngineException ex) {
+				obj.lB(command);
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1456,8 +1456,8 @@ namespace nsoftware.IPWorksEDI{
 		public void SetDownloadStream(System.IO.Stream downloadStream) {
 			RTKCheck();
 			try {
-				obj.SetDownloadStream((EdiCore.StreamAdapter)downloadStream);
-			} catch (EdiCore.EngineException ex) {
+				obj.BG((alviVia.BSi)downloadStream);
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1468,8 +1468,8 @@ namespace nsoftware.IPWorksEDI{
 		public void SetUploadStream(System.IO.Stream uploadStream) {
 			RTKCheck();
 			try {
-				obj.SetUploadStream((EdiCore.StreamAdapter)uploadStream);
-			} catch (EdiCore.EngineException ex) {
+				obj.BH((alviVia.BSi)uploadStream);
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1477,8 +1477,8 @@ namespace nsoftware.IPWorksEDI{
 		public void StoreUnique() {
 			RTKCheck();
 			try {
-				obj.StoreUnique();
-			} catch (EdiCore.EngineException ex) {
+				obj.LE();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
@@ -1486,8 +1486,8 @@ namespace nsoftware.IPWorksEDI{
 		public void Upload() {
 			RTKCheck();
 			try {
-				obj.Upload();
-			} catch (EdiCore.EngineException ex) {
+				obj.LL();
+			} catch (alviVia.ewr ex) {
 				throw new IPWorksEDIFtpException(ex);
 			}
 		}
