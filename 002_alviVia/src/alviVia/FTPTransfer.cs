@@ -1,5 +1,11 @@
 using System;
 using alviVia;
+using DataFileReader = alviVia.BSS;
+using DataFileWriter = alviVia.BSC;
+using EDIException = alviVia.ewr;
+using HostEntry = System.Net.IPHostEntry;
+using LocalFile = alviVia.Bhq;
+using RequestParams = System.Collections.Specialized.NameValueCollection;
 namespace alviVia {
   /// <summary>
   /// Bounded FIFO of integers: Add appends at the tail, Remove takes only the head. Both return 0
@@ -207,7 +213,7 @@ namespace alviVia {
       // to supply a stream through SetDownloadStream.
       if (localFile.Length > 0) {
         LocalFile file = new LocalFile(localFile);
-        bool exists = file.Exists();
+        bool exists = file.hN();
         // An existing file is refused only when starting from byte 0 without overwrite; a nonzero
         // start byte resumes into the existing file instead.
         if (!overwrite && exists && _downloadStart == 0L) {
@@ -226,7 +232,7 @@ namespace alviVia {
           _fStream = new DataFileWriter(localFile, append);
         }
         catch (System.IO.IOException e) {
-          throw new EDIException(306, "Cannot create file: " + EDIException.Describe(e));
+          throw new EDIException(306, "Cannot create file: " + EDIException.n(e));
         }
       }
       _localFile = localFile;
@@ -238,26 +244,26 @@ namespace alviVia {
         throw new EDIException(1107, "You must set LocalFile or UploadStream before attempting to upload.");
       }
       LocalFile file = new LocalFile(localFile);
-      if (!file.Exists()) {
+      if (!file.hN()) {
         throw new EDIException(1107, "Cannot upload file: LocalFile does not exist.");
       }
       // Size is passed back through the first array element; the array must have at least one slot
       // or this throws.
-      fileSize[0] = file.Length();
+      fileSize[0] = file.pZ();
       DataStream stream = null;
       try {
         stream = new DataFileReader(localFile);
       }
       catch (System.IO.IOException e) {
-        throw new EDIException(303, "Cannot open LocalFile: " + EDIException.Describe(e));
+        throw new EDIException(303, "Cannot open LocalFile: " + EDIException.n(e));
       }
       // A start byte of zero or less reads from the beginning without seeking.
       if (startByte > 0L) {
         try {
-          stream.Seek(startByte);
+          stream.SetPosition(startByte);
         }
         catch (System.IO.IOException e) {
-          throw new EDIException(303, "Cannot seek into LocalFile: " + EDIException.Describe(e));
+          throw new EDIException(303, "Cannot seek into LocalFile: " + EDIException.n(e));
         }
       }
       return stream;
