@@ -11,7 +11,7 @@ namespace alviVia
     {
         private static readonly RandomNumberGenerator random = RandomNumberGenerator.Create();
 
-        /// <summary>A symmetric cipher by name: 3des, des, rc2, rc4, aes (case and dashes ignored).</summary>
+        /// <summary>A symmetric cipher by name: 3des, des, rc2, rc4, aes, aes-gcm (case and dashes ignored).</summary>
         public static SymmetricAlgorithm a(string name)
         {
             switch (Normalise(name))
@@ -21,8 +21,16 @@ namespace alviVia
                 case "rc2": return RC2.Create();
                 case "rc4": case "arcfour": return new Rc4();
                 case "aes": case "rijndael": return Aes.Create();
+                case "aesgcm": return new Jrg();
             }
             throw new ewr(10194, "Unsupported encryption algorithm: " + name);
+        }
+
+        /// <summary>A public-key cipher by name: "ElGamal" (ePg).</summary>
+        public static object cn(string name)
+        {
+            if (Normalise(name) == "elgamal") return new ePg();
+            throw new ewr(109, "Unsupported public-key algorithm: " + name);
         }
 
         /// <summary>A hash by name: md5, sha1, sha256, sha384, sha512, ripemd160 (also as "SHA-256" or a URI ending in #name).</summary>

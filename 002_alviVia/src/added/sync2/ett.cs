@@ -373,7 +373,6 @@ namespace alviVia
         {
             if (greeted) return;
             greeted = true;
-            lines.Clear();
             try
             {
                 IPAddress[] addresses = Dns.GetHostAddresses(Ue());
@@ -394,19 +393,23 @@ namespace alviVia
             replyComplete = false;
         }
 
-        /// <summary>Reply lines received and not yet taken by Reply (one read may bring lines of two replies).</summary>
-        private readonly System.Collections.Generic.Queue<string> lines = new System.Collections.Generic.Queue<string>();
-
         /// <summary>A reply line: collected until the reply is complete (the code then a space, RFC 959 4.2).</summary>
         public override void Qv(byte[] line, bool complete)
         {
             string text = ((ewY)this).S().C(line).TrimEnd('\r', '\n');
             if (owner != null) owner.FirePITrail(1, text);
-            lines.Enqueue(text);
+            // A line that comes after a complete reply not yet taken (150 and 226 read together) starts the next one.
+            if (replyComplete)
+            {
+                later.Enqueue(text);
+                return;
+            }
+            Parse(text);
         }
 
-        /// <summary>Adds a received line to the reply being read.</summary>
-        private void Take(string text)
+        private readonly System.Collections.Generic.Queue<string> later = new System.Collections.Generic.Queue<string>();
+
+        private void Parse(string text)
         {
             if (replyCode == null)
             {
@@ -427,6 +430,10 @@ namespace alviVia
             if (!vJ()) throw new ewr(1117, "Action impossible while not connected.");
             string line = argument == null ? verb : verb + " " + argument;
             if (owner != null) owner.FirePITrail(0, maskSensitive && verb == "PASS" ? "PASS **********" : line);
+            reply.Length = 0;
+            replyCode = null;
+            replyComplete = false;
+            later.Clear();
             UY(((ewY)this).S().L(line + "\r\n"));
             return Reply();
         }
@@ -436,11 +443,6 @@ namespace alviVia
         {
             while (!replyComplete)
             {
-                if (lines.Count > 0)
-                {
-                    Take(lines.Dequeue());
-                    continue;
-                }
                 if (!vJ()) throw new ewr(1120, "Connection dropped by remote host.");
                 Tf(100);
                 Wait();
@@ -450,6 +452,7 @@ namespace alviVia
             reply.Length = 0;
             replyCode = null;
             replyComplete = false;
+            while (!replyComplete && later.Count > 0) Parse(later.Dequeue());
             return code;
         }
 
