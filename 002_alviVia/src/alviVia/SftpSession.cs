@@ -2,80 +2,80 @@ using System;
 using nsoftware.IPWorksEDI;
 
 namespace alviVia {
-internal sealed partial class SftpSession : eB, JCJ {
+internal sealed partial class JSo : eB, JCJ {
     public int lgd = 0;
-    private int sftpVersion = 3;
-    private int transferMode = 0;
-    private bool stateFlag1 = false;
-    private bool stateFlag2 = false;
-    private bool stateFlag3 = false;
-    private int counterA = 0;
+    private int J = 3;
+    private int y = 0;
+    private bool lge = false;
+    private bool lgf = false;
+    private bool lgg = false;
+    private int lgh = 0;
     private int counterB = 0;
-    private int connectionState = 0;
-    private JCt currentOperation = null;
-    private bool settingEnabled = true;
-    private string currentPath = "";
-    private string remotePath = "";
-    private string localPath = "";
-    private string remoteFileName = "";
-    private bool localFlag = true;
-    private JaJ inputStream = null;
-    private JaJ outputStream = null;
+    private int lgi = 0;
+    private JCt lgj = null;
+    private bool lgk = true;
+    private string lgl = "";
+    private string lgm = "";
+    private string lgn = "";
+    private string h = "";
+    private bool lgo = true;
+    private JaJ lgp = null;
+    private JaJ lgq = null;
     private long startOffset = 0L;
     private long endOffset = 0L;
-    private int bufferSize = 0;
-    private byte[] lengthBuffer = null;
-    private int readPosition = 0;
+    private int lgr = 0;
+    private byte[] lgs = null;
+    private int lgt = 0;
     private int bufferedLength = 0;
-    private byte[] transferBuffer = null;
-    private int bufferOffset = 0;
-    private Joi pendingRequests = new Joi();
-    private int requestCounter = 0;
+    private byte[] lgu = null;
+    private int lgv = 0;
+    private Joi lgw = new Joi();
+    private int lgx = 0;
     private int requestId = 0;
-    private byte[] fileHandle = alviVia.JY.bil;
-    private JCe cachedEntry = null;
-    private string statusMessage = "";
-    private Joi entries = new Joi();
-    private bool syncOption = false;
-    private bool optionA = false;
+    private byte[] lgy = alviVia.JY.bil;
+    private JCe lgz = null;
+    private string lha = "";
+    private Joi lhb = new Joi();
+    private bool lhc = false;
+    private bool lhd = false;
     private bool optionB = true;
     private bool optionC = false;
-    private int queueDepth = 8;
-    private JCr owner = null;
-    private byte[] primaryBytes = alviVia.JY.bin;
-    private byte[] secondaryBytes = alviVia.JY.L;
-    private bool optionD = false;
-    private bool optionE = true;
-    private int modeA = 1;
+    private int lhe = 8;
+    private JCr lhf = null;
+    private byte[] lhg = alviVia.JY.bin;
+    private byte[] lhh = alviVia.JY.L;
+    private bool lhi = false;
+    private bool lhj = true;
+    private int lhk = 1;
     private Joi queue = new Joi();
-    private int retryLimit = 5;
-    private int modeB = 1;
-    private int timeoutMillis = 2000;
-    private string[] extensions = new string[0];
-    private string textA = "";
-    private string textB = "";
-    private string textC = "";
-    private long bytesTransferred = 0L;
-    private long totalBytes = 0L;
-    private JSr delegateClient = null;
-    private bool optionF = false;
-    private bool optionG = false;
-    private bool optionH = true;
-    private bool optionI = true;
+    private int lhl = 5;
+    private int lhm = 1;
+    private int lhn = 2000;
+    private string[] lho = new string[0];
+    private string lhp = "";
+    private string lhq = "";
+    private string lhr = "";
+    private long lhs = 0L;
+    private long lht = 0L;
+    private JSr lhu = null;
+    private bool lhv = false;
+    private bool lhw = false;
+    private bool lhx = true;
+    private bool lhy = true;
     private bool useDelegate = false;
-    private Jqo lastError = null;
-    private bool optionJ = false;
-    private bool optionK = true;
-    private bool optionL = false;
+    private Jqo lhz = null;
+    private bool lia = false;
+    private bool lib = true;
+    private bool lic = false;
     private bool optionM = false;
     private string textD = "";
     private long valueA = 0L;
     private long valueB = 0L;
     private JCe secondaryEntry = null;
 
-    public SftpSession(object parent, object context) : base(parent, context) {
+    public JSo(object parent, object context) : base(parent, context) {
         if (parent is JCr) {
-            owner = (JCr)parent;
+            lhf = (JCr)parent;
         }
 
         // Reset runs after owner is taken, because Reset does not touch owner, delegateClient,
@@ -86,77 +86,77 @@ internal sealed partial class SftpSession : eB, JCJ {
     
     private void Reset() {
         lgd = 0;
-        sftpVersion = 3;
-        transferMode = 0;
-        stateFlag1 = false;
-        stateFlag2 = false;
-        stateFlag3 = false;
-        counterA = 0;
+        J = 3;
+        y = 0;
+        lge = false;
+        lgf = false;
+        lgg = false;
+        lgh = 0;
         counterB = 0;
-        connectionState = 0;
-        currentOperation = null;
-        settingEnabled = true;
-        this.currentPath = "";
-        remotePath = "";
-        localPath = "";
-        remoteFileName = "";
-        localFlag = true;
+        lgi = 0;
+        lgj = null;
+        lgk = true;
+        this.lgl = "";
+        lgm = "";
+        lgn = "";
+        h = "";
+        lgo = true;
         startOffset = 0;
         endOffset = 0;
-        bufferSize = 0;
-        bytesTransferred = 0;
-        totalBytes = 0;
-        lengthBuffer = null;
-        this.readPosition = 0;
+        lgr = 0;
+        lhs = 0;
+        lht = 0;
+        lgs = null;
+        this.lgt = 0;
         bufferedLength = 0;
-        transferBuffer = null;
-        bufferOffset = 0;
+        lgu = null;
+        lgv = 0;
         // New collections are made instead of clearing the old ones, so a list handed out earlier
         // by P() keeps its old contents.
-        pendingRequests = new Joi();
-        requestCounter = 0;
+        lgw = new Joi();
+        lgx = 0;
         requestId = 0;
-        fileHandle = alviVia.JY.bil;
-        cachedEntry = null;
-        statusMessage = "";
-        entries = new Joi();
-        syncOption = false;
-        optionA = false;
+        lgy = alviVia.JY.bil;
+        lgz = null;
+        lha = "";
+        lhb = new Joi();
+        lhc = false;
+        lhd = false;
         optionB = true;
         optionC = false;
-        queueDepth = 8;
-        primaryBytes = alviVia.JY.bin;
-        secondaryBytes = alviVia.JY.L;
-        optionD = false;
-        optionE = true;
-        modeA = 1;
+        lhe = 8;
+        lhg = alviVia.JY.bin;
+        lhh = alviVia.JY.L;
+        lhi = false;
+        lhj = true;
+        lhk = 1;
         queue = new Joi();
-        retryLimit = 5;
-        modeB = 1;
-        extensions = new string[0];
-        textA = "";
+        lhl = 5;
+        lhm = 1;
+        lho = new string[0];
+        lhp = "";
         // Close failures are swallowed so Reset always finishes. The stream is dropped even if
         // closing it threw.
-        if (inputStream != null) {
+        if (lgp != null) {
             try {
-                inputStream.QN();
+                lgp.QN();
             }
             catch (System.IO.IOException) {
             }
-            inputStream = null;
+            lgp = null;
         }
 
-        if (outputStream != null) {
+        if (lgq != null) {
             try {
-                outputStream.QN();
+                lgq.QN();
             }
             catch (System.IO.IOException) {
             }
-            outputStream = null;
+            lgq = null;
         }
 
         // Reallocates the 4-byte length buffer that was nulled above.
-        lengthBuffer = new byte[4];
+        lgs = new byte[4];
         ((Md)this).a(true);
         o(true);
         // Replaces transferBuffer: bufferSize becomes 32768 and the buffer 33024 bytes.
@@ -166,56 +166,56 @@ internal sealed partial class SftpSession : eB, JCJ {
     public override void G(object value) {
         // A value that is not a JCr leaves the current owner in place.
         if (value is JCr) {
-            owner = (JCr)value;
+            lhf = (JCr)value;
         }
 
         base.G(value);
     }
     public void o(string value) {
-        localPath = value;
+        lgn = value;
     }
 
     /// <summary>
     /// Returns the live collection, not a copy.
     /// </summary>
     public Joi P() {
-        return entries;
+        return lhb;
     }
 
     public bool j() {
-        return connectionState == 0;
+        return lgi == 0;
     }
 
     public void V(bool value) {
-        localFlag = value;
+        lgo = value;
     }
 
     public bool M() {
-        return localFlag;
+        return lgo;
     }
 
     public void F(int size) {
         // Clamps the block size to 4096..131072. The buffer gets 256 bytes more, and never less
         // than 32768: F(1000) gives 4096 and 32768, F(200000) gives 131072 and 131328.
-        bufferSize = System.Math.Max(4096, System.Math.Min(size, 131072));
-        int capacity = System.Math.Max(bufferSize + 256, 32768);
-        transferBuffer = new byte[capacity];
+        lgr = System.Math.Max(4096, System.Math.Min(size, 131072));
+        int capacity = System.Math.Max(lgr + 256, 32768);
+        lgu = new byte[capacity];
     }
 
     public int R() {
-        return bufferSize;
+        return lgr;
     }
     private string GetSecondaryText() {
-        return JqY.UQ(secondaryBytes);
+        return JqY.UQ(lhh);
     }
     private void SetSecondaryText(string value) {
-        secondaryBytes = JqY.Ux(value);
+        lhh = JqY.Ux(value);
     }
     private string GetPrimaryText() {
-        return JqY.UQ(primaryBytes);
+        return JqY.UQ(lhg);
     }
     private void SetPrimaryText(string value) {
-        primaryBytes = JqY.Ux(value);
+        lhg = JqY.Ux(value);
     }
     public void L(int mode) {
         // Only 0 and 1 are accepted. Any other value throws error 202 and leaves transferMode
@@ -224,40 +224,40 @@ internal sealed partial class SftpSession : eB, JCJ {
             throw new Jqo(202, "TransferMode must be either tmBinary or tmASCII.");
         }
 
-        transferMode = mode;
+        y = mode;
     }
 
     public int C() {
-        return transferMode;
+        return y;
     }
 
     public void j(bool value) {
-        syncOption = value;
+        lhc = value;
         // Keeps the delegate, when there is one, in step with this setting.
-        if (delegateClient != null) delegateClient.M(value);
+        if (lhu != null) lhu.M(value);
     }
 
     public bool a() {
-        return syncOption;
+        return lhc;
     }
 
     public void k(string value) {
-        remoteFileName = value;
+        h = value;
     }
 
     public string B() {
-        return remoteFileName;
+        return h;
     }
 
     public void E(string value) {
         // With the delegate active the path goes to it and remotePath keeps its old value. The
         // cached entry is cleared in both cases.
-        if (useDelegate) delegateClient.aa(value); else remotePath = value;
-        cachedEntry = null;
+        if (useDelegate) lhu.aa(value); else lgm = value;
+        lgz = null;
     }
 
     public string k() {
-        if (useDelegate) return delegateClient.B(); else return remotePath;
+        if (useDelegate) return lhu.B(); else return lgm;
     }
 
     public long S() {
@@ -275,18 +275,18 @@ internal sealed partial class SftpSession : eB, JCJ {
     public void g(long value) {
         endOffset = value;
     }
-    public string wd() {
-        if (useDelegate) return delegateClient.w(); else {
-            return this.currentPath;
+    public string CurrentPath() {
+        if (useDelegate) return lhu.w(); else {
+            return this.lgl;
         }
     }
 
     public void YY(bool value) {
-        settingEnabled = value;
+        lgk = value;
     }
 
     public bool ww() {
-        return settingEnabled;
+        return lgk;
     }
     /// <summary>
     /// Builds one readable log line for an SFTP packet, with the direction, type, request id, size
@@ -542,11 +542,11 @@ internal sealed partial class SftpSession : eB, JCJ {
         }
     }
     private void SetCurrentPath(string value) {
-        this.currentPath = value;
+        this.lgl = value;
     }
     private bool IsInTransferState() {
         // True only when connectionState is 3, 4 or 8.
-        return !(connectionState != 3 && connectionState != 4) || connectionState == 8;
+        return !(lgi != 3 && lgi != 4) || lgi == 8;
     }
     protected internal override bool NA() {
         return base.NA() && !mfh;
