@@ -5,7 +5,7 @@ namespace alviVia {
 #pragma warning disable 1591
 	internal abstract partial class JCd : Mf {
 
-	protected internal async Task M(JCt direction, byte[] data) {
+	protected internal async Task M(int direction, byte[] data) {
             await d().ConfigureAwait(false);
             await B(direction, data, 0, data.Length).ConfigureAwait(false);
         }
@@ -15,7 +15,7 @@ namespace alviVia {
 	/// transform set up by n. The five from mju to mjy all use meh, the inbound transform set up by
 	/// U. A direction outside these ten leaves the buffer unchanged.
 	/// </summary>
-	protected internal async Task B(JCt direction, byte[] buffer, int offset, int count) {
+	protected internal async Task B(int direction, byte[] buffer, int offset, int count) {
             await d().ConfigureAwait(false);
             switch (direction) {
                 case JCt.mjp:
@@ -153,7 +153,7 @@ namespace alviVia {
             return new Kf(data);
         }
 
-	protected internal async Task<Kf> Yo(Kf payload, byte[] prefix) {
+	protected internal async Task<Kf> BuildOldStylePacket(Kf payload, byte[] prefix) {
             await d().ConfigureAwait(false);
 
             bool oldStyle = mdh;
@@ -276,25 +276,18 @@ namespace alviVia {
         }
 
 	protected internal virtual async Task d() {
-            await Jq().ConfigureAwait(false);
+            await InitializeSessionAsync().ConfigureAwait(false);
 	}	
 
 	/// <summary>
-	/// Runs the first 4 bytes of mdv through the inbound transform, ignoring any error. JX does the
-	/// same with 16 bytes.
+	/// JA exchanges the version strings; JX sends this side's algorithm list (KEXINIT).
 	/// </summary>
 	protected internal async Task JA() {
-            try {
-                await B(JCt.mju, mdv, 0, 4).ConfigureAwait(false);
-            } catch {
-            }
+            await ExchangeVersionsAsync().ConfigureAwait(false);
         }
 
 	protected internal async Task JX() {
-            try {
-                await B(JCt.mju, mdv, 0, 16).ConfigureAwait(false);
-            } catch {
-            }
+            await SendAlgorithmListAsync().ConfigureAwait(false);
         }
 
 	public void UQ(byte[] value) {
@@ -406,18 +399,7 @@ namespace alviVia {
         }
 
         protected internal virtual async Task cs(Kf line) {
-            // Every packet operation first awaits d. In the base class, d reads the peer's banner
-            // through Jq.
-            await d().ConfigureAwait(false);
-            // Lines build up in mdy, joined by CRLF. The first line is stored without a separator.
-            switch (mdy == null) {
-                case true:
-                    mdy = line.t();
-                    break;
-                case false:
-                    mdy = "\r\n" + line.t();
-                    break;
-            }
+            await ReadAlgorithmListAsync(line).ConfigureAwait(false);
         }
 
 	public void Ux(bool value) {
@@ -437,27 +419,7 @@ namespace alviVia {
         }
 
 	protected internal async Task Jq() {
-            bool found = false;
-            string line = "";
-            while (!found) {
-                // Lines are read until one contains "SSH-" in any letter case. Earlier lines are
-                // skipped.
-                byte[] raw = await br(line).ConfigureAwait(false);
-		if (raw != null) {
-                    line = JqY.z(raw);
-                    found = line.ToUpper(System.Globalization.CultureInfo.InvariantCulture).IndexOf("SSH-", System.StringComparison.Ordinal) >= 0;
-                }
-            }
-            string[] parts = JqY.Qo(line, ' ');
-            // The second-to-last space-separated token, cut to start at "SSH-" and with CRLF
-            // removed, goes into mdt. With fewer than two tokens, mdt is null.
-            if (parts.Length >= 2) {
-                mdt = JqY.Uo(StripBannerPrefix(parts[parts.Length - 2].Trim()), "\r\n");
-            } else {
-                mdt = null;
-            }
-            mdr = line.Trim();
-            await cs(new Kf(mdr)).ConfigureAwait(false);
+            await StartKeyExchangeAsync().ConfigureAwait(false);
         }
 
 	/// <summary>
