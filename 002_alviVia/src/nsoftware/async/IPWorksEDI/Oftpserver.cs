@@ -1441,7 +1441,7 @@ namespace nsoftware.async.IPWorksEDI {
 		public int ConnectionBacklog {
 			get {
 				try {
-					return ((CY) (obj)).n();
+					return ((Sr) (obj)).n();
 				} catch (Jqo e) { throw new IPWorksEDIOftpserverException(e); }
 			}
 			set {
