@@ -29,9 +29,12 @@ OUT=${FIX002_OUT:-/tmp/fix002}
 TOOL=$(cd "$(dirname "$0")" && pwd)/fix002
 REFDIR=$(ls -d ~/.nuget/packages/microsoft.netframework.referenceassemblies.net48/1.0.3/build/.NETFramework/v4.8)
 REFS="mscorlib System System.Core System.Xml System.Data System.Drawing System.Windows.Forms System.Security System.Web System.Design System.Runtime.Serialization System.IO.Compression System.Configuration System.Net.Http Microsoft.CSharp System.Numerics"
-# Repeats built once elsewhere (report section 1C): left out on purpose, never candidates.
-EXCLUDE="src/nsoftware/IPWorksEDI/IPWorksEDICargotranslator.cs
-src/nsoftware/IPWorksEDI/CargovalidatorEventArgs.cs"
+# Left out on purpose, never candidates: repeats of types built once elsewhere (report section 1C), and pieces that
+# cannot be built beside the rest of their type. Each line: the file, a tab, the reason (printed in OUT_OF_BUILD.md).
+EXCLUDE="src/nsoftware/IPWorksEDI/IPWorksEDICargotranslator.cs	repeats CargotranslatorErrorEventArgs.cs, CargotranslatorResolveSchemaEventArgs.cs, IPWorksEDICargotranslatorException.cs
+src/nsoftware/IPWorksEDI/CargovalidatorEventArgs.cs	repeats CargovalidatorErrorEventArgs.cs, CargovalidatorResolveSchemaEventArgs.cs
+src/alviVia/Jbv.cs	a first piece of the async OFTP session JBv whose session loop and packet handlers are written against about 80 members and nine enums that no file declares; they repeat, in another form, the session that JBv.2-.4.cs, OFTPSession.cs and the pR*/pU* state machines implement, and its N and W overrides clash with JBv.4's packet reader and close handler. The constructor and settings it holds are built once in src/added/async-oftp/JBv.cs
+src/alviVia/pRU.cs	the compiler state machine of JBv.4's w (the received file's decoding) with its fields only, no MoveNext: a repeat of a method built once in JBv.4.cs"
 
 # Public files still written in the descriptive dialect (report section 7; the EDI reader/validator/translator/writer
 # ones, and the ValidationErrorDetail/GISBElement/EDIElement wrappers, were pointed at their obfuscated siblings in
@@ -52,7 +55,7 @@ if [ ! -f "$TOOL/bin/fix002.dll" ] || [ -n "$(find "$TOOL" -maxdepth 1 -name "*.
 fi
 FIRST=$(git -C "$REPO" rev-list --max-parents=0 HEAD | tail -1)
 git -C "$REPO" ls-tree -r --name-only "$FIRST" -- 002_alviVia/src | grep '\.cs$' | sed 's#^002_alviVia/##' \
-  | grep -vxF -f <(echo "$EXCLUDE") > "$OUT/candidates.txt"
+  | grep -vxF -f <(echo "$EXCLUDE" | cut -f1) > "$OUT/candidates.txt"
 args=(--proj "$PROJ" --list "$OUT/candidates.txt" --refdir "$REFDIR" --props "$PROJ/FirstCommitFiles.props" --out "$OUT"
       --define TRACE --define DEBUG --define NETFRAMEWORK --define NET48)
 for r in $REFS; do args+=(--ref "$r"); done
@@ -63,5 +66,6 @@ args+=(--ref "$(ls -d ~/.nuget/packages/sharpcompress/0.34.2/lib/net462)/SharpCo
 [ -n "$COPIES" ] && args+=(--copies)
 [ -z "$DRY" ] && args+=(--md "$PROJ/OUT_OF_BUILD.md")
 echo "$DIALECT" > "$OUT/dialect.txt"; args+=(--pubstyle "$OUT/dialect.txt")
+echo "$EXCLUDE" > "$OUT/excluded.txt"; args+=(--excluded "$OUT/excluded.txt")
 dotnet "$TOOL/bin/fix002.dll" "${args[@]}"
-echo "excluded as repeats: $(echo "$EXCLUDE" | wc -l); summary: $OUT/summary.txt"
+echo "left out on purpose: $(echo "$EXCLUDE" | wc -l); summary: $OUT/summary.txt"

@@ -12,7 +12,7 @@ static class P
     static int Main(string[] a)
     {
         string proj = null, list = null, refdir = null, props = null, outdir = null; var refs = new List<string>();
-        var defines = new List<string>(); bool write = true, copies = false; string md = null; HashSet<string> pub = new HashSet<string>();
+        var defines = new List<string>(); bool write = true, copies = false; string md = null; HashSet<string> pub = new HashSet<string>(); string[] excluded = new string[0];
         for (int i = 0; i < a.Length; i++)
             switch (a[i])
             {
@@ -26,6 +26,7 @@ static class P
                 case "--dry": write = false; break;
                 case "--copies": copies = true; break;
                 case "--md": md = a[++i]; break;
+                case "--excluded": excluded = File.ReadAllLines(a[++i]).Where(l => l.Trim() != "").ToArray(); break;
                 case "--pubstyle": pub = new HashSet<string>(File.ReadAllLines(a[++i]).Where(l => l.Trim() != "").Select(l => "src/" + l.Split(' ')[0])); break;
             }
         var sw = System.Diagnostics.Stopwatch.StartNew();
@@ -186,7 +187,7 @@ static class P
                     + (members[f].Count > 0 ? $"; other: {string.Join(" ", members[f].Take(6))}{(members[f].Count > 6 ? $" (+{members[f].Count - 6})" : "")}" : ""));
         }
         File.WriteAllText(Path.Combine(outdir, "summary.txt"), sb.ToString());
-        if (md != null) WriteMd(md, inFirst, outFirst, first, why, waits, members, byCascade, declaredOut, pub);
+        if (md != null) WriteMd(md, inFirst, outFirst, first, why, waits, members, byCascade, declaredOut, pub, excluded);
         var full = new StringBuilder();
         foreach (var f in why.Keys.OrderBy(x => x, StringComparer.Ordinal))
         {
@@ -226,7 +227,7 @@ static class P
     static readonly HashSet<string> Structural = new HashSet<string> { "CS0101", "CS0102", "CS0111", "CS0121", "CS0138", "CS0505", "CS0506", "CS0534", "CS0229" };
 
     static void WriteMd(string path, List<string> inFirst, List<string> outFirst, List<string> cands, Dictionary<string, List<Diagnostic>> why,
-        Dictionary<string, SortedSet<string>> waits, Dictionary<string, SortedSet<string>> members, Dictionary<string, string> byCascade, Dictionary<string, string> declaredOut, HashSet<string> pub)
+        Dictionary<string, SortedSet<string>> waits, Dictionary<string, SortedSet<string>> members, Dictionary<string, string> byCascade, Dictionary<string, string> declaredOut, HashSet<string> pub, string[] excluded)
     {
         bool IsCopy(string f) => f.StartsWith("src/copies/");
         string Short(string n) => n.Split('.').Last();
@@ -249,9 +250,10 @@ static class P
         sb.AppendLine();
         sb.AppendLine("Written by 002_alviVia/tools/fix002.sh (fixed-point compile; re-run it after adding classes). Do not edit by hand.");
         sb.AppendLine();
-        sb.AppendLine($"- First-commit .cs files: {fc + 2} in all; 2 left out as repeats; of the other {fc}: **{fin} in the build, {fc - fin} out**.");
+        sb.AppendLine($"- First-commit .cs files: {fc + excluded.Length} in all; {excluded.Length} left out on purpose; of the other {fc}: **{fin} in the build, {fc - fin} out**.");
         sb.AppendLine($"- Copies written from the other public namespace (src/copies): {cin} in, {cc - cin} out. Files under src/added (new classes): all in.");
-        sb.AppendLine("- Left out as repeats (built once elsewhere): src/nsoftware/IPWorksEDI/IPWorksEDICargotranslator.cs (repeats CargotranslatorErrorEventArgs.cs, CargotranslatorResolveSchemaEventArgs.cs, IPWorksEDICargotranslatorException.cs), src/nsoftware/IPWorksEDI/CargovalidatorEventArgs.cs (repeats CargovalidatorErrorEventArgs.cs, CargovalidatorResolveSchemaEventArgs.cs).");
+        sb.AppendLine("- Left out on purpose (never candidates; the list and reasons are fix002.sh's EXCLUDE):");
+        foreach (var e in excluded) sb.AppendLine("  - " + e.Split('\t')[0] + (e.Contains('\t') ? ": " + e.Substring(e.IndexOf('\t') + 1) : ""));
         sb.AppendLine();
         sb.AppendLine("Each out file is listed once, under its first reason; \"waits for\" names the missing types it uses (names declared nowhere in the build or in out files).");
         foreach (var cat in outs.GroupBy(f => Reason(f).cat).OrderBy(g => g.Key, StringComparer.Ordinal))
