@@ -1064,7 +1064,7 @@ using System;
 	
 	            // The decrypted payload replaces the response body.
 	            currentBody = new ResponseBody(vdz);
-	            currentBody.q(smime.M());
+	            currentBody.q(smime.R());
 				currentBody.Y(outFile.B());
 	            currentBody.u();
 	
