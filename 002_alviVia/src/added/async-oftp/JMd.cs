@@ -71,7 +71,6 @@ namespace alviVia {
 			if (certificate.Yk() != 0) throw new Jqo(690, "The certificate is expired.");
 			try {
 				X509Chain chain = new X509Chain(false);
-				StringBuilder issuers = new StringBuilder();
 				for (int i = 0; i < trusted.Count; i++) {
 					X509Certificate2 anchor = new X509Certificate2(((No)trusted[i]).M());
 					chain.ChainPolicy.ExtraStore.Add(anchor);
