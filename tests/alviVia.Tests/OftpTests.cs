@@ -18,7 +18,7 @@ namespace alviVia.Tests {
 	/// the engine behind the async Oftpserver (JMt, with a JBv session per client) over 127.0.0.1:
 	/// the client logs on, sends two files, takes the file the server has waiting for it and logs
 	/// off, each file answered with an end-to-end response; once over TLS; a wrong client password
-	/// is refused.
+	/// is refused; a file the server refuses and a server with another password are reported.
 	/// </summary>
 	public class OftpTests : IDisposable {
 		private readonly string dir = Path.Combine(Path.GetTempPath(), "oftp-" + Guid.NewGuid().ToString("N"));
@@ -61,6 +61,11 @@ namespace alviVia.Tests {
 			}
 			public void FireAcceptFile(string id, string virtualFileName, string date, string destination, string originator, bool[] accept, string[] fileName, bool[] overwrite, int[] errorCode, string[] description) {
 				fileName[0] = Path.Combine(Directory, virtualFileName);
+				if (virtualFileName == "REFUSED") {
+					accept[0] = false;
+					errorCode[0] = 3;
+					description[0] = "Not wanted.";
+				}
 			}
 			public void FireEndTransfer(string id, int direction, string localFile, string virtualFileName, string date, string destination, string originator, int code, string reason, long size, string hash, bool[] send) {
 				Add("end " + direction + " " + virtualFileName + " " + size);
@@ -232,6 +237,26 @@ namespace alviVia.Tests {
 			Assert.Equal(677, refused.n());
 			Assert.True(server.Has("accept CLIENT"));
 			Assert.Empty(Directory.GetFiles(serverDir));
+			await server.Engine.S();
+		}
+
+		[Fact]
+		public async Task ARefusedFileAndAWrongServerPasswordAreReported() {
+			Server server = await Listen(null);
+			JBo client = AsyncClient(new Client(), server.Engine.AK(), "SECRET", false);
+			await Within(client.Ek());
+			// The server's negative answer (SFNA) carries its reason, and the session goes on.
+			Jqo refused = await Assert.ThrowsAsync<Jqo>(() => Within(client.be(one, "REFUSED")));
+			Assert.Equal(671, refused.n());
+			Assert.Contains("Not wanted.", refused.Message);
+			await Within(client.be(one, "ONE"));
+			Assert.Equal(File.ReadAllBytes(one), File.ReadAllBytes(Path.Combine(serverDir, "ONE")));
+			Assert.False(File.Exists(Path.Combine(serverDir, "REFUSED")));
+			// A server that answers with another password than the client expects is not trusted.
+			JBo wary = AsyncClient(new Client(), server.Engine.AK(), "SECRET", false);
+			wary.Jg("OTHER");
+			Jqo untrusted = await Assert.ThrowsAsync<Jqo>(() => Within(wary.Ek()));
+			Assert.Equal(674, untrusted.n());
 			await server.Engine.S();
 		}
 
