@@ -33,6 +33,7 @@ REFS="mscorlib System System.Core System.Xml System.Data System.Drawing System.W
 # cannot be built beside the rest of their type. Each line: the file, a tab, the reason (printed in OUT_OF_BUILD.md).
 EXCLUDE="src/nsoftware/IPWorksEDI/IPWorksEDICargotranslator.cs	repeats CargotranslatorErrorEventArgs.cs, CargotranslatorResolveSchemaEventArgs.cs, IPWorksEDICargotranslatorException.cs
 src/nsoftware/IPWorksEDI/CargovalidatorEventArgs.cs	repeats CargovalidatorErrorEventArgs.cs, CargovalidatorResolveSchemaEventArgs.cs
+src/nsoftware/async/SynoVel/Imap.cs	a piece of the async Imap under another namespace that repeats ten of its methods, FetchMessageInfo to MoveToMailbox, in the descriptive dialect; the async Imap pieces hold them all
 src/alviVia/Jbv.cs	a first piece of the async OFTP session JBv whose session loop and packet handlers are written against about 80 members and nine enums that no file declares; they repeat, in another form, the session that JBv.2-.4.cs, OFTPSession.cs and the pR*/pU* state machines implement, and its N and W overrides clash with JBv.4's packet reader and close handler. The constructor and settings it holds are built once in src/added/async-oftp/JBv.cs
 src/alviVia/pRU.cs	the compiler state machine of JBv.4's w (the received file's decoding) with its fields only, no MoveNext: a repeat of a method built once in JBv.4.cs"
 
@@ -47,8 +48,7 @@ nsoftware/async/IPWorksEDI/Gisbreceiver.cs
 nsoftware/async/IPWorksEDI/As4client.cs
 nsoftware/async/IPWorksEDI/Rnifreceiver.cs
 nsoftware/async/IPWorksEDI/DirEntry.cs
-nsoftware/async/IPWorksEDI/DirEntryList.cs
-nsoftware/async/SynoVel/Imap.cs"
+nsoftware/async/IPWorksEDI/DirEntryList.cs"
 mkdir -p "$OUT"
 if [ ! -f "$TOOL/bin/fix002.dll" ] || [ -n "$(find "$TOOL" -maxdepth 1 -name "*.cs" -newer "$TOOL/bin/fix002.dll")" ]; then
   dotnet build "$TOOL/fix002.csproj" -c Release -o "$TOOL/bin" -v q -nologo >&2
