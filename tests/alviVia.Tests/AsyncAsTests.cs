@@ -60,5 +60,47 @@ namespace alviVia.Tests {
 				Assert.Equal(sender.ww().Split(',')[0].Trim(), mdn.M().Split(',')[0].Trim());
 			}
 		}
+
+		[Fact]
+		public async Task As3SignedEncryptedMessageOverFtpGetsAVerifiedSignedMdn() {
+			string name = "as3async-" + Guid.NewGuid().ToString("N");
+			JJB sender = new JJB(null, new object());
+			sender.by("127.0.0.1");
+			sender.yy(SyncAsTests.FtpPort());
+			sender.yK(Environment.GetEnvironmentVariable("FTP_USER"));
+			sender.yI(Environment.GetEnvironmentVariable("FTP_PASSWORD"));
+			sender.B("SenderOrg");
+			sender.Y("ReceiverOrg");
+			sender.YU(new No(3, AsTestCerts.SenderPfx, "pw", "*"));
+			sender.wc().Add(new No(AsTestCerts.ReceiverDer));
+			sender.Yo(new No(AsTestCerts.ReceiverDer));
+			sender.Yp("mdn@sender.example");
+			sender.YY("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256");
+			((JJJ)sender).k().M(Encoding.ASCII.GetBytes(SyncAsTests.Edi));
+			((JJJ)sender).k().w("application/edi-x12");
+			await sender.IG(name + ".msg");
+
+			JJe receiver = new JJe(null, new object());
+			receiver.cF("127.0.0.1");
+			receiver.cM(SyncAsTests.FtpPort());
+			receiver.cj(Environment.GetEnvironmentVariable("FTP_USER"));
+			receiver.ca(Environment.GetEnvironmentVariable("FTP_PASSWORD"));
+			receiver.B(new No(3, AsTestCerts.ReceiverPfx, "pw", "*"));
+			receiver.xy(new No(AsTestCerts.SenderDer));
+			await receiver.M();
+			await receiver.i(name + ".msg");
+			await receiver.yA();
+			await receiver.E(name + ".mdn");
+			await receiver.D();
+			Assert.Equal(SyncAsTests.Edi, Encoding.ASCII.GetString(receiver.n().t()));
+
+			await sender.Id(name + ".mdn");
+			await sender.Ld();
+			await sender.S();
+			JBu mdn = sender.wd();
+			Assert.True(mdn.X());
+			Assert.Contains("processed", mdn.n());
+			Assert.DoesNotContain("error", mdn.n().ToLowerInvariant());
+		}
 	}
 }

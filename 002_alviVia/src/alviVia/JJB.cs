@@ -8,9 +8,9 @@ using System.Threading.Tasks;
 using nsoftware.IPWorksEDI;
 
 namespace alviVia {
-	internal sealed class JJB: JJJ, nsoftware.IPWorksEDI.oK, nsoftware.IPWorksEDI.ae {
+	internal sealed class JJB: JJJ, oK, ae {
 		private hJ transport;
-		private nsoftware.IPWorksEDI.Jdi owner;
+		private Jdi owner;
 		private bool skipLogoff;
 		private bool calculatePercentDone;
 		private bool logonAfterProcessing;
@@ -24,8 +24,8 @@ namespace alviVia {
 				cv(((Md) this).d);
 			}
 			catch (System.Exception) {}
-			if (owner is nsoftware.IPWorksEDI.Jdi) {
-				this.owner = (nsoftware.IPWorksEDI.Jdi) owner;
+			if (owner is Jdi) {
+				this.owner = (Jdi) owner;
 			}
 		}
 		

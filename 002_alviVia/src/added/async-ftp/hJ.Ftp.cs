@@ -383,7 +383,7 @@ namespace alviVia {
 			return true;
 		}
 
-		private async Task<string> EU() {
+		public async Task<string> EU() {
 			await Ready().ConfigureAwait(false);
 			await hE("PWD").ConfigureAwait(false);
 			int first = epb.IndexOf('"');

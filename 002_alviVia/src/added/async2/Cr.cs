@@ -344,6 +344,18 @@ namespace alviVia {
 		private void Parse(byte[] content) {
 			parts.Clear();
 			parsedHeaders.Clear();
+			if (string.IsNullOrEmpty(headerText)) {
+				// a whole message given as the body: its header block comes off the front
+				int end = -1;
+				for (int i = 0; i + 3 < content.Length && end < 0; i++) {
+					if (content[i] == 13 && content[i + 1] == 10 && content[i + 2] == 13 && content[i + 3] == 10) end = i;
+				}
+				if (end > 0 && Jhr.w(JqY.S(content, 0, end), true)) {
+					headerText = Encoding.GetEncoding("iso-8859-1").GetString(content, 0, end + 2);
+					content = JqY.S(content, end + 4, content.Length - end - 4);
+					body = content;
+				}
+			}
 			Ya.S(parsedHeaders, headerText);
 			string type = Ya.i(Ya.w(parsedHeaders, "Content-Type"));
 			string named = hd.n(hd.B(type), "boundary");
