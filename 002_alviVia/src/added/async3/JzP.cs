@@ -106,6 +106,16 @@ namespace alviVia
             p.Modulus = Strip(p.Modulus);
             p.Exponent = Strip(p.Exponent);
             if (p.Modulus == null) return;
+            if (p.D != null && p.P != null && p.Q != null && (p.DP == null || p.DQ == null || p.InverseQ == null))
+            {
+                // A key held as D, P and Q only (an OpenPGP secret key): the CRT values follow from them.
+                Org.BouncyCastle.Math.BigInteger d = new Org.BouncyCastle.Math.BigInteger(1, p.D);
+                Org.BouncyCastle.Math.BigInteger prime1 = new Org.BouncyCastle.Math.BigInteger(1, p.P);
+                Org.BouncyCastle.Math.BigInteger prime2 = new Org.BouncyCastle.Math.BigInteger(1, p.Q);
+                p.DP = d.Mod(prime1.Subtract(Org.BouncyCastle.Math.BigInteger.One)).ToByteArrayUnsigned();
+                p.DQ = d.Mod(prime2.Subtract(Org.BouncyCastle.Math.BigInteger.One)).ToByteArrayUnsigned();
+                p.InverseQ = prime2.ModInverse(prime1).ToByteArrayUnsigned();
+            }
             int len = p.Modulus.Length, half = (len + 1) / 2;
             p.D = Fit(p.D, len);
             p.P = Fit(p.P, half);
