@@ -47,7 +47,7 @@ internal sealed class et : ew {
 
 internal sealed class ex {
   public ArrayList Y = new ArrayList();
-  public ArrayList PayloadContentTypes = new ArrayList();
+  public ArrayList H = new ArrayList();
 
   public byte[] Data = null;
   public string Filename;
@@ -57,7 +57,7 @@ internal sealed class ex {
   public string G;
   public string U;
   public string Url;
-  public string SmtpTo;
+  public string y;
   public string D;
   public bool UseTls = false;
   public bool c = false;
@@ -65,7 +65,7 @@ internal sealed class ex {
   public bool n = false;
   public string SymmetricAlgorithm;
   public string HashAlgorithm;
-  public string EncryptionCertificate;
+  public string box;
   public string j;
   public string p;
   public bool b = false;
@@ -90,16 +90,16 @@ namespace alviVia{
 internal sealed class eL : eM {
   public string ParticipantId = "";
   public string ConfigDirectory = "";
-  public string TestDirectory = "";
-  public string PayloadDirectory = "";
+  public string J = "";
+  public string O = "";
   public string DataDirectory = "";
   public string ProcessedDirectory = "";
-  public string MessageDirectory = "";
-  public string Setting1 = "";
-  public string Setting2 = "";
-  public string Setting3 = "";
-  public string Setting4 = "";
-  public string Setting5 = "";
+  public string x = "";
+  public string y = "";
+  public string H = "";
+  public string bpe = "";
+  public string bpg = "";
+  public string bpf = "";
   private oB xml = new oB(null, new object());
   public string bpj = "";
   private ex testCase = null;
@@ -119,20 +119,20 @@ internal sealed class eL : eM {
 
   public void M(string path) {
     if (!path.EndsWith("\\", System.StringComparison.Ordinal)) path = path + "\\";
-    this.TestDirectory = path;
+    this.J = path;
   }
 
   public string E() {
-    return this.TestDirectory;
+    return this.J;
   }
 
   public void w(string path) {
     if (!path.EndsWith("\\", System.StringComparison.Ordinal)) path = path + "\\";
-    this.PayloadDirectory = path;
+    this.O = path;
   }
 
   public string GetPayloadDirectory() {
-    return this.PayloadDirectory;
+    return this.O;
   }
 
   public void g(string path) {
@@ -155,27 +155,27 @@ internal sealed class eL : eM {
 
   public void L(string path) {
     if (!path.EndsWith("\\", System.StringComparison.Ordinal)) path = path + "\\";
-    this.MessageDirectory = path;
+    this.x = path;
   }
 
-  public void SetSetting1(string value) {
-    this.Setting1 = value;
+  public void i(string value) {
+    this.y = value;
   }
 
-  public void SetSetting2(string value) {
-    this.Setting2 = value;
+  public void S(string value) {
+    this.H = value;
   }
 
-  public void SetSetting3(string value) {
-    this.Setting3 = value;
+  public void C(string value) {
+    this.bpe = value;
   }
 
-  public void SetSetting4(string value) {
-    this.Setting4 = value;
+  public void Y(string value) {
+    this.bpg = value;
   }
 
-  public void SetSetting5(string value) {
-    this.Setting5 = value;
+  public void u(string value) {
+    this.bpf = value;
   }
 
   public ew ParseInstruction(string path) {
@@ -355,7 +355,7 @@ internal sealed class eL : eM {
           string contentType;
           contentType = "application/" + this.GetAttrValue(TransmissionPath + "/Payload/[" + i.ToString() + "]", "Type").ToLower();
           if(contentType.Equals("application/binary")) contentType = "application/octet-stream";
-          test.PayloadContentTypes.Add(contentType);
+          test.H.Add(contentType);
         }
       }
     } else {
@@ -364,7 +364,7 @@ internal sealed class eL : eM {
 
       contentType = "application/" + this.GetAttrValue(TransmissionPath + "/Payload", "Type").ToLower();
       if(contentType.Equals("application/binary")) contentType = "application/octet-stream";
-      test.PayloadContentTypes.Add(contentType);
+      test.H.Add(contentType);
     }
     System.IO.DirectoryInfo payloadDirectory;
     payloadDirectory = new System.IO.DirectoryInfo(this.GetPayloadDirectory());
@@ -392,7 +392,7 @@ internal sealed class eL : eM {
     if (!test.IsOriginator && !test.IsRecipient) throw new System.Exception("Target system is not the originator or recipient.");
 
     test.UseTls = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/Transport/HTTP", "TLS"));
-    test.SmtpTo = this.GetAttrValue(TransmissionPath + "/Settings/Transport/SMTP", "To");
+    test.y = this.GetAttrValue(TransmissionPath + "/Settings/Transport/SMTP", "To");
 
     test.c = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity", "Compression"));
     test.h = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity", "Signed"));
@@ -405,7 +405,7 @@ internal sealed class eL : eM {
       test.SymmetricAlgorithm = this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity/Encryption/SymmetricAlgorithm", "Name");
       if (!test.SymmetricAlgorithm.Equals("3DES")) throw new System.Exception("Unsupported symmetric algorithm.");
 
-      test.EncryptionCertificate = this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity/Encryption/EncryptionCertificate", "Filename");
+      test.box = this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity/Encryption/EncryptionCertificate", "Filename");
     }
     if (test.h) {
       test.HashAlgorithm = this.GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity/Signature/HashAlgorithm", "Name");
@@ -491,13 +491,13 @@ internal sealed class eL : eM {
     return test;
   }
 
-  public ex GetTestCase() {
+  public ex t() {
     return this.testCase;
   }
 
   public void JB(string fileName) {
     try {
-      this.testCase = this.Je(this.TestDirectory + fileName);
+      this.testCase = this.Je(this.J + fileName);
     } catch (System.Exception) {
       throw new System.Exception("Could not parse test! DebugInfo: " + this.bpj.Replace("\r\n", "\t\r\n"));
     }
@@ -516,12 +516,12 @@ internal sealed class eL : eM {
     string fileName = test.Filename;
     string errors = "";
     try {
-      System.IO.File.Copy(this.TestDirectory + fileName, this.ProcessedDirectory + fileName);
+      System.IO.File.Copy(this.J + fileName, this.ProcessedDirectory + fileName);
     } catch (System.Exception e) {
       errors = errors + e.Message;
     }
     try {
-      System.IO.File.Delete(this.TestDirectory + fileName);
+      System.IO.File.Delete(this.J + fileName);
     } catch (System.Exception e) {
       errors = errors + " | " + e.Message;
     }
@@ -540,21 +540,21 @@ internal sealed class eL : eM {
       if (this.testCase == null) throw new System.Exception("No test case!");
 
       Jex message = transfer.k();
-      message.B(this.PayloadDirectory + (string)this.testCase.Y[0]);
-      message.w(((string)this.testCase.PayloadContentTypes[0]));
+      message.B(this.O + (string)this.testCase.Y[0]);
+      message.w(((string)this.testCase.H[0]));
 
       //Add attachements if any
 
       if (this.testCase.Y.Count > 1) {
         for(int i = 1; i < this.testCase.Y.Count; i++) {
-          Jew attachment = new Jew(this.PayloadDirectory + ((string)this.testCase.Y[i]));
+          Jew attachment = new Jew(this.O + ((string)this.testCase.Y[i]));
 
           transfer.wT().Add(attachment);
         }
       }
       transfer.han = this.testCase.G;
       transfer.hao = this.testCase.U;
-      transfer.R(this.MessageDirectory);
+      transfer.R(this.x);
       this.bpj = this.bpj + "[InSitu.cs] Performing test. AS2From: " + transfer.han + "; AS2To = " + transfer.hao + "\r\n";
       if (profile.nf() == null) throw new System.Exception("Could not load personal information.");
       transfer.gF(this.testCase.Url);
@@ -572,7 +572,7 @@ internal sealed class eL : eM {
         transfer.L("");
       } else {
         transfer.hbp.B().Clear();
-        transfer.hbp.B().Add(new No(Path.Combine(this.TestDirectory, this.testCase.EncryptionCertificate)));
+        transfer.hbp.B().Add(new No(Path.Combine(this.J, this.testCase.box)));
       }
 
       if (this.testCase.b) {
@@ -581,7 +581,7 @@ internal sealed class eL : eM {
         if (!this.testCase.i) {
           transfer.YY("");
         } else {
-          transfer.Yo(new No(Path.Combine(this.TestDirectory, this.testCase.p)));
+          transfer.Yo(new No(Path.Combine(this.J, this.testCase.p)));
         }
 
         if (!this.testCase.E) {

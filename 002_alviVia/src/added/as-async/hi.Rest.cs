@@ -139,8 +139,8 @@ namespace alviVia
         public string sT() { return dte; }
         public void py(string value) { dte = value ?? ""; }
         public void pe(string value) { dsx = value ?? ""; }
-        public string KT() { return dsz; }
-        public void Ks(string value) { dsz = value ?? ""; }
+        public virtual string KT() { return dsz; }
+        public virtual void Ks(string value) { dsz = value ?? ""; }
         public void pv(string value) { dtb = value ?? ""; }
         public void pS(string value) { s = value ?? ""; }
         /// <summary>The authentication scheme: 0 Basic, 3 none (the others are not supported).</summary>
@@ -164,6 +164,7 @@ namespace alviVia
         public void pn(long value) { Q = value > 0 ? value + "-" : ""; }
         /// <summary>The Content-Type of posted data.</summary>
         public void gZ(string value) { z = value ?? ""; }
+        public string sJ() { return z; }
         /// <summary>The URL of the request (set, or the last one sent).</summary>
         public string sh() { return url; }
         public void gF(string value) { url = value ?? ""; }

@@ -156,12 +156,12 @@ namespace alviVia {
 		}
 
 		/// <summary>The SSL start mode (see the class notes).</summary>
-		public int bp() {
+		public virtual int bp() {
 			return sslStartMode;
 		}
 
 		/// <summary>Sets the SSL start mode.</summary>
-		public void bc(int mode) {
+		public virtual void bc(int mode) {
 			sslStartMode = mode;
 		}
 
@@ -414,11 +414,14 @@ namespace alviVia {
 		private bool CheckServer(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors) {
 			if (certificate != null) serverCert = new No(certificate.GetRawCertData());
 			bool[] accept = { acceptAnyServerCert || errors == SslPolicyErrors.None || Accepted(certificate) };
-			ae listener = owner as ae;
-			if (listener != null && certificate != null) {
-				listener.FireSSLServerAuthentication(certificate.GetRawCertData(), certificate.Subject, certificate.Issuer, errors == SslPolicyErrors.None ? "OK" : errors.ToString(), accept);
-			}
+			if (certificate != null) FireSSLServerAuthentication(certificate.GetRawCertData(), certificate.Subject, certificate.Issuer, errors == SslPolicyErrors.None ? "OK" : errors.ToString(), accept);
 			return accept[0];
+		}
+
+		/// <summary>The server's certificate (SSLServerAuthentication): handed to an owner that hears TLS events (ae), which may change accept[0].</summary>
+		public virtual void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
+			ae listener = owner as ae;
+			if (listener != null) listener.FireSSLServerAuthentication(certEncoded, certSubject, certIssuer, status, accept);
 		}
 
 		/// <summary>Sends data on the connection.</summary>
