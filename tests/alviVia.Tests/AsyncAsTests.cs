@@ -92,11 +92,61 @@ namespace alviVia.Tests {
 			await receiver.yA();
 			await receiver.E(name + ".mdn");
 			await receiver.D();
-			Assert.Equal(SyncAsTests.Edi, Encoding.ASCII.GetString(receiver.n().t()));
+			Assert.Equal(SyncAsTests.Edi, Encoding.ASCII.GetString(((JPv)receiver).n().t()));
 
 			await sender.Id(name + ".mdn");
 			await sender.Ld();
 			await sender.S();
+			JBu mdn = sender.wd();
+			Assert.True(mdn.X());
+			Assert.Contains("processed", mdn.n());
+			Assert.DoesNotContain("error", mdn.n().ToLowerInvariant());
+		}
+
+		/// <summary>The message the SMTP server holds that contains every marker, as headers and body with CRLF line ends (the maildir keeps LF).</summary>
+		private static KeyValuePair<string, byte[]> Mail(params string[] markers) {
+			string text = Assert.Single(MailTests.Received(markers[0]).FindAll(m => Array.TrueForAll(markers, m.Contains)));
+			text = text.Replace("\r\n", "\n").Replace("\n", "\r\n");
+			int end = text.IndexOf("\r\n\r\n", StringComparison.Ordinal);
+			return new KeyValuePair<string, byte[]>(text.Substring(0, end + 2), Encoding.GetEncoding(28591).GetBytes(text.Substring(end + 4)));
+		}
+
+		[Fact]
+		public async Task As1SignedEncryptedMessageThroughSmtpGetsAVerifiedSignedMdn() {
+			string id = Guid.NewGuid().ToString("N");
+			string senderAddress = "as1-sender-" + id + "@sender.example", receiverAddress = "as1-receiver-" + id + "@receiver.example";
+			int port = MailTests.Port("SMTP_PORT");
+			JPo sender = new JPo(null, new object());
+			sender.Ih("127.0.0.1");
+			sender.sMailPort = port;
+			sender.Ks(senderAddress);
+			sender.Ir(receiverAddress);
+			sender.YU(new No(3, AsTestCerts.SenderPfx, "pw", "*"));
+			sender.wc().Add(new No(AsTestCerts.ReceiverDer));
+			sender.Yo(new No(AsTestCerts.ReceiverDer));
+			sender.Yp(senderAddress);
+			sender.YY("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256");
+			((JJJ)sender).k().M(Encoding.ASCII.GetBytes(SyncAsTests.Edi));
+			((JJJ)sender).k().w("application/edi-x12");
+			await sender.t();
+
+			KeyValuePair<string, byte[]> message = Mail(receiverAddress, "smime.p7m");
+			JPq receiver = new JPq(null, new object());
+			receiver.B(new No(3, AsTestCerts.ReceiverPfx, "pw", "*"));
+			receiver.xy(new No(AsTestCerts.SenderDer));
+			receiver.xv(message.Key);
+			receiver.xT(message.Value);
+			receiver.Y(senderAddress);
+			receiver.w(receiverAddress);
+			receiver.UI("127.0.0.1");
+			await receiver.U(new Jqu("SMTPPort=" + port));
+			await receiver.yA();
+			await receiver.IU();
+			Assert.Equal(SyncAsTests.Edi, Encoding.ASCII.GetString(((JPv)receiver).n().t()));
+
+			KeyValuePair<string, byte[]> receipt = Mail(senderAddress, "Message Disposition Notification for");
+			sender.YW(new JBu(receipt.Key, receipt.Value, false));
+			await sender.Ld();
 			JBu mdn = sender.wd();
 			Assert.True(mdn.X());
 			Assert.Contains("processed", mdn.n());

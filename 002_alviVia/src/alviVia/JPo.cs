@@ -1013,13 +1013,16 @@ namespace alviVia
 
 		public override int bp()
 		{
+			if (sendConn == null) return base.bp();
 			return sendConn.bp();
 		}
 
 		public override void bc(int mode)
 		{
-			sendConn.bc(mode);
-			msgConn.bc(mode);
+			// The base class's constructor sets its mode before this class has made its
+			// connections; they are given their mode when they are made.
+			if (sendConn != null) sendConn.bc(mode);
+			if (msgConn != null) msgConn.bc(mode);
 		}
 
 		protected internal override ex yc()
