@@ -7,7 +7,7 @@ namespace alviVia
     /// password, 1 CRAM-MD5, 2 NTLM, 3 APOP, 4 PLAIN, 5 DIGEST-MD5, 6 Kerberos, 7 XOAUTH2) and the
     /// engine that owns it (TZ).
     /// </summary>
-    internal class exM : exd
+    internal partial class exM : exd
     {
         /// <summary>The stream the outgoing message is read from (null: the engine's own text).</summary>
         protected internal BSi I;
@@ -57,6 +57,18 @@ namespace alviVia
         {
             if (mechanism < 0 || mechanism > 7) throw new ewr(202, "Invalid value for AuthMechanism.");
             authMechanism = mechanism;
+        }
+
+        /// <summary>Starts an action: an error an earlier one recorded no longer counts.</summary>
+        public void Oh()
+        {
+            vdv = null;
+        }
+
+        /// <summary>Ends an action: an error recorded meanwhile is thrown (and cleared).</summary>
+        public void Op()
+        {
+            i();
         }
 
         /// <summary>Closes the connection (without a protocol goodbye).</summary>
