@@ -104,7 +104,7 @@ namespace alviVia.Tests {
 		}
 
 		/// <summary>The message the SMTP server holds that contains every marker, as headers and body with CRLF line ends (the maildir keeps LF).</summary>
-		private static KeyValuePair<string, byte[]> Mail(params string[] markers) {
+		internal static KeyValuePair<string, byte[]> Mail(params string[] markers) {
 			string text = Assert.Single(MailTests.Received(markers[0]).FindAll(m => Array.TrueForAll(markers, m.Contains)));
 			text = text.Replace("\r\n", "\n").Replace("\n", "\r\n");
 			int end = text.IndexOf("\r\n\r\n", StringComparison.Ordinal);

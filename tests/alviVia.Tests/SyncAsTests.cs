@@ -13,7 +13,8 @@ namespace alviVia.Tests {
 	/// The sync AS2 engines: the sender's engine (Bww, behind As2sender) posts a signed and encrypted EDI document
 	/// over 127.0.0.1 to a web host the test plays, which hands the request to the receiver's engine (BwJ, behind
 	/// As2receiver); the receiver decrypts and verifies it and answers with a signed MDN, which the sender
-	/// verifies against the message's MIC.
+	/// verifies against the message's MIC. The AS3 engines (Bwg, Bwd) do the same through the local FTP server, the
+	/// AS1 engines (BMz, BMr) through the local SMTP server.
 	/// </summary>
 	public class SyncAsTests {
 		internal const string Edi = "ISA*00*          *00*          *ZZ*SENDER         *ZZ*RECEIVER       *240101*1200*U*00401*000000001*0*P*>~\r\nIEA*0*000000001~\r\n";
@@ -177,6 +178,47 @@ namespace alviVia.Tests {
 			sender.NB();
 			sender.B();
 			Bgo mdn = ((Bww)sender).ap();
+			Assert.True(mdn.M());
+			Assert.Contains("processed", mdn.L());
+			Assert.DoesNotContain("error", mdn.L().ToLowerInvariant());
+		}
+
+		[Fact]
+		public void As1SignedEncryptedMessageThroughSmtpGetsAVerifiedSignedMdn() {
+			string id = Guid.NewGuid().ToString("N");
+			string senderAddress = "as1-sync-sender-" + id + "@sender.example", receiverAddress = "as1-sync-receiver-" + id + "@receiver.example";
+			int port = MailTests.Port("SMTP_PORT");
+			BMz sender = new BMz(null, new object());
+			sender.xyh = "127.0.0.1";
+			sender.xyi = port;
+			sender.OU(senderAddress);
+			sender.V(receiverAddress);
+			sender.bY(new etP(3, AsTestCerts.SenderPfx, "pw", "*"));
+			sender.ak().Add(new etP(AsTestCerts.ReceiverDer));
+			sender.UF(new etP(AsTestCerts.ReceiverDer));
+			sender.UM(senderAddress);
+			sender.Uw("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256");
+			sender.M(new BdK(Encoding.ASCII.GetBytes(Edi), "application/edi-x12", "test.edi"));
+			sender.q();
+
+			KeyValuePair<string, byte[]> message = AsyncAsTests.Mail(receiverAddress, "smime.p7m");
+			BMr receiver = new BMr(null, new object());
+			receiver.j(new etP(3, AsTestCerts.ReceiverPfx, "pw", "*"));
+			receiver.hc(new etP(AsTestCerts.SenderDer));
+			receiver.hE(message.Key);
+			receiver.hb(message.Value);
+			receiver.g = senderAddress;
+			receiver.p = receiverAddress;
+			receiver.xxz = "127.0.0.1";
+			receiver.G = port;
+			receiver.fJ();
+			receiver.fe();
+			Assert.Equal(Edi, Encoding.ASCII.GetString(receiver.aT().L()));
+
+			KeyValuePair<string, byte[]> receipt = AsyncAsTests.Mail(senderAddress, "Message Disposition Notification for");
+			sender.bS(new Bgo(receipt.Key, receipt.Value, false));
+			sender.NB();
+			Bgo mdn = sender.ap();
 			Assert.True(mdn.M());
 			Assert.Contains("processed", mdn.L());
 			Assert.DoesNotContain("error", mdn.L().ToLowerInvariant());

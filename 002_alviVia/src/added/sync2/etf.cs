@@ -90,9 +90,9 @@ namespace alviVia
         public void Rz(string value) { user = value ?? ""; }
 
         /// <summary>The From header.</summary>
-        public string vh() { return from; }
+        public virtual string vh() { return from; }
 
-        public void OU(string value) { from = value ?? ""; }
+        public virtual void OU(string value) { from = value ?? ""; }
 
         /// <summary>Sets the Accept header.</summary>
         public void GX(string value) { accept = value ?? ""; }
@@ -103,8 +103,9 @@ namespace alviVia
         /// <summary>Sets the Pragma header.</summary>
         public void Gw(string value) { pragma = value ?? ""; }
 
-        /// <summary>Sets the Content-Type of posted data.</summary>
+        /// <summary>The Content-Type of posted data.</summary>
         public void RN(string value) { contentType = value ?? ""; }
+        public string hc() { return contentType; }
 
         /// <summary>Sets further header lines (CRLF-separated).</summary>
         public void Gu(string value) { otherHeaders = value ?? ""; }

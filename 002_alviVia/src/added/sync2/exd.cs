@@ -139,12 +139,12 @@ namespace alviVia
         public void nY(int provider) { sslProvider = provider; }
 
         /// <summary>The SSL start mode (see the class notes).</summary>
-        public int UA() { return sslStartMode; }
+        public virtual int UA() { return sslStartMode; }
 
-        public void Of(int mode) { sslStartMode = mode; }
+        public virtual void Of(int mode) { sslStartMode = mode; }
 
         /// <summary>The client certificate offered to the server.</summary>
-        public etP UQ() { return sslCert; }
+        public virtual etP UQ() { return sslCert; }
 
         public virtual void Op(etP certificate) { sslCert = certificate; }
 
@@ -154,7 +154,7 @@ namespace alviVia
         public virtual void OJ(etP certificate) { acceptServerCert = certificate; }
 
         /// <summary>The certificate the server presented.</summary>
-        public etP UK() { return serverCert; }
+        public virtual etP UK() { return serverCert; }
 
         /// <summary>Whether any server certificate is accepted.</summary>
         public bool OE() { return acceptAny; }
