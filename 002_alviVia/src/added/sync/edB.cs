@@ -154,9 +154,10 @@ namespace alviVia
         // ---- append ----
 
         /// <summary>Appends all of bytes.</summary>
-        public void Tp(byte[] bytes)
+        public edB Tp(byte[] bytes)
         {
             if (bytes != null) Af(bytes, 0, bytes.Length);
+            return this;
         }
 
         /// <summary>Appends count bytes of bytes from offset.</summary>

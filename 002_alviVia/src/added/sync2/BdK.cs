@@ -54,6 +54,9 @@ namespace alviVia
         /// <summary>The stream the data is read from (null when none).</summary>
         public BSi R() { return inputStream; }
 
+        /// <summary>Sets the stream the data is read from (the component's upload stream).</summary>
+        public void R(BSi stream) { inputStream = stream; }
+
         /// <summary>The stream received data is written to (null: it is kept in memory or a file).</summary>
         public BSi C() { return outputStream; }
 

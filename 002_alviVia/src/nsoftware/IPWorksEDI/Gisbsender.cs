@@ -1500,10 +1500,8 @@ namespace nsoftware.IPWorksEDI {
 	/// <summary />
 	public void SetUploadStream(System.IO.Stream uploadStream) {
 		RTKCheck();
-		// The cast to alviVia.BSi means only streams of that type are accepted. Any other Stream
-		// throws InvalidCastException, which is not caught by the wrapper and so is not converted
-		// to IPWorksEDIGisbsenderException.
-		try { obj.H((alviVia.BSi) uploadStream); }
+		// The stream becomes the stream the GISB data is read from.
+		try { obj.a().R((alviVia.BSi) uploadStream); }
 		catch(alviVia.ewr e) { throw new IPWorksEDIGisbsenderException(e);}
 	}
 	/// <summary>
