@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using alviVia;
 using Xunit;
 using Bc = Org.BouncyCastle.Bcpg.OpenPgp;
@@ -89,6 +92,161 @@ namespace alviVia.Tests {
 			receiver.g(sender.j());
 			Assert.True(receiver.cz());
 			Assert.Equal(document, receiver.S());
+		}
+
+		/// <summary>
+		/// A one-request HTTP server on 127.0.0.1 that hands the post to the sync GISB receiver's
+		/// engine (Bgh): the engine opens the OpenPGP envelope and builds the receipt, which is sent
+		/// back as the HTTP response.
+		/// </summary>
+		private sealed class ReceiverSite {
+			public readonly TcpListener Listener = new TcpListener(IPAddress.Loopback, 0);
+			public readonly Bgh Engine;
+			public Exception Failure;
+			private readonly Thread thread;
+
+			public ReceiverSite(Bgh engine) {
+				Engine = engine;
+				Listener.Start();
+				thread = new Thread(Serve) { IsBackground = true };
+				thread.Start();
+			}
+
+			public string Url { get { return "http://127.0.0.1:" + ((IPEndPoint)Listener.LocalEndpoint).Port + "/gisb"; } }
+
+			private static int HeaderEnd(MemoryStream seen) {
+				byte[] bytes = seen.ToArray();
+				for (int i = 0; i + 3 < bytes.Length; i++)
+					if (bytes[i] == 13 && bytes[i + 1] == 10 && bytes[i + 2] == 13 && bytes[i + 3] == 10) return i;
+				return -1;
+			}
+
+			private void Serve() {
+				try {
+					using (TcpClient peer = Listener.AcceptTcpClient()) {
+						peer.ReceiveTimeout = 20000;
+						NetworkStream stream = peer.GetStream();
+						MemoryStream seen = new MemoryStream();
+						byte[] chunk = new byte[8192];
+						int end;
+						while ((end = HeaderEnd(seen)) < 0) {
+							int n = stream.Read(chunk, 0, chunk.Length);
+							if (n <= 0) throw new IOException("the request ended inside its headers");
+							seen.Write(chunk, 0, n);
+						}
+						byte[] all = seen.ToArray();
+						string head = Encoding.ASCII.GetString(all, 0, end);
+						int length = 0;
+						string headers = "";
+						foreach (string line in head.Split(new[] { "\r\n" }, StringSplitOptions.None)) {
+							if (line.StartsWith("POST ", StringComparison.Ordinal)) continue;
+							if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)) length = int.Parse(line.Substring(15).Trim());
+							if (line.StartsWith("Expect:", StringComparison.OrdinalIgnoreCase)) {
+								byte[] go = Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n");
+								stream.Write(go, 0, go.Length);
+							}
+							headers += line + "\r\n";
+						}
+						MemoryStream body = new MemoryStream();
+						body.Write(all, end + 4, all.Length - end - 4);
+						while (body.Length < length) {
+							int n = stream.Read(chunk, 0, chunk.Length);
+							if (n <= 0) break;
+							body.Write(chunk, 0, n);
+						}
+						Engine.GM(headers);
+						Engine.z(body.ToArray());
+						try { Engine.mw(); } catch (ewr e) { Failure = e; }
+						Engine.mo();
+						byte[] receipt = Engine.k();
+						byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\n" + Engine.u() + "Content-Length: " + receipt.Length + "\r\nConnection: close\r\n\r\n");
+						stream.Write(answer, 0, answer.Length);
+						stream.Write(receipt, 0, receipt.Length);
+						stream.Flush();
+						Thread.Sleep(200);
+					}
+				} catch (Exception e) {
+					if (Failure == null) Failure = e;
+				} finally {
+					Listener.Stop();
+				}
+			}
+
+			public void Join() { thread.Join(30000); }
+		}
+
+		private static Bgh Receiver(Party own, Party partner) {
+			Bgh engine = new Bgh(null, new object());
+			engine.V(own.Secret);
+			engine.u(Join(own.Public, partner.Public));
+			engine.E("userid", own.UserId);
+			engine.E("passphrase", own.Passphrase);
+			engine.E("recipient-userid", partner.UserId);
+			engine.k("Test GISB Server");
+			return engine;
+		}
+
+		private static BgS Sender(Party own, Party partner, string url, byte[] document) {
+			BgS engine = new BgS(null, new object());
+			engine.Rj(url);
+			engine.E("SENDER01");
+			engine.S("RECEIVER01");
+			BgN data = new BgN();
+			data.g("X12");
+			data.w(document);
+			engine.F(data);
+			engine.cF(own.Secret);
+			engine.cM(Join(own.Public, partner.Public));
+			engine.n("userid", own.UserId);
+			engine.n("passphrase", own.Passphrase);
+			engine.n("recipient-userid", partner.UserId);
+			engine.M(true);
+			engine.z(true);
+			engine.cE("mailto:sender@example.com");
+			return engine;
+		}
+
+		[Fact]
+		public void SenderPostsEncryptedDocumentReceiverDecryptsAndSignsReceipt() {
+			Party a = NewParty("Sender <a@example.com>", "alpha");
+			Party b = NewParty("Receiver <b@example.com>", "beta");
+			byte[] document = Encoding.ASCII.GetBytes("ISA*00*          *00*          *ZZ*SENDER01*ZZ*RECEIVER01~IEA*1*000000001~");
+
+			ReceiverSite site = new ReceiverSite(Receiver(b, a));
+			BgS sender = Sender(a, b, site.Url, document);
+			sender.hj();
+			site.Join();
+
+			Assert.Null(site.Failure);
+			Assert.Equal("SENDER01", site.Engine.o());
+			Assert.Equal("RECEIVER01", site.Engine.w());
+			Assert.Equal(document, site.Engine.B().L());
+			Assert.Equal("ok", site.Engine.ow());
+			// The receipt came back signed (multipart/signed, pgp-signature) and verified.
+			Assert.Equal("application/pgp-signature", sender.ca());
+			Assert.Equal("ok", sender.cz());
+			Assert.Equal(site.Engine.ox(), sender.cj());
+		}
+
+		[Fact]
+		public void DocumentEncryptedForAnotherKeyIsRefused() {
+			Party a = NewParty("Sender <a@example.com>", "alpha");
+			Party b = NewParty("Receiver <b@example.com>", "beta");
+			Party stranger = NewParty("Receiver <b@example.com>", "gamma");
+			byte[] document = Encoding.ASCII.GetBytes("ISA*00*~IEA*1*1~");
+
+			// The sender holds another key under the receiver's user id, one the receiver has no
+			// secret for; it asks for a plain receipt, which reports the decryption error.
+			ReceiverSite site = new ReceiverSite(Receiver(b, a));
+			BgS sender = Sender(a, stranger, site.Url, document);
+			sender.cE("");
+			ewr refused = Assert.Throws<ewr>(() => sender.hj());
+			site.Join();
+
+			Assert.Equal(662, refused.E());
+			Assert.StartsWith("EEDM699", sender.cz());
+			Assert.NotNull(site.Failure);
+			Assert.StartsWith("EEDM699", site.Engine.ow());
 		}
 	}
 }
