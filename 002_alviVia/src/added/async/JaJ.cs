@@ -11,6 +11,9 @@ namespace alviVia {
 	/// Reads return -1 at the end of the data.
 	/// </summary>
 	internal class JaJ {
+		/// <summary>The "binary" transfer encoding of a MIME part's content (see ue.D).</summary>
+		public const int Binary = 4;
+
 		private readonly Stream stream;
 
 		public JaJ() {
@@ -60,6 +63,11 @@ namespace alviVia {
 		/// <summary>Reads up to buffer.Length bytes; the number read, or -1 at the end.</summary>
 		public virtual Task<int> WG(byte[] buffer) {
 			return l(buffer, 0, buffer.Length, CancellationToken.None);
+		}
+
+		/// <summary>Reads up to count bytes into buffer at offset; the number read, or -1 at the end.</summary>
+		public Task<int> l(byte[] buffer, int offset, int count) {
+			return l(buffer, offset, count, CancellationToken.None);
 		}
 
 		/// <summary>Reads up to count bytes into buffer at offset; the number read, or -1 at the end.</summary>
