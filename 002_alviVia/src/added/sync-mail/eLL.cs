@@ -91,11 +91,7 @@ namespace alviVia
 
         private string Header(string name)
         {
-            foreach (etz header in headers)
-            {
-                if (string.Equals(header.j(), name, StringComparison.OrdinalIgnoreCase)) return header.Y().Trim();
-            }
-            return "";
+            return eLh.S(headers, name);
         }
 
         // ---- actions ----
@@ -142,6 +138,11 @@ namespace alviVia
 
         /// <summary>A mail date (RFC 2822) in local time, as MM/dd/yyyy hh:mm:ss tt.</summary>
         public string n(string date)
+        {
+            return Localize(date);
+        }
+
+        internal static string Localize(string date)
         {
             string text = (date ?? "").Trim();
             int comment = text.IndexOf('(');
@@ -382,19 +383,7 @@ namespace alviVia
                 if (listener != null) listener.FireTransfer(1, text.Length, 0, ((ewY)this).S().L(line), true);
             }
             headerText = block.ToString();
-            etz last = null;
-            foreach (string line in headerText.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                if ((line[0] == ' ' || line[0] == '\t') && last != null)
-                {
-                    last.P(last.Y() + " " + line.Trim());
-                    continue;
-                }
-                int colon = line.IndexOf(':');
-                if (colon <= 0) continue;
-                last = new etz(line.Substring(0, colon).Trim(), line.Substring(colon + 1).Trim());
-                headers.Add(last);
-            }
+            eLh.n(headers, headerText);
             foreach (etz header in headers)
             {
                 if (listener != null) listener.FireHeader(header.j(), header.Y());
