@@ -507,9 +507,9 @@ namespace alviVia {
 		private void Headers(string block) {
 			headerText = block;
 			headers = new BO();
-			foreach (KeyValuePair<string, string> header in Se.Headers(block)) {
-				headers.Add(new hw(header.Key, header.Value));
-				if (owner != null) owner.FireHeader(header.Key, header.Value);
+			Ya.S(headers, block);
+			foreach (hw header in headers) {
+				if (owner != null) owner.FireHeader(header.n(), header.i());
 			}
 			if (Header("Subject").Length > 0) subject = Se.Words(Header("Subject"));
 			if (Header("From").Length > 0) from = Header("From");

@@ -12,7 +12,7 @@ namespace alviVia
     /// that announces a literal ({n}) is completed by the n bytes that follow (Literal, Inline);
     /// Parse makes a reply into its items: atoms and quoted strings as string, NIL as null,
     /// parenthesized lists as List&lt;object&gt;. Mailbox reads a LIST/LSUB line, Info and Parts a
-    /// FETCH reply (ENVELOPE, BODYSTRUCTURE), Headers a header block, Decode a part's transfer encoding.
+    /// FETCH reply (ENVELOPE, BODYSTRUCTURE), Decode a part's transfer encoding.
     /// </summary>
     internal static class Se
     {
@@ -130,16 +130,6 @@ namespace alviVia
             return null;
         }
 
-        /// <summary>The FETCH list of a "* n FETCH (...)" reply (null for another reply); number gets n.</summary>
-        public static List<object> Fetch(string line, out string number)
-        {
-            number = "";
-            List<object> items = Parse(line);
-            if (items.Count < 4 || !"FETCH".Equals(items[2] as string, StringComparison.OrdinalIgnoreCase)) return null;
-            number = (string)items[1];
-            return items[3] as List<object>;
-        }
-
         /// <summary>A list of envelope addresses (name adl mailbox host) as a header writes them.</summary>
         public static string Addresses(object item)
         {
@@ -248,25 +238,6 @@ namespace alviVia
                     return parameter.Substring(equals + 1).Trim().Trim('"');
             }
             return "";
-        }
-
-        /// <summary>The header lines of a block as name/value pairs (folded lines joined).</summary>
-        public static List<KeyValuePair<string, string>> Headers(string block)
-        {
-            List<KeyValuePair<string, string>> headers = new List<KeyValuePair<string, string>>();
-            foreach (string line in block.Replace("\r\n", "\n").Split('\n'))
-            {
-                if (line.Length == 0) continue;
-                if ((line[0] == ' ' || line[0] == '\t') && headers.Count > 0)
-                {
-                    KeyValuePair<string, string> last = headers[headers.Count - 1];
-                    headers[headers.Count - 1] = new KeyValuePair<string, string>(last.Key, last.Value + " " + line.Trim());
-                    continue;
-                }
-                int colon = line.IndexOf(':');
-                if (colon > 0) headers.Add(new KeyValuePair<string, string>(line.Substring(0, colon).Trim(), line.Substring(colon + 1).Trim()));
-            }
-            return headers;
         }
 
         /// <summary>A part's content with its transfer encoding (base64, quoted-printable) undone; others are returned as they are.</summary>

@@ -113,11 +113,7 @@ namespace alviVia
 
         private string Header(string name)
         {
-            foreach (etz header in headers)
-            {
-                if (string.Equals(header.j(), name, StringComparison.OrdinalIgnoreCase)) return header.Y();
-            }
-            return "";
+            return eLh.S(headers, name);
         }
 
         // ---- actions ----
@@ -238,20 +234,7 @@ namespace alviVia
         /// <summary>A mail date (RFC 2822) in local time, as MM/dd/yyyy hh:mm:ss tt (LocalizeDate).</summary>
         public string n(string value)
         {
-            string text = (value ?? "").Trim();
-            int comment = text.IndexOf('(');
-            if (comment > 0) text = text.Substring(0, comment).Trim();
-            int comma = text.IndexOf(',');
-            if (comma >= 0) text = text.Substring(comma + 1).Trim();
-            string[] fields = text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-            if (fields.Length < 4) throw new ewr(202, "Invalid date: " + value);
-            string zone = fields.Length > 4 ? fields[4] : "+0000";
-            zone = zone.Length == 5 && (zone[0] == '+' || zone[0] == '-') ? zone.Insert(3, ":") : "+00:00";
-            DateTimeOffset time;
-            if (!DateTimeOffset.TryParseExact(fields[0] + " " + fields[1] + " " + fields[2] + " " + fields[3] + " " + zone,
-                new[] { "d MMM yyyy H:m:s zzz", "d MMM yyyy H:m zzz" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out time))
-                throw new ewr(202, "Invalid date: " + value);
-            return time.ToLocalTime().ToString("MM/dd/yyyy hh:mm:ss tt", CultureInfo.InvariantCulture);
+            return eLL.Localize(value);
         }
 
         /// <summary>Resets the engine: disconnects and gives every setting its default.</summary>
@@ -568,11 +551,10 @@ namespace alviVia
         private void Headers(string block, eiv listener)
         {
             headerText = block;
-            headers = new Bha();
-            foreach (KeyValuePair<string, string> header in Se.Headers(block))
+            eLh.n(headers, block);
+            foreach (etz header in headers)
             {
-                headers.Add(new etz(header.Key, header.Value));
-                if (listener != null) listener.FireHeader(header.Key, header.Value);
+                if (listener != null) listener.FireHeader(header.j(), header.Y());
             }
             if (Header("Subject").Length > 0) subject = Se.Words(Header("Subject"));
             if (Header("From").Length > 0) from = Header("From");
