@@ -5,7 +5,7 @@ namespace alviVia {
 #pragma warning disable 1591
 	internal abstract partial class JCd : Mf {
 
-	protected internal async Task M(int direction, byte[] data) {
+	protected internal async Task M(JCt direction, byte[] data) {
             await d().ConfigureAwait(false);
             await B(direction, data, 0, data.Length).ConfigureAwait(false);
         }
@@ -15,7 +15,7 @@ namespace alviVia {
 	/// transform set up by n. The five from mju to mjy all use meh, the inbound transform set up by
 	/// U. A direction outside these ten leaves the buffer unchanged.
 	/// </summary>
-	protected internal async Task B(int direction, byte[] buffer, int offset, int count) {
+	protected internal async Task B(JCt direction, byte[] buffer, int offset, int count) {
             await d().ConfigureAwait(false);
             switch (direction) {
                 case JCt.mjp:
@@ -153,7 +153,7 @@ namespace alviVia {
             return new Kf(data);
         }
 
-	protected internal async Task<Kf> BuildOldStylePacket(Kf payload, byte[] prefix) {
+	protected internal async Task<Kf> Yo(Kf payload, byte[] prefix) {
             await d().ConfigureAwait(false);
 
             bool oldStyle = mdh;
@@ -276,18 +276,25 @@ namespace alviVia {
         }
 
 	protected internal virtual async Task d() {
-            await InitializeSessionAsync().ConfigureAwait(false);
+            await Jq().ConfigureAwait(false);
 	}	
 
 	/// <summary>
-	/// JA exchanges the version strings; JX sends this side's algorithm list (KEXINIT).
+	/// Runs the first 4 bytes of mdv through the inbound transform, ignoring any error. JX does the
+	/// same with 16 bytes.
 	/// </summary>
 	protected internal async Task JA() {
-            await ExchangeVersionsAsync().ConfigureAwait(false);
+            try {
+                await B(JCt.mju, mdv, 0, 4).ConfigureAwait(false);
+            } catch {
+            }
         }
 
 	protected internal async Task JX() {
-            await SendAlgorithmListAsync().ConfigureAwait(false);
+            try {
+                await B(JCt.mju, mdv, 0, 16).ConfigureAwait(false);
+            } catch {
+            }
         }
 
 	public void UQ(byte[] value) {
@@ -399,7 +406,18 @@ namespace alviVia {
         }
 
         protected internal virtual async Task cs(Kf line) {
-            await ReadAlgorithmListAsync(line).ConfigureAwait(false);
+            // Every packet operation first awaits d. In the base class, d reads the peer's banner
+            // through Jq.
+            await d().ConfigureAwait(false);
+            // Lines build up in mdy, joined by CRLF. The first line is stored without a separator.
+            switch (mdy == null) {
+                case true:
+                    mdy = line.t();
+                    break;
+                case false:
+                    mdy = "\r\n" + line.t();
+                    break;
+            }
         }
 
 	public void Ux(bool value) {
@@ -419,7 +437,27 @@ namespace alviVia {
         }
 
 	protected internal async Task Jq() {
-            await StartKeyExchangeAsync().ConfigureAwait(false);
+            bool found = false;
+            string line = "";
+            while (!found) {
+                // Lines are read until one contains "SSH-" in any letter case. Earlier lines are
+                // skipped.
+                byte[] raw = await br(line).ConfigureAwait(false);
+		if (raw != null) {
+                    line = JqY.z(raw);
+                    found = line.ToUpper(System.Globalization.CultureInfo.InvariantCulture).IndexOf("SSH-", System.StringComparison.Ordinal) >= 0;
+                }
+            }
+            string[] parts = JqY.Qo(line, ' ');
+            // The second-to-last space-separated token, cut to start at "SSH-" and with CRLF
+            // removed, goes into mdt. With fewer than two tokens, mdt is null.
+            if (parts.Length >= 2) {
+                mdt = JqY.Uo(StripBannerPrefix(parts[parts.Length - 2].Trim()), "\r\n");
+            } else {
+                mdt = null;
+            }
+            mdr = line.Trim();
+            await cs(new Kf(mdr)).ConfigureAwait(false);
         }
 
 	/// <summary>
