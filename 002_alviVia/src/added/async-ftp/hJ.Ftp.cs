@@ -224,7 +224,11 @@ namespace alviVia {
 						hd(dlr);
 						break;
 					case 9:
-						await hE("QUIT").ConfigureAwait(false);
+						try {
+							await hE("QUIT").ConfigureAwait(false);
+						} catch (Jqo) {
+							// The server may close the connection as it answers QUIT.
+						}
 						K = false;
 						await r(false).ConfigureAwait(false);
 						while (Ay()) await hx(10).ConfigureAwait(false);
@@ -383,7 +387,7 @@ namespace alviVia {
 			return true;
 		}
 
-		private async Task<string> EU() {
+		public async Task<string> EU() {
 			await Ready().ConfigureAwait(false);
 			await hE("PWD").ConfigureAwait(false);
 			int first = epb.IndexOf('"');

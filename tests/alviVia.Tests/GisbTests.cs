@@ -1,0 +1,252 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using alviVia;
+using Xunit;
+using Bc = Org.BouncyCastle.Bcpg.OpenPgp;
+
+namespace alviVia.Tests {
+	/// <summary>
+	/// GISB and the sync OpenPGP chain under it: the OpenPGP wrapper BtK (through the engine BPi,
+	/// the keys BPx/BJe and the first commit's packets) encrypts and signs a document for a partner
+	/// whose keys the test makes, and the partner's wrapper decrypts and verifies it; a wrong key
+	/// is refused.
+	/// </summary>
+	public class GisbTests {
+		internal sealed class Party {
+			public byte[] Secret;
+			public byte[] Public;
+			public string UserId;
+			public string Passphrase;
+		}
+
+		// An RSA primary key (certify and sign) with the user id and an RSA encryption subkey,
+		// under the passphrase, made by BouncyCastle.
+		internal static Party NewParty(string userId, string passphrase) {
+			Org.BouncyCastle.Security.SecureRandom random = new Org.BouncyCastle.Security.SecureRandom();
+			Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator generator = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
+			generator.Init(new Org.BouncyCastle.Crypto.Parameters.RsaKeyGenerationParameters(Org.BouncyCastle.Math.BigInteger.ValueOf(65537), random, 1024, 12));
+			DateTime now = DateTime.UtcNow.AddMinutes(-1);
+			Bc.PgpKeyPair primary = new Bc.PgpKeyPair(Org.BouncyCastle.Bcpg.PublicKeyAlgorithmTag.RsaGeneral, generator.GenerateKeyPair(), now);
+			Bc.PgpKeyPair encryption = new Bc.PgpKeyPair(Org.BouncyCastle.Bcpg.PublicKeyAlgorithmTag.RsaGeneral, generator.GenerateKeyPair(), now);
+			Bc.PgpSignatureSubpacketGenerator flags = new Bc.PgpSignatureSubpacketGenerator();
+			flags.SetKeyFlags(false, Bc.PgpKeyFlags.CanCertify | Bc.PgpKeyFlags.CanSign);
+			Bc.PgpKeyRingGenerator ring = new Bc.PgpKeyRingGenerator(Bc.PgpSignature.PositiveCertification,
+				primary, userId, Org.BouncyCastle.Bcpg.SymmetricKeyAlgorithmTag.Aes128, passphrase.ToCharArray(), true, flags.Generate(), null, random);
+			Bc.PgpSignatureSubpacketGenerator encrypt = new Bc.PgpSignatureSubpacketGenerator();
+			encrypt.SetKeyFlags(false, Bc.PgpKeyFlags.CanEncryptCommunications | Bc.PgpKeyFlags.CanEncryptStorage);
+			ring.AddSubKey(encryption, encrypt.Generate(), null);
+			return new Party {
+				Secret = ring.GenerateSecretKeyRing().GetEncoded(),
+				Public = ring.GeneratePublicKeyRing().GetEncoded(),
+				UserId = userId,
+				Passphrase = passphrase
+			};
+		}
+
+		internal static byte[] Join(byte[] a, byte[] b) {
+			byte[] joined = new byte[a.Length + b.Length];
+			Buffer.BlockCopy(a, 0, joined, 0, a.Length);
+			Buffer.BlockCopy(b, 0, joined, a.Length, b.Length);
+			return joined;
+		}
+
+		// The OpenPGP wrapper of one party: its own keys and the partner's public key.
+		internal static BtK Wrapper(Party own, Party partner) {
+			BtK pgp = new BtK(null, new object());
+			pgp.D(Join(own.Public, partner.Public));
+			pgp.H(own.Secret);
+			pgp.t("userid", own.UserId);
+			pgp.t("passphrase", own.Passphrase);
+			pgp.t("recipient-userid", partner.UserId);
+			return pgp;
+		}
+
+		[Fact]
+		public void OpenPgpWrapperEncryptsSignsDecryptsAndVerifies() {
+			Party a = NewParty("Sender <a@example.com>", "alpha");
+			Party b = NewParty("Receiver <b@example.com>", "beta");
+			byte[] document = Encoding.ASCII.GetBytes("ISA*00*          *00*          *ZZ*A*ZZ*B~");
+
+			BtK sender = Wrapper(a, b);
+			sender.i(document);
+			sender.g("Content-Type: application/edi-x12\r\n");
+			sender.i(true, false);
+			Assert.Contains("multipart/encrypted", sender.j());
+
+			BtK receiver = Wrapper(b, a);
+			receiver.i(sender.S());
+			receiver.g(sender.j());
+			receiver.cM();
+			Assert.Equal(document, receiver.S());
+			Assert.Equal("Content-Type: application/edi-x12\r\n", receiver.j());
+
+			// Signed (multipart/signed, a detached signature) and verified with the sender's key.
+			sender.i(document);
+			sender.g("Content-Type: application/edi-x12\r\n");
+			sender.Dj(true);
+			receiver.i(sender.S());
+			receiver.g(sender.j());
+			Assert.True(receiver.cz());
+			Assert.Equal(document, receiver.S());
+		}
+
+		/// <summary>
+		/// A one-request HTTP server on 127.0.0.1 that hands the post to the sync GISB receiver's
+		/// engine (Bgh): the engine opens the OpenPGP envelope and builds the receipt, which is sent
+		/// back as the HTTP response.
+		/// </summary>
+		private sealed class ReceiverSite {
+			public readonly TcpListener Listener = new TcpListener(IPAddress.Loopback, 0);
+			public readonly Bgh Engine;
+			public Exception Failure;
+			private readonly Thread thread;
+
+			public ReceiverSite(Bgh engine) {
+				Engine = engine;
+				Listener.Start();
+				thread = new Thread(Serve) { IsBackground = true };
+				thread.Start();
+			}
+
+			public string Url { get { return "http://127.0.0.1:" + ((IPEndPoint)Listener.LocalEndpoint).Port + "/gisb"; } }
+
+			private static int HeaderEnd(MemoryStream seen) {
+				byte[] bytes = seen.ToArray();
+				for (int i = 0; i + 3 < bytes.Length; i++)
+					if (bytes[i] == 13 && bytes[i + 1] == 10 && bytes[i + 2] == 13 && bytes[i + 3] == 10) return i;
+				return -1;
+			}
+
+			private void Serve() {
+				try {
+					using (TcpClient peer = Listener.AcceptTcpClient()) {
+						peer.ReceiveTimeout = 20000;
+						NetworkStream stream = peer.GetStream();
+						MemoryStream seen = new MemoryStream();
+						byte[] chunk = new byte[8192];
+						int end;
+						while ((end = HeaderEnd(seen)) < 0) {
+							int n = stream.Read(chunk, 0, chunk.Length);
+							if (n <= 0) throw new IOException("the request ended inside its headers");
+							seen.Write(chunk, 0, n);
+						}
+						byte[] all = seen.ToArray();
+						string head = Encoding.ASCII.GetString(all, 0, end);
+						int length = 0;
+						string headers = "";
+						foreach (string line in head.Split(new[] { "\r\n" }, StringSplitOptions.None)) {
+							if (line.StartsWith("POST ", StringComparison.Ordinal)) continue;
+							if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)) length = int.Parse(line.Substring(15).Trim());
+							if (line.StartsWith("Expect:", StringComparison.OrdinalIgnoreCase)) {
+								byte[] go = Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n");
+								stream.Write(go, 0, go.Length);
+							}
+							headers += line + "\r\n";
+						}
+						MemoryStream body = new MemoryStream();
+						body.Write(all, end + 4, all.Length - end - 4);
+						while (body.Length < length) {
+							int n = stream.Read(chunk, 0, chunk.Length);
+							if (n <= 0) break;
+							body.Write(chunk, 0, n);
+						}
+						Engine.GM(headers);
+						Engine.z(body.ToArray());
+						try { Engine.mw(); } catch (ewr e) { Failure = e; }
+						Engine.mo();
+						byte[] receipt = Engine.k();
+						byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\n" + Engine.u() + "Content-Length: " + receipt.Length + "\r\nConnection: close\r\n\r\n");
+						stream.Write(answer, 0, answer.Length);
+						stream.Write(receipt, 0, receipt.Length);
+						stream.Flush();
+						Thread.Sleep(200);
+					}
+				} catch (Exception e) {
+					if (Failure == null) Failure = e;
+				} finally {
+					Listener.Stop();
+				}
+			}
+
+			public void Join() { thread.Join(30000); }
+		}
+
+		private static Bgh Receiver(Party own, Party partner) {
+			Bgh engine = new Bgh(null, new object());
+			engine.V(own.Secret);
+			engine.u(Join(own.Public, partner.Public));
+			engine.E("userid", own.UserId);
+			engine.E("passphrase", own.Passphrase);
+			engine.E("recipient-userid", partner.UserId);
+			engine.k("Test GISB Server");
+			return engine;
+		}
+
+		private static BgS Sender(Party own, Party partner, string url, byte[] document) {
+			BgS engine = new BgS(null, new object());
+			engine.Rj(url);
+			engine.E("SENDER01");
+			engine.S("RECEIVER01");
+			BgN data = new BgN();
+			data.g("X12");
+			data.w(document);
+			engine.F(data);
+			engine.cF(own.Secret);
+			engine.cM(Join(own.Public, partner.Public));
+			engine.n("userid", own.UserId);
+			engine.n("passphrase", own.Passphrase);
+			engine.n("recipient-userid", partner.UserId);
+			engine.M(true);
+			engine.z(true);
+			engine.cE("mailto:sender@example.com");
+			return engine;
+		}
+
+		[Fact]
+		public void SenderPostsEncryptedDocumentReceiverDecryptsAndSignsReceipt() {
+			Party a = NewParty("Sender <a@example.com>", "alpha");
+			Party b = NewParty("Receiver <b@example.com>", "beta");
+			byte[] document = Encoding.ASCII.GetBytes("ISA*00*          *00*          *ZZ*SENDER01*ZZ*RECEIVER01~IEA*1*000000001~");
+
+			ReceiverSite site = new ReceiverSite(Receiver(b, a));
+			BgS sender = Sender(a, b, site.Url, document);
+			sender.hj();
+			site.Join();
+
+			Assert.Null(site.Failure);
+			Assert.Equal("SENDER01", site.Engine.o());
+			Assert.Equal("RECEIVER01", site.Engine.w());
+			Assert.Equal(document, site.Engine.B().L());
+			Assert.Equal("ok", site.Engine.ow());
+			// The receipt came back signed (multipart/signed, pgp-signature) and verified.
+			Assert.Equal("application/pgp-signature", sender.ca());
+			Assert.Equal("ok", sender.cz());
+			Assert.Equal(site.Engine.ox(), sender.cj());
+		}
+
+		[Fact]
+		public void DocumentEncryptedForAnotherKeyIsRefused() {
+			Party a = NewParty("Sender <a@example.com>", "alpha");
+			Party b = NewParty("Receiver <b@example.com>", "beta");
+			Party stranger = NewParty("Receiver <b@example.com>", "gamma");
+			byte[] document = Encoding.ASCII.GetBytes("ISA*00*~IEA*1*1~");
+
+			// The sender holds another key under the receiver's user id, one the receiver has no
+			// secret for; it asks for a plain receipt, which reports the decryption error.
+			ReceiverSite site = new ReceiverSite(Receiver(b, a));
+			BgS sender = Sender(a, stranger, site.Url, document);
+			sender.cE("");
+			ewr refused = Assert.Throws<ewr>(() => sender.hj());
+			site.Join();
+
+			Assert.Equal(662, refused.E());
+			Assert.StartsWith("EEDM699", sender.cz());
+			Assert.NotNull(site.Failure);
+			Assert.StartsWith("EEDM699", site.Engine.ow());
+		}
+	}
+}
