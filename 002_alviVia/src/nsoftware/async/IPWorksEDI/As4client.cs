@@ -11,7 +11,7 @@ namespace nsoftware.@async.IPWorksEDI {
 /// </summary>
 [DefaultEvent("OnTransfer")]
 [LicenseProvider(typeof(nsoftware.@async.IPWorksEDI.As4clientExtraValues))]
-public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.IAs4ClientEvents, nsoftware.IPWorksEDI.IComponentEvents {
+public class As4client : System.ComponentModel.Component, alviVia.JdN {
   /// <summary>
   /// Any failure here, including one raised when the assembly is loaded by reflection from a
   /// designer, returns null. The constructor then takes the normal licensing path.
@@ -40,7 +40,7 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public As4client(string rtk) : this(null, rtk) {}
   public As4client(System.ComponentModel.IContainer container) : this(container, null) {}
 
-  private nsoftware.IPWorksEDI.As4Client obj;
+  private alviVia.JJd obj;
   private object syncObj;
   private string rtk;
   private System.ComponentModel.License lob;
@@ -70,38 +70,38 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     // settings after the one that failed keep the inner object's own values.
     try {
       syncObj = new Object();
-      obj = new nsoftware.IPWorksEDI.As4Client(this, syncObj);
-      ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).SetRuntimeLicense("IPWorksEDI");
-      ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).SetSystemRuntimeLicense("8797");
-      obj.set_AgreementRef("");
-      obj.set_AsyncReceiptInfoDir("");
-      obj.set_CompressionFormat((int) 0);
-      obj.set_ConversationId("");
-      obj.set_EncryptionAlgorithm("AES128GCM");
-      obj.set_IncomingDirectory("");
-      obj.set_LogDirectory("");
-      obj.set_MPC("");
-      obj.set_Profile((int) 0);
-      obj.set_ReceiptReplyMode((int) 0);
-      obj.set_RefToMessageId("");
-      obj.set_Service("http://docs.oasis-open.org/ebxml-msg/as4/200902/service");
-      obj.set_ServiceAction("http://docs.oasis-open.org/ebxml-msg/as4/200902/action");
-      obj.set_ServiceType("");
-      obj.set_SignatureAlgorithm("sha-256");
-      obj.set_SSLProvider((int) 0);
-      obj.set_Timeout(60);
-      obj.set_TokenPassword("");
-      obj.set_TokenPasswordType((int) 0);
-      obj.set_TokenUser("");
-      obj.set_URL("");
+      obj = new alviVia.JJd(this, syncObj);
+      ((alviVia.JY)obj).E("IPWorksEDI");
+      ((alviVia.JY)obj).C("8797");
+      obj.vz("");
+      obj.vO("");
+      obj.vS((int) 0);
+      obj.va("");
+      obj.vI("AES128GCM");
+      obj.On("");
+      obj.OO("");
+      obj.vn("");
+      obj.vE((int) 0);
+      obj.vf((int) 0);
+      obj.vt("");
+      obj.vD("http://docs.oasis-open.org/ebxml-msg/as4/200902/service");
+      obj.vP("http://docs.oasis-open.org/ebxml-msg/as4/200902/action");
+      obj.vM("");
+      obj.ll("sha-256");
+      obj.Da((int) 0);
+      obj.cv(60);
+      obj.OW("");
+      obj.Og((int) 0);
+      obj.Oy("");
+      obj.gF("");
     }
-    catch (nsoftware.IPWorksEDI.IPWorksEDIException)
+    catch (alviVia.Jqo)
     {
     }
     // License paths are tried in this order: already licensed process-wide, then an explicit
     // runtime key, then web deployment at runtime, then the standard LicenseManager check. The
     // last one throws LicenseException when no valid license is found.
-    if(nsoftware.IPWorksEDI.IPWorksEDIBase.IsLicensed()) {
+    if(alviVia.JY.F()) {
       rtk_pass = true;
     }
     else if (rtk != null)
@@ -118,7 +118,7 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
         // put back in the finally so other components see the original context.
         System.ComponentModel.LicenseContext oldCurrentContext = System.ComponentModel.LicenseManager.CurrentContext;
         try {
-          System.ComponentModel.LicenseManager.CurrentContext = new nsoftware.IPWorksEDI.GoLicenseContext();
+          System.ComponentModel.LicenseManager.CurrentContext = new alviVia.e();
           // LockContext stops other code from changing CurrentContext while Validate runs.
           // UnlockContext below must use the same lock object.
           System.ComponentModel.LicenseManager.LockContext(licenseManagerLock);
@@ -172,7 +172,7 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     // in rtk. On failure it returns the empty string, never null.
     get {
       if (rtk != null && rtk.Length > 0) return rtk;
-      try { int i = 0; rtk = nsoftware.IPWorksEDI.LicenseHelper.GetSharedLicenseKey(86, typeof(As4client), ref i); } catch (Exception) { }
+      try { int i = 0; rtk = alviVia.M.G(86, typeof(As4client), ref i); } catch (Exception) { }
       return rtk ?? "";
     }
     // Null or empty values are ignored, so they cannot clear the key. "-" is non-empty, so it is
@@ -190,7 +190,7 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   void RTKCheck()
   {
     if (rtk_pass) return;
-    nsoftware.IPWorksEDI.LicenseHelper.CheckRuntimeLicense(86, typeof(As4client), rtk);
+    alviVia.M.k(86, typeof(As4client), rtk);
     rtk_pass = true;
   }
 
@@ -245,7 +245,7 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     if (OnConnected != null)
     {
       As4clientConnectedEventArgs e = new As4clientConnectedEventArgs();
-      e.Charset = ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._StatusCode = statusCode;
       e._Description = description;
       try
@@ -259,10 +259,10 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
       {
         // A handler failure is wrapped with code -1 and reported twice: first to OnError, then to
         // the inner object through FireException.
-        nsoftware.IPWorksEDI.IPWorksEDIException ce =
-    new nsoftware.IPWorksEDI.IPWorksEDIException(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
+        alviVia.Jqo ce =
+    new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Connected event handler: " + ex.Message);
         ReportEventError(ce);
-        obj.FireException(ce);
+        obj.N(ce);
       }
     }
   }
@@ -276,7 +276,7 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     if (OnDisconnected != null)
     {
       As4clientDisconnectedEventArgs e = new As4clientDisconnectedEventArgs();
-      e.Charset = ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._StatusCode = statusCode;
       e._Description = description;
       try
@@ -285,10 +285,10 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
       }
       catch (Exception ex)
       {
-        nsoftware.IPWorksEDI.IPWorksEDIException ce =
-    new nsoftware.IPWorksEDI.IPWorksEDIException(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
+        alviVia.Jqo ce =
+    new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Disconnected event handler: " + ex.Message);
         ReportEventError(ce);
-        obj.FireException(ce);
+        obj.N(ce);
       }
     }
   }
@@ -302,7 +302,7 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     if (OnEndTransfer != null)
     {
       As4clientEndTransferEventArgs e = new As4clientEndTransferEventArgs();
-      e.Charset = ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._Direction = direction;
       try
       {
@@ -310,10 +310,10 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
       }
       catch (Exception ex)
       {
-        nsoftware.IPWorksEDI.IPWorksEDIException ce =
-    new nsoftware.IPWorksEDI.IPWorksEDIException(ex, -1, "An unhandled error occurred in the EndTransfer event handler: " + ex.Message);
+        alviVia.Jqo ce =
+    new alviVia.Jqo(ex, -1, "An unhandled error occurred in the EndTransfer event handler: " + ex.Message);
         ReportEventError(ce);
-        obj.FireException(ce);
+        obj.N(ce);
       }
     }
   }
@@ -327,7 +327,7 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     if (OnError != null)
     {
       As4clientErrorEventArgs e = new As4clientErrorEventArgs();
-      e.Charset = ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._ErrorCode = errorCode;
       e._Description = description;
       try
@@ -338,9 +338,9 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
       {
         // Unlike the other events, this one does not go through ReportEventError. That method
         // raises OnError, so a throwing Error handler would be called again for its own failure.
-        nsoftware.IPWorksEDI.IPWorksEDIException ce =
-    new nsoftware.IPWorksEDI.IPWorksEDIException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-        obj.FireException(ce);
+        alviVia.Jqo ce =
+    new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
+        obj.N(ce);
       }
     }
   }
@@ -354,7 +354,7 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     if (OnHeader != null)
     {
       As4clientHeaderEventArgs e = new As4clientHeaderEventArgs();
-      e.Charset = ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._Field = field;
       e._Value = value;
       try
@@ -363,10 +363,10 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
       }
       catch (Exception ex)
       {
-        nsoftware.IPWorksEDI.IPWorksEDIException ce =
-    new nsoftware.IPWorksEDI.IPWorksEDIException(ex, -1, "An unhandled error occurred in the Header event handler: " + ex.Message);
+        alviVia.Jqo ce =
+    new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Header event handler: " + ex.Message);
         ReportEventError(ce);
-        obj.FireException(ce);
+        obj.N(ce);
       }
     }
   }
@@ -380,7 +380,7 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     if (OnLog != null)
     {
       As4clientLogEventArgs e = new As4clientLogEventArgs();
-      e.Charset = ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._LogType = logType;
       e._LogMessage = logMessage;
       try
@@ -389,10 +389,10 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
       }
       catch (Exception ex)
       {
-        nsoftware.IPWorksEDI.IPWorksEDIException ce =
-    new nsoftware.IPWorksEDI.IPWorksEDIException(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
+        alviVia.Jqo ce =
+    new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
         ReportEventError(ce);
-        obj.FireException(ce);
+        obj.N(ce);
       }
     }
   }
@@ -406,7 +406,7 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     if (OnRecipientInfo != null)
     {
       As4clientRecipientInfoEventArgs e = new As4clientRecipientInfoEventArgs();
-      e.Charset = ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._Issuer = issuer;
       e._SerialNumber = serialNumber;
       e._SubjectKeyIdentifier = subjectKeyIdentifier;
@@ -417,10 +417,10 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
       }
       catch (Exception ex)
       {
-        nsoftware.IPWorksEDI.IPWorksEDIException ce =
-    new nsoftware.IPWorksEDI.IPWorksEDIException(ex, -1, "An unhandled error occurred in the RecipientInfo event handler: " + ex.Message);
+        alviVia.Jqo ce =
+    new alviVia.Jqo(ex, -1, "An unhandled error occurred in the RecipientInfo event handler: " + ex.Message);
         ReportEventError(ce);
-        obj.FireException(ce);
+        obj.N(ce);
       }
     }
   }
@@ -434,7 +434,7 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     if (OnSetCookie != null)
     {
       As4clientSetCookieEventArgs e = new As4clientSetCookieEventArgs();
-      e.Charset = ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._Name = name;
       e._Value = value;
       e._Expires = expires;
@@ -447,10 +447,10 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
       }
       catch (Exception ex)
       {
-        nsoftware.IPWorksEDI.IPWorksEDIException ce =
-    new nsoftware.IPWorksEDI.IPWorksEDIException(ex, -1, "An unhandled error occurred in the SetCookie event handler: " + ex.Message);
+        alviVia.Jqo ce =
+    new alviVia.Jqo(ex, -1, "An unhandled error occurred in the SetCookie event handler: " + ex.Message);
         ReportEventError(ce);
-        obj.FireException(ce);
+        obj.N(ce);
       }
     }
   }
@@ -464,7 +464,7 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     if (OnSignerCertInfo != null)
     {
       As4clientSignerCertInfoEventArgs e = new As4clientSignerCertInfoEventArgs();
-      e.Charset = ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._Issuer = issuer;
       e._SerialNumber = serialNumber;
       e._SubjectKeyIdentifier = subjectKeyIdentifier;
@@ -475,10 +475,10 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
       }
       catch (Exception ex)
       {
-        nsoftware.IPWorksEDI.IPWorksEDIException ce =
-    new nsoftware.IPWorksEDI.IPWorksEDIException(ex, -1, "An unhandled error occurred in the SignerCertInfo event handler: " + ex.Message);
+        alviVia.Jqo ce =
+    new alviVia.Jqo(ex, -1, "An unhandled error occurred in the SignerCertInfo event handler: " + ex.Message);
         ReportEventError(ce);
-        obj.FireException(ce);
+        obj.N(ce);
       }
     }
   }
@@ -492,7 +492,7 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     if (OnSSLServerAuthentication != null)
     {
       As4clientSSLServerAuthenticationEventArgs e = new As4clientSSLServerAuthenticationEventArgs();
-      e.Charset = ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._CertEncodedB = certEncoded;
       e._CertSubject = certSubject;
       e._CertIssuer = certIssuer;
@@ -506,10 +506,10 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
       }
       catch (Exception ex)
       {
-        nsoftware.IPWorksEDI.IPWorksEDIException ce =
-    new nsoftware.IPWorksEDI.IPWorksEDIException(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
+        alviVia.Jqo ce =
+    new alviVia.Jqo(ex, -1, "An unhandled error occurred in the SSLServerAuthentication event handler: " + ex.Message);
         ReportEventError(ce);
-        obj.FireException(ce);
+        obj.N(ce);
       }
     // The single-element array is the out channel back to the caller. It is written after the try,
     // so whatever the handler stored before throwing is still returned.
@@ -526,7 +526,7 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     if (OnSSLStatus != null)
     {
       As4clientSSLStatusEventArgs e = new As4clientSSLStatusEventArgs();
-      e.Charset = ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._Message = message;
       try
       {
@@ -534,10 +534,10 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
       }
       catch (Exception ex)
       {
-        nsoftware.IPWorksEDI.IPWorksEDIException ce =
-    new nsoftware.IPWorksEDI.IPWorksEDIException(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
+        alviVia.Jqo ce =
+    new alviVia.Jqo(ex, -1, "An unhandled error occurred in the SSLStatus event handler: " + ex.Message);
         ReportEventError(ce);
-        obj.FireException(ce);
+        obj.N(ce);
       }
     }
   }
@@ -551,7 +551,7 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     if (OnStartTransfer != null)
     {
       As4clientStartTransferEventArgs e = new As4clientStartTransferEventArgs();
-      e.Charset = ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._Direction = direction;
       try
       {
@@ -559,10 +559,10 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
       }
       catch (Exception ex)
       {
-        nsoftware.IPWorksEDI.IPWorksEDIException ce =
-    new nsoftware.IPWorksEDI.IPWorksEDIException(ex, -1, "An unhandled error occurred in the StartTransfer event handler: " + ex.Message);
+        alviVia.Jqo ce =
+    new alviVia.Jqo(ex, -1, "An unhandled error occurred in the StartTransfer event handler: " + ex.Message);
         ReportEventError(ce);
-        obj.FireException(ce);
+        obj.N(ce);
       }
     }
   }
@@ -576,7 +576,7 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     if (OnTokenAuthentication != null)
     {
       As4clientTokenAuthenticationEventArgs e = new As4clientTokenAuthenticationEventArgs();
-      e.Charset = ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._User = user;
       // Both arrays must have at least one element. Their first values are the defaults the
       // handler sees and can overwrite.
@@ -589,10 +589,10 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
       }
       catch (Exception ex)
       {
-        nsoftware.IPWorksEDI.IPWorksEDIException ce =
-    new nsoftware.IPWorksEDI.IPWorksEDIException(ex, -1, "An unhandled error occurred in the TokenAuthentication event handler: " + ex.Message);
+        alviVia.Jqo ce =
+    new alviVia.Jqo(ex, -1, "An unhandled error occurred in the TokenAuthentication event handler: " + ex.Message);
         ReportEventError(ce);
-        obj.FireException(ce);
+        obj.N(ce);
       }
     // Password and Accept go back through one-element arrays. Both are copied after the handler,
     // including one that threw partway through.
@@ -610,7 +610,7 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     if (OnTransfer != null)
     {
       As4clientTransferEventArgs e = new As4clientTransferEventArgs();
-      e.Charset = ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).GetCharset();
+      e.Charset = ((alviVia.JY)obj).j();
       e._Direction = direction;
       e._BytesTransferred = bytesTransferred;
       e._PercentDone = percentDone;
@@ -621,10 +621,10 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
       }
       catch (Exception ex)
       {
-        nsoftware.IPWorksEDI.IPWorksEDIException ce =
-    new nsoftware.IPWorksEDI.IPWorksEDIException(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
+        alviVia.Jqo ce =
+    new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Transfer event handler: " + ex.Message);
         ReportEventError(ce);
-        obj.FireException(ce);
+        obj.N(ce);
       }
     }
   }
@@ -633,10 +633,10 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   /// Sends a handler failure to OnError. It calls OnError directly on the current thread, without
   /// InvokeThrough, and does not set Charset on the args.
   /// </summary>
-  private void ReportEventError(nsoftware.IPWorksEDI.IPWorksEDIException ce) {
+  private void ReportEventError(alviVia.Jqo ce) {
     if (OnError != null) {
       As4clientErrorEventArgs errArgs = new As4clientErrorEventArgs();
-      errArgs._ErrorCode = ce.Code;
+      errArgs._ErrorCode = ce.n();
       errArgs._Description = ce.Message;
       OnError(this, errArgs);
     }
@@ -671,7 +671,7 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
           try { onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs }); }
           finally { finished = true; }
       }, null);
-      while (!finished) nsoftware.IPWorksEDI.Sleeper.Sleep(syncObj, 10);
+      while (!finished) alviVia.Jq.I(syncObj, 10);
     }
   }
 
@@ -682,8 +682,8 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public Object SyncRoot
   {
     // Both directions go to the inner object. This wrapper stores no sync root of its own.
-    get { return ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).GetSyncRoot(); }
-    set { obj.SetSyncRoot(value); }
+    get { return ((alviVia.JY)obj).k(); }
+    set { obj.T(value); }
   }
 
   /// <summary>
@@ -701,17 +701,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     // IPWorksEDIAs4clientException, and other exception types pass through unchanged.
     get {
       try {
-        return obj.get_AgreementRef();
+        return obj.wy();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_AgreementRef(value);
+        obj.vz(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -731,18 +731,18 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     // the unwrapped inner object, and null clears it.
     get {
       try {
-        nsoftware.IPWorksEDI.EbPartyInfo ret = obj.get_AS4From();
+        alviVia.Jee ret = obj.Gp();
         return ret != null ? new EBPartyInfo(ret) : null;
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_AS4From(value != null ? value.Unwrap() : null);
+        obj.vq(value != null ? value.Unwrap() : null);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -764,18 +764,18 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public EBPartyInfo AS4To {
     get {
       try {
-        nsoftware.IPWorksEDI.EbPartyInfo ret = obj.get_AS4To();
+        alviVia.Jee ret = obj.GR();
         return ret != null ? new EBPartyInfo(ret) : null;
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_AS4To(value != null ? value.Unwrap() : null);
+        obj.vJ(value != null ? value.Unwrap() : null);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -799,17 +799,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public string AsyncReceiptInfoDir {
     get {
       try {
-        return obj.get_AsyncReceiptInfoDir();
+        return obj.Gk();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_AsyncReceiptInfoDir(value);
+        obj.vO(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -829,18 +829,18 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public Certificate Certificate {
     get {
       try {
-        nsoftware.IPWorksEDI.Cert ret = obj.get_Certificate();
+        alviVia.No ret = obj.Gl();
         return ret != null ? new Certificate(ret) : null;
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_Certificate(value != null ? value.Unwrap() : null);
+        obj.vc(value != null ? value.Unwrap() : null);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -864,17 +864,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public As4clientCompressionFormats CompressionFormat {
     get {
       try {
-        return (As4clientCompressionFormats) obj.get_CompressionFormat();
+        return (As4clientCompressionFormats) obj.Gi();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_CompressionFormat((int) value);
+        obj.vS((int) value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -893,17 +893,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public string ConversationId {
     get {
       try {
-        return obj.get_ConversationId();
+        return obj.GV();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_ConversationId(value);
+        obj.va(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -923,9 +923,9 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
       try {
         // A new list wrapper is built on every read. Callers should not rely on two reads giving
         // the same instance.
-        return new HTTPCookieList(obj.get_Cookies(), false);
+        return new HTTPCookieList(obj.cu(), false);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -943,9 +943,9 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public EBDataList EDIData {
     get {
       try {
-        return new EBDataList(obj.get_EDIData(), false);
+        return new EBDataList(obj.GA(), false);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -964,17 +964,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public string EncryptionAlgorithm {
     get {
       try {
-        return obj.get_EncryptionAlgorithm();
+        return obj.GO();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_EncryptionAlgorithm(value);
+        obj.vI(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -992,9 +992,9 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public EBErrorList Errors {
     get {
       try {
-        return new EBErrorList(obj.get_Errors(), false);
+        return new EBErrorList(obj.Gx(), false);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1012,18 +1012,18 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public Firewall Firewall {
     get {
       try {
-        nsoftware.IPWorksEDI.Firewall ret = obj.get_Firewall();
+        alviVia.hP ret = obj.tE();
         return ret != null ? new Firewall(ret) : null;
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_Firewall(value != null ? value.Unwrap() : null);
+        obj.DK(value != null ? value.Unwrap() : null);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1047,17 +1047,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public string IncomingDirectory {
     get {
       try {
-        return obj.get_IncomingDirectory();
+        return obj.Bp();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_IncomingDirectory(value);
+        obj.On(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1076,17 +1076,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public string LocalHost {
     get {
       try {
-        return obj.get_LocalHost();
+        return obj.AQ();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_LocalHost(value);
+        obj.bK(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1105,17 +1105,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public string LogDirectory {
     get {
       try {
-        return obj.get_LogDirectory();
+        return obj.Bh();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_LogDirectory(value);
+        obj.OO(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1134,9 +1134,9 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public string LogFile {
     get {
       try {
-        return obj.get_LogFile();
+        return obj.Bs();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1155,17 +1155,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public string MessageId {
     get {
       try {
-        return obj.get_MessageId();
+        return obj.Gc();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_MessageId(value);
+        obj.vX(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1183,9 +1183,9 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public EBPropertyList MessageProperties {
     get {
       try {
-        return new EBPropertyList(obj.get_MessageProperties(), false);
+        return new EBPropertyList(obj.wM(), false);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1204,17 +1204,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public string MPC {
     get {
       try {
-        return obj.get_MPC();
+        return obj.Gy();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_MPC(value);
+        obj.vn(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1233,17 +1233,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public string OriginalSOAPMessage {
     get {
       try {
-        return obj.get_OriginalSOAPMessage();
+        return obj.Gf();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_OriginalSOAPMessage(value);
+        obj.vr(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1262,17 +1262,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public string OriginalSOAPMessageId {
     get {
       try {
-        return obj.get_OriginalSOAPMessageId();
+        return obj.Gh();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_OriginalSOAPMessageId(value);
+        obj.vU(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1291,17 +1291,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public As4clientProfiles Profile {
     get {
       try {
-        return (As4clientProfiles) obj.get_Profile();
+        return (As4clientProfiles) obj.Gu();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_Profile((int) value);
+        obj.vE((int) value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1319,18 +1319,18 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public Proxy Proxy {
     get {
       try {
-        nsoftware.IPWorksEDI.Proxy ret = obj.get_Proxy();
+        alviVia.uK ret = obj.sK();
         return ret != null ? new Proxy(ret) : null;
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_Proxy(value != null ? value.Unwrap() : null);
+        obj.gw(value != null ? value.Unwrap() : null);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1353,18 +1353,18 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public EBReceipt Receipt {
     get {
       try {
-        nsoftware.IPWorksEDI.EbReceipt ret = obj.get_Receipt();
+        alviVia.JeM ret = obj.ww();
         return ret != null ? new EBReceipt(ret) : null;
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_Receipt(value != null ? value.Unwrap() : null);
+        obj.vH(value != null ? value.Unwrap() : null);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1388,17 +1388,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public As4clientReceiptReplyModes ReceiptReplyMode {
     get {
       try {
-        return (As4clientReceiptReplyModes) obj.get_ReceiptReplyMode();
+        return (As4clientReceiptReplyModes) obj.Gs();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_ReceiptReplyMode((int) value);
+        obj.vf((int) value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1416,9 +1416,9 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public CertificateList RecipientCerts {
     get {
       try {
-        return new CertificateList(obj.get_RecipientCerts(), false);
+        return new CertificateList(obj.Gn(), false);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1437,17 +1437,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public string RefToMessageId {
     get {
       try {
-        return obj.get_RefToMessageId();
+        return obj.Gz();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_RefToMessageId(value);
+        obj.vt(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1466,17 +1466,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public string Service {
     get {
       try {
-        return obj.get_Service();
+        return obj.wB();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_Service(value);
+        obj.vD(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1495,17 +1495,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public string ServiceAction {
     get {
       try {
-        return obj.get_ServiceAction();
+        return obj.wk();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_ServiceAction(value);
+        obj.vP(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1524,17 +1524,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public string ServiceType {
     get {
       try {
-        return obj.get_ServiceType();
+        return obj.wD();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_ServiceType(value);
+        obj.vM(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1553,17 +1553,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public string SignatureAlgorithm {
     get {
       try {
-        return obj.get_SignatureAlgorithm();
+        return obj.we();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_SignatureAlgorithm(value);
+        obj.ll(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1582,18 +1582,18 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public Certificate SignerCert {
     get {
       try {
-        nsoftware.IPWorksEDI.Cert ret = obj.get_SignerCert();
+        alviVia.No ret = obj.wJ();
         return ret != null ? new Certificate(ret) : null;
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_SignerCert(value != null ? value.Unwrap() : null);
+        obj.lO(value != null ? value.Unwrap() : null);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1618,18 +1618,18 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public Certificate SigningCert {
     get {
       try {
-        nsoftware.IPWorksEDI.Cert ret = obj.get_SigningCert();
+        alviVia.No ret = obj.GT();
         return ret != null ? new Certificate(ret) : null;
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_SigningCert(value != null ? value.Unwrap() : null);
+        obj.vy(value != null ? value.Unwrap() : null);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1653,18 +1653,18 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public Certificate SSLAcceptServerCert {
     get {
       try {
-        nsoftware.IPWorksEDI.Cert ret = obj.get_SSLAcceptServerCert();
+        alviVia.No ret = obj.bZ();
         return ret != null ? new Certificate(ret) : null;
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_SSLAcceptServerCert(value != null ? value.Unwrap() : null);
+        obj.bb(value != null ? value.Unwrap() : null);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1689,18 +1689,18 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public Certificate SSLCert {
     get {
       try {
-        nsoftware.IPWorksEDI.Cert ret = obj.get_SSLCert();
+        alviVia.No ret = obj.As();
         return ret != null ? new Certificate(ret) : null;
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_SSLCert(value != null ? value.Unwrap() : null);
+        obj.bA(value != null ? value.Unwrap() : null);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1724,17 +1724,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public As4clientSSLProviders SSLProvider {
     get {
       try {
-        return (As4clientSSLProviders) obj.get_SSLProvider();
+        return (As4clientSSLProviders) obj.Fz();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_SSLProvider((int) value);
+        obj.Da((int) value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1753,10 +1753,10 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public Certificate SSLServerCert {
     get {
       try {
-        nsoftware.IPWorksEDI.Cert ret = obj.get_SSLServerCert();
+        alviVia.No ret = obj.Ab();
         return ret != null ? new Certificate(ret) : null;
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1783,17 +1783,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     get {
       try {
         // Default 60, set in the constructor. Any range check is left to the inner object.
-        return obj.get_Timeout();
+        return ((alviVia.Md)obj).k();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_Timeout(value);
+        obj.cv(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1812,17 +1812,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public string TokenPassword {
     get {
       try {
-        return obj.get_TokenPassword();
+        return obj.Bu();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_TokenPassword(value);
+        obj.OW(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1841,17 +1841,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public As4clientTokenPasswordTypes TokenPasswordType {
     get {
       try {
-        return (As4clientTokenPasswordTypes) obj.get_TokenPasswordType();
+        return (As4clientTokenPasswordTypes) obj.BA();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_TokenPasswordType((int) value);
+        obj.Og((int) value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1870,17 +1870,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public string TokenUser {
     get {
       try {
-        return obj.get_TokenUser();
+        return obj.Bx();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_TokenUser(value);
+        obj.Oy(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1899,17 +1899,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
   public string URL {
     get {
       try {
-        return obj.get_URL();
+        return obj.sh();
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
     set {
       try {
-        obj.set_URL(value);
+        obj.gF(value);
       }
-      catch(nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      catch(alviVia.Jqo ex) {
         throw new IPWorksEDIAs4clientException(ex);
       }
     }
@@ -1928,17 +1928,17 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     // These queries return before RTKCheck and before the guard, so they work without a runtime
     // license and while another Config call is in progress.
     if (configurationString == "NodeID")
-      return nsoftware.IPWorksEDI.NodeIDHelper.get_NodeID();
+      return alviVia.wB.a();
     if (configurationString == "BuildInfo")
       return "22.0.8797";
     if (configurationString == "MajorVersion")
       return "22";
     if (configurationString == "LicenseInfo")
-      return nsoftware.IPWorksEDI.LicenseHelper.GetSharedLicenseKeyInfo(86, typeof(As4client), rtk, "");
+      return alviVia.M.W(86, typeof(As4client), rtk, "");
     // Case-insensitive, and only for a setting form with '=' after the first character. A bare
     // "UseFIPSCompliantAPI" query skips this step.
     if (configurationString != null && configurationString.TrimStart().StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0)
-      nsoftware.IPWorksEDI.LicenseHelper.SetSharedUseFIPSAPIsLicKey(rtk);
+      alviVia.M.N(rtk);
     // Every other configuration string requires the runtime license check, which throws if it
     // fails.
     RTKCheck();
@@ -1950,16 +1950,16 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
       // throws ObjectDisposedException. After dispose the call goes on unguarded and entered stays
       // false.
       if (!disposed) { await ConfigGuard.WaitAsync(cancellationToken); entered = true; }
-      ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).SetCancellationToken(cancellationToken);
+      ((alviVia.JY)obj).n(cancellationToken);
       // The return value is passed through unchanged.
-      oldStyleResult = await obj.ConfigAsync(configurationString);
+      oldStyleResult = await obj.U(configurationString);
       result = oldStyleResult;
-    } catch (nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+    } catch (alviVia.Jqo ex) {
       // Cancellation is rethrown here first. Only other library errors are wrapped.
       CheckCancelException(ex);
       throw new IPWorksEDIAs4clientException(ex);
     } finally {
-      ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).SetCancellationToken(System.Threading.CancellationToken.None);
+      ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
       // Release only what was entered, and only if Dispose has not run meanwhile. Releasing a
       // disposed semaphore would throw from inside finally and hide the real result.
       if (entered && !disposed) ConfigGuard.Release();
@@ -1981,13 +1981,13 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     bool entered = false;
     try {
       if (!disposed) { await DoEventsGuard.WaitAsync(cancellationToken); entered = true; }
-      ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).SetCancellationToken(cancellationToken);
-      await obj.DoEventsAsync();
-    } catch (nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      ((alviVia.JY)obj).n(cancellationToken);
+      await obj.m();
+    } catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIAs4clientException(ex);
     } finally {
-      ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).SetCancellationToken(System.Threading.CancellationToken.None);
+      ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
       if (entered && !disposed) DoEventsGuard.Release();
     }
   }
@@ -2004,15 +2004,15 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     bool entered = false;
     try {
       if (!disposed) { await InterruptGuard.WaitAsync(cancellationToken); entered = true; }
-      ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).SetCancellationToken(cancellationToken);
+      ((alviVia.JY)obj).n(cancellationToken);
       // Interrupt has its own guard, separate from the send and receive guards, so it can run
       // while one of them is in progress.
-      await obj.InterruptAsync();
-    } catch (nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      await obj.bv();
+    } catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIAs4clientException(ex);
     } finally {
-      ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).SetCancellationToken(System.Threading.CancellationToken.None);
+      ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
       if (entered && !disposed) InterruptGuard.Release();
     }
   }
@@ -2029,13 +2029,13 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     bool entered = false;
     try {
       if (!disposed) { await ReceiveFilesGuard.WaitAsync(cancellationToken); entered = true; }
-      ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).SetCancellationToken(cancellationToken);
-      await obj.ReceiveFilesAsync();
-    } catch (nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      ((alviVia.JY)obj).n(cancellationToken);
+      await obj.i();
+    } catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIAs4clientException(ex);
     } finally {
-      ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).SetCancellationToken(System.Threading.CancellationToken.None);
+      ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
       if (entered && !disposed) ReceiveFilesGuard.Release();
     }
   }
@@ -2052,13 +2052,13 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     bool entered = false;
     try {
       if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); entered = true; }
-      ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).SetCancellationToken(cancellationToken);
-      await obj.ResetAsync();
-    } catch (nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      ((alviVia.JY)obj).n(cancellationToken);
+      await obj.U();
+    } catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIAs4clientException(ex);
     } finally {
-      ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).SetCancellationToken(System.Threading.CancellationToken.None);
+      ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
       if (entered && !disposed) ResetGuard.Release();
     }
   }
@@ -2075,13 +2075,13 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     bool entered = false;
     try {
       if (!disposed) { await SendFilesGuard.WaitAsync(cancellationToken); entered = true; }
-      ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).SetCancellationToken(cancellationToken);
-      await obj.SendFilesAsync();
-    } catch (nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      ((alviVia.JY)obj).n(cancellationToken);
+      await obj.n();
+    } catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIAs4clientException(ex);
     } finally {
-      ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).SetCancellationToken(System.Threading.CancellationToken.None);
+      ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
       if (entered && !disposed) SendFilesGuard.Release();
     }
   }
@@ -2098,13 +2098,13 @@ public class As4client : System.ComponentModel.Component, nsoftware.IPWorksEDI.I
     bool entered = false;
     try {
       if (!disposed) { await SendReceiptGuard.WaitAsync(cancellationToken); entered = true; }
-      ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).SetCancellationToken(cancellationToken);
-      await obj.SendReceiptAsync();
-    } catch (nsoftware.IPWorksEDI.IPWorksEDIException ex) {
+      ((alviVia.JY)obj).n(cancellationToken);
+      await obj.S();
+    } catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIAs4clientException(ex);
     } finally {
-      ((nsoftware.IPWorksEDI.IPWorksEDIBase)obj).SetCancellationToken(System.Threading.CancellationToken.None);
+      ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
       if (entered && !disposed) SendReceiptGuard.Release();
     }
   }
