@@ -398,6 +398,11 @@ namespace alviVia {
 			return Ux(Convert.ToBase64String(value, wrap ? Base64FormattingOptions.InsertLineBreaks : Base64FormattingOptions.None));
 		}
 
+		/// <summary>Base64 of the bytes, as bytes, on one line (JLt's digest value).</summary>
+		public static byte[] F(byte[] value) {
+			return Qy(value, false);
+		}
+
 		/// <summary>Base64 of count bytes from offset, as bytes; wrap breaks lines every 76 chars.</summary>
 		public static byte[] S(byte[] value, int offset, int count, bool wrap) {
 			return Ux(Convert.ToBase64String(value, offset, count, wrap ? Base64FormattingOptions.InsertLineBreaks : Base64FormattingOptions.None));
