@@ -35,7 +35,11 @@ EXCLUDE="src/nsoftware/IPWorksEDI/IPWorksEDICargotranslator.cs	repeats Cargotran
 src/nsoftware/IPWorksEDI/CargovalidatorEventArgs.cs	repeats CargovalidatorErrorEventArgs.cs, CargovalidatorResolveSchemaEventArgs.cs
 src/nsoftware/async/SynoVel/Imap.cs	a piece of the async Imap under another namespace that repeats ten of its methods, FetchMessageInfo to MoveToMailbox, in the descriptive dialect; the async Imap pieces hold them all
 src/alviVia/Jbv.cs	a first piece of the async OFTP session JBv whose session loop and packet handlers are written against about 80 members and nine enums that no file declares; they repeat, in another form, the session that JBv.2-.4.cs, OFTPSession.cs and the pR*/pU* state machines implement, and its N and W overrides clash with JBv.4's packet reader and close handler. The constructor and settings it holds are built once in src/added/async-oftp/JBv.cs
-src/alviVia/pRU.cs	the compiler state machine of JBv.4's w (the received file's decoding) with its fields only, no MoveNext: a repeat of a method built once in JBv.4.cs"
+src/alviVia/pRU.cs	the compiler state machine of JBv.4's w (the received file's decoding) with its fields only, no MoveNext: a repeat of a method built once in JBv.4.cs
+src/alviVia/AS4ServerI.cs	the sync AS4 server engine in the descriptive dialect (its base IPWorksEDISecureBlackbox is Bwx): a repeat of Bwi, the engine the sync As4server creates, which holds its methods under the names Bwx and As4server use (src/added/sync-as4/Bwi.cs)
+src/alviVia/JLa.cs	a piece of the async XML encryption engine (encrypt and decrypt of whole XML documents) whose main piece is not in the first commit: its fields (jvc..jvi, G, d, e, h, w, B, D, H, W, J, f), its listener v and its decryptor JLf are declared nowhere, and nothing creates JLa (neither tree has an XML encryption component; the AS4 messages are encrypted by JwP and BxM)
+src/alviVia/MD_Parser.cs	the parse stage of the async XML pipe in the descriptive dialect (MD_Lexer, ObjectList, StringList, TextBuffer, MD_XmlLevelInfo): a repeat of JLw, the stage the async pipe's callers (JLg, JLh, JLo, JLq) name
+src/alviVia/MD_SimpleParser.cs	the async canonicalizer in the descriptive dialect, on MD_Parser: a repeat of JLd, the canonicalization stage JLg creates"
 
 # Public files still written in the descriptive dialect (report section 7; the EDI reader/validator/translator/writer
 # ones, and the ValidationErrorDetail/GISBElement/EDIElement wrappers, were pointed at their obfuscated siblings in

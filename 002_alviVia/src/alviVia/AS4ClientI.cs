@@ -12,9 +12,9 @@ namespace alviVia
 	/// URL or writes them to the PostToFile path. When a URL is used, it reads the reply and
 	/// processes it.
 	/// </summary>
-	internal sealed class AS4ClientI : IPWorksEDISecureBlackbox
+	internal sealed class AS4ClientI : Bwx
 	{
-		private AS4Client client = null;
+		private IMessageSenderEvents client = null;
 		private string postToFile = null;
 		private bool includeHeaders = true;
 		private string messageHeaders = null;
@@ -28,18 +28,18 @@ namespace alviVia
 		{
 			// Stays null when the owner is not an AS4Client; the Fire* overrides then skip
 			// forwarding.
-			if (obj is AS4Client) client = (AS4Client)obj;
+			if (obj is IMessageSenderEvents) client = (IMessageSenderEvents)obj;
 		}
 
 		/// <summary>
 		///  Creates and returns a default AS4Messaging
 		/// </summary>
-		protected internal override AS4Messaging DefaultConfig (XmlSettings.IXmlSettings config, XmlSettings.IXmlNode cfgNode, int index, int count)
+		protected internal override Bdt WO (eix config, eig cfgNode, int index, int count)
 		{
             // Keeps the returned messaging in the field, so later calls see the same object the
             // base created.
-            messaging = base.DefaultConfig (config, cfgNode, index, count);
-            return messaging;
+            ydu = base.WO (config, cfgNode, index, count);
+            return ydu;
 		}
 
 		/// <summary>
@@ -47,21 +47,21 @@ namespace alviVia
 		/// </summary>
 		public void PostRequest()
 		{
-			CheckValid();
+			SN();
 
-			if (EwaUtils.IsNullOrEmpty(GetURL()))
+			if (ewa.lP(cj()))
 			{
-				Log(0, "URL is required.");
-				throw new EwtInternalException(1211, "URL is required.");
+				H(0, "URL is required.");
+				throw new ewr(1211, "URL is required.");
 			}
 
-			// The status line, messaging state and entryState are cleared before the new message
+			// The status line, messaging state and yeo are cleared before the new message
 			// is built. Otherwise a reply left from an earlier exchange could be processed again.
-			responseStatusLine = "";
-			messaging.Reset();
-			entryState = 0;
+			YQ = "";
+			ydu.E();
+			yeo = 0;
 
-			UserMessage userMsg = doRequestChecks(requestConversationId, "", "", false, true);
+			BxM userMsg = Y(ydk, "", "", false, true);
 			try
 			{
 				makeUserMessage(userMsg);
@@ -71,12 +71,12 @@ namespace alviVia
 				{
 					// Only a failure while logging the envelope is turned into error 1206. Errors
 					// from makeUserMessage pass out unchanged as 1212.
-					LogUserMessage(userMsg.GetEnvelope());
+					Pe(userMsg.i());
 				}
 				catch (Exception)
 				{
-					Log(0, "Could not build user message.");
-					throw new EwtInternalException(1206, "Could not build user message.");
+					H(0, "Could not build user message.");
+					throw new ewr(1206, "Could not build user message.");
 				}
 
 			}
@@ -85,7 +85,7 @@ namespace alviVia
 				// Disposed even when building or posting throws. The reply is read from the
 				// response buffers, not from this message.
 				if(userMsg != null)
-					userMsg.Dispose();
+					userMsg.L();
 			}
 
 			// When writing to a file, nothing was sent, so there is no reply to parse and no
@@ -93,14 +93,14 @@ namespace alviVia
 			if (postsToFile())
 				return;
 
-			inputStream = new ByteArrayDataStream(GetResponseBody());
-			LoadHeaders(GetResponseHeaders());
-			ProcessIncomingAS4Message();
-			// Receipts are processed only when ProcessIncomingAS4Message has set entryState to 1.
-			if (entryState == 1)
-				ProcessReceipts();
-			OnMessageCompleted(GetRequestMessageId());
-			OnExchangeFinished(defaultMessaging);
+			yee = new BSK(hF());
+			Ga(hy());
+			xB();
+			// Receipts are processed only when ProcessIncomingAS4Message has set yeo to 1.
+			if (yeo == 1)
+				Sa();
+			Gw(aI());
+			Gt(s);
 		}
 
 		/// <summary>
@@ -108,14 +108,14 @@ namespace alviVia
 		/// </summary>
 		public void SendReceipt()
 		{
-			CheckValid();
+			SN();
 
 			// Only the shared default messaging is reset. A messaging object chosen by the caller
 			// keeps its receipt and user message ids, and those ids are used just below.
-			if (ReferenceEquals(messaging, defaultMessaging))
-				messaging.Reset();
+			if (ReferenceEquals(ydu, s))
+				ydu.E();
 
-			UserMessage userMsg = doRequestChecks("", messaging.GetReceiptId(), messaging.GetUserMessageId(), true, false);
+			BxM userMsg = Y("", ydu.i(), ydu.n(), true, false);
 			try
 			{
 				makeUserMessage(userMsg);
@@ -123,17 +123,17 @@ namespace alviVia
 			finally
 			{
 				if(userMsg != null)
-					userMsg.Dispose();
+					userMsg.L();
 			}
 
 			// Reset after posting, so the reply handling below starts from state 0.
-			entryState = 0;
+			yeo = 0;
 
 			if (postsToFile())
 				return;
 
-			inputStream = new ByteArrayDataStream(GetResponseBody());
-			LoadHeaders(GetResponseHeaders());
+			yee = new BSK(hF());
+			Ga(hy());
 			doneSendingAS4Receipt();
 		}
 
@@ -143,9 +143,9 @@ namespace alviVia
 		/// </summary>
 		private void doneSendingAS4Receipt()
 		{
-			ProcessIncomingAS4Message();
-			ProcessReceipts();
-			OnMessageCompleted(GetRefToMessageId());
+			xB();
+			Sa();
+			Gw(Sf());
 		}
 
 		/// <summary>
@@ -153,16 +153,16 @@ namespace alviVia
 		/// </summary>
 		public void ReSend()
 		{
-			CheckValid();
+			SN();
 
 			// Resend reuses the receipt and user message ids of the current messaging, so it
 			// cannot run without one.
-			if (messaging == null)
+			if (ydu == null)
 			{
-				throw new EwtInternalException(705, "There is no receipt to send.");
+				throw new ewr(705, "There is no receipt to send.");
 			}
 
-			UserMessage userMsg = doRequestChecks("", messaging.GetReceiptId(), messaging.GetUserMessageId(), false, false);
+			BxM userMsg = Y("", ydu.i(), ydu.n(), false, false);
 			try
 			{
 				makeUserMessage(userMsg);
@@ -170,20 +170,20 @@ namespace alviVia
 			finally
 			{
 				if(userMsg != null)
-					userMsg.Dispose();
+					userMsg.L();
 			}
 
-			entryState = 0;
+			yeo = 0;
 
 			if (postsToFile())
 				return;
 
-			inputStream = new ByteArrayDataStream(GetResponseBody());
-			LoadHeaders(GetResponseHeaders());
-			ProcessIncomingAS4Message();
-			if (entryState == 1)
-				ProcessReceipts();
-			OnMessageCompleted(LastMessageId);
+			yee = new BSK(hF());
+			Ga(hy());
+			xB();
+			if (yeo == 1)
+				Sa();
+			Gw(YY);
 		}
 
 		/// <summary>
@@ -191,122 +191,122 @@ namespace alviVia
 		/// </summary>
 		private bool postsToFile()
 		{
-			return !EwaUtils.IsNullOrEmpty(postToFile);
+			return !ewa.lP(postToFile);
 		}
 
-		private void makeUserMessage(UserMessage userMessage)
+		private void makeUserMessage(BxM userMessage)
 		{
-			HeaderBuilder dest = new HeaderBuilder();
-			MimeWriter headers = null;
+			edM dest = new edM();
+			BxJ headers = null;
 			try
 			{
-				userMessage.FillHeaders(dest);
+				userMessage.vC(dest);
 
-				AS4ProcessingStarted(dest.GetContentType());
-				messageHeaders = BuildRequestHeaders("POST");
-				userMessage.SetMessageHeaders(messageHeaders);
-				DataStream PostData = null;
+				Gu(dest.j());
+				messageHeaders = E("POST");
+				userMessage.fu(messageHeaders);
+				BSi PostData = null;
 
 				// Posts the bare SOAP envelope stream. Otherwise the full MIME package is written
 				// and closed first, so its input stream holds the complete body.
-				if (asyncHandlerUsesSOAPEnvelope())
+				if (hi())
 				{
-					PostData = userMessage.GetSoapStream();
+					PostData = userMessage.of();
 				}
 				else
 				{
-					headers = new MimeWriter(Settings, "");
-					userMessage.WriteTo(headers.GetStream());
-					userMessage.Finish();
-					headers.Close();
-					PostData = headers.GetInputStream();
+					headers = new BxJ(Yh, "");
+					userMessage.fM(headers.M());
+					userMessage.ou();
+					headers.n();
+					PostData = headers.z();
 				}
 
 				// The body is handed to the HTTP layer or written to the file, never both.
 				if (postsToFile() == false)
-					SetHTTPResponse(PostData);
+					Y(PostData);
 				else
-					PostFileWriter.WritePost(BuildRequestLine("POST"), includeHeaders, PostData, GetMessageHeaders(), postToFile);
+					BLw.P(z("POST"), includeHeaders, PostData, hv(), postToFile);
 
 				// A receipt type of 1 logs the MSH details before the post is made.
-				if (receiptType == 1)
-					LogResponse_GetMSHDetails(userMessage.GetEnvelope());
+				if (o == 1)
+					ff(userMessage.i());
 
 				if (!postsToFile())
-					PostToURL(GetURL());
+					w(cj());
 			}
 			catch (Exception ex)
 			{
 				// Every failure, including a rejected post, becomes error 1212. The response
 				// headers and body received so far are logged first, to help diagnosis.
-				string errMessage = "Unable to post request: " + EwtInternalException.GetMessage(ex);
-				Log(0, errMessage);
-				Log(0, GetResponseHeaders());
-				byte[] responseBodyBytes = GetResponseBody();
-				Log(0, EwaUtils.ToLogString(responseBodyBytes));
-				throw new EwtInternalException(1212, errMessage);
+				string errMessage = "Unable to post request: " + ewr.n(ex);
+				H(0, errMessage);
+				H(0, hy());
+				byte[] responseBodyBytes = hF();
+				H(0, ewa.Br(responseBodyBytes));
+				throw new ewr(1212, errMessage);
 			}
 			finally
 			{
 				if (headers != null)
-					headers.Dispose();
+					headers.E();
 			}
 		}
 
 		/// <summary>
 		///  Setting Configuration Properties from config string
 		/// </summary>
-		protected internal override string SetPropConfigFromString(ConfigSetting config)
+		protected internal override string TO(ewq config)
 		{
-			if (config.Is("AuthScheme"))
+			if (config.S("AuthScheme"))
 			{
-				if (config.IsQuery())
-					return (GetAuthScheme().ToString () ?? "");
-				SetAuthScheme(config.GetInt());
+				if (config.Or())
+					return (hU().ToString () ?? "");
+				GG(config.Oh());
 			}
-			else if (config.Is("User"))
+			else if (config.S("User"))
 			{
-				if (config.IsQuery())
-					return (GetUser () ?? "");
-				SetUser(config.GetString());
+				if (config.Or())
+					return (hG() ?? "");
+				Rz(config.OJ());
 			}
-			else if (config.Is("Password"))
+			else if (config.S("Password"))
 			{
-				if (config.IsQuery())
-					return (GetPassword () ?? "");
-				SetPassword(config.GetString());
+				if (config.Or())
+					return (hT() ?? "");
+				GY(config.OJ());
 			}
-			else if (config.Is("PostToFile"))
+			else if (config.S("PostToFile"))
 			{
-				if (config.IsQuery())
+				if (config.Or())
 					return postToFile;
-				postToFile = config.GetString();
+				postToFile = config.OJ();
 			}
-			else if (config.Is("IncludeHeaders"))
+			else if (config.S("IncludeHeaders"))
 			{
-				if (config.IsQuery())
+				if (config.Or())
 					return (includeHeaders ? "True" : "False");
-				includeHeaders = config.GetBool();
+				includeHeaders = config.Op();
 			}
-			else if (config.Is("MessageHeaders") && config.IsQuery())
+			else if (config.S("MessageHeaders") && config.Or())
 			{
 				return messageHeaders;
 			}
-			else if (config.Is("ResponseHeaders"))
+			else if (config.S("ResponseHeaders"))
 			{
-				if (config.IsQuery())
+				if (config.Or())
 					return m_responseHeaders;
-				m_responseHeaders = config.GetString();
+				m_responseHeaders = config.OJ();
 			}
-			else if (config.Is("ResponseFile"))
+			else if (config.S("ResponseFile"))
 			{
-				if (config.IsQuery())
+				if (config.Or())
 					return m_responseFile;
-				DataStream fileReader = null;
-				m_responseFile = config.GetString();
+				BSi fileReader = null;
+				m_responseFile = config.OJ();
 				try
 				{
-					fileReader = new FileDataStream(m_responseFile);
+					fileReader = new BSS(m_responseFile);
 					// When no headers were supplied, the file's leading lines are read as headers
 					// up to the first empty line, each ending in CRLF. The rest of the stream is
 					// then the body.
@@ -315,7 +315,7 @@ namespace alviVia
 						m_responseHeaders = "";
 						do
 						{
-							String s = ReadLine(fileReader);
+							String s = fV(fileReader);
 							if (s.Length > 0)
 							{
 								m_responseHeaders = m_responseHeaders + s;
@@ -323,17 +323,17 @@ namespace alviVia
 							}
 							else
 								break;
-						} while (fileReader.Available() > 0);
+						} while (fileReader.vA() > 0);
 					}
-					LoadHeaders(m_responseHeaders);
-					inputStream = fileReader;
+					Ga(m_responseHeaders);
+					yee = fileReader;
 					// Setting ResponseFile immediately processes the file as a receipt reply. It
 					// does not just store the path.
 					doneSendingAS4Receipt();
 				}
 				catch (Exception ex)
 				{
-					throw new EwtInternalException(ex);
+					throw new ewr(ex);
 				}
 				finally
 				{
@@ -342,7 +342,7 @@ namespace alviVia
 					try
 					{
 						if (fileReader != null)
-							fileReader.Close();
+							fileReader.vQ();
 					}
 					catch (System.IO.IOException)
 					{
@@ -351,37 +351,37 @@ namespace alviVia
 			}
 			else
 			{
-				return base.SetPropConfigFromString(config);
+				return base.TO(config);
 			}
 			return "";
 		}
 
-		protected internal override void startAsyncReceiveProcess()
+		protected internal override void fp()
 		{
-			base.startAsyncReceiveProcess();
+			base.fp();
 		}
 
-        protected internal override void stopAsyncReceiveProcess()
+        protected internal override void vp()
         {
-            base.stopAsyncReceiveProcess();
+            base.vp();
         }
 
         /// <summary>
         /// Log and certificate events reach both the base and the owning client. The others are
         /// forwarded to the client only.
         /// </summary>
-        public override void FireLog(string type, string message)			{ base.FireLog(type, message); if (client != null) client.FireLog(type, message); }
-        public override void FireRecipientInfo(string subjectDN, string issuerDN, string serialNumber, string thumbprintSHA1)			{ if (client != null) client.FireRecipientInfo(subjectDN, issuerDN, serialNumber, thumbprintSHA1); base.FireRecipientInfo(subjectDN, issuerDN, serialNumber, thumbprintSHA1); }
-        public override void FireSignerCertInfo(string subjectDN, string issuerDN, string serialNumber, byte[] certBytes)		{ if (client != null) client.FireSignerCertInfo(subjectDN, issuerDN, serialNumber, certBytes); base.FireSignerCertInfo(subjectDN, issuerDN, serialNumber, certBytes); }
-        public override void FireConnected(int statusCode, string description)			{ if (client != null) client.FireConnected(statusCode, description); }
-        public override void FireDisconnected(int statusCode, string description)		{ if (client != null) client.FireDisconnected(statusCode, description); }
+        public override void Iy(string type, string message)			{ base.Iy(type, message); if (client != null) client.FireLog(type, message); }
+        public override void Wv(string subjectDN, string issuerDN, string serialNumber, string thumbprintSHA1)			{ if (client != null) client.FireRecipientInfo(subjectDN, issuerDN, serialNumber, thumbprintSHA1); base.Wv(subjectDN, issuerDN, serialNumber, thumbprintSHA1); }
+        public override void WU(string subjectDN, string issuerDN, string serialNumber, byte[] certBytes)		{ if (client != null) client.FireSignerCertInfo(subjectDN, issuerDN, serialNumber, certBytes); base.WU(subjectDN, issuerDN, serialNumber, certBytes); }
+        public override void QO(int statusCode, string description)			{ if (client != null) client.FireConnected(statusCode, description); }
+        public override void QU(int statusCode, string description)		{ if (client != null) client.FireDisconnected(statusCode, description); }
         public override void FireEndTransfer(int direction)										{ if (client != null) client.FireEndTransfer(direction); }
         public override void FireError(int errorCode, string description)				{ if (client != null) client.FireError(errorCode, description); }
         public override void FireHeader(string field, string value)						{ if (client != null) client.FireHeader(field, value); }
         public override void FireSetCookie(string originURL, string name, string value, string path, string domain, bool secure)	{ if (client != null) client.FireSetCookie(originURL, name, value, path, domain, secure); }
         public override void FireStartTransfer(int direction)									{ if (client != null) client.FireStartTransfer(direction); }
         public override void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text)		{ if (client != null) client.FireTransfer(direction, bytesTransferred, percentDone, text); }
-        public override void FireTokenAuthentication(string requestHandler, string[] realms, string correctRealm, bool[] returnValue){ if (client != null) client.FireTokenAuthentication(requestHandler, realms, correctRealm, returnValue); }
+        public override void Wd(string requestHandler, string[] realms, string correctRealm, bool[] returnValue){ if (client != null) client.FireTokenAuthentication(requestHandler, realms, correctRealm, returnValue); }
     }
 
     #endregion

@@ -269,8 +269,8 @@ namespace alviVia {
 			this.requireSigningCert = v;
 		}
 		public void fK(string v) {
-			if (!ewa.UT(v, "") && !ewa.UT(v, "") && !ewa.UT(v, "")
-			    && !ewa.UT(v, "") && !ewa.UT(v, "") && !ewa.UT(v, "")) {
+			if (!ewa.UT(v, "http://www.w3.org/2001/04/xmlenc#rsa-1_5") && !ewa.UT(v, "http://www.w3.org/2001/04/xmlenc#rsa-oaep-mgf1p") && !ewa.UT(v, "http://www.w3.org/2009/xmlenc11#rsa-oaep")
+			    && !ewa.UT(v, "http://www.w3.org/2001/04/xmlenc#kw-aes128") && !ewa.UT(v, "http://www.w3.org/2001/04/xmlenc#kw-aes256") && !ewa.UT(v, "http://www.w3.org/2001/04/xmlenc#kw-aes192")) {
 				this.Fail(1235, "Invalid KeyEncryptionAlgorithm: " + v);
 			}
 			this.keyEncryptionAlgorithm = v;
@@ -285,14 +285,14 @@ namespace alviVia {
 			this.keyAgreementMethod = v;
 		}
 		public void fp(string v) {
-			if (!ewa.lP(v) && !ewa.UT(v, "") && !ewa.UT(v, "")) {
+			if (!ewa.lP(v) && !ewa.UT(v, "http://www.w3.org/2009/xmlenc11#ConcatKDF") && !ewa.UT(v, "http://www.w3.org/2009/xmlenc11#pbkdf2")) {
 				this.Fail(1235, "Invalid KeyDerivationMethod: " + v);
 			}
 			this.keyDerivationMethod = v;
 		}
 		public void fw(string v) {
-			if (!ewa.lP(v) && !ewa.UT(v, "") && !ewa.UT(v, "")
-			    && !ewa.UT(v, "") && !ewa.UT(v, "")) {
+			if (!ewa.lP(v) && !ewa.UT(v, "http://www.w3.org/2000/09/xmldsig#sha1") && !ewa.UT(v, "http://www.w3.org/2001/04/xmlenc#sha256")
+			    && !ewa.UT(v, "http://www.w3.org/2001/04/xmldsig-more#sha384") && !ewa.UT(v, "http://www.w3.org/2001/04/xmlenc#sha512")) {
 				this.Fail(1235, "Invalid KeyDerivationMethod: " + v);
 			}
 			this.kdfDigestMethod = v;

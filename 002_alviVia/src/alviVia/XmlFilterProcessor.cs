@@ -114,7 +114,7 @@ namespace alviVia {
             for(int i = 0; i < names.S(); i++) {
                 string attrName = names.Td(i);
                 string attrValue = values.Td(i);
-                if(this.t(attrName, "")) {
+                if(this.t(attrName, "xmlns")) {
                     node.a(attrName, attrValue);
                 }
                 else {

@@ -263,6 +263,7 @@ namespace alviVia
             IDigest hash = DigestUtilities.GetDigest(name.n() > 0 ? name.j() : "SHA1");
             name.k();
             names.GetMgfDigestName(mgf, name);
+            if (name.n() == 0 && !ewa.lP(mgf) && !mgf.StartsWith("http", StringComparison.Ordinal)) name.E(mgf);
             IDigest mgfHash = DigestUtilities.GetDigest(name.n() > 0 ? name.j() : "SHA1");
             byte[] label = ewa.lP(oaepParams) ? null : ewa.t(oaepParams);
             return new OaepEncoding(new RsaEngine(), hash, mgfHash, label);

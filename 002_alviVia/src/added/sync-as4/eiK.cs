@@ -118,18 +118,19 @@ namespace alviVia
             }
         }
 
-        /// <summary>Closes every element still open.</summary>
-        public void i()
-        {
-            while (open.Count > 0) n();
-        }
-
         /// <summary>Sends what was written since the last call to the output stream, if there is one.</summary>
-        public void j()
+        public void i()
         {
             if (output == null || document.Length <= sent) return;
             output.vK(Encoding.UTF8.GetBytes(document.ToString(sent, document.Length - sent)));
             sent = document.Length;
+        }
+
+        /// <summary>Closes every element still open and sends the rest (the twin of og's F).</summary>
+        public void j()
+        {
+            while (open.Count > 0) n();
+            i();
         }
 
         /// <summary>The document written so far, as UTF-8.</summary>

@@ -507,6 +507,7 @@ namespace alviVia
             }
             cookies.Add(cookie);
             d(cookie.name, cookie.value, expires, domain, path, secure);
+            FireSetCookie(cookie.name, cookie.value, expires, domain, path, secure);
         }
 
         // ---- events (the engines override them) ----
@@ -533,6 +534,11 @@ namespace alviVia
         public virtual void d(string name, string value, string expires, string domain, string path, bool secure)
         {
             Ws(3, "Cookie " + name + "=" + value, "Info");
+        }
+
+        /// <summary>The same cookie, for engines in which d names a field (Bwx: the message properties).</summary>
+        public virtual void FireSetCookie(string name, string value, string expires, string domain, string path, bool secure)
+        {
         }
 
         public virtual void FireStartTransfer(int direction)
