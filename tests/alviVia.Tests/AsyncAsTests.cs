@@ -62,6 +62,24 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public async Task As2ThroughThePlatformHttpClientGetsAVerifiedSignedMdn() {
+			// UsePlatformHTTPClient: the request goes through HttpWebRequest (hi.DoPlatformHttpMethod) instead of the engine's socket.
+			List<JPv> received = new List<JPv>();
+			using (SyncAsTests.Host host = new SyncAsTests.Host((h, b) => Receive(h, b, received, false))) {
+				JJJ sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
+				await sender.U(new Jqu("UsePlatformHTTPClient=true"));
+				Assert.Equal("True", await sender.U(new Jqu("UsePlatformHTTPClient")));
+				await sender.Ly();
+				Assert.Null(host.Error);
+				Assert.Equal(SyncAsTests.Edi, Encoding.ASCII.GetString(received[0].n().t()));
+				JBu mdn = sender.wd();
+				Assert.True(mdn.X());
+				Assert.Contains("processed", mdn.n());
+				Assert.DoesNotContain("error", mdn.n().ToLowerInvariant());
+			}
+		}
+
+		[Fact]
 		public async Task As3SignedEncryptedMessageOverFtpGetsAVerifiedSignedMdn() {
 			string name = "as3async-" + Guid.NewGuid().ToString("N");
 			JJB sender = new JJB(null, new object());

@@ -205,6 +205,8 @@ namespace alviVia
             if (setting.mQ("HttpVersion")) { if (setting.mx()) return T; pu(setting.mJ()); return ""; }
             if (setting.mQ("KeepAlive")) { if (setting.mx()) return dsh.ToString(); dsh = setting.mh(); return ""; }
             if (setting.mQ("ProxyExceptionsList")) { if (setting.mx()) return bypassList; bypassList = setting.mJ(); return ""; }
+            string platform = PlatformSetting(setting);
+            if (platform != null) return platform;
             return await base.U(setting).ConfigureAwait(false);
         }
 
@@ -313,8 +315,8 @@ namespace alviVia
                 int status;
                 try
                 {
-                    await Send(method, posting).ConfigureAwait(false);
-                    status = await Receive(method == "HEAD").ConfigureAwait(false);
+                    await DoDataHandlingAsync(method, posting).ConfigureAwait(false);
+                    status = replyStatus;
                     location = Header("Location");
                 }
                 finally

@@ -14,6 +14,8 @@ namespace alviVia
         private string server = "";
         private string user = "";
         private string password = "";
+        private int port;
+        private bool autoDetect;
         private int authScheme;
         private int sslType;
 
@@ -21,6 +23,29 @@ namespace alviVia
         public string q()
         {
             return server;
+        }
+
+        /// <summary>Whether the system's proxy settings are used instead.</summary>
+        public bool E()
+        {
+            return autoDetect;
+        }
+
+        /// <summary>The port of the proxy server (0 while none is set).</summary>
+        public int n()
+        {
+            return port;
+        }
+
+        /// <summary>The user and password the proxy is logged in with.</summary>
+        public string X()
+        {
+            return user;
+        }
+
+        public string Y()
+        {
+            return password;
         }
 
         /// <summary>The SSL type for a request: automatic is a tunnel (3) for https and plain (2) for http.</summary>

@@ -4,12 +4,12 @@ using System.Net;
 using System.Text;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-namespace nsoftware.IPWorksEDI{
-  internal partial class Http : HttpTransport {
+namespace alviVia{
+  internal partial class hi : Sz {
 
     private async Task DoPlatformHttpMethod(String httpmethod, bool writing) {
       int iRemoteTimeout;
-      iRemoteTimeout = this.GetTimeout() * this.timeoutMultiplier;
+      iRemoteTimeout = this.k() * this.timeoutMultiplier;
 
       int sslProtocol = 0;
       int requestedProtocol = GetSSLProtocol();
@@ -41,23 +41,23 @@ namespace nsoftware.IPWorksEDI{
         System.Net.ServicePointManager.SecurityProtocol = (SecurityProtocolType)sslProtocol;
       }
 
-      String uri = this.urlScheme + "://" + this.urlHost + ":" + this.urlPort.ToString() + this.urlPath;
+      String uri = this.D + "://" + this.H + ":" + this.dtw.ToString() + this.dsp;
       HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(uri));
       request.Method = httpmethod;
       
       bool autoCreds = false;
 
-      if((this.authSchemeProp == 2)) {
-        request.Headers["Authorization"] = authorization;
+      if((this.authScheme == 2)) {
+        request.Headers["Authorization"] = y;
       }
       
       // With no user name under auth schemes 4 or 5, the logged-on user's default credentials are
       // used.
-      if(((this.credentials == null || this.credentials.Length == 0)) && ((this.authSchemeProp == 4) || (this.authSchemeProp == 5))) {
+      if(((this.user == null || this.user.Length == 0)) && ((this.authScheme == 4) || (this.authScheme == 5))) {
           request.Credentials = CredentialCache.DefaultCredentials;
-      } else if((this.credentials != null) && (this.credentials.Length > 0)) {
-          request.Credentials = new NetworkCredential(this.credentials, this.password, this.domain);
-      } else if((this.authSchemeProp == 2)) {
+      } else if((this.user != null) && (this.user.Length > 0)) {
+          request.Credentials = new NetworkCredential(this.user, this.password, this.domain);
+      } else if((this.authScheme == 2)) {
         // do nothing, since we're handling it by sending authorization header manually
       } else {
         // No credentials were set here, so an Authorization header produced by the header builder
@@ -66,10 +66,10 @@ namespace nsoftware.IPWorksEDI{
       }
       
       request.AllowAutoRedirect = this.followRedirects != 0;
-      request.SendChunked = this.sendChunkedProp;
-      request.KeepAlive = this.keepAlive;
+      request.SendChunked = this.dsk;
+      request.KeepAlive = this.dsh;
       request.PreAuthenticate = this.preAuthenticate;
-      if(this.useCompression)
+      if(this.dsj)
         request.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
       // A timeout of zero means no limit, which HttpWebRequest expresses as -1. Example:
       // GetTimeout() of 30 with multiplier 1000 gives 30000 ms.
@@ -78,8 +78,8 @@ namespace nsoftware.IPWorksEDI{
       
       GetCookies(request);
 
-      if(this.contentType != null && this.contentType.Length > 0){
-        request.ContentType = this.contentType;
+      if(this.z != null && this.z.Length > 0){
+        request.ContentType = this.z;
       }
 
       // Allow Streaming
@@ -88,13 +88,13 @@ namespace nsoftware.IPWorksEDI{
       // Content-Length, are derived from it.
       uploadBody = await GetUploadBodyAsync(httpmethod);
 
-      HeaderList sentHeaders = new HeaderList();
+      Joi sentHeaders = new Joi();
       String sentHeaderText = await GetSentHeadersAsync(httpmethod, false);
-      HeaderParser.Parse(sentHeaders, sentHeaderText);
+      Ya.S(sentHeaders, sentHeaderText);
       bool tunneling = false;
       foreach(Object header1 in sentHeaders){
-        HeaderData hd = (HeaderData)header1;
-        String hdName = hd.GetName();
+        hw hd = (hw)header1;
+        String hdName = hd.n();
         switch(hdName) {
           case "Authorization":
             if(!autoCreds) {
@@ -111,62 +111,62 @@ namespace nsoftware.IPWorksEDI{
           // Restricted headers must go through their typed properties. Assigning them through
           // Headers[] throws.
           case "Accept":
-            request.Accept = hd.GetValue();
+            request.Accept = hd.i();
             continue;
           case "Content-Type":
-            request.ContentType = hd.GetValue();
+            request.ContentType = hd.i();
             continue;
           case "Content-Length":
             // long.Parse and DateTime.Parse below throw on a malformed header value, and that
             // exception is not wrapped.
-            request.ContentLength = long.Parse(hd.GetValue());
+            request.ContentLength = long.Parse(hd.i());
             continue;
           case "If-Modified-Since":
-            request.IfModifiedSince = DateTime.Parse(hd.GetValue());
+            request.IfModifiedSince = DateTime.Parse(hd.i());
             continue;
           case "Referer":
-            request.Referer = hd.GetValue();
+            request.Referer = hd.i();
             continue;
           case "User-Agent":
-            request.UserAgent = hd.GetValue();
+            request.UserAgent = hd.i();
             continue;
           case "Date":
-            request.Date = DateTime.Parse(hd.GetValue());
+            request.Date = DateTime.Parse(hd.i());
             continue;
         }
-        request.Headers[hd.GetName()] = hd.GetValue();
+        request.Headers[hd.n()] = hd.i();
       }
 
       // Firewall settings take priority. When a tunnel is configured, the plain proxy settings
       // below are ignored.
-      if(this.firewall.GetAutoDetect()) {
+      if(this.Firewall().E()) {
         request.Proxy = WebProxy.GetDefaultProxy();
         tunneling = true;
       } else {
-        switch(this.firewall.GetFirewallType()){
+        switch(this.Firewall().k()){
           case 0: break;
           case 1:
           case 4:
           case 5:
-            request.Proxy = new WebProxy(this.firewall.GetHost(), this.firewall.GetPort());
+            request.Proxy = new WebProxy(this.Firewall().w(), this.Firewall().n());
             tunneling = true;
             // Without a firewall user, the proxy authenticates with the default credentials of the
             // current process identity.
-            if((this.firewall.GetUser() != null) && (this.firewall.GetUser().Length > 0)) request.Proxy.Credentials = new NetworkCredential(this.firewall.GetUser(), this.firewall.GetPassword());
+            if((this.Firewall().X() != null) && (this.Firewall().X().Length > 0)) request.Proxy.Credentials = new NetworkCredential(this.Firewall().X(), this.Firewall().L());
             else request.Proxy.Credentials = CredentialCache.DefaultCredentials;
             break;
           default:
             // Only types 1, 4 and 5 can be expressed through WebProxy. Any other firewall type is
             // rejected rather than silently sent direct.
-            throw new IPWorksEDIException(118, "Only HTTP/NTLM/NEGOTIATE firewall tunnels are support with platform client.");
+            throw new Jqo(118, "Only HTTP/NTLM/NEGOTIATE firewall tunnels are support with platform client.");
         }
       }
 
       if(!tunneling){
-        if(this.proxy.GetAutoDetect()) request.Proxy = WebProxy.GetDefaultProxy();
-        else if(!Util.IsNullOrEmpty(this.proxy.GetServer())) {
-          request.Proxy = new WebProxy(this.proxy.GetServer(), this.proxy.GetPort());
-          if(!Util.IsNullOrEmpty(this.proxy.GetUser())) request.Proxy.Credentials = new NetworkCredential(this.proxy.GetUser(), this.proxy.GetPassword()); else request.Proxy.Credentials = CredentialCache.DefaultCredentials;
+        if(this.dug.E()) request.Proxy = WebProxy.GetDefaultProxy();
+        else if(!string.IsNullOrEmpty(this.dug.q())) {
+          request.Proxy = new WebProxy(this.dug.q(), this.dug.n());
+          if(!string.IsNullOrEmpty(this.dug.X())) request.Proxy.Credentials = new NetworkCredential(this.dug.X(), this.dug.Y()); else request.Proxy.Credentials = CredentialCache.DefaultCredentials;
         }
       }
       
@@ -181,13 +181,13 @@ namespace nsoftware.IPWorksEDI{
           // DoEventsAsync keeps events flowing while it connects.
           while (!hr.finished) {
             CheckInterrupt(request);
-            await DoEventsAsync();
+            await bT();
           }
           
           o = request.EndGetRequestStream(iar);
           await FireConnectedAsync(null);
         } catch(WebException e) {
-          IPWorksEDIException ex = new IPWorksEDIException(e, 151, "Cannot get HTTP request stream: " + IPWorksEDIException.GetMessage(e));
+          Jqo ex = new Jqo(e, 151, "Cannot get HTTP request stream: " + Jqo.B(e));
           // Connected is raised with the error before the exception is thrown, so listeners always
           // see the connect outcome.
           await FireConnectedAsync(ex);
@@ -197,7 +197,7 @@ namespace nsoftware.IPWorksEDI{
           Stream src = null;
           bool closeSrc = false;
           String caption = "";
-          if(this.compression.IsEnabled()) {
+          if(this.dum.D()) {
             src = await GetDeflateStreamAsync();
             closeSrc = true;
             caption = "DeflateStream";
@@ -205,49 +205,49 @@ namespace nsoftware.IPWorksEDI{
             src = this.uploadStream;
             closeSrc = this.closeUploadStream;
             caption = "UploadStream";
-            if(src == null && this.attachedFile != null && attachedFile.Length > 0){ 
+            if(src == null && this.epc != null && epc.Length > 0){ 
               try{
-                src = new FileStream(attachedFile, FileMode.Open, FileAccess.Read);
+                src = new FileStream(epc, FileMode.Open, FileAccess.Read);
                 caption = "AttachedFile";
                 closeSrc = true;
               } catch(IOException ie) {
-                throw new IPWorksEDIException(ie, 151, "Cannot open AttachedFile: " + IPWorksEDIException.GetMessage(ie));
+                throw new Jqo(ie, 151, "Cannot open AttachedFile: " + Jqo.B(ie));
               }
             }
             // Progress totals count the in-memory body plus the stream. src.Length throws on
             // streams that cannot seek.
             this.bytesSent = 0;
-            this.transferInfo[0].totalBytes = 0;
-            if(requestBody != null) this.transferInfo[0].totalBytes += requestBody.Length;
-            if(src != null) this.transferInfo[0].totalBytes += src.Length;
+            this.eph[0].x = 0;
+            if(dtz != null) this.eph[0].x += dtz.Length;
+            if(src != null) this.eph[0].x += src.Length;
             // StartTransfer fires for a non-empty upload, or always when notifications are
             // requested, and is paired with EndTransfer below.
-            if((this.transferInfo[0].totalBytes > 0) || this.sendNotifications) {
+            if((this.eph[0].x > 0) || this.sendNotifications) {
               FireStartTransfer(0);
             }
 
             // The in-memory body is sent before the stream in 4096-byte slices. For example, 10000
             // bytes go as 4096, 4096 and 1808.
-            if(requestBody != null){
+            if(dtz != null){
               try {
-                int left = requestBody.Length;
+                int left = dtz.Length;
                 int i = 0;
                 int xfer = Math.Min(left, 4096);
                 while(xfer > 0) {
                   CheckInterrupt(request);
-                  o.Write(requestBody, i, xfer);
+                  o.Write(dtz, i, xfer);
                   // Each chunk sent is also mirrored into dynamicHeaders.
                   if(dynamicHeaders != null){
-                    dynamicHeaders.Write(requestBody, i, xfer);
+                    dynamicHeaders.Write(dtz, i, xfer);
                   }
                   this.bytesSent += xfer;
-                  NotifyTransfer(0, this.bytesSent, requestBody);
+                  NotifyTransfer(0, this.bytesSent, dtz);
                   left -= xfer;
                   i += xfer;
                   xfer = Math.Min(left, 4096);
                 }
               } catch(IOException e) {
-                throw new IPWorksEDIException(e, 151, "Cannot upload data: " + IPWorksEDIException.GetMessage(e));
+                throw new Jqo(e, 151, "Cannot upload data: " + Jqo.B(e));
               }
             }
           }
@@ -269,7 +269,7 @@ namespace nsoftware.IPWorksEDI{
                   FireTransfer(0, this.bytesSent, buffer, 0, n);
                 }
               } catch(IOException e) {
-                throw new IPWorksEDIException(e, 151, "Cannot upload " + caption + ": " + IPWorksEDIException.GetMessage(e));
+                throw new Jqo(e, 151, "Cannot upload " + caption + ": " + Jqo.B(e));
               }
             } finally {
               // A caller-supplied upload stream is closed only if closeUploadStream asks for it.
@@ -277,7 +277,7 @@ namespace nsoftware.IPWorksEDI{
               if(closeSrc) src.Close();
             }
           }
-          if(this.transferInfo[0].totalBytes > 0 || sendNotifications)
+          if(this.eph[0].x > 0 || sendNotifications)
             FireEndTransfer(0);
         }
       } else {
@@ -294,12 +294,12 @@ namespace nsoftware.IPWorksEDI{
       hr.finished = false;
 
       HttpWebResponse response = null;
-      IPWorksEDIException ex5 = null;
+      Jqo ex5 = null;
       try {
         iar = request.BeginGetResponse(cb, hr);
         while (!hr.finished) {
           CheckInterrupt(request);
-          await DoEventsAsync();
+          await bT();
         }
         response = (HttpWebResponse)request.EndGetResponse(iar);
       } catch(WebException e) {
@@ -308,12 +308,12 @@ namespace nsoftware.IPWorksEDI{
           // so the status and body are kept.
           response = (HttpWebResponse)e.Response;
         } else {
-          ex5 = new IPWorksEDIException(e, 151, "Cannot retrieve HTTP response: " + IPWorksEDIException.GetMessage(e));
+          ex5 = new Jqo(e, 151, "Cannot retrieve HTTP response: " + Jqo.B(e));
         }
-      } catch(IPWorksEDIException ie){
+      } catch(Jqo ie){
         ex5 = ie;
       } catch(Exception ex) {
-        ex5 = new IPWorksEDIException(ex, 151, "Cannot retrieve HTTP response: " + IPWorksEDIException.GetMessage(ex));
+        ex5 = new Jqo(ex, 151, "Cannot retrieve HTTP response: " + Jqo.B(ex));
       }
       // When writing, Connected already fired after the request stream opened, so it is raised
       // here only for requests without a body.
@@ -337,7 +337,7 @@ namespace nsoftware.IPWorksEDI{
           foreach(String headerValue in headerValues) {
             // Each value of a repeated header becomes its own line in the reply header block.
             String header = headerName + ": " + headerValue + "\r\n";
-            replyHeaderData.Write(Util.GetBytes(header, this.settings.GetCodePage()));
+            replyHeaderData.Write(bit.k(header));
             prepareTransferInfo(headerName, headerValue);
           }
         }
@@ -374,14 +374,14 @@ namespace nsoftware.IPWorksEDI{
                   if(n > 0) {
                     responseBody.Write(buffer, 0, n);
                   }
-                  NotifyTransfer(1, bytesRead, Util.SubArray(buffer, 0, n));
+                  NotifyTransfer(1, bytesRead, JqY.S(buffer, 0, n));
                 }
                 else if (taStatus == 2) {
                   try {
-                    await WriteAsync(buffer, 0, n, EDIComponent.EmptyBytes);
-                    NotifyTransfer(1, bytesRead, EDIComponent.EmptyBytes);
+                    await WriteAsync(buffer, 0, n, JY.bil);
+                    NotifyTransfer(1, bytesRead, JY.bil);
                   }
-                  catch(IPWorksEDIException ie) {
+                  catch(Jqo ie) {
                     // A download write failure is recorded and aborts the download without failing
                     // the whole request.
                     taStatus = 0;
@@ -394,7 +394,7 @@ namespace nsoftware.IPWorksEDI{
             }
             await FireDisconnectedAsync(null);
           } catch(Exception ex7) {
-            IPWorksEDIException ex9 = new IPWorksEDIException(ex7, 163, "HTTP protocol error. Cannot read reply: " + IPWorksEDIException.GetMessage(ex7));
+            Jqo ex9 = new Jqo(ex7, 163, "HTTP protocol error. Cannot read reply: " + Jqo.B(ex7));
             await FireDisconnectedAsync(ex9);
             throw ex9;
           }
@@ -405,18 +405,18 @@ namespace nsoftware.IPWorksEDI{
       }
     }
 
-    internal override async Task DoDataHandlingAsync(String httpmethod, bool writing) {
-      SetProtocolVersion(this.Version);
+    internal async Task DoDataHandlingAsync(String httpmethod, bool writing) {
+      SetProtocolVersion(this.T);
       Log("HTTP Method: " + httpmethod, "Info");
-      Log("HTTP Version: " + this.Version, "Info");
-      this.requestedVersion = this.Version;
+      Log("HTTP Version: " + this.T, "Info");
+      this.requestedVersion = this.T;
       if(!HasRedirectLocation()) SetRedirectLocation("");
       LogSetting("UsePlatformHTTPClient: " + this.usePlatformHttpClient.ToString(), "Info");
       // Version 3.0 always reports the internal security API as in use.
-      LogSetting("UseInternalSecurityAPI: " + (this.Version.Equals("3.0") || UseInternalSecurityAPI()).ToString(), "Info");
-      if(this.Version.Equals("2.0")) {
+      LogSetting("UseInternalSecurityAPI: " + (this.T.Equals("3.0") || UseInternalSecurityAPI()).ToString(), "Info");
+      if(this.T.Equals("2.0")) {
         await DoHttpMethodV20(httpmethod, writing);
-      } else if (this.Version.Equals("3.0")) {
+      } else if (this.T.Equals("3.0")) {
         await DoHttpMethodV30(httpmethod, writing);
       } else {
         await DoHttpMethodProtocol10(httpmethod, writing);
