@@ -130,8 +130,9 @@ namespace alviVia
 		public void SetHttpContext(object value) { if (value != null) { httpContext = new eS(value); } }
 
 
-		public async Task LoadPgpKey(string key, string certpass) {
-			pgp.L(key, certpass);
+		/// <summary>A parameter for the OpenPGP wrapper (userid, passphrase, recipient-userid, ...): SetPGPParam.</summary>
+		public async Task SetPgpParam(string name, string value) {
+			pgp.L(name, value);
 		}
 
 		public bool bs(JaP _xmlelement, string _parametername) {

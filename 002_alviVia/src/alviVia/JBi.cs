@@ -450,6 +450,13 @@ namespace alviVia
 			b = value;
 		}
 
+		/// <summary>The stream the GISB data is read from when the post is built (SetUploadStream).</summary>
+		public System.Threading.Tasks.Task a(JaJ stream)
+		{
+			b.i(stream);
+			return System.Threading.Tasks.Task.CompletedTask;
+		}
+
 		public bool S()
 		{
 			return c;

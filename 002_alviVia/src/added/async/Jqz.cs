@@ -54,9 +54,10 @@ namespace alviVia {
 			count += length;
 		}
 
-		/// <summary>Writes all of bytes.</summary>
-		public void R(byte[] bytes) {
+		/// <summary>Writes all of bytes and returns this buffer, so writes chain.</summary>
+		public Jqz R(byte[] bytes) {
 			k(bytes, 0, bytes.Length);
+			return this;
 		}
 
 		/// <summary>Writes all of bytes and returns this buffer.</summary>

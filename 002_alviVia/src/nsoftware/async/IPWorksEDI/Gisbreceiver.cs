@@ -7,19 +7,18 @@ using nsoftware.async.IPWorksEDI;
 
 
 
-using nsoftware.IPWorksEDI.Core;
-
 namespace nsoftware.async.IPWorksEDI {
+  using alviVia;
   /// <summary>
 ///   The Gisbreceiver class is used to read and process incoming GISB/NAESB requests.
 /// </summary>
   [LicenseProvider(typeof(GisbreceiverExtraValues))]
   [DefaultEvent("OnLog")]
-  public class Gisbreceiver : System.ComponentModel.Component, Ipworksedi_gisbreceiver.iGisbreceiver {
+  public class Gisbreceiver : System.ComponentModel.Component, JgP {
     private static readonly object licenseManagerLock = new object();
     private static object httpCtx = null;
     
-    private Ipworksedi_gisbreceiver obj;
+    private GisbReceiverEngine obj;
     private object syncObj;
     #region Design-Time Support
 
@@ -69,7 +68,7 @@ namespace nsoftware.async.IPWorksEDI {
     /// </summary>
     public Gisbreceiver(object uiContext) : this() {
       if (uiContext != null) {
-        obj.setUiContext(uiContext);
+        obj.SetHttpContext(uiContext);
       }
     }
 
@@ -112,23 +111,23 @@ namespace nsoftware.async.IPWorksEDI {
         syncObj = new Object();
         // syncObj is shared with obj and is also the lock used by InvokeEvent, so both sides
         // serialize on the same object.
-        obj = new Ipworksedi_gisbreceiver(this, syncObj);
-        obj.setProductName("IPWorksEDI");
-        obj.setProductBuild("8797");
-        obj.setLogDirectory("");
-        obj.setPublicKeyringData(new byte[0]);
-        obj.setReceiptSigningProtocol("");
-        obj.setRequestHeaders("");
-        obj.setRequestStatus("ok");
-        obj.setSecretKeyringData(new byte[0]);
-        obj.setServerId("");
-        obj.setTransactionId("");
-      } catch (Ipworksedi_gisbreceiverException) {
+        obj = new GisbReceiverEngine(this, syncObj);
+        ((JY)obj).E("IPWorksEDI");
+        ((JY)obj).C("8797");
+        obj.SetLogDirectory("");
+        obj.SetPgpKeyData(new byte[0]);
+        obj.SetReceiptSecurity("");
+        obj.SetRequestHeaders("");
+        obj.SetRequestStatus("ok");
+        obj.SetPgpSignerKeyData(new byte[0]);
+        obj.SetServerId("");
+        obj.SetTransactionId("");
+      } catch (Jqo) {
       }
       // The license path is chosen in this order: at design time everything is accepted, then an
       // explicit key is checked, then web hosting is handled, and otherwise LicenseManager
       // validates normally.
-      if (Ipworksedi_gisbreceiver.getDesignTime()) {
+      if (JY.F()) {
         rtk_pass = true;
       } else if (rtk != null) {
         this.rtk = rtk;
@@ -140,7 +139,7 @@ namespace nsoftware.async.IPWorksEDI {
         lock (typeof (System.ComponentModel.LicenseManager)) {
           System.ComponentModel.LicenseContext ctx = System.ComponentModel.LicenseManager.CurrentContext;
           try {
-            System.ComponentModel.LicenseManager.CurrentContext = new Ipworksedi_gisbreceiver.GisbreceiverLicenseContext();
+            System.ComponentModel.LicenseManager.CurrentContext = new e();
             // LockContext keeps other code from changing CurrentContext while validation runs.
             // UnlockContext must use the same lock object, licenseManagerLock.
             System.ComponentModel.LicenseManager.LockContext(licenseManagerLock);
@@ -180,7 +179,7 @@ namespace nsoftware.async.IPWorksEDI {
         if (rtk != null && rtk.Length > 0) return rtk;
         try {
           int code = 0;
-          rtk = LicenseUtil.RTKGet(98, typeof(Gisbreceiver), ref code);
+          rtk = M.G(98, typeof(Gisbreceiver), ref code);
         } catch (Exception) {
         }
         return rtk ?? "";
@@ -190,12 +189,12 @@ namespace nsoftware.async.IPWorksEDI {
       set { if (value != null && value.Length > 0) rtk = value; if (value == "-") rtk = null; }
     }
     /// <summary>
-    /// The check runs at most once per instance. If LicenseUtil.RTKCheck throws, rtk_pass stays
+    /// The check runs at most once per instance. If M.k throws, rtk_pass stays
     /// false and the next call checks again.
     /// </summary>
     private void RTKCheck() {
       if(!rtk_pass) {
-        LicenseUtil.RTKCheck(98, typeof(Gisbreceiver), rtk);
+        M.k(98, typeof(Gisbreceiver), rtk);
         rtk_pass = true;
       }
     }
@@ -245,7 +244,7 @@ namespace nsoftware.async.IPWorksEDI {
         GisbreceiverErrorEventArgs e = new GisbreceiverErrorEventArgs();
         // Charset is copied from obj so the event args can convert bytes to strings the same way
         // the component does.
-        e.Charset = obj.getCharset();
+        e.Charset = ((JY)obj).j();
         e._ErrorCode = errorCode;
         e._Description = description;
         try
@@ -261,8 +260,8 @@ namespace nsoftware.async.IPWorksEDI {
         } catch(Exception ex) { 
           // A failing Error handler is not sent back to OnError, which avoids a loop. It is only
           // raised through obj.
-          Ipworksedi_gisbreceiverException ipwex = new Ipworksedi_gisbreceiverException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-          obj.RaiseException(ipwex);
+          Jqo ipwex = new Jqo(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
+          obj.N(ipwex);
         }
       }
     }
@@ -275,7 +274,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireLog(string logType, byte[] logMessage) {
       if (OnLog != null) {
         GisbreceiverLogEventArgs e = new GisbreceiverLogEventArgs();
-        e.Charset = obj.getCharset();
+        e.Charset = ((JY)obj).j();
         e._LogType = logType;
         e._LogMessageB = logMessage;
         try
@@ -286,21 +285,21 @@ namespace nsoftware.async.IPWorksEDI {
             OnLog(this, e);
           }
         } catch(Exception ex) {
-          Ipworksedi_gisbreceiverException ipwex = new Ipworksedi_gisbreceiverException(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
+          Jqo ipwex = new Jqo(ex, -1, "An unhandled error occurred in the Log event handler: " + ex.Message);
         // A failing Log handler is first reported through OnError and then raised through obj.
         // ReportEventError calls OnError directly on the current thread, not through
         // InvokeThrough, and its args carry no Charset.
         this.ReportEventError(ipwex);
-          obj.RaiseException(ipwex);
+          obj.N(ipwex);
         }
       }
     }
     
-    private void ReportEventError(Ipworksedi_gisbreceiverException ce) {
+    private void ReportEventError(Jqo ce) {
       if (OnError != null) {
         GisbreceiverErrorEventArgs errArgs = new GisbreceiverErrorEventArgs();
-        errArgs._ErrorCode = ce.Code;
-        errArgs._Description = ce.Message;
+        errArgs._ErrorCode = ce.n();
+        errArgs._Description = ce.S();
         OnError(this, errArgs);
       }
     }
@@ -343,7 +342,7 @@ namespace nsoftware.async.IPWorksEDI {
         // The wait polls every 10 ms on syncObj. The lock is held for the whole wait, so only one
         // marshalled event is in flight at a time for this component.
         while (!finished) {
-          SyncUtil.SleepOnSyncRoot(syncObj, 10);
+          Jq.I(syncObj, 10);
         }
       }    }
 
@@ -352,9 +351,9 @@ namespace nsoftware.async.IPWorksEDI {
     [Description("Gets or sets an object that can be used to synchronize access to this component.")]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     public object SyncRoot {
-      get { return obj.getSyncRoot(); }
+      get { return ((JY)obj).k(); }
       set {
-        obj.setSyncRoot(value);
+        obj.T(value);
       }
     }
     
@@ -368,8 +367,8 @@ namespace nsoftware.async.IPWorksEDI {
     public GISBElementList DataElements {
       get {
         try {
-          return new GISBElementList(obj.getDataElements(), false);
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          return new GISBElementList(obj.GetFormFields(), false);
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
 
@@ -385,8 +384,8 @@ namespace nsoftware.async.IPWorksEDI {
     public string DataFrom {
       get {
         try {
-          return obj.getDataFrom();
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          return obj.GetFrom();
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
     
@@ -402,8 +401,8 @@ namespace nsoftware.async.IPWorksEDI {
     public string DataTo {
       get {
         try {
-          return obj.getDataTo();
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          return obj.GetTo();
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
     
@@ -419,8 +418,8 @@ namespace nsoftware.async.IPWorksEDI {
     public string ErrorMessage {
       get {
         try {
-          return obj.getErrorMessage();
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          return obj.GetErrorText();
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
     
@@ -435,10 +434,10 @@ namespace nsoftware.async.IPWorksEDI {
     public GISBData GISBData {
       get {
         try {
-        Ipworksedi_gisbreceiver.JGisbreceiverGISBData val = obj.getGISBData();
+        JBt val = obj.GetEdiData();
         // This returns null when obj has no payload, rather than an empty wrapper.
         return val != null ? new GISBData(val) : null;
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
     
@@ -454,8 +453,8 @@ namespace nsoftware.async.IPWorksEDI {
     public string GISBVersion {
       get {
         try {
-          return obj.getGISBVersion();
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          return obj.GetVersion();
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
     
@@ -470,13 +469,13 @@ namespace nsoftware.async.IPWorksEDI {
     public string LogDirectory {
       get {
         try {
-          return obj.getLogDirectory();
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          return obj.GetLogDirectory();
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
       set {
         try {
-          obj.setLogDirectory(value);
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          obj.SetLogDirectory(value);
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
     
@@ -492,8 +491,8 @@ namespace nsoftware.async.IPWorksEDI {
     public string LogFile {
       get {
         try {
-          return obj.getLogFile();
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          return obj.GetLogFile();
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
     
@@ -507,15 +506,15 @@ namespace nsoftware.async.IPWorksEDI {
     public byte[] PublicKeyringDataB {
       get {
         try {
-            return obj.getPublicKeyringData();
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+            return obj.GetPgpKeyData();
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
       set {
         try {
           // The array is cloned, so changes the caller makes to it afterwards do not reach the
           // stored keyring. Null is passed through as it is.
-          obj.setPublicKeyringData((value == null) ? null : (byte[])value.Clone());
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          obj.SetPgpKeyData((value == null) ? null : (byte[])value.Clone());
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
 
@@ -530,12 +529,12 @@ namespace nsoftware.async.IPWorksEDI {
       get {
         // Bytes are converted using the component's current Charset. Changing Charset between set
         // and get can change the text that comes back.
-        try { return CharsetUtil.ByteArrayToString(obj.getPublicKeyringData(), obj.getCharset()); }
-        catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+        try { return Joz.Y(obj.GetPgpKeyData(), ((JY)obj).j()); }
+        catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
       set {
-        try { obj.setPublicKeyringData(CharsetUtil.StringToByteArray(value, obj.getCharset())); }
-        catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+        try { obj.SetPgpKeyData(Joz.j(value, ((JY)obj).j())); }
+        catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
 
@@ -545,8 +544,8 @@ namespace nsoftware.async.IPWorksEDI {
     /// </summary>
     public void SetPublicKeyringData(byte[] value, int offset, int length) {
       try {
-        obj.setPublicKeyringData(ArrayUtil.SubArray(value, offset, length));
-      } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+        obj.SetPgpKeyData(JqY.S(value, offset, length));
+      } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
     }
 
     /// <summary>
@@ -560,13 +559,13 @@ namespace nsoftware.async.IPWorksEDI {
     public string ReceiptSigningProtocol {
       get {
         try {
-          return obj.getReceiptSigningProtocol();
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          return obj.GetReceiptSecurity();
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
       set {
         try {
-          obj.setReceiptSigningProtocol(value);
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          obj.SetReceiptSecurity(value);
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
     
@@ -582,8 +581,8 @@ namespace nsoftware.async.IPWorksEDI {
     public string ReceiptType {
       get {
         try {
-          return obj.getReceiptType();
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          return obj.GetReceiptReportType();
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
     
@@ -597,14 +596,14 @@ namespace nsoftware.async.IPWorksEDI {
     public byte[] RequestB {
       get {
         try {
-            return obj.getRequestB();
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+            return obj.GetRequestBody();
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
       set {
         try {
           // The array is cloned on the way in; the getter returns what obj returns.
-          obj.setRequestB((value == null) ? null : (byte[])value.Clone());
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          obj.SetRequestBody((value == null) ? null : (byte[])value.Clone());
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
 
@@ -618,12 +617,12 @@ namespace nsoftware.async.IPWorksEDI {
     [Category("GISBReceiver")]
     public string Request {
       get {
-        try { return CharsetUtil.ByteArrayToString(obj.getRequestB(), obj.getCharset()); }
-        catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+        try { return Joz.Y(obj.GetRequestBody(), ((JY)obj).j()); }
+        catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
       set {
-        try { obj.setRequestB(CharsetUtil.StringToByteArray(value, obj.getCharset())); }
-        catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+        try { obj.SetRequestBody(Joz.j(value, ((JY)obj).j())); }
+        catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
 
@@ -632,8 +631,8 @@ namespace nsoftware.async.IPWorksEDI {
     /// </summary>
     public void SetRequest(byte[] value, int offset, int length) {
       try {
-        obj.setRequestB(ArrayUtil.SubArray(value, offset, length));
-      } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+        obj.SetRequestBody(JqY.S(value, offset, length));
+      } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
     }
 
     /// <summary>
@@ -647,13 +646,13 @@ namespace nsoftware.async.IPWorksEDI {
     public string RequestHeaders {
       get {
         try {
-          return obj.getRequestHeaders();
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          return obj.GetRequestHeaders();
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
       set {
         try {
-          obj.setRequestHeaders(value);
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          obj.SetRequestHeaders(value);
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
     
@@ -668,13 +667,13 @@ namespace nsoftware.async.IPWorksEDI {
     public string RequestStatus {
       get {
         try {
-          return obj.getRequestStatus();
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          return obj.GetRequestStatus();
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
       set {
         try {
-          obj.setRequestStatus(value);
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          obj.SetRequestStatus(value);
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
     
@@ -689,8 +688,8 @@ namespace nsoftware.async.IPWorksEDI {
     public byte[] ResponseB {
       get {
         try {
-            return obj.getResponse();
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+            return obj.GetResponseBody();
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
 
@@ -704,8 +703,8 @@ namespace nsoftware.async.IPWorksEDI {
     [Category("GISBReceiver")]
     public string Response {
       get {
-        try { return CharsetUtil.ByteArrayToString(obj.getResponse(), obj.getCharset()); }
-        catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+        try { return Joz.Y(obj.GetResponseBody(), ((JY)obj).j()); }
+        catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
 
@@ -721,8 +720,8 @@ namespace nsoftware.async.IPWorksEDI {
     public string ResponseHeaders {
       get {
         try {
-          return obj.getResponseHeaders();
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          return obj.GetResponseHeaders();
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
     
@@ -736,14 +735,14 @@ namespace nsoftware.async.IPWorksEDI {
     public byte[] SecretKeyringDataB {
       get {
         try {
-            return obj.getSecretKeyringData();
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+            return obj.GetPgpSignerKeyData();
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
       set {
         try {
           // The array is cloned on the way in; the getter returns what obj returns.
-          obj.setSecretKeyringData((value == null) ? null : (byte[])value.Clone());
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          obj.SetPgpSignerKeyData((value == null) ? null : (byte[])value.Clone());
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
 
@@ -756,12 +755,12 @@ namespace nsoftware.async.IPWorksEDI {
     [Category("GISBReceiver")]
     public string SecretKeyringData {
       get {
-        try { return CharsetUtil.ByteArrayToString(obj.getSecretKeyringData(), obj.getCharset()); }
-        catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+        try { return Joz.Y(obj.GetPgpSignerKeyData(), ((JY)obj).j()); }
+        catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
       set {
-        try { obj.setSecretKeyringData(CharsetUtil.StringToByteArray(value, obj.getCharset())); }
-        catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+        try { obj.SetPgpSignerKeyData(Joz.j(value, ((JY)obj).j())); }
+        catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
 
@@ -770,8 +769,8 @@ namespace nsoftware.async.IPWorksEDI {
     /// </summary>
     public void SetSecretKeyringData(byte[] value, int offset, int length) {
       try {
-        obj.setSecretKeyringData(ArrayUtil.SubArray(value, offset, length));
-      } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+        obj.SetPgpSignerKeyData(JqY.S(value, offset, length));
+      } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
     }
 
     /// <summary>
@@ -785,13 +784,13 @@ namespace nsoftware.async.IPWorksEDI {
     public string ServerId {
       get {
         try {
-          return obj.getServerId();
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          return obj.GetServerId();
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
       set {
         try {
-          obj.setServerId(value);
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          obj.SetServerId(value);
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
     
@@ -806,13 +805,13 @@ namespace nsoftware.async.IPWorksEDI {
     public string TransactionId {
       get {
         try {
-          return obj.getTransactionId();
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          return obj.GetTransactionId();
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
       set {
         try {
-          obj.setTransactionId(value);
-        } catch (Ipworksedi_gisbreceiverException ex) { throw new IPWorksEDIGisbreceiverException(ex); }
+          obj.SetTransactionId(value);
+        } catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
     #endregion
@@ -828,15 +827,15 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task<string> Config(string configurationString, CancellationToken cancellationToken) {
       // These four keys are answered locally. They skip RTKCheck, the guard and obj, so they work
       // even when the runtime check would throw.
-      if (configurationString == "NodeID") return NodeUtil.GetNodeId();
+      if (configurationString == "NodeID") return wB.a();
       if (configurationString == "BuildInfo") return "22.0.8797";
       if (configurationString == "MajorVersion") return "22";
-      if (configurationString == "LicenseInfo") return LicenseUtil.LicenseInfoGet(98, typeof(Gisbreceiver), this.rtk, "");
+      if (configurationString == "LicenseInfo") return M.W(98, typeof(Gisbreceiver), this.rtk, "");
       // This matches only a "UseFIPSCompliantAPI" assignment, case-insensitive and ignoring
       // leading spaces, for example " usefipscompliantapi=true". The value is still passed on to
       // obj.Setting below.
       if (configurationString != null && configurationString.TrimStart().StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0)
-        LicenseUtil.SetFIPSOTP(rtk);
+        M.N(rtk);
 
       // Every other key needs the runtime check to pass first. Once it has passed, rtk_pass stays
       // true and the check is not repeated.
@@ -847,9 +846,9 @@ namespace nsoftware.async.IPWorksEDI {
         // the semaphores. A cancelled wait throws OperationCanceledException, which is not the
         // caught type, so it reaches the caller unwrapped.
         if (!disposed) await ConfigGuard.WaitAsync(cancellationToken);
-        obj.SetCancellationToken(cancellationToken);
-        return await obj.Setting(configurationString);
-      } catch (Ipworksedi_gisbreceiverException ex) {
+        ((JY)obj).n(cancellationToken);
+        return await obj.U(configurationString);
+      } catch (Jqo ex) {
         // If the exception chain holds a TaskCanceledException, that exception is rethrown as is,
         // so callers can tell cancellation apart. Any other failure is wrapped in the public
         // exception type.
@@ -859,7 +858,7 @@ namespace nsoftware.async.IPWorksEDI {
         // The token is always reset, even when the call fails, so a later call never sees this
         // call's token. The guard is only released if the component is still not disposed at that
         // point.
-        obj.SetCancellationToken(CancellationToken.None);
+        ((JY)obj).n(CancellationToken.None);
         if (!disposed) ConfigGuard.Release();
       }
 }
@@ -872,13 +871,13 @@ namespace nsoftware.async.IPWorksEDI {
 
       try {
         if (!disposed) await CreateResponseGuard.WaitAsync(cancellationToken);
-        obj.SetCancellationToken(cancellationToken);
-        await obj.do_CreateResponse();
-      } catch (Ipworksedi_gisbreceiverException ex) {
+        ((JY)obj).n(cancellationToken);
+        await obj.BuildReceipt();
+      } catch (Jqo ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((JY)obj).n(CancellationToken.None);
         if (!disposed) CreateResponseGuard.Release();
       }
 }
@@ -891,13 +890,13 @@ namespace nsoftware.async.IPWorksEDI {
 
       try {
         if (!disposed) await ParseFormDataGuard.WaitAsync(cancellationToken);
-        obj.SetCancellationToken(cancellationToken);
-        await obj.do_ParseFormData();
-      } catch (Ipworksedi_gisbreceiverException ex) {
+        ((JY)obj).n(cancellationToken);
+        await obj.ParseFormFields();
+      } catch (Jqo ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((JY)obj).n(CancellationToken.None);
         if (!disposed) ParseFormDataGuard.Release();
       }
 }
@@ -910,13 +909,13 @@ namespace nsoftware.async.IPWorksEDI {
 
       try {
         if (!disposed) await ParseRequestGuard.WaitAsync(cancellationToken);
-        obj.SetCancellationToken(cancellationToken);
-        await obj.do_ParseRequest();
-      } catch (Ipworksedi_gisbreceiverException ex) {
+        ((JY)obj).n(cancellationToken);
+        await obj.ParseHeaders();
+      } catch (Jqo ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((JY)obj).n(CancellationToken.None);
         if (!disposed) ParseRequestGuard.Release();
       }
 }
@@ -929,13 +928,13 @@ namespace nsoftware.async.IPWorksEDI {
 
       try {
         if (!disposed) await ProcessRequestGuard.WaitAsync(cancellationToken);
-        obj.SetCancellationToken(cancellationToken);
-        await obj.do_ProcessRequest();
-      } catch (Ipworksedi_gisbreceiverException ex) {
+        ((JY)obj).n(cancellationToken);
+        await obj.ProcessRequest();
+      } catch (Jqo ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((JY)obj).n(CancellationToken.None);
         if (!disposed) ProcessRequestGuard.Release();
       }
 }
@@ -948,13 +947,13 @@ namespace nsoftware.async.IPWorksEDI {
 
       try {
         if (!disposed) await ReadRequestGuard.WaitAsync(cancellationToken);
-        obj.SetCancellationToken(cancellationToken);
-        await obj.do_ReadRequest();
-      } catch (Ipworksedi_gisbreceiverException ex) {
+        ((JY)obj).n(cancellationToken);
+        await obj.ReadRequest();
+      } catch (Jqo ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((JY)obj).n(CancellationToken.None);
         if (!disposed) ReadRequestGuard.Release();
       }
 }
@@ -967,13 +966,13 @@ namespace nsoftware.async.IPWorksEDI {
 
       try {
         if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
-        obj.SetCancellationToken(cancellationToken);
-        await obj.do_Reset();
-      } catch (Ipworksedi_gisbreceiverException ex) {
+        ((JY)obj).n(cancellationToken);
+        await obj.Reset();
+      } catch (Jqo ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((JY)obj).n(CancellationToken.None);
         if (!disposed) ResetGuard.Release();
       }
 }
@@ -986,13 +985,13 @@ namespace nsoftware.async.IPWorksEDI {
 
       try {
         if (!disposed) await SendResponseGuard.WaitAsync(cancellationToken);
-        obj.SetCancellationToken(cancellationToken);
-        await obj.do_SendResponse();
-      } catch (Ipworksedi_gisbreceiverException ex) {
+        ((JY)obj).n(cancellationToken);
+        await obj.SendResponse();
+      } catch (Jqo ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((JY)obj).n(CancellationToken.None);
         if (!disposed) SendResponseGuard.Release();
       }
 }
@@ -1008,13 +1007,13 @@ namespace nsoftware.async.IPWorksEDI {
 
       try {
         if (!disposed) await SetPGPParamGuard.WaitAsync(cancellationToken);
-        obj.SetCancellationToken(cancellationToken);
-        await obj.do_SetPGPParam(name, value);
-      } catch (Ipworksedi_gisbreceiverException ex) {
+        ((JY)obj).n(cancellationToken);
+        await obj.SetPgpParam(name, value);
+      } catch (Jqo ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
-        obj.SetCancellationToken(CancellationToken.None);
+        ((JY)obj).n(CancellationToken.None);
         if (!disposed) SetPGPParamGuard.Release();
       }
 }
