@@ -2,7 +2,7 @@ using System;
 
 namespace alviVia {
 	/// <summary>
-	/// One recipient of a mail message (the public MessageRecipient): its display name (q),
+	/// One recipient of a mail message (the public MessageRecipient): its display name,
 	/// address (i), the options sent with RCPT TO (B) and its type (V: 0 To, 1 Cc, 2 Bcc).
 	/// </summary>
 	internal sealed class Cv : ICloneable {
@@ -19,11 +19,6 @@ namespace alviVia {
 			this.address = address ?? "";
 			this.options = options ?? "";
 			this.type = type;
-		}
-
-		/// <summary>The display name.</summary>
-		public string q() {
-			return name;
 		}
 
 		/// <summary>The address.</summary>

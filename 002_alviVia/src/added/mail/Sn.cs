@@ -3,8 +3,8 @@ using System;
 namespace alviVia
 {
     /// <summary>
-    /// What an IMAP FETCH told of one message (the public MessageInfo): its number or UID (j),
-    /// subject (q), date (D), sender (E), flags (B) and size (n).
+    /// What an IMAP FETCH told of one message (the public MessageInfo): its number or UID,
+    /// subject, date, sender, flags and size.
     /// </summary>
     internal sealed class Sn : ICloneable
     {
@@ -20,13 +20,6 @@ namespace alviVia
             this.flags = flags ?? "";
             this.size = size;
         }
-
-        public string j() { return id; }
-        public string q() { return subject; }
-        public string D() { return date; }
-        public string E() { return from; }
-        public string B() { return flags; }
-        public long n() { return size; }
 
         public object Clone()
         {

@@ -5,8 +5,8 @@ namespace alviVia
 {
     /// <summary>
     /// One recipient of a mail message in the sync engines (twin of the async Cv; the public
-    /// MessageRecipient): display name (q), address (i), options (B) and type (V: 0 To, 1 Cc,
-    /// 2 Bcc). R reads a header's address list into recipients of one type.
+    /// MessageRecipient): display name, address (i), options and type (0 To, 1 Cc, 2 Bcc).
+    /// R reads a header's address list into recipients of one type.
     /// </summary>
     internal sealed class eLR : ICloneable
     {
@@ -14,10 +14,6 @@ namespace alviVia
         private readonly string address;
         private readonly string options;
         private readonly int type;
-
-        public eLR() : this("", "", "", 0)
-        {
-        }
 
         public eLR(string name, string address, string options, int type)
         {
@@ -27,10 +23,7 @@ namespace alviVia
             this.type = type;
         }
 
-        public string q() { return name; }
         public string i() { return address; }
-        public string B() { return options; }
-        public int V() { return type; }
 
         public object Clone()
         {
