@@ -2,15 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
-using Org.BouncyCastle.Asn1.X509;
-using Org.BouncyCastle.Crypto.Generators;
-using Org.BouncyCastle.Crypto.Operators;
-using Org.BouncyCastle.Crypto.Parameters;
-using Org.BouncyCastle.Pkcs;
-using Org.BouncyCastle.Security;
-using Org.BouncyCastle.X509;
 using Xunit;
-using BigInteger = Org.BouncyCastle.Math.BigInteger;
 
 namespace alviVia.Tests {
 	/// <summary>
@@ -167,11 +159,11 @@ namespace alviVia.Tests {
 			Assert.DoesNotContain(client.Events, e => e.StartsWith("error"));
 		}
 
-		[Fact]
-		public async Task AsyncClientSendsTwoFilesAndReceivesTheWaitingOne() {
-			Server server = await Listen(null);
+		/// <summary>The async client's exchange with the server (over TLS when pfx is given).</summary>
+		private async Task AsyncExchange(byte[] pfx) {
+			Server server = await Listen(pfx);
 			Client owner = new Client();
-			JBo client = AsyncClient(owner, server.Engine.AK(), "SECRET", false);
+			JBo client = AsyncClient(owner, server.Engine.AK(), "SECRET", pfx != null);
 			await Within(Task.Run(async () => {
 				await client.Ek();
 				await client.be(one, "ONE");
@@ -180,7 +172,13 @@ namespace alviVia.Tests {
 				await client.Ei();
 			}));
 			Exchanged(server, owner);
+			Assert.Equal(pfx != null, owner.Events.Contains("tls"));
 			await server.Engine.S();
+		}
+
+		[Fact]
+		public Task AsyncClientSendsTwoFilesAndReceivesTheWaitingOne() {
+			return AsyncExchange(null);
 		}
 
 		[Fact]
@@ -212,20 +210,8 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
-		public async Task AsyncClientExchangesOverTls() {
-			Server server = await Listen(Pfx());
-			Client owner = new Client();
-			JBo client = AsyncClient(owner, server.Engine.AK(), "SECRET", true);
-			await Within(Task.Run(async () => {
-				await client.Ek();
-				await client.be(one, "ONE");
-				await client.be(two, "TWO");
-				await client.Eg();
-				await client.Ei();
-			}));
-			Exchanged(server, owner);
-			Assert.Contains("tls", owner.Events);
-			await server.Engine.S();
+		public Task AsyncClientExchangesOverTls() {
+			return AsyncExchange(AsTestCerts.ReceiverPfx);
 		}
 
 		[Fact]
@@ -258,27 +244,6 @@ namespace alviVia.Tests {
 			Jqo untrusted = await Assert.ThrowsAsync<Jqo>(() => Within(wary.Ek()));
 			Assert.Equal(674, untrusted.n());
 			await server.Engine.S();
-		}
-
-		/// <summary>A server certificate with its key (PKCS#12, password "pw"), made for the test.</summary>
-		private static byte[] Pfx() {
-			RsaKeyPairGenerator keys = new RsaKeyPairGenerator();
-			keys.Init(new RsaKeyGenerationParameters(BigInteger.ValueOf(65537), new SecureRandom(), 2048, 12));
-			var pair = keys.GenerateKeyPair();
-			X509V3CertificateGenerator generator = new X509V3CertificateGenerator();
-			X509Name name = new X509Name("CN=127.0.0.1");
-			generator.SetSerialNumber(BigInteger.Two);
-			generator.SetIssuerDN(name);
-			generator.SetSubjectDN(name);
-			generator.SetNotBefore(DateTime.UtcNow.AddDays(-1));
-			generator.SetNotAfter(DateTime.UtcNow.AddYears(1));
-			generator.SetPublicKey(pair.Public);
-			var certificate = generator.Generate(new Asn1SignatureFactory("SHA256WITHRSA", pair.Private));
-			Pkcs12Store store = new Pkcs12StoreBuilder().Build();
-			store.SetKeyEntry("server", new AsymmetricKeyEntry(pair.Private), new[] { new X509CertificateEntry(certificate) });
-			MemoryStream pfx = new MemoryStream();
-			store.Save(pfx, "pw".ToCharArray(), new SecureRandom());
-			return pfx.ToArray();
 		}
 	}
 }
