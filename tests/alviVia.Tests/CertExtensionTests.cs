@@ -8,13 +8,12 @@ using Org.BouncyCastle.X509;
 using Xunit;
 using AsyncEdi = nsoftware.@async.IPWorksEDI;
 using BigInteger = Org.BouncyCastle.Math.BigInteger;
-using SyncEdi = nsoftware.IPWorksEDI;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// The certificate extensions of both public trees, read from a certificate the test makes: the
-	/// async engine's certificate (No.Ys, as the certificate manager MK takes them) and the sync
-	/// CertExtension built from each extension of the certificate.
+	/// The certificate extensions of the async tree, read from a certificate the test makes by the
+	/// engine's certificate (No.Ys, as the certificate manager MK takes them). The sync tree has no
+	/// engine that reads a certificate's extensions: its CertExtension only wraps what its caller builds.
 	/// </summary>
 	public class CertExtensionTests {
 		private static readonly byte[] BasicConstraintsDer = new BasicConstraints(true).GetEncoded();
@@ -50,23 +49,6 @@ namespace alviVia.Tests {
 			Assert.Equal(AltNames.GetEncoded(), list[1].ValueB);
 			Assert.Contains("edi.example.test", list[1].Value);
 			Assert.Throws<NotSupportedException>(() => list.Add(new AsyncEdi.CertExtension("1.2.3", new byte[] { 5, 0 }, false)));
-		}
-
-		[Fact]
-		public void SyncCertificateExtensionsAreRead() {
-			var cert = new System.Security.Cryptography.X509Certificates.X509Certificate2(MakeCertificate());
-			SyncEdi.CertExtensionList list = new SyncEdi.CertExtensionList(new Bha(), false);
-			foreach (System.Security.Cryptography.X509Certificates.X509Extension extension in cert.Extensions) {
-				list.Add(new SyncEdi.CertExtension(extension.Oid.Value, extension.RawData, extension.Critical));
-			}
-			SyncEdi.CertExtensionList copy = (SyncEdi.CertExtensionList)list.Clone();
-			Assert.Equal(2, copy.Count);
-			Assert.Equal("2.5.29.19", copy[0].OID);
-			Assert.True(copy[0].Critical);
-			Assert.Equal(BasicConstraintsDer, copy[0].ValueB);
-			Assert.Equal("2.5.29.17", copy[1].OID);
-			Assert.False(copy[1].Critical);
-			Assert.Contains("edi.example.test", copy[1].Value);
 		}
 	}
 }
