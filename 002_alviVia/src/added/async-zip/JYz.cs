@@ -7,24 +7,12 @@ namespace alviVia
 	/// </summary>
 	internal sealed class JYz
 	{
-		private static readonly uint[] Crc = MakeTable();
+		private static readonly uint[] Crc = Yq.table;
 		private uint key0 = 0x12345678, key1 = 0x23456789, key2 = 0x34567890;
 
 		public JYz(byte[] password)
 		{
 			foreach (byte b in password) j(b);
-		}
-
-		private static uint[] MakeTable()
-		{
-			uint[] table = new uint[256];
-			for (uint n = 0; n < 256; n++)
-			{
-				uint c = n;
-				for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320 ^ (c >> 1) : c >> 1;
-				table[n] = c;
-			}
-			return table;
 		}
 
 		public byte o()

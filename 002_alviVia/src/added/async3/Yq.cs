@@ -3,7 +3,7 @@ namespace alviVia
 	/// <summary>The CRC-32 checksum (IEEE 802.3, as zip entries and yEnc parts carry it).</summary>
 	internal sealed class Yq
 	{
-		private static readonly uint[] table = MakeTable();
+		internal static readonly uint[] table = MakeTable();
 		private uint crc = 0xFFFFFFFF;
 
 		private static uint[] MakeTable()
