@@ -95,18 +95,17 @@ namespace alviVia.Tests {
 		}
 
 		/// <summary>
-		/// A one-request HTTP server on 127.0.0.1 that hands the post to the sync GISB receiver's
-		/// engine (Bgh): the engine opens the OpenPGP envelope and builds the receipt, which is sent
-		/// back as the HTTP response.
+		/// A one-request HTTP server on 127.0.0.1 that hands the post's headers and body to a GISB
+		/// receiver's engine (through Handle) and sends back the receipt it builds.
 		/// </summary>
 		private sealed class ReceiverSite {
 			public readonly TcpListener Listener = new TcpListener(IPAddress.Loopback, 0);
-			public readonly Bgh Engine;
 			public Exception Failure;
+			private readonly Func<string, byte[], Tuple<string, byte[]>> handle;
 			private readonly Thread thread;
 
-			public ReceiverSite(Bgh engine) {
-				Engine = engine;
+			public ReceiverSite(Func<string, byte[], Tuple<string, byte[]>> handle) {
+				this.handle = handle;
 				Listener.Start();
 				thread = new Thread(Serve) { IsBackground = true };
 				thread.Start();
@@ -154,14 +153,10 @@ namespace alviVia.Tests {
 							if (n <= 0) break;
 							body.Write(chunk, 0, n);
 						}
-						Engine.GM(headers);
-						Engine.z(body.ToArray());
-						try { Engine.mw(); } catch (ewr e) { Failure = e; }
-						Engine.mo();
-						byte[] receipt = Engine.k();
-						byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\n" + Engine.u() + "Content-Length: " + receipt.Length + "\r\nConnection: close\r\n\r\n");
+						Tuple<string, byte[]> receipt = handle(headers, body.ToArray());
+						byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\n" + receipt.Item1 + "Content-Length: " + receipt.Item2.Length + "\r\nConnection: close\r\n\r\n");
 						stream.Write(answer, 0, answer.Length);
-						stream.Write(receipt, 0, receipt.Length);
+						stream.Write(receipt.Item2, 0, receipt.Item2.Length);
 						stream.Flush();
 						Thread.Sleep(200);
 					}
@@ -173,6 +168,19 @@ namespace alviVia.Tests {
 			}
 
 			public void Join() { thread.Join(30000); }
+		}
+
+		/// <summary>The sync receiver engine Bgh behind a site: it processes the post and builds the receipt.</summary>
+		private static ReceiverSite SyncSite(Bgh engine) {
+			ReceiverSite site = null;
+			site = new ReceiverSite((headers, body) => {
+				engine.GM(headers);
+				engine.z(body);
+				try { engine.mw(); } catch (ewr e) { site.Failure = e; }
+				engine.mo();
+				return Tuple.Create(engine.u(), engine.k());
+			});
+			return site;
 		}
 
 		private static Bgh Receiver(Party own, Party partner) {
@@ -212,20 +220,21 @@ namespace alviVia.Tests {
 			Party b = NewParty("Receiver <b@example.com>", "beta");
 			byte[] document = Encoding.ASCII.GetBytes("ISA*00*          *00*          *ZZ*SENDER01*ZZ*RECEIVER01~IEA*1*000000001~");
 
-			ReceiverSite site = new ReceiverSite(Receiver(b, a));
+			Bgh receiver = Receiver(b, a);
+			ReceiverSite site = SyncSite(receiver);
 			BgS sender = Sender(a, b, site.Url, document);
 			sender.hj();
 			site.Join();
 
 			Assert.Null(site.Failure);
-			Assert.Equal("SENDER01", site.Engine.o());
-			Assert.Equal("RECEIVER01", site.Engine.w());
-			Assert.Equal(document, site.Engine.B().L());
-			Assert.Equal("ok", site.Engine.ow());
+			Assert.Equal("SENDER01", receiver.o());
+			Assert.Equal("RECEIVER01", receiver.w());
+			Assert.Equal(document, receiver.B().L());
+			Assert.Equal("ok", receiver.ow());
 			// The receipt came back signed (multipart/signed, pgp-signature) and verified.
 			Assert.Equal("application/pgp-signature", sender.ca());
 			Assert.Equal("ok", sender.cz());
-			Assert.Equal(site.Engine.ox(), sender.cj());
+			Assert.Equal(receiver.ox(), sender.cj());
 		}
 
 		[Fact]
@@ -237,7 +246,8 @@ namespace alviVia.Tests {
 
 			// The sender holds another key under the receiver's user id, one the receiver has no
 			// secret for; it asks for a plain receipt, which reports the decryption error.
-			ReceiverSite site = new ReceiverSite(Receiver(b, a));
+			Bgh receiver = Receiver(b, a);
+			ReceiverSite site = SyncSite(receiver);
 			BgS sender = Sender(a, stranger, site.Url, document);
 			sender.cE("");
 			ewr refused = Assert.Throws<ewr>(() => sender.hj());
@@ -246,7 +256,59 @@ namespace alviVia.Tests {
 			Assert.Equal(662, refused.E());
 			Assert.StartsWith("EEDM699", sender.cz());
 			Assert.NotNull(site.Failure);
-			Assert.StartsWith("EEDM699", site.Engine.ow());
+			Assert.StartsWith("EEDM699", receiver.ow());
+		}
+
+		[Fact]
+		public async System.Threading.Tasks.Task AsyncSenderPostsEncryptedDocumentAsyncReceiverDecryptsAndSignsReceipt() {
+			Party a = NewParty("Sender <a@example.com>", "alpha");
+			Party b = NewParty("Receiver <b@example.com>", "beta");
+			byte[] document = Encoding.ASCII.GetBytes("ISA*00*          *00*          *ZZ*SENDER02*ZZ*RECEIVER02~IEA*1*000000002~");
+
+			// The async receiver engine GisbReceiverEngine behind the site.
+			GisbReceiverEngine receiver = new GisbReceiverEngine(null, new object());
+			receiver.SetPgpSignerKeyData(b.Secret);
+			receiver.SetPgpKeyData(Join(b.Public, a.Public));
+			await receiver.SetPgpParam("userid", b.UserId);
+			await receiver.SetPgpParam("passphrase", b.Passphrase);
+			await receiver.SetPgpParam("recipient-userid", a.UserId);
+			receiver.SetServerId("Test GISB Server");
+			ReceiverSite site = null;
+			site = new ReceiverSite((headers, body) => {
+				receiver.SetRequestHeaders(headers);
+				receiver.SetRequestBody(body);
+				try { receiver.ProcessRequest().GetAwaiter().GetResult(); } catch (Jqo e) { site.Failure = e; }
+				receiver.BuildReceipt().GetAwaiter().GetResult();
+				return Tuple.Create(receiver.GetResponseHeaders(), receiver.GetResponseBody());
+			});
+
+			// The async sender engine JBi.
+			JBi sender = new JBi(null, new object());
+			sender.gF(site.Url);
+			sender.E("SENDER02");
+			sender.S("RECEIVER02");
+			JBt data = new JBt();
+			data.M(document);
+			sender.F(data);
+			sender.cF(a.Secret);
+			sender.cM(Join(a.Public, b.Public));
+			await sender.S("userid", a.UserId);
+			await sender.S("passphrase", a.Passphrase);
+			await sender.S("recipient-userid", b.UserId);
+			sender.M(true);
+			sender.z(true);
+			sender.cE("mailto:sender@example.com");
+			await sender.gu();
+			site.Join();
+
+			Assert.Null(site.Failure);
+			Assert.Equal("SENDER02", receiver.GetFrom());
+			Assert.Equal("RECEIVER02", receiver.GetTo());
+			Assert.Equal(document, receiver.GetEdiData().t());
+			Assert.Equal("ok", receiver.GetRequestStatus());
+			Assert.Equal("application/pgp-signature", sender.gk());
+			Assert.Equal("ok", sender.gb());
+			Assert.Equal(receiver.GetTransactionId(), sender.L());
 		}
 	}
 }
