@@ -2,7 +2,7 @@ namespace alviVia
 {
 using System;
 
-	internal sealed class RnifMessageEngine : egJ
+	internal sealed class Btq : egJ
 	{
 	
 		private Bth preambleHeader = null; // The preamble header of an RNIF message
@@ -28,7 +28,7 @@ using System;
 	
 		#region Object Managment
 	
-		public RnifMessageEngine(object arg) : base(arg)
+		public Btq(object arg) : base(arg)
 		{
 			serviceHeader = new Btz(arg);
 			deliveryHeader = new BdB(arg);
@@ -47,7 +47,7 @@ using System;
 			// Exceptions from the initial reset are swallowed so that construction always
 			// completes.
 			try {
-				resetMessage();
+				Fo();
 			}
 			catch (System.Exception) {
 			}
@@ -56,37 +56,44 @@ using System;
 		#endregion
 		#region Public Properties
 	
-		public Bha Attachments()
+		/// <summary>Attachments.</summary>
+		public Bha S()
 		{
 			return serviceHeader.ix();
 		}
 	
-		public string Message()
+		/// <summary>ServiceContent.</summary>
+		public string j()
 		{
 			return serviceContent;
 		}
 	
-		public int EncryptionType()
+		/// <summary>EncryptionType.</summary>
+		public int Y()
 		{
 			return encryptionType;
 		}
 	
-		public bool BracketContentIds()
+		/// <summary>ContentIdWithBrackets setting.</summary>
+		public bool F()
 		{
 			return bracketContentIds;
 		}
 	
-		public void setBracketContentIds(bool b)
+		/// <summary>Sets ContentIdWithBrackets setting.</summary>
+		public void F(bool b)
         {
             bracketContentIds = b;
         }
 	
-		public bool RevocationCheck()
+		/// <summary>IncludePrologueAndDTD setting (XML declaration in the headers).</summary>
+		public bool o()
 		{
 			return preambleHeader.w();
 		}
 	
-		public void setRevocationCheck(bool rc)
+		/// <summary>Sets IncludePrologueAndDTD setting (XML declaration in the headers).</summary>
+		public void t(bool rc)
         {
             preambleHeader.E(rc);
 			serviceHeader.fm(rc);
@@ -100,7 +107,8 @@ using System;
 			return rnifVersion;
 		}
 	
-		public void setRNIFVersion(int v)
+		/// <summary>Sets RNIFVersion (0 for 1.1, 1 for 2.0).</summary>
+		public void H(int v)
         {
             rnifVersion = v;
 			
@@ -110,32 +118,38 @@ using System;
 			deliveryHeader.j(v);
         }
 	
-		public bool RequireEncryptedResponse()
+		/// <summary>RequireEncryption setting.</summary>
+		public bool g()
 		{
 			return requireEncryption;
 		}
 	
-		public void setRequireEncryptedResponse(bool bReq)
+		/// <summary>Sets RequireEncryption setting.</summary>
+		public void L(bool bReq)
         {
             requireEncryption = bReq;
         }
 	
-		public bool RequireSignedResponse()
+		/// <summary>RequireSignature setting.</summary>
+		public bool E()
 		{
 			return requireSignature;
 		}
 	
-		public void setRequireSignedResponse(bool bReq)
+		/// <summary>Sets RequireSignature setting.</summary>
+		public void g(bool bReq)
 		{
 			requireSignature = bReq;
 		}
 	
-		public string SigningCertEffectiveDate()
+		/// <summary>EncryptionAlgorithm.</summary>
+		public string L()
 		{
 			return smime.u();
 		}
 	
-		public etP SigningCertificate()
+		/// <summary>RecipientCert.</summary>
+		public etP D()
 		{
 			if (smime.z().Count == 0) {
 				return null;
@@ -145,57 +159,68 @@ using System;
 			}
 		}
 	
-		public etP SignCert()
+		/// <summary>the certificate that signs (and decrypts).</summary>
+		public etP k()
 		{
 			return smime.w();
 		}
 	
-		public etP EncryptionCertificate()
+		/// <summary>the certificate that verifies the partner's signature.</summary>
+		public etP P()
 		{
 			return smime.t();
 		}
 	
-		public string SigningCertSubject()
+		/// <summary>SignatureAlgorithm.</summary>
+		public string C()
 		{
 			return smime.ln();
 		}
 	
-		public bool SigningCertFlags()
+		/// <summary>ApplyBase64Encoding setting.</summary>
+		public bool V()
 		{
 			return smime.lg();
 		}
 	
-		public void setSigningCertFlags(bool cs)
+		/// <summary>Sets ApplyBase64Encoding setting.</summary>
+		public void E(bool cs)
         {
             smime.tx(cs);
         }
 	
-		public byte[] Signature()
+		/// <summary>MessageDigest setting: the signature of the last message built or read.</summary>
+		public byte[] a()
 		{
 			return signature != null ? signature : ewY.h;
 		}
 	
-		public string PreambleStandardName()
+		/// <summary>PreambleHeaderXML.</summary>
+		public string q()
 		{
 			return ((BtY)preambleHeader).n();
 		}
 	
-		public string PreambleStandardVersion()
+		/// <summary>StandardName.</summary>
+		public string w()
 		{
 			return preambleHeader.n();
 		}
 	
-		public string GlobalUsageCode()
+		/// <summary>StandardVersion.</summary>
+		public string X()
 		{
 			return preambleHeader.C();
 		}
 	
-		public string MessageTrackingID()
+		/// <summary>DeliveryHeaderXML.</summary>
+		public string z()
 		{
 			return deliveryHeader.n();
 		}
 	
-		public string ReceiverID()
+		/// <summary>MessageDateTime.</summary>
+		public string jS()
 		{
 			if (RNIFVersion() == 1) {
 				return deliveryHeader.Y();
@@ -206,7 +231,8 @@ using System;
 			else return "";
 		}
 	
-		public string ReceiverLocationID()
+		/// <summary>MessageReceiverId.</summary>
+		public string jj()
 		{
 			if (RNIFVersion() == 1) {
 				return deliveryHeader.w();
@@ -217,42 +243,50 @@ using System;
 			else return "";
 		}
 	
-		public string PIPCode()
+		/// <summary>ToPartnerClassificationCode setting.</summary>
+		public string jY()
 		{
 			return serviceHeader.ij();
 		}
 	
-		public string PIPInstanceID()
+		/// <summary>TransactionCode setting.</summary>
+		public string jF()
 		{
 			return serviceHeader.iQ();
 		}
 	
-		public string PIPVersion()
+		/// <summary>TransactionId setting.</summary>
+		public string jo()
 		{
 			return serviceHeader.iu();
 		}
 	
-		public string BusinessActionCode()
+		/// <summary>TimeToAcknowledgeAcceptance setting.</summary>
+		public string jb()
 		{
 			return serviceHeader.iz();
 		}
 	
-		public string FromRoleCode()
+		/// <summary>TimeToAcknowledgeReceipt setting.</summary>
+		public string jm()
 		{
 			return serviceHeader.Bt();
 		}
 	
-		public string ToRoleCode()
+		/// <summary>TimeToPerform setting.</summary>
+		public string jh()
 		{
 			return serviceHeader.Bi();
 		}
 	
-		public string DeliveryDateTime()
+		/// <summary>MessageReceiverLocation.</summary>
+		public string jT()
 		{
 			return deliveryHeader.t();
 		}
 	
-		public string SenderID()
+		/// <summary>MessageSenderId.</summary>
+		public string ji()
 		{
 			if (RNIFVersion() == 1) {
 				return deliveryHeader.u();
@@ -263,17 +297,20 @@ using System;
 			else return "";
 		}
 	
-		public string FromServiceCode()
+		/// <summary>FromPartnerClassificationCode setting.</summary>
+		public string jg()
 		{
 			return serviceHeader.ik();
 		}
 	
-		public string InResponseToMessageID()
+		/// <summary>MessageSenderLocation.</summary>
+		public string jN()
 		{
 			return deliveryHeader.H();
 		}
 	
-		public string SenderLocationID()
+		/// <summary>MessageTrackingId.</summary>
+		public string jE()
 		{
 			if (RNIFVersion() == 1) {
 				return deliveryHeader.i();
@@ -284,102 +321,122 @@ using System;
 			else return "";
 		}
 	
-		public bool SecureTransportRequired()
+		/// <summary>SecureTransportRequired.</summary>
+		public bool jL()
 		{
 			return deliveryHeader.k();
 		}
 	
-		public string ServiceHeaderVersion()
+		/// <summary>ServiceHeaderXML.</summary>
+		public string jU()
 		{
 			return serviceHeader.n();
 		}
 	
-		public bool NonRepudiationRequired()
+		/// <summary>ActionMessage.</summary>
+		public bool jD()
 		{
 			return serviceHeader.it();
 		}
 	
-		public string ToServiceCode()
+		/// <summary>ActionCode.</summary>
+		public string jP()
 		{
 			return serviceHeader.ii();
 		}
 	
-		public string ActionIdentityCode()
+		/// <summary>ActionMessageStandardName.</summary>
+		public string jr()
 		{
 			return serviceHeader.iB();
 		}
 	
-		public string ActionInstanceID()
+		/// <summary>ActionMessageStandardVersion.</summary>
+		public string jk()
 		{
 			return serviceHeader.ic();
 		}
 	
-		public string MessageStandard()
+		/// <summary>BusinessActivity.</summary>
+		public string jC()
 		{
 			return serviceHeader.F();
 		}
 	
-		public bool IsSynchronous()
+		/// <summary>SignalMessage.</summary>
+		public bool jV()
 		{
 			return serviceHeader.iV();
 		}
 	
-		public string StandardVersion()
+		/// <summary>SignalCode.</summary>
+		public string ja()
 		{
 			return serviceHeader.iF();
 		}
 	
-		public string TransactionCode()
+		/// <summary>SignalVersion.</summary>
+		public string jq()
 		{
 			return serviceHeader.iH();
 		}
 	
-		public string TransactionInstanceID()
+		/// <summary>FromRole.</summary>
+		public string jw()
 		{
 			return serviceHeader.D();
 		}
 	
-		public string InitiatingPartnerID()
+		/// <summary>FromService.</summary>
+		public string jX()
 		{
 			return serviceHeader.M();
 		}
 	
-		public bool AuthorizationRequired()
+		/// <summary>ReplyMessage.</summary>
+		public bool jz()
 		{
 			return serviceHeader.S();
 		}
 	
-		public string AttemptCount()
+		/// <summary>OriginalActionCode.</summary>
+		public string YS()
 		{
 			return serviceHeader.a();
 		}
 	
-		public string TimeToPerform()
+		/// <summary>OriginalMessageStandardName.</summary>
+		public string Yj()
 		{
 			return serviceHeader.k();
 		}
 	
-		public string ServiceMessageDateTime()
+		/// <summary>OriginalMessageStandardVersion.</summary>
+		public string YY()
 		{
 			return serviceHeader.w();
 		}
 	
-		public string FromPartnerID()
+		/// <summary>OriginalMessageTrackingId.</summary>
+		public string YF()
 		{
 			return serviceHeader.j();
 		}
 	
-		public string FromLocationID()
+		/// <summary>ToRole.</summary>
+		public string Yo()
 		{
 			return serviceHeader.u();
 		}
 	
-		public string ToPartnerID()
+		/// <summary>ToService.</summary>
+		public string Yb()
 		{
 			return serviceHeader.z();
 		}
 	
-		public int MessageVersion()
+		/// <summary>GlobalUsageCode.</summary>
+		public int Ym()
 		{
 			if (RNIFVersion() == 1) {
 				return serviceHeader.iN();
@@ -390,62 +447,74 @@ using System;
 			else return -1;
 		}
 	
-		public string ToLocationID()
+		/// <summary>PartnerPIPBindingId.</summary>
+		public string Yh()
 		{
 			return serviceHeader.iD();
 		}
 	
-		public string ActivityCode()
+		/// <summary>PIPCode.</summary>
+		public string YT()
 		{
 			return serviceHeader.iM();
 		}
 	
-		public string RetryCount()
+		/// <summary>PIPInstanceId.</summary>
+		public string Yi()
 		{
 			return serviceHeader.ie();
 		}
 	
-		public string ActivityInstanceID()
+		/// <summary>PIPVersion.</summary>
+		public string Yg()
 		{
 			return serviceHeader.il();
 		}
 	
-		public string SignalCode()
+		/// <summary>GlobalProcessCode setting.</summary>
+		public string YN()
 		{
 			return serviceHeader.iS();
 		}
 	
-		public Bha AdditionalParts()
+		/// <summary>QOSSpecifications.</summary>
+		public Bha YE()
 		{
 			return serviceHeader.ia();
 		}
 	
-		public bool TestMessage()
+		/// <summary>PartnerKnown.</summary>
+		public bool YL()
 		{
 			return serviceHeader.iy();
 		}
 	
-		public string ExceptionCode()
+		/// <summary>PartnerId.</summary>
+		public string YU()
 		{
 			return serviceHeader.iO();
 		}
 	
-		public string ExceptionDescription()
+		/// <summary>PartnerLocation.</summary>
+		public string YD()
 		{
 			return serviceHeader.ir();
 		}
 	
-		public string ExceptionType()
+		/// <summary>PartnerURL.</summary>
+		public string YP()
 		{
 			return serviceHeader.ip();
 		}
 	
-		public void setMessage(string s)
+		/// <summary>Sets ServiceContent.</summary>
+		public void o(string s)
 		{
 			serviceContent = s;
 		}
 	
-		public void setEncryptionType(int t)
+		/// <summary>Sets EncryptionType.</summary>
+		public void w(int t)
 		{
 			// Only the values 0, 1 and 2 are accepted; rnifSend branches on exactly these.
 			if (t < 0 || t > 2) {
@@ -454,12 +523,14 @@ using System;
 			encryptionType = t;
 		}
 	
-		public void setSigningCertEffectiveDate(string s)
+		/// <summary>Sets EncryptionAlgorithm.</summary>
+		public void V(string s)
 		{
 			smime.q(s);
 		}
 	
-		public void setSigningCertificate(etP c)
+		/// <summary>Sets RecipientCert.</summary>
+		public void D(etP c)
 		{
 			// The list is always cleared first, so it holds at most one certificate.
 			smime.z().Clear();
@@ -468,7 +539,8 @@ using System;
 			}
 		}
 	
-		public void setSignCert(etP c)
+		/// <summary>Sets the certificate that signs (and decrypts); it must hold a private key.</summary>
+		public void k(etP c)
 		{
 			// A signing certificate must carry a private key. Passing null clears it and disables
 			// signing.
@@ -478,37 +550,44 @@ using System;
 			smime.H(c);
 		}
 	
-		public void setEncryptionCertificate(etP c)
+		/// <summary>Sets the certificate that verifies the partner's signature.</summary>
+		public void n(etP c)
 		{
 			smime.M(c);
 		}
 	
-		public void setSigningCertSigningAlg(string a)
+		/// <summary>Sets SignatureAlgorithm.</summary>
+		public void X(string a)
 		{
 			smime.tt(a);
 		}
 	
-		public void setPreambleXml(string s)
+		/// <summary>Sets PreambleHeaderXML.</summary>
+		public void q(string s)
 		{
 			if (!ewa.lP(s)) preambleHeader.S(s, true);
 		}
 	
-		public void setPreambleStandardName(string s)
+		/// <summary>Sets StandardName.</summary>
+		public void i(string s)
 		{
 			preambleHeader.X(s);
 		}
 	
-		public void setPreambleStandardVersion(string s)
+		/// <summary>Sets StandardVersion.</summary>
+		public void z(string s)
 		{
 			preambleHeader.w(s);
 		}
 	
-		public void setDeliveryHeaderXml(string s)
+		/// <summary>Sets DeliveryHeaderXML.</summary>
+		public void FU(string s)
 		{
 			if (!ewa.lP(s)) deliveryHeader.S(s, true);
 		}
 	
-		public byte[] MessageData()
+		/// <summary>the HTTP body of the message built, or the packed 1.1 object.</summary>
+		public byte[] Yr()
 		{
 			if (RNIFVersion() == 0) {
 				return packedMessage;
@@ -518,7 +597,8 @@ using System;
 			}
 		}
 	
-		public void setMessageData(byte[] data)
+		/// <summary>Sets the HTTP body of a message to read, or the packed 1.1 object.</summary>
+		public void FF(byte[] data)
 		{
 			if (RNIFVersion() == 0) {
 				packedMessage = data;
@@ -528,7 +608,8 @@ using System;
 			}
 		}
 	
-		public string MessageHeaders()
+		/// <summary>the HTTP headers of the message built (2.0 only).</summary>
+		public string Yk()
 		{
 			if (RNIFVersion() == 1) {
 				return httpMessage.fh();
@@ -536,250 +617,298 @@ using System;
 			else return "";
 		}
 	
-		public void setMessageHeaders(string s)
+		/// <summary>Sets the HTTP headers of a message to read (2.0 only).</summary>
+		public void Ft(string s)
 		{
 			if (RNIFVersion() == 1) {
 				httpMessage.o(s);
 			}
 		}
 	
-		public void setGlobalUsageCode(string s)
+		/// <summary>Sets MessageDateTime.</summary>
+		public void FH(string s)
 		{
 			deliveryHeader.P(s);
 			preambleHeader.o(s);
 		}
 	
-		public void setReceiverID(string s)
+		/// <summary>Sets MessageReceiverId.</summary>
+		public void Fm(string s)
 		{
 			deliveryHeader.j(s);
 			serviceHeader.JI(s);
 		}
 	
-		public void setPIPCode(string s)
+		/// <summary>Sets ToPartnerClassificationCode setting.</summary>
+		public void Fb(string s)
 		{
 			serviceHeader.Jy(s);
 		}
 	
-		public void setPIPInstanceID(string s)
+		/// <summary>Sets TransactionCode setting.</summary>
+		public void Fr(string s)
 		{
 			serviceHeader.Je(s);
 		}
 	
-		public void setPIPVersion(string s)
+		/// <summary>Sets TransactionId setting.</summary>
+		public void FL(string s)
 		{
 			serviceHeader.Jl(s);
 		}
 	
-		public void setReceiverLocationID(string s)
+		/// <summary>Sets MessageReceiverLocation.</summary>
+		public void Fg(string s)
 		{
 			deliveryHeader.R(s);
 		}
 	
-		public void setSenderID(string s)
+		/// <summary>Sets MessageSenderId.</summary>
+		public void Fp(string s)
 		{
 			deliveryHeader.n(s);
 			serviceHeader.JQ(s);
 		}
 	
-		public void setBusinessActionCode(string s)
+		/// <summary>Sets FromPartnerClassificationCode setting.</summary>
+		public void FE(string s)
 		{
 			serviceHeader.JK(s);
 		}
 	
-		public void setSenderLocationID(string s)
+		/// <summary>Sets MessageSenderLocation.</summary>
+		public void Fo(string s)
 		{
 			deliveryHeader.C(s);
 		}
 	
-		public void setMessageTrackingID(string s)
+		/// <summary>Sets MessageTrackingId.</summary>
+		public void Fw(string s)
 		{
 			deliveryHeader.a(s);
 			serviceHeader.fs(s);
 		}
 	
-		public void setSecureTransportRequired(bool b)
+		/// <summary>Sets SecureTransportRequired.</summary>
+		public void FV(bool b)
 		{
 			deliveryHeader.B(b);
 		}
 	
-		public void setServiceHeaderXml(string s)
+		/// <summary>Sets ServiceHeaderXML.</summary>
+		public void FD(string s)
 		{
 			if (!ewa.lP(s)) serviceHeader.S(s, true);
 		}
 	
-		public void setNonRepudiationRequired(bool b)
+		/// <summary>Sets ActionMessage.</summary>
+		public void FA(bool b)
 		{
 			serviceHeader.fT(b);
 		}
 	
-		public void setFromRoleCode(string s)
+		/// <summary>Sets ActionCode.</summary>
+		public void Fs(string s)
 		{
 			serviceHeader.fO(s);
 		}
 	
-		public void setToRoleCode(string s)
+		/// <summary>Sets ActionMessageStandardName.</summary>
+		public void Fk(string s)
 		{
 			serviceHeader.fv(s);
 		}
 	
-		public void setFromServiceCode(string s)
+		/// <summary>Sets ActionMessageStandardVersion.</summary>
+		public void Fn(string s)
 		{
 			serviceHeader.fU(s);
 		}
 	
-		public void setToServiceCode(string s)
+		/// <summary>Sets BusinessActivity.</summary>
+		public void FX(string s)
 		{
 			serviceHeader.fc(s);
 		}
 	
-		public void setIsSynchronous(bool b)
+		/// <summary>Sets SignalMessage.</summary>
+		public void FJ(bool b)
 		{
 			serviceHeader.fd(b);
 		}
 	
-		public void setActionIdentityCode(string s)
+		/// <summary>Sets SignalCode.</summary>
+		public void Fq(string s)
 		{
 			serviceHeader.fG(s);
 		}
 	
-		public void setActionInstanceID(string s)
+		/// <summary>Sets SignalVersion.</summary>
+		public void Fy(string s)
 		{
 			serviceHeader.fr(s);
 		}
 	
-		public void setMessageStandard(string s)
+		/// <summary>Sets FromRole.</summary>
+		public void Fc(string s)
 		{
 			serviceHeader.fA(s);
 		}
 	
-		public void setStandardVersion(string s)
+		/// <summary>Sets FromService.</summary>
+		public void Fi(string s)
 		{
 			serviceHeader.fW(s);
 		}
 	
-		public void setAuthorizationRequired(bool b)
+		/// <summary>Sets ReplyMessage.</summary>
+		public void Fz(bool b)
 		{
 			serviceHeader.fQ(b);
 		}
 	
-		public void setTransactionCode(string s)
+		/// <summary>Sets OriginalActionCode.</summary>
+		public void tU(string s)
 		{
 			serviceHeader.fK(s);
 		}
 	
-		public void setTransactionInstanceID(string s)
+		/// <summary>Sets OriginalMessageStandardName.</summary>
+		public void tF(string s)
 		{
 			serviceHeader.fI(s);
 		}
 	
-		public void setInitiatingPartnerID(string s)
+		/// <summary>Sets OriginalMessageStandardVersion.</summary>
+		public void tt(string s)
 		{
 			serviceHeader.fy(s);
 		}
 	
-		public void setAttemptCount(string s)
+		/// <summary>Sets OriginalMessageTrackingId.</summary>
+		public void tH(string s)
 		{
 			serviceHeader.fe(s);
 		}
 	
-		public void setTimeToPerform(string s)
+		/// <summary>Sets ToRole.</summary>
+		public void tm(string s)
 		{
 			serviceHeader.fl(s);
 		}
 	
-		public void setServiceMessageDateTime(string s)
+		/// <summary>Sets ToService.</summary>
+		public void tb(string s)
 		{
 			serviceHeader.fN(s);
 		}
 	
-		public void setMessageVersion(int v)
+		/// <summary>Sets GlobalUsageCode.</summary>
+		public void tr(int v)
 		{
 			serviceHeader.fx(v);
 			preambleHeader.V(v);
 		}
 	
-		public void setFromPartnerID(string s)
+		/// <summary>Sets PartnerPIPBindingId.</summary>
+		public void tL(string s)
 		{
 			serviceHeader.ff(s);
 		}
 	
-		public void setFromLocationID(string s)
+		/// <summary>Sets PIPCode.</summary>
+		public void tg(string s)
 		{
 			serviceHeader.fJ(s);
 		}
 	
-		public void setToPartnerID(string s)
+		/// <summary>Sets PIPInstanceId.</summary>
+		public void tp(string s)
 		{
 			serviceHeader.fp(s);
 		}
 	
-		public void setToLocationID(string s)
+		/// <summary>Sets PIPVersion.</summary>
+		public void tE(string s)
 		{
 			serviceHeader.fh(s);
 		}
 	
-		public void setActivityCode(string s)
+		/// <summary>Sets GlobalProcessCode setting.</summary>
+		public void to(string s)
 		{
 			serviceHeader.fZ(s);
 		}
 	
-		public void setTestMessage(bool b)
+		/// <summary>Sets PartnerKnown.</summary>
+		public void tw(bool b)
 		{
 			serviceHeader.Js(b);
 		}
 	
-		public void setRetryCount(string s)
+		/// <summary>Sets PartnerId.</summary>
+		public void tV(string s)
 		{
 			serviceHeader.Jb(s);
 		}
 	
-		public void setActivityInstanceID(string s)
+		/// <summary>Sets PartnerLocation.</summary>
+		public void tD(string s)
 		{
 			serviceHeader.JA(s);
 		}
 	
-		public void setSignalCode(string s)
+		/// <summary>Sets PartnerURL.</summary>
+		public void tA(string s)
 		{
 			serviceHeader.JW(s);
 		}
 	
-		public void setExceptionCode(string s)
+		/// <summary>Sets TimeToAcknowledgeAcceptance setting.</summary>
+		public void ts(string s)
 		{
 			serviceHeader.JN(s);
 		}
 	
-		public void setExceptionDescription(string s)
+		/// <summary>Sets TimeToAcknowledgeReceipt setting.</summary>
+		public void tk(string s)
 		{
 			serviceHeader.Jm(s);
 		}
 	
-		public void setExceptionType(string s)
+		/// <summary>Sets TimeToPerform setting.</summary>
+		public void tn(string s)
 		{
 			serviceHeader.JT(s);
 		}
 	
-		public string InResponseToAction()
+		/// <summary>FreeFormTextAttribute setting (xml:lang of free-form text).</summary>
+		public string YC()
 		{
 			return serviceHeader.H();
 		}
 	
-		public void setInResponseToMessageID(string s)
+		/// <summary>Sets FreeFormTextAttribute setting (xml:lang of free-form text).</summary>
+		public void tX(string s)
 		{
 			deliveryHeader.w(s);
 			serviceHeader.fb(s);
 		}
 	
-		public bool RelaxedContentTypeCheck()
+		/// <summary>AllowDifferentContentType setting.</summary>
+		public bool YV()
 		{
 			return relaxedContentTypeCheck;
 		}
 	
-		public void setRelaxedContentTypeCheck(bool b)
+		/// <summary>Sets AllowDifferentContentType setting.</summary>
+		public void tJ(bool b)
 		{
 			relaxedContentTypeCheck = b;
 		}
 	
-		public string ReceivedServiceHeader()
+		/// <summary>ParsedServiceHeader setting: the service header text of the message read.</summary>
+		public string Ya()
 		{
 			return receivedServiceHeader;
 		}
@@ -919,7 +1048,7 @@ using System;
 	
 	        // Signing wraps the whole message, including any encrypted payload, so encryption
 	        // always happens before signing.
-	        if (SignCert() != null) {
+	        if (k() != null) {
 	            smime.B(true);
 	            
 	            BSK inFile = new BSK(sysMsg.fO());
@@ -930,7 +1059,7 @@ using System;
 	            smime.w((BSi)outFile);
 	            smime.E(false, true, false, 0);
 	
-	            // The signature is captured right after signing so that Signature() reports the
+	            // The signature is captured right after signing so that a() reports the
 	            // value for the message just built.
 	            signature = smime.lj();
 	
@@ -1091,7 +1220,7 @@ using System;
 				throw new ewr(3005, "Unable to parse response: Invalid MIME content type header.");
 	        }
 	
-	        setMessage(ewa.Bg(currentBody.JP(fieldIndex++).ca()));
+	        o(ewa.Bg(currentBody.JP(fieldIndex++).ca()));
 	
 	        // The attachment context passed to the service header is always cleared afterwards,
 	        // even when parsing throws.
@@ -1145,7 +1274,7 @@ using System;
 	
 	        preambleHeader.S(vdu.C(partMsg.JP(0).ca()), false);
 	        serviceHeader.S(vdu.C(partMsg.JP(1).ca()), false);
-	        setMessage(vdu.C(partMsg.JP(2).ca()));
+	        o(vdu.C(partMsg.JP(2).ca()));
 	
 	        // Read the signature length
 	        if (packedMessage.Length < headerLength + 12) {
@@ -1196,7 +1325,7 @@ using System;
 	        container.Tp(partMsg.fO());
 	
 	        // calculate counter signature if required.
-	        if (SignCert() != null) {
+	        if (k() != null) {
 	            // The signature is taken over the same header-plus-body bytes written to the
 	            // container, so the receiver can check it against the header block it extracts.
 	            edB signedData = new edB();
@@ -1231,7 +1360,7 @@ using System;
 			return "";
 		}
 
-		public void prepareMessage()
+		public void Fj()
 		{
 			if (RNIFVersion() == 0) {
 				rnifPack();
@@ -1241,7 +1370,7 @@ using System;
 			}
 		}
 
-		public void receiveResponse(bool httpOK)
+		public void tc(bool httpOK)
 		{
 			if (RNIFVersion() == 0) {
 				// do nothing.
@@ -1251,7 +1380,7 @@ using System;
 			}
 		}
 
-		public void readMessage()
+		public void FY()
 		{
 			if (RNIFVersion() == 0) {
 				rnifUnpack();
@@ -1261,7 +1390,8 @@ using System;
 			}
 		}
 
-		public void setAttachmentDirectory(string s)
+		/// <summary>Sets AttachmentOutputPath setting.</summary>
+		public void ti(string s)
 		{
 			if (s != null && (s.EndsWith("/", System.StringComparison.Ordinal) || s.EndsWith("\\", System.StringComparison.Ordinal))) {
 				attachmentDirectory = s;
@@ -1273,12 +1403,14 @@ using System;
 			}
 		}
 
-		public string AttachmentDirectory()
+		/// <summary>AttachmentOutputPath setting.</summary>
+		public string FF()
 		{
 			return attachmentDirectory;
 		}
         
-		public void setBaseDirectory(string s)
+		/// <summary>Sets the base directory AttachmentOutputPath is taken relative to.</summary>
+		public void tz(string s)
 		{
 			if (s != null && (s.EndsWith("/", System.StringComparison.Ordinal) || s.EndsWith("\\", System.StringComparison.Ordinal))) {
 				baseDirectory = s;
@@ -1288,19 +1420,19 @@ using System;
 			}
 		}
 	
-		public void resetMessage()
+		public void Fo()
 		{
 			// Resetting clears the encryption type, certificates, headers and attachments. The
 			// RNIF version and directory settings are left unchanged.
-			setEncryptionType(0);
+			w(0);
 			
 			httpMessage.S();
 			responseBody.S();
 			
 			smime.E();
-			setSignCert((etP)null);
-			setEncryptionCertificate(null);
-			setSigningCertificate((etP)null);
+			k((etP)null);
+			n(null);
+			D((etP)null);
 			
 			preambleHeader.dc();
 			deliveryHeader.dc();
