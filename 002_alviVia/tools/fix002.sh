@@ -41,7 +41,6 @@ src/alviVia/pRU.cs	the compiler state machine of JBv.4's w (the received file's 
 # ones, and the ValidationErrorDetail/GISBElement/EDIElement wrappers, were pointed at their obfuscated siblings in
 # issue 6): grouped apart in OUT_OF_BUILD.md.
 DIALECT="nsoftware/IPWorksEDI/Ftp.cs
-nsoftware/IPWorksEDI/Rnifreceiver.cs
 nsoftware/IPWorksEDI/Http.cs
 nsoftware/IPWorksEDIZen220r/Receiver.cs
 nsoftware/async/IPWorksEDI/As4client.cs

@@ -16,10 +16,10 @@ namespace nsoftware.IPWorksEDI {
 // </summary>
 [System.ComponentModel.LicenseProviderAttribute(typeof(RnifreceiverExtraValues))]
 [System.ComponentModel.DefaultEvent("OnError")]
-public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
+public class Rnifreceiver : System.ComponentModel.Component, BiS {
   public delegate void OnErrorHandler(object sender,  RnifreceiverErrorEventArgs e);
 
-  private RnifReceiverCore obj;
+  private Bta obj;
   private object syncObj;
   private string rtk;
   private License lob;
@@ -48,7 +48,7 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public Rnifreceiver(Object uiContext) : this() {
     // Runs after this() completes, so defaults and licensing are already in place when the context
     // is attached. A null argument keeps classic, non-ASP.NET behaviour.
-    if (uiContext != null) obj.setHttpContext(uiContext);
+    if (uiContext != null) obj.YY(uiContext);
   }
 
 
@@ -71,63 +71,63 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public Rnifreceiver(IContainer container, String rtk) {
     if (container != null) container.Add(this);
 
-    // EdiInternalException from the core during setup is ignored, so construction continues on to
+    // ewr from the core during setup is ignored, so construction continues on to
     // licensing with whatever defaults were applied.
     try {
       
       syncObj = new Object();
-      obj = new RnifReceiverCore(this, syncObj);
-      obj.setProductName("IPWorksEDI");
-      ((ComponentCore)obj).setBuild("8797");
+      obj = new Bta(this, syncObj);
+      ((ewY)obj).u("IPWorksEDI");
+      ((ewY)obj).E("8797");
       
       // These initial values match the DefaultValue attributes on the properties, so the designer
       // treats a new instance as unmodified. EncryptionAlgorithm is the one non-empty default,
       // "3DES".
-      obj.setActionCode("");
-      obj.setActionMessage(false);
-      obj.setActionMessageStandardName("");
-      obj.setActionMessageStandardVersion("");
-      obj.setBusinessActivity("");
-      obj.setDeliveryHeaderXML("");
-      obj.setEncryptionAlgorithm("3DES");
-      obj.setFromRole("");
-      obj.setFromService("");
-      obj.setGlobalUsageCode(0);
-      obj.setMessageDateTime("");
-      obj.setMessageReceiverId("");
-      obj.setMessageReceiverLocation("");
-      obj.setMessageSenderId("");
-      obj.setMessageSenderLocation("");
-      obj.setMessageTrackingId("");
-      obj.setOriginalActionCode("");
-      obj.setOriginalMessageStandardName("");
-      obj.setOriginalMessageStandardVersion("");
-      obj.setOriginalMessageTrackingId("");
-      obj.setPartnerId("");
-      obj.setPartnerKnown(false);
-      obj.setPartnerLocation("");
-      obj.setPartnerPIPBindingId("");
-      obj.setPartnerURL("");
-      obj.setPIPCode("");
-      obj.setPIPInstanceId("");
-      obj.setPIPVersion("");
-      obj.setPreambleHeaderXML("");
-      obj.setReplyMessage(false);
+      obj.jj("");
+      obj.jS(false);
+      obj.jY("");
+      obj.jF("");
+      obj.z("");
+      obj.D("");
+      obj.Y("3DES");
+      obj.jh("");
+      obj.jT("");
+      obj.jP(0);
+      obj.P("");
+      obj.k("");
+      obj.C("");
+      obj.V("");
+      obj.a("");
+      obj.q("");
+      obj.jg("");
+      obj.jN("");
+      obj.jE("");
+      obj.jL("");
+      obj.jq("");
+      obj.ja(false);
+      obj.jw("");
+      obj.jr("");
+      obj.jX("");
+      obj.jk("");
+      obj.jC("");
+      obj.jV("");
+      obj.g("");
+      obj.ji(false);
       // An empty array rather than null, so reading Request before any input decodes to an empty
       // string.
-      obj.setRequest(new byte[0]);
-      obj.setRequestHeadersString("");
-      obj.setSecureTransportRequired(false);
-      obj.setServiceContent("");
-      obj.setServiceHeaderXML("");
-      obj.setSignalCode("");
-      obj.setSignalMessage(false);
-      obj.setSignalVersion("");
-      obj.setStandardName("");
-      obj.setStandardVersion("");
-      obj.setToRole("");
-      obj.setToService("");
-    } catch (EdiInternalException) {
+      obj.jz(new byte[0]);
+      obj.Yj("");
+      obj.w(false);
+      obj.S("");
+      obj.X("");
+      obj.jb("");
+      obj.jo(false);
+      obj.jm("");
+      obj.E("");
+      obj.L("");
+      obj.jU("");
+      obj.jD("");
+    } catch (ewr) {
     }
 
     // An explicit key bypasses LicenseManager entirely and is checked at once. A rejected key
@@ -145,7 +145,7 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
           // Any validation failure is swallowed on this path, so construction always succeeds here
           // and lob stays null.
           try {
-            LicenseManager.CurrentContext = new RuntimeLicenseContext();
+            LicenseManager.CurrentContext = new Jat();
             LicenseManager.LockContext (licenseManagerLock);
             LicenseManager.Validate(typeof(Rnifreceiver), this);
           }
@@ -195,7 +195,7 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
       // can be derived.
       try {
         int keylen = 0;
-        rtk = LicenseHelper.GetRuntimeLicense(90, typeof(Rnifreceiver), ref keylen);
+        rtk = Jai.o(90, typeof(Rnifreceiver), ref keylen);
       } catch (Exception){
       }
       return string.IsNullOrEmpty(rtk) ? "" : rtk;
@@ -219,7 +219,7 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   /// </summary>
   private void RTKCheck() {
     if(!rtk_pass) {
-      LicenseHelper.CheckRuntimeLicense(90, typeof(Rnifreceiver), rtk);
+      Jai.u(90, typeof(Rnifreceiver), rtk);
       rtk_pass = true;
     }
   }
@@ -265,7 +265,7 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
       RnifreceiverErrorEventArgs e = new RnifreceiverErrorEventArgs();
       // Charset is copied so that handlers decode byte data the same way the Request property
       // does.
-      e.Charset = ((ComponentCore)obj).getCharset();
+      e.Charset = ((ewY)obj).H();
       e._ErrorCode = errorCode;
       e._Description = description;
       try {
@@ -278,8 +278,8 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
         }
         else OnError(this, e);
       } catch (System.Exception ex){
-        EdiInternalException exc = new EdiInternalException(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-        obj.fireUnhandledException(exc);
+        ewr exc = new ewr(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
+        obj.TT(exc);
       }
     }
   }
@@ -288,11 +288,11 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   /// Unlike FireError, this sets no Charset, never marshals through InvokeThrough, and lets handler
   /// exceptions propagate to the caller.
   /// </summary>
-  void ReportEventError(EdiInternalException ce) {
+  void ReportEventError(ewr ce) {
     if (OnError != null) {
       RnifreceiverErrorEventArgs e = new RnifreceiverErrorEventArgs();
-      e._ErrorCode = ce.getCode();
-      e._Description = ce.getDescription();
+      e._ErrorCode = ce.E();
+      e._Description = ce.P();
       OnError(this, e);
     }
   }
@@ -321,7 +321,7 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
           onEventDelegate.DynamicInvoke(this, onEventArgs);
         } finally {finished = true;}
       }, null);
-      while (!finished) SyncHelper.Wait(syncObj, 10);
+      while (!finished) ewz.F(syncObj, 10);
     }
   }
   #endregion
@@ -334,10 +334,10 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
   public object SyncRoot {
     get {
-      return ((ComponentCore)obj).getSyncRoot();
+      return ((ewY)obj).M();
     }
     set {
-      obj.setSyncRoot(value);
+      obj.Tl(value);
     }
   }
 
@@ -356,17 +356,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string ActionCode {
     get {
       try {
-        return obj.getActionCode();
+        return obj.wT();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setActionCode(value);
+        obj.jj(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -388,17 +388,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public bool ActionMessage {
     get {
       try {
-        return obj.getActionMessage();
+        return obj.wx();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setActionMessage(value);
+        obj.jS(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -419,17 +419,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string ActionMessageStandardName {
     get {
       try {
-        return obj.getActionMessageStandardName();
+        return obj.wf();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setActionMessageStandardName(value);
+        obj.jY(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -449,17 +449,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string ActionMessageStandardVersion {
     get {
       try {
-        return obj.getActionMessageStandardVersion();
+        return obj.wR();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setActionMessageStandardVersion(value);
+        obj.jF(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -477,9 +477,9 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
       try {
         // Each get builds a new wrapper over the core's collection. The false argument is passed
         // on to the wrapper.
-        return new RNIFAttachmentList(obj.getAttachments(), false);
+        return new RNIFAttachmentList(obj.w(), false);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -496,17 +496,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string BusinessActivity {
     get {
       try {
-        return obj.getBusinessActivity();
+        return obj.wU();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setBusinessActivity(value);
+        obj.z(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -523,12 +523,12 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public Certificate Certificate {
     get {
       try {
-        CertificateHandle ret = obj.getCertificate();
+        etP ret = obj.n();
         // Null from the core maps to null, so an unset certificate reads as null rather than as an
         // empty wrapper.
         return (ret == null) ? null : new Certificate(ret);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -536,9 +536,9 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
       try {
         // Null clears the certificate in the core. Otherwise the underlying handle is passed, not
         // the wrapper.
-        obj.setCertificate( value != null ? value.Unwrap() : null );
+        obj.o( value != null ? value.Unwrap() : null );
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -560,17 +560,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string DeliveryHeaderXML {
     get {
       try {
-        return obj.getDeliveryHeaderXML();
+        return obj.z();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setDeliveryHeaderXML(value);
+        obj.D(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -587,17 +587,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string EncryptionAlgorithm {
     get {
       try {
-        return obj.getEncryptionAlgorithm();
+        return obj.R();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setEncryptionAlgorithm(value);
+        obj.Y(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -616,17 +616,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
       try {
         // The integer from the core is cast to the enum without a range check, so a value outside
         // the enum's defined members is returned as is.
-        return (RnifreceiverEncryptionTypes)obj.getEncryptionType();
+        return (RnifreceiverEncryptionTypes)obj.P();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setEncryptionType((int)value);
+        obj.j((int)value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -643,17 +643,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string FromRole {
     get {
       try {
-        return obj.getFromRole();
+        return obj.wI();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setFromRole(value);
+        obj.jh(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -673,17 +673,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string FromService {
     get {
       try {
-        return obj.getFromService();
+        return obj.wC();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setFromService(value);
+        obj.jT(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -703,17 +703,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public RnifreceiverGlobalUsageCodes GlobalUsageCode {
     get {
       try {
-        return (RnifreceiverGlobalUsageCodes)obj.getGlobalUsageCode();
+        return (RnifreceiverGlobalUsageCodes)obj.wz();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setGlobalUsageCode((int)value);
+        obj.jP((int)value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -733,17 +733,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string MessageDateTime {
     get {
       try {
-        return obj.getMessageDateTime();
+        return obj.wd();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setMessageDateTime(value);
+        obj.P(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -763,17 +763,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string MessageReceiverId {
     get {
       try {
-        return obj.getMessageReceiverId();
+        return obj.ww();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setMessageReceiverId(value);
+        obj.k(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -793,17 +793,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string MessageReceiverLocation {
     get {
       try {
-        return obj.getMessageReceiverLocation();
+        return obj.wg();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setMessageReceiverLocation(value);
+        obj.C(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -823,17 +823,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string MessageSenderId {
     get {
       try {
-        return obj.getMessageSenderId();
+        return obj.wO();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setMessageSenderId(value);
+        obj.V(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -853,17 +853,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string MessageSenderLocation {
     get {
       try {
-        return obj.getMessageSenderLocation();
+        return obj.wP();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setMessageSenderLocation(value);
+        obj.a(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -880,17 +880,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string MessageTrackingId {
     get {
       try {
-        return obj.getMessageTrackingId();
+        return obj.wj();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setMessageTrackingId(value);
+        obj.q(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -910,17 +910,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string OriginalActionCode {
     get {
       try {
-        return obj.getOriginalActionCode();
+        return obj.wy();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setOriginalActionCode(value);
+        obj.jg(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -941,17 +941,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string OriginalMessageStandardName {
     get {
       try {
-        return obj.getOriginalMessageStandardName();
+        return obj.wB();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setOriginalMessageStandardName(value);
+        obj.jN(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -971,17 +971,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string OriginalMessageStandardVersion {
     get {
       try {
-        return obj.getOriginalMessageStandardVersion();
+        return obj.wh();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setOriginalMessageStandardVersion(value);
+        obj.jE(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1001,17 +1001,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string OriginalMessageTrackingId {
     get {
       try {
-        return obj.getOriginalMessageTrackingId();
+        return obj.wk();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setOriginalMessageTrackingId(value);
+        obj.jL(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1028,17 +1028,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string PartnerId {
     get {
       try {
-        return obj.getPartnerId();
+        return obj.gM();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setPartnerId(value);
+        obj.jq(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1055,17 +1055,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public bool PartnerKnown {
     get {
       try {
-        return obj.getPartnerKnown();
+        return obj.gj();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setPartnerKnown(value);
+        obj.ja(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1082,17 +1082,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string PartnerLocation {
     get {
       try {
-        return obj.getPartnerLocation();
+        return obj.gU();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setPartnerLocation(value);
+        obj.jw(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1109,17 +1109,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string PartnerPIPBindingId {
     get {
       try {
-        return obj.getPartnerPIPBindingId();
+        return obj.gd();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setPartnerPIPBindingId(value);
+        obj.jr(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1136,17 +1136,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string PartnerURL {
     get {
       try {
-        return obj.getPartnerURL();
+        return obj.ge();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setPartnerURL(value);
+        obj.jX(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1166,17 +1166,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string PIPCode {
     get {
       try {
-        return obj.getPIPCode();
+        return obj.gw();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setPIPCode(value);
+        obj.jk(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1193,17 +1193,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string PIPInstanceId {
     get {
       try {
-        return obj.getPIPInstanceId();
+        return obj.gg();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setPIPInstanceId(value);
+        obj.jC(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1223,17 +1223,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string PIPVersion {
     get {
       try {
-        return obj.getPIPVersion();
+        return obj.gO();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setPIPVersion(value);
+        obj.jV(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1250,17 +1250,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string PreambleHeaderXML {
     get {
       try {
-        return obj.getPreambleHeaderXML();
+        return obj.B();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setPreambleHeaderXML(value);
+        obj.g(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1277,9 +1277,9 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
     get {
       try {
         // Like Attachments, a new wrapper is built on every access.
-        return new QOSSpecificationList(obj.getQOSSpecifications(), false);
+        return new QOSSpecificationList(obj.gP(), false);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1296,18 +1296,18 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public Certificate RecipientCert {
     get {
       try {
-        CertificateHandle ret = obj.getRecipientCert();
+        etP ret = obj.a();
         return (ret == null) ? null : new Certificate(ret);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setRecipientCert( value != null ? value.Unwrap() : null );
+        obj.i( value != null ? value.Unwrap() : null );
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1331,17 +1331,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public bool ReplyMessage {
     get {
       try {
-        return obj.getReplyMessage();
+        return obj.wa();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setReplyMessage(value);
+        obj.ji(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1357,9 +1357,9 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public byte[] RequestB {
     get {
       try {
-        return obj.getRequest();
+        return obj.gx();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1367,9 +1367,9 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
       try {
         // The array is cloned, so later changes to the caller's buffer do not alter the stored
         // request. Null is passed through unchanged.
-        obj.setRequest( (value != null) ? ((byte[])(value.Clone())) : null );
+        obj.jz( (value != null) ? ((byte[])(value.Clone())) : null );
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1387,17 +1387,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
       try {
         // Request and RequestB share one byte buffer. The string view is decoded and encoded with
         // the component's current Charset, so changing Charset changes how the same bytes read.
-        return CharsetHelper.Decode(obj.getRequest(), ((ComponentCore)obj).getCharset());
+        return BSx.V(obj.gx(), ((ewY)obj).H());
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setRequest(CharsetHelper.Encode(value, ((ComponentCore)obj).getCharset()));
+        obj.jz(BSx.L(value, ((ewY)obj).H()));
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1409,9 +1409,9 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   /// </summary>
   public void SetRequest(byte[] value, int offset, int length) {
     try {
-      obj.setRequest(ByteArrayHelper.Copy(value, offset, length));
+      obj.jz(ewa.B(value, offset, length));
     }
-    catch (EdiInternalException ex) {
+    catch (ewr ex) {
       throw new IPWorksEDIRnifreceiverException(ex);
     }
   }
@@ -1428,9 +1428,9 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
       try {
         // Like Attachments, a new wrapper is built on every access. The parsed list and
         // RequestHeadersString are separate views of the headers.
-        return new HeaderList(obj.getRequestHeaders(), false);
+        return new HeaderList(obj.gT(), false);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1447,17 +1447,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string RequestHeadersString {
     get {
       try {
-        return obj.getRequestHeadersString();
+        return obj.gf();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setRequestHeadersString(value);
+        obj.Yj(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1478,9 +1478,9 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public RnifreceiverResponseTypes ResponseType {
     get {
       try {
-        return (RnifreceiverResponseTypes)obj.getResponseType();
+        return (RnifreceiverResponseTypes)obj.j();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1498,9 +1498,9 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public RnifreceiverRNIFVersions RNIFVersion {
     get {
       try {
-        return (RnifreceiverRNIFVersions)obj.getRNIFVersion();
+        return (RnifreceiverRNIFVersions)obj.M();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1517,17 +1517,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public bool SecureTransportRequired {
     get {
       try {
-        return obj.getSecureTransportRequired();
+        return obj.wM();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setSecureTransportRequired(value);
+        obj.w(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1547,17 +1547,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string ServiceContent {
     get {
       try {
-        return obj.getServiceContent();
+        return obj.g();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setServiceContent(value);
+        obj.S(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1574,17 +1574,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string ServiceHeaderXML {
     get {
       try {
-        return obj.getServiceHeaderXML();
+        return obj.we();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setServiceHeaderXML(value);
+        obj.X(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1604,17 +1604,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string SignalCode {
     get {
       try {
-        return obj.getSignalCode();
+        return obj.wn();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setSignalCode(value);
+        obj.jb(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1636,17 +1636,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public bool SignalMessage {
     get {
       try {
-        return obj.getSignalMessage();
+        return obj.wQ();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setSignalMessage(value);
+        obj.jo(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1667,17 +1667,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string SignalVersion {
     get {
       try {
-        return obj.getSignalVersion();
+        return obj.wV();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setSignalVersion(value);
+        obj.jm(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1694,18 +1694,18 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public Certificate SignerCert {
     get {
       try {
-        CertificateHandle ret = obj.getSignerCert();
+        etP ret = obj.C();
         return (ret == null) ? null : new Certificate(ret);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setSignerCert( value != null ? value.Unwrap() : null );
+        obj.F( value != null ? value.Unwrap() : null );
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1730,17 +1730,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string StandardName {
     get {
       try {
-        return obj.getStandardName();
+        return obj.k();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setStandardName(value);
+        obj.E(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1760,17 +1760,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string StandardVersion {
     get {
       try {
-        return obj.getStandardVersion();
+        return obj.S();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setStandardVersion(value);
+        obj.L(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1790,17 +1790,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string ToRole {
     get {
       try {
-        return obj.getToRole();
+        return obj.wl();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setToRole(value);
+        obj.jU(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1820,17 +1820,17 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string ToService {
     get {
       try {
-        return obj.getToService();
+        return obj.wS();
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
     set {
       try {
-        obj.setToService(value);
+        obj.jD(value);
       }
-      catch (EdiInternalException ex) {
+      catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
       }
     }
@@ -1839,21 +1839,21 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   #region Config
   public string Config(string configurationString) {
     // These keys are answered before RTKCheck, so they work even without a valid runtime key.
-    if (configurationString == "NodeID") return NodeInfo.GetNodeId();
+    if (configurationString == "NodeID") return BhC.F();
     // Example: the build string is "22.0" + "." + "8797", giving "22.0.8797".
     if (configurationString == "BuildInfo") return "" + "22.0" + "." + "8797";
     if (configurationString == "MajorVersion") return "" + "22";
-    if (configurationString == "LicenseInfo") return LicenseHelper.GetLicenseInfo(90, typeof(Rnifreceiver), rtk, "");
+    if (configurationString == "LicenseInfo") return Jai.E(90, typeof(Rnifreceiver), rtk, "");
     // Only a setting form ("UseFIPSCompliantAPI=...", where '=' is past position 0) triggers the
     // FIPS application, and it happens before the core sees the string. The prefix match ignores
     // case and leading whitespace.
     if (configurationString != null && configurationString.TrimStart(new char[0]).StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0)
-      LicenseHelper.ApplyFipsSetting(rtk);
+      Jai.E(rtk);
     RTKCheck();
     try {
-      return obj.config(configurationString);
+      return obj.TO(configurationString);
     }
-    catch (EdiInternalException ex) {
+    catch (ewr ex) {
       throw new IPWorksEDIRnifreceiverException(ex);
     }
   }
@@ -1871,9 +1871,9 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
     // surfaces before any parsing or I/O.
     RTKCheck();
     try {
-      obj.parseHeaders();
+      obj.gR();
     }
-    catch (EdiInternalException ex) {
+    catch (ewr ex) {
       throw new IPWorksEDIRnifreceiverException(ex);
     }
   }
@@ -1887,9 +1887,9 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public void ParseRequest() {
     RTKCheck();
     try {
-      obj.parseRequest();
+      obj.gQ();
     }
-    catch (EdiInternalException ex) {
+    catch (ewr ex) {
       throw new IPWorksEDIRnifreceiverException(ex);
     }
   }
@@ -1904,9 +1904,9 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public void ReadRequest() {
     RTKCheck();
     try {
-      obj.readRequest();
+      obj.gn();
     }
-    catch (EdiInternalException ex) {
+    catch (ewr ex) {
       throw new IPWorksEDIRnifreceiverException(ex);
     }
   }
@@ -1914,9 +1914,9 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public string RequestHeader(string header) {
     RTKCheck();
     try {
-      return obj.requestHeader(header);
+      return obj.Yo(header);
     }
-    catch (EdiInternalException ex) {
+    catch (ewr ex) {
       throw new IPWorksEDIRnifreceiverException(ex);
     }
   }
@@ -1927,9 +1927,9 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
   public void Reset() {
     RTKCheck();
     try {
-      obj.reset();
+      obj.gV();
     }
-    catch (EdiInternalException ex) {
+    catch (ewr ex) {
       throw new IPWorksEDIRnifreceiverException(ex);
     }
   }
@@ -1942,9 +1942,9 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
     try {
       // Failures from the core surface as IPWorksEDIRnifreceiverException, the same as every other
       // member of this class.
-      obj.sendResponse();
+      obj.gI();
     }
-    catch (EdiInternalException ex) {
+    catch (ewr ex) {
       throw new IPWorksEDIRnifreceiverException(ex);
     }
   }
@@ -1956,10 +1956,10 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
     RTKCheck();
     try {
       // The Stream is converted to the core's adapter type. If the conversion throws, the error is
-      // not an EdiInternalException, so it reaches the caller unwrapped.
-      obj.setAttachmentOutputStream(index, (StreamAdapter)stream);
+      // not an ewr, so it reaches the caller unwrapped.
+      obj.n(index, (BSi)stream);
     }
-    catch (EdiInternalException ex) {
+    catch (ewr ex) {
       throw new IPWorksEDIRnifreceiverException(ex);
     }
   }
@@ -1971,9 +1971,9 @@ public class Rnifreceiver : System.ComponentModel.Component, IRnifReceiverHost {
     RTKCheck();
     try {
       // Same conversion as SetAttachmentOutputStream, with the same unwrapped-failure behaviour.
-      obj.setRequestStream((StreamAdapter)inputStream);
+      obj.YF((BSi)inputStream);
     }
-    catch (EdiInternalException ex) {
+    catch (ewr ex) {
       throw new IPWorksEDIRnifreceiverException(ex);
     }
   }
