@@ -44,7 +44,6 @@ DIALECT="nsoftware/IPWorksEDI/Ftp.cs
 nsoftware/IPWorksEDI/Http.cs
 nsoftware/IPWorksEDIZen220r/Receiver.cs
 nsoftware/async/IPWorksEDI/As4client.cs
-nsoftware/async/IPWorksEDI/Rnifreceiver.cs
 nsoftware/async/IPWorksEDI/DirEntry.cs
 nsoftware/async/IPWorksEDI/DirEntryList.cs"
 mkdir -p "$OUT"

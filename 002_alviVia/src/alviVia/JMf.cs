@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using nsoftware.Async;
 using alviVia.Jce;
 
-using Jgi = alviVia.Jce.JgR;
 namespace alviVia{
 #pragma warning disable
     /// <summary>

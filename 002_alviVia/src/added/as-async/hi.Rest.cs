@@ -329,14 +329,19 @@ namespace alviVia
                     Uri current = Parse(target);
                     Uri next = new Uri(current, location);
                     if (followRedirects == 2 && next.Scheme != current.Scheme) throw new Jqo(status, "HTTP redirect to a different scheme: " + statusLine);
-                    target = next.AbsoluteUri;
-                    if (status == 303 || ((status == 301 || status == 302) && method == "POST"))
+                    bool[] allowed = { true };
+                    cW(next.AbsoluteUri, allowed);
+                    if (allowed[0])
                     {
-                        method = "GET";
-                        posting = false;
-                        dsd = 1;
+                        target = next.AbsoluteUri;
+                        if (status == 303 || ((status == 301 || status == 302) && method == "POST"))
+                        {
+                            method = "GET";
+                            posting = false;
+                            dsd = 1;
+                        }
+                        continue;
                     }
-                    continue;
                 }
                 if (status >= 400) throw new Jqo(status, "HTTP protocol error. " + statusLine);
                 return;

@@ -254,6 +254,15 @@ namespace alviVia {
 			}
 		}
 
+		/// <summary>
+		/// Reads the content of a file now; with useName the file's name becomes the part's. The
+		/// sync twin is exv.R(string, bool).
+		/// </summary>
+		public void S(string path, bool useName) {
+			z(File.ReadAllBytes(path));
+			if (useName) fileName = Path.GetFileName(path);
+		}
+
 		/// <summary>Reads the content of a stream now.</summary>
 		public async Task FH(JaJ stream) {
 			MemoryStream copy = new MemoryStream();

@@ -5,6 +5,7 @@ using System.IO;
 using System.Threading.Tasks;
 using System.Threading;
 namespace nsoftware.@async.IPWorksEDI {
+using alviVia;
 /// <summary>
 ///   The class that provides the RNIF functionality for receiving a message.
 /// </summary>
@@ -24,16 +25,8 @@ namespace nsoftware.@async.IPWorksEDI {
 ///   
 ///   To parse a message that has already been built and to have access to the value of all the properties, use the <see cref="ParseRequest"/> method.
 /// </remarks>
-#if NETSTANDARD && !NETSTANDARD2_0
-class RnifreceiverExtraValues : LicenseProvider { 
-#else
-class RnifreceiverExtraValues : LicenseProvider, ILicenseProvider {
-#endif
-#if NETSTANDARD && !NETSTANDARD2_0
+class RnifreceiverExtraValues : LicenseProvider {
 public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions) {
-#else
-public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions) {
-#endif
 if(context.UsageMode == LicenseUsageMode.Runtime)
 	return null;
 try{
@@ -41,12 +34,21 @@ string gl;
 int ret = 0;
 gl = alviVia.M.G(90, type, ref ret);
 if(ret == 0){
-	return new RuntimeLicense((Rnifreceiver)instance, gl);
+	return Keep((Rnifreceiver)instance, gl);
 }
 } catch(Exception) {
-	return new RuntimeLicense((Rnifreceiver)instance, "");
+	return Keep((Rnifreceiver)instance, "");
 }
-return new RuntimeLicense((Rnifreceiver)instance, "");
+return Keep((Rnifreceiver)instance, "");
+}
+
+/// <summary>
+/// The component keeps the key as its RuntimeLicense, and the licence holds it as bytes with a
+/// trailing NUL in the system default encoding (as the other async providers build alviVia.w).
+/// </summary>
+private static License Keep(Rnifreceiver instance, string key) {
+	instance.RuntimeLicense = key;
+	return new alviVia.w(System.Text.Encoding.Default.GetBytes(key + "\0"));
 }
 }
 
