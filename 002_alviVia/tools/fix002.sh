@@ -45,11 +45,9 @@ src/alviVia/MD_SimpleParser.cs	the async canonicalizer in the descriptive dialec
 # ones, and the ValidationErrorDetail/GISBElement/EDIElement wrappers, were pointed at their obfuscated siblings in
 # issue 6): grouped apart in OUT_OF_BUILD.md.
 DIALECT="nsoftware/IPWorksEDI/Ftp.cs
-nsoftware/IPWorksEDI/Rnifreceiver.cs
 nsoftware/IPWorksEDI/Http.cs
 nsoftware/IPWorksEDIZen220r/Receiver.cs
 nsoftware/async/IPWorksEDI/As4client.cs
-nsoftware/async/IPWorksEDI/Rnifreceiver.cs
 nsoftware/async/IPWorksEDI/DirEntry.cs
 nsoftware/async/IPWorksEDI/DirEntryList.cs"
 mkdir -p "$OUT"
