@@ -10,12 +10,12 @@ namespace alviVia
     internal sealed partial class JSo : eB, JCJ
     {
 
-        private async System.Threading.Tasks.Task cT(int statusCode, string description)
+        public override async System.Threading.Tasks.Task A(int statusCode, string description)
         {
             if (lhf != null) lhf.FireConnected(statusCode, description); // tunnel
         }
 
-        private async System.Threading.Tasks.Task OY(JCt connection, Kf input)
+        protected internal override async System.Threading.Tasks.Task Q(JCt connection, Kf input)
         {
             int remaining;
             int count;
@@ -66,7 +66,7 @@ namespace alviVia
             }
         }
 
-        private async System.Threading.Tasks.Task cp(JCt connection)
+        protected internal override async System.Threading.Tasks.Task cA(JCt connection)
         {
             await oo(connection);
 
@@ -76,7 +76,7 @@ namespace alviVia
             }
         }
 
-        private async System.Threading.Tasks.Task cx(int statusCode, string description)
+        public override async System.Threading.Tasks.Task W(int statusCode, string description)
         {
             if (lhf != null) lhf.FireDisconnected(statusCode, description); // tunnel
         }

@@ -6,8 +6,7 @@ namespace alviVia {
 	internal abstract partial class JCd : Mf {
 
 	protected internal async Task M(JCt direction, byte[] data) {
-            await d().ConfigureAwait(false);
-            await B(direction, data, 0, data.Length).ConfigureAwait(false);
+            await Send(direction, data).ConfigureAwait(false);
         }
 
 	/// <summary>
@@ -15,7 +14,7 @@ namespace alviVia {
 	/// transform set up by n. The five from mju to mjy all use meh, the inbound transform set up by
 	/// U. A direction outside these ten leaves the buffer unchanged.
 	/// </summary>
-	protected internal async Task B(JCt direction, byte[] buffer, int offset, int count) {
+	protected internal async Task B(int direction, byte[] buffer, int offset, int count) {
             await d().ConfigureAwait(false);
             switch (direction) {
                 case JCt.mjp:
@@ -52,39 +51,10 @@ namespace alviVia {
         }
 
 	/// <summary>
-	/// The MAC input is the 32-bit sequence number followed by the data. The tag is copied into
-	/// mdw, truncated to mdw's length.
+	/// Sends the first count bytes of a framed packet as they are.
 	/// </summary>
-	protected internal async Task Yh(byte[] data, int sequence) {
-            await d().ConfigureAwait(false);
-            byte[] macInput = new byte[meu + 4];
-            JqY.B(macInput, 0, JqY.b(sequence));
-            JqY.B(macInput, 4, data);
-
-            switch (mes) {
-                case false: {
-                    byte[] mac = meo.ComputeHash(macInput);
-                    Jod.B(mac, 0, mdw, 0, mdw.Length);
-                    break;
-                    }
-                case true:
-                switch (mep) {
-                    case null: {
-                        byte[] mac = meo.ComputeHash(macInput);
-                        Jod.B(mac, 0, mdw, 0, mdw.Length);
-                        break;
-                        }
-                    default: {
-                        byte[] seqBytes = JqY.bM(sequence);
-                        // UMAC uses the sequence bytes from JqY.bM as its nonce instead of
-                        // prefixing them to the data.
-                        byte[] mac = mep.Ub(data, null, seqBytes);
-                        Jod.B(mac, 0, mdw, 0, mdw.Length);
-                        break;
-                        }
-                }
-                    break;
-            }
+	protected internal async Task Yh(byte[] data, int count) {
+            await P(data, 0, count, 1).ConfigureAwait(false);
         }
 
 	protected internal async Task<Kf> UT(byte[] payload) {
@@ -154,147 +124,7 @@ namespace alviVia {
         }
 
 	protected internal async Task<Kf> Yo(Kf payload, byte[] prefix) {
-            await d().ConfigureAwait(false);
-
-            bool oldStyle = mdh;
-            bool encryptThenMac = mes;
-
-            // The header is 4 bytes, or 8 when a prefix is present. When oldStyle is false, one
-            // more byte is counted for the padding length.
-            int headerLength = prefix == null ? 4 : 8;
-            int totalLength = payload.Length + mdg + headerLength;
-            if (!oldStyle) totalLength++;
-
-            // Padding brings the total to a multiple of 8 with at least 4 bytes. A total of 21
-            // needs 3, which is raised to 11.
-            if (totalLength % 8 != 0) {
-                int padding = 8 - totalLength % 8;
-                if (padding < 4) padding += 8;
-                if (!oldStyle) mdg += padding;
-                headerLength = 4 + padding;
-            } else if (prefix == null)
-                headerLength = 12;
-            else
-                headerLength = 16;
-
-            // Packets under 16 bytes are padded up to 16.
-            if (totalLength < 16) {
-                headerLength = 16 - (totalLength - headerLength);
-                if (!oldStyle) mdg += headerLength;
-            }
-
-            byte[] packet;
-            if (prefix == null)
-                packet = new byte[payload.Length + mdg + 4];
-            else
-                packet = new byte[payload.Length + mdg + 8];
-            JqY.B(packet, 0, JqY.b(meg + mdg + 4));
-
-            JqY.B(packet, 4, JqY.b(mdg));
-            if (!oldStyle) packet[4 + (prefix == null ? 4 : 8)] = (byte)mdg;
-
-            Jod.B(payload.k(), 0, packet, prefix == null ? 8 : 12, payload.Length);
-
-            if (prefix != null) {
-                Jod.B(prefix, 0, packet, 8, prefix.Length);
-            }
-
-            // The padding bytes come from ag.UL, so they differ on every packet.
-            mmb randomPadding = ag.UL(mdg);
-            // Room for the inbound tag length mev is reserved unless oldStyle is set without
-            // encrypt-then-MAC.
-            mmb buffer = new mmb(packet.Length + (oldStyle && !encryptThenMac ? 0 : mev));
-            Jod.B(packet, 0, buffer.xc(), 0, packet.Length);
-            Jod.B(randomPadding.xc(), 0, buffer.xc(), 12 + (prefix == null ? 4 : 8), mdg);
-
-            if (oldStyle) {
-                if (mfa == null) {
-                    switch (meo is dN) {
-                        case false:
-                            throw new Jqo(1027, "Invalid Protocol operation.");
-                    }
-                    // Masking keeps the sequence number to 32 bits, so 2^32 is passed as 0.
-                    await Yh(null, (int)(mey & 4294967295L)).ConfigureAwait(false);
-                } else {
-                    await Yh(randomPadding.xc(), (int)(mey & 4294967295L)).ConfigureAwait(false);
-                }
-                switch (mes) {
-                    case false:
-                        mey++;
-                        break;
-                    case true:
-                        await B(JCt.mju, buffer.xc(), 0, buffer.xc().Length).ConfigureAwait(false);
-                        byte[] mac;
-                        switch (mep) {
-                            case null:
-                                mac = meo.ComputeHash(buffer.xc());
-                                Jod.B(mac, 0, mdw, 0, mdw.Length);
-                                break;
-                            default:
-                                byte[] seqBytes = JqY.bM((uint)mey);
-                                mac = mep.Ub(buffer.xc(), null, seqBytes);
-                                Jod.B(mac, 0, mdw, 0, mdw.Length);
-                                break;
-                        }
-                        mey++;
-                        Jod.B(mac, 0, buffer.xc(), buffer.xc().Length, mev);
-                        break;
-                }
-            }
-
-            // With encrypt-then-MAC, the first 4 bytes are left as they are and the rest is
-            // transformed.
-            if (mes) {
-                await B(JCt.mjw, buffer.xc(), 4, buffer.xc().Length - 4).ConfigureAwait(false);
-            } else {
-                byte[] plain = new byte[buffer.xc().Length - (oldStyle ? mev : 0)];
-                Jod.B(buffer.xc(), 0, plain, 0, plain.Length);
-                Jod.B(s.TransformFinalBlock(plain, 0, plain.Length), 0, buffer.xc(), 0, plain.Length);
-            }
-
-            // When oldStyle is false, the tag is computed after encryption and appended at the end
-            // of the buffer.
-            if (!oldStyle) {
-                if (mfa == null) {
-                    switch (meo is dN) {
-                        case false:
-                            throw new Jqo(1024, "Invalid Protocol operation.");
-                    }
-                    await Yh(null, (int)(mey & 4294967295L)).ConfigureAwait(false);
-                } else {
-                    mmb macInput = new mmb(buffer.xc().Length + 13);
-                    Jod.B(buffer.xc(), 0, macInput.xc(), 13, buffer.xc().Length);
-                    await Yh(macInput.xc(), (int)(mey & 4294967295L)).ConfigureAwait(false);
-                }
-                await B(JCt.mju, buffer.xc(), 0, buffer.xc().Length).ConfigureAwait(false);
-                byte[] outMac = meo.ComputeHash(buffer.xc());
-                Jod.B(outMac, 0, mdw, 0, mdw.Length);
-                mey++;
-                Jod.B(outMac, 0, buffer.xc(), buffer.xc().Length, mev);
-            }
-            return new Kf(buffer.xc());
-        }
-
-	protected internal virtual async Task d() {
-            await Jq().ConfigureAwait(false);
-	}	
-
-	/// <summary>
-	/// Runs the first 4 bytes of mdv through the inbound transform, ignoring any error. JX does the
-	/// same with 16 bytes.
-	/// </summary>
-	protected internal async Task JA() {
-            try {
-                await B(JCt.mju, mdv, 0, 4).ConfigureAwait(false);
-            } catch {
-            }
-        }
-
-	protected internal async Task JX() {
-            try {
-                await B(JCt.mju, mdv, 0, 16).ConfigureAwait(false);
-            } catch {
-            }
+            return await Yo(payload, prefix, true).ConfigureAwait(false);
         }
 
 	public void UQ(byte[] value) {
@@ -405,21 +235,6 @@ namespace alviVia {
             x(mcz.c(mda, mcy));
         }
 
-        protected internal virtual async Task cs(Kf line) {
-            // Every packet operation first awaits d. In the base class, d reads the peer's banner
-            // through Jq.
-            await d().ConfigureAwait(false);
-            // Lines build up in mdy, joined by CRLF. The first line is stored without a separator.
-            switch (mdy == null) {
-                case true:
-                    mdy = line.t();
-                    break;
-                case false:
-                    mdy = "\r\n" + line.t();
-                    break;
-            }
-        }
-
 	public void Ux(bool value) {
             mcn = value;
         }
@@ -434,30 +249,6 @@ namespace alviVia {
 
 	public long JR() {
             return this.vFd;
-        }
-
-	protected internal async Task Jq() {
-            bool found = false;
-            string line = "";
-            while (!found) {
-                // Lines are read until one contains "SSH-" in any letter case. Earlier lines are
-                // skipped.
-                byte[] raw = await br(line).ConfigureAwait(false);
-		if (raw != null) {
-                    line = JqY.z(raw);
-                    found = line.ToUpper(System.Globalization.CultureInfo.InvariantCulture).IndexOf("SSH-", System.StringComparison.Ordinal) >= 0;
-                }
-            }
-            string[] parts = JqY.Qo(line, ' ');
-            // The second-to-last space-separated token, cut to start at "SSH-" and with CRLF
-            // removed, goes into mdt. With fewer than two tokens, mdt is null.
-            if (parts.Length >= 2) {
-                mdt = JqY.Uo(StripBannerPrefix(parts[parts.Length - 2].Trim()), "\r\n");
-            } else {
-                mdt = null;
-            }
-            mdr = line.Trim();
-            await cs(new Kf(mdr)).ConfigureAwait(false);
         }
 
 	/// <summary>
@@ -489,7 +280,7 @@ namespace alviVia {
 
                 if (!computed) {
                     L secret;
-                    if (t()) {
+                    if (((Mf)this).t()) {
                         secret = mdc.c(mda, mcy);
                         mfs = secret.V().Length;
                         // A secret whose length leaves 7 over 8 is never used. Under t() the
@@ -559,7 +350,7 @@ namespace alviVia {
                 } else {
                     // Under t() JP.h receives mdc before mdb; otherwise the order is reversed. The
                     // same swap is repeated in DeriveKeyFips.
-                    if (t()) {
+                    if (((Mf)this).t()) {
                         mdi = JP.h(mdc, mdb, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName(PFd), hashInput.k(), null);
                     } else {
                         mdi = JP.h(mdb, mdc, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName(PFd), hashInput.k(), null);
@@ -696,7 +487,7 @@ namespace alviVia {
                 if (flag) {
                     temp = PFd.ComputeHash(buffer.k());
                 } else {
-                    if (t()) {
+                    if (((Mf)this).t()) {
                         temp = JP.h(mdc, mdb, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName (PFd), mbuffer.k(), buffer.k());
                     } else {
                         temp = JP.h(mdb, mdc, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName (PFd), mbuffer.k(), buffer.k());
@@ -716,7 +507,7 @@ namespace alviVia {
                     if (flag) {
                         temp = PFd.ComputeHash(buffer.k());
                     } else {
-                        if (t()) {
+                        if (((Mf)this).t()) {
                             temp = JP.h(mdc, mdb, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName (PFd), mbuffer.k(), buffer.k());
                         } else {
                             temp = JP.h(mdb, mdc, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName (PFd), mbuffer.k(), buffer.k());

@@ -11,8 +11,9 @@ namespace alviVia
         /// <summary>
         /// Resets the connection settings and state to their defaults.
         /// </summary>
-        private async Task ResetAsync()
+        public override async Task U()
         {
+            await base.U();
             // Every field is set back to its default. Values are rebuilt here, not reused, so
             // nothing from a previous connection carries over.
             this.mce = new Joi();
@@ -153,7 +154,7 @@ namespace alviVia
         /// <summary>
         /// Checks the internal channel list for channels whose idle timeout has passed.
         /// </summary>
-        private async Task CheckIdleChannelsAsync()
+        protected internal async Task Jd()
         {
             // Idle channels are only checked when both conditions hold. Otherwise the method does
             // nothing.
@@ -199,7 +200,7 @@ namespace alviVia
         /// Sends an OpenSSH keep-alive global request to the remote host.
         /// </summary>
 		/// <param name="wantReply"> Whether a response is required.  </param>
-		private async Task SendKeepAliveAsync(bool wantReply)
+		protected internal async Task UA(bool wantReply)
 		{
 			Kf packet = JCd.Ud(80);
 			// The request name is OpenSSH's keep-alive request. wantReply decides whether the
@@ -212,7 +213,7 @@ namespace alviVia
         /// <summary>
         /// Sends a keep-alive when the interval has passed, and disconnects once the keep-alive limit is reached.
         /// </summary>
-        private async Task KeepAliveAsync()
+        protected internal async Task Jm()
 		{
 			// The mfp flag keeps a second caller from starting a keep-alive while one is still
 			// running. The mfn deadline makes sure nothing is sent before the interval has passed.
@@ -259,7 +260,7 @@ namespace alviVia
 		/// Gets or sets an internal configuration setting.
 		/// </summary>
 		/// <param name="setting"> The name of the property.</param>
-		private async Task<string> ConfigAsync(Jqu setting)
+		protected internal override async Task<string> U(Jqu setting)
         {
             // Each branch either returns the current value when mx() holds or applies the new
             // value. Setter branches fall through to the empty-string return at the end.
@@ -299,7 +300,7 @@ namespace alviVia
                 else
                     this.mcl = setting.mZ();
             else if(setting.mQ("SSHKeyRenegotiate") && setting.mx())
-                await this.Jq();
+                await this.Jg();
 			else if(setting.mQ("SSHEncryptionAlgorithms"))
                 if(setting.mx())
                     return this.n();

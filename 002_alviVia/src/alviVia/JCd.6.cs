@@ -5,7 +5,7 @@ namespace alviVia
 
     internal abstract partial class JCd : Mf
     {
-        private async Task InitializeSessionAsync()
+        protected internal virtual async Task d()
         {
             mfi = false;
             // When biq is set, mdg is capped at 4096.
@@ -64,10 +64,10 @@ namespace alviVia
             gp = false;
             bO();
             await JA();
-            await Jq();
+            await Jg();
         }
 
-        private async Task ExchangeVersionsAsync()
+        protected internal async Task JA()
         {
             J(mcg);
             OY("Sending local version: \"" + mcg + "\".");
@@ -109,7 +109,7 @@ namespace alviVia
             JD(JY.bil);
         }
 
-        private async Task SendAlgorithmListAsync()
+        protected internal async Task JX()
         {
             OY("Preparing algorithm negotiation.");
             // The ext-info-c marker is advertised only when this side is the client and gd is set;
@@ -153,7 +153,7 @@ namespace alviVia
             await k(packet, true);
         }
 
-        private async Task ReadAlgorithmListAsync(Kf packet)
+        protected internal virtual async Task cs(Kf packet)
         {
             OY("Reading remote enabled algorithm list.");
             // The peer's raw list is kept for the exchange hash before any field is parsed.
@@ -247,7 +247,7 @@ namespace alviVia
             OY("Algorithm negotiation complete.");
         }
 
-        private async Task StartKeyExchangeAsync()
+        protected internal async Task Jg()
         {
             if (Ay() == false)
                 throw new Jqo(1001, "Action impossible while not connected.");
@@ -267,7 +267,7 @@ namespace alviVia
             }
         }
 
-        private async Task<JCt> CreateTcpChannelAsync(string host, int port, string originHost, int originPort)
+        protected internal async Task<JCt> H(string host, int port, string originHost, int originPort)
         {
             JCt channel = EE();
             await OpenChannelAsync(channel, host, port, originHost, originPort);
@@ -277,23 +277,23 @@ namespace alviVia
         private async Task OpenChannelAsync(JCt channel, string host, int port, string originHost, int originPort)
         {
             object[] extra = new object[] {host, port, originHost, originPort};
-            await OpenChannelAsync(channel, extra);
+            await YV(channel, extra);
         }
 
-        private async Task<JCt> CreateChannelAsync(string channelType)
+        protected internal async Task<JCt> bY(string channelType)
         {
-            JCt channel = await CreateChannelAsync(channelType, null);
+            JCt channel = await Yx(channelType, null);
             return channel;
         }
 
-        private async Task<JCt> CreateChannelAsync(string channelType, object[] extra)
+        protected internal async Task<JCt> Yx(string channelType, object[] extra)
         {
             JCt channel = NW(channelType);
-            await OpenChannelAsync(channel, extra);
+            await YV(channel, extra);
             return channel;
         }
 
-        private async Task OpenChannelAsync(JCt channel, object[] extra)
+        protected internal async Task YV(JCt channel, object[] extra)
         {
             if (Ay() == false)
                 throw new Jqo(1001, "Action impossible while not connected.");

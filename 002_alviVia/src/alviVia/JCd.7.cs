@@ -9,7 +9,7 @@ internal abstract partial class JCd : Mf
 {
     #region Methods
 
-    private async Task<bool> HandleMessageAsync(Kf message)
+    protected internal virtual async Task<bool> cc(Kf message)
     {
         JCt channel = null;
         mfn = Jod.S() + H() * 1000;
@@ -346,14 +346,14 @@ internal abstract partial class JCd : Mf
         return true;
     }
 
-    private async Task ProcessQueuedMessagesAsync()
+    protected internal async Task Ev()
     {
         while (mce.Count > 0)
         {
             Kf queued = (Kf)mce[0];
             try
             {
-                bool handled = await HandleMessageAsync(queued);
+                bool handled = await cc(queued);
                 // An unhandled message stops the queue, except for 82, which is dropped and
                 // processing continues. The finally block removes the head even on a stop or a
                 // throw, so the unhandled message is discarded rather than retried.
@@ -369,7 +369,7 @@ internal abstract partial class JCd : Mf
         }
     }
 
-    private async Task ResetBuffersAsync()
+    protected internal async Task EH()
     {
         mfd = new Jfq();
         mkl = new byte[65536];

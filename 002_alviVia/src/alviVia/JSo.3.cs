@@ -18,7 +18,7 @@ namespace alviVia
             }
         }
 
-        private async Task lnp(Joi files)
+        private async Task YA(Joi files)
         {
             // Entries in l are consumed in pairs, remote path first and local path second. The
             // loop stops when fewer than two remain or the batch already holds lhl files.

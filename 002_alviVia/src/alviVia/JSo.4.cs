@@ -165,7 +165,7 @@ internal sealed partial class JSo : eB, JCJ {
           {
             long outstanding = current.S() - current.i();
             long offset = current.S();
-            if (((current.E() != 0L && offset <= current.E()) || current.lrb.w() != 0) && (offset > current.E() || outstanding >= lgj.w()))
+            if (((current.E() != 0L && offset <= current.E()) || current.lrb.w() == 0) && !(offset > current.E() || outstanding >= lgj.w()))
             {
               Kf req = JCB.w((byte)5);
               req.Ud(current.n());

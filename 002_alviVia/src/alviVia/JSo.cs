@@ -175,7 +175,7 @@ internal sealed partial class JSo : eB, JCJ {
       {
         string text = JCB.w(this.lhc, h, transfer.cj());
         packet = JCB.w((byte)9);
-        packet.D(text, j());
+        packet.D(text, ((JY)this).j());
       }
       else
       {

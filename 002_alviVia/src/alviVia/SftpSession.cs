@@ -9,37 +9,37 @@ internal sealed partial class JSo : eB, JCJ {
     private bool lge = false;
     private bool lgf = false;
     private bool lgg = false;
+    private int f = 0;
     private int lgh = 0;
-    private int counterB = 0;
     private int lgi = 0;
     private JCt lgj = null;
     private bool lgk = true;
+    private string h = "";
     private string lgl = "";
     private string lgm = "";
     private string lgn = "";
-    private string h = "";
     private bool lgo = true;
     private JaJ lgp = null;
     private JaJ lgq = null;
-    private long startOffset = 0L;
-    private long endOffset = 0L;
+    private long s = 0L;
+    private long c = 0L;
     private int lgr = 0;
     private byte[] lgs = null;
+    private int r = 0;
     private int lgt = 0;
-    private int bufferedLength = 0;
     private byte[] lgu = null;
     private int lgv = 0;
     private Joi lgw = new Joi();
     private int lgx = 0;
-    private int requestId = 0;
+    private int b = 0;
     private byte[] lgy = alviVia.JY.bil;
     private JCe lgz = null;
     private string lha = "";
     private Joi lhb = new Joi();
+    private bool x = false;
     private bool lhc = false;
+    private bool p = true;
     private bool lhd = false;
-    private bool optionB = true;
-    private bool optionC = false;
     private int lhe = 8;
     private JCr lhf = null;
     private byte[] lhg = alviVia.JY.bin;
@@ -47,7 +47,7 @@ internal sealed partial class JSo : eB, JCJ {
     private bool lhi = false;
     private bool lhj = true;
     private int lhk = 1;
-    private Joi queue = new Joi();
+    private Joi l = new Joi();
     private int lhl = 5;
     private int lhm = 1;
     private int lhn = 2000;
@@ -58,20 +58,20 @@ internal sealed partial class JSo : eB, JCJ {
     private long lhs = 0L;
     private long lht = 0L;
     private JSr lhu = null;
+    private bool q = false;
     private bool lhv = false;
-    private bool lhw = false;
+    private bool lhw = true;
     private bool lhx = true;
-    private bool lhy = true;
-    private bool useDelegate = false;
+    private bool lhy = false;
     private Jqo lhz = null;
-    private bool lia = false;
+    private bool I = false;
     private bool lib = true;
     private bool lic = false;
-    private bool optionM = false;
-    private string textD = "";
-    private long valueA = 0L;
-    private long valueB = 0L;
-    private JCe secondaryEntry = null;
+    private bool lid = false;
+    private string lie = "";
+    private long lif = 0L;
+    private long lig = 0L;
+    private JCe lih = null;
 
     public JSo(object parent, object context) : base(parent, context) {
         if (parent is JCr) {
@@ -91,46 +91,46 @@ internal sealed partial class JSo : eB, JCJ {
         lge = false;
         lgf = false;
         lgg = false;
+        f = 0;
         lgh = 0;
-        counterB = 0;
         lgi = 0;
         lgj = null;
         lgk = true;
-        this.lgl = "";
+        this.h = "";
+        lgl = "";
         lgm = "";
         lgn = "";
-        h = "";
         lgo = true;
-        startOffset = 0;
-        endOffset = 0;
+        s = 0;
+        c = 0;
         lgr = 0;
         lhs = 0;
         lht = 0;
         lgs = null;
-        this.lgt = 0;
-        bufferedLength = 0;
+        this.r = 0;
+        lgt = 0;
         lgu = null;
         lgv = 0;
         // New collections are made instead of clearing the old ones, so a list handed out earlier
         // by P() keeps its old contents.
         lgw = new Joi();
         lgx = 0;
-        requestId = 0;
+        b = 0;
         lgy = alviVia.JY.bil;
         lgz = null;
         lha = "";
         lhb = new Joi();
+        x = false;
         lhc = false;
+        p = true;
         lhd = false;
-        optionB = true;
-        optionC = false;
         lhe = 8;
         lhg = alviVia.JY.bin;
         lhh = alviVia.JY.L;
         lhi = false;
         lhj = true;
         lhk = 1;
-        queue = new Joi();
+        l = new Joi();
         lhl = 5;
         lhm = 1;
         lho = new string[0];
@@ -172,7 +172,7 @@ internal sealed partial class JSo : eB, JCJ {
         base.G(value);
     }
     public void o(string value) {
-        lgn = value;
+        lgm = value;
     }
 
     /// <summary>
@@ -232,52 +232,52 @@ internal sealed partial class JSo : eB, JCJ {
     }
 
     public void j(bool value) {
-        lhc = value;
+        x = value;
         // Keeps the delegate, when there is one, in step with this setting.
         if (lhu != null) lhu.M(value);
     }
 
     public bool a() {
-        return lhc;
+        return x;
     }
 
     public void k(string value) {
-        h = value;
+        lgn = value;
     }
 
     public string B() {
-        return h;
+        return lgn;
     }
 
     public void E(string value) {
         // With the delegate active the path goes to it and remotePath keeps its old value. The
         // cached entry is cleared in both cases.
-        if (useDelegate) lhu.aa(value); else lgm = value;
+        if (lhy) lhu.aa(value); else lgl = value;
         lgz = null;
     }
 
     public string k() {
-        if (useDelegate) return lhu.B(); else return lgm;
+        if (lhy) return lhu.B(); else return lgl;
     }
 
     public long S() {
-        return startOffset;
+        return s;
     }
 
     public void w(long value) {
-        startOffset = value;
+        s = value;
     }
 
     public long z() {
-        return endOffset;
+        return c;
     }
 
     public void g(long value) {
-        endOffset = value;
+        c = value;
     }
-    public string CurrentPath() {
-        if (useDelegate) return lhu.w(); else {
-            return this.lgl;
+    public string wf() {
+        if (lhy) return lhu.w(); else {
+            return this.h;
         }
     }
 
@@ -542,7 +542,7 @@ internal sealed partial class JSo : eB, JCJ {
         }
     }
     private void SetCurrentPath(string value) {
-        this.lgl = value;
+        this.h = value;
     }
     private bool IsInTransferState() {
         // True only when connectionState is 3, 4 or 8.

@@ -760,7 +760,7 @@ namespace alviVia {
         }
 
         public async Task YQ() {
-            await this.Jq();
+            await this.Jg();
         }
 
         public async Task<string> n(string channelType) {

@@ -86,7 +86,7 @@ namespace alviVia {
 		}
 
 		/// <summary>Processes pending events once (DoEvents): one step of the pump (cT).</summary>
-		public Task m() {
+		public virtual Task m() {
 			return cT(0);
 		}
 

@@ -13,7 +13,7 @@ namespace alviVia {
 	/// Static helpers of the async engine (twin of the sync family's ewz): table access, waits and
 	/// signals on a lock object, file moves, array copies and socket peer details.
 	/// </summary>
-	internal static class Jq {
+	internal static partial class Jq {
 		// ----- tables -----
 
 		/// <summary>Stores value under key (replacing any value there).</summary>

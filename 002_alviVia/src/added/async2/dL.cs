@@ -13,7 +13,7 @@ namespace alviVia {
 	/// derives a key from an ECDH secret, US / UO write and read a DER ECDSA signature. The .NET
 	/// classes do the work (BouncyCastle for HMAC and DER).
 	/// </summary>
-	internal static class dL {
+	internal static partial class dL {
 		/// <summary>A new hash of the named algorithm.</summary>
 		public static HashAlgorithm F(string algorithm) {
 			return ox.Create(algorithm);
@@ -40,7 +40,7 @@ namespace alviVia {
 				case "elgamal":
 					return new gu();
 				case "ecdh":
-					return ECDiffieHellman.Create();
+					return new Ecdh();
 			}
 			throw new Jqo(702, "Could not create asymmetric algorithm: " + algorithm + ".");
 		}
@@ -151,6 +151,9 @@ namespace alviVia {
 			}
 			if (name.StartsWith("des", StringComparison.Ordinal)) {
 				return new Cipher(DES.Create());
+			}
+			if (name.StartsWith("chacha20", StringComparison.Ordinal)) {
+				return new dB();
 			}
 			if (name.StartsWith("rc2", StringComparison.Ordinal)) {
 				return new Cipher(RC2.Create());

@@ -19,7 +19,7 @@ namespace alviVia
     /// and plain text matches a common name that starts with it, an e-mail address or a thumbprint.
     /// Parsing and the store are handed on to X509Certificate2 / X509Store.
     /// </summary>
-    internal class No
+    internal partial class No
     {
         private int storeType = 99;
         private byte[] store = new byte[0];
@@ -74,6 +74,7 @@ namespace alviVia
             store = value ?? new byte[0];
             cert = null;
             xmlKey = null;
+            barePublic = null;
         }
 
         /// <summary>Sets the store type.</summary>
@@ -82,6 +83,7 @@ namespace alviVia
             storeType = value;
             cert = null;
             xmlKey = null;
+            barePublic = null;
         }
 
         /// <summary>Sets the subject and loads the certificate it picks out of the store.</summary>
@@ -98,6 +100,8 @@ namespace alviVia
         {
             cert = null;
             xmlKey = null;
+            barePublic = barePrivate = null;
+            empty = false;
             List<X509Certificate2> found = new List<X509Certificate2>();
             switch (storeType)
             {
@@ -107,6 +111,12 @@ namespace alviVia
                     break;
                 case 16:
                     LoadXml(ReadFile());
+                    return;
+                case 10:
+                    LoadSshPublic(store);
+                    return;
+                case 13:
+                    LoadSshPublic(ReadFile());
                     return;
                 case 17:
                     LoadXml(store);
@@ -125,6 +135,7 @@ namespace alviVia
                     throw new Jqo(280, "Certificate store type " + storeType + " is not supported.");
             }
             all = found.ToArray();
+            if (all.Length == 0 && privateKey && LoadPemKey(StoreBytes())) return;
             if (all.Length == 0) throw new Jqo(280, "No certificates were found in the certificate store.");
             foreach (X509Certificate2 candidate in all)
             {
@@ -296,7 +307,7 @@ namespace alviVia
 
         private X509Certificate2 Cert()
         {
-            if (cert == null && xmlKey == null) Load();
+            if (cert == null && xmlKey == null && barePublic == null && !empty) Load();
             return cert;
         }
 
@@ -433,7 +444,7 @@ namespace alviVia
         /// <summary>The key algorithm: 1 RSA, 2 DSA, 3 ECDSA, 4 EdDSA, 0 other.</summary>
         public int oY()
         {
-            if (Cert() == null) return xmlKey is RSA ? 1 : xmlKey is DSA ? 2 : 0;
+            if (Cert() == null) return barePublic != null ? BareType(barePublic) : xmlKey is RSA ? 1 : xmlKey is DSA ? 2 : 0;
             switch (cert.PublicKey.Oid.Value)
             {
                 case "1.2.840.113549.1.1.1":

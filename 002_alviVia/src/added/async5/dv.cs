@@ -13,7 +13,7 @@ namespace alviVia
     /// and A, dbq the public point's x and y; on the raw curves (3 to 6) dbs is the raw private key
     /// and dbr the raw public key. The curve tables come from BouncyCastle.
     /// </summary>
-    internal class dv
+    internal partial class dv
     {
         public int I;
         public byte[] U;

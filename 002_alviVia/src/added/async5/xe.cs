@@ -19,7 +19,7 @@ namespace alviVia
     /// RC2; CAST5, Blowfish, Twofish and IDEA to BouncyCastle's engines); the chaining modes (CBC, ECB, OFB, full-block CFB as OpenPGP uses it, CTR), the
     /// paddings, RC4 and GCM are done here on top of them; the EC parts go to BouncyCastle.
     /// </summary>
-    internal class xe
+    internal partial class xe
     {
         // ---- what a name allows ----
 

@@ -12,17 +12,20 @@ namespace alviVia {
 	/// of the ciphertext from a second one fed the plaintext, so each block comes out at once.
 	/// BouncyCastle's GCM does the work.
 	/// </summary>
-	internal class tt : ICryptoTransform {
+	internal partial class tt : ICryptoTransform {
 		private readonly bool encrypting;
 		private GcmBlockCipher cipher = new GcmBlockCipher(new AesEngine());
 		private GcmBlockCipher check;
 		private byte[] tag;
 		private readonly byte[] key;
 
-		public tt(bool encrypting, byte[] key, byte[] iv, int tagBits) {
+		public tt(bool encrypting, byte[] key, byte[] iv, int tagBits) : this(encrypting, key, iv, tagBits, null) {
+		}
+
+		public tt(bool encrypting, byte[] key, byte[] iv, int tagBits, byte[] aad) {
 			this.encrypting = encrypting;
 			this.key = key;
-			AeadParameters parameters = new AeadParameters(new KeyParameter(key), tagBits, iv);
+			AeadParameters parameters = new AeadParameters(new KeyParameter(key), tagBits, iv, aad);
 			cipher.Init(true, parameters);
 			if (!encrypting) {
 				check = new GcmBlockCipher(new AesEngine());
@@ -76,6 +79,7 @@ namespace alviVia {
 		}
 
 		public byte[] TransformFinalBlock(byte[] inputBuffer, int inputOffset, int inputCount) {
+			if (chacha != null) return ChaChaFinal(inputBuffer, inputOffset, inputCount);
 			byte[] output = new byte[cipher.GetOutputSize(inputCount)];
 			int count = cipher.ProcessBytes(inputBuffer, inputOffset, inputCount, output, 0);
 			count += cipher.DoFinal(output, count);

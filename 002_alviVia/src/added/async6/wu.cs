@@ -6,7 +6,7 @@ namespace alviVia {
 	/// is to hand out for "aes-gcm", and that the EC engine dr's ECIES sets up with e (key), Wf (IV,
 	/// of any length) and R (tag size in bits). Its transforms are tt.
 	/// </summary>
-	internal sealed class wu : SymmetricAlgorithm {
+	internal partial class wu : SymmetricAlgorithm {
 		private int tagBits = 128;
 
 		public wu() {
@@ -32,7 +32,7 @@ namespace alviVia {
 		}
 
 		public override ICryptoTransform CreateEncryptor(byte[] rgbKey, byte[] rgbIV) {
-			return new tt(true, rgbKey, rgbIV, tagBits);
+			return new tt(true, rgbKey, rgbIV, tagBits, aad);
 		}
 
 		/// <summary>A decrypting transform of the key and nonce, the AAD and the expected tag set (Ji.t in FIPS mode, else wK.ee).</summary>
@@ -43,7 +43,9 @@ namespace alviVia {
 		}
 
 		public override ICryptoTransform CreateDecryptor(byte[] rgbKey, byte[] rgbIV) {
-			return new tt(false, rgbKey, rgbIV, tagBits);
+			tt transform = new tt(false, rgbKey, rgbIV, tagBits, aad);
+			transform.l(expectedTag);
+			return transform;
 		}
 
 		public override void GenerateKey() {

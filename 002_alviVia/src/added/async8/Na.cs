@@ -19,7 +19,7 @@ namespace alviVia
     /// loaded from (PFX, PEM, XML key or a system store). PFX and PEM stores are read with BouncyCastle,
     /// system stores and XML keys with the .NET classes. gK writes a key (KC) as PKCS#8 PEM.
     /// </summary>
-    internal class Na
+    internal partial class Na
     {
         // ---- RSA ----
 
