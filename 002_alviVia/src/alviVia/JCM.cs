@@ -4,7 +4,7 @@ namespace alviVia {
 	using nsoftware.async;
 	using nsoftware.IPWorksEDI;
 	
-	internal abstract class JCM : eB {
+	internal abstract partial class JCM : eB {
 	
 		private void ResetState()
 		{
@@ -360,7 +360,7 @@ namespace alviVia {
 				// With DisconnectOnChannelClose on (the default), closing the command channel also
 				// disconnects.
 				if (B) {
-					await G();
+					await ((eB)this).G();
 				}
 			}
 		}

@@ -288,6 +288,11 @@ namespace alviVia {
 			}
 		}
 
+		/// <summary>Sends count bytes of data from offset on a channel as far as its window allows (the rest waits for a window adjust).</summary>
+		protected internal Task Y(JCt channel, byte[] data, int offset, int count) {
+			return Send(channel, JqY.S(data, offset, count));
+		}
+
 		/// <summary>Sends data on a channel and waits (up to the timeout) until all of it is out.</summary>
 		protected internal async Task n(JCt channel, byte[] data) {
 			await M(channel, data).ConfigureAwait(false);
