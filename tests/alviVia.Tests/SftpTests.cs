@@ -9,7 +9,7 @@ using Xunit;
 namespace alviVia.Tests {
 	/// <summary>
 	/// The async SFTP engine (JSo, over the SSH transport JCd/eB), driven through its actions (Y:
-	/// 1 log on, 3 download, 5 upload, 8 list, 9 make folder, 10 remove folder) against the local
+	/// 1 log on, 3 download, 4 upload, 8 list, 9 make folder, 10 remove folder) against the local
 	/// OpenSSH server of tests/servers/ssh.sh (SSH_PORT, SSH_USER, SSH_PASSWORD, SSH_KEY, SSH_ROOT).
 	/// </summary>
 	public class SftpTests {
@@ -76,7 +76,7 @@ namespace alviVia.Tests {
 				File.WriteAllBytes(Path.Combine(local, names[i]), contents[i]);
 				sftp.E(names[i]);
 				sftp.k(Path.Combine(local, names[i]));
-				await sftp.Y(5);
+				await sftp.Y(4);
 				Assert.Equal(contents[i], File.ReadAllBytes(Path.Combine(remote, names[i])));
 			}
 			sftp.E("");
@@ -92,6 +92,34 @@ namespace alviVia.Tests {
 			Assert.Equal("ssh-rsa", owner.HostKeyAlgorithm.StartsWith("rsa-sha2-", StringComparison.Ordinal) ? "ssh-rsa" : owner.HostKeyAlgorithm);
 			await sftp.r(false);
 			Assert.Empty(owner.Errors);
+		}
+
+		/// <summary>Each key exchange, cipher, MAC and compression family of the transport carries a file up and down whole.</summary>
+		[Theory]
+		[InlineData("curve25519-sha256", "chacha20-poly1305@openssh.com", "hmac-sha2-256", "none")]
+		[InlineData("ecdh-sha2-nistp256", "aes256-gcm@openssh.com", "hmac-sha2-256", "none")]
+		[InlineData("diffie-hellman-group-exchange-sha256", "aes192-ctr", "hmac-sha2-512-etm@openssh.com", "none")]
+		[InlineData("diffie-hellman-group14-sha256", "aes128-ctr", "hmac-sha1", "zlib@openssh.com")]
+		public async Task EachAlgorithmFamilyCarriesAFileWhole(string kex, string cipher, string mac, string compression) {
+			Owner owner = new Owner();
+			JSo sftp = Client(owner, Env("SSH_PASSWORD"));
+			await ((JY)sftp).U("SSHKeyExchangeAlgorithms=" + kex);
+			await ((JY)sftp).U("SSHEncryptionAlgorithms=" + cipher);
+			await ((JY)sftp).U("SSHMacAlgorithms=" + mac);
+			await ((JY)sftp).U("SSHCompressionAlgorithms=" + compression);
+			await sftp.Y(1);
+			await Folder(sftp);
+			string local = Path.Combine(Path.GetTempPath(), "sftp-" + Guid.NewGuid().ToString("N"));
+			byte[] content = new byte[150000];
+			new Random(9).NextBytes(content);
+			File.WriteAllBytes(local, content);
+			sftp.E("file.bin");
+			sftp.k(local);
+			await sftp.Y(4);
+			sftp.k(local + ".back");
+			await sftp.Y(3);
+			Assert.Equal(content, File.ReadAllBytes(local + ".back"));
+			await sftp.r(false);
 		}
 
 		[Fact]

@@ -36,8 +36,8 @@ namespace alviVia {
 
 		/// <summary>
 		/// The OPEN request of a transfer: the file (joined to the remote path) opened for reading
-		/// (download, action 3), appending (4), or writing (upload, 5: created, truncated unless it
-		/// goes on from an offset; 14 creates it without truncating). Version 5 and later use the
+		/// (download, action 3), writing (upload, 4: created, truncated unless it goes on from an
+		/// offset), appending (5) or creating it without truncating (14). Version 5 and later use the
 		/// access and disposition fields; text mode asks for text there.
 		/// </summary>
 		public static Kf a(string directory, string remoteFile, int action, long offset, int version, int transferMode, bool overwrite, bool windows, string separator, string charset) {
@@ -47,17 +47,17 @@ namespace alviVia {
 			bool writing = action == 4 || action == 5 || action == 14;
 			if (version >= 5) {
 				const int readData = 1, writeData = 2, appendData = 4, readAttributes = 0x80, writeAttributes = 0x100;
-				int access = writing ? writeData | writeAttributes | (action == 4 ? appendData : 0) : readData | readAttributes;
+				int access = writing ? writeData | writeAttributes | (action == 5 ? appendData : 0) : readData | readAttributes;
 				// Dispositions: 0 create new, 1 create or truncate, 2 open existing, 3 open or create.
-				int disposition = !writing ? 2 : action == 5 && offset == 0 ? 1 : 3;
-				int flags = disposition | (action == 4 ? 8 : 0) | (transferMode == 1 ? 0x10 : 0);
+				int disposition = !writing ? 2 : action == 4 && offset == 0 ? 1 : 3;
+				int flags = disposition | (action == 5 ? 8 : 0) | (transferMode == 1 ? 0x10 : 0);
 				packet.UA(access);
 				packet.UA(flags);
 				packet.UA(0);
 				if (version >= 4) packet.UC(1);
 			} else {
 				const int read = 1, write = 2, append = 4, create = 8, truncate = 0x10, text = 0x40;
-				int flags = !writing ? read : write | create | (action == 4 ? append : 0) | (action == 5 && offset == 0 ? truncate : 0);
+				int flags = !writing ? read : write | create | (action == 5 ? append : 0) | (action == 4 && offset == 0 ? truncate : 0);
 				if (transferMode == 1 && version >= 4) flags |= text;
 				packet.UA(flags);
 				packet.UA(0);

@@ -98,7 +98,7 @@ namespace alviVia {
 			int block = Math.Max(mei, 8);
 			if (Et()) {
 				if (held.Length < 4) return null;
-				int total = 4 + JqY.Km(held, 0) + 16;
+				int total = 4 + (mdy.StartsWith("chacha20", StringComparison.Ordinal) ? ((JCg)meh).M(held, 0, mdv, null, 0) : JqY.Km(held, 0)) + 16;
 				if (held.Length < total) return null;
 				mem = men = 0;
 				Y(held, 0, total);

@@ -29,17 +29,17 @@ namespace alviVia {
 		public static readonly string e = "/";
 
 		/// <summary>Key exchange methods, in the order offered.</summary>
-		public static readonly string[] mlz = { f, mlu, p, A, mlv, U };
+		public static readonly string[] mlz = { "curve25519-sha256", "curve25519-sha256@libssh.org", "ecdh-sha2-nistp256", "ecdh-sha2-nistp384", "ecdh-sha2-nistp521", f, mlu, p, A, mlv, U };
 		/// <summary>Server host key algorithms.</summary>
-		public static readonly string[] mme = { "rsa-sha2-512", "rsa-sha2-256", "ssh-rsa", "ssh-dss" };
-		/// <summary>Ciphers.</summary>
-		public static readonly string[] mmb = { "aes256-ctr", "aes192-ctr", "aes128-ctr", "aes256-cbc", "aes192-cbc", "aes128-cbc", "3des-ctr", "3des-cbc" };
+		public static readonly string[] mme = { "ssh-ed25519", "ecdsa-sha2-nistp256", "ecdsa-sha2-nistp384", "ecdsa-sha2-nistp521", "rsa-sha2-512", "rsa-sha2-256", "ssh-rsa", "ssh-dss" };
+		/// <summary>Ciphers (the CTR and CBC ones on .NET's AES and triple DES, GCM and ChaCha20-Poly1305 through JCg).</summary>
+		public static readonly string[] mmb = { "aes256-ctr", "aes192-ctr", "aes128-ctr", "aes256-gcm@openssh.com", "aes128-gcm@openssh.com", "chacha20-poly1305@openssh.com", "aes256-cbc", "aes192-cbc", "aes128-cbc", "3des-ctr", "3des-cbc" };
 		/// <summary>MACs.</summary>
-		public static readonly string[] mmd = { "hmac-sha2-256", "hmac-sha2-512", "hmac-sha1", "hmac-sha2-256-etm@openssh.com", "hmac-sha2-512-etm@openssh.com", "hmac-sha1-etm@openssh.com", "hmac-sha1-96", "hmac-md5" };
+		public static readonly string[] mmd = { "hmac-sha2-256-etm@openssh.com", "hmac-sha2-512-etm@openssh.com", "hmac-sha2-256", "hmac-sha2-512", "hmac-sha1-etm@openssh.com", "hmac-sha1", "hmac-sha1-96", "hmac-md5" };
 		/// <summary>Compression.</summary>
 		public static readonly string[] mmc = { "none", "zlib@openssh.com", "zlib" };
 		/// <summary>Public key signature algorithms for public key authentication.</summary>
-		public static readonly string[] mmf = { "rsa-sha2-256", "rsa-sha2-512", "ssh-rsa", "ssh-dss" };
+		public static readonly string[] mmf = { "ssh-ed25519", "ecdsa-sha2-nistp256", "ecdsa-sha2-nistp384", "ecdsa-sha2-nistp521", "rsa-sha2-256", "rsa-sha2-512", "ssh-rsa", "ssh-dss" };
 
 		/// <summary>The Diffie-Hellman group sizes in bits, and their primes (hex).</summary>
 		public static readonly int[] mmg = { 1024, 2048, 4096, 8192 };
@@ -87,9 +87,7 @@ namespace alviVia {
 
 		/// <summary>The ciphers of a list the engine supports.</summary>
 		public static string[] t(string[] values) {
-			return Keep(values, delegate(string name) {
-				return Array.IndexOf(mmb, name) >= 0 || name == "aes128-gcm@openssh.com" || name == "aes256-gcm@openssh.com" || name == "chacha20-poly1305@openssh.com";
-			});
+			return Keep(values, delegate(string name) { return Array.IndexOf(mmb, name) >= 0; });
 		}
 
 		/// <summary>The MACs of a list the engine supports.</summary>

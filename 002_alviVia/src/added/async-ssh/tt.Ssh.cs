@@ -21,12 +21,20 @@ namespace alviVia {
 			transform.additional = aad ?? new byte[0];
 			transform.tag = expected;
 			ChaChaEngine engine = new ChaChaEngine();
-			engine.Init(true, new ParametersWithIV(new KeyParameter(key, 0, 32), nonce));
+			engine.Init(true, new ParametersWithIV(new KeyParameter(key, 0, 32), Nonce(nonce)));
 			byte[] block = new byte[64];
 			engine.ProcessBytes(new byte[64], 0, 64, block, 0);
 			transform.polyKey = JqY.S(block, 0, 32);
 			transform.chacha = engine;
 			return transform;
+		}
+
+		/// <summary>The 8-byte nonce of a packet sequence number given as 4 bytes (the upper half zero).</summary>
+		internal static byte[] Nonce(byte[] nonce) {
+			if (nonce.Length >= 8) return nonce;
+			byte[] wide = new byte[8];
+			System.Buffer.BlockCopy(nonce, 0, wide, 8 - nonce.Length, nonce.Length);
+			return wide;
 		}
 
 		private byte[] Mac(byte[] data, int offset, int count) {
