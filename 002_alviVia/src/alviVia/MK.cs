@@ -9,7 +9,7 @@ namespace alviVia {
 	using System.Threading.Tasks;
 	using Microsoft.Win32;
 	
-	internal sealed class MK : alviVia.JY  {
+	internal sealed partial class MK : alviVia.JY  {
 
 		private event Mg.JU __systemStoreCallback;
 

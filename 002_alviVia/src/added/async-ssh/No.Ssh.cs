@@ -31,8 +31,9 @@ namespace alviVia {
 			empty = true;
 		}
 
-		private bool Bare() {
-			return barePublic != null;
+		/// <summary>The private key of a bare key (null when there is none).</summary>
+		internal AsymmetricKeyParameter Bare() {
+			return barePrivate;
 		}
 
 		/// <summary>An SSH public key: the blob, or "type base64 comment" text.</summary>

@@ -10,7 +10,7 @@ namespace alviVia {
 	/// UTF-8; KN/Ke/F take a named charset. Substrings take (begin, end) as in UO, or (begin).
 	/// Numbers are read and written big-endian (network order).
 	/// </summary>
-	internal static class JqY {
+	internal static partial class JqY {
 		private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
 
 		// ----- strings -----

@@ -5,7 +5,7 @@ namespace alviVia
     /// 3 an elliptic-curve key on a Weierstrass curve, held in W, and 4 a key on a raw curve (Ed25519,
     /// Ed448, X25519, X448), held in dki. The EC key slot Jxq fills it to write its key.
     /// </summary>
-    internal class KC
+    internal partial class KC
     {
         public int dkh;
         public dv W = new dv();
