@@ -36,15 +36,5 @@ namespace alviVia {
 			mml.t(2, Jt(), JG());
 			mmm.t(3, Jt(), JG());
 		}
-
-		/// <summary>The channel type (0 shell, 1 exec, 2 SCP, 3 SFTP).</summary>
-		public int NK() {
-			return mmj;
-		}
-
-		/// <summary>Sets the channel type.</summary>
-		public void NK(int value) {
-			mmj = value;
-		}
 	}
 }

@@ -50,11 +50,6 @@ namespace alviVia {
 			name = channelName ?? "";
 		}
 
-		/// <summary>The session the channel belongs to.</summary>
-		protected internal JCd Session() {
-			return session;
-		}
-
 		/// <summary>Binds the channel to a session (null: unbound).</summary>
 		public void UK(JCd value) {
 			session = value;
