@@ -1,12 +1,8 @@
 using System;
 
 namespace alviVia {
-	/// <summary>JqY members of the certificate manager: F base64-encodes bytes, QN keeps the last count characters of a text (a friendly name from a tick count), UK gives a store name as the manager lists it (upper case).</summary>
+	/// <summary>JqY members of the certificate manager: QN keeps the last count characters of a text (a friendly name from a tick count), UK gives a store name as the manager lists it (upper case).</summary>
 	internal static partial class JqY {
-		public static byte[] F(byte[] value) {
-			return Ux(Convert.ToBase64String(value));
-		}
-
 		public static string QN(int count, string value) {
 			if (value == null) return "";
 			return value.Length <= count ? value : value.Substring(value.Length - count);
