@@ -26,7 +26,7 @@ namespace alviVia
         /// <summary>What was held back: the unfinished start of data that was never armoured; throws when an armour was not closed.</summary>
         public byte[] w()
         {
-            if (inBody && !Same(buffer.H(), end)) throw new Jqo(10000, "Invalid PEM data.");
+            if (inBody && !JqY.Qr(buffer.H(), end)) throw new Jqo(10000, "Invalid PEM data.");
             if (lookingForBegin && !inBody && buffer.D() > 0)
             {
                 byte[] pending = buffer.H();
@@ -123,13 +123,6 @@ namespace alviVia
         private static bool StartsWith(byte[] pattern, byte[] data)
         {
             for (int i = 0; i < data.Length && i < pattern.Length; i++) if (pattern[i] != data[i]) return false;
-            return true;
-        }
-
-        private static bool Same(byte[] a, byte[] b)
-        {
-            if (a.Length != b.Length) return false;
-            for (int i = 0; i < a.Length; i++) if (a[i] != b[i]) return false;
             return true;
         }
     }

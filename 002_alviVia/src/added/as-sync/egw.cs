@@ -265,7 +265,7 @@ namespace alviVia
             {
                 system.Open(OpenFlags.ReadOnly | OpenFlags.OpenExistingOnly);
                 foreach (X509Certificate2 c in system.Certificates)
-                    if (c.HasPrivateKey && Same(c.RawData, cert.vh())) return c.PrivateKey;
+                    if (c.HasPrivateKey && ewa.US(c.RawData, cert.vh())) return c.PrivateKey;
             }
             finally
             {
@@ -302,7 +302,7 @@ namespace alviVia
                 if (!store.IsKeyEntry(alias)) continue;
                 AsymmetricKeyParameter key = store.GetKey(alias).Key;
                 X509CertificateEntry entry = store.GetCertificate(alias);
-                if (entry != null && Same(entry.Certificate.GetEncoded(), cert.vh())) return key;
+                if (entry != null && ewa.US(entry.Certificate.GetEncoded(), cert.vh())) return key;
                 if (first == null) first = key;
             }
             return first;
@@ -347,13 +347,6 @@ namespace alviVia
                 if (key != null && key.IsPrivate) return key;
             }
             return null;
-        }
-
-        private static bool Same(byte[] a, byte[] b)
-        {
-            if (a == null || b == null || a.Length != b.Length) return false;
-            for (int i = 0; i < a.Length; i++) if (a[i] != b[i]) return false;
-            return true;
         }
     }
 }
