@@ -1,15 +1,9 @@
-using System;
-
 namespace alviVia
 {
     /// <summary>The async engine's error raised while accepting a received file name.</summary>
     internal sealed class JhC : Jqo
     {
         public JhC(int code, string message) : base(code, message)
-        {
-        }
-
-        public JhC(Exception inner, int code, string message) : base(inner, code, message)
         {
         }
     }

@@ -251,9 +251,6 @@ namespace alviVia
 
         // ---- requests ----
 
-        /// <summary>GET: fetches the URL.</summary>
-        public Task B(string target) { return Request("GET", 1, target); }
-
         /// <summary>HEAD: fetches the headers of the URL.</summary>
         public new Task C(string target) { return Request("HEAD", 3, target); }
 

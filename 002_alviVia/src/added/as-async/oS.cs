@@ -1,1 +1,1 @@
-namespace alviVia { internal interface oS { void FireError(int code, string description); } }
+namespace alviVia { internal interface oS { } }

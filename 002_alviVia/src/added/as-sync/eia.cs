@@ -1,8 +1,7 @@
 namespace alviVia
 {
-    /// <summary>The errors of the sync AS receiving engines (BwJ) as their owners take them.</summary>
+    /// <summary>An interface the sync AS2 receiving engine (BwJ) implements; nothing calls through it.</summary>
     internal interface eia
     {
-        void FireError(int code, string description);
     }
 }

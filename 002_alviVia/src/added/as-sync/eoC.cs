@@ -1,15 +1,9 @@
-using System;
-
 namespace alviVia
 {
     /// <summary>The engine's error raised while accepting a received file name.</summary>
     internal sealed class eoC : ewr
     {
         public eoC(int code, string message) : base(code, message)
-        {
-        }
-
-        public eoC(Exception inner, int code, string message) : base(inner, code, message)
         {
         }
     }

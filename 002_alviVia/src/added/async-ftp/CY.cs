@@ -107,15 +107,6 @@ namespace alviVia {
 			await A(code, "").ConfigureAwait(false);
 		}
 
-		/// <summary>The pending connections a listener keeps (ConnectionBacklog).</summary>
-		public int n() {
-			return backlog;
-		}
-
-		public void S(int value) {
-			backlog = value;
-		}
-
 		/// <summary>Sets the owner that hears the connection's TLS events.</summary>
 		public void Dy(object owner) {
 			G(owner);
