@@ -45,11 +45,17 @@ namespace alviVia.Tests {
 			return new KeyValuePair<string, byte[]>(mdn.o(), mdn.B());
 		}
 
-		[Fact]
-		public async Task As2SignedEncryptedMessageGetsAVerifiedSignedMdn() {
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)] // UsePlatformHTTPClient: the request goes through HttpWebRequest (hi.DoPlatformHttpMethod), not the engine's socket
+		public async Task As2SignedEncryptedMessageGetsAVerifiedSignedMdn(bool platform) {
 			List<JPv> received = new List<JPv>();
 			using (SyncAsTests.Host host = new SyncAsTests.Host((h, b) => Receive(h, b, received, false))) {
 				JJJ sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
+				if (platform) {
+					await sender.U(new Jqu("UsePlatformHTTPClient=true"));
+					Assert.Equal("True", await sender.U(new Jqu("UsePlatformHTTPClient")));
+				}
 				await sender.Ly();
 				Assert.Null(host.Error);
 				Assert.Equal(SyncAsTests.Edi, Encoding.ASCII.GetString(received[0].n().t()));
@@ -58,24 +64,6 @@ namespace alviVia.Tests {
 				Assert.Contains("processed", mdn.n());
 				Assert.DoesNotContain("error", mdn.n().ToLowerInvariant());
 				Assert.Equal(sender.ww().Split(',')[0].Trim(), mdn.M().Split(',')[0].Trim());
-			}
-		}
-
-		[Fact]
-		public async Task As2ThroughThePlatformHttpClientGetsAVerifiedSignedMdn() {
-			// UsePlatformHTTPClient: the request goes through HttpWebRequest (hi.DoPlatformHttpMethod) instead of the engine's socket.
-			List<JPv> received = new List<JPv>();
-			using (SyncAsTests.Host host = new SyncAsTests.Host((h, b) => Receive(h, b, received, false))) {
-				JJJ sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
-				await sender.U(new Jqu("UsePlatformHTTPClient=true"));
-				Assert.Equal("True", await sender.U(new Jqu("UsePlatformHTTPClient")));
-				await sender.Ly();
-				Assert.Null(host.Error);
-				Assert.Equal(SyncAsTests.Edi, Encoding.ASCII.GetString(received[0].n().t()));
-				JBu mdn = sender.wd();
-				Assert.True(mdn.X());
-				Assert.Contains("processed", mdn.n());
-				Assert.DoesNotContain("error", mdn.n().ToLowerInvariant());
 			}
 		}
 

@@ -84,10 +84,6 @@ namespace alviVia.Tests {
 			return sender;
 		}
 
-		private static KeyValuePair<string, byte[]> Receive(string headers, byte[] body, List<BwJ> received) {
-			return Receive(headers, body, received, false);
-		}
-
 		private static KeyValuePair<string, byte[]> Receive(string headers, byte[] body, List<BwJ> received, bool change) {
 			if (change) body[body.Length / 2] ^= 0x55;
 			BwJ receiver = new BwJ(null, new object());
@@ -108,7 +104,7 @@ namespace alviVia.Tests {
 		[Fact]
 		public void As2SignedEncryptedMessageGetsAVerifiedSignedMdn() {
 			List<BwJ> received = new List<BwJ>();
-			using (Host host = new Host((h, b) => Receive(h, b, received))) {
+			using (Host host = new Host((h, b) => Receive(h, b, received, false))) {
 				Bww sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
 				sender.Wk();
 				Assert.Null(host.Error);
