@@ -12,7 +12,8 @@ namespace alviVia.Tests {
 	/// attachment over 127.0.0.1 to a web host the test plays, which hands it to the sync
 	/// receiver's engine (Bta); the receiver verifies the signature, reads the service header,
 	/// content and attachment, and answers with a signed receipt acknowledgement that the sender
-	/// verifies. A message whose signed content was changed on the way is refused.
+	/// verifies. A message whose signed content was changed on the way is refused. The async
+	/// engines (sender JMY, receiver JMf) do the same exchange.
 	/// </summary>
 	public class RnifTests {
 		private const string Content = "<?xml version=\"1.0\"?><Pip3A4PurchaseOrderRequest><PurchaseOrder>42</PurchaseOrder></Pip3A4PurchaseOrderRequest>";
@@ -57,6 +58,19 @@ namespace alviVia.Tests {
 			public bool ActionMessage;
 			public byte[] Attachment;
 			public int Attachments;
+		}
+
+		/// <summary>The reply a receiver engine wrote to a file (responseToFile): its headers, less the Content-Length the host writes, and its body.</summary>
+		private static KeyValuePair<string, byte[]> ReplyFile(byte[] written) {
+			string text = Encoding.ASCII.GetString(written);
+			int end = text.IndexOf("\r\n\r\n", StringComparison.Ordinal);
+			string replyHeaders = text.Substring(0, end + 2);
+			byte[] replyBody = new byte[written.Length - end - 4];
+			Buffer.BlockCopy(written, end + 4, replyBody, 0, replyBody.Length);
+			StringBuilder kept = new StringBuilder();
+			foreach (string line in replyHeaders.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries))
+				if (!line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)) kept.Append(line).Append("\r\n");
+			return new KeyValuePair<string, byte[]>(kept.ToString(), replyBody);
 		}
 
 		/// <summary>The receiver engine reads the post and answers with a signed receipt acknowledgement.</summary>
@@ -110,17 +124,7 @@ namespace alviVia.Tests {
 			try {
 				receiver.TO("responseToFile=" + file);
 				receiver.gI();
-				byte[] written = File.ReadAllBytes(file);
-				string text = Encoding.ASCII.GetString(written);
-				int end = text.IndexOf("\r\n\r\n", StringComparison.Ordinal);
-				string replyHeaders = text.Substring(0, end + 2);
-				byte[] replyBody = new byte[written.Length - end - 4];
-				Buffer.BlockCopy(written, end + 4, replyBody, 0, replyBody.Length);
-				// The file holds a Content-Length line the host writes itself.
-				StringBuilder kept = new StringBuilder();
-				foreach (string line in replyHeaders.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries))
-					if (!line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)) kept.Append(line).Append("\r\n");
-				return new KeyValuePair<string, byte[]>(kept.ToString(), replyBody);
+				return ReplyFile(File.ReadAllBytes(file));
 			} finally {
 				File.Delete(file);
 			}
@@ -163,6 +167,110 @@ namespace alviVia.Tests {
 				Assert.Throws<ewr>(() => sender.mk()); // the reply is no RNIF message
 				Assert.Null(host.Error);
 				Assert.Single(failures);
+			}
+		}
+
+		// ----- the async engines: sender JMY, receiver JMf -----
+
+		private static JMY AsyncSender(string url) {
+			JMY sender = new JMY(null, new object());
+			sender.gF(url);
+			sender.S(new No(3, AsTestCerts.SenderPfx, "pw", "*")); // signs the message
+			sender.M(new No(AsTestCerts.ReceiverDer)); // verifies the signed receipt
+			sender.w("RosettaNet");
+			sender.j("V02.00");
+			sender.z("20260101T120000.000Z");
+			sender.iB("123456789");
+			sender.it("987654321");
+			sender.iV("MSG-1001");
+			sender.iu(0);
+			sender.Bt("3A4");
+			sender.BB("V02.00");
+			sender.Bi("PIP-1001");
+			sender.iN("Request Purchase Order");
+			sender.iD(true);
+			sender.iM("Purchase Order Request Action");
+			sender.ie("Guideline");
+			sender.il("V02.00");
+			sender.iO("Buyer");
+			sender.ij("Seller");
+			sender.ir("Buyer Service");
+			sender.iQ("Seller Service");
+			sender.t(Content);
+			sender.M().Add(new JMh(Attachment, "drawing.pdf", "", "Order drawing", "application/pdf"));
+			return sender;
+		}
+
+		private static KeyValuePair<string, byte[]> AsyncReceive(string headers, byte[] body, List<Seen> received) {
+			return AsyncReceiveTask(headers, body, received).GetAwaiter().GetResult();
+		}
+
+		private static async System.Threading.Tasks.Task<KeyValuePair<string, byte[]>> AsyncReceiveTask(string headers, byte[] body, List<Seen> received) {
+			JMf receiver = new JMf(null, new object());
+			receiver.t(new No(3, AsTestCerts.ReceiverPfx, "pw", "*")); // signs the reply
+			receiver.D(new No(AsTestCerts.SenderDer)); // verifies the message
+			await receiver.U("RequireSignature=true");
+			receiver.Oy(headers);
+			receiver.OE(body);
+			await receiver.NA();
+			await receiver.NW();
+			received.Add(new Seen {
+				Version = receiver.eI(), ResponseType = receiver.eK(), Content = receiver.eW(), PipCode = receiver.lG(),
+				ActionCode = receiver.lc(), TrackingId = receiver.eJ(), ActionMessage = receiver.ls(),
+				Attachments = receiver.eA().Count, Attachment = receiver.eA().Count > 0 ? ((JMh)receiver.eA()[0]).a() : null
+			});
+
+			string trackingId = receiver.eJ();
+			await receiver.NK();
+			receiver.t(new No(3, AsTestCerts.ReceiverPfx, "pw", "*"));
+			receiver.V("RosettaNet");
+			receiver.H("V02.00");
+			receiver.i("20260101T120001.000Z");
+			receiver.X("987654321");
+			receiver.g("123456789");
+			receiver.n("MSG-1002");
+			receiver.EX(0);
+			receiver.EL("3A4");
+			receiver.En("V02.00");
+			receiver.EA("PIP-1001");
+			receiver.EE("Request Purchase Order");
+			receiver.Ec(true);
+			receiver.ED("Receipt Acknowledgment");
+			receiver.Et("V02.00");
+			receiver.ES("Seller");
+			receiver.Eg("Buyer");
+			receiver.EM("Seller Service");
+			receiver.EB("Buyer Service");
+			receiver.Ei(trackingId);
+			receiver.EH("Purchase Order Request Action");
+			receiver.E("<?xml version=\"1.0\"?><ReceiptAcknowledgment/>");
+			string file = Path.GetTempFileName();
+			try {
+				await receiver.U("responseToFile=" + file);
+				await receiver.NI();
+				return ReplyFile(File.ReadAllBytes(file));
+			} finally {
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
+		public async System.Threading.Tasks.Task AsyncSignedMessageWithAttachmentIsVerifiedAndAcknowledged() {
+			List<Seen> received = new List<Seen>();
+			using (SyncAsTests.Host host = new SyncAsTests.Host((h, b) => AsyncReceive(h, b, received))) {
+				JMY sender = AsyncSender("http://127.0.0.1:" + host.Port + "/rnif");
+				await sender.wf();
+				Assert.Null(host.Error);
+				Seen seen = received[0];
+				Assert.Equal(1, seen.Version);
+				Assert.Equal(0, seen.ResponseType);
+				Assert.Equal(Content, seen.Content);
+				Assert.Equal("3A4", seen.PipCode);
+				Assert.Equal("Purchase Order Request Action", seen.ActionCode);
+				Assert.Equal("MSG-1001", seen.TrackingId);
+				Assert.True(seen.ActionMessage);
+				Assert.Equal(1, seen.Attachments);
+				Assert.Equal(Attachment, seen.Attachment);
 			}
 		}
 	}

@@ -814,6 +814,16 @@ internal sealed class JMC : Md {
       await httpMessage.nn(); 
     }
 
+    /// <summary>
+    /// The media type of a Content-Type value, without its parameters ("multipart/signed; ..."
+    /// gives "multipart/signed"): the part types below are compared whole, as the sync twin Btq
+    /// compares exv.F().
+    /// </summary>
+    private static String MediaType(String contentType) {
+      int semicolon = contentType.IndexOf(';');
+      return (semicolon < 0 ? contentType : contentType.Substring(0, semicolon)).Trim();
+    }
+
     private async Task ParseMimeEnvelope(
         bool parseHeaders
     ) {
@@ -829,7 +839,7 @@ internal sealed class JMC : Md {
       if (httpMessage.nV().Count > 1) { 
         throw new Jqo(3005, "Too many parts in MIME entity."); 
       } 
-      String partType = httpMessage.nO(0).B(); 
+      String partType = MediaType(httpMessage.nO(0).B()); 
 
       if (JqY.KQ(partType, "multipart/signed")) 
       {
@@ -1091,7 +1101,7 @@ internal sealed class JMC : Md {
       this.payloadMessage = this.innerMessage; 
       serviceHeaderXml = ""; 
 
-      partType = this.payloadMessage.nO(index).B(); 
+      partType = MediaType(this.payloadMessage.nO(index).B()); 
       contentType = httpMessage.ng(); 
       // Signature checking follows the outer content type; when a signature is required and the
       // type is not multipart/signed, parsing stops.
@@ -1112,7 +1122,7 @@ internal sealed class JMC : Md {
           throw new Jqo(1240, "Encryption was expected, and an unencrypted message was received."); 
         } 
         serviceHeaderXml = JqY.Uv(this.payloadMessage.nO(index++).E()); 
-        partType = this.payloadMessage.nO(index).B(); 
+        partType = MediaType(this.payloadMessage.nO(index).B()); 
         headerFound = true; 
       } 
       // An encrypted part is decrypted into a new message whose parts are numbered from 0, so
@@ -1133,10 +1143,10 @@ internal sealed class JMC : Md {
         index = 0; 
         if (!headerFound) { 
           serviceHeaderXml = JqY.Uv(this.payloadMessage.nO(index++).E()); 
-          partType = this.payloadMessage.nO(index).B(); 
+          partType = MediaType(this.payloadMessage.nO(index).B()); 
         }
         else { 
-          partType = this.payloadMessage.nO(index).B(); 
+          partType = MediaType(this.payloadMessage.nO(index).B()); 
         } 
         if (!JqY.KQ(partType, "application/XML")) { 
           throw new Jqo(3003, "Cannot find service header. The expected content type is: application/XML  but was: " + partType + ""); 
