@@ -128,6 +128,17 @@ namespace alviVia {
 			Put(value, 1);
 		}
 
+		/// <summary>Appends a byte given as a number (its low 8 bits).</summary>
+		public void US(int value) {
+			Put(value, 1);
+		}
+
+		/// <summary>Empties the buffer.</summary>
+		public void KQ() {
+			length = 0;
+			position = 0;
+		}
+
 		/// <summary>Appends a boolean (one byte, 1 or 0).</summary>
 		public void UO(bool value) {
 			Put(value ? 1 : 0, 1);
