@@ -16,7 +16,8 @@ namespace alviVia.Tests {
 	/// The engine's own TLS session (Ma on its base TlsEngine) over 127.0.0.1: as a client against
 	/// a .NET SslStream server and as a server for an SslStream client (TLS 1.2, what Mono's
 	/// SslStream speaks), client and server together over TLS 1.3 with a client certificate and
-	/// then resumed with the ticket; an untrusted server certificate is refused.
+	/// then resumed with the ticket, and under the async FTP engine with SSLProvider internal; an
+	/// untrusted server certificate is refused.
 	/// </summary>
 	public class TlsTests {
 		private sealed class Check : qK, oz {
@@ -178,6 +179,42 @@ namespace alviVia.Tests {
 				Assert.False(tls.QI());
 			}
 			Assert.Throws<AggregateException>(() => server.Wait(10000));
+		}
+
+		private sealed class FtpOwner : oK {
+			public readonly List<string> Names = new List<string>(), Status = new List<string>();
+			public void FireConnectionStatus(string connectionEvent, int statusCode, string description) { }
+			public void FireDirList(string dirEntry, string fileName, bool isDir, long fileSize, string fileTime) { Names.Add(fileName); }
+			public void FireEndTransfer(int direction) { }
+			public void FireError(int errorCode, string description) { }
+			public void FirePITrail(int direction, string message) { }
+			public void FireStartTransfer(int direction) { }
+			public void FireTransfer(int direction, long bytesTransferred, int percentDone, byte[] text) { }
+			public void FireSSLStatus(string message) { lock (Status) Status.Add(message); }
+			public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { accept[0] = true; }
+		}
+
+		/// <summary>The async FTP engine with SSLProvider internal (Da(2)) runs its control connection's TLS on Ma (tests/servers/ftp.sh).</summary>
+		[Fact]
+		public async Task FtpControlConnectionOnTheInternalProvider() {
+			string port = Environment.GetEnvironmentVariable("FTP_PORT");
+			Assert.False(string.IsNullOrEmpty(port), "FTP_PORT is not set: start tests/servers/ftp.sh");
+			string name = "tls-" + Guid.NewGuid().ToString("N") + ".txt";
+			File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("FTP_ROOT"), name), "x");
+			FtpOwner owner = new FtpOwner();
+			hJ ftp = new hJ(owner, new object());
+			ftp.by("127.0.0.1");
+			ftp.Dz(int.Parse(port));
+			ftp.hW(Environment.GetEnvironmentVariable("FTP_USER"));
+			ftp.hG(Environment.GetEnvironmentVariable("FTP_PASSWORD"));
+			ftp.cv(20);
+			ftp.bc(2);
+			ftp.Da(2);
+			await ftp.AA();
+			await ftp.n();
+			await ftp.q();
+			Assert.Contains(name, owner.Names);
+			Assert.Contains(owner.Status, line => line.StartsWith("TLS handshake complete: Protocol: TLS 1."));
 		}
 	}
 }

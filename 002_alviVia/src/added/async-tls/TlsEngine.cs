@@ -199,7 +199,8 @@ namespace alviVia {
 
 		// ----- records -----
 
-		private async Task<int> Read(byte[] buffer, int offset, int count) {
+		/// <summary>Reads application data (0 once the peer has closed).</summary>
+		internal async Task<int> Read(byte[] buffer, int offset, int count) {
 			if (!established) throw new Jqo(270, "The TLS session is not established.");
 			while (current == null || currentOffset >= current.Length) {
 				if (incoming.Count > 0) {

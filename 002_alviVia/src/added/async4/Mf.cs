@@ -145,7 +145,7 @@ namespace alviVia {
 			else if (sslStartMode == 3) sslStartMode = 0;
 		}
 
-		/// <summary>The TLS provider (0 automatic, 1 platform, 2 internal); TLS runs on the platform's SslStream.</summary>
+		/// <summary>The TLS provider (0 automatic, 1 platform, 2 internal): TLS runs on the platform's SslStream, or with 2 on the engine's own session (Ma).</summary>
 		public int Fz() {
 			return sslProvider;
 		}
@@ -300,7 +300,7 @@ namespace alviVia {
 		/// is accepted (Dr). Nothing happens when TLS is already on.
 		/// </summary>
 		public async Task Fc() {
-			if (tls != null) return;
+			if (tls != null || ownTls != null) return;
 			if (!connected) throw new Jqo(1117, "Action impossible while not connected.");
 			Stream plain = stream;
 			bool handOver = reading;
@@ -310,6 +310,13 @@ namespace alviVia {
 				handover = new TaskCompletionSource<byte[]>();
 				upgrading = true;
 				plain = new Handover(stream, handover.Task);
+			}
+			if (sslProvider == 2) {
+				await OwnTls(plain).ConfigureAwait(false);
+				if (handOver) {
+					Task restarted = Receive();
+				}
+				return;
 			}
 			SslStream secured = new SslStream(plain, true, CheckServer);
 			try {
@@ -606,6 +613,7 @@ namespace alviVia {
 			await Deliver(true).ConfigureAwait(false);
 			connected = false;
 			tls = null;
+			ownTls = null;
 			Socket closed = socket;
 			if (closed != null) closed.Close();
 			await W(code, description).ConfigureAwait(false);
