@@ -3,7 +3,7 @@ namespace alviVia
     using System;
     using System.IO;
 
-    internal sealed class eva : evu
+    internal sealed partial class eva : evu
     {
         private static byte[] ack = new byte[1];
         private static char pathSeparator = Bhq.hU();

@@ -1,0 +1,19 @@
+namespace alviVia {
+	/// <summary>The SCP channel's names to transfer: set beside the getters xe, xl and xN of eva.cs, which has no setters for them.</summary>
+	internal sealed partial class eva {
+		/// <summary>Sets the remote folder.</summary>
+		public void xe(string value) {
+			remotePath = value ?? "";
+		}
+
+		/// <summary>Sets the remote file (a name, or a pattern when downloading several).</summary>
+		public void xl(string value) {
+			remoteFile = value ?? "";
+		}
+
+		/// <summary>Sets the local file (or folder).</summary>
+		public void xN(string value) {
+			localFile = value ?? "";
+		}
+	}
+}

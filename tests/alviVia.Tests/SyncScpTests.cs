@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using alviVia;
+using Xunit;
+
+namespace alviVia.Tests {
+	/// <summary>
+	/// The sync SCP channel (eva) on the sync SSH session (evC over the transport eve), driven as
+	/// the session drives its channels (names set, command built with M, channel opened with GG,
+	/// then xU uploads and xv downloads), against the local OpenSSH server of tests/servers/ssh.sh
+	/// (SSH_PORT, SSH_USER, SSH_PASSWORD, SSH_ROOT; its host key is trusted by its fingerprint).
+	/// </summary>
+	public class SyncScpTests {
+		private static string Env(string name) {
+			string value = Environment.GetEnvironmentVariable(name);
+			Assert.False(string.IsNullOrEmpty(value), name + " is not set: start tests/servers/ssh.sh");
+			return value;
+		}
+
+		/// <summary>The SHA256 fingerprint of the server's host key (host_rsa.pub beside SSH_KEY), as OpenSSH writes it.</summary>
+		private static string HostKeyFingerprint() {
+			string line = File.ReadAllText(Path.Combine(Path.GetDirectoryName(Env("SSH_KEY")), "host_rsa.pub"));
+			using (SHA256 sha = SHA256.Create())
+				return "SHA256:" + Convert.ToBase64String(sha.ComputeHash(Convert.FromBase64String(line.Split(' ')[1]))).TrimEnd('=');
+		}
+
+		private static evC Session() {
+			evC session = new evC(null, new object());
+			session.Os("127.0.0.1");
+			session.Ur(int.Parse(Env("SSH_PORT")));
+			session.Credentials(Env("SSH_USER"), Env("SSH_PASSWORD"));
+			session.AcceptHostKeys(false, HostKeyFingerprint());
+			session.Tr(20);
+			session.vT();
+			return session;
+		}
+
+		private static void Run(eva scp, evC session, string remoteFile, string localFile, bool download) {
+			scp.xl(remoteFile);
+			scp.xN(localFile);
+			scp.M(download);
+			scp.GG(session);
+			if (download) scp.xv();
+			else scp.xU();
+		}
+
+		[Fact]
+		public void UploadsAndDownloadsAFileWhole() {
+			evC session = Session();
+			string name = "scp-" + Guid.NewGuid().ToString("N") + ".bin";
+			string local = Path.Combine(Path.GetTempPath(), name);
+			byte[] content = new byte[100000];
+			new Random(5).NextBytes(content);
+			File.WriteAllBytes(local, content);
+			eva scp = new eva("scp");
+			Run(scp, session, name, local, false);
+			Assert.Equal(content, File.ReadAllBytes(Path.Combine(Env("SSH_ROOT"), name)));
+			Run(scp, session, name, local + ".back", true);
+			Assert.Equal(content, File.ReadAllBytes(local + ".back"));
+			session.OW(false);
+		}
+
+		[Fact]
+		public void AMissingRemoteFileIsReported() {
+			evC session = Session();
+			string local = Path.Combine(Path.GetTempPath(), "scp-" + Guid.NewGuid().ToString("N") + ".bin");
+			ewr error = Assert.Throws<ewr>(() => Run(new eva("scp"), session, "missing.bin", local, true));
+			Assert.Equal(1104, error.E());
+			Assert.Contains("No such file", error.P());
+			Assert.False(File.Exists(local));
+			session.OW(false);
+		}
+	}
+}
