@@ -42,7 +42,6 @@ src/alviVia/pRU.cs	the compiler state machine of JBv.4's w (the received file's 
 # issue 6): grouped apart in OUT_OF_BUILD.md.
 DIALECT="nsoftware/IPWorksEDI/Ftp.cs
 nsoftware/IPWorksEDI/Http.cs
-nsoftware/IPWorksEDIZen220r/Receiver.cs
 nsoftware/async/IPWorksEDI/As4client.cs
 nsoftware/async/IPWorksEDI/DirEntry.cs
 nsoftware/async/IPWorksEDI/DirEntryList.cs"

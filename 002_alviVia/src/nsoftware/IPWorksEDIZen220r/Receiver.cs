@@ -1,11 +1,21 @@
 using System;
 using System.IO;
 using System.Globalization;
-using nsoftware.IPWorksEDI;
-using nsoftware.IPWorksEDIZen220r;
 
-namespace nsoftware.IPWorksEDIZen220r {
-  internal sealed class Receiver : ReceiverControl, IReceiver, IPGP {
+namespace alviVia {
+  /// <summary>
+  /// The engine of the sync GISB receiver (the Gisbreceiver component calls it; the async twin is
+  /// GisbReceiverEngine): it takes a GISB post (its headers and body, set or read from the HTTP
+  /// context Bhg), parses the multipart/form-data fields (from, to, version, input-format,
+  /// input-data, the receipt requests), undoes the OpenPGP layers of the input data with BtK
+  /// (decrypt multipart/encrypted, verify multipart/signed), keeps the EDI data (BgN), and builds
+  /// the receipt: a plain HTML one, or a multipart/report, signed when pgp-signature was asked for.
+  /// Errors set the GISB request status (EEDM...) that the receipt carries. Logs go through Bdq.
+  /// Written in the descriptive dialect as the Receiver of nsoftware.IPWorksEDIZen220r; its
+  /// invented helper classes are joined to the sync ones that do their work, and the members the
+  /// component calls carry the component's names.
+  /// </summary>
+  internal sealed class Bgh : egJ, Bdo, BPN {
     #region Private Static Fields
 
     private static string LOGALL = "all";
@@ -33,36 +43,36 @@ namespace nsoftware.IPWorksEDIZen220r {
     public string errString = "";
     private string traceLog = "";
     public string transactionId = "";
-    private Headers requestHeaders = new Headers();
-    private byte[] inboundPayload = GlobalMembers.EMPTYBYTEARRAY;
+    private Bha requestHeaders = new Bha();
+    private byte[] inboundPayload = ewY.h;
 
     //
     // Response data
     //
-    public byte[] outboundPayload = GlobalMembers.EMPTYBYTEARRAY;
+    public byte[] outboundPayload = ewY.h;
     public string outboundHeaders = "";
     private bool forceHeaders = true;
     private bool parseMessage = true;
     public string status = "";
-    protected internal LogStreamWriter LogStream = null;
-    private byte[] rawPayload = GlobalMembers.EMPTYBYTEARRAY;
+    protected internal Bdq LogStream = null;
+    private byte[] rawPayload = ewY.h;
     private string payloadContentType = "";
     private string payloadHeaders = "";
     private string receiptSecuritySelection = "";
-    private EDIData ediData = new EDIData();
+    private BgN ediData = new BgN();
     private string contentType = "";
 
     //
     // Original request
     //
     protected internal string inboundHeaders = "";
-    protected internal byte[] inboundMessage = GlobalMembers.EMPTYBYTEARRAY;
-    private EventSink sink = null;
-    private IPGP pgpEvents = null;
-    private Pgp pgp = null;
+    protected internal byte[] inboundMessage = ewY.h;
+    private BiM sink = null;
+    private BPN pgpEvents = null;
+    private BtK pgp = null;
     private string timeCFormat = "yyyyMMddHHmmss";
     private string timeCQualifier = "";
-    private HttpEnvironment httpContext = HttpEnvironment.Current();
+    private Bhg httpContext = Bhg.S();
     private bool adjustContentTypePayload = false;
     private bool requireEncryption = false;
     private bool requireSignature = false;
@@ -74,15 +84,15 @@ namespace nsoftware.IPWorksEDIZen220r {
 
     #region Private Instance Constructor
 
-    public Receiver(object callSink, object controlSink) : base(controlSink) {
-      if (callSink is EventSink) {
-        sink = (EventSink)callSink;
+    public Bgh(object callSink, object controlSink) : base(controlSink) {
+      if (callSink is BiM) {
+        sink = (BiM)callSink;
       }
-      if (callSink is IPGP) {
-        pgpEvents = (IPGP)callSink;
+      if (callSink is BPN) {
+        pgpEvents = (BPN)callSink;
       }
-      LogStream = new LogStreamWriter(this);
-      pgp = new Pgp(this, controlSink);
+      LogStream = new Bdq(this);
+      pgp = new BtK(this, controlSink);
     }
     #endregion
 
@@ -100,68 +110,68 @@ namespace nsoftware.IPWorksEDIZen220r {
       return logOptions.IndexOf(LOGALL, StringComparison.Ordinal) != -1 || logOptions.IndexOf(s, StringComparison.Ordinal) != -1;
     }
 
-    public string GetFromID() {
+    public string o() {
       return fromID;
     }
 
-    public string GetToID() {
+    public string w() {
       return toID;
     }
 
-    public string GetVersion() {
+    public string n() {
       return versionX;
     }
 
-    public string GetErrorData() {
+    public string S() {
       return errorData;
     }
 
-    public EDIData GetEDIData() {
+    public BgN B() {
       return ediData;
     }
 
-    public string GetLogFile() {
-      return LogStream.LogFile;
+    public string Y() {
+      return LogStream.Y();
     }
 
-    public string GetLogDirectory() {
-      return LogStream.LogDirectory;
+    public string R() {
+      return LogStream.k();
     }
 
-    public void SetLogDirectory(string value) {
-      LogStream.LogDirectory = value;
+    public void B(string value) {
+      LogStream.o(value);
     }
 
-    public byte[] GetOutboundPayload() {
+    public byte[] k() {
       return outboundPayload;
     }
 
-    public string GetOutboundHeaders() {
+    public string u() {
       return outboundHeaders;
     }
 
-    public string GetReceiptSecurity() {
+    public string E() {
       return receiptSecurity;
     }
 
-    public void SetReceiptSecurity(string value) {
+    public void D(string value) {
       receiptSecurity = value;
     }
 
-    public string GetServerId() {
+    public string L() {
       return serverId;
     }
 
-    public void SetServerId(string value) {
+    public void k(string value) {
       serverId = value;
     }
 
     public string GetPGPProvider() {
-      return pgp.PGPProvider;
+      return pgp.cj();
     }
 
     public void SetPGPProvider(string value) {
-      pgp.PGPProvider = value;
+      pgp.Di(value);
     }
 
     public bool GetRequireEncryption() {
@@ -180,93 +190,93 @@ namespace nsoftware.IPWorksEDIZen220r {
       requireSignature = value;
     }
 
-    public byte[] GetInboundMessage() {
-      return inboundMessage == null ? GlobalMembers.EMPTYBYTEARRAY : inboundMessage;
+    public byte[] j() {
+      return inboundMessage == null ? ewY.h : inboundMessage;
     }
 
-    public byte[] GetKeys() {
-      return pgp.Keys;
+    public byte[] P() {
+      return pgp.i();
     }
 
-    public void SetKeys(byte[] value) {
-      pgp.Keys = value;
+    public void V(byte[] value) {
+      pgp.D(value);
     }
 
-    public byte[] GetSignerKeys() {
-      return pgp.SignerKeys;
+    public byte[] oa() {
+      return pgp.E();
     }
 
-    public void SetSignerKeys(byte[] value) {
-      pgp.SignerKeys = value;
+    public void u(byte[] value) {
+      pgp.H(value);
     }
 
-    public void SetInboundMessage(byte[] value) {
+    public void z(byte[] value) {
       forceHeaders = true;
       this.inboundMessage = value;
     }
 
-    public string GetInboundHeaders() {
+    public string oo() {
       return inboundHeaders;
     }
 
-    public void SetInboundHeaders(string value) {
+    public void GM(string value) {
       forceHeaders = true;
       inboundHeaders = value;
     }
 
-    public string GetReceiptReportType() {
+    public string om() {
       return receiptReportType;
     }
 
-    public string GetRequestStatus() {
+    public string ow() {
       return errString;
     }
 
-    public void SetRequestStatus(string value) {
+    public void Gw(string value) {
       errString = value;
     }
 
-    public string GetTransactionId() {
+    public string ox() {
       return transactionId;
     }
 
-    public void SetTransactionId(string value) {
+    public void GB(string value) {
       transactionId = value;
     }
 
-    public Headers GetRequestHeaders() {
+    public Bha ov() {
       return requestHeaders;
     }
 
     public string GetLogFilename() {
-      return this.LogStream.Filename;
+      return this.LogStream.u();
     }
 
     public void SetLogFilename(string value) {
-      this.LogStream.Filename = value;
+      this.LogStream.X(value);
     }
 
-    public override int GetLogLevel() {
-      return pgp.LogLevel;
+    public int GetLogLevel() {
+      return pgp.n();
     }
 
-    public override void SetLogLevel(int value) {
-      pgp.LogLevel = value;
+    public void SetLogLevel(int value) {
+      pgp.R(value);
     }
 
-    public void SetHttpContext(object context) {
+    public void Gk(object context) {
       if (context != null) {
-        httpContext = new HttpEnvironment(context);
+        httpContext = new Bhg(context);
       }
     }
 
-    public void SetCredentials(string user, string password) {
-      pgp.SetCredentials(user, password);
+    public void E(string name, string value) {
+      pgp.t(name, value);
     }
 
-    public bool ItemNeeded(Serializable s, string name) {
+    public bool II(BSL s, string name) {
       if (String.Equals(name, "TransactionId")) {
-        s.Store(transactionId);
+        s.fx(transactionId);
       } else {
         return false;
       }
@@ -276,139 +286,172 @@ namespace nsoftware.IPWorksEDIZen220r {
 
     #region Private Instance Methods
 
+    /// <summary>Writes text to the log file with this suffix (.log, .req, .dat, .err, .receipt).</summary>
+    private void Log(string suffix, string text) {
+      LogStream.n(suffix, text);
+    }
+
+    /// <summary>Writes bytes to the log file with this suffix.</summary>
+    private void Log(string suffix, byte[] data) {
+      LogStream.i(suffix, data ?? ewY.h);
+    }
+
     private void WriteLogRequest() {
       if (IsOn(LOGSTATUS)) {
-        LogStream.Write(".log", "\r\n---BEGIN REQUEST---\r\n");
-        LogStream.Write(".log", inboundHeaders + "\r\n");
-        LogStream.Write(".log", inboundMessage);
-        LogStream.Write(".log", "\r\n---END REQUEST---\r\n");
+        Log(".log", "\r\n---BEGIN REQUEST---\r\n");
+        Log(".log", inboundHeaders + "\r\n");
+        Log(".log", inboundMessage);
+        Log(".log", "\r\n---END REQUEST---\r\n");
       }
       if (IsOn(LOGREQUEST)) {
-        LogStream.Write(".req", inboundHeaders + "\r\n");
-        LogStream.Write(".req", inboundMessage);
+        Log(".req", inboundHeaders + "\r\n");
+        Log(".req", inboundMessage);
       }
-      HttpEnvironment context = httpContext;
+      Bhg context = httpContext;
       if (context != null) {
-        HttpRequestInfo request = context.GetRequest();
-        if (request != null) LogStream.Write(".log", "IP: " + request.GetRemoteAddress() + "\r\n");
+        BhM request = context.pU();
+        if (request != null) Log(".log", "IP: " + request.pI() + "\r\n");
       }
     }
 
     private void WriteEDILog() {
       if (IsOn(LOGSTATUS)) {
-        LogStream.Write(".log", "\r\n---BEGIN EDI DATA---\r\n");
+        Log(".log", "\r\n---BEGIN EDI DATA---\r\n");
       }
-      byte[] data = ediData.Data;
+      byte[] data = ediData.L() ?? ewY.h;
       if (data.Length <= 1000000) {
         if (IsOn(LOGSTATUS)) {
-          LogStream.Write(".log", data);
+          Log(".log", data);
         }
         if (IsOn(LOGPAYLOAD)) {
-          LogStream.Write(".dat", data);
+          Log(".dat", data);
         }
       } else {
         byte[] truncated = new byte[10000];
-        ArrayUtil.Copy(data, 0, truncated, 0, truncated.Length);
+        Buffer.BlockCopy(data, 0, truncated, 0, truncated.Length);
         if (IsOn(LOGSTATUS)) {
-          LogStream.Write(".log", truncated);
-          LogStream.Write(".log", "\r\n\r\nEDI data truncated at " + truncated.Length.ToString() + " bytes. Full length was " + data.Length.ToString() + " bytes. Please see the .dat file for the full data.");
-          LogStream.Write(".dat", data);
+          Log(".log", truncated);
+          Log(".log", "\r\n\r\nEDI data truncated at " + truncated.Length.ToString() + " bytes. Full length was " + data.Length.ToString() + " bytes. Please see the .dat file for the full data.");
+          Log(".dat", data);
         }
       }
       if (IsOn(LOGSTATUS)) {
-        LogStream.Write(".log", "\r\n---END EDI DATA---\r\n");
+        Log(".log", "\r\n---END EDI DATA---\r\n");
       }
     }
 
     private void LogError(string message) {
       if (IsOn(LOGERRORS)) {
-        LogStream.Write(".err", "\r\nERROR: " + message + "\r\n");
+        Log(".err", "\r\nERROR: " + message + "\r\n");
       }
       if (IsOn(LOGSTATUS)) {
-        LogStream.Write(".log", "\r\nERROR: " + message + "\r\n");
+        Log(".log", "\r\nERROR: " + message + "\r\n");
       }
     }
 
     private void WriteLogResponse() {
       if (IsOn(LOGSTATUS)) {
-        LogStream.Write(".log", "\r\n---BEGIN RESPONSE---\r\n");
-        LogStream.Write(".log", outboundHeaders + "\r\n");
-        LogStream.Write(".log", outboundPayload);
-        LogStream.Write(".log", "\r\n---END RESPONSE---\r\n");
+        Log(".log", "\r\n---BEGIN RESPONSE---\r\n");
+        Log(".log", outboundHeaders + "\r\n");
+        Log(".log", outboundPayload);
+        Log(".log", "\r\n---END RESPONSE---\r\n");
       }
       if (IsOn(LOGRECEIPT)) {
-        LogStream.Write(".receipt", outboundHeaders + "\r\n");
-        LogStream.Write(".receipt", outboundPayload);
+        Log(".receipt", outboundHeaders + "\r\n");
+        Log(".receipt", outboundPayload);
       }
     }
 
-    public void ReadRequest() {
-      RequestReader reader = new RequestReader(httpContext);
+    public void oQ() {
+      // Reads the request's headers and body from the HTTP context (the async twin reads them
+      // through JPz).
       traceLog += "[GISBReceiver] Reading request.\r\n";
       forceHeaders = false;
-      inboundMessage = reader.GetBody();
-      inboundHeaders = reader.GetHeaders();
+      Bhg context = httpContext;
+      if (context == null) throw new ewr(704, "There is not a current HTTP Context.");
+      try {
+        BhM request = context.pU();
+        edB body = new edB();
+        BSi stream = (BSi)request.pl();
+        byte[] chunk = new byte[4096];
+        int count;
+        while ((count = stream.Af(chunk, 0, chunk.Length)) > 0) body.Af(chunk, 0, count);
+        inboundMessage = body.V();
+        System.Collections.Specialized.NameValueCollection headers = request.pe();
+        edM text = new edM();
+        foreach (string key in headers.AllKeys) text.M(key + ": " + headers.Get(key) + "\r\n");
+        inboundHeaders = text.j();
+      } catch (ewr) {
+        throw;
+      } catch (Exception ex) {
+        throw new ewr(ex, 703, ewr.n(ex));
+      }
       traceLog += "[GISBReceiver] Finished reading request.\r\n";
     }
 
     private string GetHeaderValue(string name, bool required) {
-      Headers headers = new Headers();
-      HeaderParser.Parse(headers, inboundHeaders);
-      return HeaderUtil.GetValue(headers, name);
+      Bha headers = new Bha();
+      eLh.n(headers, inboundHeaders);
+      return eLh.S(headers, name);
     }
 
     private void CheckContentType(bool required) {
       contentType = GetHeaderValue("Content-Type", required);
       if (contentType.ToLower(CultureInfo.InvariantCulture).Equals("multipart/form-data")) {
-        throw new EDIException(703, "Post does not appear to be a valid GISB post.");
+        throw new ewr(703, "Post does not appear to be a valid GISB post.");
       }
     }
 
-    public void SendResponse() {
+    public void oG() {
       try {
-        HttpEnvironment context = httpContext;
+        Bhg context = httpContext;
         if (context == null) {
-          throw new EDIException(721, "There is no HTTP environment in which to send a response.");
+          throw new ewr(721, "There is no HTTP environment in which to send a response.");
         }
-        HttpResponseInfo httpResponse = context.GetResponse();
+        Bhd httpResponse = context.pd();
         WriteLogResponse();
         if (outboundPayload == null) {
-          throw new EDIException(705, "There is no response to send.");
+          throw new ewr(705, "There is no response to send.");
         }
-        HeaderParser parser = new HeaderParser();
-        parser.SetText(outboundHeaders);
-        parser.Split();
-        for (int i = 0; i < parser.Count(); i++) httpResponse.AddHeader(parser.GetName(i), parser.GetValue(i));
-        httpResponse.AddHeader("Content-Length", outboundPayload.Length.ToString());
-        httpResponse.Write(outboundPayload);
-        httpResponse.Flush();
-        httpResponse.End();
+        eLh parser = new eLh();
+        parser.L(outboundHeaders);
+        parser.C();
+        for (int i = 0; i < parser.S(); i++) httpResponse.IT(parser.H(i), parser.M(i));
+        httpResponse.IT("Content-Length", outboundPayload.Length.ToString());
+        httpResponse.fG(outboundPayload);
+        httpResponse.pT();
+        httpResponse.pv();
       } catch (Exception ex) {
-        LogError(EDIException.GetMessage(ex));
-        if (ex is EDIException) {
-          throw (EDIException)ex;
+        LogError(ewr.n(ex));
+        if (ex is ewr) {
+          throw (ewr)ex;
         }
-        string message = "Exception: " + EDIException.GetMessage(ex);
-        throw new EDIException(771, message);
+        string message = "Exception: " + ewr.n(ex);
+        throw new ewr(771, message);
       }
     }
 
     private void SplitRequest() {
       if (inboundHeaders.Equals("")) {
         if (inboundMessage == null) {
-          throw new EDIException(704, "No message to process.");
+          throw new ewr(704, "No message to process.");
         }
         try {
-          MimeMessageSplitter splitter = new MimeMessageSplitter(inboundMessage);
-          inboundHeaders = splitter.Headers;
-          inboundMessage = splitter.Body;
+          // The headers are split off the front of the message at its first blank line (the
+          // async twin splits with JJP).
+          edB message = new edB();
+          message.Tp(inboundMessage);
+          int end = message.OW(ewY.c);
+          if (end < 0) throw new ewr(702, "No blank line separates the header from the body.");
+          inboundHeaders = ewa.Bq(message.D(0, end));
+          inboundMessage = message.OI(end + 4);
         } catch (Exception) {
-          throw new EDIException(702, "Request does not contain headers, or the headers could not be parsed.");
+          throw new ewr(702, "Request does not contain headers, or the headers could not be parsed.");
         }
       }
     }
 
-    public void ParseHeaders() {
+    public void oD() {
       EnsureRequest();
       if (forceHeaders) {
         SplitRequest();
@@ -420,10 +463,10 @@ namespace nsoftware.IPWorksEDIZen220r {
 
     private void EnsureRequest() {
       if (inboundMessage == null || inboundMessage.Length == 0) {
-        ReadRequest();
+        oQ();
       }
       if (inboundMessage == null || inboundMessage.Length == 0) {
-        throw new EDIException(704, "No request specified.");
+        throw new ewr(704, "No request specified.");
       }
     }
 
@@ -437,10 +480,10 @@ namespace nsoftware.IPWorksEDIZen220r {
       if (end == -1) {
         return "";
       }
-      return StringUtil.Substring(text, start, end);
+      return ewa.Bl(text, start, end);
     }
 
-    public void Initialize() {
+    public void ou() {
       fromID = "";
       toID = "";
       versionX = "";
@@ -452,30 +495,29 @@ namespace nsoftware.IPWorksEDIZen220r {
       errString = "";
       traceLog = "";
       transactionId = "";
-      requestHeaders = new Headers();
-      inboundPayload = GlobalMembers.EMPTYBYTEARRAY;
-      outboundPayload = GlobalMembers.EMPTYBYTEARRAY;
+      requestHeaders = new Bha();
+      inboundPayload = ewY.h;
+      outboundPayload = ewY.h;
       outboundHeaders = "";
       forceHeaders = true;
       parseMessage = true;
       status = "";
-      LogStream.Reset();
-      LogStream.LogDirectory = "";
-      LogStream.LogFile = "";
-      rawPayload = GlobalMembers.EMPTYBYTEARRAY;
+      LogStream.w();
+      LogStream.o("");
+      rawPayload = ewY.h;
       payloadContentType = "";
       payloadHeaders = "";
       receiptSecuritySelection = "";
-      ediData = new EDIData();
+      ediData = new BgN();
       contentType = "";
       inboundHeaders = "";
-      inboundMessage = GlobalMembers.EMPTYBYTEARRAY;
+      inboundMessage = ewY.h;
       timeCFormat = "yyyyMMddHHmmss";
       timeCQualifier = "";
       signed = false;
       encrypted = false;
       logOptions = "status,errors";
-      pgp = new Pgp(this, controlData);
+      pgp = new BtK(this, vdz);
     }
 
     void ClearData() {
@@ -500,7 +542,7 @@ namespace nsoftware.IPWorksEDIZen220r {
         if (value.IndexOf("pgp-signature", StringComparison.Ordinal) == -1) {
           errString = "EEDM113: Invalid \"receipt-security-selection\"";
           string sErrorMsg = "Did not understand receipt-security-selection in request: " + receiptSecuritySelection;
-          throw new EDIException(663, sErrorMsg);
+          throw new ewr(663, sErrorMsg);
         }
         receiptSecurity = "pgp-signature";
       }
@@ -509,110 +551,110 @@ namespace nsoftware.IPWorksEDIZen220r {
     void DoValidate() {
       if (fromID.Equals("")) {
         errString = "EEDM100: Missing \"from\" Common Code Identifier code";
-        throw new EDIException(651, "From field not specified in message.");
+        throw new ewr(651, "From field not specified in message.");
       }
 
       if (toID.Equals("")) {
         errString = "EEDM101: Missing \"to\" Common Code Identifier";
-        throw new EDIException(651, "To field not specified in message.");
+        throw new ewr(651, "To field not specified in message.");
       }
 
-      if (ediData.Format.Equals("")) {
+      if (ediData.M().Equals("")) {
         errString = "EEDM102: Missing input format";
-        throw new EDIException(651, "Input format field not specified in message.");
+        throw new ewr(651, "Input format field not specified in message.");
       }
 
       if (inboundPayload.Length == 0) {
         errString = "EEDM103: Missing data file";
-        throw new EDIException(651, "Input data field not specified in message.");
+        throw new ewr(651, "Input data field not specified in message.");
       }
     }
 
-    public void ParseRequest() {
-      ParseHeaders();
+    public void oi() {
+      oD();
       ClearData();
-      SMIMEEntity entity = new SMIMEEntity(null, new object());
-      entity.Headers = inboundHeaders;
-      entity.Body = inboundMessage;
-      entity.Parse();
-      for (int i = 0; i < entity.Entities.Count; i++) {
-        SMIMEPart part = entity.GetEntity(i);
-        string name = GetParameterValue("name", part.ContentDisposition);
+      exY entity = new exY(null, new object());
+      entity.o(inboundHeaders);
+      entity.Y(inboundMessage);
+      entity.u();
+      for (int i = 0; i < entity.fd().Count; i++) {
+        exv part = entity.JP(i);
+        string name = GetParameterValue("name", part.S());
         name = name.ToLower(CultureInfo.InvariantCulture);
-        byte[] value = part.Data;
+        byte[] value = part.ca();
         if (!name.Equals("input-data")) {
-          requestHeaders.Add(new FormField(name, StringUtil.Decode(value)));
+          requestHeaders.Add(new BgK(name, ewa.Br(value)));
         }
         if (name.Equals("from")) {
-          fromID = StringUtil.Decode(value);
+          fromID = ewa.Br(value);
         }
         if (name.Equals("to")) {
-          toID = StringUtil.Decode(value);
+          toID = ewa.Br(value);
         }
         if (name.Equals("input-format")) {
-          ediData.Format = StringUtil.Decode(value);
+          ediData.g(ewa.Br(value));
         }
         if (name.Equals("input-data")) {
           inboundPayload = value;
-          payloadContentType = part.ContentType;
-          payloadHeaders = part.Headers;
-          ediData.FileName = part.FileName;
+          payloadContentType = part.F();
+          payloadHeaders = part.cS();
+          ediData.j(part.UO());
         }
         if (name.Equals("version")) {
-          versionX = StringUtil.Decode(value);
+          versionX = ewa.Br(value);
         }
         if (name.Equals("receipt-disposition-to")) {
           if (versionX.Length == 0 || versionX.Equals("1.4")) {
             versionX = "1.6";
           }
-          receiptDispositionTo = StringUtil.Decode(value);
+          receiptDispositionTo = ewa.Br(value);
         }
         if (name.Equals("receipt-report-type")) {
           if (versionX.Length == 0 || versionX.Equals("1.4")) {
             versionX = "1.6";
           }
-          receiptReportType = StringUtil.Decode(value);
+          receiptReportType = ewa.Br(value);
         }
         if (name.Equals("receipt-security-selection")) {
-          receiptSecuritySelection = StringUtil.Decode(value);
+          receiptSecuritySelection = ewa.Br(value);
         }
         PrepareStatus();
         if (name.Equals("receipt-delivery-option")) {
           string message = "An asynchronous receipt was requested. This software only supports the sending of synchronous receipts";
-          throw new EDIException(771, message);
+          throw new ewr(771, message);
         }
       }
       DoValidate();
     }
 
     void DoSecurity() {
-      EDIException e2 = null;
-      pgp.Reset();
-      pgp.Headers = payloadHeaders;
-      pgp.Data = inboundPayload;
+      ewr e2 = null;
+      pgp.cF();
+      pgp.g(payloadHeaders);
+      pgp.i(inboundPayload);
       bool flag = false;
 
       while (true) {
-        string text = pgp.Headers.ToLower(CultureInfo.InvariantCulture);
+        string text = pgp.j().ToLower(CultureInfo.InvariantCulture);
         if (text.IndexOf("multipart/signed", StringComparison.Ordinal) != -1) {
           flag = true;
           bool flag2 = true;
           try {
-            flag2 = pgp.VerifySignature();
-          } catch (EDIException) {
+            flag2 = pgp.cz();
+          } catch (ewr) {
             flag2 = false;
           }
 
           if (!flag2) {
             errString = "EEDM604: The signature could not be verified.";
-            e2 = new EDIException(732, "The signature could not be validated.");
+            e2 = new ewr(732, "The signature could not be validated.");
             break;
           }
         } else if (text.IndexOf("multipart/encrypted", StringComparison.Ordinal) != -1) {
           flag = true;
           try {
-            pgp.Decrypt();
-          } catch (EDIException ex2) {
+            pgp.cM();
+          } catch (ewr ex2) {
             errString = "EEDM699: Decryption Error";
             e2 = ex2;
             break;
@@ -620,16 +662,16 @@ namespace nsoftware.IPWorksEDIZen220r {
         } else {
           if (!flag) {
             try {
-              string text2 = StringUtil.DecodeRaw(pgp.Data);
+              string text2 = ewa.Bg(pgp.S());
               if (text2.StartsWith("-----BEGIN PGP MESSAGE-----\r\n", StringComparison.Ordinal) && text2.EndsWith("\r\n-----END PGP MESSAGE-----\r\n", StringComparison.Ordinal)) {
-                pgp.Decrypt();
+                pgp.cM();
               } else if (text2.Contains("\r\n\r\n") && (text2.ToLower(CultureInfo.InvariantCulture).Contains("multipart/signed") || text2.ToLower(CultureInfo.InvariantCulture).Contains("multipart/encrypted"))) {
                 int num = text2.IndexOf("\r\n\r\n", StringComparison.Ordinal);
-                pgp.Headers = text2.Substring(0, num);
-                pgp.Data = StringUtil.EncodeRaw(text2.Substring(num + 4));
+                pgp.g(text2.Substring(0, num));
+                pgp.i(ewa.Bh(text2.Substring(num + 4)));
                 continue;
               }
-            } catch (EDIException ex3) {
+            } catch (ewr ex3) {
               errString = "EEDM699: Decryption Error";
               e2 = ex3;
             }
@@ -638,22 +680,22 @@ namespace nsoftware.IPWorksEDIZen220r {
         }
       }
 
-      if (e2 == null && pgp.PGPProviderType == 1) {
+      if (e2 == null && pgp.M() == 1) {
         if (GetRequireEncryption() && !encrypted) {
           errString = "EEDM602: File Not Encrypted.";
-          e2 = new EDIException(666, "The transmission was not encrypted.");
+          e2 = new ewr(666, "The transmission was not encrypted.");
         }
         if (GetRequireSignature() && !signed) {
           errString = "EEDM604: The transmission was not signed.";
-          e2 = new EDIException(667, "The transmission was not signed.");
+          e2 = new ewr(667, "The transmission was not signed.");
         }
       }
-      inboundPayload = pgp.Data;
-      if (ediData.Format.ToLower(CultureInfo.InvariantCulture).Equals("error")) {
-        errorData = StringUtil.Decode(inboundPayload);
+      inboundPayload = pgp.S();
+      if (ediData.M().ToLower(CultureInfo.InvariantCulture).Equals("error")) {
+        errorData = ewa.Br(inboundPayload);
         if (!encrypted && !signed) errorData = payloadHeaders + (payloadHeaders.EndsWith("\r\n", StringComparison.Ordinal) ? "\r\n" : "\r\n\r\n") + errorData;
       } else {
-        ediData.Data = inboundPayload;
+        ediData.w(inboundPayload);
       }
       if (e2 == null) {
         errString = "ok";
@@ -662,56 +704,59 @@ namespace nsoftware.IPWorksEDIZen220r {
       }
     }
 
-    public void Process() {
-      if (!LogStream.Loaded) {
-        LogStream.Load();
+    public void mw() {
+      if (!LogStream.n()) {
+        LogStream.L();
       } else {
-        LogStream.Reset();
+        LogStream.w();
       }
-      EDIException e2 = null;
+      ewr e2 = null;
       try {
         EnsureRequest();
         if (forceHeaders) {
-          ParseHeaders();
+          oD();
         }
         if (parseMessage) {
-          ParseRequest();
+          oi();
         }
         WriteLogRequest();
         if (IsOn(LOGSTATUS)) {
-          LogStream.Write(".log", "\r\n---BEGIN PROCESS OPENPGP---\r\n");
+          Log(".log", "\r\n---BEGIN PROCESS OPENPGP---\r\n");
         }
 
         DoSecurity();
 
         if (IsOn(LOGSTATUS)) {
-          LogStream.Write(".log", "\r\n---END PROCESS OPENPGP---\r\n\r\n");
+          Log(".log", "\r\n---END PROCESS OPENPGP---\r\n\r\n");
         }
 
         WriteEDILog();
 
-        if ((ediData.TextProcessor != null) || (ediData.Options.Length > 0)) {
-          TextProcessor textProcessor = ediData.TextProcessor;
+        // The EDI data goes to the stream the GISBData names, or else to its file, which is then
+        // closed; the data held in memory is dropped.
+        if ((ediData.C() != null) || (ediData.H().Length > 0)) {
+          BSi output = ediData.C();
           try {
             try {
-              if (textProcessor == null) {
-                textProcessor = new PlainTextProcessor(ediData.Options);
+              if (output == null) {
+                output = new BSC(ediData.H());
               }
-              textProcessor.Transform(ediData.Data);
+              byte[] data = ediData.L() ?? ewY.h;
+              output.WQ(data, 0, data.Length);
             } catch (IOException e3) {
-              throw new EDIException(751, EDIException.GetMessage(e3));
+              throw new ewr(751, ewr.n(e3));
             }
           } finally {
-            if (textProcessor != null) {
+            if (output != null) {
               try {
-                textProcessor.Close();
+                output.vQ();
               } catch (IOException) { }
             }
-            ediData.Data = null;
+            ediData.w(null);
           }
         }
-      } catch (EDIException e3) {
-        LogError(EDIException.GetMessage(e3));
+      } catch (ewr e3) {
+        LogError(ewr.n(e3));
         e2 = e3;
       }
       if (e2 != null) {
@@ -738,13 +783,13 @@ namespace nsoftware.IPWorksEDIZen220r {
         SetDefaultServerId();
       }
       string sAS2 = "";
-      sAS2 += "time-c=" + LogStreamWriter.FormatDateTime(timeCFormat) + "*\r\n";
+      sAS2 += "time-c=" + Bdq.P(timeCFormat) + "*\r\n";
       if (timeCQualifier != null && timeCQualifier.Length > 0) {
         sAS2 += "time-c-qualifier=" + timeCQualifier + "*\r\n";
       }
       sAS2 += "request-status=" + errString + "*\r\n";
-      sAS2 += "server-id=" + this.GetServerId() + "*\r\n";
-      sAS2 += "trans-id=" + this.GetTransactionId() + "*\r\n";
+      sAS2 += "server-id=" + this.L() + "*\r\n";
+      sAS2 += "trans-id=" + this.ox() + "*\r\n";
       return sAS2;
     }
 
@@ -752,14 +797,14 @@ namespace nsoftware.IPWorksEDIZen220r {
       string s = "<html>\r\n";
       s += GetStatusData();
       s += "</html>\r\n";
-      outboundPayload = StringUtil.Encode(s);
+      outboundPayload = ewa.BU(s);
     }
 
     public void DoReceiptNotification() {
-      SMIMEEntity dataEntity = new SMIMEEntity(null, this);
+      exY dataEntity = new exY(null, vdz);
 
-      SMIMEPart receiptEntity = new SMIMEPart();
-      receiptEntity.SetContentTypeKeepFormatting("text/html");
+      exv receiptEntity = new exv();
+      receiptEntity.i("text/html");
       
       string s = "<HTML><HEAD><TITLE>Acknowledgement Receipt ";
       switch (errString[0]) {
@@ -776,39 +821,38 @@ namespace nsoftware.IPWorksEDIZen220r {
       s += "</TITLE></HEAD> <BODY><P>\r\n\r\n";
       s += GetStatusData();
       s += "\r\n</P> </BODY></HTML>\r\n";
-      receiptEntity.Data = StringUtil.Encode(s);
+      receiptEntity.gg(ewa.BU(s));
 
-      dataEntity.Entities.Clear();
-      dataEntity.Entities.Add(receiptEntity);
+      dataEntity.fd().Clear();
+      dataEntity.fd().Add(receiptEntity);
 
-      SMIMEPart statusEntity = new SMIMEPart();
-      statusEntity.SetContentTypeKeepFormatting("text/plain");
-      statusEntity.Data = StringUtil.Encode(GetStatusData());
-      dataEntity.Entities.Add(statusEntity);
+      exv statusEntity = new exv();
+      statusEntity.i("text/plain");
+      statusEntity.gg(ewa.BU(GetStatusData()));
+      dataEntity.fd().Add(statusEntity);
       
-      dataEntity.SetContentType("multipart/report");
-      dataEntity.SetContentTypeParam("report-type=gisb-acknowledgement-receipt");
-      dataEntity.Packetize();
+      dataEntity.C("multipart/report; report-type=gisb-acknowledgement-receipt");
+      dataEntity.g();
       if (receiptSecurity.Equals("pgp-signature")) {
-        pgp.Reset();
-        pgp.Data = dataEntity.Message;
-        pgp.Headers = dataEntity.Headers;
+        pgp.cF();
+        pgp.i(dataEntity.fO());
+        pgp.g(dataEntity.fh());
         try {
-          if (IsOn(LOGSTATUS)) { LogStream.Write(".log", "\r\n---BEGIN PROCESS OPENPGP---\r\n"); }
+          if (IsOn(LOGSTATUS)) { Log(".log", "\r\n---BEGIN PROCESS OPENPGP---\r\n"); }
 
-          pgp.Sign(true);
+          pgp.Dj(true);
         } finally {
-          if (IsOn(LOGSTATUS)) { LogStream.Write(".log", "\r\n---END PROCESS OPENPGP---\r\n"); }
+          if (IsOn(LOGSTATUS)) { Log(".log", "\r\n---END PROCESS OPENPGP---\r\n"); }
         }
-        outboundPayload = pgp.Data;
-        outboundHeaders = pgp.Headers;
+        outboundPayload = pgp.S();
+        outboundHeaders = pgp.j();
       } else {
-        outboundPayload = dataEntity.Message;
-        outboundHeaders = dataEntity.Headers;
+        outboundPayload = dataEntity.fO();
+        outboundHeaders = dataEntity.fh();
       }
     }
 
-    public void Respond() {
+    public void mo() {
       if (versionX.Equals("1.4")) {
         DoStatusNotification();
       } else if (receiptDispositionTo.Equals("")) {
@@ -820,35 +864,35 @@ namespace nsoftware.IPWorksEDIZen220r {
       }
       if (adjustContentTypePayload) {
 
-        Headers headers = new Headers();
-        HeaderParser.Parse(headers, outboundHeaders);
-        Header header = HeaderParser.Find(headers, "content-type");
+        Bha headers = new Bha();
+        eLh.n(headers, outboundHeaders);
+        etz header = eLh.E(headers, "content-type");
         if (header != null) {
-          MIMEFormatter formatter = new MIMEFormatter(header.Name + ": " + header.Value);
-          formatter.Append(GlobalMembers.CRLF).Append(GlobalMembers.CRLF);
-          formatter.Append(outboundPayload);
-          outboundPayload = formatter.ToArray();
-          header.Value = "text/plain";
-          outboundHeaders = HeaderParser.Serialize(headers);
+          edB formatter = new edB(ewa.BU(header.j() + ": " + header.Y()));
+          formatter.Tp(ewa.BU("\r\n")).Tp(ewa.BU("\r\n"));
+          formatter.Tp(outboundPayload);
+          outboundPayload = formatter.V();
+          header.P("text/plain");
+          outboundHeaders = eLh.C(headers);
         }
       }
     }
 
     public void DoSynchronized() {
-      EDIException results = null;
+      ewr results = null;
       try {
-        Process();
-      } catch (EDIException e) {
+        mw();
+      } catch (ewr e) {
         results = e;
       } finally {
         try {
-          Respond();
+          mo();
         } catch (Exception e) {
           if (results == null) {
-            if (e is EDIException) {
-              results = (EDIException)e;
+            if (e is ewr) {
+              results = (ewr)e;
             } else {
-              results = new EDIException(801, EDIException.GetMessage(e));
+              results = new ewr(801, ewr.n(e));
             }
           }
         }
@@ -861,134 +905,134 @@ namespace nsoftware.IPWorksEDIZen220r {
 
     #region Protected Instance Methods
 
-    protected internal override string ConfigurationString(ConfigSetting setting) {
-      if (setting.Is("TimeCFormat")) {
-        if (setting.IsQuery()) {
+    protected internal override string TO(ewq setting) {
+      if (setting.S("TimeCFormat")) {
+        if (setting.Or()) {
           return timeCFormat;
         } else {
-          timeCFormat = setting.GetStringValue();
+          timeCFormat = setting.OJ();
           return "";
         }
-      } else if (setting.Is("TimeCQualifier")) {
-        if (setting.IsQuery()) {
+      } else if (setting.S("TimeCQualifier")) {
+        if (setting.Or()) {
           return timeCQualifier;
         } else {
-          timeCQualifier = setting.GetStringValue();
+          timeCQualifier = setting.OJ();
           return "";
         }
-      } else if (setting.Is("LogFilename")) {
-        if (setting.IsQuery()) {
+      } else if (setting.S("LogFilename")) {
+        if (setting.Or()) {
           return this.GetLogFilename();
         } else {
-          SetLogFilename(setting.GetStringValue());
+          SetLogFilename(setting.OJ());
           return "";
         }
-      } else if (setting.Is("ContentTypeInPayload")) {
-        if (setting.IsQuery()) {
+      } else if (setting.S("ContentTypeInPayload")) {
+        if (setting.Or()) {
           return adjustContentTypePayload.ToString();
         } else {
-          adjustContentTypePayload = setting.GetBoolValue();
+          adjustContentTypePayload = setting.Op();
           return "";
         }
-      } else if (setting.Is("VerifyHeaders")) {
-        if (setting.IsQuery()) {
-          return pgp.VerifyHeaders.ToString();
+      } else if (setting.S("VerifyHeaders")) {
+        if (setting.Or()) {
+          return pgp.ci().ToString();
         } else {
-          pgp.VerifyHeaders = setting.GetBoolValue();
+          pgp.DR(setting.Op());
           return "";
         }
-      } else if (setting.Is("PGPProvider")) {
-        if (setting.IsQuery()) {
+      } else if (setting.S("PGPProvider")) {
+        if (setting.Or()) {
           return this.GetPGPProvider();
         } else {
-          this.SetPGPProvider(setting.GetValue());
+          this.SetPGPProvider(setting.Of());
           return "";
         }
-      } else if (setting.Is("PGPProviderType")) {
-        if (setting.IsQuery()) {
-          return pgp.PGPProviderType.ToString();
+      } else if (setting.S("PGPProviderType")) {
+        if (setting.Or()) {
+          return pgp.M().ToString();
         } else {
-          pgp.PGPProviderType = setting.GetIntValue();
+          pgp.k(setting.Oh());
           return "";
         }
-      } else if (setting.Is("ValidatePGPParams")) {
-        if (setting.IsQuery()) {
-          return pgp.ValidatePGPParams.ToString();
+      } else if (setting.S("ValidatePGPParams")) {
+        if (setting.Or()) {
+          return pgp.z().ToString();
         } else {
-          pgp.ValidatePGPParams = setting.GetBoolValue();
+          pgp.a(setting.Op());
           return "";
         }
-      } else if (setting.Is("LogLevel")) {
-        if (setting.IsQuery()) {
+      } else if (setting.S("LogLevel")) {
+        if (setting.Or()) {
           return this.GetLogLevel().ToString();
         } else {
-          SetLogLevel(setting.GetIntValue());
+          SetLogLevel(setting.Oh());
           return "";
         }
-      } else if (setting.Is("RequireEncryption")) {
-        if (setting.IsQuery()) {
+      } else if (setting.S("RequireEncryption")) {
+        if (setting.Or()) {
           return this.GetRequireEncryption().ToString();
         } else {
-          SetRequireEncryption(setting.GetBoolValue());
+          SetRequireEncryption(setting.Op());
           return "";
         }
-      } else if (setting.Is("LogOptions")) {
-        if (setting.IsQuery()) {
+      } else if (setting.S("LogOptions")) {
+        if (setting.Or()) {
           return this.GetLogOptions();
         } else {
-          this.SetLogOptions(setting.GetValue().ToLower(CultureInfo.InvariantCulture));
+          this.SetLogOptions(setting.Of().ToLower(CultureInfo.InvariantCulture));
           return "";
         }
-      } else if (setting.Is("RequireSignature")) {
-        if (setting.IsQuery()) {
+      } else if (setting.S("RequireSignature")) {
+        if (setting.Or()) {
           return this.GetRequireSignature().ToString();
         } else {
-          SetRequireSignature(setting.GetBoolValue());
+          SetRequireSignature(setting.Op());
           return "";
         }
       } else {
-        return base.ConfigurationString(setting);
+        return base.TO(setting);
       }
     }
 
-    public void SendLogNotification(string message) {
+    public void rh(string message) {
       if (pgpEvents != null) {
-        pgpEvents.SendLogNotification(message);
+        pgpEvents.rh(message);
       }
       if (IsOn(LOGSTATUS)) {
-        LogStream.Write(".log", message + GlobalMembers.EOL);
+        Log(".log", message + "\r\n");
       }
     }
 
-    public void SendPGPResults(string keyPGPAlgorithm, string keyPGPKeyID, string[] keyIDs) {
+    public void Qb(string keyPGPAlgorithm, string keyPGPKeyID, string[] keyIDs) {
       if (pgpEvents != null) {
-        pgpEvents.SendPGPResults(keyPGPAlgorithm, keyPGPKeyID, keyIDs);
+        pgpEvents.Qb(keyPGPAlgorithm, keyPGPKeyID, keyIDs);
       }
     }
 
-    public void SendRecipientInfo(string keyID, string publicKeyAlgorithm) {
+    public void IA(string keyID, string publicKeyAlgorithm) {
       if (pgpEvents != null) {
-        pgpEvents.SendRecipientInfo(keyID, publicKeyAlgorithm);
+        pgpEvents.IA(keyID, publicKeyAlgorithm);
       }
       encrypted = true;
     }
 
-    public void SendPGPSignatureVerification(string signerKeyID, string signerHashAlgorithm, string signerValidity) {
+    public void QA(string signerKeyID, string signerHashAlgorithm, string signerValidity) {
       if (pgpEvents != null) {
-        pgpEvents.SendPGPSignatureVerification(signerKeyID, signerHashAlgorithm, signerValidity);
+        pgpEvents.QA(signerKeyID, signerHashAlgorithm, signerValidity);
       }
       signed = true;
     }
 
-    public void SendPGPStatus(string message, int level) {
+    public void IW(string message, int level) {
       if (pgpEvents != null) {
-        pgpEvents.SendPGPStatus(message, level);
+        pgpEvents.IW(message, level);
       }
     }
 
-    public void SendSendingProgress(long bytesSent, int percentDone, int fileIndex, bool[] done) {
+    public void WT(long bytesSent, int percentDone, int fileIndex, bool[] done) {
       if (pgpEvents != null) {
-        pgpEvents.SendSendingProgress(bytesSent, percentDone, fileIndex, done);
+        pgpEvents.WT(bytesSent, percentDone, fileIndex, done);
       }
     }
 
@@ -998,7 +1042,7 @@ namespace nsoftware.IPWorksEDIZen220r {
       }
     }
 
-    public void FireLog(string logType, byte[] text) {
+    public void Iy(string logType, byte[] text) {
       if (sink != null) {
         sink.FireLog(logType, text);
       }
