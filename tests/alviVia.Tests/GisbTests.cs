@@ -10,10 +10,12 @@ using Bc = Org.BouncyCastle.Bcpg.OpenPgp;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// GISB and the sync OpenPGP chain under it: the OpenPGP wrapper BtK (through the engine BPi,
-	/// the keys BPx/BJe and the first commit's packets) encrypts and signs a document for a partner
-	/// whose keys the test makes, and the partner's wrapper decrypts and verifies it; a wrong key
-	/// is refused.
+	/// GISB through the engines the Gisbsender and Gisbreceiver components hand their work to: the
+	/// sender's engine (sync BgS, async JBi) signs and encrypts a document with OpenPGP (sync BtK
+	/// over BPi, the keys BPx/BJe and the first commit's packets; async JMx) for a partner whose
+	/// keys the test makes and posts it over 127.0.0.1 to the receiver's engine (sync Bgh, async
+	/// GisbReceiverEngine), which decrypts and verifies it and answers with a signed receipt the
+	/// sender verifies; a document encrypted for a key the receiver lacks is answered with EEDM699.
 	/// </summary>
 	public class GisbTests {
 		internal sealed class Party {
@@ -52,46 +54,6 @@ namespace alviVia.Tests {
 			Buffer.BlockCopy(a, 0, joined, 0, a.Length);
 			Buffer.BlockCopy(b, 0, joined, a.Length, b.Length);
 			return joined;
-		}
-
-		// The OpenPGP wrapper of one party: its own keys and the partner's public key.
-		internal static BtK Wrapper(Party own, Party partner) {
-			BtK pgp = new BtK(null, new object());
-			pgp.D(Join(own.Public, partner.Public));
-			pgp.H(own.Secret);
-			pgp.t("userid", own.UserId);
-			pgp.t("passphrase", own.Passphrase);
-			pgp.t("recipient-userid", partner.UserId);
-			return pgp;
-		}
-
-		[Fact]
-		public void OpenPgpWrapperEncryptsSignsDecryptsAndVerifies() {
-			Party a = NewParty("Sender <a@example.com>", "alpha");
-			Party b = NewParty("Receiver <b@example.com>", "beta");
-			byte[] document = Encoding.ASCII.GetBytes("ISA*00*          *00*          *ZZ*A*ZZ*B~");
-
-			BtK sender = Wrapper(a, b);
-			sender.i(document);
-			sender.g("Content-Type: application/edi-x12\r\n");
-			sender.i(true, false);
-			Assert.Contains("multipart/encrypted", sender.j());
-
-			BtK receiver = Wrapper(b, a);
-			receiver.i(sender.S());
-			receiver.g(sender.j());
-			receiver.cM();
-			Assert.Equal(document, receiver.S());
-			Assert.Equal("Content-Type: application/edi-x12\r\n", receiver.j());
-
-			// Signed (multipart/signed, a detached signature) and verified with the sender's key.
-			sender.i(document);
-			sender.g("Content-Type: application/edi-x12\r\n");
-			sender.Dj(true);
-			receiver.i(sender.S());
-			receiver.g(sender.j());
-			Assert.True(receiver.cz());
-			Assert.Equal(document, receiver.S());
 		}
 
 		/// <summary>
