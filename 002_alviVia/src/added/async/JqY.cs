@@ -10,7 +10,7 @@ namespace alviVia {
 	/// UTF-8; KN/Ke/F take a named charset. Substrings take (begin, end) as in UO, or (begin).
 	/// Numbers are read and written big-endian (network order).
 	/// </summary>
-	internal static class JqY {
+	internal static partial class JqY {
 		private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
 
 		// ----- strings -----
@@ -396,6 +396,11 @@ namespace alviVia {
 		/// <summary>Base64 of the bytes, as bytes; wrap breaks lines every 76 chars.</summary>
 		public static byte[] Qy(byte[] value, bool wrap) {
 			return Ux(Convert.ToBase64String(value, wrap ? Base64FormattingOptions.InsertLineBreaks : Base64FormattingOptions.None));
+		}
+
+		/// <summary>Base64 of the bytes, as bytes, on one line (JLt's digest value).</summary>
+		public static byte[] F(byte[] value) {
+			return Qy(value, false);
 		}
 
 		/// <summary>Base64 of count bytes from offset, as bytes; wrap breaks lines every 76 chars.</summary>
