@@ -39,7 +39,7 @@ namespace alviVia.Tests {
 			read.i(body, body.Length);
 			Assert.False(read.dj());
 			read.L("secret");
-			Assert.Equal(key.D, read.t());
+			Assert.Equal(key.D.SkipWhile(b => b == 0).ToArray(), read.t()); // an MPI holds no leading zero
 			JNr wrong = new JNr();
 			wrong.i(body, body.Length);
 			Assert.Equal(122, Assert.Throws<Jqo>(() => wrong.L("guess")).n());
