@@ -393,7 +393,6 @@ namespace alviVia {
 					byId.Remove(channel.LocalId);
 					if (channels[channel.n()] == channel) channels.Remove(channel.n());
 					channel.tw(true);
-					channel.CloseSent = true;
 					OnChannelClosed(channel);
 					break;
 				case 98:
