@@ -46,7 +46,6 @@ src/alviVia/MD_SimpleParser.cs	the async canonicalizer in the descriptive dialec
 # issue 6): grouped apart in OUT_OF_BUILD.md.
 DIALECT="nsoftware/IPWorksEDI/Ftp.cs
 nsoftware/IPWorksEDI/Http.cs
-nsoftware/IPWorksEDIZen220r/Receiver.cs
 nsoftware/async/IPWorksEDI/As4client.cs
 nsoftware/async/IPWorksEDI/DirEntry.cs
 nsoftware/async/IPWorksEDI/DirEntryList.cs"
