@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Security.Cryptography;
-using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading.Tasks;
 using Org.BouncyCastle.Asn1.X509;
@@ -12,7 +10,6 @@ using Org.BouncyCastle.Crypto.Engines;
 using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Security;
 using Org.BouncyCastle.X509;
-using X509Certificate = Org.BouncyCastle.X509.X509Certificate;
 
 namespace alviVia {
 	/// <summary>
@@ -22,7 +19,7 @@ namespace alviVia {
 	/// fZ ServerKeyExchange, ft / fu CertificateRequest, fy ServerHelloDone, er CertificateVerify,
 	/// Yv Finished, di NewSessionTicket), the checks of what the peer sends (Y, ne, nU, nn, z, nf,
 	/// ng, dQ, p, d) and the key schedules: TLS 1.2's PRF (Yx) and TLS 1.3's HKDF (fp, Yj, YA).
-	/// Signatures and RSA are BouncyCastle's; certificate chains are checked by X509Chain.
+	/// Signatures and RSA are BouncyCastle's; certificate chains are checked by Na.I.
 	/// </summary>
 	internal abstract partial class TlsEngine {
 		private static readonly int[] Groups = { 29, 23, 24, 30, 25, 256, 257 };
@@ -48,7 +45,7 @@ namespace alviVia {
 			if (!retry) {
 				cno = eQ();
 				I = new Kf();
-				cno.x = Random(32);
+				cno.x = dL.rx(32);
 				cok = false;
 			}
 			s = false;
@@ -66,7 +63,7 @@ namespace alviVia {
 				cno.b = resume.Id;
 				cno.J = resume.o();
 			} else if (!retry || cno.b == null) {
-				cno.b = offer13 ? Random(32) : new byte[0];
+				cno.b = offer13 ? dL.rx(32) : new byte[0];
 			}
 			cno.Psk = resume != null && resume.Version == 772 ? resume.o() : null;
 			Kf hello = dO(1);
@@ -81,7 +78,7 @@ namespace alviVia {
 			Kf ext = new Kf();
 			if (host.Length > 0 && Uri.CheckHostName(host) == UriHostNameType.Dns) {
 				byte[] name = Encoding.ASCII.GetBytes(host);
-				Extension(ext, 0, Vector(2, Join(new byte[] { 0 }, Vector(2, name))));
+				Extension(ext, 0, Vector(2, JqY.KU(new byte[] { 0 }, Vector(2, name))));
 			}
 			Kf groups = new Kf();
 			foreach (int group in Groups) if (offer13 || qd.IsCurve(group)) groups.UY(group);
@@ -114,7 +111,7 @@ namespace alviVia {
 				identity.UU(resume.Id);
 				identity.UA((int)((uint)(DateTime.UtcNow - resume.Received).TotalMilliseconds + resume.AgeAdd));
 				byte[] binders = Vector(2, Vector(1, new byte[resume.Suite.HashLength]));
-				Extension(ext, 41, Join(Vector(2, identity.k()), binders));
+				Extension(ext, 41, JqY.KU(Vector(2, identity.k()), binders));
 				binderAt = binders.Length;
 			}
 			hello.UY(ext.B());
@@ -125,7 +122,7 @@ namespace alviVia {
 				bytes[1] = (byte)(length >> 16);
 				bytes[2] = (byte)(length >> 8);
 				bytes[3] = (byte)length;
-				byte[] prefix = Join(I.k(), bytes);
+				byte[] prefix = JqY.KU(I.k(), bytes);
 				byte[] truncated = new byte[prefix.Length - binderAt];
 				Buffer.BlockCopy(prefix, 0, truncated, 0, truncated.Length);
 				byte[] binder = Binder(resume.Suite, cno.Psk, truncated);
@@ -169,7 +166,7 @@ namespace alviVia {
 				int type = message.YB() & 0xFFFF;
 				byte[] data = message.UT(message.YB() & 0xFFFF);
 				if (type == 0xFF01) {
-					byte[] expected = Vector(1, Join(clientVerify ?? new byte[0], serverVerify ?? new byte[0]));
+					byte[] expected = Vector(1, JqY.KU(clientVerify ?? new byte[0], serverVerify ?? new byte[0]));
 					if (!JqY.Qr(data, expected)) throw new Jqo(270, "The server's renegotiation_info does not match.");
 					secureRenegotiation = true;
 				} else if (type != 0 && type != 11) {
@@ -221,15 +218,11 @@ namespace alviVia {
 		/// <summary>"OK" when the chain reaches a trusted root and (a client's check) names the host; else what is wrong.</summary>
 		private string Status(List<byte[]> chain, X509Certificate leaf) {
 			List<string> problems = new List<string>();
+			Joi extra = new Joi();
+			for (int i = 1; i < chain.Count; i++) extra.Add(new No(chain[i]));
+			string[] info = new string[1], trouble = new string[1];
 			try {
-				using (X509Chain trust = new X509Chain()) {
-					trust.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
-					for (int i = 1; i < chain.Count; i++) trust.ChainPolicy.ExtraStore.Add(new X509Certificate2(chain[i]));
-					if (!trust.Build(new X509Certificate2(chain[0]))) {
-						foreach (X509ChainStatus item in trust.ChainStatus) problems.Add(item.Status.ToString());
-						if (problems.Count == 0) problems.Add("untrusted");
-					}
-				}
+				if (Na.I(cno.Peer, extra, null, null, 0, null, null, info, trouble) != 0) problems.Add(trouble[0].Length > 0 ? trouble[0] : "untrusted");
 			} catch (Exception e) {
 				problems.Add(e.Message);
 			}
@@ -266,7 +259,7 @@ namespace alviVia {
 			byte[] signature = message.UT(message.YB() & 0xFFFF);
 			if (message.Y() - start != length) await U(50, "Invalid ServerKeyExchange length.").ConfigureAwait(false);
 			if (!qd.IsCurve(group)) await U(47, "The server chose a curve that was not offered: " + qM.H(group) + ".").ConfigureAwait(false);
-			if (!Verify(scheme, Join(Join(cno.x, cno.U), parameters), signature)) await U(51, "The ServerKeyExchange signature is invalid.").ConfigureAwait(false);
+			if (!Verify(scheme, JqY.KU(JqY.KU(cno.x, cno.U), parameters), signature)) await U(51, "The ServerKeyExchange signature is invalid.").ConfigureAwait(false);
 			cno.gak = new qd(group);
 			cno.gak.Kh(point);
 		}
@@ -306,7 +299,7 @@ namespace alviVia {
 			Kf exchange = dO(16);
 			byte[] premaster;
 			if (Suite.Exchange == 1) {
-				premaster = Random(48);
+				premaster = dL.rx(48);
 				premaster[0] = (byte)(cno.d >> 8);
 				premaster[1] = (byte)cno.d;
 				Pkcs1Encoding rsa = new Pkcs1Encoding(new RsaEngine());
@@ -536,7 +529,7 @@ namespace alviVia {
 
 		/// <summary>Answers the ClientHello: the server random (with the downgrade sentinel when TLS 1.3 is enabled but not agreed), then ll.</summary>
 		protected Task Yr(qN session) {
-			cno.U = Random(32);
+			cno.U = dL.rx(32);
 			if (!cok && col.Contains(772)) Buffer.BlockCopy(cno.fzv == 771 ? qM.gV : qM.gX, 0, cno.U, 24, 8);
 			return ll(session);
 		}
@@ -560,7 +553,7 @@ namespace alviVia {
 				Extension(ext, 51, share.k());
 				if (s) Extension(ext, 41, new byte[] { 0, 0 });
 			} else {
-				if (secureRenegotiation) Extension(ext, 0xFF01, Vector(1, Join(clientVerify ?? new byte[0], serverVerify ?? new byte[0])));
+				if (secureRenegotiation) Extension(ext, 0xFF01, Vector(1, JqY.KU(clientVerify ?? new byte[0], serverVerify ?? new byte[0])));
 				if (pointFormats && (Suite.Exchange == 2 || Suite.Exchange == 3)) Extension(ext, 11, new byte[] { 1, 0 });
 			}
 			if (ext.B() > 0) {
@@ -614,7 +607,7 @@ namespace alviVia {
 			parameters.UU(cno.gak.Share);
 			AsymmetricKeyParameter key = OwnKey();
 			int scheme = Scheme(key);
-			byte[] signature = Sign(scheme, key, Join(Join(cno.x, cno.U), parameters.k()));
+			byte[] signature = Sign(scheme, key, JqY.KU(JqY.KU(cno.x, cno.U), parameters.k()));
 			Kf exchange = dO(12);
 			exchange.UU(parameters.k());
 			exchange.UY(scheme);
@@ -660,7 +653,7 @@ namespace alviVia {
 			byte[] premaster;
 			if (Suite.Exchange == 1) {
 				byte[] encrypted = message.UT(message.YB() & 0xFFFF);
-				byte[] fallback = Random(48);
+				byte[] fallback = dL.rx(48);
 				fallback[0] = (byte)(cno.d >> 8);
 				fallback[1] = (byte)cno.d;
 				premaster = fallback;
@@ -748,9 +741,9 @@ namespace alviVia {
 		/// <summary>A TLS 1.3 server's NewSessionTicket, whose ticket the session cache keeps for resumption.</summary>
 		protected async Task di(bool ticket) {
 			if (!ticket) return;
-			byte[] id = Random(32);
-			byte[] nonce = Random(8);
-			uint ageAdd = BitConverter.ToUInt32(Random(4), 0);
+			byte[] id = dL.rx(32);
+			byte[] nonce = dL.rx(8);
+			uint ageAdd = BitConverter.ToUInt32(dL.rx(4), 0);
 			cache[qN.Key(id)] = new qN(id, ExpandLabel(Suite, cno.ResumptionSecret, "resumption", nonce, Suite.HashLength), Suite, 772, ageAdd);
 			Kf message = dO(4);
 			message.UA(7200);
@@ -766,7 +759,7 @@ namespace alviVia {
 		// ----- key schedules -----
 
 		private void Master(byte[] premaster) {
-			cno.J = Prf(Suite, premaster, "master secret", Join(cno.x, cno.U), 48);
+			cno.J = Prf(Suite, premaster, "master secret", JqY.KU(cno.x, cno.U), 48);
 			w("CLIENT_RANDOM", cno.x, cno.J);
 		}
 
@@ -774,9 +767,9 @@ namespace alviVia {
 		protected void Yx(TlsState state) {
 			qB suite = state.gal.t;
 			int keyLength = suite.KeyLength, ivLength = suite.Cipher == 1 ? 4 : 12;
-			byte[] block = Prf(suite, state.J, "key expansion", Join(state.U, state.x), 2 * keyLength + 2 * ivLength);
-			byte[] clientKey = Part(block, 0, keyLength), serverKey = Part(block, keyLength, keyLength);
-			byte[] clientIv = Part(block, 2 * keyLength, ivLength), serverIv = Part(block, 2 * keyLength + ivLength, ivLength);
+			byte[] block = Prf(suite, state.J, "key expansion", JqY.KU(state.U, state.x), 2 * keyLength + 2 * ivLength);
+			byte[] clientKey = JqY.S(block, 0, keyLength), serverKey = JqY.S(block, keyLength, keyLength);
+			byte[] clientIv = JqY.S(block, 2 * keyLength, ivLength), serverIv = JqY.S(block, 2 * keyLength + ivLength, ivLength);
 			(cnl ? state.gao : state.gal).Keys(clientKey, clientIv);
 			(cnl ? state.gal : state.gao).Keys(serverKey, serverIv);
 		}
@@ -828,23 +821,15 @@ namespace alviVia {
 		private static byte[] Binder(qB suite, byte[] psk, byte[] truncatedTranscript) {
 			byte[] binderKey = Derive(suite, Extract(suite, null, psk), "res binder", Empty(suite));
 			byte[] finishedKey = ExpandLabel(suite, binderKey, "finished", new byte[0], suite.HashLength);
-			return Hmac(suite, finishedKey, Hash(suite, truncatedTranscript));
-		}
-
-		private static byte[] Hash(qB suite, byte[] data) {
-			using (HashAlgorithm hash = suite.Hash == "SHA384" ? (HashAlgorithm)SHA384.Create() : SHA256.Create()) {
-				return hash.ComputeHash(data);
-			}
+			return Hmac(suite, finishedKey, ox.Y(suite.Hash, truncatedTranscript));
 		}
 
 		private static byte[] Empty(qB suite) {
-			return Hash(suite, new byte[0]);
+			return ox.Y(suite.Hash, new byte[0]);
 		}
 
 		private static byte[] Hmac(qB suite, byte[] key, byte[] data) {
-			using (HMAC mac = suite.Hash == "SHA384" ? (HMAC)new HMACSHA384(key) : new HMACSHA256(key)) {
-				return mac.ComputeHash(data);
-			}
+			return dL.k("HMAC" + suite.Hash, key, data);
 		}
 
 		private static byte[] Extract(qB suite, byte[] salt, byte[] key) {
@@ -853,11 +838,11 @@ namespace alviVia {
 
 		private static byte[] ExpandLabel(qB suite, byte[] secret, string label, byte[] context, int length) {
 			byte[] name = Encoding.ASCII.GetBytes("tls13 " + label);
-			byte[] info = Join(new byte[] { (byte)(length >> 8), (byte)length }, Join(Vector(1, name), Vector(1, context)));
+			byte[] info = JqY.KU(new byte[] { (byte)(length >> 8), (byte)length }, JqY.KU(Vector(1, name), Vector(1, context)));
 			byte[] result = new byte[length];
 			byte[] block = new byte[0];
 			for (int done = 0, i = 1; done < length; i++) {
-				block = Hmac(suite, secret, Join(Join(block, info), new byte[] { (byte)i }));
+				block = Hmac(suite, secret, JqY.KU(JqY.KU(block, info), new byte[] { (byte)i }));
 				Buffer.BlockCopy(block, 0, result, done, Math.Min(block.Length, length - done));
 				done += block.Length;
 			}
@@ -870,12 +855,12 @@ namespace alviVia {
 
 		/// <summary>The TLS 1.2 PRF (P_SHA256 or P_SHA384).</summary>
 		private static byte[] Prf(qB suite, byte[] secret, string label, byte[] seed, int length) {
-			byte[] labelled = Join(Encoding.ASCII.GetBytes(label), seed);
+			byte[] labelled = JqY.KU(Encoding.ASCII.GetBytes(label), seed);
 			byte[] result = new byte[length];
 			byte[] a = labelled;
 			for (int done = 0; done < length;) {
 				a = Hmac(suite, secret, a);
-				byte[] block = Hmac(suite, secret, Join(a, labelled));
+				byte[] block = Hmac(suite, secret, JqY.KU(a, labelled));
 				Buffer.BlockCopy(block, 0, result, done, Math.Min(block.Length, length - done));
 				done += block.Length;
 			}
@@ -949,7 +934,7 @@ namespace alviVia {
 			byte[] data = new byte[64 + label.Length + 1];
 			for (int i = 0; i < 64; i++) data[i] = 0x20;
 			Buffer.BlockCopy(label, 0, data, 64, label.Length);
-			return Join(data, cno.D(I.k()));
+			return JqY.KU(data, cno.D(I.k()));
 		}
 
 		private static byte[] SchemeList() {
@@ -976,7 +961,7 @@ namespace alviVia {
 		/// <summary>The contents of a vector with a lengthSize-byte length.</summary>
 		private static byte[] Inner(byte[] vector, int lengthSize) {
 			if (vector.Length < lengthSize) return new byte[0];
-			return Part(vector, lengthSize, Math.Min(vector.Length - lengthSize, lengthSize == 1 ? vector[0] : vector[0] << 8 | vector[1]));
+			return JqY.S(vector, lengthSize, Math.Min(vector.Length - lengthSize, lengthSize == 1 ? vector[0] : vector[0] << 8 | vector[1]));
 		}
 
 		/// <summary>16-bit numbers one after another.</summary>
@@ -986,17 +971,5 @@ namespace alviVia {
 			return numbers;
 		}
 
-		private static byte[] Join(byte[] first, byte[] second) {
-			byte[] result = new byte[first.Length + second.Length];
-			Buffer.BlockCopy(first, 0, result, 0, first.Length);
-			Buffer.BlockCopy(second, 0, result, first.Length, second.Length);
-			return result;
-		}
-
-		private static byte[] Part(byte[] data, int offset, int count) {
-			byte[] result = new byte[count];
-			Buffer.BlockCopy(data, offset, result, 0, count);
-			return result;
-		}
 	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -435,7 +434,7 @@ namespace alviVia {
 
 		/// <summary>Logs named bytes when handshake messages are dumped.</summary>
 		protected void nb(string label, byte[] data) {
-			if (coe) dA(label + ": " + (data == null ? "(none)" : BitConverter.ToString(data).Replace("-", "")));
+			if (coe) dA(label + ": " + (data == null ? "(none)" : JqY.UI(data)));
 		}
 
 		/// <summary>Adds a received handshake message (total bytes from start) to the transcript.</summary>
@@ -447,11 +446,7 @@ namespace alviVia {
 		/// <summary>Writes a line to the key log file (NSS format): label, client random, secret.</summary>
 		protected void w(string label, byte[] clientRandom, byte[] secret) {
 			if (string.IsNullOrEmpty(coh) || secret == null) return;
-			File.AppendAllText(coh, label + " " + Hex(clientRandom) + " " + Hex(secret) + "\n");
-		}
-
-		private static string Hex(byte[] data) {
-			return BitConverter.ToString(data ?? new byte[0]).Replace("-", "").ToLowerInvariant();
+			File.AppendAllText(coh, label + " " + JqY.Uh(clientRandom) + " " + JqY.Uh(secret) + "\n");
 		}
 
 		// ----- small parts the hellos use -----
@@ -464,15 +459,7 @@ namespace alviVia {
 
 		/// <summary>A new session id.</summary>
 		protected byte[] ed() {
-			return Random(32);
-		}
-
-		protected static byte[] Random(int count) {
-			byte[] data = new byte[count];
-			using (RandomNumberGenerator random = RandomNumberGenerator.Create()) {
-				random.GetBytes(data);
-			}
-			return data;
+			return dL.rx(32);
 		}
 
 		/// <summary>Whether renegotiation is allowed.</summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Security.Cryptography;
 
 namespace alviVia {
 	/// <summary>
@@ -49,9 +48,7 @@ namespace alviVia {
 
 		/// <summary>The hash of data with the suite's hash.</summary>
 		public byte[] D(byte[] data) {
-			using (HashAlgorithm hash = gal.t != null && gal.t.Hash == "SHA384" ? (HashAlgorithm)SHA384.Create() : SHA256.Create()) {
-				return hash.ComputeHash(data);
-			}
+			return ox.Y(gal.t != null ? gal.t.Hash : "SHA256", data);
 		}
 
 		/// <summary>Takes over every value of other.</summary>
