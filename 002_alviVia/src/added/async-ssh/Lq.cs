@@ -1,27 +1,7 @@
 using System.Security.Cryptography;
-using Org.BouncyCastle.Crypto.Digests;
 
 namespace alviVia {
-	/// <summary>SHA-512 of the FIPS crypto provider (dN), on the served BouncyCastle digest.</summary>
-	internal sealed class Lq : HashAlgorithm {
-		private readonly Sha512Digest digest = new Sha512Digest();
-
-		public Lq() {
-			HashSizeValue = digest.GetDigestSize() * 8;
-		}
-
-		public override void Initialize() {
-			digest.Reset();
-		}
-
-		protected override void HashCore(byte[] array, int offset, int count) {
-			digest.BlockUpdate(array, offset, count);
-		}
-
-		protected override byte[] HashFinal() {
-			byte[] result = new byte[digest.GetDigestSize()];
-			digest.DoFinal(result, 0);
-			return result;
-		}
+	/// <summary>SHA-512 of the FIPS crypto provider (dN), which the SSH transport knows its hash by.</summary>
+	internal sealed class Lq : SHA512Managed {
 	}
 }
