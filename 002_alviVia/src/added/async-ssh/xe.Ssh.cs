@@ -3,7 +3,7 @@ using System.Security.Cryptography;
 
 namespace alviVia {
 	/// <summary>
-	/// xe members of the SSH transport: w hashes whole data, and the UMAC calls of the transport's MAC setup (z, S, JJ, vI, Ub). The
+	/// xe members of the SSH transport: w hashes whole data, and the UMAC calls of the transport's MAC setup (z, S, JJ, vI). The
 	/// engine offers no UMAC (JCi), so z refuses it and the other UMAC calls are not reached.
 	/// </summary>
 	internal partial class xe {
@@ -26,10 +26,6 @@ namespace alviVia {
 		}
 
 		public byte[] vI() {
-			throw new CryptographicException("UMAC is not supported.");
-		}
-
-		public byte[] Ub(byte[] data, byte[] key, byte[] nonce) {
 			throw new CryptographicException("UMAC is not supported.");
 		}
 	}

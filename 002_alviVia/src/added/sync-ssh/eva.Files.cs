@@ -1,11 +1,6 @@
 namespace alviVia {
-	/// <summary>The SCP channel's names to transfer: set beside the getters xe, xl and xN of eva.cs, which has no setters for them.</summary>
+	/// <summary>The SCP channel's names to transfer: set beside the getters xl and xN of eva.cs, which has no setters for them.</summary>
 	internal sealed partial class eva {
-		/// <summary>Sets the remote folder.</summary>
-		public void xe(string value) {
-			remotePath = value ?? "";
-		}
-
 		/// <summary>Sets the remote file (a name, or a pattern when downloading several).</summary>
 		public void xl(string value) {
 			remoteFile = value ?? "";
