@@ -51,7 +51,7 @@ namespace alviVia {
 			X509CertificateParser parser = new X509CertificateParser();
 			foreach (X509Certificate certificate in parser.ReadCertificates(data)) certificates.Add(certificate);
 			if (certificates.Count == 0) throw new Jqo(280, "No certificates were found in the certificate data.");
-			type = certificates.Count > 1 || !Same(certificates[0].GetEncoded(), data) ? 12 : 9;
+			type = certificates.Count > 1 || !JqY.Qr(certificates[0].GetEncoded(), data) ? 12 : 9;
 		}
 
 		private bool ReadPfx(byte[] data) {
@@ -87,9 +87,9 @@ namespace alviVia {
 			type = keys.Count > 0 ? 7 : 9;
 		}
 
-		private sealed class Secret : IPasswordFinder {
+		internal sealed class Secret : IPasswordFinder {
 			private readonly string value;
-			public Secret(string value) { this.value = value; }
+			public Secret(string value) { this.value = value ?? ""; }
 			public char[] GetPassword() { return value.ToCharArray(); }
 		}
 
@@ -118,12 +118,6 @@ namespace alviVia {
 			Ed448PrivateKeyParameters ed448 = key as Ed448PrivateKeyParameters;
 			if (ed448 != null) return ed448.GeneratePublicKey();
 			throw new Jqo(121, "Unsupported key type.");
-		}
-
-		private static bool Same(byte[] a, byte[] b) {
-			if (a.Length != b.Length) return false;
-			for (int i = 0; i < a.Length; i++) if (a[i] != b[i]) return false;
-			return true;
 		}
 
 		/// <summary>Picks the certificate of a subject ("*" or empty: the first).</summary>

@@ -86,7 +86,7 @@ namespace alviVia {
 					int start = at + 35, end = text.IndexOf("-----END OPENSSH PRIVATE KEY-----", start, StringComparison.Ordinal);
 					key = OpenSshPrivateKeyUtilities.ParsePrivateKeyBlob(Convert.FromBase64String(text.Substring(start, end - start).Replace("\r", "").Replace("\n", "").Trim()));
 				} else {
-					PemReader reader = new PemReader(new StringReader(text), new Secret(password));
+					PemReader reader = new PemReader(new StringReader(text), new Nv.Secret(password));
 					object item;
 					while (key == null && (item = reader.ReadObject()) != null) {
 						AsymmetricCipherKeyPair pair = item as AsymmetricCipherKeyPair;
@@ -99,30 +99,10 @@ namespace alviVia {
 			}
 			if (key == null) return false;
 			barePrivate = key;
-			barePublic = PublicOf(key);
+			barePublic = Nv.PublicOf(key);
 			privateKey = true;
 			all = new System.Security.Cryptography.X509Certificates.X509Certificate2[0];
 			return true;
-		}
-
-		private sealed class Secret : IPasswordFinder {
-			private readonly string value;
-			public Secret(string value) { this.value = value ?? ""; }
-			public char[] GetPassword() { return value.ToCharArray(); }
-		}
-
-		private static AsymmetricKeyParameter PublicOf(AsymmetricKeyParameter key) {
-			RsaPrivateCrtKeyParameters rsa = key as RsaPrivateCrtKeyParameters;
-			if (rsa != null) return new RsaKeyParameters(false, rsa.Modulus, rsa.PublicExponent);
-			DsaPrivateKeyParameters dsa = key as DsaPrivateKeyParameters;
-			if (dsa != null) return new DsaPublicKeyParameters(dsa.Parameters.G.ModPow(dsa.X, dsa.Parameters.P), dsa.Parameters);
-			ECPrivateKeyParameters ec = key as ECPrivateKeyParameters;
-			if (ec != null) return new ECPublicKeyParameters(ec.Parameters.G.Multiply(ec.D).Normalize(), ec.Parameters);
-			Ed25519PrivateKeyParameters ed = key as Ed25519PrivateKeyParameters;
-			if (ed != null) return ed.GeneratePublicKey();
-			Ed448PrivateKeyParameters ed448 = key as Ed448PrivateKeyParameters;
-			if (ed448 != null) return ed448.GeneratePublicKey();
-			throw new Jqo(280, "Unsupported private key type.");
 		}
 
 		private static int BareType(AsymmetricKeyParameter key) {
@@ -225,7 +205,7 @@ namespace alviVia {
 			}
 			ECPrivateKeyParameters ec = key as ECPrivateKeyParameters;
 			if (ec != null) {
-				dv own = (dv)PublicKey(PublicOf(ec));
+				dv own = (dv)PublicKey(Nv.PublicOf(ec));
 				own.U = dv.X(ec.D.ToByteArrayUnsigned(), own.C());
 				return own;
 			}
