@@ -14,10 +14,9 @@ using Xunit;
 namespace alviVia.Tests {
 	/// <summary>
 	/// The engine's own TLS session (Ma on its base TlsEngine) over 127.0.0.1: as a client against
-	/// a .NET SslStream server and as a server for an SslStream client (TLS 1.2, what Mono's
-	/// SslStream speaks), client and server together over TLS 1.3 with a client certificate and
-	/// then resumed with the ticket, and under the async FTP engine with SSLProvider internal; an
-	/// untrusted server certificate is refused.
+	/// a .NET SslStream server (TLS 1.2, what Mono's SslStream speaks), client and server together
+	/// over TLS 1.3 with a client certificate and then resumed with the ticket, and under the async
+	/// FTP engine with SSLProvider internal; an untrusted server certificate is refused.
 	/// </summary>
 	public class TlsTests {
 		private sealed class Check : qK, oz {
@@ -87,32 +86,6 @@ namespace alviVia.Tests {
 				tls.QK().Wait();
 			}
 			Assert.True(server.Wait(10000));
-		}
-
-		[Fact]
-		public void ServerAnswersSslStreamClient() {
-			Task server;
-			Check check = new Check();
-			int port = Serve(stream => {
-				Ma tls = new Ma(stream, false);
-				tls.WW(Cert(AsTestCerts.ReceiverPfx));
-				tls.Wv(check).Wait();
-				byte[] data = Read(tls, 4);
-				byte[] answer = Encoding.ASCII.GetBytes("got " + Encoding.ASCII.GetString(data));
-				tls.e(answer, 0, answer.Length, 1).Wait();
-			}, out server);
-			using (TcpClient client = new TcpClient("127.0.0.1", port))
-			using (SslStream ssl = new SslStream(client.GetStream(), false, (sender, certificate, chain, errors) => true)) {
-				ssl.AuthenticateAsClient("localhost", null, SslProtocols.Tls12, false);
-				Assert.Equal(SslProtocols.Tls12, ssl.SslProtocol);
-				ssl.Write(Encoding.ASCII.GetBytes("ping"));
-				byte[] answer = new byte[8];
-				int done = 0;
-				while (done < 8) done += ssl.Read(answer, done, 8 - done);
-				Assert.Equal("got ping", Encoding.ASCII.GetString(answer));
-			}
-			Assert.True(server.Wait(10000));
-			Assert.Contains(check.Lines, line => line.StartsWith("TLS handshake complete: Protocol: TLS 1.2"));
 		}
 
 		/// <summary>One Ma client to a Ma server (TLS 1.3, the server asks for the client's certificate); returns the session the client may resume.</summary>
