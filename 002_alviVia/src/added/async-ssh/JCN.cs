@@ -1,4 +1,3 @@
-using System;
 using System.Text;
 
 namespace alviVia {
@@ -77,18 +76,12 @@ namespace alviVia {
 
 		/// <summary>A packet as hex text.</summary>
 		public static string M(byte[] packet) {
-			StringBuilder text = new StringBuilder(packet.Length * 2);
-			foreach (byte b in packet) text.Append(b.ToString("X2"));
-			return text.ToString();
+			return JqY.UI(packet);
 		}
 
 		/// <summary>A packet from hex text.</summary>
 		public static byte[] a(string text) {
-			string hex = (text ?? "").Replace(" ", "");
-			if (hex.Length % 2 != 0) throw new Jqo(1015, "Invalid encoded packet.");
-			byte[] packet = new byte[hex.Length / 2];
-			for (int i = 0; i < packet.Length; i++) packet[i] = Convert.ToByte(hex.Substring(i * 2, 2), 16);
-			return packet;
+			return JqY.UM(text ?? "");
 		}
 
 		private static byte[] Read(Kf reader, string type) {
