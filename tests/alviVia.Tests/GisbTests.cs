@@ -231,9 +231,9 @@ namespace alviVia.Tests {
 			GisbReceiverEngine receiver = new GisbReceiverEngine(null, new object());
 			receiver.SetPgpSignerKeyData(b.Secret);
 			receiver.SetPgpKeyData(Join(b.Public, a.Public));
-			await receiver.SetPgpParam("userid", b.UserId);
-			await receiver.SetPgpParam("passphrase", b.Passphrase);
-			await receiver.SetPgpParam("recipient-userid", a.UserId);
+			await receiver.LoadPgpKey("userid", b.UserId);
+			await receiver.LoadPgpKey("passphrase", b.Passphrase);
+			await receiver.LoadPgpKey("recipient-userid", a.UserId);
 			receiver.SetServerId("Test GISB Server");
 			ReceiverSite site = null;
 			site = new ReceiverSite((headers, body) => {

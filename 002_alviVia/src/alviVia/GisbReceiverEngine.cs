@@ -130,9 +130,8 @@ namespace alviVia
 		public void SetHttpContext(object value) { if (value != null) { httpContext = new eS(value); } }
 
 
-		/// <summary>A parameter for the OpenPGP wrapper (userid, passphrase, recipient-userid, ...): SetPGPParam.</summary>
-		public async Task SetPgpParam(string name, string value) {
-			pgp.L(name, value);
+		public async Task LoadPgpKey(string key, string certpass) {
+			pgp.L(key, certpass);
 		}
 
 		public bool bs(JaP _xmlelement, string _parametername) {

@@ -1008,7 +1008,7 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         if (!disposed) await SetPGPParamGuard.WaitAsync(cancellationToken);
         ((JY)obj).n(cancellationToken);
-        await obj.SetPgpParam(name, value);
+        await obj.LoadPgpKey(name, value);
       } catch (Jqo ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIGisbreceiverException(ex);
