@@ -223,14 +223,7 @@ namespace alviVia
         public async Task X()
         {
             await base.U().ConfigureAwait(false);
-            sv();
-            T = "1.1";
-            url = user = password = dsx = dsz = dte = dta = dtb = s = Q = dtc = Dg = z = y = bypassList = "";
-            authScheme = followRedirects = 0;
-            handleRedirects = true;
-            dsh = dsi = dsj = dsk = false;
-            duc = new Joi();
-            dug = new uK();
+            Defaults();
         }
 
         /// <summary>Connects to an https URL and back, so its server certificate is seen (SSLServerAuthentication) and can be accepted.</summary>

@@ -6,6 +6,12 @@ namespace alviVia
         /// <summary>Restores the client's defaults without waiting (X does it and the connection's as well); JJw's reset runs through it.</summary>
         protected internal virtual void Km()
         {
+            Defaults();
+        }
+
+        /// <summary>The client's own defaults (Km, X).</summary>
+        private void Defaults()
+        {
             sv();
             T = "1.1";
             url = user = password = dsx = dsz = dte = dta = dtb = s = Q = dtc = Dg = z = y = bypassList = "";
