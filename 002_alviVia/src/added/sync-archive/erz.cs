@@ -194,7 +194,7 @@ namespace alviVia
 
         public erw(BSi output, int level, object owner, int bufferSize)
         {
-            compressor = new Org.BouncyCastle.Utilities.Bzip2.CBZip2OutputStream(new Forward(output, owner as ezd), level < 1 ? 1 : level > 9 ? 9 : level);
+            compressor = new Org.BouncyCastle.Utilities.Bzip2.CBZip2OutputStream(new ezJ.Output(output, owner as ezd), level < 1 ? 1 : level > 9 ? 9 : level);
         }
 
         public void n(int value)
@@ -207,40 +207,6 @@ namespace alviVia
             if (finished) return;
             finished = true;
             compressor.Finish();
-        }
-
-        private sealed class Forward : Stream
-        {
-            private readonly BSi output;
-            private readonly ezd owner;
-
-            internal Forward(BSi output, ezd owner)
-            {
-                this.output = output;
-                this.owner = owner;
-            }
-
-            public override void Write(byte[] data, int offset, int count)
-            {
-                if (count == 0) return;
-                if (output != null) output.WQ(data, offset, count);
-                if (owner != null)
-                {
-                    byte[] copy = new byte[count];
-                    System.Array.Copy(data, offset, copy, 0, count);
-                    owner.Wh(copy, 0, count);
-                }
-            }
-
-            public override void Flush() { }
-            public override bool CanRead { get { return false; } }
-            public override bool CanSeek { get { return false; } }
-            public override bool CanWrite { get { return true; } }
-            public override long Length { get { throw new System.NotSupportedException(); } }
-            public override long Position { get { throw new System.NotSupportedException(); } set { throw new System.NotSupportedException(); } }
-            public override int Read(byte[] buffer, int offset, int count) { throw new System.NotSupportedException(); }
-            public override long Seek(long offset, SeekOrigin origin) { throw new System.NotSupportedException(); }
-            public override void SetLength(long value) { throw new System.NotSupportedException(); }
         }
     }
 

@@ -102,7 +102,7 @@ namespace alviVia
         }
 
         /// <summary>Where the compressed bytes go: the sink (if any) and the ezd owner (if any).</summary>
-        private sealed class Output : Stream
+        internal sealed class Output : Stream
         {
             private readonly BSi sink;
             private readonly ezd owner;
