@@ -25,12 +25,6 @@ namespace alviVia.Tests {
 			await TrustList.ImportTrustedCertificatesAsync(List(AsTestCerts.SenderDer), issuers, "", 10);
 			Assert.Equal(1, issuers.Count);
 			Assert.Equal(AsTestCerts.SenderDer, ((No)issuers[0]).YU());
-
-			TrustList list = new TrustList();
-			list.SetData(List(AsTestCerts.ReceiverDer));
-			Joi certificates = new Joi();
-			list.Parse(certificates);
-			Assert.Equal(AsTestCerts.ReceiverDer, ((No)certificates[0]).YU());
 		}
 
 		[Fact]

@@ -10,11 +10,9 @@ namespace alviVia
 		private readonly Joi certificates = new Joi();
 
 		/// <summary>ServiceName.</summary>
-		public string w() { return name; }
 		public void t(string value) { name = value ?? ""; }
 
 		/// <summary>The certificates of the service's digital identity.</summary>
-		public Joi D() { return certificates; }
 		public void i(No certificate) { certificates.Add(certificate); }
 	}
 }

@@ -13,19 +13,15 @@ namespace alviVia
 		private readonly Joi services = new Joi();
 
 		/// <summary>TSPName.</summary>
-		public string P() { return name; }
 		public void D(string value) { name = value ?? ""; }
 
 		/// <summary>TSPTradeName.</summary>
-		public string k() { return tradeName; }
 		public void w(string value) { tradeName = value ?? ""; }
 
 		/// <summary>The electronic address (URI) of the TSPAddress.</summary>
-		public string V() { return address; }
 		public void F(string value) { address = value ?? ""; }
 
 		/// <summary>The services (JMM) of the provider.</summary>
-		public Joi S() { return services; }
 		public void C(JMM service) { services.Add(service); }
 	}
 }
