@@ -1,9 +1,6 @@
 using System;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
+using System.Collections.Generic;
 using System.Text;
-using System.Threading;
 using alviVia;
 using Xunit;
 using Bc = Org.BouncyCastle.Bcpg.OpenPgp;
@@ -56,94 +53,18 @@ namespace alviVia.Tests {
 			return joined;
 		}
 
-		/// <summary>
-		/// A one-request HTTP server on 127.0.0.1 that hands the post's headers and body to a GISB
-		/// receiver's engine (through Handle) and sends back the receipt it builds.
-		/// </summary>
-		private sealed class ReceiverSite {
-			public readonly TcpListener Listener = new TcpListener(IPAddress.Loopback, 0);
-			public Exception Failure;
-			private readonly Func<string, byte[], Tuple<string, byte[]>> handle;
-			private readonly Thread thread;
-
-			public ReceiverSite(Func<string, byte[], Tuple<string, byte[]>> handle) {
-				this.handle = handle;
-				Listener.Start();
-				thread = new Thread(Serve) { IsBackground = true };
-				thread.Start();
-			}
-
-			public string Url { get { return "http://127.0.0.1:" + ((IPEndPoint)Listener.LocalEndpoint).Port + "/gisb"; } }
-
-			private static int HeaderEnd(MemoryStream seen) {
-				byte[] bytes = seen.ToArray();
-				for (int i = 0; i + 3 < bytes.Length; i++)
-					if (bytes[i] == 13 && bytes[i + 1] == 10 && bytes[i + 2] == 13 && bytes[i + 3] == 10) return i;
-				return -1;
-			}
-
-			private void Serve() {
-				try {
-					using (TcpClient peer = Listener.AcceptTcpClient()) {
-						peer.ReceiveTimeout = 20000;
-						NetworkStream stream = peer.GetStream();
-						MemoryStream seen = new MemoryStream();
-						byte[] chunk = new byte[8192];
-						int end;
-						while ((end = HeaderEnd(seen)) < 0) {
-							int n = stream.Read(chunk, 0, chunk.Length);
-							if (n <= 0) throw new IOException("the request ended inside its headers");
-							seen.Write(chunk, 0, n);
-						}
-						byte[] all = seen.ToArray();
-						string head = Encoding.ASCII.GetString(all, 0, end);
-						int length = 0;
-						string headers = "";
-						foreach (string line in head.Split(new[] { "\r\n" }, StringSplitOptions.None)) {
-							if (line.StartsWith("POST ", StringComparison.Ordinal)) continue;
-							if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)) length = int.Parse(line.Substring(15).Trim());
-							if (line.StartsWith("Expect:", StringComparison.OrdinalIgnoreCase)) {
-								byte[] go = Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n");
-								stream.Write(go, 0, go.Length);
-							}
-							headers += line + "\r\n";
-						}
-						MemoryStream body = new MemoryStream();
-						body.Write(all, end + 4, all.Length - end - 4);
-						while (body.Length < length) {
-							int n = stream.Read(chunk, 0, chunk.Length);
-							if (n <= 0) break;
-							body.Write(chunk, 0, n);
-						}
-						Tuple<string, byte[]> receipt = handle(headers, body.ToArray());
-						byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\n" + receipt.Item1 + "Content-Length: " + receipt.Item2.Length + "\r\nConnection: close\r\n\r\n");
-						stream.Write(answer, 0, answer.Length);
-						stream.Write(receipt.Item2, 0, receipt.Item2.Length);
-						stream.Flush();
-						Thread.Sleep(200);
-					}
-				} catch (Exception e) {
-					if (Failure == null) Failure = e;
-				} finally {
-					Listener.Stop();
-				}
-			}
-
-			public void Join() { thread.Join(30000); }
-		}
-
-		/// <summary>The sync receiver engine Bgh behind a site: it processes the post and builds the receipt.</summary>
-		private static ReceiverSite SyncSite(Bgh engine) {
-			ReceiverSite site = null;
-			site = new ReceiverSite((headers, body) => {
+		/// <summary>The sync receiver engine Bgh behind a host: it processes the post and builds the receipt.</summary>
+		private static SyncAsTests.Host SyncSite(Bgh engine, List<Exception> failures) {
+			return new SyncAsTests.Host((headers, body) => {
 				engine.GM(headers);
 				engine.z(body);
-				try { engine.mw(); } catch (ewr e) { site.Failure = e; }
+				try { engine.mw(); } catch (ewr e) { failures.Add(e); }
 				engine.mo();
-				return Tuple.Create(engine.u(), engine.k());
+				return new KeyValuePair<string, byte[]>(engine.u(), engine.k());
 			});
-			return site;
 		}
+
+		private static string Url(SyncAsTests.Host host) { return "http://127.0.0.1:" + host.Port + "/gisb"; }
 
 		private static Bgh Receiver(Party own, Party partner) {
 			Bgh engine = new Bgh(null, new object());
@@ -183,20 +104,22 @@ namespace alviVia.Tests {
 			byte[] document = Encoding.ASCII.GetBytes("ISA*00*          *00*          *ZZ*SENDER01*ZZ*RECEIVER01~IEA*1*000000001~");
 
 			Bgh receiver = Receiver(b, a);
-			ReceiverSite site = SyncSite(receiver);
-			BgS sender = Sender(a, b, site.Url, document);
-			sender.hj();
-			site.Join();
-
-			Assert.Null(site.Failure);
-			Assert.Equal("SENDER01", receiver.o());
-			Assert.Equal("RECEIVER01", receiver.w());
-			Assert.Equal(document, receiver.B().L());
-			Assert.Equal("ok", receiver.ow());
-			// The receipt came back signed (multipart/signed, pgp-signature) and verified.
-			Assert.Equal("application/pgp-signature", sender.ca());
-			Assert.Equal("ok", sender.cz());
-			Assert.Equal(receiver.ox(), sender.cj());
+			List<Exception> failures = new List<Exception>();
+			using (SyncAsTests.Host host = SyncSite(receiver, failures)) {
+				BgS sender = Sender(a, b, Url(host), document);
+				sender.hj();
+				host.Dispose();
+				Assert.Null(host.Error);
+				Assert.Empty(failures);
+				Assert.Equal("SENDER01", receiver.o());
+				Assert.Equal("RECEIVER01", receiver.w());
+				Assert.Equal(document, receiver.B().L());
+				Assert.Equal("ok", receiver.ow());
+				// The receipt came back signed (multipart/signed, pgp-signature) and verified.
+				Assert.Equal("application/pgp-signature", sender.ca());
+				Assert.Equal("ok", sender.cz());
+				Assert.Equal(receiver.ox(), sender.cj());
+			}
 		}
 
 		[Fact]
@@ -209,16 +132,18 @@ namespace alviVia.Tests {
 			// The sender holds another key under the receiver's user id, one the receiver has no
 			// secret for; it asks for a plain receipt, which reports the decryption error.
 			Bgh receiver = Receiver(b, a);
-			ReceiverSite site = SyncSite(receiver);
-			BgS sender = Sender(a, stranger, site.Url, document);
-			sender.cE("");
-			ewr refused = Assert.Throws<ewr>(() => sender.hj());
-			site.Join();
-
-			Assert.Equal(662, refused.E());
-			Assert.StartsWith("EEDM699", sender.cz());
-			Assert.NotNull(site.Failure);
-			Assert.StartsWith("EEDM699", receiver.ow());
+			List<Exception> failures = new List<Exception>();
+			using (SyncAsTests.Host host = SyncSite(receiver, failures)) {
+				BgS sender = Sender(a, stranger, Url(host), document);
+				sender.cE("");
+				ewr refused = Assert.Throws<ewr>(() => sender.hj());
+				host.Dispose();
+				Assert.Null(host.Error);
+				Assert.Equal(662, refused.E());
+				Assert.StartsWith("EEDM699", sender.cz());
+				Assert.Single(failures);
+				Assert.StartsWith("EEDM699", receiver.ow());
+			}
 		}
 
 		[Fact]
@@ -235,18 +160,18 @@ namespace alviVia.Tests {
 			await receiver.LoadPgpKey("passphrase", b.Passphrase);
 			await receiver.LoadPgpKey("recipient-userid", a.UserId);
 			receiver.SetServerId("Test GISB Server");
-			ReceiverSite site = null;
-			site = new ReceiverSite((headers, body) => {
+			List<Exception> failures = new List<Exception>();
+			SyncAsTests.Host host = new SyncAsTests.Host((headers, body) => {
 				receiver.SetRequestHeaders(headers);
 				receiver.SetRequestBody(body);
-				try { receiver.ProcessRequest().GetAwaiter().GetResult(); } catch (Jqo e) { site.Failure = e; }
+				try { receiver.ProcessRequest().GetAwaiter().GetResult(); } catch (Jqo e) { failures.Add(e); }
 				receiver.BuildReceipt().GetAwaiter().GetResult();
-				return Tuple.Create(receiver.GetResponseHeaders(), receiver.GetResponseBody());
+				return new KeyValuePair<string, byte[]>(receiver.GetResponseHeaders(), receiver.GetResponseBody());
 			});
 
 			// The async sender engine JBi.
 			JBi sender = new JBi(null, new object());
-			sender.gF(site.Url);
+			sender.gF(Url(host));
 			sender.E("SENDER02");
 			sender.S("RECEIVER02");
 			JBt data = new JBt();
@@ -261,9 +186,10 @@ namespace alviVia.Tests {
 			sender.z(true);
 			sender.cE("mailto:sender@example.com");
 			await sender.gu();
-			site.Join();
+			host.Dispose();
 
-			Assert.Null(site.Failure);
+			Assert.Null(host.Error);
+			Assert.Empty(failures);
 			Assert.Equal("SENDER02", receiver.GetFrom());
 			Assert.Equal("RECEIVER02", receiver.GetTo());
 			Assert.Equal(document, receiver.GetEdiData().t());
