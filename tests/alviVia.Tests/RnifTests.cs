@@ -61,7 +61,7 @@ namespace alviVia.Tests {
 		}
 
 		/// <summary>The reply a receiver engine wrote to a file (responseToFile): its headers, less the Content-Length the host writes, and its body.</summary>
-		private static KeyValuePair<string, byte[]> ReplyFile(byte[] written) {
+		internal static KeyValuePair<string, byte[]> ReplyFile(byte[] written) {
 			string text = Encoding.ASCII.GetString(written);
 			int end = text.IndexOf("\r\n\r\n", StringComparison.Ordinal);
 			string replyHeaders = text.Substring(0, end + 2);
