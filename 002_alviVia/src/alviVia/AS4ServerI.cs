@@ -13,82 +13,82 @@ namespace alviVia
     /// Server-side AS4 engine. Reads a request from RequestFile, a supplied stream, or the current
     /// HTTP context. Writes responses to a file, to the string properties, or to HTTP.
     /// </summary>
-    internal sealed class AS4ServerI : IPWorksEDISecureBlackbox
+    internal sealed class Bwi : Bwx
     {
-        private AS4Server server = null;
+        private BLu server = null;
 
-        public AS4ServerI(object obj, Object refTable) : base("AS4Server", obj, refTable)
+        public Bwi(object obj, Object refTable) : base("AS4Server", obj, refTable)
         {
-            if (obj is alviVia.AS4Server) server = (AS4Server) obj;
+            if (obj is BLu) server = (BLu) obj;
         }
 
         /// <summary>
         ///  Gets headers and posted request from AS4 Client.
         /// </summary>
-        public void GetRequest()
+        public void g()
         {
             // When entryState is 1 or higher the request has already been read, so repeated calls
             // do nothing.
-            if (entryState >= 1)
+            if (yeo >= 1)
                 return;
 
-            CheckValid();
-            Log(1, "Reading request.");
+            SN();
+            H(1, "Reading request.");
 
             // A RequestFile takes priority over any stream set earlier with SetRequestStream.
-            usingInFileBuffer = false;
-            if (!EwaUtils.IsNullOrEmpty(requestFile))
+            ydv = false;
+            if (!ewa.lP(requestFile))
             {
                 try
                 {
-                    inputStream = new FileDataStream(requestFile);
-                    usingInFileBuffer = true;
+                    yee = new BSS(requestFile);
+                    ydv = true;
                 }
                 catch (System.IO.IOException ex)
                 {
-                    throw new EwtInternalException(751, EwtInternalException.GetMessage(ex));
+                    throw new ewr(751, ewr.n(ex));
                 }
             }
 
             // Falls back to the HTTP request body only when neither a file nor SetRequestStream
             // supplied a stream.
-            if (inputStream == null)
+            if (yee == null)
             {
-                Log(2, "Getting request stream from HTTP context.");
+                H(2, "Getting request stream from HTTP context.");
 				// A context given through SetHttpContext wins over the ambient current context.
-				HttpContextWrapper hctx = sv;
+				Bhg hctx = sv;
 				if (hctx == null)
-				    hctx = HttpContextWrapper.Current;
+				    hctx = Bhg.S();
 
 				if (hctx == null)
-					throw new EwtInternalException(704, "There is not a current HTTP Context.");
+					throw new ewr(704, "There is not a current HTTP Context.");
 
-				HttpRequestWrapper session = hctx.GetRequest();
+				BhM session = hctx.pU();
 				if (session == null)
-					throw new EwtInternalException(704, "There is no valid HTTP session from which to read a request.");
-				Log (1, "IP: " + session.GetUserHostAddress());
+					throw new ewr(704, "There is no valid HTTP session from which to read a request.");
+				H (1, "IP: " + session.py());
 				try
 				{
-                    inputStream = (DataStream) session.GetInputStream();
+                    yee = (BSi) session.pl();
 				}
 				catch (Exception ex)
 				{
-					throw new EwtInternalException(ex, 703, EwtInternalException.GetMessage(ex));
+					throw new ewr(ex, 703, ewr.n(ex));
 				}
 			}
 
 			// Headers that were loaded already are kept. From a file they are the leading lines up
 			// to the first empty line; otherwise they are copied from the HTTP request.
-			if (!(headers.Count > 0))
+			if (!(yeg.Count > 0))
 			{
-				if (usingInFileBuffer == true)
+				if (ydv == true)
 				{
 					var sb = new StringBuilder();
 					try
 					{
 						do
 						{
-							String s = ReadLine(inputStream);
+							String s = fV(yee);
 							if (s.Length > 0)
 							{
 								sb.Append(s);
@@ -96,69 +96,69 @@ namespace alviVia
 							}
 							else
 								break;
-						} while (inputStream.Available() > 0);
+						} while (yee.vA() > 0);
 					}
 					catch (Exception ex)
 					{
-						throw new EwtInternalException(ex);
+						throw new ewr(ex);
 					}
-					LoadRequestHeaders(sb.ToString());
+					X(sb.ToString());
 				}
 				else
 				{
 					try
 					{
-						Log(2, "Reading request headers from HTTP context.");
+						H(2, "Reading request headers from HTTP context.");
 						var context = sv;
 						if (context == null)
-							context = HttpContextWrapper.Current;
+							context = Bhg.S();
 						if (context == null)
-							throw new EwtInternalException(704, "There is not a current HTTP Context.");
-						var request = context.GetRequest();
-						NameValueCollection requestHeaders = request.GetHeaders();
+							throw new ewr(704, "There is not a current HTTP Context.");
+						var request = context.pU();
+						NameValueCollection requestHeaders = request.pe();
 						foreach (string name in requestHeaders.AllKeys)
 						{
 							var value = requestHeaders.Get(name);
-							headers.Add(new EdiXmlConfigHeader(name, value));
+							yeg.Add(new etz(name, value));
 						}
 					}
 					catch (Exception ex)
 					{
-						throw new EwtInternalException(ex, 703, EwtInternalException.GetMessage(ex));
+						throw new ewr(ex, 703, ewr.n(ex));
 					}
 				}
 			}
 
-            ProcessIncomingAS4Message();
+            xB();
 
-            Log(1, "Finished reading request.");
+            H(1, "Finished reading request.");
         }
 
         /// <summary>
         /// Acknowledges the request; calling Finished() more than once is ignored.
         /// </summary>
-        public void Finished()
+        public void V()
         {
             // entryState 4 marks the acknowledgement as sent, so only the first call writes a
             // response.
-            if (entryState >= 4)
+            if (yeo >= 4)
             {
-                Log(2, "Request was already acknowledged, no Ack will be sent.");
+                H(2, "Request was already acknowledged, no Ack will be sent.");
                 return;
             }
 
             // With receipt type 0 nothing is sent here and the state is not advanced. The response
             // comes from SendResponse.
-            if (receiptType == 0)
+            if (o == 0)
                 return;
 
-            switch (receiptType)
+            switch (o)
             {
                 case 2:
-                    Log(1, "200 OK returned to client (no receipt requested).");
+                    H(1, "200 OK returned to client (no receipt requested).");
                     break;
                 case 1:
-                    Log(1, "200 OK returned to client.\r\nAsynchronous receipt to sender requested.");
+                    H(1, "200 OK returned to client.\r\nAsynchronous receipt to sender requested.");
                     break;
             }
 
@@ -170,8 +170,8 @@ namespace alviVia
             {
                 // Set even when sending headers fails, so a retry does not write a second
                 // acknowledgement. The receiver's activity is updated either way.
-                entryState = 4;
-                httpPostReceiver.Activity();
+                yeo = 4;
+                yec.w();
             }
 
         }
@@ -179,23 +179,23 @@ namespace alviVia
         /// <summary>
         ///  Reads the request if that has not been done yet and completes the exchange.
         /// </summary>
-        public void ProcessRequest()
+        public void X()
         {
             // States below 2 mean the request has not been read and processed, so it is done here
             // before the exchange is finished.
-            if (entryState < 2)
-                GetRequestAndProcessIncomingAS4Response();
-            OnExchangeFinished(defaultMessaging);
+            if (yeo < 2)
+                a();
+            Gt(s);
         }
 
-        public void SetRequestStream(DataStream strm)
+        public void Y(BSi strm)
         {
-            inputStream = strm;
+            yee = strm;
         }
 
-        public HeaderList GetHeaderEnumerator()
+        public Bha R()
         {
-            return headers;
+            return yeg;
         }
 
         #region Data Members
@@ -212,66 +212,66 @@ namespace alviVia
         /// Captured when the object is created, so the request thread's context is kept.
         /// SetHttpContext replaces it.
         /// </summary>
-        private HttpContextWrapper sv = HttpContextWrapper.Current;
+        private Bhg sv = Bhg.S();
         #endregion
 
-        protected internal override string SetPropConfigFromString(ConfigSetting config)
+        protected internal override string TO(ewq config)
         {
-            if (config.Is("UsePrintWriter"))
+            if (config.S("UsePrintWriter"))
             {
-                if (config.IsQuery())
+                if (config.Or())
                     return (usePrintWriter.ToString() ?? "");
-                usePrintWriter = config.GetBool();
+                usePrintWriter = config.Op();
             }
-            else if (config.Is("responseToFile"))
+            else if (config.S("responseToFile"))
             {
-                if (config.IsQuery())
+                if (config.Or())
                     return (responseToFile ?? "");
-                responseToFile = config.GetString();
+                responseToFile = config.OJ();
             }
-            else if (config.Is("responseToString"))
+            else if (config.S("responseToString"))
             {
-                if (config.IsQuery())
+                if (config.Or())
                     return (responseToString.ToString() ?? "");
-                responseToString = config.GetBool();
+                responseToString = config.Op();
                 // Turning string output on also switches the output mode to 2. Turning it off does
                 // not reset the mode.
                 if (responseToString)
-                    SetOutputMode(2);
+                    k(2);
             }
-            else if (config.Is("responseHeaders"))
+            else if (config.S("responseHeaders"))
             {
-                if (config.IsQuery())
+                if (config.Or())
                     return (responseHStr ?? "");
-                responseHStr = config.GetString();
+                responseHStr = config.OJ();
             }
-            else if (config.Is("responseBody"))
+            else if (config.S("responseBody"))
             {
-                if (config.IsQuery())
+                if (config.Or())
                     return (responseBStr ?? "");
-                responseBStr = config.GetString();
+                responseBStr = config.OJ();
             }
-            else if (config.Is("RequestFile"))
+            else if (config.S("RequestFile"))
             {
-                if (config.IsQuery())
+                if (config.Or())
                     return (requestFile ?? "");
-                requestFile = config.GetString();
+                requestFile = config.OJ();
             }
-            else if (config.Is("updateOriginalSoapMessage"))
+            else if (config.S("updateOriginalSoapMessage"))
             {
-                if (config.IsQuery())
+                if (config.Or())
                     return (useSOAPEnv.ToString() ?? "");
-                useSOAPEnv = config.GetBool();
+                useSOAPEnv = config.Op();
             }
-            else if (config.Is("UseResponseEnd"))
+            else if (config.S("UseResponseEnd"))
             {
-                if (config.IsQuery())
+                if (config.Or())
                     return (useResponseEnd.ToString () ?? "");
-                useResponseEnd = config.GetBool();
+                useResponseEnd = config.Op();
             }
             else
             {
-                return base.SetPropConfigFromString(config);
+                return base.TO(config);
             }
 
             return "";
@@ -279,19 +279,19 @@ namespace alviVia
 
         private void ProcessIncomingRequestAndGenerateAS4Response()
         {
-            responseStatusLine = "";
+            YQ = "";
             // Must be read before entryState is cleared on the next line. A value of 2 means an
             // incoming request was already processed.
-            bool wasProcessed = entryState == 2;
-            entryState = 0;
+            bool wasProcessed = yeo == 2;
+            yeo = 0;
             bool hasMessages = false;
 
-            if (pendingMessages != null)
+            if (yds != null)
             {
-                for (int i = 0; i < pendingMessages.Count; i++)
+                for (int i = 0; i < yds.Count; i++)
                 {
-                    PendingMessage pending = (PendingMessage)pendingMessages[i];
-                    if (pending.IsAvailable())
+                    BdM pending = (BdM)yds[i];
+                    if (pending.lj())
                     {
                         hasMessages = true;
                         break;
@@ -301,95 +301,95 @@ namespace alviVia
 
             // Reports EBMS:0006 (empty partition channel) only when the request was processed, no
             // pending message is available, and error flag bit 1 is set.
-            if (wasProcessed && !hasMessages && (GetErrorFlags() & 1) == 1)
+            if (wasProcessed && !hasMessages && (TM() & 1) == 1)
             {
-                EbmsError error = new EbmsError("EBMS:0006", 0, "The MPC " + MpcName + " is empty!", "EmptyMessagePartitionChannel");
-                error.SetRefToMessageId(GetRefToMessageId());
-                errors.Add(error);
+                Bdw error = new Bdw("EBMS:0006", 0, "The MPC " + YP + " is empty!", "EmptyMessagePartitionChannel");
+                error.C(Sf());
+                ydt.Add(error);
             }
 
             string receiptId = "";
             string userMessageId = "";
             // Receipt and user message ids are taken only for receipt type 0 with a non-empty
             // messaging. Otherwise the response is built with empty ids.
-            if (receiptType == 0 && messaging != null && !messaging.IsEmpty())
+            if (o == 0 && ydu != null && !ydu.S())
             {
-                receiptId = messaging.GetReceiptId();
-                userMessageId = messaging.GetUserMessageId();
+                receiptId = ydu.i();
+                userMessageId = ydu.n();
             }
 
             // Pending message content is included only when at least one pending message is
             // available.
-            UserMessage response = doRequestChecks(responseConversationId, receiptId, userMessageId, false, hasMessages);
-            MimeWriter body = null;
+            BxM response = Y(ydj, receiptId, userMessageId, false, hasMessages);
+            BxJ body = null;
             try
             {
-                HeaderBuilder responseHeaders = new HeaderBuilder();
-                response.FillHeaders(responseHeaders);
-                body = new MimeWriter(Settings, "");
-                response.WriteTo(body.GetStream());
-                response.Finish();
+                edM responseHeaders = new edM();
+                response.vC(responseHeaders);
+                body = new BxJ(Yh, "");
+                response.fM(body.M());
+                response.ou();
                 // The MIME body is finished and closed before it is written out, so its length and
                 // stream are complete.
-                body.Close();
-                if (receiptType == 1)
-                    LogResponse_GetMSHDetails(response.GetEnvelope());
+                body.n();
+                if (o == 1)
+                    ff(response.i());
                 WriteResultSetToApp(responseHeaders.ToString(), body);
                 if (useSOAPEnv)
-                    LogUserMessage(response.GetEnvelope());
+                    Pe(response.i());
             }
             catch (Exception ex)
             {
-                string errMessage = "Could not send response: " + EwtInternalException.GetMessage(ex);
-                Log(0, errMessage);
-                throw new EwtInternalException(1206, errMessage);
+                string errMessage = "Could not send response: " + ewr.n(ex);
+                H(0, errMessage);
+                throw new ewr(1206, errMessage);
             }
             finally
             {
                 // Response and body are disposed on every path. Any failure is reported as 1206.
                 if (response != null)
-                    response.Dispose();
+                    response.L();
                 if (body != null)
-                    body.Dispose();
+                    body.E();
             }
         }
 
-        protected internal override void startAsyncReceiveProcess()
+        protected internal override void fp()
         {
-            base.startAsyncReceiveProcess();
+            base.fp();
             // Clears the ids from the previous exchange so a new async receive starts with none.
-            receivedMessageId = "";
-            receivedRefToMessageId = "";
+            ydm = "";
+            ydn = "";
         }
 
         /// <summary>
         /// Log and certificate events reach the base and the owning server. Errors and token
         /// authentication go to the server only.
         /// </summary>
-        public override void FireLog(string type, string message)			{ base.FireLog(type, message); if (server != null) server.FireLog(type, message); }
-        public override void FireRecipientInfo(string subjectDN, string issuerDN, string serialNumber, string thumbprintSHA1)			{ if (server != null) server.FireRecipientInfo(subjectDN, issuerDN, serialNumber, thumbprintSHA1); base.FireRecipientInfo(subjectDN, issuerDN, serialNumber, thumbprintSHA1); }
-        public override void FireSignerCertInfo(string subjectDN, string issuerDN, string serialNumber, byte[] certBytes)		{ if (server != null) server.FireSignerCertInfo(subjectDN, issuerDN, serialNumber, certBytes); base.FireSignerCertInfo(subjectDN, issuerDN, serialNumber, certBytes); }
+        public override void Iy(string type, string message)			{ base.Iy(type, message); if (server != null) server.FireLog(type, message); }
+        public override void Wv(string subjectDN, string issuerDN, string serialNumber, string thumbprintSHA1)			{ if (server != null) server.FireRecipientInfo(subjectDN, issuerDN, serialNumber, thumbprintSHA1); base.Wv(subjectDN, issuerDN, serialNumber, thumbprintSHA1); }
+        public override void WU(string subjectDN, string issuerDN, string serialNumber, byte[] certBytes)		{ if (server != null) server.FireSignerCertInfo(subjectDN, issuerDN, serialNumber, certBytes); base.WU(subjectDN, issuerDN, serialNumber, certBytes); }
         public override void FireError(int errorCode, string description)				{ if (server != null) server.FireError(errorCode, description); }
-        public override void FireTokenAuthentication(string requestHandler, string[] realms, string correctRealm, bool[] returnValue){ if (server != null) server.FireTokenAuthentication(requestHandler, realms, correctRealm, returnValue); }
+        public override void Wd(string requestHandler, string[] realms, string correctRealm, bool[] returnValue){ if (server != null) server.FireTokenAuthentication(requestHandler, realms, correctRealm, returnValue); }
 
-        public void SetHttpContext(object context)
+        public void S(object context)
         {
             // A null context is ignored, keeping the context captured earlier.
             if (context != null)
-                sv = new HttpContextWrapper(context);
+                sv = new Bhg(context);
         }
 
-        public string GetResult()
+        public string n()
         {
-            return GetResultText();
+            return WB();
         }
 
-        public void LoadRequestHeaders(string headerText)
+        public void X(string headerText)
         {
-            LoadHeaders(headerText);
+            Ga(headerText);
         }
 
-        public void SendResponse()
+        public void L()
         {
             try
             {
@@ -399,131 +399,131 @@ namespace alviVia
             {
                 // The receiver's activity is updated even when building or sending the response
                 // fails.
-                httpPostReceiver.Activity();
+                yec.w();
             }
         }
 
         /// <summary>
         ///  Sends the response headers and body to a file, to the string properties or over HTTP.
         /// </summary>
-        protected internal void WriteResultSetToApp(string headerText, MimeWriter body)
+        protected internal void WriteResultSetToApp(string headerText, BxJ body)
         {
-            EwtInternalException rux = null;
+            ewr rux = null;
 
             // Output order of precedence: a file path wins over string output, which wins over
             // HTTP.
-            bool doFileOutput = !EwaUtils.IsNullOrEmpty(responseToFile);
+            bool doFileOutput = !ewa.lP(responseToFile);
             if (doFileOutput)
             {
-                ByteBuffer sb = new ByteBuffer();
+                edB sb = new edB();
                 try
                 {
-                    body.CopyTo(sb);
-                    PostFileWriter.WriteResponse(headerText, sb.ToArray(), responseToFile);
+                    body.R(sb);
+                    BLw.k(headerText, sb.V(), responseToFile);
                 }
                 catch (Exception x)
                 {
-                    throw new EwtInternalException(x);
+                    throw new ewr(x);
                 }
             }
             else if (responseToString)
             {
                 responseHStr = headerText;
-                ByteBuffer sb = new ByteBuffer();
+                edB sb = new edB();
                 try
                 {
-                    body.CopyTo(sb);
+                    body.R(sb);
                     // In string mode the headers and body are kept for the caller to query through
                     // responseHeaders and responseBody.
-                    responseBStr = EwaUtils.BytesToString(sb.ToArray());
+                    responseBStr = ewa.Br(sb.V());
                 }
                 catch (Exception x)
                 {
-                    throw new EwtInternalException(x);
+                    throw new ewr(x);
                 }
             }
             else
             {
-                HttpContextWrapper hctx = sv;
+                Bhg hctx = sv;
                 if (hctx == null)
-                    hctx = HttpContextWrapper.Current;
+                    hctx = Bhg.S();
 
                 if (hctx == null)
-                    throw new EwtInternalException(721, "There is no HTTP environment in which to send a response.");
+                    throw new ewr(721, "There is no HTTP environment in which to send a response.");
 
-                HttpResponseWrapper session = hctx.GetResponse();
+                Bhd session = hctx.pd();
                 if (session == null)
-                    throw new EwtInternalException(721, "There is no HTTP session in which to send a response.");
+                    throw new ewr(721, "There is no HTTP session in which to send a response.");
 
                 // Send headers and response
                 try
                 {
-                    var ehp = new EdiHeaderParser();
-                    ehp.Parse(headerText);
+                    var ehp = new eLh();
+                    ehp.L(headerText);
                     // Parsed headers are copied to the response one by one. Content-Length is then
                     // set from the body length measured after closing.
-                    ehp.FillIn();
+                    ehp.C();
 
                     // Send in response headers
-                    for (var i = 0; i < ehp.GetCount(); i++)
+                    for (var i = 0; i < ehp.S(); i++)
                     {
-                        var hName = ehp.GetName(i);
-                        var hValue = ehp.GetValue(i);
-                        session.AddHeader(hName, hValue);
+                        var hName = ehp.H(i);
+                        var hValue = ehp.M(i);
+                        session.IT(hName, hValue);
                     }
-                    session.AddHeader("Content-Length", body.GetLength().ToString() ?? "");
+                    session.IT("Content-Length", body.X().ToString() ?? "");
 
                     // Send in response
-                    var dissBody = (Stream) body.GetInputStream();
+                    var dissBody = body.z();
                     var buff = new byte[4096];
                     try
                     {
                         while (true)
                         {
-                            int k = dissBody.Read(buff, 0, buff.Length);
+                            int k = dissBody.Af(buff, 0, buff.Length);
                             if (k <= 0) break;
                             // Output mode 2 writes text chunks. Any other mode writes raw bytes to
                             // the output stream. Chunks are at most 4096 bytes.
-                            if (GetOutputMode() == 2)
-                                session.Write(EwaUtils.RangeToString(buff, 0, k));
+                            if (M() == 2)
+                                session.fr(ewa.BV(buff, 0, k));
                             else
-                                session.GetOutputStream().Write(buff, 0, k);
+                                session.pm().Write(buff, 0, k);
                         }
                     }
                     finally
                     {
                         if (dissBody != null)
-                            dissBody.Close();
+                            dissBody.vQ();
                     }
 
                     // The body is flushed before the response is ended or the output flushed.
                     // Errors while closing are only logged, because the body has already been
                     // sent.
-                    session.Flush();
+                    session.pT();
 
                     try
                     {
                         if (useResponseEnd)
                         {
-                            session.End();
+                            session.pv();
                         }
                         else
                         {
-                            if (hctx.GetOutput() != null)
-                                hctx.GetOutput().Flush();
+                            if (hctx.pG() != null)
+                                hctx.pG().pQ();
                         }
                     }
                     catch (Exception ex)
                     {
-                        Log(0, "Error in closing response: " + ex.Message);
+                        H(0, "Error in closing response: " + ex.Message);
                     }
                 }
                 catch (Exception ex)
                 {
-                    Log(0, EwtInternalException.GetMessage(ex));
+                    H(0, ewr.n(ex));
                     // Internal exceptions are rethrown as they are. Any other exception is wrapped
                     // as 771. The throw happens after the try, so the error is logged first.
-                    rux = ex as EwtInternalException ?? new EwtInternalException(ex, 771, "Cannot send response: " + EwtInternalException.GetMessage(ex));
+                    rux = ex as ewr ?? new ewr(ex, 771, "Cannot send response: " + ewr.n(ex));
                 }
 
                 if (rux != null)
@@ -536,10 +536,10 @@ namespace alviVia
             // The acknowledgement body is the literal text "200 OK", so its Content-Length is 6.
             var respStatusLine = "200 OK";
 
-            if (true == !EwaUtils.IsNullOrEmpty(responseToFile))
+            if (true == !ewa.lP(responseToFile))
             {
-                byte[] respBytes = EwaUtils.ConvertUTF8StringToByteArray(respStatusLine);
-                PostFileWriter.WriteResponse("", respBytes, responseToFile);
+                byte[] respBytes = ewa.By(respStatusLine);
+                BLw.k("", respBytes, responseToFile);
             }
             else if (responseToString)
             {
@@ -548,62 +548,62 @@ namespace alviVia
             }
             else
             {
-                HttpContextWrapper context = sv;
+                Bhg context = sv;
                 if (context == null)
-                    context = HttpContextWrapper.Current;
+                    context = Bhg.S();
                 if (context == null)
-                    throw new EwtInternalException(721, "There is no HTTP environment in which to send a response.");
-                HttpResponseWrapper sess = context.GetResponse();
+                    throw new ewr(721, "There is no HTTP environment in which to send a response.");
+                Bhd sess = context.pd();
                 if (sess == null)
-                    throw new EwtInternalException(721, "There is no HTTP session in which to send a response.");
+                    throw new ewr(721, "There is no HTTP session in which to send a response.");
 
                 try
                 {
-                    sess.SetStatusCode(200);
+                    sess.fd(200);
 
                     // When sendEmptyResponse is set, only status 200 with Content-Length 0 is
                     // sent, with no body text.
-                    if (!sendEmptyResponse)
+                    if (!yei)
                     {
-                        sess.AddHeader("Content-Length", respStatusLine.Length + "");
-                        sess.Write(respStatusLine);
+                        sess.IT("Content-Length", respStatusLine.Length + "");
+                        sess.fr(respStatusLine);
                     }
                     else
                     {
-                        sess.AddHeader("Content-Length", "0");
+                        sess.IT("Content-Length", "0");
                     }
 
-                    sess.Flush();
+                    sess.pT();
 
                     try
                     {
                         if (useResponseEnd)
-                            sess.End();
+                            sess.pv();
                         else
                         {
-                            if (context.GetOutput() != null)
-                                context.GetOutput().Flush();
+                            if (context.pG() != null)
+                                context.pG().pQ();
                         }
                     }
                     catch (Exception ex)
                     {
-                        Log(0, "Error in closing response: " + ex.Message);
+                        H(0, "Error in closing response: " + ex.Message);
                     }
                 }
                 catch (Exception ex)
                 {
-                    throw new EwtInternalException(771, EwtInternalException.GetMessage(ex));
+                    throw new ewr(771, ewr.n(ex));
                 }
             }
         }
 
-        public void GetRequestAndProcessIncomingAS4Response()
+        public void a()
         {
             // GetRequest returns early when the request was already read. Receipts are processed
             // in both cases.
-            GetRequest();
+            g();
 
-            ProcessReceipts();
+            Sa();
         }
     }
     #endregion

@@ -46,6 +46,13 @@ namespace alviVia
             return sourceFile == null || !File.Exists(sourceFile) || new FileInfo(sourceFile).Length == 0;
         }
 
+        /// <summary>The length of the content.</summary>
+        public long X()
+        {
+            if (store != null) return store.Length;
+            return sourceFile != null && File.Exists(sourceFile) ? new FileInfo(sourceFile).Length : 0;
+        }
+
         /// <summary>Ends a write: what is written is flushed, and z reads it from the start.</summary>
         public void n()
         {
