@@ -56,43 +56,36 @@ using System;
 		#endregion
 		#region Public Properties
 	
-		/// <summary>Attachments.</summary>
 		public Bha S()
 		{
 			return serviceHeader.ix();
 		}
 	
-		/// <summary>ServiceContent.</summary>
 		public string j()
 		{
 			return serviceContent;
 		}
 	
-		/// <summary>EncryptionType.</summary>
 		public int Y()
 		{
 			return encryptionType;
 		}
 	
-		/// <summary>ContentIdWithBrackets setting.</summary>
 		public bool F()
 		{
 			return bracketContentIds;
 		}
 	
-		/// <summary>Sets ContentIdWithBrackets setting.</summary>
 		public void F(bool b)
         {
             bracketContentIds = b;
         }
 	
-		/// <summary>IncludePrologueAndDTD setting (XML declaration in the headers).</summary>
 		public bool o()
 		{
 			return preambleHeader.w();
 		}
 	
-		/// <summary>Sets IncludePrologueAndDTD setting (XML declaration in the headers).</summary>
 		public void t(bool rc)
         {
             preambleHeader.E(rc);
@@ -107,7 +100,6 @@ using System;
 			return rnifVersion;
 		}
 	
-		/// <summary>Sets RNIFVersion (0 for 1.1, 1 for 2.0).</summary>
 		public void H(int v)
         {
             rnifVersion = v;
@@ -118,37 +110,31 @@ using System;
 			deliveryHeader.j(v);
         }
 	
-		/// <summary>RequireEncryption setting.</summary>
 		public bool g()
 		{
 			return requireEncryption;
 		}
 	
-		/// <summary>Sets RequireEncryption setting.</summary>
 		public void L(bool bReq)
         {
             requireEncryption = bReq;
         }
 	
-		/// <summary>RequireSignature setting.</summary>
 		public bool E()
 		{
 			return requireSignature;
 		}
 	
-		/// <summary>Sets RequireSignature setting.</summary>
 		public void g(bool bReq)
 		{
 			requireSignature = bReq;
 		}
 	
-		/// <summary>EncryptionAlgorithm.</summary>
 		public string L()
 		{
 			return smime.u();
 		}
 	
-		/// <summary>RecipientCert.</summary>
 		public etP D()
 		{
 			if (smime.z().Count == 0) {
@@ -159,67 +145,56 @@ using System;
 			}
 		}
 	
-		/// <summary>the certificate that signs (and decrypts).</summary>
 		public etP k()
 		{
 			return smime.w();
 		}
 	
-		/// <summary>the certificate that verifies the partner's signature.</summary>
 		public etP P()
 		{
 			return smime.t();
 		}
 	
-		/// <summary>SignatureAlgorithm.</summary>
 		public string C()
 		{
 			return smime.ln();
 		}
 	
-		/// <summary>ApplyBase64Encoding setting.</summary>
 		public bool V()
 		{
 			return smime.lg();
 		}
 	
-		/// <summary>Sets ApplyBase64Encoding setting.</summary>
 		public void E(bool cs)
         {
             smime.tx(cs);
         }
 	
-		/// <summary>MessageDigest setting: the signature of the last message built or read.</summary>
 		public byte[] a()
 		{
 			return signature != null ? signature : ewY.h;
 		}
 	
-		/// <summary>PreambleHeaderXML.</summary>
 		public string q()
 		{
 			return ((BtY)preambleHeader).n();
 		}
 	
-		/// <summary>StandardName.</summary>
 		public string w()
 		{
 			return preambleHeader.n();
 		}
 	
-		/// <summary>StandardVersion.</summary>
 		public string X()
 		{
 			return preambleHeader.C();
 		}
 	
-		/// <summary>DeliveryHeaderXML.</summary>
 		public string z()
 		{
 			return deliveryHeader.n();
 		}
 	
-		/// <summary>MessageDateTime.</summary>
 		public string jS()
 		{
 			if (RNIFVersion() == 1) {
@@ -231,7 +206,6 @@ using System;
 			else return "";
 		}
 	
-		/// <summary>MessageReceiverId.</summary>
 		public string jj()
 		{
 			if (RNIFVersion() == 1) {
@@ -243,49 +217,41 @@ using System;
 			else return "";
 		}
 	
-		/// <summary>ToPartnerClassificationCode setting.</summary>
 		public string jY()
 		{
 			return serviceHeader.ij();
 		}
 	
-		/// <summary>TransactionCode setting.</summary>
 		public string jF()
 		{
 			return serviceHeader.iQ();
 		}
 	
-		/// <summary>TransactionId setting.</summary>
 		public string jo()
 		{
 			return serviceHeader.iu();
 		}
 	
-		/// <summary>TimeToAcknowledgeAcceptance setting.</summary>
 		public string jb()
 		{
 			return serviceHeader.iz();
 		}
 	
-		/// <summary>TimeToAcknowledgeReceipt setting.</summary>
 		public string jm()
 		{
 			return serviceHeader.Bt();
 		}
 	
-		/// <summary>TimeToPerform setting.</summary>
 		public string jh()
 		{
 			return serviceHeader.Bi();
 		}
 	
-		/// <summary>MessageReceiverLocation.</summary>
 		public string jT()
 		{
 			return deliveryHeader.t();
 		}
 	
-		/// <summary>MessageSenderId.</summary>
 		public string ji()
 		{
 			if (RNIFVersion() == 1) {
@@ -297,19 +263,16 @@ using System;
 			else return "";
 		}
 	
-		/// <summary>FromPartnerClassificationCode setting.</summary>
 		public string jg()
 		{
 			return serviceHeader.ik();
 		}
 	
-		/// <summary>MessageSenderLocation.</summary>
 		public string jN()
 		{
 			return deliveryHeader.H();
 		}
 	
-		/// <summary>MessageTrackingId.</summary>
 		public string jE()
 		{
 			if (RNIFVersion() == 1) {
@@ -321,121 +284,101 @@ using System;
 			else return "";
 		}
 	
-		/// <summary>SecureTransportRequired.</summary>
 		public bool jL()
 		{
 			return deliveryHeader.k();
 		}
 	
-		/// <summary>ServiceHeaderXML.</summary>
 		public string jU()
 		{
 			return serviceHeader.n();
 		}
 	
-		/// <summary>ActionMessage.</summary>
 		public bool jD()
 		{
 			return serviceHeader.it();
 		}
 	
-		/// <summary>ActionCode.</summary>
 		public string jP()
 		{
 			return serviceHeader.ii();
 		}
 	
-		/// <summary>ActionMessageStandardName.</summary>
 		public string jr()
 		{
 			return serviceHeader.iB();
 		}
 	
-		/// <summary>ActionMessageStandardVersion.</summary>
 		public string jk()
 		{
 			return serviceHeader.ic();
 		}
 	
-		/// <summary>BusinessActivity.</summary>
 		public string jC()
 		{
 			return serviceHeader.F();
 		}
 	
-		/// <summary>SignalMessage.</summary>
 		public bool jV()
 		{
 			return serviceHeader.iV();
 		}
 	
-		/// <summary>SignalCode.</summary>
 		public string ja()
 		{
 			return serviceHeader.iF();
 		}
 	
-		/// <summary>SignalVersion.</summary>
 		public string jq()
 		{
 			return serviceHeader.iH();
 		}
 	
-		/// <summary>FromRole.</summary>
 		public string jw()
 		{
 			return serviceHeader.D();
 		}
 	
-		/// <summary>FromService.</summary>
 		public string jX()
 		{
 			return serviceHeader.M();
 		}
 	
-		/// <summary>ReplyMessage.</summary>
 		public bool jz()
 		{
 			return serviceHeader.S();
 		}
 	
-		/// <summary>OriginalActionCode.</summary>
 		public string YS()
 		{
 			return serviceHeader.a();
 		}
 	
-		/// <summary>OriginalMessageStandardName.</summary>
 		public string Yj()
 		{
 			return serviceHeader.k();
 		}
 	
-		/// <summary>OriginalMessageStandardVersion.</summary>
 		public string YY()
 		{
 			return serviceHeader.w();
 		}
 	
-		/// <summary>OriginalMessageTrackingId.</summary>
 		public string YF()
 		{
 			return serviceHeader.j();
 		}
 	
-		/// <summary>ToRole.</summary>
 		public string Yo()
 		{
 			return serviceHeader.u();
 		}
 	
-		/// <summary>ToService.</summary>
 		public string Yb()
 		{
 			return serviceHeader.z();
 		}
 	
-		/// <summary>GlobalUsageCode.</summary>
 		public int Ym()
 		{
 			if (RNIFVersion() == 1) {
@@ -447,73 +390,61 @@ using System;
 			else return -1;
 		}
 	
-		/// <summary>PartnerPIPBindingId.</summary>
 		public string Yh()
 		{
 			return serviceHeader.iD();
 		}
 	
-		/// <summary>PIPCode.</summary>
 		public string YT()
 		{
 			return serviceHeader.iM();
 		}
 	
-		/// <summary>PIPInstanceId.</summary>
 		public string Yi()
 		{
 			return serviceHeader.ie();
 		}
 	
-		/// <summary>PIPVersion.</summary>
 		public string Yg()
 		{
 			return serviceHeader.il();
 		}
 	
-		/// <summary>GlobalProcessCode setting.</summary>
 		public string YN()
 		{
 			return serviceHeader.iS();
 		}
 	
-		/// <summary>QOSSpecifications.</summary>
 		public Bha YE()
 		{
 			return serviceHeader.ia();
 		}
 	
-		/// <summary>PartnerKnown.</summary>
 		public bool YL()
 		{
 			return serviceHeader.iy();
 		}
 	
-		/// <summary>PartnerId.</summary>
 		public string YU()
 		{
 			return serviceHeader.iO();
 		}
 	
-		/// <summary>PartnerLocation.</summary>
 		public string YD()
 		{
 			return serviceHeader.ir();
 		}
 	
-		/// <summary>PartnerURL.</summary>
 		public string YP()
 		{
 			return serviceHeader.ip();
 		}
 	
-		/// <summary>Sets ServiceContent.</summary>
 		public void o(string s)
 		{
 			serviceContent = s;
 		}
 	
-		/// <summary>Sets EncryptionType.</summary>
 		public void w(int t)
 		{
 			// Only the values 0, 1 and 2 are accepted; rnifSend branches on exactly these.
@@ -523,13 +454,11 @@ using System;
 			encryptionType = t;
 		}
 	
-		/// <summary>Sets EncryptionAlgorithm.</summary>
 		public void V(string s)
 		{
 			smime.q(s);
 		}
 	
-		/// <summary>Sets RecipientCert.</summary>
 		public void D(etP c)
 		{
 			// The list is always cleared first, so it holds at most one certificate.
@@ -539,7 +468,6 @@ using System;
 			}
 		}
 	
-		/// <summary>Sets the certificate that signs (and decrypts); it must hold a private key.</summary>
 		public void k(etP c)
 		{
 			// A signing certificate must carry a private key. Passing null clears it and disables
@@ -550,43 +478,36 @@ using System;
 			smime.H(c);
 		}
 	
-		/// <summary>Sets the certificate that verifies the partner's signature.</summary>
 		public void n(etP c)
 		{
 			smime.M(c);
 		}
 	
-		/// <summary>Sets SignatureAlgorithm.</summary>
 		public void X(string a)
 		{
 			smime.tt(a);
 		}
 	
-		/// <summary>Sets PreambleHeaderXML.</summary>
 		public void q(string s)
 		{
 			if (!ewa.lP(s)) preambleHeader.S(s, true);
 		}
 	
-		/// <summary>Sets StandardName.</summary>
 		public void i(string s)
 		{
 			preambleHeader.X(s);
 		}
 	
-		/// <summary>Sets StandardVersion.</summary>
 		public void z(string s)
 		{
 			preambleHeader.w(s);
 		}
 	
-		/// <summary>Sets DeliveryHeaderXML.</summary>
 		public void FU(string s)
 		{
 			if (!ewa.lP(s)) deliveryHeader.S(s, true);
 		}
 	
-		/// <summary>the HTTP body of the message built, or the packed 1.1 object.</summary>
 		public byte[] Yr()
 		{
 			if (RNIFVersion() == 0) {
@@ -597,7 +518,6 @@ using System;
 			}
 		}
 	
-		/// <summary>Sets the HTTP body of a message to read, or the packed 1.1 object.</summary>
 		public void FF(byte[] data)
 		{
 			if (RNIFVersion() == 0) {
@@ -608,7 +528,6 @@ using System;
 			}
 		}
 	
-		/// <summary>the HTTP headers of the message built (2.0 only).</summary>
 		public string Yk()
 		{
 			if (RNIFVersion() == 1) {
@@ -617,7 +536,6 @@ using System;
 			else return "";
 		}
 	
-		/// <summary>Sets the HTTP headers of a message to read (2.0 only).</summary>
 		public void Ft(string s)
 		{
 			if (RNIFVersion() == 1) {
@@ -625,289 +543,242 @@ using System;
 			}
 		}
 	
-		/// <summary>Sets MessageDateTime.</summary>
 		public void FH(string s)
 		{
 			deliveryHeader.P(s);
 			preambleHeader.o(s);
 		}
 	
-		/// <summary>Sets MessageReceiverId.</summary>
 		public void Fm(string s)
 		{
 			deliveryHeader.j(s);
 			serviceHeader.JI(s);
 		}
 	
-		/// <summary>Sets ToPartnerClassificationCode setting.</summary>
 		public void Fb(string s)
 		{
 			serviceHeader.Jy(s);
 		}
 	
-		/// <summary>Sets TransactionCode setting.</summary>
 		public void Fr(string s)
 		{
 			serviceHeader.Je(s);
 		}
 	
-		/// <summary>Sets TransactionId setting.</summary>
 		public void FL(string s)
 		{
 			serviceHeader.Jl(s);
 		}
 	
-		/// <summary>Sets MessageReceiverLocation.</summary>
 		public void Fg(string s)
 		{
 			deliveryHeader.R(s);
 		}
 	
-		/// <summary>Sets MessageSenderId.</summary>
 		public void Fp(string s)
 		{
 			deliveryHeader.n(s);
 			serviceHeader.JQ(s);
 		}
 	
-		/// <summary>Sets FromPartnerClassificationCode setting.</summary>
 		public void FE(string s)
 		{
 			serviceHeader.JK(s);
 		}
 	
-		/// <summary>Sets MessageSenderLocation.</summary>
 		public void Fo(string s)
 		{
 			deliveryHeader.C(s);
 		}
 	
-		/// <summary>Sets MessageTrackingId.</summary>
 		public void Fw(string s)
 		{
 			deliveryHeader.a(s);
 			serviceHeader.fs(s);
 		}
 	
-		/// <summary>Sets SecureTransportRequired.</summary>
 		public void FV(bool b)
 		{
 			deliveryHeader.B(b);
 		}
 	
-		/// <summary>Sets ServiceHeaderXML.</summary>
 		public void FD(string s)
 		{
 			if (!ewa.lP(s)) serviceHeader.S(s, true);
 		}
 	
-		/// <summary>Sets ActionMessage.</summary>
 		public void FA(bool b)
 		{
 			serviceHeader.fT(b);
 		}
 	
-		/// <summary>Sets ActionCode.</summary>
 		public void Fs(string s)
 		{
 			serviceHeader.fO(s);
 		}
 	
-		/// <summary>Sets ActionMessageStandardName.</summary>
 		public void Fk(string s)
 		{
 			serviceHeader.fv(s);
 		}
 	
-		/// <summary>Sets ActionMessageStandardVersion.</summary>
 		public void Fn(string s)
 		{
 			serviceHeader.fU(s);
 		}
 	
-		/// <summary>Sets BusinessActivity.</summary>
 		public void FX(string s)
 		{
 			serviceHeader.fc(s);
 		}
 	
-		/// <summary>Sets SignalMessage.</summary>
 		public void FJ(bool b)
 		{
 			serviceHeader.fd(b);
 		}
 	
-		/// <summary>Sets SignalCode.</summary>
 		public void Fq(string s)
 		{
 			serviceHeader.fG(s);
 		}
 	
-		/// <summary>Sets SignalVersion.</summary>
 		public void Fy(string s)
 		{
 			serviceHeader.fr(s);
 		}
 	
-		/// <summary>Sets FromRole.</summary>
 		public void Fc(string s)
 		{
 			serviceHeader.fA(s);
 		}
 	
-		/// <summary>Sets FromService.</summary>
 		public void Fi(string s)
 		{
 			serviceHeader.fW(s);
 		}
 	
-		/// <summary>Sets ReplyMessage.</summary>
 		public void Fz(bool b)
 		{
 			serviceHeader.fQ(b);
 		}
 	
-		/// <summary>Sets OriginalActionCode.</summary>
 		public void tU(string s)
 		{
 			serviceHeader.fK(s);
 		}
 	
-		/// <summary>Sets OriginalMessageStandardName.</summary>
 		public void tF(string s)
 		{
 			serviceHeader.fI(s);
 		}
 	
-		/// <summary>Sets OriginalMessageStandardVersion.</summary>
 		public void tt(string s)
 		{
 			serviceHeader.fy(s);
 		}
 	
-		/// <summary>Sets OriginalMessageTrackingId.</summary>
 		public void tH(string s)
 		{
 			serviceHeader.fe(s);
 		}
 	
-		/// <summary>Sets ToRole.</summary>
 		public void tm(string s)
 		{
 			serviceHeader.fl(s);
 		}
 	
-		/// <summary>Sets ToService.</summary>
 		public void tb(string s)
 		{
 			serviceHeader.fN(s);
 		}
 	
-		/// <summary>Sets GlobalUsageCode.</summary>
 		public void tr(int v)
 		{
 			serviceHeader.fx(v);
 			preambleHeader.V(v);
 		}
 	
-		/// <summary>Sets PartnerPIPBindingId.</summary>
 		public void tL(string s)
 		{
 			serviceHeader.ff(s);
 		}
 	
-		/// <summary>Sets PIPCode.</summary>
 		public void tg(string s)
 		{
 			serviceHeader.fJ(s);
 		}
 	
-		/// <summary>Sets PIPInstanceId.</summary>
 		public void tp(string s)
 		{
 			serviceHeader.fp(s);
 		}
 	
-		/// <summary>Sets PIPVersion.</summary>
 		public void tE(string s)
 		{
 			serviceHeader.fh(s);
 		}
 	
-		/// <summary>Sets GlobalProcessCode setting.</summary>
 		public void to(string s)
 		{
 			serviceHeader.fZ(s);
 		}
 	
-		/// <summary>Sets PartnerKnown.</summary>
 		public void tw(bool b)
 		{
 			serviceHeader.Js(b);
 		}
 	
-		/// <summary>Sets PartnerId.</summary>
 		public void tV(string s)
 		{
 			serviceHeader.Jb(s);
 		}
 	
-		/// <summary>Sets PartnerLocation.</summary>
 		public void tD(string s)
 		{
 			serviceHeader.JA(s);
 		}
 	
-		/// <summary>Sets PartnerURL.</summary>
 		public void tA(string s)
 		{
 			serviceHeader.JW(s);
 		}
 	
-		/// <summary>Sets TimeToAcknowledgeAcceptance setting.</summary>
 		public void ts(string s)
 		{
 			serviceHeader.JN(s);
 		}
 	
-		/// <summary>Sets TimeToAcknowledgeReceipt setting.</summary>
 		public void tk(string s)
 		{
 			serviceHeader.Jm(s);
 		}
 	
-		/// <summary>Sets TimeToPerform setting.</summary>
 		public void tn(string s)
 		{
 			serviceHeader.JT(s);
 		}
 	
-		/// <summary>FreeFormTextAttribute setting (xml:lang of free-form text).</summary>
 		public string YC()
 		{
 			return serviceHeader.H();
 		}
 	
-		/// <summary>Sets FreeFormTextAttribute setting (xml:lang of free-form text).</summary>
 		public void tX(string s)
 		{
 			deliveryHeader.w(s);
 			serviceHeader.fb(s);
 		}
 	
-		/// <summary>AllowDifferentContentType setting.</summary>
 		public bool YV()
 		{
 			return relaxedContentTypeCheck;
 		}
 	
-		/// <summary>Sets AllowDifferentContentType setting.</summary>
 		public void tJ(bool b)
 		{
 			relaxedContentTypeCheck = b;
 		}
 	
-		/// <summary>ParsedServiceHeader setting: the service header text of the message read.</summary>
 		public string Ya()
 		{
 			return receivedServiceHeader;
@@ -1390,7 +1261,6 @@ using System;
 			}
 		}
 
-		/// <summary>Sets AttachmentOutputPath setting.</summary>
 		public void ti(string s)
 		{
 			if (s != null && (s.EndsWith("/", System.StringComparison.Ordinal) || s.EndsWith("\\", System.StringComparison.Ordinal))) {
@@ -1403,13 +1273,11 @@ using System;
 			}
 		}
 
-		/// <summary>AttachmentOutputPath setting.</summary>
 		public string FF()
 		{
 			return attachmentDirectory;
 		}
         
-		/// <summary>Sets the base directory AttachmentOutputPath is taken relative to.</summary>
 		public void tz(string s)
 		{
 			if (s != null && (s.EndsWith("/", System.StringComparison.Ordinal) || s.EndsWith("\\", System.StringComparison.Ordinal))) {
