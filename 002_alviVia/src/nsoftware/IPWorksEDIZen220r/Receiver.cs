@@ -3,18 +3,7 @@ using System.IO;
 using System.Globalization;
 
 namespace alviVia {
-  /// <summary>
-  /// The engine of the sync GISB receiver (the Gisbreceiver component calls it; the async twin is
-  /// GisbReceiverEngine): it takes a GISB post (its headers and body, set or read from the HTTP
-  /// context Bhg), parses the multipart/form-data fields (from, to, version, input-format,
-  /// input-data, the receipt requests), undoes the OpenPGP layers of the input data with BtK
-  /// (decrypt multipart/encrypted, verify multipart/signed), keeps the EDI data (BgN), and builds
-  /// the receipt: a plain HTML one, or a multipart/report, signed when pgp-signature was asked for.
-  /// Errors set the GISB request status (EEDM...) that the receipt carries. Logs go through Bdq.
-  /// Written in the descriptive dialect as the Receiver of nsoftware.IPWorksEDIZen220r; its
-  /// invented helper classes are joined to the sync ones that do their work, and the members the
-  /// component calls carry the component's names.
-  /// </summary>
+  /// <summary>The sync GISB receiver engine that Gisbreceiver creates (the async twin is GisbReceiverEngine).</summary>
   internal sealed class Bgh : egJ, Bdo, BPN {
     #region Private Static Fields
 
