@@ -74,8 +74,8 @@ namespace alviVia {
 
 		/// <summary>
 		/// Waits for the reply to a request (VERSION for INIT). A status reply sets f; it is
-		/// returned when it is the expected reply with status OK or carries the allowed status, else
-		/// it throws. The reply is read on after its request id.
+		/// returned when its status is OK or the one allowed, else it throws. The reply is read on
+		/// after its request id.
 		/// </summary>
 		internal async Task<Kf> H(int type, int allowed, int id, string description) {
 			Kf reply = null;
@@ -102,8 +102,7 @@ namespace alviVia {
 			if (reply.C(0) == 101) {
 				f = reply.YD();
 				string message = reply.o() >= 4 ? reply.Yo() : "";
-				if (f == 0 && type == 101 || f == allowed && allowed != 0) return reply;
-				if (f == 0) return reply;
+				if (f == 0 || f == allowed && allowed != 0) return reply;
 				throw new Jqo(1101 + f, description + " failed: " + (message.Length > 0 ? message : "status " + f) + ".");
 			}
 			if (reply.C(0) != type) throw new Jqo(1102, description + " failed: unexpected reply type " + reply.C(0) + ".");
