@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Threading.Tasks;
 using alviVia;
 using Xunit;
@@ -33,7 +32,7 @@ namespace alviVia.Tests {
 			public void FireTransfer(int direction, string localFile, string remoteFile, long bytesTransferred, int percentDone, byte[] text, bool[] cancel) { }
 		}
 
-		private static string Env(string name) {
+		internal static string Env(string name) {
 			string value = Environment.GetEnvironmentVariable(name);
 			Assert.False(string.IsNullOrEmpty(value), name + " is not set: start tests/servers/ssh.sh");
 			return value;

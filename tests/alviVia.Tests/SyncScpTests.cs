@@ -12,15 +12,9 @@ namespace alviVia.Tests {
 	/// (SSH_PORT, SSH_USER, SSH_PASSWORD, SSH_ROOT; its host key is trusted by its fingerprint).
 	/// </summary>
 	public class SyncScpTests {
-		private static string Env(string name) {
-			string value = Environment.GetEnvironmentVariable(name);
-			Assert.False(string.IsNullOrEmpty(value), name + " is not set: start tests/servers/ssh.sh");
-			return value;
-		}
-
 		/// <summary>The SHA256 fingerprint of the server's host key (host_rsa.pub beside SSH_KEY), as OpenSSH writes it.</summary>
 		private static string HostKeyFingerprint() {
-			string line = File.ReadAllText(Path.Combine(Path.GetDirectoryName(Env("SSH_KEY")), "host_rsa.pub"));
+			string line = File.ReadAllText(Path.Combine(Path.GetDirectoryName(SftpTests.Env("SSH_KEY")), "host_rsa.pub"));
 			using (SHA256 sha = SHA256.Create())
 				return "SHA256:" + Convert.ToBase64String(sha.ComputeHash(Convert.FromBase64String(line.Split(' ')[1]))).TrimEnd('=');
 		}
@@ -28,8 +22,8 @@ namespace alviVia.Tests {
 		private static evC Session() {
 			evC session = new evC(null, new object());
 			session.Os("127.0.0.1");
-			session.Ur(int.Parse(Env("SSH_PORT")));
-			session.Credentials(Env("SSH_USER"), Env("SSH_PASSWORD"));
+			session.Ur(int.Parse(SftpTests.Env("SSH_PORT")));
+			session.Credentials(SftpTests.Env("SSH_USER"), SftpTests.Env("SSH_PASSWORD"));
 			session.AcceptHostKeys(false, HostKeyFingerprint());
 			session.Tr(20);
 			session.vT();
@@ -55,7 +49,7 @@ namespace alviVia.Tests {
 			File.WriteAllBytes(local, content);
 			eva scp = new eva("scp");
 			Run(scp, session, name, local, false);
-			Assert.Equal(content, File.ReadAllBytes(Path.Combine(Env("SSH_ROOT"), name)));
+			Assert.Equal(content, File.ReadAllBytes(Path.Combine(SftpTests.Env("SSH_ROOT"), name)));
 			Run(scp, session, name, local + ".back", true);
 			Assert.Equal(content, File.ReadAllBytes(local + ".back"));
 			session.OW(false);
