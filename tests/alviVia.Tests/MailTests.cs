@@ -103,23 +103,41 @@ namespace alviVia.Tests {
 			public void FireError(int errorCode, string description) { }
 		}
 
+		/// <summary>
+		/// The sync mailer also with a non-ASCII subject, which must come back RFC 2047 encoded, and a
+		/// binary file attachment (every byte value, CR LF, lines of dots, NUL), which must come back whole.
+		/// </summary>
 		[Fact]
 		public void SyncHtmlMailerSendsHtmlWithAnEmbeddedImage() {
 			string marker = Guid.NewGuid().ToString("N");
 			string html;
 			string folder = HtmlFolder(marker, out html);
+			string subject = "Prüfbericht Nr. 7 – Grüße aus Köln, λόγος ✓";
+			byte[] binary = Enumerable.Range(0, 256).Select(i => (byte)(255 - i)).Concat(new byte[] { 13, 10, 46, 46, 13, 10, 46, 0 }).ToArray();
+			File.WriteAllBytes(Path.Combine(folder, "data.bin"), binary);
 			try {
 				etS mailer = new etS(new SyncMailOwner(), new object());
 				mailer.UK("127.0.0.1");
 				mailer.Ur(Port("SMTP_PORT"));
 				mailer.Ud("sender@example.org");
 				mailer.Uh("reader@example.org");
-				mailer.Uv("Html " + marker);
+				mailer.Uv(subject);
 				mailer.gC(true);
 				mailer.gg(folder);
 				mailer.gk(html);
+				mailer.n(Path.Combine(folder, "data.bin"));
 				mailer.vU();
 				CheckHtmlMessage(marker);
+
+				string message = Assert.Single(Received(marker));
+				string encoded = System.Text.RegularExpressions.Regex.Match(message, "^Subject: (.*)$", System.Text.RegularExpressions.RegexOptions.Multiline).Groups[1].Value;
+				Assert.True(encoded.All(c => c < 128), "the subject header is ASCII: " + encoded);
+				Assert.Equal(subject, ewv.V(encoded));
+				int disposition = message.IndexOf("filename=\"data.bin\"", StringComparison.Ordinal);
+				int partStart = message.LastIndexOf("\n--", disposition, StringComparison.Ordinal);
+				int bodyStart = message.IndexOf("\n\n", disposition, StringComparison.Ordinal) + 2;
+				Assert.Contains("Content-Transfer-Encoding: base64", message.Substring(partStart, bodyStart - partStart));
+				Assert.Equal(binary, Convert.FromBase64String(message.Substring(bodyStart, message.IndexOf("\n--", bodyStart, StringComparison.Ordinal) - bodyStart)));
 			} finally {
 				Directory.Delete(folder, true);
 			}

@@ -90,13 +90,13 @@ namespace alviVia
         /// <summary>The message text.</summary>
         public virtual string vx() { return ((ewY)this).S().C(messageText); }
 
-        /// <summary>The header block built from the fields: From, To, Subject, Date, Message-ID, then the other headers.</summary>
+        /// <summary>The header block built from the fields: From, To, Subject (RFC 2047 encoded in the charset when not ASCII), Date, Message-ID, then the other headers.</summary>
         public virtual string vG()
         {
             StringBuilder block = new StringBuilder();
             if (from.Length > 0) block.Append("From: ").Append(from).Append("\r\n");
             if (sendTo.Length > 0) block.Append("To: ").Append(sendTo).Append("\r\n");
-            if (subject.Length > 0) block.Append("Subject: ").Append(subject).Append("\r\n");
+            if (subject.Length > 0) block.Append(Jqq.X("Subject: ", subject, int.MaxValue, ((ewY)this).H())).Append("\r\n");
             block.Append("Date: ").Append(DateTime.Now.ToString("ddd, dd MMM yyyy HH:mm:ss ", System.Globalization.CultureInfo.InvariantCulture))
                 .Append(DateTime.Now.ToString("zzz", System.Globalization.CultureInfo.InvariantCulture).Replace(":", "")).Append("\r\n");
             if (messageId.Length > 0) block.Append("Message-ID: <").Append(messageId).Append(">\r\n");

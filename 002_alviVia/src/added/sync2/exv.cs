@@ -108,10 +108,16 @@ namespace alviVia
             return contentType;
         }
 
+        /// <summary>The transfer encoding code the data is written in: for data read from a file (gk), the file's (gJ) when none is set.</summary>
+        private int WrittenEncoding()
+        {
+            return encoding == -1 && rawEncoding.Length == 0 && !vul ? EncodingCode(gJ(dataFile)[1]) : encoding;
+        }
+
         /// <summary>The Content-Transfer-Encoding value ("" when none is written).</summary>
         private string TransferEncoding()
         {
-            switch (encoding)
+            switch (WrittenEncoding())
             {
                 case 0: return "7bit";
                 case 1: return "quoted-printable";
@@ -204,7 +210,7 @@ namespace alviVia
         internal string HeaderText(bool fold)
         {
             StringBuilder text = new StringBuilder();
-            string type = contentType;
+            string type = contentType.Length == 0 && !vul ? gJ(dataFile)[0] : contentType;
             if (name.Length > 0 && exP.g(exP.B(type), "name") == null) type += "; name=\"" + name + "\"";
             if (type.Length > 0) Line(text, "Content-Type", type, fold);
             if (TransferEncoding().Length > 0) Line(text, "Content-Transfer-Encoding", TransferEncoding(), fold);
@@ -325,7 +331,7 @@ namespace alviVia
             return output;
         }
 
-        /// <summary>Sets the file the data is read from; its name becomes the part's file name when none is set.</summary>
+        /// <summary>Sets the file the data is read from; its name becomes the part's file name when none is set, and its type and transfer encoding (gJ) are written when none are set.</summary>
         public void gk(string path)
         {
             dataFile = path ?? "";
@@ -385,7 +391,7 @@ namespace alviVia
         internal byte[] Encoded()
         {
             if (raw != null && data == null) return raw;
-            return Encode(ca(), encoding);
+            return Encode(ca(), WrittenEncoding());
         }
 
         private static byte[] ReadAll(BSi stream)
