@@ -9,8 +9,9 @@ namespace alviVia.Tests {
 	/// The OFTP engines behind the Oftpclient components of both trees (async JBo, sync Bgz) against
 	/// the engine behind the async Oftpserver (JMt, with a JBv session per client) over 127.0.0.1:
 	/// the client logs on, sends two files, takes the file the server has waiting for it and logs
-	/// off, each file answered with an end-to-end response; once over TLS; a wrong client password
-	/// is refused; a file the server refuses and a server with another password are reported.
+	/// off, each file answered with an end-to-end response; both clients over TLS, where the server
+	/// hears the TLS events with the session's connection id and may refuse the client's certificate;
+	/// a wrong client password is refused; a file the server refuses and a server with another password are reported.
 	/// </summary>
 	public class OftpTests : IDisposable {
 		private readonly string dir = Path.Combine(Path.GetTempPath(), "oftp-" + Guid.NewGuid().ToString("N"));
@@ -36,7 +37,8 @@ namespace alviVia.Tests {
 		/// <summary>The component side of the server engine: accepts CLIENT with its password, keeps the files it is sent, and has one waiting.</summary>
 		private sealed class Server : JgL {
 			public JMt Engine;
-			public string Directory, Waiting;
+			public string Directory, Waiting, Connected;
+			public bool RefuseClientCerts;
 			public readonly List<string> Events = new List<string>();
 			private int received;
 			private bool sent;
@@ -74,7 +76,7 @@ namespace alviVia.Tests {
 				Add("response " + virtualFileName + " " + code);
 			}
 			public void FireError(string id, int code, string description) { Add("error " + code); }
-			public void FireConnected(string id, int code, string description) { }
+			public void FireConnected(string id, int code, string description) { Connected = id; }
 			public void FireConnectionRequest(string address, int port, bool[] accept) { }
 			public void FireDisconnected(string id, int code, string description) { Add("disconnected"); }
 			public void FirePITrail(string id, int direction, byte[] data, int code, string message) { }
@@ -82,9 +84,12 @@ namespace alviVia.Tests {
 			public void FireTransfer(string id, int direction, string file, string virtualFileName, string date, string destination, string originator, long bytes, byte[] text) { }
 			public void FireCertificateReceived(string id, string file, int type) { }
 			public void FireLog(string id, int level, string message, string type) { }
-			public void FireSSLClientAuthentication(string id, byte[] cert, string subject, string issuer, string status, bool[] accept) { }
-			public void FireSSLStatus(string id, string message) { Add("tls"); }
-			public void FireSSLConnectionRequest(string id, string suites, string algorithms, int[] storeType, string[] store, string[] password, string[] subject) { }
+			public void FireSSLClientAuthentication(string id, byte[] cert, string subject, string issuer, string status, bool[] accept) {
+				Add("client cert " + id);
+				accept[0] = !RefuseClientCerts;
+			}
+			public void FireSSLStatus(string id, string message) { Add("tls " + id); }
+			public void FireSSLConnectionRequest(string id, string suites, string algorithms, int[] storeType, string[] store, string[] password, string[] subject) { Add("tls request " + id); }
 		}
 
 		/// <summary>The component side of either client engine: records the end-to-end responses and transfers.</summary>
@@ -120,6 +125,7 @@ namespace alviVia.Tests {
 			if (pfx != null) {
 				server.bA(new No(3, pfx, "pw", "*"));
 				server.F(true);
+				server.bW(true);
 			}
 			await server.g();
 			return owner;
@@ -133,7 +139,10 @@ namespace alviVia.Tests {
 		private JBo AsyncClient(Client owner, int port, string password, bool tls) {
 			JBo client = new JBo(owner, new object());
 			client.JM(3);
-			if (tls) client.JO(true);
+			if (tls) {
+				client.JO(true);
+				client.bA(new No(3, AsTestCerts.SenderPfx, "pw", "*"));
+			}
 			client.by("127.0.0.1");
 			client.Dz(port);
 			client.cv(20);
@@ -173,22 +182,21 @@ namespace alviVia.Tests {
 			}));
 			Exchanged(server, owner);
 			Assert.Equal(pfx != null, owner.Events.Contains("tls"));
+			// The server hears the TLS request, the client's certificate and the TLS status with the session's id.
+			Assert.Equal(pfx != null, server.Has("tls request " + server.Connected) && server.Has("tls " + server.Connected));
+			Assert.Equal(pfx != null, server.Has("client cert " + server.Connected));
 			await server.Engine.S();
 		}
 
-		[Fact]
-		public Task AsyncClientSendsTwoFilesAndReceivesTheWaitingOne() {
-			return AsyncExchange(null);
-		}
-
-		[Fact]
-		public async Task SyncClientSendsTwoFilesAndReceivesTheWaitingOne() {
-			Server server = await Listen(null);
+		/// <summary>The sync client's exchange with the server; over TLS (pfx given) it trusts the server's certificate in SSLServerAuthentication.</summary>
+		private async Task SyncExchange(byte[] pfx) {
+			Server server = await Listen(pfx);
 			Client owner = new Client();
 			int port = server.Engine.AK();
 			await Within(Task.Run(() => {
 				Bgz client = new Bgz(owner, new object());
 				client.PD(3);
+				if (pfx != null) client.PU(true);
 				client.Os("127.0.0.1");
 				client.Ur(port);
 				client.Tr(20);
@@ -206,12 +214,37 @@ namespace alviVia.Tests {
 				client.lX();
 			}));
 			Exchanged(server, owner);
+			Assert.Equal(pfx != null, owner.Events.Contains("tls"));
 			await server.Engine.S();
 		}
 
 		[Fact]
-		public Task AsyncClientExchangesOverTls() {
-			return AsyncExchange(AsTestCerts.ReceiverPfx);
+		public Task AsyncClientSendsTwoFilesAndReceivesTheWaitingOne() {
+			return AsyncExchange(null);
+		}
+
+		[Fact]
+		public Task SyncClientSendsTwoFilesAndReceivesTheWaitingOne() {
+			return SyncExchange(null);
+		}
+
+		[Fact]
+		public async Task AsyncClientExchangesOverTls() {
+			await AsyncExchange(AsTestCerts.ReceiverPfx);
+			// A client certificate the server refuses in SSLClientAuthentication ends the session before the logon.
+			Server server = await Listen(AsTestCerts.ReceiverPfx);
+			server.RefuseClientCerts = true;
+			JBo client = AsyncClient(new Client(), server.Engine.AK(), "SECRET", true);
+			await Assert.ThrowsAsync<Jqo>(() => Within(client.Ek()));
+			Assert.True(server.Has("client cert 1"));
+			Assert.False(server.Has("accept CLIENT"));
+			Assert.Empty(server.Engine.vv());
+			await server.Engine.S();
+		}
+
+		[Fact]
+		public Task SyncClientExchangesOverTls() {
+			return SyncExchange(AsTestCerts.ReceiverPfx);
 		}
 
 		[Fact]

@@ -293,7 +293,31 @@ namespace alviVia {
 
 		/// <summary>Starts TLS as the server on the accepted connection.</summary>
 		private Task Fy() {
-			return Serve(imw.As() == null ? null : imw.As().X509(), imw.Ac());
+			return Serve(imw.As(), imw.Ac());
+		}
+
+		// ---- the TLS events, handed to the component through the server engine with the connection id ----
+
+		public override void FireSSLStatus(string message) {
+			imw.FireSSLStatus(dkk, message);
+		}
+
+		public override void FireSSLClientAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
+			imw.FireSSLClientAuthentication(dkk, certEncoded, certSubject, certIssuer, status, accept);
+		}
+
+		/// <summary>
+		/// Offers the server's certificate (store type, store, password, subject); one the handler names
+		/// instead serves this connection. The client's cipher suites and signature algorithms are not
+		/// known before the handshake (SslStream), so they are empty.
+		/// </summary>
+		protected internal override No FireSSLConnectionRequest(No own) {
+			int[] storeType = { own == null ? 99 : own.w() };
+			string[] store = { own == null ? "" : JqY.UQ(own.k()) }, password = { own == null ? "" : own.E() }, subject = { own == null ? "*" : own.YE() };
+			string[] offered = { store[0], password[0], subject[0] };
+			imw.FireSSLConnectionRequest(dkk, "", "", storeType, store, password, subject);
+			bool kept = own != null ? storeType[0] == own.w() && store[0] == offered[0] && password[0] == offered[1] && subject[0] == offered[2] : store[0].Length == 0;
+			return kept ? own : new No(storeType[0], store[0], password[0], subject[0]);
 		}
 
 		/// <summary>Hands data that is not part of a packet to the connection base.</summary>

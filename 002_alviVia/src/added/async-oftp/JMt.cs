@@ -4,7 +4,7 @@ namespace alviVia {
 	/// <summary>
 	/// The async OFTP server engine (JMt.cs) under the names its callers use: the public Oftpserver
 	/// component, and the sessions (JBv) that report their events to the component through it
-	/// (each event carries the session's connection id).
+	/// (each event carries the session's connection id, the TLS events too).
 	/// </summary>
 	internal sealed partial class JMt {
 		// ---- the component's properties and methods ----
@@ -91,6 +91,18 @@ namespace alviVia {
 
 		public void P(string connectionId, string certificateFileName, int exchangeType) {
 			FireCertificateReceived(connectionId, certificateFileName, exchangeType);
+		}
+
+		public void FireSSLStatus(string connectionId, string message) {
+			if (owner != null) owner.FireSSLStatus(connectionId, message);
+		}
+
+		public void FireSSLClientAuthentication(string connectionId, byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
+			if (owner != null) owner.FireSSLClientAuthentication(connectionId, certEncoded, certSubject, certIssuer, status, accept);
+		}
+
+		public void FireSSLConnectionRequest(string connectionId, string supportedCipherSuites, string supportedSignatureAlgs, int[] certStoreType, string[] certStore, string[] certPassword, string[] certSubject) {
+			if (owner != null) owner.FireSSLConnectionRequest(connectionId, supportedCipherSuites, supportedSignatureAlgs, certStoreType, certStore, certPassword, certSubject);
 		}
 	}
 }

@@ -19,7 +19,8 @@ namespace alviVia {
 	/// blocks larger than JH delivered in parts, paused and resumed with JQ. The connection's
 	/// events are virtual methods that derived engines override: data in (N), connected (A),
 	/// disconnected (W), connection status (W with four arguments), log lines (K) and TLS status
-	/// (FireSSLStatus, which with the server certificate check reaches an owner that is an ae). A connection accepted by a server engine (Sr) starts reading when the
+	/// (FireSSLStatus, which with the server certificate check reaches an owner that is an ae; on an accepted connection
+	/// the server session hears them with the client certificate check and the TLS request). A connection accepted by a server engine (Sr) starts reading when the
 	/// server has registered it.
 	/// </summary>
 	internal partial class Mf : Md {
@@ -335,12 +336,17 @@ namespace alviVia {
 			}
 		}
 
-		/// <summary>The server side of the TLS handshake on an accepted connection, with the server's certificate.</summary>
-		internal async Task Serve(X509Certificate2 own, bool askClient) {
+		/// <summary>
+		/// The server side of the TLS handshake on an accepted connection, with the server's
+		/// certificate or the one the SSLConnectionRequest answer names; a client certificate is
+		/// accepted unless the SSLClientAuthentication answer refuses it.
+		/// </summary>
+		internal async Task Serve(No own, bool askClient) {
+			own = FireSSLConnectionRequest(own);
 			if (own == null) throw new Jqo(270, "No server certificate (SSLCert) for TLS.");
-			SslStream secured = new SslStream(stream, true, (sender, certificate, chain, errors) => true);
+			SslStream secured = new SslStream(stream, true, CheckClient);
 			try {
-				await secured.AuthenticateAsServerAsync(own, askClient, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false).ConfigureAwait(false);
+				await secured.AuthenticateAsServerAsync(own.X509(), askClient, SslProtocols.Tls12 | SslProtocols.Tls11 | SslProtocols.Tls, false).ConfigureAwait(false);
 			} catch (Exception e) when (e is AuthenticationException || e is IOException) {
 				throw new Jqo(e, 270, "TLS handshake failed: " + e.Message);
 			}
@@ -423,6 +429,21 @@ namespace alviVia {
 			bool[] accept = { acceptAnyServerCert || errors == SslPolicyErrors.None || Accepted(certificate) };
 			if (certificate != null) FireSSLServerAuthentication(certificate.GetRawCertData(), certificate.Subject, certificate.Issuer, errors == SslPolicyErrors.None ? "OK" : errors.ToString(), accept);
 			return accept[0];
+		}
+
+		private bool CheckClient(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors errors) {
+			bool[] accept = { true };
+			if (certificate != null) FireSSLClientAuthentication(certificate.GetRawCertData(), certificate.Subject, certificate.Issuer, errors == SslPolicyErrors.None ? "OK" : errors.ToString(), accept);
+			return accept[0];
+		}
+
+		/// <summary>A client asks for TLS on an accepted connection (SSLConnectionRequest); returns the certificate to serve it with. The root has no listener: server sessions override it.</summary>
+		protected internal virtual No FireSSLConnectionRequest(No own) {
+			return own;
+		}
+
+		/// <summary>The client's certificate (SSLClientAuthentication), with the decision to accept it, which a listener may change. The root has no listener: server sessions override it.</summary>
+		public virtual void FireSSLClientAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
 		}
 
 		/// <summary>The server's certificate (SSLServerAuthentication): handed to an owner that hears TLS events (ae), which may change accept[0].</summary>
@@ -548,7 +569,7 @@ namespace alviVia {
 			if (current != null && connected) current.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, value);
 		}
 
-		/// <summary>Closes the connection; the reading loop then reports the disconnection.</summary>
+		/// <summary>Closes the connection, which is reported closed from then on; the reading loop then reports the disconnection.</summary>
 		internal void Close() {
 			Close(false);
 		}
@@ -565,6 +586,7 @@ namespace alviVia {
 			} catch (ObjectDisposedException) {
 			}
 			if (current != null) current.Close();
+			connected = false;
 			TaskCompletionSource<bool> waiting = Interlocked.Exchange(ref resumed, null);
 			if (waiting != null) waiting.TrySetResult(false);
 		}

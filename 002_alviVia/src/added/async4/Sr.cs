@@ -212,7 +212,7 @@ namespace alviVia {
 			// Automatic and implicit TLS start at once: the server side of the handshake.
 			if (sslStartMode == 0 || sslStartMode == 1) {
 				try {
-					await connection.Serve(sslCert == null ? null : sslCert.X509(), authenticateClients).ConfigureAwait(false);
+					await connection.Serve(sslCert, authenticateClients).ConfigureAwait(false);
 				} catch (Jqo) {
 					lock (emz) emz.Remove(id);
 					connection.Close();

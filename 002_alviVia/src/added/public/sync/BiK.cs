@@ -2,7 +2,7 @@ namespace alviVia
 {
     /// <summary>
     /// The owner of the sync OFTP client engine (Bgz): the public OFTP client component, which gets the engine's
-    /// file acceptance, transfer, end response, certificate, protocol trail and log events.
+    /// file acceptance, transfer, end response, certificate, protocol trail, log and TLS events.
     /// </summary>
     internal interface BiK
     {
@@ -15,5 +15,7 @@ namespace alviVia
         void FireAcceptFile(string virtualFileName, string virtualFileDate, string destination, string originator, bool[] accept, string[] filename, bool[] overwrite, int[] errorCode, string[] errorDescription);
         void FirePITrail(int direction, byte[] data, int commandId, string commandDescription);
         void FireLog(int logLevel, string message, string logType);
+        void FireSSLStatus(string message);
+        void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept);
     }
 }
