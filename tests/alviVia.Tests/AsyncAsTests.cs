@@ -9,8 +9,8 @@ namespace alviVia.Tests {
 	/// <summary>
 	/// The async AS2 engines: the sender's engine (JJJ, behind the async As2sender) posts a signed and encrypted EDI
 	/// document over 127.0.0.1 to a web host the test plays, which hands the request to the receiver's engine (JPv,
-	/// behind the async As2receiver); the receiver decrypts and verifies it and answers with a signed MDN, which the
-	/// sender verifies against the message's MIC.
+	/// behind the async As2receiver); the receiver, which requires a signature, decrypts and verifies it and answers
+	/// with a signed MDN, which the sender verifies against the message's MIC. AS3 (JJB, JJe) and AS1 (JPo, JPq) the same.
 	/// </summary>
 	public class AsyncAsTests {
 		private static JJJ Sender(string url) {
@@ -33,6 +33,7 @@ namespace alviVia.Tests {
 			JPv receiver = new JPv(null, new object());
 			receiver.B(new No(3, AsTestCerts.ReceiverPfx, "pw", "*"));
 			receiver.xy(new No(AsTestCerts.SenderDer));
+			receiver.U(new Jqu("RequireSign=true")).GetAwaiter().GetResult();
 			receiver.xv(headers);
 			receiver.xT(body);
 			received.Add(receiver);
@@ -58,12 +59,25 @@ namespace alviVia.Tests {
 				}
 				await sender.Ly();
 				Assert.Null(host.Error);
-				Assert.Equal(SyncAsTests.Edi, Encoding.ASCII.GetString(received[0].n().t()));
+				Assert.Equal(Encoding.ASCII.GetBytes(SyncAsTests.Edi), received[0].n().t());
 				JBu mdn = sender.wd();
 				Assert.True(mdn.X()); // signed
 				Assert.Contains("processed", mdn.n());
 				Assert.DoesNotContain("error", mdn.n().ToLowerInvariant());
 				Assert.Equal(sender.ww().Split(',')[0].Trim(), mdn.M().Split(',')[0].Trim());
+			}
+		}
+
+		[Fact]
+		public async Task As2ChangedMessageGetsAFailedMdn() {
+			List<JPv> received = new List<JPv>();
+			using (SyncAsTests.Host host = new SyncAsTests.Host((h, b) => Receive(h, b, received, true))) {
+				JJJ sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
+				await Assert.ThrowsAsync<Jqo>(() => sender.Ly());
+				Assert.Null(host.Error);
+				JBu mdn = sender.wd();
+				Assert.True(mdn.X());
+				Assert.Contains("processed/error: integrity-check-failed", mdn.n().ToLowerInvariant());
 			}
 		}
 
@@ -93,12 +107,13 @@ namespace alviVia.Tests {
 			receiver.ca(Environment.GetEnvironmentVariable("FTP_PASSWORD"));
 			receiver.B(new No(3, AsTestCerts.ReceiverPfx, "pw", "*"));
 			receiver.xy(new No(AsTestCerts.SenderDer));
+			await receiver.U(new Jqu("RequireSign=true"));
 			await receiver.M();
 			await receiver.i(name + ".msg");
 			await receiver.yA();
 			await receiver.E(name + ".mdn");
 			await receiver.D();
-			Assert.Equal(SyncAsTests.Edi, Encoding.ASCII.GetString(((JPv)receiver).n().t()));
+			Assert.Equal(Encoding.ASCII.GetBytes(SyncAsTests.Edi), ((JPv)receiver).n().t());
 
 			await sender.Id(name + ".mdn");
 			await sender.Ld();
@@ -146,9 +161,10 @@ namespace alviVia.Tests {
 			receiver.w(receiverAddress);
 			receiver.UI("127.0.0.1");
 			await receiver.U(new Jqu("SMTPPort=" + port));
+			await receiver.U(new Jqu("RequireSign=true"));
 			await receiver.yA();
 			await receiver.IU();
-			Assert.Equal(SyncAsTests.Edi, Encoding.ASCII.GetString(((JPv)receiver).n().t()));
+			Assert.Equal(Encoding.ASCII.GetBytes(SyncAsTests.Edi), ((JPv)receiver).n().t());
 
 			KeyValuePair<string, byte[]> receipt = Mail(senderAddress, "Message Disposition Notification for");
 			sender.YW(new JBu(receipt.Key, receipt.Value, false));

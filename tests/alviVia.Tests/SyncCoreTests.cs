@@ -305,6 +305,8 @@ namespace alviVia.Tests {
 				manager.cj("Acme & Co");
 				manager.cS("http://acme.test/as2");
 				manager.R("Note", "<b>");
+				etP blob = new etP(3, AsTestCerts.SenderPfx, "pw", "*");
+				manager.cF(blob); // a certificate given as a blob is kept as text the profile reads back
 				manager.hW("Acme & Co");
 				Assert.True(File.Exists(Path.Combine(dir, "Acme %26 Co", "partner.cfg")));
 				BwP reader = new BwP(events, new object());
@@ -314,6 +316,10 @@ namespace alviVia.Tests {
 				Assert.Equal("Acme & Co http://acme.test/as2;", events.Seen.ToString());
 				reader.hp("Acme & Co");
 				Assert.Equal("<b>", reader.hd("Note"));
+				etP loaded = reader.BP();
+				Assert.Equal(3, loaded.vd());
+				Assert.Equal(blob.vh(), loaded.vh());
+				Assert.True(loaded.Uv());
 				Assert.Equal(606, Assert.Throws<ewr>(() => reader.hp("Nobody")).E());
 			} finally {
 				Directory.Delete(dir, true);

@@ -72,9 +72,10 @@ namespace alviVia
         /// <summary>The recipients' certificates (No).</summary>
         public Joi B() { return recipients; }
         public void R(Joi value) { recipients = value ?? new Joi(); }
-        public No k() { return signer; }
+        /// <summary>The signing certificate (t sets it) and the rollover signing certificate (L sets it).</summary>
+        public No D() { return signer; }
         public void t(No value) { signer = value; }
-        public No D() { return rolloverSigner; }
+        public No k() { return rolloverSigner; }
         public void L(No value) { rolloverSigner = value; }
         /// <summary>Whether RSA signatures use PSS.</summary>
         public bool GM() { return pss; }

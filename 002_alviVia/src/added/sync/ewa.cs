@@ -14,6 +14,7 @@ namespace alviVia
     {
         private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
         private static readonly Encoding Utf8 = new UTF8Encoding(false);
+        private static readonly Encoding StrictUtf8 = new UTF8Encoding(false, true);
 
         /// <summary>The engine's single-byte encoding (ISO-8859-1): one byte per char, both ways.</summary>
         public static Encoding i()
@@ -274,10 +275,15 @@ namespace alviVia
             return s == null ? null : Utf8.GetBytes(s);
         }
 
-        /// <summary>UTF-8 bytes to text; null stays null.</summary>
+        /// <summary>
+        /// UTF-8 bytes to text; null stays null. Bytes that are not UTF-8 (a certificate blob the AS2 profile
+        /// manager saves) come back as their base64, the encoded text a certificate store is read back from.
+        /// </summary>
         public static string Br(byte[] data)
         {
-            return data == null ? null : Utf8.GetString(data);
+            if (data == null) return null;
+            try { return StrictUtf8.GetString(data); }
+            catch (DecoderFallbackException) { return Convert.ToBase64String(data); }
         }
 
         /// <summary>UTF-8 bytes to text; null stays null.</summary>
