@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography.Xml;
 using System.Text;
+using System.Xml;
 using Xunit;
 
 namespace alviVia.Tests {
@@ -12,6 +14,33 @@ namespace alviVia.Tests {
 	/// </summary>
 	public class SyncAs4Tests {
 		private static etP Key(byte[] pfx) { return new etP(3, pfx, "pw", "*"); }
+
+		/// <summary>An envelope with several prefixes (x declared and never used), a default namespace and attributes.</summary>
+		internal const string Envelope = "<s:Envelope xmlns:s=\"urn:s\" xmlns:eb=\"urn:eb\" xmlns:u=\"urn:u\" xmlns:x=\"urn:x\" xmlns=\"urn:d\">"
+			+ "<s:Header><eb:Messaging u:Id=\"m\" s:mustUnderstand=\"true\" a=\"1\"><eb:Info>i</eb:Info></eb:Messaging></s:Header>"
+			+ "<s:Body u:Id=\"b\"><Order xmlns=\"urn:o\" id=\"7\"><Line/></Order></s:Body></s:Envelope>";
+
+		/// <summary>
+		/// Checks a canonicalizer (envelope, transform URI and InclusiveNamespaces PrefixList in,
+		/// canonical text out) against .NET's exclusive (without and with a PrefixList) and inclusive
+		/// C14N transforms on Envelope.
+		/// </summary>
+		internal static void AssertCanonicalAsDotNet(Func<string, string, string, string> canonicalize) {
+			XmlDocument document = new XmlDocument();
+			document.PreserveWhitespace = true;
+			document.LoadXml(Envelope);
+			foreach (Transform transform in new Transform[] { new XmlDsigExcC14NTransform(), new XmlDsigExcC14NTransform(false, "x #default"), new XmlDsigC14NTransform() }) {
+				transform.LoadInput(document);
+				string prefixes = transform is XmlDsigExcC14NTransform ? ((XmlDsigExcC14NTransform)transform).InclusiveNamespacesPrefixList ?? "" : "";
+				using (StreamReader reader = new StreamReader((Stream)transform.GetOutput(typeof(Stream)), new UTF8Encoding(false)))
+					Assert.Equal(reader.ReadToEnd(), canonicalize(Envelope, transform.Algorithm, prefixes));
+			}
+		}
+
+		[Fact]
+		public void CanonicalFormsAreThoseOfDotNet() {
+			AssertCanonicalAsDotNet((document, transform, prefixes) => BxP.E(document, "", transform, prefixes));
+		}
 
 		[Fact]
 		public void PushedSignedEncryptedMessageIsDeliveredAndReceiptedSigned() {

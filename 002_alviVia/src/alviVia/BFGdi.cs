@@ -201,7 +201,7 @@ internal sealed class BBa : BBo {
     SortNamespaces(namespaceNames);
     SortAttributes(attributeNames);
     for (int i = 0; i < namespaceNames.S(); i++) {
-      if (this.t(namespaceNames.Td(i), "")) {
+      if (BBY.TextEquals(namespaceNames.Td(i), "")) {
         namespaceValues.Tr("");
         continue;
       }
@@ -305,9 +305,9 @@ internal sealed class BBa : BBo {
         P(declared);
         edd used = new edd();
         for (int i = 0; i < inclusivePrefixes.S(); i++) {
-          name.E(""); name.M(inclusivePrefixes.Td(i));
+          name.E("xmlns:"); name.M(inclusivePrefixes.Td(i));
           value.k();
-          if (name.aW("xmlns:#default")) name.E("");
+          if (name.aW("xmlns:#default")) name.E("xmlns");
           element.w(name.j(), value);
           if (value.n() > 0 == false) {
             if (declared.Tp(name.j()) != -1) {
@@ -588,7 +588,7 @@ internal sealed class BBa : BBo {
         for (int i = 0; i < declared.S(); i++) {
           edM prefix = new edM();
           prefix.E(declared.Td(i));
-          if (prefix.aS("")) {
+          if (prefix.aS("xmlns")) {
             prefix.E(z(prefix.j(), 5));
             if (prefix.aS(":")) {
               prefix.E(z(prefix.j(), 1));
@@ -618,7 +618,7 @@ internal sealed class BBa : BBo {
     int colon = -1;
     element.B(attributeNames);
     for (int i = 0; i < attributeNames.S(); i++) {
-      prefix.E("");
+      prefix.E("xmlns");
       name.E(attributeNames.Td(i));
       colon = name.ak(":");
       if (colon > 0) {
@@ -630,7 +630,7 @@ internal sealed class BBa : BBo {
         }
       }
     }
-    prefix.E("");
+    prefix.E("xmlns");
     name.E(element.o());
     colon = name.ak(":");
     if (colon > 0) {
