@@ -18,7 +18,7 @@ namespace alviVia.Tests {
 		private static No Key(byte[] pfx) { return new No(3, pfx, "pw", "*"); }
 
 		/// <summary>A client signing with the sender's key, encrypting for the receiver and checking the receiver's signatures.</summary>
-		private static JJd Client(int port) {
+		internal static JJd Client(int port) {
 			JJd client = new JJd(null, new object());
 			client.gF("http://127.0.0.1:" + port + "/as4");
 			client.vy(Key(AsTestCerts.SenderPfx));
@@ -51,7 +51,7 @@ namespace alviVia.Tests {
 		/// A host whose request (changed by change, when given) goes to a new server engine as a
 		/// request file; handle makes the engine answer, and the response file it writes is sent back.
 		/// </summary>
-		private static SyncAsTests.Host Host(string folder, List<JJg> servers, Func<JJg, Task> handle, Func<byte[], byte[]> change = null) {
+		internal static SyncAsTests.Host Host(string folder, List<JJg> servers, Func<JJg, Task> handle, Func<byte[], byte[]> change = null) {
 			return new SyncAsTests.Host((headers, body) => {
 				if (change != null) body = change(body);
 				string request = Path.Combine(folder, Guid.NewGuid().ToString("N") + ".req"), response = request + ".rsp";
@@ -65,7 +65,7 @@ namespace alviVia.Tests {
 			});
 		}
 
-		private static string Folder() {
+		internal static string Folder() {
 			string folder = Path.Combine(Path.GetTempPath(), "as4-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			return folder;

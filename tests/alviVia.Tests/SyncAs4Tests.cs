@@ -1,16 +1,20 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography.Xml;
 using System.Text;
+using System.Threading.Tasks;
 using System.Xml;
 using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
 	/// AS4 of the sync tree, behind the licence check: the sync client engine (AS4ClientI) posts to
-	/// the engine the sync As4server creates (Bwi) over 127.0.0.1. The test's host hands the
-	/// request to the server engine as a request file and sends back the response file it writes.
+	/// the engine the sync As4server creates (Bwi) over 127.0.0.1, and each family's client to the
+	/// other family's server engine. The test's host hands the request to the server engine as a
+	/// request file and sends back the response file it writes. The sync canonical XML is checked
+	/// against .NET's C14N transforms.
 	/// </summary>
 	public class SyncAs4Tests {
 		private static etP Key(byte[] pfx) { return new etP(3, pfx, "pw", "*"); }
@@ -42,18 +46,20 @@ namespace alviVia.Tests {
 			AssertCanonicalAsDotNet((document, transform, prefixes) => BxP.E(document, "", transform, prefixes));
 		}
 
-		[Fact]
-		public void PushedSignedEncryptedMessageIsDeliveredAndReceiptedSigned() {
-			string folder = Path.Combine(Path.GetTempPath(), "sync-as4-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
+		/// <summary>A sync server engine decrypting and signing with the receiver's key and checking the sender's signatures.</summary>
+		private static Bwi Server(string folder) {
 			Bwi server = new Bwi(null, new object());
 			server.Pn(Key(AsTestCerts.ReceiverPfx));
 			server.PV(Key(AsTestCerts.ReceiverPfx));
 			server.Gk(new etP(AsTestCerts.SenderDer));
 			server.af().Add(new etP(AsTestCerts.SenderDer));
 			server.fj(folder);
-			AS4ClientI client = new AS4ClientI(null, new object());
-			using (SyncAsTests.Host host = new SyncAsTests.Host((headers, body) => {
+			return server;
+		}
+
+		/// <summary>A host handing the request to server as a request file and sending back the response file it writes.</summary>
+		private static SyncAsTests.Host Host(string folder, Bwi server) {
+			return new SyncAsTests.Host((headers, body) => {
 				string request = Path.Combine(folder, "request.txt"), response = request + ".rsp";
 				File.WriteAllBytes(request, Encoding.ASCII.GetBytes(headers + "\r\n").Concat(body).ToArray());
 				server.TO("RequestFile=" + request);
@@ -61,28 +67,86 @@ namespace alviVia.Tests {
 				server.a();
 				server.L();
 				return RnifTests.ReplyFile(File.ReadAllBytes(response));
-			})) {
-				client.Rj("http://127.0.0.1:" + host.Port + "/as4");
-				client.PV(Key(AsTestCerts.SenderPfx));
-				client.Pn(Key(AsTestCerts.SenderPfx));
-				client.Gk(new etP(AsTestCerts.ReceiverDer));
-				client.af().Add(new etP(AsTestCerts.ReceiverDer));
-				client.ac().o("org:sender", "");
-				client.aE().o("org:receiver", "");
-				client.Pw("urn:test:service");
-				client.Pq("urn:test:deliver");
-				client.aZ().Add(new BdM(Encoding.UTF8.GetBytes("<Order><Id>44</Id></Order>"), "application/xml"));
-				client.PostRequest();
-				host.Dispose();
-				Assert.Null(host.Error);
-			}
+			});
+		}
+
+		/// <summary>A sync client engine signing with the sender's key, encrypting for the receiver and checking the receiver's signatures.</summary>
+		private static AS4ClientI Client(int port, string payload) {
+			AS4ClientI client = new AS4ClientI(null, new object());
+			client.Rj("http://127.0.0.1:" + port + "/as4");
+			client.PV(Key(AsTestCerts.SenderPfx));
+			client.Pn(Key(AsTestCerts.SenderPfx));
+			client.Gk(new etP(AsTestCerts.ReceiverDer));
+			client.af().Add(new etP(AsTestCerts.ReceiverDer));
+			client.ac().o("org:sender", "");
+			client.aE().o("org:receiver", "");
+			client.Pw("urn:test:service");
+			client.Pq("urn:test:deliver");
+			client.aZ().Add(new BdM(Encoding.UTF8.GetBytes(payload), "application/xml"));
+			return client;
+		}
+
+		private static void AssertDelivered(Bwi server, string payload) {
 			Assert.True(server.xS().oE());
 			Assert.True(server.xS().oL());
 			Assert.Equal("urn:test:service", server.NE());
-			Assert.Equal("<Order><Id>44</Id></Order>", File.ReadAllText(((BdM)server.aZ()[0]).E()));
-			Assert.Equal(client.Na(), server.Na());
-			Assert.True(client.xS().oE());
-			Assert.Contains("Receipt", client.Ng().n());
+			Assert.Equal(payload, File.ReadAllText(((BdM)server.aZ()[0]).E()));
+		}
+
+		[Fact]
+		public void PushedSignedEncryptedMessageIsDeliveredAndReceiptedSigned() {
+			string folder = As4Tests.Folder();
+			Bwi server = Server(folder);
+			using (SyncAsTests.Host host = Host(folder, server)) {
+				AS4ClientI client = Client(host.Port, "<Order><Id>44</Id></Order>");
+				client.PostRequest();
+				host.Dispose();
+				Assert.Null(host.Error);
+				AssertDelivered(server, "<Order><Id>44</Id></Order>");
+				Assert.Equal(client.Na(), server.Na());
+				Assert.True(client.xS().oE());
+				Assert.Contains("Receipt", client.Ng().n());
+			}
+		}
+
+		/// <summary>The async client engine's signed, encrypted push is verified by the sync server engine, whose signed receipt the client verifies.</summary>
+		[Fact]
+		public async Task AsyncClientsPushIsVerifiedAndReceiptedBySyncServer() {
+			string folder = As4Tests.Folder();
+			Bwi server = Server(folder);
+			using (SyncAsTests.Host host = Host(folder, server)) {
+				JJd client = As4Tests.Client(host.Port);
+				client.GA().Add(new JeP(Encoding.UTF8.GetBytes("<Order><Id>45</Id></Order>"), "application/xml"));
+				await client.n();
+				host.Dispose();
+				Assert.Null(host.Error);
+				AssertDelivered(server, "<Order><Id>45</Id></Order>");
+				Assert.Equal(client.Gc(), server.Na());
+				Assert.True(client.hjt.Oj());
+				Assert.Contains("Receipt", client.wG().n());
+			}
+		}
+
+		/// <summary>The sync client engine's signed, encrypted push is verified by the async server engine, whose signed receipt the client verifies.</summary>
+		[Fact]
+		public void SyncClientsPushIsVerifiedAndReceiptedByAsyncServer() {
+			List<JJg> servers = new List<JJg>();
+			using (SyncAsTests.Host host = As4Tests.Host(As4Tests.Folder(), servers, async server => {
+				await server.q();
+				await server.B();
+			})) {
+				AS4ClientI client = Client(host.Port, "<Order><Id>46</Id></Order>");
+				client.PostRequest();
+				host.Dispose();
+				Assert.Null(host.Error);
+				Assert.True(servers[0].hjt.Oj());
+				Assert.True(servers[0].hjt.Oc());
+				Assert.Equal("urn:test:service", servers[0].wB());
+				Assert.Equal("<Order><Id>46</Id></Order>", File.ReadAllText(((JeP)servers[0].GA()[0]).u()));
+				Assert.Equal(client.Na(), servers[0].Gc());
+				Assert.True(client.xS().oE());
+				Assert.Contains("Receipt", client.Ng().n());
+			}
 		}
 	}
 }

@@ -135,7 +135,7 @@ internal sealed class JMa
         {
             HashAlgorithm hash = dL.F(c);
             hash.ComputeHash(b);
-            return JqY.UI(hash.Hash);
+            return JqY.Uj(JqY.F(hash.Hash));
         }
     public static string M(string b, string c, string g, string m, bool o, bool p)
         {

@@ -634,7 +634,7 @@ namespace alviVia {
 						part.n(transform);
 						JoP partDigest = new JoP();
 						await part.w(partDigest, false, plainDigest, !attachmentFlag);
-						digest = JqY.UI(partDigest.t());
+						digest = JqY.Uj(JqY.F(partDigest.t()));
 					}
 				} else {
 					Fail(1228, "Unknown reference: " + uri);
@@ -646,7 +646,7 @@ namespace alviVia {
 				bool matches = digestValue.Equals(digest);
 				if (!matches && plainDigest.L() > 0) {
 					LogError("ExcC14n digest match failed. Checking digest with no canonicalization.");
-					matches = digestValue.Equals(JqY.UI(plainDigest.t()));
+					matches = digestValue.Equals(JqY.Uj(JqY.F(plainDigest.t())));
 				}
 				if (!matches) {
 					if (part != null) LogError("Attachment Uri:" + uri);
@@ -1000,7 +1000,7 @@ namespace alviVia {
 					JoP digest = new JoP();
 					part.E(workDirectory.F());
 					await part.w(digest, true, null, !attachmentFlag);
-					references.Add(JMa.n("cid:" + contentId.F(), part.eQ(), "", digestAlgorithm, JqY.UI(digest.t())));
+					references.Add(JMa.n("cid:" + contentId.F(), part.eQ(), "", digestAlgorithm, JqY.Uj(JqY.F(digest.t()))));
 					part.ES(true);
 				}
 				for (int index = 0; index < securityElements.Count; index++) {
