@@ -38,11 +38,11 @@ namespace alviVia.Tests {
 				Events.Add("text " + text);
 			}
 
-			public override void IK(string text) {
+			public override void IQ(string text) {
 				Events.Add("space");
 			}
 
-			public override void IQ(string text) {
+			public override void II(string text) {
 				Events.Add("comment" + text);
 			}
 

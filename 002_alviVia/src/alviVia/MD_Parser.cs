@@ -1,140 +1,140 @@
 namespace alviVia {
 	using System.Threading.Tasks;
 
-	internal class MD_Parser : MD_Lexer {
+	internal class JLw : JLM {
 		private int mSkipToTextLevels;
-		private ObjectList xmlLevels = new ObjectList();
-		private ObjectList skipToAfterText2 = new ObjectList();
-		private TextBuffer mSkipToAfterText = new TextBuffer();
+		private Joi xmlLevels = new Joi();
+		private Joi skipToAfterText2 = new Joi();
+		private JoP mSkipToAfterText = new JoP();
 
-		public MD_Parser(object lexerCallback, object parserCallback) : base(lexerCallback, parserCallback) {
+		public JLw(object lexerCallback, object parserCallback) : base(lexerCallback, parserCallback) {
 			try {
-				Init();
+				IT();
 			}
-			catch (IPWorksEDIException) {
+			catch (Jqo) {
 			}
 		}
 
-		public string getSkipToAfterText() {
-			return mSkipToAfterText.Get();
+		public string M() {
+			return mSkipToAfterText.F();
 		}
 
-		public void setSkipToAfterText(string s) {
-			StringList tokens = new StringList();
-			tokenize(s, ",", tokens);
+		public void w(string s) {
+			Joe tokens = new Joe();
+			S(s, ",", tokens);
 			skipToAfterText2.Clear();
-			for (int i = 0; i < tokens.count(); i++) {
-				MD_SkipToAfterText item = new MD_SkipToAfterText();
-				item.setText(tokens.getItem(i));
+			for (int i = 0; i < tokens.t(); i++) {
+				JLe item = new JLe();
+				item.M(tokens.mQ(i));
 				skipToAfterText2.Add(item);
 			}
 		}
 
-		public void setSkipToTextLevels(int skipToTextLevels) {
+		public void g(int skipToTextLevels) {
 			mSkipToTextLevels = skipToTextLevels;
 		}
 
-		public int getXmlLevelCount() {
+		public int a() {
 			return xmlLevels.Count;
 		}
 
 		public string getAttributeValue(string name) {
-			tempBuffer.Clear();
+			c.H();
 			if (xmlLevels.Count > 0) {
-				MD_XmlLevelInfo xmlLevel = getXmlLevel();
-				xmlLevel.getAttributeValue(name, tempBuffer);
+				Jxr xmlLevel = S();
+				xmlLevel.getAttributeValue(name, c);
 			}
-			return tempBuffer.Get();
+			return c.F();
 		}
 
 		public string getNamespaceForPrefix(string prefix, bool includeCurrent) {
-			tempBuffer.Clear();
+			c.H();
 			int start = includeCurrent ? xmlLevels.Count - 1 : xmlLevels.Count - 2;
 			for (int i = start; i >= 0; i--) {
-				MD_XmlLevelInfo item = (MD_XmlLevelInfo)xmlLevels[i];
-				if (item.getNamespace(prefix, tempBuffer)) return tempBuffer.Get();
+				Jxr item = (Jxr)xmlLevels[i];
+				if (item.getNamespace(prefix, c)) return c.F();
 			}
-			return tempBuffer.Get();
+			return c.F();
 		}
 
 		public string getNamespaceForPrefix(string prefix, int fromLevel) {
-			tempBuffer.Clear();
+			c.H();
 			for (int i = fromLevel; i >= 0; i--) {
-				MD_XmlLevelInfo item = (MD_XmlLevelInfo)xmlLevels[i];
-				if (item.getNamespace(prefix, tempBuffer)) return tempBuffer.Get();
+				Jxr item = (Jxr)xmlLevels[i];
+				if (item.getNamespace(prefix, c)) return c.F();
 			}
-			return tempBuffer.Get();
+			return c.F();
 		}
 
-		public void getInScopePrefixes(StringList prefixes) {
+		public void getInScopePrefixes(Joe prefixes) {
 			for (int i = xmlLevels.Count - 2; i >= 0; i--) {
-				MD_XmlLevelInfo item = (MD_XmlLevelInfo)xmlLevels[i];
+				Jxr item = (Jxr)xmlLevels[i];
 				item.getNamespacePrefixes(prefixes, true);
 			}
 		}
 
-		public MD_XmlLevelInfo getXmlLevel() {
+		public Jxr S() {
 			if (xmlLevels.Count == 0) return null;
-			return (MD_XmlLevelInfo)(ListUtil.lastItem(xmlLevels));
+			return (Jxr)(Joq.M(xmlLevels));
 		}
 
-		public MD_XmlLevelInfo getXmlLevel(int index) {
+		public Jxr getXmlLevel(int index) {
 			if (xmlLevels.Count == 0) return null;
-			return (MD_XmlLevelInfo)xmlLevels[index];
+			return (Jxr)xmlLevels[index];
 		}
 
-		public bool matchesName(string qualifiedName, string localName, string namespaceUri) {
-			TextBuffer nsAttribute = new TextBuffer();
-			TextBuffer local = new TextBuffer();
-			TextBuffer prefix = new TextBuffer();
-			splitQName(qualifiedName, prefix, local);
-			if (prefix.getLength() > 0) {
-				nsAttribute.Assign("");
-				nsAttribute.append(prefix.Get());
+		public bool S(string qualifiedName, string localName, string namespaceUri) {
+			JoP nsAttribute = new JoP();
+			JoP local = new JoP();
+			JoP prefix = new JoP();
+			n(qualifiedName, prefix, local);
+			if (prefix.L() > 0) {
+				nsAttribute.M("xmlns:");
+				nsAttribute.j(prefix.F());
 			} else {
-				nsAttribute.Assign("");
+				nsAttribute.M("xmlns");
 			}
-			return local.eq(localName) && textEquals(getNamespaceForPrefix(nsAttribute.Get(), true), namespaceUri);
+			return local.z(localName) && L(getNamespaceForPrefix(nsAttribute.F(), true), namespaceUri);
 		}
 
-		public override async Task InitAsync() {
-			await base.InitAsync();
+		public override async Task Im() {
+			await base.Im();
 			mSkipToTextLevels = 0;
 		}
 
-		public override void Init() {
-			base.Init();
+		public override void IT() {
+			base.IT();
 			mSkipToTextLevels = 0;
 		}
 
-		private void nameValuesToStrings(StringList names, StringList values) {
-			for (int c = elementNames.Count, i = 0; i < c; i++) {
-				TextBuffer temp = new TextBuffer();
-				MD_Name nameInfo = (MD_Name)elementNames[i];
+		private void nameValuesToStrings(Joe names, Joe values) {
+			for (int c = gjo.Count, i = 0; i < c; i++) {
+				JoP temp = new JoP();
+				qv nameInfo = (qv)gjo[i];
 
 				string namePrefix = nameInfo.getPrefix();
-				string nameValue = nameInfo.getValue();
-				string nameValue2 = nameInfo.getValue2();
+				string nameValue = nameInfo.j();
+				string nameValue2 = nameInfo.n();
 
-				temp.Assign(namePrefix);
-				if (temp.getLength() > 0) {
-					temp.append(":");
+				temp.M(namePrefix);
+				if (temp.L() > 0) {
+					temp.j(":");
 				}
-				temp.append(nameValue);
-				names.add(temp.Get());
-				values.add(nameValue2);
+				temp.j(nameValue);
+				names.mI(temp.F());
+				values.mI(nameValue2);
 			}
 		}
 
-		private void setLevelData(MD_XmlLevelInfo xmlLevel, string name) {
-			StringList names = new StringList();
-			StringList values = new StringList();
+		private void setLevelData(Jxr xmlLevel, string name) {
+			Joe names = new Joe();
+			Joe values = new Joe();
 			xmlLevel.setName(name);
 			nameValuesToStrings(names, values);
-			for (int i = 0; i < names.count(); i++) {
-				string itemName = names.getItem(i);
-				string value = values.getItem(i);
-				if (strStartsWith(itemName, "")) {
+			for (int i = 0; i < names.t(); i++) {
+				string itemName = names.mQ(i);
+				string value = values.mQ(i);
+				if (fI(itemName, "xmlns")) {
 					xmlLevel.setNamespace(itemName, value);
 				} else {
 					xmlLevel.setAttribute(itemName, value);
@@ -142,19 +142,19 @@ namespace alviVia {
 			}
 		}
 
-		private bool applySkipFilters(MD_XmlLevelInfo xmlLevel) {
+		private bool applySkipFilters(Jxr xmlLevel) {
 			for (int i = 0; i < skipToAfterText2.Count; i++) {
-				MD_XmlLevelInfo parent = xmlLevels.Count < 2 ? null : (MD_XmlLevelInfo)xmlLevels[xmlLevels.Count - 2];
-				MD_SkipToAfterText item = (MD_SkipToAfterText)skipToAfterText2[i];
-				item.process(parent, xmlLevel);
+				Jxr parent = xmlLevels.Count < 2 ? null : (Jxr)xmlLevels[xmlLevels.Count - 2];
+				JLe item = (JLe)skipToAfterText2[i];
+				item.E(parent, xmlLevel);
 			}
-			if (mSkipToAfterText.getLength() > 0) {
+			if (mSkipToAfterText.L() > 0) {
 				return false;
 			}
 			for (int i = 0; i < skipToAfterText2.Count; i++) {
-				MD_SkipToAfterText skipToText = (MD_SkipToAfterText)skipToAfterText2[i];
-				if (skipToText.isMatch(xmlLevel)) {
-					mSkipToAfterText.Assign(skipToText.getText());
+				JLe skipToText = (JLe)skipToAfterText2[i];
+				if (skipToText.w(xmlLevel)) {
+					mSkipToAfterText.M(skipToText.n());
 					return true;
 				}
 			}
@@ -167,38 +167,38 @@ namespace alviVia {
 					case 2:
 						return false;
 					case 1:
-						return mSkipToAfterText.getLength() > 0;
+						return mSkipToAfterText.L() > 0;
 					case 0:
-						return mSkipToAfterText.getLength() == 0;
+						return mSkipToAfterText.L() == 0;
 				}
 			}
 			return false;
 		}
 
-		protected internal override void onParserEvent(int eventType, string text, string kind, string value, string endName) {
+		protected internal override void Z(int eventType, string text, string kind, string value, string endName) {
 			if (eventType == 1) {
-				MD_XmlLevelInfo newLevel = new MD_XmlLevelInfo();
+				Jxr newLevel = new Jxr();
 				xmlLevels.Add(newLevel);
-				MD_XmlLevelInfo xmlLevel = getXmlLevel();
+				Jxr xmlLevel = S();
 				setLevelData(xmlLevel, value);
 				if (applySkipFilters(xmlLevel)) {
 					xmlLevel.setFilterRoot(true);
 				}
 				if (!isSkipped()) {
-					onFilteredEvent(eventType, text, kind, value, endName);
+					cs(eventType, text, kind, value, endName);
 				}
 			} else if (eventType == 2) {
 				if (!isSkipped()) {
-					onFilteredEvent(eventType, text, kind, value, endName);
+					cs(eventType, text, kind, value, endName);
 				}
-				MD_XmlLevelInfo xmlLevel = getXmlLevel();
-				if (xmlLevel.isFilterRoot()) {
-					mSkipToAfterText.Clear();
+				Jxr xmlLevel = S();
+				if (xmlLevel.g()) {
+					mSkipToAfterText.H();
 				}
 				xmlLevels.RemoveAt(xmlLevels.Count - 1);
 			} else {
 				if (!isSkipped()) {
-					onFilteredEvent(eventType, text, kind, value, endName);
+					cs(eventType, text, kind, value, endName);
 				}
 			}
 		}

@@ -1,7 +1,7 @@
 namespace alviVia {
 	using System.Threading.Tasks;
 
-	internal sealed class MD_SimpleParser : MD_Parser
+	internal sealed class JLd : JLw
 	{
 		private int mCanonicalMode;
 		private bool mNeedNewLine;
@@ -11,46 +11,46 @@ namespace alviVia {
 		private bool mPreserveCData;
 		private int mPass;
 		private int mElementIndex;
-		private StringList inclusivePrefixes = new StringList();
-		private ObjectList namespaceScopes = new ObjectList();
+		private Joe inclusivePrefixes = new Joe();
+		private Joi namespaceScopes = new Joi();
 
-		public MD_SimpleParser(object lexerCallback, object parserCallback) : base(lexerCallback, parserCallback)
+		public JLd(object lexerCallback, object parserCallback) : base(lexerCallback, parserCallback)
 		{
 			reset();
 		}
 
-		public void setCanonicalMode(int mode)
+		public void B(int mode)
 		{
 			mCanonicalMode = mode;
-			setBufferInput(isExclusive());
+			ff(isExclusive());
 		}
 
-		public void setSkipText(string text)
+		public void o(string text)
 		{
-			setSkipToAfterText(text);
+			w(text);
 		}
 
-		public void setInclusivePrefixes(string prefixes)
+		public void V(string prefixes)
 		{
-			inclusivePrefixes.clear();
-			if (prefixes == null || strLength(prefixes) == 0)
+			inclusivePrefixes.w();
+			if (prefixes == null || ((JY)this).B(prefixes) == 0)
 			{
 				return;
 			}
-			tokenize(prefixes, " ", inclusivePrefixes);
+			S(prefixes, " ", inclusivePrefixes);
 		}
 
-		public void setPreserveWhitespace(bool value)
+		public void j(bool value)
 		{
 			mPreserveWhitespace = value;
 		}
 
-		public void setNormalizeLineBreaks(bool value)
+		public void F(bool value)
 		{
 			mNormalizeLineBreaks = value;
 		}
 
-		public void setPreserveCData(bool value)
+		public void P(bool value)
 		{
 			mPreserveCData = value;
 		}
@@ -70,11 +70,11 @@ namespace alviVia {
 
 		private string normalizeText(string text)
 		{
-			TextBuffer normalized = new TextBuffer();
+			JoP normalized = new JoP();
 			int length;
 			if (mNormalizeLineBreaks)
 			{
-				length = strLength(text);
+				length = ((JY)this).B(text);
 				for (int i = 0; i < length; i++)
 				{
 					char ch = text[i];
@@ -86,29 +86,29 @@ namespace alviVia {
 						}
 						ch = '\n';
 					}
-					normalized.append(ch);
+					normalized.q(ch);
 				}
-				text = normalized.Get();
+				text = normalized.F();
 			}
 
-			TextBuffer decoded = new TextBuffer();
+			JoP decoded = new JoP();
 			decodeXml(text, decoded);
-			text = decoded.Get();
+			text = decoded.F();
 
-			if (getXmlLevelCount() == 0)
+			if (a() == 0)
 			{
-				length = strLength(text);
+				length = ((JY)this).B(text);
 				int start = 0;
 				for (; start < length; start++)
 				{
-					if (!isWhitespace(text[start]))
+					if (!IsSpace(text[start]))
 					{
 						break;
 					}
 				}
 				if (start < length)
 				{
-					text = StringUtil.substringFrom(text, start);
+					text = JqY.KW(text, start);
 				}
 				else
 				{
@@ -116,29 +116,29 @@ namespace alviVia {
 				}
 			}
 
-			TextBuffer escaped = new TextBuffer();
-			length = strLength(text);
+			JoP escaped = new JoP();
+			length = ((JY)this).B(text);
 			for (int i = 0; i < length; i++)
 			{
 				char ch = text[i];
 				if (ch == '\r')
 				{
-					escaped.append("");
+					escaped.j("&#xD;");
 				}
 				else
 				{
-					escaped.append(ch);
+					escaped.q(ch);
 				}
 			}
-			tempBuffer.Assign(escaped.Get());
-			return tempBuffer.Get();
+			hzh.M(escaped.F());
+			return hzh.F();
 		}
 
 		private string normalizeProcessingInstruction(string text)
 		{
-			TextBuffer result = new TextBuffer();
+			JoP result = new JoP();
 			int state = 0;
-			int length = strLength(text);
+			int length = ((JY)this).B(text);
 			int i = 0;
 			while (i < length)
 			{
@@ -148,23 +148,23 @@ namespace alviVia {
 					case 0:
 						if (ch == '<')
 						{
-							result.append(ch);
+							result.q(ch);
 							state = 1;
 						}
 						break;
 					case 1:
 						if (ch == '?')
 						{
-							result.append(ch);
+							result.q(ch);
 							state = 2;
 						}
 						break;
 					case 2:
-						if (isWhitespace(ch))
+						if (IsSpace(ch))
 						{
 							break;
 						}
-						result.append(ch);
+						result.q(ch);
 						state = ch == '?' ? 6 : 3;
 						break;
 					case 3:
@@ -174,60 +174,60 @@ namespace alviVia {
 							{
 								if (mNormalizeLineBreaks)
 								{
-									result.append('\n');
+									result.q('\n');
 								}
 								else
 								{
-									result.append("\r\n");
+									result.j("\r\n");
 								}
 								i++;
 							}
 							else
 							{
-								result.append(mNormalizeLineBreaks ? '\n' : ch);
+								result.q(mNormalizeLineBreaks ? '\n' : ch);
 							}
 							state = 4;
 						}
 						else if (ch == '\n')
 						{
-							result.append(ch);
+							result.q(ch);
 							state = 4;
 						}
-						else if (isWhitespace(ch))
+						else if (IsSpace(ch))
 						{
 							state = 5;
 						}
 						else
 						{
-							result.append(ch);
+							result.q(ch);
 						}
 						break;
 					case 4:
-						result.append(ch);
+						result.q(ch);
 						if (ch == '?')
 						{
 							state = 6;
 						}
 						break;
 					case 5:
-						if (isWhitespace(ch))
+						if (IsSpace(ch))
 						{
 							break;
 						}
 						if (ch == '?')
 						{
-							result.append(ch);
+							result.q(ch);
 							state = 6;
 						}
 						else
 						{
-							result.append(' ');
-							result.append(ch);
+							result.q(' ');
+							result.q(ch);
 							state = 3;
 						}
 						break;
 					case 6:
-						result.append(ch);
+						result.q(ch);
 						state = ch == '>' ? 7 : 3;
 						break;
 					case 7:
@@ -235,136 +235,136 @@ namespace alviVia {
 				}
 				i++;
 			}
-			tempBuffer.Assign(result.Get());
-			return tempBuffer.Get();
+			hzh.M(result.F());
+			return hzh.F();
 		}
 
 		private string formatCData(string kind, string content, string raw)
 		{
-			TextBuffer result = new TextBuffer();
-			result.Assign(content);
-			if (textEquals(kind, "CDATA") && !mPreserveCData)
+			JoP result = new JoP();
+			result.M(content);
+			if (L(kind, "CDATA") && !mPreserveCData)
 			{
-				result.replace("&", "&amp;");
-				result.replace("<", "&lt;");
-				result.replace(">", "&gt;");
+				result.Qe("&", "&amp;");
+				result.Qe("<", "&lt;");
+				result.Qe(">", "&gt;");
 			}
 			else
 			{
-				result.Assign(raw);
+				result.M(raw);
 			}
-			tempBuffer.Assign(result.Get());
-			return tempBuffer.Get();
+			hzh.M(result.F());
+			return hzh.F();
 		}
 
-		private void buildAttributes(StringList nsNames, StringList attributeNames, StringList nsValues, StringList attributeValues)
+		private void buildAttributes(Joe nsNames, Joe attributeNames, Joe nsValues, Joe attributeValues)
 		{
-			TextBuffer temp = new TextBuffer();
-			MD_XmlLevelInfo xmlLevel = getXmlLevel();
+			JoP temp = new JoP();
+			Jxr xmlLevel = S();
 			xmlLevel.getNamespaceNames(nsNames);
 			xmlLevel.getAttributeNames(attributeNames);
 			filterNamespaces(nsNames);
 			sortNodes(nsNames);
 			sortAttributeNodes(attributeNames);
-			for (int i = 0; i < nsNames.count(); i++)
+			for (int i = 0; i < nsNames.t(); i++)
 			{
-				if (textEquals(nsNames.getItem(i), ""))
+				if (L(nsNames.mQ(i), ""))
 				{
-					nsValues.add("");
+					nsValues.mI("");
 				}
 				else
 				{
-					escapeAttributeValue(getNamespaceForPrefix(nsNames.getItem(i), true), temp);
-					nsValues.add(temp.Get());
+					escapeAttributeValue(getNamespaceForPrefix(nsNames.mQ(i), true), temp);
+					nsValues.mI(temp.F());
 				}
 			}
-			for (int i = 0; i < attributeNames.count(); i++)
+			for (int i = 0; i < attributeNames.t(); i++)
 			{
-				escapeAttributeValue(getAttributeValue(attributeNames.getItem(i)), temp);
-				attributeValues.add(temp.Get());
+				escapeAttributeValue(getAttributeValue(attributeNames.mQ(i)), temp);
+				attributeValues.mI(temp.F());
 			}
 		}
 
-		private void writeEndTag(string name, TextBuffer output)
+		private void writeEndTag(string name, JoP output)
 		{
-			output.append("</");
-			output.append(name);
-			output.append(">");
+			output.j("</");
+			output.j(name);
+			output.j(">");
 		}
 
-		private void sortNodes(StringList nameValues)
+		private void sortNodes(Joe nameValues)
 		{
-			TextBuffer item1Name = new TextBuffer();
-			TextBuffer item2Name = new TextBuffer();
+			JoP item1Name = new JoP();
+			JoP item2Name = new JoP();
 
-			for (int j = 0; j < nameValues.count() - 1; j++)
+			for (int j = 0; j < nameValues.t() - 1; j++)
 			{
-				for (int i = 0; i < nameValues.count() - j - 1; i++)
+				for (int i = 0; i < nameValues.t() - j - 1; i++)
 				{
-					item1Name.Assign(nameValues.getItem(i));
-					item2Name.Assign(nameValues.getItem(i + 1));
-					if (TextBuffer.compare(item1Name.Get(), item2Name.Get()) > 0)
+					item1Name.M(nameValues.mQ(i));
+					item2Name.M(nameValues.mQ(i + 1));
+					if (JqY.KK(item1Name.F(), item2Name.F()) > 0)
 					{
-						nameValues.setItem(i, item2Name.Get());
-						nameValues.setItem(i + 1, item1Name.Get());
+						nameValues.Qy(i, item2Name.F());
+						nameValues.Qy(i + 1, item1Name.F());
 					}
 				}
 			}
 		}
 
-		private void sortAttributeNodes(StringList nameValues)
+		private void sortAttributeNodes(Joe nameValues)
 		{
-			TextBuffer item1Prefix = new TextBuffer();
-			TextBuffer item1Local = new TextBuffer();
-			TextBuffer item2Prefix = new TextBuffer();
-			TextBuffer item2Local = new TextBuffer();
-			TextBuffer item1Name = new TextBuffer();
-			TextBuffer item2Name = new TextBuffer();
+			JoP item1Prefix = new JoP();
+			JoP item1Local = new JoP();
+			JoP item2Prefix = new JoP();
+			JoP item2Local = new JoP();
+			JoP item1Name = new JoP();
+			JoP item2Name = new JoP();
 
-			for (int j = 0; j < nameValues.count() - 1; j++)
+			for (int j = 0; j < nameValues.t() - 1; j++)
 			{
-				for (int i = 0; i < nameValues.count() - j - 1; i++)
+				for (int i = 0; i < nameValues.t() - j - 1; i++)
 				{
-					item1Name.Assign(nameValues.getItem(i));
-					item2Name.Assign(nameValues.getItem(i + 1));
-					splitQName(item1Name.Get(), item1Prefix, item1Local);
-					splitQName(item2Name.Get(), item2Prefix, item2Local);
-					if (!(item1Prefix.eq("") || !item2Prefix.eq(""))
-						|| item1Prefix.eq("") && item2Prefix.eq("") && TextBuffer.compare(item1Local.Get(), item2Local.Get()) > 0)
+					item1Name.M(nameValues.mQ(i));
+					item2Name.M(nameValues.mQ(i + 1));
+					n(item1Name.F(), item1Prefix, item1Local);
+					n(item2Name.F(), item2Prefix, item2Local);
+					if (!(item1Prefix.z("") || !item2Prefix.z(""))
+						|| item1Prefix.z("") && item2Prefix.z("") && JqY.KK(item1Local.F(), item2Local.F()) > 0)
 					{
-						nameValues.setItem(i, item2Name.Get());
-						nameValues.setItem(i + 1, item1Name.Get());
+						nameValues.Qy(i, item2Name.F());
+						nameValues.Qy(i + 1, item1Name.F());
 					}
-					if (!item1Prefix.eq("") && !item2Prefix.eq(""))
+					if (!item1Prefix.z("") && !item2Prefix.z(""))
 					{
-						item1Prefix.Assign(getNamespaceForPrefix(concat("xmlns:", item1Prefix.Get()), true));
-						item2Prefix.Assign(getNamespaceForPrefix(concat("xmlns:", item2Prefix.Get()), true));
-						if (TextBuffer.compare(item1Prefix.Get(), item2Prefix.Get()) > 0
-							|| TextBuffer.compare(item1Prefix.Get(), item2Prefix.Get()) == 0 && TextBuffer.compare(item1Local.Get(), item2Local.Get()) > 0)
+						item1Prefix.M(getNamespaceForPrefix(fe("xmlns:", item1Prefix.F()), true));
+						item2Prefix.M(getNamespaceForPrefix(fe("xmlns:", item2Prefix.F()), true));
+						if (JqY.KK(item1Prefix.F(), item2Prefix.F()) > 0
+							|| JqY.KK(item1Prefix.F(), item2Prefix.F()) == 0 && JqY.KK(item1Local.F(), item2Local.F()) > 0)
 						{
-							nameValues.setItem(i, item2Name.Get());
-							nameValues.setItem(i + 1, item1Name.Get());
+							nameValues.Qy(i, item2Name.F());
+							nameValues.Qy(i + 1, item1Name.F());
 						}
 					}
 				}
 			}
 		}
 
-		private void escapeAttributeValue(string value, TextBuffer result)
+		private void escapeAttributeValue(string value, JoP result)
 		{
-			TextBuffer temp = new TextBuffer();
-			TextBuffer decoded = new TextBuffer();
-			result.Clear();
-			temp.Assign(value);
-			decodeXml(temp.Get(), decoded);
-			value = decoded.Get();
+			JoP temp = new JoP();
+			JoP decoded = new JoP();
+			result.H();
+			temp.M(value);
+			decodeXml(temp.F(), decoded);
+			value = decoded.F();
 
-			for (int length = strLength(value), i = 0; i < length; i++)
+			for (int length = ((JY)this).B(value), i = 0; i < length; i++)
 			{
 				char ch = value[i];
 				if (ch == '"')
 				{
-					result.append("&quot;");
+					result.j("&quot;");
 				}
 				else if (isControlCode(ch))
 				{
@@ -372,73 +372,73 @@ namespace alviVia {
 				}
 				else
 				{
-					result.append(ch);
+					result.q(ch);
 				}
 			}
 		}
 
-		private void filterNamespaces(StringList names)
+		private void filterNamespaces(Joe names)
 		{
-			MD_XmlLevelInfo xmlLevel = getXmlLevel();
+			Jxr xmlLevel = S();
 			if (isExclusive())
 			{
 				MD_NamespaceScope scope = findScope(mElementIndex);
 				if (scope == null)
 				{
-					names.clear();
+					names.w();
 				}
 				else
 				{
 					scope.getPrefixes(names);
 				}
-				if (inclusivePrefixes.count() > 0)
+				if (inclusivePrefixes.t() > 0)
 				{
-					TextBuffer nsValue = new TextBuffer();
-					TextBuffer nsName = new TextBuffer();
-					StringList inScope = new StringList();
+					JoP nsValue = new JoP();
+					JoP nsName = new JoP();
+					Joe inScope = new Joe();
 					getInScopePrefixes(inScope);
-					StringList used = new StringList();
-					for (int i = 0; i < inclusivePrefixes.count(); i++)
+					Joe used = new Joe();
+					for (int i = 0; i < inclusivePrefixes.t(); i++)
 					{
-						nsName.Assign("");
-						nsName.append(inclusivePrefixes.getItem(i));
-						nsValue.Clear();
-						if (nsName.eq("xmlns:#default"))
+						nsName.M("xmlns:");
+						nsName.j(inclusivePrefixes.mQ(i));
+						nsValue.H();
+						if (nsName.z("xmlns:#default"))
 						{
-							nsName.Assign("");
+							nsName.M("xmlns");
 						}
-						xmlLevel.getNamespace(nsName.Get(), nsValue);
-						if (!(nsValue.getLength() > 0))
+						xmlLevel.getNamespace(nsName.F(), nsValue);
+						if (!(nsValue.L() > 0))
 						{
-							int index = inScope.indexOf(nsName.Get());
+							int index = inScope.mN(nsName.F());
 							if (index != -1)
 							{
-								nsValue.Assign(getNamespaceForPrefix(nsName.Get(), false));
+								nsValue.M(getNamespaceForPrefix(nsName.F(), false));
 							}
 						}
-						if (nsValue.getLength() > 0)
+						if (nsValue.L() > 0)
 						{
-							if (names.indexOf(nsName.Get()) < 0)
+							if (names.mN(nsName.F()) < 0)
 							{
-								names.add(nsName.Get());
+								names.mI(nsName.F());
 							}
-							used.addInt(i);
+							used.QI("", i);
 							if (isExclusive())
 							{
-								scope.addPrefix(nsName.Get());
-								removeRenderedPrefix(nsName.Get(), nsValue.Get());
+								scope.addPrefix(nsName.F());
+								removeRenderedPrefix(nsName.F(), nsValue.F());
 							}
 						}
 					}
-					if (used.count() > 0)
+					if (used.t() > 0)
 					{
-						StringList remaining = new StringList();
-						for (int i = 0; i < inclusivePrefixes.count(); i++)
+						Joe remaining = new Joe();
+						for (int i = 0; i < inclusivePrefixes.t(); i++)
 						{
 							bool found = false;
-							for (int j = 0; j < used.count(); j++)
+							for (int j = 0; j < used.t(); j++)
 							{
-								if (used.getInt(j) == i)
+								if (used.me(j) == i)
 								{
 									found = true;
 									break;
@@ -446,65 +446,65 @@ namespace alviVia {
 							}
 							if (!found)
 							{
-								remaining.add(inclusivePrefixes.getItem(i));
+								remaining.mI(inclusivePrefixes.mQ(i));
 							}
 						}
-						inclusivePrefixes.clear();
-						for (int i = 0; i < remaining.count(); i++)
+						inclusivePrefixes.w();
+						for (int i = 0; i < remaining.t(); i++)
 						{
-							inclusivePrefixes.add(remaining.getItem(i));
+							inclusivePrefixes.mI(remaining.mQ(i));
 						}
 					}
 				}
 			}
 			else
 			{
-				if (xmlLevel.isFilterRoot())
+				if (xmlLevel.g())
 				{
-					StringList inScope = new StringList();
+					Joe inScope = new Joe();
 					getInScopePrefixes(inScope);
-					for (int i = 0; i < inScope.count(); i++)
+					for (int i = 0; i < inScope.t(); i++)
 					{
-						string prefix = inScope.getItem(i);
-						TextBuffer current = new TextBuffer();
+						string prefix = inScope.mQ(i);
+						JoP current = new JoP();
 						if (!xmlLevel.getNamespace(prefix, current))
 						{
 							xmlLevel.setNamespace(prefix, getNamespaceForPrefix(prefix, false));
-							names.add(prefix);
+							names.mI(prefix);
 						}
 					}
 				}
-				TextBuffer value = new TextBuffer();
-				for (int i = 0; i < names.count(); i++)
+				JoP value = new JoP();
+				for (int i = 0; i < names.t(); i++)
 				{
-					string name = names.getItem(i);
-					if (!xmlLevel.getNamespace(name, value) || isNamespaceRedundant(name, value.Get()))
+					string name = names.mQ(i);
+					if (!xmlLevel.getNamespace(name, value) || isNamespaceRedundant(name, value.F()))
 					{
-						names.setItem(i, "");
+						names.Qy(i, "");
 					}
 				}
 			}
 		}
 
-		private int decodeEntity(string text, int index, TextBuffer result)
+		private int decodeEntity(string text, int index, JoP result)
 		{
-			if (index + 5 < strLength(text) && strEq(substring(text, index, index + 6), "&apos;"))
+			if (index + 5 < ((JY)this).B(text) && g(M(text, index, index + 6), "&apos;"))
 			{
-				result.Assign("'");
+				result.M("'");
 				return index + 6;
 			}
-			else if (index + 5 < strLength(text) && strEq(substring(text, index, index + 6), "&quot;"))
+			else if (index + 5 < ((JY)this).B(text) && g(M(text, index, index + 6), "&quot;"))
 			{
-				result.Assign("\"");
+				result.M("\"");
 				return index + 6;
 			}
-			else if (!(index + 3 < strLength(text)))
+			else if (!(index + 3 < ((JY)this).B(text)))
 			{
 				return -1;
 			}
-			else if (strEq(substring(text, index, index + 3), "&#x"))
+			else if (g(M(text, index, index + 3), "&#x"))
 			{
-				int end = indexOf(text, ";", index + 3);
+				int end = t(text, ";", index + 3);
 				if (end < 0)
 				{
 					return -1;
@@ -534,13 +534,13 @@ namespace alviVia {
 				{
 					return -1;
 				}
-				result.Clear();
-				result.append((char)code);
+				result.H();
+				result.q((char)code);
 				return end + 1;
 			}
-			else if (strEq(substring(text, index, index + 2), "&#"))
+			else if (g(M(text, index, index + 2), "&#"))
 			{
-				int end = indexOf(text, ";", index + 2);
+				int end = t(text, ";", index + 2);
 				if (end < 0)
 				{
 					return -1;
@@ -562,83 +562,83 @@ namespace alviVia {
 				{
 					return -1;
 				}
-				result.Clear();
-				result.append((char)code);
+				result.H();
+				result.q((char)code);
 				return end + 1;
 			}
 			return -1;
 		}
 
-		private void decodeXml(string text, TextBuffer result)
+		private void decodeXml(string text, JoP result)
 		{
-			TextBuffer entity = new TextBuffer();
+			JoP entity = new JoP();
 			while (true)
 			{
-				int pos = indexOf(text, "&", 0);
+				int pos = t(text, "&", 0);
 				if (pos < 0)
 				{
-					result.append(text);
+					result.j(text);
 					return;
 				}
-				result.append(substring(text, 0, pos));
+				result.j(M(text, 0, pos));
 				int next = decodeEntity(text, pos, entity);
 				if (next < 0)
 				{
-					result.append("&");
-					text = strFrom(text, pos + 1);
+					result.j("&");
+					text = fv(text, pos + 1);
 				}
 				else
 				{
-					result.append(entity.Get());
-					text = strFrom(text, next);
+					result.j(entity.F());
+					text = fv(text, next);
 				}
 			}
 		}
 
-		private void addEscapedChar(TextBuffer output, char ch)
+		private void addEscapedChar(JoP output, char ch)
 		{
-			output.append("&#x");
-			StringList digits = new StringList();
+			output.j("&#x");
+			Joe digits = new Joe();
 			string[] hexDigits = new string[] { "0", "1", "2", "3", "4", "5", "6", "7", "8", "9", "A", "B", "C", "D", "E", "F" };
 			int code = ch & 255;
 			while (code > 0)
 			{
 				int digit = code % 16;
 				code /= 16;
-				digits.add(hexDigits[digit]);
+				digits.mI(hexDigits[digit]);
 			}
-			for (int i = digits.count() - 1; i >= 0; i--)
+			for (int i = digits.t() - 1; i >= 0; i--)
 			{
-				output.append(digits.getItem(i));
+				output.j(digits.mQ(i));
 			}
-			output.append(";");
+			output.j(";");
 		}
 
-		private void writeStartTag(string name, StringList nsNames, StringList attributeNames, StringList nsValues, StringList attributeValues, TextBuffer output)
+		private void writeStartTag(string name, Joe nsNames, Joe attributeNames, Joe nsValues, Joe attributeValues, JoP output)
 		{
-			output.append("<");
-			output.append(name);
-			for (int i = 0; i < nsNames.count(); i++)
+			output.j("<");
+			output.j(name);
+			for (int i = 0; i < nsNames.t(); i++)
 			{
-				if (strEq(nsNames.getItem(i), ""))
+				if (g(nsNames.mQ(i), ""))
 				{
 					continue;
 				}
-				output.append(" ");
-				output.append(nsNames.getItem(i));
-				output.append("=\"");
-				output.append(nsValues.getItem(i));
-				output.append("\"");
+				output.j(" ");
+				output.j(nsNames.mQ(i));
+				output.j("=\"");
+				output.j(nsValues.mQ(i));
+				output.j("\"");
 			}
-			for (int i = 0; i < attributeNames.count(); i++)
+			for (int i = 0; i < attributeNames.t(); i++)
 			{
-				output.append(" ");
-				output.append(attributeNames.getItem(i));
-				output.append("=\"");
-				output.append(attributeValues.getItem(i));
-				output.append("\"");
+				output.j(" ");
+				output.j(attributeNames.mQ(i));
+				output.j("=\"");
+				output.j(attributeValues.mQ(i));
+				output.j("\"");
 			}
-			output.append(">");
+			output.j(">");
 		}
 
 		private bool isControlCode(char ch)
@@ -649,13 +649,13 @@ namespace alviVia {
 
 		private bool isNamespaceRedundant(string prefix, string value)
 		{
-			MD_XmlLevelInfo xmlLevel = getXmlLevel();
-			if (xmlLevel.isFilterRoot())
+			Jxr xmlLevel = S();
+			if (xmlLevel.g())
 			{
 				return false;
 			}
-			TextBuffer parentValue = new TextBuffer();
-			int start = getXmlLevelCount() - 2;
+			JoP parentValue = new JoP();
+			int start = a() - 2;
 			bool reachedRoot = false;
 			for (int i = start; i >= 0; i--)
 			{
@@ -663,17 +663,17 @@ namespace alviVia {
 				{
 					break;
 				}
-				MD_XmlLevelInfo item = getXmlLevel(i);
-				if (item.isFilterRoot())
+				Jxr item = getXmlLevel(i);
+				if (item.g())
 				{
 					reachedRoot = true;
 				}
 				if (item.getNamespace(prefix, parentValue))
 				{
-					return parentValue.eq(value);
+					return parentValue.z(value);
 				}
 			}
-			return strLength(value) == 0;
+			return ((JY)this).B(value) == 0;
 		}
 
 		private bool isExclusive()
@@ -709,9 +709,9 @@ namespace alviVia {
 				}
 				else
 				{
-					TextBuffer current = new TextBuffer();
+					JoP current = new JoP();
 					scope.getNamespace(prefix, current);
-					if (current.getLength() <= 0 || current.eq(value))
+					if (current.L() <= 0 || current.z(value))
 					{
 						scope.removePrefix(prefix);
 					}
@@ -744,40 +744,40 @@ namespace alviVia {
 		{
 			if (eventType == 1)
 			{
-				StringList usedPrefixes = new StringList();
+				Joe usedPrefixes = new Joe();
 				MD_NamespaceScope newScope = new MD_NamespaceScope();
 				namespaceScopes.Add(newScope);
-				MD_NamespaceScope scope = (MD_NamespaceScope)ListUtil.lastItem(namespaceScopes);
-				MD_XmlLevelInfo xmlLevel = getXmlLevel();
+				MD_NamespaceScope scope = (MD_NamespaceScope)Joq.M(namespaceScopes);
+				Jxr xmlLevel = S();
 				xmlLevel.setId(mElementIndex);
 				scope.setId(mElementIndex);
 				getUsedPrefixes(xmlLevel, usedPrefixes);
-				for (int i = 0; i < usedPrefixes.count(); i++)
+				for (int i = 0; i < usedPrefixes.t(); i++)
 				{
-					if (!isPrefixRendered(usedPrefixes.getItem(i)))
+					if (!isPrefixRendered(usedPrefixes.mQ(i)))
 					{
-						scope.addPrefix(usedPrefixes.getItem(i));
+						scope.addPrefix(usedPrefixes.mQ(i));
 					}
 				}
-				if (inclusivePrefixes.count() > 0)
+				if (inclusivePrefixes.t() > 0)
 				{
-					StringList nsNames = new StringList();
+					Joe nsNames = new Joe();
 					xmlLevel.getNamespaceNames(nsNames);
-					for (int i = 0; i < nsNames.count(); i++)
+					for (int i = 0; i < nsNames.t(); i++)
 					{
-						TextBuffer prefix = new TextBuffer();
-						prefix.Assign(nsNames.getItem(i));
-						if (prefix.startsWith(""))
+						JoP prefix = new JoP();
+						prefix.M(nsNames.mQ(i));
+						if (prefix.wL("xmlns"))
 						{
-							prefix.Assign(strFrom(prefix.Get(), 5));
-							if (prefix.startsWith(":"))
+							prefix.M(fv(prefix.F(), 5));
+							if (prefix.wL(":"))
 							{
-								prefix.Assign(strFrom(prefix.Get(), 1));
+								prefix.M(fv(prefix.F(), 1));
 							}
 						}
-						if (inclusivePrefixes.indexOf(prefix.Get()) != -1)
+						if (inclusivePrefixes.mN(prefix.F()) != -1)
 						{
-							scope.addPrefix(nsNames.getItem(i));
+							scope.addPrefix(nsNames.mQ(i));
 						}
 					}
 				}
@@ -785,7 +785,7 @@ namespace alviVia {
 			}
 			else if (eventType == 2)
 			{
-				MD_XmlLevelInfo xmlLevel = getXmlLevel();
+				Jxr xmlLevel = S();
 				MD_NamespaceScope scope = findScope(xmlLevel.getId());
 				if (scope.count() == 0)
 				{
@@ -794,65 +794,65 @@ namespace alviVia {
 			}
 		}
 
-		private void getUsedPrefixes(MD_XmlLevelInfo xmlLevel, StringList prefixes)
+		private void getUsedPrefixes(Jxr xmlLevel, Joe prefixes)
 		{
-			TextBuffer name = new TextBuffer();
-			TextBuffer prefix = new TextBuffer();
-			StringList attributeNames = new StringList();
-			prefixes.clear();
+			JoP name = new JoP();
+			JoP prefix = new JoP();
+			Joe attributeNames = new Joe();
+			prefixes.w();
 			int colon = -1;
 			xmlLevel.getAttributeNames(attributeNames);
-			for (int i = 0; i < attributeNames.count(); i++)
+			for (int i = 0; i < attributeNames.t(); i++)
 			{
-				prefix.Assign("");
-				name.Assign(attributeNames.getItem(i));
-				colon = name.indexOf(":");
+				prefix.M("xmlns");
+				name.M(attributeNames.mQ(i));
+				colon = name.wc(":");
 				if (colon > 0)
 				{
-					name.keepRange(0, colon);
-					prefix.append(":");
-					prefix.append(name.Get());
-					if (prefixes.indexOf(prefix.Get()) < 0)
+					name.F(0, colon);
+					prefix.j(":");
+					prefix.j(name.F());
+					if (prefixes.mN(prefix.F()) < 0)
 					{
-						prefixes.add(prefix.Get());
+						prefixes.mI(prefix.F());
 					}
 				}
 			}
-			prefix.Assign("");
-			name.Assign(xmlLevel.getName());
-			colon = name.indexOf(":");
+			prefix.M("xmlns");
+			name.M(xmlLevel.S());
+			colon = name.wc(":");
 			if (colon > 0)
 			{
-				name.keepRange(0, colon);
-				prefix.append(":");
-				prefix.append(name.Get());
+				name.F(0, colon);
+				prefix.j(":");
+				prefix.j(name.F());
 			}
-			if (prefixes.indexOf(prefix.Get()) < 0)
+			if (prefixes.mN(prefix.F()) < 0)
 			{
-				prefixes.add(prefix.Get());
+				prefixes.mI(prefix.F());
 			}
 		}
 
 		private bool isPrefixRendered(string prefix)
 		{
-			for (int i = getXmlLevelCount() - 2; i >= 0; i--)
+			for (int i = a() - 2; i >= 0; i--)
 			{
-				MD_XmlLevelInfo item = getXmlLevel(i);
+				Jxr item = getXmlLevel(i);
 				MD_NamespaceScope scope = findScope(item.getId());
 				if (scope != null)
 				{
 					if (scope.containsPrefix(prefix))
 					{
-						TextBuffer rendered = new TextBuffer();
-						rendered.Assign(getNamespaceForPrefix(prefix, i));
-						return rendered.eq(getNamespaceForPrefix(prefix, true));
+						JoP rendered = new JoP();
+						rendered.M(getNamespaceForPrefix(prefix, i));
+						return rendered.z(getNamespaceForPrefix(prefix, true));
 					}
 				}
 			}
-			return textEquals("", getNamespaceForPrefix(prefix, true));
+			return L("", getNamespaceForPrefix(prefix, true));
 		}
 
-		protected internal override void onFilteredEvent(int eventType, string text, string kind, string value, string endName)
+		protected internal override void cs(int eventType, string text, string kind, string value, string endName)
 		{
 			if (eventType == 1)
 			{
@@ -864,60 +864,60 @@ namespace alviVia {
 			}
 			else if (eventType == 1)
 			{
-				StringList nsNames = new StringList();
-				StringList attributeNames = new StringList();
-				StringList nsValues = new StringList();
-				StringList attributeValues = new StringList();
-				TextBuffer output = new TextBuffer();
+				Joe nsNames = new Joe();
+				Joe attributeNames = new Joe();
+				Joe nsValues = new Joe();
+				Joe attributeValues = new Joe();
+				JoP output = new JoP();
 				buildAttributes(nsNames, attributeNames, nsValues, attributeValues);
 				writeStartTag(value, nsNames, attributeNames, nsValues, attributeValues, output);
-				writeEvent(eventType, output.Get());
+				Wd(eventType, output.F());
 			}
 			else if (eventType == 2)
 			{
-				TextBuffer output = new TextBuffer();
+				JoP output = new JoP();
 				writeEndTag(endName, output);
-				writeEvent(eventType, output.Get());
+				Wd(eventType, output.F());
 			}
 			else if (eventType == 5)
 			{
-				TextBuffer instruction = new TextBuffer();
-				instruction.Assign(normalizeProcessingInstruction(text));
+				JoP instruction = new JoP();
+				instruction.M(normalizeProcessingInstruction(text));
 				if (instruction.contains("xml version"))
 				{
 					return;
 				}
-				if (instruction.getLength() == 0)
+				if (instruction.L() == 0)
 				{
 					return;
 				}
-				writeEvent(eventType, instruction.Get());
+				Wd(eventType, instruction.F());
 			}
 			else if (eventType == 3)
 			{
 				if (mCanonicalMode == 1 || mCanonicalMode == 3 || mCanonicalMode == 5)
 				{
-					writeEvent(eventType, text);
+					Wd(eventType, text);
 				}
 			}
 			else if (eventType == 0)
 			{
-				writeEvent(eventType, normalizeText(text));
+				Wd(eventType, normalizeText(text));
 			}
 			else if (eventType == 6)
 			{
-				writeEvent(eventType, formatCData(kind, value, text));
+				Wd(eventType, formatCData(kind, value, text));
 			}
 			else if (eventType == 4)
 			{
 				if (mPreserveWhitespace)
 				{
-					writeEvent(eventType, normalizeText(text));
+					Wd(eventType, normalizeText(text));
 				}
 			}
 		}
 
-		protected internal override void onEndDocument()
+		protected internal override void eh()
 		{
 			if (isExclusive())
 			{
@@ -925,24 +925,24 @@ namespace alviVia {
 				{
 					mPass = 1;
 					mElementIndex = 0;
-					rewind();
-					reparse();
+					IO();
+					E();
 				}
 				else
 				{
 					mPass = 0;
 					mElementIndex = 0;
 					namespaceScopes.Clear();
-					base.onEndDocument();
+					base.eh();
 				}
 			}
 			else
 			{
-				base.onEndDocument();
+				base.eh();
 			}
 		}
 
-		protected internal override async Task onEndDocumentAsync()
+		protected internal override async Task eZ()
 		{
 			if (isExclusive())
 			{
@@ -950,44 +950,44 @@ namespace alviVia {
 				{
 					mPass = 1;
 					mElementIndex = 0;
-					rewind();
-					await reparseAsync();
+					IO();
+					await C();
 				}
 				else
 				{
 					mPass = 0;
 					mElementIndex = 0;
 					namespaceScopes.Clear();
-					await base.onEndDocumentAsync();
+					await base.eZ();
 				}
 			}
 			else
 			{
-				await base.onEndDocumentAsync();
+				await base.eZ();
 			}
 		}
 
-		protected internal override void writeEvent(int eventType, string text)
+		protected internal override void Wd(int eventType, string text)
 		{
-			if ((eventType == 5 || eventType == 3) && getXmlLevelCount() == 0)
+			if ((eventType == 5 || eventType == 3) && a() == 0)
 			{
 				if (mHasOutput)
 				{
-					writeOutput("\n");
+					fr("\n");
 				}
-				writeOutput(text);
+				fr(text);
 				mNeedNewLine = true;
 			}
 			else
 			{
-				if (mNeedNewLine && strLength(text) > 0)
+				if (mNeedNewLine && ((JY)this).B(text) > 0)
 				{
-					writeOutput("\n");
+					fr("\n");
 					mNeedNewLine = false;
 				}
-				writeOutput(text);
+				fr(text);
 			}
-			if (!mHasOutput && strLength(text) > 0)
+			if (!mHasOutput && ((JY)this).B(text) > 0)
 			{
 				mHasOutput = true;
 			}

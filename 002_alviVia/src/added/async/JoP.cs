@@ -248,10 +248,10 @@ namespace alviVia {
 			wp(start);
 		}
 
-		/// <summary>Keeps count bytes from start.</summary>
-		public void F(int start, int count) {
-			Buffer.BlockCopy(data, start, data, 0, count);
-			length = count;
+		/// <summary>Keeps the part from start up to (not including) end.</summary>
+		public void F(int start, int end) {
+			Buffer.BlockCopy(data, start, data, 0, end - start);
+			length = end - start;
 		}
 
 		/// <summary>Trims white space at both ends.</summary>
@@ -260,7 +260,7 @@ namespace alviVia {
 			while (end > 0 && IsSpace(data[end - 1])) end--;
 			int start = 0;
 			while (start < end && IsSpace(data[start])) start++;
-			F(start, end - start);
+			F(start, end);
 		}
 
 		/// <summary>Trims white space at both ends.</summary>
@@ -324,6 +324,11 @@ namespace alviVia {
 		/// <summary>Starts with text.</summary>
 		public bool wL(string text) {
 			return F().StartsWith(text, StringComparison.Ordinal);
+		}
+
+		/// <summary>Contains text.</summary>
+		public bool contains(string text) {
+			return wc(text) >= 0;
 		}
 
 		/// <summary>Ends with text.</summary>

@@ -9,7 +9,7 @@ namespace alviVia {
 	/// The async engine's XML parser. Text goes in whole (iQ, ij, files, streams) or in chunks
 	/// (Ib, Ic, B, X, then IN, Il or iu to end the document); each markup token is handled as soon
 	/// as it is complete. Every token reaches a virtual callback (p start tag, h or, in the async
-	/// paths, Z end tag, IA text, IK white space, IQ comment, II processing instruction, IW XML
+	/// paths, Z end tag, IA text, IQ white space, II comment, IK processing instruction, IW XML
 	/// declaration, cU CDATA or conditional section, cO DOCTYPE, Iy other "&lt;!" directive, cv
 	/// entity reference); by default they go on to the owner when it is an ag, and derived parsers
 	/// override them. During a callback gjo holds the attributes of the latest start tag, Ih() the
@@ -92,18 +92,19 @@ namespace alviVia {
 
 		/// <summary>
 		/// Whether white space only text is kept as text (IA, element text). By default it goes to
-		/// IK and stays out of the tree.
+		/// IQ and stays out of the tree.
 		/// </summary>
 		public void V(bool value) {
 			keepWhitespace = value;
 		}
 
 		/// <summary>
-		/// Whether the callbacks get the namespace URI and the local name (default true); otherwise
-		/// the URI is "" and the name is the name as written.
+		/// Whether the callbacks get the name as written and "" for the URI; otherwise (the default)
+		/// they get the namespace URI and the local name. The stream stages (JLM) set it, as their
+		/// sync twin sets eix.Gn, so the canonicalizer (JLd) writes the names as written.
 		/// </summary>
 		public void ia(bool value) {
-			namespaces = value;
+			namespaces = !value;
 		}
 
 		/// <summary>
@@ -358,17 +359,17 @@ namespace alviVia {
 		}
 
 		/// <summary>White space only text (when it is not kept, see V).</summary>
-		public virtual void IK(string text) {
+		public virtual void IQ(string text) {
 			if (owner != null) owner.QJ(text);
 		}
 
 		/// <summary>A comment (the text between "&lt;!--" and "--&gt;").</summary>
-		public virtual void IQ(string text) {
+		public virtual void II(string text) {
 			if (owner != null) owner.Qh(text);
 		}
 
 		/// <summary>A processing instruction (the text between "&lt;?" and "?&gt;").</summary>
-		public virtual void II(string text) {
+		public virtual void IK(string text) {
 			if (owner != null) owner.Qp(text);
 		}
 
@@ -403,6 +404,33 @@ namespace alviVia {
 		/// <summary>The current token as written.</summary>
 		protected internal string Ih() {
 			return token;
+		}
+
+		// ----- log text of the XML stages (the encryption stages XOP and XOP1 call them) -----
+
+		/// <summary>
+		/// Log text: each {i} in format takes args[i]; an argument with no place in format is
+		/// appended ("Cipher value: " + value).
+		/// </summary>
+		public string ff(string format, object[] args) {
+			StringBuilder text = new StringBuilder(format ?? "");
+			for (int i = 0; args != null && i < args.Length; i++) {
+				string place = "{" + i + "}";
+				string value = args[i] == null ? "" : args[i].ToString();
+				if (text.ToString().Contains(place)) text.Replace(place, value);
+				else text.Append(value);
+			}
+			return text.ToString();
+		}
+
+		/// <summary>Log text with two or more arguments, as ff(string, object[]).</summary>
+		public string g(string format, object[] args) {
+			return ff(format, args);
+		}
+
+		/// <summary>Compares two XPaths (or names) ignoring case: 0 when equal (JY.f).</summary>
+		public int f(string a, string b) {
+			return JY.f(a, b);
 		}
 
 		// ----- tokens -----
@@ -617,7 +645,7 @@ namespace alviVia {
 			case Kind.Comment:
 				string comment = raw.Substring(4, raw.Length - 7);
 				if (validate && !htmlComments && comment.Contains("--")) throw Error("\"--\" inside a comment.");
-				IQ(comment);
+				II(comment);
 				return false;
 			case Kind.CData:
 				string data = raw.Substring(9, raw.Length - 12);
@@ -636,7 +664,7 @@ namespace alviVia {
 				Iy(raw.Substring(2, raw.Length - 3));
 				return false;
 			case Kind.Instruction:
-				II(raw.Substring(2, raw.Length - 4));
+				IK(raw.Substring(2, raw.Length - 4));
 				return false;
 			case Kind.Declaration:
 				IW(raw.Substring(2, raw.Length - 4));
@@ -650,7 +678,7 @@ namespace alviVia {
 		private void Text(string raw) {
 			string text = resolveEntities ? Decode(raw) : raw;
 			if (!keepWhitespace && text.Trim().Trim('\uFEFF').Length == 0) {
-				IK(text);
+				IQ(text);
 				return;
 			}
 			if (open.Count > 0) {
@@ -788,7 +816,8 @@ namespace alviVia {
 			return "";
 		}
 
-		private static bool IsSpace(char c) {
+		/// <summary>Whether c is XML white space (space, tab, CR, LF).</summary>
+		protected internal static bool IsSpace(char c) {
 			return c == ' ' || c == '\t' || c == '\r' || c == '\n';
 		}
 

@@ -20,6 +20,11 @@ namespace alviVia {
 			return name;
 		}
 
+		/// <summary>Prefix ("" when none).</summary>
+		public string getPrefix() {
+			return prefix;
+		}
+
 		/// <summary>Value.</summary>
 		public string n() {
 			return value;

@@ -90,9 +90,9 @@ namespace alviVia {
 		/// <summary>Whether the element passes the step's attribute test.</summary>
 		public bool X(Jxr node) {
 			if (attributeName == null) return true;
-			string value = node.Attribute(attributeName);
-			if (value == null) return false;
-			return attributeValue == null || value == attributeValue;
+			JoP value = new JoP();
+			if (!node.getAttributeValue(attributeName, value)) return false;
+			return attributeValue == null || value.F() == attributeValue;
 		}
 
 		/// <summary>Whether the element's name matches the step's name.</summary>
