@@ -37,9 +37,11 @@ namespace alviVia.Tests {
 			}
 		}
 
+		/// <summary>The sync pipe (BxP.E -> BBv -> BBa) and the async one (JMa.n -> JLg -> JLd) on Envelope.</summary>
 		[Fact]
 		public void CanonicalFormsAreThoseOfDotNet() {
 			AssertCanonicalAsDotNet((document, transform, prefixes) => BxP.E(document, "", transform, prefixes));
+			AssertCanonicalAsDotNet((document, transform, prefixes) => JMa.n(document, "", transform, prefixes));
 		}
 
 		[Fact]
