@@ -41,9 +41,11 @@ namespace alviVia.Tests {
 			}
 		}
 
+		/// <summary>The sync pipe (BxP.E -> BBv -> BBa) and the async one (JMa.n -> JLg -> JLd) on Envelope.</summary>
 		[Fact]
 		public void CanonicalFormsAreThoseOfDotNet() {
 			AssertCanonicalAsDotNet((document, transform, prefixes) => BxP.E(document, "", transform, prefixes));
+			AssertCanonicalAsDotNet((document, transform, prefixes) => JMa.n(document, "", transform, prefixes));
 		}
 
 		/// <summary>A sync server engine decrypting and signing with the receiver's key and checking the sender's signatures.</summary>
