@@ -87,7 +87,7 @@ internal sealed class BBa : BBo {
     for (int pos = 0; pos < length; pos++) {
       char c = text[pos];
       if (c == '\r') {
-        result.M("");
+        result.M("&#xD;");
       }
       else result.aM(c);
     }
