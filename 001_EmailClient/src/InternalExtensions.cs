@@ -28,30 +28,31 @@ namespace EmailClient
         {
             StringBuilder entireMessageBuilder = new StringBuilder();
 
-            // The local time and offset are used; "zz" gives an hour offset such as +02 without
-            // minutes.
-            entireMessageBuilder.AppendLine("Date: " + GetRFC2060Date(DateTime.Now));
+            // The local time and offset are used; the offset is written as hours and minutes,
+            // such as +0200.
+            DateTime now = DateTime.Now;
+            entireMessageBuilder.AppendLine("Date: " + now.ToString("ddd, dd MMM yyyy HH:mm:ss ", _enUsCulture) + now.ToString("zzz", _enUsCulture).Replace(":", ""));
 
             if (mailMessage.To != null && mailMessage.To.Count > 0)
             {
-                // Addresses are joined with "; " and the lines end in a bare newline, unlike
+                // Addresses are joined with ", " and the lines end in a bare newline, unlike
                 // AppendLine which emits the platform line ending.
-                entireMessageBuilder.AppendFormat("To: {0}\n", string.Join("; ", mailMessage.To.Select(x => x.ToString())));
+                entireMessageBuilder.AppendFormat("To: {0}\n", string.Join(", ", mailMessage.To.Select(x => x.ToString())));
             }
 
             if (mailMessage.CC != null && mailMessage.CC.Count > 0)
             {
-                entireMessageBuilder.AppendFormat("Cc: {0}\n", string.Join("; ", mailMessage.CC.Select(x => x.ToString())));
+                entireMessageBuilder.AppendFormat("Cc: {0}\n", string.Join(", ", mailMessage.CC.Select(x => x.ToString())));
             }
 
             if (mailMessage.ReplyToList != null && mailMessage.ReplyToList.Count > 0)
             {
-                entireMessageBuilder.AppendFormat("Reply-To: {0}\n", string.Join("; ", mailMessage.ReplyToList.Select(x => x.ToString())));
+                entireMessageBuilder.AppendFormat("Reply-To: {0}\n", string.Join(", ", mailMessage.ReplyToList.Select(x => x.ToString())));
             }
 
             if (mailMessage.Bcc != null && mailMessage.Bcc.Count > 0)
             {
-                entireMessageBuilder.AppendFormat("Bcc: {0}\n", string.Join("; ", mailMessage.Bcc.Select(x => x.ToString())));
+                entireMessageBuilder.AppendFormat("Bcc: {0}\n", string.Join(", ", mailMessage.Bcc.Select(x => x.ToString())));
             }
 
             if (mailMessage.Sender != null)
@@ -90,11 +91,11 @@ namespace EmailClient
 
             if (mailMessage.IsBodyHtml)
             {
-                entireMessageBuilder.AppendLine("Content-Type: text/html");
+                entireMessageBuilder.AppendLine("Content-Type: text/html; charset=utf-8");
             }
             else
             {
-                entireMessageBuilder.AppendLine("Content-Type: text/plain");
+                entireMessageBuilder.AppendLine("Content-Type: text/plain; charset=utf-8");
             }
 
             entireMessageBuilder.AppendLine().AppendLine(mailMessage.Body);
@@ -164,7 +165,7 @@ namespace EmailClient
         /// Singleline lets '.' span newlines; the 50 ms timeout makes very large bodies throw
         /// rather than block.
         /// </summary>
-        private static readonly Regex Regex = new Regex("<html>.*</html>", RegexOptions.Compiled | RegexOptions.Singleline, TimeSpan.FromMilliseconds(50));
+        private static readonly Regex Regex = new Regex("<html\\b[^>]*>.*</html>", RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.IgnoreCase, TimeSpan.FromMilliseconds(50));
         public static bool IsHTML(this string value)
         {
             return Regex.IsMatch(value);

@@ -53,9 +53,9 @@ public class EmailClientJobs
         Assert.Matches("[+/]", Convert.ToBase64String(Encoding.UTF8.GetBytes(eml)));
 
         string boundary = Regex.Match(eml, "Content-Type: multipart/mixed; boundary=(.+)\n").Groups[1].Value;
-        Assert.Equal(new[] { "To: to1@example.com; to2@example.com", "Cc: cc@example.com", "Bcc: bcc@example.com",
+        Assert.Equal(new[] { "To: to1@example.com, to2@example.com", "Cc: cc@example.com", "Bcc: bcc@example.com",
             "Sender: sender@example.com", "From: sender@example.com", "MIME-Version: 1.0", "Subject: " + subject,
-            "Content-Type: multipart/mixed; boundary=" + boundary, "", "--" + boundary, "Content-Type: text/html", "",
+            "Content-Type: multipart/mixed; boundary=" + boundary, "", "--" + boundary, "Content-Type: text/html; charset=utf-8", "",
             "<html><body><p>Report attached.</p></body></html>", "--" + boundary,
             "Content-Type: application/pdf; name=report.pdf", "Content-Disposition: attachment",
             "Content-Transfer-Encoding: Base64", "", Convert.ToBase64String(Pdf), "--" + boundary + "--", "" },
@@ -119,9 +119,9 @@ public class EmailClientRules
         mail.Bcc.Add("d@example.com");
 
         string[] lines = mail.ToRfc2822String().Split('\n');
-        Assert.Matches(@"^Date: \d\d-[A-Z][a-z]{2}-\d{4} \d\d:\d\d:\d\d [+-]\d\d$", lines[0]);
-        Assert.Equal(new[] { "To: a@example.com; b@example.com", "Cc: c@example.com", "Bcc: d@example.com",
+        Assert.Matches(@"^Date: [A-Z][a-z]{2}, \d\d [A-Z][a-z]{2} \d{4} \d\d:\d\d:\d\d [+-]\d{4}$", lines[0]);
+        Assert.Equal(new[] { "To: a@example.com, b@example.com", "Cc: c@example.com", "Bcc: d@example.com",
             "Sender: sender@example.com", "From: from@example.com", "MIME-Version: 1.0", "Subject: Hi",
-            "Content-Type: text/plain", "", "plain body", "" }, lines.Skip(1));
+            "Content-Type: text/plain; charset=utf-8", "", "plain body", "" }, lines.Skip(1));
     }
 }
