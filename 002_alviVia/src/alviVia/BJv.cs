@@ -369,12 +369,12 @@ internal sealed class BJv : BJx{
     }
   }
   /// <summary>
-  /// Searches the unhashed list before the hashed one, so an unhashed subpacket of the same type
+  /// Searches the hashed list before the unhashed one, so a hashed subpacket of the same type
   /// wins.
   /// </summary>
   private BJx FindSubpacket(int type)
   {
-    Bha list=o();
+    Bha list=C();
     for (int i=0;i<list.Count;i++)
     {
       BJx packet=(BJx)list[i];
@@ -383,7 +383,7 @@ internal sealed class BJv : BJx{
         return packet;
       }
     }
-    list=C();
+    list=o();
     for (int j=0;j<list.Count;j++)
     {
       BJx packet=(BJx)list[j];

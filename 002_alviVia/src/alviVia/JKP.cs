@@ -461,16 +461,16 @@ internal sealed class JKP : JNN{
   }
 
   /// <summary>
-  /// The unhashed list is searched before the hashed one, so a duplicate type in the unhashed list
+  /// The hashed list is searched before the unhashed one, so a duplicate type in the hashed list
   /// wins.
   /// </summary>
   private JNN findSubpacket(int type){ 
-    Joi subpackets= M();
+    Joi subpackets= j();
     for(int index=0;index<subpackets.Count;index++){
       JNN subpacket=(JNN)subpackets[index];
       if(subpacket.D()==type){ return subpacket; }
     }
-    subpackets=j();
+    subpackets=M();
     for(int index=0;index<subpackets.Count;index++){
       JNN subpacket=(JNN)subpackets[index];
       if(subpacket.D()==type){ return subpacket; }
