@@ -166,9 +166,7 @@ namespace alviVia {
 						parser.i("Failed to parse CodeSet.");
 
 					// Everything after a dash is collected by the following iterations as excluded
-					// values, so this break leaves the loop early only on the dash token itself...
-					// the remaining tokens are read after the ] is handled by the caller.
-					break;
+					// values, up to the closing ].
 				}
 				else if (parser.k(nextname[0], ",")) {
 					// Get rid of commas
@@ -458,6 +456,7 @@ namespace alviVia {
 						break;
 					codeset.X(delim);
 				}
+				nextname[0] = parser.S();
 			}
 			if (parser.k(nextname[0], ",")) {
 

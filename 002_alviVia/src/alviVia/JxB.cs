@@ -462,6 +462,8 @@ namespace alviVia
 
                     jto.D(jxx);
                 }
+
+                text2[0] = jxl.E();
             }
 
             if (jxl.F(text2[0], ","))
@@ -540,8 +542,6 @@ namespace alviVia
                     jxw.S(jxx);
                 }
 
-                // Unlike X(), the token after the notes is read here, so a ',' mask list can
-                // follow the notes.
                 text2[0] = jxl.E();
             }
 
