@@ -571,7 +571,7 @@ namespace alviVia {
 			int counter = 0;
       for(int i=0; i<childrens.Count; i++) {
         BMi child = (BMi)childrens[i];
-        BMi element = null;
+        BMi element = child;
         if (!BLw.n(child.i())) {
           element = p_interchange.j(child.i());
         } 
