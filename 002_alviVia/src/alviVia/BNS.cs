@@ -11,7 +11,7 @@ internal sealed class BNS: BNf {
 	/// children.
 	/// </summary>
 	public override string JO() {
-		if (V(0)) {
+		if (E() > 0 && V(0)) {
 			return k(0). JO();
 		} else if (E() > 0) {
 			return D(0).JO();

@@ -12,7 +12,7 @@ internal sealed class Jti : Jth {
     /// kind. With no children it is an empty string.
     /// </summary>
     public override string es() {
-        if (nU(0)) {
+        if (Y() > 0 && nU(0)) {
             return ne(0).es();
         }
         else if (Y() > 0) {
