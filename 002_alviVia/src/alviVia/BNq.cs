@@ -105,13 +105,13 @@ internal sealed class BNq: ede {
 	}
 	/// <summary>
 	/// Reports a missing child only if it is required and did not occur. The position values are
-	/// read even when the segment is null.
+	/// read only when the segment is present.
 	/// </summary>
 	public void k(BNJ f,int l, Bgd m) {
 		if (zbb >= 0 && zbb < zba.E()) {
 			BNf p = zba.D(zbb);
 			if( !p.X() && !(s > 0)) {
-				p.t( f, l, m != null ? m.t() : null, m.z(0), m.wj(0));
+				p.t( f, l, m != null ? m.t() : null, m != null ? m.z(0) : -1, m != null ? m.wj(0) : -1);
 			}
 		}
 	}
