@@ -44,6 +44,10 @@ internal sealed class BNu: ede {
 	/// </summary>
 	public void j(string f, int l) {
 		try {
+			// Schemas loaded from streams have no file stem, so they get an empty one.
+			while (zau.Count < zav.Count) {
+				zau.Add("");
+			}
 			if (l == 0) {
 				if(jS( f)) {
 					i(f);
@@ -73,9 +77,11 @@ internal sealed class BNu: ede {
 			} else {
 				throw new ewr(1044, "Invalid schema format.");
 			}
-			// Streams from the stream-loading method never call this, so stem positions may fall
-			// out of step with schema positions.
-			V(f);
+			// Each schema loaded from this file gets the file's stem, so stem positions stay in
+			// step with schema positions.
+			while (zau.Count < zav.Count) {
+				V(f);
+			}
 		} catch (System.IO.IOException ay) {
 			throw new ewr(ay );
 		}
