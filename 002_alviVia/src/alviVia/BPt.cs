@@ -248,7 +248,7 @@ internal sealed class BPt : ede, BPS, BPC {
 			}
 			this.FireProgress(count);
 			if (count < 1 || !BBJ.DH(first[0])) {
-				this.buffer[this.bufLen++] = first[0];
+				if (count > 0) this.buffer[this.bufLen++] = first[0];
 				this.blockType = 99;
 				return;
 			}
@@ -602,7 +602,7 @@ internal sealed class BPt : ede, BPS, BPC {
 					line.aN(BBJ.Db("-----BEGIN "));
 					this.blockType = 0;
 					for (; this.blockType < 7; this.blockType++) {
-						if (line.aS(GetBlockName(this.blockType))) {
+						if (line.aS(GetBlockName(this.blockType)) && !(this.blockType == 0 && line.aS(GetBlockName(3)))) {
 							if (this.blockType == 3 || this.blockType == 4) {
 								// For the PART types, a "/" in the rest of the line (as in "x/y")
 								// selects type 3, otherwise type 4.

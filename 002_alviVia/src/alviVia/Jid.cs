@@ -949,11 +949,10 @@ namespace alviVia {
                         line.F(Jiu.YX("-----BEGIN "));
                         armorType = 0;
                         // Types are tried in order 0..6, so the first name the line starts with
-                        // wins. "PGP MESSAGE" (0) is tested before "PGP MESSAGE, PART " (3/4), and
-                        // a part header can match type 0 first. Changing the order changes what is
-                        // detected.
+                        // wins. "PGP MESSAGE" (0) is a prefix of "PGP MESSAGE, PART " (3/4), so a
+                        // part header is passed over for type 0.
                         while (armorType < 7) {
-                            if (line.wL(GetArmorName(armorType))) {
+                            if (line.wL(GetArmorName(armorType)) && !(armorType == 0 && line.wL(GetArmorName(3)))) {
                                 if (armorType == 3 || armorType == 4) {
                                     // The two part types share one name. A '/' after "PART " marks
                                     // form 3 (part x of y). Without one the type is 4.
