@@ -637,10 +637,10 @@ internal sealed class Bgd:BdS
 	// likewise passes only when optional, and a maxLength of zero or less means no upper limit.
 	if (!Bgd.CheckLength(value, definition.M(), definition.Js(), definition.E()))
     {
-      string tmp = "Value for field " + definition.k() + " has length (" + value.Length.ToString() + ") outside of range [" + definition.M().ToString() + "," + definition.Js().ToString() + "].";
+      string tmp = "Value for field " + definition.k() + " has length (" + (value == null ? 0 : value.Length).ToString() + ") outside of range [" + definition.M().ToString() + "," + definition.Js().ToString() + "].";
       // Error code "4" marks a value that is too short and "5" one that is too long, so the short
       // case is tested first.
-      results.I(11, tmp, segment.P(), segment.S(), "000", "8", ((value.Length < definition.M()) ? "4" : "5"), elementPosition, segment.z(elementPosition), segment.wj(elementPosition));
+      results.I(11, tmp, segment.P(), segment.S(), "000", "8", ((value == null || value.Length < definition.M()) ? "4" : "5"), elementPosition, segment.z(elementPosition), segment.wj(elementPosition));
     }
 
     if(!definition.n(value))
