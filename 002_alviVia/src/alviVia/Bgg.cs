@@ -38,12 +38,13 @@ namespace alviVia
     {
       bufferSpace.Append(prefix + "<xs:simpleType name=\"" + this.i() + "\">\r\n");
       bufferSpace.Append(prefix + "  <xs:restriction base=\"" + this.baseType + "\">\r\n");
-      // Length facets are written only when there is a positive max, so a type with no limit emits
+      // Length facets are written only when there is a positive min or max, so a type with no limit emits
       // a bare restriction.
-      if (this.maxLength >= this.minLength && this.maxLength > 0)
+      if (this.minLength > 0 || (this.maxLength >= this.minLength && this.maxLength > 0))
       {
         bufferSpace.Append(prefix + "    <xs:minLength value=\"" + this.minLength.ToString() + "\"/>\r\n");
-        bufferSpace.Append(prefix + "    <xs:maxLength value=\"" + this.maxLength.ToString() + "\"/>\r\n");
+        if (this.maxLength >= this.minLength && this.maxLength > 0)
+          bufferSpace.Append(prefix + "    <xs:maxLength value=\"" + this.maxLength.ToString() + "\"/>\r\n");
       }
       bufferSpace.Append(prefix + "  </xs:restriction>\r\n");
       bufferSpace.Append(prefix + "</xs:simpleType>\r\n");

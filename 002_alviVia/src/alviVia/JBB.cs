@@ -37,11 +37,12 @@ namespace alviVia {
         public void w(StringBuilder builder, String indent) {
             builder.Append(indent + "<xs:simpleType name=\"" + this.es() + "\">\r\n");
             builder.Append(indent + "  <xs:restriction base=\"" + this.baseType + "\">\r\n");
-            // Length facets are written only when a maximum was kept, so an unbounded type is a
-            // plain restriction.
-            if (this.maxLength >= this.minLength && this.maxLength > 0) {
+            // Length facets are written only when a positive minimum or a maximum was kept, so a
+            // type with no limit is a plain restriction.
+            if (this.minLength > 0 || (this.maxLength >= this.minLength && this.maxLength > 0)) {
                 builder.Append(indent + "    <xs:minLength value=\"" + this.minLength.ToString() + "\"/>\r\n");
-                builder.Append(indent + "    <xs:maxLength value=\"" + this.maxLength.ToString() + "\"/>\r\n");
+                if (this.maxLength >= this.minLength && this.maxLength > 0)
+                    builder.Append(indent + "    <xs:maxLength value=\"" + this.maxLength.ToString() + "\"/>\r\n");
             }
             builder.Append(indent + "  </xs:restriction>\r\n");
             builder.Append(indent + "</xs:simpleType>\r\n");
