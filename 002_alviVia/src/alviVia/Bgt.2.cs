@@ -90,7 +90,7 @@ namespace alviVia {
       componentType = 1;
       writerMode = 3;
       openStructures = 0;
-      delimitersChanged = false;
+      ResetDelimiters();
       useSchemaId = false;
       preserveWhitespace = false;
       allowShortIsa = false;
@@ -554,6 +554,14 @@ namespace alviVia {
         }
       } catch (Exception ex) {
         throw new ewr(305, "Failed to read renaming rules (" + ewr.n(ex) + ").");
+      } finally {
+        if (stream != null) {
+          try {
+            stream.vQ();
+            stream = null;
+          } catch (System.IO.IOException) {
+          }
+        }
       }
     }
 
@@ -1320,8 +1328,8 @@ namespace alviVia {
     }
 
     /// <summary>
-    /// Any exception while writing elements is swallowed, so a failing element ends that segment's
-    /// elements silently.
+    /// Any exception while writing elements is passed on to the caller, so a failing element stops
+    /// the translation.
     /// </summary>
     private void WriteElements(Bgd segment) {
       try {
@@ -1335,6 +1343,7 @@ namespace alviVia {
           index++;
         }
       } catch (Exception) {
+        throw;
       }
     }
 
