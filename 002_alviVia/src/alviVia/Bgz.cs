@@ -1768,7 +1768,7 @@ namespace alviVia {
     private void HandleAuthChallenge() {
       // Bytes 1 and 2 hold the length of the encrypted challenge.
       int length = Bte.j(packet[1], packet[2]);
-      byte[] challenge = ewa.B(packet, 3, 7 + length);
+      byte[] challenge = ewa.B(packet, 3, length);
       eax decryptor = new eax(new Btg(this), new object());
       Bte response;
       try {
