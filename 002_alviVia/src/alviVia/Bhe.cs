@@ -529,8 +529,8 @@ namespace alviVia {
 
 		/// <summary>
 		/// Copies the finished test file into the folder set by t, then deletes the source. The
-		/// delete is attempted even if the copy failed, and the messages of both failures are
-		/// returned joined by " | "; an empty result means both steps succeeded.
+		/// delete is skipped if the copy failed, and the copy error message is returned; a delete
+		/// failure is returned after " | "; an empty result means both steps succeeded.
 		/// </summary>
 		public string HO(BhJ test)
 		{
@@ -543,7 +543,7 @@ namespace alviVia {
 			}
 			catch (Exception copyError)
 			{
-				errors += copyError.Message;
+				return errors + copyError.Message;
 			}
 
 			try

@@ -518,7 +518,7 @@ internal sealed class eL : eM {
     try {
       System.IO.File.Copy(this.J + fileName, this.ProcessedDirectory + fileName);
     } catch (System.Exception e) {
-      errors = errors + e.Message;
+      return errors + e.Message;
     }
     try {
       System.IO.File.Delete(this.J + fileName);
