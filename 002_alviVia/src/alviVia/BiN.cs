@@ -366,7 +366,7 @@ namespace alviVia
 			}
 			else if (format.Jd() == 3)
 			{
-				char prev = segmentBuffer.Length == 0 ? '\0' : segmentBuffer[segmentBuffer.Length - 1];
+				char prev = segmentBuffer.Length <= 1 ? '\0' : segmentBuffer[segmentBuffer.Length - 2];
 				Bxa delimiter = format.B();
 				// A delimiter only ends the segment when the previous character is not an escape,
 				// as judged by the delimiter's L test.
