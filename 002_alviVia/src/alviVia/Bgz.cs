@@ -1454,8 +1454,9 @@ namespace alviVia {
       if (keepResult) {
         input.vQ();
         Bhq resultFile = new Bhq(currentFile);
-        ewz.a(currentFile, Path.Combine(resultFile.px(), fileName + ".processed"));
-        encodedFileName = resultFile.he();
+        string processedPath = Path.Combine(resultFile.px(), fileName + ".processed");
+        ewz.a(currentFile, processedPath);
+        encodedFileName = new Bhq(processedPath).he();
         input = null;
       }
       else {

@@ -1178,8 +1178,9 @@ namespace alviVia {
          if (keepResult) {
             input.vQ();
             Bhq resultFile = new Bhq(currentFile);
-            ewz.a(currentFile, System.IO.Path.Combine(resultFile.px(), fileName + ".processed"));
-            encodedFileName = resultFile.he();
+            string processedFile = System.IO.Path.Combine(resultFile.px(), fileName + ".processed");
+            ewz.a(currentFile, processedFile);
+            encodedFileName = new Bhq(processedFile).he();
             input = null;
          } else {
             processedSendFile = currentFile;
@@ -1416,7 +1417,7 @@ namespace alviVia {
       }
       private void ProcessChallenge() {
          int length = Convert.ToInt32(Bte.j(packet[5], packet[6]));
-         byte[] encrypted = ewa.B(packet, 7, 7 + length);
+         byte[] encrypted = ewa.B(packet, 7, length);
          eax decryptor = new eax(new Btg(this), new System.Object());
          Bte response;
          try {

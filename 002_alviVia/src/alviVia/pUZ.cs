@@ -39,7 +39,7 @@ namespace alviVia
 						// Payload length comes from bytes 5 and 6 of imx and the payload starts at
 						// byte 7; with length 10 it spans bytes 7 through 16.
 						length = JBr.be(W.imx[5], W.imx[6]);
-						payload = JqY.S(W.imx, 7, 7 + length);
+						payload = JqY.S(W.imx, 7, length);
 						message = new JSx(new JMB(W), new object());
 						failed = 0;
 					}

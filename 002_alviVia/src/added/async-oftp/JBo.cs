@@ -526,8 +526,9 @@ namespace alviVia {
 			if (keep) {
 				input.QN();
 				Jox result = new Jox(currentFile);
-				Jq.r(currentFile, Path.Combine(result.w(), fileName + ".processed"));
-				iit = result.fX();
+				string processedFile = Path.Combine(result.w(), fileName + ".processed");
+				Jq.r(currentFile, processedFile);
+				iit = new Jox(processedFile).fX();
 				return null;
 			}
 			iiu = currentFile;
