@@ -282,21 +282,21 @@ internal sealed class BtL
 
  System.Security.Cryptography.X509Certificates.X509Chain chain = new System.Security.Cryptography.X509Certificates.X509Chain(false);
 
- // Issuer names of the trusted certificates, compared later against the root's issuer.
+ // Thumbprints of the trusted certificates, compared later against the certificates in the chain.
  Bha trustedIssuers = new Bha();
  for (int i = 0; i < trustedCertificates.Count; i++)
   {
  etP trusted = (etP)(trustedCertificates.k(i));
  System.Security.Cryptography.X509Certificates.X509Certificate2 trustedCert = ToX509Certificate(trusted);
  chain.ChainPolicy.ExtraStore.Add(trustedCert);
- trustedIssuers.Add(trustedCert.Issuer);
+ trustedIssuers.Add(trustedCert.Thumbprint);
  }
 
- // Only the end certificate is checked online for revocation; AllFlags ignores the listed chain
- // errors, so Build can succeed without a system-trusted root.
+ // Only the end certificate is checked online for revocation; an unknown certificate authority and
+ // an unknown revocation status are allowed, so Build can succeed without a system-trusted root.
  chain.ChainPolicy.RevocationMode = System.Security.Cryptography.X509Certificates.X509RevocationMode.Online;
  chain.ChainPolicy.RevocationFlag = System.Security.Cryptography.X509Certificates.X509RevocationFlag.EndCertificateOnly;
- chain.ChainPolicy.VerificationFlags = System.Security.Cryptography.X509Certificates.X509VerificationFlags.AllFlags;
+ chain.ChainPolicy.VerificationFlags = System.Security.Cryptography.X509Certificates.X509VerificationFlags.AllowUnknownCertificateAuthority | System.Security.Cryptography.X509Certificates.X509VerificationFlags.IgnoreEndRevocationUnknown | System.Security.Cryptography.X509Certificates.X509VerificationFlags.IgnoreCertificateAuthorityRevocationUnknown | System.Security.Cryptography.X509Certificates.X509VerificationFlags.IgnoreRootRevocationUnknown;
 
  bool built = chain.Build(target);
 
@@ -305,21 +305,24 @@ internal sealed class BtL
  throw new ewr(690,"Failed to build certificate chain.");
  }
 
- // The last chain element is the root; acceptance depends on its issuer matching a trusted
- // certificate's issuer.
+ // The last chain element is the root; acceptance depends on a certificate in the chain matching
+ // a trusted certificate.
  if (chain.ChainElements.Count>0)
   {
  System.Security.Cryptography.X509Certificates.X509Certificate2 root = chain.ChainElements[chain.ChainElements.Count - 1].Certificate;
 
  bool found = false;
- for (int i=0; i<trustedIssuers.Count; i++)
+ for (int i=0; i<trustedIssuers.Count && !found; i++)
   {
  String issuer = (String)trustedIssuers.k(i);
 
- if (egw.Ey(root.Issuer,issuer))
+ for (int e=0; e<chain.ChainElements.Count; e++)
+  {
+ if (String.Equals(chain.ChainElements[e].Certificate.Thumbprint,issuer,StringComparison.OrdinalIgnoreCase))
   {
  found = true;
  break;
+ }
  }
  }
 

@@ -80,7 +80,10 @@ namespace alviVia {
 				if (!chain.Build(new X509Certificate2(certificate.M()))) throw new Jqo(690, "Failed to build certificate chain.");
 				X509Certificate2 root = chain.ChainElements[chain.ChainElements.Count - 1].Certificate;
 				for (int i = 0; i < trusted.Count; i++) {
-					if (new X509Certificate2(((No)trusted[i]).M()).Issuer == root.Issuer) return Task.FromResult(0);
+					string thumbprint = new X509Certificate2(((No)trusted[i]).M()).Thumbprint;
+					foreach (X509ChainElement element in chain.ChainElements) {
+						if (element.Certificate.Thumbprint == thumbprint) return Task.FromResult(0);
+					}
 				}
 				throw new Jqo(690, "Certificate chain verification failed. The root certificate is not trusted: \"" + root.Issuer + "\"");
 			} catch (Jqo) {
