@@ -397,12 +397,11 @@ namespace alviVia {
       }
     }
     /// <summary>
-    /// Both checks fail with error 692 while the trusted list is still the default address or is
-    /// empty, so ImportTrustedCerts must run first. A failed check returns false rather than
-    /// throwing.
+    /// Both checks fail with error 692 while the trusted list is empty, so ImportTrustedCerts must
+    /// run first. A failed check returns false rather than throwing.
     /// </summary>
     public bool lS() {
-      if (trustedCertsData == "http://www.odette.org/TSL/TSL_OFTP2.XML" || trustedCerts.Count == 0) {
+      if (trustedCerts.Count == 0) {
         throw new ewr(692, "No trusted certs are present. Call ImportTrustedCerts before calling this method.");
       }
 
@@ -419,7 +418,7 @@ namespace alviVia {
       }
     }
     public bool lg() {
-      if (trustedCertsData == "http://www.odette.org/TSL/TSL_OFTP2.XML" || trustedCerts.Count == 0) {
+      if (trustedCerts.Count == 0) {
         throw new ewr(692, "No trusted certs are present. Call ImportTrustedCerts before calling this method.");
       }
 

@@ -126,10 +126,9 @@ namespace alviVia{
 		}
 
 		public bool i() {
-			// The trust list must have been changed from its default URL and must hold at least
-			// one entry; otherwise nothing was imported, so this throws 692 instead of reporting
-			// the certificate as untrusted.
-			if (trustedCertsData == "http://www.odette.org/TSL/TSL_OFTP2.XML" || trustedCerts.Count == 0)
+			// The trust list must hold at least one entry; otherwise nothing was imported, so
+			// this throws 692 instead of reporting the certificate as untrusted.
+			if (trustedCerts.Count == 0)
 				throw new ewr(692, "No trusted certs are present. Call ImportTrustedCerts before calling this method.");
 			etP localCert = n();
 			if (localCert == null)
@@ -143,7 +142,7 @@ namespace alviVia{
 		}
 
 		public bool j(string connectionId) {
-			if (trustedCertsData == "http://www.odette.org/TSL/TSL_OFTP2.XML" || trustedCerts.Count == 0)
+			if (trustedCerts.Count == 0)
 				throw new ewr(692, "No trusted certs are present. Call ImportTrustedCerts before calling this method.");
 			// Uses the certificate chosen by the connection, not the server-level certificate
 			// type.

@@ -115,7 +115,7 @@ namespace alviVia {
 		}
 
 		private async Task<bool> Trusted(No certificate, string missing) {
-			if (h == "http://www.odette.org/TSL/TSL_OFTP2.XML" || ika.Count == 0) {
+			if (ika.Count == 0) {
 				throw new Jqo(692, "No trusted certs are present. Call ImportTrustedCerts before calling this method.");
 			}
 			if (certificate == null) throw new Jqo(689, missing);
