@@ -789,7 +789,7 @@ using System;
 	
 	    private string nextID(string prefix) {
 	        // Content IDs use the low five digits of the value returned by Bhu.Y, so two IDs made
-	        // in the same message can repeat.
+	        // in the same message differ only by their prefix.
 	        string childCID = ewa.Bx((int)(Bhu.Y() % 100000L));
 	
 	        if (bracketContentIds) {
@@ -821,7 +821,7 @@ using System;
 	            Btf attachment = (Btf)attachments[i];
 	            string e = attachment.j();
 	            if (ewa.lP(e)) {
-	                e = nextID("service-attachment");
+	                e = nextID("service-attachment-" + i);
 		            attachment.B(e);
 	            }
 	        }
@@ -847,16 +847,16 @@ using System;
 	
 	        exY domain = sysMsg;
 	        // With encryptionType 0 the service header and content go straight into the message.
-	        // Otherwise they are first gathered into a separate container that is then encrypted
-	        // as one part.
+	        // Otherwise the content, and with type 2 the service header, are first gathered into a
+	        // separate container that is then encrypted as one part.
 	        if (encryptionType != 0) {
 	            // the payload goes into its own container.
 	            domain = new exY(null, vdz);
 	        }
 	
 	        // The MIME start parameter names the first part of the encrypted container. With type
-	        // 2 that is the service header; with type 1 it points at the content ID, although the
-	        // service header part is still added first.
+	        // 2 that is the service header; with type 1 it points at the content ID, and the
+	        // service header part stays in the outer message before the encrypted payload.
 	        if (encryptionType == 2) {
 	            serviceHeaderID = headersCID;
 	            serviceKind = "Content-Description: This is the payload container.\r\n";
@@ -865,14 +865,14 @@ using System;
 	        else {
 	            serviceHeaderID = contentCID;
 	            serviceKind = "Content-Description: This is the payload.\r\n";
-	            domain.fd().Add((object)p4);
+	            sysMsg.fd().Add((object)p4);
 	        }
 	        domain.fd().Add((object)p6);
 	
 	        // all the attachments.
 	        for (int i = 0; i < attachments.Count; i++) {
 	            Btf attachment = (Btf)attachments[i];
-	            if (bracketContentIds) {
+	            if (bracketContentIds && !attachment.j().StartsWith("<", System.StringComparison.Ordinal)) {
 	                attachment.S("<" + attachment.j() + ">");
 	            }
 	            else {
