@@ -377,13 +377,14 @@ namespace alviVia
 
           V(headers);
 
-          hash.ComputeHash(headers.Y());
-          hash.ComputeHash(ewY.c);
+          byte[] headerData = headers.Y();
+          hash.TransformBlock(headerData, 0, headerData.Length, null, 0);
+          hash.TransformBlock(ewY.c, 0, ewY.c.Length, null, 0);
 
           if (xmlHash != null)
           {
-            xmlHash.ComputeHash(headers.Y());
-            xmlHash.ComputeHash(ewY.c);
+            xmlHash.TransformBlock(headerData, 0, headerData.Length, null, 0);
+            xmlHash.TransformBlock(ewY.c, 0, ewY.c.Length, null, 0);
           }
         }
       }
@@ -392,13 +393,15 @@ namespace alviVia
         return false;
       }
 
+      byte[] hashValue;
+      byte[] xmlHashValue = null;
       try
       {
-        hash.ComputeHash(input);
+        hashValue = hash.ComputeHash(input);
 
         if (xmlHash != null)
         {
-          xmlHash.ComputeHash(xmlBuffer.V());
+          xmlHashValue = xmlHash.ComputeHash(xmlBuffer.V());
         }
 
       }
@@ -406,11 +409,11 @@ namespace alviVia
       {
         return false;
       }
-      digest.B(JzP.j(hash));
+      digest.B(hashValue);
 
       if (xmlHash != null && xmlDigest != null)
       {
-        xmlDigest.B(JzP.j(xmlHash));
+        xmlDigest.B(xmlHashValue);
       }
 
       return true;
