@@ -718,7 +718,8 @@ namespace alviVia {
 		}
 
 		/// <summary>
-		/// Builds one "name: value\r\n" line per custom header, in the order they were added. For
+		/// Builds one "name: value\r\n" line per custom header, in the order they were added, leaving
+		/// out the 2.0 version headers when another version is used. For
 		/// example, a header x-A with value 1 gives "x-A: 1\r\n".
 		/// </summary>
 		string mR()
@@ -726,6 +727,9 @@ namespace alviVia {
 			BSL builder = new BSL();
 
 			for(int i = 0; i < headerNames.Count; i++) {
+				if(rnifVersion != RnifVersion20 && ("x-RN-Version".Equals(headerNames[i]) || "x-RN-Response-Type".Equals(headerNames[i]))) {
+					continue;
+				}
 				builder.fx(headerNames[i] + ": " + headerValues[i] + "\r\n");
 			}
             return builder.n();

@@ -829,13 +829,18 @@ namespace alviVia
 
 		/// <summary>
 		/// headerNames and headerValues are parallel lists kept the same length by P. Each pair
-		/// becomes "Name: value\r\n". A null entry turns into an empty string.
+		/// becomes "Name: value\r\n", leaving out the 2.0 version headers for RNIF 1.1. A null
+		/// entry turns into an empty string.
 		/// </summary>
 		private string BuildHeaders()
 		{
 			JaP builder = new JaP();
 			for (int i = 0; i < headerNames.Count; i++)
 			{
+				if (rnifVersion == 0 && ("x-RN-Version".Equals(headerNames[i]) || "x-RN-Response-Type".Equals(headerNames[i])))
+				{
+					continue;
+				}
 				builder.mQ(headerNames[i]?.ToString() + ": " + headerValues[i]?.ToString() + "\r\n");
 			}
 			return builder.V();
