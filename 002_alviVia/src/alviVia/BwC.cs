@@ -197,7 +197,7 @@ namespace alviVia
 				for (int i = 0; i < value.Length; i++)
 				{
 					char ch = value[i];
-					if (!IsOfType(p[i], ch))
+					if (i >= p.Length || !IsOfType(p[i], ch))
 					{
 						value = ewa.Bl(value, 0, i);
 						break;
