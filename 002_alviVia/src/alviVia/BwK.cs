@@ -626,7 +626,8 @@ namespace alviVia
 				}
 				else
 				{
-					node.f = codes.g(rule.A, node.yfr);
+					if (codes != null)
+						node.f = codes.g(rule.A, node.yfr);
 					return null;
 				}
 			}
