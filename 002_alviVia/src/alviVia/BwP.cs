@@ -84,6 +84,8 @@ namespace alviVia {
 				Bhq o = new Bhq(encodedCert);
 				if(!o.pp() && !o.hm()) {
 					o = new Bhq(dataDir + Bhq.hU().ToString() + encodedCert);
+					if (o.pp())
+						encodedCert = o.hI();
 				}
 				if(password != null) {
                     if (o.pp())
@@ -537,7 +539,8 @@ namespace alviVia {
 				// The deletion happens only when partner.cfg is present. An unknown partner
 				// returns without deleting anything or throwing.
 				if (f.pp()) {
-					DeleteRecursive(new Bhq(dataDir + Bhq.hQ() + encoded));
+					if (!DeleteRecursive(new Bhq(dataDir + Bhq.hQ() + encoded)))
+						throw new System.IO.IOException("Cannot delete the partner directory.");
 				}
 			}
 			catch(System.Exception) {

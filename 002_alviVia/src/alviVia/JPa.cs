@@ -68,6 +68,9 @@ namespace alviVia {
                         // when the path as given is neither an existing file nor the second
                         // condition checked.
                         file = new Jox(string.Concat(dataDir, Jox.fp().ToString(), store));
+                        if (file.j()) {
+                            store = file.fX();
+                        }
                     }
                     if ((object)password != null) {
                         if (file.j()) {
@@ -438,14 +441,16 @@ namespace alviVia {
         }
         /// <summary>
         /// Clears the selection even if the partner does not exist. A partner folder without
-        /// partner.cfg is not removed, and the result of DeleteRecursive is not checked.
+        /// partner.cfg is not removed.
         /// </summary>
         private void DeletePartner(string name) {
             properties = new System.Collections.Hashtable();
             try {
                 Jox file = new Jox(dataDir + Jox.ff() + Id(name) + Jox.ff() + "partner.cfg");
                 if (file.j()) {
-                    DeleteRecursive(new Jox(dataDir + Jox.ff() + Id(name)));
+                    if (!DeleteRecursive(new Jox(dataDir + Jox.ff() + Id(name)))) {
+                        throw new System.IO.IOException("Cannot delete the partner directory.");
+                    }
                 }
             } catch (System.Exception) {
                 throw new Jqo(606, "Cannot load partner profile: no such partner.");
