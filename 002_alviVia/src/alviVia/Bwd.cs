@@ -368,19 +368,19 @@ namespace alviVia
 			}
 			else if (aInfo.S("LogOptions"))
 			{
-				base.TO(aInfo);
+				return base.TO(aInfo);
 			}
 			else if (aInfo.S("LogDebug"))
 			{
-				base.TO(aInfo);
+				return base.TO(aInfo);
 			}
 			else if (aInfo.S("RequireEncrypt"))
 			{
-				base.TO(aInfo);
+				return base.TO(aInfo);
 			}
 			else if (aInfo.S("RequireSign"))
 			{
-				base.TO(aInfo);
+				return base.TO(aInfo);
 			}
 			else
 			{

@@ -84,11 +84,11 @@ namespace alviVia
 			}
 			else if (aInfo.S("LogOptions"))
 			{
-				base.TO(aInfo);
+				return base.TO(aInfo);
 			}
 			else if (aInfo.S("LogDebug"))
 			{
-				base.TO(aInfo);
+				return base.TO(aInfo);
 			}
 			else
 			{

@@ -522,7 +522,7 @@ namespace alviVia {
         logLevel = setting.mZ();
       }
       else {
-        await base.U(setting);
+        return await base.U(setting);
       }
       return "";
     }

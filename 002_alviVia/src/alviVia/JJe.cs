@@ -286,20 +286,16 @@ namespace alviVia
 				else { this.v.QN(setting.mh()); result = ""; }
 			}
 			else if(setting.mQ("LogOptions")) {
-				await base.U(setting);
-				result = "";
+				result = await base.U(setting);
 			}
 			else if (setting.mQ("LogDebug")) {
-				await base.U(setting);
-				result = "";
+				result = await base.U(setting);
 			}
 			else if (setting.mQ("RequireEncrypt")) {
-				await base.U(setting);
-				result = "";
+				result = await base.U(setting);
 			}
 			else if (setting.mQ("RequireSign")) {
-				await base.U(setting);
-				result = "";
+				result = await base.U(setting);
 			}
 			else {
 				result = await this.v.U(setting);
