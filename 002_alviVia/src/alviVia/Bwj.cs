@@ -2921,7 +2921,10 @@ namespace alviVia
 					throw new ewr(774, countMessage);
 				}
 				// The combined MIME file is deleted once its parts are saved.
-				new Bhq(fileName).ph();
+				if (processMimeHeaders && isMultipartRelated && ediData.C() == null)
+				{
+					new Bhq(fileName).ph();
+				}
 			}
 		}
 		/// <summary>
@@ -3346,11 +3349,14 @@ namespace alviVia
 												Bhq source = new Bhq(tempPath);
 												Bhq target = new Bhq(targetPath);
 												ediData.P(targetPath);
-												ewz.i(source, target);
+												if (!ewz.i(source, target))
+													throw new System.IO.IOException("Cannot write " + targetPath + ".");
 											}
 										}
 										catch (Exception)
 										{
+											processingStatus |= 2048;
+											throw;
 										}
 									}
 									catch (Exception saveEx)
@@ -3809,7 +3815,7 @@ namespace alviVia
 			}
 			else if (xyw == 9)
 			{
-				return "sha256";
+				return "sha-256";
 			}
 			else
 			{

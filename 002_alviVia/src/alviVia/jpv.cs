@@ -1454,7 +1454,7 @@ namespace alviVia
       else if (gvg == 4) return "";
       else if (ab != null) return ab;
       else if (gvg == 1) return "sha1";
-      else if (gvg == 9) return "sha256";
+      else if (gvg == 9) return "sha-256";
       return "";
     }
     
@@ -3255,16 +3255,17 @@ namespace alviVia
                     try
                     {
                       // Chooses a unique name in the incoming directory, falling back to
-                      // "edi.data". A copy failure here is ignored on purpose, so the payload
-                      // stays only in the temp location.
+                      // "edi.data".
                       String target = V(incomingDirectory, name, "edi.data");
                       Jox source = new Jox(tempFile);
                       Jox dest = new Jox(target);
                       ediData.B(target);
-                      Jq.h(source, dest);
+                      if (!Jq.h(source, dest)) throw new System.IO.IOException("Cannot write " + target + ".");
                     }
                     catch (Exception )
                     {
+                      processingStatus = processingStatus | 2048;
+                      throw;
                     }
                   }
                   catch (Exception aq)
