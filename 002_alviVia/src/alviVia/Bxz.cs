@@ -669,6 +669,7 @@ namespace alviVia
 				}
 				else
 				{
+					valueText = null;
 					for (int subCount = (allElements) ? component.M() : component.S(), subIndex = 0; subIndex < subCount; subIndex++)
 					{
 						Bdi subComponent = component.M(subIndex);
@@ -1211,7 +1212,7 @@ namespace alviVia
 					parent.parent.element.k(f);
 					break;
 				case 32:
-					parent.parent.segment.wL(element);
+					parent.segment.wL(element);
 					break;
 				case 29:
 					parent.element.Bg();
