@@ -204,9 +204,9 @@ internal sealed class CMStructure : Jqr
 		{
 			return ((CMStructure)this.children[0]).GetRefOrName();
 		}
-		if (GetName()!=null)
-			return GetName();
-		return GetRef();
+		if (GetRef()!=null)
+			return GetRef();
+		return GetName();
 	}
 
 	/// <summary>
