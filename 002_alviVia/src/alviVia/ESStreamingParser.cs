@@ -19,8 +19,8 @@ internal sealed class ESStreamingParser : oB
 		
 		if (name2.Equals("data"))
 		{
-			// Only one parent is remembered. A definition nested two deep overwrites elem, so
-			// returning from it restores the wrong parent.
+			// The enclosing parent is saved so that returning from a nested definition restores it.
+			this.parents.Push(this.elem);
 			this.elem = this.desc;
 			this.desc = new CMStructure();
 			this.PushLevel(1);
@@ -29,6 +29,7 @@ internal sealed class ESStreamingParser : oB
 		}
 		else if (name2.Equals("composite"))
 		{
+			this.parents.Push(this.elem);
 			this.elem = this.desc;
 			this.desc = new CMStructure();
 			this.PushLevel(2);
@@ -43,6 +44,10 @@ internal sealed class ESStreamingParser : oB
 				this.desc = new CMStructure();
 				this.PushLevel(3);
 				this.GetInfo();
+			}
+			else
+			{
+				this.ignoredSegments++;
 			}
 		}
 	}
@@ -66,6 +71,7 @@ internal sealed class ESStreamingParser : oB
 					this.elem.AddCMStructure(this.desc);
 				}
 				this.desc = this.elem;
+				this.elem = this.parents.Count > 0 ? this.parents.Pop() : null;
 				this.PopLevel();
 			}
 		}
@@ -82,16 +88,24 @@ internal sealed class ESStreamingParser : oB
 					this.elem.AddCMStructure(this.desc);
 				}
 				this.desc = this.elem;
+				this.elem = this.parents.Count > 0 ? this.parents.Pop() : null;
 				this.PopLevel();
 			}
 		}
 		else if (qname2.Equals("segment"))
 		{
-			// Registers the segment whatever the nesting depth, and clears both references for the
-			// next one.
-			this.oParser.V(this.desc);
-			this.PopLevel();
-			this.desc = this.elem = null;
+			if (this.ignoredSegments > 0)
+			{
+				this.ignoredSegments--;
+			}
+			else
+			{
+				// Registers the segment taken at the root level, and clears both references for the
+				// next one.
+				this.oParser.V(this.desc);
+				this.PopLevel();
+				this.desc = this.elem = null;
+			}
 		}
     }
 
@@ -110,6 +124,8 @@ public void Parse(String str)
     this.PushLevel(0);
     this.desc = null;
     this.elem = null;
+    this.parents.Clear();
+    this.ignoredSegments = 0;
     this.IT();
     this.ik(false);
     this.iH(str);
@@ -123,6 +139,8 @@ public async Task ParseAsync(String str)
         this.PushLevel(0);
         this.desc = null;
         this.elem = null;
+        this.parents.Clear();
+        this.ignoredSegments = 0;
         await this.Im();
         this.ik(false);
         await this.iF(str);
@@ -223,6 +241,8 @@ private void GetInfo()
 	private Joi levelStack = new Joi();
 	private CMStructure elem = null;    //Element in the parser
 	private CMStructure desc = null;    //Element descriptor in the parser
+	private System.Collections.Generic.Stack<CMStructure> parents = new System.Collections.Generic.Stack<CMStructure>();
+	private int ignoredSegments = 0;
 
 
 
