@@ -326,11 +326,12 @@ namespace alviVia
                 // considers: user:password@host:port/path/filename
 
                 int i;
-                // The split is at the first '@', so an '@' inside the password ends the user part
-                // early.
-                if (url.Contains("@"))
+                // The split is at the first '@' before the first '/', so an '@' inside the password
+                // ends the user part early.
+                int slash = url.IndexOf("/", System.StringComparison.Ordinal);
+                i = url.IndexOf("@", System.StringComparison.Ordinal);
+                if (i >= 0 && (slash < 0 || i < slash))
                 {
-                    i = url.IndexOf("@", System.StringComparison.Ordinal);
                     string s = JqY.UO(url, 0, i);
                     url = JqY.KW(url, i + 1).Trim();
                     string[] info = JqY.Qp(s, ":");
