@@ -391,8 +391,12 @@ namespace alviVia
 			fromCode = "";
 			toCode = "";
 			errorText = "";
-			inputData = null;
+			inputData = new byte[] {};
 			receiptSecurity = "";
+			requestedReceiptSecurity = "";
+			receiptDispositionTo = "";
+			receiptReportType = "";
+			ediData.w("");
 			formFields.Clear();
 			version = "1.4";
 			transactionId = GenerateTransactionId();

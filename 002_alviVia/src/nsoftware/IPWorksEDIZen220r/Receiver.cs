@@ -517,6 +517,10 @@ namespace alviVia {
       this.toID = "";
       this.inboundPayload = null;
       this.receiptSecurity = "";
+      this.receiptSecuritySelection = "";
+      this.receiptDispositionTo = "";
+      this.receiptReportType = "";
+      this.ediData.g("");
       this.requestHeaders.Clear();
       this.versionX = "1.4";
       this.transactionId = GenerateTransactionId();
