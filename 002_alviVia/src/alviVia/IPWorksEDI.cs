@@ -277,7 +277,7 @@ namespace alviVia
 					// line. It is held back here rather than reported.
 					if (i == lines.Length - 1 && !text.EndsWith("\r\n", StringComparison.Ordinal))
 					{
-						this.pendingLine = lines[i];
+						this.pendingLine = (i == 0 && this.pendingLine != null) ? this.pendingLine + lines[i] : lines[i];
 					}
 					else
 					{
