@@ -605,6 +605,16 @@ namespace alviVia {
 			catch (Exception bd) {
 				throw new Jqo(305, "Failed to read renaming rules (" + Jqo.B(bd) + ").");
 			}
+			finally {
+				if (@as != null) {
+					try {
+						@as.QN();
+						@as = null;
+					}
+					catch (IOException) {
+					}
+				}
+			}
 		}
 
 		/// <summary> Saves renaming rules to a file, or to the stored rules data when no file is given. </summary>
@@ -1335,7 +1345,7 @@ namespace alviVia {
 
 		private void WriteElements(JBe ab) {
 			// Any failure while writing one element stops the rest of the segment's elements and
-			// is swallowed, so the segment is still closed by the caller.
+			// is passed on to the caller.
 			try {
 				int am = ab.a();
 				int an = 0;
@@ -1349,6 +1359,7 @@ namespace alviVia {
 				}
 			}
 			catch (Exception) {
+				throw;
 			}
 		}
 
