@@ -134,7 +134,7 @@ namespace alviVia {
                             break;
                         }
                         component.B(V());
-                        if (eW().Length > 0)
+                        if (eQ() == null && eW().Length > 0)
                             outputFileStream = new Jad(eW());
                         // Skips only the start block byte, so the three other header bytes are
                         // read again in state 2 as message content.

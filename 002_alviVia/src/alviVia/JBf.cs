@@ -220,7 +220,7 @@ namespace alviVia {
             continue;
           }
           E();
-          if ((Y().Length > 0)) {
+          if (o() == null && (Y().Length > 0)) {
             outputFileStream = new Jad(Y());
           }
           // Not an ACK or NAK frame, so this is a message. Skip the start character and collect
