@@ -508,10 +508,10 @@ namespace alviVia {
                 return;
             }
             if (!JBe.HasValidLength(value, fieldSchema.Y(), fieldSchema.yy(), fieldSchema.C())) {
-                String message = "Value for field " + fieldSchema.M() + " has length (" + Convert.ToString(value.Length) + ") outside of range [" + Convert.ToString(fieldSchema.Y()) + "," + Convert.ToString(fieldSchema.yy()) + "].";
+                String message = "Value for field " + fieldSchema.M() + " has length (" + Convert.ToString(value == null ? 0 : value.Length) + ") outside of range [" + Convert.ToString(fieldSchema.Y()) + "," + Convert.ToString(fieldSchema.yy()) + "].";
                 // The error code is "4" when the value is too short and "5" when it is too long;
                 // the min/max comparison picks which one.
-                validator.c(11, message, segment.L(), segment.E(), "000", "8", (value.Length < fieldSchema.Y()) ? "4" : "5", position, segment.q(position), segment.o(position));
+                validator.c(11, message, segment.L(), segment.E(), "000", "8", (value == null || value.Length < fieldSchema.Y()) ? "4" : "5", position, segment.q(position), segment.o(position));
             }
             if (!fieldSchema.lN(value)) {
                 String message = "Value for field " + fieldSchema.M() + " has value (" + value + ") not included in enumeration.";
