@@ -136,6 +136,15 @@ namespace alviVia {
       if (j() > 0 && Jod.S() > j()) {
         FireError(671, "Receive Timeout. Server failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
         receiveState = 0;
+        receiveDeadline = -1;
+        if (outputFileStream != null) {
+          try {
+            outputFileStream.QN();
+          } catch (Exception) {
+          } finally {
+            outputFileStream = null;
+          }
+        }
       }
     }
 
@@ -454,7 +463,7 @@ namespace alviVia {
       await base.U();
       inputStream = null;
       inputFile = "";
-      inputData = null;
+      inputData = JY.bil;
       version = 2;
       // These defaults must match the field initialisers below. Each byte and its text form are
       // reset together.

@@ -17,8 +17,7 @@ namespace alviVia {
     private string inputFile = "";
     private BSi inputStream = null;
     /// <summary>
-    /// Used as the payload when neither an input stream nor an input file is set; the reset routine
-    /// sets it to null, so sending after that reaches inputData.Length with a null array.
+    /// Used as the payload when neither an input stream nor an input file is set.
     /// </summary>
     private byte[] inputData = ewY.h;
     private int version = 2;
@@ -184,7 +183,7 @@ namespace alviVia {
       base.vm();
       inputStream = null;
       inputFile = ("");
-      inputData = null;
+      inputData = ewY.h;
       version = (int) 2;
       startBlockChar = (int) 11;
       endBlockChar = (int) 28;
