@@ -51,7 +51,7 @@ namespace alviVia
             // The challenge length comes from bytes 1 and 2 of the packet, and the challenge
             // itself starts at byte 3.
             int length = JBr.be(this.ihv[1], this.ihv[2]);
-            byte[] challenge = JqY.S(this.ihv, 3, 7 + length);
+            byte[] challenge = JqY.S(this.ihv, 3, length);
             JSx authenticator = new JSx(new JMB(this), new object());
             try
             {
