@@ -2484,7 +2484,15 @@ namespace alviVia {
         try {
           outputStream.vQ();
         }
-        catch (Exception) {}
+        catch (Exception ex) {
+          // A close error is reported only when the connection ended normally (code 0);
+          // otherwise the original end code takes priority.
+          if (ab == 0) {
+            FireError(679, "Error writing data to file: " + ewr.n(ex));
+            ab = 679;
+            ac = "Error writing data to file: " + ewr.n(ex);
+          }
+        }
         outputStream = null;
       }
       else {

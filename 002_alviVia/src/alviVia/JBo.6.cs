@@ -310,7 +310,14 @@ namespace alviVia {
                 try {
                     ijj.QN();
                 }
-                catch (Exception) {
+                catch (Exception exception) {
+                    // A close error is reported only when the connection ended normally (code 0);
+                    // otherwise the original end code takes priority.
+                    if (code == 0) {
+                        FireError(679, "Error writing data to file: " + Jqo.B(exception));
+                        code = 679;
+                        description = "Error writing data to file: " + Jqo.B(exception);
+                    }
                 }
                 ijj = null;
             }
