@@ -291,8 +291,14 @@ namespace alviVia
 						{
 							await localStream.t();
 						}
-						catch (IOException)
+						catch (IOException ex)
 						{
+							string message = "Cannot write LocalFile: " + Jqo.B(ex);
+							h.X(W, 304, message);
+							if (x == null)
+							{
+								x = new Jqo(304, message);
+							}
 						}
 						if (ownsLocalStream)
 						{
@@ -665,7 +671,19 @@ namespace alviVia
 			}
 			do
 			{
-				if (uploadQueue.Count == 0 || h.n())
+				if (uploadQueue.Count == 0)
+				{
+					if (!PD())
+					{
+						await Pe();
+						while (!PD())
+						{
+							await h.bT();
+						}
+					}
+					break;
+				}
+				if (h.n())
 				{
 					break;
 				}
@@ -824,6 +842,7 @@ namespace alviVia
 				}
 				catch (Exception)
 				{
+					throw;
 				}
 				// A count of zero still goes on, so a file that stops short of its declared size
 				// sends nothing more; only a negative count returns without sending.
@@ -946,6 +965,7 @@ namespace alviVia
 				catch (IOException ex)
 				{
 					h.X(W, 303, "Cannot open LocalFile: " + Jqo.B(ex));
+					return;
 				}
 				JCf item = new JCf();
 				item.W = stream;

@@ -670,8 +670,14 @@ namespace alviVia
                             {
                                 this.activeStream.Uv();
                             }
-                            catch (IOException)
+                            catch (IOException ex)
                             {
+                                string message = "Cannot write LocalFile: " + ewr.n(ex);
+                                this.e.Wp(base.j, 304, message);
+                                if (base.A == null)
+                                {
+                                    base.A = new ewr(304, message);
+                                }
                             }
                             if (createdLocalFile)
                             {
