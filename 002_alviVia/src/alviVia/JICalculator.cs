@@ -278,7 +278,7 @@ namespace alviVia
         // leads back to this mask therefore gets this partial list instead of recursing forever.
         this.resolved = new Bha();
         if (replace && parent != null) {
-          this.CopyCodes(excludedCodes, parent.GetAllCodes(), false);
+          this.CopyCodes(this.resolved, parent.GetAllCodes(), false);
         }
         // now add in codes from the base mask
         if (basePosition > 0 && parent != null) {

@@ -81,10 +81,10 @@ namespace alviVia
 			// overrides are not reflected.
 			if(resolved==null) {
 				resolved=new Joi();
-				// For a mandatory component the container's permitted values are added to the
-				// override list, so the later removal step takes them out of the result.
+				// For a mandatory component (a '*' set) the container's permitted values start the
+				// result.
 				if(mandatory && container!=null) {
-					AddValues(overrides,container.i(),false);
+					AddValues(resolved,container.i(),false);
 				}
 				// Base values are copied without range expansion, since the base component's
 				// resolved set is already expanded.
