@@ -65,10 +65,10 @@ namespace alviVia {
 				transport.QN(setting.mh());
 			}
 			else if (setting.mQ("LogOptions")) {
-				await this.BaseConfig(setting);
+				return await this.BaseConfig(setting);
 			}
 			else if (setting.mQ("LogDebug")) {
-				await this.BaseConfig(setting);
+				return await this.BaseConfig(setting);
 			}
 			else {
 				string result = await transport.U(setting);
