@@ -82,11 +82,11 @@ namespace alviVia
 		{
 			if (this.v == null)
 				return "";
-			// This changes r itself, so a CRLF item keeps the text "CRLF" after being printed
-			// once.
+			// A CRLF item is shown as "CRLF"; r itself keeps its text.
+			string shown = this.r;
 			if (this.r.Equals("\r\n"))
-				this.r = "CRLF";
-			string text = "[" + this.v.U + "](" + htb + ", " + R + ") " + this.r;
+				shown = "CRLF";
+			string text = "[" + this.v.U + "](" + htb + ", " + R + ") " + shown;
 			if (O.Length > 0)
 			{
 				text = text + "(" + O + ")";
