@@ -2617,7 +2617,7 @@ internal abstract class Bwx : etf, Bdo, Bif
           continue; 
         }
         if (ewa.lP(part.S())) { 
-          if ( !attachAll && bodyPart == null && Btr.Fp(part.j()) ) { 
+          if ( !attachAll && bodyPart == null && Btr.Fp(part.j()) && !(this.aJ() == 1 && compressXmlPayloads) ) { 
             part.i("");
             bodyPart = part;
           }

@@ -156,10 +156,10 @@ namespace alviVia {
                     continue;
                 }
                 if (JqY.bL(part.P())) {
-                    // Only the first part with no content id whose type JMq.EB accepts becomes the
-                    // body part r. It gets an empty id, so PartInfo has no href. Every other part
-                    // without an id gets a generated one.
-                    if (!d && r == null && JMq.EB(part.Y())) {
+                    // Only the first part with no content id whose type JMq.EB accepts, and which
+                    // will not be compressed, becomes the body part r. It gets an empty id, so
+                    // PartInfo has no href. Every other part without an id gets a generated one.
+                    if (!d && r == null && JMq.EB(part.Y()) && !(hnf.Gi() == 1 && hnf.hid)) {
                         part.aN("");
                         r = part;
                     } else {
