@@ -494,7 +494,7 @@ break;
  if(validator!= null&&!validator.i(rule.v,element.r)){
  return new JJt(element.htb,element.R,element.G,prefix+"Invalid value \""+element.r+"\", validator=\""+element.v.R.hsb+"\".");
  }else{
- element.O= validator.S(rule.v,element.r);
+ if(validator!= null)element.O= validator.S(rule.v,element.r);
  return null;
  }
  }
