@@ -594,10 +594,19 @@ count--;
 // charCount counts the characters handed to the parser minus any skipped mark; a() resets it to
 // zero, so the next document is checked for a mark again.
 charCount += count;
+try
+{
 B(buffer, offset, count);
 if (final)
 {
 this.eh();
+}
+}
+catch (System.Exception)
+{
+a();
+CloseEcho();
+throw;
 }
 }
 protected internal virtual async System.Threading.Tasks.Task R(char[] buffer, int count
@@ -614,10 +623,19 @@ count--;
 }
 }
 charCount += count;
+try
+{
 await X(buffer, offset, count);
 if (final)
 {
 await this.eZ();
+}
+}
+catch (System.Exception)
+{
+a();
+CloseEcho();
+throw;
 }
 }
 protected internal virtual void Wd(int
@@ -677,6 +695,20 @@ catch (System.Exception)
 outputStream = null;
 }
 charCount = 0;
+}
+private void CloseEcho()
+{
+if (echoStream != null)
+{
+try
+{
+echoStream.QN();
+}
+catch (System.Exception)
+{
+}
+echoStream = null;
+}
 }
 protected internal void fr(string data)
 {
