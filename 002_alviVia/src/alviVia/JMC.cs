@@ -672,7 +672,7 @@ internal sealed class JMC : Md {
         JMh attachment = (JMh)attachments[i]; 
         String attachmentId = attachment.n(); 
         if (JqY.bL(attachmentId)) { 
-          attachmentId = NewContentId("service-attachment"); 
+          attachmentId = NewContentId("service-attachment-" + i); 
           attachment.j(attachmentId); 
         } 
       } 
@@ -701,15 +701,15 @@ internal sealed class JMC : Md {
       String start = ""; 
       String description = ""; 
       Cr payload = msg; 
-      // When encryption is on, the service header, content and attachments go into a separate
-      // container that is encrypted as one part; when it is off they are added straight to the
+      // When encryption is on, the content and attachments (and for type 2 the service header) go
+      // into a separate container that is encrypted as one part; when it is off they are added straight to the
       // outer message after the preamble and delivery header.
       if (this.encryptionType != 0) { 
         payload = new Cr(null, biz); 
       } 
       // Encryption type 2 makes the service header the start part of the encrypted container;
-      // otherwise the content is named as start. In both cases the service header part is placed
-      // inside the payload.
+      // otherwise the content is named as start and the service header part stays in the outer
+      // message.
       if (this.encryptionType == 2) { 
         start = headerId; 
         description = "Content-Description: This is the payload container.\r\n"; 
@@ -718,12 +718,12 @@ internal sealed class JMC : Md {
  else { 
         start = contentId; 
         description = "Content-Description: This is the payload.\r\n"; 
-        payload.nV().Add(serviceHeaderPart); 
+        msg.nV().Add(serviceHeaderPart); 
       } 
       payload.nV().Add(serviceContentPart); 
       for (int j = 0; j < attachments.Count; j++) { 
         JMh attachment = (JMh)attachments[j]; 
-        if (bracketContentIds) { 
+        if (bracketContentIds && !attachment.n().StartsWith("<", StringComparison.Ordinal)) { 
           attachment.o("<" + attachment.n() + ">"); 
         } 
  else { 
