@@ -394,12 +394,13 @@ namespace alviVia
 					// line ahead of the body; only the Content transform hashes the body alone.
 					JoP headers = new JoP();
 					B(headers);
-					hash.ComputeHash(headers.t());
-					hash.ComputeHash(JY.g);
+					byte[] headerBytes = headers.t();
+					hash.TransformBlock(headerBytes, 0, headerBytes.Length, null, 0);
+					hash.TransformBlock(JY.g, 0, JY.g.Length, null, 0);
 					if (canonicalHash != null)
 					{
-						canonicalHash.ComputeHash(headers.t());
-						canonicalHash.ComputeHash(JY.g);
+						canonicalHash.TransformBlock(headerBytes, 0, headerBytes.Length, null, 0);
+						canonicalHash.TransformBlock(JY.g, 0, JY.g.Length, null, 0);
 					}
 				}
 			}
@@ -412,7 +413,8 @@ namespace alviVia
 				await Jv.P(hash, stream);
 				if (canonicalHash != null)
 				{
-					canonicalHash.ComputeHash(canonical.H());
+					byte[] canonicalBytes = canonical.H();
+					canonicalHash.TransformFinalBlock(canonicalBytes, 0, canonicalBytes.Length);
 				}
 			}
 			catch (Exception)
