@@ -119,9 +119,8 @@ namespace alviVia
 
 		public async Task<bool> VerifyCertificate()
 		{
-			// Throws 692 while TrustedCertsData still holds its initial value, even if trusted
-			// certs are present. It also throws when the trusted list is empty.
-			if (trustedCertsData == "http://www.odette.org/TSL/TSL_OFTP2.XML" || trustedCerts.Count == 0)
+			// Throws 692 when the trusted list is empty.
+			if (trustedCerts.Count == 0)
 			{
 				throw new Jqo(692, "No trusted certs are present. Call ImportTrustedCerts before calling this method.");
 			}
@@ -148,7 +147,7 @@ namespace alviVia
 		{
 			// Same preconditions as VerifyCertificate. The certificate checked here comes from the
 			// connection, not from the server's certificate slots.
-			if (trustedCertsData == "http://www.odette.org/TSL/TSL_OFTP2.XML" || trustedCerts.Count == 0)
+			if (trustedCerts.Count == 0)
 			{
 				throw new Jqo(692, "No trusted certs are present. Call ImportTrustedCerts before calling this method.");
 			}
