@@ -306,7 +306,7 @@ namespace alviVia
 		{
 			JNe copy = new JNe();
 			
-			copy.F(this, false);
+			this.F(copy, false);
 			
 			return copy;
 		}
