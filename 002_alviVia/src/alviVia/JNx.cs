@@ -480,7 +480,7 @@ namespace alviVia {
          JNw.E(data.t(), data.L(), packets, decodeOption, errors);
          // Decode errors are reported one by one as error 117. Loading still continues with
          // whatever packets were decoded.
-         if (errors.t() > 0) {
+         if (errors.t() > 0 && x != null) {
             for (int index = 0; index < errors.t(); index++) {
                x.FireError(117, errors.mQ(index));
             }
