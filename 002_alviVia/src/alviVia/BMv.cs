@@ -112,7 +112,7 @@ namespace alviVia {
       }
     }
     private eig FindRuleList( eig element ) {
-      Bhz xpathRuleList = new Bhz( "annotation/appInfo/recordInfo", "/" );
+      Bhz xpathRuleList = new Bhz( "annotation/appinfo/recordInfo", "/" );
       return element.o( xpathRuleList );
     }
 

@@ -253,7 +253,7 @@ namespace alviVia {
 		/// </summary>
 		/// <param name="node">the annotated schema node</param>
 		private oJ GetRecordInfo(oJ node) {
-			Joh path = new Joh("annotation/appInfo/recordInfo", "/");
+			Joh path = new Joh("annotation/appinfo/recordInfo", "/");
 
 			return node.j(path);
 		}
