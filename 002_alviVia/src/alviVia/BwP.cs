@@ -146,7 +146,12 @@ namespace alviVia {
                     sb.fx(ch);
                 }
                 else if (ch > 127) {
-                    sb.fx("&#" + ((int)ch).ToString() + ";");
+                    int code = ch;
+                    if (char.IsHighSurrogate(ch) && i + 1 < s.Length && char.IsLowSurrogate(s[i + 1])) {
+                        code = char.ConvertToUtf32(ch, s[i + 1]);
+                        i++;
+                    }
+                    sb.fx("&#" + code.ToString() + ";");
                 }
                 else if ((ch == '\t') || (ch == '\n') || (ch == '\r')) {
                     sb.fx(ch);
@@ -294,7 +299,7 @@ namespace alviVia {
 				string value = (string) ewz.g((System.Collections.IDictionary)props, (object)key);
 				// Properties with an empty value are left out of the output, so setting a value to
 				// "" removes it from the saved file. Keys are written without encoding.
-				if (!value.Equals(""))
+				if (value != null && !value.Equals(""))
 					aBuffer.fx("<"+key+">" + htmlEncode(value) + "</"+key+">\n");
 			}
 			// the data directory is a special case value

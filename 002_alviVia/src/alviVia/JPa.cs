@@ -137,6 +137,10 @@ namespace alviVia {
                     char ch = value[i];
                     if (ch > 127) {
                         int code = ch;
+                        if (char.IsHighSurrogate(ch) && i + 1 < value.Length && char.IsLowSurrogate(value[i + 1])) {
+                            code = char.ConvertToUtf32(ch, value[i + 1]);
+                            i++;
+                        }
                         text.mQ("&#" + code.ToString() + ";");
                     } else {
                         bool keep;
@@ -457,8 +461,8 @@ namespace alviVia {
             }
         }
         /// <summary>
-        /// Properties with an empty value are skipped. A null value would make the Equals call
-        /// throw. Keys are written without escaping, so each key must already be a valid element
+        /// Properties with an empty or null value are skipped. Keys are written without escaping,
+        /// so each key must already be a valid element
         /// name.
         /// </summary>
         private JaP BuildXml(string root, bool includeDataDir) {
@@ -468,7 +472,7 @@ namespace alviVia {
             while (keys.MoveNext()) {
                 string key = (string)keys.Current;
                 string value = (string)Jq.O(properties, key);
-                if (!value.Equals("")) {
+                if (value != null && !value.Equals("")) {
                     text.mQ("<" + key + ">" + EscapeXml(value) + "</" + key + ">\n");
                 }
             }
