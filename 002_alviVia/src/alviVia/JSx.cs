@@ -1685,9 +1685,8 @@ namespace alviVia {
         decoder.E(lbg);
         decoder.z(CollectSignerCertificates());
         decoder.S(verifyCertChain);
-        // Unlike decrypt and verify, this decodes against the output headers (lar) rather than the
-        // input headers.
-        decoder.C(UK(lar), inputStream);
+        // Like decrypt and verify, this decodes against the input headers (laq).
+        decoder.C(UK(laq), inputStream);
         UY(decoder.n());
         lbn = decoder.L();
         lax = decoder.gp();
@@ -1719,7 +1718,7 @@ namespace alviVia {
           decoder.E(lbg);
           decoder.z(CollectSignerCertificates());
           decoder.S(verifyCertChain);
-          await decoder.Y(UK(lar), inputStream);
+          await decoder.Y(UK(laq), inputStream);
           UY(decoder.n());
           lbn = decoder.L();
           lax = decoder.gp();
