@@ -1544,12 +1544,14 @@ namespace alviVia {
 
             do {
                 Boolean received = NU();
+                if (received == false)
+                    break;
                 if ((state == ((int)icE.q))) {
                     state = (int)icE.ByI;
                     InvokeOnClose();
                 }
 
-                // Loops until the session-close state, with no other exit.
+                // Loops until the session-close state, or until nothing more is received.
                 if ((state == ((int)icE.w))) break;
             } while (true);
             return;
