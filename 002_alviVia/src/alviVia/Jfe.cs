@@ -793,7 +793,7 @@ namespace alviVia
 					// before writing. The entry count is compared with 65534, just under the
 					// 16-bit count field.
 					if (((archive.S() + mut) > 4200000000L)) ((Jqw) mzf).Nx(true);
-					if (((base.v.Count + base.v.Count) > 65534)) ((Jqw) mzf).Nx(true);
+					if (((mzf.nfg + count) > 65534)) ((Jqw) mzf).Nx(true);
 					((JuS)this).x = 2;
 					for (index = 0; index < base.v.Count; index += 1) {
 						if (add[index]) {
@@ -1270,6 +1270,7 @@ namespace alviVia
 						}
 					}
 				} catch (Exception) {
+					valid = false;
 				}
 			} finally {
 				try {
