@@ -344,7 +344,7 @@ namespace alviVia {
 					return false;
 				}
 			} else if (this.format.eA() == Jwy.COMPE) {
-				char previous = (segmentBuffer.Length == 0 ? '\0' : segmentBuffer[segmentBuffer.Length - 1]);
+				char previous = (segmentBuffer.Length < 2 ? '\0' : segmentBuffer[segmentBuffer.Length - 2]);
 
 				// Look for composite element terminator
 				Jwf separators = this.format.i();
@@ -592,9 +592,10 @@ namespace alviVia {
 				try {
 					this.groupControlNumber = this.format.yd(segment);
 				} catch (Jqo e) {
-					// Error 1011 while reading the group control number is reported, and the
-					// number stays empty. Any other error propagates.
-					if (e.n() == 1011) {
+					// Error 1011 while reading the group control number is reported to the error
+					// handler, and the number stays empty. Without a handler, or for any other
+					// error, it propagates.
+					if (e.n() == 1011 && this.errorHandler != null) {
 						int element = segment.a() + 1;
 						this.errorHandler.c(10, Jqo.B(e), segment.L(), segment.E(), "024", "8", "1", element, segment.q(element), segment.o(element));
 					} else {
