@@ -207,6 +207,11 @@ namespace alviVia
 			// 3-byte boundaries across batches.
 			int read = this.source.T(input, this.pending.Length, input.Length - this.pending.Length);
 			int readCount = read > 0?read:0;
+			while (read > 0 && readCount + this.pending.Length < 3)
+			{
+				read = this.source.T(input, this.pending.Length + readCount, input.Length - this.pending.Length - readCount);
+				readCount += read > 0?read:0;
+			}
 			int total = readCount + this.pending.Length;
 			// Resetting before encoding discards the previous batch, so Fill must run only when
 			// every encoded byte has been read.
