@@ -35,11 +35,11 @@ namespace alviVia
         }
         public override int Read(byte[] destination, int offset, int length)
         {
-            // The first byte comes through t(), so an exhausted source returns -1 before
+            // The first byte comes through t(), so an exhausted source returns 0 before
             // destination is touched.
             int total = t();
             if (total == -1)
-                return total;
+                return 0;
             destination[offset] = (byte)total;
             total = 1;
             length--;
@@ -70,7 +70,7 @@ namespace alviVia
         {
             int total = t();
             if (total == -1)
-                return total;
+                return 0;
             destination[offset] = (byte)total;
             total = 1;
             length--;
