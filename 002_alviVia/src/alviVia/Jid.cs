@@ -266,7 +266,7 @@ namespace alviVia {
                 if (!allowEmpty && read < 1) throw new Jqo(141, Jiu.YP(141));
                 ReportProgress(read);
                 if (read < 1 || !Jiu.YO((byte)(first[0] & 255))) {
-                    dataBuffer[dataLength++] = (byte)(first[0] & 255);
+                    if (read > 0) dataBuffer[dataLength++] = (byte)(first[0] & 255);
                     armorType = RawData;
                     return;
                 }
@@ -309,7 +309,7 @@ namespace alviVia {
                 ReportProgress(read);
 
                 if (read < 1 || !Jiu.YO((byte)(first[0] & 255))) {
-                    dataBuffer[dataLength++] = (byte)(first[0] & 255);
+                    if (read > 0) dataBuffer[dataLength++] = (byte)(first[0] & 255);
                     armorType = RawData;
                     return;
                 }
