@@ -175,6 +175,7 @@ namespace alviVia
 
       public string gh()
       {
+         authTagHex.H();
          // For chacha20 with encoding 2 the tag is already stored as text and is copied over
          // directly.
          if (algorithm == 11 && this.L()) {
@@ -725,9 +726,9 @@ namespace alviVia
             state = 0;
          }
 
-         // State 1 only has meaning for decryption. An encrypt call never leaves it behind, and a
-         // decrypt call that finds it starts the IV over.
-         if (!encrypt && state == 1)
+         // State 1 only has meaning for decryption. An encrypt call that finds it starts over, and
+         // a decrypt call that finds it continues filling the IV.
+         if (encrypt && state == 1)
          {
             state = 0;
          }
@@ -959,6 +960,9 @@ namespace alviVia
       /// </summary>
       private void InitCipher(bool encrypt)
       {
+         if (AeadName().Length == 0 && (algorithm == 0 || algorithm == 11)) {
+            algorithmName = algorithm == 0 ? "aes" : "chacha20";
+         }
          gW();
          JoP override0 = BuildOverrides();
 
