@@ -397,6 +397,9 @@ internal sealed partial class Jix : Jia, Jii, JiN {
 								state = 0;
 								index--;
 							}
+							else {
+								state = 0;
+							}
 						}
 						else if (packet.D() == 2) {
 							if (verify) {
@@ -415,6 +418,7 @@ internal sealed partial class Jix : Jia, Jii, JiN {
 							}
 							else {
 								nS(119, "A signature was detected, but not verified.");
+								state = 0;
 							}
 
 						}
@@ -453,13 +457,10 @@ internal sealed partial class Jix : Jia, Jii, JiN {
 						// written as-is; a successful nested decode skips writing it.
 						if (O) {
 							bool recursed = false;
+							Joi inner = new Joi();
 							try {
 								Dk("trying to recursive decode.");
-								Joi inner = new Joi();
 								JNh.k(inner, literalData.M(), literalData.t());
-								Dk("Starting to decode packets");
-								DN(packets);
-								k(inner, listOnly, decrypt, verify);
 								recursed = true;
 							}
 							catch (System.Exception) {
@@ -467,6 +468,9 @@ internal sealed partial class Jix : Jia, Jii, JiN {
 							}
 
 							if (recursed) {
+								Dk("Starting to decode packets");
+								DN(packets);
+								k(inner, listOnly, decrypt, verify);
 								break;
 							}
 						}
@@ -582,7 +586,7 @@ internal sealed partial class Jix : Jia, Jii, JiN {
 		JhB passphrasePacket;
 		// Keys from V(id, false) and passphrase packets are tried first, and the search stops at
 		// the first non-empty session key. The V(id, true) pass runs only if that fails, and it
-		// leaves algorithm unchanged.
+		// also sets algorithm.
 		for (; sessionKey.F() <= 0 && j < end; j++) {
 			current = (JNN)packets[j];
 			if (current.D() == 1) {
@@ -630,6 +634,7 @@ internal sealed partial class Jix : Jia, Jii, JiN {
 					wildcardKey.PD(this);
 					wildcardKey.L(wildcardKeyPacket);
 					sessionKey.Ql(wildcardKeyPacket.z(), wildcardKeyPacket.QD());
+					algorithm = wildcardKeyPacket.X();
 				}
 
 			}

@@ -151,6 +151,8 @@ namespace alviVia {
 									packets.RemoveAt(index);
 									state = 0;
 									index--;
+								} else {
+									state = 0;
 								}
 							} else if (packet.D() == 2) {
 								if (verify) {
@@ -165,6 +167,7 @@ namespace alviVia {
 									}
 								} else {
 									nS(119, "A signature was detected, but not verified.");
+									state = 0;
 								}
 							}
 							Dk("Finished verifying message");
@@ -197,18 +200,18 @@ namespace alviVia {
 							// A failed nested parse is not an error: the literal is then written as it is.
 							if (O) {
 								bool recursed = false;
+								Joi inner = new Joi();
 								try {
 									Dk("trying to recursive decode.");
-									Joi inner = new Joi();
 									JNh.k(inner, literalData.M(), literalData.t());
-									Dk("Starting to decode packets");
-									DN(packets);
-									await P(inner, listOnly, decrypt, verify);
 									recursed = true;
 								} catch (System.Exception) {
 									Dk("Recursive decode finished.");
 								}
 								if (recursed) {
+									Dk("Starting to decode packets");
+									DN(packets);
+									await P(inner, listOnly, decrypt, verify);
 									break;
 								}
 							}
