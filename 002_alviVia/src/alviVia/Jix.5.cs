@@ -357,7 +357,7 @@ namespace alviVia
 
 		/// <summary>
 		/// Tries every key and passphrase packet seen so far, stopping once a session key exists.
-		/// The first pass calls V with false and the second with true; only the first pass sets the
+		/// The first pass calls V with false and the second with true; both passes set the
 		/// algorithm.
 		/// </summary>
 		private async Task DecryptAsync(JNN encrypted, Joi packets, bool stopAtEncryptedData, bool decrypt, bool verify, Jit signatureState)
@@ -413,6 +413,7 @@ namespace alviVia
 					decryptor.PD(this);
 					await decryptor.t(keyPacket);
 					sessionKey.Ql(keyPacket.z(), keyPacket.QD());
+					algorithm = keyPacket.X();
 				}
 			}
 			if (sessionKey.F() <= 0)
