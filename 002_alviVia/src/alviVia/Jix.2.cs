@@ -271,6 +271,7 @@ internal sealed partial class Jix : Jia, Jii, JiN {
 		}
 		else if (detached) {
 			S(message.t(), message.L());
+			return;
 		}
 
 		Joi packets;

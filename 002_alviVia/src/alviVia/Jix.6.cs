@@ -265,9 +265,9 @@ namespace alviVia {
                     }
                 }
             } else if (detached) {
-                // A binary detached signature is checked here, and its packets are still parsed
-                // and decoded below.
+                // A binary detached signature is checked here, and decoding ends after the check.
                 await VerifyDetachedSignatureAsync(data.t(), data.L());
+                return;
             }
 
             Joi packets = new Joi();
