@@ -929,7 +929,7 @@ internal sealed partial class Jix : Jia, Jii, JiN {
 				}
 
 			}
-			else {
+			else if (read < 0) {
 				JoP rest;
 				rest = new JoP();
 				normalized.H();

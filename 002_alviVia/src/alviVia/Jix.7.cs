@@ -283,7 +283,7 @@ namespace alviVia
 						throw new Jqo(ex);
 					}
 				}
-				else
+				else if (read < 0)
 				{
 					JoP rest = new JoP();
 					decoded.H();
