@@ -17,7 +17,7 @@ namespace alviVia {
       Joi list1 = new Joi();
       JoP bytes1;
 
-      if (kbs) {
+      if (sign && kbs) {
         Dk("Detached signature selected, encryption and compression will be ignored");
         Ds(list1);
       }
@@ -100,7 +100,7 @@ namespace alviVia {
         Dx(bin);
         bin.k(kdc);
         // Armor type 5 is used for detached signatures and 0 for everything else.
-        bin.D(kbs ? 5 : 0);
+        bin.D(sign && kbs ? 5 : 0);
         bin.n(bytes1.t(), bytes1.L());
         // bytes1 is cleared and reused as the armored output, so the binary data has to be read
         // into bin first.

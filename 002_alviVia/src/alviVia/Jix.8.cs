@@ -23,7 +23,7 @@ namespace alviVia
       Joi packets = new Joi();
       // A detached signature takes the place of the data, so the packet list holds only signature
       // packets and nothing is compressed or encrypted.
-      if (this.kbs) {
+      if (sign && this.kbs) {
         this.Dk("Detached signature selected, encryption and compression will be ignored");
         await this.Dl(packets);
       } else {
@@ -100,7 +100,7 @@ namespace alviVia
         this.Dx(armor);
         armor.k(this.kdc);
         // Detached output uses armor type 5, all other output type 0.
-        armor.D(this.kbs ? 5 : 0);
+        armor.D(sign && this.kbs ? 5 : 0);
         armor.n(output.t(), output.L());
         output.H();
         armor.R(output);
