@@ -284,10 +284,8 @@ namespace alviVia
 							JKP signature = (JKP)signatures[h];
 							await o(signature, signatureState.S, signatureState.U);
 							Dk("Finished verifying message");
-							// The list is cleared inside the loop, so only the first stored
-							// signature is checked per literal.
-							signatures.Clear();
 						}
+						signatures.Clear();
 					}
 					else if (packet.D() == 2)
 					{

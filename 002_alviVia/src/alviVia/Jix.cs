@@ -1149,8 +1149,8 @@ namespace alviVia
 
                                 this.a( signature, state.S, state.U );
                                 this.Dk( "Finished verifying message" );
-                                signatures.Clear();
                             }
+                            signatures.Clear();
                         }
                         else if( packet.D() == 2 )
                         {
@@ -1283,6 +1283,7 @@ namespace alviVia
                         key.L( keyPacket );
 
                         sessionKey.Ql( keyPacket.z(), keyPacket.QD() );
+                        symmetricAlgorithm = keyPacket.X();
                     }
                 }
             }
