@@ -244,7 +244,7 @@ namespace alviVia
 						index=next;
 						return true;
 					}
-					if(member.C()>group) {
+					if(member.C()>group || member.C()==-1) {
 						index=next;
 						return true;
 					}
