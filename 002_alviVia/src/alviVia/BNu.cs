@@ -244,7 +244,7 @@ internal sealed class BNu: ede {
 	}
 
 	/// <summary>
-	/// Copies the key and schema lists but not the stem list.
+	/// Copies the key, stem and schema lists.
 	/// </summary>
 	public void TU(BNu f) {
 		base.TU(f);
@@ -260,6 +260,10 @@ internal sealed class BNu: ede {
 		zav.Clear();
 		for (int s = 0; s < f.zav.Count; s++) {
 			zav.Add(f.zav[ s]);
+		}
+		zau.Clear();
+		for (int s = 0; s < f.zau.Count; s++) {
+			zau.Add(f.zau[s]);
 		}
 	}
 	/// <summary>

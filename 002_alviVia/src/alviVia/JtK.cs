@@ -56,6 +56,7 @@ namespace alviVia {
 		/// </summary>
 		public async Task a(string job, int format) {
 			try {
+				int start = schemas.Count;
 				if (format == 0) {
 					if (await IsBinarySchemaAsync(job)) {
 						await P(job);
@@ -86,7 +87,12 @@ namespace alviVia {
 					throw new Jqo(1044, "Invalid schema format.");
 				}
 				// Runs only after a load succeeds, so a failed load records no file name.
-				BF(job);
+				while (schemaFileKeys.Count < start) {
+					schemaFileKeys.Add("");
+				}
+				for (int i = start; i < schemas.Count; i++) {
+					BF(job);
+				}
 			} catch (IOException e) {
 				throw new Jqo(e);
 			}
@@ -324,6 +330,10 @@ namespace alviVia {
 			schemas.Clear();
 			for (int i = 0; i < source.schemas.Count; i++) {
 				schemas.Add(source.schemas[i]);
+			}
+			schemaFileKeys.Clear();
+			for (int i = 0; i < source.schemaFileKeys.Count; i++) {
+				schemaFileKeys.Add(source.schemaFileKeys[i]);
 			}
 		}
 
