@@ -464,11 +464,16 @@ namespace alviVia
 				Jox rootFile = new Jox(root);
 				Jox pathFile = new Jox(path);
 				try {
+					string rootPath = rootFile.fv();
+					if (rootPath.Length > 0 && rootPath[rootPath.Length - 1] != mup && rootPath[rootPath.Length - 1] != '/') {
+						rootPath = (rootPath+mup);
+					}
+					string fullPath = (pathFile.fv()+mup);
 					if (P()) {
-						return pathFile.fv().ToLower(CultureInfo.InvariantCulture).StartsWith(rootFile.fv().ToLower(CultureInfo.InvariantCulture), StringComparison.Ordinal);
+						return fullPath.ToLower(CultureInfo.InvariantCulture).StartsWith(rootPath.ToLower(CultureInfo.InvariantCulture), StringComparison.Ordinal);
 					}
 
-					return pathFile.fv().StartsWith(rootFile.fv(), StringComparison.Ordinal);
+					return fullPath.StartsWith(rootPath, StringComparison.Ordinal);
 				} catch (IOException) {
 					return false;
 				}
