@@ -281,12 +281,16 @@ namespace alviVia {
       e = new JYr(archiveFile, "r");
 
       if (((JuS)this).x != 1 && archiveTimestamp != archiveFile.t()) {
+        JYr indexReader = e;
         try {
           RetrieveEntries();
         }
         catch (System.IO.IOException ex) {
           e.S();
           throw ex;
+        }
+        finally {
+          if (e != indexReader) indexReader.S();
         }
       }
     }
@@ -309,12 +313,16 @@ namespace alviVia {
         e = new JYr(archiveFile, "r");
 
         if ((((JuS)this).x != 1 && archiveTimestamp != archiveFile.t())) {
+          JYr indexReader = e;
           try {
             await RetrieveEntriesAsync();
           }
           catch (System.IO.IOException ex) {
             e.S();
             throw ex;
+          }
+          finally {
+            if (e != indexReader) indexReader.S();
           }
         }
       }
@@ -479,7 +487,7 @@ namespace alviVia {
           output.O(buf, 0, numRead);
         }
 
-        blockRemainder = 512 - ((blockRemainder + numRead) % 512);
+        blockRemainder = 512 - ((512 - blockRemainder + numRead) % 512);
         D(0);
       }
 
@@ -617,7 +625,7 @@ namespace alviVia {
           await output.Al(buf, 0, numRead);
         }
 
-        blockRemainder = 512 - ((blockRemainder + numRead) % 512);
+        blockRemainder = 512 - ((512 - blockRemainder + numRead) % 512);
         await cT(0);
       }
 
@@ -775,7 +783,13 @@ namespace alviVia {
 
         if (r) P(header, header.Length, muu, mus);
 
-        if (mK(fileName)) return;
+        if (mK(fileName)) {
+          e.S(new byte[extraNullBytes]);
+          M();
+          ((JuS)this).x = 0;
+          await Nv();
+          return;
+        }
 
         Jaw tiwrdfs = new Jaw(fileName);
         byte[] buffer = new byte[JuS.mun];
