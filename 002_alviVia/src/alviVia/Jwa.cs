@@ -875,7 +875,7 @@ namespace alviVia {
 					parent.parent.element.F(text);
 					break;
 				case (32):
-					parent.parent.segment.z(element);
+					parent.segment.z(element);
 					break;
 				case (29):
 					parent.element.gi();
