@@ -159,8 +159,6 @@ namespace alviVia
                     {
                         jxl.a("Failed to parse CodeSet.");
                     }
-
-                    break;
                 }
                 else if (!jxl.F(text[0], ","))
                 {
