@@ -10,7 +10,7 @@ internal static class ListExtensions {
   else {
    // Walks from the end so earlier indexes stay valid, and skips indexes past the end of the list
    // rather than throwing.
-   for (int i = index + count - 1; i >= 0 && i < list.Count; i--) {
+   for (int i = index + count - 1; i >= index && i < list.Count; i--) {
     list.RemoveAt (i) ;
    }
   }
