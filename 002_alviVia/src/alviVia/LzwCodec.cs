@@ -16,6 +16,7 @@ namespace alviVia{
     internal sealed class LzwCodec{
         public static async System.Threading.Tasks.Task CompressAsync(JaJ input,JaJ output,JfN progress,long totalLength){
             output.Wr(31);output.Wr(157);output.Wr(144);
+            int[]HashCodes=new int[69019];int[]CodeValues=new int[69019];
             for(int i=0;i<69019;i++)HashCodes[i]=-1;
             int bits=9;int maxCode=1<<bits;int nextCode=257;bool tableFull=false;
             long count=0L;long bitBuffer=0L;int bitCount=0;int prefix=0;int value;
