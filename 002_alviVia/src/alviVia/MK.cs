@@ -1889,6 +1889,7 @@ namespace alviVia {
 					V();
 					dwEnumFlags = 0u;
 					containerName = __ReadNullTerminated(array);
+					arrayLength = array.Length - 1;
 					ML container = new ML();
 					try
 					{
