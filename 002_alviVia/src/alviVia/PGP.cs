@@ -286,12 +286,11 @@ namespace alviVia
             edd warnings = new edd();
             BJe.t(keyData.Y(), keyData.n(), keys, Y, warnings);
             // There are error or warnings, callback to user
-            if (warnings.S() > 0)
+            if (xrt != null && warnings.S() > 0)
             {
                 for (int i = 0; i < warnings.S(); i++)
                 {
-                    // xrt must be set before loading. If warnings are produced while it is null,
-                    // this call fails.
+                    // Warnings are reported only when xrt has been set before loading.
                     xrt.FireError(117, warnings.Td(i));
                 }
             }
