@@ -177,8 +177,10 @@ namespace alviVia
 					
 					key.L(keyId);
 					// Only signatures whose issuer matches the first 8 bytes of the primary key's
-					// ID are checked; the rest are accepted without verification.
-					if (keyId.H(bindingSignature.fe(), 8))
+					// ID are checked. If the binding signature is skipped, the state becomes 0 so
+					// it can be checked again.
+					bool bindingMatched = keyId.H(bindingSignature.fe(), 8);
+					if (bindingMatched)
 					{
 						//That's our Public-Key
 						if (!bindingSignature.Qc(key, publicKey))
@@ -203,7 +205,7 @@ namespace alviVia
 					
 					// Reached only if every matching signature passed, since any failure throws
 					// first.
-					state = 2;
+					state = bindingMatched ? 2 : 0;
 				}
 			}
 		}

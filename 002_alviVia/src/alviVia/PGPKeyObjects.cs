@@ -237,8 +237,9 @@ else {
 edM keyId = new edM();
 signingKey.w(keyId);
 // Only signatures whose 8-byte issuer ID matches the signing key are checked; the rest are skipped
-// without error.
-if (keyId.a(bindingSignature.L(), 8)) {
+// without error. If the binding signature is skipped, the status becomes 0 so it can be checked again.
+bool bindingMatched = keyId.a(bindingSignature.L(), 8);
+if (bindingMatched) {
 if (!bindingSignature.n(signingKey, (BJx)key)) {
 throw new ewr(119, "Subkey signature is not valid!");
 }
@@ -254,7 +255,7 @@ throw new ewr(119, "Subkey signature is not valid!");
 }
 }
 
-status = 2;
+status = bindingMatched ? 2 : 0;
 }
 }
 }
