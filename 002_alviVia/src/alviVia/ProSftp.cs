@@ -828,6 +828,9 @@ namespace alviVia {
 			if ((prompt.Length != 0) || ((this.promptPattern != null) && (this.promptPattern.Length > 0))) {
 				while (!IsDone()) {
 					this.e.vb();
+					if (!IsDone() && !this.e.vJ()) {
+						throw new ewr(1001, "Shell open failed: server disconnected before the prompt was received.");
+					}
 				}
 			}
 			// Clears the done flag and buffered output left by the login banner so the first
@@ -865,6 +868,8 @@ namespace alviVia {
 								break;
 							}
 							if (this.isAsync) this.requestId = this.e.rr();
+							this.error = null;
+							this.SetDone(false);
 							byte[] commandBytes = ewa.BU(this.GetCommand());
 							j(commandBytes, 0, commandBytes.Length);
 							this.state = 2;
