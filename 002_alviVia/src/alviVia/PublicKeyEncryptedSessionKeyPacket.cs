@@ -178,7 +178,11 @@ namespace alviVia {
 						ephemeralKey.o(GetField1());
 					}
 
-					TransformEcdhSessionKey(decrypted, false, GetField2(), privateKey, ephemeralKey, fingerprint, kdfParameters);
+					// field2 starts with its one-byte length; only the wrapped key after it is unwrapped.
+					byte[] wrappedField = GetField2();
+					byte[] wrappedKey = new byte[wrappedField.Length > 0 ? wrappedField.Length - 1 : 0];
+					Array.Copy(wrappedField, wrappedField.Length - wrappedKey.Length, wrappedKey, 0, wrappedKey.Length);
+					TransformEcdhSessionKey(decrypted, false, wrappedKey, privateKey, ephemeralKey, fingerprint, kdfParameters);
 				}
 				else {
 					throw new ewr(508, "Unsupported asymmetric algorithm, should not happen!");
@@ -334,8 +338,12 @@ namespace alviVia {
 			}
 			else if (this.publicKeyAlgorithm == 18) {
 				C(field1);
-				// The ECDH wrapped key is stored without the length byte read just before it.
-				a(this.field2, H(1));
+				// The ECDH wrapped key is stored after the length byte read just before it.
+				int wrappedLength = H(1);
+				edM wrappedData = new edM();
+				a(wrappedData, wrappedLength);
+				BJx.w(this.field2, wrappedLength, 1);
+				this.field2.i(wrappedData.Y(), wrappedData.n());
 			}
 		}
 

@@ -113,8 +113,10 @@ namespace alviVia {
 				X(field2);
 			} else if (publicKeyAlgorithm == 18) {
 				X(field1);
-				// The ECDH wrapped key is stored without the length byte read just before it.
-				H(field2, w(1));
+				// The ECDH wrapped key is stored after the length byte read just before it.
+				int wrappedLength = w(1);
+				E(field2, wrappedLength, 1);
+				H(field2, wrappedLength);
 			}
 		}
 
