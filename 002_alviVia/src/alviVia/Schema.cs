@@ -146,7 +146,7 @@ internal sealed class Schema : Jqr
 		{
 			CMStructure item = (CMStructure)structs[i];
 
-			CMStructure type = null;
+			CMStructure type = item;
 			if (!Jwq.j(item.GetRef()))
 			{
 				type = fileMapping.t(item.GetRef());
@@ -154,8 +154,8 @@ internal sealed class Schema : Jqr
 
             for (int j = 0; j < item.GetMergedEntries(); j++)
             {
-				// A composite item without a ref passes a null type to CreateData, which then
-				// dereferences it.
+				// A composite item without a ref passes itself as the type to CreateData, as
+				// AddEntries does for entries.
 				Jtu cell = this.CreateData(item, type, fileMapping, composite.M(), ++dataId);
                 composite.w(cell);
             }
