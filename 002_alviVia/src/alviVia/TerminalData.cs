@@ -34,6 +34,10 @@ namespace alviVia {
     // Local Helpers
     private bool IsSequenceEnd(byte value) {
       // A double quote toggles quoting. Terminator bytes inside quotes never end the sequence.
+      if ((this.sequence.D()) == 2) {
+        byte first = this.sequence.H()[0];
+        if (first == ((byte)40) || first == ((byte)41)) { Report(first == ((byte)40) ? ("Font Set G0") : ("Font Set G1")); return true; }
+      }
       if (value == ((byte)34)) inQuotes = !inQuotes;
       if (inQuotes) return false;
       // Title-setting sequences ignore the usual terminators and end only at byte 7 (BEL).
@@ -66,10 +70,10 @@ namespace alviVia {
         else if (IsSequence(("[?25l"))) name = ("Text Cursor Enable Mode Hide");
       }
       else if ((value) == 40) {
-        if (IsSequence(("("))) name = ("Font Set G0");
+        if (IsSequence(("("))) return false;
       }
       else if ((value) == 41) {
-        if (IsSequence((")"))) name = ("Font Set G1");
+        if (IsSequence((")"))) return false;
       }
       else if ((value) == 72) {
         if (IsSequence("H")) name = ("Set Tab");
