@@ -238,11 +238,11 @@ namespace alviVia
 				{
 					System.Security.Cryptography.X509Certificates.X509Certificate2 x509Certificate2 = TrustList.ToX509Certificate((No)chainCertificates.E(i));
 					x509Chain.ChainPolicy.ExtraStore.Add(x509Certificate2);
-					issuerNames.Add(x509Certificate2.Issuer);
+					issuerNames.Add(x509Certificate2.Thumbprint);
 				}
 				x509Chain.ChainPolicy.RevocationMode = System.Security.Cryptography.X509Certificates.X509RevocationMode.Online;
 				x509Chain.ChainPolicy.RevocationFlag = System.Security.Cryptography.X509Certificates.X509RevocationFlag.EndCertificateOnly;
-				x509Chain.ChainPolicy.VerificationFlags = System.Security.Cryptography.X509Certificates.X509VerificationFlags.AllFlags;
+				x509Chain.ChainPolicy.VerificationFlags = System.Security.Cryptography.X509Certificates.X509VerificationFlags.AllowUnknownCertificateAuthority | System.Security.Cryptography.X509Certificates.X509VerificationFlags.IgnoreEndRevocationUnknown | System.Security.Cryptography.X509Certificates.X509VerificationFlags.IgnoreCertificateAuthorityRevocationUnknown | System.Security.Cryptography.X509Certificates.X509VerificationFlags.IgnoreRootRevocationUnknown;
 				if (!x509Chain.Build(x509Certificate))
 				{
 					throw new Jqo(690, "Failed to build certificate chain.");
@@ -251,13 +251,16 @@ namespace alviVia
 				{
 					System.Security.Cryptography.X509Certificates.X509Certificate2 certificate = x509Chain.ChainElements[x509Chain.ChainElements.Count - 1].Certificate;
 					bool flag = false;
-					for (int j = 0; j < issuerNames.Count; j++)
+					for (int j = 0; j < issuerNames.Count && !flag; j++)
 					{
 						string text = (string)issuerNames.E(j);
-						if (Na.gX(certificate.Issuer, text))
+						for (int k = 0; k < x509Chain.ChainElements.Count; k++)
 						{
-							flag = true;
-							break;
+							if (string.Equals(x509Chain.ChainElements[k].Certificate.Thumbprint, text, StringComparison.OrdinalIgnoreCase))
+							{
+								flag = true;
+								break;
+							}
 						}
 					}
 					if (!flag)
