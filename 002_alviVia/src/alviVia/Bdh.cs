@@ -525,7 +525,7 @@ namespace alviVia {
 
       if (this.Bo()) {
         for (int i = 0; i < this.BV(); i++) {
-          h2.aa(this.B(i));
+          h2.aa((Bdi)this.B(i).Clone());
         }
       }
       else {

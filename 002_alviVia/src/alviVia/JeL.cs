@@ -546,7 +546,7 @@ retVal.subFieldIndex = subFieldIndex;
 retVal.g(this.useIdentifier);
 if(this.w()){
 for(int x = 0; x < this.L(); x++){
-retVal.u(o(x));
+retVal.u((Jeg)o(x).Clone());
 }
 }
 else{

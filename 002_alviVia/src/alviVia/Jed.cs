@@ -628,9 +628,7 @@ namespace alviVia {
     copy.P(useDescription);
     if (V()) {
       for (int index = 0; index < base.i(); index++) {
-		// The same component objects are added to the copy, not cloned, so the copy shares its
-		// children with the original.
-		copy.V(u(index));
+		copy.V((Jeg)u(index).Clone());
       }
     }
     else {

@@ -988,7 +988,7 @@ internal sealed class Bdi : ElementContainer {
         copy.SetUseDescription(this.useDescription);
         if (IsComposite()) {
             for (int index = 0; index < GetChildCount(); index++) {
-                copy.AddComponent(GetChild(index));
+                copy.AddComponent((ElementValue)GetChild(index).Clone());
             }
         }
         else {
