@@ -203,6 +203,7 @@ namespace alviVia
       {
         throw new ewr(304, "Error closing file \"" + path + "\".");
       }
+      bool first = fileIndex == 0;
       if (path.IndexOf("?", StringComparison.Ordinal) > 0)
       {
         numbered = true;
@@ -227,9 +228,9 @@ namespace alviVia
         fileIndex++;
       }
       bool exists = (new Bhq(path)).pp();
-      // Only a missing first file is an error. fileIndex is already incremented for numbered
-      // paths, so this check applies to unnumbered paths only.
-      if (fileIndex == 0 && !exists)
+      // Only a missing first file is an error. first is taken before fileIndex is incremented, so
+      // this check applies to numbered and unnumbered paths alike.
+      if (first && !exists)
       {
         throw new ewr(4, "File \"" + path + "\" does not exist.");
       }
@@ -242,7 +243,7 @@ namespace alviVia
         // An open failure after the first file ends the series. stream becomes null, so vW returns
         // -1 and vA returns 0 from then on. The index is stepped back to count only files actually
         // opened.
-        if (fileIndex > 0)
+        if (!first)
         {
           stream = null;
           numbered = false;
