@@ -907,7 +907,7 @@ namespace alviVia {
             }
             // State 1 means the IV is being collected across calls for a decrypt. An encrypt call
             // arriving in that state starts over.
-            if (!encrypt && streamState == 1) {
+            if (encrypt && streamState == 1) {
                 streamState = 0;
             }
 
