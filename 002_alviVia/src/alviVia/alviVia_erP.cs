@@ -98,11 +98,12 @@ namespace alviVia
 		{
 			try
 			{
-				// Write errors in this path are swallowed.
+				// Write errors in this path are passed on to the caller.
 				this.t.M(data, length);
 			}
 			catch (IOException)
 			{
+				throw;
 			}
 		}
 	}

@@ -1315,6 +1315,7 @@ namespace alviVia {
 				try {
 					next.Wh(data, offset, count);
 				} catch (System.Exception ) {
+					throw;
 				}
 			}
 			W += count;
