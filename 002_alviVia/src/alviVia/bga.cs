@@ -168,9 +168,8 @@ namespace alviVia {
         logLevel = (int) setting.Oh();
       }
       else {
-        // Names not handled here fall through to the base class; the empty string returned below
-        // is the answer for every write.
-        base.TO(setting);
+        // Names not handled here fall through to the base class, and its answer is returned.
+        return base.TO(setting);
       }
       return "";
     }
@@ -270,7 +269,7 @@ namespace alviVia {
 
     /// <summary>
     /// On each timer tick, an armed deadline that has passed drops the partial block by returning
-    /// to state 0. Any output file stream opened for that block is not closed here.
+    /// to state 0. Any output file stream opened for that block is closed here.
     /// </summary>
     internal override void Tf(int interval) {
       base.Tf(interval);
@@ -279,6 +278,18 @@ namespace alviVia {
         FireError(671, "Receive Timeout. Server failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
         receiveState = (int) 0;
         receiveDeadline = -1;
+        if (outputFileStream != null) {
+          try {
+            try {
+              outputFileStream.vQ();
+            }
+            catch (Exception) {
+            };
+          }
+          finally {
+            outputFileStream = null;
+          };
+        }
       }
     }
 
