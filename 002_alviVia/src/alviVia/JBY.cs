@@ -198,9 +198,20 @@ namespace alviVia {
         }
 
         public void eA() {
+            pendingAck.V();
             timeoutDeadline = -1L;
             bytesReceived = -1L;
             receiveState = 0;
+            if (outputFileStream != null) {
+                try {
+                    outputFileStream.QN();
+                }
+                catch (System.Exception) {
+                }
+                finally {
+                    outputFileStream = null;
+                }
+            }
         }
 
         public override async System.Threading.Tasks.Task W(int code, string description) {

@@ -137,6 +137,7 @@ namespace alviVia {
         FireError(671, "Receive Timeout. Server failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
         receiveState = 0;
         receiveDeadline = -1;
+        pendingBytes.V();
         if (outputFileStream != null) {
           try {
             outputFileStream.QN();

@@ -269,7 +269,8 @@ namespace alviVia {
 
     /// <summary>
     /// On each timer tick, an armed deadline that has passed drops the partial block by returning
-    /// to state 0. Any output file stream opened for that block is closed here.
+    /// to state 0. Any output file stream opened for that block is closed here, and bytes held
+    /// for the ACK/NAK comparison are dropped.
     /// </summary>
     internal override void Tf(int interval) {
       base.Tf(interval);
@@ -278,6 +279,7 @@ namespace alviVia {
         FireError(671, "Receive Timeout. Server failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
         receiveState = (int) 0;
         receiveDeadline = -1;
+        ackBuffer.Ox();
         if (outputFileStream != null) {
           try {
             try {
@@ -371,6 +373,13 @@ namespace alviVia {
               else {
                 // start of a data block; open the output file if one is set
                 a();
+                if (outputFileStream != null) {
+                  try {
+                    outputFileStream.vQ();
+                  } catch (Exception) {
+                  };
+                  outputFileStream = null;
+                }
                 if (g().Length > 0) {
                   outputFileStream = new BSC(g());
                 }

@@ -145,6 +145,13 @@ namespace alviVia {
               else {
                 // start of a data block; open the output file if one is set
                 server.q(base.S());
+                if (outputFileStream != null) {
+                  try {
+                    outputFileStream.vQ();
+                  } catch (Exception) {
+                  };
+                  outputFileStream = null;
+                }
                 if (j().Length > 0) {
                   outputFileStream = new BSC(j());
                 }
@@ -251,13 +258,21 @@ namespace alviVia {
     }
 
     /// <summary>
-    /// Called by the server timer when the deadline has passed; it drops the partial block but
-    /// leaves any output file and the ackBuffer contents as they are.
+    /// Called by the server timer when the deadline has passed; it drops the partial block and
+    /// the ackBuffer contents and closes any output file opened for the block.
     /// </summary>
     public void i() {
+      ackBuffer.Ox();
       receiveDeadline = -1;
       bytesReceived = -1;
       receiveState = 0;
+      if (outputFileStream != null) {
+        try {
+          outputFileStream.vQ();
+        } catch (Exception) {
+        };
+        outputFileStream = null;
+      }
     }
 
     public override void QU(int code, String description) {
