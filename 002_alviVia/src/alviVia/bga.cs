@@ -380,7 +380,7 @@ namespace alviVia {
                   };
                   outputFileStream = null;
                 }
-                if (g().Length > 0) {
+                if (L() == null && g().Length > 0) {
                   outputFileStream = new BSC(g());
                 }
                 // Skips the start byte that offset was left on. The following bytes are payload,

@@ -152,7 +152,7 @@ namespace alviVia {
                   };
                   outputFileStream = null;
                 }
-                if (j().Length > 0) {
+                if (Y() == null && j().Length > 0) {
                   outputFileStream = new BSC(j());
                 }
                 // Steps past the start byte, which is not payload.
