@@ -143,6 +143,9 @@ namespace alviVia {
           switch (((JCh) this).R) {
             case StateIdle:
               if (JqY.bL(t())) {
+                if (!((JCh) this).j) {
+                  ((JCh) this).R = StateDone;
+                }
                 break;
               }
               if (((JCh) this).j) {
