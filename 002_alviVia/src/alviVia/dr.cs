@@ -522,7 +522,7 @@ namespace alviVia {
 			if (useCofactor && curve.dcx > 1) {
 				tY t0 = new tY();
 				tY.D(ref t0, scalar);
-				for (int i = 2; i < curve.dcx; i++) {
+				for (int i = 1; i < curve.dcx; i++) {
 					tY.x(scalar, t0, scalar);
 				}
 			}
