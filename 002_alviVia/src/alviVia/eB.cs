@@ -629,6 +629,7 @@ namespace alviVia {
         /// </summary>
         public virtual async Task w(String host, int port) {
             try {
+                this.stopReconnect = false;
                 this.S(host);
                 this.C(port);
                 await this.r(true);
@@ -1246,7 +1247,13 @@ namespace alviVia {
                     Kf reader = new Kf(keyBlob);
                     return reader.Yo();
                 }
-                if (this.EJ() == 4 && (JqY.bL(preferred) || JqY.KQ(alg, "ssh-ed448"))) {
+                if (this.EJ() == 4 && JqY.bL(preferred)) {
+                    // With no preference list the name is read from the key blob, so it matches
+                    // the curve of the key.
+                    Kf edReader = new Kf(this.bS(this.JU()));
+                    return edReader.Yo();
+                }
+                if (this.EJ() == 4 && JqY.KQ(alg, "ssh-ed448")) {
                     return "ssh-ed448";
                 }
                 if (this.EJ() == 4 && (JqY.bL(preferred) || JqY.KQ(alg, "ssh-ed25519"))) {
@@ -2177,7 +2184,7 @@ namespace alviVia {
                 byte[] caExponent = ab_0.YW();
                 byte[] caModulus = ab_0.YW();
                 long now = JqY.j();
-                if ((now < validAfter) || (now > validBefore)) {
+                if ((unchecked((ulong)now) < unchecked((ulong)validAfter)) || (unchecked((ulong)now) > unchecked((ulong)validBefore))) {
                     OY("The server host key is expired.(valid after: " + this.FormatTimestamp(validAfter) + "  valid before: " + this.FormatTimestamp(validBefore) + ").");
                     alviVia.Jq.l(result, "Result", "False");
                 } else {
