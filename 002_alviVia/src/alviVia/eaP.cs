@@ -78,7 +78,7 @@ internal sealed class eaP {
                     hasOutput = false;
                 }
                 else {
-                    buffer.Ap(data, offset + needed, length - needed);
+                    buffer.Ap(data, offset + needed, offset + length);
                     outputBuffer = buffer.V();
                     outputOffset = 0;
                     outputLength = outputBuffer.Length;
