@@ -1051,7 +1051,7 @@ namespace alviVia {
         reader.uQ(T);
         reader.uD(GetSignerCerts());
         reader.uu(verifyCertChain);
-        reader.w(tp(wyv), inputStream);
+        reader.w(tp(wyu), inputStream);
         tv(reader.P());
         wzi = reader.B();
         wyy = reader.ln();
