@@ -92,13 +92,22 @@ internal sealed class Jhq : oN {
 		decompressor.t(data, offset, count);
 
 		int len = 0;
+		bool sent = false;
 		byte[] buffer = new byte[65536];
 		while ((len = Jor.o<int>(decompressor.i(buffer, 0, buffer.Length))) > 0)
 		{
+			sent = true;
 			if( this.dataMode )
                 owner.As(buffer, 0, len, complete);
             else
       			owner.bJ(buffer, 0, len, complete);
+		}
+		if (complete && !sent)
+		{
+			if( this.dataMode )
+				owner.As(buffer, 0, 0, true);
+			else
+				owner.bJ(buffer, 0, 0, true);
 		}
 	}
 
@@ -106,13 +115,22 @@ internal sealed class Jhq : oN {
 		await decompressor.F(data, offset, count);
 
 		int len = 0;
+		bool sent = false;
 		byte[] buffer = new byte[65536];
 		while ((len = await decompressor.i(buffer, 0, buffer.Length)) > 0)
 		{
+			sent = true;
 			if( this.dataMode )
 				await owner.Ac(buffer, 0, len, complete);
 			else
 				await owner.bp(buffer, 0, len, complete);
+		}
+		if (complete && !sent)
+		{
+			if( this.dataMode )
+				await owner.Ac(buffer, 0, 0, true);
+			else
+				await owner.bp(buffer, 0, 0, true);
 		}
 	}
 
@@ -121,6 +139,12 @@ internal sealed class Jhq : oN {
 		if (data != null) j(data, 0, data.Length);
 		if (inputLength > 0) {
 			decompress(inputBuffer, 0, inputLength, true);
+		}
+		else if (this.dataMode) {
+			owner.As(inputBuffer, 0, 0, true);
+		}
+		else {
+			owner.bJ(inputBuffer, 0, 0, true);
 		}
 		// If the processor has not set q after the final flush, the stream is reported as
 		// incomplete with code 447.
@@ -135,6 +159,12 @@ internal sealed class Jhq : oN {
 		if (data != null) j(data, 0, data.Length);
 		if (inputLength > 0) {
 			await decompressAsync(inputBuffer, 0, inputLength, true);
+		}
+		else if (this.dataMode) {
+			await owner.Ac(inputBuffer, 0, 0, true);
+		}
+		else {
+			await owner.bp(inputBuffer, 0, 0, true);
 		}
 		if (!processor.q) {
 			throw new JSN(447, "No more data.");

@@ -30,13 +30,13 @@ namespace alviVia
         /// Drains the inflater in 64 KB chunks until it produces nothing. alternateOutput chooses
         /// Wb or Ws, and every chunk carries the same last flag.
         /// </summary>
-        private void Decompress(byte[] data, int offset, int length, bool last) { this.inflater.V(data, offset, length); int produced = 0; byte[] chunk = new byte[65536]; while ((produced = this.inflater.j(chunk, 0, chunk.Length)) > 0) { if (this.alternateOutput) { this.output.Wb(chunk, 0, produced, last); } else { this.output.Ws(chunk, 0, produced, last); } } }
+        private void Decompress(byte[] data, int offset, int length, bool last) { this.inflater.V(data, offset, length); int produced = 0; bool sent = false; byte[] chunk = new byte[65536]; while ((produced = this.inflater.j(chunk, 0, chunk.Length)) > 0) { sent = true; if (this.alternateOutput) { this.output.Wb(chunk, 0, produced, last); } else { this.output.Ws(chunk, 0, produced, last); } } if (last && !sent) { if (this.alternateOutput) { this.output.Wb(chunk, 0, 0, true); } else { this.output.Ws(chunk, 0, 0, true); } } }
         /// <summary>
         /// Order matters: PEM leftovers go through the parser first, then the final buffered batch
         /// is inflated with last set to true. After that the parser must report complete (x),
         /// otherwise 447 is thrown.
         /// </summary>
-        public void E() { byte[] remaining = this.pemDetector.rG(); if (remaining != null) k(remaining, 0, remaining.Length); if (this.bufferedCount > 0) { this.Decompress(this.buffer, 0, this.bufferedCount, true); } if (!this.parser.x) { throw new eaN(447, "No more data."); } this.inflater.S(); }
+        public void E() { byte[] remaining = this.pemDetector.rG(); if (remaining != null) k(remaining, 0, remaining.Length); if (this.bufferedCount > 0) { this.Decompress(this.buffer, 0, this.bufferedCount, true); } else if (this.alternateOutput) { this.output.Wb(this.buffer, 0, 0, true); } else { this.output.Ws(this.buffer, 0, 0, true); } if (!this.parser.x) { throw new eaN(447, "No more data."); } this.inflater.S(); }
 
         private eaS output = null;
         private ehB parser = null;
