@@ -294,6 +294,9 @@ namespace alviVia
 					} catch (IOException) {
 						E("Could not open file for read.", 111, index, fileName);
 						return true;
+					} catch (UnauthorizedAccessException) {
+						E("Could not open file for read.", 111, index, fileName);
+						return true;
 					}
 
 					return false;

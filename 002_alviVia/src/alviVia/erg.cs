@@ -330,6 +330,11 @@ namespace alviVia
                     Y("Could not open file for read.", 111, index, path);
                     return true;
                 }
+                catch (System.UnauthorizedAccessException)
+                {
+                    Y("Could not open file for read.", 111, index, path);
+                    return true;
+                }
 
                 return false;
             }
@@ -497,16 +502,20 @@ namespace alviVia
                     new Bhq(path);
 
             try {
+                string baseName = baseFile.hI();
+                if (!baseName.EndsWith(erx.xms.ToString(), System.StringComparison.Ordinal) &&
+                    !baseName.EndsWith("/", System.StringComparison.Ordinal)) baseName += erx.xms;
+                string fileName = file.hI() + erx.xms;
                 if (S()) {
                     return
-                        file.hI().ToLower(System.Globalization.CultureInfo.InvariantCulture).
-                            StartsWith(baseFile.hI().ToLower(System.Globalization.CultureInfo.InvariantCulture),
+                        fileName.ToLower(System.Globalization.CultureInfo.InvariantCulture).
+                            StartsWith(baseName.ToLower(System.Globalization.CultureInfo.InvariantCulture),
                                 System.StringComparison.Ordinal);
                 }
 
                 return
-                    file.hI().
-                        StartsWith(baseFile.hI(), System.StringComparison.Ordinal);
+                    fileName.
+                        StartsWith(baseName, System.StringComparison.Ordinal);
             }
             catch (System.IO.IOException) {
             }
