@@ -395,7 +395,7 @@ namespace alviVia {
         if (output != null) {
           output.Wr(linkHeader);
         }
-        if (r) {
+        if (!useGzip && !useBzip2 && r) {
           P(linkHeader, linkHeader.Length, muu, mus);
         }
         return;
@@ -533,7 +533,7 @@ namespace alviVia {
         if (output != null) {
           output.Wr(linkHeader);
         }
-        if (r) {
+        if (!useGzip && !useBzip2 && r) {
           P(linkHeader, linkHeader.Length, muu, mus);
         }
         return;

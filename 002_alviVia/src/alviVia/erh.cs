@@ -566,7 +566,7 @@ namespace alviVia {
 				if (output != null) {
 					output.vK(header);
 				}
-				if (m) {
+				if (!gzip && !bzip2 && m) {
 					this.o(header, header.Length, ((erx) this).G, xmv);
 				}
 			} else {
@@ -634,7 +634,7 @@ namespace alviVia {
 					// Tracks how much padding completes the current 512-byte block. A result of
 					// 512 means the data already ended on a block boundary, which is corrected
 					// after the loop.
-					padding = 512 - ((padding + read) % 512);
+					padding = 512 - ((512 - padding + read) % 512);
 					Tf(0);
 				}
 				stream.vQ();
