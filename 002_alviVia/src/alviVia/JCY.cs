@@ -776,7 +776,7 @@ namespace alviVia
 					{
 						string[] directoryModes = new string[] { dirPermissions };
 						h.N(W, 0, item.d, "", item.w, directoryModes);
-						await UC(JqY.UF("D" + directoryModes[0] + " 0 " + QuoteIfNeeded(item.O) + Jqf.f));
+						await UC(JqY.UF("D" + directoryModes[0] + " 0 " + item.O + Jqf.f));
 					}
 					else
 					{
@@ -799,7 +799,7 @@ namespace alviVia
 						throw new Jqo(1103, "SCP protocol error. " + timesReply + ".");
 					}
 				}
-				string header = "C" + fileModes[0] + " " + item.mpp + " " + QuoteIfNeeded(item.w) + Jqf.f;
+				string header = "C" + fileModes[0] + " " + item.mpp + " " + item.w + Jqf.f;
 				await UC(JqY.UF(header));
 				string headerReply = await ReadResponse(false);
 				if (!JqY.bL(headerReply))
@@ -845,9 +845,14 @@ namespace alviVia
 					throw;
 				}
 				// A count of zero still goes on, so a file that stops short of its declared size
-				// sends nothing more; only a negative count returns without sending.
+				// sends nothing more; a negative count returns without sending, or ends the file
+				// when its declared size is already sent, as for an empty file.
 				if (count < 0)
 				{
+					if (bytesTransferred >= fileSize)
+					{
+						goto FileEnd;
+					}
 					return;
 				}
 				await o(buffer, 0, count);
@@ -869,6 +874,7 @@ namespace alviVia
 				{
 					return;
 				}
+				FileEnd:
 				h.cb(W, 0, item.d, item.w, item.g);
 				await UC(acknowledgement);
 				await ReadResponse(false);

@@ -331,6 +331,20 @@ namespace alviVia
                 if (!((this.e == null || this.e.vJ()) && !this.dC()) || this.e.F())
                 {
                     // if disconnected due to som other error, then stop
+                    lock (x)
+                    {
+                        if (this.activeStream != null && createdLocalFile)
+                        {
+                            try
+                            {
+                                this.activeStream.vQ();
+                            }
+                            catch (IOException)
+                            {
+                            }
+                            this.activeStream = null;
+                        }
+                    }
                     break;
                 }
 
@@ -829,6 +843,11 @@ namespace alviVia
             {
                 if (uploadQueue.Count == 0 || this.e.F())
                 {
+                    if (uploadQueue.Count == 0 && !this.dC())
+                    {
+                        this.Yd();
+                        while (!this.dC()) this.e.vb();
+                    }
                     break;
                 }
 
@@ -858,7 +877,7 @@ namespace alviVia
                                     this.e.r(base.j, 0, current.xjz, "", current.L, perms);
                                     // Directories are sent with size 0; the event handler may
                                     // change perms[0] before the header is built.
-                                    header = "D" + perms[0] + " 0 " + Quote(current.E) + ewo.E;
+                                    header = "D" + perms[0] + " 0 " + current.E + ewo.E;
 
                                     this.tv(ewa.By(header));
                                 }
@@ -892,9 +911,9 @@ namespace alviVia
                                     }
                                 }
 
-                                // The file header carries mode, byte count and quoted name, such
+                                // The file header carries mode, byte count and name, such
                                 // as "C0600 12 a.txt".
-                                string fileHeader = "C" + perms[0] + " " + current.Y.ToString() + " " + Quote(current.L) + ewo.E;
+                                string fileHeader = "C" + perms[0] + " " + current.Y.ToString() + " " + current.L + ewo.E;
                                 this.tv(ewa.By(fileHeader));
 
                                 string response = ReadLine(false);
@@ -944,14 +963,17 @@ namespace alviVia
                             {
                                 read = current.b.Af(buffer, 0, buffer.Length);
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
+                                throw new ewr(ex);
                             }
 
-                            // A negative count marks end of stream; a read error leaves read at 0
-                            // and sends nothing.
+                            // A negative count marks end of stream; a read error ends the entry
+                            // with an error.
                             if (read < 0)
                             {
+                                if (bytesTransferred >= fileSize)
+                                    goto FileEnd;
                                 goto case 5;
                             }
 
@@ -977,6 +999,7 @@ namespace alviVia
                             if (bytesTransferred < fileSize)
                                 break;
 
+                            FileEnd:
                             this.e.bb(base.j, 0, current.xjz, current.L, current.V);
 
                             // The closing zero byte marks the end of data, and the server's reply

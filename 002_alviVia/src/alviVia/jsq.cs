@@ -361,7 +361,7 @@ internal sealed partial class JSq : eB
                   this.D( 0, localPath, "", remotePath, permissions);
                   // Directory record: mode, size 0, then the name. Permissions come back from the
                   // listener, which may change them.
-                  string command = "D" + permissions[0] + " 0 " + JSq.QuoteIfNeeded( name) + "\n";
+                  string command = "D" + permissions[0] + " 0 " + name + "\n";
                   await this.n( this.ldi, JqY.UF( command));
                   await this.UploadDirectory( mask, localPath, remotePath);
                   await this.n( this.ldi, JqY.UF( "E\n"));
@@ -441,7 +441,7 @@ internal sealed partial class JSq : eB
             throw new Jqo( 1103, "SCP protocol error. " + timesReply + ".");
       }
 
-      string header = "C" + permissions[0] + " " + size.ToString() + " " + JSq.QuoteIfNeeded( remoteName) + "\n";
+      string header = "C" + permissions[0] + " " + size.ToString() + " " + remoteName + "\n";
       await this.n( this.ldi, JqY.UF( header));
       string reply = await this.ReadResponse();
       if ( !JSq.IsEmpty( reply))
