@@ -33,17 +33,17 @@ namespace alviVia {
 
     // Local Helpers
     private bool IsSequenceEnd(byte value) {
-      // A double quote toggles quoting. Terminator bytes inside quotes never end the sequence.
       if ((this.sequence.D()) == 2) {
         byte first = this.sequence.H()[0];
         if (first == ((byte)40) || first == ((byte)41)) { Report(first == ((byte)40) ? ("Font Set G0") : ("Font Set G1")); return true; }
       }
-      if (value == ((byte)34)) inQuotes = !inQuotes;
-      if (inQuotes) return false;
       // Title-setting sequences ignore the usual terminators and end only at byte 7 (BEL).
       if (this.sequence.V(oscTitle) || this.sequence.V(oscWindowTitle)) {
         return ((value) == 7);
       }
+      // A double quote toggles quoting. Terminator bytes inside quotes never end the sequence.
+      if (value == ((byte)34)) inQuotes = !inQuotes;
+      if (inQuotes) return false;
       string name = "";
       if ((value) == 99) {
         if (IsSequence(("c"))) name = ("Reset Device");
@@ -149,8 +149,8 @@ namespace alviVia {
         if(this.HasParameters()) name = ("Erase Character");
       }
 	  else {
-		// Any byte that is not a listed terminator continues the sequence.
-		return false;
+		// Any other final byte of a control sequence ends it; other bytes continue the sequence.
+		if (value < 64 || value > 126 || this.sequence.D() < 2 || !this.HasParameters()) return false;
 	  }
 	  
       // A known terminator always ends the sequence, even when its content matches no named form.

@@ -71,15 +71,22 @@ namespace alviVia
 
         private bool IsSequenceEnd(byte value)
         {
-            // Quotes toggle a mode in which no byte can end the sequence.
-            if (value == '"') inQuotes = !inQuotes;
-            if (inQuotes) return false;
+            // A character-set designation ends at the byte after '(' or ')'.
+            if (this.sequence.j() == 2 && (this.sequence.V()[0] == '(' || this.sequence.V()[0] == ')'))
+            {
+                Report(this.sequence.V()[0] == '(' ? "Font Set G0" : "Font Set G1");
+                return true;
+            }
 
             // Title sequences run until a bell byte, whatever characters they contain.
             if (this.sequence.OA(titleAndIconSequence) || this.sequence.OA(titleSequence))
             {
                 return value == '\u0007';
             }
+
+            // Quotes toggle a mode in which no byte can end the sequence.
+            if (value == '"') inQuotes = !inQuotes;
+            if (inQuotes) return false;
             string description = "";
 
             switch ((char)value)
@@ -109,10 +116,10 @@ namespace alviVia
                     else if (Matches("[?25l")) description = "Text Cursor Enable Mode Hide";
                     break;
                 case '(':
-                    if (Matches("(")) description = "Font Set G0";
+                    if (Matches("(")) return false;
                     break;
                 case ')':
-                    if (Matches(")")) description = "Font Set G1";
+                    if (Matches(")")) return false;
                     break;
                 case 'H':
                     if (Matches("H")) description = "Set Tab";
@@ -184,8 +191,9 @@ namespace alviVia
                 case 'X':
                     if (IsControlSequence()) description = "Erase Character";
                     break;
-                // Any other byte does not end the sequence, so it keeps collecting.
+                // Any other final byte of a control sequence ends it; other bytes keep collecting.
                 default:
+                    if (value >= 0x40 && value <= 0x7E && this.sequence.j() > 1 && IsControlSequence()) break;
                     return false;
             }
 
