@@ -371,12 +371,11 @@ namespace alviVia
 
 									if (this.codec != null)
 									{
-										// With a codec, the buffer is replaced by the encoded
-										// output. Its whole length is sent, not the count read,
-										// since encoding changes the size.
-										buffer = this.codec.B(buffer, 0, read);
+										// With a codec, the encoded output is sent whole, not
+										// the count read, since encoding changes the size.
+										byte[] encoded = this.codec.B(buffer, 0, read);
 
-										k(buffer, 0, buffer.Length, 3);
+										k(encoded, 0, encoded.Length, 3);
 									}
 									else
 									{
@@ -431,6 +430,11 @@ namespace alviVia
 
 		public override void QU(int code, string description)
 		{
+			if (this.pendingLine != null)
+			{
+				owner.a(this.pendingLine, this.transferMode);
+				this.pendingLine = null;
+			}
 			// Mode 2 already fired its own end event in the upload path, so it is not fired twice
 			// here.
 			if (this.transferMode != 2)

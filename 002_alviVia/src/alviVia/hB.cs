@@ -275,8 +275,8 @@ namespace alviVia
             {
               // The filter may change the length, so the filtered buffer is sent in full rather
               // than bytesRead bytes.
-              buffer = await crlFilter.R(buffer, 0, bytesRead);
-              await P(buffer, 0, buffer.Length, 3);
+              byte[] filtered = await crlFilter.R(buffer, 0, bytesRead);
+              await P(filtered, 0, filtered.Length, 3);
             }
             else
             {
@@ -320,6 +320,11 @@ namespace alviVia
 
     public override async Task W(int offset, string text)
     {
+      if (partialLine != null)
+      {
+        parent.M(partialLine, EventStatus);
+        partialLine = null;
+      }
       if (EventStatus != 2)
       {
         parent.FireEndTransfer(1);
