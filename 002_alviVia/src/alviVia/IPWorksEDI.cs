@@ -568,6 +568,7 @@ namespace alviVia
 		public void j(string line)
 		{
 			Bhz tokenizer = new Bhz(line, " ;");
+			this.fileTime = "";
 			// Stops at whichever runs out first, the field names or the tokens in the line. Extra
 			// tokens are ignored.
 			for (int i = 0; i < fieldNames.Length && tokenizer.i(); i++)

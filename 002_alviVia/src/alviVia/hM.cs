@@ -66,6 +66,7 @@ namespace alviVia
     public void R(String line)
     {
       Joh dictionary = new Joh(line, " ;");
+      this.getModDate = "";
       // Stops at whichever runs out first, the key names or the line's tokens, so extra tokens are
       // ignored.
       for (int i = 0; (i < fieldNames.Length) && dictionary.i(); i++)
@@ -79,7 +80,7 @@ namespace alviVia
         else if (JqY.KQ(s2, "filetime"))
         {
           // A date spread over several tokens, with more than one "filetime" key, is joined with
-          // single spaces. It is never cleared, so one parser accumulates dates across lines.
+          // single spaces. It is cleared at the start of each line.
           if (this.getModDate.Length > 0)
           {
             this.getModDate += " ";
