@@ -115,7 +115,7 @@ private struct AutoProxyOptions {
   public UInt32 AutoDetectFlags;
   [MarshalAs(UnmanagedType.LPWStr)]
   public string AutoConfigUrl;
-  public UInt32 Reserved1;
+  public IntPtr Reserved1;
   public UInt32 Reserved2;
   public bool AutoLogonIfChallenged;
  }
@@ -196,6 +196,7 @@ private struct ProxyResultEntry   {
   UInt32 notificationFlags,
   UInt32 reserved);
 static bool resolveCompleted = false;
+ private static StatusCallback resolverCallback;
 
 
 
@@ -282,7 +283,7 @@ static bool resolveCompleted = false;
     proxy_info.AutoConfigUrl = autoconfig_url;
     proxy_info.AutoDetectFlags = 0;
     proxy_info.AutoLogonIfChallenged = false;
-    proxy_info.Reserved1 = 0;
+    proxy_info.Reserved1 = IntPtr.Zero;
     proxy_info.Reserved2 = 0;
    } else
    {
@@ -293,7 +294,7 @@ static bool resolveCompleted = false;
     proxy_info.AutoConfigUrl = "";
     proxy_info.AutoDetectFlags = WINHTTP_AUTO_DETECT_TYPE_DHCP_AND_DNS_A;
     proxy_info.AutoLogonIfChallenged = true;
-    proxy_info.Reserved1 = 0;
+    proxy_info.Reserved1 = IntPtr.Zero;
     proxy_info.Reserved2 = 0;
    }
 
@@ -307,14 +308,16 @@ static bool resolveCompleted = false;
     WinHttpCreateProxyResolver(proxy_session, ref resolver_session);
     if (resolver_session != IntPtr.Zero)
     {
-     // The delegate is only referenced by this local, so it must stay reachable until the callback
+     // The delegate is also held in a static field, so it stays reachable until the callback
      // has run.
      StatusCallback cb = new StatusCallback(OnResolverStatus);
+     resolverCallback = cb;
      WinHttpSetStatusCallback(resolver_session, cb, (uint)(WINHTTP_CALLBACK_FLAG_REQUEST_ERROR | WINHTTP_CALLBACK_FLAG_GET_PROXY_FOR_URL_COMPLETE), 0);
 
      // Cleared before each request so that a completion left over from an earlier call does not
      // end the wait at once.
      resolveCompleted = false;
+     resolvedProxy = "";
 
      // The call is asynchronous; a true return only means the request was queued, and the answer
      // arrives later through OnResolverStatus on a WinHTTP thread.
@@ -363,8 +366,8 @@ static bool resolveCompleted = false;
  }
  
  /// <summary>
- /// Shared across calls and never reset, so a request with no usable entry returns the previous
- /// result.
+ /// Shared across calls and cleared before each asynchronous request, so a request with no usable
+ /// entry returns "".
  /// </summary>
  private static string resolvedProxy = "";
 
