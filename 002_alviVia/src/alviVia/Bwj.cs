@@ -829,7 +829,7 @@ namespace alviVia
 		}
 		public void TM()
 		{
-			if (ci(BwJ.U))
+			if (ci(BwJ.U) && xzh != null)
 			{
 				xzg.n(".mdn", xzh.j());
 				xzg.i(".mdn", ewY.U);

@@ -835,7 +835,7 @@ namespace alviVia
 
     public void ot()
     {
-      if (xx(gve))
+      if (xx(gve) && gvr != null)
       {
         gvq.M(".mdn", gvr.o());
         gvq.w(".mdn", JY.bin);
@@ -3783,7 +3783,7 @@ namespace alviVia
       }
       
       // Deletes the temporary decoded file once all copies are done.
-      new Jox(fileName).M();
+      if (!string.Equals(fileName, payloadFileName)) new Jox(fileName).M();
     }
     
     private void applyProfile(JPa ab)
