@@ -791,6 +791,7 @@ internal sealed partial class JSq : eB
                catch ( Jqo ex)
                {
                   this.biu = ex;
+                  throw ex;
                }
             }
             finally
