@@ -822,6 +822,10 @@ namespace alviVia {
                         len++;
                         while (bitsLive < 1) {
                             int byteValue = input.vW();
+                            if (byteValue == -1) {
+                                CompressedStreamEof();
+                            }
+
                             bitBuffer = bitBuffer << 8 | byteValue & 255;
                             bitsLive += 8;
                         }
