@@ -23,7 +23,7 @@ namespace alviVia {
 				}
 				// At end of input, any unterminated bytes become the last line, so a trailer with
 				// no newline can still be checked.
-				if (ch == -1) { lastLine = JqY.UC(buffer, 0, length); break; }
+				if (ch == -1) { if (length > 0) lastLine = JqY.UC(buffer, 0, length); break; }
 				else if (ch != 13 && ch != 10) { buffer[length++] = (byte)ch; continue; }
 				else {
 					// Blank lines, including the second byte of a CR LF pair, are skipped.
