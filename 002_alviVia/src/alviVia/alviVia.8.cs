@@ -23,6 +23,7 @@ namespace alviVia
     public eLd(String path, long size, bool allowOverwrite)
     {
       maxSize = size;
+      if (path.IndexOf("?", StringComparison.Ordinal) <= 0) maxSize = 0;
       pathPattern = path;
       overwrite = allowOverwrite;
       OpenNextFile(path);
@@ -43,9 +44,9 @@ namespace alviVia
       }
       written = 0;
       // Numbering applies only when a size limit is set and the '?' is not the first character.
-      // Otherwise the same path is reopened each time the limit is hit. Example: "out??.edi" with
-      // index 3 gives "out03.edi", and index 123 gives "out123.edi", because padding never
-      // truncates.
+      // Otherwise the constructor drops the size limit and a single file is written. Example:
+      // "out??.edi" with index 3 gives "out03.edi", and index 123 gives "out123.edi", because
+      // padding never truncates.
       if (maxSize > 0 && path.IndexOf("?", StringComparison.Ordinal) > 0)
       {
         int start = path.IndexOf("?", StringComparison.Ordinal);

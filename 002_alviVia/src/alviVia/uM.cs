@@ -21,6 +21,7 @@ namespace alviVia {
 		/// </summary>
 		public uM(string name, long size, bool allowOverwrite) {
 			partSize = size;
+			if (name.IndexOf("?", StringComparison.Ordinal) <= 0) partSize = 0;
 			this.fileName = name;
 			overwrite = allowOverwrite;
 			OpenPart(name);
@@ -51,8 +52,8 @@ namespace alviVia {
 					if (path[p] == '?') count++;
 					else break;
 				}
-				// The index only advances when a placeholder was replaced; without one, every part
-				// reopens the same path.
+				// The index only advances when a placeholder was replaced; without one, the
+				// constructor drops the part size and a single file is written.
 				var number = partIndex.ToString() ?? "";
 				while (count > number.Length) number = "0" + number;
 				path = JqY.UO(path, 0, start) + number + JqY.KW(path, start + count);
