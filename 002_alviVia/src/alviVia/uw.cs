@@ -35,6 +35,7 @@ namespace alviVia {
 					throw new Jqo(304, "Error closing file" + " \"" + path + "\"" + ".");
 				}}
 			bool exists;
+			bool first = partIndex == 0;
 			if (path.IndexOf("?", StringComparison.Ordinal) > 0) {
 				numbered = true;
 				int start = path.IndexOf("?", StringComparison.Ordinal), count = 0;
@@ -48,9 +49,9 @@ namespace alviVia {
 				partIndex++;
 			}
 			exists = new Jox(path).j();
-			// The index was already incremented when a placeholder was replaced, so this check
-			// only fires for paths without a placeholder.
-			if (partIndex == 0 && !exists)
+			// The index may already be incremented when a placeholder was replaced, so the first
+			// part is recognised by the index recorded before substitution.
+			if (first && !exists)
 			{
 				throw new Jqo(4, "File " + "\"" + path + "\"" + " does not exist.");
 			}
@@ -60,7 +61,7 @@ namespace alviVia {
 				// Failure on a later part is treated as end of data. The stream is dropped,
 				// numbering stops, and the index is rolled back to the count of parts actually
 				// opened.
-				if (partIndex > 0) {
+				if (!first) {
 					stream = null;
 					numbered = false;
 					partIndex--;
