@@ -374,7 +374,7 @@ namespace nsoftware.IPWorksEDI {
 			alviVia.Bha list = new alviVia.Bha();
 			for (int i = 0; i < Count; i++)
 			{
-				list.Add(this[i].Clone());
+				list.Add(UnwrapHelper(this[i].Clone()));
 			}
 			return new DirEntryList(list, this.readOnly);
 		}

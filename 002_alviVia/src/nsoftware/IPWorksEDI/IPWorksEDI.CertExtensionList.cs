@@ -108,7 +108,7 @@ public sealed class CertExtensionList : ICloneable, System.Collections.Generic.I
     /// </summary>
     public object Clone() {
       alviVia.Bha list = new alviVia.Bha();
-      for(int i=0; i<Count; i++) { list.Add(this[i].Clone()); }
+      for(int i=0; i<Count; i++) { list.Add(UnwrapHelper(this[i].Clone())); }
       return new CertExtensionList(list, readOnly);
     }
 }

@@ -462,7 +462,7 @@ namespace nsoftware.IPWorksEDI {
 			alviVia.Bha list = new alviVia.Bha();
 			for (int i = 0; i < Count; i++)
 			{
-				list.Add(this[i].Clone());
+				list.Add(UnwrapHelper(this[i].Clone()));
 			}
 			return new ValidationErrorDetailList(list, this.readOnly);
 		}
