@@ -120,7 +120,7 @@ public sealed class CargoErrorList : ICloneable, System.Collections.Generic.ILis
     /// </summary>
     public object Clone() {
       alviVia.Bha list = new alviVia.Bha();
-      for(int i=0; i<Count; i++) { list.Add(this[i].Clone()); }
+      for(int i=0; i<Count; i++) { list.Add(UnwrapHelper(this[i].Clone())); }
       return new CargoErrorList(list, readOnly);
     }
 }
