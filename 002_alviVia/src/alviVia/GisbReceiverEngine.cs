@@ -694,9 +694,8 @@ namespace alviVia
 			ue htmlPart = new ue();
 			htmlPart.w("text/html");
 			string str = "<HTML><HEAD><TITLE>Acknowledgement Receipt ";
-			// Reads the first character of the status; an empty requestStatus would throw here, so
-			// this must run after a status has been set.
-			switch (requestStatus[0]) {
+			// Reads the first character of the status; an empty requestStatus counts as an error.
+			switch (requestStatus.Length > 0 ? requestStatus[0] : 'E') {
 			case 'E':
 				str += "Error";
 				break;

@@ -557,7 +557,7 @@ namespace alviVia {
         throw new ewr(651, "Input format field not specified in message.");
       }
 
-      if (inboundPayload.Length == 0) {
+      if (inboundPayload == null || inboundPayload.Length == 0) {
         errString = "EEDM103: Missing data file";
         throw new ewr(651, "Input data field not specified in message.");
       }
@@ -800,7 +800,7 @@ namespace alviVia {
       receiptEntity.i("text/html");
       
       string s = "<HTML><HEAD><TITLE>Acknowledgement Receipt ";
-      switch (errString[0]) {
+      switch (errString.Length > 0 ? errString[0] : 'E') {
         case 'E':
           s += "Error";
           break;
