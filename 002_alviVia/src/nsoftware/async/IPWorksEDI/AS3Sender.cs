@@ -1009,10 +1009,11 @@ namespace nsoftware.@async.IPWorksEDI{
     /// </summary>
     public async Task Abort(CancellationToken cancellationToken) {
       RTKCheck();
+      bool abortGuardTaken = false;
       try {
         // The guard is not taken once the component is disposed, because the semaphore itself has
         // been disposed. The engine call still runs.
-        if (!disposed) await AbortGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await AbortGuard.WaitAsync(cancellationToken); abortGuardTaken = true; }
         ((JY)obj).n(cancellationToken);
         await obj.S();
       }
@@ -1022,7 +1023,7 @@ namespace nsoftware.@async.IPWorksEDI{
       }
       finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) AbortGuard.Release();
+        if (abortGuardTaken && !disposed) AbortGuard.Release();
       }
     }
 
@@ -1032,8 +1033,9 @@ namespace nsoftware.@async.IPWorksEDI{
 
     public async Task ChangeRemotePath(string remotePath, CancellationToken cancellationToken) {
       RTKCheck();
+      bool changeRemotePathGuardTaken = false;
       try {
-        if (!disposed) await ChangeRemotePathGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ChangeRemotePathGuard.WaitAsync(cancellationToken); changeRemotePathGuardTaken = true; }
         ((JY)obj).n(cancellationToken);
         await obj.yc(remotePath);
       }
@@ -1043,7 +1045,7 @@ namespace nsoftware.@async.IPWorksEDI{
       }
       finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) ChangeRemotePathGuard.Release();
+        if (changeRemotePathGuardTaken && !disposed) ChangeRemotePathGuard.Release();
       }
     }
 
@@ -1080,8 +1082,9 @@ namespace nsoftware.@async.IPWorksEDI{
       // query such as "UseFIPSCompliantAPI" with no '=' does not trigger it.
       if (UseFIPSCompliantAPIVar != null && UseFIPSCompliantAPIVar.TrimStart().StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && UseFIPSCompliantAPIVar.IndexOf('=') > 0) M.N(rtk);
       RTKCheck();
+      bool configGuardTaken = false;
       try {
-        if (!disposed) await ConfigGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ConfigGuard.WaitAsync(cancellationToken); configGuardTaken = true; }
         ((JY)obj).n(cancellationToken);
         // All other configuration strings go to the engine under ConfigGuard, and its reply is
         // returned as the result.
@@ -1094,7 +1097,7 @@ namespace nsoftware.@async.IPWorksEDI{
       }
       finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) ConfigGuard.Release();
+        if (configGuardTaken && !disposed) ConfigGuard.Release();
       }
     }
 
@@ -1104,8 +1107,9 @@ namespace nsoftware.@async.IPWorksEDI{
 
     public async Task DeleteFile(string fileName, CancellationToken cancellationToken) {
       RTKCheck();
+      bool deleteFileGuardTaken = false;
       try {
-        if (!disposed) await DeleteFileGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await DeleteFileGuard.WaitAsync(cancellationToken); deleteFileGuardTaken = true; }
         ((JY)obj).n(cancellationToken);
         await obj.yb(fileName);
       }
@@ -1115,7 +1119,7 @@ namespace nsoftware.@async.IPWorksEDI{
       }
       finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) DeleteFileGuard.Release();
+        if (deleteFileGuardTaken && !disposed) DeleteFileGuard.Release();
       }
     }
 
@@ -1129,8 +1133,9 @@ namespace nsoftware.@async.IPWorksEDI{
     /// </summary>
     public async Task GetFileSize(string fileName, CancellationToken cancellationToken) {
       RTKCheck();
+      bool getFileSizeGuardTaken = false;
       try {
-        if (!disposed) await GetFileSizeGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await GetFileSizeGuard.WaitAsync(cancellationToken); getFileSizeGuardTaken = true; }
         ((JY)obj).n(cancellationToken);
         await obj.Ih(fileName);
       }
@@ -1140,7 +1145,7 @@ namespace nsoftware.@async.IPWorksEDI{
       }
       finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) GetFileSizeGuard.Release();
+        if (getFileSizeGuardTaken && !disposed) GetFileSizeGuard.Release();
       }
     }
 
@@ -1150,8 +1155,9 @@ namespace nsoftware.@async.IPWorksEDI{
 
     public async Task GetFileTime(string fileName, CancellationToken cancellationToken) {
       RTKCheck();
+      bool getFileTimeGuardTaken = false;
       try {
-        if (!disposed) await GetFileTimeGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await GetFileTimeGuard.WaitAsync(cancellationToken); getFileTimeGuardTaken = true; }
         ((JY)obj).n(cancellationToken);
         await obj.IZ(fileName);
       }
@@ -1161,7 +1167,7 @@ namespace nsoftware.@async.IPWorksEDI{
       }
       finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) GetFileTimeGuard.Release();
+        if (getFileTimeGuardTaken && !disposed) GetFileTimeGuard.Release();
       }
     }
 
@@ -1175,8 +1181,9 @@ namespace nsoftware.@async.IPWorksEDI{
     /// </summary>
     public async Task ListDirectory(string filesToList, CancellationToken cancellationToken) {
       RTKCheck();
+      bool listDirectoryGuardTaken = false;
       try {
-        if (!disposed) await ListDirectoryGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ListDirectoryGuard.WaitAsync(cancellationToken); listDirectoryGuardTaken = true; }
         ((JY)obj).n(cancellationToken);
         await obj.yA(filesToList);
       }
@@ -1186,7 +1193,7 @@ namespace nsoftware.@async.IPWorksEDI{
       }
       finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) ListDirectoryGuard.Release();
+        if (listDirectoryGuardTaken && !disposed) ListDirectoryGuard.Release();
       }
     }
 
@@ -1196,8 +1203,9 @@ namespace nsoftware.@async.IPWorksEDI{
 
     public async Task ListDirectoryLong(string filesToList, CancellationToken cancellationToken) {
       RTKCheck();
+      bool listDirectoryLongGuardTaken = false;
       try {
-        if (!disposed) await ListDirectoryLongGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ListDirectoryLongGuard.WaitAsync(cancellationToken); listDirectoryLongGuardTaken = true; }
         ((JY)obj).n(cancellationToken);
         await obj.yW(filesToList);
       }
@@ -1207,7 +1215,7 @@ namespace nsoftware.@async.IPWorksEDI{
       }
       finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) ListDirectoryLongGuard.Release();
+        if (listDirectoryLongGuardTaken && !disposed) ListDirectoryLongGuard.Release();
       }
     }
 
@@ -1217,8 +1225,9 @@ namespace nsoftware.@async.IPWorksEDI{
 
     public async Task Logoff(CancellationToken cancellationToken) {
       RTKCheck();
+      bool logoffGuardTaken = false;
       try {
-        if (!disposed) await LogoffGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await LogoffGuard.WaitAsync(cancellationToken); logoffGuardTaken = true; }
         ((JY)obj).n(cancellationToken);
         await obj.i();
       }
@@ -1228,7 +1237,7 @@ namespace nsoftware.@async.IPWorksEDI{
       }
       finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) LogoffGuard.Release();
+        if (logoffGuardTaken && !disposed) LogoffGuard.Release();
       }
     }
 
@@ -1238,8 +1247,9 @@ namespace nsoftware.@async.IPWorksEDI{
 
     public async Task Logon(CancellationToken cancellationToken) {
       RTKCheck();
+      bool logonGuardTaken = false;
       try {
-        if (!disposed) await LogonGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await LogonGuard.WaitAsync(cancellationToken); logonGuardTaken = true; }
         ((JY)obj).n(cancellationToken);
         await obj.j();
       }
@@ -1249,7 +1259,7 @@ namespace nsoftware.@async.IPWorksEDI{
       }
       finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) LogonGuard.Release();
+        if (logonGuardTaken && !disposed) LogonGuard.Release();
       }
     }
 
@@ -1259,8 +1269,9 @@ namespace nsoftware.@async.IPWorksEDI{
 
     public async Task ReadReceipt(string filename, CancellationToken cancellationToken) {
       RTKCheck();
+      bool readReceiptGuardTaken = false;
       try {
-        if (!disposed) await ReadReceiptGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ReadReceiptGuard.WaitAsync(cancellationToken); readReceiptGuardTaken = true; }
         ((JY)obj).n(cancellationToken);
         await obj.Id(filename);
       }
@@ -1270,7 +1281,7 @@ namespace nsoftware.@async.IPWorksEDI{
       }
       finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) ReadReceiptGuard.Release();
+        if (readReceiptGuardTaken && !disposed) ReadReceiptGuard.Release();
       }
     }
 
@@ -1284,8 +1295,9 @@ namespace nsoftware.@async.IPWorksEDI{
     /// </summary>
     public async Task Reset(CancellationToken cancellationToken) {
       RTKCheck();
+      bool resetGuardTaken = false;
       try {
-        if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); resetGuardTaken = true; }
         ((JY)obj).n(cancellationToken);
         await obj.U();
       }
@@ -1295,7 +1307,7 @@ namespace nsoftware.@async.IPWorksEDI{
       }
       finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) ResetGuard.Release();
+        if (resetGuardTaken && !disposed) ResetGuard.Release();
       }
     }
 
@@ -1309,8 +1321,9 @@ namespace nsoftware.@async.IPWorksEDI{
     /// </summary>
     public async Task Send(string filename, CancellationToken cancellationToken) {
       RTKCheck();
+      bool sendGuardTaken = false;
       try {
-        if (!disposed) await SendGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await SendGuard.WaitAsync(cancellationToken); sendGuardTaken = true; }
         ((JY)obj).n(cancellationToken);
         await obj.IG(filename);
       }
@@ -1320,7 +1333,7 @@ namespace nsoftware.@async.IPWorksEDI{
       }
       finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) SendGuard.Release();
+        if (sendGuardTaken && !disposed) SendGuard.Release();
       }
     }
 
@@ -1334,8 +1347,9 @@ namespace nsoftware.@async.IPWorksEDI{
     /// </summary>
     public async Task SendFTPCommand(string command, CancellationToken cancellationToken) {
       RTKCheck();
+      bool sendFTPCommandGuardTaken = false;
       try {
-        if (!disposed) await SendFTPCommandGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await SendFTPCommandGuard.WaitAsync(cancellationToken); sendFTPCommandGuardTaken = true; }
         ((JY)obj).n(cancellationToken);
         await obj.Ip(command);
       }
@@ -1345,7 +1359,7 @@ namespace nsoftware.@async.IPWorksEDI{
       }
       finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) SendFTPCommandGuard.Release();
+        if (sendFTPCommandGuardTaken && !disposed) SendFTPCommandGuard.Release();
       }
     }
 
@@ -1359,8 +1373,9 @@ namespace nsoftware.@async.IPWorksEDI{
     /// </summary>
     public async Task VerifyReceipt(CancellationToken cancellationToken) {
       RTKCheck();
+      bool verifyReceiptGuardTaken = false;
       try {
-        if (!disposed) await VerifyReceiptGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await VerifyReceiptGuard.WaitAsync(cancellationToken); verifyReceiptGuardTaken = true; }
         ((JY)obj).n(cancellationToken);
         await obj.Ld();
       }
@@ -1370,7 +1385,7 @@ namespace nsoftware.@async.IPWorksEDI{
       }
       finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) VerifyReceiptGuard.Release();
+        if (verifyReceiptGuardTaken && !disposed) VerifyReceiptGuard.Release();
       }
     }
   }
