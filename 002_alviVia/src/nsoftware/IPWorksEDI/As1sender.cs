@@ -431,9 +431,12 @@ namespace nsoftware.IPWorksEDI {
       // thread is the one blocked here, the wait never ends.
       lock (syncObj) {
         bool finished = false;
+        Exception handlerError = null;
         invoker.Post(delegate(object unused) {
           try {
             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+          } catch (System.Reflection.TargetInvocationException ex) {
+            handlerError = ex.InnerException;
           } finally {
             finished = true;
           }
@@ -443,6 +446,7 @@ namespace nsoftware.IPWorksEDI {
           // Waits on syncObj in 10 ms slices, re-checking the flag after each slice.
           ewz.F(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
 

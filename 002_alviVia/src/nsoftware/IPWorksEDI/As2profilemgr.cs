@@ -504,6 +504,7 @@ public class As2profilemgr : System.ComponentModel.Component, alviVia.BLi {
     // this component.
     lock (syncObj) {
       bool finished = false;
+      Exception handlerError = null;
 
       // Post queues the handler on the target context and returns at once; the loop below then
       // waits on finished, so the event still blocks the caller just as a direct call would.
@@ -513,6 +514,7 @@ public class As2profilemgr : System.ComponentModel.Component, alviVia.BLi {
             try {
               onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
             }
+            catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
             finally {
               // Set in finally so the waiting loop ends even when the handler throws; otherwise
               // the caller would wait forever while holding syncObj.
@@ -522,6 +524,7 @@ public class As2profilemgr : System.ComponentModel.Component, alviVia.BLi {
         null);
 
       while (!finished) alviVia.ewz.F(syncObj, 10);
+      if (handlerError != null) throw handlerError;
     }
   }
 

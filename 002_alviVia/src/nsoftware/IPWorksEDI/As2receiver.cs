@@ -423,15 +423,18 @@ string rtk = null;
 		private void InvokeEvent(Delegate onEventDelegate, Object onEventArgs) {
 			lock(syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				// The caller blocks until the posted delegate has run. It holds syncObj and polls
 				// in 10 ms steps.
 				invoker.Post((obj)=> {
 					// finished is set in a finally block, so a handler that throws still ends the
 					// wait loop.
 					try { onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs}); }
+					catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
 					finally { finished = true; }
 				}, null);
 				while (!finished) ewz.F(syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}
 		}
 

@@ -529,9 +529,12 @@ namespace nsoftware.IPWorksEDI {
 		private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post((obj) => {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+					} catch (System.Reflection.TargetInvocationException ex) {
+						handlerError = ex.InnerException;
 					} finally {
 						finished = true;
 					}
@@ -542,6 +545,7 @@ namespace nsoftware.IPWorksEDI {
 				while (!finished) {
 					alviVia.ewz.F(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 

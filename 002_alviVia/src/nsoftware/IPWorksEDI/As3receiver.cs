@@ -1057,18 +1057,22 @@ namespace nsoftware.IPWorksEDI
 			// first handler has returned.
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post(new SendOrPostCallback((object obj) => 
 				{
 				// The flag is set in finally, so the wait loop ends even when the handler throws.
-				// An exception raised on the posted thread is not seen by the caller's catch in
-				// the Fire methods; only the direct-call path reaches that catch.
+				// An exception raised on the posted thread is rethrown after the wait, so the
+				// caller's catch in the Fire methods sees it as on the direct-call path.
 				try {
 					onEventDelegate.DynamicInvoke(new object[]{this, onEventArgs});
+				} catch (System.Reflection.TargetInvocationException ex) {
+					handlerError = ex.InnerException;
 				} finally {
 					finished = true;
 				}
 				}), null);
 				while (!finished) ewz.F(syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}
 		}
 

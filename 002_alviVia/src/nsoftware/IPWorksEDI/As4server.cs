@@ -419,10 +419,13 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
     // handler that takes SyncRoot would deadlock.
     lock (syncObj) {
       bool finished = false;
+      Exception handlerError = null;
       invoker.Post(new SendOrPostCallback(
         delegate(object s) {
           try {
             onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
+          } catch (System.Reflection.TargetInvocationException ex) {
+            handlerError = ex.InnerException;
           } finally {
             // Set in finally so the waiting loop ends even when the handler throws.
             finished = true;
@@ -432,6 +435,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
       while (!finished) {
         alviVia.ewz.F(syncObj, 10);
       }
+      if (handlerError != null) throw handlerError;
     }
   }
 

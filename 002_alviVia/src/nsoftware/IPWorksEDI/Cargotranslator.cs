@@ -303,10 +303,12 @@ namespace nsoftware.IPWorksEDI {
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       lock (syncObj) {
         bool finished = false;
+        Exception handlerError = null;
         invoker.Post( (Object o) => {
           try {
             onEventDelegate.DynamicInvoke(new object[]{this, onEventArgs});
           }
+          catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
           finally {
             // Set in finally so the wait loop ends even when the handler throws.
             finished = true;
@@ -317,6 +319,7 @@ namespace nsoftware.IPWorksEDI {
           // finished is read again.
           alviVia.ewz.F(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
     #endregion

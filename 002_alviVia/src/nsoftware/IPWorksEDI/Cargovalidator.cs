@@ -311,12 +311,14 @@ namespace nsoftware.IPWorksEDI {
             lock (syncObj)
             {
                 bool finished = false;
+                Exception handlerError = null;
                 invoker.Post(
                     delegate(object obj) {
                         try
                         {
                             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
                         }
+                        catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
                         finally {
                             // Set in finally so the wait loop ends even when the handler throws.
                             finished = true;
@@ -329,6 +331,7 @@ namespace nsoftware.IPWorksEDI {
                 {
                     ewz.F(syncObj, 10);
                 }
+                if (handlerError != null) throw handlerError;
             }
         }
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]

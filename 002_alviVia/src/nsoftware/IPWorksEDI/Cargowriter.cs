@@ -142,10 +142,12 @@ namespace nsoftware.IPWorksEDI {
 			// Holding syncObj keeps two posted events from overlapping.
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post(delegate(object obj) {
 					try {
 						onEventDelegate.DynamicInvoke(this, onEventArgs);
 					}
+					catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
 					finally {
 						finished = true;
 					}
@@ -155,6 +157,7 @@ namespace nsoftware.IPWorksEDI {
 				while (!finished) {
 					alviVia.ewz.F(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 

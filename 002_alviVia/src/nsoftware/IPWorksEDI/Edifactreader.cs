@@ -547,16 +547,18 @@ namespace nsoftware.IPWorksEDI {
 		/// <summary>
 		/// Runs a handler on the InvokeThrough context and blocks the firing thread until it
 		/// finishes, which keeps events in step with parsing. The wait holds syncObj and polls
-		/// every 10 ms. Because the handler runs inside the posted delegate, an exception it throws
-		/// is raised on the invoker's thread and does not reach the catch block in the Fire method
-		/// that called this.
+		/// every 10 ms. An exception the handler throws on the invoker's thread is rethrown here
+		/// after the wait, so it reaches the catch block in the Fire method that called this.
 		/// </summary>
 		private void InvokeEvent(System.Delegate onEventDelegate, Object onEventArgs){
 			lock(this.syncObj){
 				bool finished = false;
+				Exception handlerError = null;
 				this.invoker.Post(delegate(object args) {
 					try {
 						onEventDelegate.DynamicInvoke(this, onEventArgs);
+					} catch (System.Reflection.TargetInvocationException ex) {
+						handlerError = ex.InnerException;
 					}finally {
 						// Set in finally so the waiting loop ends even when the handler throws;
 						// without this the parsing thread would spin forever.
@@ -568,6 +570,7 @@ namespace nsoftware.IPWorksEDI {
 				while(!finished){
 					alviVia.ewz.F(this.syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		/// <summary>

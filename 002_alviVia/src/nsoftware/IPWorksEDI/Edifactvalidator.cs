@@ -557,18 +557,21 @@ namespace nsoftware.IPWorksEDI {
 		private void InvokeEvent(Delegate onEventDelegate, Object onEventArgs) {
 			lock(syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post((a) =>{
 					try {
 						onEventDelegate.DynamicInvoke(this, onEventArgs);
 					}
+					catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
 					finally {
 						// Set in finally so the wait below also ends when the handler throws. The
-						// exception itself is raised on the context's thread, not here.
+						// exception itself is rethrown here after the wait.
 						finished = true;
 					}
 				}, null);
 				// Polls every 10 units of the ewz.F call until the posted callback has run.
 				while(!finished) { ewz.F(syncObj, 10); }
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		#endregion

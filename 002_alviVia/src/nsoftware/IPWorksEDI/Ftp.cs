@@ -541,12 +541,15 @@ namespace nsoftware.IPWorksEDI{
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				// The callback runs on the invoker context, not on this thread. An exception from
-				// the handler is raised there and is not seen by the catch block in the calling
-				// Fire method.
+				// the handler is kept and rethrown here after the wait, so the catch block in the
+				// calling Fire method sees it.
 				invoker.Post(new System.Threading.SendOrPostCallback((object state) => {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+					} catch (System.Reflection.TargetInvocationException ex) {
+						handlerError = ex.InnerException;
 					} finally {
 						finished = true;
 					}
@@ -556,6 +559,7 @@ namespace nsoftware.IPWorksEDI{
 				while (!finished) {
 					alviVia.ewz.F(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 

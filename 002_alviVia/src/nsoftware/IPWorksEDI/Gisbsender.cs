@@ -568,13 +568,16 @@ namespace nsoftware.IPWorksEDI {
 			// interleave with a marshalled event.
 			lock(syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 
 				// An exception from the handler surfaces on the context's thread, wrapped by
-				// DynamicInvoke in a TargetInvocationException. It does not reach the catch block
-				// in the calling Fire method.
+				// DynamicInvoke in a TargetInvocationException. Its inner exception is rethrown
+				// after the wait, so it reaches the catch block in the calling Fire method.
 				invoker.Post((object obj) => {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
+					} catch (System.Reflection.TargetInvocationException ex) {
+						handlerError = ex.InnerException;
 					} finally {
 						// Set in finally so the wait below ends even when the handler throws.
 						finished = true;
@@ -587,6 +590,7 @@ namespace nsoftware.IPWorksEDI {
 				while (!finished) {
 					alviVia.ewz.F(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 

@@ -565,6 +565,7 @@ namespace nsoftware.IPWorksEDI {
       // not touched inside the callback.
       lock (this.syncObj) { // prevent race condition on the private classes
         bool finished = false;
+        Exception handlerError = null;
         // Post is asynchronous, so the finished flag and the wait loop below turn it into a
         // blocking call. The firing thread does not continue parsing until the handler on the
         // target context has returned or thrown.
@@ -572,14 +573,16 @@ namespace nsoftware.IPWorksEDI {
           try {
             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
           }
+          catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
           finally {
             // Setting the flag in finally means a throwing handler still releases the waiting
-            // thread. The exception itself surfaces on the target context, not in the caller's
-            // catch block.
+            // thread. The exception itself is rethrown after the wait, into the caller's catch
+            // block.
             finished = true;
           }
         }), null);
         while (!finished) alviVia.ewz.F(syncObj, 10);
+        if (handlerError != null) throw handlerError;
       }
     }
 

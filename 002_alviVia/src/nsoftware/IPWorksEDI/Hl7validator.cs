@@ -524,12 +524,15 @@ namespace nsoftware.IPWorksEDI {
 			// time for this component.
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post(new SendOrPostCallback((object state) => {
 					try {
 						method.DynamicInvoke(new object[] { this, eventArgs });
+					} catch (System.Reflection.TargetInvocationException ex) {
+						handlerError = ex.InnerException;
 					} finally {
 						// Set in finally so the waiting loop ends even when the handler throws;
-						// the exception itself surfaces on the context's thread, not here.
+						// the exception itself is rethrown here after the wait.
 						finished = true;
 					}
 				}), null);
@@ -538,6 +541,7 @@ namespace nsoftware.IPWorksEDI {
 				while (!finished) {
 					ewz.F(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 

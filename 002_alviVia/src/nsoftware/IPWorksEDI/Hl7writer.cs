@@ -406,10 +406,12 @@ public class Hl7writer : System.ComponentModel.Component, alviVia.Bix, alviVia.B
     // this one.
     lock (syncObj) {
       bool finished = false;
+      Exception handlerError = null;
       invoker.Post(new System.Threading.SendOrPostCallback(state => {
         try {
           onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
         }
+        catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
         finally {
           // Set in finally so the wait loop below ends even when the handler throws.
           finished = true;
@@ -420,6 +422,7 @@ public class Hl7writer : System.ComponentModel.Component, alviVia.Bix, alviVia.B
       while (!finished) {
         alviVia.ewz.F(syncObj, 10);
       }
+      if (handlerError != null) throw handlerError;
     }
   }
 

@@ -294,6 +294,7 @@ namespace nsoftware.IPWorksEDI {
 			lock (syncObj)
 			{
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post(new SendOrPostCallback((obj) =>
         		{
             		try 
@@ -302,6 +303,7 @@ namespace nsoftware.IPWorksEDI {
                 		// callback state, not the engine.
                 		onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
             		}
+            		catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
             		finally
             		{
                 		// Set in finally so a throwing handler still ends the wait below.
@@ -315,6 +317,7 @@ namespace nsoftware.IPWorksEDI {
             	{
                 	ewz.F(syncObj, 10);
             	}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		#endregion Events

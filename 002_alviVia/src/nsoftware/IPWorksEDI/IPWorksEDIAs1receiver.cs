@@ -510,16 +510,18 @@ using System.Threading;
   private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
     lock (syncObj) {
       bool finished = false;
+      Exception handlerError = null;
       // Post is asynchronous, so the flag below is the only signal that the handler has run. The
       // callback parameter shadows the field name obj on purpose and is ignored, since the state
       // argument is null.
       invoker.Post(new SendOrPostCallback ((object obj) => {
         try {
           // DynamicInvoke wraps a handler exception in a TargetInvocationException on the
-          // context's thread. It never reaches the Fire method's catch, so it is not reported
-          // through OnError.
+          // context's thread. The inner exception is rethrown after the wait, so the Fire
+          // method's catch reports it through OnError.
           onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
         }
+        catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
         finally {
           // Set in finally so the wait loop below still ends when the handler throws.
           finished = true;
@@ -529,6 +531,7 @@ using System.Threading;
       while (!finished) {
         alviVia.ewz.F(syncObj, 10);
       }
+      if (handlerError != null) throw handlerError;
     }
   }
 

@@ -1423,12 +1423,15 @@ namespace nsoftware.IPWorksEDI {
 		{
 		  lock (syncObj) {
 		    bool finished = false;
-		    // DynamicInvoke wraps a handler exception in a TargetInvocationException. The
-		    // exception is raised on the context's thread, not on this one. The finally block
+		    Exception handlerError = null;
+		    // DynamicInvoke wraps a handler exception in a TargetInvocationException on the
+		    // context's thread; its inner exception is rethrown here after the wait. The finally block
 		    // still sets finished, so the waiting caller is released even when the handler throws.
 		    invoker.Post(delegate (object _) {
 		      try {
 		        onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+		      } catch (System.Reflection.TargetInvocationException ex) {
+		        handlerError = ex.InnerException;
 		      } finally {
 		        // Set inside finally so that a throwing handler cannot leave the waiting loop
 		        // spinning.
@@ -1436,6 +1439,7 @@ namespace nsoftware.IPWorksEDI {
 		      }
 		    }, null);
 		    while (!finished) alviVia.ewz.F(syncObj, 10);
+		    if (handlerError != null) throw handlerError;
 		  }
 		}
 

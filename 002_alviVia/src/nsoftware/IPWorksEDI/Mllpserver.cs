@@ -801,12 +801,15 @@ namespace nsoftware.IPWorksEDI {
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post(delegate(object obj) {
 					try {
-						// DynamicInvoke wraps a handler exception in TargetInvocationException, so
-						// the Fire method's catch receives that wrapper, not the handler's own
-						// exception.
+						// DynamicInvoke wraps a handler exception in TargetInvocationException; the
+						// inner exception is rethrown after the wait, so the Fire method's catch
+						// receives the handler's own exception.
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+					} catch (System.Reflection.TargetInvocationException ex) {
+						handlerError = ex.InnerException;
 					} finally {
 						finished = true;
 					}
@@ -818,6 +821,7 @@ namespace nsoftware.IPWorksEDI {
 				while(!finished) {
 					ewz.F(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 

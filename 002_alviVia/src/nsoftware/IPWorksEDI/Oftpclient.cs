@@ -454,15 +454,19 @@ namespace nsoftware.IPWorksEDI {
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post(
 					(object state) => {
 						try {
 							onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+						} catch (System.Reflection.TargetInvocationException ex) {
+							handlerError = ex.InnerException;
 						} finally {
 							finished = true;
 						}
 					}, null);
 				while(!finished) { ewz.F(syncObj, 10); }
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		

@@ -722,14 +722,16 @@ namespace nsoftware.IPWorksEDI {
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock(syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post(
 					(obj) => {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
 					}
+					catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
 					finally {
 						// Set in finally so the waiting loop below ends even when the handler
-						// throws; the exception itself stays on the posting context's thread.
+						// throws; the exception itself is rethrown here after the wait.
 						finished = true;
 					}
 					}, null);
@@ -739,6 +741,7 @@ namespace nsoftware.IPWorksEDI {
 					while (!finished) {
 						ewz.F(syncObj, 10);
 					}
+					if (handlerError != null) throw handlerError;
 			} // lock
 		} // function
 

@@ -310,18 +310,22 @@ public class Rnifreceiver : System.ComponentModel.Component, BiS {
   /// <summary>
   /// Posts the handler to the InvokeThrough context and blocks the caller, polling every 10 ms,
   /// until the handler finishes. syncObj is held for the whole wait, so the target context must be
-  /// able to run the handler without needing syncObj. A handler exception is caught by FireError's
-  /// try block, because `finished` is set in a finally.
+  /// able to run the handler without needing syncObj. `finished` is set in a finally, and a handler
+  /// exception is rethrown after the wait, so FireError's try block catches it.
   /// </summary>
   private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
     lock (syncObj) {
       bool finished = false;
+      Exception handlerError = null;
       invoker.Post(delegate(object state) {
         try {
           onEventDelegate.DynamicInvoke(this, onEventArgs);
+        } catch (System.Reflection.TargetInvocationException ex) {
+          handlerError = ex.InnerException;
         } finally {finished = true;}
       }, null);
       while (!finished) ewz.F(syncObj, 10);
+      if (handlerError != null) throw handlerError;
     }
   }
   #endregion

@@ -822,20 +822,22 @@ namespace nsoftware.IPWorksEDI {
 		/// Runs a handler on the InvokeThrough context and blocks until it has finished. The
 		/// handler is queued with Post, and this thread then waits on syncObj in 10-unit steps
 		/// until the callback's finally block sets done. The wait therefore ends even when the
-		/// handler throws. Any exception from DynamicInvoke is raised on the target context's
-		/// thread, not on this one.
+		/// handler throws. An exception from the handler is rethrown on this thread after the
+		/// wait.
 		/// </summary>
 		private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs)
 		{
 			lock (syncObj)
 			{
 				bool done = false;
+				Exception handlerError = null;
 				invoker.Post((object oObj) =>
 				    {
 				        try
                         {
                             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
                         }
+                        catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
                         finally
                         {
                         	// Setting done in finally keeps the waiting thread from hanging when a
@@ -844,6 +846,7 @@ namespace nsoftware.IPWorksEDI {
                         }
 				    }, null);
 				while (!done) alviVia.ewz.F(syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}
 		}
 

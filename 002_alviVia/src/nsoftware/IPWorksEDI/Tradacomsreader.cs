@@ -586,9 +586,12 @@ namespace nsoftware.IPWorksEDI {
 			// component therefore cannot overlap.
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post(delegate(object obj){
 					try {
 						onEventDelegate.DynamicInvoke(new object[]{this, onEventArgs});
+					} catch (System.Reflection.TargetInvocationException ex) {
+						handlerError = ex.InnerException;
 					} finally {
 						// The flag is set in finally, so the wait below ends even when the handler
 						// throws.
@@ -601,6 +604,7 @@ namespace nsoftware.IPWorksEDI {
 				while (!finished) {
 					ewz.F(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		#endregion

@@ -926,6 +926,7 @@ namespace nsoftware.IPWorksEDI {
 			lock (this.syncObj)
 			{
 				bool finished = false;
+				Exception handlerError = null;
 				// Post queues the handler on the target context and returns at once, so this
 				// thread polls until the handler finishes. The whole exchange holds syncObj, so
 				// only one event at a time can be waiting on the context.
@@ -936,11 +937,12 @@ namespace nsoftware.IPWorksEDI {
 						{
 							onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
 						}
+						catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
 						finally
 						{
 							// This is set in a finally block so the wait ends even when the
-							// handler throws. That exception is raised on the context's thread, so
-							// the calling Fire method's catch does not see it.
+							// handler throws. That exception is rethrown after the wait, so the
+							// calling Fire method's catch sees it.
 							finished = true;
 						}
 					},
@@ -951,6 +953,7 @@ namespace nsoftware.IPWorksEDI {
 				// because its thread is the one blocked here, this loop never ends.
 				while(!finished)
 					alviVia.ewz.F(syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}
 		}
 

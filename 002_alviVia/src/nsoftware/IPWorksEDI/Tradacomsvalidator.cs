@@ -823,11 +823,13 @@ namespace nsoftware.IPWorksEDI {
 		private void InvokeEvent(Delegate onEventDelegate, Object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post(new System.Threading.SendOrPostCallback(
 					delegate (object obj) {
 						try {
 							((Delegate)onEventDelegate).DynamicInvoke(new object[] { this, onEventArgs });
 						}
+						catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
 						finally {
 							// This is set in a finally block so that a handler which throws still
 							// ends the wait below. Without it the raising thread would poll
@@ -837,6 +839,7 @@ namespace nsoftware.IPWorksEDI {
 					}
 				), null);
 				while (!finished) alviVia.ewz.F(syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		#endregion

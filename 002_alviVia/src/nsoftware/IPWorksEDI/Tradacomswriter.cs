@@ -315,12 +315,15 @@ namespace nsoftware.IPWorksEDI {
     void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
       lock(this.syncObj) {
         var finished = false;
+        Exception handlerError = null;
         this.invoker.Post((obj) => {
           try {
             onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
+          } catch (System.Reflection.TargetInvocationException ex) {
+            handlerError = ex.InnerException;
           } finally {
             // Set in finally so the wait ends even if the handler throws. The exception itself is
-            // not propagated back to the caller.
+            // rethrown to the caller after the wait.
             finished = true;
           }
         }, null);
@@ -328,6 +331,7 @@ namespace nsoftware.IPWorksEDI {
         while (!finished) {
           alviVia.ewz.F(this.syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
     /// <summary>

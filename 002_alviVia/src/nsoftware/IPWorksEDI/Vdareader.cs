@@ -514,15 +514,19 @@ namespace nsoftware.IPWorksEDI {
     // below both happen inside this lock.
     lock (syncObj) {
           bool finished = false;
+          Exception handlerError = null;
           this.invoker.Post(delegate(object obj)
           {
               try {
                   onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
+              } catch (System.Reflection.TargetInvocationException ex) {
+                  handlerError = ex.InnerException;
               } finally {
                   finished = true;
               }
           }, null);
         while (!finished) ewz.F(syncObj, 10);
+        if (handlerError != null) throw handlerError;
     }
 		}
 		#endregion

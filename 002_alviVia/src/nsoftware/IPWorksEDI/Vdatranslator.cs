@@ -492,12 +492,14 @@ namespace nsoftware.IPWorksEDI {
       // the main thread has completed its initialization.
       lock (syncObj) {
         bool finished = false;
+        Exception handlerError = null;
         // Posts the handler to the invoker and then polls until the posted callback sets finished,
         // so the Fire method returns only after the handler has run. Because finished is set in a
         // finally block, the loop ends even when the handler throws. If the invoker never runs
         // posted work, this thread waits forever while holding syncObj.
         invoker.Post(delegate(object obj) {
             try { onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs }); }
+            catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
             finally { finished = true; }
         }, null);
 
@@ -507,6 +509,7 @@ namespace nsoftware.IPWorksEDI {
           // handler completes.
           alviVia.ewz.F(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
 

@@ -752,17 +752,19 @@ namespace nsoftware.IPWorksEDI {
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				// Post is asynchronous, so the wait loop below is what makes this call behave
 				// synchronously for the parser. If the target context never runs the posted
 				// callback, this loop never exits.
 				invoker.Post(
 					(obj) => {
 						// DynamicInvoke runs on the context's thread. An exception thrown by the
-						// handler surfaces there, not in the caller's catch block, so the Fire
-						// methods do not turn it into an OnError report.
+						// handler is rethrown after the wait, so the Fire methods turn it into an
+						// OnError report.
 						try {
 							onEventDelegate.DynamicInvoke(new object[2] { this, onEventArgs });
 						}
+						catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
 						finally {
 							finished = true;
 						}
@@ -774,6 +776,7 @@ namespace nsoftware.IPWorksEDI {
 				while (!finished) {
 					ewz.F(syncObj, 10); //give this invoker 10 ms to execute, so onEventDelegate will be called
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 

@@ -302,6 +302,7 @@ namespace nsoftware.IPWorksEDI {
       lock (syncObj)
       {
         bool finished = false;
+        Exception handlerError = null;
 
         invoker.Post(delegate
         {
@@ -309,6 +310,7 @@ namespace nsoftware.IPWorksEDI {
           {
             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs});
           }
+          catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
           finally
           {
             // Set in finally so the wait loop ends even if the handler throws.
@@ -318,6 +320,7 @@ namespace nsoftware.IPWorksEDI {
 
         while (!finished)
           alviVia.ewz.F(syncObj, 10);
+        if (handlerError != null) throw handlerError;
       }
     }
     #endregion

@@ -618,22 +618,25 @@ public void Translate() {
 	/// Posts the handler to the InvokeThrough context and blocks the calling thread until it has
 	/// run, polling every 10 ms. The lock on syncObj is held for the whole wait, so only one
 	/// marshalled event can be in flight per instance. finished is set in a finally block so the
-	/// wait also ends when the handler throws. That exception is raised on the context's thread,
-	/// not rethrown to this caller. Callers only come here when the current context differs from
+	/// wait also ends when the handler throws. That exception is rethrown to this caller after
+	/// the wait. Callers only come here when the current context differs from
 	/// invoker, so a handler never waits on its own thread.
 	/// </summary>
 	private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
     lock (syncObj) {
       bool finished = false;
+      Exception handlerError = null;
       invoker.Post( delegate(object obj) {
         try {
           onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
         }
+        catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
         finally {
           finished = true;
         }
       }, null);
       while(!finished) ewz.F(syncObj, 10);
+      if (handlerError != null) throw handlerError;
     }
   }
 

@@ -714,14 +714,15 @@ namespace nsoftware.IPWorksEDI {
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       lock (this.syncObj) {
         bool finished = false;
+        Exception handlerError = null;
         // Queues the handler on the chosen context and blocks until it has run. The flag is set in
         // a finally block, so the wait still ends when the handler throws. Any exception from the
-        // handler stays on the posted thread and never comes back here, so this component's catch
-        // blocks won't see it.
+        // handler is rethrown here after the wait, so this component's catch blocks see it.
         this.invoker.Post(delegate(object obj) {
           try {
             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
           }
+          catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
           finally {
             finished = true;
           }
@@ -733,6 +734,7 @@ namespace nsoftware.IPWorksEDI {
         // differs from SynchronizationContext.Current.
         while (!finished)
           alviVia.ewz.F(syncObj, 10);
+        if (handlerError != null) throw handlerError;
       }
     }
     #endregion

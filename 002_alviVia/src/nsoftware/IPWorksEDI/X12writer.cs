@@ -328,15 +328,19 @@ namespace nsoftware.IPWorksEDI {
             // component.
             lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				// The finished flag is set in a finally block, so the waiting loop also ends when
 				// the handler throws.
 				invoker.Post(new System.Threading.SendOrPostCallback((object o) => {
 					try {
 						onEventDelegate.DynamicInvoke(new Object[] { this, onEventArgs });
+					} catch (System.Reflection.TargetInvocationException ex) {
+						handlerError = ex.InnerException;
 					} finally { finished = true; }
 				}), null);
 				while (!finished)
 					ewz.F(syncObj, 10);
+				if (handlerError != null) throw handlerError;
             }
 		}
 		#endregion

@@ -191,9 +191,12 @@ namespace nsoftware.IPWorksEDI {
       // after each step.
       lock(this.syncObj) {
         bool finished = false;
+        Exception handlerError = null;
         this.invoker.Post(delegate (System.Object obj) {
           try {
       	    onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+          } catch (System.Reflection.TargetInvocationException ex) {
+      	    handlerError = ex.InnerException;
           } finally {
             finished = true;
           }
@@ -201,6 +204,7 @@ namespace nsoftware.IPWorksEDI {
         while(!finished) {
           ewz.F(this.syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
         return;
       }
     }

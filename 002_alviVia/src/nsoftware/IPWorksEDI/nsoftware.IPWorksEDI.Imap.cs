@@ -572,10 +572,12 @@ obj.fj("");
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				// The finally block sets finished even when the handler throws. Without it the
 				// wait loop below would spin forever.
 				this.invoker.Post(new System.Threading.SendOrPostCallback(delegate(object obj) {
 					try { onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs }); }
+					catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
 					finally { finished = true; }
 				}), null);
 				// Poll every 10 units on syncObj until the posted callback signals completion.
@@ -583,6 +585,7 @@ obj.fj("");
 				while (!finished) {
 					alviVia.ewz.F(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 

@@ -493,15 +493,18 @@ namespace nsoftware.@async.IPWorksEDI{
     /// Posts the handler to the InvokeThrough context and blocks the raising thread until it has
     /// run. The lock on syncObj is held for the whole wait, so a second event from another thread
     /// cannot interleave. The flag is set in a finally block, so the polling loop ends even when
-    /// the handler throws. That exception surfaces on the invoker's thread, not here, so the catch
-    /// in the Fire method does not see it.
+    /// the handler throws. That exception is rethrown here after the wait, so the catch in the
+    /// Fire method sees it.
     /// </summary>
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       lock (syncObj) {
         bool finished = false;
+        Exception handlerError = null;
         invoker.Post(delegate(object obj) {
           try {
             onEventDelegate.DynamicInvoke(this, onEventArgs);
+          } catch (System.Reflection.TargetInvocationException ex) {
+            handlerError = ex.InnerException;
           } finally {
             finished = true;
           }
@@ -512,6 +515,7 @@ namespace nsoftware.@async.IPWorksEDI{
         while (!finished) {
           Jq.I(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
 

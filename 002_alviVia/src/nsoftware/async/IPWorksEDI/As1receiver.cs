@@ -541,6 +541,7 @@ namespace nsoftware.async.IPWorksEDI {
 			// flight at a time per component.
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				// The callback is posted, not sent, and the calling thread then polls until it has
 				// run. This makes the call act as a synchronous invoke on the target context. If
 				// the loop were removed, the event arguments could be read back, for example the
@@ -548,16 +549,18 @@ namespace nsoftware.async.IPWorksEDI {
 				invoker.Post((obj) => {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+					} catch (System.Reflection.TargetInvocationException ex) {
+						handlerError = ex.InnerException;
 					} finally {
 						// The flag is set in a finally block so the waiting loop ends even when
-						// the handler throws. The exception itself surfaces on the target context,
-						// not in this loop.
+						// the handler throws. The exception itself is rethrown after this loop.
 						finished = true;
 					}
 				}, null);
 				while (!finished) {
 					Jq.I(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 

@@ -513,9 +513,12 @@ namespace nsoftware.async.IPWorksEDI {
             // time for this component.
             lock (syncObj) {
                 bool finished = false;
+                Exception handlerError = null;
                 invoker.Post(new SendOrPostCallback((object state) => {
                     try {
                         onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+                    } catch (Exception ex) {
+                        handlerError = (ex is System.Reflection.TargetInvocationException && ex.InnerException != null) ? ex.InnerException : ex;
                     } finally {
                         finished = true;
                     }
@@ -525,6 +528,7 @@ namespace nsoftware.async.IPWorksEDI {
                 while (!finished) {
                     alviVia.Jq.I(syncObj, 10);
                 }
+                if (handlerError != null) throw handlerError;
             }
         }
 

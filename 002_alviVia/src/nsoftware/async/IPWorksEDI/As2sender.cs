@@ -685,12 +685,14 @@ namespace nsoftware.async.IPWorksEDI {
     private void InvokeEvent(Delegate onEventDelegate, Object onEventArgs) {
       lock(syncObj) {
         bool finished = false;
-        // The delegate runs on the invoker's thread, so an exception from the handler is raised
-        // there and does not reach the catch block in the Fire method that called this.
+        Exception handlerError = null;
+        // The delegate runs on the invoker's thread, so an exception from the handler is kept
+        // and rethrown after the wait, into the catch block in the Fire method that called this.
         invoker.Post(delegate {
           try {
             onEventDelegate.DynamicInvoke(this, onEventArgs);
           }
+          catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
           finally {
             // Set in finally so the wait loop ends even when the handler throws.
             finished = true;
@@ -698,6 +700,7 @@ namespace nsoftware.async.IPWorksEDI {
         }, null);
         while(!finished)
           alviVia.Jq.I(syncObj, 10);
+        if (handlerError != null) throw handlerError;
       }
     }
 

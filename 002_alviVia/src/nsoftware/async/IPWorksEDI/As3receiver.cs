@@ -604,6 +604,7 @@ namespace nsoftware.async.IPWorksEDI {
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				
 				// The callback runs on the context's thread while this thread keeps syncObj and
 				// polls every 10 ms until it finishes. The caller therefore still sees any changes
@@ -614,6 +615,7 @@ namespace nsoftware.async.IPWorksEDI {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
 					}
+					catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
 					finally {
 						finished = true;
 					}
@@ -623,6 +625,7 @@ namespace nsoftware.async.IPWorksEDI {
 				while (!finished) {
 					Jq.I(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		#endregion

@@ -659,19 +659,22 @@ public class As4client : System.ComponentModel.Component, alviVia.JdN {
   /// finished. The lock on syncObj means only one marshalled event runs at a time for this
   /// component. The caller waits in 10 ms sleeps on syncObj instead of using a wait handle. The
   /// finally sets the flag even when the handler throws, so the wait always ends. An exception
-  /// thrown there surfaces on the context's thread, not through the caller's catch block.
+  /// thrown there is rethrown after the wait, through the caller's catch block.
   /// </summary>
   private void InvokeEvent(Delegate onEventDelegate, object onEventArgs)
   {
     lock(syncObj) {
       bool finished = false;
+      Exception handlerError = null;
       // Post is asynchronous. Without the polling loop below, the Fire method would return, and
       // read back out values such as Accept or Password, before the handler had run.
       invoker.Post(obj => {
           try { onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs }); }
+          catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
           finally { finished = true; }
       }, null);
       while (!finished) alviVia.Jq.I(syncObj, 10);
+      if (handlerError != null) throw handlerError;
     }
   }
 

@@ -412,16 +412,19 @@ namespace nsoftware.async.IPWorksEDI {
 		/// <summary>
 		/// Posts the handler to the target SynchronizationContext and blocks the calling thread
 		/// until it has run. A handler exception still sets finished in the finally block, so the
-		/// wait ends. The exception itself is raised on the target context and does not reach this
+		/// wait ends. The exception itself is raised on the target context and rethrown on this
 		/// thread. The lock on syncObj lets only one marshalled event wait at a time. If the target
 		/// context is itself waiting on syncObj, this can deadlock.
 		/// </summary>
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock(syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post(new System.Threading.SendOrPostCallback(delegate(object obj) {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
+					} catch (System.Reflection.TargetInvocationException ex) {
+						handlerError = ex.InnerException;
 					} finally {
 						finished = true;
 					}
@@ -431,6 +434,7 @@ namespace nsoftware.async.IPWorksEDI {
 				while (!finished) {
 					alviVia.Jq.I(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 

@@ -235,6 +235,7 @@ namespace nsoftware.async.IPWorksEDI {
 			// and needs this same lock would block until the wait ends.
 			lock(syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				// Post queues the handler on the target context and returns at once. The loop
 				// below polls every 10 ms until the handler has run, which makes the event
 				// synchronous for the caller. The finally block sets the flag even when the
@@ -242,6 +243,8 @@ namespace nsoftware.async.IPWorksEDI {
 				invoker.Post(delegate(object obj) {
 					try {
 						onEventDelegate.DynamicInvoke(this, onEventArgs);
+					} catch (System.Reflection.TargetInvocationException ex) {
+						handlerError = ex.InnerException;
 					} finally {
 						finished = true;
 					}
@@ -249,6 +252,7 @@ namespace nsoftware.async.IPWorksEDI {
 				while (!finished) {
 					WaitHelper.I(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		

@@ -290,11 +290,14 @@ namespace nsoftware.@async.IPWorksEDI{
 		{
 			lock (syncObj) {
 				// Set in a finally block, so a handler that throws still ends the wait; the
-				// exception stays on the invoker's thread and does not reach the caller.
+				// exception is rethrown to the caller after the wait.
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post(new System.Threading.SendOrPostCallback(delegate(object obj) {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+					} catch (System.Reflection.TargetInvocationException ex) {
+						handlerError = ex.InnerException;
 					} finally {
 						finished = true;
 					}
@@ -304,6 +307,7 @@ namespace nsoftware.@async.IPWorksEDI{
 				// after the context actually runs the callback.
 				while (!finished)
 					alviVia.Jq.I(syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}
 		}
 

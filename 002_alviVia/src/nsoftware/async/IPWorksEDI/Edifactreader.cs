@@ -416,9 +416,12 @@ namespace nsoftware.async.IPWorksEDI {
       // wait polls syncObj every 10 ms instead of waiting on a signal.
       lock (syncObj) {
         bool finished = false;
+        Exception handlerError = null;
         invoker.Post(state => {
           try {
             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+          } catch (System.Reflection.TargetInvocationException ex) {
+            handlerError = ex.InnerException;
           } finally {
             finished = true;
           }
@@ -426,6 +429,7 @@ namespace nsoftware.async.IPWorksEDI {
         while (!finished) {
           alviVia.Jq.I(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
 

@@ -572,6 +572,7 @@ namespace nsoftware.@async.IPWorksEDI {
     void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       lock (syncObj) {
         bool finished = false;
+        Exception handlerError = null;
         // The callback runs on the target context, so completion is signalled through a flag
         // rather than a return value; the Post call itself does not wait.
         invoker.Post(delegate(object state)
@@ -579,6 +580,7 @@ namespace nsoftware.@async.IPWorksEDI {
           try {
           onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
           }
+          catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
           finally {
             finished = true;
           }
@@ -589,6 +591,7 @@ namespace nsoftware.@async.IPWorksEDI {
         // each Fire method avoids that case.
         while (!finished)
           Jq.I(syncObj, 10);
+        if (handlerError != null) throw handlerError;
       }
     }
 

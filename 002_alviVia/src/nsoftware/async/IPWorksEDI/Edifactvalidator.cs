@@ -564,17 +564,20 @@ namespace nsoftware.async.IPWorksEDI {
     /// <summary>
     /// This runs the handler on the InvokeThrough context and blocks the firing thread until the
     /// handler has finished. The posted delegate sets "finished" in a finally block, so the wait
-    /// loop also ends when the handler throws. That exception is raised on the context's thread,
-    /// not here, so the calling Fire method's catch block does not see it. The loop holds syncObj
+    /// loop also ends when the handler throws. That exception is rethrown here after the wait,
+    /// so the calling Fire method's catch block sees it. The loop holds syncObj
     /// and rechecks every 10 ms. While it holds syncObj, no other event can be dispatched through
     /// this path.
     /// </summary>
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       lock(syncObj) {
         bool finished = false;
+        Exception handlerError = null;
         invoker.Post(delegate(object obj) {
           try {
             onEventDelegate.DynamicInvoke(new object[]{this, onEventArgs});
+          } catch (System.Reflection.TargetInvocationException ex) {
+            handlerError = ex.InnerException;
           } finally {
             finished = true;
           }
@@ -582,6 +585,7 @@ namespace nsoftware.async.IPWorksEDI {
         while (!finished) {
           alviVia.Jq.I(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
 		#endregion

@@ -418,12 +418,14 @@ namespace nsoftware.async.IPWorksEDI {
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       lock (syncObj) {
         bool finished = false;
+        Exception handlerError = null;
         // The flag is set in finally, so the wait below ends even when the handler throws. The
-        // exception is then raised on the context's thread and not here.
+        // exception is then rethrown here after the wait.
         invoker.Post(delegate(object obj) {
           try {
             onEventDelegate.DynamicInvoke((object[])(new object[]{this, onEventArgs}));
           }
+          catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
           finally {
             finished = true;
           }
@@ -434,6 +436,7 @@ namespace nsoftware.async.IPWorksEDI {
         while (!finished) {
           Jq.I(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
     

@@ -525,9 +525,12 @@ namespace nsoftware.async.IPWorksEDI {
 			// while it is waiting for the invoked event to trigger.
 			lock(syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post((obj) => {
 							 try {
 							 onEventDelegate.DynamicInvoke(this, onEventArgs);
+							 } catch (System.Reflection.TargetInvocationException ex) {
+							 handlerError = ex.InnerException;
 							 } finally {
 							 // Set in finally so the polling loop ends even when the handler
 							 // throws.
@@ -539,6 +542,7 @@ namespace nsoftware.async.IPWorksEDI {
 					// which is set without a lock, is re-read on each pass.
 					alviVia.Jq.I(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		

@@ -328,13 +328,16 @@ namespace nsoftware.async.IPWorksEDI {
     private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
       lock (syncObj) {
         bool finished = false;
+        Exception handlerError = null;
         // The caller is held here until the handler has run on the target context. Setting
         // finished in a finally block means a handler that throws still ends the wait; that
-        // exception is raised inside the posted callback on the target context, so the catch
-        // blocks in FireError and FireLog do not see it.
+        // exception is raised inside the posted callback on the target context and rethrown
+        // after the wait, so the catch blocks in FireError and FireLog see it.
         this.invoker.Post((object obj) => {
           try {
             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+          } catch (System.Reflection.TargetInvocationException ex) {
+            handlerError = ex.InnerException;
           } finally {
             finished = true;
           }
@@ -344,6 +347,7 @@ namespace nsoftware.async.IPWorksEDI {
         while (!finished) {
           Jq.I(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }    }
 
 

@@ -786,18 +786,20 @@ namespace nsoftware.async.IPWorksEDI {
         lock (syncObj)
         {
             bool finished = false;
+            Exception handlerError = null;
             invoker.Post(delegate(object obj)
             {
                 try
                 {
                     onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
                 }
+                catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
                 finally
                 {
                     // This is set in a finally block so the waiting thread is released even when
                     // the handler throws. DynamicInvoke wraps the handler's exception in a
-                    // TargetInvocationException, which is raised on the context's thread and not
-                    // here.
+                    // TargetInvocationException; its inner exception is rethrown here after the
+                    // wait.
                     finished = true;
                 }
             }, null);
@@ -809,6 +811,7 @@ namespace nsoftware.async.IPWorksEDI {
             {
                 Jq.I(syncObj, 10);
             }
+            if (handlerError != null) throw handlerError;
         }
     }
     #endregion

@@ -712,11 +712,16 @@ namespace nsoftware.async.IPWorksEDI
       lock (syncObj)
       {
         bool finished = false;
+        Exception handlerError = null;
         invoker.Post(new SendOrPostCallback(state =>
         {
           try
           {
             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+          }
+          catch (System.Reflection.TargetInvocationException ex)
+          {
+            handlerError = ex.InnerException;
           }
           finally
           {
@@ -727,6 +732,7 @@ namespace nsoftware.async.IPWorksEDI
         {
           alviVia.Jq.I(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
 

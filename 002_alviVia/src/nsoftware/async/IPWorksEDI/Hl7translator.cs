@@ -638,20 +638,23 @@ namespace nsoftware.async.IPWorksEDI {
 			// one at a time and in the order they were raised.
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				// Post is asynchronous, so this thread polls the flag until the context has run
 				// the handler. A handler that throws still sets the flag through the finally
-				// block, so the wait always ends. Its exception is raised on the context's thread,
-				// not here, so the catch in the Fire method does not see it.
+				// block, so the wait always ends. Its exception is rethrown here after the wait,
+				// so the catch in the Fire method sees it.
 				invoker.Post(delegate(object obj) {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
 					}
+					catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
 					finally { finished = true; }
 				}, null);
 				// Ten is the per-poll wait passed to alviVia.Jq.I on syncObj. The loop condition
 				// is what ends the wait.
 				while (!finished)
 					alviVia.Jq.I(syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}
 		}
 

@@ -381,13 +381,16 @@ namespace nsoftware.async.IPWorksEDI {
       // Holding syncObj means only one marshalled event is in flight at a time for this instance.
       lock (syncObj) {
         bool finished = false;
+        Exception handlerError = null;
 
         invoker.Post((object obj) => {
           try {
             onEventDelegate.DynamicInvoke(this, onEventArgs);
+          } catch (System.Reflection.TargetInvocationException ex) {
+            handlerError = ex.InnerException;
           } finally {
-            // Set in finally so a throwing handler still ends the wait; the exception itself stays
-            // on the target context and does not reach the caller.
+            // Set in finally so a throwing handler still ends the wait; the exception itself is
+            // rethrown after the wait, so it reaches the caller.
             finished = true;
           }
         }, null);
@@ -397,6 +400,7 @@ namespace nsoftware.async.IPWorksEDI {
         while (!finished) {
           Jq.I(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
 

@@ -857,12 +857,15 @@ namespace nsoftware.@async.IPWorksEDI {
             // threads are therefore delivered one at a time, never interleaved.
             lock (syncObj) {
                 bool finished = false;
+                Exception handlerError = null;
                 // The callback runs later on the target context, so this call only queues it and
                 // returns at once. The loop below is what makes the firing thread wait until the
                 // handler has finished.
                 invoker.Post(delegate(object obj) {
                     try {
                         onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
+                    } catch (System.Reflection.TargetInvocationException ex) {
+                        handlerError = ex.InnerException;
                     } finally {
                         // The flag is set in a finally block so the wait loop ends even when the
                         // handler throws. Without it the firing thread would spin forever.
@@ -874,6 +877,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 while (!finished) {
                     Jq.I(syncObj, 10);
                 }
+                if (handlerError != null) throw handlerError;
             }
         }
 

@@ -608,12 +608,15 @@ namespace nsoftware.@async.IPWorksEDI {
 			// in flight at a time.
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				// Posts the handler to the captured context and then blocks the calling thread
 				// until the posted delegate sets the flag. The flag is set in a finally block, so
 				// the wait also ends when the handler throws.
 				invoker.Post((obj) => {
 					try {
 						onEventDelegate.DynamicInvoke(this, onEventArgs);
+					} catch (System.Reflection.TargetInvocationException ex) {
+						handlerError = ex.InnerException;
 					} finally {
 						finished = true;
 					}
@@ -624,6 +627,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				while (!finished) {
 					alviVia.Jq.I(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		/// <summary>

@@ -1202,12 +1202,14 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       lock(syncObj) {
         bool finished = false;
+        Exception handlerError = null;
         invoker.Post(new SendOrPostCallback((object obj) => {
           try {
             onEventDelegate.DynamicInvoke(
               new object[] { this, onEventArgs }
             );
           }
+          catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
           finally {
             finished = true;
           }
@@ -1215,6 +1217,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
         while (!finished) {
           alviVia.Jq.I(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
 

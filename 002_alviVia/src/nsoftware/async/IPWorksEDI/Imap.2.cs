@@ -334,10 +334,10 @@ using ErrorException = alviVia.Jqo;
         lock(syncObj)
         {
             bool finished = false;
+            Exception handlerError = null;
             // The delegate passed to Post runs on the thread of the given context. finally sets
             // finished even when the handler throws, so the waiting loop always ends. An exception
-            // thrown there stays on the context's thread and does not reach the catch in the fire
-            // method.
+            // thrown there is rethrown after the wait and reaches the catch in the fire method.
             invoker.Post(delegate(object x) {
                 try
                 {
@@ -346,6 +346,7 @@ using ErrorException = alviVia.Jqo;
                     // makes are visible to the caller afterwards.
                     onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
                 }
+                catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
                 finally
                 {
                     finished = true;
@@ -363,6 +364,7 @@ using ErrorException = alviVia.Jqo;
               // a time.
               alviVia.Jq.I(syncObj, 10);
             }
+            if (handlerError != null) throw handlerError;
         }
     }
  #endregion

@@ -738,17 +738,21 @@ namespace nsoftware.async.IPWorksEDI {
     void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       lock (syncObj) {
         bool finished = false;
+        Exception handlerError = null;
         invoker.Post
         (
           delegate(object obj) {
             try {
               onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+            } catch (System.Reflection.TargetInvocationException ex) {
+              handlerError = ex.InnerException;
             } finally {
               finished = true;
             }
           }, null
         );
         while (!finished) { alviVia.Jq.I(syncObj, 10); }
+        if (handlerError != null) throw handlerError;
       }
     }
     #endregion

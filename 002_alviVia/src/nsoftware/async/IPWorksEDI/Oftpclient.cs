@@ -609,12 +609,15 @@ namespace nsoftware.@async.IPWorksEDI {
       // delivered one at a time. syncObj is the same object handed to JBo in the constructor.
       lock (syncObj) {
         bool finished = false;
+        Exception handlerError = null;
         // The callback runs on the InvokeThrough context while this thread polls. The flag is set
         // in finally, so an exception in the handler still ends the wait instead of leaving the
         // loop spinning.
         invoker.Post((object obj) => {
           try {
             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+          } catch (System.Reflection.TargetInvocationException ex) {
+            handlerError = ex.InnerException;
           } finally {
             finished = true;
           }
@@ -626,6 +629,7 @@ namespace nsoftware.@async.IPWorksEDI {
         while (!finished) {
           Jq.I(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
 

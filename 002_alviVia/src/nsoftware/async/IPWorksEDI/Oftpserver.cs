@@ -1385,13 +1385,15 @@ namespace nsoftware.async.IPWorksEDI {
 			lock (syncObj)
 			{
 				bool finished = false;
+				Exception handlerError = null;
 				// finished is set in a finally block, so the wait ends even when the handler
-				// throws. Such an exception surfaces on the context's thread, not here.
-				invoker.Post(delegate { try { onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});} finally {finished = true;} }, null);
+				// throws. Such an exception is rethrown here after the wait.
+				invoker.Post(delegate { try { onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});} catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; } finally {finished = true;} }, null);
 				// If the target context never pumps its posted work, this loop never exits.
 				while (!finished) {
 					Jq.I(syncObj,10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		[Browsable(false)]

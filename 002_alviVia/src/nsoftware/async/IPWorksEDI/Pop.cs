@@ -740,6 +740,7 @@ namespace nsoftware.async.IPWorksEDI {
             lock (syncObj)
             {
                 bool done = false;
+                Exception handlerError = null;
                 // Post queues the handler on the chosen context and returns at once. The loop
                 // below turns this into a synchronous call, so values a handler writes into the
                 // event args are visible after InvokeEvent returns.
@@ -751,13 +752,15 @@ namespace nsoftware.async.IPWorksEDI {
                         // with this component as sender.
                         onEvent.DynamicInvoke(new[] { this, onEventArgs });
                     }
+                    catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
                     finally { done = true; }
                 }, null);
 
                 // Blocks the firing thread until the posted handler has run, waking every 10 ms on
                 // syncObj. The flag is set in a finally block, so a handler that throws still ends
-                // the wait; that exception is raised on the context's thread, not here.
+                // the wait; that exception is rethrown here after the wait.
                 while (!done) { alviVia.Jq.I(syncObj, 10); }
+                if (handlerError != null) throw handlerError;
             }
         }
 

@@ -746,12 +746,14 @@ namespace nsoftware.@async.IPWorksEDI{
 			lock(syncObj)
 			{
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post(delegate (Object obj)
 						     {
 						       try
 						       {
 						        onEventDelegate.DynamicInvoke(new Object[] {this, onEventArgs});
 						       }
+						       catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
 						       finally
 						       {
 						        // This flag is set in finally, so the waiting loop also ends if
@@ -765,6 +767,7 @@ namespace nsoftware.@async.IPWorksEDI{
 				{
 					Jq.I(syncObj, 10);
 				}
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		/// <summary>

@@ -602,15 +602,17 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
 	  // syncObj is held for the whole round trip, so only one posted event waits at a time.
 	  lock(syncObj) {
 		bool finished = false;
+		Exception handlerError = null;
         invoker.Post(
           delegate(object obj) {
             try {
               onEventDelegate.DynamicInvoke(new object[]{this, onEventArgs});
             }
+            catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
             finally {
               // Set in finally so the wait loop below ends even when the handler throws.
-              // DynamicInvoke wraps such an exception in TargetInvocationException, and that
-              // exception surfaces on the context's thread, not here.
+              // DynamicInvoke wraps such an exception in TargetInvocationException, and its
+              // inner exception is rethrown here after the wait.
               finished = true;
             }
           }, null);
@@ -619,6 +621,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
 		while(!finished){
 			alviVia.Jq.I(syncObj,10);
 		}
+		if (handlerError != null) throw handlerError;
 	  }
     }
 

@@ -590,16 +590,18 @@ namespace nsoftware.async.IPWorksEDI {
             lock(syncObj)
             {
                 bool finished = false;
+                Exception handlerError = null;
                 invoker.Post(delegate
                 {
                     try
                     {
                         onEventDelegate.DynamicInvoke(this, onEventArgs);
                     }
+                    catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
                     finally
                     {
                         // Set in finally so the wait below ends even when the handler throws; the
-                        // exception then surfaces on the invoker's thread, not here.
+                        // exception is then rethrown here after the wait.
                         finished = true;
                     }
                 },
@@ -610,6 +612,7 @@ namespace nsoftware.async.IPWorksEDI {
                 {
                     alviVia.Jq.I(syncObj, 10);
                 }
+                if (handlerError != null) throw handlerError;
             }
            
         }

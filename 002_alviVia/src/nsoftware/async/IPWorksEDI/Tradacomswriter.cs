@@ -450,12 +450,14 @@ namespace nsoftware.async.IPWorksEDI {
                     lock (syncObj)
                       {
                         bool finished = false;
+                        Exception handlerError = null;
                         invoker.Post(delegate (object state)
                           {
                             try
                               {
                                 onEventDelegate.DynamicInvoke(this, onEventArgs);
                               }
+                            catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
                             finally
                               {
                                 // Set in finally so the waiting loop ends even when the handler
@@ -469,6 +471,7 @@ namespace nsoftware.async.IPWorksEDI {
                           {
                             alviVia.Jq.I(syncObj,10);
                           }
+                        if (handlerError != null) throw handlerError;
                       }
                   }
     

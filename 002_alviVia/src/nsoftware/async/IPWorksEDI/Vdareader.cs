@@ -472,6 +472,7 @@ namespace nsoftware.async.IPWorksEDI
             lock (syncObj)
             {
                 bool finished = false;
+                Exception handlerError = null;
 
                 // Post is asynchronous, so the handler runs later on the context's own thread. The
                 // loop below waits for it, turning the post into a synchronous call as seen by the
@@ -483,11 +484,12 @@ namespace nsoftware.async.IPWorksEDI
                         {
                             onEventDelegate.DynamicInvoke(this, onEventArgs);
                         }
+                        catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
                         finally
                         {
                             // Set in finally so the wait loop always ends, even when the handler
-                            // throws. An exception thrown there is raised on the context's thread,
-                            // not caught by the firing method's catch block.
+                            // throws. An exception thrown there is rethrown after the wait and
+                            // caught by the firing method's catch block.
                             finished = true;
                         }
                     }, null
@@ -498,6 +500,7 @@ namespace nsoftware.async.IPWorksEDI
                 {
                     alviVia.Jq.I(syncObj, 10);
                 }
+                if (handlerError != null) throw handlerError;
             }
         }
         /// <summary>

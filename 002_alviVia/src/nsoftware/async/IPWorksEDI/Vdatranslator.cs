@@ -747,14 +747,15 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
   private void InvokeEvent(System.Delegate onEventDelegate, object onEventArgs) {
     lock(syncObj) {
       bool doneMre = false;
-      // Exceptions thrown inside the posted handler surface on the context thread and are not
-      // rethrown to this caller. The Fire* catch blocks therefore see only errors that occur while
-      // posting.
+      Exception handlerError = null;
+      // Exceptions thrown inside the posted handler are rethrown to this caller after the wait,
+      // so the Fire* catch blocks see them as on a direct call.
       invoker.Post(
         delegate (object obj) {
           try {
             onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
           }
+          catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
           finally {
            // Set in finally, so the wait loop also ends when the handler throws. Without it, the
            // firing thread would spin forever.
@@ -767,6 +768,7 @@ public event System.EventHandler<VdatranslatorWarningEventArgs> OnWarning;
       while (doneMre == false) {
         alviVia.Jq.I(syncObj,10);
       }
+      if (handlerError != null) throw handlerError;
     }
   }
 

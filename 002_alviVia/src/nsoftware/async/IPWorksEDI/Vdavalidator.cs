@@ -571,6 +571,7 @@ private void CheckCancelException(Exception e) {
 		lock(syncObj)
 		{
 			bool finished = false;
+			Exception handlerError = null;
 			// The callback may run on another thread, so the wait below polls the flag every 10 ms
 			// instead of relying on a signal; the caller stays blocked until the handler has
 			// finished, which keeps events ordered and lets handlers write back into the event
@@ -580,10 +581,10 @@ private void CheckCancelException(Exception e) {
 				try { 
 					onEventDelegate.DynamicInvoke(this, onEventArgs);
 				}
+				catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
 				finally {
 					// Set in finally so that a handler that throws still releases the waiting
-					// caller; the exception itself stays on the posting context and is not seen by
-					// the waiter.
+					// caller; the exception itself is rethrown by the waiter.
 					finished = true;
 				}
 			}, null);
@@ -594,6 +595,7 @@ private void CheckCancelException(Exception e) {
             {
             	alviVia.Jq.I(syncObj, 10);
             }
+			if (handlerError != null) throw handlerError;
 
 		}
 	}

@@ -909,10 +909,13 @@ namespace nsoftware.@async.IPWorksEDI {
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 
 				invoker.Post((System.Object obj) => {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+					} catch (System.Reflection.TargetInvocationException ex) {
+						handlerError = ex.InnerException;
 					} finally {
 						// Set in finally so the wait loop below also ends when the handler throws.
 						finished = true;
@@ -920,6 +923,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				} , null);
 
 				while (!finished) alviVia.Jq.I(syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		#endregion

@@ -808,15 +808,17 @@ namespace nsoftware.@async.IPWorksEDI {
         lock(syncObj)
         {
             bool finished = false;
+            Exception handlerError = null;
  			System.Threading.SendOrPostCallback invokee = delegate(object obj) {                
                 try
                 { 
                     onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
                 }
+                catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
                 finally
                 {                    
                     // Set in finally so the waiting loop ends even when the handler throws. The
-                    // exception itself is not sent back to the waiting thread.
+                    // exception itself is rethrown on the waiting thread.
                     finished = true;
                 }
 			};
@@ -824,6 +826,7 @@ namespace nsoftware.@async.IPWorksEDI {
             // parser.
             invoker.Post(invokee, null);
             while (!finished) alviVia.Jq.I(syncObj, 10);
+            if (handlerError != null) throw handlerError;
         }
     } 
 

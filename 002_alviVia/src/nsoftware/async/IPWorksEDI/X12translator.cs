@@ -688,22 +688,25 @@ namespace nsoftware.async.IPWorksEDI {
 		/// Posts the handler to the chosen context and blocks the calling thread until it has run.
 		/// The check repeats every 10 ms while syncObj is released during each wait. Because
 		/// finished is set in a finally, a handler that throws still ends the wait. That exception
-		/// is raised on the context's thread and not in the caller's catch.
+		/// is rethrown after the wait, into the caller's catch.
 		/// </summary>
 		void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			// Holding syncObj serialises marshalled events, so only one event is ever in flight at
 			// a time.
 			lock (syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post(delegate(object obj) {
 				try {
 					onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
 				}
+				catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
 				finally {
 					finished = true;
 				}
 				}, null);
 				while (!finished) alviVia.Jq.I(syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}
 		}
 

@@ -690,12 +690,15 @@ namespace nsoftware.@async.IPWorksEDI {
       // needs the lock waits on the handler too.
       lock (syncObj) {
         bool finished = false;
+        Exception handlerError = null;
         // finished is set in a finally block, so a throwing handler still ends the wait.
         // DynamicInvoke wraps that exception in TargetInvocationException on the posting thread;
-        // it is not rethrown here.
+        // its inner exception is rethrown here after the wait.
         invoker.Post(delegate (object obj) {
           try {
             onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
+          } catch (System.Reflection.TargetInvocationException ex) {
+            handlerError = ex.InnerException;
           } finally {
             finished = true;
           }
@@ -705,6 +708,7 @@ namespace nsoftware.@async.IPWorksEDI {
         while (!finished) {
           alviVia.Jq.I(syncObj, 10);
         }
+        if (handlerError != null) throw handlerError;
       }
     }
 

@@ -299,14 +299,18 @@ namespace nsoftware.async.IPWorksEDI {
 		private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
 			lock(syncObj) {
 				bool finished = false;
+				Exception handlerError = null;
 				invoker.Post(delegate(object obj) {
 					try {
 						onEventDelegate.DynamicInvoke(new object[] {this, onEventArgs});
+					} catch (System.Reflection.TargetInvocationException ex) {
+						handlerError = ex.InnerException;
 					} finally {
 						finished = true;
 					}
 				},null);
 				while(!finished) Jq.I(syncObj, 10);
+				if (handlerError != null) throw handlerError;
 			}
 		}
 		
