@@ -1413,10 +1413,11 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		}
 
 		RTKCheck();
+		bool acquired = false;
 		try
 		{
 			if (!disposed)
-				await ConfigGuard.WaitAsync(cancellationToken);
+				acquired = await ConfigGuard.WaitAsync(Timeout.Infinite, cancellationToken);
 			((JY)(this.obj)).n(cancellationToken);
 			string ret = await this.obj.U(configurationString);
 			return ret;
@@ -1432,9 +1433,9 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 			((JY)(this.obj)).n(CancellationToken.None);
 
 			// The Release must mirror the WaitAsync condition above. If WaitAsync was cancelled
-			// before it acquired the semaphore, this Release still runs and lifts the count above
-			// one. That lets a later caller through alongside another.
-			if (!disposed)
+			// before it acquired the semaphore, this Release is skipped, so the count never rises
+			// above one.
+			if (acquired && !disposed)
 				ConfigGuard.Release();
 		}
 	}
@@ -1446,10 +1447,11 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		public async Task DoEvents(CancellationToken cancellationToken)
 		{
 		RTKCheck();
+		bool acquired = false;
 		try
 		{
 			if (!disposed)
-				await DoEventsGuard.WaitAsync(cancellationToken);
+				acquired = await DoEventsGuard.WaitAsync(Timeout.Infinite, cancellationToken);
 			((JY)(this.obj)).n(cancellationToken);
 			await this.obj.m();
 			return;
@@ -1462,7 +1464,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		finally {
 			((JY)(this.obj)).n(CancellationToken.None);
 
-			if (!disposed)
+			if (acquired && !disposed)
 				DoEventsGuard.Release();
 		}
 		}
@@ -1474,10 +1476,11 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		public async Task Interrupt(CancellationToken cancellationToken)
 		{
 		RTKCheck();
+		bool acquired = false;
 		try
 		{
 			if (!disposed)
-				await InterruptGuard.WaitAsync(cancellationToken);
+				acquired = await InterruptGuard.WaitAsync(Timeout.Infinite, cancellationToken);
 			((JY)(this.obj)).n(cancellationToken);
 			await this.obj.bv();
 			return;
@@ -1490,7 +1493,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		finally {
 			((JY)(this.obj)).n(CancellationToken.None);
 
-			if (!disposed)
+			if (acquired && !disposed)
 				InterruptGuard.Release();
 		}
 		}
@@ -1502,10 +1505,11 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		public async Task ParseRequest(CancellationToken cancellationToken)
 		{
 		RTKCheck();
+		bool acquired = false;
 		try
 		{
 			if (!disposed)
-				await ParseRequestGuard.WaitAsync(cancellationToken);
+				acquired = await ParseRequestGuard.WaitAsync(Timeout.Infinite, cancellationToken);
 			((JY)(this.obj)).n(cancellationToken);
 			await this.obj.q();
 			return;
@@ -1518,7 +1522,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		finally {
 			((JY)(this.obj)).n(CancellationToken.None);
 
-			if (!disposed)
+			if (acquired && !disposed)
 				ParseRequestGuard.Release();
 		}
 		}
@@ -1530,10 +1534,11 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		public async Task ReadRequest(CancellationToken cancellationToken)
 		{
 		RTKCheck();
+		bool acquired = false;
 		try
 		{
 			if (!disposed)
-				await ReadRequestGuard.WaitAsync(cancellationToken);
+				acquired = await ReadRequestGuard.WaitAsync(Timeout.Infinite, cancellationToken);
 			((JY)(this.obj)).n(cancellationToken);
 			await this.obj.t();
 			return;
@@ -1546,7 +1551,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		finally {
 			((JY)(this.obj)).n(CancellationToken.None);
 
-			if (!disposed)
+			if (acquired && !disposed)
 				ReadRequestGuard.Release();
 		}
 		}
@@ -1558,10 +1563,11 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		public async Task Reset(CancellationToken cancellationToken)
 		{
 		RTKCheck();
+		bool acquired = false;
 		try
 		{
 			if (!disposed)
-				await ResetGuard.WaitAsync(cancellationToken);
+				acquired = await ResetGuard.WaitAsync(Timeout.Infinite, cancellationToken);
 			((JY)(this.obj)).n(cancellationToken);
 			await this.obj.U();
 			return;
@@ -1574,7 +1580,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		finally {
 			((JY)(this.obj)).n(CancellationToken.None);
 
-			if (!disposed)
+			if (acquired && !disposed)
 				ResetGuard.Release();
 		}
 		}
@@ -1586,10 +1592,11 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		public async Task SendAckResponse(CancellationToken cancellationToken)
 		{
 		RTKCheck();
+		bool acquired = false;
 		try
 		{
 			if (!disposed)
-				await SendAckResponseGuard.WaitAsync(cancellationToken);
+				acquired = await SendAckResponseGuard.WaitAsync(Timeout.Infinite, cancellationToken);
 			((JY)(this.obj)).n(cancellationToken);
 			await this.obj.w();
 			return;
@@ -1602,7 +1609,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		finally {
 			((JY)(this.obj)).n(CancellationToken.None);
 
-			if (!disposed)
+			if (acquired && !disposed)
 				SendAckResponseGuard.Release();
 		}
 		}
@@ -1614,10 +1621,11 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		public async Task SendResponse(CancellationToken cancellationToken)
 		{
 		RTKCheck();
+		bool acquired = false;
 		try
 		{
 			if (!disposed)
-				await SendResponseGuard.WaitAsync(cancellationToken);
+				acquired = await SendResponseGuard.WaitAsync(Timeout.Infinite, cancellationToken);
 			((JY)(this.obj)).n(cancellationToken);
 			await this.obj.B();
 			return;
@@ -1630,7 +1638,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		finally {
 			((JY)(this.obj)).n(CancellationToken.None);
 
-			if (!disposed)
+			if (acquired && !disposed)
 				SendResponseGuard.Release();
 		}
 		}
@@ -1642,10 +1650,11 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		public async Task SetRequestStream(Stream inputStream, CancellationToken cancellationToken)
 		{
 		RTKCheck();
+		bool acquired = false;
 		try
 		{
 			if (!disposed)
-				await SetRequestStreamGuard.WaitAsync(cancellationToken);
+				acquired = await SetRequestStreamGuard.WaitAsync(Timeout.Infinite, cancellationToken);
 			((JY)(this.obj)).n(cancellationToken);
 			// The stream is cast directly to the component's stream type. Any other Stream
 			// implementation fails with InvalidCastException, which is not wrapped in the
@@ -1661,7 +1670,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		finally {
 			((JY)(this.obj)).n(CancellationToken.None);
 
-			if (!disposed)
+			if (acquired && !disposed)
 				SetRequestStreamGuard.Release();
 		}
 		}
@@ -1673,6 +1682,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		public async Task VerifyReceipt(CancellationToken cancellationToken)
 		{
 		RTKCheck();
+		bool acquired = false;
 		try
 		{
 			// The semaphore is awaited only while the component is not disposed, because Dispose
@@ -1680,7 +1690,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 			// controls the Release in the finally block. If Dispose runs while a call is in
 			// flight, that call skips Release on a semaphore that is already disposed.
 			if (!disposed)
-				await VerifyReceiptGuard.WaitAsync(cancellationToken);
+				acquired = await VerifyReceiptGuard.WaitAsync(Timeout.Infinite, cancellationToken);
 			((JY)(this.obj)).n(cancellationToken);
 			await this.obj.H();
 			return;
@@ -1693,7 +1703,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		finally {
 			((JY)(this.obj)).n(CancellationToken.None);
 
-			if (!disposed)
+			if (acquired && !disposed)
 				VerifyReceiptGuard.Release();
 		}
 		}
