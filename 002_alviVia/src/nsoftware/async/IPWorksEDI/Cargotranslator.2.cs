@@ -529,13 +529,16 @@ namespace nsoftware.@async.IPWorksEDI{
 				alviVia.M.N(rtk);
 
 			RTKCheck();
+			bool acquired = false;
 			try {
 				// Each operation has its own SemaphoreSlim(1,1), so concurrent calls to the same
 				// operation run one at a time. Different operations do not exclude each other.
 				// After Dispose the guard is skipped, because waiting on a disposed SemaphoreSlim
 				// throws ObjectDisposedException.
-				if (!disposed)
+				if (!disposed) {
 					await ConfigGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					acquired = true;
+				}
 
 				((alviVia.JY)(obj)).n(cancellationToken);
 				string retval = await obj.U(configurationString).ConfigureAwait(false);
@@ -547,7 +550,7 @@ namespace nsoftware.@async.IPWorksEDI{
 				((alviVia.JY)(obj)).n(System.Threading.CancellationToken.None);
 				// Release is also skipped once disposed, for the same ObjectDisposedException
 				// reason as the wait.
-				if (!disposed)
+				if (acquired && !disposed)
 					ConfigGuard.Release();
 			}
 		}
@@ -558,9 +561,12 @@ namespace nsoftware.@async.IPWorksEDI{
 
 		public async System.Threading.Tasks.Task LoadSchema(string fileName, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
-				if (!disposed)
+				if (!disposed) {
 					await LoadSchemaGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					acquired = true;
+				}
 
 				((alviVia.JY)(obj)).n(cancellationToken);
 				await ((alviVia.JJx)obj).S(fileName).ConfigureAwait(false);
@@ -569,7 +575,7 @@ namespace nsoftware.@async.IPWorksEDI{
 				throw new IPWorksEDICargotranslatorException(ex);
 			} finally {
 				((alviVia.JY)(obj)).n(System.Threading.CancellationToken.None);
-				if (!disposed)
+				if (acquired && !disposed)
 					LoadSchemaGuard.Release();
 			}
 		}
@@ -580,9 +586,12 @@ namespace nsoftware.@async.IPWorksEDI{
 
 		public async System.Threading.Tasks.Task Reset(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
-				if (!disposed)
+				if (!disposed) {
 					await ResetGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					acquired = true;
+				}
 
 				((alviVia.JY)(obj)).n(cancellationToken);
 				await obj.yQ().ConfigureAwait(false);
@@ -591,7 +600,7 @@ namespace nsoftware.@async.IPWorksEDI{
 				throw new IPWorksEDICargotranslatorException(ex);
 			} finally {
 				((alviVia.JY)(obj)).n(System.Threading.CancellationToken.None);
-				if (!disposed)
+				if (acquired && !disposed)
 					ResetGuard.Release();
 			}
 		}
@@ -604,9 +613,12 @@ namespace nsoftware.@async.IPWorksEDI{
 		///<summary>Configures the input stream.</summary>
 		public async System.Threading.Tasks.Task SetInputStream(System.IO.Stream inputStream, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
-				if (!disposed)
+				if (!disposed) {
 					await SetInputStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					acquired = true;
+				}
 
 				((alviVia.JY)(obj)).n(cancellationToken);
 				// The Stream is cast to JaJ. A stream that is not a JaJ fails this cast with
@@ -617,7 +629,7 @@ namespace nsoftware.@async.IPWorksEDI{
 				throw new IPWorksEDICargotranslatorException(ex);
 			} finally {
 				((alviVia.JY)(obj)).n(System.Threading.CancellationToken.None);
-				if (!disposed)
+				if (acquired && !disposed)
 					SetInputStreamGuard.Release();
 			}
 		}
@@ -630,9 +642,12 @@ namespace nsoftware.@async.IPWorksEDI{
 		///<summary>Configures the output stream.</summary>
 		public async System.Threading.Tasks.Task SetOutputStream(System.IO.Stream outputStream, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
-				if (!disposed)
+				if (!disposed) {
 					await SetOutputStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					acquired = true;
+				}
 
 				((alviVia.JY)(obj)).n(cancellationToken);
 				await obj.D((alviVia.JaJ)outputStream).ConfigureAwait(false);
@@ -641,7 +656,7 @@ namespace nsoftware.@async.IPWorksEDI{
 				throw new IPWorksEDICargotranslatorException(ex);
 			} finally {
 				((alviVia.JY)(obj)).n(System.Threading.CancellationToken.None);
-				if (!disposed)
+				if (acquired && !disposed)
 					SetOutputStreamGuard.Release();
 			}
 		}
@@ -654,9 +669,12 @@ namespace nsoftware.@async.IPWorksEDI{
 		///<summary>Translates the input data.</summary>
 		public async System.Threading.Tasks.Task Translate(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool acquired = false;
 			try {
-				if (!disposed)
+				if (!disposed) {
 					await TranslateGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					acquired = true;
+				}
 
 				((alviVia.JY)(obj)).n(cancellationToken);
 				await obj.q().ConfigureAwait(false);
@@ -665,7 +683,7 @@ namespace nsoftware.@async.IPWorksEDI{
 				throw new IPWorksEDICargotranslatorException(ex);
 			} finally {
 				((alviVia.JY)(obj)).n(System.Threading.CancellationToken.None);
-				if (!disposed)
+				if (acquired && !disposed)
 					TranslateGuard.Release();
 			}
 		}
