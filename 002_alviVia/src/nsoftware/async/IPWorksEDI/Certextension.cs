@@ -158,7 +158,7 @@ namespace nsoftware.@async.IPWorksEDI {
 		public object Clone() {
 			Joi newM_List = new Joi();
 			for (int i = 0; i < Count; i++) {
-				newM_List.Add(this[i].Clone());
+				newM_List.Add(UnwrapHelper(this[i].Clone()));
 			}
 			return new CertExtensionList(newM_List, readOnly);
 		}
