@@ -200,7 +200,7 @@ namespace nsoftware.@async.IPWorksEDI {
     public object Clone() {
     InternalList lst = new InternalList();
     for (int i = 0; i < Count; i++) {
-        lst.Add((DirEntry)this[i].Clone());
+        lst.Add(UnwrapHelper((DirEntry)this[i].Clone()));
     } //for
     return new DirEntryList(lst, readOnly);
     }
