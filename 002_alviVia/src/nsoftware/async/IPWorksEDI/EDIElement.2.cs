@@ -208,7 +208,7 @@ public sealed class EDIElementList : ICloneable, IList<EDIElement>, IList {
     public object Clone() {
     InternalList lst = new InternalList();
     for (int i = 0; i < Count; i++) {
-        lst.Add((EDIElement)this[i].Clone());
+        lst.Add(UnwrapHelper((EDIElement)this[i].Clone()));
     } //for
     return new EDIElementList(lst, readOnly);
     }
