@@ -1775,12 +1775,13 @@ namespace nsoftware.async.IPWorksEDI {
       // Every remaining path checks the runtime key before any work. RTKCheck runs its check only
       // once per instance.
       RTKCheck();
+      bool configHeld = false;
       try {
         // Each public method has its own semaphore. Concurrent calls to the same method run one at
         // a time, but different methods are not serialized against each other. After disposal the
         // guards are skipped, because waiting on a disposed SemaphoreSlim throws
         // ObjectDisposedException.
-        if (!disposed) await ConfigGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ConfigGuard.WaitAsync(cancellationToken); configHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         string retVal = await obj.U(configurationString);
         return retVal;
@@ -1793,7 +1794,7 @@ namespace nsoftware.async.IPWorksEDI {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
         // Released only while not disposed, which matches the wait above and avoids touching a
         // disposed semaphore.
-        if (!disposed) ConfigGuard.Release();
+        if (!disposed && configHeld) ConfigGuard.Release();
       }
     }
 
@@ -1807,8 +1808,9 @@ namespace nsoftware.async.IPWorksEDI {
     /// </summary>
     public async System.Threading.Tasks.Task DoEvents(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool doEventsHeld = false;
       try {
-        if (!disposed) await DoEventsGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await DoEventsGuard.WaitAsync(cancellationToken); doEventsHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.m();
       }
@@ -1818,7 +1820,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) DoEventsGuard.Release();
+        if (!disposed && doEventsHeld) DoEventsGuard.Release();
       }
     }
 
@@ -1836,8 +1838,9 @@ namespace nsoftware.async.IPWorksEDI {
     /// </summary>
     public async System.Threading.Tasks.Task Interrupt(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool interruptHeld = false;
       try {
-        if (!disposed) await InterruptGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await InterruptGuard.WaitAsync(cancellationToken); interruptHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.bv();
       }
@@ -1847,7 +1850,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) InterruptGuard.Release();
+        if (!disposed && interruptHeld) InterruptGuard.Release();
       }
     }
 
@@ -1868,8 +1871,9 @@ namespace nsoftware.async.IPWorksEDI {
 
     public async System.Threading.Tasks.Task Post(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool postHeld = false;
       try {
-        if (!disposed) await PostGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await PostGuard.WaitAsync(cancellationToken); postHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.Ly();
       }
@@ -1879,7 +1883,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) PostGuard.Release();
+        if (!disposed && postHeld) PostGuard.Release();
       }
     }
 
@@ -1892,8 +1896,9 @@ namespace nsoftware.async.IPWorksEDI {
 
     public async System.Threading.Tasks.Task ReadAsyncReceipt(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool readAsyncReceiptHeld = false;
       try {
-        if (!disposed) await ReadAsyncReceiptGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ReadAsyncReceiptGuard.WaitAsync(cancellationToken); readAsyncReceiptHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.Lk();
       }
@@ -1903,7 +1908,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) ReadAsyncReceiptGuard.Release();
+        if (!disposed && readAsyncReceiptHeld) ReadAsyncReceiptGuard.Release();
       }
     }
 
@@ -1916,8 +1921,9 @@ namespace nsoftware.async.IPWorksEDI {
 
     public async System.Threading.Tasks.Task Reset(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool resetHeld = false;
       try {
-        if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); resetHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.U();
       }
@@ -1927,7 +1933,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) ResetGuard.Release();
+        if (!disposed && resetHeld) ResetGuard.Release();
       }
     }
 
@@ -1947,8 +1953,9 @@ namespace nsoftware.async.IPWorksEDI {
     /// </summary>
     public async System.Threading.Tasks.Task Restart(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool restartHeld = false;
       try {
-        if (!disposed) await RestartGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await RestartGuard.WaitAsync(cancellationToken); restartHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.Lh();
       }
@@ -1958,7 +1965,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) RestartGuard.Release();
+        if (!disposed && restartHeld) RestartGuard.Release();
       }
     }
 
@@ -1975,8 +1982,9 @@ namespace nsoftware.async.IPWorksEDI {
 
     public async System.Threading.Tasks.Task SendCEMRequest(string requestId, System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool sendCEMRequestHeld = false;
       try {
-        if (!disposed) await SendCEMRequestGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await SendCEMRequestGuard.WaitAsync(cancellationToken); sendCEMRequestHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.pB(requestId);
       }
@@ -1986,7 +1994,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) SendCEMRequestGuard.Release();
+        if (!disposed && sendCEMRequestHeld) SendCEMRequestGuard.Release();
       }
     }
 
@@ -2003,8 +2011,9 @@ namespace nsoftware.async.IPWorksEDI {
 
     public async System.Threading.Tasks.Task SendCEMResponse(string requestId, System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool sendCEMResponseHeld = false;
       try {
-        if (!disposed) await SendCEMResponseGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await SendCEMResponseGuard.WaitAsync(cancellationToken); sendCEMResponseHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.pY(requestId);
       }
@@ -2014,7 +2023,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) SendCEMResponseGuard.Release();
+        if (!disposed && sendCEMResponseHeld) SendCEMResponseGuard.Release();
       }
     }
 
@@ -2029,8 +2038,9 @@ namespace nsoftware.async.IPWorksEDI {
 
     public async System.Threading.Tasks.Task SetRequestHeader(string headerName, string headerValue, System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool setRequestHeaderHeld = false;
       try {
-        if (!disposed) await SetRequestHeaderGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await SetRequestHeaderGuard.WaitAsync(cancellationToken); setRequestHeaderHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.V(headerName, headerValue);
       }
@@ -2040,7 +2050,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) SetRequestHeaderGuard.Release();
+        if (!disposed && setRequestHeaderHeld) SetRequestHeaderGuard.Release();
       }
     }
 
@@ -2054,8 +2064,9 @@ namespace nsoftware.async.IPWorksEDI {
 
     public async System.Threading.Tasks.Task SetTPInfo(string profile, System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool setTPInfoHeld = false;
       try {
-        if (!disposed) await SetTPInfoGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await SetTPInfoGuard.WaitAsync(cancellationToken); setTPInfoHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.Yn(profile);
       }
@@ -2065,7 +2076,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) SetTPInfoGuard.Release();
+        if (!disposed && setTPInfoHeld) SetTPInfoGuard.Release();
       }
     }
 
@@ -2081,8 +2092,9 @@ namespace nsoftware.async.IPWorksEDI {
 
     public async System.Threading.Tasks.Task VerifyReceipt(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool verifyReceiptHeld = false;
       try {
-        if (!disposed) await VerifyReceiptGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await VerifyReceiptGuard.WaitAsync(cancellationToken); verifyReceiptHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.Ld();
       }
@@ -2092,7 +2104,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) VerifyReceiptGuard.Release();
+        if (!disposed && verifyReceiptHeld) VerifyReceiptGuard.Release();
       }
     }
 

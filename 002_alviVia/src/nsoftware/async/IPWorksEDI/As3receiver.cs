@@ -1625,6 +1625,7 @@ namespace nsoftware.async.IPWorksEDI {
             else
                 RTKCheck();
 
+            bool abortHeld = false;
             try
             {
         		// Each method has its own guard, so two calls to the same method run one at a
@@ -1632,7 +1633,10 @@ namespace nsoftware.async.IPWorksEDI {
         		// guard is neither awaited nor released, because the semaphores are already
         		// disposed.
         		if (!disposed)
+        		{
 					await AbortGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					abortHeld = true;
+        		}
                 
 				// The token is handed to the inner object only for the length of this call. The
 				// finally block resets it to CancellationToken.None so a cancelled token cannot
@@ -1652,7 +1656,7 @@ namespace nsoftware.async.IPWorksEDI {
             	// Reset to None before the guard is released, so the next caller cannot see this
             	// call's token.
             	this.obj.n(CancellationToken.None);
-             	if (!disposed) 
+             	if (!disposed && abortHeld) 
                  	this.AbortGuard.Release();
 			}
 		}
@@ -1680,10 +1684,14 @@ namespace nsoftware.async.IPWorksEDI {
             else
                 RTKCheck();
 
+            bool changeRemotePathHeld = false;
             try
             {
         		if (!disposed)
+        		{
 					await ChangeRemotePathGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					changeRemotePathHeld = true;
+        		}
                 
 				this.obj.n(cancellationToken);
         		await this.obj.z(remotePath).ConfigureAwait(false);
@@ -1695,7 +1703,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally{
             	this.obj.n(CancellationToken.None);
-             	if (!disposed) 
+             	if (!disposed && changeRemotePathHeld) 
                  	this.ChangeRemotePathGuard.Release();
 			}
 		}
@@ -1738,13 +1746,17 @@ namespace nsoftware.async.IPWorksEDI {
 			// RTKCheck returns at once if rtk_pass is already set.
 			RTKCheck();
 
+            bool configHeld = false;
             try
             {
         		// Config waits on and releases the guard the same way as the other methods. It
         		// differs earlier, though: the reserved keys above return without the guard or a
         		// license check.
         		if (!disposed)
+        		{
 					await ConfigGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					configHeld = true;
+        		}
                 
 				this.obj.n(cancellationToken);
         		retVal = await this.obj.U(configurationString).ConfigureAwait(false);
@@ -1757,7 +1769,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally{
             	this.obj.n(CancellationToken.None);
-             	if (!disposed) 
+             	if (!disposed && configHeld) 
                  	this.ConfigGuard.Release();
 			}
 
@@ -1790,10 +1802,14 @@ namespace nsoftware.async.IPWorksEDI {
             else
                 RTKCheck();
 
+            bool createMDNReceiptHeld = false;
             try
             {
         		if (!disposed)
+        		{
 					await CreateMDNReceiptGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					createMDNReceiptHeld = true;
+        		}
                 
 				this.obj.n(cancellationToken);
         		// The receipt is built from the current EDIData and property values and stored in
@@ -1807,7 +1823,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally{
             	this.obj.n(CancellationToken.None);
-             	if (!disposed) 
+             	if (!disposed && createMDNReceiptHeld) 
                  	this.CreateMDNReceiptGuard.Release();
 			}
 		}
@@ -1835,10 +1851,14 @@ namespace nsoftware.async.IPWorksEDI {
             else
                 RTKCheck();
 
+            bool deleteFileHeld = false;
             try
             {
         		if (!disposed)
+        		{
 					await DeleteFileGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					deleteFileHeld = true;
+        		}
                 
 				this.obj.n(cancellationToken);
         		await this.obj.cn(fileName).ConfigureAwait(false);
@@ -1850,7 +1870,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally{
             	this.obj.n(CancellationToken.None);
-             	if (!disposed) 
+             	if (!disposed && deleteFileHeld) 
                  	this.DeleteFileGuard.Release();
 			}
 		}
@@ -1878,10 +1898,14 @@ namespace nsoftware.async.IPWorksEDI {
             else
                 RTKCheck();
 
+            bool getFileSizeHeld = false;
             try
             {
         		if (!disposed)
+        		{
 					await GetFileSizeGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					getFileSizeHeld = true;
+        		}
                 
 				this.obj.n(cancellationToken);
         		// The result is not returned from this Task. It only completes once the inner call
@@ -1895,7 +1919,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally{
             	this.obj.n(CancellationToken.None);
-             	if (!disposed) 
+             	if (!disposed && getFileSizeHeld) 
                  	this.GetFileSizeGuard.Release();
 			}
 		}
@@ -1923,10 +1947,14 @@ namespace nsoftware.async.IPWorksEDI {
             else
                 RTKCheck();
 
+            bool getFileTimeHeld = false;
             try
             {
         		if (!disposed)
+        		{
 					await GetFileTimeGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					getFileTimeHeld = true;
+        		}
                 
 				this.obj.n(cancellationToken);
         		// As with GetFileSize, the Task completes without returning the time.
@@ -1939,7 +1967,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally{
             	this.obj.n(CancellationToken.None);
-             	if (!disposed) 
+             	if (!disposed && getFileTimeHeld) 
                  	this.GetFileTimeGuard.Release();
 			}
 		}
@@ -1967,10 +1995,14 @@ namespace nsoftware.async.IPWorksEDI {
             else
                 RTKCheck();
 
+            bool listDirectoryHeld = false;
             try
             {
         		if (!disposed)
+        		{
 					await ListDirectoryGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					listDirectoryHeld = true;
+        		}
                 
 				this.obj.n(cancellationToken);
         		// Each entry found is reported through OnDirList while this call is in progress.
@@ -1983,7 +2015,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally{
             	this.obj.n(CancellationToken.None);
-             	if (!disposed) 
+             	if (!disposed && listDirectoryHeld) 
                  	this.ListDirectoryGuard.Release();
 			}
 		}
@@ -2011,10 +2043,14 @@ namespace nsoftware.async.IPWorksEDI {
             else
                 RTKCheck();
 
+            bool listDirectoryLongHeld = false;
             try
             {
         		if (!disposed)
+        		{
 					await ListDirectoryLongGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					listDirectoryLongHeld = true;
+        		}
                 
 				this.obj.n(cancellationToken);
         		// Long-form entries are also reported through OnDirList, with size and time filled
@@ -2028,7 +2064,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally{
             	this.obj.n(CancellationToken.None);
-             	if (!disposed) 
+             	if (!disposed && listDirectoryLongHeld) 
                  	this.ListDirectoryLongGuard.Release();
 			}
 		}
@@ -2055,10 +2091,14 @@ namespace nsoftware.async.IPWorksEDI {
             else
                 RTKCheck();
 
+            bool logoffHeld = false;
             try
             {
         		if (!disposed)
+        		{
 					await LogoffGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					logoffHeld = true;
+        		}
                 
 				this.obj.n(cancellationToken);
         		await this.obj.S().ConfigureAwait(false);
@@ -2070,7 +2110,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally{
             	this.obj.n(CancellationToken.None);
-             	if (!disposed) 
+             	if (!disposed && logoffHeld) 
                  	this.LogoffGuard.Release();
 			}
 		}
@@ -2098,10 +2138,14 @@ namespace nsoftware.async.IPWorksEDI {
             else
                 RTKCheck();
 
+            bool logonHeld = false;
             try
             {
         		if (!disposed)
+        		{
 					await LogonGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					logonHeld = true;
+        		}
                 
 				// Logon uses the RemoteHost, User and Password values already set on the inner
 				// object. Those properties must be set before this call.
@@ -2115,7 +2159,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally{
             	this.obj.n(CancellationToken.None);
-             	if (!disposed) 
+             	if (!disposed && logonHeld) 
                  	this.LogonGuard.Release();
 			}
 		}
@@ -2142,10 +2186,14 @@ namespace nsoftware.async.IPWorksEDI {
             else
                 RTKCheck();
 
+            bool parseRequestHeld = false;
             try
             {
         		if (!disposed)
+        		{
 					await ParseRequestGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					parseRequestHeld = true;
+        		}
                 
 				this.obj.n(cancellationToken);
         		// ParseRequest reads the request bytes currently held. Set RequestB, Request,
@@ -2159,7 +2207,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally{
             	this.obj.n(CancellationToken.None);
-             	if (!disposed) 
+             	if (!disposed && parseRequestHeld) 
                  	this.ParseRequestGuard.Release();
 			}
 		}
@@ -2187,10 +2235,14 @@ namespace nsoftware.async.IPWorksEDI {
             else
                 RTKCheck();
 
+            bool processRequestHeld = false;
             try
             {
         		if (!disposed)
+        		{
 					await ProcessRequestGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					processRequestHeld = true;
+        		}
                 
 				this.obj.n(cancellationToken);
         		// Decryption and receipt signing use Certificate, and signature checks report
@@ -2204,7 +2256,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally{
             	this.obj.n(CancellationToken.None);
-             	if (!disposed) 
+             	if (!disposed && processRequestHeld) 
                  	this.ProcessRequestGuard.Release();
 			}
 		}
@@ -2232,10 +2284,14 @@ namespace nsoftware.async.IPWorksEDI {
             else
                 RTKCheck();
 
+            bool readRequestHeld = false;
             try
             {
         		if (!disposed)
+        		{
 					await ReadRequestGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					readRequestHeld = true;
+        		}
                 
 				this.obj.n(cancellationToken);
         		// Loads the file's contents as the pending request, replacing whatever RequestB
@@ -2249,7 +2305,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally{
             	this.obj.n(CancellationToken.None);
-             	if (!disposed) 
+             	if (!disposed && readRequestHeld) 
                  	this.ReadRequestGuard.Release();
 			}
 		}
@@ -2276,10 +2332,14 @@ namespace nsoftware.async.IPWorksEDI {
             else
                 RTKCheck();
 
+            bool resetHeld = false;
             try
             {
         		if (!disposed)
+        		{
 					await ResetGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					resetHeld = true;
+        		}
                 
 				this.obj.n(cancellationToken);
         		// Returns the inner object's properties to their defaults. The license state and
@@ -2293,7 +2353,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally{
             	this.obj.n(CancellationToken.None);
-             	if (!disposed) 
+             	if (!disposed && resetHeld) 
                  	this.ResetGuard.Release();
 			}
 		}
@@ -2321,10 +2381,14 @@ namespace nsoftware.async.IPWorksEDI {
             else
                 RTKCheck();
 
+            bool sendResponseHeld = false;
             try
             {
         		if (!disposed)
+        		{
 					await SendResponseGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+					sendResponseHeld = true;
+        		}
                 
 				this.obj.n(cancellationToken);
         		// The result is placed in MDNReceipt, replacing any receipt created earlier.
@@ -2337,7 +2401,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally{
             	this.obj.n(CancellationToken.None);
-             	if (!disposed) 
+             	if (!disposed && sendResponseHeld) 
                  	this.SendResponseGuard.Release();
 			}
 		}

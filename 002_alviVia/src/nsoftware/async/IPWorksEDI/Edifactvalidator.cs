@@ -760,11 +760,12 @@ public async Task CompileSchema(string xsdSchema, string binSchema, System.Threa
   // The runtime license is checked before the guard is taken, so a license failure is raised
   // without waiting on other callers.
   RTKCheck();
+  bool compileSchemaHeld = false;
   try {
     // The cancellation token covers the wait for the guard as well as the operation. It is handed
     // to the inner object only after the guard is acquired. The finally block resets it to None so
     // a later call cannot see a stale token.
-    if (!disposed) await CompileSchemaGuard.WaitAsync(cancellationToken);
+    if (!disposed) { await CompileSchemaGuard.WaitAsync(cancellationToken); compileSchemaHeld = true; }
     ((alviVia.JY)obj).n(cancellationToken);
     await obj.P(xsdSchema, binSchema);
 
@@ -774,7 +775,7 @@ public async Task CompileSchema(string xsdSchema, string binSchema, System.Threa
   }
   finally {
     ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-    if (!disposed) CompileSchemaGuard.Release();
+    if (!disposed && compileSchemaHeld) CompileSchemaGuard.Release();
   }
 }
 
@@ -803,8 +804,9 @@ public async Task<string> Config(string configurationString, System.Threading.Ca
     alviVia.M.N(rtk);
   RTKCheck();
   string retVal;
+  bool configHeld = false;
   try {
-    if (!disposed) await ConfigGuard.WaitAsync(cancellationToken);
+    if (!disposed) { await ConfigGuard.WaitAsync(cancellationToken); configHeld = true; }
     ((alviVia.JY)obj).n(cancellationToken);
     // Other settings are passed through to the inner object. This call returns a value when
     // reading a setting and, per the summary, string.Empty when nothing is returned.
@@ -816,7 +818,7 @@ public async Task<string> Config(string configurationString, System.Threading.Ca
   }
   finally {
     ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-    if (!disposed) ConfigGuard.Release();
+    if (!disposed && configHeld) ConfigGuard.Release();
   }
 }
 
@@ -828,8 +830,9 @@ public async Task<string> Config(string configurationString, System.Threading.Ca
 public Task<string> DisplaySchemaInfo() { return DisplaySchemaInfo(System.Threading.CancellationToken.None); }
 public async Task<string> DisplaySchemaInfo(System.Threading.CancellationToken cancellationToken)  {
   RTKCheck();
+  bool displaySchemaInfoHeld = false;
   try {
-    if (!disposed) await DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
+    if (!disposed) { await DisplaySchemaInfoGuard.WaitAsync(cancellationToken); displaySchemaInfoHeld = true; }
     ((alviVia.JY)obj).n(cancellationToken);
     string retVal = await obj.L();
     return retVal;
@@ -840,7 +843,7 @@ public async Task<string> DisplaySchemaInfo(System.Threading.CancellationToken c
   }
   finally {
     ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-    if (!disposed) DisplaySchemaInfoGuard.Release();
+    if (!disposed && displaySchemaInfoHeld) DisplaySchemaInfoGuard.Release();
   }
 }
 
@@ -852,8 +855,9 @@ public async Task<string> DisplaySchemaInfo(System.Threading.CancellationToken c
 public Task<string> DisplayXMLInfo() { return DisplayXMLInfo(System.Threading.CancellationToken.None); }
 public async Task<string> DisplayXMLInfo(System.Threading.CancellationToken cancellationToken)  {
   RTKCheck();
+  bool displayXMLInfoHeld = false;
   try {
-    if (!disposed) await DisplayXMLInfoGuard.WaitAsync(cancellationToken);
+    if (!disposed) { await DisplayXMLInfoGuard.WaitAsync(cancellationToken); displayXMLInfoHeld = true; }
     ((alviVia.JY)obj).n(cancellationToken);
     string retVal = await obj.BP();
     return retVal;
@@ -864,7 +868,7 @@ public async Task<string> DisplayXMLInfo(System.Threading.CancellationToken canc
   }
   finally {
     ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-    if (!disposed) DisplayXMLInfoGuard.Release();
+    if (!disposed && displayXMLInfoHeld) DisplayXMLInfoGuard.Release();
   }
 }
 
@@ -875,8 +879,9 @@ public async Task<string> DisplayXMLInfo(System.Threading.CancellationToken canc
 public Task Flush() { return Flush(System.Threading.CancellationToken.None); }
 public async Task Flush(System.Threading.CancellationToken cancellationToken)  {
   RTKCheck();
+  bool flushHeld = false;
   try {
-    if (!disposed) await FlushGuard.WaitAsync(cancellationToken);
+    if (!disposed) { await FlushGuard.WaitAsync(cancellationToken); flushHeld = true; }
     ((alviVia.JY)obj).n(cancellationToken);
     await obj.Bc();
 
@@ -886,7 +891,7 @@ public async Task Flush(System.Threading.CancellationToken cancellationToken)  {
   }
   finally {
     ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-    if (!disposed) FlushGuard.Release();
+    if (!disposed && flushHeld) FlushGuard.Release();
   }
 }
 
@@ -899,8 +904,9 @@ public async Task Flush(System.Threading.CancellationToken cancellationToken)  {
 public Task LoadSchema(string fileName) { return LoadSchema(fileName, System.Threading.CancellationToken.None); }
 public async Task LoadSchema(string fileName, System.Threading.CancellationToken cancellationToken)  {
   RTKCheck();
+  bool loadSchemaHeld = false;
   try {
-    if (!disposed) await LoadSchemaGuard.WaitAsync(cancellationToken);
+    if (!disposed) { await LoadSchemaGuard.WaitAsync(cancellationToken); loadSchemaHeld = true; }
     ((alviVia.JY)obj).n(cancellationToken);
     await obj.If(fileName);
 
@@ -910,7 +916,7 @@ public async Task LoadSchema(string fileName, System.Threading.CancellationToken
   }
   finally {
     ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-    if (!disposed) LoadSchemaGuard.Release();
+    if (!disposed && loadSchemaHeld) LoadSchemaGuard.Release();
   }
 }
 
@@ -923,8 +929,9 @@ public async Task LoadSchema(string fileName, System.Threading.CancellationToken
 public Task LoadSchemaStream(System.IO.Stream schemaStream) { return LoadSchemaStream(schemaStream, System.Threading.CancellationToken.None); }
 public async Task LoadSchemaStream(System.IO.Stream schemaStream, System.Threading.CancellationToken cancellationToken)  {
   RTKCheck();
+  bool loadSchemaStreamHeld = false;
   try {
-    if (!disposed) await LoadSchemaStreamGuard.WaitAsync(cancellationToken);
+    if (!disposed) { await LoadSchemaStreamGuard.WaitAsync(cancellationToken); loadSchemaStreamHeld = true; }
     ((alviVia.JY)obj).n(cancellationToken);
     // The caller's Stream is cast to the inner stream type. A stream that is not of that type
     // fails with InvalidCastException, which is not wrapped, because only the component's own
@@ -937,7 +944,7 @@ public async Task LoadSchemaStream(System.IO.Stream schemaStream, System.Threadi
   }
   finally {
     ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-    if (!disposed) LoadSchemaStreamGuard.Release();
+    if (!disposed && loadSchemaStreamHeld) LoadSchemaStreamGuard.Release();
   }
 }
 
@@ -949,8 +956,9 @@ public async Task LoadSchemaStream(System.IO.Stream schemaStream, System.Threadi
 public Task Reset() { return Reset(System.Threading.CancellationToken.None); }
 public async Task Reset(System.Threading.CancellationToken cancellationToken)  {
   RTKCheck();
+  bool resetHeld = false;
   try {
-    if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
+    if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); resetHeld = true; }
     ((alviVia.JY)obj).n(cancellationToken);
     await obj.Bd();
 
@@ -960,7 +968,7 @@ public async Task Reset(System.Threading.CancellationToken cancellationToken)  {
   }
   finally {
     ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-    if (!disposed) ResetGuard.Release();
+    if (!disposed && resetHeld) ResetGuard.Release();
   }
 }
 
@@ -973,8 +981,9 @@ public async Task Reset(System.Threading.CancellationToken cancellationToken)  {
 public Task SetInputStream(System.IO.Stream inputStream) { return SetInputStream(inputStream, System.Threading.CancellationToken.None); }
 public async Task SetInputStream(System.IO.Stream inputStream, System.Threading.CancellationToken cancellationToken)  {
   RTKCheck();
+  bool setInputStreamHeld = false;
   try {
-    if (!disposed) await SetInputStreamGuard.WaitAsync(cancellationToken);
+    if (!disposed) { await SetInputStreamGuard.WaitAsync(cancellationToken); setInputStreamHeld = true; }
     ((alviVia.JY)obj).n(cancellationToken);
     // As with LoadSchemaStream, the cast fails with an unwrapped InvalidCastException for streams
     // not of the inner type.
@@ -986,7 +995,7 @@ public async Task SetInputStream(System.IO.Stream inputStream, System.Threading.
   }
   finally {
     ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-    if (!disposed) SetInputStreamGuard.Release();
+    if (!disposed && setInputStreamHeld) SetInputStreamGuard.Release();
   }
 }
 
@@ -998,8 +1007,9 @@ public async Task SetInputStream(System.IO.Stream inputStream, System.Threading.
 public Task Validate() { return Validate(System.Threading.CancellationToken.None); }
 public async Task Validate(System.Threading.CancellationToken cancellationToken)  {
   RTKCheck();
+  bool validateHeld = false;
   try {
-    if (!disposed) await ValidateGuard.WaitAsync(cancellationToken);
+    if (!disposed) { await ValidateGuard.WaitAsync(cancellationToken); validateHeld = true; }
     ((alviVia.JY)obj).n(cancellationToken);
     await obj.S();
 
@@ -1009,7 +1019,7 @@ public async Task Validate(System.Threading.CancellationToken cancellationToken)
   }
   finally {
     ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-    if (!disposed) ValidateGuard.Release();
+    if (!disposed && validateHeld) ValidateGuard.Release();
   }
 }
 

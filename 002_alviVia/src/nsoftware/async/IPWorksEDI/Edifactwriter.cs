@@ -673,6 +673,7 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task CompileSchema(String xsdSchema, String binSchema, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool compileSchemaHeld = false;
       try
       {
         if (!this.disposed)
@@ -680,6 +681,7 @@ namespace nsoftware.async.IPWorksEDI {
           // The guard is awaited only while the component is not disposed. After disposal the
           // operation runs without serialization.
           await this.CompileSchemaGuard.WaitAsync(cancellationToken);
+          compileSchemaHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         // The token was handed to the inner object just before this line, so the operation itself
@@ -698,7 +700,7 @@ namespace nsoftware.async.IPWorksEDI {
         ((JY)this.obj).n(CancellationToken.None);
         // The token is reset to None in finally, before the release, so a later call never sees
         // this call's token.
-        if (!this.disposed)
+        if (!this.disposed && compileSchemaHeld)
         {
           this.CompileSchemaGuard.Release();
         }
@@ -756,11 +758,13 @@ namespace nsoftware.async.IPWorksEDI {
       // current key.
       if (configurationString!=null && configurationString.TrimStart(new char[]{}).StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=')>0) M.N(rtk);
       this.RTKCheck();
+      bool configHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.ConfigGuard.WaitAsync(cancellationToken);
+          configHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         // All other strings, including null, go to the inner object after the license check, under
@@ -775,7 +779,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && configHeld)
         {
           this.ConfigGuard.Release();
         }
@@ -794,11 +798,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task CreateFunctionalGroupFooter(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool createFunctionalGroupFooterHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.CreateFunctionalGroupFooterGuard.WaitAsync(cancellationToken);
+          createFunctionalGroupFooterHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         await this.obj.wU();
@@ -811,7 +817,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && createFunctionalGroupFooterHeld)
         {
           this.CreateFunctionalGroupFooterGuard.Release();
         }
@@ -830,11 +836,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task CreateInterchangeFooter(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool createInterchangeFooterHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.CreateInterchangeFooterGuard.WaitAsync(cancellationToken);
+          createInterchangeFooterHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         await this.obj.wx();
@@ -847,7 +855,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && createInterchangeFooterHeld)
         {
           this.CreateInterchangeFooterGuard.Release();
         }
@@ -866,11 +874,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task CreateTransactionFooter(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool createTransactionFooterHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.CreateTransactionFooterGuard.WaitAsync(cancellationToken);
+          createTransactionFooterHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         await this.obj.wj();
@@ -883,7 +893,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && createTransactionFooterHeld)
         {
           this.CreateTransactionFooterGuard.Release();
         }
@@ -903,11 +913,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task<string> DisplaySchemaInfo(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool displaySchemaInfoHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
+          displaySchemaInfoHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         return await this.obj.L();
@@ -920,7 +932,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && displaySchemaInfoHeld)
         {
           this.DisplaySchemaInfoGuard.Release();
         }
@@ -939,11 +951,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task EndElement(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool endElementHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.EndElementGuard.WaitAsync(cancellationToken);
+          endElementHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         await this.obj.wC();
@@ -956,7 +970,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && endElementHeld)
         {
           this.EndElementGuard.Release();
         }
@@ -974,11 +988,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task EndSegment(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool endSegmentHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.EndSegmentGuard.WaitAsync(cancellationToken);
+          endSegmentHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         // Completing the segment is the point at which the Output event fires, through FireOutput
@@ -993,7 +1009,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && endSegmentHeld)
         {
           this.EndSegmentGuard.Release();
         }
@@ -1009,11 +1025,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task Flush(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool flushHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.FlushGuard.WaitAsync(cancellationToken);
+          flushHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         await this.obj.ww();
@@ -1026,7 +1044,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && flushHeld)
         {
           this.FlushGuard.Release();
         }
@@ -1045,11 +1063,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task LoadSchema(String fileName, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool loadSchemaHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.LoadSchemaGuard.WaitAsync(cancellationToken);
+          loadSchemaHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         await this.obj.If(fileName);
@@ -1062,7 +1082,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && loadSchemaHeld)
         {
           this.LoadSchemaGuard.Release();
         }
@@ -1078,11 +1098,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task LoadSchemaStream(Stream schemaStream, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool loadSchemaStreamHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.LoadSchemaStreamGuard.WaitAsync(cancellationToken);
+          loadSchemaStreamHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         // The Stream is cast to JaJ. A Stream that is not a JaJ throws InvalidCastException, and
@@ -1097,7 +1119,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && loadSchemaStreamHeld)
         {
           this.LoadSchemaStreamGuard.Release();
         }
@@ -1113,11 +1135,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task RepeatElement(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool repeatElementHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.RepeatElementGuard.WaitAsync(cancellationToken);
+          repeatElementHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         await this.obj.wy();
@@ -1130,7 +1154,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && repeatElementHeld)
         {
           this.RepeatElementGuard.Release();
         }
@@ -1146,11 +1170,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task Reset(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool resetHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.ResetGuard.WaitAsync(cancellationToken);
+          resetHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         // Reset takes only ResetGuard, so a write that is already running under its own guard is
@@ -1165,7 +1191,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && resetHeld)
         {
           this.ResetGuard.Release();
         }
@@ -1186,11 +1212,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task SetOutputStream(Stream outputStream, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool setOutputStreamHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.SetOutputStreamGuard.WaitAsync(cancellationToken);
+          setOutputStreamHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         // Same cast as LoadSchemaStream: a Stream that is not a JaJ fails with
@@ -1205,7 +1233,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && setOutputStreamHeld)
         {
           this.SetOutputStreamGuard.Release();
         }
@@ -1228,11 +1256,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task SkipComponent(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool skipComponentHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.SkipComponentGuard.WaitAsync(cancellationToken);
+          skipComponentHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         await this.obj.wQ();
@@ -1245,7 +1275,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && skipComponentHeld)
         {
           this.SkipComponentGuard.Release();
         }
@@ -1267,11 +1297,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task SkipElement(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool skipElementHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.SkipElementGuard.WaitAsync(cancellationToken);
+          skipElementHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         await this.obj.wR();
@@ -1284,7 +1316,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && skipElementHeld)
         {
           this.SkipElementGuard.Release();
         }
@@ -1304,11 +1336,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task StartElement(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool startElementHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.StartElementGuard.WaitAsync(cancellationToken);
+          startElementHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         await this.obj.wV();
@@ -1321,7 +1355,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && startElementHeld)
         {
           this.StartElementGuard.Release();
         }
@@ -1339,11 +1373,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task StartFunctionalGroupHeader(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool startFunctionalGroupHeaderHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.StartFunctionalGroupHeaderGuard.WaitAsync(cancellationToken);
+          startFunctionalGroupHeaderHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         await this.obj.wg();
@@ -1356,7 +1392,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && startFunctionalGroupHeaderHeld)
         {
           this.StartFunctionalGroupHeaderGuard.Release();
         }
@@ -1376,11 +1412,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task StartInterchangeHeader(String version, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool startInterchangeHeaderHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.StartInterchangeHeaderGuard.WaitAsync(cancellationToken);
+          startInterchangeHeaderHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         // The version string is passed through unchanged. Checking it is left to the inner writer
@@ -1395,7 +1433,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && startInterchangeHeaderHeld)
         {
           this.StartInterchangeHeaderGuard.Release();
         }
@@ -1414,11 +1452,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task StartSegment(String segmentType, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool startSegmentHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.StartSegmentGuard.WaitAsync(cancellationToken);
+          startSegmentHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         // Each segment call takes only its own guard, so callers must keep Start, Write and End
@@ -1433,7 +1473,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && startSegmentHeld)
         {
           this.StartSegmentGuard.Release();
         }
@@ -1449,11 +1489,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task StartTransactionHeader(String code, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool startTransactionHeaderHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.StartTransactionHeaderGuard.WaitAsync(cancellationToken);
+          startTransactionHeaderHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         await this.obj.vO(code);
@@ -1466,7 +1508,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && startTransactionHeaderHeld)
         {
           this.StartTransactionHeaderGuard.Release();
         }
@@ -1495,11 +1537,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task WriteComponentString(String value, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool writeComponentStringHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.WriteComponentStringGuard.WaitAsync(cancellationToken);
+          writeComponentStringHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         // WriteComponentString and WriteElementString use separate guards. An element and a
@@ -1514,7 +1558,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && writeComponentStringHeld)
         {
           this.WriteComponentStringGuard.Release();
         }
@@ -1535,11 +1579,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task WriteElementString(String value, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool writeElementStringHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.WriteElementStringGuard.WaitAsync(cancellationToken);
+          writeElementStringHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         await this.obj.vI(value);
@@ -1552,7 +1598,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && writeElementStringHeld)
         {
           this.WriteElementStringGuard.Release();
         }
@@ -1572,11 +1618,13 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task WriteTransaction(String value, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool writeTransactionHeld = false;
       try
       {
         if (!this.disposed)
         {
           await this.WriteTransactionGuard.WaitAsync(cancellationToken);
+          writeTransactionHeld = true;
         }
         ((JY)this.obj).n(cancellationToken);
         await this.obj.vU(value);
@@ -1589,7 +1637,7 @@ namespace nsoftware.async.IPWorksEDI {
       finally
       {
         ((JY)this.obj).n(CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && writeTransactionHeld)
         {
           this.WriteTransactionGuard.Release();
         }

@@ -1011,6 +1011,7 @@ namespace nsoftware.async.IPWorksEDI {
 		/// </summary>
 		public async Task Abort(CancellationToken cancellationToken) {
 			IPWorksEDIFtpException icex = null;
+			bool abortHeld = false;
 
 			if (!disposed) {
 				// Runs before the guard is taken, so a license failure throws without ever holding
@@ -1022,7 +1023,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				// The guard is not awaited once the instance is disposed, because waiting on a
 				// disposed SemaphoreSlim throws ObjectDisposedException.
-				if (disposed == false) await AbortGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await AbortGuard.WaitAsync(cancellationToken).ConfigureAwait(false); abortHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				// Cancellation reaches the operation only through the token installed on the
@@ -1038,7 +1039,7 @@ namespace nsoftware.async.IPWorksEDI {
 				((alviVia.JY)diagram).n(CancellationToken.None);
 				// Released only while the instance is not disposed. Releasing a disposed semaphore
 				// would throw from inside finally and hide the original exception.
-				if (!disposed) AbortGuard.Release();
+				if (!disposed && abortHeld) AbortGuard.Release();
 			}
 		}
 		public Task Append() {
@@ -1052,8 +1053,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool appendHeld = false;
 			try {
-				if (disposed == false) await AppendGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await AppendGuard.WaitAsync(cancellationToken).ConfigureAwait(false); appendHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				await diagram.B().ConfigureAwait(false);
@@ -1065,7 +1067,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) AppendGuard.Release();
+				if (!disposed && appendHeld) AppendGuard.Release();
 			}
 		}
 		public Task ChangeRemotePath(string remotePath) {
@@ -1079,8 +1081,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool changeRemotePathHeld = false;
 			try {
-				if (disposed == false) await ChangeRemotePathGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await ChangeRemotePathGuard.WaitAsync(cancellationToken).ConfigureAwait(false); changeRemotePathHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				await diagram.z(remotePath).ConfigureAwait(false);
@@ -1092,7 +1095,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) ChangeRemotePathGuard.Release();
+				if (!disposed && changeRemotePathHeld) ChangeRemotePathGuard.Release();
 			}
 		}
 		public Task ChangeTransferMode(int transferMode) {
@@ -1106,8 +1109,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool changeTransferModeHeld = false;
 			try {
-				if (disposed == false) await ChangeTransferModeGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await ChangeTransferModeGuard.WaitAsync(cancellationToken).ConfigureAwait(false); changeTransferModeHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				await diagram.cn(transferMode).ConfigureAwait(false);
@@ -1119,7 +1123,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) ChangeTransferModeGuard.Release();
+				if (!disposed && changeTransferModeHeld) ChangeTransferModeGuard.Release();
 			}
 		}
 		public Task<bool> CheckFileExists() {
@@ -1133,8 +1137,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool checkFileExistsHeld = false;
 			try {
-				if (disposed == false) await CheckFileExistsGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await CheckFileExistsGuard.WaitAsync(cancellationToken).ConfigureAwait(false); checkFileExistsHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				// r is assigned only when the call completes. Every other path throws, so the
@@ -1148,7 +1153,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) CheckFileExistsGuard.Release();
+				if (!disposed && checkFileExistsHeld) CheckFileExistsGuard.Release();
 			}
 
 			return r;
@@ -1180,8 +1185,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool configHeld = false;
 			try {
-				if (disposed == false) await ConfigGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await ConfigGuard.WaitAsync(cancellationToken).ConfigureAwait(false); configHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				// Every other configuration string, including null, goes to the delegate under the
@@ -1195,7 +1201,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) ConfigGuard.Release();
+				if (!disposed && configHeld) ConfigGuard.Release();
 			}
 
 			return r;
@@ -1211,8 +1217,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool connectHeld = false;
 			try {
-				if (disposed == false) await ConnectGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await ConnectGuard.WaitAsync(cancellationToken).ConfigureAwait(false); connectHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				await diagram.AA().ConfigureAwait(false);
@@ -1224,7 +1231,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) ConnectGuard.Release();
+				if (!disposed && connectHeld) ConnectGuard.Release();
 			}
 		}
 		public Task DeleteFile(string fileName) {
@@ -1238,8 +1245,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool deleteFileHeld = false;
 			try {
-				if (disposed == false) await DeleteFileGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await DeleteFileGuard.WaitAsync(cancellationToken).ConfigureAwait(false); deleteFileHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				await diagram.ci(fileName).ConfigureAwait(false);
@@ -1251,7 +1259,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) DeleteFileGuard.Release();
+				if (!disposed && deleteFileHeld) DeleteFileGuard.Release();
 			}
 		}
 		public Task Disconnect() {
@@ -1265,8 +1273,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool disconnectHeld = false;
 			try {
-				if (disposed == false) await DisconnectGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await DisconnectGuard.WaitAsync(cancellationToken).ConfigureAwait(false); disconnectHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				await diagram.AW().ConfigureAwait(false);
@@ -1278,7 +1287,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) DisconnectGuard.Release();
+				if (!disposed && disconnectHeld) DisconnectGuard.Release();
 			}
 		}
 		public Task DoEvents() {
@@ -1292,8 +1301,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool doEventsHeld = false;
 			try {
-				if (disposed == false) await DoEventsGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await DoEventsGuard.WaitAsync(cancellationToken).ConfigureAwait(false); doEventsHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				await diagram.m().ConfigureAwait(false);
@@ -1305,7 +1315,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) DoEventsGuard.Release();
+				if (!disposed && doEventsHeld) DoEventsGuard.Release();
 			}
 		}
 		public Task Download() {
@@ -1319,8 +1329,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool downloadHeld = false;
 			try {
-				if (disposed == false) await DownloadGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await DownloadGuard.WaitAsync(cancellationToken).ConfigureAwait(false); downloadHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				await diagram.X().ConfigureAwait(false);
@@ -1332,7 +1343,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) DownloadGuard.Release();
+				if (!disposed && downloadHeld) DownloadGuard.Release();
 			}
 		}
 		public Task Interrupt() {
@@ -1346,8 +1357,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool interruptHeld = false;
 			try {
-				if (disposed == false) await InterruptGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await InterruptGuard.WaitAsync(cancellationToken).ConfigureAwait(false); interruptHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				await diagram.bv().ConfigureAwait(false);
@@ -1359,7 +1371,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) InterruptGuard.Release();
+				if (!disposed && interruptHeld) InterruptGuard.Release();
 			}
 		}
 		public Task ListDirectory() {
@@ -1373,8 +1385,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool listDirectoryHeld = false;
 			try {
-				if (disposed == false) await ListDirectoryGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await ListDirectoryGuard.WaitAsync(cancellationToken).ConfigureAwait(false); listDirectoryHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				await diagram.L().ConfigureAwait(false);
@@ -1386,7 +1399,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) ListDirectoryGuard.Release();
+				if (!disposed && listDirectoryHeld) ListDirectoryGuard.Release();
 			}
 		}
 		public Task ListDirectoryLong() {
@@ -1400,8 +1413,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool listDirectoryLongHeld = false;
 			try {
-				if (disposed == false) await ListDirectoryLongGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await ListDirectoryLongGuard.WaitAsync(cancellationToken).ConfigureAwait(false); listDirectoryLongHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				await diagram.n().ConfigureAwait(false);
@@ -1413,7 +1427,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) ListDirectoryLongGuard.Release();
+				if (!disposed && listDirectoryLongHeld) ListDirectoryLongGuard.Release();
 			}
 		}
 		public Task Logoff() {
@@ -1427,8 +1441,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool logoffHeld = false;
 			try {
-				if (disposed == false) await LogoffGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await LogoffGuard.WaitAsync(cancellationToken).ConfigureAwait(false); logoffHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				await diagram.q().ConfigureAwait(false);
@@ -1440,7 +1455,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) LogoffGuard.Release();
+				if (!disposed && logoffHeld) LogoffGuard.Release();
 			}
 		}
 		public Task Logon() {
@@ -1454,8 +1469,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool logonHeld = false;
 			try {
-				if (disposed == false) await LogonGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await LogonGuard.WaitAsync(cancellationToken).ConfigureAwait(false); logonHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				await diagram.EW().ConfigureAwait(false);
@@ -1467,7 +1483,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) LogonGuard.Release();
+				if (!disposed && logonHeld) LogonGuard.Release();
 			}
 		}
 		public Task MakeDirectory(string newDir) {
@@ -1481,8 +1497,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool makeDirectoryHeld = false;
 			try {
-				if (disposed == false) await MakeDirectoryGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await MakeDirectoryGuard.WaitAsync(cancellationToken).ConfigureAwait(false); makeDirectoryHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				await diagram.cE(newDir).ConfigureAwait(false);
@@ -1494,7 +1511,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) MakeDirectoryGuard.Release();
+				if (!disposed && makeDirectoryHeld) MakeDirectoryGuard.Release();
 			}
 		}
 		public Task<long> QueryFileSize() {
@@ -1508,8 +1525,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool queryFileSizeHeld = false;
 			try {
-				if (disposed == false) await QueryFileSizeGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await QueryFileSizeGuard.WaitAsync(cancellationToken).ConfigureAwait(false); queryFileSizeHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				// Size as reported through the delegate, returned as long so files over 2 GB are
@@ -1523,7 +1541,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) QueryFileSizeGuard.Release();
+				if (!disposed && queryFileSizeHeld) QueryFileSizeGuard.Release();
 			}
 
 			return r;
@@ -1539,8 +1557,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool queryFileTimeHeld = false;
 			try {
-				if (disposed == false) await QueryFileTimeGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await QueryFileTimeGuard.WaitAsync(cancellationToken).ConfigureAwait(false); queryFileTimeHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				r = await diagram.k().ConfigureAwait(false);
@@ -1552,7 +1571,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) QueryFileTimeGuard.Release();
+				if (!disposed && queryFileTimeHeld) QueryFileTimeGuard.Release();
 			}
 
 			return r;
@@ -1568,8 +1587,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool queryRemotePathHeld = false;
 			try {
-				if (disposed == false) await QueryRemotePathGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await QueryRemotePathGuard.WaitAsync(cancellationToken).ConfigureAwait(false); queryRemotePathHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				r = await diagram.V().ConfigureAwait(false);
@@ -1581,7 +1601,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) QueryRemotePathGuard.Release();
+				if (!disposed && queryRemotePathHeld) QueryRemotePathGuard.Release();
 			}
 
 			return r;
@@ -1597,8 +1617,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool removeDirectoryHeld = false;
 			try {
-				if (disposed == false) await RemoveDirectoryGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await RemoveDirectoryGuard.WaitAsync(cancellationToken).ConfigureAwait(false); removeDirectoryHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				await diagram.cS(dirName).ConfigureAwait(false);
@@ -1610,7 +1631,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) RemoveDirectoryGuard.Release();
+				if (!disposed && removeDirectoryHeld) RemoveDirectoryGuard.Release();
 			}
 		}
 		public Task RenameFile(string newName) {
@@ -1624,8 +1645,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool renameFileHeld = false;
 			try {
-				if (disposed == false) await RenameFileGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await RenameFileGuard.WaitAsync(cancellationToken).ConfigureAwait(false); renameFileHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				await diagram.cj(newName).ConfigureAwait(false);
@@ -1637,7 +1659,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) RenameFileGuard.Release();
+				if (!disposed && renameFileHeld) RenameFileGuard.Release();
 			}
 		}
 		public Task Reset() {
@@ -1651,8 +1673,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool resetHeld = false;
 			try {
-				if (disposed == false) await ResetGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await ResetGuard.WaitAsync(cancellationToken).ConfigureAwait(false); resetHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				// Awaited through the same template. The guard prevents only overlapping Reset
@@ -1666,7 +1689,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) ResetGuard.Release();
+				if (!disposed && resetHeld) ResetGuard.Release();
 			}
 		}
 		public Task SendCommand(string command) {
@@ -1680,8 +1703,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool sendCommandHeld = false;
 			try {
-				if (disposed == false) await SendCommandGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await SendCommandGuard.WaitAsync(cancellationToken).ConfigureAwait(false); sendCommandHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				await diagram.cz(command).ConfigureAwait(false);
@@ -1693,7 +1717,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) SendCommandGuard.Release();
+				if (!disposed && sendCommandHeld) SendCommandGuard.Release();
 			}
 		}
 		public Task SetDownloadStream(Stream downloadStream) {
@@ -1707,8 +1731,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool setDownloadStreamHeld = false;
 			try {
-				if (disposed == false) await SetDownloadStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await SetDownloadStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false); setDownloadStreamHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				// Explicit cast on the argument. A Stream that cannot be converted to the
@@ -1723,7 +1748,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) SetDownloadStreamGuard.Release();
+				if (!disposed && setDownloadStreamHeld) SetDownloadStreamGuard.Release();
 			}
 		}
 		public Task SetUploadStream(Stream uploadStream) {
@@ -1737,8 +1762,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool setUploadStreamHeld = false;
 			try {
-				if (disposed == false) await SetUploadStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await SetUploadStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false); setUploadStreamHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				// Same cast rule as SetDownloadStream: a conversion failure escapes unwrapped.
@@ -1751,7 +1777,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) SetUploadStreamGuard.Release();
+				if (!disposed && setUploadStreamHeld) SetUploadStreamGuard.Release();
 			}
 		}
 		public Task StoreUnique() {
@@ -1765,8 +1791,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool storeUniqueHeld = false;
 			try {
-				if (disposed == false) await StoreUniqueGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await StoreUniqueGuard.WaitAsync(cancellationToken).ConfigureAwait(false); storeUniqueHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				await diagram.EE().ConfigureAwait(false);
@@ -1778,7 +1805,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) StoreUniqueGuard.Release();
+				if (!disposed && storeUniqueHeld) StoreUniqueGuard.Release();
 			}
 		}
 		public Task Upload() {
@@ -1792,8 +1819,9 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 
 			// NOTE: We can't throw an exception here, because it might skip the lock.
+			bool uploadHeld = false;
 			try {
-				if (disposed == false) await UploadGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (disposed == false) { await UploadGuard.WaitAsync(cancellationToken).ConfigureAwait(false); uploadHeld = true; }
 
 				((alviVia.JY)diagram).n(cancellationToken);
 				await diagram.EO().ConfigureAwait(false);
@@ -1805,7 +1833,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw icex;
 			} finally {
 				((alviVia.JY)diagram).n(CancellationToken.None);
-				if (!disposed) UploadGuard.Release();
+				if (!disposed && uploadHeld) UploadGuard.Release();
 			}
 		}
 	

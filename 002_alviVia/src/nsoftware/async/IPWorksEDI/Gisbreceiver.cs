@@ -845,11 +845,12 @@ namespace nsoftware.async.IPWorksEDI {
       // true and the check is not repeated.
       RTKCheck();
 
+      bool configHeld = false;
       try {
         // The guard is only awaited while the component is not disposed, because Dispose disposes
         // the semaphores. A cancelled wait throws OperationCanceledException, which is not the
         // caught type, so it reaches the caller unwrapped.
-        if (!disposed) await ConfigGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ConfigGuard.WaitAsync(cancellationToken); configHeld = true; }
         ((JY)obj).n(cancellationToken);
         return await obj.U(configurationString);
       } catch (Jqo ex) {
@@ -863,7 +864,7 @@ namespace nsoftware.async.IPWorksEDI {
         // call's token. The guard is only released if the component is still not disposed at that
         // point.
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) ConfigGuard.Release();
+        if (!disposed && configHeld) ConfigGuard.Release();
       }
 }
 
@@ -873,8 +874,9 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task CreateResponse(CancellationToken cancellationToken) {
       RTKCheck();
 
+      bool createResponseHeld = false;
       try {
-        if (!disposed) await CreateResponseGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await CreateResponseGuard.WaitAsync(cancellationToken); createResponseHeld = true; }
         ((JY)obj).n(cancellationToken);
         await obj.BuildReceipt();
       } catch (Jqo ex) {
@@ -882,7 +884,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) CreateResponseGuard.Release();
+        if (!disposed && createResponseHeld) CreateResponseGuard.Release();
       }
 }
 
@@ -892,8 +894,9 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task ParseFormData(CancellationToken cancellationToken) {
       RTKCheck();
 
+      bool parseFormDataHeld = false;
       try {
-        if (!disposed) await ParseFormDataGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ParseFormDataGuard.WaitAsync(cancellationToken); parseFormDataHeld = true; }
         ((JY)obj).n(cancellationToken);
         await obj.ParseFormFields();
       } catch (Jqo ex) {
@@ -901,7 +904,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) ParseFormDataGuard.Release();
+        if (!disposed && parseFormDataHeld) ParseFormDataGuard.Release();
       }
 }
 
@@ -911,8 +914,9 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task ParseRequest(CancellationToken cancellationToken) {
       RTKCheck();
 
+      bool parseRequestHeld = false;
       try {
-        if (!disposed) await ParseRequestGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ParseRequestGuard.WaitAsync(cancellationToken); parseRequestHeld = true; }
         ((JY)obj).n(cancellationToken);
         await obj.ParseHeaders();
       } catch (Jqo ex) {
@@ -920,7 +924,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) ParseRequestGuard.Release();
+        if (!disposed && parseRequestHeld) ParseRequestGuard.Release();
       }
 }
 
@@ -930,8 +934,9 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task ProcessRequest(CancellationToken cancellationToken) {
       RTKCheck();
 
+      bool processRequestHeld = false;
       try {
-        if (!disposed) await ProcessRequestGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ProcessRequestGuard.WaitAsync(cancellationToken); processRequestHeld = true; }
         ((JY)obj).n(cancellationToken);
         await obj.ProcessRequest();
       } catch (Jqo ex) {
@@ -939,7 +944,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) ProcessRequestGuard.Release();
+        if (!disposed && processRequestHeld) ProcessRequestGuard.Release();
       }
 }
 
@@ -949,8 +954,9 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task ReadRequest(CancellationToken cancellationToken) {
       RTKCheck();
 
+      bool readRequestHeld = false;
       try {
-        if (!disposed) await ReadRequestGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ReadRequestGuard.WaitAsync(cancellationToken); readRequestHeld = true; }
         ((JY)obj).n(cancellationToken);
         await obj.ReadRequest();
       } catch (Jqo ex) {
@@ -958,7 +964,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) ReadRequestGuard.Release();
+        if (!disposed && readRequestHeld) ReadRequestGuard.Release();
       }
 }
 
@@ -968,8 +974,9 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task Reset(CancellationToken cancellationToken) {
       RTKCheck();
 
+      bool resetHeld = false;
       try {
-        if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); resetHeld = true; }
         ((JY)obj).n(cancellationToken);
         await obj.Reset();
       } catch (Jqo ex) {
@@ -977,7 +984,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) ResetGuard.Release();
+        if (!disposed && resetHeld) ResetGuard.Release();
       }
 }
 
@@ -987,8 +994,9 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task SendResponse(CancellationToken cancellationToken) {
       RTKCheck();
 
+      bool sendResponseHeld = false;
       try {
-        if (!disposed) await SendResponseGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await SendResponseGuard.WaitAsync(cancellationToken); sendResponseHeld = true; }
         ((JY)obj).n(cancellationToken);
         await obj.SendResponse();
       } catch (Jqo ex) {
@@ -996,7 +1004,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) SendResponseGuard.Release();
+        if (!disposed && sendResponseHeld) SendResponseGuard.Release();
       }
 }
 
@@ -1009,8 +1017,9 @@ namespace nsoftware.async.IPWorksEDI {
     public async Task SetPGPParam(string name, string value, CancellationToken cancellationToken) {
       RTKCheck();
 
+      bool setPGPParamHeld = false;
       try {
-        if (!disposed) await SetPGPParamGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await SetPGPParamGuard.WaitAsync(cancellationToken); setPGPParamHeld = true; }
         ((JY)obj).n(cancellationToken);
         await obj.LoadPgpKey(name, value);
       } catch (Jqo ex) {
@@ -1018,7 +1027,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if (!disposed) SetPGPParamGuard.Release();
+        if (!disposed && setPGPParamHeld) SetPGPParamGuard.Release();
       }
 }
 

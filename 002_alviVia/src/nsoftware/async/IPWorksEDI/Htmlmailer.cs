@@ -27,11 +27,13 @@ namespace nsoftware.@async.IPWorksEDI {
 
         public async Task AddAttachment(string fileName, CancellationToken cancellationToken) {
             if (!rtk_pass) RTKCheck();
+            bool addAttachmentHeld = false;
             try {
                 // Each method has its own single-slot semaphore. Concurrent calls to the same
                 // method run one after another, but different methods, for example Send and
                 // Interrupt, are not serialized against each other.
                 await this.AddAttachmentGuard.WaitAsync(cancellationToken);
+                addAttachmentHeld = true;
                 // Once the component is disposed, the call falls through and completes without
                 // doing anything.
                 if (!disposed) {
@@ -46,7 +48,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 ((alviVia.JY)obj).n(CancellationToken.None);
                 // Dispose disposes every guard semaphore. Releasing is skipped once the component
                 // is disposed, so the release never touches a disposed semaphore.
-                if (!disposed) AddAttachmentGuard.Release();
+                if (!disposed && addAttachmentHeld) AddAttachmentGuard.Release();
             }
         }
 
@@ -56,8 +58,10 @@ namespace nsoftware.@async.IPWorksEDI {
 
         public async Task CalcMessageText(CancellationToken cancellationToken) {
             if (!rtk_pass) RTKCheck();
+            bool calcMessageTextHeld = false;
             try {
                 await this.CalcMessageTextGuard.WaitAsync(cancellationToken);
+                calcMessageTextHeld = true;
                 if (!disposed) {
                     ((alviVia.JY)obj).n(cancellationToken);
                     await this.obj.k();
@@ -68,7 +72,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
                 ((alviVia.JY)obj).n(CancellationToken.None);
-                if (!disposed) CalcMessageTextGuard.Release();
+                if (!disposed && calcMessageTextHeld) CalcMessageTextGuard.Release();
             }
         }
 
@@ -100,8 +104,10 @@ namespace nsoftware.@async.IPWorksEDI {
             // Only the first call pays for the license check. RTKCheck sets rtk_pass so later
             // calls skip it.
             if (!rtk_pass) RTKCheck();
+            bool configHeld = false;
             try {
                 await this.ConfigGuard.WaitAsync(cancellationToken);
+                configHeld = true;
                 if (!disposed) {
                     ((alviVia.JY)obj).n(cancellationToken);
                     string ret_val = await this.obj.U(configurationString);
@@ -112,7 +118,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
                 ((alviVia.JY)obj).n(CancellationToken.None);
-                if (!disposed) ConfigGuard.Release();
+                if (!disposed && configHeld) ConfigGuard.Release();
             }
             // This is reached only after disposal, so a disposed component returns null here.
             return default(string);
@@ -124,8 +130,10 @@ namespace nsoftware.@async.IPWorksEDI {
 
         public async Task Connect(CancellationToken cancellationToken) {
             if (!rtk_pass) RTKCheck();
+            bool connectHeld = false;
             try {
                 await this.ConnectGuard.WaitAsync(cancellationToken);
+                connectHeld = true;
                 if (!disposed) {
                     ((alviVia.JY)obj).n(cancellationToken);
                     await this.obj.AA();
@@ -136,7 +144,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
                 ((alviVia.JY)obj).n(CancellationToken.None);
-                if (!disposed) ConnectGuard.Release();
+                if (!disposed && connectHeld) ConnectGuard.Release();
             }
         }
 
@@ -146,8 +154,10 @@ namespace nsoftware.@async.IPWorksEDI {
 
         public async Task Disconnect(CancellationToken cancellationToken) {
             if (!rtk_pass) RTKCheck();
+            bool disconnectHeld = false;
             try {
                 await this.DisconnectGuard.WaitAsync(cancellationToken);
+                disconnectHeld = true;
                 if (!disposed) {
                     ((alviVia.JY)obj).n(cancellationToken);
                     await this.obj.AW();
@@ -158,7 +168,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
                 ((alviVia.JY)obj).n(CancellationToken.None);
-                if (!disposed) DisconnectGuard.Release();
+                if (!disposed && disconnectHeld) DisconnectGuard.Release();
             }
         }
 
@@ -168,8 +178,10 @@ namespace nsoftware.@async.IPWorksEDI {
 
         public async Task DoEvents(CancellationToken cancellationToken) {
             if (!rtk_pass) RTKCheck();
+            bool doEventsHeld = false;
             try {
                 await this.DoEventsGuard.WaitAsync(cancellationToken);
+                doEventsHeld = true;
                 if (!disposed) {
                     ((alviVia.JY)obj).n(cancellationToken);
                     await this.obj.m();
@@ -180,7 +192,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
                 ((alviVia.JY)obj).n(CancellationToken.None);
-                if (!disposed) DoEventsGuard.Release();
+                if (!disposed && doEventsHeld) DoEventsGuard.Release();
             }
         }
 
@@ -190,8 +202,10 @@ namespace nsoftware.@async.IPWorksEDI {
 
         public async Task Interrupt(CancellationToken cancellationToken) {
             if (!rtk_pass) RTKCheck();
+            bool interruptHeld = false;
             try {
                 await this.InterruptGuard.WaitAsync(cancellationToken);
+                interruptHeld = true;
                 if (!disposed) {
                     ((alviVia.JY)obj).n(cancellationToken);
                     await this.obj.bv();
@@ -202,7 +216,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
                 ((alviVia.JY)obj).n(CancellationToken.None);
-                if (!disposed) InterruptGuard.Release();
+                if (!disposed && interruptHeld) InterruptGuard.Release();
             }
         }
 
@@ -212,8 +226,10 @@ namespace nsoftware.@async.IPWorksEDI {
 
         public async Task ProcessQueue(string queueDir, CancellationToken cancellationToken) {
             if (!rtk_pass) RTKCheck();
+            bool processQueueHeld = false;
             try {
                 await this.ProcessQueueGuard.WaitAsync(cancellationToken);
+                processQueueHeld = true;
                 if (!disposed) {
                     ((alviVia.JY)obj).n(cancellationToken);
                     await this.obj.o(queueDir);
@@ -224,7 +240,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
                 ((alviVia.JY)obj).n(CancellationToken.None);
-                if (!disposed) ProcessQueueGuard.Release();
+                if (!disposed && processQueueHeld) ProcessQueueGuard.Release();
             }
         }
 
@@ -234,8 +250,10 @@ namespace nsoftware.@async.IPWorksEDI {
 
         public async Task<string> Queue(string queueDir, CancellationToken cancellationToken) {
             if (!rtk_pass) RTKCheck();
+            bool queueHeld = false;
             try {
                 await this.QueueGuard.WaitAsync(cancellationToken);
+                queueHeld = true;
                 if (!disposed) {
                     ((alviVia.JY)obj).n(cancellationToken);
                     // The inner call's result is returned as it is. On failure the method throws
@@ -248,7 +266,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
                 ((alviVia.JY)obj).n(CancellationToken.None);
-                if (!disposed) QueueGuard.Release();
+                if (!disposed && queueHeld) QueueGuard.Release();
             }
             // This is reached only after disposal, so a disposed component returns null here.
             return default(string);
@@ -260,8 +278,10 @@ namespace nsoftware.@async.IPWorksEDI {
 
         public async Task Reset(CancellationToken cancellationToken) {
             if (!rtk_pass) RTKCheck();
+            bool resetHeld = false;
             try {
                 await this.ResetGuard.WaitAsync(cancellationToken);
+                resetHeld = true;
                 if (!disposed) {
                     ((alviVia.JY)obj).n(cancellationToken);
                     await this.obj.U();
@@ -272,7 +292,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
                 ((alviVia.JY)obj).n(CancellationToken.None);
-                if (!disposed) ResetGuard.Release();
+                if (!disposed && resetHeld) ResetGuard.Release();
             }
         }
 
@@ -282,8 +302,10 @@ namespace nsoftware.@async.IPWorksEDI {
 
         public async Task ResetHeaders(CancellationToken cancellationToken) {
             if (!rtk_pass) RTKCheck();
+            bool resetHeadersHeld = false;
             try {
                 await this.ResetHeadersGuard.WaitAsync(cancellationToken);
+                resetHeadersHeld = true;
                 if (!disposed) {
                     ((alviVia.JY)obj).n(cancellationToken);
                     // Header reset and raw commands go through a separate interface of the inner
@@ -297,7 +319,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
                 ((alviVia.JY)obj).n(CancellationToken.None);
-                if (!disposed) ResetHeadersGuard.Release();
+                if (!disposed && resetHeadersHeld) ResetHeadersGuard.Release();
             }
         }
 
@@ -307,8 +329,10 @@ namespace nsoftware.@async.IPWorksEDI {
 
         public async Task Send(CancellationToken cancellationToken) {
             if (!rtk_pass) RTKCheck();
+            bool sendHeld = false;
             try {
                 await this.SendGuard.WaitAsync(cancellationToken);
+                sendHeld = true;
                 if (!disposed) {
                     ((alviVia.JY)obj).n(cancellationToken);
                     await this.obj.KI();
@@ -319,7 +343,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
                 ((alviVia.JY)obj).n(CancellationToken.None);
-                if (!disposed) SendGuard.Release();
+                if (!disposed && sendHeld) SendGuard.Release();
             }
         }
 
@@ -329,8 +353,10 @@ namespace nsoftware.@async.IPWorksEDI {
 
         public async Task SendCommand(string command, CancellationToken cancellationToken) {
             if (!rtk_pass) RTKCheck();
+            bool sendCommandHeld = false;
             try {
                 await this.SendCommandGuard.WaitAsync(cancellationToken);
+                sendCommandHeld = true;
                 if (!disposed) {
                     ((alviVia.JY)obj).n(cancellationToken);
                     await ((alviVia.qJ)this.obj).B(command);
@@ -341,7 +367,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
                 ((alviVia.JY)obj).n(CancellationToken.None);
-                if (!disposed) SendCommandGuard.Release();
+                if (!disposed && sendCommandHeld) SendCommandGuard.Release();
             }
         }
 
@@ -351,8 +377,10 @@ namespace nsoftware.@async.IPWorksEDI {
 
         public async Task SetMessageHTMLStream(Stream messageStream, CancellationToken cancellationToken) {
             if (!rtk_pass) RTKCheck();
+            bool setMessageHTMLStreamHeld = false;
             try {
                 await this.SetMessageHTMLStreamGuard.WaitAsync(cancellationToken);
+                setMessageHTMLStreamHeld = true;
                 if (!disposed) {
                     ((alviVia.JY)obj).n(cancellationToken);
                     // The stream is cast to the library's own stream type. A Stream that is not of
@@ -366,7 +394,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
                 ((alviVia.JY)obj).n(CancellationToken.None);
-                if (!disposed) SetMessageHTMLStreamGuard.Release();
+                if (!disposed && setMessageHTMLStreamHeld) SetMessageHTMLStreamGuard.Release();
             }
         }
 

@@ -241,9 +241,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     /// </remarks>
     public async System.Threading.Tasks.Task CompileSchema(string xsdSchema, string binSchema, System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool compileSchemaHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.CompileSchemaGuard.WaitAsync(cancellationToken);
+          compileSchemaHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.P(xsdSchema, binSchema);
       } catch(alviVia.Jqo ex_jqo){
@@ -251,7 +254,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && compileSchemaHeld)
           CompileSchemaGuard.Release();
       }
     }
@@ -294,9 +297,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
 
       RTKCheck();
       string r;
+      bool configHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.ConfigGuard.WaitAsync(cancellationToken);
+          configHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         r = await obj.U(configurationString);
       } catch(alviVia.Jqo ex_jqo){
@@ -304,7 +310,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && configHeld)
           ConfigGuard.Release();
       }
       return r;
@@ -327,9 +333,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     /// </remarks>
     public async System.Threading.Tasks.Task CreateFunctionalGroupFooter(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool createFunctionalGroupFooterHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.CreateFunctionalGroupFooterGuard.WaitAsync(cancellationToken);
+          createFunctionalGroupFooterHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.wU();
       } catch(alviVia.Jqo ex_jqo){
@@ -337,7 +346,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && createFunctionalGroupFooterHeld)
           CreateFunctionalGroupFooterGuard.Release();
       }
     }
@@ -359,9 +368,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     /// </remarks>
     public async System.Threading.Tasks.Task CreateInterchangeFooter(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool createInterchangeFooterHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.CreateInterchangeFooterGuard.WaitAsync(cancellationToken);
+          createInterchangeFooterHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.wx();
       } catch(alviVia.Jqo ex_jqo){
@@ -369,7 +381,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && createInterchangeFooterHeld)
           CreateInterchangeFooterGuard.Release();
       }
     }
@@ -391,9 +403,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     /// </remarks>
     public async System.Threading.Tasks.Task CreateTransactionFooter(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool createTransactionFooterHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.CreateTransactionFooterGuard.WaitAsync(cancellationToken);
+          createTransactionFooterHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.wj();
       } catch(alviVia.Jqo ex_jqo){
@@ -401,7 +416,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && createTransactionFooterHeld)
           CreateTransactionFooterGuard.Release();
       }
     }
@@ -424,9 +439,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     public async System.Threading.Tasks.Task<string> DisplaySchemaInfo(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
       string r;
+      bool displaySchemaInfoHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
+          displaySchemaInfoHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         r = await obj.L();
       } catch(alviVia.Jqo ex_jqo){
@@ -434,7 +452,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && displaySchemaInfoHeld)
           DisplaySchemaInfoGuard.Release();
       }
       return r;
@@ -457,9 +475,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     /// </remarks>
     public async System.Threading.Tasks.Task EndElement(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool endElementHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.EndElementGuard.WaitAsync(cancellationToken);
+          endElementHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.wC();
       } catch(alviVia.Jqo ex_jqo){
@@ -467,7 +488,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && endElementHeld)
           EndElementGuard.Release();
       }
     }
@@ -489,9 +510,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     /// </remarks>
     public async System.Threading.Tasks.Task EndSegment(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool endSegmentHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.EndSegmentGuard.WaitAsync(cancellationToken);
+          endSegmentHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.wO();
       } catch(alviVia.Jqo ex_jqo){
@@ -499,7 +523,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && endSegmentHeld)
           EndSegmentGuard.Release();
       }
     }
@@ -521,9 +545,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     /// </remarks>
     public async System.Threading.Tasks.Task Flush(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool flushHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.FlushGuard.WaitAsync(cancellationToken);
+          flushHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.ww();
       } catch(alviVia.Jqo ex_jqo){
@@ -531,7 +558,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && flushHeld)
           FlushGuard.Release();
       }
     }
@@ -553,9 +580,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     /// </remarks>
     public async System.Threading.Tasks.Task LoadSchema(string fileName, System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool loadSchemaHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.LoadSchemaGuard.WaitAsync(cancellationToken);
+          loadSchemaHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.If(fileName);
       } catch(alviVia.Jqo ex_jqo){
@@ -563,7 +593,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && loadSchemaHeld)
           LoadSchemaGuard.Release();
       }
     }
@@ -573,9 +603,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
 
     public async System.Threading.Tasks.Task LoadSchemaStream(System.IO.Stream schemaStream, System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool loadSchemaStreamHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.LoadSchemaStreamGuard.WaitAsync(cancellationToken);
+          loadSchemaStreamHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.IJ((alviVia.JaJ)(schemaStream));
       } catch(alviVia.Jqo ex_jqo){
@@ -583,7 +616,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && loadSchemaStreamHeld)
           LoadSchemaStreamGuard.Release();
       }
     }
@@ -605,9 +638,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     /// </remarks>
     public async System.Threading.Tasks.Task RepeatElement(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool repeatElementHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.RepeatElementGuard.WaitAsync(cancellationToken);
+          repeatElementHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.wy();
       } catch(alviVia.Jqo ex_jqo){
@@ -615,7 +651,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && repeatElementHeld)
           RepeatElementGuard.Release();
       }
     }
@@ -637,9 +673,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     /// </remarks>
     public async System.Threading.Tasks.Task Reset(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool resetHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.ResetGuard.WaitAsync(cancellationToken);
+          resetHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.z();
       } catch(alviVia.Jqo ex_jqo){
@@ -647,7 +686,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && resetHeld)
           ResetGuard.Release();
       }
     }
@@ -657,9 +696,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
 
     public async System.Threading.Tasks.Task SetOutputStream(System.IO.Stream outputStream, System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool setOutputStreamHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.SetOutputStreamGuard.WaitAsync(cancellationToken);
+          setOutputStreamHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.vf((alviVia.JaJ)(outputStream));
       } catch(alviVia.Jqo ex_jqo){
@@ -667,7 +709,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && setOutputStreamHeld)
           SetOutputStreamGuard.Release();
       }
     }
@@ -689,9 +731,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     /// </remarks>
     public async System.Threading.Tasks.Task SkipComponent(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool skipComponentHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.SkipComponentGuard.WaitAsync(cancellationToken);
+          skipComponentHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.wQ();
       } catch(alviVia.Jqo ex_jqo){
@@ -699,7 +744,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && skipComponentHeld)
           SkipComponentGuard.Release();
       }
     }
@@ -721,9 +766,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     /// </remarks>
     public async System.Threading.Tasks.Task SkipElement(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool skipElementHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.SkipElementGuard.WaitAsync(cancellationToken);
+          skipElementHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.wR();
       } catch(alviVia.Jqo ex_jqo){
@@ -731,7 +779,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && skipElementHeld)
           SkipElementGuard.Release();
       }
     }
@@ -753,9 +801,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     /// </remarks>
     public async System.Threading.Tasks.Task StartElement(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool startElementHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.StartElementGuard.WaitAsync(cancellationToken);
+          startElementHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.wV();
       } catch(alviVia.Jqo ex_jqo){
@@ -763,7 +814,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && startElementHeld)
           StartElementGuard.Release();
       }
     }
@@ -785,9 +836,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     /// </remarks>
     public async System.Threading.Tasks.Task StartFunctionalGroupHeader(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool startFunctionalGroupHeaderHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.StartFunctionalGroupHeaderGuard.WaitAsync(cancellationToken);
+          startFunctionalGroupHeaderHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.wg();
       } catch(alviVia.Jqo ex_jqo){
@@ -795,7 +849,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && startFunctionalGroupHeaderHeld)
           StartFunctionalGroupHeaderGuard.Release();
       }
     }
@@ -817,9 +871,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     /// </remarks>
     public async System.Threading.Tasks.Task StartInterchangeHeader(string version, System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool startInterchangeHeaderHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.StartInterchangeHeaderGuard.WaitAsync(cancellationToken);
+          startInterchangeHeaderHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.vl(version);
       } catch(alviVia.Jqo ex_jqo){
@@ -827,7 +884,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && startInterchangeHeaderHeld)
           StartInterchangeHeaderGuard.Release();
       }
     }
@@ -849,9 +906,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     /// </remarks>
     public async System.Threading.Tasks.Task StartSegment(string segmentType, System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool startSegmentHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.StartSegmentGuard.WaitAsync(cancellationToken);
+          startSegmentHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.vn(segmentType);
       } catch(alviVia.Jqo ex_jqo){
@@ -859,7 +919,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && startSegmentHeld)
           StartSegmentGuard.Release();
       }
     }
@@ -881,9 +941,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     /// </remarks>
     public async System.Threading.Tasks.Task StartTransactionHeader(string code, System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool startTransactionHeaderHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.StartTransactionHeaderGuard.WaitAsync(cancellationToken);
+          startTransactionHeaderHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.vO(code);
       } catch(alviVia.Jqo ex_jqo){
@@ -891,7 +954,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && startTransactionHeaderHeld)
           StartTransactionHeaderGuard.Release();
       }
     }
@@ -913,9 +976,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     /// </remarks>
     public async System.Threading.Tasks.Task WriteComponentString(string value, System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool writeComponentStringHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.WriteComponentStringGuard.WaitAsync(cancellationToken);
+          writeComponentStringHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.vW(value);
       } catch(alviVia.Jqo ex_jqo){
@@ -923,7 +989,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && writeComponentStringHeld)
           WriteComponentStringGuard.Release();
       }
     }
@@ -933,9 +999,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
 
     public async System.Threading.Tasks.Task WriteElementString(string value, System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool writeElementStringHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.WriteElementStringGuard.WaitAsync(cancellationToken);
+          writeElementStringHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.vI(value);
       } catch(alviVia.Jqo ex_jqo){
@@ -943,7 +1012,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && writeElementStringHeld)
           WriteElementStringGuard.Release();
       }
     }
@@ -965,9 +1034,12 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     /// </remarks>
     public async System.Threading.Tasks.Task WriteTransaction(string value, System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool writeTransactionHeld = false;
       try {
-        if(!this.disposed)
+        if(!this.disposed) {
           await this.WriteTransactionGuard.WaitAsync(cancellationToken);
+          writeTransactionHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.vU(value);
       } catch(alviVia.Jqo ex_jqo){
@@ -975,7 +1047,7 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!this.disposed)
+        if (!this.disposed && writeTransactionHeld)
           WriteTransactionGuard.Release();
       }
     }

@@ -1170,9 +1170,12 @@ namespace nsoftware.async.IPWorksEDI {
          && configurationString.IndexOf('=') > 0))
         alviVia.M.N(rtk);
       RTKCheck();
+      bool configHeld = false;
       try {
-        if (!disposed) 
+        if (!disposed) {
           await ConfigGuard.WaitAsync(cancellationToken);
+          configHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         _retval = await obj.U(configurationString);
         return _retval;
@@ -1181,7 +1184,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIMllpclientException(e);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) ConfigGuard.Release();
+        if (!disposed && configHeld) ConfigGuard.Release();
       }
     }
 
@@ -1194,9 +1197,12 @@ namespace nsoftware.async.IPWorksEDI {
     /// <summary>Connects to the RemoteHost.</summary>
     public async System.Threading.Tasks.Task Connect(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool connectHeld = false;
       try {
-        if (!disposed) 
+        if (!disposed) {
           await ConnectGuard.WaitAsync(cancellationToken);
+          connectHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.d(true, false);
       } catch(alviVia.Jqo e) {
@@ -1204,7 +1210,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIMllpclientException(e);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) ConnectGuard.Release();
+        if (!disposed && connectHeld) ConnectGuard.Release();
       }
     }
 
@@ -1216,9 +1222,12 @@ namespace nsoftware.async.IPWorksEDI {
     /// <summary>Disconnects from the remote host.</summary>
     public async System.Threading.Tasks.Task Disconnect(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool disconnectHeld = false;
       try {
-        if (!disposed) 
+        if (!disposed) {
           await DisconnectGuard.WaitAsync(cancellationToken);
+          disconnectHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.d(false, false);
       } catch(alviVia.Jqo e) {
@@ -1226,7 +1235,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIMllpclientException(e);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) DisconnectGuard.Release();
+        if (!disposed && disconnectHeld) DisconnectGuard.Release();
       }
     }
 
@@ -1238,9 +1247,12 @@ namespace nsoftware.async.IPWorksEDI {
     /// <summary>Processes events from the queue.</summary>
     public async System.Threading.Tasks.Task DoEvents(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool doEventsHeld = false;
       try {
-        if (!disposed) 
+        if (!disposed) {
           await DoEventsGuard.WaitAsync(cancellationToken);
+          doEventsHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.bT();
       } catch(alviVia.Jqo e) {
@@ -1248,7 +1260,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIMllpclientException(e);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) DoEventsGuard.Release();
+        if (!disposed && doEventsHeld) DoEventsGuard.Release();
       }
     }
 
@@ -1260,9 +1272,12 @@ namespace nsoftware.async.IPWorksEDI {
     /// <summary>Interrupts the current method.</summary>
     public async System.Threading.Tasks.Task Interrupt(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool interruptHeld = false;
       try {
-        if (!disposed) 
+        if (!disposed) {
           await InterruptGuard.WaitAsync(cancellationToken);
+          interruptHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.cd();
       } catch(alviVia.Jqo e) {
@@ -1270,7 +1285,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIMllpclientException(e);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) InterruptGuard.Release();
+        if (!disposed && interruptHeld) InterruptGuard.Release();
       }
     }
 
@@ -1286,9 +1301,12 @@ namespace nsoftware.async.IPWorksEDI {
     /// </summary>
     public async System.Threading.Tasks.Task Reset(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool resetHeld = false;
       try {
-        if (!disposed) 
+        if (!disposed) {
           await ResetGuard.WaitAsync(cancellationToken);
+          resetHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.U();
       } catch(alviVia.Jqo e) {
@@ -1296,7 +1314,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIMllpclientException(e);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) ResetGuard.Release();
+        if (!disposed && resetHeld) ResetGuard.Release();
       }
     }
 
@@ -1309,9 +1327,12 @@ namespace nsoftware.async.IPWorksEDI {
     /// <summary>Sends the message to the remote HL7 entity.</summary>
     public async System.Threading.Tasks.Task Send(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool sendHeld = false;
       try {
-        if (!disposed) 
+        if (!disposed) {
           await SendGuard.WaitAsync(cancellationToken);
+          sendHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.k();
       } catch(alviVia.Jqo e) {
@@ -1319,7 +1340,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIMllpclientException(e);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) SendGuard.Release();
+        if (!disposed && sendHeld) SendGuard.Release();
       }
     }
 
@@ -1336,9 +1357,12 @@ namespace nsoftware.async.IPWorksEDI {
     /// </summary>
     public async System.Threading.Tasks.Task SetInputStream(System.IO.Stream inputStream, System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool setInputStreamHeld = false;
       try {
-        if (!disposed) 
+        if (!disposed) {
           await SetInputStreamGuard.WaitAsync(cancellationToken);
+          setInputStreamHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.R((alviVia.JaJ) inputStream);
       } catch(alviVia.Jqo e) {
@@ -1346,7 +1370,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIMllpclientException(e);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) SetInputStreamGuard.Release();
+        if (!disposed && setInputStreamHeld) SetInputStreamGuard.Release();
       }
     }
 
@@ -1362,9 +1386,12 @@ namespace nsoftware.async.IPWorksEDI {
     /// </summary>
     public async System.Threading.Tasks.Task SetOutputStream(System.IO.Stream outputStream, System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool setOutputStreamHeld = false;
       try {
-        if (!disposed) 
+        if (!disposed) {
           await SetOutputStreamGuard.WaitAsync(cancellationToken);
+          setOutputStreamHeld = true;
+        }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.V((alviVia.JaJ) outputStream);
       } catch(alviVia.Jqo e) {
@@ -1372,7 +1399,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIMllpclientException(e);
       } finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) SetOutputStreamGuard.Release();
+        if (!disposed && setOutputStreamHeld) SetOutputStreamGuard.Release();
       }
     }
 

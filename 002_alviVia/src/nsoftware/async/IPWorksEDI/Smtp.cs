@@ -2250,12 +2250,16 @@ alviVia.No ret =  obj.Ab();
 				M.N(rtk);
 			// Every other key goes through the guarded path to the inner object.
 			RTKCheck();
+			bool configHeld = false;
 			try
 			{
 				// After disposal the guard is skipped, and the release in finally is skipped too,
 				// so waits and releases stay balanced.
 				if (!disposed)
+				{
 					await ConfigGuard.WaitAsync(cancellationToken);
+					configHeld = true;
+				}
 				((alviVia.JY)obj).n(cancellationToken);
 				return await obj.U(configurationString); 
 			}
@@ -2269,7 +2273,7 @@ alviVia.No ret =  obj.Ab();
 			finally
 			{
 				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) 
+				if (!disposed && configHeld) 
 				ConfigGuard.Release();
 			}
 		}
@@ -2282,10 +2286,14 @@ alviVia.No ret =  obj.Ab();
 		public async System.Threading.Tasks.Task Connect(System.Threading.CancellationToken cancellationToken)
 	{
 			RTKCheck();
+			bool connectHeld = false;
 			try
 			{
 				if (!disposed)
+				{
 					await ConnectGuard.WaitAsync(cancellationToken);
+					connectHeld = true;
+				}
 				((alviVia.JY)obj).n(cancellationToken);
 				await obj.AA(); 
 			}
@@ -2297,7 +2305,7 @@ alviVia.No ret =  obj.Ab();
 			finally
 			{
 				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) 
+				if (!disposed && connectHeld) 
 				ConnectGuard.Release();
 			}
 		}
@@ -2310,10 +2318,14 @@ alviVia.No ret =  obj.Ab();
 		public async System.Threading.Tasks.Task Disconnect(System.Threading.CancellationToken cancellationToken)
 	{
 			RTKCheck();
+			bool disconnectHeld = false;
 			try
 			{
 				if (!disposed)
+				{
 					await DisconnectGuard.WaitAsync(cancellationToken);
+					disconnectHeld = true;
+				}
 				((alviVia.JY)obj).n(cancellationToken);
 				await obj.AW(); 
 			}
@@ -2325,7 +2337,7 @@ alviVia.No ret =  obj.Ab();
 			finally
 			{
 				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) 
+				if (!disposed && disconnectHeld) 
 				DisconnectGuard.Release();
 			}
 		}
@@ -2339,10 +2351,14 @@ alviVia.No ret =  obj.Ab();
 		public async System.Threading.Tasks.Task DoEvents(System.Threading.CancellationToken cancellationToken)
 	{
 			RTKCheck();
+			bool doEventsHeld = false;
 			try
 			{
 				if (!disposed)
+				{
 					await DoEventsGuard.WaitAsync(cancellationToken);
+					doEventsHeld = true;
+				}
 				((alviVia.JY)obj).n(cancellationToken);
 				await obj.m(); 
 			}
@@ -2354,7 +2370,7 @@ alviVia.No ret =  obj.Ab();
 			finally
 			{
 				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) 
+				if (!disposed && doEventsHeld) 
 				DoEventsGuard.Release();
 			}
 		}
@@ -2381,10 +2397,14 @@ alviVia.No ret =  obj.Ab();
 		public async System.Threading.Tasks.Task Expand(string emailAddress, System.Threading.CancellationToken cancellationToken)
 	{
 			RTKCheck();
+			bool expandHeld = false;
 			try
 			{
 				if (!disposed)
+				{
 					await ExpandGuard.WaitAsync(cancellationToken);
+					expandHeld = true;
+				}
 				((alviVia.JY)obj).n(cancellationToken);
 				await obj.a(emailAddress); 
 			}
@@ -2396,7 +2416,7 @@ alviVia.No ret =  obj.Ab();
 			finally
 			{
 				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) 
+				if (!disposed && expandHeld) 
 				ExpandGuard.Release();
 			}
 		}
@@ -2421,10 +2441,14 @@ alviVia.No ret =  obj.Ab();
 		public async System.Threading.Tasks.Task Interrupt(System.Threading.CancellationToken cancellationToken)
 	{
 			RTKCheck();
+			bool interruptHeld = false;
 			try
 			{
 				if (!disposed)
+				{
 					await InterruptGuard.WaitAsync(cancellationToken);
+					interruptHeld = true;
+				}
 				((alviVia.JY)obj).n(cancellationToken);
 				// Interrupt has its own guard, so it can run while another method holds a
 				// different guard, which is what allows it to stop that method.
@@ -2438,7 +2462,7 @@ alviVia.No ret =  obj.Ab();
 			finally
 			{
 				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) 
+				if (!disposed && interruptHeld) 
 				InterruptGuard.Release();
 			}
 		}
@@ -2467,10 +2491,14 @@ alviVia.No ret =  obj.Ab();
 		public async System.Threading.Tasks.Task ProcessQueue(string queueDir, System.Threading.CancellationToken cancellationToken)
 	{
 			RTKCheck();
+			bool processQueueHeld = false;
 			try
 			{
 				if (!disposed)
+				{
 					await ProcessQueueGuard.WaitAsync(cancellationToken);
+					processQueueHeld = true;
+				}
 				((alviVia.JY)obj).n(cancellationToken);
 				await obj.o(queueDir); 
 			}
@@ -2482,7 +2510,7 @@ alviVia.No ret =  obj.Ab();
 			finally
 			{
 				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) 
+				if (!disposed && processQueueHeld) 
 				ProcessQueueGuard.Release();
 			}
 		}
@@ -2510,10 +2538,14 @@ alviVia.No ret =  obj.Ab();
 	{
 			RTKCheck();
 			string filenameGenerated = default(string);
+			bool queueHeld = false;
 			try
 			{
 				if (!disposed)
+				{
 					await QueueGuard.WaitAsync(cancellationToken);
+					queueHeld = true;
+				}
 				((alviVia.JY)obj).n(cancellationToken);
 				// This is the generated file name. ProcessQueue later reads files from the same
 				// directory.
@@ -2527,7 +2559,7 @@ alviVia.No ret =  obj.Ab();
 			finally
 			{
 				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) 
+				if (!disposed && queueHeld) 
 				QueueGuard.Release();
 			}
 			// Returned after the guard has been released in finally. If an exception is thrown,
@@ -2555,10 +2587,14 @@ alviVia.No ret =  obj.Ab();
 		public async System.Threading.Tasks.Task Reset(System.Threading.CancellationToken cancellationToken)
 	{
 			RTKCheck();
+			bool resetHeld = false;
 			try
 			{
 				if (!disposed)
+				{
 					await ResetGuard.WaitAsync(cancellationToken);
+					resetHeld = true;
+				}
 				((alviVia.JY)obj).n(cancellationToken);
 				await obj.U(); 
 			}
@@ -2570,7 +2606,7 @@ alviVia.No ret =  obj.Ab();
 			finally
 			{
 				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) 
+				if (!disposed && resetHeld) 
 				ResetGuard.Release();
 			}
 		}
@@ -2595,10 +2631,14 @@ alviVia.No ret =  obj.Ab();
 		public async System.Threading.Tasks.Task ResetHeaders(System.Threading.CancellationToken cancellationToken)
 	{
 			RTKCheck();
+			bool resetHeadersHeld = false;
 			try
 			{
 				if (!disposed)
+				{
 					await ResetHeadersGuard.WaitAsync(cancellationToken);
+					resetHeadersHeld = true;
+				}
 				((alviVia.JY)obj).n(cancellationToken);
 				await obj.D(); 
 			}
@@ -2610,7 +2650,7 @@ alviVia.No ret =  obj.Ab();
 			finally
 			{
 				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) 
+				if (!disposed && resetHeadersHeld) 
 				ResetHeadersGuard.Release();
 			}
 		}
@@ -2635,10 +2675,14 @@ alviVia.No ret =  obj.Ab();
 		public async System.Threading.Tasks.Task Send(System.Threading.CancellationToken cancellationToken)
 	{
 			RTKCheck();
+			bool sendHeld = false;
 			try
 			{
 				if (!disposed)
+				{
 					await SendGuard.WaitAsync(cancellationToken);
+					sendHeld = true;
+				}
 				((alviVia.JY)obj).n(cancellationToken);
 				await obj.KI(); 
 			}
@@ -2650,7 +2694,7 @@ alviVia.No ret =  obj.Ab();
 			finally
 			{
 				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) 
+				if (!disposed && sendHeld) 
 				SendGuard.Release();
 			}
 		}
@@ -2677,10 +2721,14 @@ alviVia.No ret =  obj.Ab();
 		public async System.Threading.Tasks.Task SendCommand(string command, System.Threading.CancellationToken cancellationToken)
 	{
 			RTKCheck();
+			bool sendCommandHeld = false;
 			try
 			{
 				if (!disposed)
+				{
 					await SendCommandGuard.WaitAsync(cancellationToken);
+					sendCommandHeld = true;
+				}
 				((alviVia.JY)obj).n(cancellationToken);
 				await obj.B(command); 
 			}
@@ -2692,7 +2740,7 @@ alviVia.No ret =  obj.Ab();
 			finally
 			{
 				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) 
+				if (!disposed && sendCommandHeld) 
 				SendCommandGuard.Release();
 			}
 		}
@@ -2717,10 +2765,14 @@ alviVia.No ret =  obj.Ab();
 		public async System.Threading.Tasks.Task SendToTerminalAndEmail(System.Threading.CancellationToken cancellationToken)
 	{
 			RTKCheck();
+			bool sendToTerminalAndEmailHeld = false;
 			try
 			{
 				if (!disposed)
+				{
 					await SendToTerminalAndEmailGuard.WaitAsync(cancellationToken);
+					sendToTerminalAndEmailHeld = true;
+				}
 				((alviVia.JY)obj).n(cancellationToken);
 				await obj.H(); 
 			}
@@ -2732,7 +2784,7 @@ alviVia.No ret =  obj.Ab();
 			finally
 			{
 				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) 
+				if (!disposed && sendToTerminalAndEmailHeld) 
 				SendToTerminalAndEmailGuard.Release();
 			}
 		}
@@ -2757,10 +2809,14 @@ alviVia.No ret =  obj.Ab();
 		public async System.Threading.Tasks.Task SendToTerminalOnly(System.Threading.CancellationToken cancellationToken)
 	{
 			RTKCheck();
+			bool sendToTerminalOnlyHeld = false;
 			try
 			{
 				if (!disposed)
+				{
 					await SendToTerminalOnlyGuard.WaitAsync(cancellationToken);
+					sendToTerminalOnlyHeld = true;
+				}
 				((alviVia.JY)obj).n(cancellationToken);
 				await obj.i(); 
 			}
@@ -2772,7 +2828,7 @@ alviVia.No ret =  obj.Ab();
 			finally
 			{
 				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) 
+				if (!disposed && sendToTerminalOnlyHeld) 
 				SendToTerminalOnlyGuard.Release();
 			}
 		}
@@ -2797,10 +2853,14 @@ alviVia.No ret =  obj.Ab();
 		public async System.Threading.Tasks.Task SendToTerminalOrEmail(System.Threading.CancellationToken cancellationToken)
 	{
 			RTKCheck();
+			bool sendToTerminalOrEmailHeld = false;
 			try
 			{
 				if (!disposed)
+				{
 					await SendToTerminalOrEmailGuard.WaitAsync(cancellationToken);
+					sendToTerminalOrEmailHeld = true;
+				}
 				((alviVia.JY)obj).n(cancellationToken);
 				await obj.g(); 
 			}
@@ -2812,7 +2872,7 @@ alviVia.No ret =  obj.Ab();
 			finally
 			{
 				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) 
+				if (!disposed && sendToTerminalOrEmailHeld) 
 				SendToTerminalOrEmailGuard.Release();
 			}
 		}
@@ -2841,10 +2901,14 @@ alviVia.No ret =  obj.Ab();
 		public async System.Threading.Tasks.Task SetMessageStream(System.IO.Stream messageStream, System.Threading.CancellationToken cancellationToken)
 	{
 			RTKCheck();
+			bool setMessageStreamHeld = false;
 			try
 			{
 				if (!disposed)
+				{
 					await SetMessageStreamGuard.WaitAsync(cancellationToken);
+					setMessageStreamHeld = true;
+				}
 				((alviVia.JY)obj).n(cancellationToken);
 				// This is a direct cast, not a conversion. A Stream that is not of the expected
 				// type throws InvalidCastException, which is not a Jqo, so it passes through
@@ -2859,7 +2923,7 @@ alviVia.No ret =  obj.Ab();
 			finally
 			{
 				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) 
+				if (!disposed && setMessageStreamHeld) 
 				SetMessageStreamGuard.Release();
 			}
 		}
@@ -2886,10 +2950,14 @@ alviVia.No ret =  obj.Ab();
 		public async System.Threading.Tasks.Task Verify(string emailAddress, System.Threading.CancellationToken cancellationToken)
 	{
 			RTKCheck();
+			bool verifyHeld = false;
 			try
 			{
 				if (!disposed)
+				{
 					await VerifyGuard.WaitAsync(cancellationToken);
+					verifyHeld = true;
+				}
 				((alviVia.JY)obj).n(cancellationToken);
 				await obj.n(emailAddress); 
 			}
@@ -2901,7 +2969,7 @@ alviVia.No ret =  obj.Ab();
 			finally
 			{
 				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) 
+				if (!disposed && verifyHeld) 
 				VerifyGuard.Release();
 			}
 		}

@@ -945,11 +945,12 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
 
     public async Task CompileSchema(string xsdSchema, string binSchema, CancellationToken cancellationToken) {
       RTKCheck();
+      bool compileSchemaHeld = false;
       try {
         // Each method has its own guard, so repeated calls to the same method run one at a time.
         // Different methods are not serialized against each other. After Dispose the guard is
         // neither taken nor released, because the semaphores are disposed by then.
-        if (!disposed) await CompileSchemaGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await CompileSchemaGuard.WaitAsync(cancellationToken); compileSchemaHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.P(xsdSchema, binSchema);
       }
@@ -960,7 +961,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       finally {
         ((alviVia.JY)obj).n(CancellationToken.None);
         // Released only when not disposed, to match the conditional wait above.
-        if (!disposed) CompileSchemaGuard.Release();
+        if (!disposed && compileSchemaHeld) CompileSchemaGuard.Release();
       }
 
       
@@ -993,8 +994,9 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       if(configurationString != null && configurationString.TrimStart(new char[0]).StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0)
           alviVia.M.N(rtk);
       RTKCheck();
+      bool configHeld = false;
       try {
-        if(!disposed) await ConfigGuard.WaitAsync(cancellationToken);
+        if(!disposed) { await ConfigGuard.WaitAsync(cancellationToken); configHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         // All other settings go to the inner object under ConfigGuard. A setter and a getter use
         // the same path, and the inner object decides which one it is from the string.
@@ -1006,7 +1008,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       }
       finally {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) ConfigGuard.Release();
+        if (!disposed && configHeld) ConfigGuard.Release();
       }
     }    
 
@@ -1019,8 +1021,9 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
 
     public async Task<string> DisplaySchemaInfo(CancellationToken cancellationToken) {
       RTKCheck();
+      bool displaySchemaInfoHeld = false;
       try {
-        if (!disposed) await DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await DisplaySchemaInfoGuard.WaitAsync(cancellationToken); displaySchemaInfoHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         return await obj.L();
       }
@@ -1030,7 +1033,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       }
       finally {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) DisplaySchemaInfoGuard.Release();
+        if (!disposed && displaySchemaInfoHeld) DisplaySchemaInfoGuard.Release();
       }
     }
 
@@ -1043,8 +1046,9 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
 
     public async Task<string> DisplayXMLInfo(CancellationToken cancellationToken) {
       RTKCheck();
+      bool displayXMLInfoHeld = false;
       try {
-        if (!disposed) await DisplayXMLInfoGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await DisplayXMLInfoGuard.WaitAsync(cancellationToken); displayXMLInfoHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         return await obj.BP();
       }
@@ -1054,7 +1058,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       }
       finally {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) DisplayXMLInfoGuard.Release();
+        if (!disposed && displayXMLInfoHeld) DisplayXMLInfoGuard.Release();
       }
     }
 
@@ -1067,8 +1071,9 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
 
     public async Task Flush(CancellationToken cancellationToken) {
       RTKCheck();
+      bool flushHeld = false;
       try {
-        if (!disposed) await FlushGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await FlushGuard.WaitAsync(cancellationToken); flushHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.Bc();
       }
@@ -1078,7 +1083,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       }
       finally {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) FlushGuard.Release();
+        if (!disposed && flushHeld) FlushGuard.Release();
       }
 
       
@@ -1092,8 +1097,9 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
 
     public async Task<string> GenerateAck(CancellationToken cancellationToken) {
       RTKCheck();
+      bool generateAckHeld = false;
       try {
-        if (!disposed) await GenerateAckGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await GenerateAckGuard.WaitAsync(cancellationToken); generateAckHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         return await obj.BK();
       }
@@ -1103,7 +1109,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       }
       finally {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) GenerateAckGuard.Release();
+        if (!disposed && generateAckHeld) GenerateAckGuard.Release();
       }
     }
 
@@ -1116,8 +1122,9 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
 
     public async Task<bool> HasXPath(string XPath, CancellationToken cancellationToken) {
       RTKCheck();
+      bool hasXPathHeld = false;
       try {
-        if (!disposed) await HasXPathGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await HasXPathGuard.WaitAsync(cancellationToken); hasXPathHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         return await obj.H(XPath);
       }
@@ -1127,7 +1134,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       }
       finally {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) HasXPathGuard.Release();
+        if (!disposed && hasXPathHeld) HasXPathGuard.Release();
       }
     }
 
@@ -1140,8 +1147,9 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
 
     public async Task LoadSchema(string fileName, CancellationToken cancellationToken) {
       RTKCheck();
+      bool loadSchemaHeld = false;
       try {
-        if (!disposed) await LoadSchemaGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await LoadSchemaGuard.WaitAsync(cancellationToken); loadSchemaHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.If(fileName);
       }
@@ -1151,7 +1159,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       }
       finally {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) LoadSchemaGuard.Release();
+        if (!disposed && loadSchemaHeld) LoadSchemaGuard.Release();
       }
 
       
@@ -1165,8 +1173,9 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
 
     public async Task LoadSchemaStream(System.IO.Stream schemaStream, CancellationToken cancellationToken) {
       RTKCheck();
+      bool loadSchemaStreamHeld = false;
       try {
-        if (!disposed) await LoadSchemaStreamGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await LoadSchemaStreamGuard.WaitAsync(cancellationToken); loadSchemaStreamHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         // The stream is cast to alviVia.JaJ. A stream that does not convert throws
         // InvalidCastException, which is not wrapped in IPWorksEDITradacomsreaderException.
@@ -1178,7 +1187,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       }
       finally {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) LoadSchemaStreamGuard.Release();
+        if (!disposed && loadSchemaStreamHeld) LoadSchemaStreamGuard.Release();
       }
 
       
@@ -1196,8 +1205,9 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
     /// </summary>
     public async Task Parse(CancellationToken cancellationToken) {
       RTKCheck();
+      bool parseHeld = false;
       try {
-        if (!disposed) await ParseGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ParseGuard.WaitAsync(cancellationToken); parseHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.Bm();
       }
@@ -1207,7 +1217,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       }
       finally {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) ParseGuard.Release();
+        if (!disposed && parseHeld) ParseGuard.Release();
       }
 
       
@@ -1224,8 +1234,9 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
     /// </summary>
     public async Task Reset(CancellationToken cancellationToken) {
       RTKCheck();
+      bool resetHeld = false;
       try {
-        if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); resetHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.Bd();
       }
@@ -1235,7 +1246,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       }
       finally {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) ResetGuard.Release();
+        if (!disposed && resetHeld) ResetGuard.Release();
       }
 
       
@@ -1249,8 +1260,9 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
 
     public async Task SetInputStream(System.IO.Stream inputStream, CancellationToken cancellationToken) {
       RTKCheck();
+      bool setInputStreamHeld = false;
       try {
-        if (!disposed) await SetInputStreamGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await SetInputStreamGuard.WaitAsync(cancellationToken); setInputStreamHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         // The same cast applies here: only streams convertible to alviVia.JaJ are accepted.
         await obj.M((alviVia.JaJ)inputStream);
@@ -1261,7 +1273,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       }
       finally {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) SetInputStreamGuard.Release();
+        if (!disposed && setInputStreamHeld) SetInputStreamGuard.Release();
       }
 
       
@@ -1275,8 +1287,9 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
 
     public async Task<bool> TryXPath(string xpath, CancellationToken cancellationToken) {
       RTKCheck();
+      bool tryXPathHeld = false;
       try {
-        if (!disposed) await TryXPathGuard.WaitAsync(cancellationToken);
+        if (!disposed) { await TryXPathGuard.WaitAsync(cancellationToken); tryXPathHeld = true; }
         ((alviVia.JY)obj).n(cancellationToken);
         return await obj.V(xpath);
       }
@@ -1286,7 +1299,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       }
       finally {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) TryXPathGuard.Release();
+        if (!disposed && tryXPathHeld) TryXPathGuard.Release();
       }
     }
 

@@ -823,8 +823,9 @@ namespace nsoftware.async.IPWorksEDI {
 		
 		public async System.Threading.Tasks.Task CompileSchema(string xsdSchema, string binSchema, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool compileSchemaHeld = false;
 			try {
-				if (!disposed) await CompileSchemaGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await CompileSchemaGuard.WaitAsync(cancellationToken); compileSchemaHeld = true; }
 				((alviVia.JY) obj).n(cancellationToken);
 				await ((alviVia.Jed)obj).P(xsdSchema, binSchema);
 			}
@@ -836,7 +837,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally {
 				((alviVia.JY) obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) CompileSchemaGuard.Release();
+				if (!disposed && compileSchemaHeld) CompileSchemaGuard.Release();
 			}
 		}
 		
@@ -876,8 +877,9 @@ namespace nsoftware.async.IPWorksEDI {
 
 			RTKCheck();
 
+			bool configHeld = false;
 			try {
-				if (!disposed) await ConfigGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await ConfigGuard.WaitAsync(cancellationToken); configHeld = true; }
 				((alviVia.JY) obj).n(cancellationToken);
 				string ret = String.Empty;
 				ret = await ((alviVia.JY) obj).U(configurationString);
@@ -891,7 +893,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally {
 				((alviVia.JY) obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) ConfigGuard.Release();
+				if (!disposed && configHeld) ConfigGuard.Release();
 			}
 		}
 		
@@ -908,8 +910,9 @@ namespace nsoftware.async.IPWorksEDI {
 		
 		public async System.Threading.Tasks.Task<string> DisplaySchemaInfo(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool displaySchemaInfoHeld = false;
 			try {
-				if (!disposed) await DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await DisplaySchemaInfoGuard.WaitAsync(cancellationToken); displaySchemaInfoHeld = true; }
 				((alviVia.JY) obj).n(cancellationToken);
 				System.Threading.Tasks.Task<string> task = obj.L();
 				return (await task);
@@ -922,7 +925,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally {
 				((alviVia.JY) obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) DisplaySchemaInfoGuard.Release();
+				if (!disposed && displaySchemaInfoHeld) DisplaySchemaInfoGuard.Release();
 			}
 		}
 		
@@ -939,8 +942,9 @@ namespace nsoftware.async.IPWorksEDI {
 		
 		public async System.Threading.Tasks.Task<string> DisplayXMLInfo(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool displayXMLInfoHeld = false;
 			try {
-				if (!disposed) await DisplayXMLInfoGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await DisplayXMLInfoGuard.WaitAsync(cancellationToken); displayXMLInfoHeld = true; }
 				((alviVia.JY) obj).n(cancellationToken);
 				System.Threading.Tasks.Task<string> task = obj.BP();
 				return (await task);
@@ -953,7 +957,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally {
 				((alviVia.JY) obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) DisplayXMLInfoGuard.Release();
+				if (!disposed && displayXMLInfoHeld) DisplayXMLInfoGuard.Release();
 			}
 		}
 		
@@ -963,8 +967,9 @@ namespace nsoftware.async.IPWorksEDI {
 		
 		public async System.Threading.Tasks.Task Flush(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool flushHeld = false;
 			try {
-				if (!disposed) await FlushGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await FlushGuard.WaitAsync(cancellationToken); flushHeld = true; }
 				((alviVia.JY) obj).n(cancellationToken);
 				await obj.Bc();
 			}
@@ -976,7 +981,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally {
 				((alviVia.JY) obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) FlushGuard.Release();
+				if (!disposed && flushHeld) FlushGuard.Release();
 			}
 		}
 		
@@ -992,8 +997,9 @@ namespace nsoftware.async.IPWorksEDI {
 		
 		public async System.Threading.Tasks.Task LoadSchema(string fileName, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool loadSchemaHeld = false;
 			try {
-				if (!disposed) await LoadSchemaGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await LoadSchemaGuard.WaitAsync(cancellationToken); loadSchemaHeld = true; }
 				((alviVia.JY) obj).n(cancellationToken);
 				await obj.If(fileName);
 			}
@@ -1005,7 +1011,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally {
 				((alviVia.JY) obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) LoadSchemaGuard.Release();
+				if (!disposed && loadSchemaHeld) LoadSchemaGuard.Release();
 			}
 		}
 		
@@ -1021,8 +1027,9 @@ namespace nsoftware.async.IPWorksEDI {
 		
 		public async System.Threading.Tasks.Task LoadSchemaStream(global::System.IO.Stream schemaStream, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool loadSchemaStreamHeld = false;
 			try {
-				if (!disposed) await LoadSchemaStreamGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await LoadSchemaStreamGuard.WaitAsync(cancellationToken); loadSchemaStreamHeld = true; }
 				((alviVia.JY) obj).n(cancellationToken);
 				// The cast requires the caller's stream to be of that type; any other Stream
 				// raises InvalidCastException here, which the catch below does not convert.
@@ -1036,7 +1043,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally {
 				((alviVia.JY) obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) LoadSchemaStreamGuard.Release();
+				if (!disposed && loadSchemaStreamHeld) LoadSchemaStreamGuard.Release();
 			}
 		}
 		
@@ -1055,8 +1062,9 @@ namespace nsoftware.async.IPWorksEDI {
 		
 		public async System.Threading.Tasks.Task Reset(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool resetHeld = false;
 			try {
-				if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); resetHeld = true; }
 				((alviVia.JY) obj).n(cancellationToken);
 				await obj.Bd();
 			}
@@ -1068,7 +1076,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally {
 				((alviVia.JY) obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) ResetGuard.Release();
+				if (!disposed && resetHeld) ResetGuard.Release();
 			}
 		}
 		
@@ -1084,8 +1092,9 @@ namespace nsoftware.async.IPWorksEDI {
 		
 		public async System.Threading.Tasks.Task SetInputStream(global::System.IO.Stream inputStream, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool setInputStreamHeld = false;
 			try {
-				if (!disposed) await SetInputStreamGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await SetInputStreamGuard.WaitAsync(cancellationToken); setInputStreamHeld = true; }
 				((alviVia.JY) obj).n(cancellationToken);
 				await obj.M((alviVia.JaJ)inputStream);
 			}
@@ -1097,7 +1106,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally {
 				((alviVia.JY) obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) SetInputStreamGuard.Release();
+				if (!disposed && setInputStreamHeld) SetInputStreamGuard.Release();
 			}
 		}
 		
@@ -1118,8 +1127,9 @@ namespace nsoftware.async.IPWorksEDI {
 		/// </summary>
 		public async System.Threading.Tasks.Task Validate(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool validateHeld = false;
 			try {
-				if (!disposed) await ValidateGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await ValidateGuard.WaitAsync(cancellationToken); validateHeld = true; }
 				((alviVia.JY) obj).n(cancellationToken);
 				await obj.S();
 			}
@@ -1131,7 +1141,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			finally {
 				((alviVia.JY) obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) ValidateGuard.Release();
+				if (!disposed && validateHeld) ValidateGuard.Release();
 			}
 		}
 		/// <summary>

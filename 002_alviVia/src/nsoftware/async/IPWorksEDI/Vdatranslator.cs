@@ -1191,10 +1191,11 @@ private void CheckCancelException(Exception e) {
 
   public async Task AddRenamingRule(string rule, CancellationToken cancellationToken) {
     RTKCheck();
+    bool addRenamingRuleHeld = false;
     try {
       // If WaitAsync is cancelled, it throws OperationCanceledException. That is not an
       // alviVia.Jqo, so it propagates to the caller without wrapping.
-      if (!disposed) await AddRenamingRuleGuard.WaitAsync(cancellationToken);
+      if (!disposed) { await AddRenamingRuleGuard.WaitAsync(cancellationToken); addRenamingRuleHeld = true; }
       // The token is stored on the shared core rather than passed per call. The token-reset step
       // in finally keeps a later call from inheriting this call's token.
       ((alviVia.JY)obj).n(cancellationToken);
@@ -1207,7 +1208,7 @@ private void CheckCancelException(Exception e) {
     }
     finally {
       ((alviVia.JY)obj).n(CancellationToken.None);
-      if (!disposed) AddRenamingRuleGuard.Release();
+      if (!disposed && addRenamingRuleHeld) AddRenamingRuleGuard.Release();
     }
   }
 
@@ -1234,10 +1235,11 @@ private void CheckCancelException(Exception e) {
       alviVia.M.N(this.rtk);
     }
     RTKCheck();
+    bool configHeld = false;
     try {
       // The rest of the Config path follows the same guarded, token-scoped pattern as the other
       // async methods.
-      if (!disposed) await ConfigGuard.WaitAsync(cancellationToken);
+      if (!disposed) { await ConfigGuard.WaitAsync(cancellationToken); configHeld = true; }
       ((alviVia.JY)obj).n(cancellationToken);
       return await obj.U((String) configurationString);
     }
@@ -1247,7 +1249,7 @@ private void CheckCancelException(Exception e) {
     }
     finally {
       ((alviVia.JY)obj).n(CancellationToken.None);
-      if (!disposed) ConfigGuard.Release();
+      if (!disposed && configHeld) ConfigGuard.Release();
     }
   }
 
@@ -1257,8 +1259,9 @@ private void CheckCancelException(Exception e) {
 
   public async Task<string> DisplaySchemaInfo(CancellationToken cancellationToken) {
     RTKCheck();
+    bool displaySchemaInfoHeld = false;
     try {
-      if (!disposed) await DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
+      if (!disposed) { await DisplaySchemaInfoGuard.WaitAsync(cancellationToken); displaySchemaInfoHeld = true; }
       ((alviVia.JY)obj).n(cancellationToken);
       return await obj.L();
     }
@@ -1268,7 +1271,7 @@ private void CheckCancelException(Exception e) {
     }
     finally {
       ((alviVia.JY)obj).n(CancellationToken.None);
-      if (!disposed) DisplaySchemaInfoGuard.Release();
+      if (!disposed && displaySchemaInfoHeld) DisplaySchemaInfoGuard.Release();
     }
   }
 
@@ -1278,8 +1281,9 @@ private void CheckCancelException(Exception e) {
 
   public async Task ExportXMLSchema(string schemaFile, CancellationToken cancellationToken) {
     RTKCheck();
+    bool exportXMLSchemaHeld = false;
     try {
-      if (!disposed) await ExportXMLSchemaGuard.WaitAsync(cancellationToken);
+      if (!disposed) { await ExportXMLSchemaGuard.WaitAsync(cancellationToken); exportXMLSchemaHeld = true; }
       ((alviVia.JY)obj).n(cancellationToken);
       await obj.ap((String) schemaFile);
     }
@@ -1289,7 +1293,7 @@ private void CheckCancelException(Exception e) {
     }
     finally {
       ((alviVia.JY)obj).n(CancellationToken.None);
-      if (!disposed) ExportXMLSchemaGuard.Release();
+      if (!disposed && exportXMLSchemaHeld) ExportXMLSchemaGuard.Release();
     }
   }
 
@@ -1299,8 +1303,9 @@ private void CheckCancelException(Exception e) {
 
   public async Task<string> GenerateAck(CancellationToken cancellationToken) {
     RTKCheck();
+    bool generateAckHeld = false;
     try {
-      if (!disposed) await GenerateAckGuard.WaitAsync(cancellationToken);
+      if (!disposed) { await GenerateAckGuard.WaitAsync(cancellationToken); generateAckHeld = true; }
       ((alviVia.JY)obj).n(cancellationToken);
       return await obj.iF();
     }
@@ -1310,7 +1315,7 @@ private void CheckCancelException(Exception e) {
     }
     finally {
       ((alviVia.JY)obj).n(CancellationToken.None);
-      if (!disposed) GenerateAckGuard.Release();
+      if (!disposed && generateAckHeld) GenerateAckGuard.Release();
     }
   }
 
@@ -1320,8 +1325,9 @@ private void CheckCancelException(Exception e) {
 
   public async Task LoadRenamingRules(string ruleFile, CancellationToken cancellationToken) {
     RTKCheck();
+    bool loadRenamingRulesHeld = false;
     try {
-      if (!disposed) await LoadRenamingRulesGuard.WaitAsync(cancellationToken);
+      if (!disposed) { await LoadRenamingRulesGuard.WaitAsync(cancellationToken); loadRenamingRulesHeld = true; }
       ((alviVia.JY)obj).n(cancellationToken);
       await obj.ar((String) ruleFile);
     }
@@ -1331,7 +1337,7 @@ private void CheckCancelException(Exception e) {
     }
     finally {
       ((alviVia.JY)obj).n(CancellationToken.None);
-      if (!disposed) LoadRenamingRulesGuard.Release();
+      if (!disposed && loadRenamingRulesHeld) LoadRenamingRulesGuard.Release();
     }
   }
 
@@ -1341,8 +1347,9 @@ private void CheckCancelException(Exception e) {
 
   public async Task LoadSchema(string fileName, CancellationToken cancellationToken) {
     RTKCheck();
+    bool loadSchemaHeld = false;
     try {
-      if (!disposed) await LoadSchemaGuard.WaitAsync(cancellationToken);
+      if (!disposed) { await LoadSchemaGuard.WaitAsync(cancellationToken); loadSchemaHeld = true; }
       ((alviVia.JY)obj).n(cancellationToken);
       await obj.If((String) fileName);
     }
@@ -1352,7 +1359,7 @@ private void CheckCancelException(Exception e) {
     }
     finally {
       ((alviVia.JY)obj).n(CancellationToken.None);
-      if (!disposed) LoadSchemaGuard.Release();
+      if (!disposed && loadSchemaHeld) LoadSchemaGuard.Release();
     }
   }
 
@@ -1362,8 +1369,9 @@ private void CheckCancelException(Exception e) {
 
   public async Task LoadSchemaStream(Stream schemaStream, CancellationToken cancellationToken) {
     RTKCheck();
+    bool loadSchemaStreamHeld = false;
     try {
-      if (!disposed) await LoadSchemaStreamGuard.WaitAsync(cancellationToken);
+      if (!disposed) { await LoadSchemaStreamGuard.WaitAsync(cancellationToken); loadSchemaStreamHeld = true; }
       ((alviVia.JY)obj).n(cancellationToken);
       await obj.IJ((alviVia.JaJ)schemaStream);
     }
@@ -1373,7 +1381,7 @@ private void CheckCancelException(Exception e) {
     }
     finally {
       ((alviVia.JY)obj).n(CancellationToken.None);
-      if (!disposed) LoadSchemaStreamGuard.Release();
+      if (!disposed && loadSchemaStreamHeld) LoadSchemaStreamGuard.Release();
     }
   }
 
@@ -1383,8 +1391,9 @@ private void CheckCancelException(Exception e) {
 
   public async Task Reset(CancellationToken cancellationToken) {
     RTKCheck();
+    bool resetHeld = false;
     try {
-      if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
+      if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); resetHeld = true; }
       ((alviVia.JY)obj).n(cancellationToken);
       await obj.ym();
     }
@@ -1394,7 +1403,7 @@ private void CheckCancelException(Exception e) {
     }
     finally {
       ((alviVia.JY)obj).n(CancellationToken.None);
-      if (!disposed) ResetGuard.Release();
+      if (!disposed && resetHeld) ResetGuard.Release();
     }
   }
 
@@ -1404,8 +1413,9 @@ private void CheckCancelException(Exception e) {
 
   public async Task SaveRenamingRules(string ruleFile, CancellationToken cancellationToken) {
     RTKCheck();
+    bool saveRenamingRulesHeld = false;
     try {
-      if (!disposed) await SaveRenamingRulesGuard.WaitAsync(cancellationToken);
+      if (!disposed) { await SaveRenamingRulesGuard.WaitAsync(cancellationToken); saveRenamingRulesHeld = true; }
       ((alviVia.JY)obj).n(cancellationToken);
       await obj.aJ((String) ruleFile);
     }
@@ -1415,7 +1425,7 @@ private void CheckCancelException(Exception e) {
     }
     finally {
       ((alviVia.JY)obj).n(CancellationToken.None);
-      if (!disposed) SaveRenamingRulesGuard.Release();
+      if (!disposed && saveRenamingRulesHeld) SaveRenamingRulesGuard.Release();
     }
   }
 
@@ -1425,8 +1435,9 @@ private void CheckCancelException(Exception e) {
 
   public async Task SetInputStream(Stream inputStream, CancellationToken cancellationToken) {
     RTKCheck();
+    bool setInputStreamHeld = false;
     try {
-      if (!disposed) await SetInputStreamGuard.WaitAsync(cancellationToken);
+      if (!disposed) { await SetInputStreamGuard.WaitAsync(cancellationToken); setInputStreamHeld = true; }
       ((alviVia.JY)obj).n(cancellationToken);
       await obj.ag((alviVia.JaJ)inputStream);
     }
@@ -1436,7 +1447,7 @@ private void CheckCancelException(Exception e) {
     }
     finally {
       ((alviVia.JY)obj).n(CancellationToken.None);
-      if (!disposed) SetInputStreamGuard.Release();
+      if (!disposed && setInputStreamHeld) SetInputStreamGuard.Release();
     }
   }
 
@@ -1446,8 +1457,9 @@ private void CheckCancelException(Exception e) {
 
   public async Task SetOutputStream(Stream outputStream, CancellationToken cancellationToken) {
     RTKCheck();
+    bool setOutputStreamHeld = false;
     try {
-      if (!disposed) await SetOutputStreamGuard.WaitAsync(cancellationToken);
+      if (!disposed) { await SetOutputStreamGuard.WaitAsync(cancellationToken); setOutputStreamHeld = true; }
       ((alviVia.JY)obj).n(cancellationToken);
       await obj.ad((alviVia.JaJ)outputStream);
     }
@@ -1457,7 +1469,7 @@ private void CheckCancelException(Exception e) {
     }
     finally {
       ((alviVia.JY)obj).n(CancellationToken.None);
-      if (!disposed) SetOutputStreamGuard.Release();
+      if (!disposed && setOutputStreamHeld) SetOutputStreamGuard.Release();
     }
   }
 
@@ -1471,8 +1483,9 @@ private void CheckCancelException(Exception e) {
   /// </summary>
   public async Task Translate(CancellationToken cancellationToken) {
     RTKCheck();
+    bool translateHeld = false;
     try {
-      if (!disposed) await TranslateGuard.WaitAsync(cancellationToken);
+      if (!disposed) { await TranslateGuard.WaitAsync(cancellationToken); translateHeld = true; }
       ((alviVia.JY)obj).n(cancellationToken);
       await obj.ic();
     }
@@ -1482,7 +1495,7 @@ private void CheckCancelException(Exception e) {
     }
     finally {
       ((alviVia.JY)obj).n(CancellationToken.None);
-      if (!disposed) TranslateGuard.Release();
+      if (!disposed && translateHeld) TranslateGuard.Release();
     }
   }
 #endregion

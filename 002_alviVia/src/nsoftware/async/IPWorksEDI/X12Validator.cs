@@ -1047,10 +1047,11 @@ namespace nsoftware.@async.IPWorksEDI {
 		public async Task CompileSchema(string xsdSchema, string binSchema, CancellationToken cancellationToken) {
 			RTKCheck();
 
+			bool compileSchemaHeld = false;
 			try {
 				// Once the component is disposed, the guards are disposed too, so the wait and the
 				// matching release are both skipped rather than touching a disposed SemaphoreSlim.
-				if (!disposed) await CompileSchemaGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await CompileSchemaGuard.WaitAsync(cancellationToken).ConfigureAwait(false); compileSchemaHeld = true; }
 
 				obj.n(cancellationToken);
 				await obj.P(xsdSchema, binSchema).ConfigureAwait(false);
@@ -1064,7 +1065,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				// Repeated with CancellationToken.None on every exit path, so this call's token is
 				// not left in place for the next operation.
 				obj.n(CancellationToken.None);
-				if (!disposed) CompileSchemaGuard.Release();
+				if (!disposed && compileSchemaHeld) CompileSchemaGuard.Release();
 			}
 		}
 
@@ -1087,8 +1088,9 @@ namespace nsoftware.@async.IPWorksEDI {
 
 			RTKCheck();
 
+			bool configHeld = false;
 			try {
-				if (!disposed) await ConfigGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await ConfigGuard.WaitAsync(cancellationToken).ConfigureAwait(false); configHeld = true; }
 
 				obj.n(cancellationToken);
 				string retval = await obj.U(configurationString).ConfigureAwait(false);
@@ -1099,7 +1101,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				throw new IPWorksEDIX12validatorException(e);
 			} finally {
 				obj.n(CancellationToken.None);
-				if (!disposed) ConfigGuard.Release();
+				if (!disposed && configHeld) ConfigGuard.Release();
 			}
 		}
 
@@ -1110,8 +1112,9 @@ namespace nsoftware.@async.IPWorksEDI {
 		public async Task<string> DisplaySchemaInfo(CancellationToken cancellationToken) {
 			RTKCheck();
 
+			bool displaySchemaInfoHeld = false;
 			try {
-				if (!disposed) await DisplaySchemaInfoGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await DisplaySchemaInfoGuard.WaitAsync(cancellationToken).ConfigureAwait(false); displaySchemaInfoHeld = true; }
 
 				obj.n(cancellationToken);
 				string retval = await obj.L().ConfigureAwait(false);
@@ -1122,7 +1125,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				throw new IPWorksEDIX12validatorException(e);
 			} finally {
 				obj.n(CancellationToken.None);
-				if (!disposed) DisplaySchemaInfoGuard.Release();
+				if (!disposed && displaySchemaInfoHeld) DisplaySchemaInfoGuard.Release();
 			}
 		}
 
@@ -1133,8 +1136,9 @@ namespace nsoftware.@async.IPWorksEDI {
 		public async Task<string> DisplayXMLInfo(CancellationToken cancellationToken) {
 			RTKCheck();
 
+			bool displayXMLInfoHeld = false;
 			try {
-				if (!disposed) await DisplayXMLInfoGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await DisplayXMLInfoGuard.WaitAsync(cancellationToken).ConfigureAwait(false); displayXMLInfoHeld = true; }
 
 				obj.n(cancellationToken);
 				string retval = await obj.BP().ConfigureAwait(false);
@@ -1145,7 +1149,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				throw new IPWorksEDIX12validatorException(e);
 			} finally {
 				obj.n(CancellationToken.None);
-				if (!disposed) DisplayXMLInfoGuard.Release();
+				if (!disposed && displayXMLInfoHeld) DisplayXMLInfoGuard.Release();
 			}
 		}
 
@@ -1156,8 +1160,9 @@ namespace nsoftware.@async.IPWorksEDI {
 		public async Task Flush(CancellationToken cancellationToken) {
 			RTKCheck();
 
+			bool flushHeld = false;
 			try {
-				if (!disposed) await FlushGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await FlushGuard.WaitAsync(cancellationToken).ConfigureAwait(false); flushHeld = true; }
 
 				obj.n(cancellationToken);
 				await obj.Bc().ConfigureAwait(false);
@@ -1167,7 +1172,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				throw new IPWorksEDIX12validatorException(e);
 			} finally {
 				obj.n(CancellationToken.None);
-				if (!disposed) FlushGuard.Release();
+				if (!disposed && flushHeld) FlushGuard.Release();
 			}
 		}
 
@@ -1178,8 +1183,9 @@ namespace nsoftware.@async.IPWorksEDI {
 		public async Task LoadSchema(string fileName, CancellationToken cancellationToken) {
 			RTKCheck();
 
+			bool loadSchemaHeld = false;
 			try {
-				if (!disposed) await LoadSchemaGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await LoadSchemaGuard.WaitAsync(cancellationToken).ConfigureAwait(false); loadSchemaHeld = true; }
 
 				obj.n(cancellationToken);
 				await obj.If(fileName).ConfigureAwait(false);
@@ -1189,7 +1195,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				throw new IPWorksEDIX12validatorException(e);
 			} finally {
 				obj.n(CancellationToken.None);
-				if (!disposed) LoadSchemaGuard.Release();
+				if (!disposed && loadSchemaHeld) LoadSchemaGuard.Release();
 			}
 		}
 
@@ -1200,8 +1206,9 @@ namespace nsoftware.@async.IPWorksEDI {
 		public async Task LoadSchemaStream(System.IO.Stream schemaStream, CancellationToken cancellationToken) {
 			RTKCheck();
 
+			bool loadSchemaStreamHeld = false;
 			try {
-				if (!disposed) await LoadSchemaStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await LoadSchemaStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false); loadSchemaStreamHeld = true; }
 
 				obj.n(cancellationToken);
 				await obj.IJ((alviVia.JaJ)schemaStream).ConfigureAwait(false);
@@ -1211,7 +1218,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				throw new IPWorksEDIX12validatorException(e);
 			} finally {
 				obj.n(CancellationToken.None);
-				if (!disposed) LoadSchemaStreamGuard.Release();
+				if (!disposed && loadSchemaStreamHeld) LoadSchemaStreamGuard.Release();
 			}
 		}
 
@@ -1222,8 +1229,9 @@ namespace nsoftware.@async.IPWorksEDI {
 		public async Task Reset(CancellationToken cancellationToken) {
 			RTKCheck();
 
+			bool resetHeld = false;
 			try {
-				if (!disposed) await ResetGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await ResetGuard.WaitAsync(cancellationToken).ConfigureAwait(false); resetHeld = true; }
 
 				obj.n(cancellationToken);
 				await obj.Bd().ConfigureAwait(false);
@@ -1233,7 +1241,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				throw new IPWorksEDIX12validatorException(e);
 			} finally {
 				obj.n(CancellationToken.None);
-				if (!disposed) ResetGuard.Release();
+				if (!disposed && resetHeld) ResetGuard.Release();
 			}
 		}
 
@@ -1250,8 +1258,9 @@ namespace nsoftware.@async.IPWorksEDI {
 		public async Task SetInputStream(System.IO.Stream inputStream, CancellationToken cancellationToken) {
 			RTKCheck();
 
+			bool setInputStreamHeld = false;
 			try {
-				if (!disposed) await SetInputStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await SetInputStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false); setInputStreamHeld = true; }
 
 				obj.n(cancellationToken);
 				await obj.M((alviVia.JaJ)inputStream).ConfigureAwait(false);
@@ -1261,7 +1270,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				throw new IPWorksEDIX12validatorException(e);
 			} finally {
 				obj.n(CancellationToken.None);
-				if (!disposed) SetInputStreamGuard.Release();
+				if (!disposed && setInputStreamHeld) SetInputStreamGuard.Release();
 			}
 		}
 
@@ -1274,8 +1283,9 @@ namespace nsoftware.@async.IPWorksEDI {
 		public async Task Validate(CancellationToken cancellationToken) {
 			RTKCheck();
 
+			bool validateHeld = false;
 			try {
-				if (!disposed) await ValidateGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+				if (!disposed) { await ValidateGuard.WaitAsync(cancellationToken).ConfigureAwait(false); validateHeld = true; }
 
 				obj.n(cancellationToken);
 				await obj.S().ConfigureAwait(false);
@@ -1285,7 +1295,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				throw new IPWorksEDIX12validatorException(e);
 			} finally {
 				obj.n(CancellationToken.None);
-				if (!disposed) ValidateGuard.Release();
+				if (!disposed && validateHeld) ValidateGuard.Release();
 			}
 		}
 

@@ -1088,11 +1088,12 @@ namespace nsoftware.async.IPWorksEDI {
 			// The licence check comes before the guard, so an unlicensed call fails without
 			// waiting for, or holding, the semaphore.
 			RTKCheck();
+			bool addRenamingRuleHeld = false;
 			try {
 				try {
 					// The caller's token also cancels the wait for the guard. The same token is
 					// then stored on the core so it can cancel the running operation.
-					if (!disposed) await AddRenamingRuleGuard.WaitAsync(cancellationToken);
+					if (!disposed) { await AddRenamingRuleGuard.WaitAsync(cancellationToken); addRenamingRuleHeld = true; }
 					((alviVia.JY)obj).n(cancellationToken);
 					await obj.ak(rule);
 				} catch (MsgException ex) {
@@ -1103,7 +1104,7 @@ namespace nsoftware.async.IPWorksEDI {
 				((alviVia.JY)obj).n(CancellationToken.None);
 				// The release is skipped after disposal, because the semaphore may already be
 				// disposed.
-				if (!disposed) AddRenamingRuleGuard.Release();
+				if (!disposed && addRenamingRuleHeld) AddRenamingRuleGuard.Release();
 			}
 		}
 		public System.Threading.Tasks.Task<string> Config(string configurationString) {
@@ -1118,9 +1119,10 @@ namespace nsoftware.async.IPWorksEDI {
 			 // licence check and still passes the string on to the core.
 			 if (configurationString != null && configurationString.TrimStart(new char[] {}).StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0) { alviVia.M.N(this.rtk); }
 			RTKCheck();
+			bool configHeld = false;
 			try {
 				try {
-					if (!disposed) await ConfigGuard.WaitAsync(cancellationToken);
+					if (!disposed) { await ConfigGuard.WaitAsync(cancellationToken); configHeld = true; }
 					((alviVia.JY)obj).n(cancellationToken);
 					// All other configuration strings go to the core, which returns the resulting
 					// value as a string.
@@ -1131,7 +1133,7 @@ namespace nsoftware.async.IPWorksEDI {
 				}
 			} finally {
 				((alviVia.JY)obj).n(CancellationToken.None);
-				if (!disposed) ConfigGuard.Release();
+				if (!disposed && configHeld) ConfigGuard.Release();
 			}
 		}
 		public System.Threading.Tasks.Task<string> DisplaySchemaInfo() {
@@ -1139,9 +1141,10 @@ namespace nsoftware.async.IPWorksEDI {
 		}
 		public async System.Threading.Tasks.Task<string> DisplaySchemaInfo(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool displaySchemaInfoHeld = false;
 			try {
 				try {
-					if (!disposed) await DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
+					if (!disposed) { await DisplaySchemaInfoGuard.WaitAsync(cancellationToken); displaySchemaInfoHeld = true; }
 					((alviVia.JY)obj).n(cancellationToken);
 					return await obj.L();
 				} catch (MsgException ex) {
@@ -1150,7 +1153,7 @@ namespace nsoftware.async.IPWorksEDI {
 				}
 			} finally {
 				((alviVia.JY)obj).n(CancellationToken.None);
-				if (!disposed) DisplaySchemaInfoGuard.Release();
+				if (!disposed && displaySchemaInfoHeld) DisplaySchemaInfoGuard.Release();
 			}
 		}
 		public System.Threading.Tasks.Task ExportXMLSchema(string schemaFile) {
@@ -1158,9 +1161,10 @@ namespace nsoftware.async.IPWorksEDI {
 		}
 		public async System.Threading.Tasks.Task ExportXMLSchema(string schemaFile, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool exportXMLSchemaHeld = false;
 			try {
 				try {
-					if (!disposed) await ExportXMLSchemaGuard.WaitAsync(cancellationToken);
+					if (!disposed) { await ExportXMLSchemaGuard.WaitAsync(cancellationToken); exportXMLSchemaHeld = true; }
 					((alviVia.JY)obj).n(cancellationToken);
 					await obj.ap(schemaFile);
 				} catch (MsgException ex) {
@@ -1169,7 +1173,7 @@ namespace nsoftware.async.IPWorksEDI {
 				}
 			} finally {
 				((alviVia.JY)obj).n(CancellationToken.None);
-				if (!disposed) ExportXMLSchemaGuard.Release();
+				if (!disposed && exportXMLSchemaHeld) ExportXMLSchemaGuard.Release();
 			}
 		}
 		public System.Threading.Tasks.Task<string> GenerateAck() {
@@ -1177,9 +1181,10 @@ namespace nsoftware.async.IPWorksEDI {
 		}
 		public async System.Threading.Tasks.Task<string> GenerateAck(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool generateAckHeld = false;
 			try {
 				try {
-					if (!disposed) await GenerateAckGuard.WaitAsync(cancellationToken);
+					if (!disposed) { await GenerateAckGuard.WaitAsync(cancellationToken); generateAckHeld = true; }
 					((alviVia.JY)obj).n(cancellationToken);
 					return await obj.iF();
 				} catch (MsgException ex) {
@@ -1188,7 +1193,7 @@ namespace nsoftware.async.IPWorksEDI {
 				}
 			} finally {
 				((alviVia.JY)obj).n(CancellationToken.None);
-				if (!disposed) GenerateAckGuard.Release();
+				if (!disposed && generateAckHeld) GenerateAckGuard.Release();
 			}
 		}
 		public System.Threading.Tasks.Task LoadRenamingRules(string ruleFile) {
@@ -1196,9 +1201,10 @@ namespace nsoftware.async.IPWorksEDI {
 		}
 		public async System.Threading.Tasks.Task LoadRenamingRules(string ruleFile, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool loadRenamingRulesHeld = false;
 			try {
 				try {
-					if (!disposed) await LoadRenamingRulesGuard.WaitAsync(cancellationToken);
+					if (!disposed) { await LoadRenamingRulesGuard.WaitAsync(cancellationToken); loadRenamingRulesHeld = true; }
 					((alviVia.JY)obj).n(cancellationToken);
 					await obj.ar(ruleFile);
 				} catch (MsgException ex) {
@@ -1207,7 +1213,7 @@ namespace nsoftware.async.IPWorksEDI {
 				}
 			} finally {
 				((alviVia.JY)obj).n(CancellationToken.None);
-				if (!disposed) LoadRenamingRulesGuard.Release();
+				if (!disposed && loadRenamingRulesHeld) LoadRenamingRulesGuard.Release();
 			}
 		}
 		public System.Threading.Tasks.Task LoadSchema(string fileName) {
@@ -1215,9 +1221,10 @@ namespace nsoftware.async.IPWorksEDI {
 		}
 		public async System.Threading.Tasks.Task LoadSchema(string fileName, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool loadSchemaHeld = false;
 			try {
 				try {
-					if (!disposed) await LoadSchemaGuard.WaitAsync(cancellationToken);
+					if (!disposed) { await LoadSchemaGuard.WaitAsync(cancellationToken); loadSchemaHeld = true; }
 					((alviVia.JY)obj).n(cancellationToken);
 					await obj.If(fileName);
 				} catch (MsgException ex) {
@@ -1226,7 +1233,7 @@ namespace nsoftware.async.IPWorksEDI {
 				}
 			} finally {
 				((alviVia.JY)obj).n(CancellationToken.None);
-				if (!disposed) LoadSchemaGuard.Release();
+				if (!disposed && loadSchemaHeld) LoadSchemaGuard.Release();
 			}
 		}
 		public System.Threading.Tasks.Task LoadSchemaStream(System.IO.Stream schemaStream) {
@@ -1234,9 +1241,10 @@ namespace nsoftware.async.IPWorksEDI {
 		}
 		public async System.Threading.Tasks.Task LoadSchemaStream(System.IO.Stream schemaStream, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool loadSchemaStreamHeld = false;
 			try {
 				try {
-					if (!disposed) await LoadSchemaStreamGuard.WaitAsync(cancellationToken);
+					if (!disposed) { await LoadSchemaStreamGuard.WaitAsync(cancellationToken); loadSchemaStreamHeld = true; }
 					((alviVia.JY)obj).n(cancellationToken);
 					// The caller's Stream is cast to the core stream type before it is handed to
 					// the core.
@@ -1247,7 +1255,7 @@ namespace nsoftware.async.IPWorksEDI {
 				}
 			} finally {
 				((alviVia.JY)obj).n(CancellationToken.None);
-				if (!disposed) LoadSchemaStreamGuard.Release();
+				if (!disposed && loadSchemaStreamHeld) LoadSchemaStreamGuard.Release();
 			}
 		}
 		public System.Threading.Tasks.Task Reset() {
@@ -1255,9 +1263,10 @@ namespace nsoftware.async.IPWorksEDI {
 		}
 		public async System.Threading.Tasks.Task Reset(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool resetHeld = false;
 			try {
 				try {
-					if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
+					if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); resetHeld = true; }
 					((alviVia.JY)obj).n(cancellationToken);
 					await obj.ym();
 				} catch (MsgException ex) {
@@ -1266,7 +1275,7 @@ namespace nsoftware.async.IPWorksEDI {
 				}
 			} finally {
 				((alviVia.JY)obj).n(CancellationToken.None);
-				if (!disposed) ResetGuard.Release();
+				if (!disposed && resetHeld) ResetGuard.Release();
 			}
 		}
 		public System.Threading.Tasks.Task SaveRenamingRules(string ruleFile) {
@@ -1274,9 +1283,10 @@ namespace nsoftware.async.IPWorksEDI {
 		}
 		public async System.Threading.Tasks.Task SaveRenamingRules(string ruleFile, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool saveRenamingRulesHeld = false;
 			try {
 				try {
-					if (!disposed) await SaveRenamingRulesGuard.WaitAsync(cancellationToken);
+					if (!disposed) { await SaveRenamingRulesGuard.WaitAsync(cancellationToken); saveRenamingRulesHeld = true; }
 					((alviVia.JY)obj).n(cancellationToken);
 					await obj.aJ(ruleFile);
 				} catch (MsgException ex) {
@@ -1285,7 +1295,7 @@ namespace nsoftware.async.IPWorksEDI {
 				}
 			} finally {
 				((alviVia.JY)obj).n(CancellationToken.None);
-				if (!disposed) SaveRenamingRulesGuard.Release();
+				if (!disposed && saveRenamingRulesHeld) SaveRenamingRulesGuard.Release();
 			}
 		}
 		public System.Threading.Tasks.Task SetInputStream(System.IO.Stream inputStream) {
@@ -1293,9 +1303,10 @@ namespace nsoftware.async.IPWorksEDI {
 		}
 		public async System.Threading.Tasks.Task SetInputStream(System.IO.Stream inputStream, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool setInputStreamHeld = false;
 			try {
 				try {
-					if (!disposed) await SetInputStreamGuard.WaitAsync(cancellationToken);
+					if (!disposed) { await SetInputStreamGuard.WaitAsync(cancellationToken); setInputStreamHeld = true; }
 					((alviVia.JY)obj).n(cancellationToken);
 					await obj.ag((alviVia.JaJ)inputStream);
 				} catch (MsgException ex) {
@@ -1304,7 +1315,7 @@ namespace nsoftware.async.IPWorksEDI {
 				}
 			} finally {
 				((alviVia.JY)obj).n(CancellationToken.None);
-				if (!disposed) SetInputStreamGuard.Release();
+				if (!disposed && setInputStreamHeld) SetInputStreamGuard.Release();
 			}
 		}
 		public System.Threading.Tasks.Task SetOutputStream(System.IO.Stream outputStream) {
@@ -1312,9 +1323,10 @@ namespace nsoftware.async.IPWorksEDI {
 		}
 		public async System.Threading.Tasks.Task SetOutputStream(System.IO.Stream outputStream, System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool setOutputStreamHeld = false;
 			try {
 				try {
-					if (!disposed) await SetOutputStreamGuard.WaitAsync(cancellationToken);
+					if (!disposed) { await SetOutputStreamGuard.WaitAsync(cancellationToken); setOutputStreamHeld = true; }
 					((alviVia.JY)obj).n(cancellationToken);
 					await obj.ad((alviVia.JaJ)outputStream);
 				} catch (MsgException ex) {
@@ -1323,7 +1335,7 @@ namespace nsoftware.async.IPWorksEDI {
 				}
 			} finally {
 				((alviVia.JY)obj).n(CancellationToken.None);
-				if (!disposed) SetOutputStreamGuard.Release();
+				if (!disposed && setOutputStreamHeld) SetOutputStreamGuard.Release();
 			}
 		}
 		public System.Threading.Tasks.Task Translate() {
@@ -1331,9 +1343,10 @@ namespace nsoftware.async.IPWorksEDI {
 		}
 		public async System.Threading.Tasks.Task Translate(System.Threading.CancellationToken cancellationToken) {
 			RTKCheck();
+			bool translateHeld = false;
 			try {
 				try {
-					if (!disposed) await TranslateGuard.WaitAsync(cancellationToken);
+					if (!disposed) { await TranslateGuard.WaitAsync(cancellationToken); translateHeld = true; }
 					((alviVia.JY)obj).n(cancellationToken);
 					// Events fire during this call, on the core's thread or through InvokeThrough.
 					// Handlers that call back into Translate on the same instance wait on this
@@ -1345,7 +1358,7 @@ namespace nsoftware.async.IPWorksEDI {
 				}
 			} finally {
 				((alviVia.JY)obj).n(CancellationToken.None);
-				if (!disposed) TranslateGuard.Release();
+				if (!disposed && translateHeld) TranslateGuard.Release();
 			}
 		}
 

@@ -1015,11 +1015,13 @@ namespace nsoftware.@async.IPWorksEDI {
         alviVia.M.N(this.rtk);
       }
       RTKCheck();
+      bool configHeld = false;
       try {
         // Returning here still runs the finally block, which skips Release because disposed is
         // set.
         if (disposed) return string.Empty;
         await ConfigGuard.WaitAsync(cancellationToken);
+        configHeld = true;
         ((alviVia.JY)obj).n(cancellationToken);
         // The whole string, including any "=value" part, goes to the engine, which decides between
         // read and write.
@@ -1034,7 +1036,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) ConfigGuard.Release();
+        if (!disposed && configHeld) ConfigGuard.Release();
       }
     }
 
@@ -1047,9 +1049,11 @@ namespace nsoftware.@async.IPWorksEDI {
       // The license is checked before the disposed test, so an unlicensed instance throws even
       // after disposal.
       RTKCheck();
+      bool disconnectHeld = false;
       try {
         if (disposed) return;
         await DisconnectGuard.WaitAsync(cancellationToken);
+        disconnectHeld = true;
         ((alviVia.JY)obj).n(cancellationToken);
         // Goes through the Sr view of the engine; Send below calls the engine's own R directly.
         await ((alviVia.Sr)obj).R(connectionId);
@@ -1060,7 +1064,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) DisconnectGuard.Release();
+        if (!disposed && disconnectHeld) DisconnectGuard.Release();
       }
     }
 
@@ -1073,9 +1077,11 @@ namespace nsoftware.@async.IPWorksEDI {
       // Same pattern as the other methods: license check, disposed test, serialize on a per-method
       // guard, pass the token to the engine, clear it afterwards.
       RTKCheck();
+      bool doEventsHeld = false;
       try {
         if (disposed) return;
         await DoEventsGuard.WaitAsync(cancellationToken);
+        doEventsHeld = true;
         ((alviVia.JY)obj).n(cancellationToken);
         await obj.m();
       }
@@ -1085,7 +1091,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) DoEventsGuard.Release();
+        if (!disposed && doEventsHeld) DoEventsGuard.Release();
       }
     }
 
@@ -1096,9 +1102,11 @@ namespace nsoftware.@async.IPWorksEDI {
     /// <summary>Interrupts the current operation on a connection.</summary>
     public async System.Threading.Tasks.Task Interrupt(string connectionId, System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool interruptHeld = false;
       try {
         if (disposed) return;
         await InterruptGuard.WaitAsync(cancellationToken);
+        interruptHeld = true;
         ((alviVia.JY)obj).n(cancellationToken);
         // Interrupts only the named connection; listening and other connections continue.
         await obj.q(connectionId);
@@ -1109,7 +1117,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) InterruptGuard.Release();
+        if (!disposed && interruptHeld) InterruptGuard.Release();
       }
     }
 
@@ -1120,9 +1128,11 @@ namespace nsoftware.@async.IPWorksEDI {
     /// <summary>Resets the component and terminates all actions.</summary>
     public async System.Threading.Tasks.Task Reset(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool resetHeld = false;
       try {
         if (disposed) return;
         await ResetGuard.WaitAsync(cancellationToken);
+        resetHeld = true;
         ((alviVia.JY)obj).n(cancellationToken);
         // This parameterless U is a separate overload from the one Config calls with a string.
         await obj.U();
@@ -1133,7 +1143,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) ResetGuard.Release();
+        if (!disposed && resetHeld) ResetGuard.Release();
       }
     }
 
@@ -1144,9 +1154,11 @@ namespace nsoftware.@async.IPWorksEDI {
     /// <summary>Sends HL7 data to a connected client.</summary>
     public async System.Threading.Tasks.Task Send(string connectionId, System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool sendHeld = false;
       try {
         if (disposed) return;
         await SendGuard.WaitAsync(cancellationToken);
+        sendHeld = true;
         ((alviVia.JY)obj).n(cancellationToken);
         // Which data is sent is not a parameter here; the engine supplies it for the given
         // connection.
@@ -1158,7 +1170,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) SendGuard.Release();
+        if (!disposed && sendHeld) SendGuard.Release();
       }
     }
 
@@ -1169,9 +1181,11 @@ namespace nsoftware.@async.IPWorksEDI {
     /// <summary>Stops the component and frees resources.</summary>
     public async System.Threading.Tasks.Task Shutdown(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool shutdownHeld = false;
       try {
         if (disposed) return;
         await ShutdownGuard.WaitAsync(cancellationToken);
+        shutdownHeld = true;
         ((alviVia.JY)obj).n(cancellationToken);
         // Shutdown does not dispose the component; the guards stay usable afterwards.
         await obj.S();
@@ -1182,7 +1196,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) ShutdownGuard.Release();
+        if (!disposed && shutdownHeld) ShutdownGuard.Release();
       }
     }
 
@@ -1193,9 +1207,11 @@ namespace nsoftware.@async.IPWorksEDI {
     /// <summary>Starts listening to incoming connections on LocalPort.</summary>
     public async System.Threading.Tasks.Task StartListening(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool startListeningHeld = false;
       try {
         if (disposed) return;
         await StartListeningGuard.WaitAsync(cancellationToken);
+        startListeningHeld = true;
         ((alviVia.JY)obj).n(cancellationToken);
         // LocalHost and LocalPort must be set before this call. LocalPort's default of 0 comes
         // from the constructor.
@@ -1207,7 +1223,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) StartListeningGuard.Release();
+        if (!disposed && startListeningHeld) StartListeningGuard.Release();
       }
     }
 
@@ -1218,9 +1234,11 @@ namespace nsoftware.@async.IPWorksEDI {
     /// <summary>Stops listening on the LocalPort.</summary>
     public async System.Threading.Tasks.Task StopListening(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
+      bool stopListeningHeld = false;
       try {
         if (disposed) return;
         await StopListeningGuard.WaitAsync(cancellationToken);
+        stopListeningHeld = true;
         ((alviVia.JY)obj).n(cancellationToken);
         // The parameterless q stops the listener; the q(connectionId) overload used by Interrupt
         // acts on one connection.
@@ -1232,7 +1250,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if (!disposed) StopListeningGuard.Release();
+        if (!disposed && stopListeningHeld) StopListeningGuard.Release();
       }
     }
 
