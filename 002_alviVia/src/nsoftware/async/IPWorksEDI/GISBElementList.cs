@@ -202,7 +202,7 @@ namespace nsoftware.@async.IPWorksEDI {
     public object Clone() {
     InternalList lst = new InternalList();
     for (int i = 0; i < Count; i++) {
-        lst.Add((GISBElement)this[i].Clone());
+        lst.Add(UnwrapHelper((GISBElement)this[i].Clone()));
     } //for
     return new GISBElementList(lst, readOnly);
     }
