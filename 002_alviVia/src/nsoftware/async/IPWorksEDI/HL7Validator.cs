@@ -902,6 +902,7 @@ namespace nsoftware.async.IPWorksEDI
     public async Task CompileSchema(string xsdSchema, string binSchema, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         try
@@ -911,6 +912,7 @@ namespace nsoftware.async.IPWorksEDI
           if (!disposed)
           {
             await CompileSchemaGuard.WaitAsync(cancellationToken);
+            acquired = true;
           }
           ((alviVia.JY)obj).n(cancellationToken);
           await obj.P(xsdSchema, binSchema);
@@ -926,7 +928,7 @@ namespace nsoftware.async.IPWorksEDI
       finally
       {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) CompileSchemaGuard.Release();
+        if (!disposed && acquired) CompileSchemaGuard.Release();
       }
     }
 
@@ -963,11 +965,13 @@ namespace nsoftware.async.IPWorksEDI
         alviVia.M.N(rtk);
       }
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
         {
           await ConfigGuard.WaitAsync(cancellationToken);
+          acquired = true;
         }
         ((alviVia.JY)obj).n(cancellationToken);
         return await obj.U(configurationString);
@@ -980,7 +984,7 @@ namespace nsoftware.async.IPWorksEDI
       finally
       {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) ConfigGuard.Release();
+        if (!disposed && acquired) ConfigGuard.Release();
       }
     }
 
@@ -992,11 +996,13 @@ namespace nsoftware.async.IPWorksEDI
     public async Task<string> DisplaySchemaInfo(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
         {
           await DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
+          acquired = true;
         }
         ((alviVia.JY)obj).n(cancellationToken);
         return await obj.L();
@@ -1009,7 +1015,7 @@ namespace nsoftware.async.IPWorksEDI
       finally
       {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) DisplaySchemaInfoGuard.Release();
+        if (!disposed && acquired) DisplaySchemaInfoGuard.Release();
       }
     }
 
@@ -1021,11 +1027,13 @@ namespace nsoftware.async.IPWorksEDI
     public async Task<string> DisplayXMLInfo(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         if (!disposed)
         {
           await DisplayXMLInfoGuard.WaitAsync(cancellationToken);
+          acquired = true;
         }
         ((alviVia.JY)obj).n(cancellationToken);
         return await obj.BP();
@@ -1038,7 +1046,7 @@ namespace nsoftware.async.IPWorksEDI
       finally
       {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) DisplayXMLInfoGuard.Release();
+        if (!disposed && acquired) DisplayXMLInfoGuard.Release();
       }
     }
 
@@ -1050,6 +1058,7 @@ namespace nsoftware.async.IPWorksEDI
     public async Task Flush(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         try
@@ -1057,6 +1066,7 @@ namespace nsoftware.async.IPWorksEDI
           if (!disposed)
           {
             await FlushGuard.WaitAsync(cancellationToken);
+            acquired = true;
           }
           ((alviVia.JY)obj).n(cancellationToken);
           await obj.Bc();
@@ -1070,7 +1080,7 @@ namespace nsoftware.async.IPWorksEDI
       finally
       {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) FlushGuard.Release();
+        if (!disposed && acquired) FlushGuard.Release();
       }
     }
 
@@ -1082,6 +1092,7 @@ namespace nsoftware.async.IPWorksEDI
     public async Task LoadSchema(string fileName, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         try
@@ -1089,6 +1100,7 @@ namespace nsoftware.async.IPWorksEDI
           if (!disposed)
           {
             await LoadSchemaGuard.WaitAsync(cancellationToken);
+            acquired = true;
           }
           ((alviVia.JY)obj).n(cancellationToken);
           await obj.If(fileName);
@@ -1102,7 +1114,7 @@ namespace nsoftware.async.IPWorksEDI
       finally
       {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) LoadSchemaGuard.Release();
+        if (!disposed && acquired) LoadSchemaGuard.Release();
       }
     }
 
@@ -1114,6 +1126,7 @@ namespace nsoftware.async.IPWorksEDI
     public async Task LoadSchemaStream(System.IO.Stream schemaStream, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         try
@@ -1121,6 +1134,7 @@ namespace nsoftware.async.IPWorksEDI
           if (!disposed)
           {
             await LoadSchemaStreamGuard.WaitAsync(cancellationToken);
+            acquired = true;
           }
           ((alviVia.JY)obj).n(cancellationToken);
           // The stream is cast to the engine's stream type.
@@ -1135,7 +1149,7 @@ namespace nsoftware.async.IPWorksEDI
       finally
       {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) LoadSchemaStreamGuard.Release();
+        if (!disposed && acquired) LoadSchemaStreamGuard.Release();
       }
     }
 
@@ -1147,6 +1161,7 @@ namespace nsoftware.async.IPWorksEDI
     public async Task Reset(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         try
@@ -1154,6 +1169,7 @@ namespace nsoftware.async.IPWorksEDI
           if (!disposed)
           {
             await ResetGuard.WaitAsync(cancellationToken);
+            acquired = true;
           }
           ((alviVia.JY)obj).n(cancellationToken);
           await obj.Bd();
@@ -1167,7 +1183,7 @@ namespace nsoftware.async.IPWorksEDI
       finally
       {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) ResetGuard.Release();
+        if (!disposed && acquired) ResetGuard.Release();
       }
     }
 
@@ -1179,6 +1195,7 @@ namespace nsoftware.async.IPWorksEDI
     public async Task SetInputStream(System.IO.Stream inputStream, CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         try
@@ -1186,6 +1203,7 @@ namespace nsoftware.async.IPWorksEDI
           if (!disposed)
           {
             await SetInputStreamGuard.WaitAsync(cancellationToken);
+            acquired = true;
           }
           ((alviVia.JY)obj).n(cancellationToken);
           // The stream is cast to the engine's stream type in the same way as LoadSchemaStream
@@ -1201,7 +1219,7 @@ namespace nsoftware.async.IPWorksEDI
       finally
       {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) SetInputStreamGuard.Release();
+        if (!disposed && acquired) SetInputStreamGuard.Release();
       }
     }
 
@@ -1213,6 +1231,7 @@ namespace nsoftware.async.IPWorksEDI
     public async Task Validate(CancellationToken cancellationToken)
     {
       RTKCheck();
+      bool acquired = false;
       try
       {
         try
@@ -1220,6 +1239,7 @@ namespace nsoftware.async.IPWorksEDI
           if (!disposed)
           {
             await ValidateGuard.WaitAsync(cancellationToken);
+            acquired = true;
           }
           ((alviVia.JY)obj).n(cancellationToken);
           await obj.S();
@@ -1233,7 +1253,7 @@ namespace nsoftware.async.IPWorksEDI
       finally
       {
         ((alviVia.JY)obj).n(CancellationToken.None);
-        if (!disposed) ValidateGuard.Release();
+        if (!disposed && acquired) ValidateGuard.Release();
       }
     }
   }
