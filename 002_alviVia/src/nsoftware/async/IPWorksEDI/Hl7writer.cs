@@ -564,10 +564,11 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
         // After disposal the guard is skipped, not awaited, so the call goes straight to the inner
         // object.
-        if (!disposed) await CompileSchemaGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await CompileSchemaGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.P(xsdSchema, binSchema).ConfigureAwait(false);
@@ -583,9 +584,8 @@ namespace nsoftware.async.IPWorksEDI {
         ((JY)obj).n(CancellationToken.None);
         // Release happens only while the guard is live. If the component is disposed during the
         // await, release is skipped because the semaphore is already disposed. If WaitAsync is
-        // cancelled, release still runs without a matching acquire, which raises
-        // SemaphoreFullException.
-        if(!disposed) CompileSchemaGuard.Release();
+        // cancelled, nothing was acquired, so release is skipped.
+        if(!disposed && acquired) CompileSchemaGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -612,10 +612,11 @@ namespace nsoftware.async.IPWorksEDI {
       if (configurationString != null && configurationString.TrimStart(System.Array.Empty<char>()).StartsWith("UseFIPSCompliantAPI", StringComparison.CurrentCultureIgnoreCase) && configurationString.IndexOf('=') > 0) { alviVia.M.N(rtk);} RTKCheck();
       string retval;
 
+      bool acquired = false;
       try {
         // Same acquire, token and release pattern as the other async methods; retval is returned
         // only after the guard has been released.
-        if (!disposed) await ConfigGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await ConfigGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           retval = await obj.U(configurationString).ConfigureAwait(false);
@@ -627,7 +628,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) ConfigGuard.Release();
+        if(!disposed && acquired) ConfigGuard.Release();
       }
       return retval;
       #pragma warning restore CS0162
@@ -646,8 +647,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await CreateFunctionalGroupFooterGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await CreateFunctionalGroupFooterGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.wU().ConfigureAwait(false);
@@ -659,7 +661,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) CreateFunctionalGroupFooterGuard.Release();
+        if(!disposed && acquired) CreateFunctionalGroupFooterGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -676,8 +678,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await CreateInterchangeFooterGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await CreateInterchangeFooterGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.wx().ConfigureAwait(false);
@@ -689,7 +692,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) CreateInterchangeFooterGuard.Release();
+        if(!disposed && acquired) CreateInterchangeFooterGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -706,8 +709,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await CreateTransactionFooterGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await CreateTransactionFooterGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.wj().ConfigureAwait(false);
@@ -719,7 +723,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) CreateTransactionFooterGuard.Release();
+        if(!disposed && acquired) CreateTransactionFooterGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -737,8 +741,9 @@ namespace nsoftware.async.IPWorksEDI {
       RTKCheck();
       string retval;
 
+      bool acquired = false;
       try {
-        if (!disposed) await DisplaySchemaInfoGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await DisplaySchemaInfoGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           retval = await obj.L().ConfigureAwait(false);
@@ -750,7 +755,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) DisplaySchemaInfoGuard.Release();
+        if(!disposed && acquired) DisplaySchemaInfoGuard.Release();
       }
       return retval;
       #pragma warning restore CS0162
@@ -768,8 +773,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await EndElementGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await EndElementGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.wC().ConfigureAwait(false);
@@ -781,7 +787,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) EndElementGuard.Release();
+        if(!disposed && acquired) EndElementGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -800,8 +806,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await EndSegmentGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await EndSegmentGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.wO().ConfigureAwait(false);
@@ -813,7 +820,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) EndSegmentGuard.Release();
+        if(!disposed && acquired) EndSegmentGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -830,8 +837,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await FlushGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await FlushGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.ww().ConfigureAwait(false);
@@ -843,7 +851,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) FlushGuard.Release();
+        if(!disposed && acquired) FlushGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -860,8 +868,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await LoadSchemaGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await LoadSchemaGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.If(fileName).ConfigureAwait(false);
@@ -873,7 +882,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) LoadSchemaGuard.Release();
+        if(!disposed && acquired) LoadSchemaGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -890,8 +899,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await LoadSchemaStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await LoadSchemaStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           // The stream is cast to the library's own stream type; a plain Stream of another type
@@ -905,7 +915,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) LoadSchemaStreamGuard.Release();
+        if(!disposed && acquired) LoadSchemaStreamGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -922,8 +932,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await RepeatElementGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await RepeatElementGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.wy().ConfigureAwait(false);
@@ -935,7 +946,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) RepeatElementGuard.Release();
+        if(!disposed && acquired) RepeatElementGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -952,8 +963,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await ResetGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await ResetGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.z().ConfigureAwait(false);
@@ -965,7 +977,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) ResetGuard.Release();
+        if(!disposed && acquired) ResetGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -982,8 +994,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await SetOutputStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await SetOutputStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           // Same cast rule as LoadSchemaStream: only a stream of the library's own type is
@@ -997,7 +1010,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) SetOutputStreamGuard.Release();
+        if(!disposed && acquired) SetOutputStreamGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -1014,8 +1027,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await SkipComponentGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await SkipComponentGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.wQ().ConfigureAwait(false);
@@ -1027,7 +1041,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) SkipComponentGuard.Release();
+        if(!disposed && acquired) SkipComponentGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -1044,8 +1058,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await SkipElementGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await SkipElementGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.wR().ConfigureAwait(false);
@@ -1057,7 +1072,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) SkipElementGuard.Release();
+        if(!disposed && acquired) SkipElementGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -1074,8 +1089,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await StartElementGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await StartElementGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.wV().ConfigureAwait(false);
@@ -1087,7 +1103,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) StartElementGuard.Release();
+        if(!disposed && acquired) StartElementGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -1104,8 +1120,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await StartFunctionalGroupHeaderGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await StartFunctionalGroupHeaderGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.wg().ConfigureAwait(false);
@@ -1117,7 +1134,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) StartFunctionalGroupHeaderGuard.Release();
+        if(!disposed && acquired) StartFunctionalGroupHeaderGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -1134,8 +1151,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await StartInterchangeHeaderGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await StartInterchangeHeaderGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.vl(version).ConfigureAwait(false);
@@ -1147,7 +1165,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) StartInterchangeHeaderGuard.Release();
+        if(!disposed && acquired) StartInterchangeHeaderGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -1164,8 +1182,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await StartSegmentGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await StartSegmentGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.vn(segmentType).ConfigureAwait(false);
@@ -1177,7 +1196,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) StartSegmentGuard.Release();
+        if(!disposed && acquired) StartSegmentGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -1194,8 +1213,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await StartTransactionHeaderGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await StartTransactionHeaderGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.vO(code).ConfigureAwait(false);
@@ -1207,7 +1227,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) StartTransactionHeaderGuard.Release();
+        if(!disposed && acquired) StartTransactionHeaderGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -1224,8 +1244,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await WriteComponentStringGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await WriteComponentStringGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.vW(value).ConfigureAwait(false);
@@ -1237,7 +1258,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) WriteComponentStringGuard.Release();
+        if(!disposed && acquired) WriteComponentStringGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -1254,8 +1275,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await WriteElementStringGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await WriteElementStringGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.vI(value).ConfigureAwait(false);
@@ -1267,7 +1289,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) WriteElementStringGuard.Release();
+        if(!disposed && acquired) WriteElementStringGuard.Release();
       }
       #pragma warning restore CS0162
     }
@@ -1284,8 +1306,9 @@ namespace nsoftware.async.IPWorksEDI {
       #pragma warning disable CS0162
       RTKCheck();
 
+      bool acquired = false;
       try {
-        if (!disposed) await WriteTransactionGuard.WaitAsync(cancellationToken).ConfigureAwait(false);
+        if (!disposed) { await WriteTransactionGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
         ((JY)obj).n(cancellationToken);
         try {
           await obj.vU(value).ConfigureAwait(false);
@@ -1297,7 +1320,7 @@ namespace nsoftware.async.IPWorksEDI {
         }
       } finally {
         ((JY)obj).n(CancellationToken.None);
-        if(!disposed) WriteTransactionGuard.Release();
+        if(!disposed && acquired) WriteTransactionGuard.Release();
       }
       #pragma warning restore CS0162
     }
