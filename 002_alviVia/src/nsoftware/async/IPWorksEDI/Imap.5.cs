@@ -13,10 +13,11 @@ namespace nsoftware.@async.IPWorksEDI {
 			// This runs before the try, so if it throws, the finally never runs and the guard is
 			// not released.
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
 				// Concurrent calls to CopyToMailbox queue on this guard. Once disposed is set, the
 				// guard is neither awaited nor released, so calls go straight to the library.
-				if (!disposed) await CopyToMailboxGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await CopyToMailboxGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((JY)obj).n(cancellationToken);
 				Jqo error = null;
 				try {
@@ -35,17 +36,18 @@ namespace nsoftware.@async.IPWorksEDI {
 				((JY)obj).n(System.Threading.CancellationToken.None);
 				// This repeats the disposed test from the wait, so acquire and release are skipped
 				// together once the component is disposed.
-				if (!disposed) CopyToMailboxGuard.Release();
+				if (!disposed && guardAcquired) CopyToMailboxGuard.Release();
 			}
 		}
 
 		/// <summary>Create a new mailbox.</summary>
 		public async virtual Task CreateMailbox(CancellationToken cancellationToken) {
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
 				// This follows the same guard, wrap and release rules as CopyToMailbox, on its own
 				// guard.
-				if (!disposed) await CreateMailboxGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await CreateMailboxGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((JY)obj).n(cancellationToken);
 				Jqo error = null;
 				try {
@@ -58,17 +60,18 @@ namespace nsoftware.@async.IPWorksEDI {
 				}
 			} finally {
 				((JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) CreateMailboxGuard.Release();
+				if (!disposed && guardAcquired) CreateMailboxGuard.Release();
 			}
 		}
 
 		/// <summary>Delete messages from the selected mailbox.</summary>
 		public async virtual Task DeleteFromMailbox(CancellationToken cancellationToken) {
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
 				// This follows the same guard, wrap and release rules as CopyToMailbox, on its own
 				// guard.
-				if (!disposed) await DeleteFromMailboxGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await DeleteFromMailboxGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((JY)obj).n(cancellationToken);
 				Jqo error = null;
 				try {
@@ -81,17 +84,18 @@ namespace nsoftware.@async.IPWorksEDI {
 				}
 			} finally {
 				((JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) DeleteFromMailboxGuard.Release();
+				if (!disposed && guardAcquired) DeleteFromMailboxGuard.Release();
 			}
 		}
 
 		/// <summary>Delete the selected mailbox.</summary>
 		public async virtual Task DeleteMailbox(CancellationToken cancellationToken) {
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
 				// This follows the same guard, wrap and release rules as CopyToMailbox, on its own
 				// guard.
-				if (!disposed) await DeleteMailboxGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await DeleteMailboxGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((JY)obj).n(cancellationToken);
 				Jqo error = null;
 				try {
@@ -104,17 +108,18 @@ namespace nsoftware.@async.IPWorksEDI {
 				}
 			} finally {
 				((JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) DeleteMailboxGuard.Release();
+				if (!disposed && guardAcquired) DeleteMailboxGuard.Release();
 			}
 		}
 
 		/// <summary>Delete an access control list for the specified mailbox.</summary>
 		public async virtual Task DeleteMailboxACL(string user, CancellationToken cancellationToken) {
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
 				// The user value is forwarded as given, with no check here. Otherwise this follows
 				// CopyToMailbox's guard and wrap rules.
-				if (!disposed) await DeleteMailboxACLGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await DeleteMailboxACLGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((JY)obj).n(cancellationToken);
 				Jqo error = null;
 				try {
@@ -127,17 +132,18 @@ namespace nsoftware.@async.IPWorksEDI {
 				}
 			} finally {
 				((JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) DeleteMailboxACLGuard.Release();
+				if (!disposed && guardAcquired) DeleteMailboxACLGuard.Release();
 			}
 		}
 
 		/// <summary>Disconnect from the server.</summary>
 		public async virtual Task Disconnect(CancellationToken cancellationToken) {
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
 				// This follows the same guard, wrap and release rules as CopyToMailbox, on its own
 				// guard.
-				if (!disposed) await DisconnectGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await DisconnectGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((JY)obj).n(cancellationToken);
 				Jqo error = null;
 				try {
@@ -150,17 +156,18 @@ namespace nsoftware.@async.IPWorksEDI {
 				}
 			} finally {
 				((JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) DisconnectGuard.Release();
+				if (!disposed && guardAcquired) DisconnectGuard.Release();
 			}
 		}
 
 		/// <summary>Processes pending events.</summary>
 		public async virtual Task DoEvents(CancellationToken cancellationToken) {
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
 				// This follows the same guard, wrap and release rules as CopyToMailbox, on its own
 				// guard.
-				if (!disposed) await DoEventsGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await DoEventsGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((JY)obj).n(cancellationToken);
 				Jqo error = null;
 				try {
@@ -173,17 +180,18 @@ namespace nsoftware.@async.IPWorksEDI {
 				}
 			} finally {
 				((JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) DoEventsGuard.Release();
+				if (!disposed && guardAcquired) DoEventsGuard.Release();
 			}
 		}
 
 		/// <summary>Select a mailbox in read-only mode.</summary>
 		public async virtual Task ExamineMailbox(CancellationToken cancellationToken) {
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
 				// This follows the same guard, wrap and release rules as CopyToMailbox, on its own
 				// guard.
-				if (!disposed) await ExamineMailboxGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await ExamineMailboxGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((JY)obj).n(cancellationToken);
 				Jqo error = null;
 				try {
@@ -196,17 +204,18 @@ namespace nsoftware.@async.IPWorksEDI {
 				}
 			} finally {
 				((JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) ExamineMailboxGuard.Release();
+				if (!disposed && guardAcquired) ExamineMailboxGuard.Release();
 			}
 		}
 
 		/// <summary>Permanently removes messages from the selected mailbox.</summary>
 		public async virtual Task ExpungeMailbox(CancellationToken cancellationToken) {
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
 				// This follows the same guard, wrap and release rules as CopyToMailbox, on its own
 				// guard.
-				if (!disposed) await ExpungeMailboxGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await ExpungeMailboxGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((JY)obj).n(cancellationToken);
 				Jqo error = null;
 				try {
@@ -219,17 +228,18 @@ namespace nsoftware.@async.IPWorksEDI {
 				}
 			} finally {
 				((JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) ExpungeMailboxGuard.Release();
+				if (!disposed && guardAcquired) ExpungeMailboxGuard.Release();
 			}
 		}
 
 		/// <summary>Get message headers.</summary>
 		public async virtual Task FetchMessageHeaders(CancellationToken cancellationToken) {
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
 				// This follows the same guard, wrap and release rules as CopyToMailbox, on its own
 				// guard.
-				if (!disposed) await FetchMessageHeadersGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await FetchMessageHeadersGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((JY)obj).n(cancellationToken);
 				Jqo error = null;
 				try {
@@ -242,7 +252,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				}
 			} finally {
 				((JY)obj).n(System.Threading.CancellationToken.None);
-				if (!disposed) FetchMessageHeadersGuard.Release();
+				if (!disposed && guardAcquired) FetchMessageHeadersGuard.Release();
 			}
 		}
 

@@ -15,12 +15,15 @@ namespace nsoftware.async.IPWorksEDI{
     async System.Threading.Tasks.Task SubscribeMailboxAsync(System.Threading.CancellationToken cancellationToken) {
       // RTKCheck is outside the try, so its exceptions reach the caller without being wrapped.
       RTKCheck();
+      bool guardAcquired = false;
 
       try {
         // The guard is waited on only while the component is not disposed. The release in finally
-        // uses the same condition, so the two stay paired.
-        if (!disposed)
+        // runs only if the wait completed, so the two stay paired.
+        if (!disposed) {
           await SubscribeMailboxGuard.WaitAsync(cancellationToken);
+          guardAcquired = true;
+        }
 
         ((alviVia.JY)obj).n(cancellationToken);
     	// The token is passed to obj just before the call so the running operation can be
@@ -37,7 +40,7 @@ namespace nsoftware.async.IPWorksEDI{
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
         // The token was reset to None just above on every exit, so a later call made without a
         // token does not keep this one.
-        if(!disposed)
+        if(guardAcquired && !disposed)
           SubscribeMailboxGuard.Release();
       }
     }
@@ -50,9 +53,12 @@ namespace nsoftware.async.IPWorksEDI{
     async System.Threading.Tasks.Task UnsubscribeMailboxAsync(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
 
+      bool guardAcquired = false;
       try {
-        if (!disposed)
+        if (!disposed) {
           await UnsubscribeMailboxGuard.WaitAsync(cancellationToken);
+          guardAcquired = true;
+        }
 
         ((alviVia.JY)obj).n(cancellationToken);
     	await obj.YR();
@@ -63,7 +69,7 @@ namespace nsoftware.async.IPWorksEDI{
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if(!disposed)
+        if(guardAcquired && !disposed)
           UnsubscribeMailboxGuard.Release();
       }
     }
@@ -75,9 +81,12 @@ namespace nsoftware.async.IPWorksEDI{
     async System.Threading.Tasks.Task UnsetMessageFlagsAsync(System.Threading.CancellationToken cancellationToken) {
       RTKCheck();
 
+      bool guardAcquired = false;
       try {
-        if (!disposed)
+        if (!disposed) {
           await UnsetMessageFlagsGuard.WaitAsync(cancellationToken);
+          guardAcquired = true;
+        }
 
         ((alviVia.JY)obj).n(cancellationToken);
     	await obj.Yt();
@@ -88,7 +97,7 @@ namespace nsoftware.async.IPWorksEDI{
       }
       finally {
         ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
-        if(!disposed)
+        if(guardAcquired && !disposed)
           UnsetMessageFlagsGuard.Release();
       }
     }
