@@ -1851,13 +1851,14 @@ namespace nsoftware.async.IPWorksEDI {
 			// success the check is skipped.
 			RTKCheck();
 
+			bool configGuardTaken = false;
 			try
             {
                 // The guard lets only one Config call into obj at a time. Calls of other methods
                 // use other guards, so they can still overlap with Config. The disposed check
                 // skips the wait once the semaphores have been disposed.
                 if(!disposed)
-                    await ConfigGuard.WaitAsync(cancellationToken);
+                { await ConfigGuard.WaitAsync(cancellationToken); configGuardTaken = true; }
 
                 ((alviVia.JY)obj).n(cancellationToken);
 				string retVal = await obj.U(configurationString);
@@ -1873,9 +1874,8 @@ namespace nsoftware.async.IPWorksEDI {
             finally
             {
                 ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
-                // Release is paired with the wait above only while not disposed. If WaitAsync
-                // itself was cancelled, this still releases a slot that was never taken.
-                if(!disposed)
+                // Release is paired with a completed wait above, and only while not disposed.
+                if(!disposed && configGuardTaken)
                     ConfigGuard.Release();
             }
 		}
@@ -1897,10 +1897,11 @@ namespace nsoftware.async.IPWorksEDI {
 		{
 			RTKCheck();
 
+			bool connectGuardTaken = false;
 			try
 			{
                 if(!disposed)
-                    await ConnectGuard.WaitAsync(cancellationToken);
+                { await ConnectGuard.WaitAsync(cancellationToken); connectGuardTaken = true; }
 
 				((alviVia.JY)obj).n(cancellationToken);
 				// Runs while holding only ConnectGuard. A Connect can run at the same time as a
@@ -1915,7 +1916,7 @@ namespace nsoftware.async.IPWorksEDI {
             finally
             {
                 ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
-                if(!disposed)
+                if(!disposed && connectGuardTaken)
                     ConnectGuard.Release();
             }
 		}
@@ -1936,10 +1937,11 @@ namespace nsoftware.async.IPWorksEDI {
 		{
 			RTKCheck();
 
+			bool deleteGuardTaken = false;
 			try
             {
                 if(!disposed)
-                    await DeleteGuard.WaitAsync(cancellationToken);
+                { await DeleteGuard.WaitAsync(cancellationToken); deleteGuardTaken = true; }
 
                 ((alviVia.JY)obj).n(cancellationToken);
 				// Acts on the message picked by MessageNumber.
@@ -1953,7 +1955,7 @@ namespace nsoftware.async.IPWorksEDI {
             finally
             {
                 ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
-                if(!disposed)
+                if(!disposed && deleteGuardTaken)
                     DeleteGuard.Release();
             }
 		}
@@ -1974,10 +1976,11 @@ namespace nsoftware.async.IPWorksEDI {
 		{
 			RTKCheck();
 
+			bool disconnectGuardTaken = false;
 			try
             {
                 if(!disposed)
-                    await DisconnectGuard.WaitAsync(cancellationToken);
+                { await DisconnectGuard.WaitAsync(cancellationToken); disconnectGuardTaken = true; }
 
                 ((alviVia.JY)obj).n(cancellationToken);
 				await obj.AW();
@@ -1990,7 +1993,7 @@ namespace nsoftware.async.IPWorksEDI {
             finally
             {
                 ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
-                if(!disposed)
+                if(!disposed && disconnectGuardTaken)
                     DisconnectGuard.Release();
             }
 		}
@@ -2011,10 +2014,11 @@ namespace nsoftware.async.IPWorksEDI {
 		{
 			RTKCheck();
 
+			bool doEventsGuardTaken = false;
 			try
             {
                 if(!disposed)
-                    await DoEventsGuard.WaitAsync(cancellationToken);
+                { await DoEventsGuard.WaitAsync(cancellationToken); doEventsGuardTaken = true; }
 
                 ((alviVia.JY)obj).n(cancellationToken);
 				await obj.m();
@@ -2027,7 +2031,7 @@ namespace nsoftware.async.IPWorksEDI {
             finally
             {
                 ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
-                if(!disposed)
+                if(!disposed && doEventsGuardTaken)
                     DoEventsGuard.Release();
             }
 		}
@@ -2048,10 +2052,11 @@ namespace nsoftware.async.IPWorksEDI {
 		{
 			RTKCheck();
 
+			bool interruptGuardTaken = false;
 			try
             {
                 if(!disposed)
-                    await InterruptGuard.WaitAsync(cancellationToken);
+                { await InterruptGuard.WaitAsync(cancellationToken); interruptGuardTaken = true; }
 
                 ((alviVia.JY)obj).n(cancellationToken);
 				// Holds only InterruptGuard, so it can run while another method is still in
@@ -2066,7 +2071,7 @@ namespace nsoftware.async.IPWorksEDI {
             finally
             {
                 ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
-                if(!disposed)
+                if(!disposed && interruptGuardTaken)
                     InterruptGuard.Release();
             }
 		}
@@ -2087,10 +2092,11 @@ namespace nsoftware.async.IPWorksEDI {
 		{
 			RTKCheck();
 
+			bool listMessageSizesGuardTaken = false;
 			try
             {
                 if(!disposed)
-                    await ListMessageSizesGuard.WaitAsync(cancellationToken);
+                { await ListMessageSizesGuard.WaitAsync(cancellationToken); listMessageSizesGuardTaken = true; }
 
                 ((alviVia.JY)obj).n(cancellationToken);
 				// OnMessageList fires for each message, once per message, during this await.
@@ -2104,7 +2110,7 @@ namespace nsoftware.async.IPWorksEDI {
             finally
             {
                 ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
-                if(!disposed)
+                if(!disposed && listMessageSizesGuardTaken)
                     ListMessageSizesGuard.Release();
             }
 		}
@@ -2125,10 +2131,11 @@ namespace nsoftware.async.IPWorksEDI {
 		{
 			RTKCheck();
 
+			bool listMessageUIDsGuardTaken = false;
 			try
             {
                 if(!disposed)
-                    await ListMessageUIDsGuard.WaitAsync(cancellationToken);
+                { await ListMessageUIDsGuard.WaitAsync(cancellationToken); listMessageUIDsGuardTaken = true; }
 
                 ((alviVia.JY)obj).n(cancellationToken);
 				// Also reports through OnMessageList.
@@ -2142,7 +2149,7 @@ namespace nsoftware.async.IPWorksEDI {
             finally
             {
                 ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
-                if(!disposed)
+                if(!disposed && listMessageUIDsGuardTaken)
                     ListMessageUIDsGuard.Release();
             }
 		}
@@ -2163,10 +2170,11 @@ namespace nsoftware.async.IPWorksEDI {
 		{
 			RTKCheck();
 
+			bool localizeDateGuardTaken = false;
 			try
             {
                 if(!disposed)
-                    await LocalizeDateGuard.WaitAsync(cancellationToken);
+                { await LocalizeDateGuard.WaitAsync(cancellationToken); localizeDateGuardTaken = true; }
 
                 ((alviVia.JY)obj).n(cancellationToken);
 				// Goes through the same guard and cancellation pattern even though no server call
@@ -2182,7 +2190,7 @@ namespace nsoftware.async.IPWorksEDI {
             finally
             {
                 ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
-                if(!disposed)
+                if(!disposed && localizeDateGuardTaken)
                     LocalizeDateGuard.Release();
             }
 		}
@@ -2203,10 +2211,11 @@ namespace nsoftware.async.IPWorksEDI {
 		{
 			RTKCheck();
 
+			bool queryMessageSizeGuardTaken = false;
 			try
             {
                 if(!disposed)
-                    await QueryMessageSizeGuard.WaitAsync(cancellationToken);
+                { await QueryMessageSizeGuard.WaitAsync(cancellationToken); queryMessageSizeGuardTaken = true; }
 
                 ((alviVia.JY)obj).n(cancellationToken);
 				// Measures the message picked by MessageNumber.
@@ -2221,7 +2230,7 @@ namespace nsoftware.async.IPWorksEDI {
             finally
             {
                 ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
-                if(!disposed)
+                if(!disposed && queryMessageSizeGuardTaken)
                     QueryMessageSizeGuard.Release();
             }
 		}
@@ -2242,10 +2251,11 @@ namespace nsoftware.async.IPWorksEDI {
 		{
 			RTKCheck();
 
+			bool queryMessageUIDGuardTaken = false;
 			try
             {
                 if(!disposed)
-                    await QueryMessageUIDGuard.WaitAsync(cancellationToken);
+                { await QueryMessageUIDGuard.WaitAsync(cancellationToken); queryMessageUIDGuardTaken = true; }
 
                 ((alviVia.JY)obj).n(cancellationToken);
 				string retVal = await obj.t();
@@ -2259,7 +2269,7 @@ namespace nsoftware.async.IPWorksEDI {
             finally
             {
                 ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
-                if(!disposed)
+                if(!disposed && queryMessageUIDGuardTaken)
                     QueryMessageUIDGuard.Release();
             }
 		}
@@ -2280,10 +2290,11 @@ namespace nsoftware.async.IPWorksEDI {
 		{
 			RTKCheck();
 
+			bool queryTotalSizeGuardTaken = false;
 			try
             {
                 if(!disposed)
-                    await QueryTotalSizeGuard.WaitAsync(cancellationToken);
+                { await QueryTotalSizeGuard.WaitAsync(cancellationToken); queryTotalSizeGuardTaken = true; }
 
                 ((alviVia.JY)obj).n(cancellationToken);
 				long retVal = await obj.L();
@@ -2297,7 +2308,7 @@ namespace nsoftware.async.IPWorksEDI {
             finally
             {
                 ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
-                if(!disposed)
+                if(!disposed && queryTotalSizeGuardTaken)
                     QueryTotalSizeGuard.Release();
             }
 		}
@@ -2318,10 +2329,11 @@ namespace nsoftware.async.IPWorksEDI {
 		{
 			RTKCheck();
 
+			bool resetGuardTaken = false;
 			try
 			{
                 if(!disposed)
-                    await ResetGuard.WaitAsync(cancellationToken);
+                { await ResetGuard.WaitAsync(cancellationToken); resetGuardTaken = true; }
 
 				((alviVia.JY)obj).n(cancellationToken);
 				await obj.U();
@@ -2334,7 +2346,7 @@ namespace nsoftware.async.IPWorksEDI {
             finally
             {
                 ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
-                if(!disposed)
+                if(!disposed && resetGuardTaken)
                     ResetGuard.Release();
             }
 		}
@@ -2355,10 +2367,11 @@ namespace nsoftware.async.IPWorksEDI {
 		{
 			RTKCheck();
 
+			bool retrieveGuardTaken = false;
 			try
             {
                 if(!disposed)
-                    await RetrieveGuard.WaitAsync(cancellationToken);
+                { await RetrieveGuard.WaitAsync(cancellationToken); retrieveGuardTaken = true; }
 
                 ((alviVia.JY)obj).n(cancellationToken);
 				// Retrieves the message picked by MessageNumber. OnStartTransfer, OnTransfer and
@@ -2373,7 +2386,7 @@ namespace nsoftware.async.IPWorksEDI {
             finally
             {
                 ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
-                if(!disposed)
+                if(!disposed && retrieveGuardTaken)
                     RetrieveGuard.Release();
             }
 		}
@@ -2394,10 +2407,11 @@ namespace nsoftware.async.IPWorksEDI {
 		{
 			RTKCheck();
 
+			bool retrieveHeadersGuardTaken = false;
 			try
             {
                 if(!disposed)
-                    await RetrieveHeadersGuard.WaitAsync(cancellationToken);
+                { await RetrieveHeadersGuard.WaitAsync(cancellationToken); retrieveHeadersGuardTaken = true; }
 
                 ((alviVia.JY)obj).n(cancellationToken);
 				// OnHeader fires for each header during this await.
@@ -2411,7 +2425,7 @@ namespace nsoftware.async.IPWorksEDI {
             finally
             {
                 ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
-                if(!disposed)
+                if(!disposed && retrieveHeadersGuardTaken)
                     RetrieveHeadersGuard.Release();
             }
 		}
@@ -2432,10 +2446,11 @@ namespace nsoftware.async.IPWorksEDI {
 		{
 			RTKCheck();
 
+			bool sendCommandGuardTaken = false;
 			try
             {
                 if(!disposed)
-                    await SendCommandGuard.WaitAsync(cancellationToken);
+                { await SendCommandGuard.WaitAsync(cancellationToken); sendCommandGuardTaken = true; }
 
                 ((alviVia.JY)obj).n(cancellationToken);
 				// Passes the text to obj as is; the reply can be read afterwards from LastReply.
@@ -2449,7 +2464,7 @@ namespace nsoftware.async.IPWorksEDI {
             finally
             {
                 ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
-                if(!disposed)
+                if(!disposed && sendCommandGuardTaken)
                     SendCommandGuard.Release();
             }
 		}
@@ -2470,10 +2485,11 @@ namespace nsoftware.async.IPWorksEDI {
 		{
 			RTKCheck();
 
+			bool setMessageStreamGuardTaken = false;
 			try
             {
                 if(!disposed)
-                    await SetMessageStreamGuard.WaitAsync(cancellationToken);
+                { await SetMessageStreamGuard.WaitAsync(cancellationToken); setMessageStreamGuardTaken = true; }
 
                 ((alviVia.JY)obj).n(cancellationToken);
 				// A direct cast: a stream that is not an alviVia.JaJ throws InvalidCastException.
@@ -2491,7 +2507,7 @@ namespace nsoftware.async.IPWorksEDI {
             finally
             {
                 ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
-                if(!disposed)
+                if(!disposed && setMessageStreamGuardTaken)
                     SetMessageStreamGuard.Release();
             }
 		}
