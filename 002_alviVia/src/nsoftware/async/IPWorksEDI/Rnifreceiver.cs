@@ -1675,8 +1675,9 @@ public async Task<string> Config(string configurationString, CancellationToken c
 		}
 		RTKCheck();
 		Jqo jqee = null;
+	bool configAcquired = false;
 	try {
-		if (!disposed) await ConfigGuard.WaitAsync(cancellationToken);
+		if (!disposed) { await ConfigGuard.WaitAsync(cancellationToken); configAcquired = true; }
 		((JY)obj).n(cancellationToken);
       return await obj.U(configurationString);
 	} 
@@ -1687,7 +1688,7 @@ public async Task<string> Config(string configurationString, CancellationToken c
 	}
 	finally {
 	((JY)obj).n(System.Threading.CancellationToken.None);
-		if (!disposed) ConfigGuard.Release();
+		if (!disposed && configAcquired) ConfigGuard.Release();
 	}
 }
 
@@ -1698,8 +1699,9 @@ public Task ParseHeaders() {
 public async Task ParseHeaders(CancellationToken cancellationToken) {
 		RTKCheck();
 		Jqo jqee = null;
+	bool parseHeadersAcquired = false;
 	try {
-		if (!disposed) await ParseHeadersGuard.WaitAsync(cancellationToken);
+		if (!disposed) { await ParseHeadersGuard.WaitAsync(cancellationToken); parseHeadersAcquired = true; }
 		((JY)obj).n(cancellationToken);
 		 await obj.NA();
 	} 
@@ -1710,7 +1712,7 @@ public async Task ParseHeaders(CancellationToken cancellationToken) {
 	}
 	finally {
 	((JY)obj).n(System.Threading.CancellationToken.None);
-		if (!disposed) ParseHeadersGuard.Release();
+		if (!disposed && parseHeadersAcquired) ParseHeadersGuard.Release();
 	}
 }
 
@@ -1721,8 +1723,9 @@ public Task ParseRequest() {
 public async Task ParseRequest(CancellationToken cancellationToken) {
 		RTKCheck();
 		Jqo jqee = null;
+	bool parseRequestAcquired = false;
 	try {
-		if (!disposed) await ParseRequestGuard.WaitAsync(cancellationToken);
+		if (!disposed) { await ParseRequestGuard.WaitAsync(cancellationToken); parseRequestAcquired = true; }
 		((JY)obj).n(cancellationToken);
 		 await obj.NW();
 	} 
@@ -1733,7 +1736,7 @@ public async Task ParseRequest(CancellationToken cancellationToken) {
 	}
 	finally {
 	((JY)obj).n(System.Threading.CancellationToken.None);
-		if (!disposed) ParseRequestGuard.Release();
+		if (!disposed && parseRequestAcquired) ParseRequestGuard.Release();
 	}
 }
 
@@ -1744,8 +1747,9 @@ public Task ReadRequest() {
 public async Task ReadRequest(CancellationToken cancellationToken) {
 		RTKCheck();
 		Jqo jqee = null;
+	bool readRequestAcquired = false;
 	try {
-		if (!disposed) await ReadRequestGuard.WaitAsync(cancellationToken);
+		if (!disposed) { await ReadRequestGuard.WaitAsync(cancellationToken); readRequestAcquired = true; }
 		((JY)obj).n(cancellationToken);
 		 await obj.NQ();
 	} 
@@ -1756,7 +1760,7 @@ public async Task ReadRequest(CancellationToken cancellationToken) {
 	}
 	finally {
 	((JY)obj).n(System.Threading.CancellationToken.None);
-		if (!disposed) ReadRequestGuard.Release();
+		if (!disposed && readRequestAcquired) ReadRequestGuard.Release();
 	}
 }
 
@@ -1767,8 +1771,9 @@ public Task<string> RequestHeader(string header) {
 public async Task<string> RequestHeader(string header, CancellationToken cancellationToken) {
 		RTKCheck();
 		Jqo jqee = null;
+	bool requestHeaderAcquired = false;
 	try {
-		if (!disposed) await RequestHeaderGuard.WaitAsync(cancellationToken);
+		if (!disposed) { await RequestHeaderGuard.WaitAsync(cancellationToken); requestHeaderAcquired = true; }
 		((JY)obj).n(cancellationToken);
       return await obj.Oc(header);
 	} 
@@ -1779,7 +1784,7 @@ public async Task<string> RequestHeader(string header, CancellationToken cancell
 	}
 	finally {
 	((JY)obj).n(System.Threading.CancellationToken.None);
-		if (!disposed) RequestHeaderGuard.Release();
+		if (!disposed && requestHeaderAcquired) RequestHeaderGuard.Release();
 	}
 }
 
@@ -1790,8 +1795,9 @@ public Task Reset() {
 public async Task Reset(CancellationToken cancellationToken) {
 		RTKCheck();
 		Jqo jqee = null;
+	bool resetAcquired = false;
 	try {
-		if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
+		if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); resetAcquired = true; }
 		((JY)obj).n(cancellationToken);
 		 await obj.NK();
 	} 
@@ -1802,7 +1808,7 @@ public async Task Reset(CancellationToken cancellationToken) {
 	}
 	finally {
 	((JY)obj).n(System.Threading.CancellationToken.None);
-		if (!disposed) ResetGuard.Release();
+		if (!disposed && resetAcquired) ResetGuard.Release();
 	}
 }
 
@@ -1813,8 +1819,9 @@ public Task SendResponse() {
 public async Task SendResponse(CancellationToken cancellationToken) {
 		RTKCheck();
 		Jqo jqee = null;
+	bool sendResponseAcquired = false;
 	try {
-		if (!disposed) await SendResponseGuard.WaitAsync(cancellationToken);
+		if (!disposed) { await SendResponseGuard.WaitAsync(cancellationToken); sendResponseAcquired = true; }
 		((JY)obj).n(cancellationToken);
 		 await obj.NI();
 	} 
@@ -1825,7 +1832,7 @@ public async Task SendResponse(CancellationToken cancellationToken) {
 	}
 	finally {
 	((JY)obj).n(System.Threading.CancellationToken.None);
-		if (!disposed) SendResponseGuard.Release();
+		if (!disposed && sendResponseAcquired) SendResponseGuard.Release();
 	}
 }
 
@@ -1836,8 +1843,9 @@ public Task SetAttachmentOutputStream(int index, System.IO.Stream stream) {
 public async Task SetAttachmentOutputStream(int index, System.IO.Stream stream, CancellationToken cancellationToken) {
 		RTKCheck();
 		Jqo jqee = null;
+	bool setAttachmentOutputStreamAcquired = false;
 	try {
-		if (!disposed) await SetAttachmentOutputStreamGuard.WaitAsync(cancellationToken);
+		if (!disposed) { await SetAttachmentOutputStreamGuard.WaitAsync(cancellationToken); setAttachmentOutputStreamAcquired = true; }
 		((JY)obj).n(cancellationToken);
 		 await obj.g(index, (JaJ)stream);
 	} 
@@ -1848,7 +1856,7 @@ public async Task SetAttachmentOutputStream(int index, System.IO.Stream stream, 
 	}
 	finally {
 	((JY)obj).n(System.Threading.CancellationToken.None);
-		if (!disposed) SetAttachmentOutputStreamGuard.Release();
+		if (!disposed && setAttachmentOutputStreamAcquired) SetAttachmentOutputStreamGuard.Release();
 	}
 }
 
@@ -1859,8 +1867,9 @@ public Task SetRequestStream(System.IO.Stream inputStream) {
 public async Task SetRequestStream(System.IO.Stream inputStream, CancellationToken cancellationToken) {
 		RTKCheck();
 		Jqo jqee = null;
+	bool setRequestStreamAcquired = false;
 	try {
-		if (!disposed) await SetRequestStreamGuard.WaitAsync(cancellationToken);
+		if (!disposed) { await SetRequestStreamGuard.WaitAsync(cancellationToken); setRequestStreamAcquired = true; }
 		((JY)obj).n(cancellationToken);
 		 await obj.Oj((JaJ)inputStream);
 	} 
@@ -1871,7 +1880,7 @@ public async Task SetRequestStream(System.IO.Stream inputStream, CancellationTok
 	}
 	finally {
 	((JY)obj).n(System.Threading.CancellationToken.None);
-		if (!disposed) SetRequestStreamGuard.Release();
+		if (!disposed && setRequestStreamAcquired) SetRequestStreamGuard.Release();
 	}
 }
 
