@@ -203,7 +203,7 @@ namespace nsoftware.@async.IPWorksEDI {
     public object Clone() {
     InternalList lst = new InternalList();
     for (int i = 0; i < Count; i++) {
-        lst.Add((ValidationErrorDetail)this[i].Clone());
+        lst.Add(UnwrapHelper((ValidationErrorDetail)this[i].Clone()));
     } //for
     return new ValidationErrorDetailList(lst, readOnly);
     }
