@@ -109,7 +109,9 @@ namespace GoogleDriveClient
 
                 using ( var stream = new MemoryStream() )
                 {
-                    IDownloadProgress progress = m_service.Files.Get( file.Id ).DownloadWithStatus( stream );
+                    FilesResource.GetRequest getRequest = m_service.Files.Get( file.Id );
+                    getRequest.SupportsAllDrives = true;
+                    IDownloadProgress progress = getRequest.DownloadWithStatus( stream );
                     if ( progress.Status != Google.Apis.Download.DownloadStatus.Completed )
                     {
                         throw new InvalidOperationException( $"failed to download file: {progress.Exception.Message}" );
@@ -138,7 +140,9 @@ namespace GoogleDriveClient
 
                 using ( FileStream stream = System.IO.File.Create( to ) )
                 {
-                    IDownloadProgress progress = m_service.Files.Get( file.Id ).DownloadWithStatus( stream );
+                    FilesResource.GetRequest getRequest = m_service.Files.Get( file.Id );
+                    getRequest.SupportsAllDrives = true;
+                    IDownloadProgress progress = getRequest.DownloadWithStatus( stream );
                     if ( progress.Status != Google.Apis.Download.DownloadStatus.Completed )
                     {
                         throw new InvalidOperationException( $"failed to download file: {progress.Exception.Message}" );
@@ -380,7 +384,7 @@ namespace GoogleDriveClient
                     requestBody.Parents.Add( folder.Id );
                 }
 
-                using ( var stream = new MemoryStream() )
+                using ( var stream = new System.IO.Compression.GZipStream( new MemoryStream(), System.IO.Compression.CompressionMode.Decompress ) )
                 {
                     ResumableUpload<File, File> request = null;
                     if( toExists != null )
@@ -404,7 +408,8 @@ namespace GoogleDriveClient
                     request.ChunkSize = 5 * 1024 * 1024;
 
                     // This only opens a resumable session and returns its URI. The stream stays
-                    // empty. The caller then sends the bytes through UploadFileRange, using this
+                    // empty and cannot seek, so no payload length is announced. The caller then
+                    // sends the bytes through UploadFileRange, using this
                     // URI and its own offsets.
                     Uri uploadUri = request.InitiateSessionAsync().Result;
 
@@ -452,6 +457,7 @@ namespace GoogleDriveClient
 
                 File file = getFile( path, true );
                 FilesResource.GetRequest request = m_service.Files.Get( file.Id );
+                request.SupportsAllDrives = true;
 
                 // The requested size is clamped to the bytes left in the file. For example, a size
                 // of 100, offset 90 and chunkSize 64 gives 10, so the inclusive range is 90-99.
@@ -535,6 +541,11 @@ namespace GoogleDriveClient
 
             public void CacheAuthToken()
             {
+                if( clientKey == null )
+                {
+                    return;  // Init never completed, nothing to save
+                }
+
                 using( new UpgradeableReadLock( s_cacheLock ) )
                 {
                     TokenResponse cachedToken;
@@ -1036,7 +1047,9 @@ namespace GoogleDriveClient
 
         private bool deleteObject( File file )
         {
-            return null != m_service.Files.Delete( file.Id ).Execute();
+            FilesResource.DeleteRequest request = m_service.Files.Delete( file.Id );
+            request.SupportsAllDrives = true;
+            return null != request.Execute();
         }
 
         private bool parseFilePath( string path, out string parent, out string name )
