@@ -78,11 +78,11 @@ namespace DBUtility.DatabaseProperties
                     return null;
                 }
 
-                // Replace rejects an empty search string, so with no password set the string is
-                // returned unmasked as is.
+                // Replace rejects an empty search string, so with no password set any password
+                // key within the string is masked instead.
                 if (string.IsNullOrEmpty(this.Password))
                 {
-                    return this.ConnectionString;
+                    return MaskConnectionStringPassword(this.ConnectionString);
                 }
 
                 // Every occurrence of the password text is masked, including any place where it
@@ -231,5 +231,34 @@ namespace DBUtility.DatabaseProperties
 
         // Constructs a connection string based on the other properties.
         protected abstract string ConstructConnectionString();
+
+        // Masks any password value held in the given connection string for display.
+        private static string MaskConnectionStringPassword(string pConnectionString)
+        {
+            var builder = new System.Data.Common.DbConnectionStringBuilder();
+            try
+            {
+                builder.ConnectionString = pConnectionString;
+            }
+            catch (ArgumentException)
+            {
+                return "********";
+            }
+
+            if (!builder.ContainsKey("Password") && !builder.ContainsKey("Pwd"))
+            {
+                return pConnectionString;
+            }
+
+            foreach (var key in new[] { "Password", "Pwd" })
+            {
+                if (builder.ContainsKey(key))
+                {
+                    builder[key] = "********";
+                }
+            }
+
+            return builder.ConnectionString;
+        }
     }
 }
