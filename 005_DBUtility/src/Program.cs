@@ -395,12 +395,12 @@ namespace DBUtility
             int noOfDays = 0;
             try
             {
-                // A non-numeric RetentionDays is printed and leaves noOfDays at 0, which is then
-                // passed to PurgeARMData; a missing option or an out-of-range number raises an
-                // exception other than FormatException and ends in GeneralError.
+                // A non-numeric RetentionDays ends in InvalidCommandLineArguments; a missing option
+                // or an out-of-range number raises an exception other than FormatException and
+                // ends in GeneralError.
                 noOfDays = int.Parse(pOptions.GetOption(DBUtilityOption.RetentionDays));
             }
-            catch(FormatException ex) { Console.WriteLine(ex.Message); }
+            catch(FormatException ex) { throw new DBUtilityException(DBUtilityErrorType.InvalidCommandLineArguments, ex.Message, ex); }
 
           
             databaseHandler.InitializeProperties(pOptions, databaseHandler.DatabaseType);
