@@ -105,6 +105,7 @@ public class EmailClientRules
     {
         Assert.True("<html><body>x</body></html>".IsHTML());
         Assert.True("<html>\n<p>two\nlines</p>\n</html>".IsHTML());
+        Assert.True("<HTML lang=\"en\"><body>x</body></HTML>".IsHTML());
         Assert.False("<p>a fragment</p>".IsHTML());
         Assert.False("plain text".IsHTML());
     }
