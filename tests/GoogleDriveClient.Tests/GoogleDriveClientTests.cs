@@ -47,6 +47,17 @@ public class GoogleDriveClientTests : IDisposable
     }
 
     [Fact]
+    public void AClientWhoseInitFailsBeforeTheCacheStillDisposes()
+    {
+        InitConfig config = Config( "no-such-folder" );
+        config.jsonCreds = "{}";   // no client_email
+        using( var other = new Client() )
+        {
+            Assert.Throws<ArgumentException>( () => other.Init( config ) );
+        }
+    }
+
+    [Fact]
     public void CreateFolderMakesNestedFolders()
     {
         client.CreateFolder( top + "a/b/" );
