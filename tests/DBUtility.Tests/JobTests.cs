@@ -212,6 +212,9 @@ namespace DBUtility.Tests
             Assert.Equal(1, Job.Run("-action=CheckVersion", "-type=SQLite", "-SQLiteFilePath=" + database + ".missing", "-errorFile=" + errorFile));
             Assert.Contains("The following SQLite file cannot be found", File.ReadAllText(errorFile));
 
+            // A retention that is no number stops the purge before it connects, instead of purging with 0 days.
+            Assert.Equal(3, Job.Run("-action=PurgeARMData", "-type=SQLServer", "-connectionString=Server=localhost,1", "-retentionDays=30days", "-errorFile=" + errorFile));
+
             Assert.Equal(1, Job.Run(SQLite("UpgradeScript", database, "-scriptFile=" + existing, "-errorFile=" + errorFile)));
             Assert.Equal("The script file " + existing + " already exists.", File.ReadAllText(errorFile).Trim());
             Assert.Equal(1L, Job.Scalar(database, "SELECT COUNT(*) FROM sqlite_master"));
