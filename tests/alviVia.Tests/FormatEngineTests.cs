@@ -107,6 +107,16 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public void TradacomsReleasedApostropheStaysInTheHeader() {
+			Owner owner = new Owner();
+			Bxg reader = new Bxg(owner, new object());
+			reader.H(TradacomsDoc.Replace("SENDER", "O?'NEILL"));
+			reader.uK();
+			Assert.Equal(new[] { "interchange STX ", "schema ORDHDR 9", "transaction MHD 1 ORDHDR",
+				"segment TYP=0430+NEW-ORDERS'", "end transaction MTR 3", "end interchange END" }, owner.Events);
+		}
+
+		[Fact]
 		public void VdaDocumentIsRead() {
 			Owner owner = new Owner();
 			BxN reader = new BxN(owner, new object());
