@@ -124,6 +124,20 @@ namespace alviVia.Tests {
 			Assert.Equal(550, missing.n());
 			Assert.False(await ftp.i());
 		}
+
+		[Fact]
+		public async Task AnAddressWithAnAtSignInTheFileNameIsDownloaded() {
+			string folder = "at-" + Guid.NewGuid().ToString("N");
+			Directory.CreateDirectory(Path.Combine(Env("FTP_ROOT"), folder));
+			File.WriteAllText(Path.Combine(Env("FTP_ROOT"), folder, "report@2024.txt"), "at sign");
+			hJ ftp = Client(new Owner(), false);
+			// The '@' lies in the path, so the address carries no login.
+			ftp.by("ftp://127.0.0.1:" + Env("FTP_PORT") + "/" + folder + "/report@2024.txt");
+			string local = Path.Combine(Path.GetTempPath(), "ftp-" + Guid.NewGuid().ToString("N"));
+			ftp.QO(local);
+			await ftp.X();
+			Assert.Equal("at sign", File.ReadAllText(local));
+		}
 	
 		[Theory]
 		[InlineData(false, true)]
