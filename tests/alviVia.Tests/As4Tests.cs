@@ -95,6 +95,26 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public async Task CompressedXmlPayloadArrivesWhole() {
+			List<JJg> servers = new List<JJg>();
+			using (SyncAsTests.Host host = Host(Folder(), servers, async server => {
+				await server.q();
+				await server.B();
+			})) {
+				string file = Path.Combine(Folder(), "order.xml");
+				File.WriteAllText(file, "<Order><Id>44</Id></Order>");
+				JJd client = Client(host.Port);
+				client.vS(1);
+				client.lI(false);
+				client.GA().Add(new JeP(file, "application/xml"));
+				await client.n();
+				host.Dispose();
+				Assert.Null(host.Error);
+				Assert.Equal("<Order><Id>44</Id></Order>", File.ReadAllText(((JeP)servers[0].GA()[0]).u()));
+			}
+		}
+
+		[Fact]
 		public async Task PulledMessageComesBackSignedAndEncrypted() {
 			List<JJg> servers = new List<JJg>();
 			using (SyncAsTests.Host host = Host(Folder(), servers, async server => {
