@@ -231,6 +231,14 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public async Task SchemaWithACodeSetLeavingOutACodeIsLoaded() {
+			// A .CODES code set may name codes to leave out after a '-': here 220 without 221.
+			string path = SchemaFile();
+			File.AppendAllText(path, ".CODES\r\n1001=220,221%[(1)220,-221]\r\n");
+			Assert.Null(await Record.ExceptionAsync(() => new JeN(new Owner(), new object()).If(path)));
+		}
+
+		[Fact]
 		public async Task WriterChecksSegmentsAgainstTheLoadedSchema() {
 			Owner owner = new Owner();
 			JeS writer = new JeS(owner, new object());
