@@ -52,5 +52,27 @@ namespace alviVia.Tests {
 				Directory.Delete(root, true);
 			}
 		}
+
+		// A folder appended to a tar file (AppendFile) is written out with the archive's end blocks.
+		[Fact]
+		public async Task FolderAppendedToATarFileIsListed() {
+			string root = Path.Combine(Path.GetTempPath(), "tar-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(root, "sub"));
+			File.WriteAllText(Path.Combine(root, "a.txt"), "first file");
+			string archive = Path.Combine(root, "a.tar");
+			try {
+				JiC tar = new JiC(null, null);
+				tar.NN(archive);
+				await ((JuK)tar).mA(Path.Combine(root, "a.txt"));
+				await tar.NT();
+				await tar.L(Path.Combine(root, "sub"), "sub/");
+				JiC listing = new JiC(null, null);
+				listing.NN(archive);
+				await listing.Nv();
+				Assert.Equal(2, ((JuK)listing).v.Count);
+			} finally {
+				Directory.Delete(root, true);
+			}
+		}
 	}
 }
