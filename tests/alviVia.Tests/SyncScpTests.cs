@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Security.Cryptography;
+using System.Threading.Tasks;
 using alviVia;
 using Xunit;
 
@@ -52,6 +53,22 @@ namespace alviVia.Tests {
 			Assert.Equal(content, File.ReadAllBytes(Path.Combine(SftpTests.Env("SSH_ROOT"), name)));
 			Run(scp, session, name, local + ".back", true);
 			Assert.Equal(content, File.ReadAllBytes(local + ".back"));
+			session.OW(false);
+		}
+
+		[Fact]
+		public void UploadsAFolderWithAnEmptyFileAndANameWithASpace() {
+			evC session = Session();
+			string dir = Path.Combine(Path.GetTempPath(), "scp-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dir);
+			string name = "a b " + Guid.NewGuid().ToString("N") + ".txt", empty = "empty-" + Guid.NewGuid().ToString("N") + ".txt";
+			File.WriteAllText(Path.Combine(dir, name), "hello");
+			File.WriteAllText(Path.Combine(dir, empty), "");
+			// the remote target is the folder the files go into
+			Task upload = Task.Run(() => Run(new eva("scp"), session, SftpTests.Env("SSH_ROOT") + "/x", dir, false));
+			Assert.True(upload.Wait(20000), "the upload did not finish");
+			Assert.Equal("hello", File.ReadAllText(Path.Combine(SftpTests.Env("SSH_ROOT"), name)));
+			Assert.Equal(0, new FileInfo(Path.Combine(SftpTests.Env("SSH_ROOT"), empty)).Length);
 			session.OW(false);
 		}
 
