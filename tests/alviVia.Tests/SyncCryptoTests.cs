@@ -44,6 +44,21 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public void CipherComponentDecryptsInPiecesWithThePrefixedIv() {
+			BMg encrypter = Cipher(0);
+			encrypter.R(true);
+			byte[] encrypted = encrypter.j(Plain, true);
+			BMg decrypter = new BMg(null, null, 0);
+			decrypter.P(Key);
+			decrypter.R(true);
+			// the 16-byte IV arrives split over the first two pieces
+			byte[] back = decrypter.w(encrypted.Take(5).ToArray(), false)
+				.Concat(decrypter.w(encrypted.Skip(5).Take(30).ToArray(), false))
+				.Concat(decrypter.w(encrypted.Skip(35).ToArray(), true)).ToArray();
+			Assert.Equal(Plain, back);
+		}
+
+		[Fact]
 		public void OpenPgpCfbRunsInPiecesOfAnyLength() {
 			eJf enc = new eJf();
 			enc.R("AES", Key, Iv, true, CipherMode.CFB, PaddingMode.None, 0, "");
