@@ -147,6 +147,20 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public void PostWithoutInputDataIsRefusedAsMissingDataFile() {
+			// A form post with from, to and input-format but no input-data part.
+			string body = "--b1\r\nContent-Disposition: form-data; name=\"from\"\r\n\r\nSENDER01\r\n"
+				+ "--b1\r\nContent-Disposition: form-data; name=\"to\"\r\n\r\nRECEIVER01\r\n"
+				+ "--b1\r\nContent-Disposition: form-data; name=\"input-format\"\r\n\r\nX12\r\n--b1--\r\n";
+			Bgh receiver = new Bgh(null, new object());
+			receiver.GM("Content-Type: multipart/form-data; boundary=b1\r\n");
+			receiver.z(Encoding.ASCII.GetBytes(body));
+			ewr refused = Assert.Throws<ewr>(() => receiver.mw());
+			Assert.Equal(651, refused.E());
+			Assert.StartsWith("EEDM103", receiver.ow());
+		}
+
+		[Fact]
 		public async System.Threading.Tasks.Task AsyncSenderPostsEncryptedDocumentAsyncReceiverDecryptsAndSignsReceipt() {
 			Party a = NewParty("Sender <a@example.com>", "alpha");
 			Party b = NewParty("Receiver <b@example.com>", "beta");
