@@ -46,6 +46,27 @@ namespace alviVia.Tests {
 			return new KeyValuePair<string, byte[]>(mdn.o(), mdn.B());
 		}
 
+		/// <summary>Runs each posted callback on a new thread and keeps what escapes from it.</summary>
+		private sealed class ThreadContext : System.Threading.SynchronizationContext {
+			public Exception Escaped;
+			public override void Post(System.Threading.SendOrPostCallback callback, object state) {
+				new System.Threading.Thread(() => { try { callback(state); } catch (Exception e) { Escaped = e; } }).Start();
+			}
+		}
+
+		[Fact]
+		public void HandlerErrorOnTheInvokeThroughContextIsReportedThroughOnError() {
+			nsoftware.async.IPWorksEDI.As2receiver component = new nsoftware.async.IPWorksEDI.As2receiver();
+			ThreadContext context = new ThreadContext();
+			component.InvokeThrough = context;
+			string reported = null;
+			component.OnEDIDataInfo += (s, e) => { throw new InvalidOperationException("handler failed"); };
+			component.OnError += (s, e) => reported = e.Description;
+			component.FireEDIDataInfo("edi.dat", "application/edi-x12", new bool[1]);
+			Assert.Null(context.Escaped);
+			Assert.Contains("handler failed", reported);
+		}
+
 		[Theory]
 		[InlineData(false)]
 		[InlineData(true)] // UsePlatformHTTPClient: the request goes through HttpWebRequest (hi.DoPlatformHttpMethod), not the engine's socket
