@@ -161,6 +161,22 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public void SecondPostOnTheSameReceiverDoesNotKeepTheFirstInputFormat() {
+			// The first post names its input format but has no input-data; the second has neither,
+			// so it is refused for the missing input format.
+			string fromTo = "--b1\r\nContent-Disposition: form-data; name=\"from\"\r\n\r\nSENDER01\r\n"
+				+ "--b1\r\nContent-Disposition: form-data; name=\"to\"\r\n\r\nRECEIVER01\r\n";
+			Bgh receiver = new Bgh(null, new object());
+			receiver.GM("Content-Type: multipart/form-data; boundary=b1\r\n");
+			receiver.z(Encoding.ASCII.GetBytes(fromTo + "--b1\r\nContent-Disposition: form-data; name=\"input-format\"\r\n\r\nX12\r\n--b1--\r\n"));
+			Assert.Throws<ewr>(() => receiver.mw());
+			receiver.GM("Content-Type: multipart/form-data; boundary=b1\r\n");
+			receiver.z(Encoding.ASCII.GetBytes(fromTo + "--b1--\r\n"));
+			Assert.Equal(651, Assert.Throws<ewr>(() => receiver.mw()).E());
+			Assert.StartsWith("EEDM102", receiver.ow());
+		}
+
+		[Fact]
 		public async System.Threading.Tasks.Task AsyncSenderPostsEncryptedDocumentAsyncReceiverDecryptsAndSignsReceipt() {
 			Party a = NewParty("Sender <a@example.com>", "alpha");
 			Party b = NewParty("Receiver <b@example.com>", "beta");
