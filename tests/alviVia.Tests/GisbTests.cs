@@ -177,6 +177,21 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public async System.Threading.Tasks.Task AsyncReceiverAnswersAnAsynchronousReceiptRequestWithAnErrorReceipt() {
+			// Asking for an asynchronous receipt ends parsing with 771 before any request status is
+			// set; the acknowledgement receipt is still built and reports an error.
+			GisbReceiverEngine receiver = new GisbReceiverEngine(null, new object());
+			receiver.SetRequestHeaders("Content-Type: multipart/form-data; boundary=b1\r\n");
+			receiver.SetRequestBody(Encoding.ASCII.GetBytes(
+				"--b1\r\nContent-Disposition: form-data; name=\"receipt-disposition-to\"\r\n\r\nmailto:sender@example.com\r\n"
+				+ "--b1\r\nContent-Disposition: form-data; name=\"receipt-report-type\"\r\n\r\ngisb-acknowledgement-receipt\r\n"
+				+ "--b1\r\nContent-Disposition: form-data; name=\"receipt-delivery-option\"\r\n\r\nhttp://sender.example/receipts\r\n--b1--\r\n"));
+			Jqo refused = await Assert.ThrowsAsync<Jqo>(() => receiver.ProcessAndBuildReceipt());
+			Assert.Equal(771, refused.n());
+			Assert.Contains("Acknowledgement Receipt Error", Encoding.ASCII.GetString(receiver.GetResponseBody()));
+		}
+
+		[Fact]
 		public async System.Threading.Tasks.Task AsyncSenderPostsEncryptedDocumentAsyncReceiverDecryptsAndSignsReceipt() {
 			Party a = NewParty("Sender <a@example.com>", "alpha");
 			Party b = NewParty("Receiver <b@example.com>", "beta");
