@@ -1,10 +1,10 @@
 #!/usr/bin/env bash
-# fix002.sh - fixed-point compile of 002_alviVia (issue 6). Re-runnable; takes 10-40 seconds.
+# fix002.sh - fixed-point compile of 002_alviVia. Re-runnable; takes 10-40 seconds.
 #
 # Usage:  002_alviVia/tools/fix002.sh [--dry] [--copies] [REPO]        (REPO defaults to this repository)
 #   Compiles together every .cs file of 002_alviVia/src at the FIRST commit (minus the repeats listed in EXCLUDE
-#   below) and under src/copies/** (issue 6's cross-namespace copies), which go in only if they compile, plus every
-#   file now under 002_alviVia/src/added/** (issue 7's new classes), which must compile, with full diagnostics
+#   below) and under src/copies/** (the cross-namespace copies), which go in only if they compile, plus every
+#   file now under 002_alviVia/src/added/** (classes the first commit uses but lacks), which must compile, with full diagnostics
 #   (method bodies too). Every file with an error is dropped (all pieces of a partial type go in or out together),
 #   and the compile is repeated until it is clean. Then:
 #     - 002_alviVia/FirstCommitFiles.props gets the surviving first-commit files (imported by alviVia.csproj,
@@ -29,7 +29,7 @@ OUT=${FIX002_OUT:-/tmp/fix002}
 TOOL=$(cd "$(dirname "$0")" && pwd)/fix002
 REFDIR=$(ls -d ~/.nuget/packages/microsoft.netframework.referenceassemblies.net48/1.0.3/build/.NETFramework/v4.8)
 REFS="mscorlib System System.Core System.Xml System.Data System.Drawing System.Windows.Forms System.Security System.Web System.Design System.Runtime.Serialization System.IO.Compression System.Configuration System.Net.Http Microsoft.CSharp System.Numerics"
-# Left out on purpose, never candidates: repeats of types built once elsewhere (report section 1C), and pieces that
+# Left out on purpose, never candidates: repeats of types built once elsewhere, and pieces that
 # cannot be built beside the rest of their type. Each line: the file, a tab, the reason (printed in OUT_OF_BUILD.md).
 EXCLUDE="src/nsoftware/IPWorksEDI/IPWorksEDICargotranslator.cs	repeats CargotranslatorErrorEventArgs.cs, CargotranslatorResolveSchemaEventArgs.cs, IPWorksEDICargotranslatorException.cs
 src/nsoftware/IPWorksEDI/CargovalidatorEventArgs.cs	repeats CargovalidatorErrorEventArgs.cs, CargovalidatorResolveSchemaEventArgs.cs
@@ -38,9 +38,9 @@ src/alviVia/Jbv.cs	a first piece of the async OFTP session JBv whose session loo
 src/alviVia/pRU.cs	the compiler state machine of JBv.4's w (the received file's decoding) with its fields only, no MoveNext: a repeat of a method built once in JBv.4.cs
 src/alviVia/JLa.cs	a piece of the async XML encryption engine whose main piece is not in the first commit (its fields jvc..jvi, G, d, e, h, w, B, D, H, W, J, f, its listener v, and its decryptor JLf are declared nowhere); as written it cannot compile in C# even beside one: it uses w both as a field (this.w = new Joe(), this.w.w()) and as its base JLx's method (this.w(), this.w(0, 100, 0, 0)), which only IL allows. Nothing creates JLa (neither tree has an XML encryption component; the AS4 messages are encrypted by JwP and BxM)"
 
-# Public files still written in the descriptive dialect (report section 7; the EDI reader/validator/translator/writer
-# ones, and the ValidationErrorDetail/GISBElement/EDIElement wrappers, were pointed at their obfuscated siblings in
-# issue 6): grouped apart in OUT_OF_BUILD.md.
+# Public files still written in the descriptive dialect (the EDI reader/validator/translator/writer ones, and the
+# ValidationErrorDetail/GISBElement/EDIElement wrappers, were pointed at their obfuscated siblings): grouped apart in
+# OUT_OF_BUILD.md.
 DIALECT="nsoftware/IPWorksEDI/Ftp.cs
 nsoftware/IPWorksEDI/Http.cs
 nsoftware/async/IPWorksEDI/As4client.cs

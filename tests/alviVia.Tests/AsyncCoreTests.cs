@@ -7,7 +7,7 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// Rules of the async engine's core classes (issue 7), driven through the first commit's
+	/// Rules of the async engine's core classes, driven through the first commit's
 	/// engine code that runs on them: terminal escape stripping, quoted-printable decoding, FTP
 	/// listing parsing, OFTP temporary files, the push stream and configuration settings.
 	/// </summary>

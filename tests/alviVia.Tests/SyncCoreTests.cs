@@ -8,7 +8,7 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// Rules of the sync engine's core classes (issue 7), driven through the first commit's engine
+	/// Rules of the sync engine's core classes, driven through the first commit's engine
 	/// code that runs on them: EDI format strings (string helpers, list, error codes), the stream
 	/// base under line-ending filters, the byte buffer under the PEM and base64 decoders, the
 	/// header multimap, message files and unique names, and the configuration/error core.

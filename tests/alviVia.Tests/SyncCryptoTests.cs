@@ -7,7 +7,7 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// The sync engine's crypto provider (eJf, with the EC key JzK) of issue 7: the cipher
+	/// The sync engine's crypto provider (eJf, with the EC key JzK): the cipher
 	/// component of the first commit (BMg) encrypting and decrypting through it, the OpenPGP CFB
 	/// it runs in pieces, signatures made and checked (RSA, DSA, ECDSA, Ed25519), the ECDH key
 	/// agreement of OpenPGP, the password key derivation and a copied running hash.

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// Rules of the sync engine classes of issue 8 that the engines rest on: picking a certificate
+	/// Rules of the sync engine classes that the engines rest on: picking a certificate
 	/// out of a store by subject (the signing, encryption and TLS certificates of AS2/AS3/OFTP),
 	/// message header blocks as the MIME and HTTP code reads and writes them, and the compact
 	/// date/time form that OFTP splits into its date and time fields.

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// Rules of the async engine's XML parser (oB, issue 7): paths and source offsets as the CEM,
+	/// Rules of the async engine's XML parser (oB): paths and source offsets as the CEM,
 	/// ebMS and XSD readers use them, and the streaming callbacks as the derived parsers (schema,
 	/// XML-to-EDI, canonicalizer pipe) override them.
 	/// </summary>

@@ -1,4 +1,4 @@
-// Namespaces that first-commit files name in a using directive but that hold no type anywhere (issue 6):
+// Namespaces that first-commit files name in a using directive but that hold no type anywhere:
 // declared empty so those usings bind. (nsoftware.System, nsoftware.IPWorksEDI.System and
 // nsoftware.async.IPWorksEDI.alviVia are not declared: they would hide System/alviVia; those usings were dropped.)
 namespace alviVia.JoC { }

@@ -1,6 +1,6 @@
-// Joined (issue 7): this class is BNo, the name its callers use; SimpleElementDef stays as an alias.
+// Joined: this class is BNo, the name its callers use; SimpleElementDef stays as an alias.
 using SimpleElementDef = alviVia.BNo;
-// Joined (issue 7): the SEF schema classes below stand under the names BKg and BKt call them by; the
+// Joined: the SEF schema classes below stand under the names BKg and BKt call them by; the
 // descriptive names stay as aliases.
 using SefCodeList = alviVia.BNa;
 using SefCodeConstraint = alviVia.BNv;
@@ -144,7 +144,7 @@ namespace alviVia
       items.Add((object)BMS.k("enum", this.JoinCodes('\0')));
       return BMS.QW("sde", items, "");
     }
-    // The names BNo's callers use (issue 7 join); a() and S() hide Bxo's occurrence getters, as
+    // The names BNo's callers use; a() and S() hide Bxo's occurrence getters, as
     // Jc's base.a() and base.S() show.
     public new int a() { return DataType(); }
     public void a(int type) { SetDataType(type); }
@@ -210,7 +210,7 @@ namespace alviVia
       }
       return null;
     }
-    // The names BKg and BKt call (issue 7 join).
+    // The names BKg and BKt call.
     public void S(string code) { AddCode(code); }
     public void C(BNr mask) { AddMask(mask); }
     public Bha E() { return Masks(); }
@@ -227,7 +227,7 @@ namespace alviVia
     public int Kind = 0;
     public string Label = "";
     public BNv() {}
-    // The names BKg and BKt call (issue 7 join).
+    // The names BKg and BKt call.
     public int i { get { return Kind; } set { Kind = value; } }
     public string h { get { return Value; } set { Value = value; } }
     public string Y { get { return Label; } set { Label = value; } }
@@ -259,7 +259,7 @@ namespace alviVia
     public void ExcludeCode(string code) {excludedCodes.Add((object)code);}
 
     public void AddConstraint(SefCodeConstraint constraint) {constraints.Add((object)constraint);}
-    // The names BKg and BKt call (issue 7 join).
+    // The names BKg and BKt call.
     public int M() { return Position(); }
     public void P(int value) { SetPosition(value); }
     public void a(int value) { SetBasePosition(value); }
@@ -363,7 +363,7 @@ namespace alviVia
     public Bha Labels() {return this.labels;}
     public void AddComponent(BKK component) {components.Add((object)component);}
     public void AddLabel(string label) {this.labels.Add((object)label);}
-    // The names BKg and BKt call (issue 7 join).
+    // The names BKg and BKt call.
     public Bha Y() { return Items(); }
     public Bha w() { return Components(); }
     public Bha t() { return Labels(); }
@@ -389,7 +389,7 @@ namespace alviVia
     public string Value() {return value;}
     public int Position() {return position;}
     public int Function() {return function;}
-    // The names BKg and BKt call (issue 7 join).
+    // The names BKg and BKt call.
     public string w() { return Value(); }
     public int B() { return Position(); }
     public int D() { return Function(); }
@@ -424,7 +424,7 @@ namespace alviVia
     public void SetEnd(int value) {end = value;}
     public int Count() {return count;}
     public void SetCount(int value) {count = value;}
-    // The names BKg and BKt call (issue 7 join).
+    // The names BKg and BKt call.
     public void P(char value) { SetCode(value); }
     public int n() { return Code(); }
     public void B(char value) { SetCharacter(value); }
@@ -495,7 +495,7 @@ namespace alviVia
     public void AddNote(SefTextNote note) {
 		this.notes.Add(note);
 	}
-    // The names BKg and BKt call (issue 7 join).
+    // The names BKg and BKt call.
     public System.Collections.Hashtable H() { return Sets(); }
     public int F() { return Standard(); }
     public string t() { return Version(); }
@@ -532,7 +532,7 @@ namespace alviVia
     public void SetNote(string value) {note = value;}
     public void SetLevel(int value) {level = value;}
     public void SetDescription(string value) {description = value;}
-    // The names BKg and BKt call (issue 7 join).
+    // The names BKg and BKt call.
     // The note's target (set, segment, composite or element) is its key; its kind tells which.
     public void k(int value) { SetKind(value); }
     public void g(string value) { SetKey(value); }
@@ -566,7 +566,7 @@ namespace alviVia
     }
     public int Mode() {return mode;}
     public void SetMode(int value) {mode = value;}
-    // The names BKg and BKt call (issue 7 join).
+    // The names BKg and BKt call.
     public int w() { return Mode(); }
     public void n(int value) { SetMode(value); }
     public Bha g() { return Entries(); }
@@ -615,7 +615,7 @@ namespace alviVia
 		public int SecondValue() {return value2;}
 		public int ThirdValue() {return value3;}
 		public int FourthValue() {return value4;}
-    // The names BKt calls (issue 7 join).
+    // The names BKt calls.
 		public char pQ() {return FirstChar();}
 		public char pK() {return SecondChar();}
 		public int pI() {return FirstValue();}
@@ -628,7 +628,7 @@ namespace alviVia
     private int section;
     private int textKind;
     public BKd() {section = -1; textKind = -1;}
-    // The names BKt calls (issue 7 join).
+    // The names BKt calls.
     public SefDefinition n(string path) { return ReadFile(path); }
     public SefDefinition i(BSi stream) { return ReadStream(stream); }
     // open the sef file and read into the sef object

@@ -1,5 +1,5 @@
 using System.Text;
-// Joined (issue 7): ElementValue is Bdi and ElementContainer is BdN, the names their callers use.
+// Joined: ElementValue is Bdi and ElementContainer is BdN, the names their callers use.
 using ElementValue = alviVia.Bdi;
 using ElementContainer = alviVia.BdN;
 
@@ -1083,7 +1083,7 @@ internal sealed class Bdi : ElementContainer {
             }
         }
     }
-    // The names Bdi's callers use (issue 7 join).
+    // The names Bdi's callers use.
     public void j(Bxo schema) { SetSchema(schema); }
     public string X() { return GetDisplayName(); }
     public string w() { return GetElementName(); }
@@ -1129,7 +1129,7 @@ internal class BdN : ede {
     public void SetChild(ElementValue child, int index) {
         this.children[index] = child;
     }
-    // The names BdN's callers use (issue 7 join).
+    // The names BdN's callers use.
     public int i() { return GetChildCount(); }
     public Bdi o(int index) { return GetChild(index); }
     public void a(Bdi child) { AddChild(child); }

@@ -117,7 +117,7 @@ static class Copies
                 bool toAsync = ns == A;
                 var (d, t) = decl[(toAsync ? S : A, name)];
                 var sb = new StringBuilder();
-                sb.AppendLine($"// Copied (issue 6) from {t.FilePath.Replace('\\', '/')}: the {(toAsync ? "async" : "sync")} public namespace uses {name} but lacked it.");
+                sb.AppendLine($"// Copied from {t.FilePath.Replace('\\', '/')}: the {(toAsync ? "async" : "sync")} public namespace uses {name} but lacked it.");
                 var skip = new HashSet<string> { S, A, "nsoftware.@async.IPWorksEDI" };
                 foreach (var u in t.GetCompilationUnitRoot().Usings.Where(u => !skip.Contains(u.Name?.ToString() ?? "")))
                     sb.AppendLine(u.ToString().Trim());

@@ -239,7 +239,7 @@ static class P
             var codes = why[f].Select(d => d.Id).Where(Structural.Contains).Distinct().ToList();
             if (codes.Count > 0) return ("1. Cannot compile as written", string.Join(",", codes));
             if (byCascade.TryGetValue(f, out var s)) return ("2. Pieces of a partial type whose other piece is out", Path.GetFileName(s));
-            if (pub.Contains(f)) return ("3. Written in the descriptive dialect (report section 7): invented engine, helper and member names with no same-family obfuscated sibling to take the calls from", "");
+            if (pub.Contains(f)) return ("3. Written in the descriptive dialect: invented engine, helper and member names with no same-family obfuscated sibling to take the calls from", "");
             var t = truly[f];
             if (t.Count > 0) return ("4. Waiting for missing classes (grouped by the most-waited-for one)", t.OrderByDescending(n => rank[n]).ThenBy(n => n, StringComparer.Ordinal).First());
             return ("5. Waiting only for classes declared in files that are themselves out", "");

@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/As3receiver.cs: the async public namespace uses As3receiverDirListEventArgs but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/As3receiver.cs: the async public namespace uses As3receiverDirListEventArgs but lacked it.
 using System;
 using System.ComponentModel;
 using System.ComponentModel.Design;

@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/As4serverErrorEventArgs.cs: the async public namespace uses As4serverErrorEventArgs but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/As4serverErrorEventArgs.cs: the async public namespace uses As4serverErrorEventArgs but lacked it.
 using System;
 using System.ComponentModel;
 using System.Security.Permissions;

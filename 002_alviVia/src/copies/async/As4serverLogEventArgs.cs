@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/As4serverLogEventArgs.cs: the async public namespace uses As4serverLogEventArgs but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/As4serverLogEventArgs.cs: the async public namespace uses As4serverLogEventArgs but lacked it.
 using System;
 using System.Security.Permissions;
 using alviVia;

@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/As4serverRecipientInfoEventArgs.cs: the async public namespace uses As4serverRecipientInfoEventArgs but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/As4serverRecipientInfoEventArgs.cs: the async public namespace uses As4serverRecipientInfoEventArgs but lacked it.
 using System;
 using System.Security.Permissions;
 using alviVia;

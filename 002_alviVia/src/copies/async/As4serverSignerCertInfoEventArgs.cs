@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/As4serverSignerCertInfoEventArgs.cs: the async public namespace uses As4serverSignerCertInfoEventArgs but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/As4serverSignerCertInfoEventArgs.cs: the async public namespace uses As4serverSignerCertInfoEventArgs but lacked it.
 using System;
 using System.Security.Permissions;
 using alviVia;

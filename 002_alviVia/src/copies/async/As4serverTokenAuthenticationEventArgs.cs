@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/As4serverTokenAuthenticationEventArgs.cs: the async public namespace uses As4serverTokenAuthenticationEventArgs but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/As4serverTokenAuthenticationEventArgs.cs: the async public namespace uses As4serverTokenAuthenticationEventArgs but lacked it.
 using System;
 using System.Security.Permissions;
 using alviVia;

@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/gisbreceiver.cs: the async public namespace uses GisbreceiverLogEventArgs but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/gisbreceiver.cs: the async public namespace uses GisbreceiverLogEventArgs but lacked it.
 using System;
 using System.ComponentModel;
 using System.Threading;

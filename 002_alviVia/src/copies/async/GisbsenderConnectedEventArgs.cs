@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/GisbsenderConnectedEventArgs.cs: the async public namespace uses GisbsenderConnectedEventArgs but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/GisbsenderConnectedEventArgs.cs: the async public namespace uses GisbsenderConnectedEventArgs but lacked it.
 using System;
 using System.ComponentModel;
 using alviVia;

@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/Htmlmailer.cs: the async public namespace uses HtmlmailerSSLStatusEventArgs but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/Htmlmailer.cs: the async public namespace uses HtmlmailerSSLStatusEventArgs but lacked it.
 using System;
 namespace nsoftware.@async.IPWorksEDI {
   using System.ComponentModel;

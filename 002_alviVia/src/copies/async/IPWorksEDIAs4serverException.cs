@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/As4server.cs: the async public namespace uses IPWorksEDIAs4serverException but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/As4server.cs: the async public namespace uses IPWorksEDIAs4serverException but lacked it.
 using System;
 using System.ComponentModel;
 using Microsoft.Win32;

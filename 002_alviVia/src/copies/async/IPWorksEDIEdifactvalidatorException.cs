@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/Edifactvalidator.cs: the async public namespace uses IPWorksEDIEdifactvalidatorException but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/Edifactvalidator.cs: the async public namespace uses IPWorksEDIEdifactvalidatorException but lacked it.
 namespace nsoftware.@async.IPWorksEDI {
   using System;
   using System.Threading;

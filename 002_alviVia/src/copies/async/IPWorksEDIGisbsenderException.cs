@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/IPWorksEDIGisbsenderException.cs: the async public namespace uses IPWorksEDIGisbsenderException but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/IPWorksEDIGisbsenderException.cs: the async public namespace uses IPWorksEDIGisbsenderException but lacked it.
 using System;
 using System.Runtime.Serialization;
 using System.Security;

@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/Hl7writer.cs: the async public namespace uses IPWorksEDIHl7writerException but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/Hl7writer.cs: the async public namespace uses IPWorksEDIHl7writerException but lacked it.
 using System;
 using System.Text;
 namespace nsoftware.@async.IPWorksEDI {

@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/IPWorksEDIVdareaderException.cs: the async public namespace uses IPWorksEDIVdareaderException but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/IPWorksEDIVdareaderException.cs: the async public namespace uses IPWorksEDIVdareaderException but lacked it.
 namespace nsoftware.@async.IPWorksEDI {
   using System;
   using System.Runtime.Serialization;

@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/EDIExceptions.cs: the async public namespace uses IPWorksEDIVdawriterException but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/EDIExceptions.cs: the async public namespace uses IPWorksEDIVdawriterException but lacked it.
 using System;
 using System.Runtime.Serialization;
 using nsoftware.IPWorksEDI.ipworksedi;

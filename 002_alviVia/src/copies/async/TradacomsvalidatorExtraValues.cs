@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/TradacomsvalidatorExtraValues.cs: the async public namespace uses TradacomsvalidatorExtraValues but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/TradacomsvalidatorExtraValues.cs: the async public namespace uses TradacomsvalidatorExtraValues but lacked it.
 namespace nsoftware.@async.IPWorksEDI {
   using System;
   using nsoftware.async;

@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/VdareaderEndFunctionalGroupEventArgs.cs: the async public namespace uses VdareaderEndFunctionalGroupEventArgs but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/VdareaderEndFunctionalGroupEventArgs.cs: the async public namespace uses VdareaderEndFunctionalGroupEventArgs but lacked it.
 namespace nsoftware.@async.IPWorksEDI {
   using System;
   using nsoftware.async;

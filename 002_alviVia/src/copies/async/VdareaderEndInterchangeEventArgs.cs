@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/VdareaderEndInterchangeEventArgs.cs: the async public namespace uses VdareaderEndInterchangeEventArgs but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/VdareaderEndInterchangeEventArgs.cs: the async public namespace uses VdareaderEndInterchangeEventArgs but lacked it.
 namespace nsoftware.@async.IPWorksEDI {
   using System;
   using nsoftware.async;

@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/VdareaderEndLoopEventArgs.cs: the async public namespace uses VdareaderEndLoopEventArgs but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/VdareaderEndLoopEventArgs.cs: the async public namespace uses VdareaderEndLoopEventArgs but lacked it.
 namespace nsoftware.@async.IPWorksEDI {
   using System;
   using nsoftware.async;

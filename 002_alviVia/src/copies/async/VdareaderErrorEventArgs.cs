@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/VdareaderErrorEventArgs.cs: the async public namespace uses VdareaderErrorEventArgs but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/VdareaderErrorEventArgs.cs: the async public namespace uses VdareaderErrorEventArgs but lacked it.
 namespace nsoftware.@async.IPWorksEDI {
   using System;
   using nsoftware.async;

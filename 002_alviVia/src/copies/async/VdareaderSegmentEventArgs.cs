@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/VdareaderSegmentEventArgs.cs: the async public namespace uses VdareaderSegmentEventArgs but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/VdareaderSegmentEventArgs.cs: the async public namespace uses VdareaderSegmentEventArgs but lacked it.
 namespace nsoftware.@async.IPWorksEDI {
   using System;
   using nsoftware.async;

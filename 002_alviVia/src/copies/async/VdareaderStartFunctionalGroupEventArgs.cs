@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/VdareaderStartFunctionalGroupEventArgs.cs: the async public namespace uses VdareaderStartFunctionalGroupEventArgs but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/VdareaderStartFunctionalGroupEventArgs.cs: the async public namespace uses VdareaderStartFunctionalGroupEventArgs but lacked it.
 using System;
 namespace nsoftware.@async.IPWorksEDI {
 

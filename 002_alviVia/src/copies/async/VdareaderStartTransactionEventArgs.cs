@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/VdareaderStartTransactionEventArgs.cs: the async public namespace uses VdareaderStartTransactionEventArgs but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/VdareaderStartTransactionEventArgs.cs: the async public namespace uses VdareaderStartTransactionEventArgs but lacked it.
 using System;
 namespace nsoftware.@async.IPWorksEDI {
 

@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/VdavalidatorExtraValues.cs: the async public namespace uses VdavalidatorExtraValues but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/VdavalidatorExtraValues.cs: the async public namespace uses VdavalidatorExtraValues but lacked it.
 namespace nsoftware.@async.IPWorksEDI {
   using System;
   using System.ComponentModel;

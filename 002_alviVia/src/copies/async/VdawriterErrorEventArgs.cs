@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/VdawriterErrorEventArgs.cs: the async public namespace uses VdawriterErrorEventArgs but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/VdawriterErrorEventArgs.cs: the async public namespace uses VdawriterErrorEventArgs but lacked it.
 using System;
 using System.ComponentModel;
 using nsoftware.IPWorksEDI.ipworksedi;

@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/VdawriterWarningEventArgs.cs: the async public namespace uses VdawriterWarningEventArgs but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/VdawriterWarningEventArgs.cs: the async public namespace uses VdawriterWarningEventArgs but lacked it.
 using System;
 using nsoftware.IPWorksEDI.ipworksedi;
 namespace nsoftware.@async.IPWorksEDI {

@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/X12validatorExtraValues.cs: the async public namespace uses X12validatorExtraValues but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/X12validatorExtraValues.cs: the async public namespace uses X12validatorExtraValues but lacked it.
 using System;
 using alviVia;
 namespace nsoftware.@async.IPWorksEDI {

@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/IPWorksEDI/X12writer.cs: the async public namespace uses X12writerOutputEventArgs but lacked it.
+// Copied from src/nsoftware/IPWorksEDI/X12writer.cs: the async public namespace uses X12writerOutputEventArgs but lacked it.
 using System;
 using System.ComponentModel;
 using System.Security;

@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/async/IPWorksEDI/nsoftware.async.IPWorksEDI.cs: the sync public namespace uses As1receiverCompressionFormats but lacked it.
+// Copied from src/nsoftware/async/IPWorksEDI/nsoftware.async.IPWorksEDI.cs: the sync public namespace uses As1receiverCompressionFormats but lacked it.
 namespace nsoftware.IPWorksEDI {
 /// <summary>
 /// These lists repeat the codes of the same-named lists in the other namespace; both must keep the

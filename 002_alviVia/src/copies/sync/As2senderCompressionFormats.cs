@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/async/IPWorksEDI/nsoftware.async.IPWorksEDI.cs: the sync public namespace uses As2senderCompressionFormats but lacked it.
+// Copied from src/nsoftware/async/IPWorksEDI/nsoftware.async.IPWorksEDI.cs: the sync public namespace uses As2senderCompressionFormats but lacked it.
 namespace nsoftware.IPWorksEDI {
 public enum As2senderCompressionFormats {
   /*0*/cfNone, /*1*/cfZLIB

@@ -1,5 +1,5 @@
-// Copied (issue 6) from src/nsoftware/async/IPWorksEDI/Rnifreceiver.cs: the sync public namespace uses RnifreceiverExtraValues but lacked it.
-// Joined (issue 17) to the sync licence classes, as the sync RnifsenderExtraValues is: the copy named the
+// Copied from src/nsoftware/async/IPWorksEDI/Rnifreceiver.cs: the sync public namespace uses RnifreceiverExtraValues but lacked it.
+// Joined to the sync licence classes, as the sync RnifsenderExtraValues is: the copy named the
 // async file's invented ILicenseProvider and RuntimeLicense, which the sync tree does not have.
 using System;
 using System.ComponentModel;

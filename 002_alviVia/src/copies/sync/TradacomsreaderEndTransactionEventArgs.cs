@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/async/IPWorksEDI/Tradacomsreader.cs: the sync public namespace uses TradacomsreaderEndTransactionEventArgs but lacked it.
+// Copied from src/nsoftware/async/IPWorksEDI/Tradacomsreader.cs: the sync public namespace uses TradacomsreaderEndTransactionEventArgs but lacked it.
 using System;
 using System.ComponentModel;
 using System.Web;
