@@ -6,7 +6,7 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// Rules of the async certificate and crypto classes (src/added/async5): a certificate
+	/// Rules of the async certificate and crypto classes (src/added/async): a certificate
 	/// kept in an engine's settings (JPa) comes back as the same certificate, a subject picks one
 	/// certificate out of a store, and the cipher modes the OpenPGP and XML encryption code use
 	/// (full-block CFB fed in pieces, CBC with padding, AES-GCM with its tag) give the standard results,

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// The async EDI readers (src/added/async2: the format base Jwz and what it brought
+	/// The async EDI readers (src/added/async: the format base Jwz and what it brought
 	/// into the build): interchanges parsed through the first commit's reader engines, with the
 	/// events a reader component hands on, the document tree and the end-of-input check.
 	/// </summary>

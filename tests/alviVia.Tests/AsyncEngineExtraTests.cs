@@ -9,7 +9,7 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// Rules of the further async-family engine classes (src/added/async3), driven
+	/// Rules of the further async-family engine classes (src/added/async), driven
 	/// where possible through the first commit's code that runs on them: the HTTP request capture
 	/// over a web context, the hashing stream, the PDF line reader, plus the crypto factory, file
 	/// name patterns, algorithm identifiers and the zlib reader.

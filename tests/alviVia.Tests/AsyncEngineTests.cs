@@ -6,7 +6,7 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// Rules of the async engine classes (src/added/async2): MIME entities
+	/// Rules of the async engine classes (src/added/async): MIME entities
 	/// written and read back, MIME parameters as the first commit's JeP reads them, header blocks,
 	/// the SSH packet buffer, SHA-224, dates, the XML writer's namespaces, the engine core's error
 	/// and settings handling and the spilling content buffer.
