@@ -35,7 +35,7 @@ internal sealed class JdM : Jwz
 	}
 
 	public override int eA() {
-		// The number of header and trailer kinds in this format.
+		// The kind of format for the lexer: HL7 (Jwy.ELEMENT), whose segments end with a carriage return.
 		return 5;
 	}
 
