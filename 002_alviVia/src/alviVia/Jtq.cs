@@ -37,31 +37,31 @@ namespace alviVia
 			baseId=value;
 		}
 		/// <summary>
-		/// Sets whether the annex M usage for this element is marked as an 'M' and therefore the element is mandatory. 
+		/// Sets whether the code set replaces ('*'): it then starts from all of the container's permitted values, and the
+		/// inherited values are left out.
 		/// </summary>
-		/// <param name="value">True if the element is mandatory, false otherwise</param>
+		/// <param name="value">True if the code set replaces, false otherwise</param>
 		public void F(bool value) {
-			this.mandatory=value;
+			this.replace=value;
 		}
 		/// <summary>
 		/// Adds a permitted value to the component element. This parameter is named 'data value set' in the X12 documentation.
 		/// </summary>
 		/// <param name="value">The value in string</param>
-		/// <param name="allowed">True if the value should be added to the recognized value set, e.g. data value set values, false 
-		/// if the value should be added to the disallowed value set, e.g. set called 'exclude data value set'.</param>
-		public void t(string value,bool allowed) {
-			if(allowed)
+		/// <param name="always">True if the value is always added (a value inside '{ }'), false 
+		/// if it is inherited, added only when the code set does not replace.</param>
+		public void t(string value,bool always) {
+			if(always)
 				allowedValues.Add(value);
 			else
-				excludedValues.Add(value);
+				inheritedValues.Add(value);
 		}
 		/// <summary>
-		/// Adds a value that this element needs to inherit override from another element in a composite structure.
+		/// Adds a value to be removed from the resolved set (a value after '-').
 		/// </summary>
-		/// <param name="value">The numerical value of X12 type corresponding to the type of element property being overriden, such as '6' for 
-		/// 'minLen'.</param>
+		/// <param name="value">The value, or a range of values, to remove</param>
 		public void t(string value) {
-			overrides.Add(value);
+			removedValues.Add(value);
 		}
 		/// <summary>
 		/// Adds a test expression that is associated with this definition of a component element 
@@ -78,12 +78,12 @@ namespace alviVia
 		/// </returns>
 		public Joi w() {
 			// The resolved set is built once and cached; later changes to the added values or
-			// overrides are not reflected.
+			// removals are not reflected.
 			if(resolved==null) {
 				resolved=new Joi();
-				// For a mandatory component (a '*' set) the container's permitted values start the
+				// For a replacing code set ('*') the container's permitted values start the
 				// result.
-				if(mandatory && container!=null) {
+				if(replace && container!=null) {
 					AddValues(resolved,container.i(),false);
 				}
 				// Base values are copied without range expansion, since the base component's
@@ -93,14 +93,14 @@ namespace alviVia
 					if(baseComponent!=null)
 						AddValues(resolved,baseComponent.w(),false);
 				}
-				// Excluded values are merged into the result only when the component is not
-				// mandatory.
-				if(!mandatory)
-					AddValues(resolved,excludedValues,true);
+				// Inherited values are merged into the result only when the code set does not
+				// replace.
+				if(!replace)
+					AddValues(resolved,inheritedValues,true);
 				
 				AddValues(resolved,allowedValues,true);
 				// Removal runs last so values from every earlier step can be taken out again.
-				this.RemoveValues(resolved,overrides);
+				this.RemoveValues(resolved,removedValues);
 			}
 			return resolved;
 		}
@@ -178,10 +178,10 @@ namespace alviVia
 		private Jtf container=null;
 		private int id=0;
 		private int baseId=0;
-		private bool mandatory=false;		
-		private Joi excludedValues=new Joi();
+		private bool replace=false;		
+		private Joi inheritedValues=new Joi();
 		private Joi allowedValues=new Joi();
-		private Joi overrides=new Joi();
+		private Joi removedValues=new Joi();
 		private Joi tests=new Joi();
 		private Joi resolved=null;
 	

@@ -142,7 +142,7 @@ namespace alviVia
                 }
                 else if (jxl.F(text[0], "*"))
                 {
-                    // '*' marks the set as open, so it must not be followed directly by '-', '['
+                    // '*' makes the set replace (see Jtq.F); it must not be followed directly by '-', '['
                     // or '#'.
                     jtq.F(true);
                     string text2 = jxl.t();
@@ -188,7 +188,7 @@ namespace alviVia
                             text[0] = text[0] + text3 + text4;
                         }
 
-                        // After a '-' has been seen, codes are added without the brace flag.
+                        // After a '-' has been seen, codes go to the removal list.
                         if (flag2)
                         {
                             jtq.t(text[0]);
