@@ -124,7 +124,7 @@ namespace alviVia
 
         public override int eA()
         {
-            return 2;
+            return Jwy.TAG;
         }
 
         /// <summary>

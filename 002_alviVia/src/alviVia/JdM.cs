@@ -35,8 +35,8 @@ internal sealed class JdM : Jwz
 	}
 
 	public override int eA() {
-		// The kind of format for the lexer: HL7 (Jwy.ELEMENT), whose segments end with a carriage return.
-		return 5;
+		// The kind of format for the lexer: HL7, whose segments end with a carriage return.
+		return Jwy.ELEMENT;
 	}
 
 	public override void yv(Jwf delimiters) {

@@ -117,7 +117,7 @@ namespace alviVia {
 
 		// methods
 		public override int eA() {
-			return 6;
+			return Jwy.SUBELEMENT;
 		}
 
 		public override void yv(Jwf delimiters) {

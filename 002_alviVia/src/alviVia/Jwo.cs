@@ -45,7 +45,7 @@ namespace alviVia
 
         public override int eA()
         {
-            return 1;
+            return Jwy.DS;
         }
 
         public int Y()

@@ -22,7 +22,7 @@ internal sealed class Jxh : Jwz {
     d.a(null);
   }
 
-  public override int eA() { return 3; }
+  public override int eA() { return Jwy.SEGMENT; }
 
   public override void eW() {
     base.eW();

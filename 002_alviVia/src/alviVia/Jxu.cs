@@ -64,7 +64,7 @@ internal sealed class Jxu : Jwz {
   }
 
   public override int eA() {
-    return 0;
+    return Jwy.BEGIN;
   }
 
   public override void yv(Jwf c) {

@@ -242,7 +242,7 @@ internal sealed class JwY : Jwz {
     this.w();
   }
   public override int eA() {
-    return 7;
+    return Jwy.COMPE;
   }
   /// <summary>
   /// Fixed defaults for this format: '*' elements, '~' segments, '&gt;' components, '^' repetition,
