@@ -2,7 +2,6 @@ using Google.Apis.Auth.OAuth2;
 using Google.Apis.Gmail.v1;
 using Google.Apis.Gmail.v1.Data;
 using Google.Apis.Services;
-using Google.Apis.Http;
 using System;
 using System.Net.Mail;
 using System.IO;
@@ -42,7 +41,7 @@ namespace EmailClient
 
         gmailService = new GmailService(new BaseClientService.Initializer()
             {
-                HttpClientInitializer = (IConfigurableHttpClientInitializer)googleCredential.UnderlyingCredential,
+                HttpClientInitializer = googleCredential.UnderlyingCredential,
                 ApplicationName = ApplicationName
             });
 

@@ -532,7 +532,7 @@ namespace GoogleDriveClient
                     // This is a reference comparison. A token that differs from the cached object
                     // was obtained or refreshed here, so it is stored for later instances that use
                     // the same client_id.
-                    if( cachedToken != (TokenResponse)serviceCreds().Token )
+                    if( cachedToken != serviceCreds().Token )
                     {
                         cacheAuthToken();
                     }
@@ -550,7 +550,7 @@ namespace GoogleDriveClient
                 {
                     TokenResponse cachedToken;
                     if( s_cacheTokens.TryGetValue( clientKey, out cachedToken ) &&
-                            cachedToken == (TokenResponse)serviceCreds().Token )
+                            cachedToken == serviceCreds().Token )
                     {
                         return;  // nothing new to save
                     }
@@ -1036,7 +1036,7 @@ namespace GoogleDriveClient
                 fullpath = "",  // don't provide
                 isFolder = isFolder,
                 fileSize = isFolder ? 0 : item.Size.Value,
-                modifiedTime = (Int64)item.ModifiedTimeDateTimeOffset.Value.UtcDateTime.ToFileTimeUtc(), // FileTime
+                modifiedTime = item.ModifiedTimeDateTimeOffset.Value.UtcDateTime.ToFileTimeUtc(), // FileTime
             };
         }
 
