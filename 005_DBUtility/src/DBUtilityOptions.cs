@@ -33,14 +33,13 @@ namespace DBUtility
         {
             foreach (DBUtilityOption option in Enum.GetValues(typeof(DBUtilityOption)))
             {
-                DBUtilityOption current = option;
                 string prototype = Prototypes[(int)option];
                 Add(prototype, DBUtilityStrings.ResourceManager.GetString("Option_" + option), v =>
                 {
                     // A switch turned off ("-verbose-") gives null; an optional value may be absent.
                     if (v != null || prototype.EndsWith(":", StringComparison.Ordinal))
                     {
-                        OnOption(current, v ?? string.Empty);
+                        OnOption(option, v ?? string.Empty);
                     }
                 });
             }

@@ -19,8 +19,7 @@ namespace DBUtility
         public DatabaseVersion(string pVersion)
         {
             string[] parts = (pVersion ?? string.Empty).Trim().Split('.');
-            int value = 0;
-            if (parts.Length != 4 || parts.Any(p => !int.TryParse(p, NumberStyles.None, CultureInfo.InvariantCulture, out value)))
+            if (parts.Length != 4 || parts.Any(p => !int.TryParse(p, NumberStyles.None, CultureInfo.InvariantCulture, out _)))
             {
                 throw new FormatException("Invalid database version: \"" + pVersion + "\"");
             }
