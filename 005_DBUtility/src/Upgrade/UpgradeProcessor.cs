@@ -133,9 +133,9 @@ namespace DBUtility.Upgrade
                         {
                             localConn.ExecuteNonQuery(query);
                         }
-                        catch (System.Data.Common.DbException iox)
+                        catch (System.Data.Common.DbException dbx)
                         {
-                            Logger.Warn("UpgradeProcessor.ProcessSQLFiles(): process sql failed: " + iox.ToString());
+                            Logger.Warn("UpgradeProcessor.ProcessSQLFiles(): process sql failed: " + dbx.ToString());
                             // Each failed statement is saved with its separator so the saved file
                             // can be replayed in the same format.
                             undone.Append(query);
