@@ -78,8 +78,6 @@ namespace CloudStandIn
         }
 
         // Tries the route handlers in turn; a handler returns null for a request that is not its own.
-        // To add a service: write `public static Response Handle( Request req )` in its own file (e.g. Gmail.cs,
-        // Graph.cs) and add one line `?? Gmail.Handle( req )` here, before the 404.
         static Response Dispatch( Request req )
         {
             return GoogleAuth.Handle( req )
