@@ -2,7 +2,8 @@
 # fix002.sh - fixed-point compile of 002_alviVia (issue 6). Re-runnable; takes 10-40 seconds.
 #
 # Usage:  002_alviVia/tools/fix002.sh [--dry] [--copies] [REPO]        (REPO defaults to this repository)
-#   Compiles together every .cs file of 002_alviVia/src at the FIRST commit (minus the repeats listed in EXCLUDE
+#   Compiles together the first-commit .cs files of 002_alviVia/src at their current paths (every tracked .cs file
+#   there but src/added/** and src/copies/**, as many as at the FIRST commit; minus the repeats listed in EXCLUDE
 #   below) and under src/copies/** (issue 6's cross-namespace copies), which go in only if they compile, plus every
 #   file now under 002_alviVia/src/added/** (issue 7's new classes), which must compile, with full diagnostics
 #   (method bodies too). Every file with an error is dropped (all pieces of a partial type go in or out together),
@@ -50,9 +51,17 @@ mkdir -p "$OUT"
 if [ ! -f "$TOOL/bin/fix002.dll" ] || [ -n "$(find "$TOOL" -maxdepth 1 -name "*.cs" -newer "$TOOL/bin/fix002.dll")" ]; then
   dotnet build "$TOOL/fix002.csproj" -c Release -o "$TOOL/bin" -v q -nologo >&2
 fi
+# The first-commit files at their current paths (renamed or moved ones too): what git tracks under src, less the
+# added classes and the copies; their number must stay that of the FIRST commit.
 FIRST=$(git -C "$REPO" rev-list --max-parents=0 HEAD | tail -1)
-git -C "$REPO" ls-tree -r --name-only "$FIRST" -- 002_alviVia/src | grep '\.cs$' | sed 's#^002_alviVia/##' \
-  | grep -vxF -f <(echo "$EXCLUDE" | cut -f1) > "$OUT/candidates.txt"
+git -C "$REPO" ls-files -- 002_alviVia/src | grep '\.cs$' | sed 's#^002_alviVia/##' | grep -v -e '^src/added/' -e '^src/copies/' \
+  > "$OUT/first.txt"
+nfirst=$(git -C "$REPO" ls-tree -r --name-only "$FIRST" -- 002_alviVia/src | grep -c '\.cs$')
+if [ "$(wc -l < "$OUT/first.txt")" -ne "$nfirst" ]; then
+  echo "fix002: $(wc -l < "$OUT/first.txt") .cs files under src outside src/added and src/copies, but the first commit has $nfirst: put new classes under src/added" >&2
+  exit 1
+fi
+grep -vxF -f <(echo "$EXCLUDE" | cut -f1) "$OUT/first.txt" > "$OUT/candidates.txt"
 args=(--proj "$PROJ" --list "$OUT/candidates.txt" --refdir "$REFDIR" --props "$PROJ/FirstCommitFiles.props" --out "$OUT"
       --define TRACE --define DEBUG --define NETFRAMEWORK --define NET48)
 for r in $REFS; do args+=(--ref "$r"); done
