@@ -180,7 +180,7 @@ namespace alviVia {
 			}
 		}
 
-		// BuildUserMessage: its body is Jgi (JJw.6.cs)
+		// BuildUserMessage: its body is Jgi (JJw.UserMessage.cs)
 		private sealed partial class giq : Machine {
 			public AsyncTaskMethodBuilder Y;
 			public JJw hnf;

@@ -8,7 +8,7 @@ namespace alviVia {
 	/// component calls (log on and off, send a file, receive files, send an end-to-end response,
 	/// change direction, exchange a certificate, trusted certificates, the transfer streams) and
 	/// the steps the other pieces call (sending a command, sending a file's data, encoding it,
-	/// closing the connection). The pieces jbo.cs and JBo.2–.6 hold the settings, the actions (JK),
+	/// closing the connection). The pieces jbo.cs and JBo.*.cs hold the settings, the actions (JK),
 	/// the reply wait (EB), the packet reader (N) and the command handlers.
 	/// </summary>
 	internal sealed partial class JBo {

@@ -9,9 +9,9 @@ namespace alviVia {
 	/// The async OFTP server engine's session with one client (twin of the sync BtJ): its state,
 	/// the settings the server engine JMt reads and writes per connection, the actions a server
 	/// runs on it (lc: send a file, an end-to-end response, end the session, interrupt), the
-	/// command handlers JBv.2 dispatches to and the entry points of the handlers that
+	/// command handlers JBv.CommandDispatch.cs dispatches to and the entry points of the handlers that
 	/// pRg/pRh/pRJ/pRp/pRV/pRX/pUZ/pUm hold as state machines. The other pieces hold the packet
-	/// reader (N, JBv.4), the dispatch (Up, JBv.2), sending (lK, ld, Ur: JBv.3) and the events (OFTPSession.cs).
+	/// reader (N, JBv.Receiving.cs), the dispatch (Up, JBv.CommandDispatch.cs), sending (lK, ld, Ur: JBv.Sending.cs) and the events (OFTPSession.cs).
 	/// </summary>
 	internal sealed partial class JBv : Ku {
 		private JMt imw;

@@ -1,9 +1,9 @@
 namespace alviVia {
 	/// <summary>
-	/// The rest of Jix's async stream reader nx, the async twin of z (Jix.3.cs): it reads a stream to
+	/// The rest of Jix's async stream reader nx, the async twin of z (Jix.EncodeAndEvents.cs): it reads a stream to
 	/// its end in 128 KB chunks into a buffer, and an IOException becomes error 115. Its state machine
 	/// pOe is written out in ipworksedi22csl.cs; this piece holds the fields its MoveNext uses and the
-	/// method that starts it. Jix.6.cs and Jix.8.cs await nx. It becomes Jix.nx.cs when the Jix pieces
+	/// method that starts it. Jix.VerifyAsync.cs and Jix.EncodeAsync.cs await nx. It becomes Jix.nx.cs when the Jix pieces
 	/// come into the build (they wait for Jig, which waits for JNw).
 	/// </summary>
 	internal sealed partial class Jix {
