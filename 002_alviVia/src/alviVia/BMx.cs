@@ -1527,7 +1527,7 @@ namespace alviVia {
       return (children != null && children.Count > 0);
     }
   }
-  // Moved here from alviVia.9.cs (issue 7): BMx's config parser, kept beside BMx so BMx builds without that file.
+  // Moved here from alviVia.CryptoHelpersAndCipherBase.cs (issue 7): BMx's config parser, kept beside BMx so BMx builds without that file.
     /* SAX event class for Config */
     internal sealed class BMt : eix {
         private BMx target;

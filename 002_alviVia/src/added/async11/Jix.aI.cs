@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 namespace alviVia {
 	/// <summary>
 	/// The members of the async OpenPGP engine Jix that its callers use and no piece holds, each the
-	/// async twin of a sync member beside it: aI signs (alviVia.2.cs, InternalSignAsync; twin of al),
+	/// async twin of a sync member beside it: aI signs (alviVia.GisbPgpAndRnifParts.cs, InternalSignAsync; twin of al),
 	/// P walks a decoded packet list (Jix.VerifyAsync.cs; twin of k in Jix.DecodeAndStreamEncode.cs), n checks a clear-signed text
 	/// held in memory (Jix.VerifyAsync.cs; twin of w), o checks one signature against the hash of its
 	/// algorithm (Jix.DecodeAsync.cs, Jix.VerifyAsync.cs; twin of a), and t ends a progress report (lp, Jix.EncodeAndEvents.cs).

@@ -2,7 +2,7 @@ namespace alviVia
 {
     /// <summary>
     /// Base of the sync EDI readers (Bgw), writers (Bgi) and translators (Bgt), under the names
-    /// they call it by. The work is EdiTranslatorBase's (first commit, alviVia.11.cs: the same class
+    /// they call it by. The work is EdiTranslatorBase's (first commit, alviVia.EdiTranslatorBaseAndMessageParts.cs: the same class
     /// under descriptive names): the EDI standard and its parser, the schema set and format, schema
     /// validation, and the X12/JSON options. The virtual steps the derived engines override (xI,
     /// xe, xl, xy, y) are the ones EdiTranslatorBase's own calls go through, so an override sees
