@@ -1,4 +1,4 @@
-// Copied (issue 6) from src/nsoftware/async/IPWorksEDI/Imap.6.cs: the sync public namespace uses MllpclientLogEventArgs but lacked it.
+// Copied (issue 6) from src/nsoftware/async/IPWorksEDI/Imap.SubscriptionsLicenceAndMllpclientTypes.cs: the sync public namespace uses MllpclientLogEventArgs but lacked it.
 using System;
 using System.ComponentModel;
 using System.Text;

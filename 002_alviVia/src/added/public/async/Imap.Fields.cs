@@ -2,9 +2,9 @@ using System;
 
 namespace nsoftware.async.IPWorksEDI {
 	/// <summary>
-	/// The names the pieces of the async Imap read (Imap.2.cs .. Imap.6.cs) for what Imap.cs declares
+	/// The names the pieces of the async Imap read (src/nsoftware/async/IPWorksEDI/Imap.*.cs) for what Imap.cs declares
 	/// under others: the engine (obj, the imapi field), the handlers of OnMessagePart (qtp) and
-	/// OnError (qtj); and the handler fields of the events Imap.2.cs declares with accessors.
+	/// OnError (qtj); and the handler fields of the events Imap.EventsAndProperties.cs declares with accessors.
 	/// </summary>
 	public partial class Imap {
 		private alviVia.Sa obj {

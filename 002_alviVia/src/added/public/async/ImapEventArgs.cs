@@ -1,7 +1,7 @@
 using System;
 
 namespace nsoftware.async.IPWorksEDI {
-  // Event arguments of the Imap component (Imap.2.cs, Imap.cs): the component fills the fields
+  // Event arguments of the Imap component (Imap.EventsAndProperties.cs, Imap.cs): the component fills the fields
   // before it raises the event and reads back the ones a handler may set.
   public class ImapConnectionStatusEventArgs : EventArgs {
     internal string Charset = null;
