@@ -35,7 +35,7 @@ REFS="mscorlib System System.Core System.Xml System.Data System.Drawing System.W
 EXCLUDE="src/nsoftware/IPWorksEDI/IPWorksEDICargotranslator.cs	repeats CargotranslatorErrorEventArgs.cs, CargotranslatorResolveSchemaEventArgs.cs, IPWorksEDICargotranslatorException.cs
 src/nsoftware/IPWorksEDI/CargovalidatorEventArgs.cs	repeats CargovalidatorErrorEventArgs.cs, CargovalidatorResolveSchemaEventArgs.cs
 src/nsoftware/async/SynoVel/Imap.cs	a piece of the async Imap under another namespace that repeats ten of its methods, FetchMessageInfo to MoveToMailbox, in the descriptive dialect; the async Imap pieces hold them all
-src/alviVia/Jbv.cs	a first piece of the async OFTP session JBv whose session loop and packet handlers are written against about 80 members and nine enums that no file declares; they repeat, in another form, the session that the JBv.*.cs pieces, OFTPSession.cs and the pR*/pU* state machines implement, and its N and W overrides clash with JBv.Receiving.cs's packet reader and close handler. The constructor and settings it holds are built once in src/added/async-oftp/JBv.cs
+src/alviVia/Jbv.cs	a first piece of the async OFTP session JBv whose session loop and packet handlers are written against about 80 members and nine enums that no file declares; they repeat, in another form, the session that the JBv.*.cs pieces and the pR*/pU* state machines implement, and its N and W overrides clash with JBv.Receiving.cs's packet reader and close handler. The constructor and settings it holds are built once in src/added/async-oftp/JBv.cs
 src/alviVia/pRU.cs	the compiler state machine of JBv.Receiving.cs's w (the received file's decoding) with its fields only, no MoveNext: a repeat of a method built once in JBv.Receiving.cs
 src/alviVia/JLa.cs	a piece of the async XML encryption engine whose main piece is not in the first commit (its fields jvc..jvi, G, d, e, h, w, B, D, H, W, J, f, its listener v, and its decryptor JLf are declared nowhere); as written it cannot compile in C# even beside one: it uses w both as a field (this.w = new Joe(), this.w.w()) and as its base JLx's method (this.w(), this.w(0, 100, 0, 0)), which only IL allows. Nothing creates JLa (neither tree has an XML encryption component; the AS4 messages are encrypted by JwP and BxM)"
 
@@ -43,7 +43,7 @@ src/alviVia/JLa.cs	a piece of the async XML encryption engine whose main piece i
 # ones, and the ValidationErrorDetail/GISBElement/EDIElement wrappers, were pointed at their obfuscated siblings in
 # issue 6): grouped apart in OUT_OF_BUILD.md.
 DIALECT="nsoftware/IPWorksEDI/Ftp.cs
-nsoftware/IPWorksEDI/Http.cs
+alviVia/hi.PlatformHttp.cs
 nsoftware/async/IPWorksEDI/As4client.cs
 nsoftware/async/IPWorksEDI/DirEntry.cs
 nsoftware/async/IPWorksEDI/DirEntryList.cs"

@@ -9,7 +9,7 @@ namespace alviVia
 {
     /// <summary>
     /// What the request path of the async HTTP client (hi) stands on besides its socket code: DoDataHandlingAsync
-    /// (src/nsoftware/IPWorksEDI/Http.cs, its descriptive names joined to hi's) sends each request, and with the
+    /// (src/alviVia/hi.PlatformHttp.cs, its descriptive names joined to hi's) sends each request, and with the
     /// UsePlatformHTTPClient setting on, DoPlatformHttpMethod sends it through the platform's HttpWebRequest
     /// instead of hi's own connection: the same request head (gd), body (the post data, upload stream or
     /// attachment file), timeout, redirect and cookie settings, and the reply (status line, header block, body)

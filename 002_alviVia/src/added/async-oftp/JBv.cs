@@ -11,7 +11,7 @@ namespace alviVia {
 	/// runs on it (lc: send a file, an end-to-end response, end the session, interrupt), the
 	/// command handlers JBv.CommandDispatch.cs dispatches to and the entry points of the handlers that
 	/// pRg/pRh/pRJ/pRp/pRV/pRX/pUZ/pUm hold as state machines. The other pieces hold the packet
-	/// reader (N, JBv.Receiving.cs), the dispatch (Up, JBv.CommandDispatch.cs), sending (lK, ld, Ur: JBv.Sending.cs) and the events (OFTPSession.cs).
+	/// reader (N, JBv.Receiving.cs), the dispatch (Up, JBv.CommandDispatch.cs), sending (lK, ld, Ur: JBv.Sending.cs) and the events (JBv.EventsAndTransfers.cs).
 	/// </summary>
 	internal sealed partial class JBv : Ku {
 		private JMt imw;
