@@ -2,7 +2,8 @@
 # fix002.sh - fixed-point compile of 002_alviVia. Re-runnable; takes 10-40 seconds.
 #
 # Usage:  002_alviVia/tools/fix002.sh [--dry] [--copies] [REPO]        (REPO defaults to this repository)
-#   Compiles together every .cs file of 002_alviVia/src at the FIRST commit (minus the repeats listed in EXCLUDE
+#   Compiles together the first-commit .cs files of 002_alviVia/src at their current paths (every tracked .cs file
+#   there but src/added/** and src/copies/**, as many as at the FIRST commit; minus the repeats listed in EXCLUDE
 #   below) and under src/copies/** (the cross-namespace copies), which go in only if they compile, plus every
 #   file now under 002_alviVia/src/added/** (classes the first commit uses but lacks), which must compile, with full diagnostics
 #   (method bodies too). Every file with an error is dropped (all pieces of a partial type go in or out together),
@@ -34,15 +35,15 @@ REFS="mscorlib System System.Core System.Xml System.Data System.Drawing System.W
 EXCLUDE="src/nsoftware/IPWorksEDI/IPWorksEDICargotranslator.cs	repeats CargotranslatorErrorEventArgs.cs, CargotranslatorResolveSchemaEventArgs.cs, IPWorksEDICargotranslatorException.cs
 src/nsoftware/IPWorksEDI/CargovalidatorEventArgs.cs	repeats CargovalidatorErrorEventArgs.cs, CargovalidatorResolveSchemaEventArgs.cs
 src/nsoftware/async/SynoVel/Imap.cs	a piece of the async Imap under another namespace that repeats ten of its methods, FetchMessageInfo to MoveToMailbox, in the descriptive dialect; the async Imap pieces hold them all
-src/alviVia/Jbv.cs	a first piece of the async OFTP session JBv whose session loop and packet handlers are written against about 80 members and nine enums that no file declares; they repeat, in another form, the session that JBv.2-.4.cs, OFTPSession.cs and the pR*/pU* state machines implement, and its N and W overrides clash with JBv.4's packet reader and close handler. The constructor and settings it holds are built once in src/added/async-oftp/JBv.cs
-src/alviVia/pRU.cs	the compiler state machine of JBv.4's w (the received file's decoding) with its fields only, no MoveNext: a repeat of a method built once in JBv.4.cs
+src/alviVia/Jbv.cs	a first piece of the async OFTP session JBv whose session loop and packet handlers are written against about 80 members and nine enums that no file declares; they repeat, in another form, the session that the JBv.*.cs pieces and the pR*/pU* state machines implement, and its N and W overrides clash with JBv.Receiving.cs's packet reader and close handler. The constructor and settings it holds are built once in src/added/async-oftp/JBv.cs
+src/alviVia/pRU.cs	the compiler state machine of JBv.Receiving.cs's w (the received file's decoding) with its fields only, no MoveNext: a repeat of a method built once in JBv.Receiving.cs
 src/alviVia/JLa.cs	a piece of the async XML encryption engine whose main piece is not in the first commit (its fields jvc..jvi, G, d, e, h, w, B, D, H, W, J, f, its listener v, and its decryptor JLf are declared nowhere); as written it cannot compile in C# even beside one: it uses w both as a field (this.w = new Joe(), this.w.w()) and as its base JLx's method (this.w(), this.w(0, 100, 0, 0)), which only IL allows. Nothing creates JLa (neither tree has an XML encryption component; the AS4 messages are encrypted by JwP and BxM)"
 
 # Public files still written in the descriptive dialect (the EDI reader/validator/translator/writer ones, and the
 # ValidationErrorDetail/GISBElement/EDIElement wrappers, were pointed at their obfuscated siblings): grouped apart in
 # OUT_OF_BUILD.md.
 DIALECT="nsoftware/IPWorksEDI/Ftp.cs
-nsoftware/IPWorksEDI/Http.cs
+alviVia/hi.PlatformHttp.cs
 nsoftware/async/IPWorksEDI/As4client.cs
 nsoftware/async/IPWorksEDI/DirEntry.cs
 nsoftware/async/IPWorksEDI/DirEntryList.cs"
@@ -50,9 +51,17 @@ mkdir -p "$OUT"
 if [ ! -f "$TOOL/bin/fix002.dll" ] || [ -n "$(find "$TOOL" -maxdepth 1 -name "*.cs" -newer "$TOOL/bin/fix002.dll")" ]; then
   dotnet build "$TOOL/fix002.csproj" -c Release -o "$TOOL/bin" -v q -nologo >&2
 fi
+# The first-commit files at their current paths (renamed or moved ones too): what git tracks under src, less the
+# added classes and the copies; their number must stay that of the FIRST commit.
 FIRST=$(git -C "$REPO" rev-list --max-parents=0 HEAD | tail -1)
-git -C "$REPO" ls-tree -r --name-only "$FIRST" -- 002_alviVia/src | grep '\.cs$' | sed 's#^002_alviVia/##' \
-  | grep -vxF -f <(echo "$EXCLUDE" | cut -f1) > "$OUT/candidates.txt"
+git -C "$REPO" ls-files -- 002_alviVia/src | grep '\.cs$' | sed 's#^002_alviVia/##' | grep -v -e '^src/added/' -e '^src/copies/' \
+  > "$OUT/first.txt"
+nfirst=$(git -C "$REPO" ls-tree -r --name-only "$FIRST" -- 002_alviVia/src | grep -c '\.cs$')
+if [ "$(wc -l < "$OUT/first.txt")" -ne "$nfirst" ]; then
+  echo "fix002: $(wc -l < "$OUT/first.txt") .cs files under src outside src/added and src/copies, but the first commit has $nfirst: put new classes under src/added" >&2
+  exit 1
+fi
+grep -vxF -f <(echo "$EXCLUDE" | cut -f1) "$OUT/first.txt" > "$OUT/candidates.txt"
 args=(--proj "$PROJ" --list "$OUT/candidates.txt" --refdir "$REFDIR" --props "$PROJ/FirstCommitFiles.props" --out "$OUT"
       --define TRACE --define DEBUG --define NETFRAMEWORK --define NET48)
 for r in $REFS; do args+=(--ref "$r"); done
