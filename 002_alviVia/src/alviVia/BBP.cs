@@ -75,7 +75,7 @@ namespace alviVia {
 
 				// If an encrypted session key is present, decrypt it with the derived key.
 				if (!(this.n() == null || S() <= 0)) {
-					eJf cipher = BBJ.j((int)algorithm, key.Or(), new byte[BBJ.E((int)algorithm) / 8], true, System.Security.Cryptography.CipherMode.CFB, System.Security.Cryptography.PaddingMode.None);
+					eJf cipher = BBJ.j(algorithm, key.Or(), new byte[BBJ.E(algorithm) / 8], true, System.Security.Cryptography.CipherMode.CFB, System.Security.Cryptography.PaddingMode.None);
 					key.S(cipher.D(this.n(), 0, S(), true));
 				}
 			}

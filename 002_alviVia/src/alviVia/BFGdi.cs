@@ -757,9 +757,9 @@ internal sealed class BBv : BBY, BBr {
     BBa processor = new BBa(this, new object());
     kFd.Add(processor);
     BBa added = (BBa)kFd[kFd.Count-1];
-    ((BBq)added).w((BBr)this);
+    added.w(this);
     added.S(k());
-    ((BBq)added).X(kFd.Count-1);
+    added.X(kFd.Count-1);
     added.B(false);
     added.u(source);
     added.P(ParseMethod(method));

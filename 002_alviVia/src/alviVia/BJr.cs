@@ -116,7 +116,7 @@ internal class BJr : BJx{
         break;
       case 6:
         v.M("Time(seconds): ");
-        v.g((long)j());
+        v.g(j());
         break;
       case 3:
         v.M("KeyId: ");

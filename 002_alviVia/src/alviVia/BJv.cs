@@ -506,7 +506,7 @@ internal sealed class BJv : BJx{
       allowedTypes[3]=19;
       // User ids are hashed with 0xB4 and a 4-byte length in version 4 only; version 3 hashes the
       // raw bytes.
-      header[0]=unchecked((byte)(int)0xB4);
+      header[0]=unchecked((byte)0xB4);
       CheckSignatureType(allowedTypes,4);
       if (k()==4)
       {
@@ -529,7 +529,7 @@ internal sealed class BJv : BJx{
       // primary key.
       if ((g()==24)||(g()==25)||(g()==40))
       {
-        header[0]=unchecked((byte)(int)0x99);
+        header[0]=unchecked((byte)0x99);
         BJY subkey=(BJY)target;
         BBJ.E(hash,header,1);
         buffer.k();
@@ -718,7 +718,7 @@ internal sealed class BJv : BJx{
       // 300 becomes 0xC0 0x6C.
       if (size>8383)
       {
-        data.aa(unchecked((byte)(int)0xff));
+        data.aa(unchecked((byte)0xff));
         BBJ.H(data,size,4);
       }
       else if (size>=192)
@@ -733,7 +733,7 @@ internal sealed class BJv : BJx{
       }
       byte typeByte=((byte)(subpacket.S()&0xff));
       // The critical flag is put back into the top bit of the type byte.
-      if (subpacket.a())typeByte|=unchecked((byte)(int)0x80);
+      if (subpacket.a())typeByte|=unchecked((byte)0x80);
       data.aa(typeByte);
       data.i(body.Y(),body.n());
     }

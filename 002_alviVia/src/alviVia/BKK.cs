@@ -56,7 +56,7 @@ namespace alviVia {
 				string[] parts = ewa.Uw(chars, ",");
 				for (int i = 0; i < parts.Length; i++)
 				{
-					codes.Add((object)(parts[i]).Trim());
+					codes.Add((parts[i]).Trim());
 				}
 			}
 		}

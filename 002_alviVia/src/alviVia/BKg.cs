@@ -491,7 +491,7 @@ namespace alviVia {
 			}
 			if (!parser.q(ch)) {
 				String after = parser.g(1);
-				delim.k((String)(ch.ToString()), after);
+				delim.k(ch.ToString(), after);
 				return delim;
 			}
 			return null;

@@ -59,7 +59,7 @@ namespace alviVia {
 			while (keys.MoveNext())
 			{
 				string name = (string)keys.Current;
-				global::alviVia.BKi set = (global::alviVia.BKi) global::alviVia.ewz.g((global::System.Collections.IDictionary)sets, (object)name);
+				global::alviVia.BKi set = (global::alviVia.BKi) global::alviVia.ewz.g(sets, name);
 				result[index++] = convertSet(set, schema);
 			}
 			// A schema with no sets is an error rather than an empty result.
@@ -74,8 +74,8 @@ namespace alviVia {
 			current_set = set;
 			global::alviVia.BKY result = new global::alviVia.BKY();
 			result.n(standardName(schema.F()));
-			result.F((string)set.R());
-			result.M((string)schema.t());
+			result.F(set.R());
+			result.M(schema.t());
 			string id = result.B() + "_" + result.D() + "_" + result.w();
 			result.j(id);
 			global::alviVia.Bha items = set.i();
@@ -160,7 +160,7 @@ namespace alviVia {
 		{
 			if (!(index < positions.Count))
 				return;
-			global::alviVia.BKw pos = (global::alviVia.BKw)(object)positions[index];
+			global::alviVia.BKw pos = (global::alviVia.BKw)positions[index];
 			// Later checks override earlier ones, so a 'M' or 'C' in the second field wins over
 			// the first field.
 			if (pos.pQ() == '#' || pos.pQ() == '-') {
@@ -216,9 +216,9 @@ namespace alviVia {
 			global::alviVia.Bha rules = codeset.E();
 			if (rules.Count == 0)
 				return;
-			string setName = (string)((current_set == null) ? ("") : (current_set.R()));
-			string segName = (string)((current_seq == null) ? ("") : (current_seq.S()));
-			int ordinal = (int)((current_seq == null) ? (0) : (current_seq.o()));
+			string setName = (current_set == null) ? ("") : (current_set.R());
+			string segName = (current_seq == null) ? ("") : (current_seq.S());
+			int ordinal = (current_seq == null) ? (0) : (current_seq.o());
 			for (int index = 0; index < rules.Count; index++)
 			{
 				global::alviVia.BNr rule = (global::alviVia.BNr)rules[index];
@@ -320,7 +320,7 @@ namespace alviVia {
 			multipler = eup;
 			global::alviVia.BNz def = schema.w(eup.g());
 			if (def == null)
-				throw BLw.nU((string)("Could not find composite " + eup.g()));
+				throw BLw.nU("Could not find composite " + eup.g());
 			global::alviVia.Bde composite = new global::alviVia.Bde();
 			composite.H(eup.g());
 			composite.t(eup.X());

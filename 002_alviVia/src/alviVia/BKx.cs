@@ -34,11 +34,11 @@ namespace alviVia {
 		}
 		public void n(global::alviVia.BKK delim)
 		{
-			delims.Add((object)delim);
+			delims.Add(delim);
 		}
 		public void S(string position)
 		{
-			positions.Add((object)position);
+			positions.Add(position);
 		}
 	}
 }

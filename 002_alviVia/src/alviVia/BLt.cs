@@ -215,7 +215,7 @@ namespace alviVia {
 
 		public override void QQ(BKY message, string tag, Bgd segment) {
 			segment.j(this.messageHeader);
-			this.messageHeader.E((BNf)message);
+			this.messageHeader.E(message);
 		}
 
 		public override void WG(BKY message, Bgd header, Bgd segment, int count) {

@@ -160,7 +160,7 @@ namespace alviVia {
         {
             if (a.Or())
             {
-                return ((exd)popClient).OE().ToString();
+                return popClient.OE().ToString();
             }
             popClient.Un(a.Op());
             smtpClient.Un(a.Op());
@@ -456,7 +456,7 @@ namespace alviVia {
 
     public etK ty() {
       if( this.popClient != null ) {
-        return ((exd) popClient).OM();
+        return popClient.OM();
       }
       else if( this.smtpClient != null )
         return smtpClient.OM();

@@ -18,7 +18,7 @@ namespace alviVia {
       this.parser.Gi( path );
       eig file = FindRootElement(schema); //Try to find the root element.
       schema.j(GetAttribute(file, "name"));
-      AddChildren( (BNf) schema, file );
+      AddChildren( schema, file );
       return schema;
     }
     public BKY C(BSi stream) {
@@ -28,7 +28,7 @@ namespace alviVia {
       BKY schema = new BKY();
       eig file = FindRootElement(schema); //Try to find the root element.
       schema.j(GetAttribute(file, "name"));
-      AddChildren( (BNf) schema, file );
+      AddChildren( schema, file );
       return schema;
     }
 

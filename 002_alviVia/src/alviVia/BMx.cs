@@ -918,7 +918,7 @@ namespace alviVia {
     }
     public static eig QW(String s1, Bha attribs, String s2) {
       // Builds a standalone node with no parent and an empty child list, holding the text s2.
-      eig node = new eig((eig)null, "", s1, "", s1, attribs, new Bha(), 0, 0);
+      eig node = new eig(null, "", s1, "", s1, attribs, new Bha(), 0, 0);
       node.k = s2;      
       return node;
     }

@@ -254,7 +254,7 @@ namespace alviVia {
     protected internal override string TO(ewq setting) {
       if (setting.S("AcceptAnyServerCert") || setting.S("AcceptAnySSLServerCert")) {
         if (setting.Or()) {
-          return ((exd) popClient).OE().ToString() ?? "";
+          return popClient.OE().ToString() ?? "";
         }
         popClient.Un(setting.Op());
         smtpClient.Un(setting.Op());
@@ -563,7 +563,7 @@ namespace alviVia {
 
     public etK lq() {
       if (this.popClient != null) {
-        return ((exd) this.popClient).OM();
+        return this.popClient.OM();
       }
       else if (this.smtpClient != null) {
         return this.smtpClient.OM();

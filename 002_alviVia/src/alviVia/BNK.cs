@@ -3,7 +3,7 @@ namespace alviVia {
 /// Wraps a stream and copies every byte read to a log under a fixed key.
 /// </summary>
 internal sealed class BNK: BSi {
-	public BNK(BSi b, Bdq c, string f): this(b, c, f, (string ) null, true) {
+	public BNK(BSi b, Bdq c, string f): this(b, c, f, null, true) {
 }
 
 	private string r = "";
@@ -47,7 +47,7 @@ internal sealed class BNK: BSi {
 	public override void vQ() {
 		// Closes the inner stream when asked, or always when it is another logging wrapper so the
 		// chain unwinds; close errors are ignored.
-		if (d || ( object) this.t is BNK) {
+		if (d || this.t is BNK) {
 			try {
 				this.t.vQ();
 			} catch (System.IO.IOException) {

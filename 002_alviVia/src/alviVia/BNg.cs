@@ -60,7 +60,7 @@ namespace alviVia
 		/// </summary>
 		public BNi M(string segName)
 		{
-			return (BNi)ewz.g((System.Collections.IDictionary)segments, (object)segName);
+			return (BNi)ewz.g(segments, segName);
 		}
 	}
 }

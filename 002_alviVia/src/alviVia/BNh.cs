@@ -34,7 +34,7 @@ internal sealed class BNh: BSi {
 	}
 
 	public override void vQ() {
-		if (I || ( object) G is BNK) {
+		if (I || G is BNK) {
 			try {
 				G.vQ();
 			} catch (System.IO.IOException) {

@@ -240,7 +240,7 @@ internal sealed class BNq: ede {
 			p = (BKC)( object)m ;
 		}
 		if (p != null) {
-			l.t(p, (BNJ) o);
+			l.t(p, o);
 			return o.S();
 		} else return 10000;
 	}

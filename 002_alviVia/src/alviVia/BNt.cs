@@ -30,7 +30,7 @@ namespace alviVia
 			}
 			catch (System.IO.IOException ex)
 			{
-				throw new ewr((System.Exception)ex);
+				throw new ewr(ex);
 			}
 		}
 
@@ -184,7 +184,7 @@ namespace alviVia
 				{
 					string qualDicKey = key;
 					qualDicKey = qualDicKey.Trim();
-					BNx cq = (BNx)ewz.g((System.Collections.IDictionary)qual, (object)qualDicKey);
+					BNx cq = (BNx)ewz.g(qual, qualDicKey);
 					if (cq == null)
 					{
 						throw new ewr(1044, "Invalid schema: Cannot find Qualifier \"" + qualDicKey + "\".");
@@ -301,7 +301,7 @@ namespace alviVia
 			dicParser.H(true);
 			dicParser.w(true);
 			dicParser.a(false);
-			LoadJson(dicParser, schemaDictFile, (BSi)null);
+			LoadJson(dicParser, schemaDictFile, null);
 			Hashtable qualifierMap = new Hashtable();
 			exK qq = dicParser.RR("/json/Qualifiers");
 			exK node = null;
@@ -311,7 +311,7 @@ namespace alviVia
 				while (node != null)
 				{
 					BNx cq = ParseQualifier(node);
-					ewz.Y((System.Collections.IDictionary)qualifierMap, (object)cq.Y(), (object)cq);
+					ewz.Y(qualifierMap, cq.Y(), cq);
 					node = node.V();
 				}
 			}
@@ -329,7 +329,7 @@ namespace alviVia
 				{
 					break;
 				}
-				ewz.Y((System.Collections.IDictionary)segmentMapDict, (object)seg.S(), (object)seg);
+				ewz.Y(segmentMapDict, seg.S(), seg);
 				node = node.V();
 			}
 
@@ -507,14 +507,14 @@ namespace alviVia
 			// the last one stored is the one kept.
 			if (dictionaryCache.ContainsKey(url))
 			{
-				return (Hashtable)ewz.g((System.Collections.IDictionary)dictionaryCache, (object)url);
+				return (Hashtable)ewz.g(dictionaryCache, url);
 			}
 			else
 			{
 				Hashtable dict = ParseDictionary(url);
 				lock (dictionaryCache)
 				{
-					ewz.Y((System.Collections.IDictionary)dictionaryCache, (object)url, (object)dict);
+					ewz.Y(dictionaryCache, url, dict);
 				}
 				return dict;
 			}

@@ -58,7 +58,7 @@ internal sealed class BNu: ede {
 				} else if (X(f)) {
 					L(f);
 				} else if (z(f)) {
-					S( f, ( BSi) null, zaw);
+					S( f, null, zaw);
 				} else {
 					D(f);
 				}
@@ -73,7 +73,7 @@ internal sealed class BNu: ede {
 			} else if (l == 5) {
 				L(f);
 			} else if (l == 6) {
-				S(f, ( BSi) null, zaw);
+				S(f, null, zaw);
 			} else {
 				throw new ewr(1044, "Invalid schema format.");
 			}
@@ -201,7 +201,7 @@ internal sealed class BNu: ede {
 		} else if (l == 4) {
 			throw new ewr(1044, "Schema format (BOTS) cannot be used with input stream.");
 		} else if (l == 6) {
-			S( (string) null, f, zaw);
+			S( null, f, zaw);
 		} else if (l == 5) {
 			throw new ewr(1044, "Schema format (Altova) cannot be used with input stream.");
 		} else {

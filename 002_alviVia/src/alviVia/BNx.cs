@@ -56,7 +56,7 @@ namespace alviVia
 			int size = R();
 			for (int n = 0; n < size; n++)
 			{
-				ewz.Y((System.Collections.IDictionary)result, values[n], descriptions[n]);
+				ewz.Y(result, values[n], descriptions[n]);
 			}
 			map = result;
 			return map;

@@ -35,7 +35,7 @@ return ;
 
 int index;
 for (index = 0; index < count; index++) {
-vK((int)data[offset + index]);
+vK(data[offset + index]);
 }
 }
 public override void vK(string text){

@@ -75,7 +75,7 @@ stream.vQ();
 }
 catch(System.IO.IOException ex){
 // An I/O failure is rethrown as error 132 with the original exception kept inside.
-throw new ewr((System.Exception)ex, 132, "Decompress data failed.");
+throw new ewr(ex, 132, "Decompress data failed.");
 }
 }
 /// <summary>
@@ -88,7 +88,7 @@ BSi compressor = null;
 try {
 switch (this.n()) {
 case 1:
-compressor = new erz((BSi)sink);
+compressor = new erz(sink);
 ((erz)compressor).S(compressionLevel);
 break;
 case 2:
@@ -110,7 +110,7 @@ byte[] result = sink.B();
 X(result, result.Length);
 }
 catch(System.IO.IOException ex){
-throw new ewr((System.Exception)ex, 133, "Decompress data failed.");
+throw new ewr(ex, 133, "Decompress data failed.");
 }
 }
 protected internal override void fc(){
@@ -121,10 +121,10 @@ if (d == null) {
 BPa source = new BPa(this);
 switch (this.n()) {
 case 1:
-d = new ezS((BSi)source);
+d = new ezS(source);
 break;
 case 2:
-d = new BPw((BSi)source);
+d = new BPw(source);
 break;
 case 3 :
 d = new ezC(source, new ezi(), 4096, 0, false);
@@ -151,7 +151,7 @@ d.vQ();
 }
 }
 catch(System.IO.IOException ex){
-throw new ewr((System.Exception)ex, 132, "Decompress data failed.");
+throw new ewr(ex, 132, "Decompress data failed.");
 }
 }
 protected internal override void fb(){
@@ -161,7 +161,7 @@ if (xra == null) {
 BPo sink = new BPo(this);
 switch (this.n()) {
 case 1:
-xra = new erz((BSi)sink);
+xra = new erz(sink);
 ((erz)xra).S(compressionLevel);
 break;
 case 2:
@@ -185,7 +185,7 @@ xra.WQ(xry, 0, G);
 G = 0;
 }
 catch(System.IO.IOException ex){
-throw new ewr((System.Exception)ex, 133, "Decompress data failed.");
+throw new ewr(ex, 133, "Decompress data failed.");
 }
 }
 protected internal override void fA(){
@@ -194,12 +194,12 @@ try {
 xra.vQ();
 }
 catch(System.IO.IOException ex){
-throw new ewr((System.Exception)ex, 133, "Decompress data failed.");
+throw new ewr(ex, 133, "Decompress data failed.");
 }
 }
 protected internal override void xs(edM output){
 // The algorithm takes one byte ahead of the body.
-BJx.w(output, (int)algorithm, 1);
+BJx.w(output, algorithm, 1);
 if (!this.fe()) {
 // A non-streamed packet with an empty body is refused with error 131.
 if (!(compressedData.n() > 0)) {

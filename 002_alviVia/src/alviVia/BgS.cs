@@ -199,7 +199,7 @@ internal sealed class BgS : etf, Bdo, BPN
 		{
 			if (setting.Or())
 			{
-				return ((etf)this).hT();
+				return this.hT();
 			}
 			else
 			{

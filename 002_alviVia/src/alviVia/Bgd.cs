@@ -603,7 +603,7 @@ internal sealed class Bgd:BdS
 	    {
 	      // Nested composite definitions recurse, passing the component's 1-based position as the
 	      // new element position.
-	      S(segment, results, (Bde)sComponent, i+1, (BdN)componentFound);
+	      S(segment, results, (Bde)sComponent, i+1, componentFound);
 	    } 
 	    else 
 	    {

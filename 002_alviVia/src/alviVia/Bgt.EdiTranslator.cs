@@ -58,7 +58,7 @@ namespace alviVia {
         owner = (BiJ)listener;
       }
       reader = new BiN(this);
-      reader.M((BNJ)this);
+      reader.M(this);
       writer = new Bgi(this, new object());
       currentSegment = null;
       closeStreamAfterTranslate = true;
@@ -500,7 +500,7 @@ namespace alviVia {
 
     public override void xe(string value) {
       base.xe(value);
-      ((BdL)writer).S(H());
+      writer.S(H());
       writer.xe(value);
     }
 
@@ -630,7 +630,7 @@ namespace alviVia {
 
     public override void xl(BSi stream) {
       base.xl(stream);
-      ((BdL)writer).S(H());
+      writer.S(H());
       writer.xy(Jx());
     }
 
@@ -1146,7 +1146,7 @@ namespace alviVia {
       writer.a(writerMode);
       writer.S(useSchemaId);
       writer.wd(true);
-      ((BdL)writer).j(0);
+      writer.j(0);
 
       reader.a(base.R());
       reader.C(allowShortIsa);

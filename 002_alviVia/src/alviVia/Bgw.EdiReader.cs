@@ -60,7 +60,7 @@ public Bgw(object component, object context) : base(context) {
                      }
 
                      parser = new BiN(this);
-                     parser.M((BNJ) this);
+                     parser.M(this);
 
                      // Defaults are set before xI so that xI passes the default whitespace setting
                      // to an XML format.

@@ -1128,7 +1128,7 @@ namespace alviVia {
           }
           else if (packet[0] != 83) //S
           {
-            throw new ewr(671, "Authentication failed: Incorrect response packet type (" + Bti.n((int) packet[0]) + ").");
+            throw new ewr(671, "Authentication failed: Incorrect response packet type (" + Bti.n(packet[0]) + ").");
           }
           else {
             //check challenge response
@@ -1262,7 +1262,7 @@ namespace alviVia {
       return (securityLevel != 0 && !(protocolVersion < 3));
     }
     private int GetSendSizeKB() {
-      if ((Object) base.I != null) {
+      if (base.I != null) {
         try {
           return base.I.vA() / 1024;
         }
@@ -1577,7 +1577,7 @@ namespace alviVia {
       finally {
         // Streams and the temporary processed file are closed only when the component owns the
         // streams, so a stream supplied by the host stays open.
-        if (input != null && ((exd)this).l) {
+        if (input != null && this.l) {
           try {
             input.vQ();
             if (L(processedFile) > 0)
@@ -1840,7 +1840,7 @@ namespace alviVia {
         if (protocolVersion == 3) {
           restartPosition = incomingStartFile.X();
           securityLevel = incomingStartFile.L();
-          compress = (int) incomingStartFile.EW() == 1;
+          compress = incomingStartFile.EW() == 1;
           signedReceipt = ewa.UT(incomingStartFile.H(), "Y");
           fileDescription = incomingStartFile.V(); //business doc description
         }
@@ -2179,7 +2179,7 @@ namespace alviVia {
           outputStream.vQ();
         }
         else {
-          if (base.f != null && ((exd)this).l) {
+          if (base.f != null && this.l) {
             base.f.vQ();
           }
         }
@@ -2371,7 +2371,7 @@ namespace alviVia {
           if (recipientAdditionalSigningCert != null) decoder.uK(recipientAdditionalSigningCert);
           if (recipientSigningCert != null) decoder.uK(recipientSigningCert);
           decoder.uG(false);
-          outputStream = new BtP(decoder, ((exd)this).l);
+          outputStream = new BtP(decoder, this.l);
         }
         if (outputStream == null && receivedFileName[0].Length > 0) {
           bytesReceived = 0;
@@ -2496,7 +2496,7 @@ namespace alviVia {
         outputStream = null;
       }
       else {
-        if (base.f != null && ((exd)this).l) {
+        if (base.f != null && this.l) {
           try {
             base.f.vQ();
           }

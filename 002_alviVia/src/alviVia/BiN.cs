@@ -903,7 +903,7 @@ namespace alviVia
 				bool match = false;
 				// The schema is searched again from its start, only to choose between two
 				// messages: the segment is out of order, or it is not defined at all.
-				BNq begin = new BNq((BNq)null, (BNf)schema, 0);
+				BNq begin = new BNq(null, schema, 0);
 				while (begin != null && !(match = begin.i(s)))
 				{
 					if (begin.C() || begin.a())
@@ -1022,10 +1022,10 @@ namespace alviVia
 			schemaPosition = null;
 			if (schema != null)
 			{
-				schemaPosition = new BNq((BNq)null, (BNf)schema, 0);
+				schemaPosition = new BNq(null, schema, 0);
 				if (!inTransaction && !format.pc())
 				{
-					lookupSegment.j((BKC)null);
+					lookupSegment.j(null);
 					lookupSegment.n(tmpKey);
 					this.ResolveSegmentSchema(lookupSegment);
 					elementParser.fT(lookupSegment.j());
@@ -1055,7 +1055,7 @@ namespace alviVia
 				}
 				else if (schemaPosition != null && format.pA() > 0)
 				{ // with Generate, when out of tag set context, resolve by tag name
-					lookupSegment.j((BKC)null);
+					lookupSegment.j(null);
 					lookupSegment.n(tag);
 					this.ResolveSegmentSchema(lookupSegment);
 					elementParser.fT(lookupSegment.j());

@@ -1044,7 +1044,7 @@ namespace alviVia {
          if (sendingFileDateTime.Length > 0)
             outgoingFile.n(sendingFileDateTime, protocolVersion);
          if (!(protocolVersion == 3)) {
-            outgoingFile.i((int) SendFileSizeKb() + 1);
+            outgoingFile.i(SendFileSizeKb() + 1);
             outgoingFile.C(restartPosition);
          } else {
             outgoingFile.i(SendFileSizeKb() + 1);
@@ -1801,7 +1801,7 @@ namespace alviVia {
                   decompressedFile = Bti.E(tempPath, targetFile + ".decompressed", vdz);
                   input = new BSS(currentFile);
                   output = new BSC(decompressedFile);
-                  eor decompressor = new eor((eaf) null, vdz, output);
+                  eor decompressor = new eor(null, vdz, output);
                   decompressor.TN(OU());
                   decompressor.t(false);
                   decompressor.uY(false);

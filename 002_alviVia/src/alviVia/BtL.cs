@@ -119,12 +119,12 @@ internal sealed class BtL
  /// </summary>
  public static void Y(string source, Bha certificates, string charset, int timeout)
   {
- if (((System.String)source == null) || (source.Trim().Length == 0))
+ if ((source == null) || (source.Trim().Length == 0))
   {
  return;
  }
 
- if (((System.String)charset == null) || (charset.Trim().Length == 0))
+ if ((charset == null) || (charset.Trim().Length == 0))
  charset = "ISO-8859-1";
 
  try
@@ -172,7 +172,7 @@ internal sealed class BtL
  /// </summary>
  public static string bl(string certificateData, int storeType, string subject, string tempDirectory, Object lockObject)
   {
- if (((System.String)subject == null) || (subject.Trim().Length == 0))
+ if ((subject == null) || (subject.Trim().Length == 0))
   {
  subject = "*";
  }

@@ -146,7 +146,7 @@ namespace alviVia{
 				throw new ewr(692, "No trusted certs are present. Call ImportTrustedCerts before calling this method.");
 			// Uses the certificate chosen by the connection, not the server-level certificate
 			// type.
-			etP localCert = ((BtJ)base.j((object)connectionId)).w();
+			etP localCert = ((BtJ)base.j(connectionId)).w();
 			if (localCert == null)
 				throw new ewr(689, "No recipient certificate specified. A valid certificate must be specified before calling this method.");
 			try {
@@ -287,11 +287,11 @@ namespace alviVia{
 		}
 
 		public void j(string connectionId, string value1, string value2, string value3) {
-			((BtJ)base.j((object)connectionId)).g(value1, value2, value3);
+			((BtJ)base.j(connectionId)).g(value1, value2, value3);
 		}
 
 		public void n(string connectionId) {
-			BtJ connection = (BtJ)base.j((object)connectionId);
+			BtJ connection = (BtJ)base.j(connectionId);
 			if (connection != null) {
 				connection.gJ();
 			}
@@ -314,11 +314,11 @@ namespace alviVia{
 		}
 
 		public void M(string connectionId) {
-			((BtJ)base.j((object)connectionId)).pk();
+			((BtJ)base.j(connectionId)).pk();
 		}
 
 		public void U(string connectionId, string value1, string value2, string value3, string value4, string value5, int number, string value6, string value7, string value8) {
-			((BtJ)base.j((object)connectionId)).B(value1, value2, value3, value4, value5, number, value6, value7, value8);
+			((BtJ)base.j(connectionId)).B(value1, value2, value3, value4, value5, number, value6, value7, value8);
 		}
 
 		/// <summary>
@@ -368,7 +368,7 @@ namespace alviVia{
 				} else {
 					// This branch does not check for a missing connection, unlike most of the
 					// per-connection settings below.
-					BtJ connection = (BtJ)base.j((object)setting.OG());
+					BtJ connection = (BtJ)base.j(setting.OG());
 					if (setting.Or()) {
 						return connection.go();
 					}
@@ -398,7 +398,7 @@ namespace alviVia{
 				// With a connection id the type is stored on that connection; an unknown id is
 				// ignored and returns an empty string.
 				if (setting.OG().Length > 0) {
-					BtJ connection = (BtJ)base.j((object)setting.OG());
+					BtJ connection = (BtJ)base.j(setting.OG());
 					if (connection != null) {
 						if (setting.Or()) return connection.o().ToString();
 						connection.o(setting.Oh());
@@ -410,22 +410,22 @@ namespace alviVia{
 					H(setting.Oh());
 				}
 			} else if (setting.S("CertificateStore") && !setting.Or()) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (connection != null) {
 					connection.n(setting.Of());
 				}
 			} else if (setting.S("CertificateStoreType") && !setting.Or()) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (connection != null) {
 					connection.S(setting.Oh());
 				}
 			} else if (setting.S("CertificatePassword") && !setting.Or()) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (connection != null) {
 					connection.B(setting.Of());
 				}
 			} else if (setting.S("CertificateSubject") && !setting.Or()) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (connection != null) {
 					connection.Y(setting.Of());
 				}
@@ -455,10 +455,10 @@ namespace alviVia{
 				}
 				virtualFileDateFormat = setting.Of();
 			} else if (setting.S("ReceivedFileDescription") && setting.Or()) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				return connection == null ? "" : connection.R().V();
 			} else if (setting.S("ReceivedFileEncryptionAlg") && setting.Or()) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				// Returns "0" when the connection is unknown, where the other read-only values
 				// return an empty string.
 				return connection != null ? connection.R().n().ToString() : "0";
@@ -472,61 +472,61 @@ namespace alviVia{
 				if (setting.Or()) return disconnectAfterEndSession ? "True" : "False";
 				disconnectAfterEndSession = setting.Op();
 			} else if (setting.S("ExchangeBufferSize")) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (connection != null) {
 					if (setting.Or()) return connection.q().P().ToString();
 					connection.q().w(setting.Oh());
 				}
 			} else if (setting.S("CreditCount")) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (connection != null) {
 					if (setting.Or()) return connection.ga().ToString();
 					connection.ou(setting.Oh());
 				}
 			} else if (setting.S("ConnectionType")) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (connection != null) {
 					if (setting.Or()) return connection.q().F().ToString();
 					connection.q().M(setting.Oh());
 				}
 			} else if (setting.S("ReceivedConnectionType")) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (connection != null) {
 					if (setting.Or()) return connection.C().F().ToString();
 					connection.C().M(setting.Oh());
 				}
 			} else if (setting.S("FileDescription")) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (connection != null) {
 					if (setting.Or()) return connection.F();
 					connection.D(setting.Of());
 				}
 			} else if (setting.S("ServerSFIDCode")) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (connection != null) {
 					if (setting.Or()) return connection.gm();
 					connection.oT(setting.Of());
 				}
 			} else if (setting.S("ServerSSIDCode")) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (connection != null) {
 					if (setting.Or()) return connection.ge();
 					connection.oB(setting.Of());
 				}
 			} else if (setting.S("ServerPassword")) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (connection != null) {
 					if (setting.Or()) return connection.gC();
 					connection.oS(setting.Of());
 				}
 			} else if (setting.S("SendingFileDateTime")) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (connection != null) {
 					if (setting.Or()) return connection.TO("SendingFileDateTime");
 					connection.TO("SendingFileDateTime=" + setting.Of());
 				}
 			} else if (setting.S("ReceivedFileDateTime") && setting.Or()) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (connection != null) {
 					return connection.TO("ReceivedFileDateTime");
 				}
@@ -542,7 +542,7 @@ namespace alviVia{
 				}
 				return "";
 			} else if (setting.S("CDAfterSendEndResponse")) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (connection != null) {
 					if (setting.Or()) return connection.gb().ToString();
 					connection.ow(setting.Op());
@@ -550,13 +550,13 @@ namespace alviVia{
 			} else if (setting.S("ChangeDirection") && setting.Or()) {
 				n(setting.OG());
 			} else if (setting.S("AllowRetry")) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (connection != null) {
 					if (setting.Or()) return connection.gd().ToString();
 					connection.ox(setting.Op());
 				}
 			} else if (setting.S("Retry")) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (connection != null) {
 					if (setting.Or()) return connection.gR().ToString();
 					connection.ov(setting.Op());
@@ -574,14 +574,14 @@ namespace alviVia{
 					if (setting.Or()) return receivedFileNameFormat;
 					receivedFileNameFormat = setting.Of();
 				} else {
-					BtJ connection = (BtJ)base.j((object)setting.OG());
+					BtJ connection = (BtJ)base.j(setting.OG());
 					if (connection != null) {
 						if (setting.Or()) return connection.gw() ?? "";
 						connection.oD(setting.Of());
 					}
 				}
 			} else if (setting.S("ReceivedFileName") && setting.Or()) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				return connection == null ? "" : connection.gh();
 			} else if (setting.S("SendCDAfterEFPA")) {
 				// Returns "True"/"False" through bool.ToString, which matches the other boolean
@@ -589,13 +589,13 @@ namespace alviVia{
 				if (setting.Or()) return sendCdAfterEfpa.ToString();
 				sendCdAfterEfpa = setting.Op();
 			} else if (setting.S("OutgoingERPReasonCode")) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (setting.Or()) {
 					return connection != null ? connection.gL().ToString() : "";
 				}
 				if (connection != null) connection.oj(setting.Oh());
 			} else if (setting.S("OutgoingERPReasonText")) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (setting.Or()) {
 					return connection == null ? "" : connection.gZ();
 				}
@@ -611,7 +611,7 @@ namespace alviVia{
 				if (algorithm < 0 || algorithm > 2) throw new ewr(682, "Invalid receipt hash algorithm value. Valid values are 0 (SHA1), 1 (SHA256) and 2 (SHA512).");
 				defaultReceiptHashAlgorithm = algorithm;
 			} else if (setting.S("FileHashAlgorithm")) {
-				BtJ connection = (BtJ)base.j((object)setting.OG());
+				BtJ connection = (BtJ)base.j(setting.OG());
 				if (setting.Or()) {
 					return connection != null ? connection.u().ToString() : "";
 				}
@@ -657,7 +657,7 @@ namespace alviVia{
 				try {
 					while (keys.MoveNext()) {
 						string key = (string)keys.Current;
-						BtJ connection = (BtJ)ewz.g((IDictionary)gp(), (object)key);
+						BtJ connection = (BtJ)ewz.g(gp(), key);
 						connection.oG(tempPath);
 					}
 				} catch (Exception) {

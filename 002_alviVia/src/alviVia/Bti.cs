@@ -23,7 +23,7 @@ internal sealed class Bti
  /// </summary>
  public static string S(int code, string text)
   {
- if (((System.String)text != null) && text.Length>0)
+ if ((text != null) && text.Length>0)
  return text;
 
  switch (code)
@@ -85,7 +85,7 @@ internal sealed class Bti
  /// </summary>
  public static string a(string code)
   {
- if (((System.String)code==null) || code.Length==0)
+ if ((code==null) || code.Length==0)
   {
  code = "99";
  }

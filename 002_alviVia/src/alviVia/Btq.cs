@@ -464,7 +464,7 @@ using System;
 			// The list is always cleared first, so it holds at most one certificate.
 			smime.z().Clear();
 			if (c != null) {
-				smime.z().Add((object)c);
+				smime.z().Add(c);
 			}
 		}
 	
@@ -839,8 +839,8 @@ using System;
 	            + "\r\nContent-ID: " + contentCID, 3,
 	            ewa.Bh(serviceContent));
 	
-	        sysMsg.fd().Add((object)p1);
-	        sysMsg.fd().Add((object)p2);
+	        sysMsg.fd().Add(p1);
+	        sysMsg.fd().Add(p2);
 	
 	        string serviceHeaderID = "";
 	        string serviceKind = "";
@@ -860,14 +860,14 @@ using System;
 	        if (encryptionType == 2) {
 	            serviceHeaderID = headersCID;
 	            serviceKind = "Content-Description: This is the payload container.\r\n";
-	            domain.fd().Add((object)p4);
+	            domain.fd().Add(p4);
 	        }
 	        else {
 	            serviceHeaderID = contentCID;
 	            serviceKind = "Content-Description: This is the payload.\r\n";
-	            sysMsg.fd().Add((object)p4);
+	            sysMsg.fd().Add(p4);
 	        }
-	        domain.fd().Add((object)p6);
+	        domain.fd().Add(p6);
 	
 	        // all the attachments.
 	        for (int i = 0; i < attachments.Count; i++) {
@@ -883,7 +883,7 @@ using System;
 	            if (attachment.w().Length == 0 && attachment.UO().Length > 0) {
 	                attachment.R(attachment.UO(), true);
 	            }
-	            domain.fd().Add((object)attachment);
+	            domain.fd().Add(attachment);
 	        }
 	
 	        // The payload container needs its boundary set and must be finalized before its bytes
@@ -900,13 +900,13 @@ using System;
 				BSN outFile = new BSN();
 
 				smime.n(msgHead);
-	            smime.t((BSi)inFile);
-	            smime.w((BSi)outFile);
+	            smime.t(inFile);
+	            smime.w(outFile);
 	            smime.E(false, false, true, 0);
 	
 	            // add the mime part to the sysMsg.
 	            exv p = new exv(smime.R() + serviceKind, 3, outFile.B());
-	            sysMsg.fd().Add((object)p);
+	            sysMsg.fd().Add(p);
 	        }
 	        
 	        sysMsg.S("boundary-IPWRNIF-Msg");
@@ -926,20 +926,20 @@ using System;
 	            BSN outFile = new BSN();
 
 	            smime.n("Mime-Version: 1.0\r\nContent-Type: multipart/related;\r\n\ttype=\"application/xml\";\r\n\tboundary=\"boundary-IPWRNIF-Msg\"\r\n");
-	            smime.t((BSi)inFile);
-	            smime.w((BSi)outFile);
+	            smime.t(inFile);
+	            smime.w(outFile);
 	            smime.E(false, true, false, 0);
 	
 	            // The signature is captured right after signing so that a() reports the
 	            // value for the message just built.
 	            signature = smime.lj();
 	
-				httpMessage.fd().Add((object)new exv(smime.R()
+				httpMessage.fd().Add(new exv(smime.R()
 					+ "Content-Description: This is a Signed RosettaNet Business Message.\r\n", 3, outFile.B()));
 				httpMessage.o("Mime-Version: 1.0\r\nContent-Type: multipart/related; boundary=\"boundary-IPWRNIF-HTTP-Body\"; type=\"multipart/signed\"");
 			}
 	        else {
-				httpMessage.fd().Add((object)new exv("Mime-Version: 1.0\r\nContent-Type: multipart/related;\r\n\ttype=\"application/xml\";\r\n\t"
+				httpMessage.fd().Add(new exv("Mime-Version: 1.0\r\nContent-Type: multipart/related;\r\n\ttype=\"application/xml\";\r\n\t"
 					+ "boundary=\"boundary-IPWRNIF-Msg\"\r\nContent-Description: This is the RosettaNet Business Message.\r\n", 3, sysMsg.fO()));
 				httpMessage.o("Mime-Version: 1.0\r\nContent-Type: multipart/related; boundary=\"boundary-IPWRNIF-HTTP-Body\"; type=\"multipart/related\"");
 			}
@@ -980,8 +980,8 @@ using System;
 	            BSK inFile = new BSK(httpMessage.JP(0).ca());
 	            BSN outFile = new BSN();
 	
-	            smime.t((BSi)inFile);
-	            smime.w((BSi)outFile);
+	            smime.t(inFile);
+	            smime.w(outFile);
 	            
 	            // The signed wrapper is unwrapped in place, so the part read below is the signed
 	            // content rather than the signature envelope.
@@ -1058,8 +1058,8 @@ using System;
 	            BSK inFile = new BSK(responseBody.JP(fieldIndex).ca());
 	            BSN outFile = new BSN();
 	
-	            smime.t((BSi)inFile);
-	            smime.w((BSi)outFile);
+	            smime.t(inFile);
+	            smime.w(outFile);
 	            smime.H(true, false, requireEncryption, false);
 	
 	            // The decrypted payload replaces the response body.
@@ -1177,9 +1177,9 @@ using System;
 	
 	        exv p3 = new exv("Content-Type: Application/XML; RNSubType=\"service-content\"\r\nContent-Description: Service content of business message", 3, ewa.Bh(serviceContent));
 	
-	        partMsg.fd().Add((object)p1);
-	        partMsg.fd().Add((object)p2);
-	        partMsg.fd().Add((object)p3);
+	        partMsg.fd().Add(p1);
+	        partMsg.fd().Add(p2);
+	        partMsg.fd().Add(p3);
 	        
 	        partMsg.o("MIME-Version: 1.0\r\nContent-Type: Multipart/Related;\r\n\tboundary=\"boundary-IPWRNIF-Msg\";\r\n\t"
 				+ "type=\"Application/x-RosettaNet\"\r\nContent-Description: RosettaNet business message");
@@ -1298,9 +1298,9 @@ using System;
 			responseBody.S();
 			
 			smime.E();
-			k((etP)null);
+			k(null);
 			n(null);
-			D((etP)null);
+			D(null);
 			
 			preambleHeader.dc();
 			deliveryHeader.dc();
@@ -1326,7 +1326,7 @@ using System;
 		/// </summary>
 		protected internal override exv UT()
 		{
-			return new Btf(false, (exY)this);
+			return new Btf(false, this);
 		}
 	
 	}

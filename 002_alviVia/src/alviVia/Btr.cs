@@ -476,7 +476,7 @@ namespace alviVia
     public void Fw(BxJ newContent)
     {
 
-      if (content != null && !((object)content == (object)newContent))
+      if (content != null && !(content == newContent))
       {
 
         // content is no longer referenced - close and destroy it.

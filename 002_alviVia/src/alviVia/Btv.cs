@@ -769,7 +769,7 @@ namespace alviVia {
 			response.Fo();
 
 			if(this.mL()) {
-				BLw.P(this.z("POST"), includeHeaders, (BSi) null, this.hv(), postToFile);
+				BLw.P(this.z("POST"), includeHeaders, null, this.hv(), postToFile);
 			} else {
 				base.w(this.cj());
 

@@ -9,7 +9,7 @@ internal class DataStream {
  internal DataStream(System.IO.Stream source) {
   stream = source;
  }
- internal DataStream() : this((System.IO.Stream) new System.IO.MemoryStream()) {
+ internal DataStream() : this(new System.IO.MemoryStream()) {
  }
  /// <summary>
  /// The conversions map null to null both ways, so a null stays null across them.
@@ -122,9 +122,9 @@ internal sealed class MemoryDataStream : DataStream {
  internal static byte[] SharedBytes = null;
 }
 internal sealed class ByteArrayDataStream : DataStream {
- internal ByteArrayDataStream(byte[] data) : base((System.IO.Stream) new System.IO.MemoryStream(data)) {
+ internal ByteArrayDataStream(byte[] data) : base(new System.IO.MemoryStream(data)) {
  }
- internal ByteArrayDataStream(byte[] data, int offset, int count) : base((System.IO.Stream) new System.IO.MemoryStream(data, offset, count)) {
+ internal ByteArrayDataStream(byte[] data, int offset, int count) : base(new System.IO.MemoryStream(data, offset, count)) {
  }
 }
 /// <summary>

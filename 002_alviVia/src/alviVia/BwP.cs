@@ -296,7 +296,7 @@ namespace alviVia {
 			System.Collections.IEnumerator dw = ewz.j(props);
 			while (dw.MoveNext()) {
 				string key = (string) dw.Current;
-				string value = (string) ewz.g((System.Collections.IDictionary)props, (object)key);
+				string value = (string) ewz.g(props, key);
 				// Properties with an empty value are left out of the output, so setting a value to
 				// "" removes it from the saved file. Keys are written without encoding.
 				if (value != null && !value.Equals(""))
@@ -430,28 +430,28 @@ namespace alviVia {
 			ewz.Y(props, "Organization", aPartner);
 
 			// sets the default values.
-            if (ewz.g((System.Collections.IDictionary)props, (object)"RequestMDNSigned") == null)
+            if (ewz.g(props, "RequestMDNSigned") == null)
 				ewz.Y(props, "RequestMDNSigned", "true");
 
-			if (ewz.g((System.Collections.IDictionary)props, (object)"RequestMDNSynchronous") == null)
+			if (ewz.g(props, "RequestMDNSynchronous") == null)
 				ewz.Y(props, "RequestMDNSynchronous", "true");
 
-			if (ewz.g((System.Collections.IDictionary)props, (object)"RequestMDN") == null)
+			if (ewz.g(props, "RequestMDN") == null)
 				ewz.Y(props, "RequestMDN", "false");
 
-			if (ewz.g((System.Collections.IDictionary)props, (object)"RequireSign") == null)
+			if (ewz.g(props, "RequireSign") == null)
 				ewz.Y(props, "RequireSign", "false");
 
-			if (ewz.g((System.Collections.IDictionary)props, (object)"RequireEncrypt") == null)
+			if (ewz.g(props, "RequireEncrypt") == null)
 				ewz.Y(props, "RequireEncrypt", "false");
 
-			if (ewz.g((System.Collections.IDictionary)props, (object)"OptionSign") == null)
+			if (ewz.g(props, "OptionSign") == null)
 				ewz.Y(props, "OptionSign", "false");
 
-			if (ewz.g((System.Collections.IDictionary)props, (object)"OptionEncrypt") == null)
+			if (ewz.g(props, "OptionEncrypt") == null)
 				ewz.Y(props, "OptionEncrypt", "false");
 
-			if (ewz.g((System.Collections.IDictionary)props, (object)"OptionCompress") == null)
+			if (ewz.g(props, "OptionCompress") == null)
 				ewz.Y(props, "OptionCompress", "false");
 
 			// The folder layout is created only when the partner directory is new; saving an
@@ -688,7 +688,7 @@ namespace alviVia {
 		}
 
 		public string Bj() {
-			return (string) ewz.g((System.Collections.IDictionary)props, (object)"Email");
+			return (string) ewz.g(props, "Email");
 		}
 
 		public void ci(string s) {
@@ -696,7 +696,7 @@ namespace alviVia {
 		}
 
 		public string BN() {
-			return (string) ewz.g((System.Collections.IDictionary)props, (object)"AsyncMDNUrl");
+			return (string) ewz.g(props, "AsyncMDNUrl");
 		}
 
 		public void cE(string s) {
@@ -704,11 +704,11 @@ namespace alviVia {
 		}
 
 		public string BF() {
-			return (string) ewz.g((System.Collections.IDictionary)props, (object)"SSLCertPassword");
+			return (string) ewz.g(props, "SSLCertPassword");
 		}
 
 		public string Bc() {
-			return (string) ewz.g((System.Collections.IDictionary)props, (object)"Url");
+			return (string) ewz.g(props, "Url");
 		}
 
 		public void cS(string s) {
@@ -716,7 +716,7 @@ namespace alviVia {
 		}
 
 		public string Bm() {
-			return (string) ewz.g((System.Collections.IDictionary)props, (object)"Organization");
+			return (string) ewz.g(props, "Organization");
 		}
 
 		public void cj(string s) {
@@ -724,12 +724,12 @@ namespace alviVia {
 		}
 
 		public etP Bd() {
-			string storeType = (string) ewz.g((System.Collections.IDictionary)props, (object)"EncryptionCertStoreType");
-			string subject = (string) ewz.g((System.Collections.IDictionary)props, (object)"EncryptionCertSubject");
-			string enc = (string) ewz.g((System.Collections.IDictionary)props, (object)"EncryptionCert");
+			string storeType = (string) ewz.g(props, "EncryptionCertStoreType");
+			string subject = (string) ewz.g(props, "EncryptionCertSubject");
+			string enc = (string) ewz.g(props, "EncryptionCert");
 			if(enc == null)
 				return null;
-			string password = (string) ewz.g((System.Collections.IDictionary)props, (object)"EncryptionCertPassword");
+			string password = (string) ewz.g(props, "EncryptionCertPassword");
 			return CreateCertificate(storeType, enc, password, subject);
 		}
 
@@ -743,12 +743,12 @@ namespace alviVia {
 		}
 
 		public etP BP() {
-			string storeType = (string) ewz.g((System.Collections.IDictionary)props, (object)"SigningCertStoreType");
-			string subject = (string) ewz.g((System.Collections.IDictionary)props, (object)"SigningCertSubject");
-            string enc = (string) ewz.g((System.Collections.IDictionary)props, (object)"SigningCert");
+			string storeType = (string) ewz.g(props, "SigningCertStoreType");
+			string subject = (string) ewz.g(props, "SigningCertSubject");
+            string enc = (string) ewz.g(props, "SigningCert");
 			if (enc == null)
 				return null;
-			string password = (string) ewz.g((System.Collections.IDictionary)props, (object)"SigningCertPassword");
+			string password = (string) ewz.g(props, "SigningCertPassword");
 			return CreateCertificate(storeType, enc, password, subject);
 		}
 
@@ -761,12 +761,12 @@ namespace alviVia {
         }
 
 		public etP BK() {
-			string storeType = (string) ewz.g((System.Collections.IDictionary)props, (object)"SSLCertStoreType");
-			string subject = (string) ewz.g((System.Collections.IDictionary)props, (object)"SSLCertSubject");
-			string enc = (string) ewz.g((System.Collections.IDictionary)props, (object)"SSLCert");
+			string storeType = (string) ewz.g(props, "SSLCertStoreType");
+			string subject = (string) ewz.g(props, "SSLCertSubject");
+			string enc = (string) ewz.g(props, "SSLCert");
             if (enc == null)
 				return null;
-			string password = (string) ewz.g((System.Collections.IDictionary)props, (object)"SSLCertPassword");
+			string password = (string) ewz.g(props, "SSLCertPassword");
 			return CreateCertificate(storeType, enc, password, subject);
 		}
 
@@ -778,7 +778,7 @@ namespace alviVia {
 		}
 
 		public bool Bt() {
-			return booleanValue((string)ewz.g((System.Collections.IDictionary)props, (object)"OptionSign"));
+			return booleanValue((string)ewz.g(props, "OptionSign"));
 		}
 
 		public void cz(bool value) {
@@ -786,7 +786,7 @@ namespace alviVia {
 		}
 
 		public bool BI() {
-			return booleanValue((string)ewz.g((System.Collections.IDictionary)props, (object)"OptionEncrypt"));
+			return booleanValue((string)ewz.g(props, "OptionEncrypt"));
 		}
 
 		public void hv(bool value) {
@@ -794,7 +794,7 @@ namespace alviVia {
 		}
 
 		public bool Bs() {
-			return booleanValue((string)ewz.g((System.Collections.IDictionary)props, (object)"OptionCompress"));
+			return booleanValue((string)ewz.g(props, "OptionCompress"));
 		}
 
 		public void hc(bool value) {
@@ -802,7 +802,7 @@ namespace alviVia {
 		}
 
 		public bool Be() {
-			return booleanValue((string)ewz.g((System.Collections.IDictionary)props, (object)"RequireSign"));
+			return booleanValue((string)ewz.g(props, "RequireSign"));
 		}
 
 		public void hh(bool value) {
@@ -810,7 +810,7 @@ namespace alviVia {
 		}
 
 		public bool BW() {
-			return booleanValue((string)ewz.g((System.Collections.IDictionary)props, (object)"RequestMDN"));
+			return booleanValue((string)ewz.g(props, "RequestMDN"));
 		}
 
 		public void hn(bool value) {
@@ -818,7 +818,7 @@ namespace alviVia {
 		}
 
 		public bool Br() {
-			return booleanValue((string)ewz.g((System.Collections.IDictionary)props, (object)"RequireEncrypt"));
+			return booleanValue((string)ewz.g(props, "RequireEncrypt"));
 		}
 
 		public void hb(bool value) {
@@ -827,12 +827,12 @@ namespace alviVia {
 
 		public bool Bq() {
 			// Cause the default is 'true'
-			string current = (string)ewz.g((System.Collections.IDictionary)props, (object)"RequestMDNSigned");
+			string current = (string)ewz.g(props, "RequestMDNSigned");
 			// A missing or empty value counts as true, matching the default written by
 			// PutPartnerProfile.
 			if (current == null || current.Equals(""))
 				return true;
-			return booleanValue((string)ewz.g((System.Collections.IDictionary)props, (object)"RequestMDNSigned"));
+			return booleanValue((string)ewz.g(props, "RequestMDNSigned"));
 		}
 
 		public void hi(bool value) {
@@ -841,12 +841,12 @@ namespace alviVia {
 
 		public bool Bg() {
 			// Cause the default is 'true'
-			string current = (string)ewz.g((System.Collections.IDictionary)props, (object)"RequestMDNSynchronous");
+			string current = (string)ewz.g(props, "RequestMDNSynchronous");
 			// A missing or empty value counts as true, matching the default written by
 			// PutPartnerProfile.
 			if (current == null || current.Equals(""))
 				return true;
-			return booleanValue((string)ewz.g((System.Collections.IDictionary)props, (object)"RequestMDNSynchronous"));
+			return booleanValue((string)ewz.g(props, "RequestMDNSynchronous"));
 		}
 
 		public void hE(bool value) {
@@ -971,7 +971,7 @@ namespace alviVia {
 		}
 
 		public string hd(string s) {
-			return (string) ewz.g((System.Collections.IDictionary)props, (object)s);
+			return (string) ewz.g(props, s);
 		}
 
 		public void R(string key, string value) {
@@ -984,7 +984,7 @@ namespace alviVia {
 				System.Collections.IEnumerator dw = ewz.j(props);
 				while (dw.MoveNext()) {
 					string key = (string) dw.Current;
-					string value = (string) ewz.g((System.Collections.IDictionary)props, (object)key);
+					string value = (string) ewz.g(props, key);
 					eventTarget.FireProperty(key, value);
 				}
 			}

@@ -355,7 +355,7 @@ namespace alviVia
 			else if (aInfo.S("Timeout"))
 			{
 				if (aInfo.Or())
-					return ((egJ)ftpClient).B().ToString();
+					return ftpClient.B().ToString();
 				else
 					ftpClient.Tr(aInfo.Oh());
 			}
@@ -447,7 +447,7 @@ namespace alviVia
 
 		public int q()
 		{
-			return ((egJ)ftpClient).B();
+			return ftpClient.B();
 		}
 
 		public void Bc(int value)

@@ -71,7 +71,7 @@ namespace alviVia
 			else if (aInfo.S("Timeout"))
 			{
 				if (aInfo.Or())
-					return ((egJ)ftpClient).B().ToString();
+					return ftpClient.B().ToString();
 				else
 					ftpClient.Tr(aInfo.Oh());
 			}
@@ -489,7 +489,7 @@ namespace alviVia
 
 		public int aT()
 		{
-			return ((egJ)ftpClient).B();
+			return ftpClient.B();
 		}
 
 		public override void Tr(int aValue)

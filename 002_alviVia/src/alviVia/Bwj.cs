@@ -568,9 +568,9 @@ namespace alviVia
 			{
 				Bha certs = new Bha();
 				if (signerCert != null)
-					certs.Add((object)signerCert);
+					certs.Add(signerCert);
 				if (secondarySignerCert != null)
-					certs.Add((object)secondarySignerCert);
+					certs.Add(secondarySignerCert);
 				decoder.uD(certs);
 			}
 		}
@@ -861,7 +861,7 @@ namespace alviVia
 				foreach (string key in headers.AllKeys)
 				{
 					string value = headers.Get(key);
-					yak.Add((object)new etz(key, value));
+					yak.Add(new etz(key, value));
 				}
 			}
 			catch (Exception ex)
@@ -1487,7 +1487,7 @@ namespace alviVia
 											{
 												if (setting.Or())
 												{
-													return (((egJ)httpClient).B().ToString()) ?? "";
+													return (httpClient.B().ToString()) ?? "";
 												}
 												httpClient.Tr(setting.Oh());
 											}
@@ -1575,12 +1575,12 @@ namespace alviVia
 												// path.
 												if (caCert.StartsWith("+", System.StringComparison.Ordinal))
 												{
-													signerCACerts.Add((object)ewa.UM(caCert, 1));
+													signerCACerts.Add(ewa.UM(caCert, 1));
 												}
 												else
 												{
 													signerCACerts.Clear();
-													signerCACerts.Add((object)caCert);
+													signerCACerts.Add(caCert);
 												}
 											}
 											else
@@ -2388,9 +2388,9 @@ namespace alviVia
 		{
 			Bha certs = new Bha();
 			if (signerCert != null)
-				certs.Add((object)signerCert);
+				certs.Add(signerCert);
 			if (secondarySignerCert != null)
-				certs.Add((object)secondarySignerCert);
+				certs.Add(secondarySignerCert);
 			decoder.uD(certs);
 		}
 		/// <summary>
@@ -2400,7 +2400,7 @@ namespace alviVia
 		/// </summary>
 		private void decodeMessage(BSi payloadStream)
 		{
-			decoder = new eor((eaf)this, vdz, payloadStream, true, requireEncrypt, requireSign);
+			decoder = new eor(this, vdz, payloadStream, true, requireEncrypt, requireSign);
 			decoder.TN(OU());
 			string micAlg = micAlgorithm();
 			bool hasMic = !micAlg.Equals("");
@@ -2414,7 +2414,7 @@ namespace alviVia
 			decoder.V(decodeTempDirectory.Length > 0?decodeTempDirectory : incomingDirectory);
 			decoder.uo(normalizeMic);
 			decoder.ua(filenameSource);
-			decoder.H((eaC)(ci(BwJ.xyu)?xzg : null));
+			decoder.H(ci(BwJ.xyu)?xzg : null);
 			decoder.Y(acceptAnyHashAlgorithm);
 			decoder.u(requiredSignatureAlgorithms);
 			decoder.uV(processChunkedEncoding);
@@ -2504,20 +2504,20 @@ namespace alviVia
 						processingStatus |= 1;
 						if ((errorProcessingFlags & 1) == 0)
 						{
-							error = new ewr((Exception)ex, 712, "Unable to decrypt data: Missing data (check content-length).");
+							error = new ewr(ex, 712, "Unable to decrypt data: Missing data (check content-length).");
 						}
 					}
 					else
 					{
 						// Here the error is always raised, whatever errorProcessingFlags contains.
 						processingStatus |= 1;
-						error = new ewr((Exception)ex, 712, message);
+						error = new ewr(ex, 712, message);
 					}
 				}
 				else if (ex is eaN)
 				{
 					processingStatus |= 2;
-					error = new ewr((Exception)ex, 712, message);
+					error = new ewr(ex, 712, message);
 				}
 				else if (ex is eaK)
 				{
@@ -2526,7 +2526,7 @@ namespace alviVia
 						processingStatus |= 8;
 						if ((errorProcessingFlags & 8) == 0)
 						{
-							error = new ewr((Exception)ex, 731, "Unable to authenticate signature: " + message);
+							error = new ewr(ex, 731, "Unable to authenticate signature: " + message);
 						}
 					}
 					else if (code == 447)
@@ -2534,7 +2534,7 @@ namespace alviVia
 						processingStatus |= 4;
 						if ((errorProcessingFlags & 4) == 0)
 						{
-							error = new ewr((Exception)ex, 732, "Unable to verify content integrity: Missing data (check content-length).");
+							error = new ewr(ex, 732, "Unable to verify content integrity: Missing data (check content-length).");
 						}
 					}
 					else if (code == 304)
@@ -2542,7 +2542,7 @@ namespace alviVia
 						processingStatus |= 2048;
 						if ((errorProcessingFlags & 2048) == 0)
 						{
-							error = new ewr((Exception)ex, 304, "Unable to write incoming file: " + message);
+							error = new ewr(ex, 304, "Unable to write incoming file: " + message);
 						}
 					}
 					else
@@ -2550,7 +2550,7 @@ namespace alviVia
 						processingStatus |= 4;
 						if ((errorProcessingFlags & 4) == 0)
 						{
-							error = new ewr((Exception)ex, 732, "Unable to verify content integrity: " + message);
+							error = new ewr(ex, 732, "Unable to verify content integrity: " + message);
 						}
 					}
 				}
@@ -2561,7 +2561,7 @@ namespace alviVia
 				else
 				{
 					processingStatus |= 128;
-					error = new ewr((Exception)ex);
+					error = new ewr(ex);
 				}
 			}
 			// Encryption, compression and signature details are recorded even after a failed
@@ -3556,7 +3556,7 @@ namespace alviVia
 				BSi payloadLog = null;
 				if (ci(xyu))
 					payloadLog = new eaJ(null, xzg, ".dat");
-				eoS writer = new eoS(decodeTempDirectory.Length > 0?decodeTempDirectory : incomingDirectory, Nk(), false, payloadLog, ediData.C(), (eaf)this);
+				eoS writer = new eoS(decodeTempDirectory.Length > 0?decodeTempDirectory : incomingDirectory, Nk(), false, payloadLog, ediData.C(), this);
 				BLg hasher = null;
 				string micAlg = micAlgorithm();
 				// Plain payloads are hashed with sha1 when no MIC algorithm is set, so receipts
@@ -3565,7 +3565,7 @@ namespace alviVia
 					micAlg = "sha1";
 				try
 				{
-					hasher = new BLg(micAlg, (BSi)writer);
+					hasher = new BLg(micAlg, writer);
 					int read = 0;
 					byte[] buffer = new byte[4096];
 					while ((read = this.t.TJ(buffer)) > 0)
@@ -3606,12 +3606,12 @@ namespace alviVia
 			BSi payloadLog = null;
 			if (ci(xyu))
 				payloadLog = new eaJ(null, xzg, ".dat");
-			eoS writer = new eoS("", Nk(), false, payloadLog, (BSi)null, (eaf)this);
+			eoS writer = new eoS("", Nk(), false, payloadLog, null, this);
 			BLg hasher = null;
 			try
 			{
 				// The cert-exchange MIC is always SHA1, whatever was requested.
-				hasher = new BLg("SHA1", (BSi)writer);
+				hasher = new BLg("SHA1", writer);
 				int read = 0;
 				byte[] buffer = new byte[4096];
 				while ((read = input.TJ(buffer)) > 0)
@@ -3734,7 +3734,7 @@ namespace alviVia
 		/// </summary>
 		private bool appendMdnHeader(string name, BSL output, bool[] used)
 		{
-			int index = mdnHeaderNames.IndexOf((object)name);
+			int index = mdnHeaderNames.IndexOf(name);
 			if (!(index == - 1))
 			{
 				output.fx(name + ": " + (string)mdnHeaderValues[index] + "\r\n");
@@ -3775,7 +3775,7 @@ namespace alviVia
 			string requested = null;
 			if (!cb.Equals(""))
 			{
-				requested = Bww.E(cb, (string) null);
+				requested = Bww.E(cb, null);
 			}
 			if (xyw == 3)
 			{
@@ -4122,8 +4122,8 @@ namespace alviVia
 			}
 			mime = new exY(null, vdz);
 			mime.P(true);
-			mime.fd().Add((object)new exv("Content-Type: text/plain", ewa.BU(text)));
-			mime.fd().Add((object)new exv("Content-Type: message/disposition-notification", ewa.BU(report)));
+			mime.fd().Add(new exv("Content-Type: text/plain", ewa.BU(text)));
+			mime.fd().Add(new exv("Content-Type: message/disposition-notification", ewa.BU(report)));
 			mime.S("MDNBoundary");
 			mime.g();
 			contentTypeHeader = "Content-Type: multipart/report; report-type=disposition-notification; boundary=\"" + mime.ff() + "\"\r\n";
@@ -4209,7 +4209,7 @@ namespace alviVia
 					TT(new ewr(801, ewr.n(receiptEx)));
 				}
 			}
-			((ewY)this).i();
+			this.i();
 		}
 		private static etf createHttpClient(BwJ receiver, object config)
 		{
@@ -4251,7 +4251,7 @@ namespace alviVia
 					log = log + "[AS2Receiver, InSitu] Looking for " + from + "; this file from " + sender + " to " + recipient + ".\r\n";
 					if (from.IndexOf(sender, System.StringComparison.Ordinal) > - 1 && to.IndexOf(recipient, System.StringComparison.Ordinal) > - 1)
 					{
-						log = log + "[AS2Receiver, InSitu] Timestamp is " + file.LastWriteTime.ToString("r", (System.IFormatProvider) System.Globalization.DateTimeFormatInfo.InvariantInfo) + ".\r\n";
+						log = log + "[AS2Receiver, InSitu] Timestamp is " + file.LastWriteTime.ToString("r", System.Globalization.DateTimeFormatInfo.InvariantInfo) + ".\r\n";
 						long ticks = file.LastWriteTime.Ticks;
 						if (ticks > latest)
 						{
@@ -4314,7 +4314,7 @@ namespace alviVia
 			byte[] headerBytes = ewa.BU(Nk());
 			stream.Write(headerBytes, 0, headerBytes.Length);
 			stream.Write(ewY.U, 0, 2);
-			this.t = new BNh(this.t, (BSi)(System.IO.Stream) stream, closeInner);
+			this.t = new BNh(this.t, (BSi)stream, closeInner);
 		}
 		private void writeInSituParseReport(ewr error)
 		{
@@ -4338,7 +4338,7 @@ namespace alviVia
 				succeeded = error == null;
 				// Step 0 of the plan is the payload. Its data is written to ".wip" first and then
 				// renamed, so readers never see a part-written ".uld".
-				if (shouldWrite((BKv)(BKr)plan.s[0], succeeded))
+				if (shouldWrite((BKr)plan.s[0], succeeded))
 				{
 					string payloadPath = dir + ((BKr) plan.s[0]).zcb + ".uld";
 					string workPath = dir + ((BKr) plan.s[0]).zcb + ".wip";
@@ -4363,7 +4363,7 @@ namespace alviVia
 					for (int index = 1; index < plan.s.Count; index++)
 					{
 						BKr attachmentStep = (BKr)plan.s[index];
-						if (shouldWrite((BKv) attachmentStep, succeeded))
+						if (shouldWrite(attachmentStep, succeeded))
 						{
 							string attachmentPath = dir + attachmentStep.zcb + ".uld";
 							File.Move(((Bdx)mimeParser.fd().n(index - 1)).cj(), attachmentPath);

@@ -125,7 +125,7 @@ namespace alviVia {
             }
 
             ybt = new Bdq(this);
-            mimeBuilder = new exY((eau)null, am);
+            mimeBuilder = new exY(null, am);
             this.r = new eoa(am);
             this.NewMessageId();
             fU();
@@ -473,8 +473,8 @@ namespace alviVia {
                 Bha certs = new Bha();
 
                 if (ybx != null || rolloverReceiptSignerCert != null) {
-                    if (ybx != null) certs.Add((System.Object)ybx);
-                    if (rolloverReceiptSignerCert != null) certs.Add((System.Object)rolloverReceiptSignerCert);
+                    if (ybx != null) certs.Add(ybx);
+                    if (rolloverReceiptSignerCert != null) certs.Add(rolloverReceiptSignerCert);
                 }
                 else if (r.w().Count > 0) {
                     certs.Add(r.w()[0]);
@@ -802,7 +802,7 @@ namespace alviVia {
         public override void FireSSLStatus(string eStr) {
             base.FireSSLStatus(eStr);
 
-            if (A != null && (object)ewz.M() == (object)A) {
+            if (A != null && ewz.M() == A) {
                 if (US(H) && eStr.Contains("Negotiated SSL parameters")) {
                     int ssl_result = eStr.IndexOf("Negotiated SSL parameters", System.StringComparison.Ordinal);
                     eStr = ewa.UM(eStr, ssl_result);
@@ -1454,7 +1454,7 @@ namespace alviVia {
                 }
                 else {
                     try {
-                        receiptVerifier = new eor((eaf)this, vdz, new BSN(), true);
+                        receiptVerifier = new eor(this, vdz, new BSN(), true);
 
                         receiptVerifier.TN(OU());
                         receiptVerifier.uo(normalizeMic);
@@ -1463,8 +1463,8 @@ namespace alviVia {
 
                         Bha certs = new Bha();
                         if (ybx != null || rolloverReceiptSignerCert != null) {
-                            if (ybx != null) certs.Add((System.Object)ybx);
-                            if (rolloverReceiptSignerCert != null) certs.Add((System.Object)rolloverReceiptSignerCert);
+                            if (ybx != null) certs.Add(ybx);
+                            if (rolloverReceiptSignerCert != null) certs.Add(rolloverReceiptSignerCert);
                         }
                         else if (r.w().Count > 0) {
                             certs.Add(r.w()[0]);
@@ -1484,7 +1484,7 @@ namespace alviVia {
                     }
                     catch (ewr se) {
                         string errStr = "The receipt signature could not be verified: " + se.P();
-                        xE = new ewr((System.Exception) se, 532, errStr);
+                        xE = new ewr(se, 532, errStr);
                     }
                 }
             }
@@ -1545,7 +1545,7 @@ namespace alviVia {
                 headerValues.Add(value);
             }
             else {
-                headerValues.o((System.Object)value, i);
+                headerValues.o(value, i);
             }
         }
 
@@ -2331,7 +2331,7 @@ namespace alviVia {
             cemInfo.w(G);
             string cem = makingCEM ? cemInfo.w() : cemInfo.M();
 
-            exY retVal = new exY((eau)null, new object());
+            exY retVal = new exY(null, new object());
             Bha retParts = retVal.fd();
             retVal.Jd(false);
 
@@ -2475,7 +2475,7 @@ namespace alviVia {
                         }
                         catch (System.IO.IOException e) {
                             string errStr = "Could not open EDI data file: " + ewr.n(e);
-                            throw new ewr((System.Exception) e, 303, errStr);
+                            throw new ewr(e, 303, errStr);
                         }
                     }
                     else if (b.L() != null) {
@@ -2561,7 +2561,7 @@ namespace alviVia {
                     eof pkcs7 = new eof(aStream, "", 1);
                     BSN outStream = new BSN();
                     // Wrap pkcs7 in the mime msg
-                    exY uploadData = new exY((eau)null, vdz);
+                    exY uploadData = new exY(null, vdz);
                     exv mime = new exv();
                     mime.u(2);
                     if (this.u.Equals("")) {
@@ -3091,7 +3091,7 @@ namespace alviVia {
                 // Do this after, in case of redirect.
                 Gu(RB);
 
-                w((string) cj());
+                w(cj());
 
                 if ((ybu.Length == 0 || cemMode == 1 || cemMode == 2) && ybh == null) {
                     ybh = r.Y();
@@ -3192,7 +3192,7 @@ namespace alviVia {
                 return new BSK(o.B());
             }
             catch (System.IO.IOException e) {
-                throw new ewr((System.Exception) e, 751, "Error reading stream.");
+                throw new ewr(e, 751, "Error reading stream.");
             }
         }
 

@@ -1697,7 +1697,7 @@ internal abstract class Bwx : etf, Bdo, Bif
         pullWriter.j("");
         pullWriter.g("");
         BSN pullStream = new BSN();
-        pullWriter.w((BSi) pullStream);
+        pullWriter.w(pullStream);
         pullWriter.B(ebPrefix + ":PullRequest", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
         if (!ewa.lP(this.YP)) {
           pullWriter.Y("mpc", "", this.YP);
@@ -3299,11 +3299,11 @@ internal abstract class Bwx : etf, Bdo, Bif
       System.Text.StringBuilder line = new System.Text.StringBuilder();
 
       for (int c = stream.vW(); c >= 0; c = stream.vW()) {
-        if (c == (int) '\r') {
+        if (c == '\r') {
           stream.vW();
           break;
         }
-        if (c == (int) '\n') {
+        if (c == '\n') {
           break;
         }
         line.Append((char) c);

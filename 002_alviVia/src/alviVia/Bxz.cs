@@ -744,7 +744,7 @@ namespace alviVia
 				// the text "null" back to an empty value.
 				if (definition != null && definition.E() && definition.M() > 0)
 				{
-					writer.j(this.yzc, (string)null, 5);
+					writer.j(this.yzc, null, 5);
 				}
 				else
 				{
@@ -900,7 +900,7 @@ namespace alviVia
 		}
 		private void Release(BLP handler)
 		{
-			poolOwner.pool.Add((object)handler.Reset());
+			poolOwner.pool.Add(handler.Reset());
 		}
 		/// <summary>
 		/// Opens a child handler for an XML start tag. The child's state is derived from this

@@ -359,8 +359,8 @@ namespace alviVia {
 			string[] an = new string[1];
 			string[] @as = new string[1];
 			if (this.TryParseRule(ab, an, @as)) {
-				this.renameFrom.k((object) an[0], am);
-				this.renameTo.k((object) @as[0], am);
+				this.renameFrom.k(an[0], am);
+				this.renameTo.k(@as[0], am);
 			}
 		}
 
@@ -546,8 +546,8 @@ namespace alviVia {
 			string[] am = new string[1];
 			string[] an = new string[1];
 			if (this.TryParseRule(ab, am, an)) {
-				this.renameFrom.Add((object) am[0]);
-				this.renameTo.Add((object) an[0]);
+				this.renameFrom.Add(am[0]);
+				this.renameTo.Add(an[0]);
 			}
 		}
 
@@ -1329,7 +1329,7 @@ namespace alviVia {
 				// For EDI input, the original and renamed names are passed to the writer only when
 				// the f check reports a difference between them.
 				if (f(an, ab.w()) == 0) {
-					this.writer.Y(bc, (string) null, (string) null, am);
+					this.writer.Y(bc, null, null, am);
 				}
 				else {
 					this.writer.Y(bc, an, ab.w(), am);
@@ -1337,7 +1337,7 @@ namespace alviVia {
 			}
 			else {
 				string be = this.BuildLoopPath(an);
-				this.writer.Y(be, (string) null, (string) null, am);
+				this.writer.Y(be, null, null, am);
 			}
 			this.WriteElements(ab);
 			this.writer.wP();
@@ -1394,7 +1394,7 @@ namespace alviVia {
 					this.WriteElementSchema(ab, @as, (Jtu) bh, null);
 				}
 				else if (bh.yI() == 2) {
-					this.WriteCompositeSchema(ab, @as, (JJr) bh, (string[]) null);
+					this.WriteCompositeSchema(ab, @as, (JJr) bh, null);
 				}
 			}
 			ab.Append("            </xs:sequence>\r\n          </xs:complexType>\r\n        </xs:element>\r\n        <xs:choice>\r\n          <xs:element name=\"FunctionalGroup\" type=\"functionalgroup\" minOccurs=\"0\" maxOccurs =\"unbounded\"></xs:element>\r\n          <xs:element name=\"TransactionSet\" type=\"transactionset\" minOccurs=\"0\" maxOccurs =\"unbounded\"></xs:element>\r\n        </xs:choice>\r\n");
@@ -1420,7 +1420,7 @@ namespace alviVia {
 					this.WriteElementSchema(ab, @as, (Jtu) br, null);
 				}
 				else if (br.yI() == 2) {
-					this.WriteCompositeSchema(ab, @as, (JJr) br, (string[]) null);
+					this.WriteCompositeSchema(ab, @as, (JJr) br, null);
 				}
 			}
 			ab.Append("          </xs:sequence>\r\n        </xs:complexType>\r\n      </xs:element>\r\n      <xs:element name=\"TransactionSet\" type=\"transactionset\" minOccurs=\"0\" maxOccurs =\"unbounded\"></xs:element>\r\n");
@@ -1459,7 +1459,7 @@ namespace alviVia {
 				String bb = JdJ.Je((JxS) an[ba]);
 				string bc = bb + "-Type";
 				ab.Append(am + "    <xs:element name=\"" + bb + "\" type=\"" + bc + "\"/>\r\n");
-				@as.Add((Object) bc);
+				@as.Add(bc);
 			}
 			if (an.Count > 1) {
 				ab.Append(am + "  </xs:choice>\r\n");
@@ -1489,7 +1489,7 @@ namespace alviVia {
 					this.WriteElementSchema(ab, ba, (Jtu) bl, null);
 				}
 				else if (bl.yI() == 2) {
-					this.WriteCompositeSchema(ab, ba, (JJr) bl, (string[]) null);
+					this.WriteCompositeSchema(ab, ba, (JJr) bl, null);
 				}
 			}
 			ab.Append(am + "        </xs:sequence>\r\n");
@@ -1590,11 +1590,11 @@ namespace alviVia {
 				// the count comparison below but writes nothing. A repeated name is neither
 				// counted nor written again.
 				if (bd[0] == null || bd[0].Length == 0) {
-					bc.Add((Object) be);
+					bc.Add(be);
 				}
-				else if (bc.IndexOf((Object) bd[0]) < 0) {
-					bb.Append((Object) bg);
-					bc.Add((Object) bd[0]);
+				else if (bc.IndexOf(bd[0]) < 0) {
+					bb.Append(bg);
+					bc.Add(bd[0]);
 				}
 			}
 			// The count falls below the number of children only when a name repeats, and then the
@@ -1603,7 +1603,7 @@ namespace alviVia {
 			if (bc.Count < an.B()) {
 				ab.Append(am + "      <xs:choice maxOccurs=\"unbounded\">\r\n");
 			}
-			ab.Append((Object) bb);
+			ab.Append(bb);
 			if (bc.Count < an.B()) {
 				ab.Append(am + "      </xs:choice>\r\n");
 			}
@@ -1622,13 +1622,13 @@ namespace alviVia {
 			if (@as != null && @as.Length > 0) @as[0] = ba;
 			if (ba.Length > 0) {
 				ab.Append(am + "<xs:element name=\"" + ba + "\" type=\"" + ba + "\" minOccurs=\"" + an.g() + "\" maxOccurs=\"" + ElementMaxOccurs(an) + "\" " + NillableAttr(an) + "/>\r\n");
-				if (declaredTypes.IndexOf((object) ba) < 0) {
+				if (declaredTypes.IndexOf(ba) < 0) {
 					string bb;
 					if (this.iB() && an.V())
 						bb = "  <xs:complexType name=\"" + ba + "\" mixed=\"true\">\r\n    <xs:sequence>\r\n      <xs:element name=\"Code\" type=\"" + GetSimpleTypeName(an) + "\" minOccurs=\"0\" maxOccurs=\"1\" />\r\n      <xs:element name=\"Value\" type=\"xs:string\" minOccurs=\"0\" maxOccurs=\"1\" />\r\n    </xs:sequence>\r\n    <xs:attribute name=\"desc\" type=\"xs:string\"/>\r\n  </xs:complexType>\r\n";
 					else
 						bb = "  <xs:complexType name=\"" + ba + "\">\r\n    <xs:simpleContent>\r\n      <xs:extension base=\"" + GetSimpleTypeName(an) + "\">\r\n        <xs:attribute name=\"desc\" type=\"xs:string\"/>\r\n      </xs:extension>\r\n    </xs:simpleContent>\r\n  </xs:complexType>\r\n";
-					this.declaredTypes.Add((Object) ba);
+					this.declaredTypes.Add(ba);
 					this.typeDefinitions.j(bb);
 				}
 			}
@@ -1639,7 +1639,7 @@ namespace alviVia {
 			if (@as != null && @as.Length > 0) @as[0] = ba;
 			if (ba.Length > 0) {
 				ab.Append(am + "<xs:element name=\"" + ba + "\" type=\"" + ba + "\" minOccurs=\"" + an.g() + "\" maxOccurs=\"" + ElementMaxOccurs(an) + "\" />\r\n");
-				if (this.declaredTypes.IndexOf((object) ba) < 0) {
+				if (this.declaredTypes.IndexOf(ba) < 0) {
 					System.Text.StringBuilder bb = new System.Text.StringBuilder();
 					System.Collections.ArrayList bc = new System.Collections.ArrayList();
 					string[] bd = new string[1];
@@ -1653,11 +1653,11 @@ namespace alviVia {
 							this.WriteElementSchema(bg, "      ", (Jtu) bf, bd);
 						}
 						if (bd[0] == null || bd[0].Length == 0) {
-							bc.Add((Object) be);
+							bc.Add(be);
 						}
-						else if (bc.IndexOf((Object) bd[0]) < 0) {
-							bb.Append((Object) bg);
-							bc.Add((Object) bd[0]);
+						else if (bc.IndexOf(bd[0]) < 0) {
+							bb.Append(bg);
+							bc.Add(bd[0]);
 						}
 					}
 					this.typeDefinitions.j("  <xs:complexType name=\"");
@@ -1681,7 +1681,7 @@ namespace alviVia {
 					this.typeDefinitions.j("desc");
 					this.typeDefinitions.j("\" type=\"xs:string\"/>\r\n");
 					this.typeDefinitions.j("  </xs:complexType>\r\n");
-					this.declaredTypes.Add((Object) ba);
+					this.declaredTypes.Add(ba);
 				}
 			}
 		}
@@ -1697,7 +1697,7 @@ namespace alviVia {
 						return am.es();
 					}
 				}
-				this.simpleTypes.Add((Object) am);
+				this.simpleTypes.Add(am);
 				return am.es();
 			}
 			else {

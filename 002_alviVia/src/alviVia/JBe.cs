@@ -483,7 +483,7 @@ namespace alviVia {
                 Jwu componentSchema = compositeSchema.X(i);
                 if (componentSchema != null) {
                     if (componentSchema.H()) {
-                        JBe.X(segment, validator, (JJr) componentSchema, i + 1, (Jet) component);
+                        JBe.X(segment, validator, (JJr) componentSchema, i + 1, component);
                     }
                     else {
                         JBe.Y(segment, validator, (Jtu) componentSchema, component.a(), position, i + 1);

@@ -1683,10 +1683,10 @@ internal class JBg : Jed
 				if (this.D() != 0) {
 
 					currentSegment.X(g());
-					currentSegment.w((Jgv)this, true);
+					currentSegment.w(this, true);
 
 					if (this.w()) {
-						currentSegment.Jv((Jgv) this);
+						currentSegment.Jv(this);
 					}
 				}
 
@@ -1766,7 +1766,7 @@ internal class JBg : Jed
 
 		// Reference equality is deliberate: only the header objects this writer created get the
 		// extra preparation step, even if another segment has the same content.
-		if ((object)currentSegment == (object)interchangeHeader || (object)currentSegment == (object)groupHeader || (object)currentSegment == (object)transactionHeader) {
+		if (currentSegment == interchangeHeader || currentSegment == groupHeader || currentSegment == transactionHeader) {
 			X().yh(currentSegment);
 		}
 	}

@@ -867,7 +867,7 @@ namespace alviVia
 			if (data.Length > 1000000)
 			{
 				byte[] head = new byte[10000];
-				System.Array.Copy((System.Array)data,0,(System.Array)head,0,head.Length);
+				System.Array.Copy(data,0,head,0,head.Length);
 				iec.w(".log",head);
 				iec.M(".log","\r\n\r\nEDI data truncated at " + head.Length + " bytes. Full length was " + data.Length + " bytes.");
 			}

@@ -56,7 +56,7 @@ namespace alviVia {
                         decompressedPath = JMg.k(iiw, targetPath + ".decompressed", biz);
                         input = new Jaw(currentPath);
                         output = new Jad(decompressedPath);
-                        Jhr decompressor = new Jhr((JSf)null, biz, output, true);
+                        Jhr decompressor = new Jhr(null, biz, output, true);
                         decompressor.O(O());
                         decompressor.H(false);
                         decompressor.C(false);

@@ -187,7 +187,7 @@ namespace alviVia
         /// @param i The integer to add
         public void X(int JUnit_i)
         {
-            bl((long)JUnit_i, 4);
+            bl(JUnit_i, 4);
         }
         private void bl(long JUnit_l, int JUnit_i)
         {

@@ -67,8 +67,8 @@ namespace alviVia
                         decompressedPath = JMg.k(this.ino, targetPath + ".decompressed", this.biz);
                         input = new Jaw(currentPath);
                         output = new Jad(decompressedPath);
-                        Jhr decompressor = new Jhr((JSf)null, this.biz, output);
-                        decompressor.O(((Md)this).O());
+                        Jhr decompressor = new Jhr(null, this.biz, output);
+                        decompressor.O(this.O());
                         decompressor.H(false);
                         decompressor.C(false);
                         decompressor.o(false);
@@ -238,7 +238,7 @@ namespace alviVia
                 if (this.inz == null && this.ipo != null)
                 {
                     Jhr parser = new Jhr(new JMB(this), this.biz, this.ipo);
-                    parser.O(((Md)this).O());
+                    parser.O(this.O());
                     parser.H(!this.Ut() && this.UJ());
                     parser.D(!this.Ut() && this.Uf());
                     parser.C(!this.Ut() && this.UM());

@@ -179,14 +179,14 @@ namespace alviVia {
                 if (!mmk.S()) {
                     await mmk.NA(this);
                 }
-                await m((JCt)mmk, mmk.u(), mmk.B(), mmk.H());
+                await m(mmk, mmk.u(), mmk.B(), mmk.H());
             }
             return "";
         }
         // The setting is stored as the presence of a JCw filter, so false clears it to null.
         if (setting.mQ("StripANSI")) {
             if (setting.mx()) return mmk.E() != null ? "True" : "False";
-            if (setting.mh()) mmk.j(new JCw()); else mmk.j((JCw)null);
+            if (setting.mh()) mmk.j(new JCw()); else mmk.j(null);
             return "";
         }
         if (setting.mQ("CommandEOL")) {
@@ -254,7 +254,7 @@ namespace alviVia {
                 if (mmj == 0) return mmk.B().ToString() ?? "";
                 if (mmj == 1) return h.B().ToString() ?? "";
             }
-            if (mmj == 0) ((JCS)mmk).M(setting.mZ());
+            if (mmj == 0) mmk.M(setting.mZ());
             if (mmj == 1) h.M(setting.mZ());
             return "";
         }
@@ -730,7 +730,7 @@ namespace alviVia {
             // keeps the next command from resending them.
             string result = await RunOperation(4, command);
             h.L("");
-            h.F((byte[])null);
+            h.F(null);
             return result;
         }
         return "";
@@ -758,7 +758,7 @@ namespace alviVia {
         }
         switch (operation) {
             case 1: {
-                ((JCS)mmk).S((string)argument);
+                mmk.S((string)argument);
                 if (!mmk.S()) {
                     await mmk.NA(this);
                 }
@@ -768,7 +768,7 @@ namespace alviVia {
             case 2: {
                 JCC shell = (JCC)(object)OpenChannel(0);
                 shell.IG(mmk);
-                ((JCS)shell).S((string)argument);
+                shell.S((string)argument);
                 ((JCh)shell).n(true);
                 if (!shell.S()) {
                     await shell.NA(this);
@@ -914,7 +914,7 @@ namespace alviVia {
     public async Task tJ(string operationId) {
         JCq operation = (JCq)Jq.O(e, operationId);
         if (operation != null) {
-            if ((object)operation.S is JSr) {
+            if (operation.S is JSr) {
                 mmm.aB(operationId);
             } else {
                 operation.S.n(1040, "Operation has been canceled.");
@@ -1011,24 +1011,24 @@ namespace alviVia {
             string key = (string)keys.Current;
             JCh channel = (JCh)Jq.O(channels, key);
             if (error != null) channel.n(error.n(), error.S());
-            if ((object)channel is JCu) {
+            if (channel is JCu) {
                 // An exec channel is finalised only when it is active and g() is non-zero.
                 if (channel.n() && channel.g() != 0) {
                     await channel.NQ();
                 }
-            } else if ((object)channel is JCC) {
+            } else if (channel is JCC) {
                 if (channel.n()) {
                     await channel.NQ();
                 }
-            } else if ((object)channel is JCY) {
+            } else if (channel is JCY) {
                 if (channel.n()) {
                     await channel.NQ();
                     // SCP channels that have finished but are not open are collected here. They
                     // are removed only after the loop, so mci is not changed while its keys are
                     // enumerated.
-                    if (channel.PD() && !channel.S()) closed.Add((object)channel.L());
+                    if (channel.PD() && !channel.S()) closed.Add(channel.L());
                 }
-            } else if ((object)channel is JSr) {
+            } else if (channel is JSr) {
                 if (!channel.PD()) {
                     await channel.NQ();
                 }
@@ -1046,13 +1046,13 @@ namespace alviVia {
     /// entries would outlive the connection.
     /// </summary>
     public override void m(bool force) {
-      if (Jq.h((IDictionary)e) > 0) {
+      if (Jq.h(e) > 0) {
         System.Collections.IEnumerator keys = Jq.J(e);
         while (keys.MoveNext()) {
           string key = (string) keys.Current;
           Jor.B(tJ(key));
         }
-        while (Jq.h((IDictionary)e) > 0) Jor.B(bU());
+        while (Jq.h(e) > 0) Jor.B(bU());
       }
       base.m(force);
     }
@@ -1061,7 +1061,7 @@ namespace alviVia {
     /// Only SCP channels are added to JH(), the table bU() looks channels up in.
     /// </summary>
     protected internal override async Task cA(JCt channel) {
-        if ((object)channel is JCY) Jq.l(JH(), channel.L(), channel);
+        if (channel is JCY) Jq.l(JH(), channel.L(), channel);
         ((JCh)(object)channel).NI();
     }
 

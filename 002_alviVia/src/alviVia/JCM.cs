@@ -360,7 +360,7 @@ namespace alviVia {
 				// With DisconnectOnChannelClose on (the default), closing the command channel also
 				// disconnects.
 				if (B) {
-					await ((eB)this).G();
+					await this.G();
 				}
 			}
 		}

@@ -866,7 +866,7 @@ namespace alviVia
 				}
 				byte[] chunk = JqY.S(buffer, 0, count);
 				// A zero-length file reports a percent of -1 rather than dividing by zero.
-				int percent = fileSize != 0 ? (int)(((double)bytesTransferred / (double)fileSize) * 100) : -1;
+				int percent = fileSize != 0 ? (int)(((double)bytesTransferred / fileSize) * 100) : -1;
 				h.W(W, 0, item.d, item.w, item.g, bytesTransferred, percent, chunk);
 				// End-of-file handling waits until the declared size has been sent, then sends the
 				// terminating zero byte and reads the server's status.
@@ -1155,7 +1155,7 @@ namespace alviVia
 						await localStream.Al(data, 0, count);
 					}
 					data = JqY.S(data, 0, count);
-					int percent = fileSize != 0 ? (int)(((double)bytesTransferred / (double)fileSize) * 100) : -1;
+					int percent = fileSize != 0 ? (int)(((double)bytesTransferred / fileSize) * 100) : -1;
 					h.W(W, 1, currentLocalFile, currentRemoteFile, currentRemotePath, bytesTransferred, percent, data);
 					// Once the declared size is reached, later packets go to responseBuffer again
 					// and are read as protocol replies instead of file data.

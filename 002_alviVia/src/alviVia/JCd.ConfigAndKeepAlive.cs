@@ -112,7 +112,7 @@ namespace alviVia
             this.mfh = false;
             this.mfj = true;
             this.mfk = false;
-            ((Md)this).a(false);
+            this.a(false);
             this.JH(65536);
             await this.JQ(false);
             this.JO(true);

@@ -27,7 +27,7 @@ namespace alviVia {
 		public static void UZ (byte[] counter)
 		{
 			for (int i = counter.Length - 1; i >= 0; i--) {
-				if (((int)counter [i] & 0xFF) == 255) {
+				if ((counter [i] & 0xFF) == 255) {
 					counter[i] = 0x00;
 				}
 				else {
@@ -136,7 +136,7 @@ namespace alviVia {
 		}
 
 		protected internal JCt bw(string channelId) {
-			if (!mci.ContainsKey ((object)channelId))
+			if (!mci.ContainsKey (channelId))
 				throw new Jqo (1021, "Invalid channel id.");
 			return (JCt)Jq.O(mci, channelId);
 		}

@@ -5,12 +5,12 @@ using System.Threading.Tasks;
 
 internal abstract partial class JCd : Mf {
     async Task JCb(string name,string value) {
-        await V(name,JqY.KN(value,((JY)this).j())) ;
+        await V(name,JqY.KN(value,this.j())) ;
     }
     async Task scV(string path,byte[] data) {
         JCt item;
         item = bw(path);
-        if (((Md)this).k() > 0) {
+        if (this.k() > 0) {
             await n(item,data) ;
         } else {
             await M(item,data) ;

@@ -65,7 +65,7 @@ namespace alviVia
                         {
                             x = null; 
                             if (((JCh)this).j)
-                                ((JCh)this).W = ((JCh)this).h.NW();
+                                this.W = ((JCh)this).h.NW();
                             ((JCh)this).R = 1;
                             break;
                         }
@@ -184,7 +184,7 @@ namespace alviVia
                     // Keeps the error for later passes and for the close report, wrapped in the
                     // channel's own error type if needed.
                     x = e is Jqo ? (Jqo)e : new Jqo(e);
-                    ((JCh)this).h.X(((JCh)this).W, x.n(), x.S());
+                    ((JCh)this).h.X(this.W, x.n(), x.S());
                     ((JCh)this).R = 3;
                 }
 
@@ -193,7 +193,7 @@ namespace alviVia
                 if (((JCh)this).R == 3)
                 {
                     await Pe();
-                    if (PS() != null && ((Md) PS()).k() > 0)
+                    if (PS() != null && PS().k() > 0)
                     {
                         await P();
                     }
@@ -211,7 +211,7 @@ namespace alviVia
             // through the channel instead.
             if (!((JCh)this).j && x != null)
                 throw x;
-            return ((JCh)this).W;
+            return this.W;
         }
         
         public async System.Threading.Tasks.Task P()
@@ -239,7 +239,7 @@ namespace alviVia
             }
             catch (Jqo e)
             {
-                ((JCh)this).h.X(((JCh)this).W, e.n(), e.S());
+                ((JCh)this).h.X(this.W, e.n(), e.S());
             }
         }
         
@@ -253,7 +253,7 @@ namespace alviVia
                 int code = x != null ? x.n() : 0;
                 string message = x != null ? x.S() : "";
                 
-                ((JCh)this).h.n(((JCh)this).W, code, message, L());
+                ((JCh)this).h.n(this.W, code, message, L());
             }
             
             Jq.r(mou);

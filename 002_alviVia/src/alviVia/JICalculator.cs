@@ -56,7 +56,7 @@ namespace alviVia
       if (codes == null) codes = new Bha();
       // Duplicates are stored and counted in Count, which xK compares. IsValidCode gives the same
       // answer with or without them.
-      codes.Add((object)code);
+      codes.Add(code);
     }
     public void AddCode(string code, string description) {
       // The table is created even when the description is empty, so GetDescription can see a
@@ -93,7 +93,7 @@ namespace alviVia
     public bool IsValidCode(string code) {
       if (E() && BLw.n(code)) return true; // allow blank codes, even for enumerated types
       else if (HasCodes()) {
-        return codes.IndexOf((object)code) >= 0;
+        return codes.IndexOf(code) >= 0;
       } else return true; // no enumeration defined so assume code is valid
     }
     // value is expected to be a list of enumerated values separated by '\0'
@@ -132,16 +132,16 @@ namespace alviVia
     }
     public override eig Jc() {
       Bha items = new Bha();
-      items.Add((object)BMS.k("name", k()));
-      items.Add((object)BMS.g("type", DataType()));
-      items.Add((object)BMS.g("minLen", this.MinLength()));
-      items.Add((object)BMS.g("maxLen", Js()));
+      items.Add(BMS.k("name", k()));
+      items.Add(BMS.g("type", DataType()));
+      items.Add(BMS.g("minLen", this.MinLength()));
+      items.Add(BMS.g("maxLen", Js()));
       // The occurrence limits come from the base class, not from this element.
-      items.Add((object)BMS.g("minOccurs", base.S()));
-      items.Add((object)BMS.g("maxOccurs", base.a()));
+      items.Add(BMS.g("minOccurs", base.S()));
+      items.Add(BMS.g("maxOccurs", base.a()));
       // The '\0' separator matches the one AddCodes splits on, so this string can be read back
       // into the code list.
-      items.Add((object)BMS.k("enum", this.JoinCodes('\0')));
+      items.Add(BMS.k("enum", this.JoinCodes('\0')));
       return BMS.QW("sde", items, "");
     }
     // The names BNo's callers use; a() and S() hide Bxo's occurrence getters, as
@@ -172,7 +172,7 @@ namespace alviVia
       this.name = listName;
     }
     public string Name() {return this.name;}
-    public void AddCode(string code) {entries.Add((object)code); expanded = null;}
+    public void AddCode(string code) {entries.Add(code); expanded = null;}
     // return a list of all the codes in the list, with nested sets expanded
     public Bha GetAllCodes() {
       // AddCode resets this cache to null, so the next call rebuilds it from all entries in order.
@@ -186,7 +186,7 @@ namespace alviVia
             // this is a set, so add its members
             BKS.IT(entry, expanded);
           } else {
-            expanded.Add((object)entry);
+            expanded.Add(entry);
           }
         }
       }
@@ -197,7 +197,7 @@ namespace alviVia
       // codes.
       if (mask != null) {
         mask.SetParent(this);
-        this.masks.Add((object)mask);
+        this.masks.Add(mask);
       }
     }
     public Bha Masks() {return this.masks;}
@@ -253,12 +253,12 @@ namespace alviVia
     public void SetBasePosition(int value) {basePosition = value;}
     public void SetReplace(bool value) {replace = value;}
     public void AddCode(string code, bool always) {
-      if (always) addedCodes.Add((object)code);
-      else inheritedCodes.Add((object)code);
+      if (always) addedCodes.Add(code);
+      else inheritedCodes.Add(code);
     }
-    public void ExcludeCode(string code) {excludedCodes.Add((object)code);}
+    public void ExcludeCode(string code) {excludedCodes.Add(code);}
 
-    public void AddConstraint(SefCodeConstraint constraint) {constraints.Add((object)constraint);}
+    public void AddConstraint(SefCodeConstraint constraint) {constraints.Add(constraint);}
     // The names BKg and BKt call.
     public int M() { return Position(); }
     public void P(int value) { SetPosition(value); }
@@ -323,13 +323,13 @@ namespace alviVia
         for (int k = 0; k < source.Count; k++) {
           string code = (string)source[k];
           // gotta look to see if this is a simple set
-          if (BKS.B(code)) BKS.IT(code, target); else target.Add((object)code);
+          if (BKS.B(code)) BKS.IT(code, target); else target.Add(code);
         }
       } else {
         // must copy codes exactly, because they are literal element values
         for (int index = 0; index < source.Count; index++) {
           string code = (string)source[index];
-          target.Add((object)code);
+          target.Add(code);
         }
       }
     }
@@ -361,8 +361,8 @@ namespace alviVia
     public Bha Items() {return items;}
     public Bha Components() {return components;}
     public Bha Labels() {return this.labels;}
-    public void AddComponent(BKK component) {components.Add((object)component);}
-    public void AddLabel(string label) {this.labels.Add((object)label);}
+    public void AddComponent(BKK component) {components.Add(component);}
+    public void AddLabel(string label) {this.labels.Add(label);}
     // The names BKg and BKt call.
     public Bha Y() { return Items(); }
     public Bha w() { return Components(); }
@@ -634,7 +634,7 @@ namespace alviVia
     // open the sef file and read into the sef object
     public SefDefinition ReadFile(string path) {
       // The file stream is wrapped by a reader that Parse closes when it finishes.
-      System.IO.TextReader reader = new System.IO.StreamReader((System.IO.Stream)(BSi)new BSS(path));
+      System.IO.TextReader reader = new System.IO.StreamReader((System.IO.Stream)new BSS(path));
       return Parse(reader, true);
     }
     public SefDefinition ReadStream(BSi stream) {

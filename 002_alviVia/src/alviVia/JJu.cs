@@ -71,7 +71,7 @@ namespace alviVia
             // Clear the state left by any earlier conversion before reading new input.
             hqd.Clear();
 			c.Clear();
-			l.i((byte[])null);
+			l.i(null);
 
             switch (this.inputFormat)
             {
@@ -86,24 +86,24 @@ namespace alviVia
                     break;
             }
 
-			JJY root = ((JJx)this).a();
+			JJY root = this.a();
 			switch (outputFormat)
 			{
 				case 0:
-					qa xmlWriter = new qa((JJq)null, biz);
+					qa xmlWriter = new qa(null, biz);
 					await xmlWriter.US(l);
 					await WriteXml(root, xmlWriter);
 					await xmlWriter.g();
 					break;
 				case 1:
-					CM jsonWriter = new CM((JJq)null, biz);
+					CM jsonWriter = new CM(null, biz);
 					if (jsonPrettyPrint) {
 						await jsonWriter.U("PrettyPrint=true");
 					}
 
 					// The whole tree is wrapped in one outer JSON object. It is opened here and
 					// closed after WriteJson.
-					await jsonWriter.S((JaJ)l);
+					await jsonWriter.S(l);
 					await jsonWriter.aM();
 					await WriteJson(root, jsonWriter, "");
 					await jsonWriter.aN();
@@ -219,7 +219,7 @@ namespace alviVia
 
         private async Task ReadXml()
         {
-            qa reader = new qa((JJq)null, biz);
+            qa reader = new qa(null, biz);
 
 			if (!JqY.bL(i())) {
 				reader.Y(i());
@@ -261,7 +261,7 @@ namespace alviVia
 
         private async Task ReadJson()
         {
-            CM reader = new CM((JJq)null, biz);
+            CM reader = new CM(null, biz);
 
 			if (!JqY.bL(i())) {
 				reader.B(i());

@@ -113,7 +113,7 @@ namespace alviVia
 				pullWriter.X("");
 				Jae pullOutput;
 				pullOutput = new Jae();
-				await pullWriter.n((JaJ)pullOutput);
+				await pullWriter.n(pullOutput);
 				await pullWriter.Y("" + this.y + ":PullRequest", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/");
 				if (!JqY.bL(this.ty))
 				{
@@ -278,7 +278,7 @@ namespace alviVia
 					// one code for them.
 					if (error.n() == 1246 || error.n() == 1247)
 					{
-						throw new Jqo((Exception)error, 1201, error.S());
+						throw new Jqo(error, 1201, error.S());
 					}
 					throw error;
 				}

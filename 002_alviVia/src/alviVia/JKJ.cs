@@ -124,7 +124,7 @@ internal class JKJ : JNN{
       break; 
     case 6:
       b.j("Time(seconds): ");
-      b.k((long)V());
+      b.k(V());
       break; 
     case 3:
       b.j("KeyId: "); 

@@ -723,7 +723,7 @@ internal sealed class JKP : JNN{
           byte type=R()[I++];
           // The high bit of the type byte marks the subpacket critical; the low seven bits pick
           // the class.
-          JNN subpacket=(JNN) createSubpacket(type&127 ,Jiu.Jx(type,7));
+          JNN subpacket=createSubpacket(type&127 ,Jiu.Jx(type,7));
           length--;
           subpacket.i(JqY.S(R(),I,length),length);
           I+=length;

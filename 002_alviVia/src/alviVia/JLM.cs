@@ -263,7 +263,7 @@ this.t(other.H());
 public override async System.Threading.Tasks.Task Im()
 {
 await base.Im();
-((oB)this).F(true);
+this.F(true);
 V(true);
 this.ia(true);
 handlerId = -1;
@@ -280,7 +280,7 @@ base.E = null;
 public override void IT()
 {
 base.IT();
-((oB)this).F(true);
+this.F(true);
 V(true);
 this.ia(true);
 handlerId = -1;
@@ -309,7 +309,7 @@ int count = 0;
 System.IO.TextReader reader = null;
 try
 {
-reader = Jq.d((JaJ)(System.IO.Stream)new Jof((System.IO.Stream)(JaJ)new Jaw(path)), j());
+reader = Jq.d((JaJ)(System.IO.Stream)new Jof((System.IO.Stream)new Jaw(path)), j());
 // A file is read 10000 characters at a time, a stream 4096 at a time; each chunk is passed on with
 // final false and the document ends with one empty final call.
 char[] buffer = new char[10000];
@@ -345,7 +345,7 @@ int count = 0;
 System.IO.TextReader reader = null;
 try
 {
-reader = Jq.d((JaJ)(System.IO.Stream)new Jof((System.IO.Stream)(JaJ)new Jaw(path)), j());
+reader = Jq.d((JaJ)(System.IO.Stream)new Jof((System.IO.Stream)new Jaw(path)), j());
 char[] buffer = new char[10000];
 while ((count = await reader.ReadAsync(buffer, 0, buffer.Length)) > 0)
 {

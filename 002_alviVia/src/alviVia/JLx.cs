@@ -174,9 +174,9 @@ namespace alviVia
       }
       /* if we are using a stream, do not try to display it */
 
-      if (((JY)this).B(((JLM)this).g()) > 0)
+      if (((JY)this).B(this.g()) > 0)
       {
-        B(fe("Input file is: ",((JLM)this).g()));
+        B(fe("Input file is: ",this.g()));
       }
       else if (((JY)this).B(H()) > 0)
       {
@@ -254,7 +254,7 @@ namespace alviVia
       transformType.H(); 
       transformOption.H();
 
-      S(((JLB)this).hzh.F(),",",(parts));
+      S(this.hzh.F(),",",(parts));
 
       if (parts.t() == 0) throw new Jqo(602, "Transform type must not be empty"); 
       transformType.M(parts.mQ(0));
@@ -302,9 +302,9 @@ namespace alviVia
 		  {
         if (setting.mx())
         {
-          return ((JLB)this).hzh.F();
+          return this.hzh.F();
         }
-        ((JLB)this).hzh.M(setting.mJ());
+        this.hzh.M(setting.mJ());
         return "";
 		  }	  
 

@@ -314,7 +314,7 @@ internal sealed class JMa
         {
             JLu cipher = new JLu();
             c = cipher.Y(c);
-            cipher.L((JLw)null, g, c);
+            cipher.L(null, g, c);
             cipher.Ib(b);
             cipher.IN();
             return cipher.k();
@@ -327,14 +327,14 @@ internal sealed class JMa
         {
             JLu cipher = new JLu();
             g = cipher.Y(g);
-            cipher.L((JLw)null, m, g);
+            cipher.L(null, m, g);
             cipher.S(b, c);
         }
     public static string D(byte[] b, string c, JoJ g)
         {
             JLY cipher = new JLY();
             c = cipher.Y(c);
-            cipher.M((JLw)null, g, c);
+            cipher.M(null, g, c);
             cipher.D(b);
             cipher.a();
             return cipher.S();
@@ -347,7 +347,7 @@ internal sealed class JMa
         {
             JLY cipher = new JLY();
             g = cipher.Y(g);
-            cipher.M((JLw)null, m, g);
+            cipher.M(null, m, g);
             cipher.S(b, c, true);
         }
     public static int S(string b)

@@ -339,7 +339,7 @@ namespace alviVia
 
 		public async Task ImportTrustedCerts()
 		{
-			await JMd.a(trustedCertsData, trustedCerts, ((JY)this).j(), followRedirects);
+			await JMd.a(trustedCertsData, trustedCerts, this.j(), followRedirects);
 		}
 
 		public async Task CheckCertificateTrusted(No certificate)

@@ -17,7 +17,7 @@ internal sealed class JNL : JNK {
     public JNL() {
         j(11);
         // The format defaults to 'b'. The time defaults to whatever Jiu.q() returns.
-        format = ((int)'b');
+        format = 'b';
         modificationTime = Jiu.q();
     }
 	

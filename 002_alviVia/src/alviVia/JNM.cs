@@ -11,7 +11,7 @@ namespace alviVia {
 		public JNM() {
 			status = 1;
 			signature.F();
-			((JNN) key).F();
+			key.F();
 		}
 
 		internal void a(JNa sourceKey, JKP sourceSignature) {

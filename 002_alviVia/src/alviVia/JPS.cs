@@ -48,7 +48,7 @@ namespace alviVia
 			}
 			AddFields(xSeg, segment);
 
-			parent.H((Jth)xSeg);
+			parent.H(xSeg);
 
 			Joi blocks = seg.V();
 			int n = 0;
@@ -78,7 +78,7 @@ namespace alviVia
 				xSeg.g(1);
 				xSeg.M(1);
 
-				parent.H((Jth)group);
+				parent.H(group);
 				parent = group;
 			}
 
@@ -88,7 +88,7 @@ namespace alviVia
 			}
 			AddFields(xSeg, segment);
 
-			parent.H((Jth)xSeg);
+			parent.H(xSeg);
 
 			if (block.o()) {
 				Joi blocks = block.V();

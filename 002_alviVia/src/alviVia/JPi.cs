@@ -20,7 +20,7 @@ namespace alviVia
 		/// parent and an empty child list.
 		/// </summary>
 		public static oJ n(string tag, Joi attrs, string text) {
-			oJ elem = new oJ((oJ)null, "", tag, "", tag, attrs, new Joi(), 0, 0);
+			oJ elem = new oJ(null, "", tag, "", tag, attrs, new Joi(), 0, 0);
 			elem.giu = text;
 			return elem;
 		}

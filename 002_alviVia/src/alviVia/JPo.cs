@@ -172,7 +172,7 @@ namespace alviVia
 
 					if (hce.boz.e != null)
 					{
-						S("", (ew)hce.boz.e, false);
+						S("", hce.boz.e, false);
 					}
 				}
 

@@ -52,7 +52,7 @@ internal sealed partial class JSo : eB, JCJ {
             }
             catch (Jqo) {
               OY("Request for sftp subsystem failed; attempting fallback.");
-              await R(lgj, "shell", (string)null);
+              await R(lgj, "shell", null);
             }
             var packet = JCB.w((byte)1);
             packet.UA(J);

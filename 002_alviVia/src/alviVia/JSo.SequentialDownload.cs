@@ -105,7 +105,7 @@ namespace alviVia
 								}
 
 								// Percent is -1 when E() is zero.
-								int percent = file.E() != 0 ? (int)((double)file.i() / (double)file.E() * 100d) : -1;
+								int percent = file.E() != 0 ? (int)(file.i() / (double)file.E() * 100d) : -1;
 
 								// M can set stop[0] to end this file early, or clear it.
 								bool[] stop = new bool[] { last };

@@ -264,7 +264,7 @@ using nsoftware.IPWorksEDI;
 								current.aM(count);
 								// Gives -1 when the size is zero or lhi is set, because a
 								// percentage has no meaning then.
-								int percent = !(current.E() == 0L || this.lhi) ? (int)((double)current.cE() / (double)current.E() * 100.0) : -1;
+								int percent = !(current.E() == 0L || this.lhi) ? (int)((double)current.cE() / current.E() * 100.0) : -1;
 								bool[] cancel = new bool[1];
 								this.M(0, current.ca(), current.cj(), current.cE(), percent, chunk, cancel);
 								// A cancel from the progress handler ends this file like reaching

@@ -94,7 +94,7 @@ namespace alviVia {
     #region Async wrappers
 
     public async System.Threading.Tasks.Task<System.String> S(Jqu setting) {
-      return (System.String)await U(setting);
+      return await U(setting);
     }
     protected internal override async System.Threading.Tasks.Task<System.String> U(Jqu setting) {
       System.String[] parts;
@@ -433,16 +433,16 @@ namespace alviVia {
             return JY.biq.ToString();
           }
           else {
-            result = (System.String)await (base.U(setting));
+            result = await (base.U(setting));
             return result;
           }
         }
         else {
-          return (System.String)await (base.U(setting));
+          return await (base.U(setting));
         }
         // Settings that are written without an early return, such as the OAEP options, reach this
         // line and are also passed on to the base class.
-        return (System.String)await (base.U(setting));
+        return await (base.U(setting));
       }
       catch (System.Exception) {
         throw;

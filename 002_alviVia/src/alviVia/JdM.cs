@@ -239,7 +239,7 @@ internal sealed class JdM : Jwz
 	public override void cZ(JxS source, string tag, JBe segment) {
 		segment.E(messageHeader);
 		// The message header definition is filled from the source on every message written.
-		messageHeader.L((Jth) source);
+		messageHeader.L(source);
 	}
 
 	public override void cr(JxS source, JBe header, JBe segment, int count) {

@@ -24,7 +24,7 @@ componentIndex = 0;
 repetitionCount = 1;
 currentRepetition = 0;
 Jet tempRepetition0 = new Jet();
-repetitions.Add((object)tempRepetition0);
+repetitions.Add(tempRepetition0);
 this.repetitionValues.Add("");
 this.useIdentifier = false;
 }
@@ -51,7 +51,7 @@ fieldId = "";
 Jet tempRepetition0 = new Jet();
 this.repetitionValues.Clear();
 repetitions.Clear();
-repetitions.Add((object)tempRepetition0);
+repetitions.Add(tempRepetition0);
 this.repetitionValues.Add(groupPrefix);
 }
 public string k(){
@@ -311,7 +311,7 @@ return subFieldIndex;
 }
 public void gi(){
 Jet tempRepetition0 = new Jet();
-repetitions.Add((object)tempRepetition0);
+repetitions.Add(tempRepetition0);
 this.repetitionValues.Add("");
 repetitionCount++;
 currentRepetition++;

@@ -16,11 +16,11 @@ public override int yx(){
 return 0;
 }
 public override void IZ(Jef tag){
-tag.R((Jef)this);
+tag.R(this);
 InsertAfter(last, tag);
 }
 public override void bA(Jef tag, int insertAt){
-tag.R((Jef)this);
+tag.R(this);
 if(insertAt == 1){
 this.first = last = tag;
 count = 1;

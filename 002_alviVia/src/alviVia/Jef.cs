@@ -263,7 +263,7 @@ while(curNd != null){
 if(JqY.KQ(tag, curNd.yG())){
 ix++;
 }
-if((object)curNd == (object)child){
+if(curNd == child){
 return retVal + "/" + tag + "[" + ix + "]";
 }
 curNd = curNd.g();

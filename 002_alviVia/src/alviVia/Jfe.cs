@@ -931,13 +931,13 @@ namespace alviVia
 					// streaming mode; a streaming writer with no target; a streaming writer over
 					// the archive file; or else a random-access file writer.
 					if (this.r && mui != null) {
-						mzt = new Jqi(mui, compressor, mue, (JfC) this);
+						mzt = new Jqi(mui, compressor, mue, this);
 					} else if (mui != null) {
-						mzt = new Jqi(mui, compressor, mue, (JfC) null);
+						mzt = new Jqi(mui, compressor, mue, null);
 					} else if (this.r && archive == null) {
-						mzt = new Jqi((JaJ) null, compressor, mue, (JfC) this);
+						mzt = new Jqi(null, compressor, mue, this);
 					} else if (this.r) {
-						mzt = new Jqi(new Jad(archive), compressor, mue, (JfC) this);
+						mzt = new Jqi(new Jad(archive), compressor, mue, this);
 					} else {
 						mzt = new Jqx(new Jag(archive, "rw"), compressor, mue);
 					}
@@ -1039,13 +1039,13 @@ namespace alviVia
 					Jox archive = muu.Equals("")? null: new Jox(muu);
 					JfM compressor = o();
 					if (this.r && mui != null) {
-						mzt = new Jqi(mui, compressor, mue, (JfC) this);
+						mzt = new Jqi(mui, compressor, mue, this);
 					} else if (mui != null) {
-						mzt = new Jqi(mui, compressor, mue, (JfC) null);
+						mzt = new Jqi(mui, compressor, mue, null);
 					} else if (this.r && archive == null) {
-						mzt = new Jqi((JaJ) null, compressor, mue, (JfC) this);
+						mzt = new Jqi(null, compressor, mue, this);
 					} else if (this.r) {
-						mzt = new Jqi(new Jad(archive), compressor, mue, (JfC) this);
+						mzt = new Jqi(new Jad(archive), compressor, mue, this);
 					} else {
 						mzt = new Jqx(new Jag(archive, "rw"), compressor, mue);
 					}

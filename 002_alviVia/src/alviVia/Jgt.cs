@@ -42,7 +42,7 @@ namespace alviVia {
 
 		public Jgt(JgK parent) {
 			this.parent = parent;
-			this.elementLexer.a((JgK)this);
+			this.elementLexer.a(this);
 
 			this.format = null;
 			this.errorHandler = null;
@@ -101,7 +101,7 @@ namespace alviVia {
 				this.elementLexer = new JxK();
 			}
 
-			this.elementLexer.a((JgK)this);
+			this.elementLexer.a(this);
 		}
 
 		public void R(JxS value) {
@@ -868,9 +868,9 @@ namespace alviVia {
 			// from whatever schema is set afterwards.
 			this.schemaCursor = null;
 			if (this.schema != null) {
-				this.schemaCursor = new JtC((JtC)null, (Jth)this.schema, 0);
+				this.schemaCursor = new JtC(null, this.schema, 0);
 				if (!this.inTransaction && !this.format.eT()) {
-					this.lookupSegment.E((JxN)null);
+					this.lookupSegment.E(null);
 					this.lookupSegment.i(tag);
 					await this.matchSchema(this.lookupSegment);
 					this.elementLexer.eW(this.lookupSegment.H());
@@ -895,7 +895,7 @@ namespace alviVia {
 			if (definition != null) {
 				this.elementLexer.eW(definition);
 			} else if (this.schemaCursor != null && this.format.ev() > 0) {
-				this.lookupSegment.E((JxN)null);
+				this.lookupSegment.E(null);
 				this.lookupSegment.i(tag);
 				await this.matchSchema(this.lookupSegment);
 				this.elementLexer.eW(this.lookupSegment.H());
@@ -916,7 +916,7 @@ namespace alviVia {
 
 			if (schema != null) {
 				bool found = false;
-				JtC cursor = new JtC((JtC)null, (Jth)schema, 0);
+				JtC cursor = new JtC(null, schema, 0);
 
 				// Search the whole schema from the top, descending into groupings and popping out
 				// at the end of each level, to tell an out-of-order segment from an undefined one.

@@ -342,7 +342,7 @@ namespace alviVia
                   if ((len >> (8 * k)) != 0)
                       p = k + 1;
 
-              en[R++] = (Byte)((byte)(p | 0x80));
+              en[R++] = (byte)(p | 0x80);
 
               for (int h = p; h > 0; h--)
                   en[R++] = (Byte)((len >> (8 * h - 8)) & 0xff);

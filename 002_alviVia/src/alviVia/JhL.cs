@@ -60,7 +60,7 @@ internal sealed class JhL{
 
     public bool o(string key) {
         this.EnsureType(TypeDictionary);
-        if (JqY.bL(key) || this.dictionary == null || Jq.h((System.Collections.IDictionary)this.dictionary) <= 0) return false;
+        if (JqY.bL(key) || this.dictionary == null || Jq.h(this.dictionary) <= 0) return false;
 
         System.Collections.IEnumerator it = Jq.J(this.dictionary);
         while (it.MoveNext()) {
@@ -72,7 +72,7 @@ internal sealed class JhL{
 
     public JhL V(string key) {
         this.EnsureType(TypeDictionary);
-        if (JqY.bL(key) || this.dictionary == null || Jq.h((System.Collections.IDictionary)this.dictionary) <= 0) return null;
+        if (JqY.bL(key) || this.dictionary == null || Jq.h(this.dictionary) <= 0) return null;
 
         System.Collections.IEnumerator it = Jq.J(this.dictionary);
         while (it.MoveNext()) {
@@ -84,7 +84,7 @@ internal sealed class JhL{
 
     public JhL j(string key) {
         this.EnsureType(TypeDictionary);
-        if (JqY.bL(key) || this.dictionary == null || Jq.h((System.Collections.IDictionary)this.dictionary) <= 0) return null;
+        if (JqY.bL(key) || this.dictionary == null || Jq.h(this.dictionary) <= 0) return null;
 
         System.Collections.IEnumerator it = Jq.J(this.dictionary);
         while (it.MoveNext()) {
@@ -286,7 +286,7 @@ internal sealed class JhL{
         if (null == this.array) {
             this.array = new Joi();
         }
-        this.array.Add((object)item);
+        this.array.Add(item);
     }
 
     public void B(int index, JhL item) {
@@ -299,7 +299,7 @@ internal sealed class JhL{
         if (null == item) {
             this.array.RemoveAt(index);
         } else {
-            this.array.k((object)item, index);
+            this.array.k(item, index);
         }
     }
 
@@ -322,16 +322,16 @@ internal sealed class JhL{
         JaP ps = new JaP();
         ps.mQ("{");
         if (this.B()) {
-            ps.mQ("\"id\": \"").mQ((object)this.objectNumber).mQ(" ").mQ((object)this.generation).mQ(" obj\", ");
+            ps.mQ("\"id\": \"").mQ(this.objectNumber).mQ(" ").mQ(this.generation).mQ(" obj\", ");
         }
 
         ps.mQ("\"type\": \"").mQ(DescribeType(this.type)).mQ("\"");
         switch (this.type) {
             case TypeBoolean:
-                ps.mQ(", \"value\": ").mQ((object)this.boolValue);
+                ps.mQ(", \"value\": ").mQ(this.boolValue);
                 break;
             case TypeNumeric:
-                ps.mQ(", \"value\": ").mQ((object)this.numberValue);
+                ps.mQ(", \"value\": ").mQ(this.numberValue);
                 break;
             case TypeString:
                 ps.mQ(", \"value\": ");
@@ -397,17 +397,17 @@ internal sealed class JhL{
                 if (null == this.streamDictionary) {
                     ps.mQ("null");
                 } else {
-                    ps.mQ((object)this.streamDictionary);
+                    ps.mQ(this.streamDictionary);
                 }
 
                 if (null != this.streamData) {
                     ps.mQ(", \"stream\": ").mQ(JqY.UQ(JqY.w(8, this.streamData, true))).mQ("\"");
                 } else {
                     if (this.streamStart >= 0) {
-                        ps.mQ(", \"start\": ").mQ((object)this.streamStart);
+                        ps.mQ(", \"start\": ").mQ(this.streamStart);
                     }
                     if (this.streamEnd >= 0) {
-                        ps.mQ(", \"end\": ").mQ((object)this.streamEnd);
+                        ps.mQ(", \"end\": ").mQ(this.streamEnd);
                     }
                 }
                 break;
@@ -416,7 +416,7 @@ internal sealed class JhL{
                 break;
             case TypeReference:
                 ps.mQ(", \"value\": \"");
-                ps.mQ((object)this.refNumber).mQ(" ").mQ((object)this.refGeneration).mQ(" R\"");
+                ps.mQ(this.refNumber).mQ(" ").mQ(this.refGeneration).mQ(" R\"");
                 break;
             default:
                 break;
@@ -596,7 +596,7 @@ internal sealed class JhL{
                     } else if (!Jhd.Nc(c)) {
                         reader.j(((JYr)reader).D() - 1);
                         Joi list = obj.array;
-                        list.Add((object)(await JhL.k(reader, objects)));
+                        list.Add(await JhL.k(reader, objects));
                     }
 
                 } else if (obj.type == TypeString) {

@@ -521,7 +521,7 @@ namespace alviVia {
                     // bytes are copied into the existing buffer; larger ones replace it, so the
                     // buffer size can change between fills.
                     if ((cache.D() <= 4096)) {
-                        System.Array.Copy((System.Array)cache.H(), 0, buffer, 0, cache.D());
+                        System.Array.Copy(cache.H(), 0, buffer, 0, cache.D());
                     }
                     else {
                         buffer = cache.H();
@@ -573,7 +573,7 @@ namespace alviVia {
                     }
 
                     if ((cache.D() <= 4096)) {
-                        System.Array.Copy((System.Array)cache.H(), 0, buffer, 0, cache.D());
+                        System.Array.Copy(cache.H(), 0, buffer, 0, cache.D());
                     }
                     else {
                         buffer = cache.H();

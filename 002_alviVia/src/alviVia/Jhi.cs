@@ -68,7 +68,7 @@ namespace alviVia
 			}
 			catch (IOException ex)
 			{
-				throw new Jqo((Exception) ex, 3002, "Read file error.");
+				throw new Jqo(ex, 3002, "Read file error.");
 			}
 			return line.H();
 		}
@@ -89,7 +89,7 @@ namespace alviVia
 			}
 			catch (IOException ex)
 			{
-				throw new Jqo((Exception) ex, 3002, "Read file error.");
+				throw new Jqo(ex, 3002, "Read file error.");
 			}
 		}
 
@@ -132,7 +132,7 @@ namespace alviVia
 			}
 			catch (IOException ex)
 			{
-				throw new Jqo((Exception) ex, 3002, "Read file error.");
+				throw new Jqo(ex, 3002, "Read file error.");
 			}
 			return number.F();
 		}

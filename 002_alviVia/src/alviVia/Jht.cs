@@ -79,7 +79,7 @@ namespace alviVia {
                             if (offset < 0 || offset > data.Length - first) {
                                 continue;
                             }
-                            streamReader.j((long)offset);
+                            streamReader.j(offset);
                             log.s("Extract object " + entry.I.ToString() + " 0 obj.");
                             JhL extracted = await JhL.k(streamReader, log);
                             extracted.n(entry.I, 0);
@@ -106,7 +106,7 @@ namespace alviVia {
                         JhL p = (JhL)section[m];
                         if (p.B() && p.R() == obj.R() && p.X() == obj.X()) {
                             section.RemoveAt(m);
-                            this.SetCachedObject(obj.R(), obj.X(), (JhL)null);
+                            this.SetCachedObject(obj.R(), obj.X(), null);
                         }
                     }
                 }
@@ -147,7 +147,7 @@ namespace alviVia {
             for (int o = 0; o < total; o++) {
                 JhL item = kids.BB(o);
                 if (item.H() == page.R() && item.D() == page.X()) {
-                    kids.B(o, (JhL)null);
+                    kids.B(o, null);
                     JhL pages = await this.D(log);
                     JhL count = pages.V("Count");
                     if (count == null) {
@@ -240,11 +240,11 @@ namespace alviVia {
                 if (JqY.KQ(type, "pages")) {
                     JhL childKids = await this.g(node.V("Kids"), log);
                     await this.FlattenPageTreeAsync(parent, target, childKids, log);
-                    kids.B(i, (JhL)null);
+                    kids.B(i, null);
                     i--;
                     total--;
                 }
-                if (JqY.KQ(type, "page") && (object)target != (object)kids) {
+                if (JqY.KQ(type, "page") && target != kids) {
                     node.S("Parent", parent);
                     target.Bl(kids.BB(i));
                 }

@@ -450,7 +450,7 @@ namespace alviVia
                         JNa signedData = signature.w();
                         JNw selfKey = await PublicKeyPartAsync();
                         JNw signerKey = await signer.PublicKeyPartAsync();
-                        if (selfKey.E(signerKey, signaturePacket, (JNN)signedData))
+                        if (selfKey.E(signerKey, signaturePacket, signedData))
                         {
                             signature.E(2);
                         }
@@ -500,7 +500,7 @@ namespace alviVia
                             JNS signedData = uid.j();
                             JNw selfKey = await PublicKeyPartAsync();
                             JNw signerKey = await signer.PublicKeyPartAsync();
-                            if (selfKey.E(signerKey, signaturePacket, (JNN)signedData))
+                            if (selfKey.E(signerKey, signaturePacket, signedData))
                             {
                                 uid.S(k, 2);
                             }
@@ -546,7 +546,7 @@ namespace alviVia
             JoP tsb = new JoP();
             checkStatus();
             tsb.M("Changing expiration time to \"");
-            tsb.k((long)seconds);
+            tsb.k(seconds);
             tsb.j(" sec\"");
             SignProgress(tsb.F());
             if (!SecretKeyExists())

@@ -400,7 +400,7 @@ namespace alviVia
         /// </summary>
         protected internal override void lZ(JoP output)
         {
-            JNN.E(output, (int)algorithm, 1);
+            JNN.E(output, algorithm, 1);
             if (!t())
             {
                 if (data.L() <= 0)

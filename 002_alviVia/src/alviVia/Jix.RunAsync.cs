@@ -292,7 +292,7 @@ namespace alviVia {
 					throw new Jqo(135, "PGPZip temp file already exists and Overwrite is False.");
 				}
 				this.kcy.E();
-				((JuK)this.kcy).Nr(this.f);
+				this.kcy.Nr(this.f);
 				message.M("Starting to compress PGPZip files \"");
 				message.j(this.kcx.F());
 				message.j("\" to ");
@@ -394,13 +394,13 @@ namespace alviVia {
 
 				if (this.kbz && this.kcb != null) {
 					this.DO("Closing output stream");
-					if ((object)this.kcb is Jae) {
+					if (this.kcb is Jae) {
 						this.kbw.M(((Jae)(object)this.kcb).i());
 					}
 
 					this.kcb.QN();
 					try {
-						if (this.PG && failed && this.kda == false && (object)this.kcb is Jad
+						if (this.PG && failed && this.kda == false && this.kcb is Jad
 						    && this.J.L() > 0) {
 							Jiu.YW(this.J.F());
 						}
@@ -414,7 +414,7 @@ namespace alviVia {
 
 			if (this.kcx.L() > 0 && (this.c == 5 || this.c == 6 || this.c == 7)) {
 				this.kcy.E();
-				((JuK)this.kcy).Nr(this.f);
+				this.kcy.Nr(this.f);
 				this.kcy.Nf(this.kcx.F());
 				message.M("Starting to extract PGPZip files from ");
 				if (this.J.L() > 0) {

@@ -54,13 +54,13 @@ namespace alviVia
 					protectedEncryptor.D(target);
 					// Session key packets are written to the outer stream before the encryptor is
 					// made the target, so they stay outside the encrypted data.
-					await B(target, (JNK)protectedEncryptor);
+					await B(target, protectedEncryptor);
 					target = protectedEncryptor;
 				}
 				else
 				{
 					encryptor.D(target);
-					await B(target, (JNK)encryptor);
+					await B(target, encryptor);
 					target = encryptor;
 				}
 			}

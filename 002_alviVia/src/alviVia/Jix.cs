@@ -511,7 +511,7 @@ namespace alviVia
                 }
 
                 this.kcy.E();
-                (( JuK ) ( this.kcy )).Nr( this.f );
+                this.kcy.Nr( this.f );
 
                 message.M( "Starting to compress PGPZip files \"" );
                 message.j( this.kcx.F() );
@@ -533,7 +533,7 @@ namespace alviVia
 
                 this.Dk( message.F() );
 
-                (( JuK ) ( this.kcy )).mW( this.kcx.F() );
+                this.kcy.mW( this.kcx.F() );
                 this.kcy.NO();
 
                 this.Dk( "Finished compressing PGPZip files" );
@@ -686,7 +686,7 @@ namespace alviVia
             if( ( this.kcx.L() > 0 && ( ( this.c == 5 || this.c == 6 || this.c == 7 ) ) ) )
             {
                 this.kcy.E();
-                (( JuK ) ( this.kcy )).Nr( this.f );
+                this.kcy.Nr( this.f );
                 this.kcy.Nf( this.kcx.F() );
 
                 message.M( "Starting to extract PGPZip files from " );
@@ -1320,7 +1320,7 @@ namespace alviVia
                 if( packet.D() == 18 )
                 {
                     Jhe protectedData = ( Jhe ) ( packet );
-                    protectedData.B( sessionKey.i(), sessionKey.F(), ( int ) symmetricAlgorithm );
+                    protectedData.B( sessionKey.i(), sessionKey.F(), symmetricAlgorithm );
                     this.n( protectedData, stopAtEncrypted, decrypt, verify, state );
                     protectedData.w();
                 }

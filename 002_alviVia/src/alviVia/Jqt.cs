@@ -526,7 +526,7 @@ internal sealed class Jqt : Jfg, JfC {
     // The directory offset becomes -1 (0xFFFFFFFF) once nhw passes 4,200,000,000, a cutoff below
     // the 4,294,967,294 used for the per-entry fields.
     var offset = nhw > 4200000000L ? -1 : (int)nhw;
-    X((int)offset);
+    X(offset);
     R(encoded.Length); //length of comment
     s.AN(encoded, 0, encoded.Length);
     s.mT ();

@@ -143,7 +143,7 @@ internal sealed class JtN : Jqr {
                 }
                 m += (string)found[i];
             }
-            errors.c(OneOrNoneError, (object)m, segmentPosition, (object)segmentId, (object)"000", (object)"8", (object)"I12", subPosition, subPositionGlobal, elementPosition);
+            errors.c(OneOrNoneError, m, segmentPosition, segmentId, "000", "8", "I12", subPosition, subPositionGlobal, elementPosition);
         }
     }
     private void ValidateFirstThenNone(Jei message, int segmentPosition, string segmentId, int subPosition, int subPositionGlobal, int elementPosition, Jgv errors) {
@@ -168,7 +168,7 @@ internal sealed class JtN : Jqr {
         if (found.Length > 0) {
             string m = "First, then None validation failed. Since element " + this.w();
             m += " is present, none of these elements can be present: " + found;
-            errors.c(FirstThenNoneError, (object)m, segmentPosition, (object)segmentId, (object)"000", (object)"8", (object)"I12", subPosition, subPositionGlobal, elementPosition);
+            errors.c(FirstThenNoneError, m, segmentPosition, segmentId, "000", "8", "I12", subPosition, subPositionGlobal, elementPosition);
         }
     }
     private void ValidatePaired(Jei message, int segmentPosition, string segmentId, int subPosition, int subPositionGlobal, int elementPosition, Jgv errors) {
@@ -193,7 +193,7 @@ internal sealed class JtN : Jqr {
         // as missing.
         if (atLeastOne && !allPresent) {
             string m = "Paired rule validation failed. The following elements are missing from this container: " + missing;
-            errors.c(PairedError, (object)m, segmentPosition, (object)segmentId, (object)"000", (object)"8", (object)"1", subPosition, subPositionGlobal, elementPosition);
+            errors.c(PairedError, m, segmentPosition, segmentId, "000", "8", "1", subPosition, subPositionGlobal, elementPosition);
         }
     }
     private void ValidateRequired(Jei message, int segmentPosition, string segmentId, int subPosition, int subPositionGlobal, int elementPosition, Jgv errors) {
@@ -215,7 +215,7 @@ internal sealed class JtN : Jqr {
         }
         if (!atLeastOne) {
             string m = "Required rule validation failed. At least one of the following elements must be present in this container: " + listed;
-            errors.c(RequiredError, (object)m, segmentPosition, (object)segmentId, (object)"000", (object)"8", (object)"I9", subPosition, subPositionGlobal, elementPosition);
+            errors.c(RequiredError, m, segmentPosition, segmentId, "000", "8", "I9", subPosition, subPositionGlobal, elementPosition);
         }
     }
     private void ValidateExclusion(Jei message, int segmentPosition, string segmentId, int subPosition, int subPositionGlobal, int elementPosition, Jgv errors) {
@@ -241,7 +241,7 @@ internal sealed class JtN : Jqr {
         if (anotherPresent
                 ) {
             string m = "Exclusion rule validation failed. Only one of the of the following elements can be present in this container: " + listed;
-            errors.c(ExclusionError, (object)m, segmentPosition, (object)segmentId, (object)"000", (object)"8", (object)"I12", subPosition, subPositionGlobal, elementPosition);
+            errors.c(ExclusionError, m, segmentPosition, segmentId, "000", "8", "I12", subPosition, subPositionGlobal, elementPosition);
         }
     }
     private void ValidateConditional(Jei message, int segmentPosition, string segmentId, int subPosition, int subPositionGlobal, int elementPosition, Jgv errors) {
@@ -266,7 +266,7 @@ internal sealed class JtN : Jqr {
         if (missed.Length > 0) {
             string m = "Conditional rule validation failed. " + this.w();
             m += " is present, but the following elements are missing from this container: " + missed;
-            errors.c(ConditionalError, (object)m, segmentPosition, (object)segmentId, (object)"000", (object)"8", (object)"I12", subPosition, subPositionGlobal, elementPosition);
+            errors.c(ConditionalError, m, segmentPosition, segmentId, "000", "8", "I12", subPosition, subPositionGlobal, elementPosition);
         }
     }
     private void ValidateListConditional(Jei message, int segmentPosition, string segmentId, int subPosition, int subPositionGlobal, int elementPosition, Jgv errors) {
@@ -295,7 +295,7 @@ internal sealed class JtN : Jqr {
         if (num < 1) {
             string m = "List Conditional rule validation failed. " + this.w();
             m += " is present, but none of the following elements could be found in this container: " + missed;
-            errors.c(ListConditionalError, (object)m, segmentPosition, (object)segmentId, (object)"000", (object)"8", (object)"I12", subPosition, subPositionGlobal, elementPosition);
+            errors.c(ListConditionalError, m, segmentPosition, segmentId, "000", "8", "I12", subPosition, subPositionGlobal, elementPosition);
         }
     }
 }

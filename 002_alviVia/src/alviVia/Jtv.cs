@@ -39,7 +39,7 @@ namespace alviVia
 		/// <param name="value">The tyoe</param>
 		public void n(char value) {
 			// The type is stored as the character code of the given letter.
-			dataType=(int)value;
+			dataType=value;
 		}
 		/// <summary>
 		/// Gets the designator character given to this element.

@@ -215,7 +215,7 @@ namespace alviVia {
                 if (output == null) output = (muu.Equals("")) ? null : new Jad(muu);
 
                 // Create the _archive object on top of the output stream
-                archive = new Jfi(output, mue, (JfC) (r ? this : null));
+                archive = new Jfi(output, mue, r ? this : null);
 
                 // Create input stream from file
                 if (input == null) input = new Jaw(fileName);
@@ -447,7 +447,7 @@ namespace alviVia {
                     else {
                         if (!s.Equals("")) new Jox(s).fd();
                         string path = s.Length > 0 ? s + fileName : fileName;
-                        if (!U(path, compressedName, gzipInput, gzipInput.w(), 0, false, (JaJ) null)) {
+                        if (!U(path, compressedName, gzipInput, gzipInput.w(), 0, false, null)) {
                             skipEntry(gzipInput, 0);
                         }
                     }
@@ -808,7 +808,7 @@ namespace alviVia {
                 output = (muu.Equals("")) ? null : new Jad(muu, true);
 
                 // Create the _archive object on top of the output stream
-                archive = new Jfi(output, mue, (JfC)(r ? this : null));
+                archive = new Jfi(output, mue, r ? this : null);
 
                 // Create input stream from file
                 if (input == null)

@@ -179,7 +179,7 @@ namespace alviVia {
 		{
 			// The source argument is ignored. The data is parsed synchronously and the method
 			// returns at most one segment.
-			return R(data, (string[])null);
+			return R(data, null);
 		}
 
 		public override string eK() {

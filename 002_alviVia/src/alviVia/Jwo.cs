@@ -25,7 +25,7 @@ namespace alviVia
         {
             this.syntaxVersion = 1;
             this.controllingAgency = "UN";
-            this.headerParser.a((JgK)null);
+            this.headerParser.a(null);
             this.InitializeEnvelopeTags();
             this.BuildEnvelopeSchemas();
             return;
@@ -39,7 +39,7 @@ namespace alviVia
         {
             this.syntaxVersion = 1;
             base.eI();
-            this.headerParser.a((JgK)null);
+            this.headerParser.a(null);
             return;
         }
 
@@ -258,7 +258,7 @@ namespace alviVia
             {
                 header.i("UNH");
             }
-            header.k(1, (int)0, messageType);
+            header.k(1, 0, messageType);
             // The version string comes from yx, as the UNH version joined with its release, for
             // example "D" + "96A" = "D96A". It is split back here into the first character and
             // characters 1 to 4 ("D" and "96A"). A version shorter than 4 characters fills only
@@ -266,13 +266,13 @@ namespace alviVia
             string version = ey();
             if (version != null && (version.Length >= 1))
             {
-                header.k(1, (int)1, JqY.UO(version, (int)(0), (int)(1)));
+                header.k(1, 1, JqY.UO(version, 0, 1));
             }
             if (version != null && (version.Length >= 4))
             {
-                header.k(1, (int)2, JqY.UO(version, (int)(1), (int)(4)));
+                header.k(1, 2, JqY.UO(version, 1, 4));
             }
-            header.k(1, (int)3, this.R());
+            header.k(1, 3, this.R());
             return;
         }
 
@@ -284,21 +284,21 @@ namespace alviVia
         {
             if (this.P(segment.E()))
             {
-                if (!segment.S((int)(4)))
+                if (!segment.S(4))
                 {
                     throw Jwq.S(segment.w(), "Control Number");
                 }
             }
             else if (this.j(segment.E()))
             {
-                if (!segment.S((int)(4)))
+                if (!segment.S(4))
                 {
                     throw Jwq.S(segment.w(), "Control Number");
                 }
             }
             else if (this.D(segment.E()))
             {
-                if (!(segment.S((int)(0))))
+                if (!(segment.S(0)))
                 {
                     throw Jwq.S(segment.w(), "Control Number");
                 }
@@ -350,17 +350,17 @@ namespace alviVia
             this.DefineBaseSegment(tag, schema);
             if ("UNB".Equals(tag))
             {
-                JJr composite = schema.lQ((int)(0));
+                JJr composite = schema.lQ(0);
                 this.AddComponent(composite, 1, 1, 6, true, "Service code list directory version number");
                 this.AddComponent(composite, 3, 1, 3, true, "Character encoding, coded");
-                composite = schema.lQ((int)(1));
+                composite = schema.lQ(1);
                 this.AddComponent(composite, 3, 1, 35, true, "Interchange sender internal identification");
                 this.AddComponent(composite, 3, 1, 35, true, "Interchange sender internal sub-identification");
-                composite = schema.lQ((int)(2));
+                composite = schema.lQ(2);
                 this.AddComponent(composite, 3, 1, 35, true, "Interchange recipient internal identification");
                 this.AddComponent(composite, 3, 1, 35, true, "Interchange recipient internal sub-identification");
-                composite = schema.lQ((int)(3));
-                Jtu date = (Jtu)(composite.X((int)(0)));
+                composite = schema.lQ(3);
+                Jtu date = (Jtu)(composite.X(0));
                 date.lA(8);
                 date.lW(8);
             }
@@ -368,8 +368,8 @@ namespace alviVia
             {
                 if ("UNG".Equals(tag))
                 {
-                    JJr composite = schema.lQ((int)(3));
-                    Jtu date = (Jtu)(composite.X((int)(0)));
+                    JJr composite = schema.lQ(3);
+                    Jtu date = (Jtu)(composite.X(0));
                     date.lA(8);
                     date.lW(8);
                 }
@@ -386,9 +386,9 @@ namespace alviVia
             this.DefineBaseSegment(tag, schema);
             if ("UNB".Equals(tag))
             {
-                JJr composite = schema.lQ((int)(1));
+                JJr composite = schema.lQ(1);
                 this.AddComponent(composite, 3, 1, 14, true, "Address for reverse routing");
-                composite = schema.lQ((int)(2));
+                composite = schema.lQ(2);
                 this.AddComponent(composite, 3, 1, 14, true, "Routing address");
             }
             return;
@@ -406,31 +406,31 @@ namespace alviVia
             if ("UNB".Equals(tag))
             {
                 schema.n("UNB1", false, "SYNTAX IDENTIFIER");
-                JJr composite = schema.lQ((int)(0));
+                JJr composite = schema.lQ(0);
                 this.AddComponent(composite, 1, 4, 4, false, "Syntax identifier");
                 this.AddComponent(composite, 3, 1, 1, false, "Syntax version number");
                 schema.n("UNB2", false, "INTERCHANGE SENDER");
-                composite = schema.lQ((int)(1));
+                composite = schema.lQ(1);
                 this.AddComponent(composite, 3, 1, 35, false, "Interchange sender identification");
                 this.AddComponent(composite, 3, 1, 4, true, "Identification code qualifier");
                 schema.n("UNB3", false, "INTERCHANGE RECIPIENT");
-                composite = schema.lQ((int)(2));
+                composite = schema.lQ(2);
                 this.AddComponent(composite, 3, 1, 35, false, "Interchange recipient identification");
                 this.AddComponent(composite, 3, 1, 4, true, "Identification code qualifier");
                 schema.n("UNB4", false, "DATE AND TIME OF PREPARATION");
-                composite = schema.lQ((int)(3));
+                composite = schema.lQ(3);
                 this.AddComponent(composite, 5, 6, 6, false, "Date");
                 this.AddComponent(composite, 6, 4, 4, false, "Time");
                 this.AddElement(schema, "UNB5", 3, 1, 35, false, "Interchange control reference");
                 schema.n("UNB6", true, "RECIPIENT\u0027S REFERENCE/PASSWORD DETAILS");
-                composite = schema.lQ((int)(5));
+                composite = schema.lQ(5);
                 this.AddComponent(composite, 3, 1, 14, true, "Recipient reference/password");
                 this.AddComponent(composite, 3, 2, 2, true, "Recipient reference/password qualifier");
                 this.AddElement(schema, "UNB7", 3, 1, 14, true, "Application reference");
-                this.AddElement(schema, "UNB8", 3, (int)0, 1, true, "Processing priority code");
-                this.AddElement(schema, "UNB9", 4, (int)0, 1, true, "Acknowledgement request");
-                this.AddElement(schema, "UNB10", 3, (int)0, 35, true, "Interchange agreement identifier");
-                this.AddElement(schema, "UNB11", 4, (int)0, 1, true, "Test indicator");
+                this.AddElement(schema, "UNB8", 3, 0, 1, true, "Processing priority code");
+                this.AddElement(schema, "UNB9", 4, 0, 1, true, "Acknowledgement request");
+                this.AddElement(schema, "UNB10", 3, 0, 35, true, "Interchange agreement identifier");
+                this.AddElement(schema, "UNB11", 4, 0, 1, true, "Test indicator");
             }
             else
             {
@@ -438,21 +438,21 @@ namespace alviVia
                 {
                     this.AddElement(schema, "UNG1", 3, 1, 6, false, "Message group identification");
                     schema.n("UNG2", false, "APPLICATION SENDER IDENTIFICATION");
-                    JJr composite = schema.lQ((int)(1));
+                    JJr composite = schema.lQ(1);
                     this.AddComponent(composite, 3, 1, 35, false, "Application sender identification");
                     this.AddComponent(composite, 3, 1, 4, true, "Identification code qualifier");
                     schema.n("UNG3", false, "APPLICATION RECIPIENT IDENTIFICATION");
-                    composite = schema.lQ((int)(2));
+                    composite = schema.lQ(2);
                     this.AddComponent(composite, 3, 1, 35, false, "Application recipient identification");
                     this.AddComponent(composite, 3, 1, 4, true, "Identification code qualifier");
                     schema.n("UNG4", false, "DATE AND TIME OF PREPARATION");
-                    composite = schema.lQ((int)(3));
+                    composite = schema.lQ(3);
                     this.AddComponent(composite, 5, 6, 6, false, "Date");
                     this.AddComponent(composite, 6, 4, 4, false, "Time");
                     this.AddElement(schema, "UNG5", 3, 1, 14, false, "Group reference number");
                     this.AddElement(schema, "UNG6", 3, 1, 3, true, "Controlling agency, coded");
                     schema.n("UNG7", true, "MESSAGE VERSION");
-                    composite = schema.lQ((int)(6));
+                    composite = schema.lQ(6);
                     this.AddComponent(composite, 3, 1, 3, false, "Message version number");
                     this.AddComponent(composite, 3, 1, 3, false, "Message release number");
                     this.AddComponent(composite, 3, 1, 6, true, "Association assigned code");
@@ -487,7 +487,7 @@ namespace alviVia
             schema.k(name, type, minLength, maxLength, optional, description);
             if (this.S())
             {
-                Jwr.j((int)(1), (Jtu)(schema.lW(schema.B() - 1)), description);
+                Jwr.j(1, (Jtu)(schema.lW(schema.B() - 1)), description);
             }
             return;
         }
@@ -500,7 +500,7 @@ namespace alviVia
             composite.P(type, minLength, maxLength, optional, description);
             if (this.S())
             {
-                Jwr.j((int)(1), (Jtu)(composite.X(composite.t() - 1)), description);
+                Jwr.j(1, (Jtu)(composite.X(composite.t() - 1)), description);
             }
             return;
         }

@@ -39,7 +39,7 @@ internal sealed class JxS : Jth {
 
   public JxN t(string c) {
     Jth a = n(this, c);
-    if (a != null && ((Jth) a).n() == 1) {
+    if (a != null && a.n() == 1) {
       return(JxN) (object) a;
     }
     return null;
@@ -58,10 +58,10 @@ internal sealed class JxS : Jth {
     oJ c;
 
     a = new Joi();
-    a.Add((object) JPi.X("name", S()));
-    a.Add((object) JPi.X("docType", this.i()));
-    a.Add((object) JPi.X("specName", this.H()));
-    a.Add((object) JPi.X("version", this.D()));
+    a.Add(JPi.X("name", S()));
+    a.Add(JPi.X("docType", this.i()));
+    a.Add(JPi.X("specName", this.H()));
+    a.Add(JPi.X("version", this.D()));
     c = JPi.n("ts", a, "");
     nS(c);
     return c;

@@ -64,7 +64,7 @@ namespace alviVia{
             for(int j=0;bitCount>0&&j<4;j++){
                 byte last=(byte)(bitBuffer&255L);
                 if(progress!=null){int percent=0;if(totalLength!=0L){percent=(int)(100L*count/totalLength);}progress.AQ(new byte[]{last},"",count,percent);}
-                output.Wr((int)last);
+                output.Wr(last);
                 bitBuffer>>=8;bitCount-=8;
             }
         }

@@ -732,7 +732,7 @@ namespace alviVia {
 			for (int i = namespaceScopes.Count - 1; i >= 0; i--)
 			{
 				MD_NamespaceScope scope = (MD_NamespaceScope)namespaceScopes[i];
-				if ((object)scope == (object)target)
+				if (scope == target)
 				{
 					namespaceScopes.RemoveAt(i);
 					return;

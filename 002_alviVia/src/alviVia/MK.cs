@@ -645,7 +645,7 @@ namespace alviVia {
 		{
 			publicExponent = 65537;
 			certKeyType = 1;
-			SetCertificate((No)null);
+			SetCertificate(null);
 			storeType = 0;
 			storeContent = JqY.Ux("MY");
 			storePassword = "";
@@ -1417,7 +1417,7 @@ namespace alviVia {
 				if (storeType == 0 || storeType == 1 || storeType == 2 || storeType == 3 || storeType == 6 || storeType == 7)
 				{
 					aI("Creating PFX certificate and setting it to the Certificate property.");
-					byte[] pfx = Na.b(subject, serialNumber, storePassword, certValidityOffset, certValidityTime, (No)null, cert == null ? null : cert.F(), customExtensions.k() > 0 ? customExtensions : GetCertExtensions(), certKeyLen, signatureAlgorithm, publicKeyAlgorithm);
+					byte[] pfx = Na.b(subject, serialNumber, storePassword, certValidityOffset, certValidityTime, null, cert == null ? null : cert.F(), customExtensions.k() > 0 ? customExtensions : GetCertExtensions(), certKeyLen, signatureAlgorithm, publicKeyAlgorithm);
 					if (storeType == 1 || storeType == 0)
 					{
 						aI("Adding newly created certificate into Windows " + (storeType == 1 ? "machine" : "user") + " store.");
@@ -1498,7 +1498,7 @@ namespace alviVia {
 			if (cert == null)
 				throw new Jqo(272, "A certificate must be specified prior to this operation.");
 			cert.t();
-			SetCertificate((No)null);
+			SetCertificate(null);
 		}
 
 		internal async Task ImportCertificateAsync(string data, string password, string subject)
@@ -2063,7 +2063,7 @@ namespace alviVia {
 									if (bundle == null)
 									{
 										bundle = new qC();
-										bundle.y(6, JqY.Up(path), (string)null);
+										bundle.y(6, JqY.Up(path), null);
 										CachedStore entry = new CachedStore();
 										entry.Store = bundle;
 										entry.Timestamp = file.t();

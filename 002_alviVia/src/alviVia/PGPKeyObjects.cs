@@ -83,7 +83,7 @@ selfSignature.i(((BJx)signature).n(), ((BJx)signature).i());
 public void i(BJv signature, int signatureStatus){
 BJv copy = new BJv();
 copy.i(((BJx)signature).n(), ((BJx)signature).i());
-otherSignatures.Add((object)copy);
+otherSignatures.Add(copy);
 // Only the low byte of the status is kept, and it sits at the same index as its signature.
 otherStatuses.aa((byte)(signatureStatus & 255));
 otherNotes.Tr("");
@@ -100,13 +100,13 @@ else if (BJC.C(signature)) return true;
 }
 public void F(Bha list){
 if (!BJC.C(selfSignature)) {
-list.Add((object)selfSignature);
+list.Add(selfSignature);
 }
 
 int index;
 for (index = 0; index < otherSignatures.Count; index++) {
 BJx item = (BJx)otherSignatures[index];
-list.Add((object)item);
+list.Add(item);
 }
 }
 public void M(BJY key){
@@ -116,7 +116,7 @@ if (BJC.C(selfSignature)) {
 status = 4;
 }
 else {
-if (!selfSignature.n(key, (BJx)userId)) {
+if (!selfSignature.n(key, userId)) {
 // An invalid self-signature throws, and the status stays unchanged.
 throw new ewr(119, "UserId signature is not valid!");
 }
@@ -137,7 +137,7 @@ BJv source;
 signatureCopy = new BJv();
 source = (BJv)otherSignatures[index];
 signatureCopy.i(((BJx)source).n(), ((BJx)source).i());
-copy.otherSignatures.Add((object)signatureCopy);
+copy.otherSignatures.Add(signatureCopy);
 }
 
 int noteIndex;
@@ -189,17 +189,17 @@ public int j(){
 return bindingSignature.gb();
 }
 public void P(BJv signature){
-otherSignatures.Add((object)signature);
+otherSignatures.Add(signature);
 }
 public void j(Bha list){
 if (!BJC.C(bindingSignature)) {
-list.Add((object)bindingSignature);
+list.Add(bindingSignature);
 }
 
 int index;
 for (index = 0; index < otherSignatures.Count; index++) {
 BJx item = (BJx)otherSignatures[index];
-list.Add((object)item);
+list.Add(item);
 }
 }
 public string D(){
@@ -240,7 +240,7 @@ signingKey.w(keyId);
 // without error. If the binding signature is skipped, the status becomes 0 so it can be checked again.
 bool bindingMatched = keyId.a(bindingSignature.L(), 8);
 if (bindingMatched) {
-if (!bindingSignature.n(signingKey, (BJx)key)) {
+if (!bindingSignature.n(signingKey, key)) {
 throw new ewr(119, "Subkey signature is not valid!");
 }
 }
@@ -249,7 +249,7 @@ int index;
 for (index = 0; index < otherSignatures.Count; index++) {
 BJv signature = (BJv)otherSignatures[index];
 if (keyId.a(signature.L(), 8)) {
-if (!signature.n(signingKey, (BJx)key)) {
+if (!signature.n(signingKey, key)) {
 throw new ewr(119, "Subkey signature is not valid!");
 }
 }
@@ -283,7 +283,7 @@ status = source.status;
 if (source.key != null) {
 key = new BJa();
 BJa secretKey = (BJa)key;
-((BJY)secretKey).Y(source.key);
+secretKey.Y(source.key);
 // The copied secret key is set up with the passphrase here.
 secretKey.S(passphrase);
 }
@@ -296,7 +296,7 @@ BJv original;
 copy = new BJv();
 original = (BJv)source.otherSignatures[index];
 copy.i(((BJx)original).n(), ((BJx)original).i());
-otherSignatures.Add((object)copy);
+otherSignatures.Add(copy);
 }
 }
 public override object Clone(){
@@ -334,7 +334,7 @@ BJv original;
 copy = new BJv();
 original = (BJv)otherSignatures[index];
 copy.i(((BJx)original).n(), ((BJx)original).i());
-target.otherSignatures.Add((object)copy);
+target.otherSignatures.Add(copy);
 }
 }
 }
@@ -354,13 +354,13 @@ public BJh Y(){
 return attribute;
 }
 public void P(BJv signature){
-signatures.Add((object)signature);
+signatures.Add(signature);
 }
 public void j(Bha list){
 int index;
 for (index = 0; index < signatures.Count; index++) {
 BJx item = (BJx)signatures[index];
-list.Add((object)item);
+list.Add(item);
 }
 }
 public override object Clone(){
@@ -374,7 +374,7 @@ BJv original;
 signatureCopy = new BJv();
 original = (BJv)signatures[index];
 signatureCopy.i(((BJx)original).n(), ((BJx)original).i());
-copy.signatures.Add((object)signatureCopy);
+copy.signatures.Add(signatureCopy);
 }
 
 return copy;
@@ -392,11 +392,11 @@ private edM keyIdText = new edM();
 public BJJ(){
 status = 1;
 ((BJx)signature).F();
-((BJx)key).F();
+key.F();
 }
 internal void R(BJY sourceKey, BJv sourceSignature){
 if (sourceKey != null) {
-((BJx)key).i(sourceKey.n(), sourceKey.i());
+key.i(sourceKey.n(), sourceKey.i());
 }
 
 signature.i(((BJx)sourceSignature).n(), ((BJx)sourceSignature).i());
@@ -438,7 +438,7 @@ else {
 edM keyId = new edM();
 signingKey.w(keyId);
 if (keyId.a(signature.L(), 8)) {
-if (!signature.n(signingKey, (BJx)key)) {
+if (!signature.n(signingKey, key)) {
 throw new ewr(119, "Revocation signature is not valid!");
 }
 

@@ -229,7 +229,7 @@ namespace alviVia {
 
 			// Extended attributes are count-prefixed name/value string pairs; they are consumed
 			// and dropped so that whatever follows the block still parses.
-			if ((flags & (long)ExtendedFlag) == ExtendedFlag) {
+			if ((flags & ExtendedFlag) == ExtendedFlag) {
 				for (int count = reader.dd(), index = 0; index < count; index++) {
 					reader.dm();
 					reader.dm();
@@ -820,7 +820,7 @@ namespace alviVia {
 				session.L(this, this.GetTerminalType(), this.GetTerminalWidth(), this.GetTerminalHeight(), this.GetTerminalFlag(), ewa.Br(this.GetTerminalModes()));
 			}
 
-			session.n(this, "shell", (string)null);
+			session.n(this, "shell", null);
 
 			// With a prompt or pattern set, the session is pumped until the initial prompt
 			// arrives, so the first command is not sent before the shell is ready. Without either,
@@ -1062,7 +1062,7 @@ namespace alviVia {
 				if (this.state == 3) {
 					this.Yd();
 					// Waits for the exit only if the condition on YY() holds.
-					if (this.YY() != null && ((egJ)this.YY()).B() > 0) WaitForExit();
+					if (this.YY() != null && this.YY().B() > 0) WaitForExit();
 					this.state = 0;
 					break;
 				}
@@ -1171,7 +1171,7 @@ namespace alviVia {
 				string errorMessage = (this.error != null ? this.error.P() : "");
 				this.e.X(this.requestId, errorCode, errorMessage, this.GetExitStatus());
 			}
-			ewz.w(((SshSessionChannel)this).context);
+			ewz.w(this.context);
 			this.Release();
 		}
 	}

@@ -55,7 +55,7 @@ internal sealed class Schema : Jqr
 				group.g(cms.GetMinOccur());
 				group.M(cms.GetMaxOccur());
 				AddStructures(group, fileMapping, cms.GetCMStructures());
-                driverFormat.H((Jth)group);
+                driverFormat.H(group);
 			}
 			else // i.e. segment
 			{
@@ -75,7 +75,7 @@ internal sealed class Schema : Jqr
 
 					this.AddEntries(segment, fileMapping, elem.GetCMStructures());
 				}
-				driverFormat.H((Jth)segment);
+				driverFormat.H(segment);
 			}
 		}
 	}

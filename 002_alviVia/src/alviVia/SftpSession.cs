@@ -157,11 +157,11 @@ internal sealed partial class JSo : eB, JCJ {
 
         // Reallocates the 4-byte length buffer that was nulled above.
         lgs = new byte[4];
-        ((Md)this).a(true);
+        this.a(true);
         o(true);
         // Replaces transferBuffer: bufferSize becomes 32768 and the buffer 33024 bytes.
         this.F(32768);
-        ((JY)this).R("UTF-8");
+        this.R("UTF-8");
     }
     public override void G(object value) {
         // A value that is not a JCr leaves the current owner in place.

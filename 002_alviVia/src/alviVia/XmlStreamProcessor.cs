@@ -152,11 +152,11 @@ namespace alviVia {
         int count = 0;
         System.IO.TextReader reader = null;
         try {
-            reader = ewz.k((BSi)(System.IO.Stream)new BSB((System.IO.Stream)(BSi)new BSS(path)), H());
+            reader = ewz.k((BSi)(System.IO.Stream)new BSB((System.IO.Stream)new BSS(path)), H());
             char[] buffer = new char[10000];
             while((count = reader.Read(buffer, 0, buffer.Length)) > 0) {
                 this.ProcessChars(buffer, count, false);
-                ((ewY)this).i();
+                this.i();
             }
             this.ProcessChars(buffer, 0, true);
             return;

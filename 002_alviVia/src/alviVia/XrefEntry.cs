@@ -32,24 +32,24 @@ namespace alviVia
     public override string ToString()
     {
       JaP jaPe = new JaP();
-      jaPe.mQ("{\"objectNumber\": ").mQ((object) this.ObjectNumber);
+      jaPe.mQ("{\"objectNumber\": ").mQ(this.ObjectNumber);
       if (this.IsFree())
       {
         jaPe.mQ(", \"xType\": ").mQ("\"FREE\"");
-        jaPe.mQ(", \"next\": ").mQ((object) this.Offset);
-        jaPe.mQ(", \"generation\": ").mQ((object) this.Generation);
+        jaPe.mQ(", \"next\": ").mQ(this.Offset);
+        jaPe.mQ(", \"generation\": ").mQ(this.Generation);
       }
       else if (this.IsCompressed())
       {
         jaPe.mQ(", \"xType\": ").mQ("\"COMPRESSED\"");
-        jaPe.mQ(", \"objectStream\": ").mQ((object) this.Offset);
-        jaPe.mQ(", \"index\": ").mQ((object) this.Generation);
+        jaPe.mQ(", \"objectStream\": ").mQ(this.Offset);
+        jaPe.mQ(", \"index\": ").mQ(this.Generation);
       }
       else
       {
         jaPe.mQ(", \"xType\": ").mQ("\"NORMAL\"");
-        jaPe.mQ(", \"offset\": ").mQ((object) this.Offset);
-        jaPe.mQ(", \"generation\": ").mQ((object) this.Generation);
+        jaPe.mQ(", \"offset\": ").mQ(this.Offset);
+        jaPe.mQ(", \"generation\": ").mQ(this.Generation);
       }
       jaPe.mQ("}");
       return jaPe.V();

@@ -1,7 +1,7 @@
 namespace alviVia {
   internal sealed class Bwe : exY {
     public Bwe(object value) : base(null, value) {}
-    protected internal override exv UT() { return new Bdx(false, (exY)(this)); }
+    protected internal override exv UT() { return new Bdx(false, this); }
 
   }
 

@@ -65,7 +65,7 @@ namespace alviVia
         }
       }
 
-      result.Add((System.Object)first);
+      result.Add(first);
       for (int position = current.Length - 1; position >= 0; position--)
       {
         char limit = Y(current[position]);
@@ -78,7 +78,7 @@ namespace alviVia
             current[next] = D(current[next]);
           }
 
-          result.Add((System.Object)new System.String(current));
+          result.Add(new System.String(current));
           for (int inner = current.Length - 1; inner > position; inner--)
           {
             char innerLimit = Y(current[inner]);
@@ -86,7 +86,7 @@ namespace alviVia
               innerLimit = lastChars[inner];
             while (j(current, inner, innerLimit))
             {
-              result.Add((System.Object)new System.String(current));
+              result.Add(new System.String(current));
             }
 
             for (int reset = inner; reset < current.Length; reset++)
@@ -154,7 +154,7 @@ namespace alviVia
 
     public void o(Bxo element)
     {
-      this.elements.Add((System.Object)element);
+      this.elements.Add(element);
     }
 
     public void Wr(System.String name, int type, int minLength, int maxLength)
@@ -215,7 +215,7 @@ namespace alviVia
 
     public void X(BNC rule)
     {
-      rules.Add((System.Object)rule);
+      rules.Add(rule);
     }
 
     public void g(Bha value)
@@ -235,10 +235,10 @@ namespace alviVia
     public override eig Jv()
     {
       Bha attributes = new Bha();
-      attributes.Add((System.Object)BMS.k("tag", JO()));
-      attributes.Add((System.Object)BMS.k("name", this.u()));
-      attributes.Add((System.Object)BMS.g("minOccurs", base.n()));
-      attributes.Add((System.Object)BMS.g("maxOccurs", this.o()));
+      attributes.Add(BMS.k("tag", JO()));
+      attributes.Add(BMS.k("name", this.u()));
+      attributes.Add(BMS.g("minOccurs", base.n()));
+      attributes.Add(BMS.g("maxOccurs", this.o()));
       eig node = BMS.QW("seg", attributes, "");
       for (int i = 0; i < this.n(); i++)
       {
@@ -910,7 +910,7 @@ namespace alviVia
 
     public BKC g(System.String path)
     {
-      BNf node = FindByPath((BNf)this, path);
+      BNf node = FindByPath(this, path);
       if (node != null && node.P() == BKa.O)
       {
         return (BKC)(object)node;
@@ -931,10 +931,10 @@ namespace alviVia
     public override eig Jv()
     {
       Bha attributes = new Bha();
-      attributes.Add((System.Object)BMS.k("name", this.u()));
-      attributes.Add((System.Object)BMS.k("docType", w()));
-      attributes.Add((System.Object)BMS.k("specName", B()));
-      attributes.Add((System.Object)BMS.k("version", D()));
+      attributes.Add(BMS.k("name", this.u()));
+      attributes.Add(BMS.k("docType", w()));
+      attributes.Add(BMS.k("specName", B()));
+      attributes.Add(BMS.k("version", D()));
 
       eig node = BMS.QW("ts", attributes, "");
 
@@ -1229,7 +1229,7 @@ namespace alviVia
         segment.j(this.txsSchema);
       }
 
-      this.txsSchema.E((BNf)schema);
+      this.txsSchema.E(schema);
     }
 
     public override void WG(BKY schema, Bgd header, Bgd segment, int count)

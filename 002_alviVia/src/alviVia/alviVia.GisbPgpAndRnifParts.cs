@@ -37,7 +37,7 @@ namespace alviVia {
 		private int pgpSetting = 1;
 		public JMx(object owner, object context) : base(context) {
 			this.providerPath = "";
-			this.pgp = new Jix((JiL)this, context);
+			this.pgp = new Jix(this, context);
 			if (owner is JiL) {
 				this.listener = (JiL)owner;
 			}
@@ -433,7 +433,7 @@ namespace alviVia {
 			this.EnsureProvider(prefix + "No PGP provider has been specified");
 			byte[] result = null;
 			try {
-				result = (byte[])this.providerType.InvokeMember((string)(sign ? "SignAndEncrypt" : "Encrypt"),
+				result = (byte[])this.providerType.InvokeMember(sign ? "SignAndEncrypt" : "Encrypt",
 						System.Reflection.BindingFlags.Instance |
 						System.Reflection.BindingFlags.Public |
 						System.Reflection.BindingFlags.InvokeMethod, null, this.provider,
@@ -584,7 +584,7 @@ namespace alviVia {
 			try {
 				// Signing and encryption use a fresh engine each time. Decryption and verification
 				// reuse the shared pgp instance, whose key lists bI and cp update.
-				Jix engine = new Jix((JiL)this, biz);
+				Jix engine = new Jix(this, biz);
 				this.ConfigurePgp(engine);
 				engine.z(input);
 				if (sign) {
@@ -600,7 +600,7 @@ namespace alviVia {
 		}
 		private byte[] InternalSign(byte[] input) {
 			try {
-				Jix engine = new Jix((JiL)this, biz);
+				Jix engine = new Jix(this, biz);
 				this.ConfigurePgp(engine);
 				engine.z(input);
 				engine.H(true);
@@ -613,7 +613,7 @@ namespace alviVia {
 		}
 		private async System.Threading.Tasks.Task<byte[]> InternalSignAsync(byte[] input) {
 			try {
-				Jix engine = new Jix((JiL)this, biz);
+				Jix engine = new Jix(this, biz);
 				this.ConfigurePgp(engine);
 				engine.z(input);
 				engine.H(true);

@@ -155,7 +155,7 @@ namespace alviVia
 
 		public void WriteInt32(int value)
 		{
-			WriteBigEndian((long)value, 4);
+			WriteBigEndian(value, 4);
 		}
 
 		private void WriteBigEndian(long value, int size)

@@ -577,7 +577,7 @@ internal sealed class JhB : JNN {
     try {
       j().a(key, passphrase, Jiu.YB(algorithm));
       if (D() != null && this.t() > 0) {
-        xe cipher = Jiu.v(algorithm, key.i(), new byte[Jiu.a((int)algorithm) / 8], true, System.Security.Cryptography.CipherMode.CFB, System.Security.Cryptography.PaddingMode.None);
+        xe cipher = Jiu.v(algorithm, key.i(), new byte[Jiu.a(algorithm) / 8], true, System.Security.Cryptography.CipherMode.CFB, System.Security.Cryptography.PaddingMode.None);
         key.M(cipher.S(D(), 0, this.t(), true));
       }
     } catch (System.Exception ex) {

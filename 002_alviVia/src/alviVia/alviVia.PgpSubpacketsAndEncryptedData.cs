@@ -116,7 +116,7 @@ internal sealed class JhJ : JNK
 				dataLength = Jiu.JU(dataLength, read);
 			}
 			else {
-				dataLength = Jiu.JU(dataLength, ((JNN)this).i());
+				dataLength = Jiu.JU(dataLength, this.i());
 				Jiu.Y(this.R(), 0, data, 0, dataLength);
 			}
 			
@@ -178,7 +178,7 @@ internal sealed class JhJ : JNK
 				dataLength = Jiu.JU(dataLength, read);
 			}
 			else {
-				dataLength = Jiu.JU(dataLength, ((JNN)this).i());
+				dataLength = Jiu.JU(dataLength, this.i());
 				Jiu.Y(this.R(), 0, data, 0, dataLength);
 			}
 			
@@ -217,7 +217,7 @@ internal sealed class JhJ : JNK
 			this.j(key, keyLength, algorithm);
 			// Content starts right after the header, at offset blockSize+2. It is decrypted in one
 			// call, with the final flag set.
-			output.E(cipher.S(this.R(), blockSize + 2, ((JNN)this).i() - blockSize - 2, true));
+			output.E(cipher.S(this.R(), blockSize + 2, this.i() - blockSize - 2, true));
 		}
 		catch (System.Exception e_) 
 		{
@@ -230,7 +230,7 @@ internal sealed class JhJ : JNK
 		try 
 		{
 			await this.w(key, keyLength, algorithm);
-			output.E(cipher.S(this.R(), blockSize + 2, ((JNN)this).i() - blockSize - 2, true));
+			output.E(cipher.S(this.R(), blockSize + 2, this.i() - blockSize - 2, true));
 		}
 		catch (System.Exception e_) 
 		{
@@ -535,7 +535,7 @@ internal sealed class JhJ : JNK
 			}
 		}
 		else {
-			Jiu.i(this.R(), ((JNN)this).i(), ((JNN)this).b);
+			Jiu.i(this.R(), this.i(), ((JNN)this).b);
 		}
 		return ((JNN)this).b.F();
 	}

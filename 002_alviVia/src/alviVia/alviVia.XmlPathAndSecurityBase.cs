@@ -636,7 +636,7 @@ namespace alviVia {
 		/// <exclude/>
 		public void L(int value) {
 			if (E != null) {
-				JLN owner = (JLN)E;
+				JLN owner = E;
 				owner.le(value);
 			}
 		}
@@ -644,7 +644,7 @@ namespace alviVia {
 		/// <exclude/>
 		public void n(int value) {
 			if (E != null) {
-				JLN owner = (JLN)E;
+				JLN owner = E;
 				owner.ll(value);
 			}
 		}

@@ -77,7 +77,7 @@ namespace alviVia
 			this.R = new BPB(stream, handler);
             era codec = new era(level);
             codec.rO(this);
-			this.t = new err(this.R, (ero)codec);
+			this.t = new err(this.R, codec);
 			this.M = true;
 		}
 

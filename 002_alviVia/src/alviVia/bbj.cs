@@ -165,7 +165,7 @@ namespace alviVia {
 		/// </summary>
 		public static void M(eJf hash, byte[] data, int start, int end){
 			if(!(hash!=null&& data!=null)||!(end>start))return ;
-			hash.M(data, start, end-start, (bool)(false));
+			hash.M(data, start, end-start, false);
 		}
 		/// <summary>
 		/// Passes true as the last flag, unlike M. A null buffer is replaced by ewY.h with length
@@ -177,7 +177,7 @@ namespace alviVia {
 				data=ewY.h;
 				length=0;
 			}
-			hash.M(data, 0, length, (bool)(true));
+			hash.M(data, 0, length, true);
 		}
 		public static void Y(eJf hash, edM output){
 			output.a(hash.z());
@@ -629,7 +629,7 @@ namespace alviVia {
 			}
 		}
 		public static void L(edM input, edM output){
-			S(input.Y(), input.n(), true, output, (edM)(null));
+			S(input.Y(), input.n(), true, output, null);
 		}
 		/// <summary>
 		/// Strips spaces and tabs at the end of each line and keeps every CR and LF. For example,

@@ -40,7 +40,7 @@ namespace alviVia {
     /// </summary>
     private long receiveDeadline = -1;
     private int receiveTimeout = 0;
-    private int logLevel = (int) 1;
+    private int logLevel = 1;
     private string startBlockCharText = "0x0B";
     private string endBlockCharText = "0x1C";
     private string eolCharText = "0x0D";
@@ -96,7 +96,7 @@ namespace alviVia {
     }
 
     public void V(byte[] value) {
-      inputData = (byte[]) value;
+      inputData = value;
     }
 
     public int C() {
@@ -106,9 +106,9 @@ namespace alviVia {
     public void M(int value) {
       // Only 1 and 2 are accepted; every other value is rejected before the field changes, so
       // version always stays 1 or 2.
-      if (!Object.Equals((Object) value, (Object) 1) && !Object.Equals((Object) value, (Object) 2))
-        throw new ewr((int) 202, "Invalid value for Version; must be 1 (Version 1) or 2 (Version 2).");
-      version = (int) value;
+      if (!Object.Equals(value, (Object) 1) && !Object.Equals(value, (Object) 2))
+        throw new ewr(202, "Invalid value for Version; must be 1 (Version 1) or 2 (Version 2).");
+      version = value;
     }
 
     public long t() {
@@ -118,7 +118,7 @@ namespace alviVia {
     public void X(long value) {
       // The argument is in seconds and is scaled by 1000 onto Bhu.Y(); for example a timeout of 30
       // with Bhu.Y() at 5000 gives a deadline of 35000.
-      receiveDeadline = Bhu.Y() + ((long) value * (long) 1000);
+      receiveDeadline = Bhu.Y() + (value * (long) 1000);
     }
 
     /// <summary>
@@ -131,41 +131,41 @@ namespace alviVia {
         if (setting.Or())
           return startBlockCharText;
         startBlockChar = (byte) (setting.Oh() & 255);
-        startBlockCharText = (String) setting.OJ();
+        startBlockCharText = setting.OJ();
       }
       else if (setting.S("EndBlockChar")) {
         if (setting.Or())
           return endBlockCharText;
         endBlockChar = (byte) (setting.Oh() & 255);
-        endBlockCharText = (String) setting.OJ();
+        endBlockCharText = setting.OJ();
       }
       else if (setting.S("EOLChar")) {
         if (setting.Or())
           return eolCharText;
         eolChar = (byte) (setting.Oh() & 255);
-        eolCharText = (String) setting.OJ();
+        eolCharText = setting.OJ();
       }
       else if (setting.S("ACKChar")) {
         if (setting.Or())
           return ackCharText;
         ackChar = (byte) (setting.Oh() & 255);
-        ackCharText = (String) setting.OJ();
+        ackCharText = setting.OJ();
       }
       else if (setting.S("NAKChar")) {
         if (setting.Or())
           return nakCharText;
         nakChar = (byte) (setting.Oh() & 255);
-        nakCharText = (String) setting.OJ();
+        nakCharText = setting.OJ();
       }
       else if (setting.S("ReceiveTimeout")) {
         if (setting.Or())
           return receiveTimeout + "";
-        receiveTimeout = (int) setting.Oh();
+        receiveTimeout = setting.Oh();
       }
       else if (setting.S("LogLevel")) {
         if (setting.Or())
           return logLevel + "";
-        logLevel = (int) setting.Oh();
+        logLevel = setting.Oh();
       }
       else {
         // Names not handled here fall through to the base class, and its answer is returned.
@@ -183,12 +183,12 @@ namespace alviVia {
       inputStream = null;
       inputFile = ("");
       inputData = ewY.h;
-      version = (int) 2;
-      startBlockChar = (int) 11;
-      endBlockChar = (int) 28;
-      eolChar = (int) 13;
-      ackChar = (int) 6;
-      nakChar = (int) 21;
+      version = 2;
+      startBlockChar = 11;
+      endBlockChar = 28;
+      eolChar = 13;
+      ackChar = 6;
+      nakChar = 21;
       ackReceived = false;
       nakReceived = false;
       startBlockCharText = ("0x0B");
@@ -199,11 +199,11 @@ namespace alviVia {
       outputStream = null;
       outputFile = ("");
       outputData.Ox();
-      receiveState = (int) 0;
+      receiveState = 0;
       bytesReceived = -1;
       receiveTimeout = 0;
       receiveDeadline = -1;
-      logLevel = (int) 1;
+      logLevel = 1;
     }
 
     public void w(BSi value) {
@@ -220,7 +220,7 @@ namespace alviVia {
     /// </summary>
     public void X() {
       if (!vJ())
-        throw new ewr((int) 1117, "Action impossible while not connected.");
+        throw new ewr(1117, "Action impossible while not connected.");
       // The flags are cleared before the block goes out so that an ACK or NAK left from an earlier
       // exchange cannot end the wait below.
       ackReceived = nakReceived = false;
@@ -254,7 +254,7 @@ namespace alviVia {
           // breaks the loop with error 1120.
           while (!ackReceived && !nakReceived) {
             if ((!vJ())) {
-              throw new ewr((int) 1120, "Connection dropped by remote host.");
+              throw new ewr(1120, "Connection dropped by remote host.");
             }
             vb();
           }
@@ -277,7 +277,7 @@ namespace alviVia {
       if ((t() > 0) && (Bhu.Y() > t())) {
         // report to user and discard data
         FireError(671, "Receive Timeout. Server failed to send full data block; data received as part of the current incoming transfer may be invalid and will be ignored.");
-        receiveState = (int) 0;
+        receiveState = 0;
         receiveDeadline = -1;
         ackBuffer.Ox();
         if (outputFileStream != null) {
@@ -300,7 +300,7 @@ namespace alviVia {
         // The deadline is re-armed on every arrival, so the timeout measures the gap between
         // pieces of data, not the length of the whole block.
         if (receiveTimeout > 0) X(receiveTimeout);
-        ProcessIncoming((byte[]) data);
+        ProcessIncoming(data);
       } catch (Exception ex) {
         TT(ex);
       }
@@ -319,22 +319,22 @@ namespace alviVia {
         switch (receiveState) {
         case 0:
           {
-            int start = IndexOf((byte[]) data, startBlockChar, offset);
+            int start = IndexOf(data, startBlockChar, offset);
             // Bytes before the start byte are reported and skipped. If no start byte is found, the
             // whole remainder is discarded and the call returns.
             if (start != offset) {
-              byte[] ignored = (start < 0) ? ewa.B((byte[]) data, (int) offset, (int) (data.Length - offset)) : ewa.B((byte[]) data, (int) offset, (int) (start - offset));
+              byte[] ignored = (start < 0) ? ewa.B(data, offset, data.Length - offset) : ewa.B(data, offset, start - offset);
               FireError(671, "Data received prior to receiving a start block character; ignoring... (HexEncoded Data: " + ewa.Bt(ignored) + ").");
               LogInfo("Data received prior to receiving a start block character; ignoring... (HexEncoded Data: " + ewa.Bt(ignored) + ").");
               if (start < 0) return;
             }
             LogVerbose("Received a start block character.");
-            bytesReceived = (int) 0;
+            bytesReceived = 0;
             outputData.Ox();
             // Offset is left on the start byte itself, not past it. State 1 compares four bytes
             // from here against the ACK/NAK frame, which also begins with the start byte.
             offset = start;
-            receiveState = (int) 1;
+            receiveState = 1;
             break;
           }
         case 1:
@@ -343,32 +343,32 @@ namespace alviVia {
             // or NAK frame, so they are held until more arrive.
             if (ackBuffer.Of() + data.Length - offset < 4) {
               // not enough data for a full comparison; append and wait for next DataIn
-              ackBuffer.o(ewa.B((byte[]) data, (int) offset, (int) (data.Length - offset)));
-              offset = (int) data.Length;
+              ackBuffer.o(ewa.B(data, offset, data.Length - offset));
+              offset = data.Length;
             }
             else {
               if (ackBuffer.Of() > 0) {
                 // combine the buffered bytes with the new data and clear the buffer
-                ackBuffer.o(ewa.B((byte[]) data, (int) offset, (int) (data.Length - offset)));
+                ackBuffer.o(ewa.B(data, offset, data.Length - offset));
                 // After the buffered bytes are merged, parsing goes on from the merged copy at
                 // offset 0; the outer loop then uses this merged array.
-                data = (byte[]) ackBuffer.Or();
+                data = ackBuffer.Or();
                 ackBuffer.Ox();
-                offset = (int) 0;
+                offset = 0;
               }
-              byte[] header = ewa.B((byte[]) data, (int) offset, (int) 4);
+              byte[] header = ewa.B(data, offset, 4);
               // An ACK or NAK frame is four bytes exactly: start, ack or nak byte, end, EOL.
               if (ewa.US(header, AckMessage())) {
                 ackReceived = (true);
-                receiveState = (int) 0;
+                receiveState = 0;
                 Qo(true);
-                offset += (int) 4;
+                offset += 4;
               }
               else if (ewa.US(header, NakMessage())) {
                 nakReceived = (true);
-                receiveState = (int) 0;
+                receiveState = 0;
                 Qo(false);
-                offset += (int) 4;
+                offset += 4;
               }
               else {
                 // start of a data block; open the output file if one is set
@@ -386,28 +386,28 @@ namespace alviVia {
                 // Skips the start byte that offset was left on. The following bytes are payload,
                 // parsed in state 2.
                 offset++;
-                receiveState = (int) 2;
+                receiveState = 2;
               }
             }
             break;
           }
         case 2:
           {
-            int end = IndexOf((byte[]) data, endBlockChar, offset);
+            int end = IndexOf(data, endBlockChar, offset);
             int count = (end < 0) ? data.Length - offset : end - offset;
-            byte[] chunk = ewa.B((byte[]) data, (int) offset, (int) count);
+            byte[] chunk = ewa.B(data, offset, count);
             // For example, chunks of 10 and then 5 bytes before the end byte bring bytesReceived
             // from 0 to 15; the end byte itself is not counted.
-            bytesReceived += (int) count;
+            bytesReceived += count;
             LogVerbose("Received " + count + " bytes of data.");
             g(bytesReceived, chunk);
             
             // The second argument is true when this chunk ends at the end byte, and it closes the
             // output file.
-            WriteReceivedData((byte[]) chunk, end >= 0);
+            WriteReceivedData(chunk, end >= 0);
             if ((end < 0) == false) {
               LogVerbose("Received an end block character.");
-              receiveState = (int) 3;
+              receiveState = 3;
             }
             offset = (end >= 0) ? end + 1 : data.Length;
             break;
@@ -442,7 +442,7 @@ namespace alviVia {
               }
             }
             LogInfo("Received data successfully.");
-            receiveState = (int) 0;
+            receiveState = 0;
             break;
           }
         }
@@ -458,14 +458,14 @@ namespace alviVia {
     private void WriteReceivedData(byte[] data, bool lastChunk) {
       if (L() != null) {
         LogInfo("Writing received data to the output stream.");
-        L().vK((byte[]) data);
+        L().vK(data);
       }
       else if (outputFileStream != null) {
         // If a write fails, the file is closed, its close errors are swallowed, the stream
         // reference is dropped, and the original exception is rethrown.
         try {
           LogInfo("Writing received data to the output file \"" + g() + "\".");
-          outputFileStream.vK((byte[]) data);
+          outputFileStream.vK(data);
         } catch (Exception ex) {
           try {
             try {
@@ -496,31 +496,31 @@ namespace alviVia {
       }
       else {
         LogInfo("Writing received data to OutputData.");
-        outputData.o((byte[]) data);
+        outputData.o(data);
       }
     }
 
     public override void QO(int code, String description) {
       LogInfo("Remote host connected.");
       if (owner != null) {
-        owner.FireConnected(code, (String) description);
+        owner.FireConnected(code, description);
       }
     }
 
     public override void Av(String connectionEvent, int statusCode, String description, String extra) {
       if (owner != null) {
-        owner.FireConnectionStatus((String) connectionEvent, (int) statusCode, (String) description);
+        owner.FireConnectionStatus(connectionEvent, statusCode, description);
       }
     }
 
     public override void FireError(int code, String description) {
       if (owner != null) {
-        owner.FireError((int) code, (String) description);
+        owner.FireError(code, description);
       }
     }
 
     public override void QU(int code, String description) {
-      base.QU((int) code, (String) description);
+      base.QU(code, description);
       LogInfo("Remote host disconnected.");
       // Only a disconnect in the middle of a block closes an open output file and reports error
       // 672.
@@ -540,25 +540,25 @@ namespace alviVia {
         }
       }
       if (owner != null) {
-        owner.FireDisconnected((int) code, (String) description);
+        owner.FireDisconnected(code, description);
       }
     }
 
     public override void Ws(int level, String message, String logType) {
       if (owner != null) {
-        owner.FireLog((int) level, (String) message, (String) logType);
+        owner.FireLog(level, message, logType);
       }
     }
 
     public void Qo(bool accepted) {
       if (owner != null) {
-        owner.FireAckIn((bool) accepted);
+        owner.FireAckIn(accepted);
       }
     }
 
     public void QB(bool[] accept) {
       if (owner != null) {
-        owner.FireAckOut((bool[]) accept);
+        owner.FireAckOut(accept);
       }
     }
 
@@ -570,7 +570,7 @@ namespace alviVia {
 
     public void g(long bytesTransferred, byte[] text) {
       if (owner != null) {
-        owner.FireTransfer((long) bytesTransferred, (byte[]) text);
+        owner.FireTransfer(bytesTransferred, text);
       }
     }
 
@@ -603,11 +603,11 @@ namespace alviVia {
     }
 
     private void LogInfo(string message) {
-      Log(1, (String) message, "INFO");
+      Log(1, message, "INFO");
     }
 
     private void LogVerbose(string message) {
-      Log(2, (String) message, "VERBOSE");
+      Log(2, message, "VERBOSE");
     }
 
     /// <summary>
@@ -616,7 +616,7 @@ namespace alviVia {
     /// </summary>
     private void Log(int level, string message, string logType) {
       if (level > logLevel) return;
-      Ws((int) level, (String) message, (String) logType);
+      Ws(level, message, logType);
     }
   }
   #pragma warning restore 1591

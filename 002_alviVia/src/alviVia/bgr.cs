@@ -16,7 +16,7 @@ namespace alviVia {
     private byte eolChar = 13;
     private byte ackChar = 6;
     private byte nakChar = 21;
-    private int logLevel = (int) 1;
+    private int logLevel = 1;
     private int receiveTimeout = 0;
     private string startBlockCharText = "0x0B";
     private string endBlockCharText = "0x1C";
@@ -37,16 +37,16 @@ namespace alviVia {
     }
 
     public void k(int value) {
-      if (!Object.Equals((Object) value, (Object) 1) && !Object.Equals((Object) value, (Object) 2))
-        throw new ewr((int) 202, "Invalid value for Version; must be 1 (Version 1) or 2 (Version 2).");
-      version = (int) value;
+      if (!Object.Equals(value, (Object) 1) && !Object.Equals(value, (Object) 2))
+        throw new ewr(202, "Invalid value for Version; must be 1 (Version 1) or 2 (Version 2).");
+      version = value;
     }
 
     /// <summary>
     /// True only for version 2, the mode in which blocks need an ACK or NAK.
     /// </summary>
     public bool P() {
-      return version == (int) 2;
+      return version == 2;
     }
 
     public int a() {
@@ -82,41 +82,41 @@ namespace alviVia {
         if (setting.Or())
           return startBlockCharText;
         startBlockChar = (byte) (setting.Oh() & 255);
-        startBlockCharText = (String) setting.OJ();
+        startBlockCharText = setting.OJ();
       }
       else if (setting.S("EndBlockChar")) {
         if (setting.Or())
           return endBlockCharText;
         endBlockChar = (byte) (setting.Oh() & 255);
-        endBlockCharText = (String) setting.OJ();
+        endBlockCharText = setting.OJ();
       }
       else if (setting.S("EOLChar")) {
         if (setting.Or())
           return eolCharText;
         eolChar = (byte) (setting.Oh() & 255);
-        eolCharText = (String) setting.OJ();
+        eolCharText = setting.OJ();
       }
       else if (setting.S("ACKChar")) {
         if (setting.Or())
           return ackCharText;
         ackChar = (byte) (setting.Oh() & 255);
-        ackCharText = (String) setting.OJ();
+        ackCharText = setting.OJ();
       }
       else if (setting.S("NAKChar")) {
         if (setting.Or())
           return nakCharText;
         nakChar = (byte) (setting.Oh() & 255);
-        nakCharText = (String) setting.OJ();
+        nakCharText = setting.OJ();
       }
       else if (setting.S("ReceiveTimeout")) {
         if (setting.Or())
           return receiveTimeout + "";
-        receiveTimeout = (int) setting.Oh();
+        receiveTimeout = setting.Oh();
       }
       else if (setting.S("LogLevel")) {
         if (setting.Or())
           return logLevel + "";
-        logLevel = (int) setting.Oh();
+        logLevel = setting.Oh();
       }
       else {
         base.TO(setting);
@@ -129,30 +129,30 @@ namespace alviVia {
     /// </summary>
     public override void vm() {
       base.vm();
-      version = (int) 2;
-      startBlockChar = (int) 11;
-      endBlockChar = (int) 28;
-      eolChar = (int) 13;
-      ackChar = (int) 6;
-      nakChar = (int) 21;
+      version = 2;
+      startBlockChar = 11;
+      endBlockChar = 28;
+      eolChar = 13;
+      ackChar = 6;
+      nakChar = 21;
       receiveTimeout = 0;
       startBlockCharText = ("0x0B");
       endBlockCharText = ("0x1C");
       eolCharText = ("0x0D");
       ackCharText = ("0x06");
       nakCharText = ("0x15");
-      logLevel = (int) 1;
+      logLevel = 1;
     }
 
     public void g(String connectionId) {
-      Bgv connection = (Bgv) j((Object) connectionId);
+      Bgv connection = (Bgv) j(connectionId);
       // An unknown id raises error 126 before anything is sent.
-      if (connection == null) throw new ewr((int) 126, "Invalid connection Id.");
+      if (connection == null) throw new ewr(126, "Invalid connection Id.");
       connection.S();
     }
 
     protected internal override exd Qp(System.Net.Sockets.Socket socket, String connectionId) {
-      return new Bgv(this, (Socket) socket, vdz, (String) connectionId);
+      return new Bgv(this, socket, vdz, connectionId);
     }
 
     internal override void Tf(int interval) {
@@ -163,7 +163,7 @@ namespace alviVia {
         IEnumerator keys = ewz.j(gp());
         while (keys.MoveNext()) {
             string connectionId = (string) (keys.Current);
-          Bgv connection = (Bgv) ewz.g((IDictionary) gp(), (Object) connectionId);
+          Bgv connection = (Bgv) ewz.g(gp(), connectionId);
           // A deadline of zero or less means that connection has no block in progress.
           if ((connection.q() > 0) && (Bhu.Y() > connection.q())) {
             // report to user and discard data
@@ -175,73 +175,73 @@ namespace alviVia {
     }
 
     protected internal override void Wb(String connectionId, int statusCode, String description) {
-      n((String) connectionId, "Remote host connected.");
+      n(connectionId, "Remote host connected.");
       if (owner != null) {
-        owner.FireConnected((String) connectionId, (int) statusCode, (String) description);
+        owner.FireConnected(connectionId, statusCode, description);
       }
     }
 
     protected internal override void Wc(String address, int port, bool[] accept) {
       if (owner != null) {
-        owner.FireConnectionRequest((String) address, (int) port, (bool[]) accept);
+        owner.FireConnectionRequest(address, port, accept);
       }
     }
 
     protected internal override void WA(String connectionId, int statusCode, String description) {
-      n((String) connectionId, "Remote host disconnected.");
+      n(connectionId, "Remote host disconnected.");
       if (owner != null) {
-        owner.FireDisconnected((String) connectionId, (int) statusCode, (String) description);
+        owner.FireDisconnected(connectionId, statusCode, description);
       }
     }
 
     public void R(String connectionId) {
       if (owner != null) {
-        owner.FireEndTransfer((String) connectionId);
+        owner.FireEndTransfer(connectionId);
       }
     }
 
     public void q(String connectionId) {
       if (owner != null) {
-        owner.FireStartTransfer((String) connectionId);
+        owner.FireStartTransfer(connectionId);
       }
     }
 
     public void E(String connectionId, long bytesTransferred, byte[] text) {
       if (owner != null) {
-        owner.FireTransfer((String) connectionId, (long) bytesTransferred, (byte[]) text);
+        owner.FireTransfer(connectionId, bytesTransferred, text);
       }
     }
 
     public void t(String connectionId, int level, String message, String logType) {
       if (owner != null) {
-        owner.FireLog((String) connectionId, (int) level, (String) message, (String) logType);
+        owner.FireLog(connectionId, level, message, logType);
       }
     }
 
     public void P(String connectionId, int code, String description) {
       if (owner != null) {
-        owner.FireError((String) connectionId, (int) code, (String) description);
+        owner.FireError(connectionId, code, description);
       }
     }
 
     public void P(String connectionId, bool accepted) {
       if (owner != null) {
-        owner.FireAckIn((String) connectionId, (bool) accepted);
+        owner.FireAckIn(connectionId, accepted);
       }
     }
 
     public void u(String connectionId, bool[] accept) {
       if (owner != null) {
-        owner.FireAckOut((String) connectionId, (bool[]) accept);
+        owner.FireAckOut(connectionId, accept);
       }
     }
 
     public void n(string connectionId, string message) {
-      w((String) connectionId, (int) 1, (String) message, "INFO");
+      w(connectionId, 1, message, "INFO");
     }
 
     public void o(string connectionId, string message) {
-      w((String) connectionId, (int) 2, (String) message, "VERBOSE");
+      w(connectionId, 2, message, "VERBOSE");
     }
 
     /// <summary>
@@ -250,7 +250,7 @@ namespace alviVia {
     /// </summary>
     public void w(string connectionId, int level, string message, string logType) {
       if (level > logLevel) return;
-      t((String) connectionId, (int) level, (String) message, (String) logType);
+      t(connectionId, level, message, logType);
     }
   }
   #pragma warning restore 1591

@@ -30,12 +30,12 @@ namespace alviVia {
     /// connection's id from base.S().
     /// </summary>
     internal Bgv(Bgr owner, System.Net.Sockets.Socket socket, object sync, string connectionId) : base(owner, socket, sync, connectionId) {
-      server = (Bgr) owner;
+      server = owner;
     }
 
     public void S() {
       if (!vJ())
-        throw new ewr((int) 1117, "Action impossible while not connected.");
+        throw new ewr(1117, "Action impossible while not connected.");
       // The flags are cleared before sending so an earlier ACK or NAK cannot satisfy this wait.
       ackReceived = nakReceived = false;
       lock (vdz) {
@@ -62,7 +62,7 @@ namespace alviVia {
           server.n(base.S(), "MLLP version 2 protocol in use; must wait for a commit acknowledgement.");
           while (!ackReceived && !nakReceived) {
             if ((!vJ())) {
-              throw new ewr((int) 1120, "Connection dropped by remote host.");
+              throw new ewr(1120, "Connection dropped by remote host.");
             }
             vb();
           }
@@ -77,12 +77,12 @@ namespace alviVia {
       // Incoming data is handled under the same lock as sending, so parsing this connection's
       // state never runs at the same time as a send.
       lock (vdz) {
-        base.Qv((byte[]) data, (bool) complete);
+        base.Qv(data, complete);
         try {
           // The deadline is re-armed from the server's timeout on each arrival; with zero it stays
           // as it was.
           if (server.a() > 0) V(server.a());
-          ProcessIncoming((byte[]) data);
+          ProcessIncoming(data);
         } catch (Exception ex) {
           TT(ex);
         }
@@ -96,20 +96,20 @@ namespace alviVia {
         switch (receiveState) {
         case 0:
           {
-            int start = IndexOf((byte[]) data, server.D(), offset);
+            int start = IndexOf(data, server.D(), offset);
             if (start != offset) {
-              byte[] ignored = (start < 0) ? ewa.B((byte[]) data, (int) offset, (int) (data.Length - offset)) : ewa.B((byte[]) data, (int) offset, (int) (start - offset));
+              byte[] ignored = (start < 0) ? ewa.B(data, offset, data.Length - offset) : ewa.B(data, offset, start - offset);
               server.P(base.S(), 671, "Data received prior to receiving a start block character; ignoring... (HexEncoded Data: " + ewa.Bt(ignored) + ").");
               server.n(base.S(), "Data received prior to receiving a start block character; ignoring... (HexEncoded Data: " + ewa.Bt(ignored) + ").");
               if (start < 0) return;
             }
             server.o(base.S(), "Received a start block character.");
-            bytesReceived = (int) 0;
+            bytesReceived = 0;
             outputData.Ox();
             // Offset stays on the start byte so the four-byte ACK/NAK comparison in state 1 starts
             // from it.
             offset = start;
-            receiveState = (int) 1;
+            receiveState = 1;
             break;
           }
         case 1:
@@ -118,29 +118,29 @@ namespace alviVia {
             // the bytes are buffered.
             if (ackBuffer.Of() + data.Length - offset < 4) {
               // not enough data for a full comparison; append and wait for next DataIn
-              ackBuffer.o(ewa.B((byte[]) data, (int) offset, (int) (data.Length - offset)));
-              offset = (int) data.Length;
+              ackBuffer.o(ewa.B(data, offset, data.Length - offset));
+              offset = data.Length;
             }
             else {
               if (ackBuffer.Of() > 0) {
                 // combine the buffered bytes with the new data and clear the buffer
-                ackBuffer.o(ewa.B((byte[]) data, (int) offset, (int) (data.Length - offset)));
-                data = (byte[]) ackBuffer.Or();
+                ackBuffer.o(ewa.B(data, offset, data.Length - offset));
+                data = ackBuffer.Or();
                 ackBuffer.Ox();
-                offset = (int) 0;
+                offset = 0;
               }
-              byte[] header = ewa.B((byte[]) data, (int) offset, (int) 4);
+              byte[] header = ewa.B(data, offset, 4);
               if (ewa.US(header, AckMessage())) {
                 ackReceived = (true);
-                receiveState = (int) 0;
-                server.P(base.S(), (bool) true);
-                offset += (int) 4;
+                receiveState = 0;
+                server.P(base.S(), true);
+                offset += 4;
               }
               else if (ewa.US(header, NakMessage())) {
                 nakReceived = (true);
-                receiveState = (int) 0;
-                server.P(base.S(), (bool) false);
-                offset += (int) 4;
+                receiveState = 0;
+                server.P(base.S(), false);
+                offset += 4;
               }
               else {
                 // start of a data block; open the output file if one is set
@@ -157,24 +157,24 @@ namespace alviVia {
                 }
                 // Steps past the start byte, which is not payload.
                 offset++;
-                receiveState = (int) 2;
+                receiveState = 2;
               }
             }
             break;
           }
         case 2:
           {
-            int end = IndexOf((byte[]) data, server.V(), offset);
+            int end = IndexOf(data, server.V(), offset);
             int count = (end < 0) ? data.Length - offset : end - offset;
-            byte[] chunk = ewa.B((byte[]) data, (int) offset, (int) count);
-            bytesReceived += (int) count;
+            byte[] chunk = ewa.B(data, offset, count);
+            bytesReceived += count;
             server.o(base.S(), "Received " + count + " bytes of data.");
             server.E(base.S(), bytesReceived, chunk);
             
-            WriteReceivedData((byte[]) chunk, end >= 0);
+            WriteReceivedData(chunk, end >= 0);
             if ((end < 0) == false) {
               server.o(base.S(), "Received an end block character.");
-              receiveState = (int) 3;
+              receiveState = 3;
             }
             offset = (end >= 0) ? end + 1 : data.Length;
             break;
@@ -198,15 +198,15 @@ namespace alviVia {
               server.u(base.S(), accept);
               if (accept[0]) {
                 server.n(base.S(), "MLLP version 2 protocol in use; sending positive commit acknowledgement (ACK).");
-                UM((byte[]) AckMessage());
+                UM(AckMessage());
               }
               else {
                 server.n(base.S(), "MLLP version 2 protocol in use; sending negative commit acknowledgement (NAK).");
-                UM((byte[]) NakMessage());
+                UM(NakMessage());
               }
             }
             server.n(base.S(), "Received data successfully.");
-            receiveState = (int) 0;
+            receiveState = 0;
             break;
           }
         }
@@ -218,13 +218,13 @@ namespace alviVia {
     private void WriteReceivedData(byte[] data, bool lastChunk) {
       if (Y() != null) {
         server.n(base.S(), "Writing received data to the output stream.");
-        Y().vK((byte[]) data);
+        Y().vK(data);
       }
       else if (outputFileStream != null) {
         // On a write failure, the file is closed quietly and dropped, then the error is rethrown.
         try {
           server.n(base.S(), "Writing received data to the output file \"" + j() + "\").");
-          outputFileStream.vK((byte[]) data);
+          outputFileStream.vK(data);
         } catch (Exception ex) {
           try {
             try {
@@ -253,7 +253,7 @@ namespace alviVia {
       }
       else {
         server.n(base.S(), "Writing received data to OutputData.");
-        outputData.o((byte[]) data);
+        outputData.o(data);
       }
     }
 
@@ -276,7 +276,7 @@ namespace alviVia {
     }
 
     public override void QU(int code, String description) {
-      base.QU((int) code, (String) description);
+      base.QU(code, description);
       // Only an interrupted block has an output file to close and a 672 error to report.
       if (receiveState != 0) {
         if (outputFileStream != null) {
@@ -339,11 +339,11 @@ namespace alviVia {
     /// Stores a copy of the given range, not the caller's array.
     /// </summary>
     public void n(byte[] value, int offset, int length) {
-      inputData = ewa.B((byte[]) value, (int) offset, (int) length);
+      inputData = ewa.B(value, offset, length);
     }
 
     public void M(byte[] value) {
-      inputData = (byte[]) value;
+      inputData = value;
     }
 
     public long q() {
@@ -354,7 +354,7 @@ namespace alviVia {
     /// The value is in seconds; for example 10 sets the deadline to Bhu.Y() plus 10000.
     /// </summary>
     public void V(long value) {
-      receiveDeadline = Bhu.Y() + ((long) value * (long) 1000);
+      receiveDeadline = Bhu.Y() + (value * (long) 1000);
     }
 
     private int IndexOf(byte[] data, byte value, int startIndex) {

@@ -149,7 +149,7 @@ namespace alviVia {
                 break;
               }
               if (((JCh) this).j) {
-                ((JCh) this).W = ((JCh) this).h.NW();
+                this.W = ((JCh) this).h.NW();
               }
               byte[] command = JqY.Ux(t());
               await o(command, 0, command.Length);
@@ -174,15 +174,15 @@ namespace alviVia {
           // Any failure is wrapped in Jqo so the error code and text reported below always come
           // from one type.
           x = ex is Jqo ? (Jqo) ex : new Jqo(ex);
-          ((JCh) this).h.X(((JCh) this).W, x.n(), x.S());
+          ((JCh) this).h.X(this.W, x.n(), x.S());
           ((JCh) this).R = StateDone;
         }
         if (((JCh) this).R == StateDone) {
           if (((JCh) this).j) {
             int errorCode = x != null ? x.n() : 0;
             string errorText = x != null ? x.S() : "";
-            ((JCh) this).h.n(((JCh) this).W, errorCode, errorText, ((JCS) this).L());
-            ((JCS) this).S("");
+            ((JCh) this).h.n(this.W, errorCode, errorText, ((JCS) this).L());
+            this.S("");
           }
           ((JCh) this).R = StateIdle;
           break;
@@ -196,7 +196,7 @@ namespace alviVia {
       if (!((JCh) this).j && x != null) {
         throw x;
       }
-      return ((JCh) this).W;
+      return this.W;
     }
 
     public override async System.Threading.Tasks.Task Ny(byte[] z) {
@@ -241,13 +241,13 @@ namespace alviVia {
         }
         NI(d);
       } else {
-        ((JCh) this).h.X(((JCh) this).W, 304, "Unexpected channel extended data type: " + k + ".");
+        ((JCh) this).h.X(this.W, 304, "Unexpected channel extended data type: " + k + ".");
       }
     }
 
     public override void NI(byte[] z) {
       if (((JCh) this).h != null) {
-        ((JCh) this).h.w(((JCh) this).W, this, z);
+        ((JCh) this).h.w(this.W, this, z);
       }
     }
 

@@ -812,7 +812,7 @@ namespace alviVia {
         /// </summary>
         private void ComputeSharedSecretCompliant() {
             if (JCi.n(this.mch)) {
-                byte[] z = (byte[])null;
+                byte[] z = null;
                 dv f = new dv(this.med.I, this.mee);
                 try {
                     z = dL.UI(this.med, f);
@@ -840,7 +840,7 @@ namespace alviVia {
             if (alviVia.JY.biq) {
                 this.ComputeSharedSecretCompliant();
             } else if (JCi.n(this.mch) || JCi.M(this.mch)) {
-                byte[] z = (byte[])null;
+                byte[] z = null;
                 dv f = new dv(this.med.I, this.mee);
                 try {
                     z = dL.UI(this.med, f);
@@ -937,22 +937,22 @@ namespace alviVia {
                 if (this.mch.Equals("ecdh-sha2-nistp256") || this.mch.Equals(JCi.J))
                 {
                     dL.j(keyPair, 0);
-                    ((JCd)this).PFd = dL.F("SHA256");
+                    this.PFd = dL.F("SHA256");
                 }
                 else if (this.mch.Equals("ecdh-sha2-nistp384"))
                 {
                     dL.j(keyPair, 1);
-                    ((JCd)this).PFd = dL.F("SHA384");
+                    this.PFd = dL.F("SHA384");
                 }
                 else if (this.mch.Equals("ecdh-sha2-nistp521"))
                 {
                     dL.j(keyPair, 2);
-                    ((JCd)this).PFd = dL.F("SHA512");
+                    this.PFd = dL.F("SHA512");
                 }
                 else if (this.mch.Equals("curve25519-sha256") || this.mch.Equals("curve25519-sha256@libssh.org") || this.mch.Equals(JCi.x))
                 {
                     dL.j(keyPair, 5);
-                    ((JCd)this).PFd = dL.F("SHA256");
+                    this.PFd = dL.F("SHA256");
                 }
                 // The curve chosen above sets both the key pair and the exchange hash. A name not
                 // listed leaves the hash unset.
@@ -985,10 +985,10 @@ namespace alviVia {
             try {
                 if (this.mch.Equals(JCi.f))
                 {
-                    ((JCd)this).PFd = dL.F("SHA256");
+                    this.PFd = dL.F("SHA256");
                 } else
                 {
-                    ((JCd)this).PFd = dL.F("SHA1");
+                    this.PFd = dL.F("SHA1");
                 }
             }
             catch (CryptographicException ex)
@@ -1022,7 +1022,7 @@ namespace alviVia {
             No hostKey = null;
             // For RSA certificate host keys, gp extracts the plain key, the CA key and a validity
             // result. Certificate parsing never throws; failure shows up as Result False.
-            if (JqY.KQ(((JCd)this).mkm, "ssh-rsa-cert-v01@openssh.com"))
+            if (JqY.KQ(this.mkm, "ssh-rsa-cert-v01@openssh.com"))
             {
                 var host_key2 = this.gp(host_key);
                 hostKey = new No(10, (byte[])alviVia.Jq.O(host_key2, "HostKey"), "", "");
@@ -1030,7 +1030,7 @@ namespace alviVia {
                 trusted = JqY.KQ("true", (string)alviVia.Jq.O(host_key2, "Result"));
                 host_key2 = null;
             }
-            else if (JCd.ON(((JCd)this).mkm))
+            else if (JCd.ON(this.mkm))
             {
                 hostKey = new No(host_key);
                 certSubject = hostKey.YE();
@@ -1094,20 +1094,20 @@ namespace alviVia {
                                 break;
                                 a_2 = null;
                             }
-                            hashAlgorithms = (String[])null;
+                            hashAlgorithms = null;
                         }
                     }
-                    z = (String[])null;
+                    z = null;
                 }
                 // A valid certificate is accepted when its CA key equals the configured
                 // SSHAcceptServerCAKey. This applies only if nothing earlier accepted the key.
                 if (!oK[0] & trusted && caKey.Length != 0 && !JqY.bL(this.acceptedCaKey))
                 {
-                    if (JqY.Qr(caKey, this.g(this.acceptedCaKey, (string[])null)))
+                    if (JqY.Qr(caKey, this.g(this.acceptedCaKey, null)))
                          oK[0] = true;
                 }
                 String certStatus = "";
-                if (JCd.ON(((JCd)this).mkm)) {
+                if (JCd.ON(this.mkm)) {
                     String[] chainInfo = new String[1];
                     String[] chainStatus = new String[1];
                     uint d_0 = 0;
@@ -1121,22 +1121,22 @@ namespace alviVia {
                     oK[0] = (d_0 == 0);
                     if (!(JqY.bL(chainStatus[0])))
                         certStatus = chainStatus[0];
-                    chainInfo = (String[])null;
-                    chainStatus = (String[])null;
+                    chainInfo = null;
+                    chainStatus = null;
                 }
                 // currentHostKey is set only while the event runs, so the fingerprint settings
                 // return empty outside it.
                 this.currentHostKey = this.serverHostKey;
                 // The event gets the verdict array and may flip it. Its final value decides
                 // whether the connection continues.
-                this.A(host_key, t, ((JCd)this).mkm, certSubject, certIssuer, certStatus, oK);
-                this.currentHostKey = (No)null;
+                this.A(host_key, t, this.mkm, certSubject, certIssuer, certStatus, oK);
+                this.currentHostKey = null;
                 if (oK[0] == false) {
                     throw new Jqo(1030, "Server's host key has been rejected by user.");
                 }
-                oK = (bool[])null;
-                t = (String)null;
-                certStatus = (String)null;
+                oK = null;
+                t = null;
+                certStatus = null;
             } else
             {
                 this.OY("Verifying that server\'s host key matches original.");
@@ -1166,7 +1166,7 @@ namespace alviVia {
             this.JB();
             // Certificate host keys are verified with the plain ssh-rsa algorithm against the
             // extracted key.
-            String alg = ((JCd)this).mkm.Equals("ssh-rsa-cert-v01@openssh.com") ? "ssh-rsa" : ((JCd)this).mkm;
+            String alg = this.mkm.Equals("ssh-rsa-cert-v01@openssh.com") ? "ssh-rsa" : this.mkm;
             if (!this.i(this.serverHostKey, alg, t1, this.Jl())) {
                 throw new Jqo(1031, "Cannot verify server host key.");
             }
@@ -1183,7 +1183,7 @@ namespace alviVia {
         protected internal override async Task J() {
             this.OY("Sending new key packet to server. Setting client keys.");
             await this.k(JCd.Ud(21), true);
-            this.n(this.mdr, ((JCd)this).T, this.mds, this.mdt, this.mdu, this.mdx);
+            this.n(this.mdr, this.T, this.mds, this.mdt, this.mdu, this.mdx);
         }
 
         protected internal override void p() {
@@ -1535,7 +1535,7 @@ namespace alviVia {
                             if (hasPassword) {
                                 // With a password, explicit credentials are acquired for
                                 // user@realm. Without one, cached credentials are used.
-                                gss.n(this.L() + (isKerberos ? "@" + realm : ""), (string)null, this.F());
+                                gss.n(this.L() + (isKerberos ? "@" + realm : ""), null, this.F());
                             }
                             string principal = this.FV();
                             if (isKerberos && (principal == null || principal.Length == 0)) {
@@ -1753,7 +1753,7 @@ namespace alviVia {
             }
             // With delayed compression, compression is switched on only after authentication
             // succeeds.
-            if (((JCd)this).mkg.Equals("zlib@openssh.com")) {
+            if (this.mkg.Equals("zlib@openssh.com")) {
                 await this.EH();
             }
             this.OY("Successfully authenticated user for service \"" + service + "\".");
@@ -1813,7 +1813,7 @@ namespace alviVia {
             request.Ur(requestType);
             request.UO(true);
             if (command != null && command.Length > 0) {
-                request.D(command, ((JY)this).j());
+                request.D(command, this.j());
             }
             Kf response = await this.Yo(request, new byte[] { 99, 100 });
             if (JCd.bF(response) == 100) {
@@ -1869,13 +1869,13 @@ namespace alviVia {
             bool hasPassword = this.F() != null && this.F().Length > 0;
             if (isKerberos && (realm == null || realm.Length == 0) && ((this.FV() == null || this.FV().Length == 0) | hasPassword)) {
                 OY("Looking up default Kerberos Realm.");
-                realm = gssContext.t((String)null);
+                realm = gssContext.t(null);
             }
             if ((realm != null) && (realm.Length > 0)) {
                 OY("Using Kerberos Realm '" + realm + "'.");
             }
             if (hasPassword) {
-                gssContext.n(this.L() + (isKerberos ? "@" + realm : ""), (String)null, this.F());
+                gssContext.n(this.L() + (isKerberos ? "@" + realm : ""), null, this.F());
             }
             String principal = this.FV();
             if (isKerberos && ((principal == null) || (principal.Length == 0))) {
@@ -1896,20 +1896,20 @@ namespace alviVia {
         /// have run first.
         /// </summary>
         private byte[] SignGssapiMic(byte[] data) {
-            byte[] mic = (byte[])null;
+            byte[] mic = null;
             bool isKerberos = true;
             String realm = this.kerberosRealm;
             isKerberos = gssContext.F();
             bool hasPassword = this.F() != null && this.F().Length > 0;
             if (isKerberos && (realm == null || realm.Length == 0) && ((this.FV() == null || this.FV().Length == 0) | hasPassword)) {
                 OY("Looking up default Kerberos Realm.");
-                realm = gssContext.t((String)null);
+                realm = gssContext.t(null);
             }
             if ((realm != null) && (realm.Length > 0)) {
                 OY("Using Kerberos Realm '" + realm + "'.");
             }
             if (hasPassword) {
-                gssContext.n(this.L() + (isKerberos ? "@" + realm : ""), (String)null, this.F());
+                gssContext.n(this.L() + (isKerberos ? "@" + realm : ""), null, this.F());
             }
             String principal = this.FV();
             if (isKerberos && ((principal == null) || (principal.Length == 0))) {
@@ -2203,7 +2203,7 @@ namespace alviVia {
                     rsaParam.Modulus = caModulus;
 
                     // The CA signature is checked as RSA with SHA1 over the signed part.
-                    if (!dL.p((object)rsaParam, signature, signedData, "SHA1")) {
+                    if (!dL.p(rsaParam, signature, signedData, "SHA1")) {
                         OY("Failed to verify signed host key.");
                         alviVia.Jq.l(result, "Result", "False");
                     }

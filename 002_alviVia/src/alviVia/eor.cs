@@ -855,7 +855,7 @@ internal sealed class eor : egJ, eaS {
 		bool isAscii = true;
 		int index = 0;
 		while (index < headerBytes.Length) {
-			if ((((int)headerBytes[index]) & 128) != 0) {
+			if ((headerBytes[index] & 128) != 0) {
 				isAscii = false;
 				break;
 			}
@@ -951,7 +951,7 @@ internal sealed class eor : egJ, eaS {
 		isAscii = true;
 		
 		for (int index = 0; index < data.Length; index++) {
-			if ((((int) data[index]) & 128) != 0) {
+			if ((data[index] & 128) != 0) {
 				isAscii = false;
 				break;
 			}

@@ -52,21 +52,21 @@ internal sealed class eoz {
 			}
 			
 			// Decode
-			int byteCount = ((int) quad[3] == 99 ? ((int) quad[2] == 99 ? 1 : 2) : 3);
+			int byteCount = (quad[3] == 99 ? (quad[2] == 99 ? 1 : 2) : 3);
 			switch (byteCount) {
 				case 1:
-					result.Os((byte) ((int) ((quad[0] << 2 | quad[1] >> 4) & 255)));
+					result.Os((byte) ((quad[0] << 2 | quad[1] >> 4) & 255));
 					break;
 					
 				case 2:
-					result.Os((byte) ((int) ((quad[0] << 2 | quad[1] >> 4) & 255)));
-					result.Os((byte) ((int) ((quad[1] << 4 | quad[2] >> 2) & 255)));
+					result.Os((byte) ((quad[0] << 2 | quad[1] >> 4) & 255));
+					result.Os((byte) ((quad[1] << 4 | quad[2] >> 2) & 255));
 					break;
 					
 				case 3:
-					result.Os((byte) ((int) ((quad[0] << 2 | quad[1] >> 4) & 255)));
-					result.Os((byte) ((int) ((quad[1] << 4 | quad[2] >> 2) & 255)));
-					result.Os((byte) ((int) ((quad[2] << 6 | (int) ((byte)quad[3])) & 255)));
+					result.Os((byte) ((quad[0] << 2 | quad[1] >> 4) & 255));
+					result.Os((byte) ((quad[1] << 4 | quad[2] >> 2) & 255));
+					result.Os((byte) ((quad[2] << 6 | ((byte)quad[3])) & 255));
 					break;
 			}
 			

@@ -617,7 +617,7 @@ namespace alviVia
                 if (fullPath.Equals(archivePath)) return;
             }
 
-            if (existing.Contains((object)fullPath)) {
+            if (existing.Contains(fullPath)) {
             }
 
             else {
@@ -666,7 +666,7 @@ namespace alviVia
                         // Children pass a null file, so each child's directory state is looked up
                         // again.
                         g(childPath, childName, existing,
-                            (Bhq)null, false, recurse);
+                            null, false, recurse);
                     }
                 }
             }
@@ -674,7 +674,7 @@ namespace alviVia
 
         protected internal virtual void xN()
         {
-            G.Add((object)new erN());
+            G.Add(new erN());
         }
 
         /// <summary>
@@ -758,7 +758,7 @@ namespace alviVia
         protected internal void n(string path, Bha existing)
         {
             if (!ap(path)) g(X(path), q(X(path)),
-                    existing, (Bhq)null, false,
+                    existing, null, false,
                     this.xmi);
 
             else Y(q(path), w(path), "", existing);
@@ -772,7 +772,7 @@ namespace alviVia
 
             for (int
                 index = 0; index < G.Count; index++)
-                paths.Add((object)new
+                paths.Add(new
                     Bhq(((erN)G[index]).xr()).hI()
                 );
 

@@ -177,7 +177,7 @@ namespace alviVia {
 			int offset = l / 8;
 			// Gathers 24 bits little-endian, shifts out the bit offset and masks to the code
 			// width. This is enough for widths up to 16 at any bit offset.
-			int code = (int) (((v[offset] & 0xff) | ((v[offset + 1] & 0xff) << 8) | ((v[offset + 2] & 0xff) << 16)) >> (l % 8) & ~(-1 << bits));
+			int code = ((v[offset] & 0xff) | ((v[offset + 1] & 0xff) << 8) | ((v[offset + 2] & 0xff) << 16)) >> (l % 8) & ~(-1 << bits);
 			l += bits;
 			return code;
 		}
@@ -624,7 +624,7 @@ namespace alviVia {
 				while ((read = stream.Af(buffer, 0, erx.f)) != -1 && !s) {
 					xmv += read;
 					if (!m) {
-						o((byte[]) null, 0, ((erx) this).G, xmv);
+						o(null, 0, ((erx) this).G, xmv);
 					} else if (!gzip && !bzip2) {
 						o(buffer, read, ((erx) this).G, xmv);
 					}
@@ -951,7 +951,7 @@ namespace alviVia {
 				// The stored checksum is read but not verified here.
 				entry.O = ReadOctal(offset, 148, 8);
 				xno.i(offset + 156);
-				byte type = (byte) xno.C();
+				byte type = xno.C();
 				if (type == 0x32) {
 					edB link = new edB();
 					while ((type = xno.C()) > 0) {
@@ -1069,7 +1069,7 @@ namespace alviVia {
 				if (config.Or()) {
 					return base.C().ToString() ?? "";
 				} else {
-					((erx) this).D(config.Oh());
+					this.D(config.Oh());
 					return "";
 				}
 			} else if (config.S("InvalidCharReplacement")) {
@@ -1105,7 +1105,7 @@ namespace alviVia {
 				// Reads entry data straight from the archive by offset and size without copying
 				// it.
 				BSi data = new BPe(xno, entry.d, entry.w);
-				k(((erf) base.G[index]).xr(), ((erf) base.G[index]).xd(), data, entry.g * 1000, index, (BSi) null);
+				k(((erf) base.G[index]).xr(), ((erf) base.G[index]).xd(), data, entry.g * 1000, index, null);
 			}
 			if (setPermissions)
 				ApplyPermissions(index);

@@ -744,7 +744,7 @@ namespace alviVia
 			    if (char.IsLetterOrDigit(chr)) {
 				    result.fx(chr);
 			    } else {
-				    result.fx((object)(int) chr);
+				    result.fx((int) chr);
 			    }
 		    }
 

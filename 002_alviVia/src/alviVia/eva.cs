@@ -991,7 +991,7 @@ namespace alviVia
 
                             // Percent is -1 for empty files to avoid dividing by zero; 512 of 2048
                             // bytes gives 25.
-                            int percent = (fileSize != 0L) ? (int)((double)bytesTransferred / (double)fileSize * (double)100) : -1;
+                            int percent = (fileSize != 0L) ? (int)((double)bytesTransferred / fileSize * (double)100) : -1;
                             this.e.O(base.j, 0, current.xjz, current.L, current.V, bytesTransferred, percent, chunk);
 
                             // The file ends only when the full announced size is sent; a shorter
@@ -1386,7 +1386,7 @@ namespace alviVia
                     }
 
                     data = ewa.B(data, 0, count);
-                    int percent = (fileSize != 0L) ? (int)((double)bytesTransferred / (double)fileSize * (System.Double)100) : -1;
+                    int percent = (fileSize != 0L) ? (int)((double)bytesTransferred / fileSize * (System.Double)100) : -1;
                     this.e.O(base.j, 1, currentLocalPath, currentRemoteFile, currentRemotePath, bytesTransferred, percent, data);
 
                     if (bytesTransferred >= fileSize)

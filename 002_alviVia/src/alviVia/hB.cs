@@ -45,7 +45,7 @@ namespace alviVia
     {
       DQ(parent.S());
       if (parent.M())
-        ((Mf)this).X(((Mf)parent).V());
+        this.X(((Mf)parent).V());
       H(parent.t());
       if (!JqY.bL(parent.cco))
         bK(parent.AQ());
@@ -60,7 +60,7 @@ namespace alviVia
     {
       DQ(parent.S());
       if (parent.M())
-        ((Mf)this).X(((Mf)parent).V());
+        this.X(((Mf)parent).V());
       H(parent.t());
       bK(parent.AQ());
       await JQ(false);
@@ -172,7 +172,7 @@ namespace alviVia
     private void i(byte[] data, int mode)
     {
       parent.b = data;
-      string text = ((JY)parent).a().i(data);
+      string text = parent.a().i(data);
       if (crlFilter != null)
       {
         // Text arriving in chunks may split a line; the last piece is held in partialLine until a

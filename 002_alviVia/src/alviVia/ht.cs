@@ -209,7 +209,7 @@ namespace alviVia {
             body.nV().Add(new ue());
             body.nV().Add(new ue());
 
-            body.v(((JY)this).w());
+            body.v(this.w());
             body.nn("multipart/alternative");
 
             body.S(0, bit.k(m_PlainText.V()));
@@ -689,7 +689,7 @@ namespace alviVia {
         if (char.IsLetterOrDigit(c))
           fileNameBuffer.mQ(c);
         else
-          fileNameBuffer.mQ((object)(int)c);
+          fileNameBuffer.mQ((int)c);
       }
 
       return fileNameBuffer.V();

@@ -44,7 +44,7 @@ Microsoft.Win32.RegistryKey key = root.OpenSubKey(subKey);
   
      // The value is converted with ToString, so non-string types come back as text, and a missing
      // value gives the empty default.
-     result = (string)key.GetValue(valueName, String.Empty).ToString();
+     result = key.GetValue(valueName, String.Empty).ToString();
   
    }
    catch (System.Exception) {
@@ -62,7 +62,7 @@ bool disabled = false;
   if (key != null) { 
    
   
-    value = (System.Object)key.GetValue("DynamicDaylightTimeDisabled", (System.Object)0);
+    value = key.GetValue("DynamicDaylightTimeDisabled", (System.Object)0);
     key.Close();
     
     // The cast assumes a DWORD; the default of 0 is used when the value is absent.

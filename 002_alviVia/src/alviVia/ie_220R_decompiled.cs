@@ -792,7 +792,7 @@ namespace alviVia
 				symmetricAlgorithm = s2kUsage;
 			}
 			encryptedSecretData.k();
-			((BJx)this).a(encryptedSecretData, -1);
+			this.a(encryptedSecretData, -1);
 		}
 
 		private bool HasImportedKey()

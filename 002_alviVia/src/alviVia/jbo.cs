@@ -786,7 +786,7 @@ namespace alviVia
 
         private void OM()
         {
-            string text = JqY.UC(this.ihv, 1, (int)(this.ihv.Length - 2));
+            string text = JqY.UC(this.ihv, 1, this.ihv.Length - 2);
         }
         private void OV()
         {

@@ -1225,7 +1225,7 @@ namespace alviVia
       else if (ab.mQ("ProxyAuthorization") || ab.mQ("ProxyAuthScheme") || ab.mQ("ProxyPassword") || ab.mQ("ProxyPort") || ab.mQ("ProxyServer") || ab.mQ("ProxySSL") || ab.mQ("ProxyUser") || ab.mQ("FirewallData") || ab.mQ("InBufferSize") || ab.mQ("OutBufferSize") || ab.mQ("SSLEnabledProtocols") || ab.mQ("UseIPv6") || ab.mQ("FollowRedirects") || ab.mQ("UserAgent") || ab.mQ("UsePlatformHTTPClient") || ab.mQ("HttpVersion") || ab.mQ("ReuseSSLSession") || ab.mQ("SSLCipherStrength") || ab.mQ("SSLIncludeCertChain") || ab.mQ("SSLSecurityFlags") || ab.mQ("SSLEnabledCipherSuites") || ab.mQ("TLS12SignatureAlgorithms") || ab.mQ("TLS12SupportedGroups") || ab.mQ("TLS13SupportedGroups") || ab.mQ("TLS13KeyShareGroups") || ab.mQ("TLS13SignatureAlgorithms")) { await httpClient.U(ab); }
       else if (ab.mQ("AsyncMDNTimeout"))
       {
-        if (ab.mx()) return ((Md)(httpClient)).k().ToString() ?? ""; else httpClient.cv(ab.mZ());
+        if (ab.mx()) return httpClient.k().ToString() ?? ""; else httpClient.cv(ab.mZ());
       }
       else if (ab.mQ("From"))
       {
@@ -1443,7 +1443,7 @@ namespace alviVia
       string ab = null;
       if (!EO.Equals(""))
       {
-        ab = JJJ.E(EO, (string)null);
+        ab = JJJ.E(EO, null);
       }
       if (gvg == 3) return "md5";
       else if (gvg == 2) return "sha1";
@@ -1980,7 +1980,7 @@ namespace alviVia
     {
       bool[] an = new bool[] { am };
       B(ab, ac, an);
-      am = (bool)an[0];
+      am = an[0];
       // Filename problems matter only for payloads, not certificate exchanges. Action 1 generates
       // a unique name and adds a warning. Action 2 rejects the payload and sets a status bit.
       // ErrorProcessingFlags can suppress the exception, and the checks run in order: duplicate,
@@ -2711,7 +2711,7 @@ namespace alviVia
         bm = ap.S();
         int bn;
         bn = ap.n();
-        if ((object)ap is JSi)
+        if (ap is JSi)
         {
           if (bn == 447)
           {
@@ -2727,12 +2727,12 @@ namespace alviVia
             al2 = new Jqo(ap, 712, bm);
           }
         }
-        else if ((object)ap is JSN)
+        else if (ap is JSN)
         {
           processingStatus = processingStatus | 2;
           al2 = new Jqo(ap, 712, bm);
         }
-        else if ((object)ap is JSK)
+        else if (ap is JSK)
         {
           if (bn == 10201)
           {
@@ -2767,7 +2767,7 @@ namespace alviVia
             }
           }
         }
-        else if ((object)ap is JhC)
+        else if (ap is JhC)
         {
           al2 = ap;
         }
@@ -3460,7 +3460,7 @@ namespace alviVia
         if (JqY.bL(algorithm)) algorithm = "sha1";
         try
         {
-          digest = new JdB(algorithm, (JaJ)decoder);
+          digest = new JdB(algorithm, decoder);
           byte[] buffer = new byte[4096];
           int count;
           // The digest stream forwards bytes to the decoder, so hashing and decoding happen in a
@@ -3509,11 +3509,11 @@ namespace alviVia
       if (xx(gvd)) payloadLog = new JSJ(null, gvq, ".dat");
       // Certificate-exchange data is decoded into memory only (no directory) and hashed with SHA-1
       // for the MIC.
-      JhS decoder = new JhS("", Yn(), false, payloadLog, (JaJ)null, this);
+      JhS decoder = new JhS("", Yn(), false, payloadLog, null, this);
       JdB digest = null;
       try
       {
-        digest = new JdB("SHA1", (JaJ)decoder);
+        digest = new JdB("SHA1", decoder);
         byte[] buffer = new byte[4096];
         int count;
         while ((count = await ab.WG(buffer)) > 0)
@@ -3966,7 +3966,7 @@ namespace alviVia
       byte[] an = JqY.Ux(Yn());
       am.Write(an, 0, an.Length);
       am.Write(JY.bin, 0, 2);
-      gur = new JtL(gur, (JaJ)(System.IO.Stream)am, ab);
+      gur = new JtL(gur, (JaJ)am, ab);
     }
     
     /// <summary>

@@ -79,7 +79,7 @@ internal sealed partial class JSq : eB
          }
          this. y =  null;
       }
-      ((Md)this).a(true);
+      this.a(true);
       base. o(true);
       // Text encoding goes back to UTF-8 on every reset.
       this.R( "UTF-8");
@@ -208,7 +208,7 @@ internal sealed partial class JSq : eB
       if ( this.ldn)
          return;
       this.ldn = true;
-      if ( object.ReferenceEquals( ((Md)this).g(), Jq.Y()))
+      if ( object.ReferenceEquals( this.g(), Jq.Y()))
          return;
       Jq.r( this.biz);
       // Yields until a download (3) or upload (4) has restored the previous state.
@@ -1057,7 +1057,7 @@ internal sealed partial class JSq : eB
          try
          {
             // Example: 10 bytes left and a 16-byte packet writes only 10.
-            int count = (int) Math.Min( this.ldo - this.ldr, (long) data.Length);
+            int count = (int) Math.Min( this.ldo - this.ldr, data.Length);
             this.ldr = this.ldr + count;
             if ( this.J != null)
                await this.J.Al( data, 0, count);

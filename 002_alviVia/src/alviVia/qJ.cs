@@ -301,7 +301,7 @@ namespace alviVia {
                     + (ab + "\"."));
         throw new alviVia.Jqo(202, message);
       }
-      string[] files = queueDir.S((alviVia.Jot)new alviVia.qe());
+      string[] files = queueDir.S(new alviVia.qe());
       if ((files.Length == 0)) {
         return;
       }
@@ -359,7 +359,7 @@ namespace alviVia {
           int count = 0;
           this.FireStartTransfer(0);
           while (((count = await reader.D(buffer, 0, buffer.Length)) > 0)) {
-            await ((alviVia.Mf)this).P(buffer, 0, count, 2);
+            await this.P(buffer, 0, count, 2);
           }
           this.FireEndTransfer(0);
           await this.R(null);
@@ -783,7 +783,7 @@ namespace alviVia {
       await this.cO("DATA", this.outputStream);
       await this.X((this.F() + "\r\n"), this.outputStream);
       byte[] body = this.Dl();
-      long attachmentLength = ((alviVia.Sz)this).C();
+      long attachmentLength = this.C();
       long total = (attachmentLength + body.Length);
       bool fromStream = ((attachmentLength == 0) 
                   && ((base.v != null) 

@@ -127,7 +127,7 @@ namespace alviVia {
 				written = written + chunk;
 				if (partSize > 0 && written >= partSize) // Open the next part once the current one is full.
 				{
-					OpenPart((string) fileName);
+					OpenPart(fileName);
 				}
 			}
 		}
