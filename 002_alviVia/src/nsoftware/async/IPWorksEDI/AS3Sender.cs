@@ -1018,7 +1018,7 @@ namespace nsoftware.@async.IPWorksEDI{
         // The guard is not taken once the component is disposed, because the semaphore itself has
         // been disposed. The engine call still runs.
         if (!disposed) { await AbortGuard.WaitAsync(cancellationToken); abortGuardTaken = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.S();
       }
       catch (Jqo e) {
@@ -1026,7 +1026,7 @@ namespace nsoftware.@async.IPWorksEDI{
         throw new IPWorksEDIAs3senderException(e);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (abortGuardTaken && !disposed) AbortGuard.Release();
       }
     }
@@ -1040,7 +1040,7 @@ namespace nsoftware.@async.IPWorksEDI{
       bool changeRemotePathGuardTaken = false;
       try {
         if (!disposed) { await ChangeRemotePathGuard.WaitAsync(cancellationToken); changeRemotePathGuardTaken = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.yc(remotePath);
       }
       catch (Jqo e) {
@@ -1048,7 +1048,7 @@ namespace nsoftware.@async.IPWorksEDI{
         throw new IPWorksEDIAs3senderException(e);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (changeRemotePathGuardTaken && !disposed) ChangeRemotePathGuard.Release();
       }
     }
@@ -1114,7 +1114,7 @@ namespace nsoftware.@async.IPWorksEDI{
       bool deleteFileGuardTaken = false;
       try {
         if (!disposed) { await DeleteFileGuard.WaitAsync(cancellationToken); deleteFileGuardTaken = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.yb(fileName);
       }
       catch (Jqo e) {
@@ -1122,7 +1122,7 @@ namespace nsoftware.@async.IPWorksEDI{
         throw new IPWorksEDIAs3senderException(e);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (deleteFileGuardTaken && !disposed) DeleteFileGuard.Release();
       }
     }
@@ -1140,7 +1140,7 @@ namespace nsoftware.@async.IPWorksEDI{
       bool getFileSizeGuardTaken = false;
       try {
         if (!disposed) { await GetFileSizeGuard.WaitAsync(cancellationToken); getFileSizeGuardTaken = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.Ih(fileName);
       }
       catch (Jqo e) {
@@ -1148,7 +1148,7 @@ namespace nsoftware.@async.IPWorksEDI{
         throw new IPWorksEDIAs3senderException(e);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (getFileSizeGuardTaken && !disposed) GetFileSizeGuard.Release();
       }
     }
@@ -1162,7 +1162,7 @@ namespace nsoftware.@async.IPWorksEDI{
       bool getFileTimeGuardTaken = false;
       try {
         if (!disposed) { await GetFileTimeGuard.WaitAsync(cancellationToken); getFileTimeGuardTaken = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.IZ(fileName);
       }
       catch (Jqo e) {
@@ -1170,7 +1170,7 @@ namespace nsoftware.@async.IPWorksEDI{
         throw new IPWorksEDIAs3senderException(e);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (getFileTimeGuardTaken && !disposed) GetFileTimeGuard.Release();
       }
     }
@@ -1188,7 +1188,7 @@ namespace nsoftware.@async.IPWorksEDI{
       bool listDirectoryGuardTaken = false;
       try {
         if (!disposed) { await ListDirectoryGuard.WaitAsync(cancellationToken); listDirectoryGuardTaken = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.yA(filesToList);
       }
       catch (Jqo e) {
@@ -1196,7 +1196,7 @@ namespace nsoftware.@async.IPWorksEDI{
         throw new IPWorksEDIAs3senderException(e);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (listDirectoryGuardTaken && !disposed) ListDirectoryGuard.Release();
       }
     }
@@ -1210,7 +1210,7 @@ namespace nsoftware.@async.IPWorksEDI{
       bool listDirectoryLongGuardTaken = false;
       try {
         if (!disposed) { await ListDirectoryLongGuard.WaitAsync(cancellationToken); listDirectoryLongGuardTaken = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.yW(filesToList);
       }
       catch (Jqo e) {
@@ -1218,7 +1218,7 @@ namespace nsoftware.@async.IPWorksEDI{
         throw new IPWorksEDIAs3senderException(e);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (listDirectoryLongGuardTaken && !disposed) ListDirectoryLongGuard.Release();
       }
     }
@@ -1232,7 +1232,7 @@ namespace nsoftware.@async.IPWorksEDI{
       bool logoffGuardTaken = false;
       try {
         if (!disposed) { await LogoffGuard.WaitAsync(cancellationToken); logoffGuardTaken = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.i();
       }
       catch (Jqo e) {
@@ -1240,7 +1240,7 @@ namespace nsoftware.@async.IPWorksEDI{
         throw new IPWorksEDIAs3senderException(e);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (logoffGuardTaken && !disposed) LogoffGuard.Release();
       }
     }
@@ -1254,7 +1254,7 @@ namespace nsoftware.@async.IPWorksEDI{
       bool logonGuardTaken = false;
       try {
         if (!disposed) { await LogonGuard.WaitAsync(cancellationToken); logonGuardTaken = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.j();
       }
       catch (Jqo e) {
@@ -1262,7 +1262,7 @@ namespace nsoftware.@async.IPWorksEDI{
         throw new IPWorksEDIAs3senderException(e);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (logonGuardTaken && !disposed) LogonGuard.Release();
       }
     }
@@ -1276,7 +1276,7 @@ namespace nsoftware.@async.IPWorksEDI{
       bool readReceiptGuardTaken = false;
       try {
         if (!disposed) { await ReadReceiptGuard.WaitAsync(cancellationToken); readReceiptGuardTaken = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.Id(filename);
       }
       catch (Jqo e) {
@@ -1284,7 +1284,7 @@ namespace nsoftware.@async.IPWorksEDI{
         throw new IPWorksEDIAs3senderException(e);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (readReceiptGuardTaken && !disposed) ReadReceiptGuard.Release();
       }
     }
@@ -1302,7 +1302,7 @@ namespace nsoftware.@async.IPWorksEDI{
       bool resetGuardTaken = false;
       try {
         if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); resetGuardTaken = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.U();
       }
       catch (Jqo e) {
@@ -1310,7 +1310,7 @@ namespace nsoftware.@async.IPWorksEDI{
         throw new IPWorksEDIAs3senderException(e);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (resetGuardTaken && !disposed) ResetGuard.Release();
       }
     }
@@ -1328,7 +1328,7 @@ namespace nsoftware.@async.IPWorksEDI{
       bool sendGuardTaken = false;
       try {
         if (!disposed) { await SendGuard.WaitAsync(cancellationToken); sendGuardTaken = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.IG(filename);
       }
       catch (Jqo e) {
@@ -1336,7 +1336,7 @@ namespace nsoftware.@async.IPWorksEDI{
         throw new IPWorksEDIAs3senderException(e);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (sendGuardTaken && !disposed) SendGuard.Release();
       }
     }
@@ -1354,7 +1354,7 @@ namespace nsoftware.@async.IPWorksEDI{
       bool sendFTPCommandGuardTaken = false;
       try {
         if (!disposed) { await SendFTPCommandGuard.WaitAsync(cancellationToken); sendFTPCommandGuardTaken = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.Ip(command);
       }
       catch (Jqo e) {
@@ -1362,7 +1362,7 @@ namespace nsoftware.@async.IPWorksEDI{
         throw new IPWorksEDIAs3senderException(e);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (sendFTPCommandGuardTaken && !disposed) SendFTPCommandGuard.Release();
       }
     }
@@ -1380,7 +1380,7 @@ namespace nsoftware.@async.IPWorksEDI{
       bool verifyReceiptGuardTaken = false;
       try {
         if (!disposed) { await VerifyReceiptGuard.WaitAsync(cancellationToken); verifyReceiptGuardTaken = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.Ld();
       }
       catch (Jqo e) {
@@ -1388,7 +1388,7 @@ namespace nsoftware.@async.IPWorksEDI{
         throw new IPWorksEDIAs3senderException(e);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (verifyReceiptGuardTaken && !disposed) VerifyReceiptGuard.Release();
       }
     }

@@ -988,7 +988,7 @@ namespace nsoftware.async.IPWorksEDI {
 				try {
 					// A copy of the caller's array is stored. Later changes to the caller's buffer
 					// do not alter the pending request.
-					obj.xT((byte[])(value == null ? null : ((byte[])value.Clone())));
+					obj.xT(value == null ? null : ((byte[])value.Clone()));
 				} catch (Jqo e) { throw new IPWorksEDIAs1receiverException(e); }
 			}
 		}
@@ -1162,7 +1162,7 @@ namespace nsoftware.async.IPWorksEDI {
 				try {
 					// The getter reads through a different interface than the setter uses. Both
 					// are expected to reach the same stored provider value.
-					return (As1receiverSSLProviders)(((alviVia.JPv)obj).w());
+					return (As1receiverSSLProviders)(obj.w());
 				} catch (Jqo e) { throw new IPWorksEDIAs1receiverException(e); }
 			}
 			set {
@@ -1276,10 +1276,10 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (!disposed) await ConnectGuard.WaitAsync(cancellationToken);
 				try { 
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.GO();
 				} finally {
-					((alviVia.JY)obj).n(CancellationToken.None);
+					obj.n(CancellationToken.None);
 					if (!disposed) ConnectGuard.Release();
 				}
 			} catch (Jqo e) {
@@ -1297,10 +1297,10 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (!disposed) await CreateMDNReceiptGuard.WaitAsync(cancellationToken);
 				try { 
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.F(headers, MDN, message);
 				} finally {
-					((alviVia.JY)obj).n(CancellationToken.None);
+					obj.n(CancellationToken.None);
 					if (!disposed) CreateMDNReceiptGuard.Release();
 				}
 			} catch (Jqo e) {
@@ -1319,10 +1319,10 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (!disposed) await DeleteMessageGuard.WaitAsync(cancellationToken);
 				try { 
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.GQ();
 				} finally {
-					((alviVia.JY)obj).n(CancellationToken.None);
+					obj.n(CancellationToken.None);
 					if (!disposed) DeleteMessageGuard.Release();
 				}
 			} catch (Jqo e) {
@@ -1340,10 +1340,10 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (!disposed) await DisconnectGuard.WaitAsync(cancellationToken);
 				try { 
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.Ge();
 				} finally {
-					((alviVia.JY)obj).n(CancellationToken.None);
+					obj.n(CancellationToken.None);
 					if (!disposed) DisconnectGuard.Release();
 				}
 			} catch (Jqo e) {
@@ -1363,10 +1363,10 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (!disposed) await ParseRequestGuard.WaitAsync(cancellationToken);
 				try { 
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.oI();
 				} finally {
-					((alviVia.JY)obj).n(CancellationToken.None);
+					obj.n(CancellationToken.None);
 					if (!disposed) ParseRequestGuard.Release();
 				}
 			} catch (Jqo e) {
@@ -1384,10 +1384,10 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (!disposed) await ProcessQueueGuard.WaitAsync(cancellationToken);
 				try { 
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.C(directory);
 				} finally {
-					((alviVia.JY)obj).n(CancellationToken.None);
+					obj.n(CancellationToken.None);
 					if (!disposed) ProcessQueueGuard.Release();
 				}
 			} catch (Jqo e) {
@@ -1405,10 +1405,10 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (!disposed) await ProcessRequestGuard.WaitAsync(cancellationToken);
 				try { 
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.yA();
 				} finally {
-					((alviVia.JY)obj).n(CancellationToken.None);
+					obj.n(CancellationToken.None);
 					if (!disposed) ProcessRequestGuard.Release();
 				}
 			} catch (Jqo e) {
@@ -1423,10 +1423,10 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (!disposed) await QueueGuard.WaitAsync(cancellationToken);
 				try { 
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.S(directory);
 				} finally {
-					((alviVia.JY)obj).n(CancellationToken.None);
+					obj.n(CancellationToken.None);
 					if (!disposed) QueueGuard.Release();
 				}
 			} catch (Jqo e) {
@@ -1444,10 +1444,10 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (!disposed) await ReadRequestGuard.WaitAsync(cancellationToken);
 				try { 
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.Iv();
 				} finally {
-					((alviVia.JY)obj).n(CancellationToken.None);
+					obj.n(CancellationToken.None);
 					if (!disposed) ReadRequestGuard.Release();
 				}
 			} catch (Jqo e) {
@@ -1465,10 +1465,10 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
 				try { 
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.Ix();
 				} finally {
-					((alviVia.JY)obj).n(CancellationToken.None);
+					obj.n(CancellationToken.None);
 					if (!disposed) ResetGuard.Release();
 				}
 			} catch (Jqo e) {
@@ -1488,10 +1488,10 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (!disposed) await SelectMailMessageGuard.WaitAsync(cancellationToken);
 				try { 
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.M();
 				} finally {
-					((alviVia.JY)obj).n(CancellationToken.None);
+					obj.n(CancellationToken.None);
 					if (!disposed) SelectMailMessageGuard.Release();
 				}
 			} catch (Jqo e) {
@@ -1509,10 +1509,10 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (!disposed) await SendResponseGuard.WaitAsync(cancellationToken);
 				try { 
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.IU();
 				} finally {
-					((alviVia.JY)obj).n(CancellationToken.None);
+					obj.n(CancellationToken.None);
 					if (!disposed) SendResponseGuard.Release();
 				}
 			} catch (Jqo e) {

@@ -493,7 +493,7 @@ namespace nsoftware.async.IPWorksEDI {
 
         [Description("If set to a valid Control, all event calls are synchronized through it.")]
         [Browsable(true)]
-        [DefaultValue((string)null)]
+        [DefaultValue(null)]
         public SynchronizationContext InvokeThrough {
             get {
                 return invoker;
@@ -1142,7 +1142,7 @@ namespace nsoftware.async.IPWorksEDI {
                     await AckRequestGuard.WaitAsync(cancellationToken);
                     entered = true;
                 }
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
                 await obj.oj();
             } catch (alviVia.Jqo e) {
                 // A cancellation found in the chain is rethrown as is. Any other inner error is
@@ -1150,7 +1150,7 @@ namespace nsoftware.async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIAs2receiverException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (entered && !disposed) AckRequestGuard.Release();
             }
         }
@@ -1218,7 +1218,7 @@ namespace nsoftware.async.IPWorksEDI {
                     await CreateMDNReceiptGuard.WaitAsync(cancellationToken);
                     entered = true;
                 }
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
                 // Builds the receipt from the given headers, MDN text and message. The application
                 // then sends it with its own response instead of calling SendResponse.
                 await obj.F(headers, MDN, message);
@@ -1226,7 +1226,7 @@ namespace nsoftware.async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIAs2receiverException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (entered && !disposed) CreateMDNReceiptGuard.Release();
             }
         }
@@ -1247,7 +1247,7 @@ namespace nsoftware.async.IPWorksEDI {
                     await ParseRequestGuard.WaitAsync(cancellationToken);
                     entered = true;
                 }
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
                 // Parses the HTTP headers of the stored request and sets ScanResult, the AS2
                 // identifiers and the receipt options. ProcessRequest does the decryption and
                 // saving.
@@ -1256,7 +1256,7 @@ namespace nsoftware.async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIAs2receiverException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (entered && !disposed) ParseRequestGuard.Release();
             }
         }
@@ -1279,7 +1279,7 @@ namespace nsoftware.async.IPWorksEDI {
                     await ProcessRequestGuard.WaitAsync(cancellationToken);
                     entered = true;
                 }
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
                 // Verifies, decrypts, decompresses and stores the stored request in that order,
                 // and also handles CEM and restart requests.
                 await obj.yA();
@@ -1287,7 +1287,7 @@ namespace nsoftware.async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIAs2receiverException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (entered && !disposed) ProcessRequestGuard.Release();
             }
         }
@@ -1305,7 +1305,7 @@ namespace nsoftware.async.IPWorksEDI {
                     await ProcessRestartRequestGuard.WaitAsync(cancellationToken);
                     entered = true;
                 }
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
                 // Resumes processing of an interrupted message from the data cached under
                 // RestartDirectory.
                 await obj.oQ();
@@ -1313,7 +1313,7 @@ namespace nsoftware.async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIAs2receiverException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (entered && !disposed) ProcessRestartRequestGuard.Release();
             }
         }
@@ -1331,13 +1331,13 @@ namespace nsoftware.async.IPWorksEDI {
                     await ReadRequestGuard.WaitAsync(cancellationToken);
                     entered = true;
                 }
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
                 await obj.Iv();
             } catch (alviVia.Jqo e) {
                 CheckCancelException(e);
                 throw new IPWorksEDIAs2receiverException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (entered && !disposed) ReadRequestGuard.Release();
             }
         }
@@ -1355,13 +1355,13 @@ namespace nsoftware.async.IPWorksEDI {
                     await ResetGuard.WaitAsync(cancellationToken);
                     entered = true;
                 }
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
                 await obj.Ix();
             } catch (alviVia.Jqo e) {
                 CheckCancelException(e);
                 throw new IPWorksEDIAs2receiverException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (entered && !disposed) ResetGuard.Release();
             }
         }
@@ -1392,7 +1392,7 @@ namespace nsoftware.async.IPWorksEDI {
                     await SendAsyncMDNGuard.WaitAsync(cancellationToken);
                     entered = true;
                 }
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
                 // Sends the given receipt bytes and headers over a new HTTP connection to
                 // remoteURL. The SSL events fire here when the URL uses HTTPS.
                 await obj.o(remoteURL, MDNReceipt, MDNReceiptHeaders);
@@ -1400,7 +1400,7 @@ namespace nsoftware.async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIAs2receiverException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (entered && !disposed) SendAsyncMDNGuard.Release();
             }
         }
@@ -1418,14 +1418,14 @@ namespace nsoftware.async.IPWorksEDI {
                     await SendResponseGuard.WaitAsync(cancellationToken);
                     entered = true;
                 }
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
                 // Returns the MDN over the connection the request arrived on.
                 await obj.IU();
             } catch (alviVia.Jqo e) {
                 CheckCancelException(e);
                 throw new IPWorksEDIAs2receiverException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (entered && !disposed) SendResponseGuard.Release();
             }
         }
@@ -1447,7 +1447,7 @@ namespace nsoftware.async.IPWorksEDI {
                     await SetAttachmentOutputStreamGuard.WaitAsync(cancellationToken);
                     entered = true;
                 }
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
                 // The stream is cast to the inner library's stream type. An InvalidCastException
                 // from this cast passes through unwrapped, since only the inner library's error
                 // type is caught.
@@ -1456,7 +1456,7 @@ namespace nsoftware.async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIAs2receiverException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (entered && !disposed) SetAttachmentOutputStreamGuard.Release();
             }
         }
@@ -1482,7 +1482,7 @@ namespace nsoftware.async.IPWorksEDI {
                     await SetRequestStreamGuard.WaitAsync(cancellationToken);
                     entered = true;
                 }
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
                 // The same cast applies here, so the InvalidCastException rule above holds for
                 // this stream as well.
                 await obj.xd((alviVia.JaJ)inputStream);
@@ -1490,7 +1490,7 @@ namespace nsoftware.async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIAs2receiverException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (entered && !disposed) SetRequestStreamGuard.Release();
             }
         }
@@ -1509,13 +1509,13 @@ namespace nsoftware.async.IPWorksEDI {
                     await SetTPInfoGuard.WaitAsync(cancellationToken);
                     entered = true;
                 }
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
                 await obj.xZ(profile);
             } catch (alviVia.Jqo e) {
                 CheckCancelException(e);
                 throw new IPWorksEDIAs2receiverException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (entered && !disposed) SetTPInfoGuard.Release();
             }
         }

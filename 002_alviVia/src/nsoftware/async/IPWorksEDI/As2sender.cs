@@ -96,7 +96,7 @@ namespace nsoftware.async.IPWorksEDI {
     /// </summary>
     private void CheckCancelException(Exception e) {
       while (e != null) {
-        if (((object)e) is System.Threading.Tasks.TaskCanceledException) {
+        if (e is System.Threading.Tasks.TaskCanceledException) {
           throw e;
         }
         e = e.InnerException;
@@ -667,7 +667,7 @@ namespace nsoftware.async.IPWorksEDI {
     #endregion
 
     /// <summary>Provides a SynchronizationContext instance used for thread synchronization.</summary>
-    [BrowsableAttribute(true), DefaultValueAttribute((string) null), DescriptionAttribute("If set to a valid Control, all event calls are synchronized through it.")]
+    [BrowsableAttribute(true), DefaultValueAttribute(null), DescriptionAttribute("If set to a valid Control, all event calls are synchronized through it.")]
     public SynchronizationContext InvokeThrough {
       get { return invoker; }
       set { invoker = value; }
@@ -1811,7 +1811,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool doEventsHeld = false;
       try {
         if (!disposed) { await DoEventsGuard.WaitAsync(cancellationToken); doEventsHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.m();
       }
       catch (alviVia.Jqo ex){
@@ -1819,7 +1819,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIAs2senderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && doEventsHeld) DoEventsGuard.Release();
       }
     }
@@ -1841,7 +1841,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool interruptHeld = false;
       try {
         if (!disposed) { await InterruptGuard.WaitAsync(cancellationToken); interruptHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.bv();
       }
       catch (alviVia.Jqo ex){
@@ -1849,7 +1849,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIAs2senderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && interruptHeld) InterruptGuard.Release();
       }
     }
@@ -1874,7 +1874,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool postHeld = false;
       try {
         if (!disposed) { await PostGuard.WaitAsync(cancellationToken); postHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.Ly();
       }
       catch (alviVia.Jqo ex){
@@ -1882,7 +1882,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIAs2senderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && postHeld) PostGuard.Release();
       }
     }
@@ -1899,7 +1899,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool readAsyncReceiptHeld = false;
       try {
         if (!disposed) { await ReadAsyncReceiptGuard.WaitAsync(cancellationToken); readAsyncReceiptHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.Lk();
       }
       catch (alviVia.Jqo ex){
@@ -1907,7 +1907,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIAs2senderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && readAsyncReceiptHeld) ReadAsyncReceiptGuard.Release();
       }
     }
@@ -1924,7 +1924,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool resetHeld = false;
       try {
         if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); resetHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.U();
       }
       catch (alviVia.Jqo ex){
@@ -1932,7 +1932,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIAs2senderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && resetHeld) ResetGuard.Release();
       }
     }
@@ -1956,7 +1956,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool restartHeld = false;
       try {
         if (!disposed) { await RestartGuard.WaitAsync(cancellationToken); restartHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.Lh();
       }
       catch (alviVia.Jqo ex){
@@ -1964,7 +1964,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIAs2senderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && restartHeld) RestartGuard.Release();
       }
     }
@@ -1985,7 +1985,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool sendCEMRequestHeld = false;
       try {
         if (!disposed) { await SendCEMRequestGuard.WaitAsync(cancellationToken); sendCEMRequestHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.pB(requestId);
       }
       catch (alviVia.Jqo ex){
@@ -1993,7 +1993,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIAs2senderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && sendCEMRequestHeld) SendCEMRequestGuard.Release();
       }
     }
@@ -2014,7 +2014,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool sendCEMResponseHeld = false;
       try {
         if (!disposed) { await SendCEMResponseGuard.WaitAsync(cancellationToken); sendCEMResponseHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.pY(requestId);
       }
       catch (alviVia.Jqo ex){
@@ -2022,7 +2022,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIAs2senderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && sendCEMResponseHeld) SendCEMResponseGuard.Release();
       }
     }
@@ -2041,7 +2041,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool setRequestHeaderHeld = false;
       try {
         if (!disposed) { await SetRequestHeaderGuard.WaitAsync(cancellationToken); setRequestHeaderHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.V(headerName, headerValue);
       }
       catch (alviVia.Jqo ex){
@@ -2049,7 +2049,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIAs2senderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && setRequestHeaderHeld) SetRequestHeaderGuard.Release();
       }
     }
@@ -2067,7 +2067,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool setTPInfoHeld = false;
       try {
         if (!disposed) { await SetTPInfoGuard.WaitAsync(cancellationToken); setTPInfoHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.Yn(profile);
       }
       catch (alviVia.Jqo ex){
@@ -2075,7 +2075,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIAs2senderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && setTPInfoHeld) SetTPInfoGuard.Release();
       }
     }
@@ -2095,7 +2095,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool verifyReceiptHeld = false;
       try {
         if (!disposed) { await VerifyReceiptGuard.WaitAsync(cancellationToken); verifyReceiptHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.Ld();
       }
       catch (alviVia.Jqo ex){
@@ -2103,7 +2103,7 @@ namespace nsoftware.async.IPWorksEDI {
         throw new IPWorksEDIAs2senderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && verifyReceiptHeld) VerifyReceiptGuard.Release();
       }
     }

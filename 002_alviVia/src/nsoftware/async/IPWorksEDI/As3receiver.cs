@@ -1215,7 +1215,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				// Stores a copy, so changes the caller makes to its array later do not alter the
 				// pending request. Null is passed through as null.
-				this.obj.xT((byte[]) (value == null ? null : ((byte[]) value.Clone())));
+				this.obj.xT(value == null ? null : ((byte[]) value.Clone()));
 			}
 			catch(Jqo e) {
 				throw new IPWorksEDIAs3receiverException(e);

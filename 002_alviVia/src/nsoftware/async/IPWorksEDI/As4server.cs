@@ -242,7 +242,7 @@ namespace nsoftware.async.IPWorksEDI {
 		public void FireError(int errorCode, string description) {
 			if (OnError != null) {
 				As4serverErrorEventArgs e = new As4serverErrorEventArgs();
-				e.@Charset = ((JY)(obj)).j();
+				e.@Charset = obj.j();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -274,7 +274,7 @@ namespace nsoftware.async.IPWorksEDI {
 		public void FireLog(string logType, string logMessage) {
 			if (OnLog != null) {
 				As4serverLogEventArgs e = new As4serverLogEventArgs();
-				e.@Charset = ((JY)(obj)).j();
+				e.@Charset = obj.j();
 				e._LogType = logType;
 				e._LogMessage = logMessage;
 				try {
@@ -300,7 +300,7 @@ namespace nsoftware.async.IPWorksEDI {
 		public void FireRecipientInfo(string issuer, string serialNumber, string subjectKeyIdentifier, string encryptionAlgorithm) {
 			if (OnRecipientInfo != null) {
 				As4serverRecipientInfoEventArgs e = new As4serverRecipientInfoEventArgs();
-				e.@Charset = ((JY)(obj)).j();
+				e.@Charset = obj.j();
 				e._Issuer = issuer;
 				e._SerialNumber = serialNumber;
 				e._SubjectKeyIdentifier = subjectKeyIdentifier;
@@ -328,7 +328,7 @@ namespace nsoftware.async.IPWorksEDI {
 		public void FireSignerCertInfo(string issuer, string serialNumber, string subjectKeyIdentifier, byte[] certEncoded) {
 			if (OnSignerCertInfo != null) {
 				As4serverSignerCertInfoEventArgs e = new As4serverSignerCertInfoEventArgs();
-				e.@Charset = ((JY)(obj)).j();
+				e.@Charset = obj.j();
 				e._Issuer = issuer;
 				e._SerialNumber = serialNumber;
 				e._SubjectKeyIdentifier = subjectKeyIdentifier;
@@ -356,7 +356,7 @@ namespace nsoftware.async.IPWorksEDI {
 		public void FireTokenAuthentication(string user, string[] password, string passwordType, bool[] accept) {
 			if (OnTokenAuthentication != null) {
 				As4serverTokenAuthenticationEventArgs e = new As4serverTokenAuthenticationEventArgs();
-				e.@Charset = ((JY)(obj)).j();
+				e.@Charset = obj.j();
 				e._User = user;
 				// Assumes both arrays have at least one element. An empty array throws
 				// IndexOutOfRangeException before any handler runs.
@@ -1084,7 +1084,7 @@ namespace nsoftware.async.IPWorksEDI {
 				{
 					// The caller's array is cloned before it is stored, so changing the array
 					// after setting it does not alter the stored request.
-					obj.ln((byte[])((byte[])value==null? null : (byte[])((byte[])value).Clone()));
+					obj.ln(value==null? null : (byte[])value.Clone());
 				}
 				catch (alviVia.Jqo ex)
 				{
@@ -1104,7 +1104,7 @@ namespace nsoftware.async.IPWorksEDI {
 				{
 					// The text form is the raw request bytes decoded with the component's current
 					// Charset. Changing Charset changes how the same bytes read.
-					return alviVia.Joz.Y(obj.wQ(), ((JY)(obj)).j());
+					return alviVia.Joz.Y(obj.wQ(), obj.j());
 				}
 				catch (alviVia.Jqo ex)
 				{
@@ -1114,7 +1114,7 @@ namespace nsoftware.async.IPWorksEDI {
 			set {
 				try
 				{
-					obj.ln(alviVia.Joz.j(value, ((JY)(obj)).j()));
+					obj.ln(alviVia.Joz.j(value, obj.j()));
 				}
 				catch (alviVia.Jqo ex)
 				{
@@ -1452,7 +1452,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		{
 			if (!disposed)
 				acquired = await DoEventsGuard.WaitAsync(Timeout.Infinite, cancellationToken);
-			((JY)(this.obj)).n(cancellationToken);
+			this.obj.n(cancellationToken);
 			await this.obj.m();
 			return;
 		}
@@ -1462,7 +1462,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 			throw new IPWorksEDIAs4serverException(ex);
 		}
 		finally {
-			((JY)(this.obj)).n(CancellationToken.None);
+			this.obj.n(CancellationToken.None);
 
 			if (acquired && !disposed)
 				DoEventsGuard.Release();
@@ -1481,7 +1481,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		{
 			if (!disposed)
 				acquired = await InterruptGuard.WaitAsync(Timeout.Infinite, cancellationToken);
-			((JY)(this.obj)).n(cancellationToken);
+			this.obj.n(cancellationToken);
 			await this.obj.bv();
 			return;
 		}
@@ -1491,7 +1491,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 			throw new IPWorksEDIAs4serverException(ex);
 		}
 		finally {
-			((JY)(this.obj)).n(CancellationToken.None);
+			this.obj.n(CancellationToken.None);
 
 			if (acquired && !disposed)
 				InterruptGuard.Release();
@@ -1510,7 +1510,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		{
 			if (!disposed)
 				acquired = await ParseRequestGuard.WaitAsync(Timeout.Infinite, cancellationToken);
-			((JY)(this.obj)).n(cancellationToken);
+			this.obj.n(cancellationToken);
 			await this.obj.q();
 			return;
 		}
@@ -1520,7 +1520,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 			throw new IPWorksEDIAs4serverException(ex);
 		}
 		finally {
-			((JY)(this.obj)).n(CancellationToken.None);
+			this.obj.n(CancellationToken.None);
 
 			if (acquired && !disposed)
 				ParseRequestGuard.Release();
@@ -1539,7 +1539,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		{
 			if (!disposed)
 				acquired = await ReadRequestGuard.WaitAsync(Timeout.Infinite, cancellationToken);
-			((JY)(this.obj)).n(cancellationToken);
+			this.obj.n(cancellationToken);
 			await this.obj.t();
 			return;
 		}
@@ -1549,7 +1549,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 			throw new IPWorksEDIAs4serverException(ex);
 		}
 		finally {
-			((JY)(this.obj)).n(CancellationToken.None);
+			this.obj.n(CancellationToken.None);
 
 			if (acquired && !disposed)
 				ReadRequestGuard.Release();
@@ -1568,7 +1568,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		{
 			if (!disposed)
 				acquired = await ResetGuard.WaitAsync(Timeout.Infinite, cancellationToken);
-			((JY)(this.obj)).n(cancellationToken);
+			this.obj.n(cancellationToken);
 			await this.obj.U();
 			return;
 		}
@@ -1578,7 +1578,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 			throw new IPWorksEDIAs4serverException(ex);
 		}
 		finally {
-			((JY)(this.obj)).n(CancellationToken.None);
+			this.obj.n(CancellationToken.None);
 
 			if (acquired && !disposed)
 				ResetGuard.Release();
@@ -1597,7 +1597,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		{
 			if (!disposed)
 				acquired = await SendAckResponseGuard.WaitAsync(Timeout.Infinite, cancellationToken);
-			((JY)(this.obj)).n(cancellationToken);
+			this.obj.n(cancellationToken);
 			await this.obj.w();
 			return;
 		}
@@ -1607,7 +1607,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 			throw new IPWorksEDIAs4serverException(ex);
 		}
 		finally {
-			((JY)(this.obj)).n(CancellationToken.None);
+			this.obj.n(CancellationToken.None);
 
 			if (acquired && !disposed)
 				SendAckResponseGuard.Release();
@@ -1626,7 +1626,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		{
 			if (!disposed)
 				acquired = await SendResponseGuard.WaitAsync(Timeout.Infinite, cancellationToken);
-			((JY)(this.obj)).n(cancellationToken);
+			this.obj.n(cancellationToken);
 			await this.obj.B();
 			return;
 		}
@@ -1636,7 +1636,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 			throw new IPWorksEDIAs4serverException(ex);
 		}
 		finally {
-			((JY)(this.obj)).n(CancellationToken.None);
+			this.obj.n(CancellationToken.None);
 
 			if (acquired && !disposed)
 				SendResponseGuard.Release();
@@ -1655,7 +1655,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 		{
 			if (!disposed)
 				acquired = await SetRequestStreamGuard.WaitAsync(Timeout.Infinite, cancellationToken);
-			((JY)(this.obj)).n(cancellationToken);
+			this.obj.n(cancellationToken);
 			// The stream is cast directly to the component's stream type. Any other Stream
 			// implementation fails with InvalidCastException, which is not wrapped in the
 			// component exception.
@@ -1668,7 +1668,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 			throw new IPWorksEDIAs4serverException(ex);
 		}
 		finally {
-			((JY)(this.obj)).n(CancellationToken.None);
+			this.obj.n(CancellationToken.None);
 
 			if (acquired && !disposed)
 				SetRequestStreamGuard.Release();
@@ -1691,7 +1691,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 			// flight, that call skips Release on a semaphore that is already disposed.
 			if (!disposed)
 				acquired = await VerifyReceiptGuard.WaitAsync(Timeout.Infinite, cancellationToken);
-			((JY)(this.obj)).n(cancellationToken);
+			this.obj.n(cancellationToken);
 			await this.obj.H();
 			return;
 		}
@@ -1701,7 +1701,7 @@ private SemaphoreSlim VerifyReceiptGuard = new SemaphoreSlim(1, 1);
 			throw new IPWorksEDIAs4serverException(ex);
 		}
 		finally {
-			((JY)(this.obj)).n(CancellationToken.None);
+			this.obj.n(CancellationToken.None);
 
 			if (acquired && !disposed)
 				VerifyReceiptGuard.Release();

@@ -222,7 +222,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 		}
 		private SynchronizationContext invoker;
-		[System.ComponentModel.DefaultValue((string)null)]
+		[System.ComponentModel.DefaultValue(null)]
 		[System.ComponentModel.Browsable(true)]
 		[System.ComponentModel.Description("If set to a valid Control, all event calls are synchronized through it.")]
 		public SynchronizationContext InvokeThrough {
@@ -422,7 +422,7 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!disposed) await LoadSchemaGuard.WaitAsync(cancellationToken);
 			try {
-				((ComponentCore)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.S(fileName);
 				return;
 			}
@@ -431,7 +431,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw new IPWorksEDICargoreaderException(e);
 			}
 			finally {
-				((ComponentCore)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) LoadSchemaGuard.Release();
 			}
 		}
@@ -446,7 +446,7 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!disposed) await ParseGuard.WaitAsync(cancellationToken);
 			try {
-				((ComponentCore)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.j();
 				return;
 			}
@@ -455,7 +455,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw new IPWorksEDICargoreaderException(e);
 			}
 			finally {
-				((ComponentCore)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) ParseGuard.Release();
 			}
 		}
@@ -470,7 +470,7 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
 			try {
-				((ComponentCore)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.yQ();
 				return;
 			}
@@ -479,7 +479,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw new IPWorksEDICargoreaderException(e);
 			}
 			finally {
-				((ComponentCore)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) ResetGuard.Release();
 			}
 		}
@@ -495,7 +495,7 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!disposed) await SetInputStreamGuard.WaitAsync(cancellationToken);
 			try {
-				((ComponentCore)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				// The stream is cast to the adapter type. A stream that cannot be converted throws
 				// InvalidCastException before the core is reached, and this catch block does not
 				// wrap it.
@@ -507,7 +507,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw new IPWorksEDICargoreaderException(e);
 			}
 			finally {
-				((ComponentCore)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) SetInputStreamGuard.Release();
 			}
 		}

@@ -327,7 +327,7 @@ namespace nsoftware.@async.IPWorksEDI{
 				try { 
 					// Builds a new CargoErrorList wrapper on each read, so hold on to one
 					// reference rather than rereading the property in a loop.
-					return new CargoErrorList(((alviVia.JJx)obj).E(), true);
+					return new CargoErrorList(obj.E(), true);
 				}
 				catch (alviVia.Jqo ex) {
 					throw new IPWorksEDICargotranslatorException(ex);
@@ -350,7 +350,7 @@ namespace nsoftware.@async.IPWorksEDI{
 			}
 			set {
 				try { 
-					((alviVia.JJx)obj).M(value);
+					obj.M(value);
 				}
 				catch (alviVia.Jqo ex) {
 					throw new IPWorksEDICargotranslatorException(ex);
@@ -568,13 +568,13 @@ namespace nsoftware.@async.IPWorksEDI{
 					acquired = true;
 				}
 
-				((alviVia.JY)(obj)).n(cancellationToken);
-				await ((alviVia.JJx)obj).S(fileName).ConfigureAwait(false);
+				obj.n(cancellationToken);
+				await obj.S(fileName).ConfigureAwait(false);
 			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDICargotranslatorException(ex);
 			} finally {
-				((alviVia.JY)(obj)).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (acquired && !disposed)
 					LoadSchemaGuard.Release();
 			}
@@ -593,13 +593,13 @@ namespace nsoftware.@async.IPWorksEDI{
 					acquired = true;
 				}
 
-				((alviVia.JY)(obj)).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.yQ().ConfigureAwait(false);
 			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDICargotranslatorException(ex);
 			} finally {
-				((alviVia.JY)(obj)).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (acquired && !disposed)
 					ResetGuard.Release();
 			}
@@ -620,7 +620,7 @@ namespace nsoftware.@async.IPWorksEDI{
 					acquired = true;
 				}
 
-				((alviVia.JY)(obj)).n(cancellationToken);
+				obj.n(cancellationToken);
 				// The Stream is cast to JaJ. A stream that is not a JaJ fails this cast with
 				// InvalidCastException, which is not wrapped by the Jqo handler.
 				await obj.k((alviVia.JaJ)inputStream).ConfigureAwait(false);
@@ -628,7 +628,7 @@ namespace nsoftware.@async.IPWorksEDI{
 				CheckCancelException(ex);
 				throw new IPWorksEDICargotranslatorException(ex);
 			} finally {
-				((alviVia.JY)(obj)).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (acquired && !disposed)
 					SetInputStreamGuard.Release();
 			}
@@ -649,13 +649,13 @@ namespace nsoftware.@async.IPWorksEDI{
 					acquired = true;
 				}
 
-				((alviVia.JY)(obj)).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.D((alviVia.JaJ)outputStream).ConfigureAwait(false);
 			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDICargotranslatorException(ex);
 			} finally {
-				((alviVia.JY)(obj)).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (acquired && !disposed)
 					SetOutputStreamGuard.Release();
 			}
@@ -676,13 +676,13 @@ namespace nsoftware.@async.IPWorksEDI{
 					acquired = true;
 				}
 
-				((alviVia.JY)(obj)).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.q().ConfigureAwait(false);
 			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDICargotranslatorException(ex);
 			} finally {
-				((alviVia.JY)(obj)).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (acquired && !disposed)
 					TranslateGuard.Release();
 			}

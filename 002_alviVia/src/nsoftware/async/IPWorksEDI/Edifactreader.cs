@@ -398,7 +398,7 @@ namespace nsoftware.async.IPWorksEDI {
     /// When set, handlers run on this context while the reading thread waits for each one; see
     /// InvokeEvent.
     /// </summary>
-    [DefaultValue((string)null)]
+    [DefaultValue(null)]
     [Browsable(true)]
     [Description("If set to a valid Control, all event calls are synchronized through it.")]
     public SynchronizationContext InvokeThrough {
@@ -737,7 +737,7 @@ namespace nsoftware.async.IPWorksEDI {
         // wrapped.
         if (!disposed) { await CompileSchemaGuard.WaitAsync(cancellationToken); entered = true; }
         // The token is pushed into the shared core for the length of this one call.
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.P(xsdSchema, binSchema);
       } catch (CoreException ex) {
         CheckCancelException(ex);
@@ -745,7 +745,7 @@ namespace nsoftware.async.IPWorksEDI {
       } finally {
         // Reset to None on every exit path, including failure and cancellation, so a token that
         // was cancelled earlier cannot abort the next operation that runs without a token.
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (entered && !disposed) CompileSchemaGuard.Release();
       }
     }
@@ -793,13 +793,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await DisplaySchemaInfoGuard.WaitAsync(cancellationToken); entered = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         return await obj.L();
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (entered && !disposed) DisplaySchemaInfoGuard.Release();
       }
     }
@@ -813,13 +813,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await DisplayXMLInfoGuard.WaitAsync(cancellationToken); entered = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         return await obj.BP();
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (entered && !disposed) DisplayXMLInfoGuard.Release();
       }
     }
@@ -833,13 +833,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await FlushGuard.WaitAsync(cancellationToken); entered = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.Bc();
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (entered && !disposed) FlushGuard.Release();
       }
     }
@@ -853,13 +853,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await GenerateAckGuard.WaitAsync(cancellationToken); entered = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         return await obj.BK();
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (entered && !disposed) GenerateAckGuard.Release();
       }
     }
@@ -873,13 +873,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await HasXPathGuard.WaitAsync(cancellationToken); entered = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         return await obj.H(XPath);
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (entered && !disposed) HasXPathGuard.Release();
       }
     }
@@ -893,13 +893,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await LoadSchemaGuard.WaitAsync(cancellationToken); entered = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.If(fileName);
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (entered && !disposed) LoadSchemaGuard.Release();
       }
     }
@@ -913,7 +913,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await LoadSchemaStreamGuard.WaitAsync(cancellationToken); entered = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         // A direct cast: a Stream that cannot convert to CoreStream throws InvalidCastException.
         // That exception is not a CoreException, so it is not wrapped.
         await obj.IJ((alviVia.JaJ)schemaStream);
@@ -921,7 +921,7 @@ namespace nsoftware.async.IPWorksEDI {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (entered && !disposed) LoadSchemaStreamGuard.Release();
       }
     }
@@ -935,7 +935,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await ParseGuard.WaitAsync(cancellationToken); entered = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         // Events fire from inside this call. With InvokeThrough set, each one blocks the parse
         // until its handler has run on that context.
         await obj.Bm();
@@ -943,7 +943,7 @@ namespace nsoftware.async.IPWorksEDI {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (entered && !disposed) ParseGuard.Release();
       }
     }
@@ -957,7 +957,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); entered = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         // Reset has its own guard, so it is not serialized against a Parse running at the same
         // time.
         await obj.Bd();
@@ -965,7 +965,7 @@ namespace nsoftware.async.IPWorksEDI {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (entered && !disposed) ResetGuard.Release();
       }
     }
@@ -979,14 +979,14 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await SetInputStreamGuard.WaitAsync(cancellationToken); entered = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         // The same direct cast to CoreStream applies here as in LoadSchemaStream.
         await obj.M((alviVia.JaJ)inputStream);
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (entered && !disposed) SetInputStreamGuard.Release();
       }
     }
@@ -1000,13 +1000,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool entered = false;
       try {
         if (!disposed) { await TryXPathGuard.WaitAsync(cancellationToken); entered = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         return await obj.V(xpath);
       } catch (CoreException ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIEdifactreaderException(ex);
       } finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (entered && !disposed) TryXPathGuard.Release();
       }
     }

@@ -1205,7 +1205,7 @@ namespace nsoftware.@async.IPWorksEDI {
       // Each method has its own guard, so calls to the same method are serialized, but different
       // methods can still run concurrently on the shared engine.
       try {
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.ak(rule);
       }
       catch(Jqo ex) {
@@ -1213,7 +1213,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIEdifacttranslatorException(ex);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         // Release must mirror the conditional wait above; the disposed check is read again here,
         // so a Dispose during the call skips the release of a semaphore that is already disposed.
         if (!disposed) AddRenamingRuleGuard.Release();
@@ -1287,7 +1287,7 @@ namespace nsoftware.@async.IPWorksEDI {
       RTKCheck();
       if (!disposed) await DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
       try {
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         string _retVal = await obj.L();
         return _retVal;
       }
@@ -1296,7 +1296,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIEdifacttranslatorException(ex);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed) DisplaySchemaInfoGuard.Release();
       }
     }
@@ -1312,7 +1312,7 @@ namespace nsoftware.@async.IPWorksEDI {
       RTKCheck();
       if (!disposed) await ExportXMLSchemaGuard.WaitAsync(cancellationToken);
       try {
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.ap(schemaFile);
       }
       catch(Jqo ex) {
@@ -1320,7 +1320,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIEdifacttranslatorException(ex);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed) ExportXMLSchemaGuard.Release();
       }
     }
@@ -1340,7 +1340,7 @@ namespace nsoftware.@async.IPWorksEDI {
       RTKCheck();
       if (!disposed) await GenerateAckGuard.WaitAsync(cancellationToken);
       try {
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         string _retVal = await obj.iF();
         return _retVal;
       }
@@ -1349,7 +1349,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIEdifacttranslatorException(ex);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed) GenerateAckGuard.Release();
       }
     }
@@ -1369,7 +1369,7 @@ namespace nsoftware.@async.IPWorksEDI {
       RTKCheck();
       if (!disposed) await LoadRenamingRulesGuard.WaitAsync(cancellationToken);
       try {
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.ar(ruleFile);
       }
       catch(Jqo ex) {
@@ -1377,7 +1377,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIEdifacttranslatorException(ex);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed) LoadRenamingRulesGuard.Release();
       }
     }
@@ -1393,7 +1393,7 @@ namespace nsoftware.@async.IPWorksEDI {
       RTKCheck();
       if (!disposed) await LoadSchemaGuard.WaitAsync(cancellationToken);
       try {
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.If(fileName);
       }
       catch(Jqo ex) {
@@ -1401,7 +1401,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIEdifacttranslatorException(ex);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed) LoadSchemaGuard.Release();
       }
     }
@@ -1417,7 +1417,7 @@ namespace nsoftware.@async.IPWorksEDI {
       RTKCheck();
       if (!disposed) await LoadSchemaStreamGuard.WaitAsync(cancellationToken);
       try {
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         // The cast to JaJ fails for streams that are not of that type, and the failure is not a
         // Jqo, so it escapes without being wrapped.
         await obj.IJ((alviVia.JaJ)schemaStream);
@@ -1427,7 +1427,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIEdifacttranslatorException(ex);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed) LoadSchemaStreamGuard.Release();
       }
     }
@@ -1442,7 +1442,7 @@ namespace nsoftware.@async.IPWorksEDI {
       RTKCheck();
       if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
       try {
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.ym();
       }
       catch(Jqo ex) {
@@ -1450,7 +1450,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIEdifacttranslatorException(ex);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed) ResetGuard.Release();
       }
     }
@@ -1466,7 +1466,7 @@ namespace nsoftware.@async.IPWorksEDI {
       RTKCheck();
       if (!disposed) await SaveRenamingRulesGuard.WaitAsync(cancellationToken);
       try {
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.aJ(ruleFile);
       }
       catch(Jqo ex) {
@@ -1474,7 +1474,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIEdifacttranslatorException(ex);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed) SaveRenamingRulesGuard.Release();
       }
     }
@@ -1489,7 +1489,7 @@ namespace nsoftware.@async.IPWorksEDI {
       RTKCheck();
       if (!disposed) await SetInputStreamGuard.WaitAsync(cancellationToken);
       try {
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         // Same cast rule as for the schema stream; the component keeps using the stream until
         // translation, so it must stay open.
         await obj.ag((alviVia.JaJ)inputStream);
@@ -1499,7 +1499,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIEdifacttranslatorException(ex);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed) SetInputStreamGuard.Release();
       }
     }
@@ -1520,7 +1520,7 @@ namespace nsoftware.@async.IPWorksEDI {
       RTKCheck();
       if (!disposed) await SetOutputStreamGuard.WaitAsync(cancellationToken);
       try {
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         // The caller keeps ownership and must close the stream; the component does not.
         await obj.ad((alviVia.JaJ)outputStream);
       }
@@ -1529,7 +1529,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIEdifacttranslatorException(ex);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed) SetOutputStreamGuard.Release();
       }
     }
@@ -1550,7 +1550,7 @@ namespace nsoftware.@async.IPWorksEDI {
       // blocked here.
       if (!disposed) await TranslateGuard.WaitAsync(cancellationToken);
       try {
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.ic();
       }
       catch(Jqo ex) {
@@ -1558,7 +1558,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIEdifacttranslatorException(ex);
       }
       finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed) TranslateGuard.Release();
       }
     }

@@ -766,7 +766,7 @@ public async Task CompileSchema(string xsdSchema, string binSchema, System.Threa
     // to the inner object only after the guard is acquired. The finally block resets it to None so
     // a later call cannot see a stale token.
     if (!disposed) { await CompileSchemaGuard.WaitAsync(cancellationToken); compileSchemaHeld = true; }
-    ((alviVia.JY)obj).n(cancellationToken);
+    obj.n(cancellationToken);
     await obj.P(xsdSchema, binSchema);
 
   } catch (alviVia.Jqo _ex) {
@@ -774,7 +774,7 @@ public async Task CompileSchema(string xsdSchema, string binSchema, System.Threa
     throw new IPWorksEDIEdifactvalidatorException(_ex);
   }
   finally {
-    ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+    obj.n(System.Threading.CancellationToken.None);
     if (!disposed && compileSchemaHeld) CompileSchemaGuard.Release();
   }
 }
@@ -833,7 +833,7 @@ public async Task<string> DisplaySchemaInfo(System.Threading.CancellationToken c
   bool displaySchemaInfoHeld = false;
   try {
     if (!disposed) { await DisplaySchemaInfoGuard.WaitAsync(cancellationToken); displaySchemaInfoHeld = true; }
-    ((alviVia.JY)obj).n(cancellationToken);
+    obj.n(cancellationToken);
     string retVal = await obj.L();
     return retVal;
 
@@ -842,7 +842,7 @@ public async Task<string> DisplaySchemaInfo(System.Threading.CancellationToken c
     throw new IPWorksEDIEdifactvalidatorException(_ex);
   }
   finally {
-    ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+    obj.n(System.Threading.CancellationToken.None);
     if (!disposed && displaySchemaInfoHeld) DisplaySchemaInfoGuard.Release();
   }
 }
@@ -858,7 +858,7 @@ public async Task<string> DisplayXMLInfo(System.Threading.CancellationToken canc
   bool displayXMLInfoHeld = false;
   try {
     if (!disposed) { await DisplayXMLInfoGuard.WaitAsync(cancellationToken); displayXMLInfoHeld = true; }
-    ((alviVia.JY)obj).n(cancellationToken);
+    obj.n(cancellationToken);
     string retVal = await obj.BP();
     return retVal;
 
@@ -867,7 +867,7 @@ public async Task<string> DisplayXMLInfo(System.Threading.CancellationToken canc
     throw new IPWorksEDIEdifactvalidatorException(_ex);
   }
   finally {
-    ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+    obj.n(System.Threading.CancellationToken.None);
     if (!disposed && displayXMLInfoHeld) DisplayXMLInfoGuard.Release();
   }
 }
@@ -882,7 +882,7 @@ public async Task Flush(System.Threading.CancellationToken cancellationToken)  {
   bool flushHeld = false;
   try {
     if (!disposed) { await FlushGuard.WaitAsync(cancellationToken); flushHeld = true; }
-    ((alviVia.JY)obj).n(cancellationToken);
+    obj.n(cancellationToken);
     await obj.Bc();
 
   } catch (alviVia.Jqo _ex) {
@@ -890,7 +890,7 @@ public async Task Flush(System.Threading.CancellationToken cancellationToken)  {
     throw new IPWorksEDIEdifactvalidatorException(_ex);
   }
   finally {
-    ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+    obj.n(System.Threading.CancellationToken.None);
     if (!disposed && flushHeld) FlushGuard.Release();
   }
 }
@@ -907,7 +907,7 @@ public async Task LoadSchema(string fileName, System.Threading.CancellationToken
   bool loadSchemaHeld = false;
   try {
     if (!disposed) { await LoadSchemaGuard.WaitAsync(cancellationToken); loadSchemaHeld = true; }
-    ((alviVia.JY)obj).n(cancellationToken);
+    obj.n(cancellationToken);
     await obj.If(fileName);
 
   } catch (alviVia.Jqo _ex) {
@@ -915,7 +915,7 @@ public async Task LoadSchema(string fileName, System.Threading.CancellationToken
     throw new IPWorksEDIEdifactvalidatorException(_ex);
   }
   finally {
-    ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+    obj.n(System.Threading.CancellationToken.None);
     if (!disposed && loadSchemaHeld) LoadSchemaGuard.Release();
   }
 }
@@ -932,7 +932,7 @@ public async Task LoadSchemaStream(System.IO.Stream schemaStream, System.Threadi
   bool loadSchemaStreamHeld = false;
   try {
     if (!disposed) { await LoadSchemaStreamGuard.WaitAsync(cancellationToken); loadSchemaStreamHeld = true; }
-    ((alviVia.JY)obj).n(cancellationToken);
+    obj.n(cancellationToken);
     // The caller's Stream is cast to the inner stream type. A stream that is not of that type
     // fails with InvalidCastException, which is not wrapped, because only the component's own
     // exception type is caught.
@@ -943,7 +943,7 @@ public async Task LoadSchemaStream(System.IO.Stream schemaStream, System.Threadi
     throw new IPWorksEDIEdifactvalidatorException(_ex);
   }
   finally {
-    ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+    obj.n(System.Threading.CancellationToken.None);
     if (!disposed && loadSchemaStreamHeld) LoadSchemaStreamGuard.Release();
   }
 }
@@ -959,7 +959,7 @@ public async Task Reset(System.Threading.CancellationToken cancellationToken)  {
   bool resetHeld = false;
   try {
     if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); resetHeld = true; }
-    ((alviVia.JY)obj).n(cancellationToken);
+    obj.n(cancellationToken);
     await obj.Bd();
 
   } catch (alviVia.Jqo _ex) {
@@ -967,7 +967,7 @@ public async Task Reset(System.Threading.CancellationToken cancellationToken)  {
     throw new IPWorksEDIEdifactvalidatorException(_ex);
   }
   finally {
-    ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+    obj.n(System.Threading.CancellationToken.None);
     if (!disposed && resetHeld) ResetGuard.Release();
   }
 }
@@ -984,7 +984,7 @@ public async Task SetInputStream(System.IO.Stream inputStream, System.Threading.
   bool setInputStreamHeld = false;
   try {
     if (!disposed) { await SetInputStreamGuard.WaitAsync(cancellationToken); setInputStreamHeld = true; }
-    ((alviVia.JY)obj).n(cancellationToken);
+    obj.n(cancellationToken);
     // As with LoadSchemaStream, the cast fails with an unwrapped InvalidCastException for streams
     // not of the inner type.
     await obj.M((alviVia.JaJ)inputStream);
@@ -994,7 +994,7 @@ public async Task SetInputStream(System.IO.Stream inputStream, System.Threading.
     throw new IPWorksEDIEdifactvalidatorException(_ex);
   }
   finally {
-    ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+    obj.n(System.Threading.CancellationToken.None);
     if (!disposed && setInputStreamHeld) SetInputStreamGuard.Release();
   }
 }
@@ -1010,7 +1010,7 @@ public async Task Validate(System.Threading.CancellationToken cancellationToken)
   bool validateHeld = false;
   try {
     if (!disposed) { await ValidateGuard.WaitAsync(cancellationToken); validateHeld = true; }
-    ((alviVia.JY)obj).n(cancellationToken);
+    obj.n(cancellationToken);
     await obj.S();
 
   } catch (alviVia.Jqo _ex) {
@@ -1018,7 +1018,7 @@ public async Task Validate(System.Threading.CancellationToken cancellationToken)
     throw new IPWorksEDIEdifactvalidatorException(_ex);
   }
   finally {
-    ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+    obj.n(System.Threading.CancellationToken.None);
     if (!disposed && validateHeld) ValidateGuard.Release();
   }
 }

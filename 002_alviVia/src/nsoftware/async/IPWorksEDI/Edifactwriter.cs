@@ -292,7 +292,7 @@ namespace nsoftware.async.IPWorksEDI {
           }
           else
           {
-            onErrorHandler((object)this, e);
+            onErrorHandler(this, e);
           }
         }
         catch (Exception ex)
@@ -321,7 +321,7 @@ namespace nsoftware.async.IPWorksEDI {
         e.Charset = ((JY)obj).j();
         // The byte array is handed over without a copy. A handler that keeps it should copy it
         // before the writer reuses it.
-        e._OutputDataB = (byte[])outputData;
+        e._OutputDataB = outputData;
         try
         {
           if (invoker != null && invoker != System.Threading.SynchronizationContext.Current)
@@ -330,7 +330,7 @@ namespace nsoftware.async.IPWorksEDI {
           }
           else
           {
-            onOutputHandler((object)this, e);
+            onOutputHandler(this, e);
           }
         }
         catch (Exception ex)
@@ -373,7 +373,7 @@ namespace nsoftware.async.IPWorksEDI {
           }
           else
           {
-            onWarningHandler((object)this, e);
+            onWarningHandler(this, e);
           }
         }
         catch (Exception ex)
@@ -395,7 +395,7 @@ namespace nsoftware.async.IPWorksEDI {
         
         e._ErrorCode = ce.n();
         e._Description = ce.S();
-        onErrorHandler((object)this, e);
+        onErrorHandler(this, e);
       }
     }
 
@@ -423,7 +423,7 @@ namespace nsoftware.async.IPWorksEDI {
         // exception is then rethrown here after the wait.
         invoker.Post(delegate(object obj) {
           try {
-            onEventDelegate.DynamicInvoke((object[])(new object[]{this, onEventArgs}));
+            onEventDelegate.DynamicInvoke(new object[]{this, onEventArgs});
           }
           catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
           finally {
@@ -580,7 +580,7 @@ namespace nsoftware.async.IPWorksEDI {
       set {
         try {
           // The constructor sets this to "" at creation time, matching the DefaultValue attribute.
-          obj.H((String) value);
+          obj.H(value);
         }
         catch (Jqo oe) {
           throw new IPWorksEDIEdifactwriterException(oe);
@@ -683,7 +683,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.CompileSchemaGuard.WaitAsync(cancellationToken);
           compileSchemaHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         // The token was handed to the inner object just before this line, so the operation itself
         // can observe cancellation and not only the guard wait.
         await this.obj.P(xsdSchema, binSchema);
@@ -697,7 +697,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         // The token is reset to None in finally, before the release, so a later call never sees
         // this call's token.
         if (!this.disposed && compileSchemaHeld)
@@ -806,7 +806,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.CreateFunctionalGroupFooterGuard.WaitAsync(cancellationToken);
           createFunctionalGroupFooterHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         await this.obj.wU();
       }
       catch (Jqo e)
@@ -816,7 +816,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && createFunctionalGroupFooterHeld)
         {
           this.CreateFunctionalGroupFooterGuard.Release();
@@ -844,7 +844,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.CreateInterchangeFooterGuard.WaitAsync(cancellationToken);
           createInterchangeFooterHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         await this.obj.wx();
       }
       catch (Jqo e)
@@ -854,7 +854,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && createInterchangeFooterHeld)
         {
           this.CreateInterchangeFooterGuard.Release();
@@ -882,7 +882,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.CreateTransactionFooterGuard.WaitAsync(cancellationToken);
           createTransactionFooterHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         await this.obj.wj();
       }
       catch (Jqo e)
@@ -892,7 +892,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && createTransactionFooterHeld)
         {
           this.CreateTransactionFooterGuard.Release();
@@ -921,7 +921,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
           displaySchemaInfoHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         return await this.obj.L();
       }
       catch (Jqo e)
@@ -931,7 +931,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && displaySchemaInfoHeld)
         {
           this.DisplaySchemaInfoGuard.Release();
@@ -959,7 +959,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.EndElementGuard.WaitAsync(cancellationToken);
           endElementHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         await this.obj.wC();
       }
       catch (Jqo e)
@@ -969,7 +969,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && endElementHeld)
         {
           this.EndElementGuard.Release();
@@ -996,7 +996,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.EndSegmentGuard.WaitAsync(cancellationToken);
           endSegmentHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         // Completing the segment is the point at which the Output event fires, through FireOutput
         // on the awaiting path.
         await this.obj.wO();
@@ -1008,7 +1008,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && endSegmentHeld)
         {
           this.EndSegmentGuard.Release();
@@ -1033,7 +1033,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.FlushGuard.WaitAsync(cancellationToken);
           flushHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         await this.obj.ww();
       }
       catch (Jqo e)
@@ -1043,7 +1043,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && flushHeld)
         {
           this.FlushGuard.Release();
@@ -1071,7 +1071,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.LoadSchemaGuard.WaitAsync(cancellationToken);
           loadSchemaHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         await this.obj.If(fileName);
       }
       catch (Jqo e)
@@ -1081,7 +1081,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && loadSchemaHeld)
         {
           this.LoadSchemaGuard.Release();
@@ -1106,7 +1106,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.LoadSchemaStreamGuard.WaitAsync(cancellationToken);
           loadSchemaStreamHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         // The Stream is cast to JaJ. A Stream that is not a JaJ throws InvalidCastException, and
         // the Jqo handler does not catch it.
         await this.obj.IJ((JaJ) schemaStream);
@@ -1118,7 +1118,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && loadSchemaStreamHeld)
         {
           this.LoadSchemaStreamGuard.Release();
@@ -1143,7 +1143,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.RepeatElementGuard.WaitAsync(cancellationToken);
           repeatElementHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         await this.obj.wy();
       }
       catch (Jqo e)
@@ -1153,7 +1153,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && repeatElementHeld)
         {
           this.RepeatElementGuard.Release();
@@ -1178,7 +1178,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.ResetGuard.WaitAsync(cancellationToken);
           resetHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         // Reset takes only ResetGuard, so a write that is already running under its own guard is
         // not held back by it.
         await this.obj.z();
@@ -1190,7 +1190,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && resetHeld)
         {
           this.ResetGuard.Release();
@@ -1220,7 +1220,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.SetOutputStreamGuard.WaitAsync(cancellationToken);
           setOutputStreamHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         // Same cast as LoadSchemaStream: a Stream that is not a JaJ fails with
         // InvalidCastException before the inner call starts.
         await this.obj.vf((JaJ) outputStream);
@@ -1232,7 +1232,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && setOutputStreamHeld)
         {
           this.SetOutputStreamGuard.Release();
@@ -1264,7 +1264,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.SkipComponentGuard.WaitAsync(cancellationToken);
           skipComponentHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         await this.obj.wQ();
       }
       catch (Jqo e)
@@ -1274,7 +1274,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && skipComponentHeld)
         {
           this.SkipComponentGuard.Release();
@@ -1305,7 +1305,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.SkipElementGuard.WaitAsync(cancellationToken);
           skipElementHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         await this.obj.wR();
       }
       catch (Jqo e)
@@ -1315,7 +1315,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && skipElementHeld)
         {
           this.SkipElementGuard.Release();
@@ -1344,7 +1344,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.StartElementGuard.WaitAsync(cancellationToken);
           startElementHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         await this.obj.wV();
       }
       catch (Jqo e)
@@ -1354,7 +1354,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && startElementHeld)
         {
           this.StartElementGuard.Release();
@@ -1381,7 +1381,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.StartFunctionalGroupHeaderGuard.WaitAsync(cancellationToken);
           startFunctionalGroupHeaderHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         await this.obj.wg();
       }
       catch (Jqo e)
@@ -1391,7 +1391,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && startFunctionalGroupHeaderHeld)
         {
           this.StartFunctionalGroupHeaderGuard.Release();
@@ -1420,7 +1420,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.StartInterchangeHeaderGuard.WaitAsync(cancellationToken);
           startInterchangeHeaderHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         // The version string is passed through unchanged. Checking it is left to the inner writer
         // and reported as Jqo.
         await this.obj.vl(version);
@@ -1432,7 +1432,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && startInterchangeHeaderHeld)
         {
           this.StartInterchangeHeaderGuard.Release();
@@ -1460,7 +1460,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.StartSegmentGuard.WaitAsync(cancellationToken);
           startSegmentHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         // Each segment call takes only its own guard, so callers must keep Start, Write and End
         // calls in order themselves. Nothing here enforces segment structure.
         await this.obj.vn(segmentType);
@@ -1472,7 +1472,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && startSegmentHeld)
         {
           this.StartSegmentGuard.Release();
@@ -1497,7 +1497,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.StartTransactionHeaderGuard.WaitAsync(cancellationToken);
           startTransactionHeaderHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         await this.obj.vO(code);
       }
       catch (Jqo e)
@@ -1507,7 +1507,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && startTransactionHeaderHeld)
         {
           this.StartTransactionHeaderGuard.Release();
@@ -1545,7 +1545,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.WriteComponentStringGuard.WaitAsync(cancellationToken);
           writeComponentStringHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         // WriteComponentString and WriteElementString use separate guards. An element and a
         // component written at the same time are not serialized against each other.
         await this.obj.vW(value);
@@ -1557,7 +1557,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && writeComponentStringHeld)
         {
           this.WriteComponentStringGuard.Release();
@@ -1587,7 +1587,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.WriteElementStringGuard.WaitAsync(cancellationToken);
           writeElementStringHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         await this.obj.vI(value);
       }
       catch (Jqo e)
@@ -1597,7 +1597,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && writeElementStringHeld)
         {
           this.WriteElementStringGuard.Release();
@@ -1626,7 +1626,7 @@ namespace nsoftware.async.IPWorksEDI {
           await this.WriteTransactionGuard.WaitAsync(cancellationToken);
           writeTransactionHeld = true;
         }
-        ((JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         await this.obj.vU(value);
       }
       catch (Jqo e)
@@ -1636,7 +1636,7 @@ namespace nsoftware.async.IPWorksEDI {
       }
       finally
       {
-        ((JY)this.obj).n(CancellationToken.None);
+        this.obj.n(CancellationToken.None);
         if (!this.disposed && writeTransactionHeld)
         {
           this.WriteTransactionGuard.Release();

@@ -787,7 +787,7 @@ namespace nsoftware.async.IPWorksEDI {
 			get {
 				try {
 					// The delegate's value is narrowed to int by an explicit cast.
-					return (int) diagram.tV();
+					return diagram.tV();
 				} catch(alviVia.Jqo e) { throw new IPWorksEDIFtpException(e); }
 			}
 			set {
@@ -1025,7 +1025,7 @@ namespace nsoftware.async.IPWorksEDI {
 				// disposed SemaphoreSlim throws ObjectDisposedException.
 				if (disposed == false) { await AbortGuard.WaitAsync(cancellationToken).ConfigureAwait(false); abortHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				// Cancellation reaches the operation only through the token installed on the
 				// delegate just before this call.
 				await diagram.g().ConfigureAwait(false);
@@ -1036,7 +1036,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				// Released only while the instance is not disposed. Releasing a disposed semaphore
 				// would throw from inside finally and hide the original exception.
 				if (!disposed && abortHeld) AbortGuard.Release();
@@ -1057,7 +1057,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await AppendGuard.WaitAsync(cancellationToken).ConfigureAwait(false); appendHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				await diagram.B().ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1066,7 +1066,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && appendHeld) AppendGuard.Release();
 			}
 		}
@@ -1085,7 +1085,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await ChangeRemotePathGuard.WaitAsync(cancellationToken).ConfigureAwait(false); changeRemotePathHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				await diagram.z(remotePath).ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1094,7 +1094,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && changeRemotePathHeld) ChangeRemotePathGuard.Release();
 			}
 		}
@@ -1113,7 +1113,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await ChangeTransferModeGuard.WaitAsync(cancellationToken).ConfigureAwait(false); changeTransferModeHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				await diagram.cn(transferMode).ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1122,7 +1122,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && changeTransferModeHeld) ChangeTransferModeGuard.Release();
 			}
 		}
@@ -1141,7 +1141,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await CheckFileExistsGuard.WaitAsync(cancellationToken).ConfigureAwait(false); checkFileExistsHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				// r is assigned only when the call completes. Every other path throws, so the
 				// return after finally always has a value.
 				r = await diagram.i().ConfigureAwait(false);
@@ -1152,7 +1152,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && checkFileExistsHeld) CheckFileExistsGuard.Release();
 			}
 
@@ -1221,7 +1221,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await ConnectGuard.WaitAsync(cancellationToken).ConfigureAwait(false); connectHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				await diagram.AA().ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1230,7 +1230,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && connectHeld) ConnectGuard.Release();
 			}
 		}
@@ -1249,7 +1249,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await DeleteFileGuard.WaitAsync(cancellationToken).ConfigureAwait(false); deleteFileHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				await diagram.ci(fileName).ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1258,7 +1258,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && deleteFileHeld) DeleteFileGuard.Release();
 			}
 		}
@@ -1277,7 +1277,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await DisconnectGuard.WaitAsync(cancellationToken).ConfigureAwait(false); disconnectHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				await diagram.AW().ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1286,7 +1286,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && disconnectHeld) DisconnectGuard.Release();
 			}
 		}
@@ -1305,7 +1305,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await DoEventsGuard.WaitAsync(cancellationToken).ConfigureAwait(false); doEventsHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				await diagram.m().ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1314,7 +1314,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && doEventsHeld) DoEventsGuard.Release();
 			}
 		}
@@ -1333,7 +1333,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await DownloadGuard.WaitAsync(cancellationToken).ConfigureAwait(false); downloadHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				await diagram.X().ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1342,7 +1342,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && downloadHeld) DownloadGuard.Release();
 			}
 		}
@@ -1361,7 +1361,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await InterruptGuard.WaitAsync(cancellationToken).ConfigureAwait(false); interruptHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				await diagram.bv().ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1370,7 +1370,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && interruptHeld) InterruptGuard.Release();
 			}
 		}
@@ -1389,7 +1389,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await ListDirectoryGuard.WaitAsync(cancellationToken).ConfigureAwait(false); listDirectoryHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				await diagram.L().ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1398,7 +1398,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && listDirectoryHeld) ListDirectoryGuard.Release();
 			}
 		}
@@ -1417,7 +1417,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await ListDirectoryLongGuard.WaitAsync(cancellationToken).ConfigureAwait(false); listDirectoryLongHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				await diagram.n().ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1426,7 +1426,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && listDirectoryLongHeld) ListDirectoryLongGuard.Release();
 			}
 		}
@@ -1445,7 +1445,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await LogoffGuard.WaitAsync(cancellationToken).ConfigureAwait(false); logoffHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				await diagram.q().ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1454,7 +1454,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && logoffHeld) LogoffGuard.Release();
 			}
 		}
@@ -1473,7 +1473,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await LogonGuard.WaitAsync(cancellationToken).ConfigureAwait(false); logonHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				await diagram.EW().ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1482,7 +1482,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && logonHeld) LogonGuard.Release();
 			}
 		}
@@ -1501,7 +1501,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await MakeDirectoryGuard.WaitAsync(cancellationToken).ConfigureAwait(false); makeDirectoryHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				await diagram.cE(newDir).ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1510,7 +1510,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && makeDirectoryHeld) MakeDirectoryGuard.Release();
 			}
 		}
@@ -1529,7 +1529,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await QueryFileSizeGuard.WaitAsync(cancellationToken).ConfigureAwait(false); queryFileSizeHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				// Size as reported through the delegate, returned as long so files over 2 GB are
 				// not truncated.
 				r = await diagram.H().ConfigureAwait(false);
@@ -1540,7 +1540,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && queryFileSizeHeld) QueryFileSizeGuard.Release();
 			}
 
@@ -1561,7 +1561,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await QueryFileTimeGuard.WaitAsync(cancellationToken).ConfigureAwait(false); queryFileTimeHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				r = await diagram.k().ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1570,7 +1570,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && queryFileTimeHeld) QueryFileTimeGuard.Release();
 			}
 
@@ -1591,7 +1591,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await QueryRemotePathGuard.WaitAsync(cancellationToken).ConfigureAwait(false); queryRemotePathHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				r = await diagram.V().ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1600,7 +1600,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && queryRemotePathHeld) QueryRemotePathGuard.Release();
 			}
 
@@ -1621,7 +1621,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await RemoveDirectoryGuard.WaitAsync(cancellationToken).ConfigureAwait(false); removeDirectoryHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				await diagram.cS(dirName).ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1630,7 +1630,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && removeDirectoryHeld) RemoveDirectoryGuard.Release();
 			}
 		}
@@ -1649,7 +1649,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await RenameFileGuard.WaitAsync(cancellationToken).ConfigureAwait(false); renameFileHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				await diagram.cj(newName).ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1658,7 +1658,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && renameFileHeld) RenameFileGuard.Release();
 			}
 		}
@@ -1677,7 +1677,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await ResetGuard.WaitAsync(cancellationToken).ConfigureAwait(false); resetHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				// Awaited through the same template. The guard prevents only overlapping Reset
 				// calls, not Reset running alongside another operation.
 				await diagram.U().ConfigureAwait(false);
@@ -1688,7 +1688,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && resetHeld) ResetGuard.Release();
 			}
 		}
@@ -1707,7 +1707,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await SendCommandGuard.WaitAsync(cancellationToken).ConfigureAwait(false); sendCommandHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				await diagram.cz(command).ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1716,7 +1716,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && sendCommandHeld) SendCommandGuard.Release();
 			}
 		}
@@ -1735,7 +1735,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await SetDownloadStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false); setDownloadStreamHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				// Explicit cast on the argument. A Stream that cannot be converted to the
 				// delegate's stream type throws InvalidCastException, which is not wrapped as
 				// IPWorksEDIFtpException.
@@ -1747,7 +1747,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && setDownloadStreamHeld) SetDownloadStreamGuard.Release();
 			}
 		}
@@ -1766,7 +1766,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await SetUploadStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false); setUploadStreamHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				// Same cast rule as SetDownloadStream: a conversion failure escapes unwrapped.
 				await diagram.ca((alviVia.JaJ)uploadStream).ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
@@ -1776,7 +1776,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && setUploadStreamHeld) SetUploadStreamGuard.Release();
 			}
 		}
@@ -1795,7 +1795,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await StoreUniqueGuard.WaitAsync(cancellationToken).ConfigureAwait(false); storeUniqueHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				await diagram.EE().ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1804,7 +1804,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && storeUniqueHeld) StoreUniqueGuard.Release();
 			}
 		}
@@ -1823,7 +1823,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				if (disposed == false) { await UploadGuard.WaitAsync(cancellationToken).ConfigureAwait(false); uploadHeld = true; }
 
-				((alviVia.JY)diagram).n(cancellationToken);
+				diagram.n(cancellationToken);
 				await diagram.EO().ConfigureAwait(false);
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1832,7 +1832,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 				throw icex;
 			} finally {
-				((alviVia.JY)diagram).n(CancellationToken.None);
+				diagram.n(CancellationToken.None);
 				if (!disposed && uploadHeld) UploadGuard.Release();
 			}
 		}

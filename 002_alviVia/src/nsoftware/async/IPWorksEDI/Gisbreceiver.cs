@@ -244,7 +244,7 @@ namespace nsoftware.async.IPWorksEDI {
         GisbreceiverErrorEventArgs e = new GisbreceiverErrorEventArgs();
         // Charset is copied from obj so the event args can convert bytes to strings the same way
         // the component does.
-        e.Charset = ((JY)obj).j();
+        e.Charset = obj.j();
         e._ErrorCode = errorCode;
         e._Description = description;
         try
@@ -274,7 +274,7 @@ namespace nsoftware.async.IPWorksEDI {
     public void FireLog(string logType, byte[] logMessage) {
       if (OnLog != null) {
         GisbreceiverLogEventArgs e = new GisbreceiverLogEventArgs();
-        e.Charset = ((JY)obj).j();
+        e.Charset = obj.j();
         e._LogType = logType;
         e._LogMessageB = logMessage;
         try
@@ -533,11 +533,11 @@ namespace nsoftware.async.IPWorksEDI {
       get {
         // Bytes are converted using the component's current Charset. Changing Charset between set
         // and get can change the text that comes back.
-        try { return Joz.Y(obj.GetPgpKeyData(), ((JY)obj).j()); }
+        try { return Joz.Y(obj.GetPgpKeyData(), obj.j()); }
         catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
       set {
-        try { obj.SetPgpKeyData(Joz.j(value, ((JY)obj).j())); }
+        try { obj.SetPgpKeyData(Joz.j(value, obj.j())); }
         catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
@@ -621,11 +621,11 @@ namespace nsoftware.async.IPWorksEDI {
     [Category("GISBReceiver")]
     public string Request {
       get {
-        try { return Joz.Y(obj.GetRequestBody(), ((JY)obj).j()); }
+        try { return Joz.Y(obj.GetRequestBody(), obj.j()); }
         catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
       set {
-        try { obj.SetRequestBody(Joz.j(value, ((JY)obj).j())); }
+        try { obj.SetRequestBody(Joz.j(value, obj.j())); }
         catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
@@ -707,7 +707,7 @@ namespace nsoftware.async.IPWorksEDI {
     [Category("GISBReceiver")]
     public string Response {
       get {
-        try { return Joz.Y(obj.GetResponseBody(), ((JY)obj).j()); }
+        try { return Joz.Y(obj.GetResponseBody(), obj.j()); }
         catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
@@ -759,11 +759,11 @@ namespace nsoftware.async.IPWorksEDI {
     [Category("GISBReceiver")]
     public string SecretKeyringData {
       get {
-        try { return Joz.Y(obj.GetPgpSignerKeyData(), ((JY)obj).j()); }
+        try { return Joz.Y(obj.GetPgpSignerKeyData(), obj.j()); }
         catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
       set {
-        try { obj.SetPgpSignerKeyData(Joz.j(value, ((JY)obj).j())); }
+        try { obj.SetPgpSignerKeyData(Joz.j(value, obj.j())); }
         catch (Jqo ex) { throw new IPWorksEDIGisbreceiverException(ex); }
       }
     }
@@ -877,13 +877,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool createResponseHeld = false;
       try {
         if (!disposed) { await CreateResponseGuard.WaitAsync(cancellationToken); createResponseHeld = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.BuildReceipt();
       } catch (Jqo ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && createResponseHeld) CreateResponseGuard.Release();
       }
 }
@@ -897,13 +897,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool parseFormDataHeld = false;
       try {
         if (!disposed) { await ParseFormDataGuard.WaitAsync(cancellationToken); parseFormDataHeld = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.ParseFormFields();
       } catch (Jqo ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && parseFormDataHeld) ParseFormDataGuard.Release();
       }
 }
@@ -917,13 +917,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool parseRequestHeld = false;
       try {
         if (!disposed) { await ParseRequestGuard.WaitAsync(cancellationToken); parseRequestHeld = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.ParseHeaders();
       } catch (Jqo ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && parseRequestHeld) ParseRequestGuard.Release();
       }
 }
@@ -937,13 +937,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool processRequestHeld = false;
       try {
         if (!disposed) { await ProcessRequestGuard.WaitAsync(cancellationToken); processRequestHeld = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.ProcessRequest();
       } catch (Jqo ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && processRequestHeld) ProcessRequestGuard.Release();
       }
 }
@@ -957,13 +957,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool readRequestHeld = false;
       try {
         if (!disposed) { await ReadRequestGuard.WaitAsync(cancellationToken); readRequestHeld = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.ReadRequest();
       } catch (Jqo ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && readRequestHeld) ReadRequestGuard.Release();
       }
 }
@@ -977,13 +977,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool resetHeld = false;
       try {
         if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); resetHeld = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.Reset();
       } catch (Jqo ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && resetHeld) ResetGuard.Release();
       }
 }
@@ -997,13 +997,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool sendResponseHeld = false;
       try {
         if (!disposed) { await SendResponseGuard.WaitAsync(cancellationToken); sendResponseHeld = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.SendResponse();
       } catch (Jqo ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && sendResponseHeld) SendResponseGuard.Release();
       }
 }
@@ -1020,13 +1020,13 @@ namespace nsoftware.async.IPWorksEDI {
       bool setPGPParamHeld = false;
       try {
         if (!disposed) { await SetPGPParamGuard.WaitAsync(cancellationToken); setPGPParamHeld = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.LoadPgpKey(name, value);
       } catch (Jqo ex) {
         CheckCancelException(ex);
         throw new IPWorksEDIGisbreceiverException(ex);
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && setPGPParamHeld) SetPGPParamGuard.Release();
       }
 }

@@ -33,7 +33,7 @@ namespace nsoftware.async.IPWorksEDI {
 		}
 
 		private static object GetHttpContextBase() {
-			return (object)null;
+			return null;
 		}
 
 		/// <summary>
@@ -270,7 +270,7 @@ namespace nsoftware.async.IPWorksEDI {
 			GisbsenderConnectedEventArgs e = new GisbsenderConnectedEventArgs();
 			// Charset is taken from the inner object when the event fires, so string views of byte
 			// fields follow the current setting.
-			e.Charset = ((JY)obj).j();
+			e.Charset = obj.j();
 			e._StatusCode = statusCode;
 			e._Description = description;
 			 try {
@@ -313,7 +313,7 @@ namespace nsoftware.async.IPWorksEDI {
       	if (_OnDisconnected != null)
 		{	
 			GisbsenderDisconnectedEventArgs e = new GisbsenderDisconnectedEventArgs();
-			e.Charset = ((JY)obj).j();
+			e.Charset = obj.j();
 			e._StatusCode = statusCode;
 			e._Description = description;
 			 try {
@@ -353,7 +353,7 @@ namespace nsoftware.async.IPWorksEDI {
       	if (_OnEndTransfer != null)
 		{	
 			GisbsenderEndTransferEventArgs e = new GisbsenderEndTransferEventArgs();
-			e.Charset = ((JY)obj).j();
+			e.Charset = obj.j();
 			e._Direction = direction;
 			 try {
 				 if ((invoker != null) && (invoker != SynchronizationContext.Current))
@@ -392,7 +392,7 @@ namespace nsoftware.async.IPWorksEDI {
       	if (_OnError != null)
 		{	
 			GisbsenderErrorEventArgs e = new GisbsenderErrorEventArgs();
-			e.Charset = ((JY)obj).j();
+			e.Charset = obj.j();
 			e._ErrorCode = errorCode;
 			e._Description = description;
 			 try {
@@ -431,7 +431,7 @@ namespace nsoftware.async.IPWorksEDI {
       	if (_OnHeader != null)
 		{	
 			GisbsenderHeaderEventArgs e = new GisbsenderHeaderEventArgs();
-			e.Charset = ((JY)obj).j();
+			e.Charset = obj.j();
 			e._Field = field;
 			e._Value = value;
 			 try {
@@ -514,7 +514,7 @@ namespace nsoftware.async.IPWorksEDI {
       	if (_OnLog != null)
 		{	
 			GisbsenderLogEventArgs e = new GisbsenderLogEventArgs();
-			e.Charset = ((JY)obj).j();
+			e.Charset = obj.j();
 			e._LogType = logType;
 			e._LogMessageB = logMessage;
 			 try {
@@ -550,7 +550,7 @@ namespace nsoftware.async.IPWorksEDI {
       	if (_OnSetCookie != null)
 		{	
 			GisbsenderSetCookieEventArgs e = new GisbsenderSetCookieEventArgs();
-			e.Charset = ((JY)obj).j();
+			e.Charset = obj.j();
 			e._Name = name;
 			e._Value = value;
 			e._Expires = expires;
@@ -592,7 +592,7 @@ namespace nsoftware.async.IPWorksEDI {
       	if (_OnSSLServerAuthentication != null)
 		{	
 			GisbsenderSSLServerAuthenticationEventArgs e = new GisbsenderSSLServerAuthenticationEventArgs();
-			e.Charset = ((JY)obj).j();
+			e.Charset = obj.j();
 			e._CertEncodedB = certEncoded;
 			e._CertSubject = certSubject;
 			e._CertIssuer = certIssuer;
@@ -639,7 +639,7 @@ namespace nsoftware.async.IPWorksEDI {
       	if (_OnSSLStatus != null)
 		{	
 			GisbsenderSSLStatusEventArgs e = new GisbsenderSSLStatusEventArgs();
-			e.Charset = ((JY)obj).j();
+			e.Charset = obj.j();
 			e._Message = message;
 			 try {
 				 if ((invoker != null) && (invoker != SynchronizationContext.Current))
@@ -675,7 +675,7 @@ namespace nsoftware.async.IPWorksEDI {
       	if (_OnStartTransfer != null)
 		{	
 			GisbsenderStartTransferEventArgs e = new GisbsenderStartTransferEventArgs();
-			e.Charset = ((JY)obj).j();
+			e.Charset = obj.j();
 			e._Direction = direction;
 			 try {
 				 if ((invoker != null) && (invoker != SynchronizationContext.Current))
@@ -712,7 +712,7 @@ namespace nsoftware.async.IPWorksEDI {
       	if (_OnTransfer != null)
 		{	
 			GisbsenderTransferEventArgs e = new GisbsenderTransferEventArgs();
-			e.Charset = ((JY)obj).j();
+			e.Charset = obj.j();
 			e._Direction = direction;
 			e._BytesTransferred = bytesTransferred;
 			e._PercentDone = percentDone;
@@ -1205,14 +1205,14 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				// The string forms convert between the stored bytes and text using the component's
 				// current Charset, so the string and byte properties share the same storage.
-				return Joz.Y(obj.gC(), ((JY)obj).j());
+				return Joz.Y(obj.gC(), obj.j());
 			} catch(Jqo e) {
 				throw new IPWorksEDIGisbsenderException(e);
 			}
 		}
 		set {
 			try {
-				obj.cM(Joz.j(value, ((JY)obj).j()));
+				obj.cM(Joz.j(value, obj.j()));
 			} catch(Jqo e) {
 				throw new IPWorksEDIGisbsenderException(e);
 			}
@@ -1432,7 +1432,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				// This decodes the same bytes as ResponseContentB with the current Charset.
 				// Changing Charset after a response changes the text returned here.
-				return Joz.Y(obj.gg(), ((JY)obj).j());
+				return Joz.Y(obj.gg(), obj.j());
 			} catch(Jqo e) {
 				throw new IPWorksEDIGisbsenderException(e);
 			}
@@ -1482,14 +1482,14 @@ namespace nsoftware.async.IPWorksEDI {
 	public string SecretKeyringData {
 		get {
 			try {
-				return Joz.Y(obj.gq(), ((JY)obj).j());
+				return Joz.Y(obj.gq(), obj.j());
 			} catch(Jqo e) {
 				throw new IPWorksEDIGisbsenderException(e);
 			}
 		}
 		set {
 			try {
-				obj.cF(Joz.j(value, ((JY)obj).j()));
+				obj.cF(Joz.j(value, obj.j()));
 			} catch(Jqo e) {
 				throw new IPWorksEDIGisbsenderException(e);
 			}
@@ -1911,14 +1911,14 @@ namespace nsoftware.async.IPWorksEDI {
 		RTKCheck();
 		if (!disposed) await DoEventsGuard.WaitAsync(cancellationToken);
 		try {
-			((JY)obj).n(cancellationToken);
+			obj.n(cancellationToken);
 			await obj.m();
 		} catch (Jqo e) {
 			CheckCancelException(e);
 			throw new IPWorksEDIGisbsenderException(e);
 		}
 		finally {
-			((JY)obj).n(CancellationToken.None);
+			obj.n(CancellationToken.None);
 			if (!disposed) DoEventsGuard.Release();
 		}
 	}
@@ -1937,14 +1937,14 @@ namespace nsoftware.async.IPWorksEDI {
 		RTKCheck();
 		if (!disposed) await PostGuard.WaitAsync(cancellationToken);
 		try {
-			((JY)obj).n(cancellationToken);
+			obj.n(cancellationToken);
 			await obj.gu();
 		} catch (Jqo e) {
 			CheckCancelException(e);
 			throw new IPWorksEDIGisbsenderException(e);
 		}
 		finally {
-			((JY)obj).n(CancellationToken.None);
+			obj.n(CancellationToken.None);
 			if (!disposed) PostGuard.Release();
 		}
 	}
@@ -1962,14 +1962,14 @@ namespace nsoftware.async.IPWorksEDI {
 		RTKCheck();
 		if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
 		try {
-			((JY)obj).n(cancellationToken);
+			obj.n(cancellationToken);
 			await obj.U();
 		} catch (Jqo e) {
 			CheckCancelException(e);
 			throw new IPWorksEDIGisbsenderException(e);
 		}
 		finally {
-			((JY)obj).n(CancellationToken.None);
+			obj.n(CancellationToken.None);
 			if (!disposed) ResetGuard.Release();
 		}
 	}
@@ -1984,14 +1984,14 @@ namespace nsoftware.async.IPWorksEDI {
 		RTKCheck();
 		if (!disposed) await SetPGPParamGuard.WaitAsync(cancellationToken);
 		try {
-			((JY)obj).n(cancellationToken);
+			obj.n(cancellationToken);
 			await obj.S(name, value);
 		} catch (Jqo e) {
 			CheckCancelException(e);
 			throw new IPWorksEDIGisbsenderException(e);
 		}
 		finally {
-			((JY)obj).n(CancellationToken.None);
+			obj.n(CancellationToken.None);
 			if (!disposed) SetPGPParamGuard.Release();
 		}
 	}
@@ -2006,7 +2006,7 @@ namespace nsoftware.async.IPWorksEDI {
 		RTKCheck();
 		if (!disposed) await SetUploadStreamGuard.WaitAsync(cancellationToken);
 		try {
-			((JY)obj).n(cancellationToken);
+			obj.n(cancellationToken);
 			// The stream is cast directly to JaJ. A stream that is not that type raises
 			// InvalidCastException, which is not a Jqo and so escapes without being wrapped.
 			await obj.a((JaJ)uploadStream);
@@ -2015,7 +2015,7 @@ namespace nsoftware.async.IPWorksEDI {
 			throw new IPWorksEDIGisbsenderException(e);
 		}
 		finally {
-			((JY)obj).n(CancellationToken.None);
+			obj.n(CancellationToken.None);
 			if (!disposed) SetUploadStreamGuard.Release();
 		}
 	}

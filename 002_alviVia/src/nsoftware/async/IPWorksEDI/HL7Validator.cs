@@ -687,7 +687,7 @@ namespace nsoftware.async.IPWorksEDI
     }
 
     [Browsable(true)]
-    [DefaultValue((string)null)]
+    [DefaultValue(null)]
     [Description("If set to a valid Control, all event calls are synchronized through it.")]
     public SynchronizationContext InvokeThrough
     {
@@ -914,7 +914,7 @@ namespace nsoftware.async.IPWorksEDI
             await CompileSchemaGuard.WaitAsync(cancellationToken);
             acquired = true;
           }
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           await obj.P(xsdSchema, binSchema);
         }
         catch (alviVia.Jqo ex)
@@ -927,7 +927,7 @@ namespace nsoftware.async.IPWorksEDI
       }
       finally
       {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && acquired) CompileSchemaGuard.Release();
       }
     }
@@ -1004,7 +1004,7 @@ namespace nsoftware.async.IPWorksEDI
           await DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
           acquired = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         return await obj.L();
       }
       catch (alviVia.Jqo ex)
@@ -1014,7 +1014,7 @@ namespace nsoftware.async.IPWorksEDI
       }
       finally
       {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && acquired) DisplaySchemaInfoGuard.Release();
       }
     }
@@ -1035,7 +1035,7 @@ namespace nsoftware.async.IPWorksEDI
           await DisplayXMLInfoGuard.WaitAsync(cancellationToken);
           acquired = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         return await obj.BP();
       }
       catch (alviVia.Jqo ex)
@@ -1045,7 +1045,7 @@ namespace nsoftware.async.IPWorksEDI
       }
       finally
       {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && acquired) DisplayXMLInfoGuard.Release();
       }
     }
@@ -1068,7 +1068,7 @@ namespace nsoftware.async.IPWorksEDI
             await FlushGuard.WaitAsync(cancellationToken);
             acquired = true;
           }
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           await obj.Bc();
         }
         catch (alviVia.Jqo ex)
@@ -1079,7 +1079,7 @@ namespace nsoftware.async.IPWorksEDI
       }
       finally
       {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && acquired) FlushGuard.Release();
       }
     }
@@ -1102,7 +1102,7 @@ namespace nsoftware.async.IPWorksEDI
             await LoadSchemaGuard.WaitAsync(cancellationToken);
             acquired = true;
           }
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           await obj.If(fileName);
         }
         catch (alviVia.Jqo ex)
@@ -1113,7 +1113,7 @@ namespace nsoftware.async.IPWorksEDI
       }
       finally
       {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && acquired) LoadSchemaGuard.Release();
       }
     }
@@ -1136,7 +1136,7 @@ namespace nsoftware.async.IPWorksEDI
             await LoadSchemaStreamGuard.WaitAsync(cancellationToken);
             acquired = true;
           }
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           // The stream is cast to the engine's stream type.
           await obj.IJ((alviVia.JaJ)schemaStream);
         }
@@ -1148,7 +1148,7 @@ namespace nsoftware.async.IPWorksEDI
       }
       finally
       {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && acquired) LoadSchemaStreamGuard.Release();
       }
     }
@@ -1171,7 +1171,7 @@ namespace nsoftware.async.IPWorksEDI
             await ResetGuard.WaitAsync(cancellationToken);
             acquired = true;
           }
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           await obj.Bd();
         }
         catch (alviVia.Jqo ex)
@@ -1182,7 +1182,7 @@ namespace nsoftware.async.IPWorksEDI
       }
       finally
       {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && acquired) ResetGuard.Release();
       }
     }
@@ -1205,7 +1205,7 @@ namespace nsoftware.async.IPWorksEDI
             await SetInputStreamGuard.WaitAsync(cancellationToken);
             acquired = true;
           }
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           // The stream is cast to the engine's stream type in the same way as LoadSchemaStream
           // does.
           await obj.M((alviVia.JaJ)inputStream);
@@ -1218,7 +1218,7 @@ namespace nsoftware.async.IPWorksEDI
       }
       finally
       {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && acquired) SetInputStreamGuard.Release();
       }
     }
@@ -1241,7 +1241,7 @@ namespace nsoftware.async.IPWorksEDI
             await ValidateGuard.WaitAsync(cancellationToken);
             acquired = true;
           }
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           await obj.S();
         }
         catch (alviVia.Jqo ex)
@@ -1252,7 +1252,7 @@ namespace nsoftware.async.IPWorksEDI
       }
       finally
       {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && acquired) ValidateGuard.Release();
       }
     }

@@ -263,7 +263,7 @@ namespace nsoftware.async.IPWorksEDI {
 					// reported to OnError, then handed to obj.N.
 					alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the EndFunctionalGroup event handler: " + ex.Message);
 					ReportEventError(ce);
-					((alviVia.JBK)obj).N(ce);
+					obj.N(ce);
 				}
 			}
 		}
@@ -293,7 +293,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the EndInterchange event handler: " + ex.Message);
 					ReportEventError(ce);
-					((alviVia.JBK)obj).N(ce);
+					obj.N(ce);
 				}
 			}
 		}
@@ -320,7 +320,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the EndLoop event handler: " + ex.Message);
 					ReportEventError(ce);
-					((alviVia.JBK)obj).N(ce);
+					obj.N(ce);
 				}
 			}
 		}
@@ -351,7 +351,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the EndTransaction event handler: " + ex.Message);
 					ReportEventError(ce);
-					((alviVia.JBK)obj).N(ce);
+					obj.N(ce);
 				}
 			}
 		}
@@ -382,7 +382,7 @@ namespace nsoftware.async.IPWorksEDI {
 					// throwing OnError handler is therefore not invoked a second time to report
 					// its own failure.
 					alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-					((alviVia.JBK)obj).N(ce);
+					obj.N(ce);
 				}
 			}
 		}
@@ -411,7 +411,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the ResolveSchema event handler: " + ex.Message);
 					ReportEventError(ce);
-					((alviVia.JBK)obj).N(ce);
+					obj.N(ce);
 				}
 			}
 		}
@@ -442,7 +442,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Segment event handler: " + ex.Message);
 					ReportEventError(ce);
-					((alviVia.JBK)obj).N(ce);
+					obj.N(ce);
 				}
 			}
 		}
@@ -472,7 +472,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the StartFunctionalGroup event handler: " + ex.Message);
 					ReportEventError(ce);
-					((alviVia.JBK)obj).N(ce);
+					obj.N(ce);
 				}
 			}
 		}
@@ -502,7 +502,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the StartInterchange event handler: " + ex.Message);
 					ReportEventError(ce);
-					((alviVia.JBK)obj).N(ce);
+					obj.N(ce);
 				}
 			}
 		}
@@ -530,7 +530,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the StartLoop event handler: " + ex.Message);
 					ReportEventError(ce);
-					((alviVia.JBK)obj).N(ce);
+					obj.N(ce);
 				}
 			}
 		}
@@ -561,7 +561,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the StartTransaction event handler: " + ex.Message);
 					ReportEventError(ce);
-					((alviVia.JBK)obj).N(ce);
+					obj.N(ce);
 				}
 			}
 		}
@@ -596,7 +596,7 @@ namespace nsoftware.async.IPWorksEDI {
 				catch (Exception ex) {
 					alviVia.Jqo ce = new alviVia.Jqo(ex, -1, "An unhandled error occurred in the Warning event handler: " + ex.Message);
 					ReportEventError(ce);
-					((alviVia.JBK)obj).N(ce);
+					obj.N(ce);
 				}
 			}
 		}
@@ -868,7 +868,7 @@ namespace nsoftware.async.IPWorksEDI {
 			// rejected by obj through the same exception conversion.
 			get {
 				try {
-					return ((alviVia.JBM)obj).j();
+					return obj.j();
 				}
 				catch (alviVia.Jqo ex) { throw new IPWorksEDIHl7translatorException(ex); }
 			}
@@ -960,12 +960,12 @@ namespace nsoftware.async.IPWorksEDI {
 			// cancelled wait throws before the try, so no release happens for a slot never taken.
 			if (!this.disposed) await AddRenamingRuleGuard.WaitAsync(cancellationToken);
 			try {
-				((alviVia.JY)this.obj).n(cancellationToken);
+				this.obj.n(cancellationToken);
 				await this.obj.ak(rule);
 			}
 			catch (alviVia.Jqo ex) { CheckCancelException(ex); throw new IPWorksEDIHl7translatorException(ex); }
 			finally {
-				((alviVia.JY)this.obj).n(CancellationToken.None);
+				this.obj.n(CancellationToken.None);
 	
 				// Release is skipped once disposed, because Dispose has already disposed the
 				// semaphores and Release on them would throw ObjectDisposedException.
@@ -1024,12 +1024,12 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!this.disposed) await DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
 			try {
-				((alviVia.JY)this.obj).n(cancellationToken);
+				this.obj.n(cancellationToken);
 				return await this.obj.L();
 			}
 			catch (alviVia.Jqo ex) { CheckCancelException(ex); throw new IPWorksEDIHl7translatorException(ex); }
 			finally {
-				((alviVia.JY)this.obj).n(CancellationToken.None);
+				this.obj.n(CancellationToken.None);
 	
 				if (!this.disposed) DisplaySchemaInfoGuard.Release();
 			}
@@ -1043,12 +1043,12 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!this.disposed) await ExportXMLSchemaGuard.WaitAsync(cancellationToken);
 			try {
-				((alviVia.JY)this.obj).n(cancellationToken);
+				this.obj.n(cancellationToken);
 				await this.obj.ap(schemaFile);
 			}
 			catch (alviVia.Jqo ex) { CheckCancelException(ex); throw new IPWorksEDIHl7translatorException(ex); }
 			finally {
-				((alviVia.JY)this.obj).n(CancellationToken.None);
+				this.obj.n(CancellationToken.None);
 	
 				if (!this.disposed) ExportXMLSchemaGuard.Release();
 			}
@@ -1066,12 +1066,12 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!this.disposed) await GenerateAckGuard.WaitAsync(cancellationToken);
 			try {
-				((alviVia.JY)this.obj).n(cancellationToken);
+				this.obj.n(cancellationToken);
 				return await this.obj.iF();
 			}
 			catch (alviVia.Jqo ex) { CheckCancelException(ex); throw new IPWorksEDIHl7translatorException(ex); }
 			finally {
-				((alviVia.JY)this.obj).n(CancellationToken.None);
+				this.obj.n(CancellationToken.None);
 	
 				if (!this.disposed) GenerateAckGuard.Release();
 			}
@@ -1085,12 +1085,12 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!this.disposed) await LoadRenamingRulesGuard.WaitAsync(cancellationToken);
 			try {
-				((alviVia.JY)this.obj).n(cancellationToken);
+				this.obj.n(cancellationToken);
 				await this.obj.ar(ruleFile);
 			}
 			catch (alviVia.Jqo ex) { CheckCancelException(ex); throw new IPWorksEDIHl7translatorException(ex); }
 			finally {
-				((alviVia.JY)this.obj).n(CancellationToken.None);
+				this.obj.n(CancellationToken.None);
 	
 				if (!this.disposed) LoadRenamingRulesGuard.Release();
 			}
@@ -1104,12 +1104,12 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!this.disposed) await LoadSchemaGuard.WaitAsync(cancellationToken);
 			try {
-				((alviVia.JY)this.obj).n(cancellationToken);
+				this.obj.n(cancellationToken);
 				await this.obj.If(fileName);
 			}
 			catch (alviVia.Jqo ex) { CheckCancelException(ex); throw new IPWorksEDIHl7translatorException(ex); }
 			finally {
-				((alviVia.JY)this.obj).n(CancellationToken.None);
+				this.obj.n(CancellationToken.None);
 	
 				if (!this.disposed) LoadSchemaGuard.Release();
 			}
@@ -1123,14 +1123,14 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!this.disposed) await LoadSchemaStreamGuard.WaitAsync(cancellationToken);
 			try {
-				((alviVia.JY)this.obj).n(cancellationToken);
+				this.obj.n(cancellationToken);
 				// The stream is cast to alviVia.JaJ before it is handed to obj. The same cast is
 				// used for SetInputStream and SetOutputStream.
 				await this.obj.IJ((alviVia.JaJ)schemaStream);
 			}
 			catch (alviVia.Jqo ex) { CheckCancelException(ex); throw new IPWorksEDIHl7translatorException(ex); }
 			finally {
-				((alviVia.JY)this.obj).n(CancellationToken.None);
+				this.obj.n(CancellationToken.None);
 	
 				if (!this.disposed) LoadSchemaStreamGuard.Release();
 			}
@@ -1148,12 +1148,12 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!this.disposed) await ResetGuard.WaitAsync(cancellationToken);
 			try {
-				((alviVia.JY)this.obj).n(cancellationToken);
+				this.obj.n(cancellationToken);
 				await this.obj.ym();
 			}
 			catch (alviVia.Jqo ex) { CheckCancelException(ex); throw new IPWorksEDIHl7translatorException(ex); }
 			finally {
-				((alviVia.JY)this.obj).n(CancellationToken.None);
+				this.obj.n(CancellationToken.None);
 	
 				if (!this.disposed) ResetGuard.Release();
 			}
@@ -1167,12 +1167,12 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!this.disposed) await SaveRenamingRulesGuard.WaitAsync(cancellationToken);
 			try {
-				((alviVia.JY)this.obj).n(cancellationToken);
+				this.obj.n(cancellationToken);
 				await this.obj.aJ(ruleFile);
 			}
 			catch (alviVia.Jqo ex) { CheckCancelException(ex); throw new IPWorksEDIHl7translatorException(ex); }
 			finally {
-				((alviVia.JY)this.obj).n(CancellationToken.None);
+				this.obj.n(CancellationToken.None);
 	
 				if (!this.disposed) SaveRenamingRulesGuard.Release();
 			}
@@ -1186,12 +1186,12 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!this.disposed) await SetInputStreamGuard.WaitAsync(cancellationToken);
 			try {
-				((alviVia.JY)this.obj).n(cancellationToken);
+				this.obj.n(cancellationToken);
 				await this.obj.ag((alviVia.JaJ)inputStream);
 			}
 			catch (alviVia.Jqo ex) { CheckCancelException(ex); throw new IPWorksEDIHl7translatorException(ex); }
 			finally {
-				((alviVia.JY)this.obj).n(CancellationToken.None);
+				this.obj.n(CancellationToken.None);
 	
 				if (!this.disposed) SetInputStreamGuard.Release();
 			}
@@ -1205,12 +1205,12 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!this.disposed) await SetOutputStreamGuard.WaitAsync(cancellationToken);
 			try {
-				((alviVia.JY)this.obj).n(cancellationToken);
+				this.obj.n(cancellationToken);
 				await this.obj.ad((alviVia.JaJ)outputStream);
 			}
 			catch (alviVia.Jqo ex) { CheckCancelException(ex); throw new IPWorksEDIHl7translatorException(ex); }
 			finally {
-				((alviVia.JY)this.obj).n(CancellationToken.None);
+				this.obj.n(CancellationToken.None);
 	
 				if (!this.disposed) SetOutputStreamGuard.Release();
 			}
@@ -1229,12 +1229,12 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!this.disposed) await TranslateGuard.WaitAsync(cancellationToken);
 			try {
-				((alviVia.JY)this.obj).n(cancellationToken);
+				this.obj.n(cancellationToken);
 				await this.obj.ic();
 			}
 			catch (alviVia.Jqo ex) { CheckCancelException(ex); throw new IPWorksEDIHl7translatorException(ex); }
 			finally {
-				((alviVia.JY)this.obj).n(CancellationToken.None);
+				this.obj.n(CancellationToken.None);
 	
 				if (!this.disposed) TranslateGuard.Release();
 			}

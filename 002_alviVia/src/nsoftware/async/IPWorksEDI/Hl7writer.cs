@@ -569,7 +569,7 @@ namespace nsoftware.async.IPWorksEDI {
         // After disposal the guard is skipped, not awaited, so the call goes straight to the inner
         // object.
         if (!disposed) { await CompileSchemaGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.P(xsdSchema, binSchema).ConfigureAwait(false);
         }
@@ -581,7 +581,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         // Release happens only while the guard is live. If the component is disposed during the
         // await, release is skipped because the semaphore is already disposed. If WaitAsync is
         // cancelled, nothing was acquired, so release is skipped.
@@ -650,7 +650,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await CreateFunctionalGroupFooterGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.wU().ConfigureAwait(false);
         }
@@ -660,7 +660,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) CreateFunctionalGroupFooterGuard.Release();
       }
       #pragma warning restore CS0162
@@ -681,7 +681,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await CreateInterchangeFooterGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.wx().ConfigureAwait(false);
         }
@@ -691,7 +691,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) CreateInterchangeFooterGuard.Release();
       }
       #pragma warning restore CS0162
@@ -712,7 +712,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await CreateTransactionFooterGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.wj().ConfigureAwait(false);
         }
@@ -722,7 +722,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) CreateTransactionFooterGuard.Release();
       }
       #pragma warning restore CS0162
@@ -744,7 +744,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await DisplaySchemaInfoGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           retval = await obj.L().ConfigureAwait(false);
         }
@@ -754,7 +754,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) DisplaySchemaInfoGuard.Release();
       }
       return retval;
@@ -776,7 +776,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await EndElementGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.wC().ConfigureAwait(false);
         }
@@ -786,7 +786,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) EndElementGuard.Release();
       }
       #pragma warning restore CS0162
@@ -809,7 +809,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await EndSegmentGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.wO().ConfigureAwait(false);
         }
@@ -819,7 +819,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) EndSegmentGuard.Release();
       }
       #pragma warning restore CS0162
@@ -840,7 +840,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await FlushGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.ww().ConfigureAwait(false);
         }
@@ -850,7 +850,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) FlushGuard.Release();
       }
       #pragma warning restore CS0162
@@ -871,7 +871,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await LoadSchemaGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.If(fileName).ConfigureAwait(false);
         }
@@ -881,7 +881,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) LoadSchemaGuard.Release();
       }
       #pragma warning restore CS0162
@@ -902,7 +902,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await LoadSchemaStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           // The stream is cast to the library's own stream type; a plain Stream of another type
           // fails this cast with InvalidCastException, which is not wrapped.
@@ -914,7 +914,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) LoadSchemaStreamGuard.Release();
       }
       #pragma warning restore CS0162
@@ -935,7 +935,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await RepeatElementGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.wy().ConfigureAwait(false);
         }
@@ -945,7 +945,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) RepeatElementGuard.Release();
       }
       #pragma warning restore CS0162
@@ -966,7 +966,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await ResetGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.z().ConfigureAwait(false);
         }
@@ -976,7 +976,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) ResetGuard.Release();
       }
       #pragma warning restore CS0162
@@ -997,7 +997,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await SetOutputStreamGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           // Same cast rule as LoadSchemaStream: only a stream of the library's own type is
           // accepted.
@@ -1009,7 +1009,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) SetOutputStreamGuard.Release();
       }
       #pragma warning restore CS0162
@@ -1030,7 +1030,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await SkipComponentGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.wQ().ConfigureAwait(false);
         }
@@ -1040,7 +1040,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) SkipComponentGuard.Release();
       }
       #pragma warning restore CS0162
@@ -1061,7 +1061,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await SkipElementGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.wR().ConfigureAwait(false);
         }
@@ -1071,7 +1071,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) SkipElementGuard.Release();
       }
       #pragma warning restore CS0162
@@ -1092,7 +1092,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await StartElementGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.wV().ConfigureAwait(false);
         }
@@ -1102,7 +1102,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) StartElementGuard.Release();
       }
       #pragma warning restore CS0162
@@ -1123,7 +1123,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await StartFunctionalGroupHeaderGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.wg().ConfigureAwait(false);
         }
@@ -1133,7 +1133,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) StartFunctionalGroupHeaderGuard.Release();
       }
       #pragma warning restore CS0162
@@ -1154,7 +1154,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await StartInterchangeHeaderGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.vl(version).ConfigureAwait(false);
         }
@@ -1164,7 +1164,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) StartInterchangeHeaderGuard.Release();
       }
       #pragma warning restore CS0162
@@ -1185,7 +1185,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await StartSegmentGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.vn(segmentType).ConfigureAwait(false);
         }
@@ -1195,7 +1195,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) StartSegmentGuard.Release();
       }
       #pragma warning restore CS0162
@@ -1216,7 +1216,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await StartTransactionHeaderGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.vO(code).ConfigureAwait(false);
         }
@@ -1226,7 +1226,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) StartTransactionHeaderGuard.Release();
       }
       #pragma warning restore CS0162
@@ -1247,7 +1247,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await WriteComponentStringGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.vW(value).ConfigureAwait(false);
         }
@@ -1257,7 +1257,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) WriteComponentStringGuard.Release();
       }
       #pragma warning restore CS0162
@@ -1278,7 +1278,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await WriteElementStringGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.vI(value).ConfigureAwait(false);
         }
@@ -1288,7 +1288,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) WriteElementStringGuard.Release();
       }
       #pragma warning restore CS0162
@@ -1309,7 +1309,7 @@ namespace nsoftware.async.IPWorksEDI {
       bool acquired = false;
       try {
         if (!disposed) { await WriteTransactionGuard.WaitAsync(cancellationToken).ConfigureAwait(false); acquired = true; }
-        ((JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         try {
           await obj.vU(value).ConfigureAwait(false);
         }
@@ -1319,7 +1319,7 @@ namespace nsoftware.async.IPWorksEDI {
           throw new IPWorksEDIHl7writerException(jex);
         }
       } finally {
-        ((JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if(!disposed && acquired) WriteTransactionGuard.Release();
       }
       #pragma warning restore CS0162

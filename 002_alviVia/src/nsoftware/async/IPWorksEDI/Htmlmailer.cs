@@ -37,7 +37,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 // Once the component is disposed, the call falls through and completes without
                 // doing anything.
                 if (!disposed) {
-                    ((alviVia.JY)obj).n(cancellationToken);
+                    obj.n(cancellationToken);
                     await this.obj.L(fileName);
                     return;
                 }
@@ -45,7 +45,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 // Dispose disposes every guard semaphore. Releasing is skipped once the component
                 // is disposed, so the release never touches a disposed semaphore.
                 if (!disposed && addAttachmentHeld) AddAttachmentGuard.Release();
@@ -63,7 +63,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 await this.CalcMessageTextGuard.WaitAsync(cancellationToken);
                 calcMessageTextHeld = true;
                 if (!disposed) {
-                    ((alviVia.JY)obj).n(cancellationToken);
+                    obj.n(cancellationToken);
                     await this.obj.k();
                     return;
                 }
@@ -71,7 +71,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (!disposed && calcMessageTextHeld) CalcMessageTextGuard.Release();
             }
         }
@@ -135,7 +135,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 await this.ConnectGuard.WaitAsync(cancellationToken);
                 connectHeld = true;
                 if (!disposed) {
-                    ((alviVia.JY)obj).n(cancellationToken);
+                    obj.n(cancellationToken);
                     await this.obj.AA();
                     return;
                 }
@@ -143,7 +143,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (!disposed && connectHeld) ConnectGuard.Release();
             }
         }
@@ -159,7 +159,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 await this.DisconnectGuard.WaitAsync(cancellationToken);
                 disconnectHeld = true;
                 if (!disposed) {
-                    ((alviVia.JY)obj).n(cancellationToken);
+                    obj.n(cancellationToken);
                     await this.obj.AW();
                     return;
                 }
@@ -167,7 +167,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (!disposed && disconnectHeld) DisconnectGuard.Release();
             }
         }
@@ -183,7 +183,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 await this.DoEventsGuard.WaitAsync(cancellationToken);
                 doEventsHeld = true;
                 if (!disposed) {
-                    ((alviVia.JY)obj).n(cancellationToken);
+                    obj.n(cancellationToken);
                     await this.obj.m();
                     return;
                 }
@@ -191,7 +191,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (!disposed && doEventsHeld) DoEventsGuard.Release();
             }
         }
@@ -207,7 +207,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 await this.InterruptGuard.WaitAsync(cancellationToken);
                 interruptHeld = true;
                 if (!disposed) {
-                    ((alviVia.JY)obj).n(cancellationToken);
+                    obj.n(cancellationToken);
                     await this.obj.bv();
                     return;
                 }
@@ -215,7 +215,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (!disposed && interruptHeld) InterruptGuard.Release();
             }
         }
@@ -231,7 +231,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 await this.ProcessQueueGuard.WaitAsync(cancellationToken);
                 processQueueHeld = true;
                 if (!disposed) {
-                    ((alviVia.JY)obj).n(cancellationToken);
+                    obj.n(cancellationToken);
                     await this.obj.o(queueDir);
                     return;
                 }
@@ -239,7 +239,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (!disposed && processQueueHeld) ProcessQueueGuard.Release();
             }
         }
@@ -255,7 +255,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 await this.QueueGuard.WaitAsync(cancellationToken);
                 queueHeld = true;
                 if (!disposed) {
-                    ((alviVia.JY)obj).n(cancellationToken);
+                    obj.n(cancellationToken);
                     // The inner call's result is returned as it is. On failure the method throws
                     // instead of returning a value.
                     string ret_val = await this.obj.w(queueDir);
@@ -265,7 +265,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (!disposed && queueHeld) QueueGuard.Release();
             }
             // This is reached only after disposal, so a disposed component returns null here.
@@ -283,7 +283,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 await this.ResetGuard.WaitAsync(cancellationToken);
                 resetHeld = true;
                 if (!disposed) {
-                    ((alviVia.JY)obj).n(cancellationToken);
+                    obj.n(cancellationToken);
                     await this.obj.U();
                     return;
                 }
@@ -291,7 +291,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (!disposed && resetHeld) ResetGuard.Release();
             }
         }
@@ -307,7 +307,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 await this.ResetHeadersGuard.WaitAsync(cancellationToken);
                 resetHeadersHeld = true;
                 if (!disposed) {
-                    ((alviVia.JY)obj).n(cancellationToken);
+                    obj.n(cancellationToken);
                     // Header reset and raw commands go through a separate interface of the inner
                     // object, but they still use the same guard and token pattern as the other
                     // methods.
@@ -318,7 +318,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (!disposed && resetHeadersHeld) ResetHeadersGuard.Release();
             }
         }
@@ -334,7 +334,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 await this.SendGuard.WaitAsync(cancellationToken);
                 sendHeld = true;
                 if (!disposed) {
-                    ((alviVia.JY)obj).n(cancellationToken);
+                    obj.n(cancellationToken);
                     await this.obj.KI();
                     return;
                 }
@@ -342,7 +342,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (!disposed && sendHeld) SendGuard.Release();
             }
         }
@@ -358,7 +358,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 await this.SendCommandGuard.WaitAsync(cancellationToken);
                 sendCommandHeld = true;
                 if (!disposed) {
-                    ((alviVia.JY)obj).n(cancellationToken);
+                    obj.n(cancellationToken);
                     await ((alviVia.qJ)this.obj).B(command);
                     return;
                 }
@@ -366,7 +366,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (!disposed && sendCommandHeld) SendCommandGuard.Release();
             }
         }
@@ -382,7 +382,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 await this.SetMessageHTMLStreamGuard.WaitAsync(cancellationToken);
                 setMessageHTMLStreamHeld = true;
                 if (!disposed) {
-                    ((alviVia.JY)obj).n(cancellationToken);
+                    obj.n(cancellationToken);
                     // The stream is cast to the library's own stream type. A Stream that is not of
                     // that type makes the cast throw InvalidCastException, which is not
                     // translated.
@@ -393,7 +393,7 @@ namespace nsoftware.@async.IPWorksEDI {
                 CheckCancelException(e);
                 throw new IPWorksEDIHtmlmailerException(e);
             } finally {
-                ((alviVia.JY)obj).n(CancellationToken.None);
+                obj.n(CancellationToken.None);
                 if (!disposed && setMessageHTMLStreamHeld) SetMessageHTMLStreamGuard.Release();
             }
         }

@@ -928,7 +928,7 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await AddRenamingRuleGuard.WaitAsync(cancellationToken);
 			try{
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.ak(rule);
 			} catch (alviVia.Jqo ex) {
 				// This must run before the wrap below, or a cancellation would surface as
@@ -936,7 +936,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				// Release checks disposed again. If Dispose ran during the await, the wait was
 				// taken but Release is skipped so the disposed semaphore is not touched.
 				if (!disposed)
@@ -991,13 +991,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
 			try{
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				return await obj.L();
 			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed)
 					DisplaySchemaInfoGuard.Release();
 			}
@@ -1013,13 +1013,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await ExportXMLSchemaGuard.WaitAsync(cancellationToken);
 			try{
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.ap(schemaFile);
 			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed)
 					ExportXMLSchemaGuard.Release();
 			}
@@ -1039,13 +1039,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await GenerateAckGuard.WaitAsync(cancellationToken);
 			try{
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				return await obj.iF();
 			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed)
 					GenerateAckGuard.Release();
 			}
@@ -1065,13 +1065,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await LoadRenamingRulesGuard.WaitAsync(cancellationToken);
 			try{
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.ar(ruleFile);
 			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed)
 					LoadRenamingRulesGuard.Release();
 			}
@@ -1091,13 +1091,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await LoadSchemaGuard.WaitAsync(cancellationToken);
 			try{
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.If(fileName);
 			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed)
 					LoadSchemaGuard.Release();
 			}
@@ -1113,13 +1113,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await LoadSchemaStreamGuard.WaitAsync(cancellationToken);
 			try{
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.IJ((alviVia.JaJ)schemaStream);
 			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed)
 					LoadSchemaStreamGuard.Release();
 			}
@@ -1139,13 +1139,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await ResetGuard.WaitAsync(cancellationToken);
 			try{
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.ym();
 			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed)
 					ResetGuard.Release();
 			}
@@ -1165,13 +1165,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await SaveRenamingRulesGuard.WaitAsync(cancellationToken);
 			try{
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.aJ(ruleFile);
 			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed)
 					SaveRenamingRulesGuard.Release();
 			}
@@ -1195,13 +1195,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await SetInputStreamGuard.WaitAsync(cancellationToken);
 			try{
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.ag((alviVia.JaJ)inputStream);
 			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed)
 					SetInputStreamGuard.Release();
 			}
@@ -1221,13 +1221,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await SetOutputStreamGuard.WaitAsync(cancellationToken);
 			try{
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.ad((alviVia.JaJ)outputStream);
 			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed)
 					SetOutputStreamGuard.Release();
 			}
@@ -1247,13 +1247,13 @@ namespace nsoftware.@async.IPWorksEDI {
 			if (!disposed)
 				await TranslateGuard.WaitAsync(cancellationToken);
 			try{
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.ic();
 			} catch (alviVia.Jqo ex) {
 				CheckCancelException(ex);
 				throw new IPWorksEDITradacomstranslatorException(ex);
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed)
 					TranslateGuard.Release();
 			}

@@ -247,13 +247,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.CompileSchemaGuard.WaitAsync(cancellationToken);
           compileSchemaHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.P(xsdSchema, binSchema);
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && compileSchemaHeld)
           CompileSchemaGuard.Release();
       }
@@ -339,13 +339,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.CreateFunctionalGroupFooterGuard.WaitAsync(cancellationToken);
           createFunctionalGroupFooterHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.wU();
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && createFunctionalGroupFooterHeld)
           CreateFunctionalGroupFooterGuard.Release();
       }
@@ -374,13 +374,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.CreateInterchangeFooterGuard.WaitAsync(cancellationToken);
           createInterchangeFooterHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.wx();
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && createInterchangeFooterHeld)
           CreateInterchangeFooterGuard.Release();
       }
@@ -409,13 +409,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.CreateTransactionFooterGuard.WaitAsync(cancellationToken);
           createTransactionFooterHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.wj();
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && createTransactionFooterHeld)
           CreateTransactionFooterGuard.Release();
       }
@@ -445,13 +445,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
           displaySchemaInfoHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         r = await obj.L();
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && displaySchemaInfoHeld)
           DisplaySchemaInfoGuard.Release();
       }
@@ -481,13 +481,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.EndElementGuard.WaitAsync(cancellationToken);
           endElementHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.wC();
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && endElementHeld)
           EndElementGuard.Release();
       }
@@ -516,13 +516,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.EndSegmentGuard.WaitAsync(cancellationToken);
           endSegmentHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.wO();
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && endSegmentHeld)
           EndSegmentGuard.Release();
       }
@@ -551,13 +551,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.FlushGuard.WaitAsync(cancellationToken);
           flushHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.ww();
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && flushHeld)
           FlushGuard.Release();
       }
@@ -586,13 +586,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.LoadSchemaGuard.WaitAsync(cancellationToken);
           loadSchemaHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.If(fileName);
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && loadSchemaHeld)
           LoadSchemaGuard.Release();
       }
@@ -609,13 +609,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.LoadSchemaStreamGuard.WaitAsync(cancellationToken);
           loadSchemaStreamHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.IJ((alviVia.JaJ)(schemaStream));
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && loadSchemaStreamHeld)
           LoadSchemaStreamGuard.Release();
       }
@@ -644,13 +644,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.RepeatElementGuard.WaitAsync(cancellationToken);
           repeatElementHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.wy();
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && repeatElementHeld)
           RepeatElementGuard.Release();
       }
@@ -679,13 +679,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.ResetGuard.WaitAsync(cancellationToken);
           resetHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.z();
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && resetHeld)
           ResetGuard.Release();
       }
@@ -702,13 +702,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.SetOutputStreamGuard.WaitAsync(cancellationToken);
           setOutputStreamHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.vf((alviVia.JaJ)(outputStream));
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && setOutputStreamHeld)
           SetOutputStreamGuard.Release();
       }
@@ -737,13 +737,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.SkipComponentGuard.WaitAsync(cancellationToken);
           skipComponentHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.wQ();
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && skipComponentHeld)
           SkipComponentGuard.Release();
       }
@@ -772,13 +772,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.SkipElementGuard.WaitAsync(cancellationToken);
           skipElementHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.wR();
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && skipElementHeld)
           SkipElementGuard.Release();
       }
@@ -807,13 +807,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.StartElementGuard.WaitAsync(cancellationToken);
           startElementHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.wV();
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && startElementHeld)
           StartElementGuard.Release();
       }
@@ -842,13 +842,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.StartFunctionalGroupHeaderGuard.WaitAsync(cancellationToken);
           startFunctionalGroupHeaderHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.wg();
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && startFunctionalGroupHeaderHeld)
           StartFunctionalGroupHeaderGuard.Release();
       }
@@ -877,13 +877,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.StartInterchangeHeaderGuard.WaitAsync(cancellationToken);
           startInterchangeHeaderHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.vl(version);
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && startInterchangeHeaderHeld)
           StartInterchangeHeaderGuard.Release();
       }
@@ -912,13 +912,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.StartSegmentGuard.WaitAsync(cancellationToken);
           startSegmentHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.vn(segmentType);
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && startSegmentHeld)
           StartSegmentGuard.Release();
       }
@@ -947,13 +947,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.StartTransactionHeaderGuard.WaitAsync(cancellationToken);
           startTransactionHeaderHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.vO(code);
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && startTransactionHeaderHeld)
           StartTransactionHeaderGuard.Release();
       }
@@ -982,13 +982,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.WriteComponentStringGuard.WaitAsync(cancellationToken);
           writeComponentStringHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.vW(value);
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && writeComponentStringHeld)
           WriteComponentStringGuard.Release();
       }
@@ -1005,13 +1005,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.WriteElementStringGuard.WaitAsync(cancellationToken);
           writeElementStringHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.vI(value);
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && writeElementStringHeld)
           WriteElementStringGuard.Release();
       }
@@ -1040,13 +1040,13 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
           await this.WriteTransactionGuard.WaitAsync(cancellationToken);
           writeTransactionHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.vU(value);
       } catch(alviVia.Jqo ex_jqo){
           CheckCancelException(ex_jqo);
           throw new IPWorksEDIX12writerException(ex_jqo);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed && writeTransactionHeld)
           WriteTransactionGuard.Release();
       }
@@ -1388,14 +1388,14 @@ public class X12writer :  System.ComponentModel.Component, alviVia.JtJ, alviVia.
     public string OutputFile {
       get {
         try {
-          return (string) obj.C();
+          return obj.C();
         } catch(alviVia.Jqo ex_jqo){
           throw new IPWorksEDIX12writerException(ex_jqo);
         }
       }
       set {
         try {
-          obj.H((string) value);
+          obj.H(value);
         } catch(alviVia.Jqo ex_jqo){
           throw new IPWorksEDIX12writerException(ex_jqo);
         }

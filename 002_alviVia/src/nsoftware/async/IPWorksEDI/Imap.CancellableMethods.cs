@@ -18,7 +18,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				// Concurrent calls to CopyToMailbox queue on this guard. Once disposed is set, the
 				// guard is neither awaited nor released, so calls go straight to the library.
 				if (!disposed) { await CopyToMailboxGuard.WaitAsync(cancellationToken); guardAcquired = true; }
-				((JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				Jqo error = null;
 				try {
 					await obj.L();
@@ -33,7 +33,7 @@ namespace nsoftware.@async.IPWorksEDI {
 					throw wrapped;
 				}
 			} finally {
-				((JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				// This repeats the disposed test from the wait, so acquire and release are skipped
 				// together once the component is disposed.
 				if (!disposed && guardAcquired) CopyToMailboxGuard.Release();
@@ -48,7 +48,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				// This follows the same guard, wrap and release rules as CopyToMailbox, on its own
 				// guard.
 				if (!disposed) { await CreateMailboxGuard.WaitAsync(cancellationToken); guardAcquired = true; }
-				((JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				Jqo error = null;
 				try {
 					await obj.j();
@@ -59,7 +59,7 @@ namespace nsoftware.@async.IPWorksEDI {
 					throw wrapped;
 				}
 			} finally {
-				((JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && guardAcquired) CreateMailboxGuard.Release();
 			}
 		}
@@ -72,7 +72,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				// This follows the same guard, wrap and release rules as CopyToMailbox, on its own
 				// guard.
 				if (!disposed) { await DeleteFromMailboxGuard.WaitAsync(cancellationToken); guardAcquired = true; }
-				((JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				Jqo error = null;
 				try {
 					await obj.E();
@@ -83,7 +83,7 @@ namespace nsoftware.@async.IPWorksEDI {
 					throw wrapped;
 				}
 			} finally {
-				((JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && guardAcquired) DeleteFromMailboxGuard.Release();
 			}
 		}
@@ -96,7 +96,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				// This follows the same guard, wrap and release rules as CopyToMailbox, on its own
 				// guard.
 				if (!disposed) { await DeleteMailboxGuard.WaitAsync(cancellationToken); guardAcquired = true; }
-				((JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				Jqo error = null;
 				try {
 					await obj.k();
@@ -107,7 +107,7 @@ namespace nsoftware.@async.IPWorksEDI {
 					throw wrapped;
 				}
 			} finally {
-				((JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && guardAcquired) DeleteMailboxGuard.Release();
 			}
 		}
@@ -120,7 +120,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				// The user value is forwarded as given, with no check here. Otherwise this follows
 				// CopyToMailbox's guard and wrap rules.
 				if (!disposed) { await DeleteMailboxACLGuard.WaitAsync(cancellationToken); guardAcquired = true; }
-				((JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				Jqo error = null;
 				try {
 					await obj.B(user);
@@ -131,7 +131,7 @@ namespace nsoftware.@async.IPWorksEDI {
 					throw wrapped;
 				}
 			} finally {
-				((JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && guardAcquired) DeleteMailboxACLGuard.Release();
 			}
 		}
@@ -144,7 +144,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				// This follows the same guard, wrap and release rules as CopyToMailbox, on its own
 				// guard.
 				if (!disposed) { await DisconnectGuard.WaitAsync(cancellationToken); guardAcquired = true; }
-				((JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				Jqo error = null;
 				try {
 					await obj.AW();
@@ -155,7 +155,7 @@ namespace nsoftware.@async.IPWorksEDI {
 					throw wrapped;
 				}
 			} finally {
-				((JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && guardAcquired) DisconnectGuard.Release();
 			}
 		}
@@ -168,7 +168,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				// This follows the same guard, wrap and release rules as CopyToMailbox, on its own
 				// guard.
 				if (!disposed) { await DoEventsGuard.WaitAsync(cancellationToken); guardAcquired = true; }
-				((JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				Jqo error = null;
 				try {
 					await obj.m();
@@ -179,7 +179,7 @@ namespace nsoftware.@async.IPWorksEDI {
 					throw wrapped;
 				}
 			} finally {
-				((JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && guardAcquired) DoEventsGuard.Release();
 			}
 		}
@@ -192,7 +192,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				// This follows the same guard, wrap and release rules as CopyToMailbox, on its own
 				// guard.
 				if (!disposed) { await ExamineMailboxGuard.WaitAsync(cancellationToken); guardAcquired = true; }
-				((JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				Jqo error = null;
 				try {
 					await obj.n();
@@ -203,7 +203,7 @@ namespace nsoftware.@async.IPWorksEDI {
 					throw wrapped;
 				}
 			} finally {
-				((JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && guardAcquired) ExamineMailboxGuard.Release();
 			}
 		}
@@ -216,7 +216,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				// This follows the same guard, wrap and release rules as CopyToMailbox, on its own
 				// guard.
 				if (!disposed) { await ExpungeMailboxGuard.WaitAsync(cancellationToken); guardAcquired = true; }
-				((JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				Jqo error = null;
 				try {
 					await obj.M();
@@ -227,7 +227,7 @@ namespace nsoftware.@async.IPWorksEDI {
 					throw wrapped;
 				}
 			} finally {
-				((JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && guardAcquired) ExpungeMailboxGuard.Release();
 			}
 		}
@@ -240,7 +240,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				// This follows the same guard, wrap and release rules as CopyToMailbox, on its own
 				// guard.
 				if (!disposed) { await FetchMessageHeadersGuard.WaitAsync(cancellationToken); guardAcquired = true; }
-				((JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				Jqo error = null;
 				try {
 					await obj.Yh();
@@ -251,7 +251,7 @@ namespace nsoftware.@async.IPWorksEDI {
 					throw wrapped;
 				}
 			} finally {
-				((JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && guardAcquired) FetchMessageHeadersGuard.Release();
 			}
 		}

@@ -390,7 +390,7 @@ using ErrorException = alviVia.Jqo;
         try {
           // The value read is converted through int to the enum. A number that has no named member
           // still converts without error.
-          return (ImapAuthMechanisms) ((int)((alviVia.Sz)obj).n());
+          return (ImapAuthMechanisms) ((alviVia.Sz)obj).n();
         } catch(ErrorException e) {
           // Internal ErrorException is wrapped so callers see only IPWorksEDIImapException from
           // property access. The same mapping appears in every accessor below.
@@ -472,7 +472,7 @@ using ErrorException = alviVia.Jqo;
     public Firewall Firewall {
       get {
         try {
-          alviVia.hP ret = (alviVia.hP)obj.tE();
+          alviVia.hP ret = obj.tE();
           // A new wrapper is created on every read. Two reads give different Firewall objects over
           // the same underlying object, and null stays null.
           return ret != null ? new Firewall(ret) : null;
@@ -535,7 +535,7 @@ using ErrorException = alviVia.Jqo;
     public string LocalFile {
       get {
         try {
-          return ((alviVia.Sz)obj).g();
+          return obj.g();
         } catch(ErrorException e) {
           throw new IPWorksEDIImapException(e);
         }
@@ -853,7 +853,7 @@ using ErrorException = alviVia.Jqo;
     public HeaderList MessageHeaders {
       get {
         try {
-          return new HeaderList((alviVia.BO)obj.os(), false);
+          return new HeaderList(obj.os(), false);
         } catch(ErrorException e) {
           throw new IPWorksEDIImapException(e);
         }

@@ -44,7 +44,7 @@ namespace nsoftware.async.IPWorksEDI {
           // Set inside the try so the finally always clears it, even when obj throws. obj holds a
           // single token for all methods, so overlapping calls to different methods replace each
           // other's token, and whichever finishes first resets it to None for the rest.
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           // After disposal the call completes without reaching obj and without an error.
           if (!disposed) {
             await obj.eu(flags);
@@ -52,7 +52,7 @@ namespace nsoftware.async.IPWorksEDI {
         } finally { 
           // Cleared before the release, so the next waiter does not start with the token from this
           // call.
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           // Once disposed, the finally leaves the guard alone instead of releasing it.
           if (!disposed) AddMessageFlagsGuard.Release();
         }
@@ -81,12 +81,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await AppendToMailboxGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.ev();
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) AppendToMailboxGuard.Release();
         }
       } catch (CoreException e) {
@@ -108,12 +108,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await CheckMailboxGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.ew();
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) CheckMailboxGuard.Release();
         }
       } catch (CoreException e) {
@@ -135,12 +135,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await CloseMailboxGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.ey();
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) CloseMailboxGuard.Release();
         }
       } catch (CoreException e) {
@@ -203,12 +203,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await FetchMessagePartHeadersGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.FetchMessagePartHeaders(partId);
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) FetchMessagePartHeadersGuard.Release();
         }
       } catch (CoreException e) {
@@ -227,12 +227,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await FetchMessageTextGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.FetchMessageText();
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) FetchMessageTextGuard.Release();
         }
       } catch (CoreException e) {
@@ -254,12 +254,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await GetMailboxACLGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.GetMailboxACL();
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) GetMailboxACLGuard.Release();
         }
       } catch (CoreException e) {
@@ -282,12 +282,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await InterruptGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.bv();
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) InterruptGuard.Release();
         }
       } catch (CoreException e) {
@@ -309,12 +309,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await ListMailboxesGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.ListMailboxes();
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) ListMailboxesGuard.Release();
         }
       } catch (CoreException e) {
@@ -336,12 +336,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await ListSubscribedMailboxesGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.ListSubscribedMailboxes();
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) ListSubscribedMailboxesGuard.Release();
         }
       } catch (CoreException e) {
@@ -363,13 +363,13 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await LocalizeDateGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           // As in Config, there is no disposed check, so the call reaches obj even after disposal.
           // dateTime is passed as is.
           string returnValue = await obj.LocalizeDate(dateTime);
           return returnValue;
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) LocalizeDateGuard.Release();
         }
       } catch (CoreException e) {
@@ -391,12 +391,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await MoveToMailboxGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.MoveToMailbox();
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) MoveToMailboxGuard.Release();
         }
       } catch (CoreException e) {
@@ -418,12 +418,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await NoopGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.Noop();
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) NoopGuard.Release();
         }
       } catch (CoreException e) {
@@ -445,12 +445,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await RenameMailboxGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.RenameMailbox(newName);
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) RenameMailboxGuard.Release();
         }
       } catch (CoreException e) {
@@ -482,12 +482,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await ResetGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.U();
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) ResetGuard.Release();
         }
       } catch (CoreException e) {
@@ -513,12 +513,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await ResetMessageFlagsGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.ResetMessageFlags();
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) ResetMessageFlagsGuard.Release();
         }
       } catch (CoreException e) {
@@ -548,12 +548,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await SearchMailboxGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.SearchMailbox(searchCriteria);
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) SearchMailboxGuard.Release();
         }
       } catch (CoreException e) {
@@ -575,12 +575,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await SelectMailboxGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.SelectMailbox();
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) SelectMailboxGuard.Release();
         }
       } catch (CoreException e) {
@@ -602,12 +602,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await SendCommandGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.SendCommand(command);
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) SendCommandGuard.Release();
         }
       } catch (CoreException e) {
@@ -632,12 +632,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await SetMailboxACLGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.SetMailboxACL(user, rights);
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) SetMailboxACLGuard.Release();
         }
       } catch (CoreException e) {
@@ -663,12 +663,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await SetMessageStreamGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.SetMessageStream(messageStream);
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) SetMessageStreamGuard.Release();
         }
       } catch (CoreException e) {
@@ -694,12 +694,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await StartIdleGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.StartIdle();
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) StartIdleGuard.Release();
         }
       } catch (CoreException e) {
@@ -725,12 +725,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await StopIdleGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.StopIdle();
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) StopIdleGuard.Release();
         }
       } catch (CoreException e) {
@@ -752,12 +752,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await SubscribeMailboxGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.Yp();
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) SubscribeMailboxGuard.Release();
         }
       } catch (CoreException e) {
@@ -783,12 +783,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await UnsetMessageFlagsGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.Yt();
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) UnsetMessageFlagsGuard.Release();
         }
       } catch (CoreException e) {
@@ -810,12 +810,12 @@ namespace nsoftware.async.IPWorksEDI {
       try {
         await UnsubscribeMailboxGuard.WaitAsync(cancellationToken);
         try {
-          ((alviVia.JY)obj).n(cancellationToken);
+          obj.n(cancellationToken);
           if (!disposed) {
             await obj.YR();
           }
         } finally { 
-          ((alviVia.JY)obj).n(CancellationToken.None);
+          obj.n(CancellationToken.None);
           if (!disposed) UnsubscribeMailboxGuard.Release();
         }
       } catch (CoreException e) {

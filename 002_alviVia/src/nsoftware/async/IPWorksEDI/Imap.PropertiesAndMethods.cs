@@ -307,7 +307,7 @@ namespace nsoftware.@async.IPWorksEDI{
         try{
           // Assigning null clears the setting; otherwise the wrapped library certificate is passed
           // down.
-          this.obj.bb(value != null ? ((Certificate) value).Unwrap() : null);
+          this.obj.bb(value != null ? value.Unwrap() : null);
         }catch(alviVia.Jqo err){
           throw new IPWorksEDIImapException(err);
         }
@@ -340,7 +340,7 @@ namespace nsoftware.@async.IPWorksEDI{
       set{
         try{
           // Null clears the certificate; otherwise the unwrapped library object is stored.
-          this.obj.bA(value != null ? ((Certificate) value).Unwrap() : null);
+          this.obj.bA(value != null ? value.Unwrap() : null);
         }catch(alviVia.Jqo err){
           throw new IPWorksEDIImapException(err);
         }

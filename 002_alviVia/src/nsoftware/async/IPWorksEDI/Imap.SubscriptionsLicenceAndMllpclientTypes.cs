@@ -25,7 +25,7 @@ namespace nsoftware.async.IPWorksEDI{
           guardAcquired = true;
         }
 
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
     	// The token is passed to obj just before the call so the running operation can be
     	// cancelled, not just the wait.
     	await obj.Yp();
@@ -37,7 +37,7 @@ namespace nsoftware.async.IPWorksEDI{
         throw new IPWorksEDIImapException(e);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         // The token was reset to None just above on every exit, so a later call made without a
         // token does not keep this one.
         if(guardAcquired && !disposed)
@@ -60,7 +60,7 @@ namespace nsoftware.async.IPWorksEDI{
           guardAcquired = true;
         }
 
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
     	await obj.YR();
       }
       catch (alviVia.Jqo e) {
@@ -68,7 +68,7 @@ namespace nsoftware.async.IPWorksEDI{
         throw new IPWorksEDIImapException(e);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if(guardAcquired && !disposed)
           UnsubscribeMailboxGuard.Release();
       }
@@ -88,7 +88,7 @@ namespace nsoftware.async.IPWorksEDI{
           guardAcquired = true;
         }
 
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
     	await obj.Yt();
       }
       catch (alviVia.Jqo e) {
@@ -96,7 +96,7 @@ namespace nsoftware.async.IPWorksEDI{
         throw new IPWorksEDIImapException(e);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if(guardAcquired && !disposed)
           UnsetMessageFlagsGuard.Release();
       }

@@ -764,7 +764,7 @@ namespace nsoftware.async.IPWorksEDI {
     [Description("Gets or sets an object that can be used to synchronize access to this component.")]
     public object SyncRoot {
       get {return ((alviVia.JY)obj).k();}
-      set {((alviVia.JY)obj).T(value);}
+      set {obj.T(value);}
     }
     #region Mllpclient Properties
   
@@ -1203,13 +1203,13 @@ namespace nsoftware.async.IPWorksEDI {
           await ConnectGuard.WaitAsync(cancellationToken);
           connectHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.d(true, false);
       } catch(alviVia.Jqo e) {
         CheckCancelException(e);
         throw new IPWorksEDIMllpclientException(e);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && connectHeld) ConnectGuard.Release();
       }
     }
@@ -1228,13 +1228,13 @@ namespace nsoftware.async.IPWorksEDI {
           await DisconnectGuard.WaitAsync(cancellationToken);
           disconnectHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.d(false, false);
       } catch(alviVia.Jqo e) {
         CheckCancelException(e);
         throw new IPWorksEDIMllpclientException(e);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && disconnectHeld) DisconnectGuard.Release();
       }
     }
@@ -1253,13 +1253,13 @@ namespace nsoftware.async.IPWorksEDI {
           await DoEventsGuard.WaitAsync(cancellationToken);
           doEventsHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.bT();
       } catch(alviVia.Jqo e) {
         CheckCancelException(e);
         throw new IPWorksEDIMllpclientException(e);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && doEventsHeld) DoEventsGuard.Release();
       }
     }
@@ -1278,13 +1278,13 @@ namespace nsoftware.async.IPWorksEDI {
           await InterruptGuard.WaitAsync(cancellationToken);
           interruptHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.cd();
       } catch(alviVia.Jqo e) {
         CheckCancelException(e);
         throw new IPWorksEDIMllpclientException(e);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && interruptHeld) InterruptGuard.Release();
       }
     }
@@ -1307,13 +1307,13 @@ namespace nsoftware.async.IPWorksEDI {
           await ResetGuard.WaitAsync(cancellationToken);
           resetHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.U();
       } catch(alviVia.Jqo e) {
         CheckCancelException(e);
         throw new IPWorksEDIMllpclientException(e);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && resetHeld) ResetGuard.Release();
       }
     }
@@ -1333,13 +1333,13 @@ namespace nsoftware.async.IPWorksEDI {
           await SendGuard.WaitAsync(cancellationToken);
           sendHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.k();
       } catch(alviVia.Jqo e) {
         CheckCancelException(e);
         throw new IPWorksEDIMllpclientException(e);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && sendHeld) SendGuard.Release();
       }
     }
@@ -1363,13 +1363,13 @@ namespace nsoftware.async.IPWorksEDI {
           await SetInputStreamGuard.WaitAsync(cancellationToken);
           setInputStreamHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.R((alviVia.JaJ) inputStream);
       } catch(alviVia.Jqo e) {
         CheckCancelException(e);
         throw new IPWorksEDIMllpclientException(e);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && setInputStreamHeld) SetInputStreamGuard.Release();
       }
     }
@@ -1392,13 +1392,13 @@ namespace nsoftware.async.IPWorksEDI {
           await SetOutputStreamGuard.WaitAsync(cancellationToken);
           setOutputStreamHeld = true;
         }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.V((alviVia.JaJ) outputStream);
       } catch(alviVia.Jqo e) {
         CheckCancelException(e);
         throw new IPWorksEDIMllpclientException(e);
       } finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && setOutputStreamHeld) SetOutputStreamGuard.Release();
       }
     }

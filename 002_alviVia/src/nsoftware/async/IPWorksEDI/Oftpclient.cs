@@ -1219,14 +1219,14 @@ namespace nsoftware.@async.IPWorksEDI {
       // The token is attached to the inner object only for the length of this call and reset to
       // None in finally, so a later call cannot be cancelled by an old token.
       try {
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.EH();
       }
       catch(alviVia.Jqo bi) {
         CheckCancelException(bi); throw new IPWorksEDIOftpclientException(bi);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         // The permit is released only if the component has not been disposed in the meantime.
         // Dispose disposes the semaphore, and releasing it after that would throw
         // ObjectDisposedException.
@@ -1291,14 +1291,14 @@ namespace nsoftware.@async.IPWorksEDI {
       if (!disposed)
         await ConnectGuard.WaitAsync(cancellationToken);
       try {
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.AA();
       }
       catch(alviVia.Jqo bi) {
         CheckCancelException(bi); throw new IPWorksEDIOftpclientException(bi);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed)
           ConnectGuard.Release();
       }
@@ -1314,14 +1314,14 @@ namespace nsoftware.@async.IPWorksEDI {
       if (!disposed)
         await DisconnectGuard.WaitAsync(cancellationToken);
       try {
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.AW();
       }
       catch(alviVia.Jqo bi) {
         CheckCancelException(bi); throw new IPWorksEDIOftpclientException(bi);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed)
           DisconnectGuard.Release();
       }
@@ -1337,14 +1337,14 @@ namespace nsoftware.@async.IPWorksEDI {
       if (!disposed)
         await DoEventsGuard.WaitAsync(cancellationToken);
       try {
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.m();
       }
       catch(alviVia.Jqo bi) {
         CheckCancelException(bi); throw new IPWorksEDIOftpclientException(bi);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed)
           DoEventsGuard.Release();
       }
@@ -1362,14 +1362,14 @@ namespace nsoftware.@async.IPWorksEDI {
       if (!disposed)
         await ExchangeCertificateGuard.WaitAsync(cancellationToken);
       try {
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.bl(certificateStore, certificateExchangeType);
       }
       catch(alviVia.Jqo bi) {
         CheckCancelException(bi); throw new IPWorksEDIOftpclientException(bi);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed)
           ExchangeCertificateGuard.Release();
       }
@@ -1385,14 +1385,14 @@ namespace nsoftware.@async.IPWorksEDI {
       if (!disposed)
         await ImportTrustedCertsGuard.WaitAsync(cancellationToken);
       try {
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.EU();
       }
       catch(alviVia.Jqo bi) {
         CheckCancelException(bi); throw new IPWorksEDIOftpclientException(bi);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed)
           ImportTrustedCertsGuard.Release();
       }
@@ -1408,14 +1408,14 @@ namespace nsoftware.@async.IPWorksEDI {
       if (!disposed)
         await InterruptGuard.WaitAsync(cancellationToken);
       try {
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.bv();
       }
       catch(alviVia.Jqo bi) {
         CheckCancelException(bi); throw new IPWorksEDIOftpclientException(bi);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed)
           InterruptGuard.Release();
       }
@@ -1431,14 +1431,14 @@ namespace nsoftware.@async.IPWorksEDI {
       if (!disposed)
         await LogoffGuard.WaitAsync(cancellationToken);
       try {
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.Ei();
       }
       catch(alviVia.Jqo bi) {
         CheckCancelException(bi); throw new IPWorksEDIOftpclientException(bi);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed)
           LogoffGuard.Release();
       }
@@ -1454,14 +1454,14 @@ namespace nsoftware.@async.IPWorksEDI {
       if (!disposed)
         await LogonGuard.WaitAsync(cancellationToken);
       try {
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.Ek();
       }
       catch(alviVia.Jqo bi) {
         CheckCancelException(bi); throw new IPWorksEDIOftpclientException(bi);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed)
           LogonGuard.Release();
       }
@@ -1477,14 +1477,14 @@ namespace nsoftware.@async.IPWorksEDI {
       if (!disposed)
         await ReceiveFilesGuard.WaitAsync(cancellationToken);
       try {
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.Eg();
       }
       catch(alviVia.Jqo bi) {
         CheckCancelException(bi); throw new IPWorksEDIOftpclientException(bi);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed)
           ReceiveFilesGuard.Release();
       }
@@ -1500,14 +1500,14 @@ namespace nsoftware.@async.IPWorksEDI {
       if (!disposed)
         await ResetGuard.WaitAsync(cancellationToken);
       try {
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.U();
       }
       catch(alviVia.Jqo bi) {
         CheckCancelException(bi); throw new IPWorksEDIOftpclientException(bi);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed)
           ResetGuard.Release();
       }
@@ -1534,14 +1534,14 @@ namespace nsoftware.@async.IPWorksEDI {
       if (!disposed)
         await SendEndResponseGuard.WaitAsync(cancellationToken);
       try {
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.k(virtualFileName, virtualFileDate, destination, originator, creator, reasonCode, reasonText, fileHash, signature);
       }
       catch(alviVia.Jqo bi) {
         CheckCancelException(bi); throw new IPWorksEDIOftpclientException(bi);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed)
           SendEndResponseGuard.Release();
       }
@@ -1561,14 +1561,14 @@ namespace nsoftware.@async.IPWorksEDI {
       if (!disposed)
         await SendFileGuard.WaitAsync(cancellationToken);
       try {
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.be(localFile, virtualFileName);
       }
       catch(alviVia.Jqo bi) {
         CheckCancelException(bi); throw new IPWorksEDIOftpclientException(bi);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed)
           SendFileGuard.Release();
       }
@@ -1585,7 +1585,7 @@ namespace nsoftware.@async.IPWorksEDI {
       if (!disposed)
         await SetDownloadStreamGuard.WaitAsync(cancellationToken);
       try {
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         // The stream is cast to the library's stream type. A stream that is not of that type
         // throws InvalidCastException here, outside the Jqo catch, so it is not wrapped.
         await obj.Js((alviVia.JaJ)downloadStream);
@@ -1594,7 +1594,7 @@ namespace nsoftware.@async.IPWorksEDI {
         CheckCancelException(bi); throw new IPWorksEDIOftpclientException(bi);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed)
           SetDownloadStreamGuard.Release();
       }
@@ -1611,7 +1611,7 @@ namespace nsoftware.@async.IPWorksEDI {
       if (!disposed)
         await SetUploadStreamGuard.WaitAsync(cancellationToken);
       try {
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         // Same cast as SetDownloadStream; only streams of the library's stream type are accepted.
         await obj.Jt((alviVia.JaJ)uploadStream);
       }
@@ -1619,7 +1619,7 @@ namespace nsoftware.@async.IPWorksEDI {
         CheckCancelException(bi); throw new IPWorksEDIOftpclientException(bi);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed)
           SetUploadStreamGuard.Release();
       }
@@ -1637,7 +1637,7 @@ namespace nsoftware.@async.IPWorksEDI {
       if (!disposed)
         await ValidateCertGuard.WaitAsync(cancellationToken);
       try {
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         // Returning from inside try still runs the finally, which clears the token and releases
         // the guard before the value reaches the caller.
         retValue = await obj.EM();
@@ -1647,7 +1647,7 @@ namespace nsoftware.@async.IPWorksEDI {
         CheckCancelException(bi); throw new IPWorksEDIOftpclientException(bi);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed)
           ValidateCertGuard.Release();
       }
@@ -1665,7 +1665,7 @@ namespace nsoftware.@async.IPWorksEDI {
       if (!disposed)
         await ValidateRecipientCertGuard.WaitAsync(cancellationToken);
       try {
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         retValue = await obj.EV();
         return retValue;
       }
@@ -1673,7 +1673,7 @@ namespace nsoftware.@async.IPWorksEDI {
         CheckCancelException(bi); throw new IPWorksEDIOftpclientException(bi);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed)
           ValidateRecipientCertGuard.Release();
       }

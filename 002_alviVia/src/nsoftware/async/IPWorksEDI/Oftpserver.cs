@@ -840,7 +840,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnAcceptConnection == null) return;  // if event is null then return immediately.
 
 			OftpserverAcceptConnectionEventArgs e = new OftpserverAcceptConnectionEventArgs();
-			e.Charset = ((JY) (obj)).j();
+			e.Charset = obj.j();
 			e._ConnectionId = connectionId;
 			e._ClientSSIDCode = clientSSIDCode;
 			e._ClientPassword = clientPassword;
@@ -886,7 +886,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnAcceptFile == null) return;  // if event is null then return immediately.
 
 			OftpserverAcceptFileEventArgs e = new OftpserverAcceptFileEventArgs();
-			e.Charset = ((JY) (obj)).j();
+			e.Charset = obj.j();
 			e._ConnectionId = connectionId;
 			e._VirtualFileName = virtualFileName;
 			e._VirtualFileDate = virtualFileDate;
@@ -925,7 +925,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnCertificateReceived == null) return;  // if event is null then return immediately.
 
 			OftpserverCertificateReceivedEventArgs e = new OftpserverCertificateReceivedEventArgs();
-			e.Charset = ((JY) (obj)).j();
+			e.Charset = obj.j();
 			e._ConnectionId = connectionId;
 			e._CertificateFileName = certificateFileName;
 			e._CertificateExchangeType = certificateExchangeType;
@@ -950,7 +950,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnConnected == null) return;  // if event is null then return immediately.
 
 			OftpserverConnectedEventArgs e = new OftpserverConnectedEventArgs();
-			e.Charset = ((JY) (obj)).j();
+			e.Charset = obj.j();
 			e._ConnectionId = connectionId;
 			e._StatusCode = statusCode;
 			e._Description = description;
@@ -977,7 +977,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnConnectionRequest == null) return;  // if event is null then return immediately.
 
 			OftpserverConnectionRequestEventArgs e = new OftpserverConnectionRequestEventArgs();
-			e.Charset = ((JY) (obj)).j();
+			e.Charset = obj.j();
 			e._Address = address;
 			e._Port = port;
 			e._Accept = accept[0];
@@ -1003,7 +1003,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnDisconnected == null) return;  // if event is null then return immediately.
 
 			OftpserverDisconnectedEventArgs e = new OftpserverDisconnectedEventArgs();
-			e.Charset = ((JY) (obj)).j();
+			e.Charset = obj.j();
 			e._ConnectionId = connectionId;
 			e._StatusCode = statusCode;
 			e._Description = description;
@@ -1028,7 +1028,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnEndResponse == null) return;  // if event is null then return immediately.
 
 			OftpserverEndResponseEventArgs e = new OftpserverEndResponseEventArgs();
-			e.Charset = ((JY) (obj)).j();
+			e.Charset = obj.j();
 			e._ConnectionId = connectionId;
 			e._VirtualFileName = virtualFileName;
 			e._VirtualFileDate = virtualFileDate;
@@ -1064,7 +1064,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnEndTransfer == null) return;  // if event is null then return immediately.
 
 			OftpserverEndTransferEventArgs e = new OftpserverEndTransferEventArgs();
-			e.Charset = ((JY) (obj)).j();
+			e.Charset = obj.j();
 			e._ConnectionId = connectionId;
 			e._Direction = direction;
 			e._LocalFile = localFile;
@@ -1101,7 +1101,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnError == null) return;  // if event is null then return immediately.
 
 			OftpserverErrorEventArgs e = new OftpserverErrorEventArgs();
-			e.Charset = ((JY) (obj)).j();
+			e.Charset = obj.j();
 			e._ConnectionId = connectionId;
 			e._ErrorCode = errorCode;
 			e._Description = description;
@@ -1127,7 +1127,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnLog == null) return;  // if event is null then return immediately.
 
 			OftpserverLogEventArgs e = new OftpserverLogEventArgs();
-			e.Charset = ((JY) (obj)).j();
+			e.Charset = obj.j();
 			e._ConnectionId = connectionId;
 			e._LogLevel = logLevel;
 			e._Message = message;
@@ -1153,7 +1153,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnPITrail == null) return;  // if event is null then return immediately.
 
 			OftpserverPITrailEventArgs e = new OftpserverPITrailEventArgs();
-			e.Charset = ((JY) (obj)).j();
+			e.Charset = obj.j();
 			e._ConnectionId = connectionId;
 			e._Direction = direction;
 			// The byte array is stored by reference. Data decodes it with Charset on every access
@@ -1182,7 +1182,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnReadyToSend == null) return;  // if event is null then return immediately.
 
 			OftpserverReadyToSendEventArgs e = new OftpserverReadyToSendEventArgs();
-			e.Charset = ((JY) (obj)).j();
+			e.Charset = obj.j();
 			e._ConnectionId = connectionId;
 			try {
 				if(invoker != null && !(invoker == SynchronizationContext.Current))
@@ -1205,7 +1205,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnSSLClientAuthentication == null) return;  // if event is null then return immediately.
 
 			OftpserverSSLClientAuthenticationEventArgs e = new OftpserverSSLClientAuthenticationEventArgs();
-			e.Charset = ((JY) (obj)).j();
+			e.Charset = obj.j();
 			e._ConnectionId = connectionId;
 			e._CertEncodedB = certEncoded;
 			e._CertSubject = certSubject;
@@ -1236,7 +1236,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnSSLConnectionRequest == null) return;  // if event is null then return immediately.
 
 			OftpserverSSLConnectionRequestEventArgs e = new OftpserverSSLConnectionRequestEventArgs();
-			e.Charset = ((JY) (obj)).j();
+			e.Charset = obj.j();
 			e._ConnectionId = connectionId;
 			e._SupportedCipherSuites = supportedCipherSuites;
 			e._SupportedSignatureAlgs = supportedSignatureAlgs;
@@ -1271,7 +1271,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnSSLStatus == null) return;  // if event is null then return immediately.
 
 			OftpserverSSLStatusEventArgs e = new OftpserverSSLStatusEventArgs();
-			e.Charset = ((JY) (obj)).j();
+			e.Charset = obj.j();
 			e._ConnectionId = connectionId;
 			e._Message = message;
 			try {
@@ -1295,7 +1295,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnStartTransfer == null) return;  // if event is null then return immediately.
 
 			OftpserverStartTransferEventArgs e = new OftpserverStartTransferEventArgs();
-			e.Charset = ((JY) (obj)).j();
+			e.Charset = obj.j();
 			e._ConnectionId = connectionId;
 			e._Direction = direction;
 			// LocalFile is writable, so a handler can redirect the file to send or receive. The
@@ -1327,7 +1327,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (OnTransfer == null) return;  // if event is null then return immediately.
 
 			OftpserverTransferEventArgs e = new OftpserverTransferEventArgs();
-			e.Charset = ((JY) (obj)).j();
+			e.Charset = obj.j();
 			e._ConnectionId = connectionId;
 			e._Direction = direction;
 			e._LocalFile = localFile;
@@ -1443,7 +1443,7 @@ namespace nsoftware.async.IPWorksEDI {
 		public int ConnectionBacklog {
 			get {
 				try {
-					return ((Sr) (obj)).n();
+					return obj.n();
 				} catch (Jqo e) { throw new IPWorksEDIOftpserverException(e); }
 			}
 			set {
@@ -1474,7 +1474,7 @@ namespace nsoftware.async.IPWorksEDI {
 		public int DefaultTimeout {
 			get {
 				try {
-					return ((Sr) (obj)).D();
+					return obj.D();
 				} catch (Jqo e) { throw new IPWorksEDIOftpserverException(e); }
 			}
 			set {
@@ -1673,7 +1673,7 @@ namespace nsoftware.async.IPWorksEDI {
 			// acquired.
 			if (!disposed) await ChangeDirectionGuard.WaitAsync(cancellationToken);
 			try {
-				((JY) (obj)).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.ci(connectionId);
 			}
 			catch (Jqo e) {
@@ -1681,7 +1681,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw new IPWorksEDIOftpserverException(e);
 			}
 			finally {
-				((JY) (obj)).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				// Once the component is disposed, the guard is neither awaited nor released,
 				// because touching a disposed SemaphoreSlim would throw.
 				if (!disposed) ChangeDirectionGuard.Release();
@@ -1759,7 +1759,7 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!disposed) await DisconnectGuard.WaitAsync(cancellationToken);
 			try {
-				((JY) (obj)).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.R(connectionId);
 			}
 			catch (Jqo e) {
@@ -1767,7 +1767,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw new IPWorksEDIOftpserverException(e);
 			}
 			finally {
-				((JY) (obj)).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) DisconnectGuard.Release();
 			}
 		}
@@ -1781,7 +1781,7 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!disposed) await DoEventsGuard.WaitAsync(cancellationToken);
 			try {
-				((JY) (obj)).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.m();
 			}
 			catch (Jqo e) {
@@ -1789,7 +1789,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw new IPWorksEDIOftpserverException(e);
 			}
 			finally {
-				((JY) (obj)).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) DoEventsGuard.Release();
 			}
 		}
@@ -1811,7 +1811,7 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!disposed) await ExchangeCertificateGuard.WaitAsync(cancellationToken);
 			try {
-				((JY) (obj)).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.Y(connectionId, clientSFIDCode, certificateStore, certificateExchangeType);
 			}
 			catch (Jqo e) {
@@ -1819,7 +1819,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw new IPWorksEDIOftpserverException(e);
 			}
 			finally {
-				((JY) (obj)).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) ExchangeCertificateGuard.Release();
 			}
 		}
@@ -1833,7 +1833,7 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!disposed) await ImportTrustedCertsGuard.WaitAsync(cancellationToken);
 			try {
-				((JY) (obj)).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.RY();
 			}
 			catch (Jqo e) {
@@ -1841,7 +1841,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw new IPWorksEDIOftpserverException(e);
 			}
 			finally {
-				((JY) (obj)).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) ImportTrustedCertsGuard.Release();
 			}
 		}
@@ -1856,7 +1856,7 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!disposed) await InterruptGuard.WaitAsync(cancellationToken);
 			try {
-				((JY) (obj)).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.q(connectionId);
 			}
 			catch (Jqo e) {
@@ -1864,7 +1864,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw new IPWorksEDIOftpserverException(e);
 			}
 			finally {
-				((JY) (obj)).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) InterruptGuard.Release();
 			}
 		}
@@ -1879,7 +1879,7 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!disposed) await LogoffGuard.WaitAsync(cancellationToken);
 			try {
-				((JY) (obj)).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.cE(connectionId);
 			}
 			catch (Jqo e) {
@@ -1887,7 +1887,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw new IPWorksEDIOftpserverException(e);
 			}
 			finally {
-				((JY) (obj)).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) LogoffGuard.Release();
 			}
 		}
@@ -1901,7 +1901,7 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!disposed) await ResetGuard.WaitAsync(cancellationToken);
 			try {
-				((JY) (obj)).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.U();
 			}
 			catch (Jqo e) {
@@ -1909,7 +1909,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw new IPWorksEDIOftpserverException(e);
 			}
 			finally {
-				((JY) (obj)).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) ResetGuard.Release();
 			}
 		}
@@ -1936,7 +1936,7 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!disposed) await SendEndResponseGuard.WaitAsync(cancellationToken);
 			try {
-				((JY) (obj)).n(cancellationToken);
+				obj.n(cancellationToken);
 				// Every argument is passed through unchanged. Validating codes such as reasonCode
 				// is left to the inner object.
 				await obj.d(connectionId, virtualFileName, virtualFileDate, destination, originator, creator, reasonCode, reasonText, fileHash, signature);
@@ -1946,7 +1946,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw new IPWorksEDIOftpserverException(e);
 			}
 			finally {
-				((JY) (obj)).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) SendEndResponseGuard.Release();
 			}
 		}
@@ -1966,7 +1966,7 @@ namespace nsoftware.async.IPWorksEDI {
 			// the connectionIds differ.
 			if (!disposed) await SendFileGuard.WaitAsync(cancellationToken);
 			try {
-				((JY) (obj)).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.j(connectionId, clientSFIDCode, fileName, virtualFileName);
 			}
 			catch (Jqo e) {
@@ -1974,7 +1974,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw new IPWorksEDIOftpserverException(e);
 			}
 			finally {
-				((JY) (obj)).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) SendFileGuard.Release();
 			}
 		}
@@ -1989,15 +1989,15 @@ namespace nsoftware.async.IPWorksEDI {
 			// Shutdown and StopListening use different guards, so one can overlap the other.
 			if (!disposed) await ShutdownGuard.WaitAsync(cancellationToken);
 			try {
-				((JY) (obj)).n(cancellationToken);
-				await ((Sr) (obj)).S();
+				obj.n(cancellationToken);
+				await obj.S();
 			}
 			catch (Jqo e) {
 				CheckCancelException(e);
 				throw new IPWorksEDIOftpserverException(e);
 			}
 			finally {
-				((JY) (obj)).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) ShutdownGuard.Release();
 			}
 		}
@@ -2011,7 +2011,7 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!disposed) await StartListeningGuard.WaitAsync(cancellationToken);
 			try {
-				((JY) (obj)).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.g();
 			}
 			catch (Jqo e) {
@@ -2019,7 +2019,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw new IPWorksEDIOftpserverException(e);
 			}
 			finally {
-				((JY) (obj)).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) StartListeningGuard.Release();
 			}
 		}
@@ -2033,7 +2033,7 @@ namespace nsoftware.async.IPWorksEDI {
 			RTKCheck();
 			if (!disposed) await StopListeningGuard.WaitAsync(cancellationToken);
 			try {
-				((JY) (obj)).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.q();
 			}
 			catch (Jqo e) {
@@ -2041,7 +2041,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw new IPWorksEDIOftpserverException(e);
 			}
 			finally {
-				((JY) (obj)).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) StopListeningGuard.Release();
 			}
 		}
@@ -2056,7 +2056,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (!disposed) await ValidateCertGuard.WaitAsync(cancellationToken);
 			try {
 				bool ret;
-				((JY) (obj)).n(cancellationToken);
+				obj.n(cancellationToken);
 				ret = await obj.R();
 				return ret;
 			}
@@ -2065,7 +2065,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw new IPWorksEDIOftpserverException(e);
 			}
 			finally {
-				((JY) (obj)).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) ValidateCertGuard.Release();
 			}
 		}
@@ -2081,7 +2081,7 @@ namespace nsoftware.async.IPWorksEDI {
 			if (!disposed) await ValidateRecipientCertGuard.WaitAsync(cancellationToken);
 			try {
 				bool ret;
-				((JY) (obj)).n(cancellationToken);
+				obj.n(cancellationToken);
 				ret = await obj.E(connectionId);
 				return ret;
 			}
@@ -2090,7 +2090,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw new IPWorksEDIOftpserverException(e);
 			}
 			finally {
-				((JY) (obj)).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) ValidateRecipientCertGuard.Release();
 			}
 		}

@@ -311,7 +311,7 @@ namespace nsoftware.async.IPWorksEDI {
 				
 				// Every event args object carries obj's current charset, so any text the handler
 				// reads is decoded with the charset in force when the event fired.
-				e.Charset = ((alviVia.JY)obj).j();
+				e.Charset = obj.j();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -356,7 +356,7 @@ namespace nsoftware.async.IPWorksEDI {
 			{
 				PopEndTransferEventArgs e = new PopEndTransferEventArgs();
 				
-				e.Charset = ((alviVia.JY)obj).j();
+				e.Charset = obj.j();
 				e._Direction = direction;
 
                 try
@@ -392,7 +392,7 @@ namespace nsoftware.async.IPWorksEDI {
 			{
 				PopErrorEventArgs e = new PopErrorEventArgs();
 				
-				e.Charset = ((alviVia.JY)obj).j();
+				e.Charset = obj.j();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 
@@ -431,7 +431,7 @@ namespace nsoftware.async.IPWorksEDI {
 			{
 				PopHeaderEventArgs e = new PopHeaderEventArgs();
 				
-				e.Charset = ((alviVia.JY)obj).j();
+				e.Charset = obj.j();
 				e._Field = field;
 				e._Value = value;
 
@@ -468,7 +468,7 @@ namespace nsoftware.async.IPWorksEDI {
 			{
 				PopMessageListEventArgs e = new PopMessageListEventArgs();
 				
-				e.Charset = ((alviVia.JY)obj).j();
+				e.Charset = obj.j();
 				e._MessageNumber = messageNumber;
 				e._MessageUID = messageUID;
 				e._MessageSize = messageSize;
@@ -506,7 +506,7 @@ namespace nsoftware.async.IPWorksEDI {
 			{
 				PopPITrailEventArgs e = new PopPITrailEventArgs();
 				
-				e.Charset = ((alviVia.JY)obj).j();
+				e.Charset = obj.j();
 				e._Direction = direction;
 				e._Message = message;
 
@@ -543,7 +543,7 @@ namespace nsoftware.async.IPWorksEDI {
 			{
 				PopSSLServerAuthenticationEventArgs e = new PopSSLServerAuthenticationEventArgs();
 				
-				e.Charset = ((alviVia.JY)obj).j();
+				e.Charset = obj.j();
 				// The encoded certificate bytes are passed as they are, without copying.
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
@@ -590,7 +590,7 @@ namespace nsoftware.async.IPWorksEDI {
 			{
 				PopSSLStatusEventArgs e = new PopSSLStatusEventArgs();
 				
-				e.Charset = ((alviVia.JY)obj).j();
+				e.Charset = obj.j();
 				e._Message = message;
 
                 try
@@ -626,7 +626,7 @@ namespace nsoftware.async.IPWorksEDI {
 			{
 				PopStartTransferEventArgs e = new PopStartTransferEventArgs();
 				
-				e.Charset = ((alviVia.JY)obj).j();
+				e.Charset = obj.j();
 				e._Direction = direction;
 
                 try
@@ -662,7 +662,7 @@ namespace nsoftware.async.IPWorksEDI {
 			{
 				PopTransferEventArgs e = new PopTransferEventArgs();
 				
-				e.Charset = ((alviVia.JY)obj).j();
+				e.Charset = obj.j();
 				e._Direction = direction;
 				e._BytesTransferred = bytesTransferred;
 				e._PercentDone = percentDone;
@@ -854,7 +854,7 @@ namespace nsoftware.async.IPWorksEDI {
 			{
 			    try
 			    {
-					alviVia.hP val = (alviVia.hP)(obj.tE());
+					alviVia.hP val = obj.tE();
 					// Each read wraps obj's current value in a new Firewall. Changes to a wrapper
 					// only reach obj if it is assigned back through the setter. Null passes
 					// through in both directions.
@@ -959,7 +959,7 @@ namespace nsoftware.async.IPWorksEDI {
 			{
 			    try
 			    {
-					return (((alviVia.Sz)obj).S());
+					return (obj.S());
 				}
 				catch(alviVia.Jqo e)
 				{
@@ -1181,7 +1181,7 @@ namespace nsoftware.async.IPWorksEDI {
 			    {
 					// Decodes the same bytes as MessageB using the charset obj currently reports,
 					// so the string depends on that setting at read time.
-					return alviVia.Joz.Y(obj.Ru(), ((alviVia.JY)obj).j());
+					return alviVia.Joz.Y(obj.Ru(), obj.j());
 				}
 				catch(alviVia.Jqo e)
 				{
@@ -1537,7 +1537,7 @@ namespace nsoftware.async.IPWorksEDI {
 			{
 			    try
 			    {
-					alviVia.No val = (alviVia.No)(obj.bZ());
+					alviVia.No val = obj.bZ();
 					// Returns a new wrapper on every read, so two reads give distinct Certificate
 					// objects. Null stays null.
 					return (val == null) ? null : new Certificate(val);
@@ -1583,7 +1583,7 @@ namespace nsoftware.async.IPWorksEDI {
 			{
 			    try
 			    {
-					alviVia.No val = (alviVia.No)(obj.As());
+					alviVia.No val = obj.As();
 					return (val == null) ? null : new Certificate(val);
 				}
 				catch(alviVia.Jqo e)
@@ -1694,7 +1694,7 @@ namespace nsoftware.async.IPWorksEDI {
 			{
 			    try
 			    {
-					alviVia.No val = (alviVia.No)(obj.Ab());
+					alviVia.No val = obj.Ab();
 					return (val == null) ? null : new Certificate(val);
 				}
 				catch(alviVia.Jqo e)
@@ -1764,7 +1764,7 @@ namespace nsoftware.async.IPWorksEDI {
 			    {
 					// Read through the alviVia.Md view of obj and set through cv, which the
 					// constructor sets to 60.
-					return ((alviVia.Md)(obj)).k();
+					return obj.k();
 				}
 				catch(alviVia.Jqo e)
 				{
@@ -1903,7 +1903,7 @@ namespace nsoftware.async.IPWorksEDI {
                 if(!disposed)
                 { await ConnectGuard.WaitAsync(cancellationToken); connectGuardTaken = true; }
 
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				// Runs while holding only ConnectGuard. A Connect can run at the same time as a
 				// Retrieve or another method, since those use their own guards.
 				await obj.AA();
@@ -1915,7 +1915,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
             finally
             {
-                ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
+                obj.n(new System.Threading.CancellationToken());
                 if(!disposed && connectGuardTaken)
                     ConnectGuard.Release();
             }
@@ -1943,7 +1943,7 @@ namespace nsoftware.async.IPWorksEDI {
                 if(!disposed)
                 { await DeleteGuard.WaitAsync(cancellationToken); deleteGuardTaken = true; }
 
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
 				// Acts on the message picked by MessageNumber.
 				await obj.F();
 			}
@@ -1954,7 +1954,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
             finally
             {
-                ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
+                obj.n(new System.Threading.CancellationToken());
                 if(!disposed && deleteGuardTaken)
                     DeleteGuard.Release();
             }
@@ -1982,7 +1982,7 @@ namespace nsoftware.async.IPWorksEDI {
                 if(!disposed)
                 { await DisconnectGuard.WaitAsync(cancellationToken); disconnectGuardTaken = true; }
 
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
 				await obj.AW();
 			}
 			catch(alviVia.Jqo e)
@@ -1992,7 +1992,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
             finally
             {
-                ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
+                obj.n(new System.Threading.CancellationToken());
                 if(!disposed && disconnectGuardTaken)
                     DisconnectGuard.Release();
             }
@@ -2020,7 +2020,7 @@ namespace nsoftware.async.IPWorksEDI {
                 if(!disposed)
                 { await DoEventsGuard.WaitAsync(cancellationToken); doEventsGuardTaken = true; }
 
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
 				await obj.m();
 			}
 			catch(alviVia.Jqo e)
@@ -2030,7 +2030,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
             finally
             {
-                ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
+                obj.n(new System.Threading.CancellationToken());
                 if(!disposed && doEventsGuardTaken)
                     DoEventsGuard.Release();
             }
@@ -2058,7 +2058,7 @@ namespace nsoftware.async.IPWorksEDI {
                 if(!disposed)
                 { await InterruptGuard.WaitAsync(cancellationToken); interruptGuardTaken = true; }
 
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
 				// Holds only InterruptGuard, so it can run while another method is still in
 				// progress.
 				await obj.bv();
@@ -2070,7 +2070,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
             finally
             {
-                ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
+                obj.n(new System.Threading.CancellationToken());
                 if(!disposed && interruptGuardTaken)
                     InterruptGuard.Release();
             }
@@ -2098,7 +2098,7 @@ namespace nsoftware.async.IPWorksEDI {
                 if(!disposed)
                 { await ListMessageSizesGuard.WaitAsync(cancellationToken); listMessageSizesGuardTaken = true; }
 
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
 				// OnMessageList fires for each message, once per message, during this await.
 				await obj.n();
 			}
@@ -2109,7 +2109,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
             finally
             {
-                ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
+                obj.n(new System.Threading.CancellationToken());
                 if(!disposed && listMessageSizesGuardTaken)
                     ListMessageSizesGuard.Release();
             }
@@ -2137,7 +2137,7 @@ namespace nsoftware.async.IPWorksEDI {
                 if(!disposed)
                 { await ListMessageUIDsGuard.WaitAsync(cancellationToken); listMessageUIDsGuardTaken = true; }
 
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
 				// Also reports through OnMessageList.
 				await obj.u();
 			}
@@ -2148,7 +2148,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
             finally
             {
-                ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
+                obj.n(new System.Threading.CancellationToken());
                 if(!disposed && listMessageUIDsGuardTaken)
                     ListMessageUIDsGuard.Release();
             }
@@ -2176,7 +2176,7 @@ namespace nsoftware.async.IPWorksEDI {
                 if(!disposed)
                 { await LocalizeDateGuard.WaitAsync(cancellationToken); localizeDateGuardTaken = true; }
 
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
 				// Goes through the same guard and cancellation pattern even though no server call
 				// is implied by its signature.
 				string retVal = await obj.Kv(dateTime);
@@ -2189,7 +2189,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
             finally
             {
-                ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
+                obj.n(new System.Threading.CancellationToken());
                 if(!disposed && localizeDateGuardTaken)
                     LocalizeDateGuard.Release();
             }
@@ -2217,7 +2217,7 @@ namespace nsoftware.async.IPWorksEDI {
                 if(!disposed)
                 { await QueryMessageSizeGuard.WaitAsync(cancellationToken); queryMessageSizeGuardTaken = true; }
 
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
 				// Measures the message picked by MessageNumber.
 				long retVal = await obj.R();
 				return retVal;
@@ -2229,7 +2229,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
             finally
             {
-                ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
+                obj.n(new System.Threading.CancellationToken());
                 if(!disposed && queryMessageSizeGuardTaken)
                     QueryMessageSizeGuard.Release();
             }
@@ -2257,7 +2257,7 @@ namespace nsoftware.async.IPWorksEDI {
                 if(!disposed)
                 { await QueryMessageUIDGuard.WaitAsync(cancellationToken); queryMessageUIDGuardTaken = true; }
 
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
 				string retVal = await obj.t();
 				return retVal;
 			}
@@ -2268,7 +2268,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
             finally
             {
-                ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
+                obj.n(new System.Threading.CancellationToken());
                 if(!disposed && queryMessageUIDGuardTaken)
                     QueryMessageUIDGuard.Release();
             }
@@ -2296,7 +2296,7 @@ namespace nsoftware.async.IPWorksEDI {
                 if(!disposed)
                 { await QueryTotalSizeGuard.WaitAsync(cancellationToken); queryTotalSizeGuardTaken = true; }
 
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
 				long retVal = await obj.L();
 				return retVal;
 			}
@@ -2307,7 +2307,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
             finally
             {
-                ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
+                obj.n(new System.Threading.CancellationToken());
                 if(!disposed && queryTotalSizeGuardTaken)
                     QueryTotalSizeGuard.Release();
             }
@@ -2335,7 +2335,7 @@ namespace nsoftware.async.IPWorksEDI {
                 if(!disposed)
                 { await ResetGuard.WaitAsync(cancellationToken); resetGuardTaken = true; }
 
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.U();
 			}
 			catch(alviVia.Jqo e)
@@ -2345,7 +2345,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
             finally
             {
-                ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
+                obj.n(new System.Threading.CancellationToken());
                 if(!disposed && resetGuardTaken)
                     ResetGuard.Release();
             }
@@ -2373,7 +2373,7 @@ namespace nsoftware.async.IPWorksEDI {
                 if(!disposed)
                 { await RetrieveGuard.WaitAsync(cancellationToken); retrieveGuardTaken = true; }
 
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
 				// Retrieves the message picked by MessageNumber. OnStartTransfer, OnTransfer and
 				// OnEndTransfer fire during this await.
 				await obj.i();
@@ -2385,7 +2385,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
             finally
             {
-                ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
+                obj.n(new System.Threading.CancellationToken());
                 if(!disposed && retrieveGuardTaken)
                     RetrieveGuard.Release();
             }
@@ -2413,7 +2413,7 @@ namespace nsoftware.async.IPWorksEDI {
                 if(!disposed)
                 { await RetrieveHeadersGuard.WaitAsync(cancellationToken); retrieveHeadersGuardTaken = true; }
 
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
 				// OnHeader fires for each header during this await.
 				await obj.M();
 			}
@@ -2424,7 +2424,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
             finally
             {
-                ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
+                obj.n(new System.Threading.CancellationToken());
                 if(!disposed && retrieveHeadersGuardTaken)
                     RetrieveHeadersGuard.Release();
             }
@@ -2452,7 +2452,7 @@ namespace nsoftware.async.IPWorksEDI {
                 if(!disposed)
                 { await SendCommandGuard.WaitAsync(cancellationToken); sendCommandGuardTaken = true; }
 
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
 				// Passes the text to obj as is; the reply can be read afterwards from LastReply.
 				await obj.Kd(command);
 			}
@@ -2463,7 +2463,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
             finally
             {
-                ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
+                obj.n(new System.Threading.CancellationToken());
                 if(!disposed && sendCommandGuardTaken)
                     SendCommandGuard.Release();
             }
@@ -2491,7 +2491,7 @@ namespace nsoftware.async.IPWorksEDI {
                 if(!disposed)
                 { await SetMessageStreamGuard.WaitAsync(cancellationToken); setMessageStreamGuardTaken = true; }
 
-                ((alviVia.JY)obj).n(cancellationToken);
+                obj.n(cancellationToken);
 				// A direct cast: a stream that is not an alviVia.JaJ throws InvalidCastException.
 				// That exception is not caught by the Jqo handler below, so it reaches the caller
 				// unwrapped.
@@ -2506,7 +2506,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
             finally
             {
-                ((alviVia.JY)obj).n(new System.Threading.CancellationToken());
+                obj.n(new System.Threading.CancellationToken());
                 if(!disposed && setMessageStreamGuardTaken)
                     SetMessageStreamGuard.Release();
             }

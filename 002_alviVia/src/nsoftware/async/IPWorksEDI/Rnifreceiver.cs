@@ -268,7 +268,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 	public void FireError(int errorCode, string description) {
 		if (OnError != null) {
 			RnifreceiverErrorEventArgs e = new RnifreceiverErrorEventArgs();
-			e.Charset = ((JY)obj).j();
+			e.Charset = obj.j();
 			
 			e._ErrorCode = errorCode;
 			e._Description = description;
@@ -1261,7 +1261,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 	public string Request {
 		get {
 			try {
-				return alviVia.Joz.Y(obj.Ns(), ((JY)obj).j());
+				return alviVia.Joz.Y(obj.Ns(), obj.j());
 			}
 			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
@@ -1269,7 +1269,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 		}
 		set {
 			try {
-				obj.OE(alviVia.Joz.j(value, ((JY)obj).j()));
+				obj.OE(alviVia.Joz.j(value, obj.j()));
 			}
 			catch(alviVia.Jqo e) {
 				throw new IPWorksEDIRnifreceiverException(e);
@@ -1702,7 +1702,7 @@ public async Task ParseHeaders(CancellationToken cancellationToken) {
 	bool parseHeadersAcquired = false;
 	try {
 		if (!disposed) { await ParseHeadersGuard.WaitAsync(cancellationToken); parseHeadersAcquired = true; }
-		((JY)obj).n(cancellationToken);
+		obj.n(cancellationToken);
 		 await obj.NA();
 	} 
 	catch (Jqo e) {
@@ -1711,7 +1711,7 @@ public async Task ParseHeaders(CancellationToken cancellationToken) {
 		throw new IPWorksEDIRnifreceiverException(jqee);
 	}
 	finally {
-	((JY)obj).n(System.Threading.CancellationToken.None);
+	obj.n(System.Threading.CancellationToken.None);
 		if (!disposed && parseHeadersAcquired) ParseHeadersGuard.Release();
 	}
 }
@@ -1726,7 +1726,7 @@ public async Task ParseRequest(CancellationToken cancellationToken) {
 	bool parseRequestAcquired = false;
 	try {
 		if (!disposed) { await ParseRequestGuard.WaitAsync(cancellationToken); parseRequestAcquired = true; }
-		((JY)obj).n(cancellationToken);
+		obj.n(cancellationToken);
 		 await obj.NW();
 	} 
 	catch (Jqo e) {
@@ -1735,7 +1735,7 @@ public async Task ParseRequest(CancellationToken cancellationToken) {
 		throw new IPWorksEDIRnifreceiverException(jqee);
 	}
 	finally {
-	((JY)obj).n(System.Threading.CancellationToken.None);
+	obj.n(System.Threading.CancellationToken.None);
 		if (!disposed && parseRequestAcquired) ParseRequestGuard.Release();
 	}
 }
@@ -1750,7 +1750,7 @@ public async Task ReadRequest(CancellationToken cancellationToken) {
 	bool readRequestAcquired = false;
 	try {
 		if (!disposed) { await ReadRequestGuard.WaitAsync(cancellationToken); readRequestAcquired = true; }
-		((JY)obj).n(cancellationToken);
+		obj.n(cancellationToken);
 		 await obj.NQ();
 	} 
 	catch (Jqo e) {
@@ -1759,7 +1759,7 @@ public async Task ReadRequest(CancellationToken cancellationToken) {
 		throw new IPWorksEDIRnifreceiverException(jqee);
 	}
 	finally {
-	((JY)obj).n(System.Threading.CancellationToken.None);
+	obj.n(System.Threading.CancellationToken.None);
 		if (!disposed && readRequestAcquired) ReadRequestGuard.Release();
 	}
 }
@@ -1774,7 +1774,7 @@ public async Task<string> RequestHeader(string header, CancellationToken cancell
 	bool requestHeaderAcquired = false;
 	try {
 		if (!disposed) { await RequestHeaderGuard.WaitAsync(cancellationToken); requestHeaderAcquired = true; }
-		((JY)obj).n(cancellationToken);
+		obj.n(cancellationToken);
       return await obj.Oc(header);
 	} 
 	catch (Jqo e) {
@@ -1783,7 +1783,7 @@ public async Task<string> RequestHeader(string header, CancellationToken cancell
 		throw new IPWorksEDIRnifreceiverException(jqee);
 	}
 	finally {
-	((JY)obj).n(System.Threading.CancellationToken.None);
+	obj.n(System.Threading.CancellationToken.None);
 		if (!disposed && requestHeaderAcquired) RequestHeaderGuard.Release();
 	}
 }
@@ -1798,7 +1798,7 @@ public async Task Reset(CancellationToken cancellationToken) {
 	bool resetAcquired = false;
 	try {
 		if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); resetAcquired = true; }
-		((JY)obj).n(cancellationToken);
+		obj.n(cancellationToken);
 		 await obj.NK();
 	} 
 	catch (Jqo e) {
@@ -1807,7 +1807,7 @@ public async Task Reset(CancellationToken cancellationToken) {
 		throw new IPWorksEDIRnifreceiverException(jqee);
 	}
 	finally {
-	((JY)obj).n(System.Threading.CancellationToken.None);
+	obj.n(System.Threading.CancellationToken.None);
 		if (!disposed && resetAcquired) ResetGuard.Release();
 	}
 }
@@ -1822,7 +1822,7 @@ public async Task SendResponse(CancellationToken cancellationToken) {
 	bool sendResponseAcquired = false;
 	try {
 		if (!disposed) { await SendResponseGuard.WaitAsync(cancellationToken); sendResponseAcquired = true; }
-		((JY)obj).n(cancellationToken);
+		obj.n(cancellationToken);
 		 await obj.NI();
 	} 
 	catch (Jqo e) {
@@ -1831,7 +1831,7 @@ public async Task SendResponse(CancellationToken cancellationToken) {
 		throw new IPWorksEDIRnifreceiverException(jqee);
 	}
 	finally {
-	((JY)obj).n(System.Threading.CancellationToken.None);
+	obj.n(System.Threading.CancellationToken.None);
 		if (!disposed && sendResponseAcquired) SendResponseGuard.Release();
 	}
 }
@@ -1846,7 +1846,7 @@ public async Task SetAttachmentOutputStream(int index, System.IO.Stream stream, 
 	bool setAttachmentOutputStreamAcquired = false;
 	try {
 		if (!disposed) { await SetAttachmentOutputStreamGuard.WaitAsync(cancellationToken); setAttachmentOutputStreamAcquired = true; }
-		((JY)obj).n(cancellationToken);
+		obj.n(cancellationToken);
 		 await obj.g(index, (JaJ)stream);
 	} 
 	catch (Jqo e) {
@@ -1855,7 +1855,7 @@ public async Task SetAttachmentOutputStream(int index, System.IO.Stream stream, 
 		throw new IPWorksEDIRnifreceiverException(jqee);
 	}
 	finally {
-	((JY)obj).n(System.Threading.CancellationToken.None);
+	obj.n(System.Threading.CancellationToken.None);
 		if (!disposed && setAttachmentOutputStreamAcquired) SetAttachmentOutputStreamGuard.Release();
 	}
 }
@@ -1870,7 +1870,7 @@ public async Task SetRequestStream(System.IO.Stream inputStream, CancellationTok
 	bool setRequestStreamAcquired = false;
 	try {
 		if (!disposed) { await SetRequestStreamGuard.WaitAsync(cancellationToken); setRequestStreamAcquired = true; }
-		((JY)obj).n(cancellationToken);
+		obj.n(cancellationToken);
 		 await obj.Oj((JaJ)inputStream);
 	} 
 	catch (Jqo e) {
@@ -1879,7 +1879,7 @@ public async Task SetRequestStream(System.IO.Stream inputStream, CancellationTok
 		throw new IPWorksEDIRnifreceiverException(jqee);
 	}
 	finally {
-	((JY)obj).n(System.Threading.CancellationToken.None);
+	obj.n(System.Threading.CancellationToken.None);
 		if (!disposed && setRequestStreamAcquired) SetRequestStreamGuard.Release();
 	}
 }

@@ -2163,7 +2163,7 @@ alviVia.No ret =  obj.Ab();
 			{
 				try
 				{
-					return ((Md)obj).k();
+					return obj.k();
 				}
 				catch(alviVia.Jqo e)
 				{
@@ -2294,7 +2294,7 @@ alviVia.No ret =  obj.Ab();
 					await ConnectGuard.WaitAsync(cancellationToken);
 					connectHeld = true;
 				}
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.AA(); 
 			}
 			catch(alviVia.Jqo e)
@@ -2304,7 +2304,7 @@ alviVia.No ret =  obj.Ab();
 			}
 			finally
 			{
-				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && connectHeld) 
 				ConnectGuard.Release();
 			}
@@ -2326,7 +2326,7 @@ alviVia.No ret =  obj.Ab();
 					await DisconnectGuard.WaitAsync(cancellationToken);
 					disconnectHeld = true;
 				}
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.AW(); 
 			}
 			catch(alviVia.Jqo e)
@@ -2336,7 +2336,7 @@ alviVia.No ret =  obj.Ab();
 			}
 			finally
 			{
-				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && disconnectHeld) 
 				DisconnectGuard.Release();
 			}
@@ -2359,7 +2359,7 @@ alviVia.No ret =  obj.Ab();
 					await DoEventsGuard.WaitAsync(cancellationToken);
 					doEventsHeld = true;
 				}
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.m(); 
 			}
 			catch(alviVia.Jqo e)
@@ -2369,7 +2369,7 @@ alviVia.No ret =  obj.Ab();
 			}
 			finally
 			{
-				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && doEventsHeld) 
 				DoEventsGuard.Release();
 			}
@@ -2405,7 +2405,7 @@ alviVia.No ret =  obj.Ab();
 					await ExpandGuard.WaitAsync(cancellationToken);
 					expandHeld = true;
 				}
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.a(emailAddress); 
 			}
 			catch(alviVia.Jqo e)
@@ -2415,7 +2415,7 @@ alviVia.No ret =  obj.Ab();
 			}
 			finally
 			{
-				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && expandHeld) 
 				ExpandGuard.Release();
 			}
@@ -2449,7 +2449,7 @@ alviVia.No ret =  obj.Ab();
 					await InterruptGuard.WaitAsync(cancellationToken);
 					interruptHeld = true;
 				}
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				// Interrupt has its own guard, so it can run while another method holds a
 				// different guard, which is what allows it to stop that method.
 				await obj.bv(); 
@@ -2461,7 +2461,7 @@ alviVia.No ret =  obj.Ab();
 			}
 			finally
 			{
-				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && interruptHeld) 
 				InterruptGuard.Release();
 			}
@@ -2499,7 +2499,7 @@ alviVia.No ret =  obj.Ab();
 					await ProcessQueueGuard.WaitAsync(cancellationToken);
 					processQueueHeld = true;
 				}
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.o(queueDir); 
 			}
 			catch(alviVia.Jqo e)
@@ -2509,7 +2509,7 @@ alviVia.No ret =  obj.Ab();
 			}
 			finally
 			{
-				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && processQueueHeld) 
 				ProcessQueueGuard.Release();
 			}
@@ -2546,7 +2546,7 @@ alviVia.No ret =  obj.Ab();
 					await QueueGuard.WaitAsync(cancellationToken);
 					queueHeld = true;
 				}
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				// This is the generated file name. ProcessQueue later reads files from the same
 				// directory.
 				filenameGenerated = await obj.w(queueDir); 
@@ -2558,7 +2558,7 @@ alviVia.No ret =  obj.Ab();
 			}
 			finally
 			{
-				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && queueHeld) 
 				QueueGuard.Release();
 			}
@@ -2595,7 +2595,7 @@ alviVia.No ret =  obj.Ab();
 					await ResetGuard.WaitAsync(cancellationToken);
 					resetHeld = true;
 				}
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.U(); 
 			}
 			catch(alviVia.Jqo e)
@@ -2605,7 +2605,7 @@ alviVia.No ret =  obj.Ab();
 			}
 			finally
 			{
-				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && resetHeld) 
 				ResetGuard.Release();
 			}
@@ -2639,7 +2639,7 @@ alviVia.No ret =  obj.Ab();
 					await ResetHeadersGuard.WaitAsync(cancellationToken);
 					resetHeadersHeld = true;
 				}
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.D(); 
 			}
 			catch(alviVia.Jqo e)
@@ -2649,7 +2649,7 @@ alviVia.No ret =  obj.Ab();
 			}
 			finally
 			{
-				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && resetHeadersHeld) 
 				ResetHeadersGuard.Release();
 			}
@@ -2683,7 +2683,7 @@ alviVia.No ret =  obj.Ab();
 					await SendGuard.WaitAsync(cancellationToken);
 					sendHeld = true;
 				}
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.KI(); 
 			}
 			catch(alviVia.Jqo e)
@@ -2693,7 +2693,7 @@ alviVia.No ret =  obj.Ab();
 			}
 			finally
 			{
-				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && sendHeld) 
 				SendGuard.Release();
 			}
@@ -2729,7 +2729,7 @@ alviVia.No ret =  obj.Ab();
 					await SendCommandGuard.WaitAsync(cancellationToken);
 					sendCommandHeld = true;
 				}
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.B(command); 
 			}
 			catch(alviVia.Jqo e)
@@ -2739,7 +2739,7 @@ alviVia.No ret =  obj.Ab();
 			}
 			finally
 			{
-				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && sendCommandHeld) 
 				SendCommandGuard.Release();
 			}
@@ -2773,7 +2773,7 @@ alviVia.No ret =  obj.Ab();
 					await SendToTerminalAndEmailGuard.WaitAsync(cancellationToken);
 					sendToTerminalAndEmailHeld = true;
 				}
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.H(); 
 			}
 			catch(alviVia.Jqo e)
@@ -2783,7 +2783,7 @@ alviVia.No ret =  obj.Ab();
 			}
 			finally
 			{
-				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && sendToTerminalAndEmailHeld) 
 				SendToTerminalAndEmailGuard.Release();
 			}
@@ -2817,7 +2817,7 @@ alviVia.No ret =  obj.Ab();
 					await SendToTerminalOnlyGuard.WaitAsync(cancellationToken);
 					sendToTerminalOnlyHeld = true;
 				}
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.i(); 
 			}
 			catch(alviVia.Jqo e)
@@ -2827,7 +2827,7 @@ alviVia.No ret =  obj.Ab();
 			}
 			finally
 			{
-				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && sendToTerminalOnlyHeld) 
 				SendToTerminalOnlyGuard.Release();
 			}
@@ -2861,7 +2861,7 @@ alviVia.No ret =  obj.Ab();
 					await SendToTerminalOrEmailGuard.WaitAsync(cancellationToken);
 					sendToTerminalOrEmailHeld = true;
 				}
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.g(); 
 			}
 			catch(alviVia.Jqo e)
@@ -2871,7 +2871,7 @@ alviVia.No ret =  obj.Ab();
 			}
 			finally
 			{
-				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && sendToTerminalOrEmailHeld) 
 				SendToTerminalOrEmailGuard.Release();
 			}
@@ -2909,7 +2909,7 @@ alviVia.No ret =  obj.Ab();
 					await SetMessageStreamGuard.WaitAsync(cancellationToken);
 					setMessageStreamHeld = true;
 				}
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				// This is a direct cast, not a conversion. A Stream that is not of the expected
 				// type throws InvalidCastException, which is not a Jqo, so it passes through
 				// unwrapped.
@@ -2922,7 +2922,7 @@ alviVia.No ret =  obj.Ab();
 			}
 			finally
 			{
-				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && setMessageStreamHeld) 
 				SetMessageStreamGuard.Release();
 			}
@@ -2958,7 +2958,7 @@ alviVia.No ret =  obj.Ab();
 					await VerifyGuard.WaitAsync(cancellationToken);
 					verifyHeld = true;
 				}
-				((alviVia.JY)obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.n(emailAddress); 
 			}
 			catch(alviVia.Jqo e)
@@ -2968,7 +2968,7 @@ alviVia.No ret =  obj.Ab();
 			}
 			finally
 			{
-				((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && verifyHeld) 
 				VerifyGuard.Release();
 			}

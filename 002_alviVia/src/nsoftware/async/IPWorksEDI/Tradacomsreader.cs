@@ -951,7 +951,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
         // Different methods are not serialized against each other. After Dispose the guard is
         // neither taken nor released, because the semaphores are disposed by then.
         if (!disposed) { await CompileSchemaGuard.WaitAsync(cancellationToken); compileSchemaHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.P(xsdSchema, binSchema);
       }
       catch(alviVia.Jqo ex) {
@@ -959,7 +959,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
         throw new IPWorksEDITradacomsreaderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         // Released only when not disposed, to match the conditional wait above.
         if (!disposed && compileSchemaHeld) CompileSchemaGuard.Release();
       }
@@ -1024,7 +1024,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       bool displaySchemaInfoHeld = false;
       try {
         if (!disposed) { await DisplaySchemaInfoGuard.WaitAsync(cancellationToken); displaySchemaInfoHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         return await obj.L();
       }
       catch(alviVia.Jqo ex) {
@@ -1032,7 +1032,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
         throw new IPWorksEDITradacomsreaderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && displaySchemaInfoHeld) DisplaySchemaInfoGuard.Release();
       }
     }
@@ -1049,7 +1049,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       bool displayXMLInfoHeld = false;
       try {
         if (!disposed) { await DisplayXMLInfoGuard.WaitAsync(cancellationToken); displayXMLInfoHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         return await obj.BP();
       }
       catch(alviVia.Jqo ex) {
@@ -1057,7 +1057,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
         throw new IPWorksEDITradacomsreaderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && displayXMLInfoHeld) DisplayXMLInfoGuard.Release();
       }
     }
@@ -1074,7 +1074,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       bool flushHeld = false;
       try {
         if (!disposed) { await FlushGuard.WaitAsync(cancellationToken); flushHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.Bc();
       }
       catch(alviVia.Jqo ex) {
@@ -1082,7 +1082,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
         throw new IPWorksEDITradacomsreaderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && flushHeld) FlushGuard.Release();
       }
 
@@ -1100,7 +1100,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       bool generateAckHeld = false;
       try {
         if (!disposed) { await GenerateAckGuard.WaitAsync(cancellationToken); generateAckHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         return await obj.BK();
       }
       catch(alviVia.Jqo ex) {
@@ -1108,7 +1108,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
         throw new IPWorksEDITradacomsreaderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && generateAckHeld) GenerateAckGuard.Release();
       }
     }
@@ -1125,7 +1125,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       bool hasXPathHeld = false;
       try {
         if (!disposed) { await HasXPathGuard.WaitAsync(cancellationToken); hasXPathHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         return await obj.H(XPath);
       }
       catch(alviVia.Jqo ex) {
@@ -1133,7 +1133,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
         throw new IPWorksEDITradacomsreaderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && hasXPathHeld) HasXPathGuard.Release();
       }
     }
@@ -1150,7 +1150,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       bool loadSchemaHeld = false;
       try {
         if (!disposed) { await LoadSchemaGuard.WaitAsync(cancellationToken); loadSchemaHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.If(fileName);
       }
       catch(alviVia.Jqo ex) {
@@ -1158,7 +1158,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
         throw new IPWorksEDITradacomsreaderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && loadSchemaHeld) LoadSchemaGuard.Release();
       }
 
@@ -1176,7 +1176,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       bool loadSchemaStreamHeld = false;
       try {
         if (!disposed) { await LoadSchemaStreamGuard.WaitAsync(cancellationToken); loadSchemaStreamHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         // The stream is cast to alviVia.JaJ. A stream that does not convert throws
         // InvalidCastException, which is not wrapped in IPWorksEDITradacomsreaderException.
         await obj.IJ((alviVia.JaJ)schemaStream);
@@ -1186,7 +1186,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
         throw new IPWorksEDITradacomsreaderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && loadSchemaStreamHeld) LoadSchemaStreamGuard.Release();
       }
 
@@ -1208,7 +1208,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       bool parseHeld = false;
       try {
         if (!disposed) { await ParseGuard.WaitAsync(cancellationToken); parseHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.Bm();
       }
       catch(alviVia.Jqo ex) {
@@ -1216,7 +1216,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
         throw new IPWorksEDITradacomsreaderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && parseHeld) ParseGuard.Release();
       }
 
@@ -1237,7 +1237,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       bool resetHeld = false;
       try {
         if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); resetHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.Bd();
       }
       catch(alviVia.Jqo ex) {
@@ -1245,7 +1245,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
         throw new IPWorksEDITradacomsreaderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && resetHeld) ResetGuard.Release();
       }
 
@@ -1263,7 +1263,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       bool setInputStreamHeld = false;
       try {
         if (!disposed) { await SetInputStreamGuard.WaitAsync(cancellationToken); setInputStreamHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         // The same cast applies here: only streams convertible to alviVia.JaJ are accepted.
         await obj.M((alviVia.JaJ)inputStream);
       }
@@ -1272,7 +1272,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
         throw new IPWorksEDITradacomsreaderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && setInputStreamHeld) SetInputStreamGuard.Release();
       }
 
@@ -1290,7 +1290,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
       bool tryXPathHeld = false;
       try {
         if (!disposed) { await TryXPathGuard.WaitAsync(cancellationToken); tryXPathHeld = true; }
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         return await obj.V(xpath);
       }
       catch(alviVia.Jqo ex) {
@@ -1298,7 +1298,7 @@ public class Tradacomsreader : System.ComponentModel.Component, alviVia.JgS, alv
         throw new IPWorksEDITradacomsreaderException(ex);
       }
       finally {
-        ((alviVia.JY)obj).n(CancellationToken.None);
+        obj.n(CancellationToken.None);
         if (!disposed && tryXPathHeld) TryXPathGuard.Release();
       }
     }

@@ -826,8 +826,8 @@ namespace nsoftware.async.IPWorksEDI {
 			bool compileSchemaHeld = false;
 			try {
 				if (!disposed) { await CompileSchemaGuard.WaitAsync(cancellationToken); compileSchemaHeld = true; }
-				((alviVia.JY) obj).n(cancellationToken);
-				await ((alviVia.Jed)obj).P(xsdSchema, binSchema);
+				obj.n(cancellationToken);
+				await obj.P(xsdSchema, binSchema);
 			}
 			catch (alviVia.Jqo ex)
 			{
@@ -836,7 +836,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw e;
 			}
 			finally {
-				((alviVia.JY) obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && compileSchemaHeld) CompileSchemaGuard.Release();
 			}
 		}
@@ -913,7 +913,7 @@ namespace nsoftware.async.IPWorksEDI {
 			bool displaySchemaInfoHeld = false;
 			try {
 				if (!disposed) { await DisplaySchemaInfoGuard.WaitAsync(cancellationToken); displaySchemaInfoHeld = true; }
-				((alviVia.JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				System.Threading.Tasks.Task<string> task = obj.L();
 				return (await task);
 			}
@@ -924,7 +924,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw e;
 			}
 			finally {
-				((alviVia.JY) obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && displaySchemaInfoHeld) DisplaySchemaInfoGuard.Release();
 			}
 		}
@@ -945,7 +945,7 @@ namespace nsoftware.async.IPWorksEDI {
 			bool displayXMLInfoHeld = false;
 			try {
 				if (!disposed) { await DisplayXMLInfoGuard.WaitAsync(cancellationToken); displayXMLInfoHeld = true; }
-				((alviVia.JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				System.Threading.Tasks.Task<string> task = obj.BP();
 				return (await task);
 			}
@@ -956,7 +956,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw e;
 			}
 			finally {
-				((alviVia.JY) obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && displayXMLInfoHeld) DisplayXMLInfoGuard.Release();
 			}
 		}
@@ -970,7 +970,7 @@ namespace nsoftware.async.IPWorksEDI {
 			bool flushHeld = false;
 			try {
 				if (!disposed) { await FlushGuard.WaitAsync(cancellationToken); flushHeld = true; }
-				((alviVia.JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.Bc();
 			}
 			catch (alviVia.Jqo ex)
@@ -980,7 +980,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw e;
 			}
 			finally {
-				((alviVia.JY) obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && flushHeld) FlushGuard.Release();
 			}
 		}
@@ -1000,7 +1000,7 @@ namespace nsoftware.async.IPWorksEDI {
 			bool loadSchemaHeld = false;
 			try {
 				if (!disposed) { await LoadSchemaGuard.WaitAsync(cancellationToken); loadSchemaHeld = true; }
-				((alviVia.JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.If(fileName);
 			}
 			catch (alviVia.Jqo ex)
@@ -1010,7 +1010,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw e;
 			}
 			finally {
-				((alviVia.JY) obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && loadSchemaHeld) LoadSchemaGuard.Release();
 			}
 		}
@@ -1030,7 +1030,7 @@ namespace nsoftware.async.IPWorksEDI {
 			bool loadSchemaStreamHeld = false;
 			try {
 				if (!disposed) { await LoadSchemaStreamGuard.WaitAsync(cancellationToken); loadSchemaStreamHeld = true; }
-				((alviVia.JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				// The cast requires the caller's stream to be of that type; any other Stream
 				// raises InvalidCastException here, which the catch below does not convert.
 				await obj.IJ((alviVia.JaJ)schemaStream);
@@ -1042,7 +1042,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw e;
 			}
 			finally {
-				((alviVia.JY) obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && loadSchemaStreamHeld) LoadSchemaStreamGuard.Release();
 			}
 		}
@@ -1065,7 +1065,7 @@ namespace nsoftware.async.IPWorksEDI {
 			bool resetHeld = false;
 			try {
 				if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); resetHeld = true; }
-				((alviVia.JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.Bd();
 			}
 			catch (alviVia.Jqo ex)
@@ -1075,7 +1075,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw e;
 			}
 			finally {
-				((alviVia.JY) obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && resetHeld) ResetGuard.Release();
 			}
 		}
@@ -1095,7 +1095,7 @@ namespace nsoftware.async.IPWorksEDI {
 			bool setInputStreamHeld = false;
 			try {
 				if (!disposed) { await SetInputStreamGuard.WaitAsync(cancellationToken); setInputStreamHeld = true; }
-				((alviVia.JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.M((alviVia.JaJ)inputStream);
 			}
 			catch (alviVia.Jqo ex)
@@ -1105,7 +1105,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw e;
 			}
 			finally {
-				((alviVia.JY) obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && setInputStreamHeld) SetInputStreamGuard.Release();
 			}
 		}
@@ -1130,7 +1130,7 @@ namespace nsoftware.async.IPWorksEDI {
 			bool validateHeld = false;
 			try {
 				if (!disposed) { await ValidateGuard.WaitAsync(cancellationToken); validateHeld = true; }
-				((alviVia.JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await obj.S();
 			}
 			catch (alviVia.Jqo ex)
@@ -1140,7 +1140,7 @@ namespace nsoftware.async.IPWorksEDI {
 				throw e;
 			}
 			finally {
-				((alviVia.JY) obj).n(System.Threading.CancellationToken.None);
+				obj.n(System.Threading.CancellationToken.None);
 				if (!disposed && validateHeld) ValidateGuard.Release();
 			}
 		}

@@ -250,7 +250,7 @@ namespace nsoftware.async.IPWorksEDI {
                 System.EventHandler<TradacomswriterErrorEventArgs> handler2;
                 do
                 {
-                    handler2 = (System.EventHandler<TradacomswriterErrorEventArgs>)errorHandler;
+                    handler2 = errorHandler;
                     System.EventHandler<TradacomswriterErrorEventArgs> handler3 = (System.EventHandler<TradacomswriterErrorEventArgs>)System.Delegate.Combine(handler2, value);
                     handler = System.Threading.Interlocked.CompareExchange<System.EventHandler<TradacomswriterErrorEventArgs>>(ref errorHandler, handler3, handler2);
                 }
@@ -261,7 +261,7 @@ namespace nsoftware.async.IPWorksEDI {
                 System.EventHandler<TradacomswriterErrorEventArgs> handler2;
                 do
                 {
-                    handler2 = (System.EventHandler<TradacomswriterErrorEventArgs>)errorHandler;
+                    handler2 = errorHandler;
                     System.EventHandler<TradacomswriterErrorEventArgs> handler3 = (System.EventHandler<TradacomswriterErrorEventArgs>)System.Delegate.Remove(handler2, value);
                     handler = System.Threading.Interlocked.CompareExchange<System.EventHandler<TradacomswriterErrorEventArgs>>(ref errorHandler, handler3, handler2);
                 }
@@ -305,7 +305,7 @@ namespace nsoftware.async.IPWorksEDI {
                 System.EventHandler<TradacomswriterOutputEventArgs> handler2;
                 do
                 {
-                    handler2 = (System.EventHandler<TradacomswriterOutputEventArgs>)outputHandler;
+                    handler2 = outputHandler;
                     System.EventHandler<TradacomswriterOutputEventArgs> handler3 = (System.EventHandler<TradacomswriterOutputEventArgs>)System.Delegate.Combine(handler2, value);
                     handler = System.Threading.Interlocked.CompareExchange<System.EventHandler<TradacomswriterOutputEventArgs>>(ref outputHandler, handler3, handler2);
                 }
@@ -316,7 +316,7 @@ namespace nsoftware.async.IPWorksEDI {
                 System.EventHandler<TradacomswriterOutputEventArgs> handler2;
                 do
                 {
-                    handler2 = (System.EventHandler<TradacomswriterOutputEventArgs>)outputHandler;
+                    handler2 = outputHandler;
                     System.EventHandler<TradacomswriterOutputEventArgs> handler3 = (System.EventHandler<TradacomswriterOutputEventArgs>)System.Delegate.Remove(handler2, value);
                     handler = System.Threading.Interlocked.CompareExchange<System.EventHandler<TradacomswriterOutputEventArgs>>(ref outputHandler, handler3, handler2);
                 }
@@ -358,7 +358,7 @@ namespace nsoftware.async.IPWorksEDI {
                 System.EventHandler<TradacomswriterWarningEventArgs> handler2;
                 do
                 {
-                    handler2 = (System.EventHandler<TradacomswriterWarningEventArgs>)warningHandler;
+                    handler2 = warningHandler;
                     System.EventHandler<TradacomswriterWarningEventArgs> handler3 = (System.EventHandler<TradacomswriterWarningEventArgs>)System.Delegate.Combine(handler2, value);
                     handler = System.Threading.Interlocked.CompareExchange<System.EventHandler<TradacomswriterWarningEventArgs>>(ref warningHandler, handler3, handler2);
                 }
@@ -369,7 +369,7 @@ namespace nsoftware.async.IPWorksEDI {
                 System.EventHandler<TradacomswriterWarningEventArgs> handler2;
                 do
                 {
-                    handler2 = (System.EventHandler<TradacomswriterWarningEventArgs>)warningHandler;
+                    handler2 = warningHandler;
                     System.EventHandler<TradacomswriterWarningEventArgs> handler3 = (System.EventHandler<TradacomswriterWarningEventArgs>)System.Delegate.Remove(handler2, value);
                     handler = System.Threading.Interlocked.CompareExchange<System.EventHandler<TradacomswriterWarningEventArgs>>(ref warningHandler, handler3, handler2);
                 }
@@ -499,7 +499,7 @@ namespace nsoftware.async.IPWorksEDI {
                     get {
                         try
                         {
-                        return (byte[])obj.k();
+                        return obj.k();
                              
                         }
                         catch(alviVia.Jqo e)
@@ -519,7 +519,7 @@ namespace nsoftware.async.IPWorksEDI {
             try {
               // Decodes the same bytes that OutputDataB returns, using the component's current
               // character set.
-              return (string)((alviVia.Joz.Y((byte[])obj.k(), ((alviVia.JY)obj).j())));
+              return (alviVia.Joz.Y(obj.k(), ((alviVia.JY)obj).j()));
             }
             catch(alviVia.Jqo e) {
               throw new IPWorksEDITradacomswriterException(e);
@@ -537,7 +537,7 @@ namespace nsoftware.async.IPWorksEDI {
               try {
                 // The inner value is cast straight to the enum, so a number with no named member
                 // comes back as an unnamed enum value instead of failing.
-                return (TradacomswriterFileWriteModes)((int)obj.P());
+                return (TradacomswriterFileWriteModes)obj.P();
               }
               catch(alviVia.Jqo e) {
                 throw new IPWorksEDITradacomswriterException(e);
@@ -568,7 +568,7 @@ namespace nsoftware.async.IPWorksEDI {
           }
           set {
             try {
-              obj.H((string)(value));
+              obj.H(value);
             }
             catch(alviVia.Jqo e) {
               throw new IPWorksEDITradacomswriterException(e);
@@ -584,7 +584,7 @@ namespace nsoftware.async.IPWorksEDI {
         public TradacomswriterSchemaFormats SchemaFormat {
             get {
               try {
-                return (TradacomswriterSchemaFormats)((int)((alviVia.Jed)(obj)).j());
+                return (TradacomswriterSchemaFormats)((alviVia.Jed)(obj)).j();
               }
               catch(alviVia.Jqo e) {
                 throw new IPWorksEDITradacomswriterException(e);
@@ -608,7 +608,7 @@ namespace nsoftware.async.IPWorksEDI {
         public TradacomswriterSuffixes Suffix {
             get {
               try {
-                return (TradacomswriterSuffixes)((int)obj.a());
+                return (TradacomswriterSuffixes)obj.a();
               }
               catch(alviVia.Jqo e) {
                 throw new IPWorksEDITradacomswriterException(e);
@@ -651,7 +651,7 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.P(xsdSchema, binSchema);
                 } catch (alviVia.Jqo e) {
                   ex = e;
@@ -661,7 +661,7 @@ namespace nsoftware.async.IPWorksEDI {
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   // The guard is only released while the component is not disposed, because
                   // Dispose has already disposed every guard and Release on a disposed
                   // SemaphoreSlim throws.
@@ -730,14 +730,14 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.wU();
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) CreateFunctionalGroupFooterGuard.Release();
                 }
             }
@@ -756,14 +756,14 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.wx();
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) CreateInterchangeFooterGuard.Release();
                 }
             }
@@ -782,14 +782,14 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.wj();
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) CreateTransactionFooterGuard.Release();
                 }
             }
@@ -808,7 +808,7 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   string schemaData = await obj.L();
                   return schemaData;
                 } catch (alviVia.Jqo e) {
@@ -816,7 +816,7 @@ namespace nsoftware.async.IPWorksEDI {
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) DisplaySchemaInfoGuard.Release();
                 }
             }
@@ -835,14 +835,14 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.wC();
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) EndElementGuard.Release();
                 }
             }
@@ -861,14 +861,14 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.wO();
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) EndSegmentGuard.Release();
                 }
             }
@@ -887,14 +887,14 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.ww();
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) FlushGuard.Release();
                 }
             }
@@ -913,14 +913,14 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.If(fileName);
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) LoadSchemaGuard.Release();
                 }
             }
@@ -939,7 +939,7 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   // The stream is cast to an inner stream type; a stream that is not of that type
                   // fails with InvalidCastException, which is not wrapped as a component
                   // exception.
@@ -949,7 +949,7 @@ namespace nsoftware.async.IPWorksEDI {
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) LoadSchemaStreamGuard.Release();
                 }
             }
@@ -968,14 +968,14 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.wy();
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) RepeatElementGuard.Release();
                 }
             }
@@ -994,14 +994,14 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.z();
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) ResetGuard.Release();
                 }
             }
@@ -1020,7 +1020,7 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   // Same cast as LoadSchemaStream: a plain System.IO.Stream not of the inner type
                   // throws InvalidCastException outside the wrapped path.
                   await obj.vf((alviVia.JaJ)outputStream);
@@ -1029,7 +1029,7 @@ namespace nsoftware.async.IPWorksEDI {
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) SetOutputStreamGuard.Release();
                 }
             }
@@ -1048,14 +1048,14 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.wQ();
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) SkipComponentGuard.Release();
                 }
             }
@@ -1074,14 +1074,14 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.wR();
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) SkipElementGuard.Release();
                 }
             }
@@ -1100,14 +1100,14 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.wV();
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) StartElementGuard.Release();
                 }
             }
@@ -1126,14 +1126,14 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.wg();
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) StartFunctionalGroupHeaderGuard.Release();
                 }
             }
@@ -1152,14 +1152,14 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.vl(version);
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) StartInterchangeHeaderGuard.Release();
                 }
             }
@@ -1178,14 +1178,14 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.vn(segmentType);
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) StartSegmentGuard.Release();
                 }
             }
@@ -1204,14 +1204,14 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.vO(code);
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) StartTransactionHeaderGuard.Release();
                 }
             }
@@ -1230,14 +1230,14 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.vW(value);
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) WriteComponentStringGuard.Release();
                 }
             }
@@ -1256,14 +1256,14 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.vI(value);
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) WriteElementStringGuard.Release();
                 }
             }
@@ -1282,14 +1282,14 @@ namespace nsoftware.async.IPWorksEDI {
                 }
                 alviVia.Jqo ex = null;
                 try {
-                  ((alviVia.JY)this.obj).n(cancellationToken);
+                  this.obj.n(cancellationToken);
                   await obj.vU(value);
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);
                   throw new IPWorksEDITradacomswriterException(ex);
                 } finally {
-                  ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+                  this.obj.n(System.Threading.CancellationToken.None);
                   if (!disposed) WriteTransactionGuard.Release();
                 }
             }

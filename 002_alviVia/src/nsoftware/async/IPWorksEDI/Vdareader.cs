@@ -1135,7 +1135,7 @@ namespace nsoftware.async.IPWorksEDI
                         // The token is stored on the shared internal object rather than passed in.
                         // It must be set after the guard is held so it cannot overwrite the token
                         // of a running call to the same method.
-                        ((alviVia.JY)obj).n(cancellationToken);
+                        obj.n(cancellationToken);
                         await obj.P(xsdSchema, binSchema);
                     }
                     catch (alviVia.Jqo ex) {
@@ -1145,7 +1145,7 @@ namespace nsoftware.async.IPWorksEDI
                     finally {
                         // Reset to None in finally so a later call never inherits this call's
                         // token, including a token that has already been cancelled.
-                        ((alviVia.JY)obj).n(CancellationToken.None);
+                        obj.n(CancellationToken.None);
                         // Once disposed, the semaphore can no longer be used, so the release is
                         // skipped. The same check before WaitAsync means calls made after disposal
                         // run without the guard.
@@ -1217,7 +1217,7 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
                     try {
-                        ((alviVia.JY)obj).n(cancellationToken);
+                        obj.n(cancellationToken);
                         return await obj.L();
                     }
                     catch (alviVia.Jqo ex) {
@@ -1225,7 +1225,7 @@ namespace nsoftware.async.IPWorksEDI
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        ((alviVia.JY)obj).n(CancellationToken.None);
+                        obj.n(CancellationToken.None);
                         if (!disposed)
                             DisplaySchemaInfoGuard.Release();
                     }
@@ -1245,7 +1245,7 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await DisplayXMLInfoGuard.WaitAsync(cancellationToken);
                     try {
-                        ((alviVia.JY)obj).n(cancellationToken);
+                        obj.n(cancellationToken);
                         return await obj.BP();
                     }
                     catch (alviVia.Jqo ex) {
@@ -1253,7 +1253,7 @@ namespace nsoftware.async.IPWorksEDI
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        ((alviVia.JY)obj).n(CancellationToken.None);
+                        obj.n(CancellationToken.None);
                         if (!disposed)
                             DisplayXMLInfoGuard.Release();
                     }
@@ -1273,7 +1273,7 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await FlushGuard.WaitAsync(cancellationToken);
                     try {
-                        ((alviVia.JY)obj).n(cancellationToken);
+                        obj.n(cancellationToken);
                         await obj.Bc();
                     }
                     catch (alviVia.Jqo ex) {
@@ -1281,7 +1281,7 @@ namespace nsoftware.async.IPWorksEDI
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        ((alviVia.JY)obj).n(CancellationToken.None);
+                        obj.n(CancellationToken.None);
                         if (!disposed)
                             FlushGuard.Release();
                     }
@@ -1301,7 +1301,7 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await GenerateAckGuard.WaitAsync(cancellationToken);
                     try {
-                        ((alviVia.JY)obj).n(cancellationToken);
+                        obj.n(cancellationToken);
                         return await obj.BK();
                     }
                     catch (alviVia.Jqo ex) {
@@ -1309,7 +1309,7 @@ namespace nsoftware.async.IPWorksEDI
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        ((alviVia.JY)obj).n(CancellationToken.None);
+                        obj.n(CancellationToken.None);
                         if (!disposed)
                             GenerateAckGuard.Release();
                     }
@@ -1329,7 +1329,7 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await HasXPathGuard.WaitAsync(cancellationToken);
                     try {
-                        ((alviVia.JY)obj).n(cancellationToken);
+                        obj.n(cancellationToken);
                         return await obj.H(XPath);
                     }
                     catch (alviVia.Jqo ex) {
@@ -1337,7 +1337,7 @@ namespace nsoftware.async.IPWorksEDI
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        ((alviVia.JY)obj).n(CancellationToken.None);
+                        obj.n(CancellationToken.None);
                         if (!disposed)
                             HasXPathGuard.Release();
                     }
@@ -1357,7 +1357,7 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await LoadSchemaGuard.WaitAsync(cancellationToken);
                     try {
-                        ((alviVia.JY)obj).n(cancellationToken);
+                        obj.n(cancellationToken);
                         await obj.If(fileName);
                     }
                     catch (alviVia.Jqo ex) {
@@ -1365,7 +1365,7 @@ namespace nsoftware.async.IPWorksEDI
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        ((alviVia.JY)obj).n(CancellationToken.None);
+                        obj.n(CancellationToken.None);
                         if (!disposed)
                             LoadSchemaGuard.Release();
                     }
@@ -1385,7 +1385,7 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await LoadSchemaStreamGuard.WaitAsync(cancellationToken);
                     try {
-                        ((alviVia.JY)obj).n(cancellationToken);
+                        obj.n(cancellationToken);
                         // The stream must actually be an IPWorksEDIStream. Any other Stream fails
                         // this cast with InvalidCastException, which the catch does not wrap,
                         // though finally still releases the guard.
@@ -1396,7 +1396,7 @@ namespace nsoftware.async.IPWorksEDI
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        ((alviVia.JY)obj).n(CancellationToken.None);
+                        obj.n(CancellationToken.None);
                         if (!disposed)
                             LoadSchemaStreamGuard.Release();
                     }
@@ -1416,7 +1416,7 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await ParseGuard.WaitAsync(cancellationToken);
                     try {
-                        ((alviVia.JY)obj).n(cancellationToken);
+                        obj.n(cancellationToken);
                         // Parse shares no guard with Reset or SetInputStream, so those can run
                         // while a parse is in progress, each on the same internal object.
                         await obj.Bm();
@@ -1426,7 +1426,7 @@ namespace nsoftware.async.IPWorksEDI
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        ((alviVia.JY)obj).n(CancellationToken.None);
+                        obj.n(CancellationToken.None);
                         if (!disposed)
                             ParseGuard.Release();
                     }
@@ -1446,7 +1446,7 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await ResetGuard.WaitAsync(cancellationToken);
                     try {
-                        ((alviVia.JY)obj).n(cancellationToken);
+                        obj.n(cancellationToken);
                         // Reset has its own guard like every other method, so it does not wait for
                         // an in-progress Parse to finish.
                         await obj.Bd();
@@ -1456,7 +1456,7 @@ namespace nsoftware.async.IPWorksEDI
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        ((alviVia.JY)obj).n(CancellationToken.None);
+                        obj.n(CancellationToken.None);
                         if (!disposed)
                             ResetGuard.Release();
                     }
@@ -1476,7 +1476,7 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await SetInputStreamGuard.WaitAsync(cancellationToken);
                     try {
-                        ((alviVia.JY)obj).n(cancellationToken);
+                        obj.n(cancellationToken);
                         // Same cast rule as in LoadSchemaStream: a plain Stream fails with
                         // InvalidCastException, which passes through unwrapped.
                         await obj.M((alviVia.JaJ)inputStream);
@@ -1486,7 +1486,7 @@ namespace nsoftware.async.IPWorksEDI
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        ((alviVia.JY)obj).n(CancellationToken.None);
+                        obj.n(CancellationToken.None);
                         if (!disposed)
                             SetInputStreamGuard.Release();
                     }
@@ -1506,7 +1506,7 @@ namespace nsoftware.async.IPWorksEDI
                     if (!disposed)
                         await TryXPathGuard.WaitAsync(cancellationToken);
                     try {
-                        ((alviVia.JY)obj).n(cancellationToken);
+                        obj.n(cancellationToken);
                         return await obj.V(xpath);
                     }
                     catch (alviVia.Jqo ex) {
@@ -1514,7 +1514,7 @@ namespace nsoftware.async.IPWorksEDI
                         throw new IPWorksEDIVdareaderException(ex);
                     }
                     finally {
-                        ((alviVia.JY)obj).n(CancellationToken.None);
+                        obj.n(CancellationToken.None);
                         if (!disposed)
                             TryXPathGuard.Release();
                     }

@@ -1198,8 +1198,8 @@ private void CheckCancelException(Exception e) {
       if (!disposed) { await AddRenamingRuleGuard.WaitAsync(cancellationToken); addRenamingRuleHeld = true; }
       // The token is stored on the shared core rather than passed per call. The token-reset step
       // in finally keeps a later call from inheriting this call's token.
-      ((alviVia.JY)obj).n(cancellationToken);
-      await obj.ak((String) rule);
+      obj.n(cancellationToken);
+      await obj.ak(rule);
     }
     catch (alviVia.Jqo ex) {
       // Cancellation is rethrown as is; every other core error is wrapped.
@@ -1207,7 +1207,7 @@ private void CheckCancelException(Exception e) {
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      ((alviVia.JY)obj).n(CancellationToken.None);
+      obj.n(CancellationToken.None);
       if (!disposed && addRenamingRuleHeld) AddRenamingRuleGuard.Release();
     }
   }
@@ -1262,7 +1262,7 @@ private void CheckCancelException(Exception e) {
     bool displaySchemaInfoHeld = false;
     try {
       if (!disposed) { await DisplaySchemaInfoGuard.WaitAsync(cancellationToken); displaySchemaInfoHeld = true; }
-      ((alviVia.JY)obj).n(cancellationToken);
+      obj.n(cancellationToken);
       return await obj.L();
     }
     catch (alviVia.Jqo ex) {
@@ -1270,7 +1270,7 @@ private void CheckCancelException(Exception e) {
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      ((alviVia.JY)obj).n(CancellationToken.None);
+      obj.n(CancellationToken.None);
       if (!disposed && displaySchemaInfoHeld) DisplaySchemaInfoGuard.Release();
     }
   }
@@ -1284,15 +1284,15 @@ private void CheckCancelException(Exception e) {
     bool exportXMLSchemaHeld = false;
     try {
       if (!disposed) { await ExportXMLSchemaGuard.WaitAsync(cancellationToken); exportXMLSchemaHeld = true; }
-      ((alviVia.JY)obj).n(cancellationToken);
-      await obj.ap((String) schemaFile);
+      obj.n(cancellationToken);
+      await obj.ap(schemaFile);
     }
     catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      ((alviVia.JY)obj).n(CancellationToken.None);
+      obj.n(CancellationToken.None);
       if (!disposed && exportXMLSchemaHeld) ExportXMLSchemaGuard.Release();
     }
   }
@@ -1306,7 +1306,7 @@ private void CheckCancelException(Exception e) {
     bool generateAckHeld = false;
     try {
       if (!disposed) { await GenerateAckGuard.WaitAsync(cancellationToken); generateAckHeld = true; }
-      ((alviVia.JY)obj).n(cancellationToken);
+      obj.n(cancellationToken);
       return await obj.iF();
     }
     catch (alviVia.Jqo ex) {
@@ -1314,7 +1314,7 @@ private void CheckCancelException(Exception e) {
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      ((alviVia.JY)obj).n(CancellationToken.None);
+      obj.n(CancellationToken.None);
       if (!disposed && generateAckHeld) GenerateAckGuard.Release();
     }
   }
@@ -1328,15 +1328,15 @@ private void CheckCancelException(Exception e) {
     bool loadRenamingRulesHeld = false;
     try {
       if (!disposed) { await LoadRenamingRulesGuard.WaitAsync(cancellationToken); loadRenamingRulesHeld = true; }
-      ((alviVia.JY)obj).n(cancellationToken);
-      await obj.ar((String) ruleFile);
+      obj.n(cancellationToken);
+      await obj.ar(ruleFile);
     }
     catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      ((alviVia.JY)obj).n(CancellationToken.None);
+      obj.n(CancellationToken.None);
       if (!disposed && loadRenamingRulesHeld) LoadRenamingRulesGuard.Release();
     }
   }
@@ -1350,15 +1350,15 @@ private void CheckCancelException(Exception e) {
     bool loadSchemaHeld = false;
     try {
       if (!disposed) { await LoadSchemaGuard.WaitAsync(cancellationToken); loadSchemaHeld = true; }
-      ((alviVia.JY)obj).n(cancellationToken);
-      await obj.If((String) fileName);
+      obj.n(cancellationToken);
+      await obj.If(fileName);
     }
     catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      ((alviVia.JY)obj).n(CancellationToken.None);
+      obj.n(CancellationToken.None);
       if (!disposed && loadSchemaHeld) LoadSchemaGuard.Release();
     }
   }
@@ -1372,7 +1372,7 @@ private void CheckCancelException(Exception e) {
     bool loadSchemaStreamHeld = false;
     try {
       if (!disposed) { await LoadSchemaStreamGuard.WaitAsync(cancellationToken); loadSchemaStreamHeld = true; }
-      ((alviVia.JY)obj).n(cancellationToken);
+      obj.n(cancellationToken);
       await obj.IJ((alviVia.JaJ)schemaStream);
     }
     catch (alviVia.Jqo ex) {
@@ -1380,7 +1380,7 @@ private void CheckCancelException(Exception e) {
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      ((alviVia.JY)obj).n(CancellationToken.None);
+      obj.n(CancellationToken.None);
       if (!disposed && loadSchemaStreamHeld) LoadSchemaStreamGuard.Release();
     }
   }
@@ -1394,7 +1394,7 @@ private void CheckCancelException(Exception e) {
     bool resetHeld = false;
     try {
       if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); resetHeld = true; }
-      ((alviVia.JY)obj).n(cancellationToken);
+      obj.n(cancellationToken);
       await obj.ym();
     }
     catch (alviVia.Jqo ex) {
@@ -1402,7 +1402,7 @@ private void CheckCancelException(Exception e) {
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      ((alviVia.JY)obj).n(CancellationToken.None);
+      obj.n(CancellationToken.None);
       if (!disposed && resetHeld) ResetGuard.Release();
     }
   }
@@ -1416,15 +1416,15 @@ private void CheckCancelException(Exception e) {
     bool saveRenamingRulesHeld = false;
     try {
       if (!disposed) { await SaveRenamingRulesGuard.WaitAsync(cancellationToken); saveRenamingRulesHeld = true; }
-      ((alviVia.JY)obj).n(cancellationToken);
-      await obj.aJ((String) ruleFile);
+      obj.n(cancellationToken);
+      await obj.aJ(ruleFile);
     }
     catch (alviVia.Jqo ex) {
       CheckCancelException(ex);
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      ((alviVia.JY)obj).n(CancellationToken.None);
+      obj.n(CancellationToken.None);
       if (!disposed && saveRenamingRulesHeld) SaveRenamingRulesGuard.Release();
     }
   }
@@ -1438,7 +1438,7 @@ private void CheckCancelException(Exception e) {
     bool setInputStreamHeld = false;
     try {
       if (!disposed) { await SetInputStreamGuard.WaitAsync(cancellationToken); setInputStreamHeld = true; }
-      ((alviVia.JY)obj).n(cancellationToken);
+      obj.n(cancellationToken);
       await obj.ag((alviVia.JaJ)inputStream);
     }
     catch (alviVia.Jqo ex) {
@@ -1446,7 +1446,7 @@ private void CheckCancelException(Exception e) {
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      ((alviVia.JY)obj).n(CancellationToken.None);
+      obj.n(CancellationToken.None);
       if (!disposed && setInputStreamHeld) SetInputStreamGuard.Release();
     }
   }
@@ -1460,7 +1460,7 @@ private void CheckCancelException(Exception e) {
     bool setOutputStreamHeld = false;
     try {
       if (!disposed) { await SetOutputStreamGuard.WaitAsync(cancellationToken); setOutputStreamHeld = true; }
-      ((alviVia.JY)obj).n(cancellationToken);
+      obj.n(cancellationToken);
       await obj.ad((alviVia.JaJ)outputStream);
     }
     catch (alviVia.Jqo ex) {
@@ -1468,7 +1468,7 @@ private void CheckCancelException(Exception e) {
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      ((alviVia.JY)obj).n(CancellationToken.None);
+      obj.n(CancellationToken.None);
       if (!disposed && setOutputStreamHeld) SetOutputStreamGuard.Release();
     }
   }
@@ -1486,7 +1486,7 @@ private void CheckCancelException(Exception e) {
     bool translateHeld = false;
     try {
       if (!disposed) { await TranslateGuard.WaitAsync(cancellationToken); translateHeld = true; }
-      ((alviVia.JY)obj).n(cancellationToken);
+      obj.n(cancellationToken);
       await obj.ic();
     }
     catch (alviVia.Jqo ex) {
@@ -1494,7 +1494,7 @@ private void CheckCancelException(Exception e) {
       throw new IPWorksEDIVdatranslatorException(ex); 
     }
     finally {
-      ((alviVia.JY)obj).n(CancellationToken.None);
+      obj.n(CancellationToken.None);
       if (!disposed && translateHeld) TranslateGuard.Release();
     }
   }

@@ -1120,7 +1120,7 @@ namespace nsoftware.@async.IPWorksEDI {
       // method, so two different methods can still run at the same time on one instance.
       try
       {
-        ((alviVia.JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         await this.obj.P(xsdSchema, binSchema);
       }
       catch (alviVia.Jqo _ex)
@@ -1130,7 +1130,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally
       {
-        ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+        this.obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed) this.CompileSchemaGuard.Release();
       }
     }
@@ -1198,7 +1198,7 @@ namespace nsoftware.@async.IPWorksEDI {
         await this.DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
       try
       {
-        ((alviVia.JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         string result = await this.obj.L();
         return result;
       }
@@ -1209,7 +1209,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally
       {
-        ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+        this.obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed) this.DisplaySchemaInfoGuard.Release();
       }
     }
@@ -1226,7 +1226,7 @@ namespace nsoftware.@async.IPWorksEDI {
         await this.DisplayXMLInfoGuard.WaitAsync(cancellationToken);
       try
       {
-        ((alviVia.JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         string result = await this.obj.BP();
         return result;
       }
@@ -1237,7 +1237,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally
       {
-        ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+        this.obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed) this.DisplayXMLInfoGuard.Release();
       }
     }
@@ -1254,7 +1254,7 @@ namespace nsoftware.@async.IPWorksEDI {
         await this.FlushGuard.WaitAsync(cancellationToken);
       try
       {
-        ((alviVia.JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         await this.obj.Bc();
       }
       catch (alviVia.Jqo _ex)
@@ -1264,7 +1264,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally
       {
-        ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+        this.obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed) this.FlushGuard.Release();
       }
     }
@@ -1281,7 +1281,7 @@ namespace nsoftware.@async.IPWorksEDI {
         await this.GenerateAckGuard.WaitAsync(cancellationToken);
       try
       {
-        ((alviVia.JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         string result = await this.obj.BK();
         return result;
       }
@@ -1292,7 +1292,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally
       {
-        ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+        this.obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed) this.GenerateAckGuard.Release();
       }
     }
@@ -1309,7 +1309,7 @@ namespace nsoftware.@async.IPWorksEDI {
         await this.HasXPathGuard.WaitAsync(cancellationToken);
       try
       {
-        ((alviVia.JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         // Returns the parser's answer as a bool. Exceptions other than the library type are not
         // wrapped.
         bool result = await this.obj.H(XPath);
@@ -1322,7 +1322,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally
       {
-        ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+        this.obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed) this.HasXPathGuard.Release();
       }
     }
@@ -1339,7 +1339,7 @@ namespace nsoftware.@async.IPWorksEDI {
         await this.LoadSchemaGuard.WaitAsync(cancellationToken);
       try
       {
-        ((alviVia.JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         await this.obj.If(fileName);
       }
       catch (alviVia.Jqo _ex)
@@ -1349,7 +1349,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally
       {
-        ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+        this.obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed) this.LoadSchemaGuard.Release();
       }
     }
@@ -1366,7 +1366,7 @@ namespace nsoftware.@async.IPWorksEDI {
         await this.LoadSchemaStreamGuard.WaitAsync(cancellationToken);
       try
       {
-        ((alviVia.JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         // The stream is cast directly to the library's stream type. A Stream that is not of that
         // type throws InvalidCastException here; that exception is not wrapped as a component
         // exception.
@@ -1379,7 +1379,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally
       {
-        ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+        this.obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed) this.LoadSchemaStreamGuard.Release();
       }
     }
@@ -1396,7 +1396,7 @@ namespace nsoftware.@async.IPWorksEDI {
         await this.ParseGuard.WaitAsync(cancellationToken);
       try
       {
-        ((alviVia.JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         // Events fire during this await. Handlers that call another public method of this
         // component use a different guard and are not blocked by ParseGuard.
         await this.obj.Bm();
@@ -1408,7 +1408,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally
       {
-        ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+        this.obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed) this.ParseGuard.Release();
       }
     }
@@ -1425,7 +1425,7 @@ namespace nsoftware.@async.IPWorksEDI {
         await this.ResetGuard.WaitAsync(cancellationToken);
       try
       {
-        ((alviVia.JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         await this.obj.Bd();
       }
       catch (alviVia.Jqo _ex)
@@ -1435,7 +1435,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally
       {
-        ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+        this.obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed) this.ResetGuard.Release();
       }
     }
@@ -1452,7 +1452,7 @@ namespace nsoftware.@async.IPWorksEDI {
         await this.SetInputStreamGuard.WaitAsync(cancellationToken);
       try
       {
-        ((alviVia.JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         // Same direct cast as LoadSchemaStream. Only streams of the library's own stream type are
         // accepted.
         await this.obj.M((alviVia.JaJ)inputStream);
@@ -1464,7 +1464,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally
       {
-        ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+        this.obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed) this.SetInputStreamGuard.Release();
       }
     }
@@ -1481,7 +1481,7 @@ namespace nsoftware.@async.IPWorksEDI {
         await this.TryXPathGuard.WaitAsync(cancellationToken);
       try
       {
-        ((alviVia.JY)this.obj).n(cancellationToken);
+        this.obj.n(cancellationToken);
         bool result = await this.obj.V(xpath);
         return result;
       }
@@ -1492,7 +1492,7 @@ namespace nsoftware.@async.IPWorksEDI {
       }
       finally
       {
-        ((alviVia.JY)this.obj).n(System.Threading.CancellationToken.None);
+        this.obj.n(System.Threading.CancellationToken.None);
         if (!this.disposed) this.TryXPathGuard.Release();
       }
     }

@@ -1094,14 +1094,14 @@ namespace nsoftware.async.IPWorksEDI {
 					// The caller's token also cancels the wait for the guard. The same token is
 					// then stored on the core so it can cancel the running operation.
 					if (!disposed) { await AddRenamingRuleGuard.WaitAsync(cancellationToken); addRenamingRuleHeld = true; }
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.ak(rule);
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				// The release is skipped after disposal, because the semaphore may already be
 				// disposed.
 				if (!disposed && addRenamingRuleHeld) AddRenamingRuleGuard.Release();
@@ -1145,14 +1145,14 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) { await DisplaySchemaInfoGuard.WaitAsync(cancellationToken); displaySchemaInfoHeld = true; }
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					return await obj.L();
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed && displaySchemaInfoHeld) DisplaySchemaInfoGuard.Release();
 			}
 		}
@@ -1165,14 +1165,14 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) { await ExportXMLSchemaGuard.WaitAsync(cancellationToken); exportXMLSchemaHeld = true; }
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.ap(schemaFile);
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed && exportXMLSchemaHeld) ExportXMLSchemaGuard.Release();
 			}
 		}
@@ -1185,14 +1185,14 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) { await GenerateAckGuard.WaitAsync(cancellationToken); generateAckHeld = true; }
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					return await obj.iF();
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed && generateAckHeld) GenerateAckGuard.Release();
 			}
 		}
@@ -1205,14 +1205,14 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) { await LoadRenamingRulesGuard.WaitAsync(cancellationToken); loadRenamingRulesHeld = true; }
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.ar(ruleFile);
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed && loadRenamingRulesHeld) LoadRenamingRulesGuard.Release();
 			}
 		}
@@ -1225,14 +1225,14 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) { await LoadSchemaGuard.WaitAsync(cancellationToken); loadSchemaHeld = true; }
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.If(fileName);
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed && loadSchemaHeld) LoadSchemaGuard.Release();
 			}
 		}
@@ -1245,7 +1245,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) { await LoadSchemaStreamGuard.WaitAsync(cancellationToken); loadSchemaStreamHeld = true; }
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					// The caller's Stream is cast to the core stream type before it is handed to
 					// the core.
 					await obj.IJ((alviVia.JaJ)schemaStream);
@@ -1254,7 +1254,7 @@ namespace nsoftware.async.IPWorksEDI {
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed && loadSchemaStreamHeld) LoadSchemaStreamGuard.Release();
 			}
 		}
@@ -1267,14 +1267,14 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) { await ResetGuard.WaitAsync(cancellationToken); resetHeld = true; }
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.ym();
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed && resetHeld) ResetGuard.Release();
 			}
 		}
@@ -1287,14 +1287,14 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) { await SaveRenamingRulesGuard.WaitAsync(cancellationToken); saveRenamingRulesHeld = true; }
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.aJ(ruleFile);
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed && saveRenamingRulesHeld) SaveRenamingRulesGuard.Release();
 			}
 		}
@@ -1307,14 +1307,14 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) { await SetInputStreamGuard.WaitAsync(cancellationToken); setInputStreamHeld = true; }
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.ag((alviVia.JaJ)inputStream);
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed && setInputStreamHeld) SetInputStreamGuard.Release();
 			}
 		}
@@ -1327,14 +1327,14 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) { await SetOutputStreamGuard.WaitAsync(cancellationToken); setOutputStreamHeld = true; }
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					await obj.ad((alviVia.JaJ)outputStream);
 				} catch (MsgException ex) {
 					CheckCancelException(ex);
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed && setOutputStreamHeld) SetOutputStreamGuard.Release();
 			}
 		}
@@ -1347,7 +1347,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				try {
 					if (!disposed) { await TranslateGuard.WaitAsync(cancellationToken); translateHeld = true; }
-					((alviVia.JY)obj).n(cancellationToken);
+					obj.n(cancellationToken);
 					// Events fire during this call, on the core's thread or through InvokeThrough.
 					// Handlers that call back into Translate on the same instance wait on this
 					// guard.
@@ -1357,7 +1357,7 @@ namespace nsoftware.async.IPWorksEDI {
 					throw new IPWorksEDIX12translatorException(ex);
 				}
 			} finally {
-				((alviVia.JY)obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed && translateHeld) TranslateGuard.Release();
 			}
 		}

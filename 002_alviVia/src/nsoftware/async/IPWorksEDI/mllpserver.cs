@@ -758,7 +758,7 @@ namespace nsoftware.@async.IPWorksEDI {
     ///<summary>This property includes an initial timeout value to be used by incoming connections.</summary>
     [Browsable(true)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
-    [DefaultValue((int) 0)]
+    [DefaultValue(0)]
     [Category("MLLPServer")]
     [Description("This property includes an initial timeout value to be used by incoming connections.")]
     public int DefaultTimeout {
@@ -853,7 +853,7 @@ namespace nsoftware.@async.IPWorksEDI {
     ///<summary>This property includes the Transmission Control Protocol (TCP) port in the local host where the component listens.</summary>
     [Browsable(true)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
-    [DefaultValue((int) 0)]
+    [DefaultValue(0)]
     [Category("MLLPServer")]
     [Description("This property includes the Transmission Control Protocol (TCP) port in the local host where the component listens.")]
     public int LocalPort {
@@ -1054,7 +1054,7 @@ namespace nsoftware.@async.IPWorksEDI {
         if (disposed) return;
         await DisconnectGuard.WaitAsync(cancellationToken);
         disconnectHeld = true;
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         // Goes through the Sr view of the engine; Send below calls the engine's own R directly.
         await ((alviVia.Sr)obj).R(connectionId);
       }
@@ -1063,7 +1063,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIMllpserverException(e);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && disconnectHeld) DisconnectGuard.Release();
       }
     }
@@ -1082,7 +1082,7 @@ namespace nsoftware.@async.IPWorksEDI {
         if (disposed) return;
         await DoEventsGuard.WaitAsync(cancellationToken);
         doEventsHeld = true;
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         await obj.m();
       }
       catch(alviVia.Jqo e) {
@@ -1090,7 +1090,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIMllpserverException(e);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && doEventsHeld) DoEventsGuard.Release();
       }
     }
@@ -1107,7 +1107,7 @@ namespace nsoftware.@async.IPWorksEDI {
         if (disposed) return;
         await InterruptGuard.WaitAsync(cancellationToken);
         interruptHeld = true;
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         // Interrupts only the named connection; listening and other connections continue.
         await obj.q(connectionId);
       }
@@ -1116,7 +1116,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIMllpserverException(e);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && interruptHeld) InterruptGuard.Release();
       }
     }
@@ -1133,7 +1133,7 @@ namespace nsoftware.@async.IPWorksEDI {
         if (disposed) return;
         await ResetGuard.WaitAsync(cancellationToken);
         resetHeld = true;
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         // This parameterless U is a separate overload from the one Config calls with a string.
         await obj.U();
       }
@@ -1142,7 +1142,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIMllpserverException(e);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && resetHeld) ResetGuard.Release();
       }
     }
@@ -1159,7 +1159,7 @@ namespace nsoftware.@async.IPWorksEDI {
         if (disposed) return;
         await SendGuard.WaitAsync(cancellationToken);
         sendHeld = true;
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         // Which data is sent is not a parameter here; the engine supplies it for the given
         // connection.
         await obj.R(connectionId);
@@ -1169,7 +1169,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIMllpserverException(e);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && sendHeld) SendGuard.Release();
       }
     }
@@ -1186,7 +1186,7 @@ namespace nsoftware.@async.IPWorksEDI {
         if (disposed) return;
         await ShutdownGuard.WaitAsync(cancellationToken);
         shutdownHeld = true;
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         // Shutdown does not dispose the component; the guards stay usable afterwards.
         await obj.S();
       }
@@ -1195,7 +1195,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIMllpserverException(e);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && shutdownHeld) ShutdownGuard.Release();
       }
     }
@@ -1212,7 +1212,7 @@ namespace nsoftware.@async.IPWorksEDI {
         if (disposed) return;
         await StartListeningGuard.WaitAsync(cancellationToken);
         startListeningHeld = true;
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         // LocalHost and LocalPort must be set before this call. LocalPort's default of 0 comes
         // from the constructor.
         await ((alviVia.Sr)obj).g();
@@ -1222,7 +1222,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIMllpserverException(e);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && startListeningHeld) StartListeningGuard.Release();
       }
     }
@@ -1239,7 +1239,7 @@ namespace nsoftware.@async.IPWorksEDI {
         if (disposed) return;
         await StopListeningGuard.WaitAsync(cancellationToken);
         stopListeningHeld = true;
-        ((alviVia.JY)obj).n(cancellationToken);
+        obj.n(cancellationToken);
         // The parameterless q stops the listener; the q(connectionId) overload used by Interrupt
         // acts on one connection.
         await obj.q();
@@ -1249,7 +1249,7 @@ namespace nsoftware.@async.IPWorksEDI {
         throw new IPWorksEDIMllpserverException(e);
       }
       finally {
-        ((alviVia.JY)obj).n(System.Threading.CancellationToken.None);
+        obj.n(System.Threading.CancellationToken.None);
         if (!disposed && stopListeningHeld) StopListeningGuard.Release();
       }
     }

@@ -218,7 +218,7 @@ namespace nsoftware.async.IPWorksEDI {
 				else
 					this.OnError(this, e);
 			} catch(System.Exception ex) {
-				Jqo be = new Jqo(ex, (int) -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
+				Jqo be = new Jqo(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
 				obj.N(be);
 			}
 		}
@@ -241,7 +241,7 @@ namespace nsoftware.async.IPWorksEDI {
 				else
 					this.OnOutput(this, e);
 			} catch(System.Exception ex) {
-				Jqo be = new Jqo(ex, (int) -1, "An unhandled error occurred in the Output event handler: " + ex.Message);
+				Jqo be = new Jqo(ex, -1, "An unhandled error occurred in the Output event handler: " + ex.Message);
 				ReportEventError(be);
 				obj.N(be);
 			}
@@ -271,7 +271,7 @@ namespace nsoftware.async.IPWorksEDI {
 				else
 					this.OnWarning(this, e);
 			} catch(System.Exception ex) {
-				Jqo be = new Jqo(ex, (int) -1, "An unhandled error occurred in the Warning event handler: " + ex.Message);
+				Jqo be = new Jqo(ex, -1, "An unhandled error occurred in the Warning event handler: " + ex.Message);
 				ReportEventError(be);
 				obj.N(be);
 			}
@@ -468,14 +468,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await CompileSchemaGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.P(xsdSchema, binSchema));
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) CompileSchemaGuard.Release();
 			}
 		}
@@ -526,14 +526,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await CreateFunctionalGroupFooterGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.wU());
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) CreateFunctionalGroupFooterGuard.Release();
 			}
 		}
@@ -548,14 +548,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await CreateInterchangeFooterGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.wx());
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) CreateInterchangeFooterGuard.Release();
 			}
 		}
@@ -570,14 +570,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await CreateTransactionFooterGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.wj());
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) CreateTransactionFooterGuard.Release();
 			}
 		}
@@ -595,14 +595,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				return await (obj.L());
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) DisplaySchemaInfoGuard.Release();
 			}
 		}
@@ -620,14 +620,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await EndElementGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.wC());
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) EndElementGuard.Release();
 			}
 		}
@@ -645,14 +645,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await EndSegmentGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.wO());
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) EndSegmentGuard.Release();
 			}
 		}
@@ -670,14 +670,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await FlushGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.ww());
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) FlushGuard.Release();
 			}
 		}
@@ -695,14 +695,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await LoadSchemaGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.If(fileName));
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) LoadSchemaGuard.Release();
 			}
 		}
@@ -720,14 +720,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await LoadSchemaStreamGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.IJ((JaJ) schemaStream));
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) LoadSchemaStreamGuard.Release();
 			}
 		}
@@ -745,14 +745,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await RepeatElementGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.wy());
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) RepeatElementGuard.Release();
 			}
 		}
@@ -770,14 +770,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await ResetGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.z());
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) ResetGuard.Release();
 			}
 		}
@@ -795,14 +795,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await SetOutputStreamGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.vf((JaJ) outputStream));
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) SetOutputStreamGuard.Release();
 			}
 		}
@@ -820,14 +820,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await SkipComponentGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.wQ());
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) SkipComponentGuard.Release();
 			}
 		}
@@ -845,14 +845,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await SkipElementGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.wR());
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) SkipElementGuard.Release();
 			}
 		}
@@ -870,14 +870,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await StartElementGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.wV());
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) StartElementGuard.Release();
 			}
 		}
@@ -895,14 +895,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await StartFunctionalGroupHeaderGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.wg());
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) StartFunctionalGroupHeaderGuard.Release();
 			}
 		}
@@ -921,14 +921,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await StartInterchangeHeaderGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.vl(version));
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) StartInterchangeHeaderGuard.Release();
 			}
 		}
@@ -947,14 +947,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await StartSegmentGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.vn(segmentType));
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) StartSegmentGuard.Release();
 			}
 		}
@@ -973,14 +973,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await StartTransactionHeaderGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.vO(code));
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) StartTransactionHeaderGuard.Release();
 			}
 		}
@@ -998,14 +998,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await WriteComponentStringGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.vW(value));
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) WriteComponentStringGuard.Release();
 			}
 		}
@@ -1023,14 +1023,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await WriteElementStringGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.vI(value));
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) WriteElementStringGuard.Release();
 			}
 		}
@@ -1048,14 +1048,14 @@ namespace nsoftware.async.IPWorksEDI {
 				await WriteTransactionGuard.WaitAsync(cancellationToken);
 			}
 			try {
-				((JY) obj).n(cancellationToken);
+				obj.n(cancellationToken);
 				await (obj.vU(value));
 			} catch (Jqo ex) {
 				CheckCancelException(ex);
 	
 				throw new IPWorksEDIVdawriterException(ex);
 			} finally {
-				((JY) obj).n(CancellationToken.None);
+				obj.n(CancellationToken.None);
 				if (!disposed) WriteTransactionGuard.Release();
 			}
 		}
