@@ -22,13 +22,13 @@ namespace alviVia{
       }
       // TLS 1.1 and 1.2 are tested by value because the enum may not define them on every runtime.
       // Setting an undefined value is skipped.
-      if(Enum.IsDefined(typeof(SecurityProtocolType),(int)(768)))     // TLS 1.1
+      if(Enum.IsDefined(typeof(SecurityProtocolType),768))     // TLS 1.1
 	    {
         if((requestedProtocol & 768) == 768) {
           sslProtocol |= 768;
 	      }
 	    }
-      if(Enum.IsDefined(typeof(SecurityProtocolType),(int)(3072)))    // TLS 1.2
+      if(Enum.IsDefined(typeof(SecurityProtocolType),3072))    // TLS 1.2
 	    {
         if((requestedProtocol & 3072) == 3072) {
           sslProtocol |= 3072;

@@ -534,7 +534,7 @@ namespace nsoftware.IPWorksEDI {
       // same underlying data.
       get {
         try {
-          alviVia.BdK ret = ((alviVia.Bww)obj).g();
+          alviVia.BdK ret = obj.g();
           return ret == null ? null : new EDIData(ret);
         } catch(ewr e) {
           throw new IPWorksEDIAs1senderException(e);

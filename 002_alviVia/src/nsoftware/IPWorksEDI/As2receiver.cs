@@ -179,7 +179,7 @@ string rtk = null;
 			// Event arguments are built only when a handler is subscribed.
 			if (onCEMRequest != null) {
 				As2receiverCEMRequestEventArgs e = new As2receiverCEMRequestEventArgs();
-				e.Charset = ((ewY)obj).H() ;
+				e.Charset = obj.H() ;
 				e._RequestId = requestId;
 				e._As2From = as2From;
 				try {
@@ -203,7 +203,7 @@ string rtk = null;
 		public void FireCEMResponse(string requestId, string as2From) {
 			if (onCEMResponse != null) {
 				As2receiverCEMResponseEventArgs e = new As2receiverCEMResponseEventArgs();
-				e.Charset = ((ewY)obj).H() ;
+				e.Charset = obj.H() ;
 				e._RequestId = requestId;
 				e._As2From = as2From;
 				try {
@@ -224,7 +224,7 @@ string rtk = null;
 		public void FireEDIDataInfo(string name, string dataType, bool[] duplicate) {
 			if (onEDIDataInfo != null) {
 				As2receiverEDIDataInfoEventArgs e = new As2receiverEDIDataInfoEventArgs();
-				e.Charset = ((ewY)obj).H() ;
+				e.Charset = obj.H() ;
 				e._Name = name;
 				e._DataType = dataType;
 				// duplicate must be non-null and hold at least one element. It is read outside the
@@ -252,7 +252,7 @@ string rtk = null;
 		public void FireError(int errorCode, string description) {
 			if (onError != null) {
 				As2receiverErrorEventArgs e = new As2receiverErrorEventArgs();
-				e.Charset = ((ewY)obj).H() ;
+				e.Charset = obj.H() ;
 				e._ErrorCode = errorCode;
 				e._Description = description;
 				try {
@@ -274,7 +274,7 @@ string rtk = null;
 		public void FireLog(string logType, byte[] logMessage) {
 			if (onLog != null) {
 				As2receiverLogEventArgs e = new As2receiverLogEventArgs();
-				e.Charset = ((ewY)obj).H() ;
+				e.Charset = obj.H() ;
 				e._LogType = logType;
 				e._LogMessageB = logMessage;
 				try {
@@ -295,7 +295,7 @@ string rtk = null;
 		public void FireRecipientInfo(string issuer, string serialNumber, string subjectKeyIdentifier, string encryptionAlgorithm) {
 			if (onRecipientInfo != null) {
 				As2receiverRecipientInfoEventArgs e = new As2receiverRecipientInfoEventArgs();
-				e.Charset = ((ewY)obj).H() ;
+				e.Charset = obj.H() ;
 				e._Issuer = issuer;
 				e._SerialNumber = serialNumber;
 				e._SubjectKeyIdentifier = subjectKeyIdentifier;
@@ -318,7 +318,7 @@ string rtk = null;
 		public void FireSignerCertInfo(string issuer, string serialNumber, string subjectKeyIdentifier, byte[] certEncoded) {
 			if (onSignerCertInfo != null) {
 				As2receiverSignerCertInfoEventArgs e = new As2receiverSignerCertInfoEventArgs();
-				e.Charset = ((ewY)obj).H() ;
+				e.Charset = obj.H() ;
 				e._Issuer = issuer;
 				e._SerialNumber = serialNumber;
 				e._SubjectKeyIdentifier = subjectKeyIdentifier;
@@ -341,7 +341,7 @@ string rtk = null;
 		public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) {
 			if (onSSLServerAuthentication != null) {
 				As2receiverSSLServerAuthenticationEventArgs e = new As2receiverSSLServerAuthenticationEventArgs();
-				e.Charset = ((ewY)obj).H() ;
+				e.Charset = obj.H() ;
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -370,7 +370,7 @@ string rtk = null;
 		public void FireSSLStatus(string message) {
 			if (onSSLStatus != null) {
 				As2receiverSSLStatusEventArgs e = new As2receiverSSLStatusEventArgs();
-				e.Charset = ((ewY)obj).H() ;
+				e.Charset = obj.H() ;
 				e._Message = message;
 				try {
 					if ((invoker != null) && (invoker != System.Threading.SynchronizationContext.Current)) {
@@ -861,14 +861,14 @@ string rtk = null;
 				try {
 					// The string form converts the raw request bytes with the charset from H().
 					// Non-text bodies should use RequestB or SetRequest.
-					return BSx.V(obj.Na(), ((ewY)obj).H());
+					return BSx.V(obj.Na(), obj.H());
 				}catch(ewr e) {
 					throw new IPWorksEDIAs2receiverException(e);
 				}
 			}
 			set {
 				try {
-					obj.hb(BSx.L(value, ((ewY)obj).H()));
+					obj.hb(BSx.L(value, obj.H()));
 				}catch(ewr e) {
 					throw new IPWorksEDIAs2receiverException(e);
 				}

@@ -511,7 +511,7 @@ namespace nsoftware.IPWorksEDI {
 		}
 
 		private System.Threading.SynchronizationContext invoker;
-		[DefaultValue((string)null)]
+		[DefaultValue(null)]
 		[Browsable(true)]
 		[Description("If set to a valid Control, all event calls are synchronized through it.")]
 		public System.Threading.SynchronizationContext InvokeThrough {

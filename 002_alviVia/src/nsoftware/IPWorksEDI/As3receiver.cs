@@ -632,7 +632,7 @@ namespace nsoftware.IPWorksEDI
 			if (OnConnectionStatus != null)
 			{
 				As3receiverConnectionStatusEventArgs e = new As3receiverConnectionStatusEventArgs();
-				e.Charset = ((ewY)obj).H();
+				e.Charset = obj.H();
 				e._ConnectionEvent = connectionEvent;
 				e._StatusCode = statusCode;
 				e._Description = description;
@@ -672,7 +672,7 @@ namespace nsoftware.IPWorksEDI
 			if (OnDirList != null)
 			{
 				As3receiverDirListEventArgs e = new As3receiverDirListEventArgs();
-				e.Charset = ((ewY)obj).H();
+				e.Charset = obj.H();
 				e._DirEntry = dirEntry;
 				e._FileName = fileName;
 				e._IsDir = isDir;
@@ -709,7 +709,7 @@ namespace nsoftware.IPWorksEDI
 			if (OnEndTransfer != null)
 			{
 				As3receiverEndTransferEventArgs e = new As3receiverEndTransferEventArgs();
-				e.Charset = ((ewY)obj).H();
+				e.Charset = obj.H();
 				e._Direction = direction;
 
 				try {
@@ -742,7 +742,7 @@ namespace nsoftware.IPWorksEDI
 			if (OnError != null)
 			{
 				As3receiverErrorEventArgs e = new As3receiverErrorEventArgs();
-				e.Charset = ((ewY)obj).H();
+				e.Charset = obj.H();
 				e._ErrorCode = errorCode;
 				e._Description = description;
 
@@ -775,7 +775,7 @@ namespace nsoftware.IPWorksEDI
 			if (OnLog != null)
 			{
 				As3receiverLogEventArgs e = new As3receiverLogEventArgs();
-				e.Charset = ((ewY)obj).H();
+				e.Charset = obj.H();
 				e._LogType = logType;
 				e._LogMessageB = logMessage;
 
@@ -809,7 +809,7 @@ namespace nsoftware.IPWorksEDI
 			if (OnPITrail != null)
 			{
 				As3receiverPITrailEventArgs e = new As3receiverPITrailEventArgs();
-				e.Charset = ((ewY)obj).H();
+				e.Charset = obj.H();
 				e._Direction = direction;
 				e._Message = message;
 
@@ -843,7 +843,7 @@ namespace nsoftware.IPWorksEDI
 			if (OnSignerCertInfo != null)
 			{
 				As3receiverSignerCertInfoEventArgs e = new As3receiverSignerCertInfoEventArgs();
-				e.Charset = ((ewY)obj).H();
+				e.Charset = obj.H();
 				e._Issuer = issuer;
 				e._SerialNumber = serialNumber;
 				e._SubjectKeyIdentifier = subjectKeyIdentifier;
@@ -879,7 +879,7 @@ namespace nsoftware.IPWorksEDI
 			if (OnSSLServerAuthentication != null)
 			{
 				As3receiverSSLServerAuthenticationEventArgs e = new As3receiverSSLServerAuthenticationEventArgs();
-				e.Charset = ((ewY)obj).H();
+				e.Charset = obj.H();
 				e._CertEncodedB = certEncoded;
 				e._CertSubject = certSubject;
 				e._CertIssuer = certIssuer;
@@ -921,7 +921,7 @@ namespace nsoftware.IPWorksEDI
 			if (OnSSLStatus != null)
 			{
 				As3receiverSSLStatusEventArgs e = new As3receiverSSLStatusEventArgs();
-				e.Charset = ((ewY)obj).H();
+				e.Charset = obj.H();
 				e._Message = message;
 
 				try {
@@ -954,7 +954,7 @@ namespace nsoftware.IPWorksEDI
 			if (OnStartTransfer != null)
 			{
 				As3receiverStartTransferEventArgs e = new As3receiverStartTransferEventArgs();
-				e.Charset = ((ewY)obj).H();
+				e.Charset = obj.H();
 				e._Direction = direction;
 
 				try {
@@ -987,7 +987,7 @@ namespace nsoftware.IPWorksEDI
 			if (OnTransfer != null)
 			{
 				As3receiverTransferEventArgs e = new As3receiverTransferEventArgs();
-				e.Charset = ((ewY)obj).H();
+				e.Charset = obj.H();
 				e._Direction = direction;
 				e._BytesTransferred = bytesTransferred;
 				e._PercentDone = percentDone;
@@ -1951,7 +1951,7 @@ namespace nsoftware.IPWorksEDI
 					// The bytes are decoded with the component's current character set. A request
 					// that is not valid in that set may not round-trip through the string form;
 					// use RequestB for binary data.
-					return BSx.V(obj.Na(), ((ewY)obj).H());
+					return BSx.V(obj.Na(), obj.H());
 				}
 				catch (ewr ex)
 				{
@@ -1964,7 +1964,7 @@ namespace nsoftware.IPWorksEDI
 				{
 					// The string is encoded with the current character set at the moment of the
 					// set. Changing the set afterwards does not re-encode it.
-					obj.hb(BSx.L(value, ((ewY)obj).H()));
+					obj.hb(BSx.L(value, obj.H()));
 				}
 				catch (ewr ex)
 				{

@@ -214,7 +214,7 @@ namespace nsoftware.IPWorksEDI {
     {
       if (OnError != null) {
         CargotranslatorErrorEventArgs e = new CargotranslatorErrorEventArgs();
-        e.Charset = ((alviVia.ewY)obj).H();
+        e.Charset = obj.H();
         e._ErrorCode = errorCode;
         e._Description = description;
 
@@ -247,7 +247,7 @@ namespace nsoftware.IPWorksEDI {
     {
       if (OnResolveSchema != null) {
         CargotranslatorResolveSchemaEventArgs e = new CargotranslatorResolveSchemaEventArgs();
-        e.Charset = ((alviVia.ewY)obj).H();
+        e.Charset = obj.H();
         e._MessageIdentifier = messageIdentifier;
         e._Version = version;
 
@@ -335,7 +335,7 @@ namespace nsoftware.IPWorksEDI {
     public object SyncRoot {
       // SyncRoot is held by the engine; the syncObj passed in the constructor is what InvokeEvent
       // locks, not necessarily this value.
-      get { return ((alviVia.ewY)obj).M(); }
+      get { return obj.M(); }
       set {
         obj.Tl(value);
       }
@@ -387,7 +387,7 @@ namespace nsoftware.IPWorksEDI {
         catch(alviVia.ewr ex) { throw new IPWorksEDICargotranslatorException(ex); }
       }
       set {
-        try { ((alviVia.BwK)obj).Y(value); }
+        try { obj.Y(value); }
         catch(alviVia.ewr ex) { throw new IPWorksEDICargotranslatorException(ex); }
       }
     }

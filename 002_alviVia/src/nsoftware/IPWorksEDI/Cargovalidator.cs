@@ -211,7 +211,7 @@ namespace nsoftware.IPWorksEDI {
             if (OnError != null)
             {
                 CargovalidatorErrorEventArgs e = new CargovalidatorErrorEventArgs();
-                e.Charset = ((alviVia.ewY)obj).H();
+                e.Charset = obj.H();
                 e._ErrorCode = errorCode;
                 e._Description = description;
                 try {
@@ -253,7 +253,7 @@ namespace nsoftware.IPWorksEDI {
             if (OnResolveSchema != null)
             {
                 CargovalidatorResolveSchemaEventArgs e = new CargovalidatorResolveSchemaEventArgs();
-                e.Charset = ((alviVia.ewY)obj).H();
+                e.Charset = obj.H();
                 e._MessageIdentifier = messageIdentifier;
                 e._Version = version;
                 try {
@@ -339,7 +339,7 @@ namespace nsoftware.IPWorksEDI {
         [Description("Gets or sets an object that can be used to synchronize access to this component.")]
         public Object SyncRoot {
             get {
-                return ((alviVia.ewY)obj).M();
+                return obj.M();
             }
             set {
                 obj.Tl(value);

@@ -593,7 +593,7 @@ namespace nsoftware.IPWorksEDI {
 				try {
 					// The engine's integer is cast to the enum without a range check, so an
 					// unlisted value comes back as an unnamed enum value.
-					return (EdifactreaderBuildDOMs) ((int) engine.o());
+					return (EdifactreaderBuildDOMs) engine.o();
 				}
 				catch(EdiCoreException caught) {
 					throw new IPWorksEDIEdifactreaderException(caught);
@@ -742,7 +742,7 @@ namespace nsoftware.IPWorksEDI {
 				try {
 					// Read through the ISchemaSettings interface, while the setter calls the
 					// engine directly.
-					return (EdifactreaderSchemaFormats) ((int) ((alviVia.BdL)engine).H());
+					return (EdifactreaderSchemaFormats) engine.H();
 				}
 				catch(EdiCoreException caught) {
 					throw new IPWorksEDIEdifactreaderException(caught);
@@ -887,7 +887,7 @@ namespace nsoftware.IPWorksEDI {
 		public EdifactreaderXSegmentTypes XSegmentType {
 			get {
 				try {
-					return (EdifactreaderXSegmentTypes) ((int) engine.uf());
+					return (EdifactreaderXSegmentTypes) engine.uf();
 				}
 				catch(EdiCoreException caught) {
 					throw new IPWorksEDIEdifactreaderException(caught);

@@ -225,7 +225,7 @@ namespace nsoftware.IPWorksEDI {
 					// failures are not swallowed silently.
 					ewr exc = new ewr(ex, -1, "An unhandled error occurred in the EndFunctionalGroup event handler: " + ex.Message);
 					ReportEventError(exc);
-					((Bdf)obj).TT(exc);
+					obj.TT(exc);
 				}
 			}
 		}
@@ -249,7 +249,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					ewr exc = new ewr(ex, -1, "An unhandled error occurred in the EndInterchange event handler: " + ex.Message);
 					ReportEventError(exc);
-					((Bdf)obj).TT(exc);
+					obj.TT(exc);
 				}
 			}
 		}
@@ -270,7 +270,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					ewr exc = new ewr(ex, -1, "An unhandled error occurred in the EndLoop event handler: " + ex.Message);
 					ReportEventError(exc);
-					((Bdf)obj).TT(exc);
+					obj.TT(exc);
 				}
 			}
 		}
@@ -295,7 +295,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					ewr exc = new ewr(ex, -1, "An unhandled error occurred in the EndTransaction event handler: " + ex.Message);
 					ReportEventError(exc);
-					((Bdf)obj).TT(exc);
+					obj.TT(exc);
 				}
 			}
 		}
@@ -319,7 +319,7 @@ namespace nsoftware.IPWorksEDI {
 					// No ReportEventError here: reporting a failure of the Error handler through
 					// OnError would call that same handler again.
 					ewr exc = new ewr(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-					((Bdf)obj).TT(exc);
+					obj.TT(exc);
 				}
 			}
 		}
@@ -342,7 +342,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					ewr exc = new ewr(ex, -1, "An unhandled error occurred in the ResolveSchema event handler: " + ex.Message);
 					ReportEventError(exc);
-					((Bdf)obj).TT(exc);
+					obj.TT(exc);
 				}
 			}
 		}
@@ -367,7 +367,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					ewr exc = new ewr(ex, -1, "An unhandled error occurred in the Segment event handler: " + ex.Message);
 					ReportEventError(exc);
-					((Bdf)obj).TT(exc);
+					obj.TT(exc);
 				}
 			}
 		}
@@ -391,7 +391,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					ewr exc = new ewr(ex, -1, "An unhandled error occurred in the StartFunctionalGroup event handler: " + ex.Message);
 					ReportEventError(exc);
-					((Bdf)obj).TT(exc);
+					obj.TT(exc);
 				}
 			}
 		}
@@ -415,7 +415,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					ewr exc = new ewr(ex, -1, "An unhandled error occurred in the StartInterchange event handler: " + ex.Message);
 					ReportEventError(exc);
-					((Bdf)obj).TT(exc);
+					obj.TT(exc);
 				}
 			}
 		}
@@ -437,7 +437,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					ewr exc = new ewr(ex, -1, "An unhandled error occurred in the StartLoop event handler: " + ex.Message);
 					ReportEventError(exc);
-					((Bdf)obj).TT(exc);
+					obj.TT(exc);
 				}
 			}
 		}
@@ -462,7 +462,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					ewr exc = new ewr(ex, -1, "An unhandled error occurred in the StartTransaction event handler: " + ex.Message);
 					ReportEventError(exc);
-					((Bdf)obj).TT(exc);
+					obj.TT(exc);
 				}
 			}
 		}
@@ -493,7 +493,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					ewr exc = new ewr(ex, -1, "An unhandled error occurred in the ValidationError event handler: " + ex.Message);
 					ReportEventError(exc);
-					((Bdf)obj).TT(exc);
+					obj.TT(exc);
 				}
 			}
 		}
@@ -685,7 +685,7 @@ namespace nsoftware.IPWorksEDI {
 				try {
 					// The int from obj is cast straight to the enum. A value without a named
 					// member passes through unchecked.
-					return (EdifactvalidatorSchemaFormats) ((BdL)obj).H();
+					return (EdifactvalidatorSchemaFormats) obj.H();
 				}
 				catch(ewr ex) {
 					throw new IPWorksEDIEdifactvalidatorException(ex);

@@ -267,7 +267,7 @@ namespace nsoftware.IPWorksEDI{
 					{
 						InvokeEvent(OnConnectionStatus, e);
 					}
-					else { OnConnectionStatus((System.Object)this, e); }
+					else { OnConnectionStatus(this, e); }
 				}
 				catch (Exception ex)
 				{
@@ -299,7 +299,7 @@ namespace nsoftware.IPWorksEDI{
 					{
 						InvokeEvent(OnDirList, e);
 					}
-					else { OnDirList((System.Object)this, e); }
+					else { OnDirList(this, e); }
 				}
 				catch (Exception ex)
 				{
@@ -324,7 +324,7 @@ namespace nsoftware.IPWorksEDI{
 					{
 						InvokeEvent(OnEndTransfer, e);
 					}
-					else { OnEndTransfer((System.Object)this, e); }
+					else { OnEndTransfer(this, e); }
 				}
 				catch (Exception ex)
 				{
@@ -350,7 +350,7 @@ namespace nsoftware.IPWorksEDI{
 					{
 						InvokeEvent(OnError, e);
 					}
-					else { OnError((System.Object)this, e); }
+					else { OnError(this, e); }
 				}
 				catch (Exception ex)
 				{
@@ -378,7 +378,7 @@ namespace nsoftware.IPWorksEDI{
 					{
 						InvokeEvent(OnPITrail, e);
 					}
-					else { OnPITrail((System.Object)this, e); }
+					else { OnPITrail(this, e); }
 				}
 				catch (Exception ex)
 				{
@@ -407,7 +407,7 @@ namespace nsoftware.IPWorksEDI{
 					{
 						InvokeEvent(OnSSLServerAuthentication, e);
 					}
-					else { OnSSLServerAuthentication((System.Object)this, e); }
+					else { OnSSLServerAuthentication(this, e); }
 				}
 				catch (Exception ex)
 				{
@@ -435,7 +435,7 @@ namespace nsoftware.IPWorksEDI{
 					{
 						InvokeEvent(OnSSLStatus, e);
 					}
-					else { OnSSLStatus((System.Object)this, e); }
+					else { OnSSLStatus(this, e); }
 				}
 				catch (Exception ex)
 				{
@@ -460,7 +460,7 @@ namespace nsoftware.IPWorksEDI{
 					{
 						InvokeEvent(OnStartTransfer, e);
 					}
-					else { OnStartTransfer((System.Object)this, e); }
+					else { OnStartTransfer(this, e); }
 				}
 				catch (Exception ex)
 				{
@@ -488,7 +488,7 @@ namespace nsoftware.IPWorksEDI{
 					{
 						InvokeEvent(OnTransfer, e);
 					}
-					else { OnTransfer((System.Object)this, e); }
+					else { OnTransfer(this, e); }
 				}
 				catch (Exception ex)
 				{
@@ -1154,7 +1154,7 @@ namespace nsoftware.IPWorksEDI{
 				try {
 					// Timeout is read through the ITimeoutOwner interface, while it is written
 					// through the engine's own setter.
-					return ((alviVia.egJ)obj).B();
+					return obj.B();
 				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIFtpException(ex);
 				}

@@ -1447,7 +1447,7 @@ namespace nsoftware.IPWorksEDI {
 		get {
 			// The timeout value is read through a different interface from the one used to set it,
 			// and it is stored in seconds, matching the default of 60 set in the constructor.
-			try { return ((alviVia.egJ)obj).B(); }
+			try { return obj.B(); }
 			catch(alviVia.ewr e) { throw new IPWorksEDIGisbsenderException(e);}
 		}
 

@@ -739,7 +739,7 @@ namespace nsoftware.IPWorksEDI {
     public Hl7readerSchemaFormats SchemaFormat {
       get {
         try {
-          return (Hl7readerSchemaFormats) ((alviVia.BdL) obj).H();
+          return (Hl7readerSchemaFormats) obj.H();
         }
         catch (alviVia.ewr ex) { throw new IPWorksEDIHl7readerException(ex); }
       }

@@ -503,7 +503,7 @@ namespace nsoftware.IPWorksEDI {
 		/// </summary>
 		[Description("If set to a valid Control, all event calls are synchronized through it.")]
 		[Browsable(true)]
-		[DefaultValue((string)null)]
+		[DefaultValue(null)]
 		public SynchronizationContext InvokeThrough {
 			// Null means events run on the thread that raised them.
 			get {
@@ -645,7 +645,7 @@ namespace nsoftware.IPWorksEDI {
 			get {
 				try {
 					// The core stores the format as an int; values cast back without range checks.
-					return (Hl7validatorSchemaFormats)((BdL)obj).H();
+					return (Hl7validatorSchemaFormats)obj.H();
 				} catch (ewr iwxE) {
 					throw new IPWorksEDIHl7validatorException(iwxE);
 				}

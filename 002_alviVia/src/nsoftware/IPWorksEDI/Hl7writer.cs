@@ -529,7 +529,7 @@ public class Hl7writer : System.ComponentModel.Component, alviVia.Bix, alviVia.B
       catch (alviVia.ewr e) { throw new IPWorksEDIHl7writerException(e); }
     }
     set {
-      try { ((alviVia.BdL)obj).S((int)value); }
+      try { obj.S((int)value); }
       catch (alviVia.ewr e) { throw new IPWorksEDIHl7writerException(e); }
     }
   }

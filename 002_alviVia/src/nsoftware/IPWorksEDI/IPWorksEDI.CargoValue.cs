@@ -133,7 +133,7 @@ public class CargoValue : ICloneable, IDisposable, alviVia.edg {
     public object Clone() {
       // R() supplies the copy, so the clone wraps its own internal object rather than sharing this
       // one.
-      return new CargoValue((alviVia.Bwv)obj.R());
+      return new CargoValue(obj.R());
     }
 
     /// <summary>

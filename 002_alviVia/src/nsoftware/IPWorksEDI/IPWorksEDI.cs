@@ -277,7 +277,7 @@ namespace nsoftware.IPWorksEDI {
 		/// <summary>If set to a valid Control, all event calls are synchronized through it.</summary>
 		[Description("If set to a valid Control, all event calls are synchronized through it.")]
 		[Browsable(true)]
-		[DefaultValue((string)null)]
+		[DefaultValue(null)]
 		public SynchronizationContext InvokeThrough {
 			get {
 				return invoker;

@@ -631,7 +631,7 @@ using System.Threading;
       try {
         // The setter passes value straight to obj.xT. Connect and Disconnect are the explicit
         // alternatives.
-        return (bool) obj.tJ();
+        return obj.tJ();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -712,7 +712,7 @@ using System.Threading;
   public string From {
     get {
       try {
-        return (string) obj.o();
+        return obj.o();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -737,7 +737,7 @@ using System.Threading;
   public string LocalHost {
     get {
       try {
-        return (string) obj.fm();
+        return obj.fm();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -763,7 +763,7 @@ using System.Threading;
   public string LogDirectory {
     get {
       try {
-        return (string) obj.ar();
+        return obj.ar();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -790,7 +790,7 @@ using System.Threading;
   public string LogFile {
     get {
       try {
-        return (string) obj.ak();
+        return obj.ak();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -809,7 +809,7 @@ using System.Threading;
   public string MailMessageCc {
     get {
       try {
-        return (string) obj.M();
+        return obj.M();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -828,7 +828,7 @@ using System.Threading;
   public int MailMessageCount {
     get {
       try {
-        return (int) obj.B();
+        return obj.B();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -847,7 +847,7 @@ using System.Threading;
   public string MailMessageDate {
     get {
       try {
-        return (string) obj.k();
+        return obj.k();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -866,7 +866,7 @@ using System.Threading;
   public string MailMessageFrom {
     get {
       try {
-        return (string) obj.q();
+        return obj.q();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -885,7 +885,7 @@ using System.Threading;
   public string MailMessageHeaders {
     get {
       try {
-        return (string) obj.n();
+        return obj.n();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -903,7 +903,7 @@ using System.Threading;
   public int MailMessageNumber {
     get {
       try {
-        return (int) obj.i();
+        return obj.i();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -930,7 +930,7 @@ using System.Threading;
   public string MailMessageReplyTo {
     get {
       try {
-        return (string) obj.z();
+        return obj.z();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -949,7 +949,7 @@ using System.Threading;
   public int MailMessageSize {
     get {
       try {
-        return (int) obj.tv();
+        return obj.tv();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -968,7 +968,7 @@ using System.Threading;
   public string MailMessageSubject {
     get {
       try {
-        return (string) obj.tt();
+        return obj.tt();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -987,7 +987,7 @@ using System.Threading;
   public string MailMessageText {
     get {
       try {
-        return (string) obj.tx();
+        return obj.tx();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -1006,7 +1006,7 @@ using System.Threading;
   public string MailMessageTo {
     get {
       try {
-        return (string) obj.tw();
+        return obj.tw();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -1025,7 +1025,7 @@ using System.Threading;
   public string MailMessageUID {
     get {
       try {
-        return (string) obj.tG();
+        return obj.tG();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -1042,7 +1042,7 @@ using System.Threading;
   public string MailServer {
     get {
       try {
-        return (string) obj.td();
+        return obj.td();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -1099,7 +1099,7 @@ using System.Threading;
   public string MDNTo {
     get {
       try {
-        return (string) obj.aI();
+        return obj.aI();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -1118,7 +1118,7 @@ using System.Threading;
   public string MessageId {
     get {
       try {
-        return (string) obj.ac();
+        return obj.ac();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -1136,7 +1136,7 @@ using System.Threading;
   public string Password {
     get {
       try {
-        return (string) obj.tH();
+        return obj.tH();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -1161,7 +1161,7 @@ using System.Threading;
   public byte[] RequestB {
     get {
       try {
-        return (byte[]) obj.Na();
+        return obj.Na();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -1190,7 +1190,7 @@ using System.Threading;
         // The string form decodes the stored bytes with the component's current charset, and the
         // setter encodes with that same charset. Changing the charset between a set and a get can
         // therefore return different text.
-        return (string) alviVia.BSx.V((byte[]) obj.Na(), ((alviVia.ewY)obj).H());
+        return alviVia.BSx.V(obj.Na(), ((alviVia.ewY)obj).H());
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -1198,7 +1198,7 @@ using System.Threading;
     }
     set {
       try {
-        obj.hb((byte[]) alviVia.BSx.L(value, ((alviVia.ewY)obj).H()));
+        obj.hb(alviVia.BSx.L(value, ((alviVia.ewY)obj).H()));
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -1211,7 +1211,7 @@ using System.Threading;
     /// </summary>
     public void SetRequest(byte[] value, int offset, int length) {
       try {
-        obj.hb((byte[])alviVia.ewa.B((byte[])value, offset, length));
+        obj.hb(alviVia.ewa.B(value, offset, length));
               }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -1244,7 +1244,7 @@ using System.Threading;
   public string RequestHeadersString {
     get {
       try {
-        return (string) obj.Nk();
+        return obj.Nk();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -1271,7 +1271,7 @@ using System.Threading;
   public int ScanResult {
     get {
       try {
-        return (int) obj.NE();
+        return obj.NE();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -1288,7 +1288,7 @@ using System.Threading;
   public string SendTo {
     get {
       try {
-        return (string) obj.C();
+        return obj.C();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);
@@ -1485,7 +1485,7 @@ using System.Threading;
   public string User {
     get {
       try {
-        return (string) obj.tp();
+        return obj.tp();
       }
       catch (alviVia.ewr ex) {
         throw new IPWorksEDIAs1receiverException(ex);

@@ -735,7 +735,7 @@ namespace nsoftware.IPWorksEDI {
 					// The getter reads through the socket base class while the setter calls the
 					// engine directly. Both refer to the same timeout, in seconds, with a default
 					// of 60.
-					return ((alviVia.egJ)obj).B();
+					return obj.B();
 				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIMllpclientException(ex);
 				}

@@ -831,7 +831,7 @@ namespace nsoftware.IPWorksEDI {
 		public object SyncRoot {
 			// The getter and setter go through different calls on obj, so the value read back is
 			// whatever obj.M returns.
-			get { return ((ewY)obj).M(); }
+			get { return obj.M(); }
 			set { obj.Tl(value); }
 		}
 		#endregion

@@ -699,7 +699,7 @@ namespace nsoftware.IPWorksEDI {
 		public Firewall Firewall {
 			get {
 				try {
-					etK rp = ((alviVia.exd)obj).OM();
+					etK rp = obj.OM();
 					return rp == null ? null : new Firewall(rp);
 				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIOftpclientException(ex);
@@ -1073,7 +1073,7 @@ namespace nsoftware.IPWorksEDI {
 		public int Timeout {
 			get {
 				try {
-					return ((egJ)obj).B();
+					return obj.B();
 				} catch (alviVia.ewr ex) {
 					throw new IPWorksEDIOftpclientException(ex);
 				}

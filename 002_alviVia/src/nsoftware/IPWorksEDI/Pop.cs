@@ -824,7 +824,7 @@ namespace nsoftware.IPWorksEDI {
 		public Firewall Firewall {
 			get {
 				try {
-					etK f = ((exd)obj).OM();
+					etK f = obj.OM();
 					// A new Firewall wrapper is made on each get; changes made to it reach obj
 					// only if they write through the wrapped object, and reassigning the property
 					// always passes the unwrapped value back to obj.

@@ -265,7 +265,7 @@ public class Rnifreceiver : System.ComponentModel.Component, BiS {
       RnifreceiverErrorEventArgs e = new RnifreceiverErrorEventArgs();
       // Charset is copied so that handlers decode byte data the same way the Request property
       // does.
-      e.Charset = ((ewY)obj).H();
+      e.Charset = obj.H();
       e._ErrorCode = errorCode;
       e._Description = description;
       try {
@@ -1391,7 +1391,7 @@ public class Rnifreceiver : System.ComponentModel.Component, BiS {
       try {
         // Request and RequestB share one byte buffer. The string view is decoded and encoded with
         // the component's current Charset, so changing Charset changes how the same bytes read.
-        return BSx.V(obj.gx(), ((ewY)obj).H());
+        return BSx.V(obj.gx(), obj.H());
       }
       catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);
@@ -1399,7 +1399,7 @@ public class Rnifreceiver : System.ComponentModel.Component, BiS {
     }
     set {
       try {
-        obj.jz(BSx.L(value, ((ewY)obj).H()));
+        obj.jz(BSx.L(value, obj.H()));
       }
       catch (ewr ex) {
         throw new IPWorksEDIRnifreceiverException(ex);

@@ -856,7 +856,7 @@ namespace nsoftware.IPWorksEDI {
 		public object SyncRoot {
 			// The getter and setter reach different members of the inner object. The value set
 			// here is what the inner object uses for locking.
-			get { return ((alviVia.ewY) obj).M(); }
+			get { return obj.M(); }
 			set { obj.Tl(value); }
 		}
 

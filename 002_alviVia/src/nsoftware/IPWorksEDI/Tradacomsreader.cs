@@ -780,7 +780,7 @@ namespace nsoftware.IPWorksEDI {
 		public TradacomsreaderSchemaFormats SchemaFormat{
 			get {
 				try {
-					return (TradacomsreaderSchemaFormats) ((alviVia.BdL)this.obj).H();
+					return (TradacomsreaderSchemaFormats) this.obj.H();
 				} catch(alviVia.ewr e) {
 					throw new IPWorksEDITradacomsreaderException(e);
 				}

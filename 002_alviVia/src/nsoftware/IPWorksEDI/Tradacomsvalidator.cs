@@ -140,7 +140,7 @@ namespace nsoftware.IPWorksEDI {
 		public string InputData {
 			get {
 				try {
-					return ((alviVia.Bxx)obj).M();
+					return obj.M();
 				}
 				catch (alviVia.ewr ex) {
 					throw new IPWorksEDITradacomsvalidatorException(ex);
@@ -150,7 +150,7 @@ namespace nsoftware.IPWorksEDI {
 			}
 			set {
 				try {
-					((alviVia.Bxx)obj).H(value);
+					obj.H(value);
 				}
 				catch (alviVia.ewr ex) {
 					throw new IPWorksEDITradacomsvalidatorException(ex);
@@ -180,7 +180,7 @@ namespace nsoftware.IPWorksEDI {
 			}
 			set {
 				try {
-					((alviVia.Bxx)obj).o(value);
+					obj.o(value);
 				}
 				catch (alviVia.ewr ex) {
 					throw new IPWorksEDITradacomsvalidatorException(ex);
@@ -200,7 +200,7 @@ namespace nsoftware.IPWorksEDI {
 				try {
 					// The int from the parser is cast straight to the enum. The setter below
 					// passes the enum as an int in the same way.
-					return (TradacomsvalidatorSchemaFormats) ((alviVia.BdL)obj).H();
+					return (TradacomsvalidatorSchemaFormats) obj.H();
 				}
 				catch (alviVia.ewr ex) {
 					throw new IPWorksEDITradacomsvalidatorException(ex);
@@ -210,7 +210,7 @@ namespace nsoftware.IPWorksEDI {
 			}
 			set {
 				try {
-					((alviVia.Bxx)obj).S((int) value);
+					obj.S((int) value);
 				}
 				catch (alviVia.ewr ex) {
 					throw new IPWorksEDITradacomsvalidatorException(ex);
@@ -229,7 +229,7 @@ namespace nsoftware.IPWorksEDI {
 				try {
 					// A new list is built on each get. Callers that keep a list will not see
 					// errors added later.
-					return new ValidationErrorDetailList(((alviVia.Bxx)obj).L(), true);
+					return new ValidationErrorDetailList(obj.L(), true);
 				}
 				catch (alviVia.ewr ex) {
 					throw new IPWorksEDITradacomsvalidatorException(ex);
@@ -246,7 +246,7 @@ namespace nsoftware.IPWorksEDI {
 		public void CompileSchema(string xsdSchema, string binSchema) {
 			RTKCheck();
 			try {
-				((alviVia.Bxx)obj).n(xsdSchema, binSchema);
+				obj.n(xsdSchema, binSchema);
 			}
 			catch (alviVia.ewr ex) {
 				throw new IPWorksEDITradacomsvalidatorException(ex);
@@ -279,7 +279,7 @@ namespace nsoftware.IPWorksEDI {
 		public string DisplaySchemaInfo() {
 			RTKCheck();
 			try {
-				return ((alviVia.Bxx)obj).JM();
+				return obj.JM();
 			}
 			catch (alviVia.ewr ex) {
 				throw new IPWorksEDITradacomsvalidatorException(ex);
@@ -291,7 +291,7 @@ namespace nsoftware.IPWorksEDI {
 		public string DisplayXMLInfo() {
 			RTKCheck();
 			try {
-				return ((alviVia.Bxx)obj).uI();
+				return obj.uI();
 			}
 			catch (alviVia.ewr ex) {
 				throw new IPWorksEDITradacomsvalidatorException(ex);
@@ -303,7 +303,7 @@ namespace nsoftware.IPWorksEDI {
 		public void Flush() {
 			RTKCheck();
 			try {
-				((alviVia.Bxx)obj).uD();
+				obj.uD();
 			}
 			catch (alviVia.ewr ex) {
 				throw new IPWorksEDITradacomsvalidatorException(ex);
@@ -315,7 +315,7 @@ namespace nsoftware.IPWorksEDI {
 		public void LoadSchema(string fileName) {
 			RTKCheck();
 			try {
-				((alviVia.Bxx)obj).xe(fileName);
+				obj.xe(fileName);
 			}
 			catch (alviVia.ewr ex) {
 				throw new IPWorksEDITradacomsvalidatorException(ex);
@@ -327,7 +327,7 @@ namespace nsoftware.IPWorksEDI {
 		public void LoadSchemaStream(System.IO.Stream schemaStream) {
 			RTKCheck();
 			try {
-				((alviVia.Bxx)obj).xl((alviVia.BSi)schemaStream);
+				obj.xl((alviVia.BSi)schemaStream);
 			}
 			catch (alviVia.ewr ex) {
 				throw new IPWorksEDITradacomsvalidatorException(ex);
@@ -339,7 +339,7 @@ namespace nsoftware.IPWorksEDI {
 		public void Reset() {
 			RTKCheck();
 			try {
-				((alviVia.Bxx)obj).uo();
+				obj.uo();
 			}
 			catch (alviVia.ewr ex) {
 				throw new IPWorksEDITradacomsvalidatorException(ex);
@@ -351,7 +351,7 @@ namespace nsoftware.IPWorksEDI {
 		public void SetInputStream(System.IO.Stream inputStream) {
 			RTKCheck();
 			try {
-				((alviVia.Bxx)obj).B((alviVia.BSi)inputStream);
+				obj.B((alviVia.BSi)inputStream);
 			}
 			catch (alviVia.ewr ex) {
 				throw new IPWorksEDITradacomsvalidatorException(ex);
@@ -363,7 +363,7 @@ namespace nsoftware.IPWorksEDI {
 		public void Validate() {
 			RTKCheck();
 			try {
-				((alviVia.Bxx)obj).V();
+				obj.V();
 			}
 			catch (alviVia.ewr ex) {
 				throw new IPWorksEDITradacomsvalidatorException(ex);
@@ -479,7 +479,7 @@ namespace nsoftware.IPWorksEDI {
 					// code.
 					alviVia.ewr cex = new alviVia.ewr(ex, -1, "An unhandled error occurred in the EndFunctionalGroup event handler: " + ex.Message);
 					ReportEventError(cex);
-					((alviVia.Bxx)obj).TT(cex);
+					obj.TT(cex);
 				}
 			}
 		}
@@ -505,7 +505,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					alviVia.ewr cex = new alviVia.ewr(ex, -1, "An unhandled error occurred in the EndInterchange event handler: " + ex.Message);
 					ReportEventError(cex);
-					((alviVia.Bxx)obj).TT(cex);
+					obj.TT(cex);
 				}
 			}
 		}
@@ -528,7 +528,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					alviVia.ewr cex = new alviVia.ewr(ex, -1, "An unhandled error occurred in the EndLoop event handler: " + ex.Message);
 					ReportEventError(cex);
-					((alviVia.Bxx)obj).TT(cex);
+					obj.TT(cex);
 				}
 			}
 		}
@@ -555,7 +555,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					alviVia.ewr cex = new alviVia.ewr(ex, -1, "An unhandled error occurred in the EndTransaction event handler: " + ex.Message);
 					ReportEventError(cex);
-					((alviVia.Bxx)obj).TT(cex);
+					obj.TT(cex);
 				}
 			}
 		}
@@ -581,7 +581,7 @@ namespace nsoftware.IPWorksEDI {
 					// Unlike the other events, this one does not call ReportEventError. A throwing
 					// OnError handler would otherwise raise OnError again from its own failure.
 					alviVia.ewr cex = new alviVia.ewr(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-					((alviVia.Bxx)obj).TT(cex);
+					obj.TT(cex);
 				}
 			}
 		}
@@ -606,7 +606,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					alviVia.ewr cex = new alviVia.ewr(ex, -1, "An unhandled error occurred in the ResolveSchema event handler: " + ex.Message);
 					ReportEventError(cex);
-					((alviVia.Bxx)obj).TT(cex);
+					obj.TT(cex);
 				}
 			}
 		}
@@ -633,7 +633,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					alviVia.ewr cex = new alviVia.ewr(ex, -1, "An unhandled error occurred in the Segment event handler: " + ex.Message);
 					ReportEventError(cex);
-					((alviVia.Bxx)obj).TT(cex);
+					obj.TT(cex);
 				}
 			}
 		}
@@ -659,7 +659,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					alviVia.ewr cex = new alviVia.ewr(ex, -1, "An unhandled error occurred in the StartFunctionalGroup event handler: " + ex.Message);
 					ReportEventError(cex);
-					((alviVia.Bxx)obj).TT(cex);
+					obj.TT(cex);
 				}
 			}
 		}
@@ -685,7 +685,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					alviVia.ewr cex = new alviVia.ewr(ex, -1, "An unhandled error occurred in the StartInterchange event handler: " + ex.Message);
 					ReportEventError(cex);
-					((alviVia.Bxx)obj).TT(cex);
+					obj.TT(cex);
 				}
 			}
 		}
@@ -709,7 +709,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					alviVia.ewr cex = new alviVia.ewr(ex, -1, "An unhandled error occurred in the StartLoop event handler: " + ex.Message);
 					ReportEventError(cex);
-					((alviVia.Bxx)obj).TT(cex);
+					obj.TT(cex);
 				}
 			}
 		}
@@ -736,7 +736,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					alviVia.ewr cex = new alviVia.ewr(ex, -1, "An unhandled error occurred in the StartTransaction event handler: " + ex.Message);
 					ReportEventError(cex);
-					((alviVia.Bxx)obj).TT(cex);
+					obj.TT(cex);
 				}
 			}
 		}
@@ -769,7 +769,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					alviVia.ewr cex = new alviVia.ewr(ex, -1, "An unhandled error occurred in the ValidationError event handler: " + ex.Message);
 					ReportEventError(cex);
-					((alviVia.Bxx)obj).TT(cex);
+					obj.TT(cex);
 				}
 			}
 		}
@@ -797,7 +797,7 @@ namespace nsoftware.IPWorksEDI {
 			// The getter reads the lock object from the parser, and the setter replaces it there.
 			// The private syncObj used by InvokeEvent is not changed by this.
 			get { return ((alviVia.ewY)obj).M(); }
-			set { ((alviVia.Bxx)obj).Tl(value); }
+			set { obj.Tl(value); }
 		}
 		
 		/// <summary>
@@ -827,7 +827,7 @@ namespace nsoftware.IPWorksEDI {
 				invoker.Post(new System.Threading.SendOrPostCallback(
 					delegate (object obj) {
 						try {
-							((Delegate)onEventDelegate).DynamicInvoke(new object[] { this, onEventArgs });
+							onEventDelegate.DynamicInvoke(new object[] { this, onEventArgs });
 						}
 						catch (System.Reflection.TargetInvocationException ex) { handlerError = ex.InnerException; }
 						finally {

@@ -497,7 +497,7 @@ namespace nsoftware.IPWorksEDI {
       }
       set {
         try {
-          ((alviVia.BdL)obj).S((int)value);
+          obj.S((int)value);
         }
         catch(alviVia.ewr ex) {
           throw new IPWorksEDITradacomswriterException(ex);

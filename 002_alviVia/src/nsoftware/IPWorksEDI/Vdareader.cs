@@ -714,7 +714,7 @@ namespace nsoftware.IPWorksEDI {
         try {
           // The parser's integer is cast straight to the enum with no range check, so a value
           // outside the enum passes through as it is.
-          return (VdareaderSchemaFormats) ((alviVia.BdL) obj).H();
+          return (VdareaderSchemaFormats) obj.H();
         }
         catch (alviVia.ewr ex) {
           throw new IPWorksEDIVdareaderException(ex);

@@ -887,7 +887,7 @@ namespace nsoftware.IPWorksEDI {
 		public VdavalidatorSchemaFormats SchemaFormat {
 			get {
 			try{
-				return (VdavalidatorSchemaFormats) ((BdL)obj).H();
+				return (VdavalidatorSchemaFormats) obj.H();
 }
 			catch (IPWorksEDIException e) { throw new IPWorksEDIVdavalidatorException(e); }
 			}

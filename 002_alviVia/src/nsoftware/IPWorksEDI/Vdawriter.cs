@@ -282,7 +282,7 @@ namespace nsoftware.IPWorksEDI {
     }
 
     private System.Threading.SynchronizationContext invoker;
-    [DefaultValue((string)null)]
+    [DefaultValue(null)]
     [Description("If set to a valid Control, all event calls are synchronized through it.")]
     [Browsable(true)]
     public System.Threading.SynchronizationContext InvokeThrough
@@ -450,7 +450,7 @@ namespace nsoftware.IPWorksEDI {
       }
       set {
         try {
-          ((alviVia.BdL)unmanagedImpl).S((int) value);
+          unmanagedImpl.S((int) value);
         }
         catch (EDIInternalException ex) {
           throw new IPWorksEDIVdawriterException(ex);

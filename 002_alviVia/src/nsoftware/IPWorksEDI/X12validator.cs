@@ -271,7 +271,7 @@ namespace nsoftware.IPWorksEDI {
     [Category("X12Validator")]
     public X12validatorSchemaFormats SchemaFormat {
       get {
-        try { return (X12validatorSchemaFormats) ((alviVia.BdL)obj).H(); }
+        try { return (X12validatorSchemaFormats) obj.H(); }
         catch (alviVia.ewr caught) { throw new IPWorksEDIX12validatorException(caught); }
       }
       set {
@@ -705,7 +705,7 @@ namespace nsoftware.IPWorksEDI {
 
     [Description("If set to a valid Control, all event calls are synchronized through it.")]
     [Browsable(true)]
-    [DefaultValue((string)null)]
+    [DefaultValue(null)]
     public System.Threading.SynchronizationContext InvokeThrough {
       get { return this.invoker; }
       set { this.invoker = value; }

@@ -197,7 +197,7 @@ namespace nsoftware.IPWorksEDI {
 					// A handler exception is wrapped with code -1 and passed to the inner object
 					// rather than rethrown to the caller of FireError.
 					ewr __ex = new ewr(ex, -1, "An unhandled error occurred in the Error event handler: " + ex.Message);
-					(((Bxq) obj)).TT(__ex);
+					obj.TT(__ex);
 				}
 			}
 		}
@@ -240,7 +240,7 @@ namespace nsoftware.IPWorksEDI {
 					// The handler failure is reported to Error handlers first and then passed to
 					// the inner object.
 					ReportEventError(__ex);
-					(((Bxq) obj)).TT(__ex);
+					obj.TT(__ex);
 				}
 			}
 		}
@@ -287,7 +287,7 @@ namespace nsoftware.IPWorksEDI {
 				} catch (Exception ex) {
 					ewr __ex = new ewr(ex, -1, "An unhandled error occurred in the Warning event handler: " + ex.Message);
 					ReportEventError(__ex);
-					(((Bxq) obj)).TT(__ex);
+					obj.TT(__ex);
 				}
 			}
 		}
@@ -356,7 +356,7 @@ namespace nsoftware.IPWorksEDI {
         	// The getter and setter go through the inner object, not the private syncObj field
         	// used by InvokeEvent.
         	get { return (((ewY) obj)).M(); }
-        	set { (((Bxq) obj)).Tl(value); }
+        	set { obj.Tl(value); }
         }
 
 		[Description("Controls how the output file is opened.")]
@@ -369,7 +369,7 @@ namespace nsoftware.IPWorksEDI {
 				try {
 					// Inner errors of type ewr are rethrown as IPWorksEDIX12writerException
 					// throughout this class.
-					return (X12writerFileWriteModes)(((Bxq) obj)).B();
+					return (X12writerFileWriteModes)obj.B();
 				}
 				catch (ewr err) {
 					throw new IPWorksEDIX12writerException(err);
@@ -377,7 +377,7 @@ namespace nsoftware.IPWorksEDI {
 			}
 			set {
 				try {
-					(((Bxq) obj)).P((int) value);
+					obj.P((int) value);
 				}
 				catch (ewr err) {
 					throw new IPWorksEDIX12writerException(err);
@@ -393,7 +393,7 @@ namespace nsoftware.IPWorksEDI {
 		public byte[] OutputDataB {
 			get {
 				try {
-					return (((Bxq) obj)).w();
+					return obj.w();
 				}
 				catch (ewr err) {
 					throw new IPWorksEDIX12writerException(err);
@@ -410,7 +410,7 @@ namespace nsoftware.IPWorksEDI {
 			get {
 				try {
 					// Decodes the same bytes as OutputDataB using the component's current charset.
-					return BSx.V((((Bxq) obj)).w(), (((ewY) obj)).H());
+					return BSx.V(obj.w(), (((ewY) obj)).H());
 				}
 				catch (ewr err) {
 					throw new IPWorksEDIX12writerException(err);
@@ -426,7 +426,7 @@ namespace nsoftware.IPWorksEDI {
 		public string OutputFile {
 			get {
 				try {
-					return (((Bxq) obj)).S();
+					return obj.S();
 				}
 				catch (ewr err) {
 					throw new IPWorksEDIX12writerException(err);
@@ -434,7 +434,7 @@ namespace nsoftware.IPWorksEDI {
 			}
 			set {
 				try {
-					(((Bxq) obj)).C(value);
+					obj.C(value);
 				}
 				catch (ewr err) {
 					throw new IPWorksEDIX12writerException(err);
@@ -458,7 +458,7 @@ namespace nsoftware.IPWorksEDI {
 			}
 			set {
 				try {
-					(((BdL) obj)).S((int) value);
+					obj.S((int) value);
 				}
 				catch (ewr err) {
 					throw new IPWorksEDIX12writerException(err);
@@ -474,7 +474,7 @@ namespace nsoftware.IPWorksEDI {
 		public X12writerSuffixes Suffix {
 			get {
 				try {
-					return (X12writerSuffixes)(((Bxq) obj)).a();
+					return (X12writerSuffixes)obj.a();
 				}
 				catch (ewr err) {
 					throw new IPWorksEDIX12writerException(err);
@@ -482,7 +482,7 @@ namespace nsoftware.IPWorksEDI {
 			}
 			set {
 				try {
-					(((Bxq) obj)).a((int) value);
+					obj.a((int) value);
 				}
 				catch (ewr err) {
 					throw new IPWorksEDIX12writerException(err);
@@ -498,7 +498,7 @@ namespace nsoftware.IPWorksEDI {
 		public void CompileSchema(string xsdSchema, string binSchema) {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).n(xsdSchema, binSchema);
+				obj.n(xsdSchema, binSchema);
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -534,7 +534,7 @@ namespace nsoftware.IPWorksEDI {
 		public void CreateFunctionalGroupFooter() {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).ic();
+				obj.ic();
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -544,7 +544,7 @@ namespace nsoftware.IPWorksEDI {
 		public void CreateInterchangeFooter() {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).iV();
+				obj.iV();
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -554,7 +554,7 @@ namespace nsoftware.IPWorksEDI {
 		public void CreateTransactionFooter() {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).iB();
+				obj.iB();
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -564,7 +564,7 @@ namespace nsoftware.IPWorksEDI {
 		public string DisplaySchemaInfo() {
 			RTKCheck();
 			try {
-				return (((Bxq) obj)).JM();
+				return obj.JM();
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -574,7 +574,7 @@ namespace nsoftware.IPWorksEDI {
 		public void EndElement() {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).iM();
+				obj.iM();
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -584,7 +584,7 @@ namespace nsoftware.IPWorksEDI {
 		public void EndSegment() {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).ii();
+				obj.ii();
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -594,7 +594,7 @@ namespace nsoftware.IPWorksEDI {
 		public void Flush() {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).z();
+				obj.z();
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -604,7 +604,7 @@ namespace nsoftware.IPWorksEDI {
 		public void LoadSchema(string fileName) {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).xe(fileName);
+				obj.xe(fileName);
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -617,7 +617,7 @@ namespace nsoftware.IPWorksEDI {
 		public void LoadSchemaStream(System.IO.Stream schemaStream) {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).xl((BSi)schemaStream);
+				obj.xl((BSi)schemaStream);
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -627,7 +627,7 @@ namespace nsoftware.IPWorksEDI {
 		public void RepeatElement() {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).ie();
+				obj.ie();
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -637,7 +637,7 @@ namespace nsoftware.IPWorksEDI {
 		public void Reset() {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).u();
+				obj.u();
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -650,7 +650,7 @@ namespace nsoftware.IPWorksEDI {
 		public void SetOutputStream(System.IO.Stream outputStream) {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).wx((BSi)outputStream);
+				obj.wx((BSi)outputStream);
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -660,7 +660,7 @@ namespace nsoftware.IPWorksEDI {
 		public void SkipComponent() {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).iN();
+				obj.iN();
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -670,7 +670,7 @@ namespace nsoftware.IPWorksEDI {
 		public void SkipElement() {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).iH();
+				obj.iH();
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -680,7 +680,7 @@ namespace nsoftware.IPWorksEDI {
 		public void StartElement() {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).iD();
+				obj.iD();
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -690,7 +690,7 @@ namespace nsoftware.IPWorksEDI {
 		public void StartFunctionalGroupHeader() {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).it();
+				obj.it();
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -700,7 +700,7 @@ namespace nsoftware.IPWorksEDI {
 		public void StartInterchangeHeader(string version) {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).ww(version);
+				obj.ww(version);
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -710,7 +710,7 @@ namespace nsoftware.IPWorksEDI {
 		public void StartSegment(string segmentType) {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).wO(segmentType);
+				obj.wO(segmentType);
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -720,7 +720,7 @@ namespace nsoftware.IPWorksEDI {
 		public void StartTransactionHeader(string code) {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).wg(code);
+				obj.wg(code);
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -730,7 +730,7 @@ namespace nsoftware.IPWorksEDI {
 		public void WriteComponentString(string value) {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).wM(value);
+				obj.wM(value);
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -740,7 +740,7 @@ namespace nsoftware.IPWorksEDI {
 		public void WriteElementString(string value) {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).wj(value);
+				obj.wj(value);
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);
@@ -750,7 +750,7 @@ namespace nsoftware.IPWorksEDI {
 		public void WriteTransaction(string value) {
 			RTKCheck();
 			try {
-				(((Bxq) obj)).we(value);
+				obj.we(value);
 			}
 			catch (ewr err) {
 				throw new IPWorksEDIX12writerException(err);

@@ -174,7 +174,7 @@ namespace nsoftware.IPWorksEDI {
     }
 
     [Browsable(true)]
-    [DefaultValue((string)null)]
+    [DefaultValue(null)]
     [Description("If set to a valid Control, all event calls are synchronized through it.")]
     public System.Threading.SynchronizationContext InvokeThrough {
       get { return this.invoker; }
@@ -246,7 +246,7 @@ namespace nsoftware.IPWorksEDI {
     public void FireError(int errorCode, string description) {
       if (OnError != null) {
         GisbreceiverErrorEventArgs e = new GisbreceiverErrorEventArgs();
-        e.Charset = ((ewY)obj).H();
+        e.Charset = obj.H();
       e._ErrorCode = errorCode;
       e._Description = description;
         try {
@@ -269,7 +269,7 @@ namespace nsoftware.IPWorksEDI {
     public void FireLog(string logType, byte[] logMessage) {
       if (OnLog != null) {
         GisbreceiverLogEventArgs e = new GisbreceiverLogEventArgs();
-        e.Charset = ((ewY)obj).H();
+        e.Charset = obj.H();
       e._LogType = logType;
       e._LogMessageB = logMessage;
         try {
@@ -303,7 +303,7 @@ namespace nsoftware.IPWorksEDI {
     [Browsable(false)]
     [Description("Gets or sets an object that can be used to synchronize access to this component.")]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-    public object SyncRoot { get { return ((ewY)obj).M(); } set { obj.Tl(value); } }
+    public object SyncRoot { get { return obj.M(); } set { obj.Tl(value); } }
 
     /// <summary>
     ///     Collection of data elements for the client's request.
@@ -549,7 +549,7 @@ namespace nsoftware.IPWorksEDI {
         try {
           // The text form is the raw bytes decoded with the component's current charset. Changing
           // the charset changes how the same bytes read back.
-          return BSx.V(obj.oa(), ((ewY)obj).H());
+          return BSx.V(obj.oa(), obj.H());
         }
         catch(ewr ex) {
           throw new IPWorksEDIGisbreceiverException(ex);
@@ -559,7 +559,7 @@ namespace nsoftware.IPWorksEDI {
         try {
           // The string is encoded with the current charset before it is stored, so it shares
           // storage with PublicKeyringDataB and the last write wins.
-          obj.u(BSx.L(value, ((ewY)obj).H()));
+          obj.u(BSx.L(value, obj.H()));
         }
         catch(ewr ex) {
           throw new IPWorksEDIGisbreceiverException(ex);
@@ -680,7 +680,7 @@ namespace nsoftware.IPWorksEDI {
         try {
           // Request and RequestB share one buffer. This view decodes that buffer with the current
           // charset.
-          return BSx.V(obj.j(), ((ewY)obj).H());
+          return BSx.V(obj.j(), obj.H());
         }
         catch(ewr ex) {
           throw new IPWorksEDIGisbreceiverException(ex);
@@ -688,7 +688,7 @@ namespace nsoftware.IPWorksEDI {
       }
       set {
         try {
-          obj.z(BSx.L(value, ((ewY)obj).H()));
+          obj.z(BSx.L(value, obj.H()));
         }
         catch(ewr ex) {
           throw new IPWorksEDIGisbreceiverException(ex);
@@ -809,7 +809,7 @@ namespace nsoftware.IPWorksEDI {
         try {
           // A text view of ResponseB using the current charset. It stays empty until a response
           // has been created.
-          return BSx.V(obj.k(), ((ewY)obj).H());
+          return BSx.V(obj.k(), obj.H());
         }
         catch(ewr ex) {
           throw new IPWorksEDIGisbreceiverException(ex);
@@ -883,7 +883,7 @@ namespace nsoftware.IPWorksEDI {
     public string SecretKeyringData {
       get {
         try {
-          return BSx.V(obj.P(), ((ewY)obj).H());
+          return BSx.V(obj.P(), obj.H());
         }
         catch(ewr ex) {
           throw new IPWorksEDIGisbreceiverException(ex);
@@ -893,7 +893,7 @@ namespace nsoftware.IPWorksEDI {
         try {
           // Shares storage with SecretKeyringDataB. The string is encoded with the current
           // charset.
-          obj.V(BSx.L(value, ((ewY)obj).H()));
+          obj.V(BSx.L(value, obj.H()));
         }
         catch(ewr ex) {
           throw new IPWorksEDIGisbreceiverException(ex);

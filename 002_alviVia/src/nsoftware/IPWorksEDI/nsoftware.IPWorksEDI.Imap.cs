@@ -891,7 +891,7 @@ obj.fj("");
 					return new MailboxList(this.obj.iw(), true);
 				} 
 				catch (alviVia.ewr e)	{
-					throw new IPWorksEDIImapException((alviVia.ewr) e);
+					throw new IPWorksEDIImapException(e);
 				} 
 			}
 		}
@@ -1144,7 +1144,7 @@ obj.fj("");
 					return new HeaderList(this.obj.BH(), false);
 				} 
 				catch (alviVia.ewr e)	{
-					throw new IPWorksEDIImapException((alviVia.ewr) e);
+					throw new IPWorksEDIImapException(e);
 				} 
 			}
 		}
@@ -1249,7 +1249,7 @@ obj.fj("");
 					return new MessagePartList(this.obj.iG(), true);
 				} 
 				catch (alviVia.ewr e)	{
-					throw new IPWorksEDIImapException((alviVia.ewr) e);
+					throw new IPWorksEDIImapException(e);
 				} 
 			}
 		}
@@ -1264,7 +1264,7 @@ obj.fj("");
 					return new MessageRecipientList(this.obj.ir(), true);
 				} 
 				catch (alviVia.ewr e)	{
-					throw new IPWorksEDIImapException((alviVia.ewr) e);
+					throw new IPWorksEDIImapException(e);
 				} 
 			}
 		}

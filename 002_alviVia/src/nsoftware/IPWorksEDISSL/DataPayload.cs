@@ -23,7 +23,7 @@ internal sealed class DataPayload {
   }
 
   public void addContent(No a) {
-    mContent.Add((object)a);
+    mContent.Add(a);
   }
 }
 }

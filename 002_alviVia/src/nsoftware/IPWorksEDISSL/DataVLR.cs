@@ -35,7 +35,7 @@ internal sealed class DataVLR {
   }
 
   public void addMessage(DataPayload a) {
-    mContacts.Add((object)a);
+    mContacts.Add(a);
   }
 }
 }
