@@ -456,7 +456,7 @@ namespace alviVia {
 
 		/// <summary>Closes the connection.</summary>
 		private Task Oc() {
-			return ((Mf)this).d(false, false);
+			return this.d(false, false);
 		}
 
 		private string HashName(int algorithm) {

@@ -485,7 +485,7 @@ namespace alviVia {
 				if (biu != null) {
 					if (biu.n() == 201) {
 						try {
-							await ((Mf)this).d(false, true);
+							await this.d(false, true);
 						} catch (Jqo) {
 						}
 					}
@@ -530,7 +530,7 @@ namespace alviVia {
 
 		/// <summary>Closes the connection.</summary>
 		private Task UQ() {
-			return ((Mf)this).d(false, false);
+			return this.d(false, false);
 		}
 
 		/// <summary>The client refused the end of file (EFNA).</summary>

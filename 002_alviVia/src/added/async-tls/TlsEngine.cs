@@ -501,7 +501,7 @@ namespace alviVia {
 			case 0x0302: return "Protocol: TLS 1.1";
 			case 0x0301: return "Protocol: TLS 1.0";
 			case 0x0300: return "Protocol: SSL 3.0";
-			default: return "Protocol: 0x" + ((int)version & 0xFFFF).ToString("X4");
+			default: return "Protocol: 0x" + (version & 0xFFFF).ToString("X4");
 			}
 		}
 

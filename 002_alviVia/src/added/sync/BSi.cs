@@ -12,7 +12,7 @@ namespace alviVia
     /// </summary>
     internal class BSi : DataStream
     {
-        public BSi() : base((Stream)null)
+        public BSi() : base(null)
         {
         }
 
@@ -117,7 +117,7 @@ namespace alviVia
                 base.Write(data, offset, length);
                 return;
             }
-            for (int i = 0; i < length; i++) vK((int)data[offset + i]);
+            for (int i = 0; i < length; i++) vK(data[offset + i]);
         }
 
         /// <summary>Flushes written data.</summary>

@@ -85,10 +85,10 @@ namespace alviVia
         public void Up(byte[] value) { messageText = value ?? ewY.h; }
 
         /// <summary>Sets the message text.</summary>
-        public virtual void Oy(string value) { messageText = ((ewY)this).S().L(value ?? ""); }
+        public virtual void Oy(string value) { messageText = this.S().L(value ?? ""); }
 
         /// <summary>The message text.</summary>
-        public virtual string vx() { return ((ewY)this).S().C(messageText); }
+        public virtual string vx() { return this.S().C(messageText); }
 
         /// <summary>The header block built from the fields: From, To, Subject (RFC 2047 encoded in the charset when not ASCII), Date, Message-ID, then the other headers.</summary>
         public virtual string vG()
@@ -131,7 +131,7 @@ namespace alviVia
             {
                 Op();
             }
-            ((ewY)this).i();
+            this.i();
         }
 
         /// <summary>Marks the start of an action (busy until Op).</summary>
@@ -172,7 +172,7 @@ namespace alviVia
             try
             {
                 byte[] body = Tq() != null ? ReadAll(I) : messageText;
-                Deliver(from, sendTo, ((ewY)this).S().L(headers.Length > 0 ? headers : vG()), body);
+                Deliver(from, sendTo, this.S().L(headers.Length > 0 ? headers : vG()), body);
             }
             finally
             {
@@ -191,7 +191,7 @@ namespace alviVia
             using (FileStream file = new FileStream(path, FileMode.Create, FileAccess.Write))
             {
                 byte[] envelope = Encoding.UTF8.GetBytes("X-Sender: " + from + "\r\nX-Receiver: " + sendTo + "\r\n");
-                byte[] head = ((ewY)this).S().L(headers.Length > 0 ? headers : vG());
+                byte[] head = this.S().L(headers.Length > 0 ? headers : vG());
                 file.Write(envelope, 0, envelope.Length);
                 file.Write(head, 0, head.Length);
                 file.Write(ewY.U, 0, ewY.U.Length);
@@ -380,7 +380,7 @@ namespace alviVia
             reply.Length = 0;
             replyCode = null;
             replyComplete = false;
-            UY(((ewY)this).S().L(line + "\r\n"));
+            UY(this.S().L(line + "\r\n"));
             return Reply();
         }
 
@@ -390,7 +390,7 @@ namespace alviVia
             {
                 if (!vJ()) throw new ewr(1120, "Connection dropped by remote host.");
                 Tf(100);
-                int timeout = ((egJ)this).B();
+                int timeout = this.B();
                 if (timeout > 0 && (DateTime.UtcNow - idleSince).TotalSeconds > timeout) throw new ewr(301, "Timeout.");
             }
             int code = int.Parse(replyCode);
@@ -428,7 +428,7 @@ namespace alviVia
         /// <summary>A reply line: collected until the reply is complete (the code then a space).</summary>
         public override void Qv(byte[] line, bool complete)
         {
-            string text = ((ewY)this).S().C(line).TrimEnd('\r', '\n');
+            string text = this.S().C(line).TrimEnd('\r', '\n');
             FirePITrail(1, text);
             if (replyCode == null)
             {
