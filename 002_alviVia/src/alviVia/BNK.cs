@@ -15,11 +15,11 @@ internal sealed class BNK: BSi {
 	public BNK(BSi b, Bdq c, string f, string j, bool l) {
 		this.t =b;
 		Y = c;
-		if (( object) f == null) f = "";
+		if (f == null) f = "";
 		this.r = f;
 		d = l;
 		// A non-empty header is logged once, before any data.
-		if (Y != null && ( object) j != null && j.Length > 0) Y.n(this.r, j);
+		if (Y != null && j != null && j.Length > 0) Y.n(this.r, j);
 	}
 
 	public override int vA() {

@@ -110,7 +110,7 @@ internal sealed class BNu: ede {
 		int x;
 		BLe ab;
 		for (int am = 0; am < s; am++) {
-			if ((( object) p == null || !p.Equals(d[am])) && !m.Equals(d[am])) {
+			if ((p == null || !p.Equals(d[am])) && !m.Equals(d[am])) {
 				continue;
 			}
 			return (BKY)zav[am];

@@ -126,7 +126,7 @@ namespace alviVia
         public void k(string value)
         {
             EO(true);
-            if ((object)value != null && !value.Equals(""))
+            if (value != null && !value.Equals(""))
             {
                 int start = 0;
 

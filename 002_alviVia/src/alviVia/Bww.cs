@@ -554,7 +554,7 @@ namespace alviVia {
                 throw new ewr(611, to);
             }
 
-            if ((object)ycb == null || ycb.Equals("")) {
+            if (ycb == null || ycb.Equals("")) {
                 string errStr = "Could not parse Message Id in MDN.";
                 if (!ybt.S() && !ybt.n()) {
                     ybt.L();
@@ -886,11 +886,11 @@ namespace alviVia {
             x12Url.hU(localProfile);
             httpUrl.hU(partnerProfile);
 
-            if ((object)x12Url.Bm() != null) this.S(x12Url.Bm());
-            if ((object)httpUrl.Bm() != null) this.C(httpUrl.Bm());
+            if (x12Url.Bm() != null) this.S(x12Url.Bm());
+            if (httpUrl.Bm() != null) this.C(httpUrl.Bm());
 
             if (x12Url.BK() != null) {
-                if ((object)x12Url.BF() == null) {
+                if (x12Url.BF() == null) {
                     string errStr = "SSL cert specified, but SSL cert password omitted.";
                     throw new ewr(618, errStr);
                 }
@@ -898,7 +898,7 @@ namespace alviVia {
                 Op(x12Url.BK());
             }
 
-            if ((object)httpUrl.BA() != null) {
+            if (httpUrl.BA() != null) {
                 try {
                     Bhq lf = new Bhq(httpUrl.BA(), "Sent");
 
@@ -915,7 +915,7 @@ namespace alviVia {
             }
 
             if (httpUrl.BW()) {
-                if ((object)x12Url.Bj() != null && !x12Url.Bj().Equals("")) {
+                if (x12Url.Bj() != null && !x12Url.Bj().Equals("")) {
                     UM(x12Url.Bj());
                 }
                 else {
@@ -930,7 +930,7 @@ namespace alviVia {
                 }
 
                 if (!httpUrl.Bg()) {
-                    if ((object)x12Url.BN() == null) {
+                    if (x12Url.BN() == null) {
                         string errStr = "Async MDN requested, but url for Async MDN not specified.";
                         throw new ewr(618, errStr);
                     }
@@ -995,11 +995,11 @@ namespace alviVia {
                 w(1);
             }
 
-            if ((object)httpUrl.Bc() != null) {
+            if (httpUrl.Bc() != null) {
                 Rj(httpUrl.Bc());
             }
 
-            if ((object)httpUrl.Bo() != null) {
+            if (httpUrl.Bo() != null) {
                 UC(httpUrl.Bo());
             }
         }
@@ -1576,13 +1576,13 @@ namespace alviVia {
 
                         rd.Gz("/AsyncMDNVerificationData/OriginalContentMIC");
                         string mic = rd.hd();
-                        if ((object)mic != null) {
+                        if (mic != null) {
                             Uj(mic);
                         }
 
                         rd.Gz("/AsyncMDNVerificationData/OriginalMDNOptions");
                         string options = rd.hd();
-                        if ((object)options != null) {
+                        if (options != null) {
                             Uw(options);
                         }
                     }
@@ -1712,7 +1712,7 @@ namespace alviVia {
 
             if (ycv != null) {
                 ycf += "[AS2Sender, InSitu] Found an InSitu test request.\r\n";
-                if ((object)ycv.b != null && ycv.b != "") {
+                if (ycv.b != null && ycv.b != "") {
                     ybx = new etP(Path.Combine(RS, ycv.b));
                 }
             }
@@ -1735,7 +1735,7 @@ namespace alviVia {
         }
 
         public static string SN(string data) {
-            if ((object)data == null || data.Length == 0) {
+            if (data == null || data.Length == 0) {
                 return data;
             } else {
                 int a = data.IndexOf(" " , System.StringComparison.Ordinal);
@@ -1754,7 +1754,7 @@ namespace alviVia {
         }
 
         public static string Sw(string data) {
-            if ((object)data == null || data.Length == 0) {
+            if (data == null || data.Length == 0) {
                 return data;
             }
             else if (!(data[0] == '"')) {
@@ -2365,7 +2365,7 @@ namespace alviVia {
             }
             else if (ewa.UT(lP, "MessageId")) {
                 string id = ycb;
-                if ((object)id == null || id.Length == 0) {
+                if (id == null || id.Length == 0) {
                     yca = "NULL";
                 }
                 else {
@@ -2917,25 +2917,25 @@ namespace alviVia {
 
                         pf.Gz("/RestartMDNVerificationData/OriginalContentMIC");
                         string mic = pf.hd();
-                        if ((object)mic != null) {
+                        if (mic != null) {
                             Uj(mic);
                         }
 
                         pf.Gz("/RestartMDNVerificationData/OriginalMDNOptions");
                         string options = pf.hd();
-                        if ((object)options != null) {
+                        if (options != null) {
                             Uw(options);
                         }
 
                         pf.Gz("/RestartMDNVerificationData/MDNTo");
                         string dest = pf.hd();
-                        if ((object)dest != null) {
+                        if (dest != null) {
                             UM(dest);
                         }
 
                         pf.Gz("/RestartMDNVerificationData/MessageId");
                         string msgId = pf.hd();
-                        if ((object)msgId != null) {
+                        if (msgId != null) {
                             UL(msgId);
                         }
                     }
@@ -3013,7 +3013,7 @@ namespace alviVia {
             eLh.n(retHdrs, hy());
             long offset = 0;
             string length = eax.M(retHdrs, "Content-Length");
-            if ((object)length != null && !length.Equals("")) {
+            if (length != null && !length.Equals("")) {
                 offset = ewa.BK(length);
             }
 

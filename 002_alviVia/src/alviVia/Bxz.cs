@@ -594,7 +594,7 @@ namespace alviVia
 		}
 		private void WriteDescription(string description, System.Text.StringBuilder output, exL writer)
 		{
-			if ((object)description == null || !(description.Length > 0)) return;
+			if (description == null || !(description.Length > 0)) return;
 			writer.j(this.v, description, 2);
 		}
 		private void WriteComposite(System.Text.StringBuilder output, Bdh element, int repetition, string[] lastName, bool allElements, bool resolveCodes, bool inGroup, exL writer)

@@ -150,7 +150,7 @@ namespace alviVia {
 						// With no stream set and a non-empty file path, the total is that file's
 						// size; otherwise the source supplies it. An IOException leaves the total
 						// unknown (-1) rather than failing the send.
-						if (((JJJ) this).P.V() == null && (object) ((JJJ) this).P.B() != null && ((JJJ) this).P.B().Length > 0) {
+						if (((JJJ) this).P.V() == null && ((JJJ) this).P.B() != null && ((JJJ) this).P.B().Length > 0) {
 							total = new Jox(((JJJ) this).P.B()).S();
 						}
 						else {

@@ -57,11 +57,11 @@ namespace alviVia {
         /// with a password, and 8 or 9 without.
         /// </summary>
         private No CreateCertificate(string storeType, string store, string password, string subject) {
-            if ((object)store == null) {
+            if (store == null) {
                 return null;
             } else {
                 int type = 0;
-                if ((object)storeType == null) {
+                if (storeType == null) {
                     Jox file = new Jox(store);
                     if (!file.j() && !file.fQ()) {
                         // Falls back to resolving the store relative to the data directory only
@@ -72,7 +72,7 @@ namespace alviVia {
                             store = file.fX();
                         }
                     }
-                    if ((object)password != null) {
+                    if (password != null) {
                         if (file.j()) {
                             type = 2;
                         } else {
@@ -90,7 +90,7 @@ namespace alviVia {
                     // FormatException for anything else, and that exception is not caught here.
                     type = int.Parse(storeType);
                 }
-                if ((object)subject == null) {
+                if (subject == null) {
                     // A missing subject defaults to "*".
                     subject = "*";
                 }
@@ -129,7 +129,7 @@ namespace alviVia {
         /// special characters are escaped, and null input returns null.
         /// </summary>
         private string EscapeXml(string value) {
-            if ((object)value == null) {
+            if (value == null) {
                 return null;
             } else {
                 JaP text = new JaP(value.Length);
@@ -201,7 +201,7 @@ namespace alviVia {
         }
         private bool ParseBool(string value) {
             // Any value other than a match of "true", including null, reads as false.
-            if ((object)value != null && JqY.KQ(value, "true")) {
+            if (value != null && JqY.KQ(value, "true")) {
                 return true;
             } else return false;
         }

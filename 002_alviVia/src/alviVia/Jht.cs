@@ -327,7 +327,7 @@ namespace alviVia {
                 int linearizationState = 1;
                 long previousXrefOffset = 0L;
                 JhL previousTrailer = null;
-                while ((object)token != null) {
+                while (token != null) {
                     if (token.StartsWith("%%EOF", System.StringComparison.Ordinal)) {
                         log.P("Find EOF in PDF.");
                         string eof = await reader.P("%%EOF".Length);
@@ -393,7 +393,7 @@ namespace alviVia {
                         ExpectKeyword(Jhd.NA(reader.R()), "xref");
                         while (true) {
                             string line = Jhd.NA(reader.R());
-                            if ((object)line == null) {
+                            if (line == null) {
                                 throw new Jqo(3004, "Invalid Cross-Reference table.");
                             }
                             log.c("Read xref line: " + line + ".");
@@ -422,7 +422,7 @@ namespace alviVia {
                             }
                             log.s("Finish read subsection of xref.");
                             token = PeekNextToken(reader);
-                            if (!((object)token != null && !token.Equals("trailer") && !token.Equals("startxref")) || token.Equals("%%EOF")) {
+                            if (!(token != null && !token.Equals("trailer") && !token.Equals("startxref")) || token.Equals("%%EOF")) {
                                 break;
                             }
                         }
@@ -637,7 +637,7 @@ namespace alviVia {
             while (true) {
                 long position = ((JYr)reader).D();
                 string line = Jhd.NA(reader.R());
-                if ((object)line == null) return null;
+                if (line == null) return null;
                 if (line.Length > 0) {
                     reader.j(position);
                     return line;
@@ -646,7 +646,7 @@ namespace alviVia {
         }
         private static void ExpectKeyword(string actual, string expected) {
             if (JqY.bL(expected)) return;
-            if ((object)actual == null || !expected.Equals(actual)) {
+            if (actual == null || !expected.Equals(actual)) {
                 throw new Jqo(3004, "Expect keyword is " + expected + " but is " + actual + ".");
             }
         }

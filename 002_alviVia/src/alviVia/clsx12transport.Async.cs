@@ -286,7 +286,7 @@ namespace alviVia {
     }
 
     private bool MatchesPattern(byte[] z, string k) {
-      if ((object) k != null && k.Length > 0) {
+      if (k != null && k.Length > 0) {
         Jqa matcher = new Jqa(k, 2);
         return matcher.E(JqY.UQ(z));
       } else {

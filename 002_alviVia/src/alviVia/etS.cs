@@ -868,7 +868,7 @@ namespace alviVia
         public override void Oy(string value)
         {
             plainTextBuff.j(0);
-            if ((object)value != null)
+            if (value != null)
                 plainTextBuff.fx(value);
             mTextDefined = true;
         } /* setMessageText */

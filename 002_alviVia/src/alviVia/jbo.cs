@@ -231,7 +231,7 @@ namespace alviVia
         {
             // Null is normalised to an empty string so that later string operations never see
             // null.
-            if ((object)value == null) { value = ""; }
+            if (value == null) { value = ""; }
             iix = value;
         }
         public int V()

@@ -227,7 +227,7 @@ namespace nsoftware.async.IPWorksEDI {
     [EditorBrowsable(EditorBrowsableState.Never)]
     public void FireEndFunctionalGroup(string tag, string controlNumber, int count, string fullSegment) {
       // Without a subscriber, no args are built and the charset is not read.
-      if ((object) OnEndFunctionalGroup == null) return;
+      if (OnEndFunctionalGroup == null) return;
       EdifactvalidatorEndFunctionalGroupEventArgs e = new EdifactvalidatorEndFunctionalGroupEventArgs();
           // Charset is copied into each args object when the event fires, so it reflects the
           // setting at that moment.
@@ -261,7 +261,7 @@ namespace nsoftware.async.IPWorksEDI {
     public event EventHandler<EdifactvalidatorEndInterchangeEventArgs> OnEndInterchange;
     [EditorBrowsable(EditorBrowsableState.Never)]
     public void FireEndInterchange(string tag, string controlNumber, string fullSegment) {
-      if ((object) OnEndInterchange == null) return;
+      if (OnEndInterchange == null) return;
       EdifactvalidatorEndInterchangeEventArgs e = new EdifactvalidatorEndInterchangeEventArgs();
           e.Charset = ((alviVia.JY)obj).j();
       e._Tag = tag;
@@ -286,7 +286,7 @@ namespace nsoftware.async.IPWorksEDI {
     public event EventHandler<EdifactvalidatorEndLoopEventArgs> OnEndLoop;
     [EditorBrowsable(EditorBrowsableState.Never)]
     public void FireEndLoop() {
-      if ((object) OnEndLoop == null) return;
+      if (OnEndLoop == null) return;
       EdifactvalidatorEndLoopEventArgs e = new EdifactvalidatorEndLoopEventArgs();
           e.Charset = ((alviVia.JY)obj).j();
       try {
@@ -308,7 +308,7 @@ namespace nsoftware.async.IPWorksEDI {
     public event EventHandler<EdifactvalidatorEndTransactionEventArgs> OnEndTransaction;
     [EditorBrowsable(EditorBrowsableState.Never)]
     public void FireEndTransaction(string tag, string controlNumber, int count, string fullSegment) {
-      if ((object) OnEndTransaction == null) return;
+      if (OnEndTransaction == null) return;
       EdifactvalidatorEndTransactionEventArgs e = new EdifactvalidatorEndTransactionEventArgs();
           e.Charset = ((alviVia.JY)obj).j();
       e._Tag = tag;
@@ -334,7 +334,7 @@ namespace nsoftware.async.IPWorksEDI {
     public event EventHandler<EdifactvalidatorErrorEventArgs> OnError;
     [EditorBrowsable(EditorBrowsableState.Never)]
     public void FireError(int errorCode, string description) {
-      if ((object) OnError == null) return;
+      if (OnError == null) return;
       EdifactvalidatorErrorEventArgs e = new EdifactvalidatorErrorEventArgs();
           e.Charset = ((alviVia.JY)obj).j();
       e._ErrorCode = errorCode;
@@ -359,7 +359,7 @@ namespace nsoftware.async.IPWorksEDI {
     public event EventHandler<EdifactvalidatorResolveSchemaEventArgs> OnResolveSchema;
     [EditorBrowsable(EditorBrowsableState.Never)]
     public void FireResolveSchema(string transactionCode, string standardVersion) {
-      if ((object) OnResolveSchema == null) return;
+      if (OnResolveSchema == null) return;
       EdifactvalidatorResolveSchemaEventArgs e = new EdifactvalidatorResolveSchemaEventArgs();
           e.Charset = ((alviVia.JY)obj).j();
       e._TransactionCode = transactionCode;
@@ -383,7 +383,7 @@ namespace nsoftware.async.IPWorksEDI {
     public event EventHandler<EdifactvalidatorSegmentEventArgs> OnSegment;
     [EditorBrowsable(EditorBrowsableState.Never)]
     public void FireSegment(string tag, string name, string loopName, string fullSegment) {
-      if ((object) OnSegment == null) return;
+      if (OnSegment == null) return;
       EdifactvalidatorSegmentEventArgs e = new EdifactvalidatorSegmentEventArgs();
           e.Charset = ((alviVia.JY)obj).j();
       e._Tag = tag;
@@ -409,7 +409,7 @@ namespace nsoftware.async.IPWorksEDI {
     public event EventHandler<EdifactvalidatorStartFunctionalGroupEventArgs> OnStartFunctionalGroup;
     [EditorBrowsable(EditorBrowsableState.Never)]
     public void FireStartFunctionalGroup(string tag, string controlNumber, string fullSegment) {
-      if ((object) OnStartFunctionalGroup == null) return;
+      if (OnStartFunctionalGroup == null) return;
       EdifactvalidatorStartFunctionalGroupEventArgs e = new EdifactvalidatorStartFunctionalGroupEventArgs();
           e.Charset = ((alviVia.JY)obj).j();
       e._Tag = tag;
@@ -434,7 +434,7 @@ namespace nsoftware.async.IPWorksEDI {
     public event EventHandler<EdifactvalidatorStartInterchangeEventArgs> OnStartInterchange;
     [EditorBrowsable(EditorBrowsableState.Never)]
     public void FireStartInterchange(string tag, string controlNumber, string fullSegment) {
-      if ((object) OnStartInterchange == null) return;
+      if (OnStartInterchange == null) return;
       EdifactvalidatorStartInterchangeEventArgs e = new EdifactvalidatorStartInterchangeEventArgs();
           e.Charset = ((alviVia.JY)obj).j();
       e._Tag = tag;
@@ -459,7 +459,7 @@ namespace nsoftware.async.IPWorksEDI {
     public event EventHandler<EdifactvalidatorStartLoopEventArgs> OnStartLoop;
     [EditorBrowsable(EditorBrowsableState.Never)]
     public void FireStartLoop(string name) {
-      if ((object) OnStartLoop == null) return;
+      if (OnStartLoop == null) return;
       EdifactvalidatorStartLoopEventArgs e = new EdifactvalidatorStartLoopEventArgs();
           e.Charset = ((alviVia.JY)obj).j();
       e._Name = name;
@@ -482,7 +482,7 @@ namespace nsoftware.async.IPWorksEDI {
     public event EventHandler<EdifactvalidatorStartTransactionEventArgs> OnStartTransaction;
     [EditorBrowsable(EditorBrowsableState.Never)]
     public void FireStartTransaction(string tag, string controlNumber, string code, string fullSegment) {
-      if ((object) OnStartTransaction == null) return;
+      if (OnStartTransaction == null) return;
       EdifactvalidatorStartTransactionEventArgs e = new EdifactvalidatorStartTransactionEventArgs();
           e.Charset = ((alviVia.JY)obj).j();
       e._Tag = tag;
@@ -508,7 +508,7 @@ namespace nsoftware.async.IPWorksEDI {
     public event EventHandler<EdifactvalidatorValidationErrorEventArgs> OnValidationError;
     [EditorBrowsable(EditorBrowsableState.Never)]
     public void FireValidationError(int errorCode, string message, int segmentNumber, string segmentTag, string technicalErrorCode, string segmentErrorCode, string elementErrorCode, int elementPosition, int line, int column) {
-      if ((object) OnValidationError == null) return;
+      if (OnValidationError == null) return;
       EdifactvalidatorValidationErrorEventArgs e = new EdifactvalidatorValidationErrorEventArgs();
           e.Charset = ((alviVia.JY)obj).j();
       e._ErrorCode = errorCode;
