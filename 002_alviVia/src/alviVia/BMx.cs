@@ -777,8 +777,7 @@ namespace alviVia {
 		public BKY t(String p_templateContent) {
       eix segmentParser = new eix(null, new Object());
 			segmentParser.GO(p_templateContent);
-			BKY parsedSchema = ConvertSchema(segmentParser.vzp);
-			return parsedSchema;
+			return ConvertSchema(segmentParser.vzp);
 		}
     /// <summary>
     /// Converts EDI Schema to Interchange object.
@@ -786,8 +785,7 @@ namespace alviVia {
 		public BKY w(BSi p_templateResourceStream) {
       eix segmentParser = new eix(null, new Object());
 			segmentParser.Ge(p_templateResourceStream);
-			BKY parsedSchema = ConvertSchema(segmentParser.vzp);
-			return parsedSchema;
+			return ConvertSchema(segmentParser.vzp);
 		}
     private BKY ConvertSchema(eig p_node) {
       BKY interchange = new BKY();

@@ -31,8 +31,7 @@ namespace alviVia {
 		{
 			if (this.request != null)
 			{
-				NameValueCollection value = (NameValueCollection)this.request.GetType().GetProperty("Headers").GetValue(this.request, null);
-				return value;
+				return (NameValueCollection)this.request.GetType().GetProperty("Headers").GetValue(this.request, null);
 			}
 			return null;
 		}
@@ -41,8 +40,7 @@ namespace alviVia {
 		{
 			if (this.request != null)
 			{
-				Stream stream = (Stream)this.request.GetType().GetProperty("InputStream").GetValue(this.request, null);
-				return stream;
+				return (Stream)this.request.GetType().GetProperty("InputStream").GetValue(this.request, null);
 			}
 			return null;
 		}
@@ -63,8 +61,7 @@ namespace alviVia {
 		{
 			if (this.request != null)
 			{
-				Stream stream = (Stream)this.request.GetType().GetMethod("GetBufferlessInputStream", new Type[] { }).Invoke(this.request, null);
-				return stream;
+				return (Stream)this.request.GetType().GetMethod("GetBufferlessInputStream", new Type[] { }).Invoke(this.request, null);
 			}
 			return null;
 		}

@@ -52,8 +52,7 @@ namespace alviVia
 			if (this.response != null)
 			{
 				PropertyInfo methodInfoOutputStream = this.response.GetType().GetProperty("OutputStream");
-				Stream stream = (Stream)methodInfoOutputStream.GetValue(this.response, null);
-				return stream;
+				return (Stream)methodInfoOutputStream.GetValue(this.response, null);
 			}
 			return null;
 		}

@@ -37,8 +37,7 @@ namespace alviVia
                 	{
                 		if (this.completeRequestMethod == null)
                 		{
-							MethodInfo appMethodInfo = application.GetType().GetMethod("CompleteRequest");
-							this.completeRequestMethod = appMethodInfo;
+							this.completeRequestMethod = application.GetType().GetMethod("CompleteRequest");
                 		}
                 	}
                 }

@@ -119,8 +119,7 @@ namespace alviVia
 		/// </summary>
 		protected internal Bwv E()
 		{
-			Bwv first = (Bwv)yfl[0];
-			Bwv root = first;
+			Bwv root = (Bwv)yfl[0];
 			for (; root.j.W != null; root = CreateParent(root))
 			{
 			}

@@ -131,8 +131,7 @@ namespace alviVia {
             v.H(ewa.BU(sb.n()));
             v.M(3);
             v.tG(1);
-            string o = ewa.Br(v.Ur());
-            return o;
+            return ewa.Br(v.Ur());
 		}
 
         private string htmlEncode(string s) {

@@ -352,13 +352,11 @@ namespace alviVia {
                 if (setting.mx()) {
                     return "";
                 }
-                string xml = await ConvertToXml(setting.mp());
-                return xml;
+                return await ConvertToXml(setting.mp());
             } else if (setting.mQ("HasXPath") && !setting.mx()) {
                 return XPathExists(setting.mJ()).ToString() ?? "";
             } else if ((setting.mQ("PrintXElements") || setting.mQ("PrintXML")) && setting.mx()) {
-                string printed = await BP();
-                return printed;
+                return await BP();
             } else if (setting.mQ("AllowShortISA")) {
                 if (setting.mx()) {
                     return IsAllowShortIsa().ToString() ?? "";
@@ -387,8 +385,7 @@ namespace alviVia {
             } else if (setting.mQ("ExtraData") && setting.mx()) {
                 return g();
             } else {
-                string result = await base.U(setting);
-                return result;
+                return await base.U(setting);
             }
             return "";
         }

@@ -376,8 +376,7 @@ namespace alviVia
 			}
 			else
 			{
-				string sx = await base.U(setting);
-				return sx;
+				return await base.U(setting);
 			}
 			return "";
 		}

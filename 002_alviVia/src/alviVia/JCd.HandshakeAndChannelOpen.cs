@@ -282,8 +282,7 @@ namespace alviVia
 
         protected internal async Task<JCt> bY(string channelType)
         {
-            JCt channel = await Yx(channelType, null);
-            return channel;
+            return await Yx(channelType, null);
         }
 
         protected internal async Task<JCt> Yx(string channelType, object[] extra)

@@ -71,8 +71,7 @@ namespace alviVia {
 				return await this.BaseConfig(setting);
 			}
 			else {
-				string result = await transport.U(setting);
-				return result;
+				return await transport.U(setting);
 			}
 			return "";
 		}
@@ -262,14 +261,12 @@ namespace alviVia {
 		
 		public async Task<long> Ih(string remoteFile) {
 			this.transport.hd(remoteFile);
-			long result = await this.transport.EB();
-			return result;
+			return await this.transport.EB();
 		}
 		
 		public async Task<string> IZ(string remoteFile) {
 			this.transport.hd(remoteFile);
-			string result = await this.transport.Ei();
-			return result;
+			return await this.transport.Ei();
 		}
 		
 		/// <summary>
@@ -292,8 +289,7 @@ namespace alviVia {
 		}
 		
 		public async Task<string> V() {
-			string result = await this.transport.EU();
-			return result;
+			return await this.transport.EU();
 		}
 		
 		public async Task ys(string path) {

@@ -2347,10 +2347,8 @@ internal class JJJ : hi, Jeu, JSu, JSf
         string mdnMICHashAlg = JqY.KW(mdnMIC, commaIdx + 1).Trim();
         mdnMICHashAlg = mdnMICHashAlg.ToLower(CultureInfo.InvariantCulture);
 
-        string mdnMICBase64Hash = JqY.UO(mdnMIC, 0, commaIdx).Trim();
 
-        string temp_return = mdnMICBase64Hash;
-        return temp_return;
+        return JqY.UO(mdnMIC, 0, commaIdx).Trim();
 	}
 
 	protected internal virtual ex yc()
@@ -3184,8 +3182,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
 		}
 		else
 		{
-			string retval = await base.U(args);
-			return retval;
+			return await base.U(args);
 		}
 	}
 

@@ -266,8 +266,7 @@ internal sealed class JJd : JJw {
 				return "";
 			}
 		} else {
-			string value = await base.U(setting);
-			return value;
+			return await base.U(setting);
 		}
 		return "";
 	}

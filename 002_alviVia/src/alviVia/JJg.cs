@@ -309,8 +309,7 @@ namespace alviVia
 			}
 			else
 			{
-				var result = (await CallBaseConfig(setting));
-				return result;
+				return (await CallBaseConfig(setting));
 			}
 
 

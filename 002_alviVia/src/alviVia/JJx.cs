@@ -111,8 +111,7 @@ public void a(string value){
   /// one before it. Expects hqd to hold at least one element.
   /// </summary>
   protected internal JJY a(){
- JJY first=(JJY)hqd[0];
- JJY root=first;
+ JJY root=(JJY)hqd[0];
  while(root.v.b!= null)root=WrapInParent(root);
  for(int i= 1;i<hqd.Count;i++){
   Link((JJY)hqd[i-1],(JJY)hqd[i]);

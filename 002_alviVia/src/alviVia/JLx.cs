@@ -340,9 +340,8 @@ namespace alviVia
 		  }	 		
 		  else
 		  {
-        string result = await base.U(setting);
 
-        return result;
+        return await base.U(setting);
 		  }
 
       return "";

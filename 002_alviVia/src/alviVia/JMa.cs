@@ -155,8 +155,7 @@ internal sealed class JMa
             canonicalizer.X(g, buffer);
             canonicalizer.P(buffer.F(), c, o, p, m, s);
             canonicalizer.V(b, true);
-            string result = canonicalizer.i();
-            return result;
+            return canonicalizer.i();
         }
     public static string h(string b, string c, string g, string m, bool o)
         {

@@ -607,8 +607,7 @@ namespace alviVia{
 				if (x.mx()) return useResponseEnd.ToString();
 				else useResponseEnd = x.mh();
 			} else {
-				string arg = await base.U(x);
-				return arg;
+				return await base.U(x);
 			}
 			return "";
         }

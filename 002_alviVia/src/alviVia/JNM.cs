@@ -40,27 +40,23 @@ namespace alviVia {
 		/// D.
 		/// </summary>
 		public long q() {
-			var result = !JNh.a(signature) ? signature.fv() : Jiu.q();
 
-			return result;
+			return !JNh.a(signature) ? signature.fv() : Jiu.q();
 		}
 
 		public int X() {
-			var result = !JNh.a(signature) ? signature.n() : 1;
 
-			return result;
+			return !JNh.a(signature) ? signature.n() : 1;
 		}
 
 		public int k() {
-			var result = !JNh.a(signature) ? signature.C() : 2;
 
-			return result;
+			return !JNh.a(signature) ? signature.C() : 2;
 		}
 
 		public int D() {
-			var result = !JNh.a(signature) ? signature.w() : 31;
 
-			return result;
+			return !JNh.a(signature) ? signature.w() : 31;
 		}
 
 		public string a() {

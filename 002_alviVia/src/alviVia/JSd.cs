@@ -243,8 +243,7 @@ internal sealed class JSd : JaJ
 		rP contentInfo=new rP();
 		contentInfo.v.t="1.2.840.113549.1.7.2";
 		contentInfo.gon.v=signedData;
-		NS encoded=contentInfo.t();
-		return encoded;
+		return contentInfo.t();
 	}
 	private static int WriteOctetStringHeader(byte[] output,int contentLength) {
 		int index=0;

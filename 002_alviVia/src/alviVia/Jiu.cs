@@ -466,13 +466,11 @@ namespace alviVia {
     public static object L(int algorithm, int keylength, int curveIndex) {
       object algoParams=null;
       if (YN(algorithm)) {
-        System.Security.Cryptography.RSAParameters rsaParams=xe.L(keylength);
-        algoParams=rsaParams;
+        algoParams=xe.L(keylength);
       }
 
       else if (algorithm == 17) {
-        System.Security.Cryptography.DSAParameters dsaParams=xe.C(keylength);
-        algoParams=dsaParams;
+        algoParams=xe.C(keylength);
       }
 
       else if (algorithm == 16) {
@@ -481,14 +479,12 @@ namespace alviVia {
         }
         gu elGamalProvider=(gu)dL.t("ElGamal");
         elGamalProvider.KeySize = keylength;
-        gY elGamalParams=elGamalProvider.Qy(true);
-        algoParams=elGamalParams;
+        algoParams=elGamalProvider.Qy(true);
       }
 
       else if (algorithm == 18 || algorithm == 19 || algorithm == 22) {
 
-        dv eccParams=xe.a(curveIndex);
-        algoParams=eccParams;
+        algoParams=xe.a(curveIndex);
       }
       else {
         JoP unknownPublicKeyAlgoError=new JoP();

@@ -16,9 +16,8 @@ namespace alviVia {
 		}
 
 		internal async Task<string> ConfigAsync(Jqu setting) {
-			string result = await this.U(setting);
 
-			return result;
+			return await this.U(setting);
 		}
 
 		protected internal override async Task<string> U(Jqu setting) {
@@ -199,9 +198,8 @@ namespace alviVia {
 
 				Jiu.X(setting.mh());
 			} else {
-				string result = await this.HH(setting);
 
-				return result;
+				return await this.HH(setting);
 			}
 
 			return "";

@@ -816,8 +816,7 @@ namespace alviVia
                 return "";
             }
 
-            string retVal = await base.U(config);
-            return retVal;
+            return await base.U(config);
         }
 
         public void P(byte[] data, int length, string name, long transferred)

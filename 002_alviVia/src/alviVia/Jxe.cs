@@ -30,8 +30,7 @@ namespace alviVia
 			// Parsing from a string closes the reader afterwards; the stream overloads leave the
 			// stream to the caller.
 			TextReader reader=new StreamReader(new Jaw(text));
-			Jtr result=await ParseAsync(reader,true);
-			return result;
+			return await ParseAsync(reader,true);
 		}
 
 		/// <summary>
@@ -52,8 +51,7 @@ namespace alviVia
 		/// <returns>The parsed SDE internal structures. Awaiting on this asynchronous call returns a reference to the SdeControl object</returns>
 		public async Task<Jtr> B(JaJ stream) {
 			TextReader reader=new StreamReader(stream);
-			Jtr result=await ParseAsync(reader,false);
-			return result;
+			return await ParseAsync(reader,false);
 		}
 		
 		/// <summary>

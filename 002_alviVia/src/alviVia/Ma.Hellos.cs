@@ -24,8 +24,7 @@ namespace alviVia
 			}
 			cno = eQ();
 			cno.d = version;
-			short negotiated = await YP(version);
-			version = negotiated;
+			version = await YP(version);
 			cno.fzv = version;
 			// Each SSL2 cipher spec is 3 bytes wide, so the byte length is divided by 3: a 9-byte
 			// list gives 3 specs.

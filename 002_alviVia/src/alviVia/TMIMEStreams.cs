@@ -799,8 +799,7 @@ namespace alviVia {
         /// </summary>
         public static JzK gi(etP cert) {
             try {
-                JzK keyData = (JzK)(egw.R(cert));
-                return keyData;
+                return (JzK)(egw.R(cert));
             } catch (System.Exception) {
                 throw new ewr(121, "The specified certificate is not suitable for this operation.");
             }

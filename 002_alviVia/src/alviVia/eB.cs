@@ -1197,8 +1197,7 @@ namespace alviVia {
         /// a trailing empty entry.
         /// </summary>
         private string SelectClientSigningAlgorithm() {
-            string separator = ",";
-            string list = separator;
+            string list = ",";
             string preferred = this.q();
             if (preferred != null) {
                 list = preferred + list;
@@ -2147,8 +2146,7 @@ namespace alviVia {
         private String FormatTimestamp(long seconds) {
             // Seconds are added to the Unix epoch and shown in UTC.
             NC t = new NC("19700101000000+00:00").u((int) seconds);
-            String result = t.M("yyyy-MM-dd HH:mm:ss");
-            return result;
+            return t.M("yyyy-MM-dd HH:mm:ss");
         }
 
         /// <summary>

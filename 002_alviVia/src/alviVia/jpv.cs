@@ -1295,7 +1295,7 @@ namespace alviVia
       }
       else
       {
-        String ab2 = await baseConfig(ab); return ab2;
+         return await baseConfig(ab);
       }
       return "";
     }

@@ -204,8 +204,7 @@ namespace alviVia
 			{
 				while (true)
 				{
-					int result = await stream.WG(buffer);
-					read = result;
+					read = await stream.WG(buffer);
 					if (read <= 0)
 					{
 						break;

@@ -82,8 +82,7 @@ namespace alviVia {
 		}
 
 		public override async Task<int> WG(byte[] buffer) {
-			int result = await k(buffer, 0, buffer.Length);
-			return result;
+			return await k(buffer, 0, buffer.Length);
 		}
 
 		public override int T(byte[] buffer, int offset, int count) {

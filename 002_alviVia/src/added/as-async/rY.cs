@@ -29,8 +29,7 @@ namespace alviVia
             {
                 Ber keyId = new Ber();
                 keyId.Tlv(0x80, A.s);
-                NJ tagged = new Raw(keyId.Bytes());
-                id = tagged;
+                id = new Raw(keyId.Bytes());
             }
             w.Constructed(0x30, false, s, id, I, P, k, x);
         }

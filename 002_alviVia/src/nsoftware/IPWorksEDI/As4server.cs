@@ -643,8 +643,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
             return new EBDataList(obj.aZ(), false);
         }
         catch(alviVia.ewr _ex) {
-            IPWorksEDIAs4serverException _ipwex = new IPWorksEDIAs4serverException(_ex);
-            throw _ipwex;
+            throw new IPWorksEDIAs4serverException(_ex);
         }
     }
   }
@@ -687,8 +686,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
             return new EBErrorList(obj.NM(), false);
         }
         catch(alviVia.ewr _ex) {
-            IPWorksEDIAs4serverException _ipwex = new IPWorksEDIAs4serverException(_ex);
-            throw _ipwex;
+            throw new IPWorksEDIAs4serverException(_ex);
         }
     }
   }
@@ -733,8 +731,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
             return retVal != null ? new EBReceipt(retVal) : null;
         }
         catch(alviVia.ewr _ex) {
-            IPWorksEDIAs4serverException _ipwex = new IPWorksEDIAs4serverException(_ex);
-            throw _ipwex;
+            throw new IPWorksEDIAs4serverException(_ex);
         }
     }
   }
@@ -786,8 +783,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
             return obj.SU();
         }
         catch(alviVia.ewr _ex) {
-            IPWorksEDIAs4serverException _ipwex = new IPWorksEDIAs4serverException(_ex);
-            throw _ipwex;
+            throw new IPWorksEDIAs4serverException(_ex);
         }
     }
   }
@@ -830,8 +826,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
             return new EBPropertyList(obj.Nk(), false);
         }
         catch(alviVia.ewr _ex) {
-            IPWorksEDIAs4serverException _ipwex = new IPWorksEDIAs4serverException(_ex);
-            throw _ipwex;
+            throw new IPWorksEDIAs4serverException(_ex);
         }
     }
   }
@@ -1015,8 +1010,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
             return new CertificateList(obj.af(), false);
         }
         catch(alviVia.ewr _ex) {
-            IPWorksEDIAs4serverException _ipwex = new IPWorksEDIAs4serverException(_ex);
-            throw _ipwex;
+            throw new IPWorksEDIAs4serverException(_ex);
         }
     }
   }
@@ -1113,8 +1107,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
       obj.GP(alviVia.ewa.B(value, offset, length));
     }
     catch(alviVia.ewr _ex) {
-      IPWorksEDIAs4serverException _ipwex = new IPWorksEDIAs4serverException(_ex);
-      throw _ipwex;
+      throw new IPWorksEDIAs4serverException(_ex);
     }
   }
 
@@ -1130,8 +1123,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
             return new HeaderList(obj.R(), false);
         }
         catch(alviVia.ewr _ex) {
-            IPWorksEDIAs4serverException _ipwex = new IPWorksEDIAs4serverException(_ex);
-            throw _ipwex;
+            throw new IPWorksEDIAs4serverException(_ex);
         }
     }
   }
@@ -1371,8 +1363,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
       obj.vc();
     }
     catch (alviVia.ewr _ex) {
-      IPWorksEDIAs4serverException _ipwex = new IPWorksEDIAs4serverException(_ex);
-      throw _ipwex;
+      throw new IPWorksEDIAs4serverException(_ex);
     }
   }
 
@@ -1385,8 +1376,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
       obj.OZ();
     }
     catch (alviVia.ewr _ex) {
-      IPWorksEDIAs4serverException _ipwex = new IPWorksEDIAs4serverException(_ex);
-      throw _ipwex;
+      throw new IPWorksEDIAs4serverException(_ex);
     }
   }
 
@@ -1399,8 +1389,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
       obj.a();
     }
     catch (alviVia.ewr _ex) {
-      IPWorksEDIAs4serverException _ipwex = new IPWorksEDIAs4serverException(_ex);
-      throw _ipwex;
+      throw new IPWorksEDIAs4serverException(_ex);
     }
   }
 
@@ -1413,8 +1402,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
       obj.g();
     }
     catch (alviVia.ewr _ex) {
-      IPWorksEDIAs4serverException _ipwex = new IPWorksEDIAs4serverException(_ex);
-      throw _ipwex;
+      throw new IPWorksEDIAs4serverException(_ex);
     }
   }
 
@@ -1427,8 +1415,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
       obj.vm();
     }
     catch (alviVia.ewr _ex) {
-      IPWorksEDIAs4serverException _ipwex = new IPWorksEDIAs4serverException(_ex);
-      throw _ipwex;
+      throw new IPWorksEDIAs4serverException(_ex);
     }
   }
 
@@ -1438,8 +1425,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
       obj.V();
     }
     catch (alviVia.ewr _ex) {
-      IPWorksEDIAs4serverException _ipwex = new IPWorksEDIAs4serverException(_ex);
-      throw _ipwex;
+      throw new IPWorksEDIAs4serverException(_ex);
     }
   }
 
@@ -1452,8 +1438,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
       obj.L();
     }
     catch (alviVia.ewr _ex) {
-      IPWorksEDIAs4serverException _ipwex = new IPWorksEDIAs4serverException(_ex);
-      throw _ipwex;
+      throw new IPWorksEDIAs4serverException(_ex);
     }
   }
 
@@ -1465,8 +1450,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
       obj.Y((alviVia.BSi)inputStream);
     }
     catch (alviVia.ewr _ex) {
-      IPWorksEDIAs4serverException _ipwex = new IPWorksEDIAs4serverException(_ex);
-      throw _ipwex;
+      throw new IPWorksEDIAs4serverException(_ex);
     }
   }
 
@@ -1476,8 +1460,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
       obj.X();
     }
     catch (alviVia.ewr _ex) {
-      IPWorksEDIAs4serverException _ipwex = new IPWorksEDIAs4serverException(_ex);
-      throw _ipwex;
+      throw new IPWorksEDIAs4serverException(_ex);
     }
   }
 

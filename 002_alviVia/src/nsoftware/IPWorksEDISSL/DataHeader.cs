@@ -350,8 +350,7 @@ internal sealed class DataHeader {
         return "";
     NC dt = new NC(NC.h(timestamp, false));
     if (fileFormat >= 2) {
-      String r = dt.M("");
-      return r;
+      return dt.M("");
     }
     else
       return dt.M("");

@@ -1288,8 +1288,7 @@ namespace nsoftware.@async.IPWorksEDI {
       if (!disposed) await DisplaySchemaInfoGuard.WaitAsync(cancellationToken);
       try {
         obj.n(cancellationToken);
-        string _retVal = await obj.L();
-        return _retVal;
+        return await obj.L();
       }
       catch(Jqo ex) {
         CheckCancelException(ex);
@@ -1341,8 +1340,7 @@ namespace nsoftware.@async.IPWorksEDI {
       if (!disposed) await GenerateAckGuard.WaitAsync(cancellationToken);
       try {
         obj.n(cancellationToken);
-        string _retVal = await obj.iF();
-        return _retVal;
+        return await obj.iF();
       }
       catch(Jqo ex) {
         CheckCancelException(ex);

@@ -834,8 +834,7 @@ public async Task<string> DisplaySchemaInfo(System.Threading.CancellationToken c
   try {
     if (!disposed) { await DisplaySchemaInfoGuard.WaitAsync(cancellationToken); displaySchemaInfoHeld = true; }
     obj.n(cancellationToken);
-    string retVal = await obj.L();
-    return retVal;
+    return await obj.L();
 
   } catch (alviVia.Jqo _ex) {
     CheckCancelException(_ex);
@@ -859,8 +858,7 @@ public async Task<string> DisplayXMLInfo(System.Threading.CancellationToken canc
   try {
     if (!disposed) { await DisplayXMLInfoGuard.WaitAsync(cancellationToken); displayXMLInfoHeld = true; }
     obj.n(cancellationToken);
-    string retVal = await obj.BP();
-    return retVal;
+    return await obj.BP();
 
   } catch (alviVia.Jqo _ex) {
     CheckCancelException(_ex);

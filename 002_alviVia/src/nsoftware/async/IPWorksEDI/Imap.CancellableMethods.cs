@@ -27,10 +27,9 @@ namespace nsoftware.@async.IPWorksEDI {
 					// This runs before the wrap, so anything it throws reaches the caller in place
 					// of the component exception.
 					CheckCancelException(error);
-					IPWorksEDIException wrapped = new IPWorksEDIImapException(error);
 					// Only Jqo errors are wrapped; any other exception from the library call
 					// propagates unchanged.
-					throw wrapped;
+					throw new IPWorksEDIImapException(error);
 				}
 			} finally {
 				obj.n(System.Threading.CancellationToken.None);
@@ -55,8 +54,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				} catch (Jqo ex) {
 					error = ex;
 					CheckCancelException(error);
-					IPWorksEDIException wrapped = new IPWorksEDIImapException(error);
-					throw wrapped;
+					throw new IPWorksEDIImapException(error);
 				}
 			} finally {
 				obj.n(System.Threading.CancellationToken.None);
@@ -79,8 +77,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				} catch (Jqo ex) {
 					error = ex;
 					CheckCancelException(error);
-					IPWorksEDIException wrapped = new IPWorksEDIImapException(error);
-					throw wrapped;
+					throw new IPWorksEDIImapException(error);
 				}
 			} finally {
 				obj.n(System.Threading.CancellationToken.None);
@@ -103,8 +100,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				} catch (Jqo ex) {
 					error = ex;
 					CheckCancelException(error);
-					IPWorksEDIException wrapped = new IPWorksEDIImapException(error);
-					throw wrapped;
+					throw new IPWorksEDIImapException(error);
 				}
 			} finally {
 				obj.n(System.Threading.CancellationToken.None);
@@ -127,8 +123,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				} catch (Jqo ex) {
 					error = ex;
 					CheckCancelException(error);
-					IPWorksEDIException wrapped = new IPWorksEDIImapException(error);
-					throw wrapped;
+					throw new IPWorksEDIImapException(error);
 				}
 			} finally {
 				obj.n(System.Threading.CancellationToken.None);
@@ -151,8 +146,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				} catch (Jqo ex) {
 					error = ex;
 					CheckCancelException(error);
-					IPWorksEDIException wrapped = new IPWorksEDIImapException(error);
-					throw wrapped;
+					throw new IPWorksEDIImapException(error);
 				}
 			} finally {
 				obj.n(System.Threading.CancellationToken.None);
@@ -175,8 +169,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				} catch (Jqo ex) {
 					error = ex;
 					CheckCancelException(error);
-					IPWorksEDIException wrapped = new IPWorksEDIImapException(error);
-					throw wrapped;
+					throw new IPWorksEDIImapException(error);
 				}
 			} finally {
 				obj.n(System.Threading.CancellationToken.None);
@@ -199,8 +192,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				} catch (Jqo ex) {
 					error = ex;
 					CheckCancelException(error);
-					IPWorksEDIException wrapped = new IPWorksEDIImapException(error);
-					throw wrapped;
+					throw new IPWorksEDIImapException(error);
 				}
 			} finally {
 				obj.n(System.Threading.CancellationToken.None);
@@ -223,8 +215,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				} catch (Jqo ex) {
 					error = ex;
 					CheckCancelException(error);
-					IPWorksEDIException wrapped = new IPWorksEDIImapException(error);
-					throw wrapped;
+					throw new IPWorksEDIImapException(error);
 				}
 			} finally {
 				obj.n(System.Threading.CancellationToken.None);
@@ -247,8 +238,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				} catch (Jqo ex) {
 					error = ex;
 					CheckCancelException(error);
-					IPWorksEDIException wrapped = new IPWorksEDIImapException(error);
-					throw wrapped;
+					throw new IPWorksEDIImapException(error);
 				}
 			} finally {
 				obj.n(System.Threading.CancellationToken.None);

@@ -2258,8 +2258,7 @@ namespace nsoftware.async.IPWorksEDI {
                 { await QueryMessageUIDGuard.WaitAsync(cancellationToken); queryMessageUIDGuardTaken = true; }
 
                 obj.n(cancellationToken);
-				string retVal = await obj.t();
-				return retVal;
+				return await obj.t();
 			}
 			catch(alviVia.Jqo e)
 			{
@@ -2297,8 +2296,7 @@ namespace nsoftware.async.IPWorksEDI {
                 { await QueryTotalSizeGuard.WaitAsync(cancellationToken); queryTotalSizeGuardTaken = true; }
 
                 obj.n(cancellationToken);
-				long retVal = await obj.L();
-				return retVal;
+				return await obj.L();
 			}
 			catch(alviVia.Jqo e)
 			{

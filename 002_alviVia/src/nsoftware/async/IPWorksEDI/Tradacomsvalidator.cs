@@ -656,8 +656,7 @@ namespace nsoftware.async.IPWorksEDI {
 				}
 				catch (alviVia.Jqo ex)
 				{
-					IPWorksEDITradacomsvalidatorException e = new IPWorksEDITradacomsvalidatorException(ex);
-					throw e;
+					throw new IPWorksEDITradacomsvalidatorException(ex);
 				}
 			}
 			
@@ -797,8 +796,7 @@ namespace nsoftware.async.IPWorksEDI {
 				}
 				catch (alviVia.Jqo ex)
 				{
-					IPWorksEDITradacomsvalidatorException e = new IPWorksEDITradacomsvalidatorException(ex);
-					throw e;
+					throw new IPWorksEDITradacomsvalidatorException(ex);
 				}
 				
 			}
@@ -832,8 +830,7 @@ namespace nsoftware.async.IPWorksEDI {
 			catch (alviVia.Jqo ex)
 			{
 				CheckCancelException(ex);
-				IPWorksEDITradacomsvalidatorException e = new IPWorksEDITradacomsvalidatorException(ex);
-				throw e;
+				throw new IPWorksEDITradacomsvalidatorException(ex);
 			}
 			finally {
 				obj.n(System.Threading.CancellationToken.None);
@@ -920,8 +917,7 @@ namespace nsoftware.async.IPWorksEDI {
 			catch (alviVia.Jqo ex)
 			{
 				CheckCancelException(ex);
-				IPWorksEDITradacomsvalidatorException e = new IPWorksEDITradacomsvalidatorException(ex);
-				throw e;
+				throw new IPWorksEDITradacomsvalidatorException(ex);
 			}
 			finally {
 				obj.n(System.Threading.CancellationToken.None);
@@ -952,8 +948,7 @@ namespace nsoftware.async.IPWorksEDI {
 			catch (alviVia.Jqo ex)
 			{
 				CheckCancelException(ex);
-				IPWorksEDITradacomsvalidatorException e = new IPWorksEDITradacomsvalidatorException(ex);
-				throw e;
+				throw new IPWorksEDITradacomsvalidatorException(ex);
 			}
 			finally {
 				obj.n(System.Threading.CancellationToken.None);
@@ -976,8 +971,7 @@ namespace nsoftware.async.IPWorksEDI {
 			catch (alviVia.Jqo ex)
 			{
 				CheckCancelException(ex);
-				IPWorksEDITradacomsvalidatorException e = new IPWorksEDITradacomsvalidatorException(ex);
-				throw e;
+				throw new IPWorksEDITradacomsvalidatorException(ex);
 			}
 			finally {
 				obj.n(System.Threading.CancellationToken.None);
@@ -1006,8 +1000,7 @@ namespace nsoftware.async.IPWorksEDI {
 			catch (alviVia.Jqo ex)
 			{
 				CheckCancelException(ex);
-				IPWorksEDITradacomsvalidatorException e = new IPWorksEDITradacomsvalidatorException(ex);
-				throw e;
+				throw new IPWorksEDITradacomsvalidatorException(ex);
 			}
 			finally {
 				obj.n(System.Threading.CancellationToken.None);
@@ -1038,8 +1031,7 @@ namespace nsoftware.async.IPWorksEDI {
 			catch (alviVia.Jqo ex)
 			{
 				CheckCancelException(ex);
-				IPWorksEDITradacomsvalidatorException e = new IPWorksEDITradacomsvalidatorException(ex);
-				throw e;
+				throw new IPWorksEDITradacomsvalidatorException(ex);
 			}
 			finally {
 				obj.n(System.Threading.CancellationToken.None);
@@ -1071,8 +1063,7 @@ namespace nsoftware.async.IPWorksEDI {
 			catch (alviVia.Jqo ex)
 			{
 				CheckCancelException(ex);
-				IPWorksEDITradacomsvalidatorException e = new IPWorksEDITradacomsvalidatorException(ex);
-				throw e;
+				throw new IPWorksEDITradacomsvalidatorException(ex);
 			}
 			finally {
 				obj.n(System.Threading.CancellationToken.None);
@@ -1101,8 +1092,7 @@ namespace nsoftware.async.IPWorksEDI {
 			catch (alviVia.Jqo ex)
 			{
 				CheckCancelException(ex);
-				IPWorksEDITradacomsvalidatorException e = new IPWorksEDITradacomsvalidatorException(ex);
-				throw e;
+				throw new IPWorksEDITradacomsvalidatorException(ex);
 			}
 			finally {
 				obj.n(System.Threading.CancellationToken.None);
@@ -1136,8 +1126,7 @@ namespace nsoftware.async.IPWorksEDI {
 			catch (alviVia.Jqo ex)
 			{
 				CheckCancelException(ex);
-				IPWorksEDITradacomsvalidatorException e = new IPWorksEDITradacomsvalidatorException(ex);
-				throw e;
+				throw new IPWorksEDITradacomsvalidatorException(ex);
 			}
 			finally {
 				obj.n(System.Threading.CancellationToken.None);

@@ -809,8 +809,7 @@ namespace nsoftware.async.IPWorksEDI {
                 alviVia.Jqo ex = null;
                 try {
                   this.obj.n(cancellationToken);
-                  string schemaData = await obj.L();
-                  return schemaData;
+                  return await obj.L();
                 } catch (alviVia.Jqo e) {
                   ex = e;
                   this.CheckCancelException(ex);

@@ -701,8 +701,7 @@ private void CheckCancelException(Exception e) {
 				entered = true;
 			}
 			obj.n(cancellationToken);
-			var result = await obj.L();
-			return result;
+			return await obj.L();
 
 		}
 		catch(EDIException ex){
@@ -726,8 +725,7 @@ private void CheckCancelException(Exception e) {
 				entered = true;
 			}
 			obj.n(cancellationToken);
-			var result = await obj.BP();
-			return result;
+			return await obj.BP();
 
 		}
 		catch(EDIException ex){

@@ -1117,8 +1117,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				if (!disposed) { await DisplaySchemaInfoGuard.WaitAsync(cancellationToken).ConfigureAwait(false); displaySchemaInfoHeld = true; }
 
 				obj.n(cancellationToken);
-				string retval = await obj.L().ConfigureAwait(false);
-				return retval;
+				return await obj.L().ConfigureAwait(false);
 
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);
@@ -1141,8 +1140,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				if (!disposed) { await DisplayXMLInfoGuard.WaitAsync(cancellationToken).ConfigureAwait(false); displayXMLInfoHeld = true; }
 
 				obj.n(cancellationToken);
-				string retval = await obj.BP().ConfigureAwait(false);
-				return retval;
+				return await obj.BP().ConfigureAwait(false);
 
 			} catch (alviVia.Jqo e) {
 				CheckCancelException(e);

@@ -1199,8 +1199,7 @@ namespace nsoftware.@async.IPWorksEDI {
       try
       {
         this.obj.n(cancellationToken);
-        string result = await this.obj.L();
-        return result;
+        return await this.obj.L();
       }
       catch (alviVia.Jqo _ex)
       {
@@ -1227,8 +1226,7 @@ namespace nsoftware.@async.IPWorksEDI {
       try
       {
         this.obj.n(cancellationToken);
-        string result = await this.obj.BP();
-        return result;
+        return await this.obj.BP();
       }
       catch (alviVia.Jqo _ex)
       {
@@ -1282,8 +1280,7 @@ namespace nsoftware.@async.IPWorksEDI {
       try
       {
         this.obj.n(cancellationToken);
-        string result = await this.obj.BK();
-        return result;
+        return await this.obj.BK();
       }
       catch (alviVia.Jqo _ex)
       {
@@ -1482,8 +1479,7 @@ namespace nsoftware.@async.IPWorksEDI {
       try
       {
         this.obj.n(cancellationToken);
-        bool result = await this.obj.V(xpath);
-        return result;
+        return await this.obj.V(xpath);
       }
       catch (alviVia.Jqo _ex)
       {
