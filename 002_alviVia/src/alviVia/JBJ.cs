@@ -80,7 +80,7 @@ namespace alviVia {
         public override void Ir(int format) {
             base.Ir(format);
             Jwz handler = X();
-            if (handler.eA() == 2) {
+            if (handler.eA() == Jwy.TAG) {
                 JdJ xmlHandler = (JdJ)(object)handler;
                 xmlHandler.t(preserveWhitespace);
             }

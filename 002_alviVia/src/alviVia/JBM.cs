@@ -409,7 +409,7 @@ namespace alviVia {
 			this.E(am);
 			base.Ir(ab);
 			Jwz an = this.X();
-			if (an.eA() == 2) {
+			if (an.eA() == Jwy.TAG) {
 				JdJ bc = (JdJ) an;
 				bc.L(this.ixMetaXml); bc.i(this.gsMetaXml); bc.S(this.txMetaXml); bc.w(base.k());
 				bc.t(this.preserveWhitespace);
@@ -1939,25 +1939,25 @@ namespace alviVia {
 			this.openState |= OpenInterchange;
 			Jwz am = this.writer.X();
 			Jwz @as = this.X();
-			if (@as.eA() == 1) {
+			if (@as.eA() == Jwy.DS) {
 				Jwo ba = (Jwo) @as;
-				if (am.eA() == 2) {
+				if (am.eA() == Jwy.TAG) {
 					JdJ bb = (JdJ) am;
 					bb.C(ba.Y()); bb = null;
 				}
-				else if (am.eA() == 6) {
+				else if (am.eA() == Jwy.SUBELEMENT) {
 					Jwa bc = (Jwa) am;
 					bc.Y(ba.Y()); bc = null;
 				}
 				ba = null;
 			}
-			else if (am.eA() == 1) {
+			else if (am.eA() == Jwy.DS) {
 				Jwo bd = (Jwo) am;
-				if (@as.eA() == 2) {
+				if (@as.eA() == Jwy.TAG) {
 					JdJ be = (JdJ) @as;
 					bd.S(be.w()); be = null;
 				}
-				else if (@as.eA() == 6) {
+				else if (@as.eA() == Jwy.SUBELEMENT) {
 					Jwa bg = (Jwa) @as;
 					bd.S(bg.P()); bg = null;
 				}

@@ -417,9 +417,9 @@ internal class JBg : Jed
 
 				if (writer.eT()) {
 					transactionHeader = new JBe();
-					if (writer.eA() == 1) {
+					if (writer.eA() == Jwy.DS) {
 						((Jwo)writer).C(n());
-					} else if (writer.eA() == 2) {
+					} else if (writer.eA() == Jwy.TAG) {
 						((JdJ)writer).u(n());
 					}
 					writer.cZ(transactionSchema, transactionType, transactionHeader);
@@ -662,7 +662,7 @@ internal class JBg : Jed
 
 		// For writer.eA() == 5 no group trailer segment is written; the level is only marked
 		// closed.
-		if (writer.eA() != 5) {
+		if (writer.eA() != Jwy.ELEMENT) {
 			currentSegment = new JBe();
 			writer.bs(groupHeader, currentSegment, transactionCount);
 			this.FlushSegment();
@@ -686,7 +686,7 @@ internal class JBg : Jed
 
 		Jwz writer = X();
 
-		if (writer.eA() != 5) {
+		if (writer.eA() != Jwy.ELEMENT) {
 			currentSegment = new JBe();
 			writer.bs(groupHeader, currentSegment, transactionCount);
 			this.FlushSegment();

@@ -93,7 +93,7 @@ namespace alviVia
         }
         public void C(int value)
         {
-            if (translator != null && translator.eA() == 1)
+            if (translator != null && translator.eA() == Jwy.DS)
             {
                 Jwo edifact = (Jwo)translator;
                 edifact.S(value);
@@ -101,7 +101,7 @@ namespace alviVia
         }
         public int w()
         {
-            if (translator != null && translator.eA() == 1)
+            if (translator != null && translator.eA() == Jwy.DS)
             {
                 Jwo edifact = (Jwo)translator;
                 return edifact.Y();
@@ -111,7 +111,7 @@ namespace alviVia
         }
         public void u(String value)
         {
-            if (translator != null && translator.eA() == 1)
+            if (translator != null && translator.eA() == Jwy.DS)
             {
                 Jwo edifact = (Jwo)translator;
                 edifact.C(value);
@@ -850,7 +850,7 @@ namespace alviVia
             { 
                 // X12 and standard 7 always write a space in the repetition slot, since their
                 // repetition character is kept in the header and not in the delimiter set.
-                char repetition = (translator.eA() == 0 || translator.eA() == 7) ? ' ' : delimiters.S(); 
+                char repetition = (translator.eA() == Jwy.BEGIN || translator.eA() == Jwy.COMPE) ? ' ' : delimiters.S(); 
                 char release = delimiters.C(); 
                 if (release == '\0')
                 { 
@@ -1077,7 +1077,7 @@ namespace alviVia
                         {
                             pendingTrailer = built;
                         }
-                        else if (this.translator != null && this.translator.eA() == 0 && name.Equals("TA1"))
+                        else if (this.translator != null && this.translator.eA() == Jwy.BEGIN && name.Equals("TA1"))
                         {
                             currentSegment = built;
                         }
@@ -1184,7 +1184,7 @@ namespace alviVia
                 {
                     // Only standard 5 may have an empty header template; it then falls back to the
                     // "FHS" header, and any other standard with an empty template is rejected.
-                    if (translator != null && translator.eA() == 5)
+                    if (translator != null && translator.eA() == Jwy.ELEMENT)
                     {
                         tag = "FHS";
                     }

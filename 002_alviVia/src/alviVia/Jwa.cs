@@ -98,14 +98,14 @@ namespace alviVia {
 		public void Y(int value) {
 			// eA() of 1 is the only format handled as Jwo here. For any other format the setter
 			// does nothing and P() reports 1.
-			if (format != null && format.eA() == 1) {
+			if (format != null && format.eA() == Jwy.DS) {
 				Jwo edifact = (Jwo)format;
 				edifact.S(value);
 			}
 		}
 
 		public int P() {
-			if (format != null && format.eA() == 1) {
+			if (format != null && format.eA() == Jwy.DS) {
 				Jwo edifact = (Jwo)format;
 				return edifact.Y();
 			} else return 1;
@@ -563,7 +563,7 @@ namespace alviVia {
 			Jwf delimiters = i();
 			if (delimiters != null && !delimiters.F()) {
 				// For format codes 0 and 7 the release slot is always written as a space.
-				char release = ((format.eA() == 0 || format.eA() == 7) ? ' ' : delimiters.S());
+				char release = ((format.eA() == Jwy.BEGIN || format.eA() == Jwy.COMPE) ? ' ' : delimiters.S());
 				char repetition = delimiters.C();
 				if (repetition == 0) {
 					repetition = ' ';
