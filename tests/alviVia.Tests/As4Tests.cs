@@ -18,8 +18,8 @@ namespace alviVia.Tests {
 		private static No Key(byte[] pfx) { return new No(3, pfx, "pw", "*"); }
 
 		/// <summary>A client signing with the sender's key, encrypting for the receiver and checking the receiver's signatures.</summary>
-		internal static JJd Client(int port) {
-			JJd client = new JJd(null, new object());
+		internal static AsyncAs4ClientEngine Client(int port) {
+			AsyncAs4ClientEngine client = new AsyncAs4ClientEngine(null, new object());
 			client.gF("http://127.0.0.1:" + port + "/as4");
 			client.vy(Key(AsTestCerts.SenderPfx));
 			client.lO(new No(AsTestCerts.ReceiverDer));
@@ -37,8 +37,8 @@ namespace alviVia.Tests {
 		}
 
 		/// <summary>A server decrypting and signing with the receiver's key and checking the sender's signatures.</summary>
-		private static JJg Server(string folder) {
-			JJg server = new JJg(null, new object());
+		private static AsyncAs4ServerEngine Server(string folder) {
+			AsyncAs4ServerEngine server = new AsyncAs4ServerEngine(null, new object());
 			server.vc(Key(AsTestCerts.ReceiverPfx));
 			server.vy(Key(AsTestCerts.ReceiverPfx));
 			server.lO(new No(AsTestCerts.SenderDer));
@@ -51,12 +51,12 @@ namespace alviVia.Tests {
 		/// A host whose request (changed by change, when given) goes to a new server engine as a
 		/// request file; handle makes the engine answer, and the response file it writes is sent back.
 		/// </summary>
-		internal static SyncAsTests.Host Host(string folder, List<JJg> servers, Func<JJg, Task> handle, Func<byte[], byte[]> change = null) {
+		internal static SyncAsTests.Host Host(string folder, List<AsyncAs4ServerEngine> servers, Func<AsyncAs4ServerEngine, Task> handle, Func<byte[], byte[]> change = null) {
 			return new SyncAsTests.Host((headers, body) => {
 				if (change != null) body = change(body);
 				string request = Path.Combine(folder, Guid.NewGuid().ToString("N") + ".req"), response = request + ".rsp";
 				File.WriteAllBytes(request, Encoding.ASCII.GetBytes(headers + "\r\n").Concat(body).ToArray());
-				JJg server = Server(folder);
+				AsyncAs4ServerEngine server = Server(folder);
 				servers.Add(server);
 				server.U("RequestFile=" + request).GetAwaiter().GetResult();
 				server.U("responseToFile=" + response).GetAwaiter().GetResult();
@@ -73,17 +73,17 @@ namespace alviVia.Tests {
 
 		[Fact]
 		public async Task PushedSignedEncryptedMessageIsDeliveredAndReceiptedSigned() {
-			List<JJg> servers = new List<JJg>();
+			List<AsyncAs4ServerEngine> servers = new List<AsyncAs4ServerEngine>();
 			using (SyncAsTests.Host host = Host(Folder(), servers, async server => {
 				await server.q();
 				await server.B();
 			})) {
-				JJd client = Client(host.Port);
+				AsyncAs4ClientEngine client = Client(host.Port);
 				client.GA().Add(new JeP(Encoding.UTF8.GetBytes("<Order><Id>42</Id></Order>"), "application/xml"));
 				await client.n();
 				host.Dispose();
 				Assert.Null(host.Error);
-				JJg received = servers[0];
+				AsyncAs4ServerEngine received = servers[0];
 				Assert.True(received.hjt.Oj());
 				Assert.True(received.hjt.Oc());
 				Assert.Equal(Service, received.wB());
@@ -96,14 +96,14 @@ namespace alviVia.Tests {
 
 		[Fact]
 		public async Task CompressedXmlPayloadArrivesWhole() {
-			List<JJg> servers = new List<JJg>();
+			List<AsyncAs4ServerEngine> servers = new List<AsyncAs4ServerEngine>();
 			using (SyncAsTests.Host host = Host(Folder(), servers, async server => {
 				await server.q();
 				await server.B();
 			})) {
 				string file = Path.Combine(Folder(), "order.xml");
 				File.WriteAllText(file, "<Order><Id>44</Id></Order>");
-				JJd client = Client(host.Port);
+				AsyncAs4ClientEngine client = Client(host.Port);
 				client.vS(1);
 				client.lI(false);
 				client.GA().Add(new JeP(file, "application/xml"));
@@ -116,7 +116,7 @@ namespace alviVia.Tests {
 
 		[Fact]
 		public async Task PulledMessageComesBackSignedAndEncrypted() {
-			List<JJg> servers = new List<JJg>();
+			List<AsyncAs4ServerEngine> servers = new List<AsyncAs4ServerEngine>();
 			using (SyncAsTests.Host host = Host(Folder(), servers, async server => {
 				await server.q();
 				server.vq(new Jee("org:receiver", "http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/initiator"));
@@ -126,7 +126,7 @@ namespace alviVia.Tests {
 				server.GA().Add(Payload("<Invoice>7</Invoice>"));
 				await server.B();
 			})) {
-				JJd client = Client(host.Port);
+				AsyncAs4ClientEngine client = Client(host.Port);
 				await client.i();
 				host.Dispose();
 				Assert.Null(host.Error);
@@ -140,7 +140,7 @@ namespace alviVia.Tests {
 
 		[Fact]
 		public async Task ChangedSignatureIsRefusedWithAnEbmsError() {
-			List<JJg> servers = new List<JJg>();
+			List<AsyncAs4ServerEngine> servers = new List<AsyncAs4ServerEngine>();
 			using (SyncAsTests.Host host = Host(Folder(), servers, async server => {
 				try {
 					await server.q();
@@ -152,7 +152,7 @@ namespace alviVia.Tests {
 				int at = text.IndexOf("<ds:SignatureValue>", StringComparison.Ordinal) + 19;
 				return Encoding.GetEncoding(28591).GetBytes(text.Substring(0, at) + (text[at] == 'A' ? 'B' : 'A') + text.Substring(at + 1));
 			})) {
-				JJd client = Client(host.Port);
+				AsyncAs4ClientEngine client = Client(host.Port);
 				client.GA().Add(Payload("<Order><Id>43</Id></Order>"));
 				Jqo refused = await Assert.ThrowsAsync<Jqo>(() => client.n());
 				host.Dispose();

@@ -13,8 +13,8 @@ namespace alviVia.Tests {
 	/// with a signed MDN, which the sender verifies against the message's MIC. AS3 (JJB, JJe) and AS1 (JPo, JPq) the same.
 	/// </summary>
 	public class AsyncAsTests {
-		private static JJJ Sender(string url) {
-			JJJ sender = new JJJ(null, new object());
+		private static AsyncAs2SenderEngine Sender(string url) {
+			AsyncAs2SenderEngine sender = new AsyncAs2SenderEngine(null, new object());
 			sender.B("SenderOrg");
 			sender.Y("ReceiverOrg");
 			sender.gF(url);
@@ -28,9 +28,9 @@ namespace alviVia.Tests {
 			return sender;
 		}
 
-		private static KeyValuePair<string, byte[]> Receive(string headers, byte[] body, List<JPv> received, bool change) {
+		private static KeyValuePair<string, byte[]> Receive(string headers, byte[] body, List<AsyncAs2ReceiverEngine> received, bool change) {
 			if (change) body[body.Length / 2] ^= 0x55;
-			JPv receiver = new JPv(null, new object());
+			AsyncAs2ReceiverEngine receiver = new AsyncAs2ReceiverEngine(null, new object());
 			receiver.B(new No(3, AsTestCerts.ReceiverPfx, "pw", "*"));
 			receiver.xy(new No(AsTestCerts.SenderDer));
 			receiver.U(new Jqu("RequireSign=true")).GetAwaiter().GetResult();
@@ -71,9 +71,9 @@ namespace alviVia.Tests {
 		[InlineData(false)]
 		[InlineData(true)] // UsePlatformHTTPClient: the request goes through HttpWebRequest (hi.DoPlatformHttpMethod), not the engine's socket
 		public async Task As2SignedEncryptedMessageGetsAVerifiedSignedMdn(bool platform) {
-			List<JPv> received = new List<JPv>();
+			List<AsyncAs2ReceiverEngine> received = new List<AsyncAs2ReceiverEngine>();
 			using (SyncAsTests.Host host = new SyncAsTests.Host((h, b) => Receive(h, b, received, false))) {
-				JJJ sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
+				AsyncAs2SenderEngine sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
 				if (platform) {
 					await sender.U(new Jqu("UsePlatformHTTPClient=true"));
 					Assert.Equal("True", await sender.U(new Jqu("UsePlatformHTTPClient")));
@@ -91,9 +91,9 @@ namespace alviVia.Tests {
 
 		[Fact]
 		public async Task As2ChangedMessageGetsAFailedMdn() {
-			List<JPv> received = new List<JPv>();
+			List<AsyncAs2ReceiverEngine> received = new List<AsyncAs2ReceiverEngine>();
 			using (SyncAsTests.Host host = new SyncAsTests.Host((h, b) => Receive(h, b, received, true))) {
-				JJJ sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
+				AsyncAs2SenderEngine sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
 				await Assert.ThrowsAsync<Jqo>(() => sender.Ly());
 				Assert.Null(host.Error);
 				JBu mdn = sender.wd();
@@ -105,7 +105,7 @@ namespace alviVia.Tests {
 		[Fact]
 		public async Task As3SignedEncryptedMessageOverFtpGetsAVerifiedSignedMdn() {
 			string name = "as3async-" + Guid.NewGuid().ToString("N");
-			JJB sender = new JJB(null, new object());
+			AsyncAs3SenderEngine sender = new AsyncAs3SenderEngine(null, new object());
 			sender.by("127.0.0.1");
 			sender.yy(SyncAsTests.FtpPort());
 			sender.yK(Environment.GetEnvironmentVariable("FTP_USER"));
@@ -117,11 +117,11 @@ namespace alviVia.Tests {
 			sender.Yo(new No(AsTestCerts.ReceiverDer));
 			sender.Yp("mdn@sender.example");
 			sender.YY("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256");
-			((JJJ)sender).k().M(Encoding.ASCII.GetBytes(SyncAsTests.Edi));
-			((JJJ)sender).k().w("application/edi-x12");
+			((AsyncAs2SenderEngine)sender).k().M(Encoding.ASCII.GetBytes(SyncAsTests.Edi));
+			((AsyncAs2SenderEngine)sender).k().w("application/edi-x12");
 			await sender.IG(name + ".msg");
 
-			JJe receiver = new JJe(null, new object());
+			AsyncAs3ReceiverEngine receiver = new AsyncAs3ReceiverEngine(null, new object());
 			receiver.cF("127.0.0.1");
 			receiver.cM(SyncAsTests.FtpPort());
 			receiver.cj(Environment.GetEnvironmentVariable("FTP_USER"));
@@ -134,7 +134,7 @@ namespace alviVia.Tests {
 			await receiver.yA();
 			await receiver.E(name + ".mdn");
 			await receiver.D();
-			Assert.Equal(Encoding.ASCII.GetBytes(SyncAsTests.Edi), ((JPv)receiver).n().t());
+			Assert.Equal(Encoding.ASCII.GetBytes(SyncAsTests.Edi), ((AsyncAs2ReceiverEngine)receiver).n().t());
 
 			await sender.Id(name + ".mdn");
 			await sender.Ld();
@@ -158,7 +158,7 @@ namespace alviVia.Tests {
 			string id = Guid.NewGuid().ToString("N");
 			string senderAddress = "as1-sender-" + id + "@sender.example", receiverAddress = "as1-receiver-" + id + "@receiver.example";
 			int port = MailTests.Port("SMTP_PORT");
-			JPo sender = new JPo(null, new object());
+			AsyncAs1SenderEngine sender = new AsyncAs1SenderEngine(null, new object());
 			sender.Ih("127.0.0.1");
 			sender.sMailPort = port;
 			sender.Ks(senderAddress);
@@ -168,12 +168,12 @@ namespace alviVia.Tests {
 			sender.Yo(new No(AsTestCerts.ReceiverDer));
 			sender.Yp(senderAddress);
 			sender.YY("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256");
-			((JJJ)sender).k().M(Encoding.ASCII.GetBytes(SyncAsTests.Edi));
-			((JJJ)sender).k().w("application/edi-x12");
+			((AsyncAs2SenderEngine)sender).k().M(Encoding.ASCII.GetBytes(SyncAsTests.Edi));
+			((AsyncAs2SenderEngine)sender).k().w("application/edi-x12");
 			await sender.t();
 
 			KeyValuePair<string, byte[]> message = Mail(receiverAddress, "smime.p7m");
-			JPq receiver = new JPq(null, new object());
+			AsyncAs1ReceiverEngine receiver = new AsyncAs1ReceiverEngine(null, new object());
 			receiver.B(new No(3, AsTestCerts.ReceiverPfx, "pw", "*"));
 			receiver.xy(new No(AsTestCerts.SenderDer));
 			receiver.xv(message.Key);
@@ -185,7 +185,7 @@ namespace alviVia.Tests {
 			await receiver.U(new Jqu("RequireSign=true"));
 			await receiver.yA();
 			await receiver.IU();
-			Assert.Equal(Encoding.ASCII.GetBytes(SyncAsTests.Edi), ((JPv)receiver).n().t());
+			Assert.Equal(Encoding.ASCII.GetBytes(SyncAsTests.Edi), ((AsyncAs2ReceiverEngine)receiver).n().t());
 
 			KeyValuePair<string, byte[]> receipt = Mail(senderAddress, "Message Disposition Notification for");
 			sender.YW(new JBu(receipt.Key, receipt.Value, false));

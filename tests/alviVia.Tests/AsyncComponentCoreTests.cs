@@ -40,8 +40,8 @@ namespace alviVia.Tests {
 			public void FireSSLConnectionRequest(string connectionId, string supportedCipherSuites, string supportedSignatureAlgs, int[] certStoreType, string[] certStore, string[] certPassword, string[] certSubject) { }
 		}
 
-		private static async Task<JBq> Listen(Owner owner) {
-			JBq server = new JBq(owner, new object());
+		private static async Task<AsyncMllpServerEngine> Listen(Owner owner) {
+			AsyncMllpServerEngine server = new AsyncMllpServerEngine(owner, new object());
 			server.bK("127.0.0.1");
 			server.bI(0);
 			await ((Sr)server).g();
@@ -64,7 +64,7 @@ namespace alviVia.Tests {
 		[Fact]
 		public async Task MllpServerReceivesAFrameAndAcknowledgesIt() {
 			Owner owner = new Owner();
-			JBq server = await Listen(owner);
+			AsyncMllpServerEngine server = await Listen(owner);
 			using (TcpClient client = new TcpClient("127.0.0.1", server.AK())) {
 				NetworkStream stream = client.GetStream();
 				WaitFor(() => owner.Has("connected 1"));
@@ -91,7 +91,7 @@ namespace alviVia.Tests {
 		[Fact]
 		public async Task MllpServerRulesOnBadFramesTimeoutsAndConnections() {
 			Owner owner = new Owner();
-			JBq server = await Listen(owner);
+			AsyncMllpServerEngine server = await Listen(owner);
 			await server.U("ReceiveTimeout=1");
 			using (TcpClient client = new TcpClient("127.0.0.1", server.AK())) {
 				NetworkStream stream = client.GetStream();

@@ -80,11 +80,11 @@ namespace alviVia.Tests {
 			try {
 				Task<List<byte[]>> peer = Peer(listener, 6, 21);
 				Owner owner = new Owner();
-				JBf client = new JBf(owner, new object());
+				AsyncMllpClientEngine client = new AsyncMllpClientEngine(owner, new object());
 				client.by("127.0.0.1");
 				client.Dz(((IPEndPoint)listener.LocalEndpoint).Port);
 				await client.d(true, false);
-				Assert.True(client.Ay() && ((Mf)client).t());
+				Assert.True(client.Ay() && ((AsyncTcpConnection)client).t());
 				Assert.True(owner.Has("connected 0") && owner.Has("status Connected"));
 
 				byte[] message = Encoding.ASCII.GetBytes("MSH|^~\\&|A|B\r");

@@ -25,7 +25,7 @@ namespace alviVia.Tests {
 
 		private async Task<string> Write(string password) {
 			string archive = Path.Combine(root, "t" + password + ".zip");
-			Jfe zip = new Jfe(null, new object());
+			AsyncZipEngine zip = new AsyncZipEngine(null, new object());
 			zip.NN(archive);
 			zip.B(password);
 			await ((JuK)zip).mA(Path.Combine(root, "in", "a.txt") + "|" + Path.Combine(root, "in", "b.bin"));
@@ -36,7 +36,7 @@ namespace alviVia.Tests {
 		private async Task<string> Read(string archive, string password) {
 			string target = Path.Combine(root, "out-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(target);
-			Jfe zip = new Jfe(null, new object());
+			AsyncZipEngine zip = new AsyncZipEngine(null, new object());
 			zip.NN(archive);
 			zip.B(password);
 			await zip.Nv();

@@ -7,7 +7,7 @@ namespace alviVia.Tests {
 	public class CertMgrTests {
 		[Fact]
 		public async Task ACreatedCertificateSignsARequestAndExportsItsPublicKey() {
-			MK manager = new MK(null, new object());
+			AsyncCertManagerEngine manager = new AsyncCertManagerEngine(null, new object());
 			manager.SetStoreType(7);
 			manager.SetStore(new byte[0]);
 			await manager.CreateCertificateAsync("CN=Test Root, O=Example", 7);

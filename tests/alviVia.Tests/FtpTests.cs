@@ -50,8 +50,8 @@ namespace alviVia.Tests {
 			return value;
 		}
 
-		private static hJ Client(Owner owner, bool tls, bool passive = true, string password = null) {
-			hJ ftp = new hJ(owner, new object());
+		private static AsyncFtpSession Client(Owner owner, bool tls, bool passive = true, string password = null) {
+			AsyncFtpSession ftp = new AsyncFtpSession(owner, new object());
 			ftp.by("127.0.0.1");
 			ftp.Dz(int.Parse(Env("FTP_PORT")));
 			ftp.hW(Env("FTP_USER"));
@@ -68,7 +68,7 @@ namespace alviVia.Tests {
 		[InlineData(false, false)]
 		public async Task FilesGoUpAndDownAndAreListedRenamedAndDeleted(bool tls, bool passive) {
 			Owner owner = new Owner();
-			hJ ftp = Client(owner, tls, passive);
+			AsyncFtpSession ftp = Client(owner, tls, passive);
 			string folder = "dir-" + Guid.NewGuid().ToString("N");
 			Directory.CreateDirectory(Path.Combine(Env("FTP_ROOT"), folder));
 			string local = Path.Combine(Path.GetTempPath(), "ftp-" + Guid.NewGuid().ToString("N"));
@@ -109,14 +109,14 @@ namespace alviVia.Tests {
 
 		[Fact]
 		public async Task WrongPasswordIsRefused() {
-			hJ ftp = Client(new Owner(), false, true, "not-the-password");
+			AsyncFtpSession ftp = Client(new Owner(), false, true, "not-the-password");
 			Jqo refused = await Assert.ThrowsAsync<Jqo>(() => ftp.AA());
 			Assert.Equal(530, refused.n());
 		}
 
 		[Fact]
 		public async Task MissingFileIsReported() {
-			hJ ftp = Client(new Owner(), false);
+			AsyncFtpSession ftp = Client(new Owner(), false);
 			await ftp.cn(2);
 			ftp.QO(Path.Combine(Path.GetTempPath(), "ftp-missing-" + Guid.NewGuid().ToString("N")));
 			ftp.hd("no-such-file.bin");
@@ -130,7 +130,7 @@ namespace alviVia.Tests {
 			string folder = "at-" + Guid.NewGuid().ToString("N");
 			Directory.CreateDirectory(Path.Combine(Env("FTP_ROOT"), folder));
 			File.WriteAllText(Path.Combine(Env("FTP_ROOT"), folder, "report@2024.txt"), "at sign");
-			hJ ftp = Client(new Owner(), false);
+			AsyncFtpSession ftp = Client(new Owner(), false);
 			// The '@' lies in the path, so the address carries no login.
 			ftp.by("ftp://127.0.0.1:" + Env("FTP_PORT") + "/" + folder + "/report@2024.txt");
 			string local = Path.Combine(Path.GetTempPath(), "ftp-" + Guid.NewGuid().ToString("N"));
@@ -144,7 +144,7 @@ namespace alviVia.Tests {
 		[InlineData(true, false)]
 		public void SyncFilesGoUpAndDownAndAreListedRenamedAndDeleted(bool tls, bool passive) {
 			SyncOwner owner = new SyncOwner();
-			ett ftp = new ett(owner, new object());
+			SyncFtpSession ftp = new SyncFtpSession(owner, new object());
 			ftp.Os("127.0.0.1");
 			ftp.Ur(int.Parse(Env("FTP_PORT")));
 			ftp.Bs(Env("FTP_USER"));

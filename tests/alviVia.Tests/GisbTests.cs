@@ -54,7 +54,7 @@ namespace alviVia.Tests {
 		}
 
 		/// <summary>The sync receiver engine Bgh behind a host: it processes the post and builds the receipt.</summary>
-		private static SyncAsTests.Host SyncSite(Bgh engine, List<Exception> failures) {
+		private static SyncAsTests.Host SyncSite(SyncGisbReceiverEngine engine, List<Exception> failures) {
 			return new SyncAsTests.Host((headers, body) => {
 				engine.GM(headers);
 				engine.z(body);
@@ -66,8 +66,8 @@ namespace alviVia.Tests {
 
 		private static string Url(SyncAsTests.Host host) { return "http://127.0.0.1:" + host.Port + "/gisb"; }
 
-		private static Bgh Receiver(Party own, Party partner) {
-			Bgh engine = new Bgh(null, new object());
+		private static SyncGisbReceiverEngine Receiver(Party own, Party partner) {
+			SyncGisbReceiverEngine engine = new SyncGisbReceiverEngine(null, new object());
 			engine.V(own.Secret);
 			engine.u(Join(own.Public, partner.Public));
 			engine.E("userid", own.UserId);
@@ -77,8 +77,8 @@ namespace alviVia.Tests {
 			return engine;
 		}
 
-		private static BgS Sender(Party own, Party partner, string url, byte[] document) {
-			BgS engine = new BgS(null, new object());
+		private static SyncGisbSenderEngine Sender(Party own, Party partner, string url, byte[] document) {
+			SyncGisbSenderEngine engine = new SyncGisbSenderEngine(null, new object());
 			engine.Rj(url);
 			engine.E("SENDER01");
 			engine.S("RECEIVER01");
@@ -103,10 +103,10 @@ namespace alviVia.Tests {
 			Party b = NewParty("Receiver <b@example.com>", "beta");
 			byte[] document = Encoding.ASCII.GetBytes("ISA*00*          *00*          *ZZ*SENDER01*ZZ*RECEIVER01~IEA*1*000000001~");
 
-			Bgh receiver = Receiver(b, a);
+			SyncGisbReceiverEngine receiver = Receiver(b, a);
 			List<Exception> failures = new List<Exception>();
 			using (SyncAsTests.Host host = SyncSite(receiver, failures)) {
-				BgS sender = Sender(a, b, Url(host), document);
+				SyncGisbSenderEngine sender = Sender(a, b, Url(host), document);
 				sender.hj();
 				host.Dispose();
 				Assert.Null(host.Error);
@@ -131,10 +131,10 @@ namespace alviVia.Tests {
 
 			// The sender holds another key under the receiver's user id, one the receiver has no
 			// secret for; it asks for a plain receipt, which reports the decryption error.
-			Bgh receiver = Receiver(b, a);
+			SyncGisbReceiverEngine receiver = Receiver(b, a);
 			List<Exception> failures = new List<Exception>();
 			using (SyncAsTests.Host host = SyncSite(receiver, failures)) {
-				BgS sender = Sender(a, stranger, Url(host), document);
+				SyncGisbSenderEngine sender = Sender(a, stranger, Url(host), document);
 				sender.cE("");
 				ewr refused = Assert.Throws<ewr>(() => sender.hj());
 				host.Dispose();
@@ -152,7 +152,7 @@ namespace alviVia.Tests {
 			string body = "--b1\r\nContent-Disposition: form-data; name=\"from\"\r\n\r\nSENDER01\r\n"
 				+ "--b1\r\nContent-Disposition: form-data; name=\"to\"\r\n\r\nRECEIVER01\r\n"
 				+ "--b1\r\nContent-Disposition: form-data; name=\"input-format\"\r\n\r\nX12\r\n--b1--\r\n";
-			Bgh receiver = new Bgh(null, new object());
+			SyncGisbReceiverEngine receiver = new SyncGisbReceiverEngine(null, new object());
 			receiver.GM("Content-Type: multipart/form-data; boundary=b1\r\n");
 			receiver.z(Encoding.ASCII.GetBytes(body));
 			ewr refused = Assert.Throws<ewr>(() => receiver.mw());
@@ -166,7 +166,7 @@ namespace alviVia.Tests {
 			// so it is refused for the missing input format.
 			string fromTo = "--b1\r\nContent-Disposition: form-data; name=\"from\"\r\n\r\nSENDER01\r\n"
 				+ "--b1\r\nContent-Disposition: form-data; name=\"to\"\r\n\r\nRECEIVER01\r\n";
-			Bgh receiver = new Bgh(null, new object());
+			SyncGisbReceiverEngine receiver = new SyncGisbReceiverEngine(null, new object());
 			receiver.GM("Content-Type: multipart/form-data; boundary=b1\r\n");
 			receiver.z(Encoding.ASCII.GetBytes(fromTo + "--b1\r\nContent-Disposition: form-data; name=\"input-format\"\r\n\r\nX12\r\n--b1--\r\n"));
 			Assert.Throws<ewr>(() => receiver.mw());
@@ -215,7 +215,7 @@ namespace alviVia.Tests {
 			});
 
 			// The async sender engine JBi.
-			JBi sender = new JBi(null, new object());
+			AsyncGisbSenderEngine sender = new AsyncGisbSenderEngine(null, new object());
 			sender.gF(Url(host));
 			sender.E("SENDER02");
 			sender.S("RECEIVER02");

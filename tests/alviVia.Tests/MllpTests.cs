@@ -113,7 +113,7 @@ namespace alviVia.Tests {
 		}
 
 		/// <summary>Runs the sync server's event pump on a thread of its own while body runs.</summary>
-		private static void Serving(Bgr server, Action body) {
+		private static void Serving(SyncMllpServerEngine server, Action body) {
 			bool stop = false;
 			Thread pump = new Thread(() => { while (!stop) { server.vc(); Thread.Sleep(2); } });
 			pump.Start();
@@ -129,12 +129,12 @@ namespace alviVia.Tests {
 		[Fact]
 		public void SyncClientSendsTwoMessagesAndEachIsAcknowledged() {
 			SyncServer owner = new SyncServer();
-			Bgr server = new Bgr(owner, new object());
+			SyncMllpServerEngine server = new SyncMllpServerEngine(owner, new object());
 			server.OZ(0);
 			server.X();
 			SyncClient events = new SyncClient();
 			Serving(server, () => {
-				Bga client = new Bga(events, new object());
+				SyncMllpClientEngine client = new SyncMllpClientEngine(events, new object());
 				client.Os("127.0.0.1");
 				client.Ur(server.Uy());
 				client.Tr(10);
@@ -153,7 +153,7 @@ namespace alviVia.Tests {
 		[Fact]
 		public void SyncServerAnswersABrokenFrameWithANak() {
 			SyncServer owner = new SyncServer();
-			Bgr server = new Bgr(owner, new object());
+			SyncMllpServerEngine server = new SyncMllpServerEngine(owner, new object());
 			server.OZ(0);
 			server.X();
 			byte[] reply = null;
@@ -171,11 +171,11 @@ namespace alviVia.Tests {
 		[Fact]
 		public async Task AsyncClientSendsTwoMessagesAndEachIsAcknowledged() {
 			AsyncServer owner = new AsyncServer();
-			JBq server = new JBq(owner, new object());
+			AsyncMllpServerEngine server = new AsyncMllpServerEngine(owner, new object());
 			await ((Sr)server).g();
 			AsyncClient events = new AsyncClient();
 			try {
-				JBf client = new JBf(events, new object());
+				AsyncMllpClientEngine client = new AsyncMllpClientEngine(events, new object());
 				client.by("127.0.0.1");
 				client.Dz(server.AK());
 				client.cv(10);
@@ -196,7 +196,7 @@ namespace alviVia.Tests {
 		[Fact]
 		public async Task AsyncServerAnswersABrokenFrameWithANak() {
 			AsyncServer owner = new AsyncServer();
-			JBq server = new JBq(owner, new object());
+			AsyncMllpServerEngine server = new AsyncMllpServerEngine(owner, new object());
 			await ((Sr)server).g();
 			byte[] reply;
 			try {

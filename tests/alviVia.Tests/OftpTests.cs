@@ -36,7 +36,7 @@ namespace alviVia.Tests {
 
 		/// <summary>The component side of the server engine: accepts CLIENT with its password, keeps the files it is sent, and has one waiting.</summary>
 		private sealed class Server : JgL {
-			public JMt Engine;
+			public AsyncOftpServerEngine Engine;
 			public string Directory, Waiting, Connected;
 			public bool RefuseClientCerts;
 			public readonly List<string> Events = new List<string>();
@@ -115,7 +115,7 @@ namespace alviVia.Tests {
 
 		private async Task<Server> Listen(byte[] pfx) {
 			Server owner = new Server { Directory = serverDir, Waiting = waiting };
-			JMt server = new JMt(owner, new object());
+			AsyncOftpServerEngine server = new AsyncOftpServerEngine(owner, new object());
 			owner.Engine = server;
 			server.S("SERVERSFID");
 			server.j("SERVERSSID");
@@ -136,8 +136,8 @@ namespace alviVia.Tests {
 			await task;
 		}
 
-		private JBo AsyncClient(Client owner, int port, string password, bool tls) {
-			JBo client = new JBo(owner, new object());
+		private AsyncOftpClientEngine AsyncClient(Client owner, int port, string password, bool tls) {
+			AsyncOftpClientEngine client = new AsyncOftpClientEngine(owner, new object());
 			client.JM(3);
 			if (tls) {
 				client.JO(true);
@@ -172,7 +172,7 @@ namespace alviVia.Tests {
 		private async Task AsyncExchange(byte[] pfx) {
 			Server server = await Listen(pfx);
 			Client owner = new Client();
-			JBo client = AsyncClient(owner, server.Engine.AK(), "SECRET", pfx != null);
+			AsyncOftpClientEngine client = AsyncClient(owner, server.Engine.AK(), "SECRET", pfx != null);
 			await Within(Task.Run(async () => {
 				await client.Ek();
 				await client.be(one, "ONE");
@@ -194,7 +194,7 @@ namespace alviVia.Tests {
 			Client owner = new Client();
 			int port = server.Engine.AK();
 			await Within(Task.Run(() => {
-				Bgz client = new Bgz(owner, new object());
+				SyncOftpClientEngine client = new SyncOftpClientEngine(owner, new object());
 				client.PD(3);
 				if (pfx != null) client.PU(true);
 				client.Os("127.0.0.1");
@@ -234,7 +234,7 @@ namespace alviVia.Tests {
 			// A client certificate the server refuses in SSLClientAuthentication ends the session before the logon.
 			Server server = await Listen(AsTestCerts.ReceiverPfx);
 			server.RefuseClientCerts = true;
-			JBo client = AsyncClient(new Client(), server.Engine.AK(), "SECRET", true);
+			AsyncOftpClientEngine client = AsyncClient(new Client(), server.Engine.AK(), "SECRET", true);
 			await Assert.ThrowsAsync<Jqo>(() => Within(client.Ek()));
 			Assert.True(server.Has("client cert 1"));
 			Assert.False(server.Has("accept CLIENT"));
@@ -251,7 +251,7 @@ namespace alviVia.Tests {
 		public async Task AWrongClientPasswordIsRefused() {
 			Server server = await Listen(null);
 			Client owner = new Client();
-			JBo client = AsyncClient(owner, server.Engine.AK(), "WRONG", false);
+			AsyncOftpClientEngine client = AsyncClient(owner, server.Engine.AK(), "WRONG", false);
 			Jqo refused = await Assert.ThrowsAsync<Jqo>(() => Within(client.Ek()));
 			Assert.Equal(677, refused.n());
 			Assert.True(server.Has("accept CLIENT"));
@@ -262,7 +262,7 @@ namespace alviVia.Tests {
 		[Fact]
 		public async Task ARefusedFileAndAWrongServerPasswordAreReported() {
 			Server server = await Listen(null);
-			JBo client = AsyncClient(new Client(), server.Engine.AK(), "SECRET", false);
+			AsyncOftpClientEngine client = AsyncClient(new Client(), server.Engine.AK(), "SECRET", false);
 			await Within(client.Ek());
 			// The server's negative answer (SFNA) carries its reason, and the session goes on.
 			Jqo refused = await Assert.ThrowsAsync<Jqo>(() => Within(client.be(one, "REFUSED")));
@@ -272,7 +272,7 @@ namespace alviVia.Tests {
 			Assert.Equal(File.ReadAllBytes(one), File.ReadAllBytes(Path.Combine(serverDir, "ONE")));
 			Assert.False(File.Exists(Path.Combine(serverDir, "REFUSED")));
 			// A server that answers with another password than the client expects is not trusted.
-			JBo wary = AsyncClient(new Client(), server.Engine.AK(), "SECRET", false);
+			AsyncOftpClientEngine wary = AsyncClient(new Client(), server.Engine.AK(), "SECRET", false);
 			wary.Jg("OTHER");
 			Jqo untrusted = await Assert.ThrowsAsync<Jqo>(() => Within(wary.Ek()));
 			Assert.Equal(674, untrusted.n());

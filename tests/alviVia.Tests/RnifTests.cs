@@ -22,8 +22,8 @@ namespace alviVia.Tests {
 		private static etP Own(byte[] pfx) { return new etP(3, pfx, "pw", "*"); }
 		private static etP Partner(byte[] der) { return new etP(der); }
 
-		private static Btv Sender(string url) {
-			Btv sender = new Btv(null, new object());
+		private static SyncRnifSenderEngine Sender(string url) {
+			SyncRnifSenderEngine sender = new SyncRnifSenderEngine(null, new object());
 			sender.Rj(url);
 			sender.P(Own(AsTestCerts.SenderPfx)); // signs the message
 			sender.k(Partner(AsTestCerts.ReceiverDer)); // verifies the signed receipt
@@ -75,7 +75,7 @@ namespace alviVia.Tests {
 
 		/// <summary>The receiver engine reads the post and answers with a signed receipt acknowledgement.</summary>
 		private static KeyValuePair<string, byte[]> Receive(string headers, byte[] body, List<Seen> received, List<Exception> failures) {
-			Bta receiver = new Bta(null, new object());
+			SyncRnifReceiverEngine receiver = new SyncRnifReceiverEngine(null, new object());
 			receiver.o(Own(AsTestCerts.ReceiverPfx)); // signs the reply
 			receiver.F(Partner(AsTestCerts.SenderDer)); // verifies the message
 			receiver.TO("RequireSignature=true");
@@ -135,7 +135,7 @@ namespace alviVia.Tests {
 			List<Seen> received = new List<Seen>();
 			List<Exception> failures = new List<Exception>();
 			using (SyncAsTests.Host host = new SyncAsTests.Host((h, b) => Receive(h, b, received, failures))) {
-				Btv sender = Sender("http://127.0.0.1:" + host.Port + "/rnif");
+				SyncRnifSenderEngine sender = Sender("http://127.0.0.1:" + host.Port + "/rnif");
 				sender.mk();
 				Assert.Null(host.Error);
 				Assert.Empty(failures);
@@ -163,7 +163,7 @@ namespace alviVia.Tests {
 				b[at + 14] = (byte)'7'; // 42 becomes 72 inside the signed message
 				return Receive(h, b, received, failures);
 			})) {
-				Btv sender = Sender("http://127.0.0.1:" + host.Port + "/rnif");
+				SyncRnifSenderEngine sender = Sender("http://127.0.0.1:" + host.Port + "/rnif");
 				Assert.Throws<ewr>(() => sender.mk()); // the reply is no RNIF message
 				Assert.Null(host.Error);
 				Assert.Single(failures);
@@ -172,8 +172,8 @@ namespace alviVia.Tests {
 
 		// ----- the async engines: sender JMY, receiver JMf -----
 
-		private static JMY AsyncSender(string url) {
-			JMY sender = new JMY(null, new object());
+		private static AsyncRnifSenderEngine AsyncSender(string url) {
+			AsyncRnifSenderEngine sender = new AsyncRnifSenderEngine(null, new object());
 			sender.gF(url);
 			sender.S(new No(3, AsTestCerts.SenderPfx, "pw", "*")); // signs the message
 			sender.M(new No(AsTestCerts.ReceiverDer)); // verifies the signed receipt
@@ -206,7 +206,7 @@ namespace alviVia.Tests {
 		}
 
 		private static async System.Threading.Tasks.Task<KeyValuePair<string, byte[]>> AsyncReceiveTask(string headers, byte[] body, List<Seen> received) {
-			JMf receiver = new JMf(null, new object());
+			AsyncRnifReceiverEngine receiver = new AsyncRnifReceiverEngine(null, new object());
 			receiver.t(new No(3, AsTestCerts.ReceiverPfx, "pw", "*")); // signs the reply
 			receiver.D(new No(AsTestCerts.SenderDer)); // verifies the message
 			await receiver.U("RequireSignature=true");
@@ -258,7 +258,7 @@ namespace alviVia.Tests {
 		public async System.Threading.Tasks.Task AsyncSignedMessageWithAttachmentIsVerifiedAndAcknowledged() {
 			List<Seen> received = new List<Seen>();
 			using (SyncAsTests.Host host = new SyncAsTests.Host((h, b) => AsyncReceive(h, b, received))) {
-				JMY sender = AsyncSender("http://127.0.0.1:" + host.Port + "/rnif");
+				AsyncRnifSenderEngine sender = AsyncSender("http://127.0.0.1:" + host.Port + "/rnif");
 				await sender.wf();
 				Assert.Null(host.Error);
 				Seen seen = received[0];

@@ -39,19 +39,19 @@ namespace alviVia.Tests {
 		}
 
 		/// <summary>An engine set up for the test server: a password, or else the key file (a PEM key, store type 6).</summary>
-		private static JSo Client(Owner owner, string password, bool key = false) {
-			JSo sftp = new JSo(owner, new object());
+		private static AsyncSftpSession Client(Owner owner, string password, bool key = false) {
+			AsyncSftpSession sftp = new AsyncSftpSession(owner, new object());
 			sftp.S("127.0.0.1");
 			sftp.C(int.Parse(Env("SSH_PORT")));
-			((eB)sftp).C(Env("SSH_USER"));
+			((AsyncSshClient)sftp).C(Env("SSH_USER"));
 			if (key) sftp.UN(new No(6, Env("SSH_KEY"), "", "*"));
-			else ((eB)sftp).o(password);
+			else ((AsyncSshClient)sftp).o(password);
 			sftp.cv(20);
 			return sftp;
 		}
 
 		/// <summary>A fresh folder the engine makes under the user's home, then its remote path.</summary>
-		private static async Task<string> Folder(JSo sftp) {
+		private static async Task<string> Folder(AsyncSftpSession sftp) {
 			string name = "sftp-" + Guid.NewGuid().ToString("N");
 			sftp.o(name);
 			await sftp.Y(9);
@@ -63,7 +63,7 @@ namespace alviVia.Tests {
 		[Fact]
 		public async Task PasswordLogonUploadsListsAndDownloads() {
 			Owner owner = new Owner();
-			JSo sftp = Client(owner, Env("SSH_PASSWORD"));
+			AsyncSftpSession sftp = Client(owner, Env("SSH_PASSWORD"));
 			await sftp.Y(1);
 			string remote = await Folder(sftp);
 			string local = Path.Combine(Path.GetTempPath(), "sftp-" + Guid.NewGuid().ToString("N"));
@@ -101,7 +101,7 @@ namespace alviVia.Tests {
 		[InlineData("diffie-hellman-group14-sha256", "aes128-ctr", "hmac-sha1", "zlib@openssh.com")]
 		public async Task EachAlgorithmFamilyCarriesAFileWhole(string kex, string cipher, string mac, string compression) {
 			Owner owner = new Owner();
-			JSo sftp = Client(owner, Env("SSH_PASSWORD"));
+			AsyncSftpSession sftp = Client(owner, Env("SSH_PASSWORD"));
 			await ((JY)sftp).U("SSHKeyExchangeAlgorithms=" + kex);
 			await ((JY)sftp).U("SSHEncryptionAlgorithms=" + cipher);
 			await ((JY)sftp).U("SSHMacAlgorithms=" + mac);
@@ -124,7 +124,7 @@ namespace alviVia.Tests {
 		[Fact]
 		public async Task KeyLogonMakesAndRemovesAFolder() {
 			Owner owner = new Owner();
-			JSo sftp = Client(owner, null, true);
+			AsyncSftpSession sftp = Client(owner, null, true);
 			await sftp.Y(1);
 			string remote = await Folder(sftp);
 			sftp.o("made");
@@ -141,7 +141,7 @@ namespace alviVia.Tests {
 		[Fact]
 		public async Task AWrongPasswordIsRefused() {
 			Owner owner = new Owner();
-			JSo sftp = Client(owner, "not-" + Env("SSH_PASSWORD"));
+			AsyncSftpSession sftp = Client(owner, "not-" + Env("SSH_PASSWORD"));
 			Jqo error = await Assert.ThrowsAsync<Jqo>(() => sftp.Y(1));
 			Assert.Equal(1032, error.n());
 			Assert.Contains("Password authentication failed", error.Message);
@@ -151,7 +151,7 @@ namespace alviVia.Tests {
 		[Fact]
 		public async Task AMissingRemoteFileIsReported() {
 			Owner owner = new Owner();
-			JSo sftp = Client(owner, Env("SSH_PASSWORD"));
+			AsyncSftpSession sftp = Client(owner, Env("SSH_PASSWORD"));
 			await sftp.Y(1);
 			await Folder(sftp);
 			string local = Path.Combine(Path.GetTempPath(), "sftp-" + Guid.NewGuid().ToString("N") + ".bin");

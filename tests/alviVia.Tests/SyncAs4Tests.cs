@@ -49,8 +49,8 @@ namespace alviVia.Tests {
 		}
 
 		/// <summary>A sync server engine decrypting and signing with the receiver's key and checking the sender's signatures.</summary>
-		private static Bwi Server(string folder) {
-			Bwi server = new Bwi(null, new object());
+		private static AS4ServerI Server(string folder) {
+			AS4ServerI server = new AS4ServerI(null, new object());
 			server.Pn(Key(AsTestCerts.ReceiverPfx));
 			server.PV(Key(AsTestCerts.ReceiverPfx));
 			server.Gk(new etP(AsTestCerts.SenderDer));
@@ -60,7 +60,7 @@ namespace alviVia.Tests {
 		}
 
 		/// <summary>A host handing the request to server as a request file and sending back the response file it writes.</summary>
-		private static SyncAsTests.Host Host(string folder, Bwi server) {
+		private static SyncAsTests.Host Host(string folder, AS4ServerI server) {
 			return new SyncAsTests.Host((headers, body) => {
 				string request = Path.Combine(folder, "request.txt"), response = request + ".rsp";
 				File.WriteAllBytes(request, Encoding.ASCII.GetBytes(headers + "\r\n").Concat(body).ToArray());
@@ -88,7 +88,7 @@ namespace alviVia.Tests {
 			return client;
 		}
 
-		private static void AssertDelivered(Bwi server, string payload) {
+		private static void AssertDelivered(AS4ServerI server, string payload) {
 			Assert.True(server.xS().oE());
 			Assert.True(server.xS().oL());
 			Assert.Equal("urn:test:service", server.NE());
@@ -98,7 +98,7 @@ namespace alviVia.Tests {
 		[Fact]
 		public void PushedSignedEncryptedMessageIsDeliveredAndReceiptedSigned() {
 			string folder = As4Tests.Folder();
-			Bwi server = Server(folder);
+			AS4ServerI server = Server(folder);
 			using (SyncAsTests.Host host = Host(folder, server)) {
 				AS4ClientI client = Client(host.Port, "<Order><Id>44</Id></Order>");
 				client.PostRequest();
@@ -115,9 +115,9 @@ namespace alviVia.Tests {
 		[Fact]
 		public async Task AsyncClientsPushIsVerifiedAndReceiptedBySyncServer() {
 			string folder = As4Tests.Folder();
-			Bwi server = Server(folder);
+			AS4ServerI server = Server(folder);
 			using (SyncAsTests.Host host = Host(folder, server)) {
-				JJd client = As4Tests.Client(host.Port);
+				AsyncAs4ClientEngine client = As4Tests.Client(host.Port);
 				client.GA().Add(new JeP(Encoding.UTF8.GetBytes("<Order><Id>45</Id></Order>"), "application/xml"));
 				await client.n();
 				host.Dispose();
@@ -132,7 +132,7 @@ namespace alviVia.Tests {
 		/// <summary>The sync client engine's signed, encrypted push is verified by the async server engine, whose signed receipt the client verifies.</summary>
 		[Fact]
 		public void SyncClientsPushIsVerifiedAndReceiptedByAsyncServer() {
-			List<JJg> servers = new List<JJg>();
+			List<AsyncAs4ServerEngine> servers = new List<AsyncAs4ServerEngine>();
 			using (SyncAsTests.Host host = As4Tests.Host(As4Tests.Folder(), servers, async server => {
 				await server.q();
 				await server.B();

@@ -70,8 +70,8 @@ namespace alviVia.Tests {
 			}
 		}
 
-		private static Bww Sender(string url) {
-			Bww sender = new Bww(null, new object());
+		private static SyncAs2SenderEngine Sender(string url) {
+			SyncAs2SenderEngine sender = new SyncAs2SenderEngine(null, new object());
 			sender.S("SenderOrg");
 			sender.C("ReceiverOrg");
 			sender.Rj(url);
@@ -84,9 +84,9 @@ namespace alviVia.Tests {
 			return sender;
 		}
 
-		private static KeyValuePair<string, byte[]> Receive(string headers, byte[] body, List<BwJ> received, bool change) {
+		private static KeyValuePair<string, byte[]> Receive(string headers, byte[] body, List<SyncAs2ReceiverEngine> received, bool change) {
 			if (change) body[body.Length / 2] ^= 0x55;
-			BwJ receiver = new BwJ(null, new object());
+			SyncAs2ReceiverEngine receiver = new SyncAs2ReceiverEngine(null, new object());
 			receiver.j(new etP(3, AsTestCerts.ReceiverPfx, "pw", "*"));
 			receiver.hc(new etP(AsTestCerts.SenderDer));
 			receiver.hE(headers);
@@ -103,12 +103,12 @@ namespace alviVia.Tests {
 
 		[Fact]
 		public void As2SignedEncryptedMessageGetsAVerifiedSignedMdn() {
-			List<BwJ> received = new List<BwJ>();
+			List<SyncAs2ReceiverEngine> received = new List<SyncAs2ReceiverEngine>();
 			using (Host host = new Host((h, b) => Receive(h, b, received, false))) {
-				Bww sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
+				SyncAs2SenderEngine sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
 				sender.Wk();
 				Assert.Null(host.Error);
-				BwJ receiver = received[0];
+				SyncAs2ReceiverEngine receiver = received[0];
 				Assert.Equal(Edi, Encoding.ASCII.GetString(receiver.aT().L()));
 				Bgo mdn = sender.ap();
 				Assert.True(mdn.M()); // signed
@@ -120,9 +120,9 @@ namespace alviVia.Tests {
 
 		[Fact]
 		public void As2ChangedMessageGetsAFailedMdn() {
-			List<BwJ> received = new List<BwJ>();
+			List<SyncAs2ReceiverEngine> received = new List<SyncAs2ReceiverEngine>();
 			using (Host host = new Host((h, b) => Receive(h, b, received, true))) {
-				Bww sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
+				SyncAs2SenderEngine sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
 				Assert.Throws<ewr>(() => sender.Wk());
 				Assert.Null(host.Error);
 				Assert.NotEqual(0, received[0].NE()); // the receiver records the failure
@@ -141,7 +141,7 @@ namespace alviVia.Tests {
 		[Fact]
 		public void As3SignedEncryptedMessageOverFtpGetsAVerifiedSignedMdn() {
 			string name = "as3-" + Guid.NewGuid().ToString("N");
-			Bwg sender = new Bwg(null, new object());
+			SyncAs3SenderEngine sender = new SyncAs3SenderEngine(null, new object());
 			sender.Os("127.0.0.1");
 			sender.xp(FtpPort());
 			sender.xf(Environment.GetEnvironmentVariable("FTP_USER"));
@@ -149,14 +149,14 @@ namespace alviVia.Tests {
 			sender.xe("SenderOrg");
 			sender.xl("ReceiverOrg");
 			sender.bY(new etP(3, AsTestCerts.SenderPfx, "pw", "*"));
-			((Bww)sender).ak().Add(new etP(AsTestCerts.ReceiverDer));
+			((SyncAs2SenderEngine)sender).ak().Add(new etP(AsTestCerts.ReceiverDer));
 			sender.UF(new etP(AsTestCerts.ReceiverDer));
 			sender.UM("mdn@sender.example");
 			sender.Uw("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256");
 			sender.M(new BdK(Encoding.ASCII.GetBytes(Edi), "application/edi-x12", "test.edi"));
 			sender.xI(name + ".msg");
 
-			Bwd receiver = new Bwd(null, new object());
+			SyncAs3ReceiverEngine receiver = new SyncAs3ReceiverEngine(null, new object());
 			receiver.BN("127.0.0.1");
 			receiver.BF(FtpPort());
 			receiver.BV(Environment.GetEnvironmentVariable("FTP_USER"));
@@ -173,7 +173,7 @@ namespace alviVia.Tests {
 			sender.xK(name + ".mdn");
 			sender.NB();
 			sender.B();
-			Bgo mdn = ((Bww)sender).ap();
+			Bgo mdn = ((SyncAs2SenderEngine)sender).ap();
 			Assert.True(mdn.M());
 			Assert.Contains("processed", mdn.L());
 			Assert.DoesNotContain("error", mdn.L().ToLowerInvariant());
@@ -184,7 +184,7 @@ namespace alviVia.Tests {
 			string id = Guid.NewGuid().ToString("N");
 			string senderAddress = "as1-sync-sender-" + id + "@sender.example", receiverAddress = "as1-sync-receiver-" + id + "@receiver.example";
 			int port = MailTests.Port("SMTP_PORT");
-			BMz sender = new BMz(null, new object());
+			SyncAs1SenderEngine sender = new SyncAs1SenderEngine(null, new object());
 			sender.xyh = "127.0.0.1";
 			sender.xyi = port;
 			sender.OU(senderAddress);
@@ -198,7 +198,7 @@ namespace alviVia.Tests {
 			sender.q();
 
 			KeyValuePair<string, byte[]> message = AsyncAsTests.Mail(receiverAddress, "smime.p7m");
-			BMr receiver = new BMr(null, new object());
+			SyncAs1ReceiverEngine receiver = new SyncAs1ReceiverEngine(null, new object());
 			receiver.j(new etP(3, AsTestCerts.ReceiverPfx, "pw", "*"));
 			receiver.hc(new etP(AsTestCerts.SenderDer));
 			receiver.hE(message.Key);

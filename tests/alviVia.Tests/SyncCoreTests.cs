@@ -148,7 +148,7 @@ namespace alviVia.Tests {
 			System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
 			listener.Start();
 			try {
-				Bga client = new Bga(null, new object());
+				SyncMllpClientEngine client = new SyncMllpClientEngine(null, new object());
 				client.Os("127.0.0.1");
 				client.Ur(((System.Net.IPEndPoint)listener.LocalEndpoint).Port);
 				client.OW(true);

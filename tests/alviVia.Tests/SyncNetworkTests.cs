@@ -30,14 +30,14 @@ namespace alviVia.Tests {
 		[Fact]
 		public void MllpBlockReachesServerAndIsAcknowledged() {
 			ServerOwner owner = new ServerOwner();
-			Bgr server = new Bgr(owner, new object());
+			SyncMllpServerEngine server = new SyncMllpServerEngine(owner, new object());
 			server.OZ(0);
 			server.X();
 			bool stop = false;
 			Thread pump = new Thread(() => { while (!stop) { server.vc(); Thread.Sleep(2); } });
 			pump.Start();
 			try {
-				Bga client = new Bga(null, new object());
+				SyncMllpClientEngine client = new SyncMllpClientEngine(null, new object());
 				client.Os("127.0.0.1");
 				client.Ur(server.Uy());
 				client.Tr(10);
@@ -59,7 +59,7 @@ namespace alviVia.Tests {
 		[Fact]
 		public void ShutdownClosesEveryConnectionAndStopsListening() {
 			ServerOwner owner = new ServerOwner();
-			Bgr server = new Bgr(owner, new object());
+			SyncMllpServerEngine server = new SyncMllpServerEngine(owner, new object());
 			server.OZ(0);
 			server.X();
 			System.Net.Sockets.TcpClient peer = new System.Net.Sockets.TcpClient("127.0.0.1", server.Uy());

@@ -20,8 +20,8 @@ namespace alviVia.Tests {
 				return "SHA256:" + Convert.ToBase64String(sha.ComputeHash(Convert.FromBase64String(line.Split(' ')[1]))).TrimEnd('=');
 		}
 
-		private static evC Session() {
-			evC session = new evC(null, new object());
+		private static SyncSshSession Session() {
+			SyncSshSession session = new SyncSshSession(null, new object());
 			session.Os("127.0.0.1");
 			session.Ur(int.Parse(SftpTests.Env("SSH_PORT")));
 			session.Credentials(SftpTests.Env("SSH_USER"), SftpTests.Env("SSH_PASSWORD"));
@@ -31,7 +31,7 @@ namespace alviVia.Tests {
 			return session;
 		}
 
-		private static void Run(eva scp, evC session, string remoteFile, string localFile, bool download) {
+		private static void Run(SyncScpChannel scp, SyncSshSession session, string remoteFile, string localFile, bool download) {
 			scp.xl(remoteFile);
 			scp.xN(localFile);
 			scp.M(download);
@@ -42,13 +42,13 @@ namespace alviVia.Tests {
 
 		[Fact]
 		public void UploadsAndDownloadsAFileWhole() {
-			evC session = Session();
+			SyncSshSession session = Session();
 			string name = "scp-" + Guid.NewGuid().ToString("N") + ".bin";
 			string local = Path.Combine(Path.GetTempPath(), name);
 			byte[] content = new byte[100000];
 			new Random(5).NextBytes(content);
 			File.WriteAllBytes(local, content);
-			eva scp = new eva("scp");
+			SyncScpChannel scp = new SyncScpChannel("scp");
 			Run(scp, session, name, local, false);
 			Assert.Equal(content, File.ReadAllBytes(Path.Combine(SftpTests.Env("SSH_ROOT"), name)));
 			Run(scp, session, name, local + ".back", true);
@@ -58,14 +58,14 @@ namespace alviVia.Tests {
 
 		[Fact]
 		public void UploadsAFolderWithAnEmptyFileAndANameWithASpace() {
-			evC session = Session();
+			SyncSshSession session = Session();
 			string dir = Path.Combine(Path.GetTempPath(), "scp-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
 			string name = "a b " + Guid.NewGuid().ToString("N") + ".txt", empty = "empty-" + Guid.NewGuid().ToString("N") + ".txt";
 			File.WriteAllText(Path.Combine(dir, name), "hello");
 			File.WriteAllText(Path.Combine(dir, empty), "");
 			// the remote target is the folder the files go into
-			Task upload = Task.Run(() => Run(new eva("scp"), session, SftpTests.Env("SSH_ROOT") + "/x", dir, false));
+			Task upload = Task.Run(() => Run(new SyncScpChannel("scp"), session, SftpTests.Env("SSH_ROOT") + "/x", dir, false));
 			Assert.True(upload.Wait(20000), "the upload did not finish");
 			Assert.Equal("hello", File.ReadAllText(Path.Combine(SftpTests.Env("SSH_ROOT"), name)));
 			Assert.Equal(0, new FileInfo(Path.Combine(SftpTests.Env("SSH_ROOT"), empty)).Length);
@@ -74,9 +74,9 @@ namespace alviVia.Tests {
 
 		[Fact]
 		public void AMissingRemoteFileIsReported() {
-			evC session = Session();
+			SyncSshSession session = Session();
 			string local = Path.Combine(Path.GetTempPath(), "scp-" + Guid.NewGuid().ToString("N") + ".bin");
-			ewr error = Assert.Throws<ewr>(() => Run(new eva("scp"), session, "missing.bin", local, true));
+			ewr error = Assert.Throws<ewr>(() => Run(new SyncScpChannel("scp"), session, "missing.bin", local, true));
 			Assert.Equal(1104, error.E());
 			Assert.Contains("No such file", error.P());
 			Assert.False(File.Exists(local));

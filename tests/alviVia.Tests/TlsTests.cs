@@ -75,7 +75,7 @@ namespace alviVia.Tests {
 				}
 			}, out server);
 			using (TcpClient client = new TcpClient("127.0.0.1", port)) {
-				Ma tls = new Ma(client.GetStream(), true);
+				AsyncTlsSession tls = new AsyncTlsSession(client.GetStream(), true);
 				Check check = new Check();
 				tls.WI(check);
 				tls.Wv(check).Wait();
@@ -93,7 +93,7 @@ namespace alviVia.Tests {
 			Task server;
 			No seen = null;
 			int port = Serve(stream => {
-				Ma tls = new Ma(stream, false);
+				AsyncTlsSession tls = new AsyncTlsSession(stream, false);
 				tls.WW(Cert(AsTestCerts.ReceiverPfx));
 				tls.WU(cache);
 				tls.Wm(true);
@@ -106,7 +106,7 @@ namespace alviVia.Tests {
 			}, out server);
 			qN session;
 			using (TcpClient client = new TcpClient("127.0.0.1", port)) {
-				Ma tls = new Ma(client.GetStream(), true);
+				AsyncTlsSession tls = new AsyncTlsSession(client.GetStream(), true);
 				Check check = new Check();
 				tls.WI(check);
 				tls.WW(Cert(AsTestCerts.SenderPfx));
@@ -145,7 +145,7 @@ namespace alviVia.Tests {
 				}
 			}, out server);
 			using (TcpClient client = new TcpClient("127.0.0.1", port)) {
-				Ma tls = new Ma(client.GetStream(), true);
+				AsyncTlsSession tls = new AsyncTlsSession(client.GetStream(), true);
 				Exception error = Assert.Throws<AggregateException>(() => tls.Wv(null).Wait()).InnerException;
 				Assert.IsType<Jqo>(error);
 				Assert.StartsWith("The peer's certificate was refused", error.Message);
@@ -175,7 +175,7 @@ namespace alviVia.Tests {
 			string name = "tls-" + Guid.NewGuid().ToString("N") + ".txt";
 			File.WriteAllText(Path.Combine(Environment.GetEnvironmentVariable("FTP_ROOT"), name), "x");
 			FtpOwner owner = new FtpOwner();
-			hJ ftp = new hJ(owner, new object());
+			AsyncFtpSession ftp = new AsyncFtpSession(owner, new object());
 			ftp.by("127.0.0.1");
 			ftp.Dz(int.Parse(port));
 			ftp.hW(Environment.GetEnvironmentVariable("FTP_USER"));

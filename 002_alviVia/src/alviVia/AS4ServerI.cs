@@ -13,11 +13,11 @@ namespace alviVia
     /// Server-side AS4 engine. Reads a request from RequestFile, a supplied stream, or the current
     /// HTTP context. Writes responses to a file, to the string properties, or to HTTP.
     /// </summary>
-    internal sealed class Bwi : Bwx
+    internal sealed class AS4ServerI : Bwx
     {
         private BLu server = null;
 
-        public Bwi(object obj, Object refTable) : base("AS4Server", obj, refTable)
+        public AS4ServerI(object obj, Object refTable) : base("AS4Server", obj, refTable)
         {
             if (obj is BLu) server = (BLu) obj;
         }

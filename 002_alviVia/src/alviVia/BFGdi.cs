@@ -1,7 +1,7 @@
 using System;
 using nsoftware.SynoVel; using BBo = alviVia.XmlFilterProcessor; using BBq = alviVia.XmlStreamProcessor; using BBY = alviVia.XmlHelperBase;
 namespace alviVia {
-internal sealed class BBa : BBo {	
+internal sealed class SyncXmlCanonicalizer : BBo {	
   // Canonicalization state
   private int method;
   private bool pendingNewline;
@@ -14,7 +14,7 @@ internal sealed class BBa : BBo {
   private edd inclusivePrefixes = new edd();
   private Bha namespaceWells = new Bha();
 
-  public BBa(object owner, object sync) : base(owner, sync) {
+  public SyncXmlCanonicalizer(object owner, object sync) : base(owner, sync) {
     Reset();
   }
   public void P(int value) {
@@ -754,9 +754,9 @@ internal sealed class BBv : BBY, BBr {
     return kFd.Count;
   }
   public void n(string method, string source, bool keepWhitespace, bool normalizeLineBreaks, string inclusivePrefixes, bool keepCData) {
-    BBa processor = new BBa(this, new object());
+    SyncXmlCanonicalizer processor = new SyncXmlCanonicalizer(this, new object());
     kFd.Add(processor);
-    BBa added = (BBa)kFd[kFd.Count-1];
+    SyncXmlCanonicalizer added = (SyncXmlCanonicalizer)kFd[kFd.Count-1];
     added.w(this);
     added.S(k());
     added.X(kFd.Count-1);

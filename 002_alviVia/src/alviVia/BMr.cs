@@ -5,7 +5,7 @@ using nsoftware.IPWorksEDI.email;
 using nsoftware.IPWorksEDI.eancom;
 
 namespace alviVia {
-  internal sealed class BMr: BwJ, eNM, eNw, eNd
+  internal sealed class SyncAs1ReceiverEngine: SyncAs2ReceiverEngine, eNM, eNw, eNd
   {
     private eLL popClient = null;
     private eLY smtpClient = null;
@@ -21,7 +21,7 @@ namespace alviVia {
     public int  xya= 110; //POP3 port.
     public int G = 25; //SMTP port.
     
-    public BMr(object md, object lo) : base(new Bwt(), lo) {
+    public SyncAs1ReceiverEngine(object md, object lo) : base(new Bwt(), lo) {
       if (md is BLx)
       {
         owner = (BLx)md;
@@ -65,7 +65,7 @@ namespace alviVia {
         xzg.L();
       }
       if (xzf.Equals("")) {
-        if (ci(BwJ.m)) xzg.n(".log", "No response was requested. Finished!");
+        if (ci(SyncAs2ReceiverEngine.m)) xzg.n(".log", "No response was requested. Finished!");
         return false;
       }
       try {
@@ -75,7 +75,7 @@ namespace alviVia {
         smtpClient.OS("*");
         smtpClient.Ux(xzh.j());
         smtpClient.Up(xzh.w());
-        if (ci(BwJ.m)) {
+        if (ci(SyncAs2ReceiverEngine.m)) {
           xzg.n(".log", "---BEGIN RESPONSE---\r\n");
           xzg.n(".log", "From: " + p + "\r\n");
           xzg.n(".log", "To: " + g + "\r\n");
@@ -87,8 +87,8 @@ namespace alviVia {
         }
       }
       catch (ewr e) {
-        if (ci(BwJ.m)) xzg.n(".log", "\r\n\r\nFAILURE: " + e.P());
-        if (ci(BwJ.T)) xzg.n(".err", "FAILURE: " + e.P());
+        if (ci(SyncAs2ReceiverEngine.m)) xzg.n(".log", "\r\n\r\nFAILURE: " + e.P());
+        if (ci(SyncAs2ReceiverEngine.T)) xzg.n(".err", "FAILURE: " + e.P());
         throw (e);
       }
       return true;

@@ -5,7 +5,7 @@ using System.Text;
 using System.IO;
 
 namespace alviVia {
-  internal sealed class BMz : Bww, eNd, eNw, eNM {
+  internal sealed class SyncAs1SenderEngine : SyncAs2SenderEngine, eNd, eNw, eNM {
     private eLL popClient = null;
     private eLY smtpClient = null;
     private string generatedMessageId = "";
@@ -28,7 +28,7 @@ namespace alviVia {
     public int h = 110;
     public int xyi = 25;
 
-    public BMz(object owner, object id) : base(new Bwt(), id) {
+    public SyncAs1SenderEngine(object owner, object id) : base(new Bwt(), id) {
       this.popClient = new eLL(this, id);
       this.smtpClient = new eLY(this, id);
       try {
@@ -203,7 +203,7 @@ namespace alviVia {
         headers += RB;
         this.smtpClient.Ux(headers);
         this.smtpClient.Up(this.messageData);
-        if (US(Bww.H)) {
+        if (US(SyncAs2SenderEngine.H)) {
           ybt.n(".log", "---BEGIN REQUEST---\r\n");
           ybt.n(".log", "From: " + this.u + "\r\n");
           ybt.n(".log", "To: " + this.v + "\r\n");
@@ -217,8 +217,8 @@ namespace alviVia {
       }
       catch (ewr ex) {
         ycf = ycf + "[AS1Sender] ERROR: " + ex.P() + "\r\n";
-        if (US(Bww.H)) ybt.n(".log", "\r\n\r\nFAILURE: " + ex.P());
-        if (US(Bww.I)) ybt.n(".err", "FAILURE: " + ex.P());
+        if (US(SyncAs2SenderEngine.H)) ybt.n(".log", "\r\n\r\nFAILURE: " + ex.P());
+        if (US(SyncAs2SenderEngine.I)) ybt.n(".err", "FAILURE: " + ex.P());
         throw ex;
       }
     }

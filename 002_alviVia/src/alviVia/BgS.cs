@@ -7,7 +7,7 @@ using nsoftware.IPWorksEDI;
 /// that comes back. The owner may implement Biw, BPN, both or neither. Each one it doesn't
 /// implement stays null, and every forwarder checks for that.
 /// </summary>
-internal sealed class BgS : etf, Bdo, BPN
+internal sealed class SyncGisbSenderEngine : etf, Bdo, BPN
 {
 	private Biw componentEvents;
 	private BPN logEvents;
@@ -47,7 +47,7 @@ internal sealed class BgS : etf, Bdo, BPN
 	private Bha headerValues = new Bha();
 	public string r = "";
 	protected internal string Q = "";
-	private BtK pgp = null;
+	private SyncGisbPgpEngine pgp = null;
 	private string contentType = "";
 	private bool contentTypeInReceiptPayload = false;
 	private bool combineSignAndEncrypt = false;
@@ -58,7 +58,7 @@ internal sealed class BgS : etf, Bdo, BPN
 	private Bha formNames = null;
 	private Bha formValues = null;
 	protected internal byte[] ylq = null;
-	public BgS(object owner, object context) : base(owner, context)
+	public SyncGisbSenderEngine(object owner, object context) : base(owner, context)
 	{
 		if (owner is Biw)
 		{
@@ -70,7 +70,7 @@ internal sealed class BgS : etf, Bdo, BPN
 			logEvents = (BPN)owner;
 		}
 
-		pgp = new BtK(this, context);
+		pgp = new SyncGisbPgpEngine(this, context);
 		GI("1.1");
 		GB("IPWorks EDI GISBSender Component - www.components.example");
 		ylc = new Bdq(this);

@@ -41,7 +41,7 @@ internal sealed class Bgo : ede
 			if (header != null)
 			{
 				BSN decoded = new BSN();
-				if (Bww.S(messageBody, header.Y(), decoded))
+				if (SyncAs2SenderEngine.S(messageBody, header.Y(), decoded))
 				{
 					messageBody = decoded.B();
 					parsedHeaders.X(header);
@@ -71,7 +71,7 @@ internal sealed class Bgo : ede
 			signatureProtocol = "";
 			Bha signedHeaders = new Bha();
 			eLh.n(signedHeaders, headers);
-			string contentType = eax.M(signedHeaders, "Content-Type");
+			string contentType = SyncSmimeEngine.M(signedHeaders, "Content-Type");
 			// Parameters are read after the first ';'. Without a ';', IndexOf gives -1 and the
 			// start becomes 0, so the whole value is parsed.
 			contentType = ewa.UM(contentType, contentType.IndexOf(";", System.StringComparison.Ordinal) + 1);
@@ -118,8 +118,8 @@ internal sealed class Bgo : ede
 
 		Bha dispositionFields = new Bha();
 		eLh.n(dispositionFields, this.dispositionText);
-		this.receivedMic = eax.M(dispositionFields, "Received-Content-MIC");
-		string messageId = eax.M(dispositionFields, "Original-Message-ID");
+		this.receivedMic = SyncSmimeEngine.M(dispositionFields, "Received-Content-MIC");
+		string messageId = SyncSmimeEngine.M(dispositionFields, "Original-Message-ID");
 		// One leading '<' and one trailing '>' are dropped, so "<id-1>" becomes "id-1".
 		int start = 0;
 		int end = messageId.Length;

@@ -6,7 +6,7 @@ using System.Security;
 using System.IO;
 
 namespace alviVia {
-  internal sealed partial class Bgz : exM {
+  internal sealed partial class SyncOftpClientEngine : exM {
 
     private byte[] packet = ewY.h;
     private byte[] header = new byte[4];
@@ -98,7 +98,7 @@ namespace alviVia {
     private int fileHashAlgorithm = 1;
 
     private BiK owner = null;
-    public Bgz(object ab, object ac) : base(ab, ac) {
+    public SyncOftpClientEngine(object ab, object ac) : base(ab, ac) {
       if (ab is BiK) {
         owner = (BiK) ab;
       }
@@ -1095,7 +1095,7 @@ namespace alviVia {
           byte[] nonce = new byte[20];
           JzP.cE(nonce);
 
-          eax envelope = new eax(new Btg(this), new object());
+          SyncSmimeEngine envelope = new SyncSmimeEngine(new Btg(this), new object());
           envelope.tx(false);
           envelope.TO("IncludeHeaders=false");
           envelope.TO("IncludeInternalHeaders=false");
@@ -1384,7 +1384,7 @@ namespace alviVia {
         }
 
         BSC signedStream = new BSC(basePath + ".signed");
-        eax signer = new eax(new Btg(this), new object());
+        SyncSmimeEngine signer = new SyncSmimeEngine(new Btg(this), new object());
         signer.tt(HashAlgorithmName(fileHashAlgorithm));
         signer.tx(false);
         signer.TO("IncludeHeaders=false");
@@ -1424,7 +1424,7 @@ namespace alviVia {
           throw new ewr(685, "No certificate was specified.");
         }
         BSC encryptedStream = new BSC(basePath + ".encrypted");
-        eax encryptor = new eax(new Btg(this), new object());
+        SyncSmimeEngine encryptor = new SyncSmimeEngine(new Btg(this), new object());
         encryptor.tx(false);
         encryptor.TO("IncludeHeaders=false");
         encryptor.TO("IncludeInternalHeaders=false");
@@ -1769,7 +1769,7 @@ namespace alviVia {
       // Bytes 1 and 2 hold the length of the encrypted challenge.
       int length = Bte.j(packet[1], packet[2]);
       byte[] challenge = ewa.B(packet, 3, length);
-      eax decryptor = new eax(new Btg(this), new object());
+      SyncSmimeEngine decryptor = new SyncSmimeEngine(new Btg(this), new object());
       Bte response;
       try {
         decryptor.tM(challenge);
@@ -1975,7 +1975,7 @@ namespace alviVia {
         if (!edB.M(receivedHash, incomingEndResponse.M())) {
           throw new ewr(682, "Received hash did not match original hash.");
         }
-        eax verifier = new eax(new Btg(this), new object());
+        SyncSmimeEngine verifier = new SyncSmimeEngine(new Btg(this), new object());
         verifier.tx(false);
         verifier.tM(signature);
         verifier.M(recipientReceiptCert);
@@ -1996,7 +1996,7 @@ namespace alviVia {
         if (!edB.M(receivedHash, incomingEndResponse.M())) {
           throw new ewr(682, "Received hash did not match original hash.");
         }
-        eax verifier = new eax(new Btg(this), new object());
+        SyncSmimeEngine verifier = new SyncSmimeEngine(new Btg(this), new object());
         verifier.tx(false);
         verifier.tM(signature);
         verifier.M(recipientReceiptCert);
@@ -2223,7 +2223,7 @@ namespace alviVia {
         if (IsEncrypted()) {
           try {
             decryptedFile = Bti.E(this.tempPath, targetFile + ".decrypted", vdz);
-            eax decryptor = new eax(new Btg(this), new object());
+            SyncSmimeEngine decryptor = new SyncSmimeEngine(new Btg(this), new object());
             decryptor.H(decryptionCert);
             decryptor.C(additionalCert);
             decryptor.ty(currentFile);
@@ -2293,7 +2293,7 @@ namespace alviVia {
             input = new BSS(currentFile);
             output = new BSC(verifiedFile);
 
-            eax verifier = new eax(new Btg(this), new object());
+            SyncSmimeEngine verifier = new SyncSmimeEngine(new Btg(this), new object());
             if (recipientAdditionalSigningCert != null) verifier.o().Add(recipientAdditionalSigningCert);
             if (recipientSigningCert != null) verifier.o().Add(recipientSigningCert);
             verifier.t(input);

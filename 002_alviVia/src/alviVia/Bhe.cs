@@ -562,7 +562,7 @@ namespace alviVia {
 		/// Configures the client from the parsed test and runs it. Configuration errors and run
 		/// errors return different message prefixes; "OK" means success.
 		/// </summary>
-		public string HK(Bww client)
+		public string HK(SyncAs2SenderEngine client)
 		{
 			try
 			{

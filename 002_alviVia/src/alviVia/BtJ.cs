@@ -900,7 +900,7 @@ namespace alviVia {
                }
                byte[] challenge = new byte[20];
                JzP.cE(challenge);
-               eax encryptor = new eax(new Btg(this), new System.Object());
+               SyncSmimeEngine encryptor = new SyncSmimeEngine(new Btg(this), new System.Object());
                encryptor.tx(false);
                encryptor.TO("IncludeHeaders=false");
                encryptor.TO("IncludeInternalHeaders=false");
@@ -1109,7 +1109,7 @@ namespace alviVia {
                throw new ewr(686, "No certificate was specified.");
             }
             BSC signedStream = new BSC(tempBase + ".signed");
-            eax signer = new eax(new Btg(this), new Object());
+            SyncSmimeEngine signer = new SyncSmimeEngine(new Btg(this), new Object());
             signer.tt(HashAlgorithmName(this.fileHashAlgorithm));
             signer.tx(false);
             signer.TO("IncludeHeaders=false");
@@ -1148,7 +1148,7 @@ namespace alviVia {
                throw new ewr(685, "No certificate was specified.");
             }
             BSC encryptedStream = new BSC(tempBase + ".encrypted");
-            eax encryptor = new eax(new Btg(this), new System.Object());
+            SyncSmimeEngine encryptor = new SyncSmimeEngine(new Btg(this), new System.Object());
             encryptor.tx(false);
             encryptor.TO("IncludeHeaders=false");
             encryptor.TO("IncludeInternalHeaders=false");
@@ -1418,7 +1418,7 @@ namespace alviVia {
       private void ProcessChallenge() {
          int length = Convert.ToInt32(Bte.j(packet[5], packet[6]));
          byte[] encrypted = ewa.B(packet, 7, length);
-         eax decryptor = new eax(new Btg(this), new System.Object());
+         SyncSmimeEngine decryptor = new SyncSmimeEngine(new Btg(this), new System.Object());
          Bte response;
          try {
             decryptor.tM(encrypted);
@@ -1541,7 +1541,7 @@ namespace alviVia {
                FireError(682, "Invalid hash.");
             }
             try {
-               eax verifier = new eax(new Btg(this), new System.Object());
+               SyncSmimeEngine verifier = new SyncSmimeEngine(new Btg(this), new System.Object());
                verifier.tx(false);
                verifier.tM(signature);
                verifier.M(receiptSignerCert);
@@ -1567,7 +1567,7 @@ namespace alviVia {
                FireError(682, "Invalid hash.");
             }
             try {
-               eax verifier = new eax(new Btg(this), new System.Object());
+               SyncSmimeEngine verifier = new SyncSmimeEngine(new Btg(this), new System.Object());
                verifier.tx(false);
                verifier.tM(signature);
                verifier.M(receiptSignerCert);
@@ -1776,7 +1776,7 @@ namespace alviVia {
             if (UseEncryption()) {
                try {
                   decryptedFile = Bti.E(tempPath, targetFile + ".decrypted", vdz);
-                  eax decryptor = new eax(new Btg(this), new System.Object());
+                  SyncSmimeEngine decryptor = new SyncSmimeEngine(new Btg(this), new System.Object());
                   decryptor.H(w(2));
                   decryptor.C(w(10));
                   decryptor.TO("parseInternalHeaders=false");
@@ -1843,7 +1843,7 @@ namespace alviVia {
                   verifiedFile = Bti.E(tempPath, targetFile + ".verified", vdz);
                   input = new BSS(currentFile);
                   output = new BSC(verifiedFile);
-                  eax verifier = new eax(new Btg(this), new System.Object());
+                  SyncSmimeEngine verifier = new SyncSmimeEngine(new Btg(this), new System.Object());
                   if (extraSignerCert != null)
                      verifier.o().Add(extraSignerCert);
                   if (signerCert != null)
@@ -2089,15 +2089,15 @@ namespace alviVia {
             case (byte) 87:
                break;
          }
-         if (owner.Ej() && command == 88) data = Bgz.Pq(data);
-         if (owner != null && owner.cM()) data = Bgz.PB(data);
+         if (owner.Ej() && command == 88) data = SyncOftpClientEngine.Pq(data);
+         if (owner != null && owner.cM()) data = SyncOftpClientEngine.PB(data);
          string description = Bti.n(command);
          j(direction, data, command, description);
          if (owner != null && !(owner.OJ() < 1)) {
             Ws(1, (direction == 0 ? "Incoming [" : "Outgoing [") + Convert.ToString(command) + "] " + description, "OFTP");
          }
          if (owner != null && !(owner.OJ() < 3)) {
-            string dump = owner != null && owner.cM() ? ewa.Bq(data) : ewa.Bq(Bgz.PB(data));
+            string dump = owner != null && owner.cM() ? ewa.Bq(data) : ewa.Bq(SyncOftpClientEngine.PB(data));
             Ws(1, dump, "OFTP");
          }
          if (command == 82)

@@ -7,8 +7,8 @@ namespace alviVia {
     /// providerType 0 routes every operation through a provider type loaded by reflection; any
     /// other value uses a freshly configured BPi engine.
     /// </summary>
-    internal sealed class BtK : ewY, BPN {
-        private BPi pgp;
+    internal sealed class SyncGisbPgpEngine : ewY, BPN {
+        private SyncOpenPgpEngine pgp;
         private int providerType = 1;
         private string providerPath = "";
         private string providerTypeName = "IPWorksGISBPGPProvider";
@@ -41,9 +41,9 @@ namespace alviVia {
         /// </summary>
         private BPN eventSink = null;
         private int builtInOption = 1;
-        public BtK(Object sink, Object owner) : base(owner) {
+        public SyncGisbPgpEngine(Object sink, Object owner) : base(owner) {
             this.providerPath = "";
-            this.pgp = new BPi(this, owner);
+            this.pgp = new SyncOpenPgpEngine(this, owner);
             if (sink is BPN) {
                 eventSink = (BPN)sink;
             }
@@ -546,7 +546,7 @@ namespace alviVia {
         /// VerifyBuiltIn reuse the shared pgp instance. The DSA auto-select default is set first so
         /// a configured dsaHashSelection can override it.
         /// </summary>
-        private void ConfigurePgp(BPi target) {
+        private void ConfigurePgp(SyncOpenPgpEngine target) {
             target.nM();
             target.TO("AutoSelectDSASignatureHashAlgorithm=true");
             target.Y(this.builtInOption);
@@ -591,7 +591,7 @@ namespace alviVia {
             try {
                 // Encrypt and sign use a new engine each call; decrypt and verify reuse this.pgp
                 // so the IA/QA callbacks can update its key lists.
-                BPi engine = new BPi(this, this.vdz);
+                SyncOpenPgpEngine engine = new SyncOpenPgpEngine(this, this.vdz);
                 this.ConfigurePgp(engine);
                 engine.q(data);
                 if (andSign) {
@@ -609,7 +609,7 @@ namespace alviVia {
         }
         private byte[] SignBuiltIn(byte[] data) {
             try {
-                BPi engine = new BPi(this, this.vdz);
+                SyncOpenPgpEngine engine = new SyncOpenPgpEngine(this, this.vdz);
                 this.ConfigurePgp(engine);
                 engine.q(data);
                 engine.H(true);

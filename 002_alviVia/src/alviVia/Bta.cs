@@ -12,7 +12,7 @@ namespace alviVia {
 	/// protocol version and reply mode, and sends the reply. Message fields are held by the
 	/// packager; this class only forwards to it and adds the HTTP steps.
 	/// </summary>
-	internal sealed class Bta: egJ
+	internal sealed class SyncRnifReceiverEngine: egJ
 	{  // class Bta
 
 		/// <summary>
@@ -39,7 +39,7 @@ namespace alviVia {
 
 		//events object
         BiS owner = null;
-		Btq packager = null;
+		SyncRnifPackager packager = null;
 		bool normalizeCRLF = false;
 		int expectedVersion = 0;
 		string responseFile = "";
@@ -55,11 +55,11 @@ namespace alviVia {
 		/// Events are forwarded only when the events object is a BiS; any other object is ignored,
 		/// and FireError then does nothing.
 		/// </summary>
-		public Bta(Object events, Object context):base(context) 
+		public SyncRnifReceiverEngine(Object events, Object context):base(context) 
 		{ // constructor
 			this.http = new BxC();
 			this.http.S(httpEnvironment);
-			packager = new Btq(context);
+			packager = new SyncRnifPackager(context);
 			if(events is BiS) {
                 owner = (BiS) events;
             }

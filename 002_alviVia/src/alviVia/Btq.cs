@@ -2,13 +2,13 @@ namespace alviVia
 {
 using System;
 
-	internal sealed class Btq : egJ
+	internal sealed class SyncRnifPackager : egJ
 	{
 	
 		private Bth preambleHeader = null; // The preamble header of an RNIF message
 		private BdB deliveryHeader = null; // The delivery header of an RNIF message
 		private Btz serviceHeader = null; // The service header of an RNIF message
-		private eax smime = null; // Signing and encryption of RNIF messages
+		private SyncSmimeEngine smime = null; // Signing and encryption of RNIF messages
 		private exY httpMessage = null; // The HTTP message body
 		private ResponseBody responseBody = null; // The parsed HTTP response
 		private ResponseBody currentBody = null; // The response body being read
@@ -28,13 +28,13 @@ using System;
 	
 		#region Object Managment
 	
-		public Btq(object arg) : base(arg)
+		public SyncRnifPackager(object arg) : base(arg)
 		{
 			serviceHeader = new Btz(arg);
 			deliveryHeader = new BdB(arg);
 			preambleHeader = new Bth(arg);
 		
-	        smime = new eax(null, arg);
+	        smime = new SyncSmimeEngine(null, arg);
 			smime.tw(true);
 			smime.tt("sha-256");
 	

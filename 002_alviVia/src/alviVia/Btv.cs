@@ -8,7 +8,7 @@ namespace alviVia {
 	/// Client side: builds an outgoing package, posts it over HTTP or to a file, and, for version
 	/// 2.0, parses the reply into a separate packager.
 	/// </summary>
-	internal sealed class Btv: etf {  // class Btv
+	internal sealed class SyncRnifSenderEngine: etf {  // class Btv
 		const int RnifVersion11 = 0;
 		const int RnifVersion20 = 1;
 		const int ResponseSynchronous = 0;
@@ -26,8 +26,8 @@ namespace alviVia {
 		/// The request packager holds the outgoing message and the response packager holds the
 		/// parsed reply. Some settings are applied to only one of them.
 		/// </summary>
-		Btq request = null;
-		Btq response = null;
+		SyncRnifPackager request = null;
+		SyncRnifPackager response = null;
 		etP certificate = null,
 			signerCert = null,
 			responseCert = null;
@@ -38,10 +38,10 @@ namespace alviVia {
 		string postToFile = null;
 		bool includeHeaders = true;
 
-		public Btv(Object events, Object context):base(events, context) 
+		public SyncRnifSenderEngine(Object events, Object context):base(events, context) 
 		{ // constructor
-			this.request = new Btq(context);
-			response = new Btq(context);
+			this.request = new SyncRnifPackager(context);
+			response = new SyncRnifPackager(context);
 
 			// Errors from the initial reset are ignored so that construction itself cannot fail.
 			try {

@@ -11,21 +11,21 @@ namespace alviVia
 	/// Receiving side of an AS3 exchange: it wraps one FTP client, forwards its events to the
 	/// hosting component and switches the shared header names to the AS3 prefix.
 	/// </summary>
-	internal sealed class Bwd : BwJ, eiq, eNw 
+	internal sealed class SyncAs3ReceiverEngine : SyncAs2ReceiverEngine, eiq, eNw 
 	{
-		internal ett ftpClient = null;
+		internal SyncFtpSession ftpClient = null;
 		private bool acceptDataDisabled = false;
 		private bool opened = false;
 		private BLh caller = null;
 
 		#region Constructors and Destructors
 
-		public Bwd(object oWhere, object aSynchronizationContext) : base(new Bwt(), aSynchronizationContext)
+		public SyncAs3ReceiverEngine(object oWhere, object aSynchronizationContext) : base(new Bwt(), aSynchronizationContext)
 		{
 			if (oWhere is BLh)
 				caller = (BLh)oWhere;
 
-			ftpClient = new ett(this, aSynchronizationContext);
+			ftpClient = new SyncFtpSession(this, aSynchronizationContext);
 			try {
 				// Failures from these two setup calls are swallowed, so the object is still built
 				// if the client rejects a default.
@@ -269,7 +269,7 @@ namespace alviVia
 		public override void fT()
 		{
 			base.fT();
-			ftpClient = new ett(this, vdz);
+			ftpClient = new SyncFtpSession(this, vdz);
 			try {
 				ftpClient.BU(true);
 				ftpClient.By(2);

@@ -10,9 +10,9 @@ namespace alviVia
 	/// Sending side of an AS3 exchange: it writes the outgoing message to a temporary file, uploads
 	/// it over FTP and reads back the receipt.
 	/// </summary>
-	internal sealed class Bwg : Bww, eiq, eNw
+	internal sealed class SyncAs3SenderEngine : SyncAs2SenderEngine, eiq, eNw
 	{
-		private ett ftpClient = null;
+		private SyncFtpSession ftpClient = null;
 		private BLS caller = null;
 		private bool acceptDataDisabled = false;
 		private bool calculateProcessingPercentDone = false;
@@ -20,12 +20,12 @@ namespace alviVia
 
 		#region Constructors and Destructors
 
-		public Bwg(object oWhere, object aSynchronizationContext) : base(new Bwt(), aSynchronizationContext)
+		public SyncAs3SenderEngine(object oWhere, object aSynchronizationContext) : base(new Bwt(), aSynchronizationContext)
 		{
 			// "1.0" is set before the client exists and again in vm, so a new or reset sender
 			// always starts at this value.
 			this.Y("1.0");
-			ftpClient = new ett(this, aSynchronizationContext);
+			ftpClient = new SyncFtpSession(this, aSynchronizationContext);
 			try {
 				ftpClient.By(2);
 				ftpClient.Of(3);
@@ -274,9 +274,9 @@ namespace alviVia
 				// A failure is added to the error text and written to the ".log" and ".err" files
 				// when those options are enabled, then thrown again unchanged.
 				ycf = ycf + "[AS3Sender] ERROR: " + e.P() + "\r\n";
-				if (US(Bww.H))
+				if (US(SyncAs2SenderEngine.H))
 					ybt.n(".log", "\r\n\r\nFAILURE: " + e.P());
-				if (US(Bww.I))
+				if (US(SyncAs2SenderEngine.I))
 					ybt.n(".err", "FAILURE: " + e.P());
 
 				throw e;
@@ -390,7 +390,7 @@ namespace alviVia
 			base.vm();
 			this.Y("1.0");
 			acceptDataDisabled = false;
-			ftpClient = new ett(this, vdz);
+			ftpClient = new SyncFtpSession(this, vdz);
 			try {
 				ftpClient.By(2);
 				ftpClient.Of(3);

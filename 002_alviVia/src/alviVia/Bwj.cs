@@ -9,7 +9,7 @@ namespace alviVia
 	/// payload and attachments, and builds the receipt. Call fT to reset all per-request and
 	/// configuration state between uses.
 	/// </summary>
-	internal class BwJ : egJ, eia, eNw, Bdo, eau, eaf
+	internal class SyncAs2ReceiverEngine : egJ, eia, eNw, Bdo, eau, eaf
 	{
 		private bool requireSign = false;
 		private bool requireEncrypt = false;
@@ -153,7 +153,7 @@ namespace alviVia
 		/// The log helper gets this instance, so log file names can be built from its fields (see
 		/// II).
 		/// </summary>
-		public BwJ(object ownerObject, object config) : base(config)
+		public SyncAs2ReceiverEngine(object ownerObject, object config) : base(config)
 		{
 			xzg = new Bdq(this);
 			mimeParser = new Bwe(config);
@@ -386,7 +386,7 @@ namespace alviVia
 		}
 		protected internal bool ci(string option)
 		{
-			return logOptions.IndexOf(BwJ.N, StringComparison.Ordinal) != -1 || !(logOptions.IndexOf(option, StringComparison.Ordinal) == -1);
+			return logOptions.IndexOf(SyncAs2ReceiverEngine.N, StringComparison.Ordinal) != -1 || !(logOptions.IndexOf(option, StringComparison.Ordinal) == -1);
 		}
 		public string ag()
 		{
@@ -728,7 +728,7 @@ namespace alviVia
 					// id is encoded to be safe for file names.
 					if (hashLogNames)
 					{
-						J = Bww.Sr(messageId);
+						J = SyncAs2SenderEngine.Sr(messageId);
 					}
 					else
 					{
@@ -772,9 +772,9 @@ namespace alviVia
 				}
 				// The status log starts with a header line and, when available, the client IP
 				// address.
-				if (ci(BwJ.m))
+				if (ci(SyncAs2ReceiverEngine.m))
 				{
-					xzg.n(".log", Bww.Nq());
+					xzg.n(".log", SyncAs2SenderEngine.Nq());
 					Bhg context = httpContext;
 					if (context != null)
 					{
@@ -787,7 +787,7 @@ namespace alviVia
 		}
 		private void logSummary()
 		{
-			if (ci(BwJ.m))
+			if (ci(SyncAs2ReceiverEngine.m))
 			{
 				if (signatureType != null && signatureType.Length > 0)
 				{
@@ -814,11 +814,11 @@ namespace alviVia
 		}
 		private void logError(string message)
 		{
-			if (ci(BwJ.T))
+			if (ci(SyncAs2ReceiverEngine.T))
 			{
 				xzg.n(".err", "\r\nERROR: " + message + "\r\n");
 			}
-			if (ci(BwJ.m))
+			if (ci(SyncAs2ReceiverEngine.m))
 			{
 				xzg.n(".log", "\r\nERROR: " + message + "\r\n");
 			}
@@ -829,7 +829,7 @@ namespace alviVia
 		}
 		public void TM()
 		{
-			if (ci(BwJ.U) && xzh != null)
+			if (ci(SyncAs2ReceiverEngine.U) && xzh != null)
 			{
 				xzg.n(".mdn", xzh.j());
 				xzg.i(".mdn", ewY.U);
@@ -873,7 +873,7 @@ namespace alviVia
 		}
 		private string getHeader(string name)
 		{
-			return eax.M(yak, name);
+			return SyncSmimeEngine.M(yak, name);
 		}
 		private bool hasHeader(string name)
 		{
@@ -888,8 +888,8 @@ namespace alviVia
 		{
 			if (!yao.Equals(""))
 			{
-				xzc = Bww.Sw(this.getHeader(yao));
-				x = Bww.Sw(this.getHeader(bc));
+				xzc = SyncAs2SenderEngine.Sw(this.getHeader(yao));
+				x = SyncAs2SenderEngine.Sw(this.getHeader(bc));
 				xzd = this.getHeader(bb);
 			}
 			xze = this.getHeader("Message-Id");
@@ -1717,19 +1717,19 @@ namespace alviVia
 					if (nameDuplicate)
 					{
 						cz("Duplicate-filename-encountered, unique filename generated");
-						if (ci(BwJ.m))
+						if (ci(SyncAs2ReceiverEngine.m))
 							xzg.n(".log", "Duplicate document detected, unique filename generated.\r\n");
 					}
 					else if (nameIllegal)
 					{
 						cz("Illegal filename, unique filename generated");
-						if (ci(BwJ.m))
+						if (ci(SyncAs2ReceiverEngine.m))
 							xzg.n(".log", "Illegal filename, unique filename generated.\r\n");
 					}
 					else if (nameMissing)
 					{
 						cz("Filename for payload not provided, unique filename generated");
-						if (ci(BwJ.m))
+						if (ci(SyncAs2ReceiverEngine.m))
 							xzg.n(".log", "Filename for payload not provided, unique filename generated.\r\n");
 					}
 				}
@@ -1886,7 +1886,7 @@ namespace alviVia
 					// Date header.
 					try
 					{
-						headers = headers + "Date: " + Bww.NE() + "\r\n";
+						headers = headers + "Date: " + SyncAs2SenderEngine.NE() + "\r\n";
 					}
 					catch (Exception)
 					{
@@ -1962,7 +1962,7 @@ namespace alviVia
 			bool sendOk = false;
 			if (ewa.lP(xzf))
 			{
-				if (ci(BwJ.m))
+				if (ci(SyncAs2ReceiverEngine.m))
 				{
 					if (acknowledged)
 					{
@@ -1978,7 +1978,7 @@ namespace alviVia
 			}
 			if (!Z.Equals(""))
 			{
-				if (ci(BwJ.m))
+				if (ci(SyncAs2ReceiverEngine.m))
 				{
 					if (acknowledged)
 					{
@@ -2050,7 +2050,7 @@ namespace alviVia
 					// so the test outcome is recorded either way.
 					if (warnOnMdnFailure)
 					{
-						if (ci(BwJ.T))
+						if (ci(SyncAs2ReceiverEngine.T))
 							xzg.n(".wrn", ewr.n(sendEx));
 					}
 					else
@@ -2071,7 +2071,7 @@ namespace alviVia
 				try
 				{
 					g(Z, xzh.w(), xzh.j());
-					if (ci(BwJ.m))
+					if (ci(SyncAs2ReceiverEngine.m))
 					{
 						xzg.n(".log", "Asynchronous receipt delivered successfully.\r\n");
 					}
@@ -2079,15 +2079,15 @@ namespace alviVia
 				catch (Exception asyncEx)
 				{
 					string failure = "FAILURE delivering asynchronous receipt: " + ewr.n(asyncEx);
-					if (ci(BwJ.m))
+					if (ci(SyncAs2ReceiverEngine.m))
 						xzg.n(".debug", debugInfo);
-					if (ci(BwJ.m))
+					if (ci(SyncAs2ReceiverEngine.m))
 						xzg.n(".debug", asyncEx.StackTrace);
-					if (ci(BwJ.m))
+					if (ci(SyncAs2ReceiverEngine.m))
 					{
 						xzg.n(".log", failure);
 					}
-					if (ci(BwJ.T))
+					if (ci(SyncAs2ReceiverEngine.T))
 					{
 						// warnOnMdnFailure sends delivery failures to the warning log instead of
 						// the error log, but the error is still thrown.
@@ -2329,7 +2329,7 @@ namespace alviVia
 				{
 					throw new ewr(721, "There is no HTTP session in which to send a response.");
 				}
-				if (ci(BwJ.m))
+				if (ci(SyncAs2ReceiverEngine.m))
 				{
 					if (ewa.lP(xzf))
 					{
@@ -2414,7 +2414,7 @@ namespace alviVia
 			decoder.V(decodeTempDirectory.Length > 0?decodeTempDirectory : incomingDirectory);
 			decoder.uo(normalizeMic);
 			decoder.ua(filenameSource);
-			decoder.H(ci(BwJ.xyu)?xzg : null);
+			decoder.H(ci(SyncAs2ReceiverEngine.xyu)?xzg : null);
 			decoder.Y(acceptAnyHashAlgorithm);
 			decoder.u(requiredSignatureAlgorithms);
 			decoder.uV(processChunkedEncoding);
@@ -2621,7 +2621,7 @@ namespace alviVia
 			receivedMic = decoder.n();
 			headerList = new Bha();
 			eLh.n(headerList, decoder.P());
-			innerContentType = eax.M(headerList, "Content-Type");
+			innerContentType = SyncSmimeEngine.M(headerList, "Content-Type");
 			if (!(innerContentType.ToLower(System.Globalization.CultureInfo.InvariantCulture).IndexOf("multipart/related", System.StringComparison.Ordinal) == - 1))
 			{
 				isMultipartRelated = true;
@@ -3031,7 +3031,7 @@ namespace alviVia
 		}
 		private string getETag()
 		{
-			string eTag = Bww.Sw(this.getHeader("Etag"));
+			string eTag = SyncAs2SenderEngine.Sw(this.getHeader("Etag"));
 			if (eTag.StartsWith("<", System.StringComparison.Ordinal))
 			{
 				eTag = ewa.UM(eTag, 1);
@@ -3201,7 +3201,7 @@ namespace alviVia
 					if (this.checkDuplicate(false) == 1)
 					{
 						cz("duplicate-document");
-						if (ci(BwJ.m))
+						if (ci(SyncAs2ReceiverEngine.m))
 							xzg.n(".log", "Duplicate document detected.\r\n");
 						return;
 					}
@@ -3775,7 +3775,7 @@ namespace alviVia
 			string requested = null;
 			if (!cb.Equals(""))
 			{
-				requested = Bww.E(cb, null);
+				requested = SyncAs2SenderEngine.E(cb, null);
 			}
 			if (xyw == 3)
 			{
@@ -4033,11 +4033,11 @@ namespace alviVia
 			this.appendMdnHeader("MDN-Gateway", report, used);
 			if (!this.appendMdnHeader("Original-Recipient", report, used))
 			{
-				report.fx("Original-Recipient: rfc822;" + Bww.SN(this.fN()) + "\r\n");
+				report.fx("Original-Recipient: rfc822;" + SyncAs2SenderEngine.SN(this.fN()) + "\r\n");
 			}
 			if (!this.appendMdnHeader("Final-Recipient", report, used))
 			{
-				report.fx("Final-Recipient: rfc822;" + Bww.SN(this.fN()) + "\r\n");
+				report.fx("Final-Recipient: rfc822;" + SyncAs2SenderEngine.SN(this.fN()) + "\r\n");
 			}
 			if (!this.appendMdnHeader("Original-Message-ID", report, used))
 			{
@@ -4069,8 +4069,8 @@ namespace alviVia
 			string headers = "";
 			if (yao != null && yao.Length > 0)
 			{
-				headers = headers + yao + ": " + Bww.SN(x) + "\r\n";
-				headers = headers + bc + ": " + Bww.SN(xzc) + "\r\n";
+				headers = headers + yao + ": " + SyncAs2SenderEngine.SN(x) + "\r\n";
+				headers = headers + bc + ": " + SyncAs2SenderEngine.SN(xzc) + "\r\n";
 				headers = headers + bb + ": " + xzb + "\r\n";
 				headers = headers + bA + ": " + ediintFeatures + "\r\n";
 				headers = headers + "Subject: " + smtpSubject + "\r\n";
@@ -4131,7 +4131,7 @@ namespace alviVia
 			body = ewY.h;
 			if (ewa.UT(protocol, "pkcs7-signature") && (certificate != null || altCertificate != null))
 			{
-				eax signer = new eax(null, vdz);
+				SyncSmimeEngine signer = new SyncSmimeEngine(null, vdz);
 				if (useCryptoApi)
 				{
 					signer.TO("UseCryptoAPI=true");
@@ -4172,7 +4172,7 @@ namespace alviVia
 			}
 			// The receipt object is built before the missing-certificate check. Even if that check
 			// throws, fe can still send the unsigned receipt.
-			xzh = new Bgo(Bww.SY(headers), body, report, text, mic);
+			xzh = new Bgo(SyncAs2SenderEngine.SY(headers), body, report, text, mic);
 			protocol = this.receiptSignatureProtocol();
 			if (ewa.UT(protocol, "pkcs7-signature") && (certificate == null && altCertificate == null))
 			{
@@ -4211,7 +4211,7 @@ namespace alviVia
 			}
 			this.i();
 		}
-		private static etf createHttpClient(BwJ receiver, object config)
+		private static etf createHttpClient(SyncAs2ReceiverEngine receiver, object config)
 		{
 			etf client = new etf(receiver, config);
 			client.GI("1.1");

@@ -6,7 +6,7 @@ namespace alviVia {
     using System.Xml.XPath;
     using nsoftware.IPWorksEDI;
 
-    internal class Bww : etf, Bdo, eau, eaf {
+    internal class SyncAs2SenderEngine : etf, Bdo, eau, eaf {
         private const int NoCompression = 0;
         private const int DeflateCompression = 1;
 
@@ -119,7 +119,7 @@ namespace alviVia {
         internal protected static string ybq = "mdn";
         internal protected static string ybr = "etag";
 
-        public Bww(object ab, object am) : base(ab, am) {
+        public SyncAs2SenderEngine(object ab, object am) : base(ab, am) {
             if (ab is BLK) {
                 owner = (BLK)ab;
             }
@@ -518,8 +518,8 @@ namespace alviVia {
                 Bha headers = new Bha();
                 eLh.n(headers, ybn.j());
 
-                ybj = Sw(eax.M(headers, zFd));
-                G = Sw(eax.M(headers, RY));
+                ybj = Sw(SyncSmimeEngine.M(headers, zFd));
+                G = Sw(SyncSmimeEngine.M(headers, RY));
                 if (Rl != null && Rl.Length > 0) {
                     LoadInSituTest();
                 }
@@ -1042,37 +1042,37 @@ namespace alviVia {
             string hdr = "";
 
             if (!RY.Equals("")) {
-                hdr += eax.B(RY, SN(ybj));
-                hdr += eax.B(zFd, SN(G));
-                hdr += eax.B(RR, ybk);
-                hdr += eax.B(RG, RX);
+                hdr += SyncSmimeEngine.B(RY, SN(ybj));
+                hdr += SyncSmimeEngine.B(zFd, SN(G));
+                hdr += SyncSmimeEngine.B(RR, ybk);
+                hdr += SyncSmimeEngine.B(RG, RX);
 
                 int i = SI("Date");
                 if (-1 == i) {
-                    hdr += eax.B("Date", NE());
+                    hdr += SyncSmimeEngine.B("Date", NE());
                 }
                 else {
-                    hdr += eax.B("Date", (string)headerValues[i]);
+                    hdr += SyncSmimeEngine.B("Date", (string)headerValues[i]);
                 }
 
                 string subHdr;
 
                 subHdr = yce;
 
-                hdr += eax.B("Subject", subHdr);
-                hdr += eax.B("Message-Id", "<" + ycb + ">");
+                hdr += SyncSmimeEngine.B("Subject", subHdr);
+                hdr += SyncSmimeEngine.B("Message-Id", "<" + ycb + ">");
             }
 
-            hdr += eax.B("Disposition-Notification-To", ybl);
+            hdr += SyncSmimeEngine.B("Disposition-Notification-To", ybl);
 
             if (!ybl.Equals("")) {
-                hdr += eax.B("Disposition-Notification-Options", m);
-                hdr += eax.B("Receipt-delivery-option", ybm);
+                hdr += SyncSmimeEngine.B("Disposition-Notification-Options", m);
+                hdr += SyncSmimeEngine.B("Receipt-delivery-option", ybm);
             }
 
             for (int i = 0; i < headerNames.Count; i++) {
                 if (!IsReservedHeader((string)headerNames[i])) {
-                    hdr += eax.B((string)headerNames[i], (string)headerValues[i]);
+                    hdr += SyncSmimeEngine.B((string)headerNames[i], (string)headerValues[i]);
                 }
             }
 
@@ -1215,7 +1215,7 @@ namespace alviVia {
             eLh.n(headers, ybn.L());
 
             string disposition;
-            disposition = eax.M(headers, "Disposition");
+            disposition = SyncSmimeEngine.M(headers, "Disposition");
             ybn.g(disposition);
 
             string lcDisposition = disposition.ToLower(System.Globalization.CultureInfo.InvariantCulture);
@@ -1267,7 +1267,7 @@ namespace alviVia {
             }
 
             if (verifyIntegrity) {
-                string mic = eax.M(headers, "Received-Content-MIC");
+                string mic = SyncSmimeEngine.M(headers, "Received-Content-MIC");
                 if (mic.Equals("")) {
                     string errStr = "A Message Integrity Check was requested, but not provided in the MDN.";
                     throw new ewr(521, errStr);
@@ -1348,7 +1348,7 @@ namespace alviVia {
             }
 
             if (verifyOriginal) {
-                string repId = eax.M(headers, "Original-Message-ID");
+                string repId = SyncSmimeEngine.M(headers, "Original-Message-ID");
                 if (repId.StartsWith("<", System.StringComparison.Ordinal)) {
                     repId = ewa.UM(repId, 1);
                 }
@@ -1692,7 +1692,7 @@ namespace alviVia {
         }
 
         internal BhJ t(string recipient, string originator) {
-            return BwJ.bl(recipient, originator, false, ycw, ref ycf);
+            return SyncAs2ReceiverEngine.bl(recipient, originator, false, ycw, ref ycf);
         }
 
         private void LoadInSituTest() // called synchronously
@@ -2591,26 +2591,26 @@ namespace alviVia {
                     if (cemMode == 0) {
                         if (!b.D().Equals("")) {
                             if (useQuotesInHeaders) {
-                                RB += eax.B("Content-Disposition", "Attachment; filename=\"" + b.D() + "\"");
+                                RB += SyncSmimeEngine.B("Content-Disposition", "Attachment; filename=\"" + b.D() + "\"");
                             }
                             else {
-                                RB += eax.B("Content-Disposition", "Attachment; filename=" + b.D());
+                                RB += SyncSmimeEngine.B("Content-Disposition", "Attachment; filename=" + b.D());
                             }
                         }
 
                         if (this.u.Equals("")) {
-                            RB += eax.B("Content-Type", b.M());
+                            RB += SyncSmimeEngine.B("Content-Type", b.M());
                         }
                         else {
-                            RB += eax.B("Content-Type", this.u);
+                            RB += SyncSmimeEngine.B("Content-Type", this.u);
                         }
                     }
                     else {
                         if (useQuotesInHeaders) {
-                            RB += eax.B("Content-Type", "multipart/related; type=\"application/ediint-cert-exchange+xml\"; boundary=\"" + boundary[0] + "\"");
+                            RB += SyncSmimeEngine.B("Content-Type", "multipart/related; type=\"application/ediint-cert-exchange+xml\"; boundary=\"" + boundary[0] + "\"");
                         }
                         else {
-                            RB += eax.B("Content-Type", "multipart/related; type=application/ediint-cert-exchange+xml; boundary=" + boundary[0]);
+                            RB += SyncSmimeEngine.B("Content-Type", "multipart/related; type=application/ediint-cert-exchange+xml; boundary=" + boundary[0]);
                         }
                     }
                 }
@@ -2620,22 +2620,22 @@ namespace alviVia {
                 if (cemMode == 0) {
                     if (this.u.Equals("")) {
                         if (useQuotesInHeaders) {
-                            cTOut = eax.B("Content-Type", b.M()) + (sendContentTransferEncoding ? eax.B("Content-Transfer-Encoding", "binary") : "") + eax.B("Content-Disposition", "Attachment; filename=\"" + b.D() + "\"");
+                            cTOut = SyncSmimeEngine.B("Content-Type", b.M()) + (sendContentTransferEncoding ? SyncSmimeEngine.B("Content-Transfer-Encoding", "binary") : "") + SyncSmimeEngine.B("Content-Disposition", "Attachment; filename=\"" + b.D() + "\"");
                         }
                         else {
-                            cTOut = eax.B("Content-Type", b.M()) + (sendContentTransferEncoding ? eax.B("Content-Transfer-Encoding", "binary") : "") + eax.B("Content-Disposition", "Attachment; filename=" + b.D());
+                            cTOut = SyncSmimeEngine.B("Content-Type", b.M()) + (sendContentTransferEncoding ? SyncSmimeEngine.B("Content-Transfer-Encoding", "binary") : "") + SyncSmimeEngine.B("Content-Disposition", "Attachment; filename=" + b.D());
                         }
                     }
                     else {
-                        cTOut = eax.B("Content-Type", this.u) + "\r\n";
+                        cTOut = SyncSmimeEngine.B("Content-Type", this.u) + "\r\n";
                     }
                 }
                 else {
                     if (useQuotesInHeaders) {
-                        cTOut += eax.B("Content-Type", "multipart/related; type=\"application/ediint-cert-exchange+xml\"; boundary=\"" + boundary[0] + "\"");
+                        cTOut += SyncSmimeEngine.B("Content-Type", "multipart/related; type=\"application/ediint-cert-exchange+xml\"; boundary=\"" + boundary[0] + "\"");
                     }
                     else {
-                        cTOut += eax.B("Content-Type", "multipart/related; type=application/ediint-cert-exchange+xml; boundary=" + boundary[0]);
+                        cTOut += SyncSmimeEngine.B("Content-Type", "multipart/related; type=application/ediint-cert-exchange+xml; boundary=" + boundary[0]);
                     }
                 }
 
@@ -2993,7 +2993,7 @@ namespace alviVia {
                 }
             }
 
-            hdrs = eax.B("Etag", "\"" + etagId + "\"") + hdrs;
+            hdrs = SyncSmimeEngine.B("Etag", "\"" + etagId + "\"") + hdrs;
             Gu(hdrs);
 
             // Disable automatic redirects for this request.
@@ -3012,7 +3012,7 @@ namespace alviVia {
 
             eLh.n(retHdrs, hy());
             long offset = 0;
-            string length = eax.M(retHdrs, "Content-Length");
+            string length = SyncSmimeEngine.M(retHdrs, "Content-Length");
             if (length != null && !length.Equals("")) {
                 offset = ewa.BK(length);
             }
@@ -3037,7 +3037,7 @@ namespace alviVia {
                 }
 
                 retFBdy = new BSS(info);
-                hdrs = eax.B("Content-Range", "bytes " + offset.ToString() + "-" + end.ToString() + "/" + fSize.ToString()) + hdrs;
+                hdrs = SyncSmimeEngine.B("Content-Range", "bytes " + offset.ToString() + "-" + end.ToString() + "/" + fSize.ToString()) + hdrs;
 
                 if (offset > 0) {
                     retFBdy.vW(offset);

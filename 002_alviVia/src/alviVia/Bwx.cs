@@ -1338,7 +1338,7 @@ internal abstract class Bwx : etf, Bdo, Bif
         if ( output == null && !ewa.lP(this.Sq()) ) {
           Bhq dir = new Bhq(ediOutputDir);
           dir.hT();
-          string fileName = BwJ.R(ediOutputDir, part.o(), "edi.data");
+          string fileName = SyncAs2ReceiverEngine.R(ediOutputDir, part.o(), "edi.data");
           part.S(fileName);
           output = new BSC(fileName);
           ownsStream = true;

@@ -3,7 +3,7 @@ using System;
 
 namespace alviVia
 {
-    internal sealed partial class hJ : Sz
+    internal sealed partial class AsyncFtpSession : Sz
     {
         #region Fields
 
@@ -147,7 +147,7 @@ namespace alviVia
         /// G runs before Initialize, so an oK container is already stored when helper and channel
         /// are built.
         /// </summary>
-        public hJ(object container, object proxy) : base(container, proxy)
+        public AsyncFtpSession(object container, object proxy) : base(container, proxy)
         {
             statusFlag = false;
             flagA = false;

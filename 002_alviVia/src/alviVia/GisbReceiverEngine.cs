@@ -38,7 +38,7 @@ namespace alviVia
 		JgP owner = null;
 		JiL listener = null;
 		
-		JMx pgp = null;
+		AsyncGisbPgpEngine pgp = null;
 		string timeCFormat = "yyyyMMddHHmmss";
 		string timeCQualifier = "";
 
@@ -69,7 +69,7 @@ namespace alviVia
 			}
 			
 			logger = new JeC(this);
-			pgp = new JMx(this, _biz);
+			pgp = new AsyncGisbPgpEngine(this, _biz);
 		}
 
 		public string GetLogOptions() { return this.logOptions; }
@@ -222,7 +222,7 @@ namespace alviVia
 		string GetRequestHeader(string name, bool unused) {
 			Joi headers = new Joi();
 			Ya.S(headers, this.requestHeaders);
-			return JSx.B(headers, name);
+			return AsyncSmimeEngine.B(headers, name);
 		}
 
 		/// <summary>
@@ -645,7 +645,7 @@ namespace alviVia
 			wasEncrypted = false;
 
 			logOptions = "status,errors";
-			pgp = new JMx(this, biz);
+			pgp = new AsyncGisbPgpEngine(this, biz);
 		}
 
 		/// <summary>

@@ -9,7 +9,7 @@ namespace alviVia
 {
 	internal sealed class etx
 	{
-		private ett owner = null;
+		private SyncFtpSession owner = null;
 		private object syncLock = null;
 
 		private int pendingEvent = 0;
@@ -22,7 +22,7 @@ namespace alviVia
 		private byte[] transferData = ewY.h;
 		private string fileTime = "";
 
-		internal etx(ett ownerComponent, object lockObject)
+		internal etx(SyncFtpSession ownerComponent, object lockObject)
 		{
 			this.owner = ownerComponent;
 			this.syncLock = lockObject;
@@ -95,7 +95,7 @@ namespace alviVia
 
 	internal sealed class etL : exf
 	{
-		private ett owner = null;
+		private SyncFtpSession owner = null;
 		private long bytesTransferred = 0;
 		private int transferMode = 0;
 		private BSi uploadStream = null;
@@ -106,7 +106,7 @@ namespace alviVia
 		private bool followFile = false;
 		private int pollInterval = 1;
 
-		public etL(ett ownerComponent, object lockObject) : base(lockObject)
+		public etL(SyncFtpSession ownerComponent, object lockObject) : base(lockObject)
 		{
 			this.owner = ownerComponent;
 			nt(true);

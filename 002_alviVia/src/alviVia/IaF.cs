@@ -7,7 +7,7 @@ namespace alviVia
 
     #endregion
 
-    internal sealed partial class JSo : eB, JCJ
+    internal sealed partial class AsyncSftpSession : AsyncSshClient, JCJ
     {
 
         public override async System.Threading.Tasks.Task A(int statusCode, string description)

@@ -528,7 +528,7 @@ internal sealed class eL : eM {
     return errors;
   }
 
-  public string Jw(JJJ transfer) {
+  public string Jw(AsyncAs2SenderEngine transfer) {
     try {
       JPa profile;
       profile = new JPa(null, this);

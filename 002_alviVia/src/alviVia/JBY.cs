@@ -3,7 +3,7 @@ namespace alviVia {
         private string outputFile = "";
         private JaJ outputStream = null;
         private JoJ outputData = new JoJ();
-        private JBq component = null;
+        private AsyncMllpServerEngine component = null;
         private JaJ outputFileStream = null;
         private long timeoutDeadline = -1L;
         private long bytesReceived = -1L;
@@ -15,7 +15,7 @@ namespace alviVia {
         private bool nakReceived = false;
         private JoJ pendingAck = new JoJ();
 
-        internal JBY(JBq owner, System.Net.Sockets.Socket socket, object userState, string connectionId) : base(owner, socket, userState, connectionId) {
+        internal JBY(AsyncMllpServerEngine owner, System.Net.Sockets.Socket socket, object userState, string connectionId) : base(owner, socket, userState, connectionId) {
             component = owner;
         }
 

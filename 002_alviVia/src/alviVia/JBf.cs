@@ -5,9 +5,9 @@ using System.Threading;
 using System.Threading.Tasks;
 
 namespace alviVia {
-  internal sealed class JBf : Mf
+  internal sealed class AsyncMllpClientEngine : AsyncTcpConnection
   {
-    public JBf(object owner, object host) : base(owner, host)
+    public AsyncMllpClientEngine(object owner, object host) : base(owner, host)
     {
       if (owner is Jgd) {
         this.owner = (Jgd)owner;

@@ -1,6 +1,6 @@
 namespace alviVia
 {
-	sealed class JBi : hi,Jeu,JiL
+	sealed class AsyncGisbSenderEngine : hi,Jeu,JiL
 	{
 		private JgJ component;
 		private JiL eventListener;
@@ -30,7 +30,7 @@ namespace alviVia
 		private Joi headerValues = new Joi();
 		public string iek = "";
 		protected internal string iel = "";
-		private JMx pgp = null;
+		private AsyncGisbPgpEngine pgp = null;
 		private string contentType = "";
 		private bool contentTypeInReceiptPayload = false;
 		private bool combineSignAndEncrypt = false;
@@ -47,7 +47,7 @@ namespace alviVia
 		private static string LogRequest = "request";
 		private static string LogPayload = "payload";
 		private static string LogReceipt = "receipt";
-		public JBi(object owner,object context) : base(owner,context)
+		public AsyncGisbSenderEngine(object owner,object context) : base(owner,context)
 		{
 			if (owner is JgJ)
 			{
@@ -57,7 +57,7 @@ namespace alviVia
 			{
 				eventListener = (JiL)owner;
 			}
-			pgp = new JMx(this,context);
+			pgp = new AsyncGisbPgpEngine(this,context);
 			pu("1.1");
 			py("IPWorks EDI GISBSender Component - www.nsoftware.com");
 			iec = new JeC(this);

@@ -3,7 +3,7 @@
 namespace alviVia {
 	using System;
 
-	internal sealed partial class JBo : Sz {
+	internal sealed partial class AsyncOftpClientEngine : Sz {
 		public async System.Threading.Tasks.Task JK(int step) {
 			// The current state is saved so it can be put back in the finally block, whatever step
 			// ran or failed.

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using nsoftware.IPWorksEDI;
 
 namespace alviVia {
-    internal sealed partial class JBo : Sz {
+    internal sealed partial class AsyncOftpClientEngine : Sz {
         public async Task a(No item) {
             try {
                 await JMd.t(item, ika);
@@ -115,7 +115,7 @@ namespace alviVia {
                     // bytes, so both lengths must match.
                     byte[] challenge = new byte[20];
                     dL.rr(challenge);
-                    JSx envelope = new JSx(new JMB(this), new object());
+                    AsyncSmimeEngine envelope = new AsyncSmimeEngine(new JMB(this), new object());
                     envelope.Uw(false);
                     await envelope.U("IncludeHeaders=false");
                     await envelope.U("IncludeInternalHeaders=false");

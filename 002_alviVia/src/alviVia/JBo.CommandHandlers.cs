@@ -1,7 +1,7 @@
 
 namespace alviVia
 {
-    internal sealed partial class JBo : Sz
+    internal sealed partial class AsyncOftpClientEngine : Sz
     {
         private async System.Threading.Tasks.Task OD()
         {
@@ -52,7 +52,7 @@ namespace alviVia
             // itself starts at byte 3.
             int length = JBr.be(this.ihv[1], this.ihv[2]);
             byte[] challenge = JqY.S(this.ihv, 3, length);
-            JSx authenticator = new JSx(new JMB(this), new object());
+            AsyncSmimeEngine authenticator = new AsyncSmimeEngine(new JMB(this), new object());
             try
             {
                 authenticator.UF(challenge);
@@ -241,7 +241,7 @@ namespace alviVia
                 {
                     throw new Jqo(682, "Received hash did not match original hash.");
                 }
-                JSx jSx = new JSx(new JMB(this), new object());
+                AsyncSmimeEngine jSx = new AsyncSmimeEngine(new JMB(this), new object());
                 jSx.Uw(false);
                 jSx.UF(array3);
                 jSx.F(this.ijq);
@@ -264,7 +264,7 @@ namespace alviVia
                 {
                     throw new Jqo(682, "Received hash did not match original hash.");
                 }
-                JSx jSx = new JSx(new JMB(this), new object());
+                AsyncSmimeEngine jSx = new AsyncSmimeEngine(new JMB(this), new object());
                 jSx.Uw(false);
                 jSx.UF(array3);
                 jSx.F(this.ijq);
@@ -292,7 +292,7 @@ namespace alviVia
             // followed by that many data bytes; the offset moves past both.
             while (offset < this.ihv.Length)
             {
-                int length = JBo.JD(JqY.S(this.ihv, offset, 1));
+                int length = AsyncOftpClientEngine.JD(JqY.S(this.ihv, offset, 1));
                 offset++;
                 if (this.Eq() && !this.OE())
                 {

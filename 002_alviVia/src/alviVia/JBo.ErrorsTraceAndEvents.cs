@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace alviVia
 {
-    internal sealed partial class JBo : Sz
+    internal sealed partial class AsyncOftpClientEngine : Sz
     {
         private void Oi()
         {

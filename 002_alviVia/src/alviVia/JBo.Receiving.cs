@@ -3,7 +3,7 @@ using System.IO;
 using System.Threading.Tasks;
 
 namespace alviVia {
-    internal sealed partial class JBo : Sz {
+    internal sealed partial class AsyncOftpClientEngine : Sz {
         /// <summary>
         /// Runs up to three stages (decrypt, decompress, verify) over the received file. Each stage
         /// writes a new file, deletes the previous one and moves currentPath forward, so
@@ -24,7 +24,7 @@ namespace alviVia {
                         // The stage output sits beside the target with a distinguishing suffix,
                         // for example "in.edi" becomes a name built from "in.edi.decrypted".
                         decryptedPath = JMg.k(iiw, targetPath + ".decrypted", biz);
-                        JSx decryptor = new JSx(new JMB(this), new object());
+                        AsyncSmimeEngine decryptor = new AsyncSmimeEngine(new JMB(this), new object());
                         decryptor.M(ijk);
                         decryptor.j(ijl);
                         decryptor.Ux(currentPath);
@@ -105,7 +105,7 @@ namespace alviVia {
                         verifiedPath = JMg.k(iiw, targetPath + ".verified", biz);
                         input = new Jaw(currentPath);
                         output = new Jad(verifiedPath);
-                        JSx verifier = new JSx(new JMB(this), new object());
+                        AsyncSmimeEngine verifier = new AsyncSmimeEngine(new JMB(this), new object());
                         // Either certificate may be null. Only the ones present are added to the
                         // verifier.
                         if (ijt != null) {
@@ -251,7 +251,7 @@ namespace alviVia {
                         Array.Copy(data, 0, ihw, ihy, data.Length);
                         ihy += data.Length;
                         if (ihy < ihw.Length) {
-                            ((Mf)this).JH(ihw.Length - ihy);
+                            ((AsyncTcpConnection)this).JH(ihw.Length - ihy);
                             break;
                         }
                         // Bytes 1 to 3 of the header give the record length including the header.
@@ -259,12 +259,12 @@ namespace alviVia {
                         // reader asks for the next header.
                         int totalLength = JqY.M(ihw, 1, 3);
                         if (totalLength - ihy == 0) {
-                            ((Mf)this).JH(4);
+                            ((AsyncTcpConnection)this).JH(4);
                             ihy = 0;
                             break;
                         }
                         ihv = new byte[totalLength - ihy];
-                        ((Mf)this).JH(totalLength - ihy);
+                        ((AsyncTcpConnection)this).JH(totalLength - ihy);
                         ihx = 0;
                         ihz = 1;
                         break;
@@ -272,14 +272,14 @@ namespace alviVia {
                         Array.Copy(data, 0, ihv, ihx, data.Length);
                         ihx += data.Length;
                         if (ihx < ihv.Length) {
-                            ((Mf)this).JH(ihv.Length - ihx);
+                            ((AsyncTcpConnection)this).JH(ihv.Length - ihx);
                             break;
                         }
                         // This record type triggers OB before the record is handed to bT.
                         if (ihv[0] == 68) {
                             await OB();
                         }
-                        ((Mf)this).JH(4);
+                        ((AsyncTcpConnection)this).JH(4);
                         ihz = 0;
                         bT(1, ihv);
                         if (ihv[0] == 84) {

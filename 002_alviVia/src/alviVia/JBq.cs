@@ -8,7 +8,7 @@ namespace alviVia {
 	 * Connection handling for inbound transfers that use framed blocks with optional
 	 * acknowledgments. Notifications are passed on to the owning component.
 	 */
-	internal sealed class JBq : Sr {
+	internal sealed class AsyncMllpServerEngine : Sr {
 		/// <summary>
 		/// Default 2 makes g() report acknowledgments in use; Y accepts only 1 or 2 and throws code
 		/// 202 otherwise.
@@ -32,7 +32,7 @@ namespace alviVia {
 		private string nakCharText = "0x15";
 		private Jgg owner = null;
 
-		public JBq(object component, object settings) : base(component, settings) {
+		public AsyncMllpServerEngine(object component, object settings) : base(component, settings) {
 			if (component is Jgg) {
 				owner = (Jgg)component;
 			}
@@ -142,7 +142,7 @@ namespace alviVia {
 			await connection.eb();
 		}
 
-		protected internal override Mf cy(Socket socket, string remoteHost) {
+		protected internal override AsyncTcpConnection cy(Socket socket, string remoteHost) {
 			return new JBY(this, socket, biz, remoteHost);
 		}
 

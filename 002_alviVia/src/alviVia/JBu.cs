@@ -31,7 +31,7 @@ namespace alviVia
                     // Only on successful decoding are Content-Encoding dropped and Content-Length
                     // reset to the decoded byte count, so headers never describe encoded bytes as
                     // decoded.
-                    if (JJJ.a(content, header.i(), decoded))
+                    if (AsyncAs2SenderEngine.a(content, header.i(), decoded))
                     {
                         content = decoded.i();
                         headerList.C(header);
@@ -63,7 +63,7 @@ namespace alviVia
                 this.signatureProtocol = "";
                 Joi signedHeaders = new Joi();
                 Ya.S(signedHeaders, this.headers);
-                string contentType = JSx.B(signedHeaders, "Content-Type");
+                string contentType = AsyncSmimeEngine.B(signedHeaders, "Content-Type");
                 // Keeps only the text after the first ';', so the parameter parser sees
                 // "protocol=..." pairs; with no ';', IndexOf gives -1 and the offset is 0, the
                 // whole value.
@@ -113,8 +113,8 @@ namespace alviVia
             // Original-Message-ID.
             Joi dispositionHeaders = new Joi();
             Ya.S(dispositionHeaders, this.disposition);
-            this.receivedMic = JSx.B(dispositionHeaders, "Received-Content-MIC");
-            string messageId = JSx.B(dispositionHeaders, "Original-Message-ID");
+            this.receivedMic = AsyncSmimeEngine.B(dispositionHeaders, "Received-Content-MIC");
+            string messageId = AsyncSmimeEngine.B(dispositionHeaders, "Original-Message-ID");
             // For "<abc>" start becomes 1 and end becomes 4, passed to UO as the range.
             int start = 0;
             int end = messageId.Length;

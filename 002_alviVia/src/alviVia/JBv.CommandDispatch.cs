@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 
 namespace alviVia {
-	internal sealed partial class JBv : Ku {
+	internal sealed partial class AsyncOftpSession : Ku {
 		private async Task Up(){
 			int messageType;
 			// The byte at index 4 of imx selects the handshake message type; each case returns
@@ -81,7 +81,7 @@ namespace alviVia {
 				// 20-byte reply against it.
 				intBuff = new byte[20];
 				dL.rr(intBuff);
-				JSx fcrypt = new JSx(new JMB(this), new object());
+				AsyncSmimeEngine fcrypt = new AsyncSmimeEngine(new JMB(this), new object());
 				fcrypt.Uw(false);
 				await fcrypt.U("IncludeHeaders=false").ConfigureAwait(false);
 				await fcrypt.U("IncludeInternalHeaders=false").ConfigureAwait(false);

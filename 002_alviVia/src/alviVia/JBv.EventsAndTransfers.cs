@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace alviVia {
 
-	internal sealed partial class JBv : Ku
+	internal sealed partial class AsyncOftpSession : Ku
 	{
 		private static bool isUnixPathSeparator = '/' == Jox.fp();
 
@@ -53,8 +53,8 @@ namespace alviVia {
 				if (incoming) FireError(687, "The file was not processed successfully by the destination.");
 				break;
 			}
-			if (imw.Fr() && commandCode == 88) command = JBo.Jz(command);
-			if (imw != null && imw.C()) command = JBo.yv(command);
+			if (imw.Fr() && commandCode == 88) command = AsyncOftpClientEngine.Jz(command);
+			if (imw != null && imw.C()) command = AsyncOftpClientEngine.yv(command);
 			string commandName = JMg.aM(commandCode);
 			E(direction, command, commandCode, commandName);
 			if (imw != null && !(imw.cG() < 1))
@@ -67,7 +67,7 @@ namespace alviVia {
 			{
 				// The dump always shows the command after JBo.yv. If imw.C() is true, the command
 				// was already converted above, so converting it again is skipped.
-				string dump = (imw != null && imw.C()) ? JqY.Uj(command) : JqY.Uj(JBo.yv(command));
+				string dump = (imw != null && imw.C()) ? JqY.Uj(command) : JqY.Uj(AsyncOftpClientEngine.yv(command));
 				K(1, dump, "OFTP");
 			}
 			// Ug runs only after the event and the log lines for code 82, so listeners see the

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 
 namespace alviVia
 {
-    internal sealed partial class JBv : Ku
+    internal sealed partial class AsyncOftpSession : Ku
     {
         /// <param name="targetPath">Path of the original file, which receives the final result.</param>
         /// <param name="currentPath">Path of the file to process.</param>
@@ -27,7 +27,7 @@ namespace alviVia
                     try
                     {
                         decryptedPath = JMg.k(this.ino, targetPath + ".decrypted", this.biz);
-                        JSx decryptor = new JSx(new JMB(this), new Object());
+                        AsyncSmimeEngine decryptor = new AsyncSmimeEngine(new JMB(this), new Object());
                         decryptor.M(await this.j(2));
                         decryptor.j(await this.j(10));
                         await decryptor.U("parseInternalHeaders=false");
@@ -134,7 +134,7 @@ namespace alviVia
                         verifiedPath = JMg.k(this.ino, targetPath + ".verified", this.biz);
                         input = new Jaw(currentPath);
                         output = new Jad(verifiedPath);
-                        JSx verifier = new JSx(new JMB(this), new Object());
+                        AsyncSmimeEngine verifier = new AsyncSmimeEngine(new JMB(this), new Object());
                         // Each of these two values is added to the verifier only when it is set.
                         if (this.iof != null) verifier.Gw().Add(this.iof);
                         if (this.iob != null) verifier.Gw().Add(this.iob);

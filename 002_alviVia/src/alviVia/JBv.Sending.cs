@@ -5,7 +5,7 @@ using System.Net.Sockets;
 using  System.Security.Cryptography.X509Certificates;
 using  System.Threading.Tasks;
 namespace alviVia{
-internal sealed partial class JBv : Ku{
+internal sealed partial class AsyncOftpSession : Ku{
 	/// <summary>
 	/// Each enabled stage (sign, compress, encrypt) writes a temporary file next to basePath,
 	/// deletes the previous stage's file and reopens its own output as the source for the next
@@ -23,7 +23,7 @@ internal sealed partial class JBv : Ku{
 					throw new Jqo(686, "No certificate was specified.");
 				}
 				Jad signedOutput = new Jad(basePath + ".signed");
-				JSx signer = new JSx(new JMB(this), new Object());
+				AsyncSmimeEngine signer = new AsyncSmimeEngine(new JMB(this), new Object());
 				signer.UN(BV(ipl));
 				signer.Uw(false);
 				await signer.U("IncludeHeaders=false"); 
@@ -68,7 +68,7 @@ internal sealed partial class JBv : Ku{
 					throw new Jqo(685, "No certificate was specified.");
 				}
 				Jad encryptedOutput = new Jad(basePath + ".encrypted");
-				JSx encryptor = new JSx(new JMB(this), new Object());
+				AsyncSmimeEngine encryptor = new AsyncSmimeEngine(new JMB(this), new Object());
 				encryptor.Uw(false);
 				await encryptor.U("IncludeHeaders=false"); 
 				await encryptor.U("IncludeInternalHeaders=false"); 

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using nsoftware.IPWorksEDI;
 
 namespace alviVia {
-  internal sealed partial class JCK : eB, JCJ {
+  internal sealed partial class JCK : AsyncSshClient, JCJ {
     public bool n() {
         return mmi;
     }
@@ -957,7 +957,7 @@ namespace alviVia {
     /// </summary>
     public void F(Kf data, bool outgoing) {
       if (cG() > 1) {
-        K(cG(), JSo.F(data, outgoing, cG() > 2, base.w()), "Info");
+        K(cG(), AsyncSftpSession.F(data, outgoing, cG() > 2, base.w()), "Info");
       }
     }
 

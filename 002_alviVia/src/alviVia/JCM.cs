@@ -4,7 +4,7 @@ namespace alviVia {
 	using nsoftware.async;
 	using nsoftware.IPWorksEDI;
 	
-	internal abstract partial class JCM : eB {
+	internal abstract partial class JCM : AsyncSshClient {
 	
 		private void ResetState()
 		{

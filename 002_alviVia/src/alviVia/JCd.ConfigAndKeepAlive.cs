@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 
 namespace alviVia
 {
-    internal abstract partial class JCd : Mf
+    internal abstract partial class AsyncSshTransport : AsyncTcpConnection
     {
         #region Async/Task<T> Functions
 
@@ -202,7 +202,7 @@ namespace alviVia
 		/// <param name="wantReply"> Whether a response is required.  </param>
 		protected internal async Task UA(bool wantReply)
 		{
-			Kf packet = JCd.Ud(80);
+			Kf packet = AsyncSshTransport.Ud(80);
 			// The request name is OpenSSH's keep-alive request. wantReply decides whether the
 			// server is asked to answer it.
 			packet.Ur("keepalive@openssh.com");

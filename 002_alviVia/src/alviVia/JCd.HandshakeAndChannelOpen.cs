@@ -3,7 +3,7 @@ namespace alviVia
     using System;
     using System.Threading.Tasks;
 
-    internal abstract partial class JCd : Mf
+    internal abstract partial class AsyncSshTransport : AsyncTcpConnection
     {
         protected internal virtual async Task d()
         {
@@ -87,7 +87,7 @@ namespace alviVia
                 }
                 else
                 {
-                    if (JCd.Y(version, mfx) == false)
+                    if (AsyncSshTransport.Y(version, mfx) == false)
                     {
                         string message = "Unrecognized remote SSH version string format: " + version;
                         Jqo error = new Jqo(1002, message);
@@ -114,17 +114,17 @@ namespace alviVia
             OY("Preparing algorithm negotiation.");
             // The ext-info-c marker is advertised only when this side is the client and gd is set;
             // it is a signal, not a real key exchange method.
-            string kexAlgorithms = Y() + (!(((Mf) this).t() && gd) ? "" : ",ext-info-c");
+            string kexAlgorithms = Y() + (!(((AsyncTcpConnection) this).t() && gd) ? "" : ",ext-info-c");
             // Any nonzero wj advertises the strict kex marker for this side's role; wj also
             // selects how a peer without it is treated when reading its list.
             if (wj != 0)
             {
-                kexAlgorithms += (((Mf) this).t() ? ",kex-strict-c-v00@openssh.com" : ",kex-strict-s-v00@openssh.com");
+                kexAlgorithms += (((AsyncTcpConnection) this).t() ? ",kex-strict-c-v00@openssh.com" : ",kex-strict-s-v00@openssh.com");
             }
             string hostKeyAlgorithms = R();
             string encryptionAlgorithms = n();
             string macAlgorithms = S();
-            Kf packet = JCd.Ud(20);
+            Kf packet = AsyncSshTransport.Ud(20);
             packet.Uh(16);
             packet.Ur(kexAlgorithms);
             packet.Ur(hostKeyAlgorithms);
@@ -199,7 +199,7 @@ namespace alviVia
             {
                 // The marker searched for is the opposite role's name: a client looks for the
                 // server marker and vice versa.
-                gb = JqY.QZ(kexAlgorithms, ((Mf) this).t() ? "kex-strict-s-v00@openssh.com" : "kex-strict-c-v00@openssh.com");
+                gb = JqY.QZ(kexAlgorithms, ((AsyncTcpConnection) this).t() ? "kex-strict-s-v00@openssh.com" : "kex-strict-c-v00@openssh.com");
                 if (gb == true)
                 {
                     OY("Remote host supports strict kex.");
@@ -211,8 +211,8 @@ namespace alviVia
                     {
                         // Only the direction this side receives on is checked: server-to-client
                         // when acting as client, client-to-server when acting as server.
-                        string encryption = ((Mf) this).t() ? mdy : mdr;
-                        string mac = ((Mf) this).t() ? meb : mdt;
+                        string encryption = ((AsyncTcpConnection) this).t() ? mdy : mdr;
+                        string mac = ((AsyncTcpConnection) this).t() ? meb : mdt;
                         if (encryption.Equals(("chacha20-poly1305@openssh.com")))
                         {
                             throw new Jqo(1001, "Remote host does not support strict kex and the selected encryption algorithm '" + encryption + "' is not allowed by the current UseStrictKeyExchange setting.");
@@ -297,7 +297,7 @@ namespace alviVia
             if (Ay() == false)
                 throw new Jqo(1001, "Action impossible while not connected.");
             string channelType = channel.M();
-            Kf request = JCd.Ud(90);
+            Kf request = AsyncSshTransport.Ud(90);
             request.Ur(channelType);
             request.UA(channel.t());
             request.UA(channel.w());
@@ -313,7 +313,7 @@ namespace alviVia
             }
             // The reply must be either open confirmation (91) or open failure (92).
             Kf reply = await Yo(request, new byte[] {91, 92});
-            int messageType = JCd.bF(reply);
+            int messageType = AsyncSshTransport.bF(reply);
             switch (messageType)
             {
                 case 91:

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace alviVia {
 #pragma warning disable 1591
-	internal abstract partial class JCd : Mf {
+	internal abstract partial class AsyncSshTransport : AsyncTcpConnection {
 
 	protected internal async Task M(JCt direction, byte[] data) {
             await Send(direction, data).ConfigureAwait(false);
@@ -280,7 +280,7 @@ namespace alviVia {
 
                 if (!computed) {
                     L secret;
-                    if (((Mf)this).t()) {
+                    if (((AsyncTcpConnection)this).t()) {
                         secret = mdc.c(mda, mcy);
                         mfs = secret.V().Length;
                         // A secret whose length leaves 7 over 8 is never used. Under t() the
@@ -350,7 +350,7 @@ namespace alviVia {
                 } else {
                     // Under t() JP.h receives mdc before mdb; otherwise the order is reversed. The
                     // same swap is repeated in DeriveKeyFips.
-                    if (((Mf)this).t()) {
+                    if (((AsyncTcpConnection)this).t()) {
                         mdi = JP.h(mdc, mdb, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName(PFd), hashInput.k(), null);
                     } else {
                         mdi = JP.h(mdb, mdc, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName(PFd), hashInput.k(), null);
@@ -487,7 +487,7 @@ namespace alviVia {
                 if (flag) {
                     temp = PFd.ComputeHash(buffer.k());
                 } else {
-                    if (((Mf)this).t()) {
+                    if (((AsyncTcpConnection)this).t()) {
                         temp = JP.h(mdc, mdb, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName (PFd), mbuffer.k(), buffer.k());
                     } else {
                         temp = JP.h(mdb, mdc, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName (PFd), mbuffer.k(), buffer.k());
@@ -507,7 +507,7 @@ namespace alviVia {
                     if (flag) {
                         temp = PFd.ComputeHash(buffer.k());
                     } else {
-                        if (((Mf)this).t()) {
+                        if (((AsyncTcpConnection)this).t()) {
                             temp = JP.h(mdc, mdb, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName (PFd), mbuffer.k(), buffer.k());
                         } else {
                             temp = JP.h(mdb, mdc, mda, mcy, mcz, alviVia.N.bgz, HashAlgorithmName (PFd), mbuffer.k(), buffer.k());

@@ -5,7 +5,7 @@ using System;
 using System.Collections;
 using System.Threading.Tasks;
 
-internal abstract partial class JCd : Mf
+internal abstract partial class AsyncSshTransport : AsyncTcpConnection
 {
     #region Methods
 

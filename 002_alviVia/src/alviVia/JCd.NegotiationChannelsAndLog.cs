@@ -4,7 +4,7 @@ using System.Security.Cryptography;
 using System.Diagnostics;
 
 namespace alviVia {
-	internal abstract partial class JCd : Mf	{
+	internal abstract partial class AsyncSshTransport : AsyncTcpConnection	{
 		static byte[] mcd = { (byte)0x78, (byte)0x9C };
 
 		protected internal int I(ICryptoTransform transform, byte[] counter, byte[] input, int inputOffset, int count, byte[] output, int outputOffset) {
@@ -131,7 +131,7 @@ namespace alviVia {
 
 		}
 
-		protected internal virtual JCt S(JCd session, string channelType, string channelId) {
+		protected internal virtual JCt S(AsyncSshTransport session, string channelType, string channelId) {
 			return new JCt (session, channelType, ((channelId == null)?"": channelId));
 		}
 

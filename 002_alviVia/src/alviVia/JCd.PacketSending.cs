@@ -3,7 +3,7 @@ namespace alviVia;
 using System;
 using System.Threading.Tasks;
 
-internal abstract partial class JCd : Mf {
+internal abstract partial class AsyncSshTransport : AsyncTcpConnection {
     async Task JCb(string name,string value) {
         await V(name,JqY.KN(value,this.j())) ;
     }
@@ -37,7 +37,7 @@ internal abstract partial class JCd : Mf {
     async Task g(string path,int type,byte[] payload) {
         Kf message=null;
         JCt item;
-        message = JCd.Ud((byte)type);
+        message = AsyncSshTransport.Ud((byte)type);
         if (! path.Equals("")) {
             item = bw(path);
             message.UA(item.B());

@@ -11,7 +11,7 @@ using System.Security.Authentication;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 namespace alviVia {
-internal abstract partial class JCd : Mf {
+internal abstract partial class AsyncSshTransport : AsyncTcpConnection {
 	public abstract void x(L value);
 	public abstract void f(L value);
 	public abstract void x(byte[] data);
@@ -164,7 +164,7 @@ internal abstract partial class JCd : Mf {
 	private SemaphoreSlim mgb = new SemaphoreSlim(1, 1);
 	private SemaphoreSlim mgc = new SemaphoreSlim(1, 1);
 	private SemaphoreSlim mgd = new SemaphoreSlim(1, 1);
-public JCd(object owner, System.Net.Sockets.Socket socket, object state) : base(owner, socket, state) {
+public AsyncSshTransport(object owner, System.Net.Sockets.Socket socket, object state) : base(owner, socket, state) {
     // r() is virtual and runs here, before any derived constructor body, so an override cannot
     // rely on fields that body sets.
     Jor.B(E());

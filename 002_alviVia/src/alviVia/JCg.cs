@@ -128,7 +128,7 @@ namespace alviVia
 				byte[] computedTag = transform.e();
 				Array.Copy(computedTag, 0, output, outputOffset + body.Length, computedTag.Length);
 			}
-			JCd.UZ(nonce);
+			AsyncSshTransport.UZ(nonce);
 		}
 		public int E()
 		{

@@ -26,7 +26,7 @@ namespace alviVia
 			x = null;
 		}
 
-		public JCh(JCd connection, string channelType, string name) : base(connection, channelType, name)
+		public JCh(AsyncSshTransport connection, string channelType, string name) : base(connection, channelType, name)
 		{
 			j = false;
 			w = false;

@@ -8,16 +8,16 @@ using System.Threading.Tasks;
 using nsoftware.IPWorksEDI;
 
 namespace alviVia {
-	internal sealed class JJB: JJJ, oK, ae {
-		private hJ transport;
+	internal sealed class AsyncAs3SenderEngine: AsyncAs2SenderEngine, oK, ae {
+		private AsyncFtpSession transport;
 		private Jdi owner;
 		private bool skipLogoff;
 		private bool calculatePercentDone;
 		private bool logonAfterProcessing;
 		
-		public JJB(object owner, object context):base(new JJM(), context) {
+		public AsyncAs3SenderEngine(object owner, object context):base(new JJM(), context) {
 			D("1.0");
-			this.transport = new hJ(this, context);
+			this.transport = new AsyncFtpSession(this, context);
 			try {
 				Jor.B(this.transport.ha(2));
 				this.transport.bc(3);
@@ -149,8 +149,8 @@ namespace alviVia {
 						// With no stream set and a non-empty file path, the total is that file's
 						// size; otherwise the source supplies it. An IOException leaves the total
 						// unknown (-1) rather than failing the send.
-						if (((JJJ) this).P.V() == null && ((JJJ) this).P.B() != null && ((JJJ) this).P.B().Length > 0) {
-							total = new Jox(((JJJ) this).P.B()).S();
+						if (((AsyncAs2SenderEngine) this).P.V() == null && ((AsyncAs2SenderEngine) this).P.B() != null && ((AsyncAs2SenderEngine) this).P.B().Length > 0) {
+							total = new Jox(((AsyncAs2SenderEngine) this).P.B()).S();
 						}
 						else {
 							total = source.Qe();
@@ -220,8 +220,8 @@ namespace alviVia {
 				// Append the failure to the in-memory log and, when those log types are enabled,
 				// to the .log and .err files, then rethrow so the caller still sees the error.
 				this.h = this.h + "[AS3Sender] ERROR: " + ex.S() + "\r\n";
-				if (this.n(JJJ.J)) this.hax.M(".log", "\r\n\r\nFAILURE: " + ex.S());
-				if (this.n(JJJ.g)) this.hax.M(".err", "FAILURE: " + ex.S());
+				if (this.n(AsyncAs2SenderEngine.J)) this.hax.M(".log", "\r\n\r\nFAILURE: " + ex.S());
+				if (this.n(AsyncAs2SenderEngine.g)) this.hax.M(".err", "FAILURE: " + ex.S());
 				throw ex;
 			}
 			finally {
@@ -316,7 +316,7 @@ namespace alviVia {
 			await this.BaseReset();
 			this.D("1.0");
 			this.skipLogoff = false;
-			this.transport = new hJ(this, this.biz);
+			this.transport = new AsyncFtpSession(this, this.biz);
 			try {
 				await this.transport.ha(2);
 				this.transport.bc(3);

@@ -12,10 +12,10 @@ namespace alviVia
 /// The AS2Sender Component.
 ///
 /// </summary>
-internal class JJJ : hi, Jeu, JSu, JSf
+internal class AsyncAs2SenderEngine : hi, Jeu, JSu, JSf
 {
 	#region Constructor
-	public JJJ(object owner, object runtimeLicense) : base(owner, runtimeLicense)
+	public AsyncAs2SenderEngine(object owner, object runtimeLicense) : base(owner, runtimeLicense)
 	{
         ownerComponent = owner as Jdx;
 
@@ -783,8 +783,8 @@ internal class JJJ : hi, Jeu, JSu, JSf
 		{
 			Joi Markers = new Joi();
 			Ya.S(Markers, har.o());
-			hao = px(JSx.B(Markers, Z));
-			han = px(JSx.B(Markers, aM));
+			hao = px(AsyncSmimeEngine.B(Markers, Z));
+			han = px(AsyncSmimeEngine.B(Markers, aM));
 
             if (aU != null && aU.Length > 0)
             {
@@ -1469,32 +1469,32 @@ internal class JJJ : hi, Jeu, JSu, JSf
 		string temp = "";
 		if (!aM.Equals(""))
 		{
-			temp += JSx.X(aM, pD(hao));
-			temp += JSx.X(Z, pD(han));
-			temp += JSx.X(aa, TFd);
-			temp += JSx.X(aN, aW);
+			temp += AsyncSmimeEngine.X(aM, pD(hao));
+			temp += AsyncSmimeEngine.X(Z, pD(han));
+			temp += AsyncSmimeEngine.X(aa, TFd);
+			temp += AsyncSmimeEngine.X(aN, aW);
 
 			int i;
 			if ((i = Ym("Date")) == -1)
 			{
-				temp += JSx.X("Date", LL());
+				temp += AsyncSmimeEngine.X("Date", LL());
 			}
 			else
 			{
-				temp += JSx.X("Date", (string) customHeaderValues[i]);
+				temp += AsyncSmimeEngine.X("Date", (string) customHeaderValues[i]);
 			}
 
-			temp += JSx.X("Subject", hbj);
+			temp += AsyncSmimeEngine.X("Subject", hbj);
 			
-            temp += JSx.X("Message-Id", "<" + hbd + ">");
+            temp += AsyncSmimeEngine.X("Message-Id", "<" + hbd + ">");
 		}
 
-		temp += JSx.X("Disposition-Notification-To", x);
+		temp += AsyncSmimeEngine.X("Disposition-Notification-To", x);
 
 		if (!(x.Equals("")))
 		{
-			temp += JSx.X("Disposition-Notification-Options", hap); //only set two sync headers if requested
-			temp += JSx.X("Receipt-delivery-option", p); //only set two sync headers if requested
+			temp += AsyncSmimeEngine.X("Disposition-Notification-Options", hap); //only set two sync headers if requested
+			temp += AsyncSmimeEngine.X("Receipt-delivery-option", p); //only set two sync headers if requested
 		}
 
 
@@ -1502,7 +1502,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
 		{
 			if (!(IsGeneratedHeader((string) customHeaderNames[i])))
 			{
-				temp += JSx.X((string) customHeaderNames[i], (string) customHeaderValues[i]);
+				temp += AsyncSmimeEngine.X((string) customHeaderNames[i], (string) customHeaderValues[i]);
 			}
 		}
 
@@ -1649,7 +1649,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
 		Joi markers = new Joi();
 		Ya.S(markers, har.n());
 
-		String disposition = JSx.B(markers, "Disposition");
+		String disposition = AsyncSmimeEngine.B(markers, "Disposition");
 		har.Y(disposition);
 
 		String temp = disposition.ToLower(CultureInfo.InvariantCulture);
@@ -1714,7 +1714,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
 
 		if (checkMIC) //true if wants to check the Message Integrity Check
 		{
-			string mdnMIC = JSx.B(markers, "Received-Content-MIC");
+			string mdnMIC = AsyncSmimeEngine.B(markers, "Received-Content-MIC");
 
 			if (mdnMIC.Equals(""))
 			{
@@ -1806,7 +1806,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
 
 		if (checkMessageId == true)
 		{
-			string originalMessageId = JSx.B(markers, "Original-Message-ID");
+			string originalMessageId = AsyncSmimeEngine.B(markers, "Original-Message-ID");
 
 			if (originalMessageId.StartsWith("<", StringComparison.Ordinal))
 			{
@@ -2071,7 +2071,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
                 hbc = har.V();
                 if (hashLogNames)
                 {
-                    hbc = JJJ.pU(hbc);
+                    hbc = AsyncAs2SenderEngine.pU(hbc);
                 }
                 Jox tempHasher = new Jox(I, hbc);
 
@@ -2233,7 +2233,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
 				hbc = har.V();
 				if (hashLogNames)
 				{
-					hbc = JJJ.pU(hbc);
+					hbc = AsyncAs2SenderEngine.pU(hbc);
 				}
 				Jox tempHasher = new Jox(I, hbc);
 
@@ -2331,7 +2331,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
      
         Ya.S(dul, har.n());
 
-        string mdnMIC = JSx.B(dul, "Received-Content-MIC");
+        string mdnMIC = AsyncSmimeEngine.B(dul, "Received-Content-MIC");
 
         if (mdnMIC.Equals(""))
         {
@@ -2376,7 +2376,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
 
     internal ex o(string inputAS2To, string inputAS2From)
     {
-        return JPv.R(inputAS2To, inputAS2From, false, hcf, ref this.h);
+        return AsyncAs2ReceiverEngine.R(inputAS2To, inputAS2From, false, hcf, ref this.h);
     }
 
 	private void SetupInSitu()
@@ -3461,7 +3461,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
 
                 if (hashLogNames)
 				{
-					hbc = JJJ.pU(id);
+					hbc = AsyncAs2SenderEngine.pU(id);
 				}
 				else
 				{
@@ -3700,32 +3700,32 @@ internal class JJJ : hi, Jeu, JSu, JSf
 					{
 						if (useQuotesInHeaders)
 						{
-							aT += JSx.X("Content-Disposition", "Attachment; filename=\"" + P.H() + "\"");
+							aT += AsyncSmimeEngine.X("Content-Disposition", "Attachment; filename=\"" + P.H() + "\"");
 						}
 						else
 						{
-							aT += JSx.X("Content-Disposition", "Attachment; filename=" + P.H());
+							aT += AsyncSmimeEngine.X("Content-Disposition", "Attachment; filename=" + P.H());
 						}
 					}
 
 					if (haq.Equals(""))
 					{
-						aT += JSx.X("Content-Type", P.i());
+						aT += AsyncSmimeEngine.X("Content-Type", P.i());
 					}
 					else
 					{
-						aT += JSx.X("Content-Type", haq);
+						aT += AsyncSmimeEngine.X("Content-Type", haq);
 					}
 				}
 				else
 				{
 					if (useQuotesInHeaders)
 					{
-						aT += JSx.X("Content-Type", "multipart/related; type=\"application/ediint-cert-exchange+xml\"; boundary=\"" + mimeBoundary[0] + "\"");
+						aT += AsyncSmimeEngine.X("Content-Type", "multipart/related; type=\"application/ediint-cert-exchange+xml\"; boundary=\"" + mimeBoundary[0] + "\"");
 					}
 					else
 					{
-						aT += JSx.X("Content-Type", "multipart/related; type=application/ediint-cert-exchange+xml; boundary=" + mimeBoundary[0]);
+						aT += AsyncSmimeEngine.X("Content-Type", "multipart/related; type=application/ediint-cert-exchange+xml; boundary=" + mimeBoundary[0]);
 					}
 				}
 			}
@@ -3740,27 +3740,27 @@ internal class JJJ : hi, Jeu, JSu, JSf
 				{
 					if (useQuotesInHeaders)
 					{
-						tempContent = JSx.X("Content-Type", P.i()) + (sendContentTransferEncoding == true? JSx.X("Content-Transfer-Encoding", "binary") : "") + JSx.X("Content-Disposition", "Attachment; filename=\"" + P.H() + "\"");
+						tempContent = AsyncSmimeEngine.X("Content-Type", P.i()) + (sendContentTransferEncoding == true? AsyncSmimeEngine.X("Content-Transfer-Encoding", "binary") : "") + AsyncSmimeEngine.X("Content-Disposition", "Attachment; filename=\"" + P.H() + "\"");
 					}
 					else
 					{
-						tempContent = JSx.X("Content-Type", P.i()) + (sendContentTransferEncoding == true? JSx.X("Content-Transfer-Encoding", "binary") : "") + JSx.X("Content-Disposition", "Attachment; filename=" + P.H());
+						tempContent = AsyncSmimeEngine.X("Content-Type", P.i()) + (sendContentTransferEncoding == true? AsyncSmimeEngine.X("Content-Transfer-Encoding", "binary") : "") + AsyncSmimeEngine.X("Content-Disposition", "Attachment; filename=" + P.H());
 					}
 				}
 				else
 				{
-					tempContent = JSx.X("Content-Type", haq) + "\r\n";
+					tempContent = AsyncSmimeEngine.X("Content-Type", haq) + "\r\n";
 				}
 			}
 			else
 			{
 				if (useQuotesInHeaders)
 				{
-					tempContent += JSx.X("Content-Type", "multipart/related; type=\"application/ediint-cert-exchange+xml\"; boundary=\"" + mimeBoundary[0] + "\"");
+					tempContent += AsyncSmimeEngine.X("Content-Type", "multipart/related; type=\"application/ediint-cert-exchange+xml\"; boundary=\"" + mimeBoundary[0] + "\"");
 				}
 				else
 				{
-					tempContent += JSx.X("Content-Type", "multipart/related; type=application/ediint-cert-exchange+xml; boundary=" + mimeBoundary[0]);
+					tempContent += AsyncSmimeEngine.X("Content-Type", "multipart/related; type=application/ediint-cert-exchange+xml; boundary=" + mimeBoundary[0]);
 				}
 			}
 
@@ -3788,7 +3788,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
 			hbc = hbd;
 			if (hashLogNames)
 			{
-				hbc = JJJ.pU(hbc);
+				hbc = AsyncAs2SenderEngine.pU(hbc);
 			}
 
 			hbp.E(S(), z(), hbc, customData);
@@ -4200,7 +4200,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
             }
         }
 
-        headers = JSx.X("Etag", "\"" + restartId + "\"") + headers;
+        headers = AsyncSmimeEngine.X("Etag", "\"" + restartId + "\"") + headers;
         pi(headers);
 
         bool previousSetting = sg();
@@ -4218,7 +4218,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
         Ya.S(responseHeaders, co());
 
         long offset = 0;
-        string contentLength = JSx.B(responseHeaders, "Content-Length");
+        string contentLength = AsyncSmimeEngine.B(responseHeaders, "Content-Length");
         if (contentLength != null && !contentLength.Equals(""))
         {
             offset = JqY.Ud(contentLength);
@@ -4251,7 +4251,7 @@ internal class JJJ : hi, Jeu, JSu, JSf
 
                 bodyStreamIn = new Jaw(bodyFile);
 
-                headers = JSx.X("Content-Range", "bytes " + offset.ToString() + "-" + lastByte.ToString() + "/" + totalLength.ToString()) + headers;
+                headers = AsyncSmimeEngine.X("Content-Range", "bytes " + offset.ToString() + "-" + lastByte.ToString() + "/" + totalLength.ToString()) + headers;
 
                 if (offset > 0)
                 {

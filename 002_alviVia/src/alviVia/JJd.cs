@@ -4,7 +4,7 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 
-internal sealed class JJd : JJw {
+internal sealed class AsyncAs4ClientEngine : JJw {
 	private JdN component = null;
 	private string postToFile = null;
 	private bool includeHeaders = true;
@@ -12,7 +12,7 @@ internal sealed class JJd : JJw {
 	private string responseFile = null;
 	private string responseHeaders = null;
 
-	public JJd(object owner, object state) : base("AS4Client", owner, state) {
+	public AsyncAs4ClientEngine(object owner, object state) : base("AS4Client", owner, state) {
 		if (owner is JdN) {
 			component = (JdN) owner;
 		}

@@ -4,12 +4,12 @@ using System.Threading.Tasks;
 using nsoftware.IPWorksEDI;
 namespace alviVia
 {
-	internal sealed class JJe : JPv, oK, ae {
-		internal hJ v = null;
+	internal sealed class AsyncAs3ReceiverEngine : AsyncAs2ReceiverEngine, oK, ae {
+		internal AsyncFtpSession v = null;
 		private bool suppressDisconnect = false;
 		private bool createdTempDirectory = false;
 		private JdL eventTarget = null; 
-		public JJe(object target, object context)
+		public AsyncAs3ReceiverEngine(object target, object context)
 			: base(new JJM(), context)
 		{
 			if (target is JdL) {
@@ -17,7 +17,7 @@ namespace alviVia
 			}
 
 			
-			this.v = new hJ(this, context);
+			this.v = new AsyncFtpSession(this, context);
 			// Failures while applying the initial transport options are ignored so that
 			// construction still succeeds.
 			try {
@@ -214,7 +214,7 @@ namespace alviVia
 		/// </summary>
 		public override async Task Ix() {
 			await base.Ix();
-			this.v = new hJ(this, biz);
+			this.v = new AsyncFtpSession(this, biz);
 			try {
 				this.v.hj(true);
 				await this.v.ha(2);
@@ -266,7 +266,7 @@ namespace alviVia
 				else { result = ""; }
 			}
 			else if (setting.mQ("EncryptionType")) {
-				if (setting.mx()) { result = ((JPv) this).M(); }
+				if (setting.mx()) { result = ((AsyncAs2ReceiverEngine) this).M(); }
 				else { result = ""; }
 			}
 			else if (setting.mQ("UseIPv6")) {

@@ -11,7 +11,7 @@ namespace alviVia
 	/// log, certificate and error events to the owning component, and writes the reply or a plain
 	/// acknowledgement.
 	/// </summary>
-	internal sealed class JJg : JJw
+	internal sealed class AsyncAs4ServerEngine : JJw
 	{
 		private bool usePrintWriter = true;
 		private string responseFile = "";
@@ -24,7 +24,7 @@ namespace alviVia
 		private eS httpContext = eS.j();
 		private JdK ownerComponent = null;
 
-		public JJg(Object parent, Object config) : base("AS4Server", parent, config)
+		public AsyncAs4ServerEngine(Object parent, Object config) : base("AS4Server", parent, config)
 		{
 			// Events are forwarded only when the parent is a JdK; with any other parent they stay
 			// in the base class or are dropped.

@@ -898,7 +898,7 @@ namespace alviVia
 										{
 											j = new Jox(hkz.x);
 											j.fd();
-											f = JPv.V(hkz.x, I.k(), "edi.data");
+											f = AsyncAs2ReceiverEngine.V(hkz.x, I.k(), "edi.data");
 											I.q(f);
 											t = new Jad(f);
 											E = true;

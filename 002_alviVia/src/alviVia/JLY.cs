@@ -2,7 +2,7 @@ using System.Threading.Tasks;
 
 namespace alviVia {
   internal sealed class JLY : JLC {
-    private JLw sink;
+    private AsyncXmlFilterProcessor sink;
     private JxY desCipher;
     private Jxf aesCipher;
     private Jxv defaultCipher;
@@ -12,7 +12,7 @@ namespace alviVia {
 
     public JLY() : base(null, new object()) {}
 
-    public void M(JLw target, JoJ key, string algorithm) {
+    public void M(AsyncXmlFilterProcessor target, JoJ key, string algorithm) {
       JoP iv = new JoP();
 
       sink = target;

@@ -24,9 +24,9 @@ namespace alviVia {
     /// stage of the pipe.
     /// </summary>
     public void P(string transform, string value, bool optionA, bool optionB, string text, bool optionC) {
-      JLd created = new JLd(this, new object());
+      AsyncXmlCanonicalizer created = new AsyncXmlCanonicalizer(this, new object());
       s.Add(created);
-      JLd processor = (JLd)s[s.Count - 1];
+      AsyncXmlCanonicalizer processor = (AsyncXmlCanonicalizer)s[s.Count - 1];
       processor.fe(this);
       processor.F(S());
       processor.L(s.Count - 1);
@@ -54,7 +54,7 @@ namespace alviVia {
     /// </summary>
     public async System.Threading.Tasks.Task L(string input, bool final) {
       if (s.Count > 0) {
-        JLw first = (JLw)s[0];
+        AsyncXmlFilterProcessor first = (AsyncXmlFilterProcessor)s[0];
         await first.D(input, final);
       }
 
@@ -66,7 +66,7 @@ namespace alviVia {
 
     public void V(string input, bool final) {
       if (s.Count > 0) {
-        JLw first = (JLw)s[0];
+        AsyncXmlFilterProcessor first = (AsyncXmlFilterProcessor)s[0];
         first.R(input, final);
       }
 
@@ -81,7 +81,7 @@ namespace alviVia {
       // result.
       b.H();
       if (s.Count > 0) {
-        JLw first = (JLw)s[0];
+        AsyncXmlFilterProcessor first = (AsyncXmlFilterProcessor)s[0];
         first.M(input);
         await first.C();
       }
@@ -100,7 +100,7 @@ namespace alviVia {
     /// </summary>
     public virtual void WG(int index, string data) {
       if (index < n() - 1) {
-        JLw next = (JLw)s[index + 1];
+        AsyncXmlFilterProcessor next = (AsyncXmlFilterProcessor)s[index + 1];
         next.R(data, false);
       }
 
@@ -111,7 +111,7 @@ namespace alviVia {
     }
     public virtual async System.Threading.Tasks.Task Wr(int index, string data) {
       if (index < n() - 1) {
-        JLw next = (JLw)s[index + 1];
+        AsyncXmlFilterProcessor next = (AsyncXmlFilterProcessor)s[index + 1];
         await next.D(data, false);
       }
 
@@ -127,14 +127,14 @@ namespace alviVia {
     /// </summary>
     public virtual void lA(int index) {
       if (index < n() - 1) {
-        JLw next = (JLw)s[index + 1];
+        AsyncXmlFilterProcessor next = (AsyncXmlFilterProcessor)s[index + 1];
         next.R("", true);
       }
 
     }
     public virtual async System.Threading.Tasks.Task lW(int index) {
       if (index < n() - 1) {
-        JLw next = (JLw)s[index + 1];
+        AsyncXmlFilterProcessor next = (AsyncXmlFilterProcessor)s[index + 1];
         await next.D("", true);
       }
 
@@ -183,7 +183,7 @@ namespace alviVia {
       // Each processor's recorded input is cleared after it is logged, so a later run logs only
       // its own input.
       for (int index = 0; index < s.Count; index++) {
-        JLw processor = (JLw)s[index];
+        AsyncXmlFilterProcessor processor = (AsyncXmlFilterProcessor)s[index];
         B(fO("Input for processor {0}:", index));
         B(processor.H());
         processor.t("");

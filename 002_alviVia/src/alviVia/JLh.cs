@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 
 namespace alviVia {
-internal sealed class JLh : JLw {
+internal sealed class JLh : AsyncXmlFilterProcessor {
 
 private bool k = false; // encrypted data element
 private bool P = false; // encrypted key element

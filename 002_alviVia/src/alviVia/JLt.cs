@@ -73,7 +73,7 @@ namespace alviVia {
       B(ff("The digest method of the pipe is {0}.", digestMethod.F()));
       B(fO("There are {0} XML processors.", s.Count));
       for (int index = 0; index < s.Count; index++) {
-        JLw processor = (JLw)s[index];
+        AsyncXmlFilterProcessor processor = (AsyncXmlFilterProcessor)s[index];
         B(fO("Input for processor {0}:", index));
         B(processor.H());
         processor.t("");

@@ -5,7 +5,7 @@ namespace alviVia {
 // Implementation of decryption of encrypted data.
 internal sealed class JLu : JLC {
 
-private JLw M;
+private AsyncXmlFilterProcessor M;
 private JxY P;
 private Jxf x;
 private Jxv W;
@@ -20,7 +20,7 @@ private Jqz I = new Jqz();
 
 public JLu() : base(null, new object()) {}
 
-public void L(JLw value, JoJ cv, string alg) {
+public void L(AsyncXmlFilterProcessor value, JoJ cv, string alg) {
 	M = value;
 
 	I.R();

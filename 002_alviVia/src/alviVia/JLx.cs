@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace alviVia
 { 
-  class JLx : JLw, JLN
+  class JLx : AsyncXmlFilterProcessor, JLN
   {
     protected internal bool s;
     protected internal bool c;

@@ -3,11 +3,11 @@ using System.IO;
 using System.Threading.Tasks;
 
 namespace alviVia {
-internal sealed class JMC : Md {
+internal sealed class AsyncRnifPackager : Md {
     private JML preamble = null;
     private JJz deliveryHeader = null;
     private JMo serviceHeader = null;
-    private JSx security = null;
+    private AsyncSmimeEngine security = null;
     private Cr httpMessage = null;
     private JMu innerMessage = null;
     private JMu payloadMessage = null;
@@ -25,11 +25,11 @@ internal sealed class JMC : Md {
     private bool signatureRequired = false;
     private string serviceHeaderXml = "";
 
-    public JMC(Object obj) : base (obj) { 
+    public AsyncRnifPackager(Object obj) : base (obj) { 
       serviceHeader = new JMo(obj); 
       deliveryHeader = new JJz(obj); 
       preamble = new JML(obj); 
-      security = new JSx(null, obj); 
+      security = new AsyncSmimeEngine(null, obj); 
       security.UA(true); 
       security.UN("sha-256"); 
       httpMessage = new Cr(null, obj); 

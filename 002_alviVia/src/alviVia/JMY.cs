@@ -7,7 +7,7 @@ namespace alviVia
 	/// the inherited HTTP transport and parses the reply. Events go to the owner only when the
 	/// component is a JgN.
 	/// </summary>
-	internal sealed class JMY : hi
+	internal sealed class AsyncRnifSenderEngine : hi
 	{
 		private int responseType = 0;
 
@@ -19,9 +19,9 @@ namespace alviVia
 
 		private Joi headerValues = new Joi();
 
-		private JMC request = null;
+		private AsyncRnifPackager request = null;
 
-		private JMC response = null;
+		private AsyncRnifPackager response = null;
 
 		private No certificate = null;
 
@@ -35,10 +35,10 @@ namespace alviVia
 
 		private bool includeHeaders = true;
 
-		public JMY(object component, object context) : base(component, context)
+		public AsyncRnifSenderEngine(object component, object context) : base(component, context)
 		{
-			request = new JMC(context);
-			response = new JMC(context);
+			request = new AsyncRnifPackager(context);
+			response = new AsyncRnifPackager(context);
 			try
 			{
 				// Resets request state at construction. A Jqo thrown here is swallowed, so

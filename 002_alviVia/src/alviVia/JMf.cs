@@ -14,7 +14,7 @@ namespace alviVia{
     /// are forwarded to the owner only when the owner was passed in as a Jgi; otherwise they are
     /// dropped.
     /// </summary>
-    internal sealed class JMf : Md{ 
+    internal sealed class AsyncRnifReceiverEngine : Md{ 
 		/// <summary>
 		/// 0 means the request asked for a sync reply and 1 an async reply. It is set only for
 		/// version 1, so version 0 requests keep whatever value is already here.
@@ -32,7 +32,7 @@ namespace alviVia{
 	
 		
 		private Jgi owner = null;
-		private JMC message = null;
+		private AsyncRnifPackager message = null;
 		
 		
 		private bool normalizeCRLF = false;
@@ -56,11 +56,11 @@ namespace alviVia{
         /// The environment is created before the transport is given it, so the transport always has
         /// one even when OP is never called. Errors reach the owner only when x is a Jgi.
         /// </summary>
-        public JMf(object x, object ab)
+        public AsyncRnifReceiverEngine(object x, object ab)
             :base(ab){
             transport = new JwN();
 			transport.B(environment);
-			message = new JMC(ab);
+			message = new AsyncRnifPackager(ab);
             if (x is Jgi){
                 owner = (Jgi)x;
             }
@@ -714,7 +714,7 @@ namespace alviVia{
 			
 			message.Bm(transport.g().ToString());
 			
-			JMC httpEntities = message;					
+			AsyncRnifPackager httpEntities = message;					
 			byte[] bytesInternal = await transport.t();
 			httpEntities.Bc(bytesInternal);
 			httpEntities = null;

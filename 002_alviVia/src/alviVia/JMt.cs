@@ -4,7 +4,7 @@ namespace alviVia
 	using System.Collections;
 	using System.Threading.Tasks;
 
-	internal sealed partial class JMt : Sr
+	internal sealed partial class AsyncOftpServerEngine : Sr
 	{
 
         private JgL owner = null;
@@ -40,7 +40,7 @@ namespace alviVia
 		private Joi trustedCerts = new Joi();
 
         // control class constructors and initialization
-        public JMt(object oIPWorksEDIControl, object param) :
+        public AsyncOftpServerEngine(object oIPWorksEDIControl, object param) :
             base(oIPWorksEDIControl, param)
         {
             // When the control is not a JgL, owner stays null and every Fire method below does
@@ -151,7 +151,7 @@ namespace alviVia
 			{
 				throw new Jqo(692, "No trusted certs are present. Call ImportTrustedCerts before calling this method.");
 			}
-			No certificate = ((JBv)gk(connectionId)).nn();
+			No certificate = ((AsyncOftpSession)gk(connectionId)).nn();
 			if (certificate == null)
 			{
 				throw new Jqo(689, "No recipient certificate specified. A valid certificate must be specified before calling this method.");
@@ -277,7 +277,7 @@ namespace alviVia
 			IEnumerator connections = Jq.J(emz);
 			while (connections.MoveNext())
 			{
-				JBv connection = (JBv)gk(connections.Current);
+				AsyncOftpSession connection = (AsyncOftpSession)gk(connections.Current);
 				connection.lo(value);
 			}
 		}
@@ -294,12 +294,12 @@ namespace alviVia
 
 		public async Task SendFile(string connectionId, string virtualFileName, string localFile, string virtualFileDescription)
 		{
-			await ((JBv)gk(connectionId)).C(virtualFileName, localFile, virtualFileDescription);
+			await ((AsyncOftpSession)gk(connectionId)).C(virtualFileName, localFile, virtualFileDescription);
 		}
 
 		public async Task ChangeDirection(string connectionId)
 		{
-			JBv connection = (JBv)gk(connectionId);
+			AsyncOftpSession connection = (AsyncOftpSession)gk(connectionId);
 			if (connection != null)
 			{
 				await connection.nM();
@@ -329,12 +329,12 @@ namespace alviVia
 
 		public async Task Logoff(string connectionId)
 		{
-			await ((JBv)gk(connectionId)).UA();
+			await ((AsyncOftpSession)gk(connectionId)).UA();
 		}
 
 		public async Task SendEndResponse(string connectionId, string virtualFileName, string virtualFileDate, string destination, string originator, string creator, int code, string text, string hash, string signature)
 		{
-			await ((JBv)gk(connectionId)).I(virtualFileName, virtualFileDate, destination, originator, creator, code, text, hash, signature);
+			await ((AsyncOftpSession)gk(connectionId)).I(virtualFileName, virtualFileDate, destination, originator, creator, code, text, hash, signature);
 		}
 
 		public async Task ImportTrustedCerts()
@@ -386,7 +386,7 @@ namespace alviVia
 				{
 					// An unknown connection id is ignored, and "" is returned for both reads and
 					// writes.
-					JBv connection = (JBv)gk(setting.mr());
+					AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 					if (connection != null)
 					{
 						if (setting.mx()) return connection.nI();
@@ -425,7 +425,7 @@ namespace alviVia
 				// ReceivedFileNameFormat use JqY.bL for the same decision.
 				if (setting.mr().Length > 0)
 				{
-					JBv connection = (JBv)gk(setting.mr());
+					AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 					if (connection != null)
 					{
 						if (setting.mx()) return connection.V().ToString();
@@ -445,25 +445,25 @@ namespace alviVia
 			// can only be written here. A read does not match and falls through to base.U.
 			if (setting.mQ("CertificateStore") && !setting.mx())
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				if (connection != null) connection.F(setting.mJ());
 				return "";
 			}
 			if (setting.mQ("CertificateStoreType") && !setting.mx())
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				if (connection != null) connection.P(setting.mZ());
 				return "";
 			}
 			if (setting.mQ("CertificatePassword") && !setting.mx())
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				if (connection != null) connection.t(setting.mJ());
 				return "";
 			}
 			if (setting.mQ("CertificateSubject") && !setting.mx())
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				if (connection != null) connection.q(setting.mJ());
 				return "";
 			}
@@ -500,12 +500,12 @@ namespace alviVia
 			// Read-only. A write does not match and falls through to base.U.
 			if (setting.mQ("ReceivedFileDescription") && setting.mx())
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				return connection == null ? "" : connection.g().t();
 			}
 			if (setting.mQ("ReceivedFileEncryptionAlg") && setting.mx())
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				// With no matching connection this read returns "0", while most other
 				// per-connection reads return "".
 				return connection != null ? connection.g().Jf().ToString() : "0";
@@ -530,7 +530,7 @@ namespace alviVia
 			}
 			if (setting.mQ("ExchangeBufferSize"))
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				if (connection != null)
 				{
 					if (setting.mx()) return connection.M().E().ToString();
@@ -540,7 +540,7 @@ namespace alviVia
 			}
 			if (setting.mQ("CreditCount"))
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				if (connection != null)
 				{
 					if (setting.mx()) return connection.nL().ToString();
@@ -550,7 +550,7 @@ namespace alviVia
 			}
 			if (setting.mQ("ConnectionType"))
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				if (connection != null)
 				{
 					if (setting.mx()) return connection.M().j().ToString();
@@ -560,7 +560,7 @@ namespace alviVia
 			}
 			if (setting.mQ("ReceivedConnectionType"))
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				if (connection != null)
 				{
 					if (setting.mx()) return connection.t().j().ToString();
@@ -570,7 +570,7 @@ namespace alviVia
 			}
 			if (setting.mQ("FileDescription"))
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				if (connection != null)
 				{
 					if (setting.mx()) return connection.ne();
@@ -580,7 +580,7 @@ namespace alviVia
 			}
 			if (setting.mQ("ServerSFIDCode"))
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				if (connection != null)
 				{
 					if (setting.mx()) return connection.nt();
@@ -590,7 +590,7 @@ namespace alviVia
 			}
 			if (setting.mQ("ServerSSIDCode"))
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				if (connection != null)
 				{
 					if (setting.mx()) return connection.nV();
@@ -600,7 +600,7 @@ namespace alviVia
 			}
 			if (setting.mQ("ServerPassword"))
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				if (connection != null)
 				{
 					if (setting.mx()) return connection.nx();
@@ -610,7 +610,7 @@ namespace alviVia
 			}
 			if (setting.mQ("SendingFileDateTime"))
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				if (connection != null)
 				{
 					// Passed to the connection as its own setting string; a write uses the
@@ -622,7 +622,7 @@ namespace alviVia
 			}
 			if (setting.mQ("ReceivedFileDateTime") && setting.mx())
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				if (connection != null)
 				{
 					return await connection.U("ReceivedFileDateTime");
@@ -648,7 +648,7 @@ namespace alviVia
 			}
 			if (setting.mQ("CDAfterSendEndResponse"))
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				if (connection != null)
 				{
 					if (setting.mx()) return connection.ng().ToString();
@@ -665,7 +665,7 @@ namespace alviVia
 			}
 			if (setting.mQ("AllowRetry"))
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				if (connection != null)
 				{
 					if (setting.mx()) return connection.nf().ToString();
@@ -675,7 +675,7 @@ namespace alviVia
 			}
 			if (setting.mQ("Retry"))
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				if (connection != null)
 				{
 					if (setting.mx()) return connection.nO().ToString();
@@ -704,7 +704,7 @@ namespace alviVia
 				}
 				else
 				{
-					JBv connection = (JBv)gk(setting.mr());
+					AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 					if (connection != null)
 					{
 						// A null format from the connection is returned as "".
@@ -716,7 +716,7 @@ namespace alviVia
 			}
 			if (setting.mQ("ReceivedFileName") && setting.mx())
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				return connection == null ? "" : connection.nz();
 			}
 			if (setting.mQ("SendCDAfterEFPA"))
@@ -728,7 +728,7 @@ namespace alviVia
 			}
 			if (setting.mQ("OutgoingERPReasonCode"))
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				// The connection is looked up before the mx() check, so a write to an unknown
 				// connection is ignored rather than rejected.
 				if (setting.mx()) return connection != null ? connection.Un().ToString() : "";
@@ -737,7 +737,7 @@ namespace alviVia
 			}
 			if (setting.mQ("OutgoingERPReasonText"))
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				if (setting.mx()) return connection == null ? "" : connection.UU();
 				if (connection != null) connection.lN(setting.mJ());
 				return "";
@@ -760,7 +760,7 @@ namespace alviVia
 			}
 			if (setting.mQ("FileHashAlgorithm"))
 			{
-				JBv connection = (JBv)gk(setting.mr());
+				AsyncOftpSession connection = (AsyncOftpSession)gk(setting.mr());
 				if (setting.mx()) return connection != null ? connection.Y().ToString() : "";
 				int algorithm = setting.mZ();
 				// The range check runs before the connection null check. An invalid value throws
@@ -779,13 +779,13 @@ namespace alviVia
 			return secureAuthentication;
 		}
 
-		protected internal override Mf cy(System.Net.Sockets.Socket socket, string connectionId)
+		protected internal override AsyncTcpConnection cy(System.Net.Sockets.Socket socket, string connectionId)
 		{
 			// A new connection takes a copy of the server identity, temp path, NERP-signing flag,
 			// received file name format and default receipt hash algorithm. Later changes to
 			// ServerSFID, ServerSSID, ServerPassword, ReceivedFileNameFormat or
 			// DefaultReceiptHashAlgorithm do not reach connections that are already open.
-			JBv connection = new JBv(this, socket, biz, connectionId);
+			AsyncOftpSession connection = new AsyncOftpSession(this, socket, biz, connectionId);
 			connection.BW(serverSFID);
 			connection.Br(serverSSID);
 			connection.Be(serverPassword);
@@ -806,7 +806,7 @@ namespace alviVia
 				while (connectionIds.MoveNext())
 				{
 					string connectionId = (string)connectionIds.Current;
-					JBv connection = (JBv)Jq.f<object, object>(vv(), connectionId);
+					AsyncOftpSession connection = (AsyncOftpSession)Jq.f<object, object>(vv(), connectionId);
 					connection.Bg(tempPath);
 				}
 			}

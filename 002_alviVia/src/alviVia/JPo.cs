@@ -14,10 +14,10 @@ namespace alviVia
 	/// Sends the built message through msgConn and reads receipts through sendConn; every setting
 	/// that touches both connections has to be applied to each of them.
 	/// </summary>
-	internal sealed class JPo : JJJ, aJ, ae, @or
+	internal sealed class AsyncAs1SenderEngine : AsyncAs2SenderEngine, aJ, ae, @or
 	{
 		#region Constructors 
-		public JPo(object owner, object config)
+		public AsyncAs1SenderEngine(object owner, object config)
 			: base(new JJM(), config)
 		{
 			sendConn = new uN(this, config);
@@ -313,7 +313,7 @@ namespace alviVia
 				msgConn.oY(headers);
 				msgConn.ok(msgBytes);
 
-				if (n(JJJ.J))
+				if (n(AsyncAs2SenderEngine.J))
 				{
 					hax.M(".log", "---BEGIN REQUEST---\r\n");
 					hax.M(".log", "From: " + from + "\r\n");
@@ -331,11 +331,11 @@ namespace alviVia
 			catch (Jqo error)
 			{
 				h = h + "[AS1Sender] ERROR: " + error.S() + "\r\n";
-				if (n(JJJ.J))
+				if (n(AsyncAs2SenderEngine.J))
 				{
 					hax.M(".log", "\r\n\r\nFAILURE: " + error.S());
 				}
-				if (n(JJJ.g))
+				if (n(AsyncAs2SenderEngine.g))
 				{
 					hax.M(".err", "FAILURE: " + error.S());
 				}

@@ -4,7 +4,7 @@ using alviVia;
 
 namespace alviVia
 {
-	internal sealed class JPq : JPv, @or, ae, aJ
+	internal sealed class AsyncAs1ReceiverEngine : AsyncAs2ReceiverEngine, @or, ae, aJ
 	{
 		private uN popClient = null;
 		private qJ smtpClient = null;
@@ -23,7 +23,7 @@ namespace alviVia
       /// A component that is not a Jdw leaves owner null, and every Fire* forwarder then does
       /// nothing.
       /// </summary>
-      public JPq(object component, object context) : base(new JJM(), context)
+      public AsyncAs1ReceiverEngine(object component, object context) : base(new JJM(), context)
 		{
 			if (component is Jdw)
 			{
@@ -164,7 +164,7 @@ namespace alviVia
 			}
 			if (gvp.Equals(""))
 			{
-				if (xx(JPv.H))
+				if (xx(AsyncAs2ReceiverEngine.H))
 					gvq.M(".log", "No response was requested. Finished!");
 				return false;
 			}
@@ -178,7 +178,7 @@ namespace alviVia
             smtpClient.oZ("*");
 				smtpClient.oY(gvr.o());
 				smtpClient.ok(gvr.B());
-				if (xx(JPv.H))
+				if (xx(AsyncAs2ReceiverEngine.H))
 				{
 					gvq.M(".log", "---BEGIN RESPONSE---\r\n");
 					gvq.M(".log", "From: " + grr + "\r\n");
@@ -193,9 +193,9 @@ namespace alviVia
 			}
 			catch (Jqo ex)
 			{
-				if (xx(JPv.H))
+				if (xx(AsyncAs2ReceiverEngine.H))
 					gvq.M(".log", "\r\n\r\nFAILURE: " + ex.S());
-				if (xx(JPv.gvb))
+				if (xx(AsyncAs2ReceiverEngine.gvb))
 					gvq.M(".err", "FAILURE: " + ex.S());
 				throw ex;
 			}

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 
 namespace alviVia {
-internal sealed partial class JSo : eB, JCJ {
+internal sealed partial class AsyncSftpSession : AsyncSshClient, JCJ {
     /// <summary>
     /// Runs one numbered action. Only one may run at a time; action 0 is dispatched without the
     /// busy check or state changes.

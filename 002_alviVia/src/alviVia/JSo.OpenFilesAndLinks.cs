@@ -4,7 +4,7 @@ using System.IO;
 using System.Threading.Tasks;
 namespace alviVia
 {
-    internal sealed partial class JSo : eB, JCJ
+    internal sealed partial class AsyncSftpSession : AsyncSshClient, JCJ
     {
         private async Task lnn(byte[] data)
         {

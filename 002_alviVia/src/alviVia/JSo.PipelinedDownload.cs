@@ -5,7 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 
 namespace alviVia {
-internal sealed partial class JSo : eB, JCJ {
+internal sealed partial class AsyncSftpSession : AsyncSshClient, JCJ {
 #pragma warning disable
   public async override Task i() {
     Joi transfers = new Joi();
@@ -267,7 +267,7 @@ internal sealed partial class JSo : eB, JCJ {
                   }
                 }
                 current.lrb.S(requestId);
-                if (JCd.bF(response) == 103)
+                if (AsyncSshTransport.bF(response) == 103)
                 {
                   bool limitReached = false;
                   byte[] data = response.YW();
@@ -304,7 +304,7 @@ internal sealed partial class JSo : eB, JCJ {
                   strm = null;
                   cancel = null;
                 }
-                else if (JCd.bF(response) == 101 && (f == 1 || (f == 23 && current.S() > current.E())))
+                else if (AsyncSshTransport.bF(response) == 101 && (f == 1 || (f == 23 && current.S() > current.E())))
                 {
                   current.lrb.g(6);
                 }
@@ -327,7 +327,7 @@ internal sealed partial class JSo : eB, JCJ {
                 }
                 current.lrb.S(requestId);
                 // Finish only when no requests for this transfer are still pending.
-                if (JCd.bF(closeResponse) == 101 && current.lrb.w() == 0)
+                if (AsyncSshTransport.bF(closeResponse) == 101 && current.lrb.w() == 0)
                 {
                   current.lrb.g(10);
                 }

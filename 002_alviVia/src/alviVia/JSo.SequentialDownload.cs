@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 
 namespace alviVia
 {
-	internal sealed partial class JSo : eB, JCJ
+	internal sealed partial class AsyncSftpSession : AsyncSshClient, JCJ
 	{
 		public async Task Y6()
 		{
@@ -81,7 +81,7 @@ namespace alviVia
 
 							Kf response = await t(request, 103, 1, "Read remote file");
 
-							if (JCd.bF(response) == 103)
+							if (AsyncSshTransport.bF(response) == 103)
 							{
 								bool last = false;
 								byte[] data = response.YW();
@@ -112,7 +112,7 @@ namespace alviVia
 								M(1, file.ca(), file.cj(), file.i(), percent, data, stop);
 								finished = stop[0];
 							}
-							else if (JCd.bF(response) == 101)
+							else if (AsyncSshTransport.bF(response) == 101)
 							{
 								finished = f == 1;
 							}

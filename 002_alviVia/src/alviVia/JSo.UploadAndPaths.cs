@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace alviVia{
 using nsoftware.IPWorksEDI;
-	internal sealed partial class JSo : eB, JCJ{
+	internal sealed partial class AsyncSftpSession : AsyncSshClient, JCJ{
 		/// <summary>
 		/// Uploads either the files already queued or a single local file or stream, sending chunks
 		/// until every file is finished, failed or cancelled.
@@ -460,13 +460,13 @@ using nsoftware.IPWorksEDI;
 			result = null;
 			// A status reply with code 2 means the file does not exist, and any other status means
 			// it does.
-			if (JCd.bF(response) == 101)
+			if (AsyncSshTransport.bF(response) == 101)
 			{
 				return this.f != 2;
 			}
 			else
 			{
-				return JCd.bF(response) == 105;
+				return AsyncSshTransport.bF(response) == 105;
 			}
 		}
 

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using alviVia;
 
 namespace alviVia {
-internal sealed partial class JSo : eB, JCJ {
+internal sealed partial class AsyncSftpSession : AsyncSshClient, JCJ {
 
   public async Task ResetState()
   {

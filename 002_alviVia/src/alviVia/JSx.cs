@@ -1,6 +1,6 @@
 namespace alviVia {
   using System;
-  internal sealed class JSx : JY {
+  internal sealed class AsyncSmimeEngine : JY {
     protected internal int r;
     protected internal int O;
     protected internal bool W;
@@ -72,7 +72,7 @@ namespace alviVia {
     private System.Object cryptoApiHandler = null;
     private JSf ownerComponent = null;
     private Jhr activeVerifier = null;
-    public JSx(System.Object owner, System.Object context)
+    public AsyncSmimeEngine(System.Object owner, System.Object context)
       : base(context) {
       if (owner is JSf) {
         ownerComponent = (JSf)owner;

@@ -9,8 +9,8 @@ using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 
 namespace alviVia {
-	internal sealed partial class JBv : Ku {
-		private JMt owner = null;
+	internal sealed partial class AsyncOftpSession : Ku {
+		private AsyncOftpServerEngine owner = null;
 
 		private byte[] buffer = JY.bil;
 		private byte[] header = new byte[4];
@@ -80,7 +80,7 @@ namespace alviVia {
 		private int certStoreType = 0;
 		private string cipherName = null;
 
-		internal JBv(JMt parent, System.Net.Sockets.Socket socket, object userState, string address) : base(parent, socket, userState, address) {
+		internal AsyncOftpSession(AsyncOftpServerEngine parent, System.Net.Sockets.Socket socket, object userState, string address) : base(parent, socket, userState, address) {
 			owner = parent;
 			JH(4);
             Dz(3305);
@@ -504,7 +504,7 @@ namespace alviVia {
 
             // The owner is marked busy here and released in the finally block. Every exit path,
             // including throws from a handler, must therefore pass through the finally.
-            if (owner != null) owner.Q(JMt.V);
+            if (owner != null) owner.Q(AsyncOftpServerEngine.V);
             try {
                 while (!finished) {
                     // When nothing is pending to read while waiting, the loop moves to the state
@@ -809,7 +809,7 @@ namespace alviVia {
                 // The ready flag is flipped whatever way the loop ends, and the owner is released
                 // to match the mark set before the loop.
                 ToggleReady();
-                if (owner != null) owner.i(JMt.V);
+                if (owner != null) owner.i(AsyncOftpServerEngine.V);
             }
         }
 
@@ -1230,7 +1230,7 @@ namespace alviVia {
 
             if (stream == null) {
                 date = new NC(NC.h(name, false));
-                return await new JLw(this, stream, date).MX(true);
+                return await new AsyncXmlFilterProcessor(this, stream, date).MX(true);
             }
 
             JqB parser = new JqB(-1, true);

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 
 namespace alviVia
 {
-	internal sealed class Jfe : JuK, JfC
+	internal sealed class AsyncZipEngine : JuK, JfC
 	{
 		protected internal JqJ mzf;
 
@@ -262,7 +262,7 @@ namespace alviVia
 			} else return await base.U(setting);
 			return "";
 		}
-		public Jfe(Object owner, Object syncRoot) : base(syncRoot) {	// constructor
+		public AsyncZipEngine(Object owner, Object syncRoot) : base(syncRoot) {	// constructor
 			if (owner is JYw) {
 				muo = (JYw) owner;
 			}
@@ -322,7 +322,7 @@ namespace alviVia
 				return checksum.IA();
 			}
 		}
-		public JqP v(String name, String fileName, int attributes, String fileComment, JaJ stream, long modified, Jqd writer, int algorithm, String filePassword, bool uniqueKeys, int level, bool readFromFile, byte[] salt) {	// compressFile
+		public JqP v(String name, String fileName, int attributes, String fileComment, JaJ stream, long modified, IAsyncZipArchiveWriter writer, int algorithm, String filePassword, bool uniqueKeys, int level, bool readFromFile, byte[] salt) {	// compressFile
 			bool reportProgress = (writer is Jqx) || (writer is Jqw);
 			JqP entry = new JqP(name);
 			if ((stream != null) || (!readFromFile)) {
@@ -467,7 +467,7 @@ namespace alviVia
 			}
 			return entry;
 		}
-		public async Task<JqP> J(String name, String fileName, int attributes, String fileComment, JaJ stream, long modified, Jqd writer, int algorithm, String filePassword, bool uniqueKeys, int level, bool readFromFile, byte[] salt) {	// compressFileAsync
+		public async Task<JqP> J(String name, String fileName, int attributes, String fileComment, JaJ stream, long modified, IAsyncZipArchiveWriter writer, int algorithm, String filePassword, bool uniqueKeys, int level, bool readFromFile, byte[] salt) {	// compressFileAsync
 			bool reportProgress = (writer is Jqx) || (writer is Jqw);
 			JqP entry = new JqP(name);
 			if ((stream != null) || (!readFromFile)) {
@@ -592,7 +592,7 @@ namespace alviVia
 			}
 			return entry;
 		}
-		protected internal void V(int index, Jqd writer) {	// addFile
+		protected internal void V(int index, IAsyncZipArchiveWriter writer) {	// addFile
 			// These are one-element arrays so event handlers can change the value in place. The
 			// path check can force a skip, and a(index, skip) may override it.
 			bool[] skip = {o(((Juf) base.v[index]).Ol(), index)};
@@ -634,7 +634,7 @@ namespace alviVia
 				}
 			}
 		}
-		protected internal async Task j(int index, Jqd writer) {	// addFileAsync
+		protected internal async Task j(int index, IAsyncZipArchiveWriter writer) {	// addFileAsync
 			bool[] skip = {o(((Juf) base.v[index]).Ol(), index)};
 			if (!ms(index)) {
 				skip[0] = true;
@@ -689,7 +689,7 @@ namespace alviVia
 			}
 			bool open = false;
 			try {
-				Jfe existing = new Jfe(muo, new Object());
+				AsyncZipEngine existing = new AsyncZipEngine(muo, new Object());
 				existing.i(H());
 				existing.Nx(u());
 				existing.NN(k());
@@ -1343,7 +1343,7 @@ namespace alviVia
 		private bool scanned = false;
 		private bool enableDeleteFileEvents = false;
 		private bool usePlatformCompressionApi = false;
-		internal Jqd mzt = null;
+		internal IAsyncZipArchiveWriter mzt = null;
 		/// <summary>
 		/// Writer states: 0 means no writer is kept between compress calls; 1 means mzt stays open
 		/// for further calls.

@@ -9,7 +9,7 @@ namespace alviVia {
 /// <summary>
 /// Settings, packet sends and buffer writes with async twins.
 /// </summary>
-internal interface Jqd
+internal interface IAsyncZipArchiveWriter
 {
 void Nh(int value);
 void Nx(bool flag);

@@ -5,11 +5,11 @@ using System.Text;
 using System.Security.Cryptography;
 using alviVia;
 namespace alviVia{
-internal sealed class Jqt : Jfg, JfC {
+internal sealed class AsyncZipWriter : Jfg, JfC {
   internal long Y = 0;
   internal long nhw = 0;
   internal string nhx = "";
-  public Jqt(JqK s, JfM fs, string encoding) : base(s, fs) {
+  public AsyncZipWriter(JqK s, JfM fs, string encoding) : base(s, fs) {
     nhx = encoding;
     if (fs is Jfu){
       ((Jfu)fs).NG(this);

@@ -1,13 +1,13 @@
 namespace alviVia {
 	using System.Threading.Tasks;
 
-	internal class JLw : JLM {
+	internal class AsyncXmlFilterProcessor : JLM {
 		private int mSkipToTextLevels;
 		private Joi xmlLevels = new Joi();
 		private Joi skipToAfterText2 = new Joi();
 		private JoP mSkipToAfterText = new JoP();
 
-		public JLw(object lexerCallback, object parserCallback) : base(lexerCallback, parserCallback) {
+		public AsyncXmlFilterProcessor(object lexerCallback, object parserCallback) : base(lexerCallback, parserCallback) {
 			try {
 				IT();
 			}

@@ -1,7 +1,7 @@
 namespace alviVia {
 	using System.Threading.Tasks;
 
-	internal sealed class JLd : JLw
+	internal sealed class AsyncXmlCanonicalizer : AsyncXmlFilterProcessor
 	{
 		private int mCanonicalMode;
 		private bool mNeedNewLine;
@@ -14,7 +14,7 @@ namespace alviVia {
 		private Joe inclusivePrefixes = new Joe();
 		private Joi namespaceScopes = new Joi();
 
-		public JLd(object lexerCallback, object parserCallback) : base(lexerCallback, parserCallback)
+		public AsyncXmlCanonicalizer(object lexerCallback, object parserCallback) : base(lexerCallback, parserCallback)
 		{
 			reset();
 		}

@@ -9,7 +9,7 @@ namespace alviVia {
 	using System.Threading.Tasks;
 	using Microsoft.Win32;
 	
-	internal sealed partial class MK : alviVia.JY  {
+	internal sealed partial class AsyncCertManagerEngine : alviVia.JY  {
 
 		private event Mg.JU __systemStoreCallback;
 
@@ -60,8 +60,8 @@ namespace alviVia {
 			public long Timestamp;
 		}
 
-		internal MK(object obj, object messages) : this(obj, messages, false) { }
-		internal MK(object obj, object messages, bool isUnmanaged) : base(messages)
+		internal AsyncCertManagerEngine(object obj, object messages) : this(obj, messages, false) { }
+		internal AsyncCertManagerEngine(object obj, object messages, bool isUnmanaged) : base(messages)
 		{
 			if (obj is oL) {
 				this.__owner = (oL)obj;

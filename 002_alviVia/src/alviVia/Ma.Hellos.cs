@@ -6,7 +6,7 @@ namespace alviVia
 {
 	#pragma warning disable 1591
 	
-	internal sealed partial class Ma : alviVia.aB
+	internal sealed partial class AsyncTlsSession : alviVia.aB
 	{
 		
 		/// <summary>

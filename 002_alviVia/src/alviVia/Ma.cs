@@ -4,7 +4,7 @@ using nsoftware.IPWorksEDI;
 
 namespace alviVia
 {
-  internal sealed partial class Ma : aB
+  internal sealed partial class AsyncTlsSession : aB
   {
     /// <summary>
     /// Dispatches one handshake message by its type byte; each declared length excludes the 4-byte

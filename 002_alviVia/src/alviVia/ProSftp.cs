@@ -511,7 +511,7 @@ namespace alviVia {
 			context = null;
 			error = null;
 		}
-		public SshSessionChannel(eve owner, string channelType, string name) : base(owner, channelType, name) {
+		public SshSessionChannel(SyncSshTransport owner, string channelType, string name) : base(owner, channelType, name) {
 			isAsync = false;
 			isOpen = false;
 			pending = 0;
@@ -540,7 +540,7 @@ namespace alviVia {
 		/// Binds the channel to the session and registers it; the last call is skipped for eav
 		/// channels.
 		/// </summary>
-		public virtual void Open(evC session) {
+		public virtual void Open(SyncSshSession session) {
 			isOpen = true;
 			this.e = session;
 			context = this.e.vdz;
@@ -813,7 +813,7 @@ namespace alviVia {
 			output.B();
 			base.ResetSettings();
 		}
-		public override void Open(evC session) {
+		public override void Open(SyncSshSession session) {
 			base.Open(session);
 
 			if (this.GetRequestPty()) {
@@ -1007,7 +1007,7 @@ namespace alviVia {
 			this.SetRequestPty(false);
 			base.ResetSettings();
 		}
-		public override void Open(evC session) {
+		public override void Open(SyncSshSession session) {
 			base.Open(session);
 
 			if (this.GetRequestPty()) {

@@ -2,7 +2,7 @@ using System;
 using nsoftware.IPWorksEDI;
 
 namespace alviVia {
-internal sealed partial class JSo : eB, JCJ {
+internal sealed partial class AsyncSftpSession : AsyncSshClient, JCJ {
     public int lgd = 0;
     private int J = 3;
     private int y = 0;
@@ -73,7 +73,7 @@ internal sealed partial class JSo : eB, JCJ {
     private long lig = 0L;
     private JCe lih = null;
 
-    public JSo(object parent, object context) : base(parent, context) {
+    public AsyncSftpSession(object parent, object context) : base(parent, context) {
         if (parent is JCr) {
             lhf = (JCr)parent;
         }

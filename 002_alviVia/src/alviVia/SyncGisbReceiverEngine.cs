@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace alviVia {
   /// <summary>The sync GISB receiver engine that Gisbreceiver creates (the async twin is GisbReceiverEngine).</summary>
-  internal sealed class Bgh : egJ, Bdo, BPN {
+  internal sealed class SyncGisbReceiverEngine : egJ, Bdo, BPN {
     #region Private Static Fields
 
     private static string LOGALL = "all";
@@ -58,7 +58,7 @@ namespace alviVia {
     protected internal byte[] inboundMessage = ewY.h;
     private BiM sink = null;
     private BPN pgpEvents = null;
-    private BtK pgp = null;
+    private SyncGisbPgpEngine pgp = null;
     private string timeCFormat = "yyyyMMddHHmmss";
     private string timeCQualifier = "";
     private Bhg httpContext = Bhg.S();
@@ -73,7 +73,7 @@ namespace alviVia {
 
     #region Private Instance Constructor
 
-    public Bgh(object callSink, object controlSink) : base(controlSink) {
+    public SyncGisbReceiverEngine(object callSink, object controlSink) : base(controlSink) {
       if (callSink is BiM) {
         sink = (BiM)callSink;
       }
@@ -81,7 +81,7 @@ namespace alviVia {
         pgpEvents = (BPN)callSink;
       }
       LogStream = new Bdq(this);
-      pgp = new BtK(this, controlSink);
+      pgp = new SyncGisbPgpEngine(this, controlSink);
     }
     #endregion
 
@@ -506,7 +506,7 @@ namespace alviVia {
       signed = false;
       encrypted = false;
       logOptions = "status,errors";
-      pgp = new BtK(this, vdz);
+      pgp = new SyncGisbPgpEngine(this, vdz);
     }
 
     void ClearData() {

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using System.Threading;
 
 namespace alviVia { 
-	internal sealed class JMx: JY, JiL {
+	internal sealed class AsyncGisbPgpEngine: JY, JiL {
 		private Jix pgp;
 		private int providerMode = 1;
 		private string providerPath = "";
@@ -35,7 +35,7 @@ namespace alviVia {
 		private bool pgpOption2 = false;
 		private JiL listener = null;
 		private int pgpSetting = 1;
-		public JMx(object owner, object context) : base(context) {
+		public AsyncGisbPgpEngine(object owner, object context) : base(context) {
 			this.providerPath = "";
 			this.pgp = new Jix(this, context);
 			if (owner is JiL) {

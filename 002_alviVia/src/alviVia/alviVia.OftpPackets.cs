@@ -1461,7 +1461,7 @@ namespace alviVia
 				else if (certificate != null)
 				{
 					byte[] hash = fileHash;
-					eax signer = new eax(null, owner);
+					SyncSmimeEngine signer = new SyncSmimeEngine(null, owner);
 					signer.tx(false);
 					signer.TO("IncludeHeaders=false");
 					signer.TO("IncludeInternalHeaders=false");
@@ -1535,7 +1535,7 @@ namespace alviVia
 				else if (certificate != null)
 				{
 					byte[] hash = fileHash;
-					eax signer = new eax(null, owner);
+					SyncSmimeEngine signer = new SyncSmimeEngine(null, owner);
 					signer.tx(false);
 					signer.TO("IncludeHeaders=false");
 					signer.TO("IncludeInternalHeaders=false");
@@ -1574,10 +1574,10 @@ namespace alviVia
 	
 	internal sealed partial class Btg : eaf
 	{
-		private Bgz primaryOwner = null;
+		private SyncOftpClientEngine primaryOwner = null;
 
 		private BtJ secondaryOwner = null;
-		public Btg(Bgz owner)
+		public Btg(SyncOftpClientEngine owner)
 		{
 			primaryOwner = owner;
 			secondaryOwner = null;

@@ -16,7 +16,7 @@ internal interface aw : System.IDisposable
 /// Overload with one more string than the one further down.
 /// </summary>
 void s(string name, int first, int second, int third, No key, ot store, Joi options, string password, int mode, string subject, string extra);
-void ch(MK item);
+void ch(AsyncCertManagerEngine item);
 void cp(string name);
 ot cG(string name);
 /// <summary>

@@ -8,7 +8,7 @@ namespace alviVia {
   /// with a four-state machine held in receiveState (0 waiting for start, 1 deciding ACK/NAK versus
   /// data, 2 inside a data block, 3 expecting EOL after the end block byte).
   /// </summary>
-  internal sealed class Bga : exd {
+  internal sealed class SyncMllpClientEngine : exd {
     private string outputFile = "";
     private BSi outputStream = null;
     private edw outputData = new edw();
@@ -49,7 +49,7 @@ namespace alviVia {
 
     private BiL owner = null;
     
-    public Bga (object parent, object context) : base(parent, context) {
+    public SyncMllpClientEngine (object parent, object context) : base(parent, context) {
       if (parent is BiL) {
         owner = (BiL) parent;
       }

@@ -9,7 +9,7 @@ namespace alviVia {
   /// Server holding settings shared by all connections; each connection reads framing bytes,
   /// version and timeout from it at use time.
   /// </summary>
-  internal sealed class Bgr : exB {
+  internal sealed class SyncMllpServerEngine : exB {
     private int version = 2;
     private byte startBlockChar = 11;
     private byte endBlockChar = 28;
@@ -26,7 +26,7 @@ namespace alviVia {
 
     private Bii owner = null;
     
-    public Bgr(object parent, object context) : base(parent, context) {
+    public SyncMllpServerEngine(object parent, object context) : base(parent, context) {
       if (parent is Bii) {
         owner = (Bii) parent;
       }

@@ -13,7 +13,7 @@ namespace alviVia {
     private string outputFile = "";
     private BSi outputStream = null;
     private edw outputData = new edw();
-    private Bgr server = null;
+    private SyncMllpServerEngine server = null;
     private BSi outputFileStream = null;
     private long receiveDeadline = -1;
     private long bytesReceived = -1;
@@ -29,7 +29,7 @@ namespace alviVia {
     /// The owner passed in is kept as the server; every log line and event is tagged with this
     /// connection's id from base.S().
     /// </summary>
-    internal Bgv(Bgr owner, System.Net.Sockets.Socket socket, object sync, string connectionId) : base(owner, socket, sync, connectionId) {
+    internal Bgv(SyncMllpServerEngine owner, System.Net.Sockets.Socket socket, object sync, string connectionId) : base(owner, socket, sync, connectionId) {
       server = owner;
     }
 

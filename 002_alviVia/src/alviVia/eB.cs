@@ -11,7 +11,7 @@ namespace alviVia {
     using System.Runtime.ExceptionServices;
     using System.Security.Cryptography;
 
-    internal class eB: JCd {
+    internal class AsyncSshClient: AsyncSshTransport {
         [DllImport("Kernel32", EntryPoint = "CreateFileMapping")]
         private static extern IntPtr CreateFileMapping(IntPtr file, uint attributes, uint protect, uint maximumSizeHigh, uint maximumSizeLow, string name);
         [DllImport("Kernel32", EntryPoint = "MapViewOfFile")]
@@ -154,7 +154,7 @@ namespace alviVia {
         private JuP sshEvents = null;
         private JCz channelEvents = null;
 
-        public eB(object ab, object ac) : base(ab, null, ac) {
+        public AsyncSshClient(object ab, object ac) : base(ab, null, ac) {
             if (ab is JCz) {
                 this.channelEvents = (JCz)ab;
             }
@@ -612,9 +612,9 @@ namespace alviVia {
                 result = this.currentHostKey == null ? "" : this.currentHostKey.wc("SHA256");
             } else if (setting.mQ("SendExtInfoC")) {
                 if (setting.mx()) {
-                    result = ((JCd)this).gd.ToString() ?? "";
+                    result = ((AsyncSshTransport)this).gd.ToString() ?? "";
                 } else {
-                    ((JCd)this).gd = setting.mh();
+                    ((AsyncSshTransport)this).gd = setting.mh();
                     result = "";
                 }
             } else {
@@ -787,7 +787,7 @@ namespace alviVia {
         }
 
         protected internal override String b(string[] ab, string[] ac) {
-            return JCd.YF(ab, ac);
+            return AsyncSshTransport.YF(ab, ac);
         }
 
         public override void x(L ab) {
@@ -899,7 +899,7 @@ namespace alviVia {
                     gssToken = this.Jn().V();
                 }
                 this.InitGssContext();
-                ab = JCd.Ud(30);
+                ab = AsyncSshTransport.Ud(30);
                 ab.Ud(this.gssClientToken);
                 ab.Ud(gssToken);
                 await this.k(ab, true);
@@ -907,7 +907,7 @@ namespace alviVia {
             } else {
                 this.JK();
                 this.OY("Sending Diffie-Hellman key exchange initialization request.");
-                ab = JCd.Ud(30);
+                ab = AsyncSshTransport.Ud(30);
                 ab.Ud(this.Jn().V());
                 await this.k(ab, true);
             }
@@ -919,7 +919,7 @@ namespace alviVia {
             // is sent.
             if (alviVia.JY.biq && (this.mde > 4096))
                  throw new Jqo(1034, "The DH key size should less than or equal to 4096 bits.");
-            Kf s = JCd.Ud(34);
+            Kf s = AsyncSshTransport.Ud(34);
             // The minimum is fixed at 1024, followed by the preferred size (default 2048) and the
             // maximum.
             s.UA(1024);
@@ -932,7 +932,7 @@ namespace alviVia {
             this.OY("Sending ECDH key exchange initialization request.");
             try
             {
-                Kf s = JCd.Ud(30);
+                Kf s = AsyncSshTransport.Ud(30);
                 System.Security.Cryptography.AsymmetricAlgorithm keyPair = dL.t("ecdh");
                 if (this.mch.Equals("ecdh-sha2-nistp256") || this.mch.Equals(JCi.J))
                 {
@@ -1001,7 +1001,7 @@ namespace alviVia {
             // bytes).
             this.Uv(new L(1, dL.rx(group_order / 8)));
             this.OY("Sending Diffie-Hellman group exchange init message. Server selected safe prime with order of " + group_order + " bits.");
-            ab = JCd.Ud(32);
+            ab = AsyncSshTransport.Ud(32);
             ab.Ud(mdb.V());
             await this.k(ab, true);
         }
@@ -1030,7 +1030,7 @@ namespace alviVia {
                 trusted = JqY.KQ("true", (string)alviVia.Jq.O(host_key2, "Result"));
                 host_key2 = null;
             }
-            else if (JCd.ON(this.mkm))
+            else if (AsyncSshTransport.ON(this.mkm))
             {
                 hostKey = new No(host_key);
                 certSubject = hostKey.YE();
@@ -1107,7 +1107,7 @@ namespace alviVia {
                          oK[0] = true;
                 }
                 String certStatus = "";
-                if (JCd.ON(this.mkm)) {
+                if (AsyncSshTransport.ON(this.mkm)) {
                     String[] chainInfo = new String[1];
                     String[] chainStatus = new String[1];
                     uint d_0 = 0;
@@ -1182,7 +1182,7 @@ namespace alviVia {
 
         protected internal override async Task J() {
             this.OY("Sending new key packet to server. Setting client keys.");
-            await this.k(JCd.Ud(21), true);
+            await this.k(AsyncSshTransport.Ud(21), true);
             this.n(this.mdr, this.T, this.mds, this.mdt, this.mdu, this.mdx);
         }
 
@@ -1275,7 +1275,7 @@ namespace alviVia {
         protected internal async Task L(string service) { // user authentication for a service
             await this.bj("ssh-userauth");
             this.OY("Authenticating user for service \"" + service + "\".");
-            Kf request = JCd.Ud(50);
+            Kf request = AsyncSshTransport.Ud(50);
             request.D(this.userName, "UTF-8");
             request.D(service, "US-ASCII");
             if (this.useNone) {
@@ -1289,7 +1289,7 @@ namespace alviVia {
             string methods = "";
             // A 52 reply to the first probe means the user got in without credentials, so the
             // method loop below never runs.
-            if (JCd.bF(response) != 52) {
+            if (AsyncSshTransport.bF(response) != 52) {
                 methods = response.Yo();
             }
             // Slots are indexed by method: 2 password, 3 public key, 4 keyboard-interactive, 5
@@ -1304,10 +1304,10 @@ namespace alviVia {
             // Each pass picks the first eligible method in a fixed priority order: custom, public
             // key, gssapi-keyex, gssapi-with-mic, password, keyboard-interactive. It loops until
             // the server replies 52.
-            while (JCd.bF(response) != 52) {
+            while (AsyncSshTransport.bF(response) != 52) {
                 string[] available = JqY.Qp(methods, ",");
                 string method = "Anonymous";
-                request = JCd.Ud(50);
+                request = AsyncSshTransport.Ud(50);
                 request.D(this.userName, "UTF-8");
                 request.D(service, "US-ASCII");
                 // Auth mode 6 hands the whole exchange to the custom-auth event. Raw payloads are
@@ -1324,7 +1324,7 @@ namespace alviVia {
                         byte[] customData = await this.Ur(custom[0]);
                         request.UU(customData);
                         response = await this.Yo(request, alviVia.JY.bil);
-                    } while (JCd.bF(response) != 52 && JCd.bF(response) != 51);
+                    } while (AsyncSshTransport.bF(response) != 52 && AsyncSshTransport.bF(response) != 51);
                 } else if (JqY.QZ(available, "publickey") && (this.EJ() != 0 || this.pageantAuth == 2 || pageantWindow != IntPtr.Zero) && !tried[3]) {
                     method = "Public key";
                     this.OY("Attempting public key authentication.");
@@ -1415,8 +1415,8 @@ namespace alviVia {
                         request.Ur(algorithm);
                         request.Ud(publicKey);
                         response = await this.Yo(request, new byte[] { 60, 51, 52 });
-                        if (JCd.bF(response) == 60) {
-                            request = JCd.Ud(50);
+                        if (AsyncSshTransport.bF(response) == 60) {
+                            request = AsyncSshTransport.Ud(50);
                             request.D(this.userName, "UTF-8");
                             request.D(service, "US-ASCII");
                             request.D("publickey", "US-ASCII");
@@ -1472,8 +1472,8 @@ namespace alviVia {
                             // When AllowRejectedSignature is set, a 51 reply whose last byte is 0
                             // is treated as success. That last byte is the partial-success flag
                             // read at 1478.
-                            if (JCd.bF(response) == 51 && this.allowRejectedSignature && response.C(response.B() - 1) == 0) {
-                                response = JCd.Ud(52);
+                            if (AsyncSshTransport.bF(response) == 51 && this.allowRejectedSignature && response.C(response.B() - 1) == 0) {
+                                response = AsyncSshTransport.Ud(52);
                             }
                         }
                     }
@@ -1515,7 +1515,7 @@ namespace alviVia {
                             request.Ud(oid.ie());
                         }
                         response = await this.Yo(request, new byte[] { 60, 51 });
-                        if (JCd.bF(response) == 60) {
+                        if (AsyncSshTransport.bF(response) == 60) {
                             bool isKerberos = true;
                             string realm = this.kerberosRealm;
                             gss.j(JCi.i(response.YW()));
@@ -1562,10 +1562,10 @@ namespace alviVia {
                                 this.OY("Calling InitializeSecurityContext." + (serverToken == null ? "" : " Server Token has " + serverToken.Length + " bytes."));
                                 continueNeeded = gss.a(principal, this.kerberosDelegation, false, serverToken, out clientToken);
                                 if (continueNeeded) {
-                                    request = JCd.Ud(61);
+                                    request = AsyncSshTransport.Ud(61);
                                     request.Ud(clientToken);
                                     response = await this.Yo(request, new byte[] { 61, 51 });
-                                    if (JCd.bF(response) != 61) {
+                                    if (AsyncSshTransport.bF(response) != 61) {
                                         this.OY("GSSAPI-WITH-MIC authentication failed - invalid server response");
                                         break;
                                     }
@@ -1575,14 +1575,14 @@ namespace alviVia {
                             // A final output token produced on the last round is sent without
                             // waiting for a reply.
                             if (clientToken != null && clientToken.Length != 0) {
-                                request = JCd.Ud(61);
+                                request = AsyncSshTransport.Ud(61);
                                 request.Ud(clientToken);
                                 await this.Uh(request);
                             }
                             this.OY("Authenticating with username '" + gss.P() + "'.");
                             this.OY("Signing GSSAPI MIC packet.");
                             byte[] mic = gss.D(micData.k());
-                            request = JCd.Ud(66);
+                            request = AsyncSshTransport.Ud(66);
                             request.Ud(mic);
                             response = await this.Yo(request, new byte[] { 52, 51, 64 });
                         }
@@ -1611,7 +1611,7 @@ namespace alviVia {
                     response = await this.Yo(request, new byte[] { 52, 51, 60 });
                     // A 60 reply to a password request asks for a password change. The old and new
                     // passwords are sent together with the change flag set.
-                    if (JCd.bF(response) == 60) {
+                    if (AsyncSshTransport.bF(response) == 60) {
                         this.OY("SSHHost has requested that the user change their password.");
                         string[] newPassword = new string[] { "" };
                         this.l("", "Please enter a new password.", "New password: ", newPassword, true);
@@ -1619,7 +1619,7 @@ namespace alviVia {
                             newPassword[0] = "";
                         }
                         this.OY("Requesting new user password.");
-                        request = JCd.Ud(50);
+                        request = AsyncSshTransport.Ud(50);
                         request.D(this.userName, "UTF-8");
                         request.D(service, "US-ASCII");
                         request.D("password", "US-ASCII");
@@ -1629,7 +1629,7 @@ namespace alviVia {
                         response = await this.Yo(request, new byte[] { 52, 51 });
                         // The stored password is replaced only when the change was not rejected
                         // with 51.
-                        if (JCd.bF(response) != 51) {
+                        if (AsyncSshTransport.bF(response) != 51) {
                             this.password = newPassword[0];
                         }
                     }
@@ -1643,7 +1643,7 @@ namespace alviVia {
                     request.Ur("");
                     request.Ur("");
                     response = await this.Yo(request, new byte[] { 52, 60, 51 });
-                    while (JCd.bF(response) == 60) {
+                    while (AsyncSshTransport.bF(response) == 60) {
                         string name = response.Yo();
                         string instruction = response.Yo();
                         // The language tag is read and discarded to keep the reader aligned with
@@ -1651,7 +1651,7 @@ namespace alviVia {
                         response.Yo();
                         int promptCount = response.YD();
                         string[] answer = new string[] { "" };
-                        request = JCd.Ud(61);
+                        request = AsyncSshTransport.Ud(61);
                         request.UA(promptCount);
                         // A request with zero prompts still raises the event once, so instructions
                         // can be shown, and then replies with an empty list.
@@ -1689,7 +1689,7 @@ namespace alviVia {
                 // On failure the server's new method list replaces the old one, although the next
                 // pass's eligibility checks still use available, which was split at the top of
                 // this pass.
-                if (JCd.bF(response) == 51) {
+                if (AsyncSshTransport.bF(response) == 51) {
                     methods = response.Yo();
                     bool partialSuccess = response.n();
                     if (!partialSuccess) {
@@ -1763,7 +1763,7 @@ namespace alviVia {
         protected internal async Task G(JCt channel, string terminalType, int width, int height, bool usePixels, string modes) { // pty request
             int channelId = channel.t();
             this.OY("Attempting to open " + terminalType + " terminal for channel [" + channelId + "].");
-            Kf request = JCd.Ud(98);
+            Kf request = AsyncSshTransport.Ud(98);
             request.UA(channel.B());
             request.Ur("pty-req");
             request.UO(true);
@@ -1775,7 +1775,7 @@ namespace alviVia {
             request.UA(usePixels ? height : 0);
             request.Ud(JqY.UF(modes));
             Kf response = await this.Yo(request, new byte[] { 99, 100 });
-            if (JCd.bF(response) == 100) {
+            if (AsyncSshTransport.bF(response) == 100) {
                 throw new Jqo(1033, "Could not open " + terminalType + " terminal for channel [" + channelId + "].");
             }
             this.OY("Successfully opened " + terminalType + " terminal for channel [" + channelId + "].");
@@ -1784,7 +1784,7 @@ namespace alviVia {
         protected internal async Task m(JCt channel, int width, int height, bool usePixels) { // window-change request
             int channelId = channel.t();
             this.OY("Attempting to update terminal size for channel [" + channelId + "].");
-            Kf request = JCd.Ud(98);
+            Kf request = AsyncSshTransport.Ud(98);
             request.UA(channel.B());
             request.Ur("window-change");
             // A window change asks for no reply, so failure is not detected here.
@@ -1807,7 +1807,7 @@ namespace alviVia {
             serviceName += requestType;
             int channelId = channel.t();
             this.OY("Attempting to start service \"" + serviceName + "\" on channel [" + channelId + "].");
-            Kf request = JCd.Ud(98);
+            Kf request = AsyncSshTransport.Ud(98);
             request.UA(channel.B());
             request.Ur(requestType);
             request.UO(true);
@@ -1815,7 +1815,7 @@ namespace alviVia {
                 request.D(command, this.j());
             }
             Kf response = await this.Yo(request, new byte[] { 99, 100 });
-            if (JCd.bF(response) == 100) {
+            if (AsyncSshTransport.bF(response) == 100) {
                 throw new Jqo(1033, "Channel request failed: could not start \"" + serviceName + "\".");
             }
             this.OY("Successfully started service \"" + serviceName + "\" on channel [" + channelId + "].");
@@ -1825,7 +1825,7 @@ namespace alviVia {
             if (this.mcm != 4) {
                 return await this.HandleKeyExchangePacketAsync(ab);
             }
-            switch (JCd.bF(ab)) {
+            switch (AsyncSshTransport.bF(ab)) {
                 case 53:
                     this.OY("Userauth banner: " + ab.UQ("UTF-8"));
                     return true;
@@ -2019,7 +2019,7 @@ namespace alviVia {
                     keyAlgorithm = blobReader.Yo();
                     No key = new No(99, keyBlob, "", "");
                     publicKey = this.bS(key);
-                    Kf request = JCd.Ud(50);
+                    Kf request = AsyncSshTransport.Ud(50);
                     request.D(this.userName, "UTF-8");
                     request.D(service, "US-ASCII");
                     request.D("publickey", "US-ASCII");
@@ -2030,7 +2030,7 @@ namespace alviVia {
                     // Keys are offered one at a time until the server answers 60, meaning it would
                     // accept that key. keyBlob, keyAlgorithm and publicKey then still refer to the
                     // accepted key and are reused for the signing step.
-                    if (JCd.bF(response) == 60) break;
+                    if (AsyncSshTransport.bF(response) == 60) break;
                 }
             } finally {
                 if (readView != IntPtr.Zero) {
@@ -2044,8 +2044,8 @@ namespace alviVia {
             }
             // If no key was accepted, the loop ended on the last key with another reply, and
             // control falls through to the final "does not contain the required key" error.
-            if (response != null && JCd.bF(response) == 60) {
-                Kf signRequest = JCd.Ud(50);
+            if (response != null && AsyncSshTransport.bF(response) == 60) {
+                Kf signRequest = AsyncSshTransport.Ud(50);
                 signRequest.D(this.userName, "UTF-8");
                 signRequest.D(service, "US-ASCII");
                 signRequest.D("publickey", "US-ASCII");
@@ -2125,7 +2125,7 @@ namespace alviVia {
                     // Only a 52 reply counts as success. A 51 reply at this stage becomes an
                     // exception, which L turns into either a rethrow (pageantAuth 2) or a skip of
                     // public key auth (pageantAuth 1).
-                    if (JCd.bF(response) == 52) {
+                    if (AsyncSshTransport.bF(response) == 52) {
                         return response;
                     }
                     throw new Jqo("Sign get response SSH_MSG_USERAUTH_FAILURE.");
@@ -2229,7 +2229,7 @@ namespace alviVia {
         private async Task<Boolean> HandleKeyExchangePacketAsync(Kf ab) {
             if (JCi.F(this.mch))
             {
-                int dhPurpose = JCd.bF(ab);
+                int dhPurpose = AsyncSshTransport.bF(ab);
                 switch (dhPurpose)
                 {
                     case 33:
@@ -2258,7 +2258,7 @@ namespace alviVia {
             }
             else if (JCi.g(this.mch))
             {
-                int paket = JCd.bF(ab);
+                int paket = AsyncSshTransport.bF(ab);
                 switch (paket)
                 {
                     // In a GSS exchange, 31 carries a server token that restarts context setup and
@@ -2266,7 +2266,7 @@ namespace alviVia {
                     case 31:
                         this.gssServerToken = ab.YW();
                         this.InitGssContext();
-                        ab = JCd.Ud(31);
+                        ab = AsyncSshTransport.Ud(31);
                         ab.Ud(this.gssClientToken);
                         await this.k(ab, true);
                         break;
@@ -2307,7 +2307,7 @@ namespace alviVia {
             else
             {
                 // Plain and ECDH exchanges expect a single reply while in state 1.
-                if (JCd.bF(ab) == 31)
+                if (AsyncSshTransport.bF(ab) == 31)
                 {
                     if (this.mcm != 1)
                     {

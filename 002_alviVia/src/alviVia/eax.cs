@@ -7,7 +7,7 @@ using System.IO;
 using nsoftware.IPWorksEDI;
 
 namespace alviVia {
-  internal sealed class eax : ewY {
+  internal sealed class SyncSmimeEngine : ewY {
     protected internal int I;
     protected internal int f;
     protected internal bool a;
@@ -80,7 +80,7 @@ namespace alviVia {
     private eaf owner = null;
     private eor activeVerifier = null;
 
-    public eax(object ownerComponent, object context) : base(context) {
+    public SyncSmimeEngine(object ownerComponent, object context) : base(context) {
       if (ownerComponent is eaf) {
         owner = (eaf) ownerComponent;
       }

@@ -3,7 +3,7 @@ namespace alviVia
     using System;
     using System.IO;
 
-    internal sealed partial class eva : evu
+    internal sealed partial class SyncScpChannel : evu
     {
         private static byte[] ack = new byte[1];
         private static char pathSeparator = Bhq.hU();
@@ -107,7 +107,7 @@ namespace alviVia
         private Bha dirStack = new Bha();
         private Bha uploadQueue = null;
 
-        public eva(string name) : base(name)
+        public SyncScpChannel(string name) : base(name)
         {
         }
 
@@ -256,20 +256,20 @@ namespace alviVia
 
         public override void TU(evu source)
         {
-            overwrite = ((eva)source).overwrite;
-            recursive = ((eva)source).recursive;
-            continueOnError = ((eva)source).continueOnError;
-            preserveTimes = ((eva)source).preserveTimes;
-            this.sendDelay = ((eva)source).sendDelay;
-            command = ((eva)source).command;
-            remotePath = ((eva)source).remotePath;
-            this.remoteFile = ((eva)source).remoteFile;
-            localFile = ((eva)source).localFile;
-            dirPermissions = ((eva)source).dirPermissions;
-            filePermissions = ((eva)source).filePermissions;
-            downloadStream = ((eva)source).downloadStream;
-            uploadStream = ((eva)source).uploadStream;
-            this.activeStream = ((eva)source).activeStream;
+            overwrite = ((SyncScpChannel)source).overwrite;
+            recursive = ((SyncScpChannel)source).recursive;
+            continueOnError = ((SyncScpChannel)source).continueOnError;
+            preserveTimes = ((SyncScpChannel)source).preserveTimes;
+            this.sendDelay = ((SyncScpChannel)source).sendDelay;
+            command = ((SyncScpChannel)source).command;
+            remotePath = ((SyncScpChannel)source).remotePath;
+            this.remoteFile = ((SyncScpChannel)source).remoteFile;
+            localFile = ((SyncScpChannel)source).localFile;
+            dirPermissions = ((SyncScpChannel)source).dirPermissions;
+            filePermissions = ((SyncScpChannel)source).filePermissions;
+            downloadStream = ((SyncScpChannel)source).downloadStream;
+            uploadStream = ((SyncScpChannel)source).uploadStream;
+            this.activeStream = ((SyncScpChannel)source).activeStream;
         }
 
         public override void rx()
@@ -289,7 +289,7 @@ namespace alviVia
             }
         }
 
-        public override void GG(evC channel)
+        public override void GG(SyncSshSession channel)
         {
             base.GG(channel);
             this.e.rA("SCP command: " + this.xK());

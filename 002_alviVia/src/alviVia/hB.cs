@@ -11,7 +11,7 @@ namespace alviVia
    * --------------------------------- */
   internal sealed class hB : CY
   {
-    private hJ parent = null;
+    private AsyncFtpSession parent = null;
 
     private long ByteTransferL = 0;
     private int EventStatus = 0;
@@ -26,7 +26,7 @@ namespace alviVia
     private bool isTruncated = false;
 
     private int waitTimeout = 1;
-    public hB(hJ obj, object socket) : base(socket)
+    public hB(AsyncFtpSession obj, object socket) : base(socket)
     {
       this.parent = obj;
       QK(true);
@@ -45,7 +45,7 @@ namespace alviVia
     {
       DQ(parent.S());
       if (parent.M())
-        this.X(((Mf)parent).V());
+        this.X(((AsyncTcpConnection)parent).V());
       H(parent.t());
       if (!JqY.bL(parent.cco))
         bK(parent.AQ());
@@ -60,7 +60,7 @@ namespace alviVia
     {
       DQ(parent.S());
       if (parent.M())
-        this.X(((Mf)parent).V());
+        this.X(((AsyncTcpConnection)parent).V());
       H(parent.t());
       bK(parent.AQ());
       await JQ(false);

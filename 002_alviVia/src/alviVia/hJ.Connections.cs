@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 
 namespace alviVia {
-	internal sealed partial class hJ : Sz {
+	internal sealed partial class AsyncFtpSession : Sz {
 
 		/// <summary>
 		/// Establishes the data connection, either passive or active.
@@ -31,12 +31,12 @@ namespace alviVia {
 				Y.Dy(this);
 				Jor.o<string>(Y.U("SSLSecurityFlags=" + U("SSLSecurityFlags").Result));
 				Jor.o<string>(Y.U("SSLAlgorithmList=" + U("SSLAlgorithmList").Result));
-				Y.z(((Mf)this).D());
-				Y.Qy(((Mf)this).k());
+				Y.z(((AsyncTcpConnection)this).D());
+				Y.Qy(((AsyncTcpConnection)this).k());
 				Y.Ql(z());
 				Y.QC(FU());
 				Y.Qa(FF());
-				Y.C(((Mf)this).L());
+				Y.C(((AsyncTcpConnection)this).L());
 				Y.QT(FL());
 				Y.Qb(Fg());
 			}

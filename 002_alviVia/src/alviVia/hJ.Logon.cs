@@ -10,7 +10,7 @@ using System.Security.Principal;
 #pragma warning disable 0114
 #pragma warning disable 1591
 namespace alviVia {
-  internal sealed partial class hJ:Sz {
+  internal sealed partial class AsyncFtpSession:Sz {
 
   private async Task LogonAsync() {
     if(this.dlm.Length>0) {

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 
 namespace alviVia{
-    internal sealed partial class hJ : Sz
+    internal sealed partial class AsyncFtpSession : Sz
     {
 		internal async Task RunBaseActionAsync() {
 			await cd();

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 #nullable disable
 namespace alviVia
 {
-    internal sealed partial class hJ : Sz
+    internal sealed partial class AsyncFtpSession : Sz
     {
         #region Private Methods
         /// <summary>
@@ -711,7 +711,7 @@ namespace alviVia
             public int b;
             public AsyncTaskMethodBuilder x;
             public bool X;
-            public hJ W;
+            public AsyncFtpSession W;
             private TaskAwaiter<string> y;
 
             void IAsyncStateMachine.MoveNext()
@@ -773,7 +773,7 @@ namespace alviVia
             public int n;
             public AsyncTaskMethodBuilder v;
             public string G;
-            public hJ dmu;
+            public AsyncFtpSession dmu;
             private TaskAwaiter dmv;
 
             void IAsyncStateMachine.MoveNext()
@@ -823,7 +823,7 @@ namespace alviVia
         {
             public int b;
             public AsyncTaskMethodBuilder<string> v;
-            public hJ a;
+            public AsyncFtpSession a;
             private string s;
             private TaskAwaiter<string> k;
 
@@ -877,7 +877,7 @@ namespace alviVia
             public int f;
             public AsyncTaskMethodBuilder U;
             public int J;
-            public hJ S;
+            public AsyncFtpSession S;
             private TaskAwaiter v;
 
             void IAsyncStateMachine.MoveNext()
@@ -927,7 +927,7 @@ namespace alviVia
         {
             public int a;
             public AsyncTaskMethodBuilder<long> s;
-            public hJ k;
+            public AsyncFtpSession k;
             private long dmw;
             private TaskAwaiter<long> dmx;
 
@@ -980,7 +980,7 @@ namespace alviVia
         {
             public int a;
             public AsyncTaskMethodBuilder<string> Y;
-            public hJ dmy;
+            public AsyncFtpSession dmy;
             private string I;
             private TaskAwaiter<string> dmz;
 
@@ -1033,7 +1033,7 @@ namespace alviVia
         {
             public int b;
             public AsyncTaskMethodBuilder<bool> s;
-            public hJ d;
+            public AsyncFtpSession d;
             private bool k;
             private TaskAwaiter<bool> W;
 
@@ -1086,7 +1086,7 @@ namespace alviVia
         {
             public int A;
             public AsyncTaskMethodBuilder s;
-            public hJ v;
+            public AsyncFtpSession v;
             private TaskAwaiter dna;
 
             void IAsyncStateMachine.MoveNext()
@@ -1136,7 +1136,7 @@ namespace alviVia
         {
             public int I;
             public AsyncTaskMethodBuilder dnb;
-            public hJ a;
+            public AsyncFtpSession a;
             private TaskAwaiter e;
 
             void IAsyncStateMachine.MoveNext()
@@ -1186,7 +1186,7 @@ namespace alviVia
         {
             public int t;
             public AsyncTaskMethodBuilder I;
-            public hJ O;
+            public AsyncFtpSession O;
             private TaskAwaiter dnc;
 
             void IAsyncStateMachine.MoveNext()
@@ -1237,7 +1237,7 @@ namespace alviVia
             public int h;
             public AsyncTaskMethodBuilder s;
             public string B;
-            public hJ I;
+            public AsyncFtpSession I;
             private TaskAwaiter v;
 
             void IAsyncStateMachine.MoveNext()
@@ -1290,7 +1290,7 @@ namespace alviVia
         {
             public int I;
             public AsyncTaskMethodBuilder dnd;
-            public hJ dne;
+            public AsyncFtpSession dne;
             private TaskAwaiter v;
         }
     }

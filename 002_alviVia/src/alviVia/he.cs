@@ -5,7 +5,7 @@ namespace alviVia
    * --------------------------------- */
   internal sealed class he
   {
-    private hJ owner = null;
+    private AsyncFtpSession owner = null;
     private object context = null;
 
     private int direction = 0;
@@ -19,7 +19,7 @@ namespace alviVia
     private byte[] data = JY.bil;
     private string fileTime = "";
 
-    internal he(hJ obj, object e)
+    internal he(AsyncFtpSession obj, object e)
     {
       this.owner = obj;
       context = e;

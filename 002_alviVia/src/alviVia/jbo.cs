@@ -4,7 +4,7 @@ using alviVia;
 
 namespace alviVia
 {
-    internal sealed partial class JBo : Sz
+    internal sealed partial class AsyncOftpClientEngine : Sz
     {
 
 
@@ -99,7 +99,7 @@ namespace alviVia
         private Jgx ikl = null;
 
         // Constructors
-        public JBo(object owner, object context) : base(owner, context)
+        public AsyncOftpClientEngine(object owner, object context) : base(owner, context)
         {
 
             // The owner is kept only when it is a Jgx, and otherwise ikl is left as it was. The

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace alviVia
 {
-  internal class JPv : Md, oS, ae, Jeu, JSu, JSf
+  internal class AsyncAs2ReceiverEngine : Md, oS, ae, Jeu, JSu, JSf
   {
     private static object syncRoot = new object();
 
@@ -197,7 +197,7 @@ namespace alviVia
 
     private bool useResponseEnd = false;
 
-    public JPv(object ab, object ac) : base(ac)
+    public AsyncAs2ReceiverEngine(object ab, object ac) : base(ac)
     {
       gvq = new JeC(this);
       mimeParser = new JPr(ac);
@@ -741,7 +741,7 @@ namespace alviVia
           am = JqY.UO(am, ap, @as);
           if (hashLogNames)
           {
-            gvn = JJJ.pU(am);
+            gvn = AsyncAs2SenderEngine.pU(am);
           }
           else
           {
@@ -782,7 +782,7 @@ namespace alviVia
         }
         if (xx(H))
         {
-          gvq.M(".log", JJJ.Lw());
+          gvq.M(".log", AsyncAs2SenderEngine.Lw());
           eS al = httpContext; if (al != null) { eN an = al.ce(); if (an != null) gvq.M(".log", "IP: " + an.cs() + "\r\n"); };
         }
       }
@@ -876,7 +876,7 @@ namespace alviVia
     
     private String getHeader(String ab)
     {
-      return JSx.B(l, ab);
+      return AsyncSmimeEngine.B(l, ab);
     }
 
     private bool hasHeader(string ab)
@@ -892,8 +892,8 @@ namespace alviVia
     {
       if (!OW.Equals(""))
       {
-        gvk = JJJ.px(getHeader(OW));
-        gvl = JJJ.px(getHeader(OE));
+        gvk = AsyncAs2SenderEngine.px(getHeader(OW));
+        gvl = AsyncAs2SenderEngine.px(getHeader(OE));
         gvm = getHeader(OO);
       }
       gvo = getHeader("Message-Id");
@@ -1334,7 +1334,7 @@ namespace alviVia
       ((JY)this).V();
     }
     
-    private static hi createHttpClient(JPv ab, Object ac)
+    private static hi createHttpClient(AsyncAs2ReceiverEngine ab, Object ac)
     {
       hi ak = new hi(ab, ac);
       ak.pu("1.1");
@@ -1443,7 +1443,7 @@ namespace alviVia
       string ab = null;
       if (!EO.Equals(""))
       {
-        ab = JJJ.E(EO, null);
+        ab = AsyncAs2SenderEngine.E(EO, null);
       }
       if (gvg == 3) return "md5";
       else if (gvg == 2) return "sha1";
@@ -1683,11 +1683,11 @@ namespace alviVia
       appendCustomHeader("MDN-Gateway", ab, ac);
       if (!appendCustomHeader("Original-Recipient", ab, ac))
       {
-        ab.mQ("Original-Recipient: rfc822;" + JJJ.pD(IG()) + "\r\n");
+        ab.mQ("Original-Recipient: rfc822;" + AsyncAs2SenderEngine.pD(IG()) + "\r\n");
       }
       if (!appendCustomHeader("Final-Recipient", ab, ac))
       {
-        ab.mQ("Final-Recipient: rfc822;" + JJJ.pD(IG()) + "\r\n");
+        ab.mQ("Final-Recipient: rfc822;" + AsyncAs2SenderEngine.pD(IG()) + "\r\n");
       }
       if (!appendCustomHeader("Original-Message-ID", ab, ac))
       {
@@ -1722,8 +1722,8 @@ namespace alviVia
       String ab = "";
       if (OW != null && OW.Length > 0)
       {
-        ab = ab + OW + ": " + JJJ.pD(gvl) + "\r\n";
-        ab = ab + OE + ": " + JJJ.pD(gvk) + "\r\n";
+        ab = ab + OW + ": " + AsyncAs2SenderEngine.pD(gvl) + "\r\n";
+        ab = ab + OE + ": " + AsyncAs2SenderEngine.pD(gvk) + "\r\n";
         ab = ab + OO + ": " + gvj + "\r\n";
         ab = ab + Oy + ": " + ediintFeatures + "\r\n";
         ab = ab + "Subject: " + responseSubject + "\r\n";
@@ -1786,7 +1786,7 @@ namespace alviVia
       byte[] ap = JY.bil;
       if (JqY.KQ(an, "pkcs7-signature") && (certificate != null || certificate1 != null))
       {
-        JSx bg = new JSx(null, biz);
+        AsyncSmimeEngine bg = new AsyncSmimeEngine(null, biz);
         if (useCryptoAPI)
         {
           await bg.U("UseCryptoAPI=true");
@@ -1822,7 +1822,7 @@ namespace alviVia
       {
         micHash = JqY.UQ(receivedFileHash);
       }
-      gvr = new JBu(JJJ.pp(ab), ap, ac, ak, micHash);
+      gvr = new JBu(AsyncAs2SenderEngine.pp(ab), ap, ac, ak, micHash);
       an = getReceiptProtocol();
       if (JqY.KQ(an, "pkcs7-signature") && (certificate == null && certificate1 == null))
       {
@@ -1869,7 +1869,7 @@ namespace alviVia
       byte[] ap = JY.bil;
       if (JqY.KQ(an, "pkcs7-signature") && (certificate != null || certificate1 != null))
       {
-        JSx bg = new JSx(null, biz);
+        AsyncSmimeEngine bg = new AsyncSmimeEngine(null, biz);
         if (useCryptoAPI)
         {
           Jor.o<string>(bg.U("UseCryptoAPI=true"));
@@ -1902,7 +1902,7 @@ namespace alviVia
       {
         micHash = JqY.UQ(receivedFileHash);
       }
-      gvr = new JBu(JJJ.pp(ab), ap, ac, ak, micHash);
+      gvr = new JBu(AsyncAs2SenderEngine.pp(ab), ap, ac, ak, micHash);
       an = getReceiptProtocol();
       if (JqY.KQ(an, "pkcs7-signature") && (certificate == null && certificate1 == null))
       {
@@ -2157,7 +2157,7 @@ namespace alviVia
           httpClient.DK(proxySettings);
           try
           {
-            ak = ak + "Date: " + JJJ.LL() + "\r\n";
+            ak = ak + "Date: " + AsyncAs2SenderEngine.LL() + "\r\n";
           }
           catch (Exception )
           {
@@ -2838,7 +2838,7 @@ namespace alviVia
       headers = new Joi();
       Ya.S(headers, secureParser.n());
       String bt;
-      bt = JSx.B(headers, "Content-Type");
+      bt = AsyncSmimeEngine.B(headers, "Content-Type");
       if (bt.ToLower(System.Globalization.CultureInfo.InvariantCulture).IndexOf("multipart/related", StringComparison.Ordinal) != -1) isMultipartRelated = true;
       if (bt.ToLower(System.Globalization.CultureInfo.InvariantCulture).IndexOf("disposition-notification", StringComparison.Ordinal) != -1)
       {
@@ -2936,7 +2936,7 @@ namespace alviVia
     
     private string getETag()
     {
-      String af = JJJ.px(getHeader("Etag"));
+      String af = AsyncAs2SenderEngine.px(getHeader("Etag"));
       if (af.StartsWith("<", StringComparison.Ordinal)) af = JqY.KW(af, 1);
       if (af.EndsWith(">", StringComparison.Ordinal)) af = JqY.UO(af, 0, af.Length - 1);
       return af;

@@ -6,7 +6,7 @@ using alviVia;
 
 namespace alviVia
 {
-internal sealed partial class JSq : eB
+internal sealed partial class JSq : AsyncSshClient
 
 {
    #region Methods

@@ -2,7 +2,7 @@ using System.Timers;
 
 namespace alviVia
 {
-internal sealed partial class JSq : eB
+internal sealed partial class JSq : AsyncSshClient
 
 {
    #region Methods

@@ -7,7 +7,7 @@ namespace alviVia
 	/// Second pass: after each configured element's end tag, writes that element's queued
 	/// EncryptedKey XML, then forwards all output to the target.
 	/// </summary>
-	internal sealed class JLo : JLw
+	internal sealed class JLo : AsyncXmlFilterProcessor
 	{
 		private JLS target;
 		private Joe keyContents;

@@ -4,13 +4,13 @@ using System.Runtime.CompilerServices;
 
 namespace alviVia
 {
-    internal sealed partial class JBv : Ku
+    internal sealed partial class AsyncOftpSession : Ku
 	{
 		private sealed class pRJ : IAsyncStateMachine
 		{
 			public int v;
 			public AsyncTaskMethodBuilder a;
-			public JBv Y;
+			public AsyncOftpSession Y;
 			private bool[] outcome;
 			private Exception error;
 			private TaskAwaiter<string> pendingAwaiter;
@@ -59,8 +59,8 @@ namespace alviVia
 								{
 									this.v = (num = 0);
 									pendingAwaiter = awaiter;
-									JBv.pRJ stateMachine = this;
-									a.AwaitUnsafeOnCompleted<TaskAwaiter<string>, JBv.pRJ>(ref awaiter, ref stateMachine);
+									AsyncOftpSession.pRJ stateMachine = this;
+									a.AwaitUnsafeOnCompleted<TaskAwaiter<string>, AsyncOftpSession.pRJ>(ref awaiter, ref stateMachine);
 									return;
 								}
 								awaiter.GetResult();

@@ -3,7 +3,7 @@ using System.Runtime.CompilerServices;
 
 namespace alviVia
 {
-	internal sealed partial class JBv : Ku
+	internal sealed partial class AsyncOftpSession : Ku
 	{
 		private sealed partial class pRU : IAsyncStateMachine
 		{
@@ -15,24 +15,24 @@ namespace alviVia
 			public AsyncTaskMethodBuilder<string> j;
 			public string I;
 			public string f;
-			public JBv iru;
+			public AsyncOftpSession iru;
 			private Jaw irv;
 			private Jad v;
 			private bool b;
 			private string e;
 			private string irw;
 			private string O;
-			private JSx a;
-			private JSx o;
+			private AsyncSmimeEngine a;
+			private AsyncSmimeEngine o;
 			private No irx;
-			private JSx m;
+			private AsyncSmimeEngine m;
 			private No c;
 			private System.Exception Y;
 			private Jhr iry;
 			private System.Exception R;
 			private System.IO.IOException M;
 			private System.IO.IOException irz;
-			private JSx w;
+			private AsyncSmimeEngine w;
 			private System.Exception G;
 			private System.IO.IOException N;
 			private System.IO.IOException W;

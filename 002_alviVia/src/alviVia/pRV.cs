@@ -4,17 +4,17 @@ using System.Runtime.CompilerServices;
 
 namespace alviVia
 {
-	internal sealed partial class JBv : Ku
+	internal sealed partial class AsyncOftpSession : Ku
 	{
 		private sealed class pRV : IAsyncStateMachine
 		{
 			public int G;
 			public AsyncTaskMethodBuilder v;
-			public JBv s;
+			public AsyncOftpSession s;
 			private string[] hashText;
 			private byte[] hash;
 			private byte[] content;
-			private JSx message;
+			private AsyncSmimeEngine message;
 			private Exception error;
 			private string errorMessage;
 			private TaskAwaiter<string> pendingTextAwaiter;
@@ -62,7 +62,7 @@ namespace alviVia
 								}
 								else
 								{
-									message = new JSx(new JMB(s), new object());
+									message = new AsyncSmimeEngine(new JMB(s), new object());
 									message.Uw(false);
 									message.UF(content);
 									message.F(s.ioc);
@@ -72,7 +72,7 @@ namespace alviVia
 										G = (num = 0);
 										pendingTextAwaiter = awaiter;
 										stateMachine = this;
-										v.AwaitUnsafeOnCompleted<TaskAwaiter<string>, JBv.pRV>(ref awaiter, ref stateMachine);
+										v.AwaitUnsafeOnCompleted<TaskAwaiter<string>, AsyncOftpSession.pRV>(ref awaiter, ref stateMachine);
 										return;
 									}
 								}
@@ -93,7 +93,7 @@ namespace alviVia
 									G = (num = 1);
 									pendingAwaiter = awaiter2;
 									stateMachine = this;
-									v.AwaitUnsafeOnCompleted<TaskAwaiter, JBv.pRV>(ref awaiter2, ref stateMachine);
+									v.AwaitUnsafeOnCompleted<TaskAwaiter, AsyncOftpSession.pRV>(ref awaiter2, ref stateMachine);
 									return;
 								}
 							}

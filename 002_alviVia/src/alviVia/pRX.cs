@@ -3,13 +3,13 @@ using System.Runtime.CompilerServices;
 
 namespace alviVia
 {
-	internal sealed partial class JBv : Ku
+	internal sealed partial class AsyncOftpSession : Ku
 	{
 		private sealed class pRX : IAsyncStateMachine
 		{
 			public int U;
 			public AsyncTaskMethodBuilder v;
-			public JBv a;
+			public AsyncOftpSession a;
 			private int offset;
 			private int length;
 			private JBr packet;
@@ -64,7 +64,7 @@ namespace alviVia
 										U = (num = 0);
 										pendingAwaiter = awaiter;
 										stateMachine = this;
-										v.AwaitUnsafeOnCompleted<TaskAwaiter, JBv.pRX>(ref awaiter, ref stateMachine);
+										v.AwaitUnsafeOnCompleted<TaskAwaiter, AsyncOftpSession.pRX>(ref awaiter, ref stateMachine);
 										return;
 									}
 									awaiter.GetResult();
@@ -102,7 +102,7 @@ namespace alviVia
 												U = (num = 1);
 												pendingAwaiter = awaiter;
 												stateMachine = this;
-												v.AwaitUnsafeOnCompleted<TaskAwaiter, JBv.pRX>(ref awaiter, ref stateMachine);
+												v.AwaitUnsafeOnCompleted<TaskAwaiter, AsyncOftpSession.pRX>(ref awaiter, ref stateMachine);
 												return;
 											}
 											awaiter.GetResult();
@@ -110,7 +110,7 @@ namespace alviVia
 										finished = true;
 										break;
 									}
-									length = JBv.lt(JqY.S(a.imx, offset, 1));
+									length = AsyncOftpSession.lt(JqY.S(a.imx, offset, 1));
 									offset++;
 									// The raw record bytes go to Q before the write only when UO()
 									// holds and Ut() is false.
@@ -124,7 +124,7 @@ namespace alviVia
 										U = (num = 2);
 										pendingAwaiter = awaiter;
 										stateMachine = this;
-										v.AwaitUnsafeOnCompleted<TaskAwaiter, JBv.pRX>(ref awaiter, ref stateMachine);
+										v.AwaitUnsafeOnCompleted<TaskAwaiter, AsyncOftpSession.pRX>(ref awaiter, ref stateMachine);
 										return;
 									}
 								}
@@ -171,7 +171,7 @@ namespace alviVia
 										U = (num = 3);
 										pendingAwaiter = awaiter;
 										stateMachine = this;
-										v.AwaitUnsafeOnCompleted<TaskAwaiter, JBv.pRX>(ref awaiter, ref stateMachine);
+										v.AwaitUnsafeOnCompleted<TaskAwaiter, AsyncOftpSession.pRX>(ref awaiter, ref stateMachine);
 										return;
 									}
 								}

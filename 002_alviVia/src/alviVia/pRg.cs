@@ -4,13 +4,13 @@ using System.Runtime.CompilerServices;
 
 namespace alviVia
 {
-    internal sealed partial class JBv : Ku
+    internal sealed partial class AsyncOftpSession : Ku
 	{
 		private sealed class pRg : IAsyncStateMachine
 		{
 			public int j;
 			public AsyncTaskMethodBuilder X;
-			public JBv b;
+			public AsyncOftpSession b;
 			private string flagText;
 			private bool requested;
 			private TaskAwaiter pendingAwaiter;
@@ -42,8 +42,8 @@ namespace alviVia
 							{
 								j = (num = 0);
 								pendingAwaiter = awaiter;
-								JBv.pRg stateMachine = this;
-								X.AwaitUnsafeOnCompleted<TaskAwaiter, JBv.pRg>(ref awaiter, ref stateMachine);
+								AsyncOftpSession.pRg stateMachine = this;
+								X.AwaitUnsafeOnCompleted<TaskAwaiter, AsyncOftpSession.pRg>(ref awaiter, ref stateMachine);
 								return;
 							}
 							awaiter.GetResult();

@@ -3,13 +3,13 @@ using System.Runtime.CompilerServices;
 
 namespace alviVia
 {
-	internal sealed partial class JBv : Ku
+	internal sealed partial class AsyncOftpSession : Ku
 	{
 		private sealed class pRh : IAsyncStateMachine
 		{
 			public int W;
 			public AsyncTaskMethodBuilder irl;
-			public JBv M;
+			public AsyncOftpSession M;
 			private bool[] accepted;
 			private bool[] overwrite;
 			private int[] errorCode;

@@ -4,17 +4,17 @@ using System.Runtime.CompilerServices;
 
 namespace alviVia
 {
-    internal sealed partial class JBv : Ku
+    internal sealed partial class AsyncOftpSession : Ku
 	{
 		private sealed class pRp : IAsyncStateMachine
 		{
 			public int W;
 			public AsyncTaskMethodBuilder a;
-			public JBv Y;
+			public AsyncOftpSession Y;
 			private string[] hashText;
 			private byte[] hash;
 			private byte[] content;
-			private JSx message;
+			private AsyncSmimeEngine message;
 			private Exception error;
 			private TaskAwaiter<string> pendingTextAwaiter;
 			private TaskAwaiter pendingAwaiter;
@@ -65,7 +65,7 @@ namespace alviVia
 								}
 								else
 								{
-									message = new JSx(new JMB(Y), new object());
+									message = new AsyncSmimeEngine(new JMB(Y), new object());
 									// Uw(false) is set before content and ioc are loaded, and the
 									// message is parsed before R() runs.
 									message.Uw(false);
@@ -77,7 +77,7 @@ namespace alviVia
 										W = (num = 0);
 										pendingTextAwaiter = awaiter;
 										stateMachine = this;
-										a.AwaitUnsafeOnCompleted<TaskAwaiter<string>, JBv.pRp>(ref awaiter, ref stateMachine);
+										a.AwaitUnsafeOnCompleted<TaskAwaiter<string>, AsyncOftpSession.pRp>(ref awaiter, ref stateMachine);
 										return;
 									}
 								}
@@ -98,7 +98,7 @@ namespace alviVia
 									W = (num = 1);
 									pendingAwaiter = awaiter2;
 									stateMachine = this;
-									a.AwaitUnsafeOnCompleted<TaskAwaiter, JBv.pRp>(ref awaiter2, ref stateMachine);
+									a.AwaitUnsafeOnCompleted<TaskAwaiter, AsyncOftpSession.pRp>(ref awaiter2, ref stateMachine);
 									return;
 								}
 							}

@@ -4,22 +4,22 @@ using System.Runtime.CompilerServices;
 
 namespace alviVia
 {
-    internal sealed partial class JBv : Ku
+    internal sealed partial class AsyncOftpSession : Ku
 	{
 		private sealed class pUZ : IAsyncStateMachine
 		{
 			public int M;
 			public AsyncTaskMethodBuilder O;
-			public JBv W;
+			public AsyncOftpSession W;
 			private int length;
 			private byte[] payload;
-			private JSx message;
+			private AsyncSmimeEngine message;
 			private JBr response;
 			private object caught;
 			private int failed;
-			private JSx firstTarget;
+			private AsyncSmimeEngine firstTarget;
 			private No firstItem;
-			private JSx secondTarget;
+			private AsyncSmimeEngine secondTarget;
 			private No secondItem;
 			private Exception error;
 			private string errorMessage;
@@ -40,7 +40,7 @@ namespace alviVia
 						// byte 7; with length 10 it spans bytes 7 through 16.
 						length = JBr.be(W.imx[5], W.imx[6]);
 						payload = JqY.S(W.imx, 7, length);
-						message = new JSx(new JMB(W), new object());
+						message = new AsyncSmimeEngine(new JMB(W), new object());
 						failed = 0;
 					}
 					// States 4 and 5 resume inside the reply branches, so the processing steps are

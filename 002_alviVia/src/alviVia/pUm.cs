@@ -2,7 +2,7 @@ using System.Runtime.CompilerServices;
 
 namespace alviVia
 {
-    internal sealed partial class JBv : Ku
+    internal sealed partial class AsyncOftpSession : Ku
 	{
 		private sealed partial class pUm : IAsyncStateMachine
 		{

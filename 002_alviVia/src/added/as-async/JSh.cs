@@ -7,7 +7,7 @@ namespace alviVia
     /// </summary>
     internal sealed class JSh
     {
-        public JSh(JSx owner)
+        public JSh(AsyncSmimeEngine owner)
         {
         }
 

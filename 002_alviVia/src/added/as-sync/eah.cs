@@ -7,7 +7,7 @@ namespace alviVia
     /// </summary>
     internal sealed class eah
     {
-        public eah(eax owner)
+        public eah(SyncSmimeEngine owner)
         {
         }
 

@@ -96,7 +96,7 @@ namespace alviVia {
 			return type;
 		}
 
-		public virtual void ch(MK manager) {
+		public virtual void ch(AsyncCertManagerEngine manager) {
 			foreach (No certificate in certificates) manager.FireCertList(certificate.YU(), certificate.YE(), certificate.YQ(), certificate.oc(), certificate.Yb());
 		}
 

@@ -12,7 +12,7 @@ namespace alviVia {
 	/// cev is the state of its TLS (0 none yet, 2 started by the connection); DC starts TLS and
 	/// raises the connected event again. Used for FTP data connections (hB).
 	/// </summary>
-	internal class CY : Mf {
+	internal class CY : AsyncTcpConnection {
 		/// <summary>The TLS state of the connection: 0 not started, 2 started by the connection (DC).</summary>
 		protected internal int cev;
 		private TcpListener listener;

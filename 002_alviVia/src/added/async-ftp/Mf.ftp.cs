@@ -10,7 +10,7 @@ namespace alviVia {
 	/// TLS options a data connection takes over from its control connection (kept as set), and a
 	/// socket a listener accepted (Dv), opened like a connected one.
 	/// </summary>
-	internal partial class Mf {
+	internal partial class AsyncTcpConnection {
 		private bool adopted;
 		private string tlsHost = "";
 		private object session;

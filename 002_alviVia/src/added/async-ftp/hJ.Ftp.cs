@@ -15,7 +15,7 @@ namespace alviVia {
 	/// its connected event until the command was accepted (Y.P()); Eq waits for it to end and reads
 	/// the transfer's last reply.
 	/// </summary>
-	internal sealed partial class hJ : Sz {
+	internal sealed partial class AsyncFtpSession : Sz {
 		/// <summary>Data connections in the clear (no PROT P) even when the control connection runs TLS.</summary>
 		private bool dla;
 		/// <summary>AUTH SSL rather than AUTH TLS.</summary>

@@ -10,7 +10,7 @@ namespace alviVia {
 	/// client certificate (bA / As: SSLCert), the certificate the server showed on the last connection (Ab), the socket buffer
 	/// size (Hr) and DoEvents (m).
 	/// </summary>
-	internal partial class Mf {
+	internal partial class AsyncTcpConnection {
 		private hP firewall;
 		private No clientCert;
 		private No acceptedCert;

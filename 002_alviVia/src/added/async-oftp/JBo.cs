@@ -11,7 +11,7 @@ namespace alviVia {
 	/// closing the connection). The pieces jbo.cs and JBo.*.cs hold the settings, the actions (JK),
 	/// the reply wait (EB), the packet reader (N) and the command handlers.
 	/// </summary>
-	internal sealed partial class JBo {
+	internal sealed partial class AsyncOftpClientEngine {
 		// ---- the component's methods ----
 
 		/// <summary>Logs on: connects and exchanges the start session commands (Logon).</summary>
@@ -475,7 +475,7 @@ namespace alviVia {
 			if (EZ()) {
 				if (ijn == null) throw new Jqo(686, "No certificate was specified.");
 				Jad signed = new Jad(basePath + ".signed");
-				JSx signer = new JSx(new JMB(this), new object());
+				AsyncSmimeEngine signer = new AsyncSmimeEngine(new JMB(this), new object());
 				signer.UN(HashName(ikk));
 				signer.Uw(false);
 				await signer.U("IncludeHeaders=false");
@@ -506,7 +506,7 @@ namespace alviVia {
 			if (OW()) {
 				if (p == null && ijs == null) throw new Jqo(685, "No certificate was specified.");
 				Jad encrypted = new Jad(basePath + ".encrypted");
-				JSx encryptor = new JSx(new JMB(this), new object());
+				AsyncSmimeEngine encryptor = new AsyncSmimeEngine(new JMB(this), new object());
 				encryptor.Uw(false);
 				await encryptor.U("IncludeHeaders=false");
 				await encryptor.U("IncludeInternalHeaders=false");

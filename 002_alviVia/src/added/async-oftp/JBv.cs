@@ -13,8 +13,8 @@ namespace alviVia {
 	/// pRg/pRh/pRJ/pRp/pRV/pRX/pUZ/pUm hold as state machines. The other pieces hold the packet
 	/// reader (N, JBv.Receiving.cs), the dispatch (Up, JBv.CommandDispatch.cs), sending (lK, ld, Ur: JBv.Sending.cs) and the events (JBv.EventsAndTransfers.cs).
 	/// </summary>
-	internal sealed partial class JBv : Ku {
-		private JMt imw;
+	internal sealed partial class AsyncOftpSession : Ku {
+		private AsyncOftpServerEngine imw;
 		private byte[] imx = JY.bil;
 		private byte[] R = new byte[4];
 		private byte[] G = JY.bil;
@@ -105,7 +105,7 @@ namespace alviVia {
 		private string ipt;
 		private int action;
 
-		internal JBv(JMt parent, Socket socket, object userState, string connectionId) : base(parent, socket, userState, connectionId) {
+		internal AsyncOftpSession(AsyncOftpServerEngine parent, Socket socket, object userState, string connectionId) : base(parent, socket, userState, connectionId) {
 			imw = parent;
 			v[0] = "";
 			JH(4);
@@ -624,7 +624,7 @@ namespace alviVia {
 		private sealed partial class pUm {
 			public int k;
 			public AsyncTaskMethodBuilder e;
-			public JBv R;
+			public AsyncOftpSession R;
 			private TaskAwaiter irf;
 		}
 	}

@@ -221,7 +221,7 @@ namespace alviVia {
 					fileHash = new byte[0];
 					signature = new byte[0];
 				} else {
-					JSx signer = new JSx(null, owner);
+					AsyncSmimeEngine signer = new AsyncSmimeEngine(null, owner);
 					signer.Uw(false);
 					signer.U("IncludeHeaders=false").GetAwaiter().GetResult();
 					signer.U("IncludeInternalHeaders=false").GetAwaiter().GetResult();

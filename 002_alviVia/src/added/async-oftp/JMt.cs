@@ -6,7 +6,7 @@ namespace alviVia {
 	/// component, and the sessions (JBv) that report their events to the component through it
 	/// (each event carries the session's connection id, the TLS events too).
 	/// </summary>
-	internal sealed partial class JMt {
+	internal sealed partial class AsyncOftpServerEngine {
 		// ---- the component's properties and methods ----
 
 		public new string a() { return GetServerPassword(); }

@@ -12,7 +12,7 @@ namespace alviVia {
 	/// handlers and the clients call (send with the window, window adjust, close, open from the
 	/// other end) and the session's service request and disconnect.
 	/// </summary>
-	internal abstract partial class JCd {
+	internal abstract partial class AsyncSshTransport {
 		private sealed class Waiter {
 			public readonly byte[] Types;
 			public readonly TaskCompletionSource<Kf> Reply = new TaskCompletionSource<Kf>();

@@ -21,7 +21,7 @@ namespace alviVia {
 		/// <summary>Whether the channel reads its own data (Nb) rather than handing it to the session.</summary>
 		protected internal bool mlf;
 
-		private JCd session;
+		private AsyncSshTransport session;
 		private readonly string type;
 		private readonly string name;
 		private int localId;
@@ -44,14 +44,14 @@ namespace alviVia {
 		private readonly MemoryStream waiting = new MemoryStream();
 		private readonly Jqz incoming = new Jqz();
 
-		public JCt(JCd session, string channelType, string channelName) {
+		public JCt(AsyncSshTransport session, string channelType, string channelName) {
 			this.session = session;
 			type = channelType ?? "";
 			name = channelName ?? "";
 		}
 
 		/// <summary>Binds the channel to a session (null: unbound).</summary>
-		public void UK(JCd value) {
+		public void UK(AsyncSshTransport value) {
 			session = value;
 		}
 
@@ -291,7 +291,7 @@ namespace alviVia {
 		}
 
 		/// <summary>The session the channel belongs to.</summary>
-		public JCd PS() {
+		public AsyncSshTransport PS() {
 			return session;
 		}
 

@@ -12,7 +12,7 @@ namespace alviVia {
 	/// (gP), reading a link (wQ), making one (wn), the file system's space (wV, statvfs@openssh.com)
 	/// and a link's own attributes (wI).
 	/// </summary>
-	internal sealed partial class JSo {
+	internal sealed partial class AsyncSftpSession {
 		/// <summary>Runs an action (FJ).</summary>
 		public Task Y(int action) {
 			return FJ(action);
@@ -186,13 +186,13 @@ namespace alviVia {
 					Kf read = JCB.w((byte)12);
 					read.Ud(handle);
 					Kf names = await t(read, 104, 1, "Read remote directory");
-					if (JCd.bF(names) == 101) break;
+					if (AsyncSshTransport.bF(names) == 101) break;
 					int count = names.YD();
 					for (int i = 0; i < count; i++) {
 						string name = names.UQ(((JY)this).j());
 						string line = lgd < 4 ? names.UQ(((JY)this).j()) : "";
 						JCe attributes = new JCe(names, lgd);
-						if (mask.Length > 0 && !JCd.Y(name, mask)) continue;
+						if (mask.Length > 0 && !AsyncSshTransport.Y(name, mask)) continue;
 						oh(new Kv(line.Length > 0 ? line : name, name, attributes.IsDirectory(), attributes.IsSymlink(), attributes.d, YZ(attributes.s)));
 					}
 				}

@@ -5,7 +5,7 @@ namespace alviVia {
 	/// Mf members the SSH engines (JCd, eB) override: v() lets go of the owner the engine reports
 	/// to, r(bool) opens or closes the connection (engines with a session handshake override it).
 	/// </summary>
-	internal partial class Mf {
+	internal partial class AsyncTcpConnection {
 		/// <summary>Forgets the owner (the component) the engine reports to.</summary>
 		public virtual void v() {
 			owner = null;

@@ -3,8 +3,8 @@ using System.Threading.Tasks;
 
 namespace alviVia {
 	/// <summary>Ma is a TLS session over a stream (client or server side); TlsEngine is its base and hands each handshake message to Ma's dispatch.</summary>
-	internal sealed partial class Ma : TlsEngine {
-		public Ma(Stream stream, bool client) : base(stream, client) {
+	internal sealed partial class AsyncTlsSession : TlsEngine {
+		public AsyncTlsSession(Stream stream, bool client) : base(stream, client) {
 		}
 
 		protected override Task Handshake(Kf message) {

@@ -9,11 +9,11 @@ namespace alviVia {
 	/// own TLS session (Ma) on the plain connection in place of SslStream, with the same check of
 	/// the server's certificate (SSLServerAuthentication) and its log lines as SSLStatus.
 	/// </summary>
-	internal partial class Mf {
-		private Ma ownTls;
+	internal partial class AsyncTcpConnection {
+		private AsyncTlsSession ownTls;
 
 		private async Task OwnTls(Stream plain) {
-			Ma session = new Ma(plain, true);
+			AsyncTlsSession session = new AsyncTlsSession(plain, true);
 			session.WN(tlsHost.Length > 0 ? tlsHost : remoteHost);
 			session.WW(clientCert);
 			Events events = new Events(this);
@@ -31,9 +31,9 @@ namespace alviVia {
 		}
 
 		private sealed class Events : qK, oz {
-			private readonly Mf owner;
+			private readonly AsyncTcpConnection owner;
 
-			public Events(Mf owner) {
+			public Events(AsyncTcpConnection owner) {
 				this.owner = owner;
 			}
 
@@ -51,10 +51,10 @@ namespace alviVia {
 
 		/// <summary>The established session as the connection's stream (a TLS failure reads as a broken connection).</summary>
 		private sealed class Secured : Stream {
-			private readonly Ma session;
+			private readonly AsyncTlsSession session;
 			private readonly Stream plain;
 
-			public Secured(Ma session, Stream plain) {
+			public Secured(AsyncTlsSession session, Stream plain) {
 				this.session = session;
 				this.plain = plain;
 			}

@@ -249,18 +249,18 @@ namespace alviVia
 		}
 
 		/// <summary>Rewrites the archive file without the flagged entries.</summary>
-		public Task R(bool[] remove, Jfe owner)
+		public Task R(bool[] remove, AsyncZipEngine owner)
 		{
 			return Rewrite(remove, null, null, owner);
 		}
 
 		/// <summary>Rewrites the archive file with the flagged entries made anew from their files.</summary>
-		public Task F(bool[] update, Joi files, Jfe owner)
+		public Task F(bool[] update, Joi files, AsyncZipEngine owner)
 		{
 			return Rewrite(null, update, files, owner);
 		}
 
-		private async Task Rewrite(bool[] remove, bool[] update, Joi files, Jfe owner)
+		private async Task Rewrite(bool[] remove, bool[] update, Joi files, AsyncZipEngine owner)
 		{
 			if (path == null) throw new Jqo(122, "Only archive files can be rewritten.");
 			Stream stream = Source();

@@ -8,12 +8,12 @@ namespace alviVia
 	/// null). Nothing can be patched afterwards, so every entry's CRC and sizes follow its data in a
 	/// data descriptor.
 	/// </summary>
-	internal sealed class Jqi : Jqd, JqK
+	internal sealed class Jqi : IAsyncZipArchiveWriter, JqK
 	{
 		private readonly JaJ stream;
 		private readonly JfC target;
 		private readonly JfM compressor;
-		private readonly Jqt zip;
+		private readonly AsyncZipWriter zip;
 		private bool close = true;
 
 		public Jqi(JaJ stream, JfM compressor, string encoding, JfC target)
@@ -21,7 +21,7 @@ namespace alviVia
 			this.stream = stream;
 			this.target = target;
 			this.compressor = compressor;
-			zip = new Jqt(this, compressor, encoding ?? "");
+			zip = new AsyncZipWriter(this, compressor, encoding ?? "");
 		}
 
 		public void Nh(int value) { compressor.w(value); }

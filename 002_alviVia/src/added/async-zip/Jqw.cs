@@ -8,7 +8,7 @@ namespace alviVia
 	/// goes after them. Each new entry marks where it starts, so k (on cancel) cuts the entry being
 	/// written off and finishes the archive without it.
 	/// </summary>
-	internal sealed class Jqw : JqJ, Jqd
+	internal sealed class Jqw : JqJ, IAsyncZipArchiveWriter
 	{
 		private readonly string file;
 		private readonly JfM compressor;

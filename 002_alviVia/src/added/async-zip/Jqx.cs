@@ -6,10 +6,10 @@ namespace alviVia
 	/// Writes a zip archive to a file (a Jag) through the zip writer Jqt: headers are patched in place
 	/// once an entry's data is written, and finishing cuts the file after the central directory.
 	/// </summary>
-	internal sealed class Jqx : Jqd
+	internal sealed class Jqx : IAsyncZipArchiveWriter
 	{
 		internal readonly JqL output;
-		internal readonly Jqt zip;
+		internal readonly AsyncZipWriter zip;
 		private readonly Jag file;
 		private readonly JfM compressor;
 
@@ -18,7 +18,7 @@ namespace alviVia
 			this.file = file;
 			this.compressor = compressor;
 			output = new JqL(file);
-			zip = new Jqt(output, compressor, encoding ?? "");
+			zip = new AsyncZipWriter(output, compressor, encoding ?? "");
 		}
 
 		public void Nh(int value) { compressor.w(value); }

@@ -6,7 +6,7 @@ namespace alviVia {
 	/// Base of a connection that a server engine (Sr) accepted: its connection id (V) and its
 	/// server, which hears when the connection closes and drops it from its connections.
 	/// </summary>
-	internal class Ku : Mf {
+	internal class Ku : AsyncTcpConnection {
 		private readonly string connectionId;
 		private readonly Sr server;
 

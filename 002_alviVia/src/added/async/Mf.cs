@@ -23,7 +23,7 @@ namespace alviVia {
 	/// the server session hears them with the client certificate check and the TLS request). A connection accepted by a server engine (Sr) starts reading when the
 	/// server has registered it.
 	/// </summary>
-	internal partial class Mf : Md {
+	internal partial class AsyncTcpConnection : Md {
 		private object owner;
 		private Socket socket;
 		private Stream stream;
@@ -53,7 +53,7 @@ namespace alviVia {
 		private readonly SemaphoreSlim delivering = new SemaphoreSlim(1, 1);
 
 		/// <summary>A connection over socket (one a server accepted); owner is the engine it belongs to.</summary>
-		public Mf(object owner, Socket socket, object context) : base(context) {
+		public AsyncTcpConnection(object owner, Socket socket, object context) : base(context) {
 			this.owner = owner;
 			this.socket = socket;
 			if (socket != null && socket.Connected) {
@@ -63,7 +63,7 @@ namespace alviVia {
 		}
 
 		/// <summary>A client connection of the engine owner, not yet connected (d opens it).</summary>
-		public Mf(object owner, object context) : this(owner, null, context) {
+		public AsyncTcpConnection(object owner, object context) : this(owner, null, context) {
 		}
 
 		/// <summary>Sets the owner (the component) the engine reports to; engines keep it under their own type.</summary>

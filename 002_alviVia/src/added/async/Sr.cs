@@ -52,10 +52,10 @@ namespace alviVia {
 		}
 
 		/// <summary>The connection with this id, or null.</summary>
-		public Mf gk(object connectionId) {
+		public AsyncTcpConnection gk(object connectionId) {
 			lock (emz) {
 				object connection;
-				return connectionId != null && emz.TryGetValue(connectionId, out connection) ? (Mf)connection : null;
+				return connectionId != null && emz.TryGetValue(connectionId, out connection) ? (AsyncTcpConnection)connection : null;
 			}
 		}
 
@@ -202,7 +202,7 @@ namespace alviVia {
 			}
 			if (keepAlive) socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.KeepAlive, true);
 			string id;
-			Mf connection;
+			AsyncTcpConnection connection;
 			lock (emz) {
 				id = (++lastId).ToString();
 				connection = cy(socket, id);
@@ -244,8 +244,8 @@ namespace alviVia {
 			return Task.FromResult(0);
 		}
 
-		private Mf Find(string connectionId) {
-			Mf connection = gk(connectionId);
+		private AsyncTcpConnection Find(string connectionId) {
+			AsyncTcpConnection connection = gk(connectionId);
 			if (connection == null) throw new Jqo(126, "Invalid connection Id.");
 			return connection;
 		}
@@ -255,7 +255,7 @@ namespace alviVia {
 			await q().ConfigureAwait(false);
 			List<object> open;
 			lock (emz) open = new List<object>(emz.Values);
-			foreach (Mf connection in open) connection.Close();
+			foreach (AsyncTcpConnection connection in open) connection.Close();
 		}
 
 		/// <summary>Processes pending events once (DoEvents): one step of the pump (cT).</summary>
@@ -270,7 +270,7 @@ namespace alviVia {
 		}
 
 		/// <summary>Makes the connection object for an accepted socket; engines override it to make their own.</summary>
-		protected internal virtual Mf cy(Socket socket, string connectionId) {
+		protected internal virtual AsyncTcpConnection cy(Socket socket, string connectionId) {
 			return new Ku(this, socket, biz, connectionId);
 		}
 

@@ -16,7 +16,7 @@ namespace alviVia {
 	/// protocol events that the engines override: PITrail, StartTransfer, Transfer (x) and
 	/// EndTransfer.
 	/// </summary>
-	internal partial class Sz : Mf {
+	internal partial class Sz : AsyncTcpConnection {
 		/// <summary>The port of the protocol, used when no remote port was set.</summary>
 		protected internal int p;
 		/// <summary>The local file of a transfer ("" for none).</summary>

@@ -8,7 +8,7 @@ namespace alviVia {
 	/// name the server picks (STOU), renaming (RNFR/RNTO), making and removing directories (MKD,
 	/// RMD), changing the transfer mode and checking that a file exists.
 	/// </summary>
-	internal sealed partial class ett {
+	internal sealed partial class SyncFtpSession {
 		private string account = "";
 		private bool overwrite;
 		private string startByte = "0";

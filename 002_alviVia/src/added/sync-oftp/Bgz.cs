@@ -1,5 +1,5 @@
 namespace alviVia {
-	internal sealed partial class Bgz {
+	internal sealed partial class SyncOftpClientEngine {
 		/// <summary>Whether the SSID password is masked ('*') in the protocol trail and the log.</summary>
 		public bool Ej() {
 			return true;

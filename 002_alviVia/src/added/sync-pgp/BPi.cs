@@ -16,7 +16,7 @@ namespace alviVia
     /// recipient key of a session key (IA), the signer of a signature (QA), a signature's status
     /// (IW: 0 good, 1 bad, 2 no key) and log lines (rh).
     /// </summary>
-    internal sealed class BPi : ewY
+    internal sealed class SyncOpenPgpEngine : ewY
     {
         private readonly BPN owner;
         private readonly Bha signers = new Bha();
@@ -35,7 +35,7 @@ namespace alviVia
         private string hash = "";
         private int logLevel;
 
-        public BPi(object owner, object context) : base(context)
+        public SyncOpenPgpEngine(object owner, object context) : base(context)
         {
             this.owner = owner as BPN;
             nM();

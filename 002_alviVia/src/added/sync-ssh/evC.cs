@@ -10,11 +10,11 @@ namespace alviVia {
 	/// operation was interrupted (OZ), Ub whether a caller's stream is closed after its transfer,
 	/// af whether the server is OpenSSH-compatible.
 	/// </summary>
-	internal class evC : eve {
+	internal class SyncSshSession : SyncSshTransport {
 		private int counter;
 		private bool interrupted;
 
-		public evC(object owner, object context) : base(owner, context) {
+		public SyncSshSession(object owner, object context) : base(owner, context) {
 		}
 
 		/// <summary>A new operation id.</summary>

@@ -9,9 +9,9 @@ namespace alviVia {
 	/// </summary>
 	internal class evM {
 		/// <summary>The session the channel is bound to (session channels).</summary>
-		protected internal evC e;
+		protected internal SyncSshSession e;
 
-		private eve connection;
+		private SyncSshTransport connection;
 		private readonly string type;
 		private readonly string name;
 		private bool closed;
@@ -24,19 +24,19 @@ namespace alviVia {
 		internal int LocalWindow;
 		internal const int MaxWindow = 1048576, MaxPacket = 32768;
 
-		public evM(eve connection, string channelType, string channelName) {
+		public evM(SyncSshTransport connection, string channelType, string channelName) {
 			this.connection = connection;
 			type = channelType ?? "session";
 			name = channelName ?? "";
 		}
 
 		/// <summary>Binds the channel to a connection (null: unbound).</summary>
-		public void tH(eve value) {
+		public void tH(SyncSshTransport value) {
 			connection = value;
 		}
 
 		/// <summary>The connection the channel belongs to.</summary>
-		public eve YY() {
+		public SyncSshTransport YY() {
 			return connection;
 		}
 

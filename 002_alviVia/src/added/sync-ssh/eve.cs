@@ -18,7 +18,7 @@ namespace alviVia {
 	/// asked for a service (ChannelRequest), fed within the other end's window (SendData) and
 	/// closed (CloseChannel).
 	/// </summary>
-	internal class eve : exd {
+	internal class SyncSshTransport : exd {
 		private const string LocalVersion = "SSH-2.0-alviVia_1.0";
 		private static readonly string[] KexAlgorithms = { "curve25519-sha256", "curve25519-sha256@libssh.org", "ecdh-sha2-nistp256", "ecdh-sha2-nistp384", "ecdh-sha2-nistp521" };
 		private static readonly string[] HostKeyAlgorithms = { "ssh-ed25519", "rsa-sha2-512", "rsa-sha2-256", "ssh-rsa" };
@@ -57,7 +57,7 @@ namespace alviVia {
 		private readonly Dictionary<int, evM> byId = new Dictionary<int, evM>();
 		private int nextId;
 
-		public eve(object owner, object context) : base(owner, context) {
+		public SyncSshTransport(object owner, object context) : base(owner, context) {
 		}
 
 		/// <summary>The user name and password of the login.</summary>

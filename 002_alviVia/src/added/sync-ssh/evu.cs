@@ -37,11 +37,11 @@ namespace alviVia {
 			set { pending = value; }
 		}
 
-		public virtual void GG(evC session) {
+		public virtual void GG(SyncSshSession session) {
 			base.Open(session);
 		}
 
-		public override void Open(evC session) {
+		public override void Open(SyncSshSession session) {
 			GG(session);
 		}
 

@@ -14,7 +14,7 @@ namespace alviVia
     /// replies are reported to the owner (eiq) as PITrail, transfers as Start/Transfer/EndTransfer,
     /// listings as DirList.
     /// </summary>
-    internal sealed partial class ett : exd
+    internal sealed partial class SyncFtpSession : exd
     {
         /// <summary>The last text received on the data connection.</summary>
         internal byte[] vin = ewY.h;
@@ -42,7 +42,7 @@ namespace alviVia
         private bool replyMultiline;
         private bool replyComplete;
 
-        public ett(object ownerEngine, object context) : base(ownerEngine, context)
+        public SyncFtpSession(object ownerEngine, object context) : base(ownerEngine, context)
         {
             owner = ownerEngine as eiq;
             Ur(21);

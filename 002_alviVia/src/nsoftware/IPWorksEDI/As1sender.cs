@@ -8,7 +8,7 @@ namespace nsoftware.IPWorksEDI {
 	[LicenseProviderAttribute(typeof(As1senderExtraValues))]
 	[DefaultEvent("OnTransfer")]
   public class As1sender : Component, alviVia.BLL, alviVia.eNw {
-		private alviVia.BMz obj;
+		private alviVia.SyncAs1SenderEngine obj;
     private readonly object syncObj;
     private static readonly object licenseManagerLock = new object();
 
@@ -42,7 +42,7 @@ namespace nsoftware.IPWorksEDI {
         syncObj = new object();
 				// The backing object shares syncObj with this wrapper, so InvokeEvent and the
 				// backing object lock the same monitor.
-				obj = new alviVia.BMz(this, syncObj);
+				obj = new alviVia.SyncAs1SenderEngine(this, syncObj);
         ((alviVia.ewY)obj).u("IPWorksEDI");
         ((alviVia.ewY)obj).E("8797");
         // Defaults seeded here must match the DefaultValue attributes on the matching properties,
@@ -50,7 +50,7 @@ namespace nsoftware.IPWorksEDI {
         obj.w(0);
         obj.L("3DES");
         obj.OU("");
-        ((alviVia.Bww)obj).j("");
+        ((alviVia.SyncAs2SenderEngine)obj).j("");
         obj.j("");
         obj.Uw("signed-receipt-protocol=optional, pkcs7-signature; signed-receipt-micalg=optional, sha-256");
         obj.UM("");
@@ -564,7 +564,7 @@ namespace nsoftware.IPWorksEDI {
 		public string EncryptionAlgorithm {
       get {
         try {
-          return ((alviVia.Bww)obj).q();
+          return ((alviVia.SyncAs2SenderEngine)obj).q();
         } catch (ewr e) {
           throw new IPWorksEDIAs1senderException(e);
         }
@@ -664,7 +664,7 @@ namespace nsoftware.IPWorksEDI {
       }
       set {
         try {
-          ((alviVia.Bww)obj).j(value);
+          ((alviVia.SyncAs2SenderEngine)obj).j(value);
         } catch (ewr e) {
           throw new IPWorksEDIAs1senderException(e);
         }
@@ -679,7 +679,7 @@ namespace nsoftware.IPWorksEDI {
     public string LogFile {
       get {
         try {
-          return ((alviVia.Bww)obj).E();
+          return ((alviVia.SyncAs2SenderEngine)obj).E();
         } catch (ewr e) {
           throw new IPWorksEDIAs1senderException(e);
         }

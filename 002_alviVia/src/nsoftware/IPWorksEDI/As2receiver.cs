@@ -13,7 +13,7 @@ namespace nsoftware.IPWorksEDI{
 	public class As2receiver : System.ComponentModel.Component
 , BLN, eNw
 {
-	BwJ obj = null;
+	SyncAs2ReceiverEngine obj = null;
 	object syncObj = null;
 private bool rtk_pass = false;
 string rtk = null;
@@ -52,7 +52,7 @@ string rtk = null;
 			try {
 				syncObj = new object();
 				// syncObj is shared with BwJ. InvokeEvent waits on this same object.
-				obj = new BwJ(this, syncObj);
+				obj = new SyncAs2ReceiverEngine(this, syncObj);
 				obj.u("IPWorksEDI");
 				obj.E("8797");
         obj.cE("");

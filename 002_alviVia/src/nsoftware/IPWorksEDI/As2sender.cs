@@ -7,7 +7,7 @@ namespace nsoftware.IPWorksEDI {
 	[LicenseProvider(typeof(As2senderExtraValues))]
 	public class As2sender : System.ComponentModel.Component, alviVia.BLK, alviVia.eNw
 	{
-		private alviVia.Bww obj;
+		private alviVia.SyncAs2SenderEngine obj;
 		private object syncObj;
 		private static readonly object licenseManagerLock = new object();
 		private static object httpCtx = null;
@@ -50,7 +50,7 @@ namespace nsoftware.IPWorksEDI {
 			if (container != null) container.Add(this);
 			try {
 				syncObj = new object();
-				obj = new alviVia.Bww(this, syncObj);
+				obj = new alviVia.SyncAs2SenderEngine(this, syncObj);
 				((alviVia.ewY)obj).u("IPWorksEDI");
 					((alviVia.ewY)obj).E("8797");
 				

@@ -424,7 +424,7 @@ namespace nsoftware.IPWorksEDI
 
 		#region Private variables ...
 
-		private alviVia.Bwd obj;
+		private alviVia.SyncAs3ReceiverEngine obj;
 
 		#endregion
 
@@ -456,7 +456,7 @@ namespace nsoftware.IPWorksEDI
 				// The same lock object is shared with the inner object and with InvokeEvent, so
 				// both serialise on one monitor.
 				syncObj = new object();
-				obj = new Bwd(this, syncObj);
+				obj = new SyncAs3ReceiverEngine(this, syncObj);
 				// These calls set the initial state in the order given. Several of them match the
 				// DefaultValue attributes on the properties: passive on, SSL start mode 3, timeout
 				// 60, and empty strings and an empty request. If these attributes and the calls
@@ -1281,7 +1281,7 @@ namespace nsoftware.IPWorksEDI
 				{
 					// The getter reads through the BwJ view of the inner object, while the setter
 					// goes through a j overload. Both refer to the same stored certificate.
-					etP ret = ((alviVia.BwJ)obj).B();
+					etP ret = ((alviVia.SyncAs2ReceiverEngine)obj).B();
 					// Null from the inner object becomes null here, and ShouldSerializeCertificate
 					// then skips it.
 					return ret != null ? new Certificate(ret) : null;

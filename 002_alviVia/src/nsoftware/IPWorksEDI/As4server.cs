@@ -85,7 +85,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
     // together, or the designer will serialize values it thinks are non-default.
     try  {
       syncObj = new object();
-      obj = new Bwi(this, syncObj);
+      obj = new AS4ServerI(this, syncObj);
 
       ((ewY)obj).u("IPWorksEDI");
       ((ewY)obj).E("8797");
@@ -1470,7 +1470,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
   /// </summary>
   private static readonly object licenseManagerLock = new object();
   private License lob; // LicenseManager property object.
-  private alviVia.Bwi obj; // shared core object
+  private alviVia.AS4ServerI obj; // shared core object
   private object syncObj; // object to sync on
   private string rtk; // runtime license key
   private SynchronizationContext invoker;

@@ -6,7 +6,7 @@ namespace nsoftware.IPWorksEDI{
 	[DefaultEvent("OnTransfer")]
 	[LicenseProvider(typeof(FtpExtraValues))]
 	public class Ftp:System.ComponentModel.Component, alviVia.eiq, alviVia.eoi {
-		private alviVia.ett obj;
+		private alviVia.SyncFtpSession obj;
 		private object syncObj;
 		private string rtk;
 		private License license;
@@ -115,7 +115,7 @@ namespace nsoftware.IPWorksEDI{
 			// already had.
 			try {
 				syncObj = new object();
-				obj = new alviVia.ett(this, syncObj);
+				obj = new alviVia.SyncFtpSession(this, syncObj);
 				obj.u("IPWorksEDI");
 				obj.E("8797");
 				obj.Bt("");

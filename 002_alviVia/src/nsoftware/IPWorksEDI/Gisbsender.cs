@@ -42,7 +42,7 @@ namespace nsoftware.IPWorksEDI {
 		/// Every public member delegates to this inner object, and the wrapper's own state is
 		/// limited to the license fields and the event invoker.
 		/// </summary>
-		alviVia.BgS obj;
+		alviVia.SyncGisbSenderEngine obj;
 		/// <summary>
 		/// Shared with the inner object at construction and locked by InvokeEvent, so a marshalled
 		/// event blocks other work that takes the same lock until the handler finishes.
@@ -83,7 +83,7 @@ namespace nsoftware.IPWorksEDI {
 			// values.
 			try {
 				syncObj = new object();
-				obj = new  alviVia.BgS(this, syncObj);
+				obj = new  alviVia.SyncGisbSenderEngine(this, syncObj);
 
 				((alviVia.ewY)obj).u("IPWorksEDI");
 				((alviVia.ewY)obj).E("8797");

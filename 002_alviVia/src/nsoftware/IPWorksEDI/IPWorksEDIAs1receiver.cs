@@ -30,7 +30,7 @@ using System.Threading;
   private static object GetHttpContextBase() {
     return null;
   }
-  private alviVia.BMr obj;
+  private alviVia.SyncAs1ReceiverEngine obj;
   private object syncObj;
   private string rtk;
   private static readonly object licenseManagerLock = new object();
@@ -54,7 +54,7 @@ using System.Threading;
       // syncObj is created before obj because obj receives it, and InvokeEvent later locks on the
       // same object.
       syncObj = new Object();
-      obj = new alviVia.BMr(this, syncObj);
+      obj = new alviVia.SyncAs1ReceiverEngine(this, syncObj);
       // Initial property values are pushed into obj in this order. Any ewr thrown during setup is
       // swallowed, so construction still proceeds to the license check.
       obj.u("IPWorksEDI");
@@ -575,7 +575,7 @@ using System.Threading;
   public Certificate Certificate {
     get {
       try {
-        alviVia.etP impl = ((alviVia.BwJ)obj).B();
+        alviVia.etP impl = ((alviVia.SyncAs2ReceiverEngine)obj).B();
         // A null value from obj maps to a null Certificate rather than an empty wrapper.
         return impl != null ? new Certificate(impl) : null;
       }

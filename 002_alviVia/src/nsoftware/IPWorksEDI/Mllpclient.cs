@@ -14,7 +14,7 @@ namespace nsoftware.IPWorksEDI {
 	[LicenseProvider(typeof(MllpclientExtraValues))]
 	public class Mllpclient : System.ComponentModel.Component, alviVia.BiL {
 
-		private alviVia.Bga obj;
+		private alviVia.SyncMllpClientEngine obj;
 
 		private object syncObj;
 		private string rtk;
@@ -150,7 +150,7 @@ namespace nsoftware.IPWorksEDI {
 				// syncObj is shared with the engine and is also the monitor used by InvokeEvent.
 				// It must exist before the engine is constructed.
 				syncObj = new object();
-				obj = new alviVia.Bga(this, syncObj);
+				obj = new alviVia.SyncMllpClientEngine(this, syncObj);
 				obj.u("IPWorksEDI");
 				obj.E("8797");
 				obj.Ov(false);

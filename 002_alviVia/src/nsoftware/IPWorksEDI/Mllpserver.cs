@@ -44,7 +44,7 @@ namespace nsoftware.IPWorksEDI {
 		#region Private
 		private static readonly object licenseManagerLock = new object();
 		private static object httpCtx = null;
-		private Bgr obj;
+		private SyncMllpServerEngine obj;
 		private object syncObj;
 		private string rtk;
 		private System.ComponentModel.License lob;
@@ -76,7 +76,7 @@ namespace nsoftware.IPWorksEDI {
 			try
 			{
 				syncObj = new object();
-				obj = new Bgr(this, syncObj);
+				obj = new SyncMllpServerEngine(this, syncObj);
 				obj.u("IPWorksEDI");
 				obj.E("8797");
 			

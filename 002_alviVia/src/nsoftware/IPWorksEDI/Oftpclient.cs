@@ -13,7 +13,7 @@ namespace nsoftware.IPWorksEDI {
 	[LicenseProvider(typeof(OftpclientExtraValues))]
 	public class Oftpclient : Component, alviVia.BiK, alviVia.eNw {
 
-		private alviVia.Bgz obj;
+		private alviVia.SyncOftpClientEngine obj;
 		private object syncObj;
 		private System.ComponentModel.License lob;
 
@@ -57,7 +57,7 @@ namespace nsoftware.IPWorksEDI {
 			if (container != null) container.Add(this);
 			try {
 				syncObj = new object();
-				obj = new alviVia.Bgz(this, syncObj);
+				obj = new alviVia.SyncOftpClientEngine(this, syncObj);
 				obj.u("IPWorksEDI");
 				obj.E("8797");
 				obj.a("");

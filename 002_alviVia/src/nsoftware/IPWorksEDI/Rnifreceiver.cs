@@ -19,7 +19,7 @@ namespace nsoftware.IPWorksEDI {
 public class Rnifreceiver : System.ComponentModel.Component, BiS {
   public delegate void OnErrorHandler(object sender,  RnifreceiverErrorEventArgs e);
 
-  private Bta obj;
+  private SyncRnifReceiverEngine obj;
   private object syncObj;
   private string rtk;
   private License lob;
@@ -76,7 +76,7 @@ public class Rnifreceiver : System.ComponentModel.Component, BiS {
     try {
       
       syncObj = new Object();
-      obj = new Bta(this, syncObj);
+      obj = new SyncRnifReceiverEngine(this, syncObj);
       ((ewY)obj).u("IPWorksEDI");
       ((ewY)obj).E("8797");
       

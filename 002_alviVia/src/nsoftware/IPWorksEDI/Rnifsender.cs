@@ -26,7 +26,7 @@ namespace nsoftware.IPWorksEDI {
 		private static readonly object licenseManagerLock = new object();
 		private static object httpCtx = null;
 
-		private alviVia.Btv obj;
+		private alviVia.SyncRnifSenderEngine obj;
 		private object syncObj;
 
 		private string rtk;
@@ -87,7 +87,7 @@ namespace nsoftware.IPWorksEDI {
 				// syncObj is shared with the inner object and used by InvokeEvent. It must exist
 				// before obj is constructed.
 				syncObj = new object();
-				obj = new alviVia.Btv(this, syncObj);
+				obj = new alviVia.SyncRnifSenderEngine(this, syncObj);
 				((alviVia.ewY) obj).u("IPWorksEDI");
                 ((alviVia.ewY) obj).E("8797");
 

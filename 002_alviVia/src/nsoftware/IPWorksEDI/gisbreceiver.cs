@@ -73,7 +73,7 @@ namespace nsoftware.IPWorksEDI {
         // syncObj must exist before obj is built, because obj receives it, and InvokeEvent locks
         // and waits on the same object.
         syncObj = new object();
-        obj = new Bgh(this, syncObj);
+        obj = new SyncGisbReceiverEngine(this, syncObj);
 
         ((ewY)obj).u("IPWorksEDI");
 
@@ -209,7 +209,7 @@ namespace nsoftware.IPWorksEDI {
       }
     }
 
-    private Bgh obj;
+    private SyncGisbReceiverEngine obj;
 
     private object syncObj;
 

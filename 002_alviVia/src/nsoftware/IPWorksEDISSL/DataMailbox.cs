@@ -275,7 +275,7 @@ internal sealed class DataMailbox {
       }
       else if (theCert != null) {
         byte[] preESSKEY = mSender;
-        JSx smime = new JSx(null, o);
+        AsyncSmimeEngine smime = new AsyncSmimeEngine(null, o);
         smime.Uw(false);
         Jor.o<string>(smime.U("IncludeHeaders=false"));
         Jor.o<string>(smime.U("IncludeInternalHeaders=false"));
@@ -342,7 +342,7 @@ internal sealed class DataMailbox {
       }
       else if(theCert != null) {
         byte[] preESSKEY = mSender;
-        JSx smime = new JSx(null, o);
+        AsyncSmimeEngine smime = new AsyncSmimeEngine(null, o);
         smime.Uw(false);
         Jor.o<string>(smime.U("IncludeHeaders=false"));
         Jor.o<string>(smime.U("IncludeInternalHeaders=false"));

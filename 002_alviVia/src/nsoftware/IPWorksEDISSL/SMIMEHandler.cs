@@ -4,15 +4,15 @@ using alviVia;
 
 namespace nsoftware.IPWorksEDISSL {
 internal sealed class SMIMEHandler : JSf {
-  private JBo mOwner = null;
-  private JBv mSecondaryOwner = null;
+  private AsyncOftpClientEngine mOwner = null;
+  private AsyncOftpSession mSecondaryOwner = null;
 
-  public SMIMEHandler(JBo owner) {
+  public SMIMEHandler(AsyncOftpClientEngine owner) {
     this.mOwner = owner;
     mSecondaryOwner = null;
   }
 
-  public SMIMEHandler(JBv owner) {
+  public SMIMEHandler(AsyncOftpSession owner) {
     this.mOwner = null;
     mSecondaryOwner = owner;
   }

@@ -16,7 +16,7 @@ namespace nsoftware.@async.IPWorksEDI{
     /// call.
     /// </summary>
     private static readonly object licenseManagerLock = new object();
-    private JJB obj;
+    private AsyncAs3SenderEngine obj;
     private object syncObj;
     private static object httpCtx = null;
     private string rtk;
@@ -84,7 +84,7 @@ namespace nsoftware.@async.IPWorksEDI{
         // syncObj must exist before JJB is built, because the same object is handed to JJB and is
         // later locked by InvokeEvent.
         syncObj = new object();
-        obj = new JJB(this, syncObj);
+        obj = new AsyncAs3SenderEngine(this, syncObj);
         // Seeds the engine with the values the DefaultValue attributes below advertise, such as
         // "1.0", "3DES", the MDNOptions string, Passive true, "sha-256" and Timeout 0x3c = 60. The
         // designer and the runtime only agree if these stay in step with those attributes.
@@ -579,7 +579,7 @@ namespace nsoftware.@async.IPWorksEDI{
     public As3senderCompressionFormats CompressionFormat {
       get {
         try {
-          return (As3senderCompressionFormats) ((JJJ)obj).n();
+          return (As3senderCompressionFormats) ((AsyncAs2SenderEngine)obj).n();
         } catch (Jqo e) { throw new IPWorksEDIAs3senderException(e); }
       }
       set {
@@ -600,7 +600,7 @@ namespace nsoftware.@async.IPWorksEDI{
     public EDIData EDIData {
       get {
         try {
-          Jex ret = ((JJJ)obj).k();
+          Jex ret = ((AsyncAs2SenderEngine)obj).k();
           return ret == null ? null : new EDIData(ret);
         } catch (Jqo e) { throw new IPWorksEDIAs3senderException(e); }
       }
@@ -623,7 +623,7 @@ namespace nsoftware.@async.IPWorksEDI{
     public string EncryptionAlgorithm {
       get {
         try {
-          return ((JJJ)obj).X();
+          return ((AsyncAs2SenderEngine)obj).X();
         } catch (Jqo e) { throw new IPWorksEDIAs3senderException(e); }
       }
       set {
@@ -689,7 +689,7 @@ namespace nsoftware.@async.IPWorksEDI{
     public string LogFile {
       get {
         try {
-          return ((JJJ)obj).M();
+          return ((AsyncAs2SenderEngine)obj).M();
         } catch (Jqo e) { throw new IPWorksEDIAs3senderException(e); }
       }
     }

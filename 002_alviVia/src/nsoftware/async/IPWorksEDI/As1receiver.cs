@@ -12,7 +12,7 @@ namespace nsoftware.async.IPWorksEDI {
 	[LicenseProvider(typeof(As1receiverExtraValues))]
 	public class As1receiver : Component, alviVia.Jdw, alviVia.ae {
 
-		private alviVia.JPq obj = null;
+		private alviVia.AsyncAs1ReceiverEngine obj = null;
 		private object syncObj;
 		private string rtk;
 		private License lob;
@@ -62,7 +62,7 @@ namespace nsoftware.async.IPWorksEDI {
 			// check.
 			try {
 				syncObj = new object();
-				obj = new alviVia.JPq(this, syncObj);
+				obj = new alviVia.AsyncAs1ReceiverEngine(this, syncObj);
 				obj.E("IPWorksEDI");
 				((alviVia.JY)obj).C("8797");
 				obj.Y("");
@@ -647,7 +647,7 @@ namespace nsoftware.async.IPWorksEDI {
 		public EDIData EDIData {
 			get {
 				try {
-					alviVia.Jex ret = ((alviVia.JPv)obj).n();
+					alviVia.Jex ret = ((alviVia.AsyncAs2ReceiverEngine)obj).n();
 					return (ret == null) ? null : new EDIData(ret);
 				} catch (Jqo e) { throw new IPWorksEDIAs1receiverException(e); }
 			}

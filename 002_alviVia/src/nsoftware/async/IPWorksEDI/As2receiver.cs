@@ -33,7 +33,7 @@ namespace nsoftware.async.IPWorksEDI {
     [LicenseProvider(typeof(As2receiverExtraValues))]
     [DefaultEvent("OnSSLStatus")]
     public class As2receiver : Component, alviVia.Jdt, alviVia.ae {
-        private alviVia.JPv obj;
+        private alviVia.AsyncAs2ReceiverEngine obj;
         private object syncObj;
         private string rtk;
         private License license;
@@ -117,7 +117,7 @@ namespace nsoftware.async.IPWorksEDI {
             // still completes.
             try {
                 syncObj = new object();
-                obj = new alviVia.JPv(this, syncObj);
+                obj = new alviVia.AsyncAs2ReceiverEngine(this, syncObj);
                 obj.E("IPWorksEDI");
                 obj.C("8797");
                 obj.xG("");

@@ -62,7 +62,7 @@ namespace nsoftware.async.IPWorksEDI {
 
     #region Member Fields
 
-    private JJJ obj;
+    private AsyncAs2SenderEngine obj;
     private Object syncObj;
     private License lob;
 
@@ -124,7 +124,7 @@ namespace nsoftware.async.IPWorksEDI {
 
       try {
         syncObj = new Object();
-        obj = new JJJ(this, syncObj);
+        obj = new AsyncAs2SenderEngine(this, syncObj);
         obj.E("IPWorksEDI");
         ((alviVia.JY)obj).C("8797");
         obj.B("");

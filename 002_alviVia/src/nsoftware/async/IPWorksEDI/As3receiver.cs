@@ -10,7 +10,7 @@ namespace nsoftware.async.IPWorksEDI {
     [DefaultEvent("OnTransfer")]
     [LicenseProvider(typeof(As3receiverExtraValues))]
     public class As3receiver : System.ComponentModel.Component, JdL, ae {
-        private JJe obj;
+        private AsyncAs3ReceiverEngine obj;
         private Object syncObj;
         private String rtk;
         private System.ComponentModel.License lob;
@@ -97,11 +97,11 @@ namespace nsoftware.async.IPWorksEDI {
 			// check.
 			try {
 				syncObj = new Object();
-				obj = new JJe(this, syncObj);
+				obj = new AsyncAs3ReceiverEngine(this, syncObj);
 				((JY)obj).E("IPWorksEDI");
 				obj.C("8797");
 				obj.S("1.0");
-				((JPv)obj).F("");
+				((AsyncAs2ReceiverEngine)obj).F("");
 				obj.n("");
 				obj.hc(true);
 				obj.ca("");
@@ -767,7 +767,7 @@ namespace nsoftware.async.IPWorksEDI {
 		try{
     		// Each read wraps the current inner certificate in a new Certificate. When none is
     		// set, the result is null.
-    		No val = ((JPv)obj).j();
+    		No val = ((AsyncAs2ReceiverEngine)obj).j();
     		return (val != null ? new Certificate(val) : null);
 		}
 		catch(Jqo e) {
@@ -974,7 +974,7 @@ namespace nsoftware.async.IPWorksEDI {
 			}
 			set {
 			try {
-				((JPv)this.obj).F(value);
+				((AsyncAs2ReceiverEngine)this.obj).F(value);
 			}
 			catch(Jqo e) {
 				throw new IPWorksEDIAs3receiverException(e);
@@ -1467,7 +1467,7 @@ namespace nsoftware.async.IPWorksEDI {
 			try {
 				// Read through the JPv view of the inner object, while the setter writes through
 				// the JJe method k. Both sides use the same integer as the enum.
-				return (As3receiverSSLProviders) ((JPv)this.obj).w();
+				return (As3receiverSSLProviders) ((AsyncAs2ReceiverEngine)this.obj).w();
 			}
 			catch(Jqo e) {
 				throw new IPWorksEDIAs3receiverException(e);

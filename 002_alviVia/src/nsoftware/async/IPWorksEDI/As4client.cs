@@ -40,7 +40,7 @@ public class As4client : System.ComponentModel.Component, alviVia.JdN {
   public As4client(string rtk) : this(null, rtk) {}
   public As4client(System.ComponentModel.IContainer container) : this(container, null) {}
 
-  private alviVia.JJd obj;
+  private alviVia.AsyncAs4ClientEngine obj;
   private object syncObj;
   private string rtk;
   private System.ComponentModel.License lob;
@@ -70,7 +70,7 @@ public class As4client : System.ComponentModel.Component, alviVia.JdN {
     // settings after the one that failed keep the inner object's own values.
     try {
       syncObj = new Object();
-      obj = new alviVia.JJd(this, syncObj);
+      obj = new alviVia.AsyncAs4ClientEngine(this, syncObj);
       ((alviVia.JY)obj).E("IPWorksEDI");
       ((alviVia.JY)obj).C("8797");
       obj.vz("");

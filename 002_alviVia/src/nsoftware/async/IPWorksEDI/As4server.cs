@@ -11,7 +11,7 @@ namespace nsoftware.async.IPWorksEDI {
 	[DefaultEvent("OnTokenAuthentication")]
 	[LicenseProviderAttribute(typeof(As4serverExtraValues))]
 	public class As4server : System.ComponentModel.Component, alviVia.JdK {
-		private alviVia.JJg obj;
+		private alviVia.AsyncAs4ServerEngine obj;
 		private Object syncObj;
 		private License lob;
 		private static readonly object licenseManagerLock = new object();
@@ -74,7 +74,7 @@ namespace nsoftware.async.IPWorksEDI {
 			// step with those attributes, or the designer serializes values that differ.
 			try {
 				syncObj = new object();
-				obj = new alviVia.JJg(this, syncObj);
+				obj = new alviVia.AsyncAs4ServerEngine(this, syncObj);
 				
 				((JY)(obj)).E(@"IPWorksEDI");
 				((JY)(obj)).C(@"8797");

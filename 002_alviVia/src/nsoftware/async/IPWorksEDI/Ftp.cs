@@ -24,7 +24,7 @@ namespace nsoftware.async.IPWorksEDI {
 		/// All protocol state and work are delegated to this object; the public members only wrap
 		/// its calls and translate its exceptions.
 		/// </summary>
-		private alviVia.hJ diagram;
+		private alviVia.AsyncFtpSession diagram;
 		/// <summary>
 		/// Lock shared with the delegate object. InvokeEvent holds it while it waits for a
 		/// marshalled event handler to finish.
@@ -119,7 +119,7 @@ namespace nsoftware.async.IPWorksEDI {
 			// the remaining calls silently instead of failing construction.
 			try {
 				syncObj = new Object();
-				diagram = new alviVia.hJ(this, syncObj);
+				diagram = new alviVia.AsyncFtpSession(this, syncObj);
 				diagram.E("IPWorksEDI");
 				diagram.C("8797");
 				diagram.hT("");

@@ -95,7 +95,7 @@ namespace nsoftware.async.IPWorksEDI {
 	 	// designer serialization will treat them as changed values.
 	 	try {
             syncObj = new Object();
-            obj = new JBi(this, syncObj);
+            obj = new AsyncGisbSenderEngine(this, syncObj);
             ((JY)obj).E("IPWorksEDI");
             ((JY)obj).C("8797");
             obj.E("");
@@ -230,7 +230,7 @@ namespace nsoftware.async.IPWorksEDI {
 
 	#region Events
 
-	private JBi obj;
+	private AsyncGisbSenderEngine obj;
 	private object syncObj;
 	private string rtk;
 	private System.ComponentModel.License lob;

@@ -17,7 +17,7 @@ namespace nsoftware.async.IPWorksEDI {
       RuntimeLicense = 83
     }
 
-    private alviVia.JBf obj;
+    private alviVia.AsyncMllpClientEngine obj;
     private object syncObj;
     private string rtk;
     private static readonly object licenseManagerLock = new object();
@@ -103,7 +103,7 @@ namespace nsoftware.async.IPWorksEDI {
 
       try {
         syncObj = new Object();
-        obj = new alviVia.JBf(this, syncObj);
+        obj = new alviVia.AsyncMllpClientEngine(this, syncObj);
         obj.E("IPWorksEDI");
         ((alviVia.JY)obj).C("8797");
         obj.JO(false);

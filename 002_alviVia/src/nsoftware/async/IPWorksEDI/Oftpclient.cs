@@ -13,7 +13,7 @@ namespace nsoftware.@async.IPWorksEDI {
   [DefaultEvent("OnTransfer")]
   [LicenseProvider(typeof(OftpclientExtraValues))]
   public class Oftpclient : Component, alviVia.Jgx, alviVia.ae {
-    private alviVia.JBo obj;
+    private alviVia.AsyncOftpClientEngine obj;
     private object syncObj = new object();
 
 	  private string rtk;
@@ -35,7 +35,7 @@ namespace nsoftware.@async.IPWorksEDI {
 				// download directory, record size 0, no overwrite and a timeout of 60. A Jqo
 				// thrown here is swallowed, and the component is left with whatever had been
 				// applied before the throw.
-				obj = new alviVia.JBo(this, syncObj); obj.E("IPWorksEDI");   ((alviVia.JY)(obj)).C("8797");
+				obj = new alviVia.AsyncOftpClientEngine(this, syncObj); obj.E("IPWorksEDI");   ((alviVia.JY)(obj)).C("8797");
 				obj.H(""); obj.M(""); obj.w(""); obj.C("./"); obj.z(0); obj.Jv(false); obj.by(""); obj.Jg(""); obj.JL(""); obj.JU(""); obj.cv(60); obj.JM(3); obj.Jb("");
       } catch(alviVia.Jqo) { }
 

@@ -630,7 +630,7 @@ namespace nsoftware.async.IPWorksEDI {
 			return null;
 		}
 
-		private JMt obj;
+		private AsyncOftpServerEngine obj;
 		private Object syncObj;
 
 		/* Private members */
@@ -693,7 +693,7 @@ namespace nsoftware.async.IPWorksEDI {
 			// SSLAuthenticateClients false.
 			try { 
 				syncObj = new Object();
-				obj = new JMt(this, syncObj);
+				obj = new AsyncOftpServerEngine(this, syncObj);
 				((JY) (obj)).E("IPWorksEDI");
 				((JY) (obj)).C("8797");
 				obj.a(60);

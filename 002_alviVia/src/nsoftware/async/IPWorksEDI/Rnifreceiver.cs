@@ -55,7 +55,7 @@ private static License Keep(Rnifreceiver instance, string key) {
 [DefaultEvent("OnError")]
 [LicenseProvider(typeof(RnifreceiverExtraValues))]
 public class Rnifreceiver : Component, alviVia.Jgi {
-	private alviVia.JMf obj;
+	private alviVia.AsyncRnifReceiverEngine obj;
 	private object syncObj;
 	private string rtk;
 	private License lob;
@@ -122,7 +122,7 @@ public Rnifreceiver(IContainer container, string rtk) {
 		{
 			
 			syncObj = new object();
-			obj = new alviVia.JMf(this, syncObj);
+			obj = new alviVia.AsyncRnifReceiverEngine(this, syncObj);
 			((JY)obj).E("IPWorksEDI");
 			obj.C("8797");
 			obj.Ey("");

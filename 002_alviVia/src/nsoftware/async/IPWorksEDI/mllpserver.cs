@@ -12,7 +12,7 @@ namespace nsoftware.@async.IPWorksEDI {
     /// <summary>
     /// Engine that does the actual work; every property, method and event here delegates to it.
     /// </summary>
-    private alviVia.JBq obj;
+    private alviVia.AsyncMllpServerEngine obj;
     /// <summary>
     /// Shared with the engine at construction and locked by InvokeEvent while it waits for a posted
     /// handler.
@@ -91,7 +91,7 @@ namespace nsoftware.@async.IPWorksEDI {
       // the error surfaces on first use instead.
       try {
         syncObj = new object();
-        obj = new alviVia.JBq(this, syncObj);
+        obj = new alviVia.AsyncMllpServerEngine(this, syncObj);
         // The second value matches the build number reported by About and the "BuildInfo" setting.
         obj.E("IPWorksEDI");
         ((alviVia.JY)obj).C("8797");
