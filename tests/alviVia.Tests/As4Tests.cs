@@ -8,8 +8,8 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// AS4 behind the licence check: the async As4client's engine (JJd) talks to the async
-	/// As4server's engine (JJg) over 127.0.0.1. A small host in the test takes each HTTP request,
+	/// AS4 behind the licence check: the async As4client's engine (AsyncAs4ClientEngine) talks to the async
+	/// As4server's engine (AsyncAs4ServerEngine) over 127.0.0.1. A small host in the test takes each HTTP request,
 	/// hands it to a server engine as a request file and sends back the response file it writes.
 	/// </summary>
 	public class As4Tests {

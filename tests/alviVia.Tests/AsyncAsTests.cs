@@ -7,10 +7,10 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// The async AS2 engines: the sender's engine (JJJ, behind the async As2sender) posts a signed and encrypted EDI
-	/// document over 127.0.0.1 to a web host the test plays, which hands the request to the receiver's engine (JPv,
+	/// The async AS2 engines: the sender's engine (AsyncAs2SenderEngine, behind the async As2sender) posts a signed and encrypted EDI
+	/// document over 127.0.0.1 to a web host the test plays, which hands the request to the receiver's engine (AsyncAs2ReceiverEngine,
 	/// behind the async As2receiver); the receiver, which requires a signature, decrypts and verifies it and answers
-	/// with a signed MDN, which the sender verifies against the message's MIC. AS3 (JJB, JJe) and AS1 (JPo, JPq) the same.
+	/// with a signed MDN, which the sender verifies against the message's MIC. AS3 (AsyncAs3SenderEngine, AsyncAs3ReceiverEngine) and AS1 (AsyncAs1SenderEngine, AsyncAs1ReceiverEngine) the same.
 	/// </summary>
 	public class AsyncAsTests {
 		private static AsyncAs2SenderEngine Sender(string url) {

@@ -10,7 +10,7 @@ using Xunit;
 namespace alviVia.Tests {
 	/// <summary>
 	/// The async engine bases (src/added/async), driven through the first commit's
-	/// MLLP server engine (JBq, with its connection JBY) as the Mllpserver component joins it:
+	/// MLLP server engine (AsyncMllpServerEngine, with its connection JBY) as the Mllpserver component joins it:
 	/// listening, accepting, framing, the commit acknowledgement, the receive timeout run by the
 	/// pump, and closing a connection by id.
 	/// </summary>

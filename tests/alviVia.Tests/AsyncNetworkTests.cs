@@ -10,8 +10,8 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// The client side of the async connection base (Mf, src/added/async), driven through the
-	/// first commit's MLLP client engine (JBf) as the Mllpclient component joins it, against a
+	/// The client side of the async connection base (AsyncTcpConnection, src/added/async), driven through the
+	/// first commit's MLLP client engine (AsyncMllpClientEngine) as the Mllpclient component joins it, against a
 	/// peer on 127.0.0.1: connecting to the remote host and port, sending a frame and waiting for
 	/// the commit acknowledgement, a negative one, and sending while not connected.
 	/// </summary>

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// The zip engine of the async tree (Jfe, writing through Jqt, reading through JqJ): an archive of
+	/// The zip engine of the async tree (AsyncZipEngine, writing through AsyncZipWriter, reading through JqJ): an archive of
 	/// two files written and read back, and once with a password, which a wrong one does not open.
 	/// </summary>
 	public class AsyncZipTests : IDisposable {

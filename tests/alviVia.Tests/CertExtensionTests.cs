@@ -12,7 +12,7 @@ using BigInteger = Org.BouncyCastle.Math.BigInteger;
 namespace alviVia.Tests {
 	/// <summary>
 	/// The certificate extensions of the async tree, read from a certificate the test makes by the
-	/// engine's certificate (No.Ys, as the certificate manager MK takes them). The sync tree has no
+	/// engine's certificate (No.Ys, as the certificate manager AsyncCertManagerEngine takes them). The sync tree has no
 	/// engine that reads a certificate's extensions: its CertExtension only wraps what its caller builds.
 	/// </summary>
 	public class CertExtensionTests {

@@ -3,7 +3,7 @@ using alviVia;
 using Xunit;
 
 namespace alviVia.Tests {
-	/// <summary>The async certificate manager engine (MK) over a PEM blob store, with no system store involved.</summary>
+	/// <summary>The async certificate manager engine (AsyncCertManagerEngine) over a PEM blob store, with no system store involved.</summary>
 	public class CertMgrTests {
 		[Fact]
 		public async Task ACreatedCertificateSignsARequestAndExportsItsPublicKey() {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// The FTP engines behind the public Ftp components (async hJ, sync ett), driven through the
+	/// The FTP engines behind the public Ftp components (async AsyncFtpSession, sync SyncFtpSession), driven through the
 	/// members the components call, against the local server of tests/servers/ftp.sh (FTP_PORT,
 	/// FTP_USER, FTP_PASSWORD, FTP_ROOT): plain and with explicit TLS, passive and active.
 	/// </summary>

@@ -8,9 +8,9 @@ using Bc = Org.BouncyCastle.Bcpg.OpenPgp;
 namespace alviVia.Tests {
 	/// <summary>
 	/// GISB through the engines the Gisbsender and Gisbreceiver components hand their work to: the
-	/// sender's engine (sync BgS, async JBi) signs and encrypts a document with OpenPGP (sync BtK
-	/// over BPi, the keys BPx/BJe and the first commit's packets; async JMx) for a partner whose
-	/// keys the test makes and posts it over 127.0.0.1 to the receiver's engine (sync Bgh, async
+	/// sender's engine (sync SyncGisbSenderEngine, async AsyncGisbSenderEngine) signs and encrypts a document with OpenPGP (sync SyncGisbPgpEngine
+	/// over SyncOpenPgpEngine, the keys BPx/BJe and the first commit's packets; async AsyncGisbPgpEngine) for a partner whose
+	/// keys the test makes and posts it over 127.0.0.1 to the receiver's engine (sync SyncGisbReceiverEngine, async
 	/// GisbReceiverEngine), which decrypts and verifies it and answers with a signed receipt the
 	/// sender verifies; a document encrypted for a key the receiver lacks is answered with EEDM699.
 	/// </summary>
@@ -53,7 +53,7 @@ namespace alviVia.Tests {
 			return joined;
 		}
 
-		/// <summary>The sync receiver engine Bgh behind a host: it processes the post and builds the receipt.</summary>
+		/// <summary>The sync receiver engine SyncGisbReceiverEngine behind a host: it processes the post and builds the receipt.</summary>
 		private static SyncAsTests.Host SyncSite(SyncGisbReceiverEngine engine, List<Exception> failures) {
 			return new SyncAsTests.Host((headers, body) => {
 				engine.GM(headers);
@@ -214,7 +214,7 @@ namespace alviVia.Tests {
 				return new KeyValuePair<string, byte[]>(receiver.GetResponseHeaders(), receiver.GetResponseBody());
 			});
 
-			// The async sender engine JBi.
+			// The async sender engine AsyncGisbSenderEngine.
 			AsyncGisbSenderEngine sender = new AsyncGisbSenderEngine(null, new object());
 			sender.gF(Url(host));
 			sender.E("SENDER02");

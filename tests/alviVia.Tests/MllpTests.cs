@@ -11,8 +11,8 @@ using Xunit;
 namespace alviVia.Tests {
 	/// <summary>
 	/// MLLP in both trees, through the engines the Mllpclient and Mllpserver components hand their
-	/// work to: the client engine (sync Bga, async JBf) sends two HL7 messages to the server engine
-	/// (sync Bgr, async JBq) on 127.0.0.1 and each send returns once the server's commit
+	/// work to: the client engine (sync SyncMllpClientEngine, async AsyncMllpClientEngine) sends two HL7 messages to the server engine
+	/// (sync SyncMllpServerEngine, async AsyncMllpServerEngine) on 127.0.0.1 and each send returns once the server's commit
 	/// acknowledgement came back; a frame whose end block is not followed by the EOL character is
 	/// reported by the server (671) and answered with a NAK.
 	/// </summary>

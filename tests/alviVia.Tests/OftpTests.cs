@@ -6,8 +6,8 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// The OFTP engines behind the Oftpclient components of both trees (async JBo, sync Bgz) against
-	/// the engine behind the async Oftpserver (JMt, with a JBv session per client) over 127.0.0.1:
+	/// The OFTP engines behind the Oftpclient components of both trees (async AsyncOftpClientEngine, sync SyncOftpClientEngine) against
+	/// the engine behind the async Oftpserver (AsyncOftpServerEngine, with a AsyncOftpSession session per client) over 127.0.0.1:
 	/// the client logs on, sends two files, takes the file the server has waiting for it and logs
 	/// off, each file answered with an end-to-end response; both clients over TLS, where the server
 	/// hears the TLS events with the session's connection id and may refuse the client's certificate;

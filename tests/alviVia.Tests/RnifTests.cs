@@ -8,12 +8,12 @@ using Xunit;
 namespace alviVia.Tests {
 	/// <summary>
 	/// RosettaNet (RNIF 2.0) through the engines the Rnifsender and Rnifreceiver components hand
-	/// their work to: the sync sender's engine (Btv) posts a signed business message with an
+	/// their work to: the sync sender's engine (SyncRnifSenderEngine) posts a signed business message with an
 	/// attachment over 127.0.0.1 to a web host the test plays, which hands it to the sync
-	/// receiver's engine (Bta); the receiver verifies the signature, reads the service header,
+	/// receiver's engine (SyncRnifReceiverEngine); the receiver verifies the signature, reads the service header,
 	/// content and attachment, and answers with a signed receipt acknowledgement that the sender
 	/// verifies. A message whose signed content was changed on the way is refused. The async
-	/// engines (sender JMY, receiver JMf) do the same exchange.
+	/// engines (sender AsyncRnifSenderEngine, receiver AsyncRnifReceiverEngine) do the same exchange.
 	/// </summary>
 	public class RnifTests {
 		private const string Content = "<?xml version=\"1.0\"?><Pip3A4PurchaseOrderRequest><PurchaseOrder>42</PurchaseOrder></Pip3A4PurchaseOrderRequest>";
@@ -170,7 +170,7 @@ namespace alviVia.Tests {
 			}
 		}
 
-		// ----- the async engines: sender JMY, receiver JMf -----
+		// ----- the async engines: sender AsyncRnifSenderEngine, receiver AsyncRnifReceiverEngine -----
 
 		private static AsyncRnifSenderEngine AsyncSender(string url) {
 			AsyncRnifSenderEngine sender = new AsyncRnifSenderEngine(null, new object());

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// The async SFTP engine (JSo, over the SSH transport JCd/eB), driven through its actions (Y:
+	/// The async SFTP engine (AsyncSftpSession, over the SSH transport AsyncSshTransport/AsyncSshClient), driven through its actions (Y:
 	/// 1 log on, 3 download, 4 upload, 8 list, 9 make folder, 10 remove folder) against the local
 	/// OpenSSH server of tests/servers/ssh.sh (SSH_PORT, SSH_USER, SSH_PASSWORD, SSH_KEY, SSH_ROOT).
 	/// </summary>

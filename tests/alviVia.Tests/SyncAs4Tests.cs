@@ -11,7 +11,7 @@ using Xunit;
 namespace alviVia.Tests {
 	/// <summary>
 	/// AS4 of the sync tree, behind the licence check: the sync client engine (AS4ClientI) posts to
-	/// the engine the sync As4server creates (Bwi) over 127.0.0.1, and each family's client to the
+	/// the engine the sync As4server creates (AS4ServerI) over 127.0.0.1, and each family's client to the
 	/// other family's server engine. The test's host hands the request to the server engine as a
 	/// request file and sends back the response file it writes. The sync canonical XML is checked
 	/// against .NET's C14N transforms.
@@ -41,7 +41,7 @@ namespace alviVia.Tests {
 			}
 		}
 
-		/// <summary>The sync pipe (BxP.E -> BBv -> BBa) and the async one (JMa.n -> JLg -> JLd) on Envelope.</summary>
+		/// <summary>The sync pipe (BxP.E -> BBv -> SyncXmlCanonicalizer) and the async one (JMa.n -> JLg -> AsyncXmlCanonicalizer) on Envelope.</summary>
 		[Fact]
 		public void CanonicalFormsAreThoseOfDotNet() {
 			AssertCanonicalAsDotNet((document, transform, prefixes) => BxP.E(document, "", transform, prefixes));

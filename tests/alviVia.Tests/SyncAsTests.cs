@@ -10,11 +10,11 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// The sync AS2 engines: the sender's engine (Bww, behind As2sender) posts a signed and encrypted EDI document
-	/// over 127.0.0.1 to a web host the test plays, which hands the request to the receiver's engine (BwJ, behind
+	/// The sync AS2 engines: the sender's engine (SyncAs2SenderEngine, behind As2sender) posts a signed and encrypted EDI document
+	/// over 127.0.0.1 to a web host the test plays, which hands the request to the receiver's engine (SyncAs2ReceiverEngine, behind
 	/// As2receiver); the receiver decrypts and verifies it and answers with a signed MDN, which the sender
-	/// verifies against the message's MIC. The AS3 engines (Bwg, Bwd) do the same through the local FTP server, the
-	/// AS1 engines (BMz, BMr) through the local SMTP server.
+	/// verifies against the message's MIC. The AS3 engines (SyncAs3SenderEngine, SyncAs3ReceiverEngine) do the same through the local FTP server, the
+	/// AS1 engines (SyncAs1SenderEngine, SyncAs1ReceiverEngine) through the local SMTP server.
 	/// </summary>
 	public class SyncAsTests {
 		internal const string Edi = "ISA*00*          *00*          *ZZ*SENDER         *ZZ*RECEIVER       *240101*1200*U*00401*000000001*0*P*>~\r\nIEA*0*000000001~\r\n";

@@ -8,7 +8,7 @@ using Xunit;
 namespace alviVia.Tests {
 	/// <summary>
 	/// The sync network chain (exd / exf / exB under the MLLP engines): a block sent by the MLLP
-	/// client engine (Bga) over 127.0.0.1 reaches the MLLP server engine (Bgr, its connection
+	/// client engine (SyncMllpClientEngine) over 127.0.0.1 reaches the MLLP server engine (SyncMllpServerEngine, its connection
 	/// Bgv), which hands it to its owner and acknowledges it, as version 2 requires.
 	/// </summary>
 	public class SyncNetworkTests {

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// The sync SCP channel (eva) on the sync SSH session (evC over the transport eve), driven as
+	/// The sync SCP channel (SyncScpChannel) on the sync SSH session (SyncSshSession over the transport SyncSshTransport), driven as
 	/// the session drives its channels (names set, command built with M, channel opened with GG,
 	/// then xU uploads and xv downloads), against the local OpenSSH server of tests/servers/ssh.sh
 	/// (SSH_PORT, SSH_USER, SSH_PASSWORD, SSH_ROOT; its host key is trusted by its fingerprint).

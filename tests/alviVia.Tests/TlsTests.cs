@@ -13,7 +13,7 @@ using Xunit;
 
 namespace alviVia.Tests {
 	/// <summary>
-	/// The engine's own TLS session (Ma on its base TlsEngine) over 127.0.0.1: as a client against
+	/// The engine's own TLS session (AsyncTlsSession on its base TlsEngine) over 127.0.0.1: as a client against
 	/// a .NET SslStream server (TLS 1.2, what Mono's SslStream speaks), client and server together
 	/// over TLS 1.3 with a client certificate and then resumed with the ticket, and under the async
 	/// FTP engine with SSLProvider internal; an untrusted server certificate is refused.
@@ -88,7 +88,7 @@ namespace alviVia.Tests {
 			Assert.True(server.Wait(10000));
 		}
 
-		/// <summary>One Ma client to a Ma server (TLS 1.3, the server asks for the client's certificate); returns the session the client may resume.</summary>
+		/// <summary>One AsyncTlsSession client to a AsyncTlsSession server (TLS 1.3, the server asks for the client's certificate); returns the session the client may resume.</summary>
 		private static qN Tls13(Check serverLog, Hashtable cache, qN resume, out No clientSeen) {
 			Task server;
 			No seen = null;
@@ -167,7 +167,7 @@ namespace alviVia.Tests {
 			public void FireSSLServerAuthentication(byte[] certEncoded, string certSubject, string certIssuer, string status, bool[] accept) { accept[0] = true; }
 		}
 
-		/// <summary>The async FTP engine with SSLProvider internal (Da(2)) runs its control connection's TLS on Ma (tests/servers/ftp.sh).</summary>
+		/// <summary>The async FTP engine with SSLProvider internal (Da(2)) runs its control connection's TLS on AsyncTlsSession (tests/servers/ftp.sh).</summary>
 		[Fact]
 		public async Task FtpControlConnectionOnTheInternalProvider() {
 			string port = Environment.GetEnvironmentVariable("FTP_PORT");

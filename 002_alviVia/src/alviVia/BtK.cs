@@ -5,7 +5,7 @@ namespace alviVia {
     /// <summary>
     /// Wraps PGP encrypt, sign, decrypt and verify over messageData and messageHeaders.
     /// providerType 0 routes every operation through a provider type loaded by reflection; any
-    /// other value uses a freshly configured BPi engine.
+    /// other value uses a freshly configured SyncOpenPgpEngine engine.
     /// </summary>
     internal sealed class SyncGisbPgpEngine : ewY, BPN {
         private SyncOpenPgpEngine pgp;

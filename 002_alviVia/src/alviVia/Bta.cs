@@ -13,7 +13,7 @@ namespace alviVia {
 	/// packager; this class only forwards to it and adds the HTTP steps.
 	/// </summary>
 	internal sealed class SyncRnifReceiverEngine: egJ
-	{  // class Bta
+	{  // class SyncRnifReceiverEngine
 
 		/// <summary>
 		/// Values stored in rnifVersion. They are not the numbers accepted by the ExpectedVersion
@@ -65,7 +65,7 @@ namespace alviVia {
             }
 
 
-        } // Bta
+        } // SyncRnifReceiverEngine
 
 		public Bha w()
 		{ // getAttachment
@@ -824,7 +824,7 @@ namespace alviVia {
             
 			packager.Ft(this.http.cn().ToString());
 			packager.FF(this.http.M());
-			// Marks that a parsed package is loaded. Btv clears this flag for an async reply, so
+			// Marks that a parsed package is loaded. SyncRnifSenderEngine clears this flag for an async reply, so
 			// it has to be set after the headers and body are stored.
 			packager.tc(true);
 		}
@@ -931,6 +931,6 @@ namespace alviVia {
         ///</summary>
         public override void FireError(int code, string message) { if (owner != null) owner.FireError(code, message); }
 
-    } // class Bta
+    } // class SyncRnifReceiverEngine
 
 } // namespace alviVia

@@ -8,7 +8,7 @@ namespace alviVia {
 	/// Client side: builds an outgoing package, posts it over HTTP or to a file, and, for version
 	/// 2.0, parses the reply into a separate packager.
 	/// </summary>
-	internal sealed class SyncRnifSenderEngine: etf {  // class Btv
+	internal sealed class SyncRnifSenderEngine: etf {  // class SyncRnifSenderEngine
 		const int RnifVersion11 = 0;
 		const int RnifVersion20 = 1;
 		const int ResponseSynchronous = 0;
@@ -53,7 +53,7 @@ namespace alviVia {
                 owner = (BiC) events;
             }
 
-        } // Btv
+        } // SyncRnifSenderEngine
 
 		public Bha a()
 		{
@@ -883,5 +883,5 @@ namespace alviVia {
         public override void FireError(int code, string message) { if (owner != null) {
                 owner.FireError(code, message);
             } }
-    } // class Btv
+    } // class SyncRnifSenderEngine
 }

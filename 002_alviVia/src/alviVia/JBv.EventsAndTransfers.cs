@@ -65,7 +65,7 @@ namespace alviVia {
 			}
 			if (imw != null && !(imw.cG() < 3))
 			{
-				// The dump always shows the command after JBo.yv. If imw.C() is true, the command
+				// The dump always shows the command after AsyncOftpClientEngine.yv. If imw.C() is true, the command
 				// was already converted above, so converting it again is skipped.
 				string dump = (imw != null && imw.C()) ? JqY.Uj(command) : JqY.Uj(AsyncOftpClientEngine.yv(command));
 				K(1, dump, "OFTP");

@@ -209,7 +209,7 @@ namespace alviVia
 		public string V() { return base.V(); }
 
 		/// <summary>
-		/// Resetting replaces the transport object, so settings applied to the old hJ through the
+		/// Resetting replaces the transport object, so settings applied to the old AsyncFtpSession through the
 		/// setters below are lost and the header names are set again.
 		/// </summary>
 		public override async Task Ix() {

@@ -816,7 +816,7 @@ internal sealed class AsyncRnifPackager : Md {
 
     /// <summary>
     /// The media type of a Content-Type value, without its parameters ("multipart/signed; ..."
-    /// gives "multipart/signed"): the part types below are compared whole, as the sync twin Btq
+    /// gives "multipart/signed"): the part types below are compared whole, as the sync twin SyncRnifPackager
     /// compares exv.F().
     /// </summary>
     private static String MediaType(String contentType) {

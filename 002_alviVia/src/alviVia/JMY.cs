@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 namespace alviVia
 {
 	/// <summary>
-	/// RosettaNet RNIF client: holds a request and a response JMC, sets RNIF headers, sends over
+	/// RosettaNet RNIF client: holds a request and a response AsyncRnifPackager, sets RNIF headers, sends over
 	/// the inherited HTTP transport and parses the reply. Events go to the owner only when the
 	/// component is a JgN.
 	/// </summary>

@@ -697,7 +697,7 @@ namespace alviVia
 					X(125, "Component is busy.");
 				}
 				// Both branches reopen the archive with a Jqw writer and reload the existing
-				// entries into a separate Jfe. This list is then used only for name clashes.
+				// entries into a separate AsyncZipEngine. This list is then used only for name clashes.
 				if ((((JuS)this).x == 1) && (!(mzf.z()))) {
 					mzf = new Jqw(muu, o(), mue, muo);
 					existing.LoadFileInfo(mzf);

@@ -1,9 +1,9 @@
 namespace alviVia
 {
     /// <summary>
-    /// Stand-in for the Windows CryptoAPI S/MIME helper that JSx uses on Windows (JY.H()) for system-store and EC
+    /// Stand-in for the Windows CryptoAPI S/MIME helper that AsyncSmimeEngine uses on Windows (JY.H()) for system-store and EC
     /// certificates (the twin of the sync eah). That platform service is not rebuilt: every operation refuses, so
-    /// JSx's built-in engine does the work on every other platform.
+    /// AsyncSmimeEngine's built-in engine does the work on every other platform.
     /// </summary>
     internal sealed class JSh
     {

@@ -4,7 +4,7 @@ using System.IO;
 namespace alviVia
 {
     /// <summary>
-    /// Where a received payload is written (the last stage of Jhr and the plain payloads of JPv): to the stream
+    /// Where a received payload is written (the last stage of Jhr and the plain payloads of AsyncAs2ReceiverEngine): to the stream
     /// given, else to a file in the directory given (named by the payload's Content-Disposition filename or
     /// Content-Type name, else a new name), else kept in memory (j). D() is the payload's content type, t() its
     /// headers, S() the file written (or the name the headers give). A log stream gets a copy of the data (the

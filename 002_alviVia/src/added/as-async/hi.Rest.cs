@@ -10,7 +10,7 @@ namespace alviVia
 {
     /// <summary>
     /// The async engines' HTTP client (the rest of hi; hi.cs builds the request head): HTTP/1.0 and 1.1 over
-    /// the engine's TCP connection (Mf, so TLS and the firewall settings apply), used by the AS2, GISB, RNIF and
+    /// the engine's TCP connection (AsyncTcpConnection, so TLS and the firewall settings apply), used by the AS2, GISB, RNIF and
     /// AS4 senders and by the AS2 receiver for asynchronous MDNs. One connection per request: GET (B), HEAD (C),
     /// POST (o) of the post data (gL) or the upload stream (w) with its length, or the head and a streamed reply
     /// read through f. The request carries the configured fields (user agent, Accept, Referer, From, Pragma,
@@ -219,7 +219,7 @@ namespace alviVia
             ((Sz)this).v = null;
         }
 
-        /// <summary>Restores the defaults (and the connection's, Mf.U).</summary>
+        /// <summary>Restores the defaults (and the connection's, AsyncTcpConnection.U).</summary>
         public async Task X()
         {
             await base.U().ConfigureAwait(false);

@@ -1,7 +1,7 @@
 namespace alviVia
 {
     /// <summary>
-    /// The owner of the sync AS3 sender engine (Bwg): the component that owns it, which
+    /// The owner of the sync AS3 sender engine (SyncAs3SenderEngine): the component that owns it, which
     /// gets the engine's connection, directory listing, transfer, log and TLS events.
     /// </summary>
     internal interface BLS

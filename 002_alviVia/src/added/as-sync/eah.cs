@@ -1,8 +1,8 @@
 namespace alviVia
 {
     /// <summary>
-    /// Stand-in for the Windows CryptoAPI S/MIME helper that eax uses on Windows (ewY.P()) for system-store and
-    /// EC certificates. That platform service is not rebuilt: every operation refuses, so eax's built-in engine
+    /// Stand-in for the Windows CryptoAPI S/MIME helper that SyncSmimeEngine uses on Windows (ewY.P()) for system-store and
+    /// EC certificates. That platform service is not rebuilt: every operation refuses, so SyncSmimeEngine's built-in engine
     /// does the work on every other platform.
     /// </summary>
     internal sealed class eah

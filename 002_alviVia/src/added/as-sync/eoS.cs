@@ -4,7 +4,7 @@ using System.IO;
 namespace alviVia
 {
     /// <summary>
-    /// Where a received payload is written (the last stage of eor and the plain payloads of BwJ): to the stream
+    /// Where a received payload is written (the last stage of eor and the plain payloads of SyncAs2ReceiverEngine): to the stream
     /// given, else to a file in the directory given (named by the payload's Content-Disposition filename or
     /// Content-Type name, else a new name), else kept in memory (B). M() is the payload's content type, w() its
     /// headers, g() the file written (or the name the headers give). A log stream gets a copy of the data.

@@ -1,6 +1,6 @@
 namespace alviVia
 {
-    /// <summary>Members of the async HTTP client that the AS4 engines (JJw, JJd) override.</summary>
+    /// <summary>Members of the async HTTP client that the AS4 engines (JJw, AsyncAs4ClientEngine) override.</summary>
     internal partial class hi
     {
         /// <summary>Restores the client's defaults without waiting (X does it and the connection's as well); JJw's reset runs through it.</summary>

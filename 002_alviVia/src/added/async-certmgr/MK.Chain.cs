@@ -1,5 +1,5 @@
 namespace alviVia {
-	/// <summary>MK's chain check on Windows without the native API: D tells whether the certificate is its own issuer (a root), when only the Root store is searched for it.</summary>
+	/// <summary>AsyncCertManagerEngine's chain check on Windows without the native API: D tells whether the certificate is its own issuer (a root), when only the Root store is searched for it.</summary>
 	internal sealed partial class AsyncCertManagerEngine {
 		private bool D() {
 			return cert != null && Na.gX(cert.YE(), cert.YQ());

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 
 namespace alviVia {
 	/// <summary>
-	/// The Windows CryptoAPI and CNG calls of the certificate manager (MK), reached only on Windows:
+	/// The Windows CryptoAPI and CNG calls of the certificate manager (AsyncCertManagerEngine), reached only on Windows:
 	/// key containers (bwk acquire, I release, j exists, F public key, n import, M delete, bwm / bwl
 	/// provider and key parameters, v / t the algorithm of a key), CNG key enumeration (o, W, P),
 	/// system stores (O with the callback JU) and chain status (q, g, V), B the last error.

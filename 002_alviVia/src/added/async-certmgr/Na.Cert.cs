@@ -22,7 +22,7 @@ using X509Certificate = Org.BouncyCastle.X509.X509Certificate;
 
 namespace alviVia {
 	/// <summary>
-	/// Na members of the certificate manager (MK), on BouncyCastle: keys made (ph: RSA, DSA,
+	/// Na members of the certificate manager (AsyncCertManagerEngine), on BouncyCastle: keys made (ph: RSA, DSA,
 	/// ECDSA_P256/384/521, Ed25519, Ed448), read (gW, D: a CryptoAPI public key blob) and written
 	/// (ge, oR private, oL public); certificates made into a PFX (b: self-signed, or signed by an
 	/// issuer certificate's key), requests made (H) and signed (v), names (Yw, YQ), a PEM block's DER

@@ -1,5 +1,5 @@
 namespace alviVia {
-	/// <summary>The events of the async certificate manager (MK): the chain, certificates, keys and stores it lists, errors and log lines.</summary>
+	/// <summary>The events of the async certificate manager (AsyncCertManagerEngine): the chain, certificates, keys and stores it lists, errors and log lines.</summary>
 	internal interface oL {
 		void FireCertChain(byte[] certEncoded, string certSubject, string certIssuer, string certSerialNumber, int trustStatus, int trustInfo);
 		void FireCertList(byte[] certEncoded, string certSubject, string certIssuer, string certSerialNumber, bool hasPrivateKey);

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace alviVia {
 	/// <summary>
-	/// A connection that is either opened to a remote port (as Mf) or waits for the remote end to
+	/// A connection that is either opened to a remote port (as AsyncTcpConnection) or waits for the remote end to
 	/// open it (Qd(true): a listener on the local address, port AK; each connection accepted while
 	/// KK() allows it is handed to QG, which by default takes it over). The connected event (A)
 	/// runs apart from opening, so a data connection can wait in it for its transfer to be sent.

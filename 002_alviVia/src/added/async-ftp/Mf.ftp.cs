@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace alviVia {
 	/// <summary>
-	/// What the FTP engine (hJ) and its data connection (hB) use of a connection: the local address
+	/// What the FTP engine (AsyncFtpSession) and its data connection (hB) use of a connection: the local address
 	/// as set (cco), the firewall (ccx), the remote IP address (tw), the host name TLS checks (DX), the
 	/// TLS options a data connection takes over from its control connection (kept as set), and a
 	/// socket a listener accepted (Dv), opened like a connected one.

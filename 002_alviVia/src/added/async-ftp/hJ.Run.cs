@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 
 namespace alviVia {
 	/// <summary>
-	/// The state machines of hJ's async members that have none in the first commit: each runs the
+	/// The state machines of AsyncFtpSession's async members that have none in the first commit: each runs the
 	/// member's body (the named method) through Step, the one await pattern they all share.
 	/// </summary>
 	internal sealed partial class AsyncFtpSession : Sz {

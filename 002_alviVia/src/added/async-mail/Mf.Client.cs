@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace alviVia {
 	/// <summary>
-	/// The client settings of Mf that the components hand through: the firewall (DK / tE), a
+	/// The client settings of AsyncTcpConnection that the components hand through: the firewall (DK / tE), a
 	/// server certificate accepted whatever its chain says (bb / bZ: SSLAcceptServerCert), the
 	/// client certificate (bA / As: SSLCert), the certificate the server showed on the last connection (Ab), the socket buffer
 	/// size (Hr) and DoEvents (m).

@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 
 namespace alviVia {
 	/// <summary>
-	/// The async engines' POP3 client (RFC 1939; the public Pop, and the AS1 engines JPo and JPq
+	/// The async engines' POP3 client (RFC 1939; the public Pop, and the AS1 engines AsyncAs1SenderEngine and AsyncAs1ReceiverEngine
 	/// that read messages and receipts with it). It logs in on connecting (AA: USER/PASS, APOP,
 	/// or AUTH CRAM-MD5, PLAIN or XOAUTH2; STLS for explicit TLS) and reads the mailbox size
 	/// (Ri, L). The current message (Is) is retrieved whole (i: RETR, or TOP with MaxLines) or its

@@ -4,11 +4,11 @@ using System.Threading.Tasks;
 
 namespace alviVia {
 	/// <summary>
-	/// The async OFTP client engine (twin of the sync Bgz): the methods the public Oftpclient
+	/// The async OFTP client engine (twin of the sync SyncOftpClientEngine): the methods the public Oftpclient
 	/// component calls (log on and off, send a file, receive files, send an end-to-end response,
 	/// change direction, exchange a certificate, trusted certificates, the transfer streams) and
 	/// the steps the other pieces call (sending a command, sending a file's data, encoding it,
-	/// closing the connection). The pieces jbo.cs and JBo.*.cs hold the settings, the actions (JK),
+	/// closing the connection). The pieces jbo.cs and AsyncOftpClientEngine.*.cs hold the settings, the actions (JK),
 	/// the reply wait (EB), the packet reader (N) and the command handlers.
 	/// </summary>
 	internal sealed partial class AsyncOftpClientEngine {

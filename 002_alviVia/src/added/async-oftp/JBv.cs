@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 namespace alviVia {
 	/// <summary>
 	/// The async OFTP server engine's session with one client (twin of the sync BtJ): its state,
-	/// the settings the server engine JMt reads and writes per connection, the actions a server
+	/// the settings the server engine AsyncOftpServerEngine reads and writes per connection, the actions a server
 	/// runs on it (lc: send a file, an end-to-end response, end the session, interrupt), the
 	/// command handlers JBv.CommandDispatch.cs dispatches to and the entry points of the handlers that
 	/// pRg/pRh/pRJ/pRp/pRV/pRX/pUZ/pUm hold as state machines. The other pieces hold the packet
@@ -117,7 +117,7 @@ namespace alviVia {
 			get { return ((Ku)this).V(); }
 		}
 
-		// ---- settings the server engine JMt reads and writes per connection ----
+		// ---- settings the server engine AsyncOftpServerEngine reads and writes per connection ----
 
 		public new JBz g() { return Q; }
 		public new JMP M() { return ipa; }

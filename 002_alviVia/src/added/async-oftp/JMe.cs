@@ -5,7 +5,7 @@ namespace alviVia {
 	/// An OFTP end-to-end response of the async engine (twin of the sync EndToEndResponse): the
 	/// positive (EERP, 'E') or negative (NERP, 'N') answer for a virtual file, with its name, date,
 	/// destination, originator, creator, reason and, for OFTP 2, the file hash and the signature
-	/// over them (made with the S/MIME engine JSx when a certificate is given).
+	/// over them (made with the S/MIME engine AsyncSmimeEngine when a certificate is given).
 	/// </summary>
 	internal sealed class JMe {
 		private string fileName;

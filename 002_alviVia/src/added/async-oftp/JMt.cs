@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 namespace alviVia {
 	/// <summary>
 	/// The async OFTP server engine (JMt.cs) under the names its callers use: the public Oftpserver
-	/// component, and the sessions (JBv) that report their events to the component through it
+	/// component, and the sessions (AsyncOftpSession) that report their events to the component through it
 	/// (each event carries the session's connection id, the TLS events too).
 	/// </summary>
 	internal sealed partial class AsyncOftpServerEngine {

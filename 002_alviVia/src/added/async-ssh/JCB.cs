@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 
 namespace alviVia {
 	/// <summary>
-	/// SFTP helpers of the async engine (JSo): w(type) makes a request (length, type and room for
+	/// SFTP helpers of the async engine (AsyncSftpSession): w(type) makes a request (length, type and room for
 	/// the request id, which the sender fills in; INIT has none), a(...) the OPEN request of a
 	/// transfer, Y files a reply in the list of replies (ordered by request id), paths are joined
 	/// under the remote separator (w(windows, dir, name), S the root), t formats a time, and j, H, o

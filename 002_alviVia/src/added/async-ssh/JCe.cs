@@ -1,6 +1,6 @@
 namespace alviVia {
 	/// <summary>
-	/// The attributes of a remote file in the async SFTP engine (JSo; twin of the sync family's
+	/// The attributes of a remote file in the async SFTP engine (AsyncSftpSession; twin of the sync family's
 	/// SftpFileAttributes): read from and written to an SFTP ATTRS block for the negotiated
 	/// version. d is the size, r, mau and s the access, creation and modification times in
 	/// milliseconds, G the file type, mar and mas owner and group, w the permissions, e the link count; j sets the flags, R / Y / X the three times.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace alviVia {
 	/// <summary>
-	/// The SSH algorithm names of the async engine (JCd, eB, JSo): the key exchange methods by name
+	/// The SSH algorithm names of the async engine (AsyncSshTransport, AsyncSshClient, AsyncSftpSession): the key exchange methods by name
 	/// (mlt group1, U/mlx group14-sha1, A/O group14-sha256, mlu/mlw group16-sha512, p group18-sha512,
 	/// mlv/f/mly group exchange, J and x the GSS forms of the curve exchanges), the engine's default
 	/// lists (mlz key exchange, mme host keys, mmb ciphers, mmd MACs, mmc compression, mmf public key

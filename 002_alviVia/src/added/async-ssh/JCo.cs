@@ -2,7 +2,7 @@ using System;
 
 namespace alviVia {
 	/// <summary>
-	/// IV, key and MAC key lengths of the SSH ciphers and MACs for key derivation (JCd.Ef); twin of
+	/// IV, key and MAC key lengths of the SSH ciphers and MACs for key derivation (AsyncSshTransport.Ef); twin of
 	/// the sync family's SshAlgorithmSizes: X (IV), w (key), E (MAC key; a short key for the
 	/// bug-compatible HMAC-SHA1).
 	/// </summary>

@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 
 namespace alviVia {
 	/// <summary>
-	/// One channel of an async SSH session (JCd): its type and id (L, the local number t), the
+	/// One channel of an async SSH session (AsyncSshTransport): its type and id (L, the local number t), the
 	/// windows and packet sizes of both ends (t(id, window, packet) locally, w(id, window, packet)
 	/// from the open confirmation), data that waits for window room (H, j), the idle timeout and
 	/// its deadline (P/C, k/S), and how incoming data is handed on: to an attached stream (S, M), cut
@@ -13,7 +13,7 @@ namespace alviVia {
 	/// through UK and reaches it as h.
 	/// </summary>
 	internal class JCt {
-		/// <summary>The transform directions of JCd.B (1 to 5 outbound, 6 to 10 inbound).</summary>
+		/// <summary>The transform directions of AsyncSshTransport.B (1 to 5 outbound, 6 to 10 inbound).</summary>
 		public const int mjp = 1, mjq = 2, mjr = 3, mjs = 4, mjt = 5, mju = 6, mjv = 7, mjw = 8, mjx = 9, mjy = 10;
 
 		/// <summary>The JCK session the channel is bound to (JCh family).</summary>

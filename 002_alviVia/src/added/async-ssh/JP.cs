@@ -2,7 +2,7 @@ using System.Security.Cryptography;
 
 namespace alviVia {
 	/// <summary>
-	/// The Diffie-Hellman steps of the FIPS path (JCd with UseFIPSCompliantAPI): the shared secret
+	/// The Diffie-Hellman steps of the FIPS path (AsyncSshTransport with UseFIPSCompliantAPI): the shared secret
 	/// from the other end's value, this end's value and exponent and the group (I), and a hash over
 	/// data that takes the secret between its two parts (h), so the secret is never kept.
 	/// </summary>

@@ -15,7 +15,7 @@ namespace alviVia {
 	/// SFTP ones of JCK (GM/ar time format, Gw/k transfer mode, n/aS real path, GO/g packet data,
 	/// Ge/S and GJ version, R/ap mask case, GD/aU data limit, V/E and u/B line endings, D/aW and
 	/// Gi/aq real-time upload, M/a backslash, GB/ad outstanding packets, z/ak mask delimiter, i/ax
-	/// link attributes, GG/aN server command, k/aT file times). The session's own SFTP client (JSo)
+	/// link attributes, GG/aN server command, k/aT file times). The session's own SFTP client (AsyncSftpSession)
 	/// hands its work to it when it runs over this channel (Ny, Nx, M, NQ).
 	/// </summary>
 	internal class JSr : JCh {

@@ -6,7 +6,7 @@ using Org.BouncyCastle.Utilities.Zlib;
 namespace alviVia {
 	/// <summary>
 	/// A deflate compressor (raw RFC 1951 data, no zlib or gzip wrapper) on the served BouncyCastle
-	/// zlib, for zip entries (Jfe) and SSH's zlib compression (JCd, which writes the zlib header
+	/// zlib, for zip entries (AsyncZipEngine) and SSH's zlib compression (AsyncSshTransport, which writes the zlib header
 	/// itself). mc starts a new stream; H(data) compresses input as it comes; H() flushes what was
 	/// given so far to a byte boundary (sync flush, as SSH needs after each packet); Y ends the stream;
 	/// AK / AI / t(buffer, ...) hand the compressed bytes out; V: every byte handed out; M: ended and

@@ -5,7 +5,7 @@ using Org.BouncyCastle.Utilities.Zlib;
 namespace alviVia {
 	/// <summary>
 	/// A deflate decompressor (raw RFC 1951 data) on the served BouncyCastle zlib, for gzip data
-	/// (JJJ, after the gzip header) and SSH's zlib compression (JCd): M hands it compressed input, w
+	/// (AsyncAs2SenderEngine, after the gzip header) and SSH's zlib compression (AsyncSshTransport): M hands it compressed input, w
 	/// writes out what it expands, P is what is still to be handed out (expanded bytes not yet
 	/// written out plus input not yet expanded).
 	/// </summary>

@@ -1,5 +1,5 @@
 namespace alviVia {
-	/// <summary>The key exchange states of an SSH session (JCd.mcm): none, lists exchanged, server verified, keys in use.</summary>
+	/// <summary>The key exchange states of an SSH session (AsyncSshTransport.mcm): none, lists exchanged, server verified, keys in use.</summary>
 	internal static class MessageType {
 		public const int Undefined = 0;
 		public const int DataExchange = 1;

@@ -2,7 +2,7 @@ using System.Threading.Tasks;
 
 namespace alviVia {
 	/// <summary>
-	/// Mf members the SSH engines (JCd, eB) override: v() lets go of the owner the engine reports
+	/// AsyncTcpConnection members the SSH engines (AsyncSshTransport, AsyncSshClient) override: v() lets go of the owner the engine reports
 	/// to, r(bool) opens or closes the connection (engines with a session handshake override it).
 	/// </summary>
 	internal partial class AsyncTcpConnection {

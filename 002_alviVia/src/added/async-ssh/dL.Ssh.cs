@@ -9,7 +9,7 @@ using BigInteger = Org.BouncyCastle.Math.BigInteger;
 
 namespace alviVia {
 	/// <summary>
-	/// dL members of the SSH transport: signing and verifying with a key as JCd.g gives it (boxed
+	/// dL members of the SSH transport: signing and verifying with a key as AsyncSshTransport.g gives it (boxed
 	/// RSAParameters or DSAParameters, or a dv; hash by name, none for EdDSA), the mpint form of a
 	/// signature value (rp, rS), the FIPS provider's cipher and MAC (F, G), and the key agreement of
 	/// the curve key exchanges: an ECDH key (t("ecdh")) gets its curve (j), its key pair as a dv (M)

@@ -2,7 +2,7 @@ using System.IO;
 using System.Threading.Tasks;
 
 namespace alviVia {
-	/// <summary>Ma is a TLS session over a stream (client or server side); TlsEngine is its base and hands each handshake message to Ma's dispatch.</summary>
+	/// <summary>AsyncTlsSession is a TLS session over a stream (client or server side); TlsEngine is its base and hands each handshake message to AsyncTlsSession's dispatch.</summary>
 	internal sealed partial class AsyncTlsSession : TlsEngine {
 		public AsyncTlsSession(Stream stream, bool client) : base(stream, client) {
 		}

@@ -5,8 +5,8 @@ using System.Threading.Tasks;
 
 namespace alviVia {
 	/// <summary>
-	/// Mf's TLS when the SSL provider is internal (Da(2), SSLProvider sslpInternal): the engine's
-	/// own TLS session (Ma) on the plain connection in place of SslStream, with the same check of
+	/// AsyncTcpConnection's TLS when the SSL provider is internal (Da(2), SSLProvider sslpInternal): the engine's
+	/// own TLS session (AsyncTlsSession) on the plain connection in place of SslStream, with the same check of
 	/// the server's certificate (SSLServerAuthentication) and its log lines as SSLStatus.
 	/// </summary>
 	internal partial class AsyncTcpConnection {

@@ -13,7 +13,7 @@ using Org.BouncyCastle.X509;
 
 namespace alviVia {
 	/// <summary>
-	/// The handshake messages of the TLS session that Ma does not handle itself: the client's
+	/// The handshake messages of the TLS session that AsyncTlsSession does not handle itself: the client's
 	/// ClientHello (fj) and flight (Yw), the server's handling of a ClientHello (r, with
 	/// HelloRetryRequest and TLS 1.3 tickets) and its messages (Yu ServerHello, fL Certificate,
 	/// fZ ServerKeyExchange, ft / fu CertificateRequest, fy ServerHelloDone, er CertificateVerify,
@@ -175,7 +175,7 @@ namespace alviVia {
 			}
 		}
 
-		/// <summary>A ServerHello: Ma's dh, then what a TLS 1.2 answer must also hold.</summary>
+		/// <summary>A ServerHello: AsyncTlsSession's dh, then what a TLS 1.2 answer must also hold.</summary>
 		protected async Task L(Kf message, int length) {
 			if (!cnl) await Yt("ServerHello").ConfigureAwait(false);
 			await dh(message, length).ConfigureAwait(false);
@@ -641,7 +641,7 @@ namespace alviVia {
 			await de(dO(14)).ConfigureAwait(false);
 		}
 
-		/// <summary>Sends EncryptedExtensions through Ma's Mv.</summary>
+		/// <summary>Sends EncryptedExtensions through AsyncTlsSession's Mv.</summary>
 		protected Task YY(TlsState state) {
 			return Mv(new qw(state.ServerName));
 		}

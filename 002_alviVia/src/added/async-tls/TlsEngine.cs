@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace alviVia {
 	/// <summary>
-	/// The engine's own TLS session over a stream (the base of Ma, which handles the hellos and
+	/// The engine's own TLS session over a stream (the base of AsyncTlsSession, which handles the hellos and
 	/// dispatches the handshake messages): TLS 1.2 and 1.3, client or server. This part is the
 	/// record layer and the session's face (aB): Wv runs the handshake (log lines to the oz sink),
 	/// N reads and m / e write application data, QK closes; the setters take the peer's host name

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace alviVia {
 	/// <summary>
-	/// A TLS cipher suite the engine's own TLS session (Ma) speaks: TLS 1.3 suites and TLS 1.2
+	/// A TLS cipher suite the engine's own TLS session (AsyncTlsSession) speaks: TLS 1.3 suites and TLS 1.2
 	/// suites with RSA or ECDHE key exchange, all with an AEAD cipher (AES-GCM or ChaCha20-Poly1305).
 	/// a picks the server's suite from the client's list; Y names a suite id.
 	/// </summary>

@@ -1,6 +1,6 @@
 namespace alviVia {
 	/// <summary>
-	/// TLS constants of the engine's own TLS session (Ma): the named groups by name (t) and id (H),
+	/// TLS constants of the engine's own TLS session (AsyncTlsSession): the named groups by name (t) and id (H),
 	/// the ServerRandom that marks a HelloRetryRequest (gJ, RFC 8446 4.1.3) and the downgrade
 	/// sentinels a TLS 1.3 server puts at the end of its random when it answers with TLS 1.2 (gV)
 	/// or an older version (gX).

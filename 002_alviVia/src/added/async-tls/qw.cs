@@ -1,6 +1,6 @@
 namespace alviVia {
 	/// <summary>
-	/// What a TLS 1.3 server answers in its EncryptedExtensions (Ma.Mv): the client's hello
+	/// What a TLS 1.3 server answers in its EncryptedExtensions (AsyncTlsSession.Mv): the client's hello
 	/// parameters that need an answer (the server name it asked for). j tells a TLS 1.3 version
 	/// (0x0304, or a draft 0x7Fxx).
 	/// </summary>

@@ -1,6 +1,6 @@
 namespace alviVia
 {
-	/// <summary>The deflate compressor JYg is the zip component's compressor of method 8 (Jfe.o).</summary>
+	/// <summary>The deflate compressor JYg is the zip component's compressor of method 8 (AsyncZipEngine.o).</summary>
 	internal sealed partial class JYg : JfM
 	{
 	}

@@ -1,6 +1,6 @@
 namespace alviVia
 {
-	/// <summary>One file of the zip component Jfe: its compression level, AES salt and data hash as the Files.* settings set and read them.</summary>
+	/// <summary>One file of the zip component AsyncZipEngine: its compression level, AES salt and data hash as the Files.* settings set and read them.</summary>
 	internal sealed class JfB : Juf
 	{
 		public void D(int value)

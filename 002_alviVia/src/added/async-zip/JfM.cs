@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 namespace alviVia
 {
 	/// <summary>
-	/// A compressor of zip entry data (Jfe.o picks one by method: JYg deflate, Jfx PPMd, Jfw bzip2).
+	/// A compressor of zip entry data (AsyncZipEngine.o picks one by method: JYg deflate, Jfx PPMd, Jfw bzip2).
 	/// mc starts a new entry, H hands it input, AK (AI) compresses what it can into the buffer and
 	/// returns the count, until V (all input taken); Y ends the input, and AK then gives the rest until
 	/// M (finished). A compressor that is also a Jfu hands its output to its target itself instead.

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 namespace alviVia
 {
 	/// <summary>
-	/// Base of the zip writer Jqt: the archive output s, the compressor P of entry data, and the
+	/// Base of the zip writer AsyncZipWriter: the archive output s, the compressor P of entry data, and the
 	/// traditional encryption keys v (null when the entry is not encrypted that way), which every
 	/// compressed byte passes through on its way out. X, R and B write little-endian numbers.
 	/// </summary>

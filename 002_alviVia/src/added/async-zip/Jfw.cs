@@ -7,7 +7,7 @@ namespace alviVia
 {
 	/// <summary>
 	/// The bzip2 compressor of zip entries (method 12, block size 1 to 9 in 100 kB): input given to H
-	/// is compressed as it comes and the output handed to the target (NG, the zip writer Jqt) itself,
+	/// is compressed as it comes and the output handed to the target (NG, the zip writer AsyncZipWriter) itself,
 	/// so AK gives nothing. BouncyCastle's CBZip2OutputStream does the work.
 	/// </summary>
 	internal sealed class Jfw : JfM, Jfu

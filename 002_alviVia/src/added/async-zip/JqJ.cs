@@ -10,7 +10,7 @@ using Org.BouncyCastle.Utilities.Bzip2;
 namespace alviVia
 {
 	/// <summary>
-	/// A zip archive read by the zip component Jfe, from a file, bytes or a stream: X (M) reads the
+	/// A zip archive read by the zip component AsyncZipEngine, from a file, bytes or a stream: X (M) reads the
 	/// central directory into the entries I (nfg of them) and the archive comment U; ci opens an
 	/// entry's data, decrypted with the password n (traditional or WinZip AES; a missing or wrong one
 	/// is error 105) and decompressed (stored, deflate, bzip2, PPMd); closing it checks the CRC (error

@@ -3,7 +3,7 @@ using System;
 namespace alviVia
 {
 	/// <summary>
-	/// One entry of a zip archive (the zip component Jfe, its writer Jqt and reader JqJ): name,
+	/// One entry of a zip archive (the zip component AsyncZipEngine, its writer AsyncZipWriter and reader JqJ): name,
 	/// comment, time (milliseconds since 1970), DOS attributes, method (0 stored, 8 deflate, 12
 	/// bzip2, 98 PPMd), sizes (u packed, a unpacked), CRC-32, the offset of its local header, and
 	/// its encryption: the password (in the archive's encoding), traditional zip encryption or

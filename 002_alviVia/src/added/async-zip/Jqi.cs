@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 namespace alviVia
 {
 	/// <summary>
-	/// Writes a zip archive as a stream through the zip writer Jqt: to an engine stream, and to the
+	/// Writes a zip archive as a stream through the zip writer AsyncZipWriter: to an engine stream, and to the
 	/// component (a JfC) that gets every byte of it when it streams the archive itself (either may be
 	/// null). Nothing can be patched afterwards, so every entry's CRC and sizes follow its data in a
 	/// data descriptor.

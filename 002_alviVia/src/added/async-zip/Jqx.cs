@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 namespace alviVia
 {
 	/// <summary>
-	/// Writes a zip archive to a file (a Jag) through the zip writer Jqt: headers are patched in place
+	/// Writes a zip archive to a file (a Jag) through the zip writer AsyncZipWriter: headers are patched in place
 	/// once an entry's data is written, and finishing cuts the file after the central directory.
 	/// </summary>
 	internal sealed class Jqx : IAsyncZipArchiveWriter

@@ -1,6 +1,6 @@
 namespace alviVia {
 	/// <summary>
-	/// One step of an XPath that JLe matches while a document streams through a JLw writer:
+	/// One step of an XPath that JLe matches while a document streams through a AsyncXmlFilterProcessor writer:
 	/// "name", "*", "prefix:name", "name[2]" (position), "[2]", "name[@attr]", "name[@attr='v']"
 	/// and "@attr" / "@attr='v'" (attribute test only). Names match the name as written or the
 	/// local name.

@@ -5,7 +5,7 @@ namespace alviVia {
 	/// packed size (-1 while unknown), B/L the DOS attribute bits, OK the stream the data comes from
 	/// instead of a file (nothing in the program hands an entry one, so it is null: the data comes
 	/// from the file), M/a the modification time (ticks), Oh/On the symlink and Oi/OO the hardlink
-	/// target, Ox/Op the tar mode field; for zip entries (JfB, of the zip component Jfe): E/i the
+	/// target, Ox/Op the tar mode field; for zip entries (JfB, of the zip component AsyncZipEngine): E/i the
 	/// comment, OQ/Ob the password, Oe whether it is encrypted, OR/Or the AES strength and S/g AES keys
 	/// of its own, V(long) the CRC, Y the compression level (-1: the component's), OS the AES salt,
 	/// Oh(string) the hash of the data, OE the stream to extract to (null: a file), i/M(bool) whether

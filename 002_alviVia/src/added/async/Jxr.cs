@@ -1,8 +1,8 @@
 namespace alviVia {
 	/// <summary>
-	/// One open element of a document passing through the async XML pipe's JLw (twin of the sync
+	/// One open element of a document passing through the async XML pipe's AsyncXmlFilterProcessor (twin of the sync
 	/// BBh): its name as written, its namespace declarations and its other attributes (in the
-	/// order written), its number in the document and whether one of JLw's XPaths matched it (the
+	/// order written), its number in the document and whether one of AsyncXmlFilterProcessor's XPaths matched it (the
 	/// apex of the part passed on). JLe and JLP match XPath steps against it.
 	/// </summary>
 	internal sealed class Jxr {
@@ -21,7 +21,7 @@ namespace alviVia {
 
 		public void setFilterRoot(bool value) { filterRoot = value; }
 
-		/// <summary>Whether one of JLw's XPaths matched the element.</summary>
+		/// <summary>Whether one of AsyncXmlFilterProcessor's XPaths matched the element.</summary>
 		public bool g() { return filterRoot; }
 
 		public void setId(int value) { id = value; }

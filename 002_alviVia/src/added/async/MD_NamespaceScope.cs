@@ -1,6 +1,6 @@
 namespace alviVia {
 	/// <summary>
-	/// The namespace declarations an element renders in exclusive canonical XML (JLd; twin of the
+	/// The namespace declarations an element renders in exclusive canonical XML (AsyncXmlCanonicalizer; twin of the
 	/// sync BBS): the element's number, the declaration names it still has to render, and the
 	/// element itself, whose declared values answer for them.
 	/// </summary>

@@ -146,7 +146,7 @@ namespace alviVia {
 			else if (sslStartMode == 3) sslStartMode = 0;
 		}
 
-		/// <summary>The TLS provider (0 automatic, 1 platform, 2 internal): TLS runs on the platform's SslStream, or with 2 on the engine's own session (Ma).</summary>
+		/// <summary>The TLS provider (0 automatic, 1 platform, 2 internal): TLS runs on the platform's SslStream, or with 2 on the engine's own session (AsyncTlsSession).</summary>
 		public int Fz() {
 			return sslProvider;
 		}

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 namespace alviVia {
 	/// <summary>
 	/// Base of the async engines that run a command and reply protocol over one TCP connection
-	/// (HTTP hi, FTP hJ, OFTP JBo, SMTP qJ): the protocol's default port (p), connecting (M, AA,
+	/// (HTTP hi, FTP AsyncFtpSession, OFTP AsyncOftpClientEngine, SMTP qJ): the protocol's default port (p), connecting (M, AA,
 	/// r(true)) and disconnecting (AW, r(false)), the replies the server sends, one line at a time
 	/// (Y sends a command and waits for the reply, Kd waits for the next line, epb holds the last
 	/// one, r decodes it), the local file (i, QO), upload and download streams (v, w; epe), the file

@@ -101,7 +101,7 @@ namespace alviVia {
 		/// <summary>
 		/// Whether the callbacks get the name as written and "" for the URI; otherwise (the default)
 		/// they get the namespace URI and the local name. The stream stages (JLM) set it, as their
-		/// sync twin sets eix.Gn, so the canonicalizer (JLd) writes the names as written.
+		/// sync twin sets eix.Gn, so the canonicalizer (AsyncXmlCanonicalizer) writes the names as written.
 		/// </summary>
 		public void ia(bool value) {
 			namespaces = !value;

@@ -1,6 +1,6 @@
 namespace alviVia
 {
-	/// <summary>Members of the async HTTP client that the async GISB and RNIF senders (JBi, JMY) use.</summary>
+	/// <summary>Members of the async HTTP client that the async GISB and RNIF senders (AsyncGisbSenderEngine, AsyncRnifSenderEngine) use.</summary>
 	internal partial class hi
 	{
 		/// <summary>The status line of the last reply (the async GISB and RNIF senders log it).</summary>

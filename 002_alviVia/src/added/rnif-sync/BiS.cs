@@ -1,7 +1,7 @@
 namespace alviVia
 {
     /// <summary>
-    /// The owner of the sync RosettaNet receiver engine (Bta): the public RNIF receiver component,
+    /// The owner of the sync RosettaNet receiver engine (SyncRnifReceiverEngine): the public RNIF receiver component,
     /// which gets the engine's errors.
     /// </summary>
     internal interface BiS

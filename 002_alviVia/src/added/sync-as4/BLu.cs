@@ -1,6 +1,6 @@
 namespace alviVia
 {
-    /// <summary>The events the sync AS4 server engine (Bwi) raises on its component (twin of the async JdK).</summary>
+    /// <summary>The events the sync AS4 server engine (AS4ServerI) raises on its component (twin of the async JdK).</summary>
     internal interface BLu
     {
         void FireLog(string logType, string message);

@@ -2,7 +2,7 @@ using System.Globalization;
 
 namespace alviVia {
 	/// <summary>
-	/// What the sync Ftp component adds to the FTP client ett: the account (ACCT), overwriting the
+	/// What the sync Ftp component adds to the FTP client SyncFtpSession: the account (ACCT), overwriting the
 	/// local file, the start byte of a transfer (REST), upload and download streams, the listing
 	/// kept as etg entries, the results of the last file queries, appending (APPE), storing under a
 	/// name the server picks (STOU), renaming (RNFR/RNTO), making and removing directories (MKD,

@@ -1,7 +1,7 @@
 namespace alviVia
 {
     /// <summary>
-    /// The events the sync GISB receiver component hears from its engine Bgh.
+    /// The events the sync GISB receiver component hears from its engine SyncGisbReceiverEngine.
     /// </summary>
     internal interface BiM
     {

@@ -9,7 +9,7 @@ namespace alviVia
 {
     /// <summary>
     /// The sync engines' POP3 client (RFC 1939; twin of the async uN), used by the public Pop and
-    /// by the AS1 engine BMz to read messages and receipts. Connecting (vT) logs in (USER/PASS,
+    /// by the AS1 engine SyncAs1SenderEngine to read messages and receipts. Connecting (vT) logs in (USER/PASS,
     /// APOP, or AUTH CRAM-MD5, PLAIN or XOAUTH2; STLS for explicit TLS) and reads the mailbox size
     /// (Ri, Rf). The current message (P) is retrieved whole (E: RETR, or TOP with MaxLines) or its
     /// headers only (M); its headers are parsed (RB, RE, the fields, Ow) and reported one by one

@@ -1,5 +1,5 @@
 namespace alviVia {
-	// The sync OFTP engines (Bgz, BtJ) call the packet and command classes of alviVia.OftpPackets.cs by
+	// The sync OFTP engines (SyncOftpClientEngine, BtJ) call the packet and command classes of alviVia.OftpPackets.cs by
 	// these names; each hands on to the member written there.
 
 	internal sealed partial class Bte {

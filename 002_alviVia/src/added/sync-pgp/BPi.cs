@@ -3,7 +3,7 @@ using System;
 namespace alviVia
 {
     /// <summary>
-    /// The sync OpenPGP engine (twin of the async Jix, with the members its caller BtK uses): it
+    /// The sync OpenPGP engine (twin of the async Jix, with the members its caller SyncGisbPgpEngine uses): it
     /// encrypts (nO), signs (nJ; detached with H(true)), signs and encrypts (nx) the input data (q)
     /// for the keys it is given (BPx: nn the own secret keys, nA the recipients, nU further keys
     /// that verify), and decrypts (nf) or verifies (nt; a detached signature set by the

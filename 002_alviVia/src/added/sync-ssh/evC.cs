@@ -1,6 +1,6 @@
 namespace alviVia {
 	/// <summary>
-	/// The sync SSH session the session channels (SshSessionChannel: the SCP channel eva, the
+	/// The sync SSH session the session channels (SshSessionChannel: the SCP channel SyncScpChannel, the
 	/// exec and shell channels) run on (twin of the async JCK): it opens their channels (ff), asks
 	/// for their services and terminals (n, L), hands them what arrives (their OnData,
 	/// OnExtendedData, OnRequest and OnClose), gives out operation ids (rr) and takes their events:

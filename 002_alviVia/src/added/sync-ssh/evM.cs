@@ -1,11 +1,11 @@
 namespace alviVia {
 	/// <summary>
-	/// One channel of a sync SSH connection (eve; twin of the async JCt): its type and name (n),
+	/// One channel of a sync SSH connection (SyncSshTransport; twin of the async JCt): its type and name (n),
 	/// the local and remote channel numbers, the windows and largest packets of both ends, and
 	/// whether an EOF and a close were sent and the other end's close arrived (dC). Data goes out
 	/// through the connection (tv, j) as the other end's window allows; Yd closes from this end and
 	/// Yj also waits for the other end's close. The session channels (SshSessionChannel) reach their
-	/// session (evC) as e.
+	/// session (SyncSshSession) as e.
 	/// </summary>
 	internal class evM {
 		/// <summary>The session the channel is bound to (session channels).</summary>

@@ -6,7 +6,7 @@ using System.Text;
 
 namespace alviVia {
 	/// <summary>
-	/// The sync SSH transport (twin of the async JCd/eB) over the engines' TCP connection (exd):
+	/// The sync SSH transport (twin of the async AsyncSshTransport/AsyncSshClient) over the engines' TCP connection (exd):
 	/// vT connects, exchanges the version lines, runs the key exchange (curve25519-sha256 or
 	/// ecdh-sha2-nistp256/384/521 on eJf/JzK; server host key ssh-ed25519, rsa-sha2-512,
 	/// rsa-sha2-256 or ssh-rsa, its signature checked and the key accepted by its SHA256

@@ -1,6 +1,6 @@
 namespace alviVia {
 	/// <summary>
-	/// One entry of the SCP channel's upload queue (eva; twin of the async JCf): a file (its stream b
+	/// One entry of the SCP channel's upload queue (SyncScpChannel; twin of the async JCf): a file (its stream b
 	/// of Y bytes, closed after sending when w is set, its local path xjz, remote name L and
 	/// remote folder V) or a folder marker (its name E; d: "D" opens it, otherwise "E" closes it).
 	/// </summary>

@@ -1,6 +1,6 @@
 namespace alviVia {
 	/// <summary>
-	/// The session channel under the names the SCP channel eva uses (twin of the async JCh): the
+	/// The session channel under the names the SCP channel SyncScpChannel uses (twin of the async JCh): the
 	/// session channel SshSessionChannel, with its asynchronous flag (P), operation id (j), step (c),
 	/// error (A) and transfer direction (xjo: 1 down, 2 up) as these names, its open, reset, copy,
 	/// poll and data handlers as GG, xs, TU, rx and rK, and its release as w. x guards the channel's

@@ -1,7 +1,7 @@
 namespace alviVia
 {
     /// <summary>
-    /// The owner of a sync OpenPGP engine (BtK) and those that pass its events on: status text,
+    /// The owner of a sync OpenPGP engine (SyncGisbPgpEngine) and those that pass its events on: status text,
     /// key requests and matches, log lines and progress (with a flag the handler sets to cancel).
     /// </summary>
     internal interface BPN

@@ -1,6 +1,6 @@
 namespace alviVia
 {
-    /// <summary>The owner of a sync MLLP client engine (Bga): receives its connection, transfer, acknowledgement and log events.</summary>
+    /// <summary>The owner of a sync MLLP client engine (SyncMllpClientEngine): receives its connection, transfer, acknowledgement and log events.</summary>
     internal interface BiL
     {
         void FireConnected(int statusCode, string description);

@@ -1,7 +1,7 @@
 namespace alviVia
 {
     /// <summary>
-    /// The owner of the sync MLLP server engine (Bgr): the public MLLP server component, which
+    /// The owner of the sync MLLP server engine (SyncMllpServerEngine): the public MLLP server component, which
     /// gets the engine's events, each tagged with the connection's id.
     /// </summary>
     internal interface Bii

@@ -2,7 +2,7 @@ namespace alviVia
 {
     /// <summary>
     /// What the sync POP client (eLL) reports to its owner (the Pop component, or the AS1 engines
-    /// BMr and BMz): the SMTP client's events (eNd), each header of a retrieved message and each
+    /// SyncAs1ReceiverEngine and SyncAs1SenderEngine): the SMTP client's events (eNd), each header of a retrieved message and each
     /// entry of a message list.
     /// </summary>
     internal interface eNM : eNd

@@ -2,7 +2,7 @@ namespace alviVia
 {
     /// <summary>
     /// The sync AS3 (EDI over FTP) sending and receiving engines, as the owner of their FTP client
-    /// (ett), which reports to them through these callbacks.
+    /// (SyncFtpSession), which reports to them through these callbacks.
     /// </summary>
     internal interface eiq
     {

@@ -51,7 +51,7 @@ string rtk = null;
 				container.Add(this);
 			try {
 				syncObj = new object();
-				// syncObj is shared with BwJ. InvokeEvent waits on this same object.
+				// syncObj is shared with SyncAs2ReceiverEngine. InvokeEvent waits on this same object.
 				obj = new SyncAs2ReceiverEngine(this, syncObj);
 				obj.u("IPWorksEDI");
 				obj.E("8797");

@@ -1279,7 +1279,7 @@ namespace nsoftware.IPWorksEDI
 			{
 				try
 				{
-					// The getter reads through the BwJ view of the inner object, while the setter
+					// The getter reads through the SyncAs2ReceiverEngine view of the inner object, while the setter
 					// goes through a j overload. Both refer to the same stored certificate.
 					etP ret = ((alviVia.SyncAs2ReceiverEngine)obj).B();
 					// Null from the inner object becomes null here, and ShouldSerializeCertificate

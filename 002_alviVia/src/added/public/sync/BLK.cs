@@ -1,7 +1,7 @@
 namespace alviVia
 {
     /// <summary>
-    /// The owner of the sync AS2 sender engine (Bww): the public AS2 sender component, which gets the engine's
+    /// The owner of the sync AS2 sender engine (SyncAs2SenderEngine): the public AS2 sender component, which gets the engine's
     /// connection, header, transfer, log and signer events.
     /// </summary>
     internal interface BLK

@@ -1,7 +1,7 @@
 namespace alviVia
 {
     /// <summary>
-    /// The owner of the sync AS1 sender engine (BMz): the public AS1 sender component, which gets the engine's
+    /// The owner of the sync AS1 sender engine (SyncAs1SenderEngine): the public AS1 sender component, which gets the engine's
     /// connection, header, transfer and TLS events.
     /// </summary>
     internal interface BLL

@@ -1,7 +1,7 @@
 namespace alviVia
 {
     /// <summary>
-    /// The owner of the sync AS2 receiver engine (BwJ): the public AS2 receiver component, which gets the
+    /// The owner of the sync AS2 receiver engine (SyncAs2ReceiverEngine): the public AS2 receiver component, which gets the
     /// engine's CEM, EDI data, recipient and signer, log and TLS events.
     /// </summary>
     internal interface BLN

@@ -1,7 +1,7 @@
 namespace alviVia
 {
     /// <summary>
-    /// The owner of the sync AS3 receiver engine (Bwd): the public AS3 receiver component, which
+    /// The owner of the sync AS3 receiver engine (SyncAs3ReceiverEngine): the public AS3 receiver component, which
     /// gets the engine's connection, directory listing, transfer, log and TLS events.
     /// </summary>
     internal interface BLh

@@ -1,7 +1,7 @@
 namespace alviVia
 {
     /// <summary>
-    /// The owner of the sync AS1 receiver engine (BMr): the public AS1 receiver component, which gets the
+    /// The owner of the sync AS1 receiver engine (SyncAs1ReceiverEngine): the public AS1 receiver component, which gets the
     /// engine's connection, header, transfer and TLS events.
     /// </summary>
     internal interface BLx

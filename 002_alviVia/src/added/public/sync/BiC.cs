@@ -1,7 +1,7 @@
 namespace alviVia
 {
     /// <summary>
-    /// The owner of the sync RosettaNet sender engine (Btv): the public RNIF sender component, which gets the
+    /// The owner of the sync RosettaNet sender engine (SyncRnifSenderEngine): the public RNIF sender component, which gets the
     /// engine's connection, redirect, cookie, transfer and TLS events.
     /// </summary>
     internal interface BiC

@@ -1,7 +1,7 @@
 namespace alviVia
 {
     /// <summary>
-    /// The owner of the sync OFTP client engine (Bgz): the public OFTP client component, which gets the engine's
+    /// The owner of the sync OFTP client engine (SyncOftpClientEngine): the public OFTP client component, which gets the engine's
     /// file acceptance, transfer, end response, certificate, protocol trail, log and TLS events.
     /// </summary>
     internal interface BiK

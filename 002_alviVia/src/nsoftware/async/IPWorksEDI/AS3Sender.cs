@@ -81,7 +81,7 @@ namespace nsoftware.@async.IPWorksEDI{
     public As3sender(IContainer container, string rtk) {
       if (container != null) container.Add(this);
       try {
-        // syncObj must exist before JJB is built, because the same object is handed to JJB and is
+        // syncObj must exist before AsyncAs3SenderEngine is built, because the same object is handed to AsyncAs3SenderEngine and is
         // later locked by InvokeEvent.
         syncObj = new object();
         obj = new AsyncAs3SenderEngine(this, syncObj);

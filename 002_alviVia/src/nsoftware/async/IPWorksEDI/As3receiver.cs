@@ -1465,8 +1465,8 @@ namespace nsoftware.async.IPWorksEDI {
 		public As3receiverSSLProviders SSLProvider {
 			get {
 			try {
-				// Read through the JPv view of the inner object, while the setter writes through
-				// the JJe method k. Both sides use the same integer as the enum.
+				// Read through the AsyncAs2ReceiverEngine view of the inner object, while the setter writes through
+				// the AsyncAs3ReceiverEngine method k. Both sides use the same integer as the enum.
 				return (As3receiverSSLProviders) ((AsyncAs2ReceiverEngine)this.obj).w();
 			}
 			catch(Jqo e) {

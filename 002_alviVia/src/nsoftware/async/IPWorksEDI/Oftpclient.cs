@@ -606,7 +606,7 @@ namespace nsoftware.@async.IPWorksEDI {
     }
     private void InvokeEvent(Delegate onEventDelegate, object onEventArgs) {
       // The lock is held for the whole post-and-wait, so events sent through InvokeThrough are
-      // delivered one at a time. syncObj is the same object handed to JBo in the constructor.
+      // delivered one at a time. syncObj is the same object handed to AsyncOftpClientEngine in the constructor.
       lock (syncObj) {
         bool finished = false;
         Exception handlerError = null;
