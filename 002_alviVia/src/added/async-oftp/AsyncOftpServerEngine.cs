@@ -2,7 +2,7 @@ using System.Threading.Tasks;
 
 namespace alviVia {
 	/// <summary>
-	/// The async OFTP server engine (JMt.cs) under the names its callers use: the public Oftpserver
+	/// The async OFTP server engine (AsyncOftpServerEngine.cs) under the names its callers use: the public Oftpserver
 	/// component, and the sessions (AsyncOftpSession) that report their events to the component through it
 	/// (each event carries the session's connection id, the TLS events too).
 	/// </summary>

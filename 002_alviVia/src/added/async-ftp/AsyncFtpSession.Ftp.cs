@@ -349,7 +349,7 @@ namespace alviVia {
 			await DataCommand(mask.Length > 0 ? command + " " + mask : command, 0).ConfigureAwait(false);
 		}
 
-		// ---- the bodies of the state machines in hJ.Run.cs ----
+		// ---- the bodies of the state machines in AsyncFtpSession.Run.cs ----
 
 		private async Task<string> FileTimeRaw() {
 			await Ready().ConfigureAwait(false);

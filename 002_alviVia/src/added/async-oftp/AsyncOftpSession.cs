@@ -9,9 +9,9 @@ namespace alviVia {
 	/// The async OFTP server engine's session with one client (twin of the sync BtJ): its state,
 	/// the settings the server engine AsyncOftpServerEngine reads and writes per connection, the actions a server
 	/// runs on it (lc: send a file, an end-to-end response, end the session, interrupt), the
-	/// command handlers JBv.CommandDispatch.cs dispatches to and the entry points of the handlers that
+	/// command handlers AsyncOftpSession.CommandDispatch.cs dispatches to and the entry points of the handlers that
 	/// pRg/pRh/pRJ/pRp/pRV/pRX/pUZ/pUm hold as state machines. The other pieces hold the packet
-	/// reader (N, JBv.Receiving.cs), the dispatch (Up, JBv.CommandDispatch.cs), sending (lK, ld, Ur: JBv.Sending.cs) and the events (JBv.EventsAndTransfers.cs).
+	/// reader (N, AsyncOftpSession.Receiving.cs), the dispatch (Up, AsyncOftpSession.CommandDispatch.cs), sending (lK, ld, Ur: AsyncOftpSession.Sending.cs) and the events (AsyncOftpSession.EventsAndTransfers.cs).
 	/// </summary>
 	internal sealed partial class AsyncOftpSession : Ku {
 		private AsyncOftpServerEngine imw;
