@@ -128,6 +128,22 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public void BrainpoolKeyPacketIsWrittenWithTheCurveItWasReadWith() {
+			foreach (string curve in new[] { "brainpoolP256r1", "brainpoolP384r1", "brainpoolP512r1" }) {
+				// A version 4 ECDSA key packet body whose point is the curve's generator.
+				byte[] oid = Org.BouncyCastle.Asn1.X9.ECNamedCurveTable.GetOid(curve).GetEncoded().Skip(1).ToArray();
+				byte[] point = Org.BouncyCastle.Asn1.X9.ECNamedCurveTable.GetByName(curve).G.GetEncoded(false);
+				int bits = point.Length * 8 - 5;
+				byte[] body = new byte[] { 4, 0x5f, 0, 0, 0, 19 }.Concat(oid).Concat(new[] { (byte)(bits >> 8), (byte)bits }).Concat(point).ToArray();
+				BJY key = new BJY();
+				key.i(body, body.Length);
+				// The key set again, the packet is written anew.
+				key.xc(key.bL());
+				Assert.Equal(body, key.n());
+			}
+		}
+
+		[Fact]
 		public void PasswordKeyDerivationMatchesRfc6070() {
 			byte[] key = eJf.S("HMAC-SHA1", Encoding.ASCII.GetBytes("password"), Encoding.ASCII.GetBytes("salt"), 2, 20);
 			Assert.Equal("ea6c014dc72d6f8ccd1ed92ace1d41f0d8de8957", BitConverter.ToString(key).Replace("-", "").ToLowerInvariant());

@@ -875,13 +875,13 @@ namespace alviVia {
 				return BPv.m;
 			}
 			else if (curve==14){
-				return BPv.l;
+				return BPv.s;
 			}
 			else if (curve==16){
-				return BPv.E;
+				return BPv.l;
 			}
 			else if (curve==17){
-				return BPv.s;
+				return BPv.E;
 			}
 			else
 				throw new ewr(144, "Unknown ecc algorithm: "+curve.ToString()+".");
