@@ -218,6 +218,23 @@ namespace alviVia.Tests {
 			}
 		}
 
+		[Fact]
+		public void BrainpoolKeyIsWrittenWithTheCurveItWasReadWith() {
+			foreach (string curve in new[] { "brainpoolP256r1", "brainpoolP384r1", "brainpoolP512r1" }) {
+				// A version 4 ECDSA key packet body whose point is the curve's generator.
+				byte[] oid = Org.BouncyCastle.Asn1.X9.ECNamedCurveTable.GetOid(curve).GetEncoded().Skip(1).ToArray();
+				byte[] point = Org.BouncyCastle.Asn1.X9.ECNamedCurveTable.GetByName(curve).G.GetEncoded(false);
+				int bits = point.Length * 8 - 5;
+				byte[] body = new byte[] { 4, 0x5f, 0, 0, 0, 19 }.Concat(oid).Concat(new[] { (byte)(bits >> 8), (byte)bits }).Concat(point).ToArray();
+				JNa key = new JNa();
+				key.i(body, body.Length);
+				JNa again = new JNa();
+				again.S((int)(key.C() / 1000));
+				again.Ns(key.Ud());
+				Assert.Equal(body, again.R());
+			}
+		}
+
 		private static async System.Threading.Tasks.Task<byte[]> Ecies(ez engine, byte[] input, bool encrypt) {
 			engine.B(input);
 			Jae output = new Jae();

@@ -1036,8 +1036,7 @@ namespace alviVia {
     }
 
     /// <summary>
-    /// Note that index 14 returns JNP.V and 17 returns JNP.M, while Yh maps JNP.M to 14 and JNP.V
-    /// to 16. The two tables are not mirror images, so keep them in step when editing.
+    /// Maps a curve index to its OID, the reverse of Yh. An unknown index throws.
     /// </summary>
     public static byte[] Yt(int curveIndex) {
       if (curveIndex == 0) {
@@ -1053,11 +1052,11 @@ namespace alviVia {
       } else if (curveIndex == 10) {
         return JNP.I;
       } else if (curveIndex == 14) {
-        return JNP.V;
-      } else if (curveIndex == 16) {
-        return JNP.l;
-      } else if (curveIndex == 17) {
         return JNP.M;
+      } else if (curveIndex == 16) {
+        return JNP.V;
+      } else if (curveIndex == 17) {
+        return JNP.l;
       } else {
         throw new Jqo(144, "Unknown ecc algorithm: " + curveIndex + ".");
       }
