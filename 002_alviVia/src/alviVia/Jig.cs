@@ -558,7 +558,7 @@ namespace alviVia
             JNw privatekey = await SecretKeyPartAsync();
             JNw signingKey = await SecretKeyPartAsync();
             privatekey.P(signingKey, passphrase.F(), seconds);
-            if (!PublicKeyExists())
+            if (PublicKeyExists())
             {
                 JNw pubkey = await PublicKeyPartAsync();
                 JNw prikey = await SecretKeyPartAsync();
