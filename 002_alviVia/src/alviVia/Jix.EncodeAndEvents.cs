@@ -452,7 +452,7 @@ namespace alviVia {
     }
 
     private void Dp(string f) {
-      if (JY.f("pubring.gpg", f) == 0) {
+      if (JY.f("pubring.kbx", f) == 0) {
         kcl.H();
       }
       else {
