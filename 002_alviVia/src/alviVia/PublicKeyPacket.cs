@@ -306,9 +306,9 @@ namespace alviVia {
 				// These two curve kinds store the point in raw form and become algorithm 18 or 22;
 				// all others become ECDSA (19).
 				if (ecPar.fv() || ecPar.L()) {
+					this.SetCurveId(ecPar.uzs);
 					byte[] point = BBJ.a(ecPar.W);
 					this.SetEcPoint(point, point.Length);
-					// The curve ID is not set in this branch, only the point and algorithm.
 					this.a(ecPar.L() ? (byte) 18 : (byte) 22);
 				}
 				else {
