@@ -87,6 +87,18 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public void SegmentTypesWithoutATreeNameTheEnvelopeSegments() {
+			Bxu reader = new Bxu(new Owner(), new object());
+			reader.w(3);
+			reader.H(X12Doc.Substring(0, X12Doc.IndexOf("ST*", StringComparison.Ordinal)));
+			reader.uK();
+			Assert.Equal(5, reader.uf());
+			reader.H(X12Doc);
+			reader.uK();
+			Assert.Equal(11, reader.uf());
+		}
+
+		[Fact]
 		public void EdifactDocumentIsRead() {
 			Owner owner = new Owner();
 			BdC reader = new BdC(owner, new object());

@@ -990,9 +990,7 @@ private int GetSegmentType(Bgd segment) {
                         type = 4;
                 }
                 else {
-                        // The test at the second branch repeats the test at the first, so the
-                        // result 5 below it is never produced.
-                        if (format.Y(tag)) {
+                        if (format.j(tag)) {
                                 type = 11;
                         }
                         else {
