@@ -57,6 +57,20 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public async Task SegmentTypesWithoutATreeNameTheEnvelopeSegments() {
+			string document = "ISA*00*          *00*          *ZZ*SENDER         *ZZ*RECEIVER       *200101*1200*U*00401*000000001*0*P*>~"
+				+ "GS*PO*SENDER*RECEIVER*20200101*1200*1*X*004010~ST*850*0001~BEG*00*SA*123**20200101~SE*3*0001~GE*1*1~IEA*1*000000001~";
+			JBJ reader = new JBJ(new Events(), new object());
+			reader.P(3);
+			reader.j(document.Substring(0, document.IndexOf("ST*", StringComparison.Ordinal)));
+			await reader.Bm();
+			Assert.Equal(5, reader.Bj());
+			reader.j(document);
+			await reader.Bm();
+			Assert.Equal(11, reader.Bj());
+		}
+
+		[Fact]
 		public async Task InputEndingInsideAnInterchangeIsRejected() {
 			JeN reader = new JeN(new Events(), new object());
 			reader.j("UNB+UNOA:1+SENDER+RECEIVER+200101:1200+1'UNH+1+ORDERS:D:96A:UN'BGM+220+123'UNT+3+1'");

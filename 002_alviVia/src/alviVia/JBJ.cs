@@ -771,7 +771,7 @@ namespace alviVia {
             Jwz handler = X();
             if (handler == null) return 7; else if (handler.P(tag)) {
                 return 4;
-            } else if (handler.j(tag)) {
+            } else if (handler.M(tag)) {
                 return 11;
             } else if (handler.j(tag)) {
                 return 5;
