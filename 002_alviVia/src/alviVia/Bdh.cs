@@ -308,7 +308,7 @@ namespace alviVia {
         _chld.M(_chld.Count - 1);
         _valueList.RemoveAt(_valueList.Count - 1);
         _repeatCnt--;
-        _index--;
+        if (_index >= _repeatCnt) _index--;
       }
     }
     public void aa(Bdi item) {

@@ -321,7 +321,7 @@ if(repetitionCount > 0){
 repetitions.R(repetitions.Count - 1);
 this.repetitionValues.RemoveAt(this.repetitionValues.Count - 1);
 repetitionCount--;
-currentRepetition--;
+if(currentRepetition >= repetitionCount) currentRepetition--;
 }
 }
 public void u(Jeg item){
