@@ -93,6 +93,27 @@ namespace alviVia.Tests {
 			}
 		}
 
+		/// <summary>An HTML message whose one image is inline PNG data, to go out as an image part.</summary>
+		private static string DataImageHtml(string marker) {
+			return "<html><body><p>Hello " + marker + "</p><img src=\"data:image/png;base64," + Convert.ToBase64String(Png) + "\"></body></html>";
+		}
+
+		[Fact]
+		public async Task AsyncHtmlMailerLabelsAnInlineImageByItsType() {
+			string marker = Guid.NewGuid().ToString("N");
+			ht mailer = new ht(new SmtpOwner(), new object());
+			mailer.by("127.0.0.1");
+			mailer.ow(Port("SMTP_PORT"));
+			mailer.ox("sender@example.org");
+			mailer.ov("reader@example.org");
+			mailer.oG("Html " + marker);
+			mailer.PD(true);
+			await mailer.U("ConvertImgData2CID=true");
+			mailer.q(DataImageHtml(marker));
+			await mailer.KI();
+			Assert.Contains("Content-Type: image/png", Assert.Single(Received(marker)));
+		}
+
 		/// <summary>The component side of the sync HTML mailer engine.</summary>
 		internal sealed class SyncMailOwner : eio {
 			public void FireConnectionStatus(string connectionEvent, int statusCode, string description) { }
@@ -141,6 +162,22 @@ namespace alviVia.Tests {
 			} finally {
 				Directory.Delete(folder, true);
 			}
+		}
+
+		[Fact]
+		public void SyncHtmlMailerLabelsAnInlineImageByItsType() {
+			string marker = Guid.NewGuid().ToString("N");
+			etS mailer = new etS(new SyncMailOwner(), new object());
+			mailer.UK("127.0.0.1");
+			mailer.Ur(Port("SMTP_PORT"));
+			mailer.Ud("sender@example.org");
+			mailer.Uh("reader@example.org");
+			mailer.Uv("Html " + marker);
+			mailer.gC(true);
+			mailer.TO("ConvertImgData2CID=true");
+			mailer.gk(DataImageHtml(marker));
+			mailer.vU();
+			Assert.Contains("Content-Type: image/png", Assert.Single(Received(marker)));
 		}
 
 		/// <summary>Hands a message to the IMAP/POP server's mailbox of user (the server's own delivery tool).</summary>

@@ -298,7 +298,7 @@ namespace alviVia
 
 						    if (content != null && ((byte[])content).Length > 0 ) {
 							    mailWriter.E(currentPart, ((eth)this.mImages[j]).q());
-							    mailWriter.w(currentPart, "image/bmp");
+							    mailWriter.w(currentPart, w(j).i());
 						    } else {
 							    checkImage(path);
 							    mailWriter.M(currentPart, path);

@@ -276,7 +276,7 @@ namespace alviVia {
               byte[] data = w(im).j();
               if (data != null && data.Length != 0) {
                 mimeMessage.S(i1, ((hg)m_Images[im]).j());
-                mimeMessage.L(i1, "image/bmp");
+                mimeMessage.L(i1, w(im).n());
               } else {
                 CheckFileExists(fileName);
                 mimeMessage.q(i1, fileName);
