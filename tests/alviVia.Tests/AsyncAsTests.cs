@@ -90,6 +90,24 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public async Task CemResponseKeepsAnIssuerNameWithMarkup() {
+			List<AsyncAs2ReceiverEngine> received = new List<AsyncAs2ReceiverEngine>();
+			using (SyncAsTests.Host host = new SyncAsTests.Host((h, b) => Receive(h, b, received, false))) {
+				AsyncAs2SenderEngine sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
+				JJa trust = new JJa();
+				trust.g("CN=R&D <Test>,O=A&B");
+				trust.V("123");
+				trust.a(true);
+				sender.wI().Add(trust);
+				await sender.pY("cem-1");
+				Assert.Null(host.Error);
+				JJa reply = (JJa)received[0].oU()[0];
+				Assert.Equal("CN=R&D <Test>,O=A&B", reply.B());
+				Assert.True(reply.BA());
+			}
+		}
+
+		[Fact]
 		public async Task As2ChangedMessageGetsAFailedMdn() {
 			List<AsyncAs2ReceiverEngine> received = new List<AsyncAs2ReceiverEngine>();
 			using (SyncAsTests.Host host = new SyncAsTests.Host((h, b) => Receive(h, b, received, true))) {

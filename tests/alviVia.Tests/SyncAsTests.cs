@@ -119,6 +119,24 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public void CemResponseKeepsAnIssuerNameWithMarkup() {
+			List<SyncAs2ReceiverEngine> received = new List<SyncAs2ReceiverEngine>();
+			using (Host host = new Host((h, b) => Receive(h, b, received, false))) {
+				SyncAs2SenderEngine sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
+				BdP trust = new BdP();
+				trust.n("CN=R&D <Test>,O=A&B");
+				trust.i("123");
+				trust.z(true);
+				sender.aO().Add(trust);
+				sender.SC("cem-1");
+				Assert.Null(host.Error);
+				BdP reply = (BdP)received[0].Wa()[0];
+				Assert.Equal("CN=R&D <Test>,O=A&B", reply.S());
+				Assert.True(reply.F());
+			}
+		}
+
+		[Fact]
 		public void As2ChangedMessageGetsAFailedMdn() {
 			List<SyncAs2ReceiverEngine> received = new List<SyncAs2ReceiverEngine>();
 			using (Host host = new Host((h, b) => Receive(h, b, received, true))) {

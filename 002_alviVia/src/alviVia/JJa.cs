@@ -257,8 +257,8 @@ namespace alviVia
       builder.mQ("    <ResponseURL>" + responseUrl.F() + "</ResponseURL>\r\n");
       builder.mQ("    <EndEntity>\r\n");
       builder.mQ("      <CertificateIdentifier>\r\n");
-      builder.mQ("        <ds:X509IssuerName>" + issuerName.F() + "</ds:X509IssuerName>\r\n");
-      builder.mQ("        <ds:X509SerialNumber>" + serialNumber.F() + "</ds:X509SerialNumber>\r\n");
+      builder.mQ("        <ds:X509IssuerName>" + System.Security.SecurityElement.Escape(issuerName.F()) + "</ds:X509IssuerName>\r\n");
+      builder.mQ("        <ds:X509SerialNumber>" + System.Security.SecurityElement.Escape(serialNumber.F()) + "</ds:X509SerialNumber>\r\n");
       builder.mQ("      </CertificateIdentifier>\r\n");
       builder.mQ("      <CertificateContentID>\r\n");
       builder.mQ("        " + contentId.F() + "\r\n");
@@ -278,8 +278,8 @@ namespace alviVia
       builder.mQ("  <TrustResponse>\r\n");
       builder.mQ(BuildCertStatus());
       builder.mQ("    <CertificateReference>\r\n");
-      builder.mQ("      <ds:X509IssuerName>" + issuerName.F() + "</ds:X509IssuerName>\r\n");
-      builder.mQ("      <ds:X509SerialNumber>" + serialNumber.F() + "</ds:X509SerialNumber>\r\n");
+      builder.mQ("      <ds:X509IssuerName>" + System.Security.SecurityElement.Escape(issuerName.F()) + "</ds:X509IssuerName>\r\n");
+      builder.mQ("      <ds:X509SerialNumber>" + System.Security.SecurityElement.Escape(serialNumber.F()) + "</ds:X509SerialNumber>\r\n");
       builder.mQ("    </CertificateReference>\r\n");
       builder.mQ("  </TrustResponse>\r\n");
 

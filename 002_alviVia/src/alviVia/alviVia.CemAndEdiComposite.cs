@@ -188,8 +188,8 @@ namespace alviVia
             builder.fx("    <ResponseURL>" + responseUrl.j() + "</ResponseURL>\r\n");
             builder.fx("    <EndEntity>\r\n");
             builder.fx("      <CertificateIdentifier>\r\n");
-            builder.fx("        <ds:X509IssuerName>" + issuerName.j() + "</ds:X509IssuerName>\r\n");
-            builder.fx("        <ds:X509SerialNumber>" + serialNumber.j() + "</ds:X509SerialNumber>\r\n");
+            builder.fx("        <ds:X509IssuerName>" + System.Security.SecurityElement.Escape(issuerName.j()) + "</ds:X509IssuerName>\r\n");
+            builder.fx("        <ds:X509SerialNumber>" + System.Security.SecurityElement.Escape(serialNumber.j()) + "</ds:X509SerialNumber>\r\n");
             builder.fx("      </CertificateIdentifier>\r\n");
             builder.fx("      <CertificateContentID>\r\n");
             builder.fx("        " + contentId.j() + "\r\n");
@@ -205,8 +205,8 @@ namespace alviVia
             builder.fx("  <TrustResponse>\r\n");
             builder.fx(BuildCertStatus());
             builder.fx("    <CertificateReference>\r\n");
-            builder.fx("      <ds:X509IssuerName>" + issuerName.j() + "</ds:X509IssuerName>\r\n");
-            builder.fx("      <ds:X509SerialNumber>" + serialNumber.j() + "</ds:X509SerialNumber>\r\n");
+            builder.fx("      <ds:X509IssuerName>" + System.Security.SecurityElement.Escape(issuerName.j()) + "</ds:X509IssuerName>\r\n");
+            builder.fx("      <ds:X509SerialNumber>" + System.Security.SecurityElement.Escape(serialNumber.j()) + "</ds:X509SerialNumber>\r\n");
             builder.fx("    </CertificateReference>\r\n");
             builder.fx("  </TrustResponse>\r\n");
             return builder.n();
