@@ -139,6 +139,16 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public async Task SignalWithOnlyMessageInfoIsRead() {
+			string folder = Folder(), request = Path.Combine(folder, "request.txt");
+			File.WriteAllText(request, SyncAs4Tests.InfoOnlySignal);
+			AsyncAs4ServerEngine server = Server(folder);
+			await server.U("RequestFile=" + request);
+			await server.q();
+			Assert.Empty(server.GA());
+		}
+
+		[Fact]
 		public async Task ChangedSignatureIsRefusedWithAnEbmsError() {
 			List<AsyncAs4ServerEngine> servers = new List<AsyncAs4ServerEngine>();
 			using (SyncAsTests.Host host = Host(Folder(), servers, async server => {

@@ -111,6 +111,22 @@ namespace alviVia.Tests {
 			}
 		}
 
+		/// <summary>A signal message holding only MessageInfo (no Receipt, Error or PullRequest).</summary>
+		internal const string InfoOnlySignal = "Content-Type: application/soap+xml\r\n\r\n"
+			+ "<S12:Envelope xmlns:S12=\"http://www.w3.org/2003/05/soap-envelope\" xmlns:eb=\"http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/\">"
+			+ "<S12:Header><eb:Messaging S12:mustUnderstand=\"true\"><eb:SignalMessage><eb:MessageInfo><eb:Timestamp>2024-01-01T00:00:00Z</eb:Timestamp>"
+			+ "<eb:MessageId>info-only@test</eb:MessageId></eb:MessageInfo></eb:SignalMessage></eb:Messaging></S12:Header><S12:Body/></S12:Envelope>";
+
+		[Fact]
+		public void SignalWithOnlyMessageInfoIsRead() {
+			string folder = As4Tests.Folder(), request = Path.Combine(folder, "request.txt");
+			File.WriteAllText(request, InfoOnlySignal);
+			AS4ServerI server = Server(folder);
+			server.TO("RequestFile=" + request);
+			server.a();
+			Assert.Empty(server.aZ());
+		}
+
 		/// <summary>The async client engine's signed, encrypted push is verified by the sync server engine, whose signed receipt the client verifies.</summary>
 		[Fact]
 		public async Task AsyncClientsPushIsVerifiedAndReceiptedBySyncServer() {

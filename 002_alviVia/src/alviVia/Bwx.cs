@@ -3045,7 +3045,7 @@ internal abstract class Bwx : etf, Bdo, Bif
         ydm = messageId; 
         ydn = timestamp;
       }
-      else {
+      else if ( receipt != null ) {
         this.YY = messageId;
         Ym = timestamp;
         receipt.C(refTo);

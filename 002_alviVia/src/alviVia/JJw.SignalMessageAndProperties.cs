@@ -71,11 +71,10 @@ namespace alviVia {
 				this.hio = messageId;
 				this.hip = timestamp;
 			}
-			else {
+			else if (receipt != null) {
 				this.tt = messageId;
 				this.tx = timestamp;
-				// This branch expects a Receipt child; receipt holds the last one when several are
-				// present.
+				// receipt holds the last Receipt child when several are present.
 				receipt.B(refToMessageId);
 			}
 		}
