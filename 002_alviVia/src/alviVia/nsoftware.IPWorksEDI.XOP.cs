@@ -214,13 +214,12 @@ namespace alviVia
 		}
 
 		/// <summary>
-		/// Key sizes: 3DES and AES128 give 16 bytes, DES 8, AES192 24, and any other name 32. The
-		/// DES check comes after 3DES so that 3DES is not caught by it.
+		/// Key sizes: AES128 gives 16 bytes, DES 8, 3DES and AES192 24, and any other name 32.
 		/// </summary>
 		private void GenerateSymmetricKey(string algorithm, JoJ key)
 		{
 			int size = 0;
-			if (JLB.g(algorithm, "3DES") || JLB.g(algorithm, "AES128"))
+			if (JLB.g(algorithm, "AES128"))
 			{
 				size = 128;
 			}
@@ -228,7 +227,7 @@ namespace alviVia
 			{
 				size = 64;
 			}
-			else if (JLB.g(algorithm, "AES192"))
+			else if (JLB.g(algorithm, "3DES") || JLB.g(algorithm, "AES192"))
 			{
 				size = 192;
 			}
