@@ -448,7 +448,7 @@ internal sealed class SyncXmlCanonicalizer : BBo {
         text = z(text, ampersand+1);
       }
       else {
-        output.M(decoded.j());
+        output.M(decoded.aW("&") ? "&amp;" : decoded.aW("<") ? "&lt;" : decoded.j());
         text = z(text, next);
       }
     }

@@ -589,7 +589,7 @@ namespace alviVia {
 				}
 				else
 				{
-					result.j(entity.F());
+					result.j(entity.z("&") ? "&amp;" : entity.z("<") ? "&lt;" : entity.F());
 					text = fv(text, next);
 				}
 			}
