@@ -89,6 +89,9 @@ internal sealed class SyncXmlCanonicalizer : BBo {
       if (c == '\r') {
         result.M("&#xD;");
       }
+      else if (c == '>') {
+        result.M("&gt;");
+      }
       else result.aM(c);
     }
     J.E(result.j());

@@ -125,6 +125,10 @@ namespace alviVia {
 				{
 					escaped.j("&#xD;");
 				}
+				else if (ch == '>')
+				{
+					escaped.j("&gt;");
+				}
 				else
 				{
 					escaped.q(ch);
