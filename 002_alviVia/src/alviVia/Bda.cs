@@ -38,7 +38,7 @@ namespace alviVia {
     public void j(Bda p) {
       prevSiblingInternal = p;
       if (p != null) {
-        p.nextSiblingInternal = p;
+        p.nextSiblingInternal = this;
       }
     }
     public virtual void xm(Bda child) {
