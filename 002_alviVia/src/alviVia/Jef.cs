@@ -41,7 +41,7 @@ newNext.previous = this;
 public void t(Jef newPrev){
 this.previous = newPrev;
 if(newPrev != null){
-newPrev.next = newPrev;
+newPrev.next = this;
 }
 }
 public virtual void IZ(Jef tag){
