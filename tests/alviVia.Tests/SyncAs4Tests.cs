@@ -48,6 +48,14 @@ namespace alviVia.Tests {
 			AssertCanonicalAsDotNet((document, transform, prefixes) => JMa.n(document, "", transform, prefixes));
 		}
 
+		/// <summary>A path whose first step has a position counts that step's namesakes among the root's children, in both pipes.</summary>
+		[Fact]
+		public void FirstStepPositionCountsItsOwnName() {
+			string document = "<r><a>1</a><b/><a>2</a></r>", c14n = new XmlDsigC14NTransform().Algorithm;
+			Assert.Equal("<a>2</a>", BxP.E(document, "/a[2]", c14n, ""));
+			Assert.Equal("<a>2</a>", JMa.n(document, "/a[2]", c14n, ""));
+		}
+
 		/// <summary>A sync server engine decrypting and signing with the receiver's key and checking the sender's signatures.</summary>
 		private static AS4ServerI Server(string folder) {
 			AS4ServerI server = new AS4ServerI(null, new object());

@@ -228,9 +228,9 @@ namespace alviVia {
 						matched = true;
 					}
 				}
-				if (steps.Count > 1) {
-					JLP second = (JLP)steps[1];
-					state.E(second.E());
+				if (matched && steps.Count > state.P()) {
+					JLP nextStep = (JLP)steps[state.P()];
+					state.E(nextStep.E());
 				}
 				if (matched) {
 					states.Add(state);

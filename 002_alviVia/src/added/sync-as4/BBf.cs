@@ -82,7 +82,7 @@ namespace alviVia {
 					state.step = 1;
 					matched = true;
 				}
-				if (steps.Count > 1) state.nextName = steps[1].name;
+				if (matched && steps.Count > state.step) state.nextName = steps[state.step].name;
 				if (matched) states.Add(state);
 				return;
 			}
