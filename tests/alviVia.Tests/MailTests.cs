@@ -114,6 +114,24 @@ namespace alviVia.Tests {
 			Assert.Contains("Content-Type: image/png", Assert.Single(Received(marker)));
 		}
 
+		/// <summary>After ResetHeaders a message sent without new text goes out without the last one's body.</summary>
+		[Fact]
+		public async Task AsyncSmtpResetHeadersClearsTheSentText() {
+			string first = Guid.NewGuid().ToString("N"), second = Guid.NewGuid().ToString("N");
+			qJ smtp = new qJ(new SmtpOwner(), new object());
+			smtp.by("127.0.0.1");
+			smtp.ow(Port("SMTP_PORT"));
+			foreach (string marker in new[] { first, second }) {
+				smtp.ox("sender@example.org");
+				smtp.ov("reader@example.org");
+				smtp.oG("Plain " + marker);
+				if (marker == first) smtp.Qr("Body " + first);
+				await smtp.KI();
+				await smtp.D();
+			}
+			Assert.DoesNotContain("Body " + first, Assert.Single(Received(second)));
+		}
+
 		/// <summary>The component side of the sync HTML mailer engine.</summary>
 		internal sealed class SyncMailOwner : eio {
 			public void FireConnectionStatus(string connectionEvent, int statusCode, string description) { }

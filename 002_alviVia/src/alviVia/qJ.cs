@@ -849,6 +849,7 @@ namespace alviVia {
       this.dispositionNotificationTo = (ab = ab);
       this.epc = (ab = ab);
       this.messageText = (ab = ab);
+      this.messageBytes = null;
       this.otherHeaders = (ab = ab);
       this.subject = (ab = ab);
       this.replyTo = (ab = ab);
