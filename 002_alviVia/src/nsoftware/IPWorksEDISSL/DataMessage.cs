@@ -47,7 +47,7 @@ internal sealed class DataMessage {
   }
 
   public string getSendAndReceive() {
-    return supportsEERP;
+    return sendAndReceive;
   }
 
   public int getSendAndReceiveInt() {
@@ -85,7 +85,7 @@ internal sealed class DataMessage {
   }
 
   public void setSendAndReceive(String s) {
-    this.supportsEERP = s;
+    this.sendAndReceive = s;
   }
 
   public void setSendAndReceive(int i) {
