@@ -495,7 +495,7 @@ internal sealed class SyncXmlCanonicalizer : BBo {
     output.M(">");
   }
   private bool IsControlChar(char c) {
-    int code = c & 0xff;
+    int code = c;
     return code == 127 || code >= 0 && code <= 31;
   }
 

@@ -647,7 +647,7 @@ namespace alviVia {
 
 		private bool isControlCode(char ch)
 		{
-			int code = ch & 255;
+			int code = ch;
 			return code == 127 || code >= 0 && code <= 31;
 		}
 
