@@ -304,7 +304,7 @@ namespace alviVia {
       _index++;
     }
     public void BU() {
-      if (_repeatCnt > 0) {
+      if (_repeatCnt > 1) {
         _chld.M(_chld.Count - 1);
         _valueList.RemoveAt(_valueList.Count - 1);
         _repeatCnt--;

@@ -317,7 +317,7 @@ repetitionCount++;
 currentRepetition++;
 }
 public void ga(){
-if(repetitionCount > 0){
+if(repetitionCount > 1){
 repetitions.R(repetitions.Count - 1);
 this.repetitionValues.RemoveAt(this.repetitionValues.Count - 1);
 repetitionCount--;
