@@ -16,12 +16,13 @@ namespace nsoftware.@async.SynoVel {
 			// This runs before the guard is taken, so it is not held up by a call already in
 			// progress.
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
 				// Each method has its own guard, so this only makes overlapping
 				// FetchMessageInfoAsync calls wait for each other. If the token is cancelled
 				// during the wait, the wait ends with OperationCanceledException, which the
 				// CoreException catch below does not handle. Once disposed, no guard is taken.
-				if (!disposed) await FetchMessageInfoGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await FetchMessageInfoGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((ICancellableCore)obj).SetCancellationToken(cancellationToken);
 				// The token is set only after the guard is held, so a second caller still waiting
 				// cannot replace the token used by this call.
@@ -36,7 +37,7 @@ namespace nsoftware.@async.SynoVel {
 				// The token is cleared on the line above before this release. The next caller sets
 				// its own token only after it takes the guard, so this call's cleanup cannot
 				// overwrite it. The disposed check matches the one on the wait.
-				if (!disposed) FetchMessageInfoGuard.Release();
+				if (!disposed && guardAcquired) FetchMessageInfoGuard.Release();
 			}
 		}
 	
@@ -47,8 +48,9 @@ namespace nsoftware.@async.SynoVel {
 		/// <param name="partId">The PartId of the part to be fetched. See FetchMessageInfo for more details.</param>
 		public async Task FetchMessagePartAsync(string partId, CancellationToken cancellationToken) {
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
-				if (!disposed) await FetchMessagePartGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await FetchMessagePartGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((ICancellableCore)obj).SetCancellationToken(cancellationToken);
 				await obj.FetchMessagePartAsync(partId);
 			} catch (CoreException ex) {
@@ -56,7 +58,7 @@ namespace nsoftware.@async.SynoVel {
 				throw new SynoVelImapException(ex);
 			} finally { 
 				((ICancellableCore)obj).SetCancellationToken(CancellationToken.None);
-				if (!disposed) FetchMessagePartGuard.Release();
+				if (!disposed && guardAcquired) FetchMessagePartGuard.Release();
 			}
 		}
 	
@@ -65,8 +67,9 @@ namespace nsoftware.@async.SynoVel {
 		/// <param name="partId">The PartId of the part whose headers should be fetched. See FetchMessageInfo for more details.</param>
 		public async Task FetchMessagePartHeadersAsync(string partId, CancellationToken cancellationToken) {
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
-				if (!disposed) await FetchMessagePartHeadersGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await FetchMessagePartHeadersGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((ICancellableCore)obj).SetCancellationToken(cancellationToken);
 				await obj.FetchMessagePartHeadersAsync(partId);
 			} catch (CoreException ex) {
@@ -74,7 +77,7 @@ namespace nsoftware.@async.SynoVel {
 				throw new SynoVelImapException(ex);
 			} finally { 
 				((ICancellableCore)obj).SetCancellationToken(CancellationToken.None);
-				if (!disposed) FetchMessagePartHeadersGuard.Release();
+				if (!disposed && guardAcquired) FetchMessagePartHeadersGuard.Release();
 			}
 		}
 	
@@ -82,8 +85,9 @@ namespace nsoftware.@async.SynoVel {
 		/// <remarks>Fetches the body of a message, placing the raw data received into <see cref="Text" qualify="True" />.</remarks>
 		public async Task FetchMessageTextAsync(CancellationToken cancellationToken) {
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
-				if (!disposed) await FetchMessageTextGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await FetchMessageTextGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((ICancellableCore)obj).SetCancellationToken(cancellationToken);
 				await obj.FetchMessageTextAsync();
 			} catch (CoreException ex) {
@@ -91,7 +95,7 @@ namespace nsoftware.@async.SynoVel {
 				throw new SynoVelImapException(ex);
 			} finally { 
 				((ICancellableCore)obj).SetCancellationToken(CancellationToken.None);
-				if (!disposed) FetchMessageTextGuard.Release();
+				if (!disposed && guardAcquired) FetchMessageTextGuard.Release();
 			}
 		}
 	
@@ -99,8 +103,9 @@ namespace nsoftware.@async.SynoVel {
 		/// <remarks>Retrieves the access rights of the mailbox.</remarks>
 		public async Task GetMailboxACLAsync(CancellationToken cancellationToken) {
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
-				if (!disposed) await GetMailboxACLGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await GetMailboxACLGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((ICancellableCore)obj).SetCancellationToken(cancellationToken);
 				await obj.GetMailboxACLAsync();
 			} catch (CoreException ex) {
@@ -108,7 +113,7 @@ namespace nsoftware.@async.SynoVel {
 				throw new SynoVelImapException(ex);
 			} finally { 
 				((ICancellableCore)obj).SetCancellationToken(CancellationToken.None);
-				if (!disposed) GetMailboxACLGuard.Release();
+				if (!disposed && guardAcquired) GetMailboxACLGuard.Release();
 			}
 		}
 	
@@ -116,10 +121,11 @@ namespace nsoftware.@async.SynoVel {
 		/// <remarks>Interrupts any ongoing process in the class.</remarks>
 		public async Task InterruptAsync(CancellationToken cancellationToken) {
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
 				// Interrupt has a guard of its own, so it does not wait for a fetch, list or move
 				// call that holds a different guard.
-				if (!disposed) await InterruptGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await InterruptGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((ICancellableCore)obj).SetCancellationToken(cancellationToken);
 				await obj.InterruptAsync();
 			} catch (CoreException ex) {
@@ -127,7 +133,7 @@ namespace nsoftware.@async.SynoVel {
 				throw new SynoVelImapException(ex);
 			} finally { 
 				((ICancellableCore)obj).SetCancellationToken(CancellationToken.None);
-				if (!disposed) InterruptGuard.Release();
+				if (!disposed && guardAcquired) InterruptGuard.Release();
 			}
 		}
 	
@@ -135,8 +141,9 @@ namespace nsoftware.@async.SynoVel {
 		/// <remarks>Lists the mailboxes on the server.</remarks>
 		public async Task ListMailboxesAsync(CancellationToken cancellationToken) {
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
-				if (!disposed) await ListMailboxesGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await ListMailboxesGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((ICancellableCore)obj).SetCancellationToken(cancellationToken);
 				await obj.ListMailboxesAsync();
 			} catch (CoreException ex) {
@@ -144,7 +151,7 @@ namespace nsoftware.@async.SynoVel {
 				throw new SynoVelImapException(ex);
 			} finally { 
 				((ICancellableCore)obj).SetCancellationToken(CancellationToken.None);
-				if (!disposed) ListMailboxesGuard.Release();
+				if (!disposed && guardAcquired) ListMailboxesGuard.Release();
 			}
 		}
 	
@@ -152,8 +159,9 @@ namespace nsoftware.@async.SynoVel {
 		/// <remarks>Maintains a list of subscribed folders.</remarks>
 		public async Task ListSubscribedMailboxesAsync(CancellationToken cancellationToken) {
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
-				if (!disposed) await ListSubscribedMailboxesGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await ListSubscribedMailboxesGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((ICancellableCore)obj).SetCancellationToken(cancellationToken);
 				await obj.ListSubscribedMailboxesAsync();
 			} catch (CoreException ex) {
@@ -161,7 +169,7 @@ namespace nsoftware.@async.SynoVel {
 				throw new SynoVelImapException(ex);
 			} finally { 
 				((ICancellableCore)obj).SetCancellationToken(CancellationToken.None);
-				if (!disposed) ListSubscribedMailboxesGuard.Release();
+				if (!disposed && guardAcquired) ListSubscribedMailboxesGuard.Release();
 			}
 		}
 	
@@ -170,8 +178,9 @@ namespace nsoftware.@async.SynoVel {
 		/// <param name="dateTime">The internal date time.</param>
 		public async Task<string> LocalizeDateAsync(string dateTime, CancellationToken cancellationToken) {
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
-				if (!disposed) await LocalizeDateGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await LocalizeDateGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((ICancellableCore)obj).SetCancellationToken(cancellationToken);
 				// The string is stored before the finally block runs, so the token is cleared and
 				// the guard released before the caller receives it.
@@ -182,7 +191,7 @@ namespace nsoftware.@async.SynoVel {
 				throw new SynoVelImapException(ex);
 			} finally { 
 				((ICancellableCore)obj).SetCancellationToken(CancellationToken.None);
-				if (!disposed) LocalizeDateGuard.Release();
+				if (!disposed && guardAcquired) LocalizeDateGuard.Release();
 			}
 		}
 	
@@ -190,8 +199,9 @@ namespace nsoftware.@async.SynoVel {
 		/// <remarks>Move a message from one mailbox to another.</remarks>
 		public async Task MoveToMailboxAsync(CancellationToken cancellationToken) {
 			RTKCheck();
+			bool guardAcquired = false;
 			try {
-				if (!disposed) await MoveToMailboxGuard.WaitAsync(cancellationToken);
+				if (!disposed) { await MoveToMailboxGuard.WaitAsync(cancellationToken); guardAcquired = true; }
 				((ICancellableCore)obj).SetCancellationToken(cancellationToken);
 				await obj.MoveToMailboxAsync();
 			} catch (CoreException ex) {
@@ -199,7 +209,7 @@ namespace nsoftware.@async.SynoVel {
 				throw new SynoVelImapException(ex);
 			} finally { 
 				((ICancellableCore)obj).SetCancellationToken(CancellationToken.None);
-				if (!disposed) MoveToMailboxGuard.Release();
+				if (!disposed && guardAcquired) MoveToMailboxGuard.Release();
 			}
 		}
 	}
