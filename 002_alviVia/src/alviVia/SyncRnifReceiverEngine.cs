@@ -848,7 +848,7 @@ namespace alviVia {
 		public void gn()
 		{ // receivePackage
 
-			// CRLF normalization has to be configured before gR reads from the HTTP object.
+			// Reads the request from the server environment, with CRLF normalization if set, for gR to parse.
 			this.http.C(normalizeCRLF);
 			
 			this.gR();

@@ -1445,8 +1445,7 @@ public class As4server : System.ComponentModel.Component, alviVia.BLu {
   public void SetRequestStream(System.IO.Stream inputStream) {
     RTKCheck();
     try {
-      // The cast succeeds only for streams that derive from BSi; any other Stream raises
-      // InvalidCastException, which is not wrapped by the catch below.
+      // The cast is BSi's conversion from Stream, which wraps any stream that is not a view of a BSi.
       obj.Y((alviVia.BSi)inputStream);
     }
     catch (alviVia.ewr _ex) {

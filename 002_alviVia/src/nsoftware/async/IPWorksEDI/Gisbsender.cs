@@ -2007,8 +2007,7 @@ namespace nsoftware.async.IPWorksEDI {
 		if (!disposed) await SetUploadStreamGuard.WaitAsync(cancellationToken);
 		try {
 			obj.n(cancellationToken);
-			// The stream is cast directly to JaJ. A stream that is not that type raises
-			// InvalidCastException, which is not a Jqo and so escapes without being wrapped.
+			// The cast is JaJ's conversion from Stream, which wraps any stream that is not a view of a JaJ.
 			await obj.a((JaJ)uploadStream);
 		} catch (Jqo e) {
 			CheckCancelException(e);
