@@ -2541,9 +2541,9 @@ namespace alviVia {
 					certBytes = cert.vx();
 				}
 				this.eventHandler.WU(issuer, serial, this.GetKeyIdentifier(keyInfo), certBytes);
-				if (this.Y() == null) {
-					this.fv(cert);
-				}
+			}
+			if (this.Y() == null) {
+				this.fv(cert);
 			}
 		}
 		private void FireUserAuth(string user, string[] passwords, string type, bool[] accepted) {

@@ -1230,10 +1230,9 @@ namespace alviVia {
 		private void FireSignerInfo(oJ keyInfo) {
 			if (keyInfo == null) return;
 			No cert = FindReferencedCertificate(keyInfo);
-			if (events == null) return;
 			string issuer = cert != null ? cert.YQ() : JMa.j(keyInfo, "X509IssuerName", XmlDsigNs);
 			string serial = cert != null ? cert.oc() : JMa.j(keyInfo, "X509SerialNumber", XmlDsigNs);
-			events.cK(issuer, serial, KeyIdentifier(keyInfo), cert != null ? cert.YU() : Jqf.k);
+			if (events != null) events.cK(issuer, serial, KeyIdentifier(keyInfo), cert != null ? cert.YU() : Jqf.k);
 			if (signerCert == null) signerCert = cert;
 		}
 
