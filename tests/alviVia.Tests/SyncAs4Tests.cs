@@ -19,10 +19,10 @@ namespace alviVia.Tests {
 	public class SyncAs4Tests {
 		private static etP Key(byte[] pfx) { return new etP(3, pfx, "pw", "*"); }
 
-		/// <summary>An envelope with several prefixes (x declared and never used), a default namespace, attributes, and a carriage return and references to an ampersand and a less-than sign and a bare greater-than sign in text.</summary>
+		/// <summary>An envelope with several prefixes (x declared and never used), a default namespace, attributes, and a carriage return and references to an ampersand and a less-than sign and a bare greater-than sign in text, and a processing instruction with two spaces in its data before and after a question mark.</summary>
 		internal const string Envelope = "<s:Envelope xmlns:s=\"urn:s\" xmlns:eb=\"urn:eb\" xmlns:u=\"urn:u\" xmlns:x=\"urn:x\" xmlns=\"urn:d\">"
 			+ "<s:Header><eb:Messaging u:Id=\"m\" s:mustUnderstand=\"true\" a=\"1\"><eb:Info>i&#xD;&#38;&#60;></eb:Info></eb:Messaging></s:Header>"
-			+ "<s:Body u:Id=\"b\"><Order xmlns=\"urn:o\" id=\"7\"><Line/></Order></s:Body></s:Envelope>";
+			+ "<s:Body u:Id=\"b\"><Order xmlns=\"urn:o\" id=\"7\"><Line/><?pi one  two? three  four?></Order></s:Body></s:Envelope>";
 
 		/// <summary>
 		/// Checks a canonicalizer (envelope, transform URI and InclusiveNamespaces PrefixList in,

@@ -158,7 +158,7 @@ internal sealed class SyncXmlCanonicalizer : BBo {
       case 6:
         buffer.aM(c);
         if (c == '>') state = 7;
-        else state = 3;
+        else state = 4;
         break;
       case 7:
         break;
@@ -173,7 +173,7 @@ internal sealed class SyncXmlCanonicalizer : BBo {
         else {
           buffer.aM(' ');
           buffer.aM(c);
-          state = 3;
+          state = 4;
         }
         break;
       }

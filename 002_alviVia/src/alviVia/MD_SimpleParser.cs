@@ -227,12 +227,12 @@ namespace alviVia {
 						{
 							result.q(' ');
 							result.q(ch);
-							state = 3;
+							state = 4;
 						}
 						break;
 					case 6:
 						result.q(ch);
-						state = ch == '>' ? 7 : 3;
+						state = ch == '>' ? 7 : 4;
 						break;
 					case 7:
 						break;
