@@ -67,9 +67,10 @@ namespace alviVia.Tests {
 			return server;
 		}
 
-		/// <summary>A host handing the request to server as a request file and sending back the response file it writes.</summary>
-		private static SyncAsTests.Host Host(string folder, AS4ServerI server) {
+		/// <summary>A host handing the request (changed by change, when given) to server as a request file and sending back the response file it writes.</summary>
+		private static SyncAsTests.Host Host(string folder, AS4ServerI server, Func<byte[], byte[]> change = null) {
 			return new SyncAsTests.Host((headers, body) => {
+				if (change != null) body = change(body);
 				string request = Path.Combine(folder, "request.txt"), response = request + ".rsp";
 				File.WriteAllBytes(request, Encoding.ASCII.GetBytes(headers + "\r\n").Concat(body).ToArray());
 				server.TO("RequestFile=" + request);
@@ -116,6 +117,27 @@ namespace alviVia.Tests {
 				Assert.Equal(client.Na(), server.Na());
 				Assert.True(client.xS().oE());
 				Assert.Contains("Receipt", client.Ng().n());
+			}
+		}
+
+		/// <summary>The request with the text from after the first start to the next end blanked out (kept as long, so its lengths hold).</summary>
+		private static byte[] Blank(byte[] body, string start, string end) {
+			string text = Encoding.GetEncoding(28591).GetString(body);
+			int from = text.IndexOf(start, StringComparison.Ordinal) + start.Length, to = text.IndexOf(end, from, StringComparison.Ordinal);
+			return Encoding.GetEncoding(28591).GetBytes(text.Substring(0, from) + new string(' ', to - from) + text.Substring(to));
+		}
+
+		/// <summary>A push whose signature carries no key info is verified with the sender's certificate the server engine holds.</summary>
+		[Fact]
+		public void SignatureWithoutKeyInfoIsVerifiedWithTheHeldCertificate() {
+			string folder = As4Tests.Folder();
+			AS4ServerI server = Server(folder);
+			using (SyncAsTests.Host host = Host(folder, server, body => Blank(body, "</ds:SignatureValue>", "</ds:Signature>"))) {
+				AS4ClientI client = Client(host.Port, "<Order><Id>47</Id></Order>");
+				client.PostRequest();
+				host.Dispose();
+				Assert.Null(host.Error);
+				AssertDelivered(server, "<Order><Id>47</Id></Order>");
 			}
 		}
 

@@ -2529,7 +2529,9 @@ namespace alviVia {
 		}
 		private void FireSignerInfo(eig keyInfo) {
 			this.LogDebug("Signer Key info:");
-			this.LogDebug(this.soapReader.Y(keyInfo.X(), keyInfo.w()));
+			if (keyInfo != null) {
+				this.LogDebug(this.soapReader.Y(keyInfo.X(), keyInfo.w()));
+			}
 			etP cert = this.FindReferencedCertificate(keyInfo);
 			if (this.eventHandler != null) {
 				string issuer = BxP.t(keyInfo, "X509IssuerName", XmlDsigNs);
