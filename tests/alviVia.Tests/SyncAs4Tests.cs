@@ -141,6 +141,20 @@ namespace alviVia.Tests {
 			}
 		}
 
+		/// <summary>A push whose encrypted key carries no key info is decrypted with the receiver's key the server engine holds.</summary>
+		[Fact]
+		public void EncryptedKeyWithoutKeyInfoIsDecryptedWithTheHeldKey() {
+			string folder = As4Tests.Folder();
+			AS4ServerI server = Server(folder);
+			using (SyncAsTests.Host host = Host(folder, server, body => Blank(body, "</xenc:EncryptionMethod>", "<xenc:CipherData>"))) {
+				AS4ClientI client = Client(host.Port, "<Order><Id>48</Id></Order>");
+				client.PostRequest();
+				host.Dispose();
+				Assert.Null(host.Error);
+				AssertDelivered(server, "<Order><Id>48</Id></Order>");
+			}
+		}
+
 		/// <summary>A signal message holding only MessageInfo (no Receipt, Error or PullRequest).</summary>
 		internal const string InfoOnlySignal = "Content-Type: application/soap+xml\r\n\r\n"
 			+ "<S12:Envelope xmlns:S12=\"http://www.w3.org/2003/05/soap-envelope\" xmlns:eb=\"http://docs.oasis-open.org/ebxml-msg/ebms/v3.0/ns/core/200704/\">"

@@ -2515,7 +2515,9 @@ namespace alviVia {
 			eig keyNode = this.soapReader.Gc(this.encryptedKeyPaths[keyIndex].ToString());
 			eig keyInfo = BxP.P(keyNode, "KeyInfo", XmlDsigNs);
 			this.LogDebug("Recipient Key info:");
-			this.LogDebug(this.soapReader.Y(keyInfo.X(), keyInfo.w()));
+			if (keyInfo != null) {
+				this.LogDebug(this.soapReader.Y(keyInfo.X(), keyInfo.w()));
+			}
 			etP cert = this.FindReferencedCertificate(keyInfo);
 			if (this.eventHandler != null) {
 				string issuer = BxP.t(keyInfo, "X509IssuerName", XmlDsigNs);
