@@ -422,6 +422,7 @@ namespace alviVia
             JoP userId = new JoP();
             JoP keyId = new JoP();
             JoP signerUserId = new JoP();
+            JoP ownUserId = new JoP();
             JNw key = this.PublicSecretKey(false);
             Joi keySignatures = key.a();
             for (int i = 0; i < keySignatures.Count; i++)
@@ -462,8 +463,9 @@ namespace alviVia
                 }
                 timeText.H();
                 Jiu.q(signature.q(), DATE_FORMAT, timeText);
-                this.UserId(userId);
-                W.P(userId.F(), keyId.F(), userId.F(), Jiu.mQ(signature.X()), signerUserId.F(), Jiu.mr(signature.k()), timeText.F(), signature.D(), signature.M());
+                ownUserId.H();
+                this.UserId(ownUserId);
+                W.P(ownUserId.F(), keyId.F(), userId.F(), Jiu.mQ(signature.X()), signerUserId.F(), Jiu.mr(signature.k()), timeText.F(), signature.D(), signature.M());
             }
 
             Joi userIds = key.o();
