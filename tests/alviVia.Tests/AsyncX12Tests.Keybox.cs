@@ -86,6 +86,11 @@ namespace alviVia.Tests {
 			string[][] direct = monitor.Signatures.Where(s => s[3] == "31").ToArray();
 			Assert.Equal(2, direct.Length);
 			Assert.Equal(new[] { "Owner <owner@example.com>", "Signer <signer@example.com>", "Signer <signer@example.com>", "31", "2" }, direct[0]);
+			Assert.Equal(new[] { "Owner <owner@example.com>", "", "", "31", "3" }, direct[1]);
+			string[][] certifications = monitor.Signatures.Where(s => s[3] == "16").ToArray();
+			Assert.Equal(2, certifications.Length);
+			Assert.Equal(new[] { "Owner <owner@example.com>", "Signer <signer@example.com>", "Signer <signer@example.com>", "16", "2" }, certifications[0]);
+			Assert.Equal(new[] { "Owner <owner@example.com>", "", "", "16", "3" }, certifications[1]);
 		}
 	}
 }

@@ -429,6 +429,7 @@ namespace alviVia
             {
                 userId.H();
                 keyId.H();
+                signerUserId.H();
                 JNM signature = (JNM)keySignatures[i];
                 Jig signer = W.g(signature.Y());
                 if (signer == null && this.keyring != null)
@@ -485,6 +486,7 @@ namespace alviVia
                 }
                 for (int k = 0; k < uid.F(); k++)
                 {
+                    signerUserId.H();
                     if (uid.H(k) == 0)
                     {
                         Jig signer = W.g(uid.Y(k));
