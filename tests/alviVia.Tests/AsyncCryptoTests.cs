@@ -219,6 +219,17 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public void Version2KeyPacketIsWrittenWithItsValidityDays() {
+			// Version 2, creation time, 90 days of validity, algorithm 1, then n and e as MPIs.
+			byte[] body = Hex("025f000000005a01" + "0010c1d3" + "0011010001");
+			JNa key = new JNa();
+			key.i(body, body.Length);
+			key.Ns(key.Ud());
+			Assert.Equal(body, key.R());
+			Assert.Equal(2, key.S());
+		}
+
+		[Fact]
 		public void BrainpoolKeyIsWrittenWithTheCurveItWasReadWith() {
 			foreach (string curve in new[] { "brainpoolP256r1", "brainpoolP384r1", "brainpoolP512r1" }) {
 				// A version 4 ECDSA key packet body whose point is the curve's generator.

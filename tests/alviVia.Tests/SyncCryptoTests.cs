@@ -144,6 +144,17 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public void Version2KeyPacketIsWrittenWithItsValidityDays() {
+			// Version 2, creation time, 90 days of validity, algorithm 1, then n and e as MPIs.
+			byte[] body = { 2, 0x5f, 0, 0, 0, 0, 90, 1, 0, 16, 0xc1, 0xd3, 0, 17, 1, 0, 1 };
+			BJY key = new BJY();
+			key.i(body, body.Length);
+			Assert.Equal(90, key.GetValidDays());
+			key.xc(key.bL());
+			Assert.Equal(body, key.n());
+		}
+
+		[Fact]
 		public void PasswordKeyDerivationMatchesRfc6070() {
 			byte[] key = eJf.S("HMAC-SHA1", Encoding.ASCII.GetBytes("password"), Encoding.ASCII.GetBytes("salt"), 2, 20);
 			Assert.Equal("ea6c014dc72d6f8ccd1ed92ace1d41f0d8de8957", BitConverter.ToString(key).Replace("-", "").ToLowerInvariant());

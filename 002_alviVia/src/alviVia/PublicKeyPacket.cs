@@ -412,9 +412,8 @@ namespace alviVia {
 			this.CheckVersion(this.version);
 			BJx.w(l, this.version, 1);
 			BJx.E(l, this.creationTime);
-			// Only version 3 writes the validity days, but the parser reads them for version 2 as
-			// well.
-			if (this.version == 3) {
+			// Versions 2 and 3 carry the validity days, as the parser reads them.
+			if (this.version == 2 || this.version == 3) {
 				BJx.w(l, this.validDays, 2);
 			}
 

@@ -353,7 +353,7 @@ namespace alviVia {
 			CheckVersion(version);
 			E(output, version, 1);
 			B(output, creationTime);
-			if (version == 3) E(output, validDays, 2);
+			if (version == 2 || version == 3) E(output, validDays, 2);
 			E(output, algorithm, 1);
 			switch (algorithm) {
 			case 1:
