@@ -154,6 +154,48 @@ namespace alviVia.Tests {
 			Assert.Equal(body, key.n());
 		}
 
+		private sealed class Collected : eaS {
+			public readonly System.IO.MemoryStream Data = new System.IO.MemoryStream();
+			public void AZ(byte[] data, int offset, int length, bool finish) { Data.Write(data, offset, length); }
+			public void Ws(byte[] data, int offset, int length, bool finish) { }
+			public void Wb(byte[] data, int offset, int length, bool finish) { }
+		}
+
+		private static Org.BouncyCastle.X509.X509Certificate Certificate(string issuer, string subject, long serial, Org.BouncyCastle.Crypto.AsymmetricCipherKeyPair keys) {
+			Org.BouncyCastle.X509.X509V3CertificateGenerator generator = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
+			generator.SetSerialNumber(Org.BouncyCastle.Math.BigInteger.ValueOf(serial));
+			generator.SetIssuerDN(new Org.BouncyCastle.Asn1.X509.X509Name(issuer));
+			generator.SetSubjectDN(new Org.BouncyCastle.Asn1.X509.X509Name(subject));
+			generator.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+			generator.SetNotAfter(DateTime.UtcNow.AddYears(1));
+			generator.SetPublicKey(keys.Public);
+			return generator.Generate(new Org.BouncyCastle.Crypto.Operators.Asn1SignatureFactory("SHA256WITHRSA", keys.Private));
+		}
+
+		[Fact]
+		public void DecryptionFallsBackToTheRecipientThatMatchedOnlyOnSerialNumber() {
+			Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator generator = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
+			generator.Init(new Org.BouncyCastle.Crypto.KeyGenerationParameters(new Org.BouncyCastle.Security.SecureRandom(), 1024));
+			Org.BouncyCastle.Crypto.AsymmetricCipherKeyPair own = generator.GenerateKeyPair(), other = generator.GenerateKeyPair();
+			Org.BouncyCastle.X509.X509Certificate ownCert = Certificate("CN=Recipient, O=Test", "CN=Recipient, O=Test", 0x1234abcd, own);
+			Org.BouncyCastle.Pkcs.Pkcs12Store store = new Org.BouncyCastle.Pkcs.Pkcs12StoreBuilder().Build();
+			store.SetKeyEntry("key", new Org.BouncyCastle.Pkcs.AsymmetricKeyEntry(own.Private), new[] { new Org.BouncyCastle.Pkcs.X509CertificateEntry(ownCert) });
+			System.IO.MemoryStream pfx = new System.IO.MemoryStream();
+			store.Save(pfx, "pw".ToCharArray(), new Org.BouncyCastle.Security.SecureRandom());
+			// The first RecipientInfo names the own key and serial number under another issuer; the second
+			// (its longer issuer sorts it last) is for another key.
+			Org.BouncyCastle.Cms.CmsEnvelopedDataGenerator envelope = new Org.BouncyCastle.Cms.CmsEnvelopedDataGenerator();
+			envelope.AddKeyTransRecipient(Certificate("CN=CA", "CN=Recipient, O=Test", 0x1234abcd, own));
+			envelope.AddKeyTransRecipient(Certificate("CN=Another Certificate Authority, O=Test", "CN=Other, O=Test", 0x5678, other));
+			byte[] message = envelope.Generate(new Org.BouncyCastle.Cms.CmsProcessableByteArray(Plain), Org.BouncyCastle.Cms.CmsEnvelopedGenerator.Aes128Cbc).GetEncoded();
+			string ownPem = "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(ownCert.GetEncoded()) + "\n-----END CERTIFICATE-----\n";
+			Collected output = new Collected();
+			eoo decryptor = new eoo(null, output, new etP(3, pfx.ToArray(), "pw", "*"), ownPem, null);
+			decryptor.n(message, 0, message.Length);
+			decryptor.M();
+			Assert.Equal(Plain, output.Data.ToArray());
+		}
+
 		[Fact]
 		public void PasswordKeyDerivationMatchesRfc6070() {
 			byte[] key = eJf.S("HMAC-SHA1", Encoding.ASCII.GetBytes("password"), Encoding.ASCII.GetBytes("salt"), 2, 20);
