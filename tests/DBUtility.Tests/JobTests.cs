@@ -129,6 +129,21 @@ namespace DBUtility.Tests
         }
 
         [Fact]
+        public void CleanSchemaThatFailsPartWayRollsBackAndReportsTheFixFailed()
+        {
+            string database = CurrentDatabase();
+            // SQLite refuses the rename while a view names the dropped table, so the rebuild fails after its DROP.
+            Job.Sql(database, "CREATE VIEW ParticipationNames AS SELECT Name FROM Participation");
+            string output;
+
+            Assert.Equal(0, Job.Run(out output, SQLite("CleanSchema", database)));
+
+            Assert.Contains("Table 'Participation': foreign key fix failed.", output);
+            Assert.DoesNotContain("InvalidCastException", output);
+            Assert.Equal(0L, Job.Scalar(database, "SELECT COUNT(*) FROM sqlite_master WHERE name = 'Participation_temp'"));
+        }
+
+        [Fact]
         public void ExportAllAWE10WritesOneAmlPerTaskAndAZipWithCompress()
         {
             string database = CurrentDatabase();

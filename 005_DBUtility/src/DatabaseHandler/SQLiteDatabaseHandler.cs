@@ -262,13 +262,14 @@ namespace DBUtility.DatabaseHandler
                     statement += s + ";" + Environment.NewLine + Environment.NewLine;
                 }
                 
-                statement += "COMMIT TRANSACTION;" + Environment.NewLine; // Don't rollback, leave cleanup or error by user
+                statement += "COMMIT TRANSACTION;" + Environment.NewLine; // A failure is rolled back below, so the check after it finds the table unfixed
 
                 // do transfer (drop, create tablejj
 
                 // ! USE SPECIFIC TRANSACTION STATEMENT, THIS DOESNT WORK W/ SQLCMD EXEC AN OPEN CONNECTION !
                 // --> http://www.gibraltarsoftware.com/Blog/Entry/sqlite-net_driver_oddity
-                this.ExecuteDBTransaction(pDatabaseConnection, statement); // !
+                if (!this.ExecuteDBTransaction(pDatabaseConnection, statement)) // !
+                    this.ExecuteDBTransaction(pDatabaseConnection, "ROLLBACK TRANSACTION;");
                 
                 // Re-enable the foreign key support if it was on
                 if (fkSupport != 0) {
