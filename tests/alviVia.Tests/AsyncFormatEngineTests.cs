@@ -106,6 +106,20 @@ namespace alviVia.Tests {
 				"segment PID|1||12345||DOE^JOHN\r", "end transaction TXE 0", "end interchange FTS" }, owner.Events);
 		}
 
+		[Fact]
+		public async Task CopyOfARepeatedFieldKeepsEveryRepetition() {
+			JBN reader = new JBN(new Owner(), new object());
+			reader.j(Hl7Doc.Replace("12345", "12345~67890^X"));
+			await reader.Bm();
+			await reader.Bc();
+			reader.S("/IX/TX/PID");
+			JeL copy = (JeL)((JeL)reader.BF()[2]).Clone();
+			Assert.Equal(2, copy.u());
+			Assert.Equal("12345", copy.C());
+			copy.t(1);
+			Assert.Equal("X", copy.E(1));
+		}
+
 		// ---- validator ----
 
 		[Fact]

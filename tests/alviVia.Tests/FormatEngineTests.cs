@@ -150,6 +150,19 @@ namespace alviVia.Tests {
 				"segment PID|1||12345||DOE^JOHN\r", "end transaction TXE 0", "end interchange FTS" }, owner.Events);
 		}
 
+		[Fact]
+		public void CopyOfARepeatedElementKeepsEveryRepetition() {
+			Bxu reader = new Bxu(new Owner(), new object());
+			reader.H(X12Doc.Replace("*U*00401*", "*^*00501*").Replace("INV1~SE*3", "INV1~REF*ZZ*A^B>C~SE*4"));
+			reader.uK();
+			reader.M("/IX/FG/TX/REF");
+			Bdh copy = (Bdh)((Bdh)reader.uY()[1]).Clone();
+			Assert.Equal(2, copy.BA());
+			Assert.Equal("A", copy.F());
+			copy.E(1);
+			Assert.Equal("C", copy.g(1));
+		}
+
 		// ---- validators: each document carries one error ----
 
 		[Fact]

@@ -523,14 +523,21 @@ namespace alviVia {
 
       h2.S(this._suppressPrint);
 
-      if (this.Bo()) {
-        for (int i = 0; i < this.BV(); i++) {
-          h2.aa((Bdi)this.B(i).Clone());
+      for (int r = 0; r < _repeatCnt; r++) {
+        if (r > 0) {
+          h2.Bg();
+        }
+        BdN rep = (BdN)_chld[r];
+        if (_schemaNode != null ? _schemaNode.aM() : rep.i() > 0) {
+          for (int i = 0; i < rep.i(); i++) {
+            h2.aa((Bdi)rep.o(i).Clone());
+          }
+        }
+        else {
+          h2.k(_valueList[r]);
         }
       }
-      else {
-        h2.k(this.F());
-      }
+      h2.E(this.Bl());
       return h2;
     }
   }

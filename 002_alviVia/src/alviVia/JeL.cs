@@ -544,14 +544,21 @@ retVal.fieldId = fieldId;
 retVal.fieldIndex = fieldIndex;
 retVal.subFieldIndex = subFieldIndex;
 retVal.g(this.useIdentifier);
-if(this.w()){
-for(int x = 0; x < this.L(); x++){
-retVal.u((Jeg)o(x).Clone());
+for(int r = 0; r < repetitionCount; r++){
+if(r > 0){
+retVal.gi();
+}
+Jet rep = (Jet)repetitions[r];
+if(schemaElement != null ? schemaElement.H() : rep.i() > 0){
+for(int x = 0; x < rep.i(); x++){
+retVal.u((Jeg)rep.u(x).Clone());
 }
 }
 else{
-retVal.F(C());
+retVal.F(this.repetitionValues[r]);
 }
+}
+retVal.t(F());
 return retVal;
 }
 }
