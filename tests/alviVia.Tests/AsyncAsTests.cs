@@ -121,6 +121,15 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public void InSituTestWithoutMdnSettingsAsksForNoMdn() {
+			string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "insitu-" + Guid.NewGuid().ToString("N"));
+			eL insitu = new eL();
+			insitu.P("A");
+			insitu.w(folder);
+			Assert.False(insitu.Je(SyncAsTests.InSituWithoutMdn(folder)).b);
+		}
+
+		[Fact]
 		public async Task As3SignedEncryptedMessageOverFtpGetsAVerifiedSignedMdn() {
 			string name = "as3async-" + Guid.NewGuid().ToString("N");
 			AsyncAs3SenderEngine sender = new AsyncAs3SenderEngine(null, new object());

@@ -150,6 +150,26 @@ namespace alviVia.Tests {
 			}
 		}
 
+		/// <summary>An InSitu test file, from A to B over AS2, whose settings name no MDN; the folder also serves as the payload folder.</summary>
+		internal static string InSituWithoutMdn(string folder) {
+			Directory.CreateDirectory(folder);
+			string file = Path.Combine(folder, "test.xml");
+			File.WriteAllText(file, "<InSituTestRequest><Description><TargetParticipant>B</TargetParticipant><Reason Protocol=\"AS2\"/></Description>" +
+				"<Transmission><Payload Type=\"EDI-X12\" Filename=\"test.edi\"/><Originator ParticipantID=\"A\"/><Recipient ParticipantID=\"B\"/>" +
+				"<Settings><Transport><HTTP TLS=\"false\" URL=\"http://127.0.0.1/as2\"/></Transport><PayloadSecurity Compression=\"false\" Signed=\"false\" Encrypted=\"false\"/>" +
+				"<Headers AS2-From=\"A\" AS2-To=\"B\"/></Settings></Transmission><Instructions/></InSituTestRequest>");
+			return file;
+		}
+
+		[Fact]
+		public void InSituTestWithoutMdnSettingsAsksForNoMdn() {
+			string folder = Path.Combine(Path.GetTempPath(), "insitu-" + Guid.NewGuid().ToString("N"));
+			Bhe insitu = new Bhe();
+			insitu.Y("A");
+			insitu.D(folder);
+			Assert.False(insitu.HH(InSituWithoutMdn(folder)).g);
+		}
+
 		internal static int FtpPort() {
 			string port = Environment.GetEnvironmentVariable("FTP_PORT");
 			Assert.False(string.IsNullOrEmpty(port), "FTP_PORT is not set: tests/run.sh starts the FTP server (tests/servers/ftp.sh)");

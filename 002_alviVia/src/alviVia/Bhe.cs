@@ -397,10 +397,11 @@ namespace alviVia {
 				test.V = GetAttrValue(TransmissionPath + "/Settings/PayloadSecurity/Signature/SigningCertificate", "Filename");
 			}
 
-			// test.g records whether MDN settings could be read; since GetAttrValue swallows its
-			// own errors, it becomes false only when something else here throws.
+			// test.g records whether the test has MDN settings: GetAttrValue swallows its own
+			// errors, so the element is looked up first, and a test without it leaves g false.
 			try
 			{
+				this.xml.Gz(TransmissionPath + "/Settings/MDN");
 				test.L = ParseBool(GetAttrValue(TransmissionPath + "/Settings/MDN", "Signed"));
 				if (test.L)
 				{

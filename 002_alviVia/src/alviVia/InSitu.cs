@@ -415,6 +415,7 @@ internal sealed class eL : eM {
     }
 
     try {
+      this.xml.Bi(TransmissionPath + "/Settings/MDN");
       test.i = this.ParseBool(this.GetAttrValue(TransmissionPath + "/Settings/MDN", "Signed"));
       if (test.i) {
         test.p = this.GetAttrValue(TransmissionPath + "/Settings/MDN/SigningCertificate", "Filename");
