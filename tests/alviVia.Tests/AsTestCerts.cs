@@ -19,7 +19,7 @@ namespace alviVia.Tests {
 			Make("CN=AS Receiver, O=Test", out ReceiverPfx, out ReceiverDer);
 		}
 
-		private static void Make(string subject, out byte[] pfx, out byte[] der) {
+		internal static void Make(string subject, out byte[] pfx, out byte[] der) {
 			SecureRandom random = new SecureRandom();
 			RsaKeyPairGenerator keys = new RsaKeyPairGenerator();
 			keys.Init(new KeyGenerationParameters(random, 1024));

@@ -108,6 +108,22 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public async Task CemRequestFindsACertificateWhoseIssuerHasACommaInAValue() {
+			byte[] pfx, der;
+			AsTestCerts.Make("CN=CEM CA, O=Acme\\, Inc.", out pfx, out der);
+			JJa item = new JJa();
+			item.Y(9);
+			item.i(der);
+			item.gh("*");
+			JJv request = new JJv();
+			request.R().Add(item);
+			JJv received = new JJv();
+			received.q(request.B());
+			await received.S(((JJa)received.R()[0]).j(), der, System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".cer"));
+			Assert.Equal(8, ((JJa)received.R()[0]).BB()); // found and saved to the file
+		}
+
+		[Fact]
 		public async Task As2ChangedMessageGetsAFailedMdn() {
 			List<AsyncAs2ReceiverEngine> received = new List<AsyncAs2ReceiverEngine>();
 			using (SyncAsTests.Host host = new SyncAsTests.Host((h, b) => Receive(h, b, received, true))) {

@@ -137,6 +137,22 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public void CemRequestFindsACertificateWhoseIssuerHasACommaInAValue() {
+			byte[] pfx, der;
+			AsTestCerts.Make("CN=CEM CA, O=Acme\\, Inc.", out pfx, out der);
+			BdP item = new BdP();
+			item.cn(9);
+			item.ci(der);
+			item.cS("*");
+			BdJ request = new BdJ();
+			request.C().Add(item);
+			BdJ received = new BdJ();
+			received.n(request.w());
+			received.S(((BdP)received.C()[0]).w(), der, Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".cer"));
+			Assert.Equal(8, ((BdP)received.C()[0]).H()); // found and saved to the file
+		}
+
+		[Fact]
 		public void As2ChangedMessageGetsAFailedMdn() {
 			List<SyncAs2ReceiverEngine> received = new List<SyncAs2ReceiverEngine>();
 			using (Host host = new Host((h, b) => Receive(h, b, received, true))) {

@@ -442,10 +442,14 @@ namespace alviVia
     }
 
 
+    // Splits a distinguished name at the commas between its parts; a comma escaped with a
+    // backslash or inside a quoted value belongs to that value.
+    private static readonly System.Text.RegularExpressions.Regex NameSeparator = new System.Text.RegularExpressions.Regex("(?<!\\\\),(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
+
     private string NormalizeIssuer(string issuer)
     {
 
-      string[] parts = JqY.k(issuer, ",", true, false);
+      string[] parts = NameSeparator.Split(issuer);
 
       JaP builder = new JaP();
       for (int i = 0; i < parts.Length; i++) {
@@ -527,8 +531,8 @@ namespace alviVia
 
     private bool IssuersMatch(string first, string second)
     {
-      string[] firstParts = JqY.k(first, ",", true, false);
-      string[] secondParts = JqY.k(second, ",", true, false);
+      string[] firstParts = NameSeparator.Split(first);
+      string[] secondParts = NameSeparator.Split(second);
 
       if (firstParts.Length != secondParts.Length) return false;
 

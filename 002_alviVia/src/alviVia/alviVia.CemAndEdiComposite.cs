@@ -355,9 +355,12 @@ namespace alviVia
                 contentId.E(BdJ.j());
             }
         }
+        // Splits a distinguished name at the commas between its parts; a comma escaped with a
+        // backslash or inside a quoted value belongs to that value.
+        private static readonly System.Text.RegularExpressions.Regex NameSeparator = new System.Text.RegularExpressions.Regex("(?<!\\\\),(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
         private string NormalizeNames(string distinguishedName)
         {
-            string[] parts = ewa.M(distinguishedName, ",", true, false);
+            string[] parts = NameSeparator.Split(distinguishedName);
             BSL builder = new BSL();
             for (int index = 0; index < parts.Length; index++)
             {
@@ -435,8 +438,8 @@ namespace alviVia
         }
         private bool NamesMatch(string first, string second)
         {
-            string[] firstParts = ewa.M(first, ",", true, false);
-            string[] secondParts = ewa.M(second, ",", true, false);
+            string[] firstParts = NameSeparator.Split(first);
+            string[] secondParts = NameSeparator.Split(second);
             if (!(firstParts.Length == secondParts.Length))
                 return false;
             else
