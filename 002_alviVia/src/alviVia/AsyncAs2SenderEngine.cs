@@ -2163,6 +2163,7 @@ internal class AsyncAs2SenderEngine : hi, Jeu, JSu, JSf
             }
             if(e is Jqo)
                 throw;
+            throw new Jqo(e);
         }
 
     }
@@ -2326,6 +2327,7 @@ internal class AsyncAs2SenderEngine : hi, Jeu, JSu, JSf
             }
             if(e is Jqo)
                 throw;
+            throw new Jqo(e);
         }
             
      

@@ -1641,6 +1641,7 @@ namespace alviVia {
                 if (e is ewr) {
                     throw (ewr) e;
                 }
+                throw new ewr(e);
             }
         }
 
