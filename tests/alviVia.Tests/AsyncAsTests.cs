@@ -108,6 +108,22 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public async Task CemRequestHandsItsCertificateToTheReceiver() {
+			List<AsyncAs2ReceiverEngine> received = new List<AsyncAs2ReceiverEngine>();
+			using (SyncAsTests.Host host = new SyncAsTests.Host((h, b) => Receive(h, b, received, false))) {
+				AsyncAs2SenderEngine sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
+				JJa trust = new JJa();
+				trust.Y(9);
+				trust.i(AsTestCerts.SenderDer);
+				trust.gh("*");
+				sender.wI().Add(trust);
+				await sender.pB("cem-1");
+				Assert.Null(host.Error);
+				Assert.Equal("O=Test, CN=AS Sender", ((JJa)received[0].oU()[0]).BV());
+			}
+		}
+
+		[Fact]
 		public async Task CemRequestFindsACertificateWhoseIssuerHasACommaInAValue() {
 			byte[] pfx, der;
 			AsTestCerts.Make("CN=CEM CA, O=Acme\\, Inc.", out pfx, out der);
@@ -119,7 +135,7 @@ namespace alviVia.Tests {
 			request.R().Add(item);
 			JJv received = new JJv();
 			received.q(request.B());
-			await received.S(((JJa)received.R()[0]).j(), der, System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".cer"));
+			await received.S(item.j(), der, System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".cer"));
 			Assert.Equal(8, ((JJa)received.R()[0]).BB()); // found and saved to the file
 		}
 

@@ -137,6 +137,22 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public void CemRequestHandsItsCertificateToTheReceiver() {
+			List<SyncAs2ReceiverEngine> received = new List<SyncAs2ReceiverEngine>();
+			using (Host host = new Host((h, b) => Receive(h, b, received, false))) {
+				SyncAs2SenderEngine sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
+				BdP trust = new BdP();
+				trust.cn(9);
+				trust.ci(AsTestCerts.SenderDer);
+				trust.cS("*");
+				sender.aO().Add(trust);
+				sender.SS("cem-1");
+				Assert.Null(host.Error);
+				Assert.Equal("O=Test, CN=AS Sender", ((BdP)received[0].Wa()[0]).rS());
+			}
+		}
+
+		[Fact]
 		public void CemRequestFindsACertificateWhoseIssuerHasACommaInAValue() {
 			byte[] pfx, der;
 			AsTestCerts.Make("CN=CEM CA, O=Acme\\, Inc.", out pfx, out der);
@@ -148,7 +164,7 @@ namespace alviVia.Tests {
 			request.C().Add(item);
 			BdJ received = new BdJ();
 			received.n(request.w());
-			received.S(((BdP)received.C()[0]).w(), der, Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".cer"));
+			received.S(item.w(), der, Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".cer"));
 			Assert.Equal(8, ((BdP)received.C()[0]).H()); // found and saved to the file
 		}
 

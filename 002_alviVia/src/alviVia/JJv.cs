@@ -146,7 +146,7 @@ namespace alviVia
       for (int i = 0; i < trustItems.Count; i++) {
         JJa item = (JJa) trustItems[i];
 
-        if (JqY.KQ(contentIdValue, item.j())) {
+        if (JqY.KQ(contentIdValue, item.j().Trim())) {
 
           await item.X(p7bData, certificatePath);
           return;

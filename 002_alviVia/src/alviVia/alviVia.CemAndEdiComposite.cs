@@ -684,7 +684,7 @@ namespace alviVia
             for (int index = 0; index < trustItems.Count; index++)
             {
                 BdP item = (BdP)trustItems[index];
-                if (ewa.UT(contentIdValue, item.w()))
+                if (ewa.UT(contentIdValue, item.w().Trim()))
                 {
                     item.B(p7bData, outputPath);
                     return;
