@@ -124,6 +124,22 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public async Task CemRequestFindsACertificateWhoseIssuerNamesAState() {
+			byte[] pfx, der;
+			AsTestCerts.Make("CN=CEM CA, O=Acme, ST=California, C=US", out pfx, out der);
+			JJa item = new JJa();
+			item.Y(9);
+			item.i(der);
+			item.gh("*");
+			JJv request = new JJv();
+			request.R().Add(item);
+			JJv received = new JJv();
+			received.q(request.B());
+			await received.S(item.j(), der, System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".cer"));
+			Assert.Equal(8, ((JJa)received.R()[0]).BB()); // found and saved to the file
+		}
+
+		[Fact]
 		public async Task CemRequestFindsACertificateWhoseIssuerHasACommaInAValue() {
 			byte[] pfx, der;
 			AsTestCerts.Make("CN=CEM CA, O=Acme\\, Inc.", out pfx, out der);

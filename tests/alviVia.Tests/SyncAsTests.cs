@@ -153,6 +153,22 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public void CemRequestFindsACertificateWhoseIssuerNamesAState() {
+			byte[] pfx, der;
+			AsTestCerts.Make("CN=CEM CA, O=Acme, ST=California, C=US", out pfx, out der);
+			BdP item = new BdP();
+			item.cn(9);
+			item.ci(der);
+			item.cS("*");
+			BdJ request = new BdJ();
+			request.C().Add(item);
+			BdJ received = new BdJ();
+			received.n(request.w());
+			received.S(item.w(), der, Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".cer"));
+			Assert.Equal(8, ((BdP)received.C()[0]).H()); // found and saved to the file
+		}
+
+		[Fact]
 		public void CemRequestFindsACertificateWhoseIssuerHasACommaInAValue() {
 			byte[] pfx, der;
 			AsTestCerts.Make("CN=CEM CA, O=Acme\\, Inc.", out pfx, out der);

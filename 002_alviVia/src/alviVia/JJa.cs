@@ -571,8 +571,8 @@ namespace alviVia
 
     private static bool AttributeNamesMatch(string first, string second)
     {
-      first = first.ToUpper(CultureInfo.InvariantCulture);
-      second = second.ToUpper(CultureInfo.InvariantCulture);
+      first = first.Trim().ToUpper(CultureInfo.InvariantCulture);
+      second = second.Trim().ToUpper(CultureInfo.InvariantCulture);
 
       if (first.Equals(second)) return true;
       else if (first.Equals("EMAIL") && second.Equals("E")) return true;

@@ -479,8 +479,8 @@ namespace alviVia
         }
         private static bool AttributesMatch(string first, string second)
         {
-            first = first.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
-            second = second.ToUpper(System.Globalization.CultureInfo.InvariantCulture);
+            first = first.Trim().ToUpper(System.Globalization.CultureInfo.InvariantCulture);
+            second = second.Trim().ToUpper(System.Globalization.CultureInfo.InvariantCulture);
             if (first.Equals(second))
                 return true;
             else
