@@ -302,5 +302,17 @@ namespace alviVia.Tests {
 			translator.M(EdifactDoc.Substring(0, EdifactDoc.IndexOf("UNZ", StringComparison.Ordinal)));
 			Assert.Equal(1015, (await Assert.ThrowsAsync<Jqo>(() => translator.ic())).n());
 		}
+
+		[Fact]
+		public async Task JsonTemplateConvertsToTheSameSegmentNamesEachTime() {
+			string dictionary = Path.GetTempFileName();
+			File.WriteAllText(dictionary, "{\"Segments\": {\"ST\": {\"elements\": [{\"name\": \"ST01\"}]}, \"BIG\": {\"elements\": [{\"name\": \"BIG01\"}]}}}");
+			string template = "*{\"Release\": \"004010\", \"DocumentType\": \"810\", \"TransactionSet\": [{\"id\": \"ST\"}, {\"id\": \"BIG\"}]}";
+			Jtd converter = new Jtd();
+			foreach (JxS schema in new[] { converter.k(template, null, dictionary), await converter.g(template, null, dictionary) }) {
+				Assert.Equal("ST", schema.Y(0).S());
+				Assert.Equal("BIG", schema.Y(1).S());
+			}
+		}
 	}
 }

@@ -413,5 +413,17 @@ namespace alviVia.Tests {
 			translator.u(1);
 			Assert.Equal(1105, Assert.Throws<ewr>(() => translator.oa()).E());
 		}
+
+		[Fact]
+		public void JsonTemplateConvertsToTheSameSegmentNamesEachTime() {
+			string dictionary = TempFile("{\"Segments\": {\"ST\": {\"elements\": [{\"name\": \"ST01\"}]}, \"BIG\": {\"elements\": [{\"name\": \"BIG01\"}]}}}");
+			string template = "*{\"Release\": \"004010\", \"DocumentType\": \"810\", \"TransactionSet\": [{\"id\": \"ST\"}, {\"id\": \"BIG\"}]}";
+			BNL converter = new BNL();
+			for (int i = 0; i < 2; i++) {
+				BKY schema = converter.n(template, null, dictionary);
+				Assert.Equal("ST", schema.D(0).u());
+				Assert.Equal("BIG", schema.D(1).u());
+			}
+		}
 	}
 }

@@ -7,6 +7,7 @@ internal sealed class BNL: ede {
 	/// </summary>
 	public BKY n(string a, BSi f, string g) {
 		BNg l = BNt.a(a, f, g);
+		this.v.Clear();
 		BKY m = new BKY();
 		m.n("JSON");
 		m.F(l.X());

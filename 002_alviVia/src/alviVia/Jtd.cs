@@ -7,8 +7,8 @@ using System.Collections;
 /// </summary>
 internal sealed class Jtd : Jqr{
     /// <summary>
-    /// Kept for the life of this converter and passed to Jwq.w for every segment name. Names seen
-    /// in an earlier conversion on the same instance therefore still count.
+    /// Passed to Jwq.w for every segment name; cleared at the start of each conversion, so names
+    /// seen in an earlier conversion on the same instance do not count.
     /// </summary>
     private Hashtable usedNames = new Hashtable();
  /// <summary>
@@ -17,6 +17,7 @@ internal sealed class Jtd : Jqr{
  /// </summary>
  public JxS k(string a, JaJ c, string j) {
   TransactionSchema b = TransactionSchemaParser.Parse(a, c, j);
+  usedNames.Clear();
   JxS m = new JxS();
   m.Y("JSON");
   m.j(b.GetDocumentType());
@@ -36,6 +37,7 @@ internal sealed class Jtd : Jqr{
  public async System.Threading.Tasks.Task<JxS> g(string a, JaJ c, string j) {
   TransactionSchema b = null;
   b = await TransactionSchemaParser.ParseAsync(a, c, j);
+  usedNames.Clear();
   JxS m = new JxS();
   m.Y("JSON");
   m.j(b.GetDocumentType());
