@@ -73,6 +73,16 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public void AShellExecuteWithNoCommandSetReturns() {
+			SyncSshSession session = Session();
+			SshShellChannel shell = new SshShellChannel("shell");
+			shell.Open(session);
+			Task run = Task.Run(() => shell.Execute());
+			Assert.True(run.Wait(10000), "Execute did not return");
+			session.OW(false);
+		}
+
+		[Fact]
 		public void AMissingRemoteFileIsReported() {
 			SyncSshSession session = Session();
 			string local = Path.Combine(Path.GetTempPath(), "scp-" + Guid.NewGuid().ToString("N") + ".bin");

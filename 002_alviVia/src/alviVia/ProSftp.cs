@@ -862,9 +862,10 @@ namespace alviVia {
 				try {
 					switch (this.state) {
 						case 0:
-							// With no command set, state 0 does nothing; in synchronous mode this
-							// loop keeps spinning until a command is set.
+							// With no command set, state 0 does nothing: an async call waits for a
+							// later Poll, a synchronous call returns at once.
 							if (ewa.lP(this.GetCommand())) {
+								if (!this.isAsync) return this.requestId;
 								break;
 							}
 							if (this.isAsync) this.requestId = this.e.rr();
