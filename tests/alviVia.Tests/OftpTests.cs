@@ -229,6 +229,53 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public async Task AsyncClientSendsAFileAndAnEndResponseOverOftpOne() {
+			Server server = await Listen(null);
+			Client owner = new Client();
+			AsyncOftpClientEngine client = AsyncClient(owner, server.Engine.AK(), "SECRET", false);
+			client.JM(1);
+			await Within(Task.Run(async () => {
+				await client.Ek();
+				await client.be(one, "ONE");
+				await client.k("EARLIER", "20240229235958", "SERVERSFID", "CLIENTSFID", "", 0, "", "", "");
+				await client.Ei();
+			}));
+			Assert.Equal(File.ReadAllBytes(one), File.ReadAllBytes(Path.Combine(serverDir, "ONE")));
+			Assert.Contains("response ONE 0 0", owner.Events);
+			Assert.True(server.Has("response EARLIER 0"));
+			await server.Engine.S();
+		}
+
+		[Fact]
+		public async Task SyncClientSendsAFileOverOftpOne() {
+			Server server = await Listen(null);
+			Client owner = new Client();
+			int port = server.Engine.AK();
+			await Within(Task.Run(() => {
+				SyncOftpClientEngine client = new SyncOftpClientEngine(owner, new object());
+				client.PD(1);
+				client.Os("127.0.0.1");
+				client.Ur(port);
+				client.Tr(20);
+				client.V("CLIENT");
+				client.a("SECRET");
+				client.D("CLIENTSFID");
+				client.PG("SERVERSSID");
+				client.Pk("SRVPWD");
+				client.PP("SERVERSFID");
+				client.j(clientDir);
+				client.lE();
+				client.a(one, "ONE");
+				client.Y("EARLIER", "20240229235958", "SERVERSFID", "CLIENTSFID", "", 0, "", "", "");
+				client.lX();
+			}));
+			Assert.Equal(File.ReadAllBytes(one), File.ReadAllBytes(Path.Combine(serverDir, "ONE")));
+			Assert.Contains("response ONE 0 0", owner.Events);
+			Assert.True(server.Has("response EARLIER 0"));
+			await server.Engine.S();
+		}
+
+		[Fact]
 		public async Task AsyncClientExchangesOverTls() {
 			await AsyncExchange(AsTestCerts.ReceiverPfx);
 			// A client certificate the server refuses in SSLClientAuthentication ends the session before the logon.

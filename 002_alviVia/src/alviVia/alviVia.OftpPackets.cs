@@ -646,7 +646,7 @@ namespace alviVia
 			}
 			else
 			{
-				string formatted = timestamp.P("");
+				string formatted = timestamp.P("yyMMddHHmmss");
 				fileDate = ewa.Bl(formatted, 0, 6);
 				fileTime = ewa.UM(formatted, 6);
 			}
@@ -732,7 +732,7 @@ namespace alviVia
 				}
 				else
 				{
-					return parsed.P("");
+					return parsed.P("yyMMddHHmmss");
 				}
 			}
 		}

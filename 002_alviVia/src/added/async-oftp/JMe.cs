@@ -80,7 +80,7 @@ namespace alviVia {
 
 		/// <summary>Sets the file date and time from a date text (any form NC reads).</summary>
 		public void w(string timestamp, int version) {
-			string normalized = JqY.bL(timestamp) ? "" : new NC(NC.h(timestamp, false)).M("yyyyMMddHHmmssffff");
+			string normalized = JqY.bL(timestamp) ? "" : new NC(NC.h(timestamp, false)).M(version < 2 ? "yyMMddHHmmss" : "yyyyMMddHHmmssffff");
 			int split = Math.Min(version < 2 ? 6 : 8, normalized.Length);
 			fileDate = normalized.Substring(0, split);
 			fileTime = normalized.Substring(split);
