@@ -95,6 +95,14 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public async Task InputThatFailsPartwayIsReportedNotTakenAsTheEnd() {
+			JJx reader = new JJx(new Owner(), new object());
+			await reader.S(SchemaFile());
+			await reader.k(new JaJ(new CargoTests.FailingStream(Doc)));
+			Assert.Contains("The connection was lost.", (await Assert.ThrowsAsync<Jqo>(() => reader.j())).Message);
+		}
+
+		[Fact]
 		public async Task UnknownMessageAsksTheOwnerForItsSchemaWithTheVersion() {
 			Owner owner = new Owner();
 			Jqo error = await Assert.ThrowsAsync<Jqo>(() => Read("\r\nXYZ/2\r\nABC/BX/1\r\n", owner));

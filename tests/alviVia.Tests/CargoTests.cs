@@ -112,6 +112,24 @@ namespace alviVia.Tests {
 			Assert.Equal(new[] { 2, 0, Message.Length }, new[] { error.I, error.U, error.b });
 		}
 
+		/// <summary>A stream that gives its text, then fails as a lost connection does.</summary>
+		internal sealed class FailingStream : MemoryStream {
+			public FailingStream(string text) : base(Encoding.ASCII.GetBytes(text)) { }
+			public override int Read(byte[] buffer, int offset, int count) {
+				int read = base.Read(buffer, offset, count);
+				if (read == 0) throw new IOException("The connection was lost.");
+				return read;
+			}
+		}
+
+		[Fact]
+		public void InputThatFailsPartwayIsReportedNotTakenAsTheEnd() {
+			Bwa validator = new Bwa(new Owner(), new object());
+			validator.D(schemaFile);
+			validator.o(new BSi(new FailingStream(Message)));
+			Assert.Contains("The connection was lost.", Assert.Throws<ewr>(() => validator.t()).Message);
+		}
+
 		[Fact]
 		public void MessageIsTranslatedToXmlAndBack() {
 			Owner owner = new Owner();

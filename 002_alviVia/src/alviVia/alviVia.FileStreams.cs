@@ -608,8 +608,8 @@ namespace alviVia
     }
 
     /// <summary>
-    /// Moves unread bytes to the front, then reads into the free tail. Errors are swallowed, so a
-    /// failing source looks like end of data.
+    /// Moves unread bytes to the front, then reads into the free tail. A source that cannot be
+    /// opened or read throws, so a failure is not taken for end of data.
     /// </summary>
     private void Fill()
     {
@@ -640,8 +640,9 @@ namespace alviVia
           end += read;
         }
       }
-      catch (Exception)
+      catch (Exception ex)
       {
+        throw new ewr(ex);
       }
     }
 

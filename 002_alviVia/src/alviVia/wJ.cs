@@ -378,8 +378,7 @@ namespace alviVia
 					this.limit = 0;
 				}
 			}
-			// Read failures are swallowed. The caller sees no new bytes and treats this as end of
-			// input.
+			// A failure to open or read the input is thrown, so it is not taken for end of input.
 			try
 			{
 				if (this.input == null)
@@ -392,8 +391,9 @@ namespace alviVia
 					this.limit += nbytes;
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				throw new Jqo(ex);
 			}
 		}
 
@@ -426,8 +426,9 @@ namespace alviVia
 					this.limit += nbytes;
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				throw new Jqo(ex);
 			}
 		}
 
