@@ -198,6 +198,21 @@ namespace alviVia.Tests {
 			Assert.Contains("Content-Type: image/png", Assert.Single(Received(marker)));
 		}
 
+		[Fact]
+		public void SyncHtmlMailerSendsHtmlWithEntities() {
+			string marker = Guid.NewGuid().ToString("N");
+			etS mailer = new etS(new SyncMailOwner(), new object());
+			mailer.UK("127.0.0.1");
+			mailer.Ur(Port("SMTP_PORT"));
+			mailer.Ud("sender@example.org");
+			mailer.Uh("reader@example.org");
+			mailer.Uv("Html " + marker);
+			mailer.gC(true);
+			mailer.gk("<html><body><p>Hello " + marker + "</p><p>Tom &amp; Jerry &lt;3</p></body></html>");
+			mailer.vU();
+			Assert.Contains("Tom &amp; Jerry &lt;3", Assert.Single(Received(marker)).Replace("=\r\n", "").Replace("=\n", ""));
+		}
+
 		/// <summary>Hands a message to the IMAP/POP server's mailbox of user (the server's own delivery tool).</summary>
 		internal static void Deliver(string user, string mailbox, string message) {
 			string root = Environment.GetEnvironmentVariable("MAIL_ROOT");

@@ -105,6 +105,7 @@ namespace alviVia
 		    mSEProcessor = new eix(this, vdz);
 		    mSEProcessor.TO("HTMLComments=true");
 		    mSEProcessor.TO("ValidateLessThanSign=false");
+		    mSEProcessor.GV(false); // QG marks the entities it replaces by control characters
 	    } /* resetState */
 
         public override void vm() {
