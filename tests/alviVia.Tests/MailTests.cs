@@ -114,6 +114,28 @@ namespace alviVia.Tests {
 			Assert.Contains("Content-Type: image/png", Assert.Single(Received(marker)));
 		}
 
+		/// <summary>An HTML message whose text holds non-breaking spaces, which its HTML part must keep.</summary>
+		private static string NbspHtml(string marker) {
+			return "<html><body><p>Hello " + marker + "</p><p title=\"x&nbsp;y\">a&nbsp;&nbsp;b</p></body></html>";
+		}
+
+		[Fact]
+		public async Task AsyncHtmlMailerKeepsNonBreakingSpacesInTheHtmlPart() {
+			string marker = Guid.NewGuid().ToString("N");
+			ht mailer = new ht(new SmtpOwner(), new object());
+			mailer.by("127.0.0.1");
+			mailer.ow(Port("SMTP_PORT"));
+			mailer.ox("sender@example.org");
+			mailer.ov("reader@example.org");
+			mailer.oG("Html " + marker);
+			mailer.PD(true);
+			mailer.q(NbspHtml(marker));
+			await mailer.KI();
+			string message = Assert.Single(Received(marker)).Replace("=\r\n", "").Replace("=\n", "").Replace("=3D", "=");
+			Assert.Contains("a&nbsp;&nbsp;b", message);
+			Assert.Contains("title=\"x&nbsp;y\"", message);
+		}
+
 		/// <summary>After ResetHeaders a message sent without new text goes out without the last one's body.</summary>
 		[Fact]
 		public async Task AsyncSmtpResetHeadersClearsTheSentText() {
@@ -211,6 +233,23 @@ namespace alviVia.Tests {
 			mailer.gk("<html><body><p>Hello " + marker + "</p><p>Tom &amp; Jerry &lt;3</p></body></html>");
 			mailer.vU();
 			Assert.Contains("Tom &amp; Jerry &lt;3", Assert.Single(Received(marker)).Replace("=\r\n", "").Replace("=\n", ""));
+		}
+
+		[Fact]
+		public void SyncHtmlMailerKeepsNonBreakingSpacesInTheHtmlPart() {
+			string marker = Guid.NewGuid().ToString("N");
+			etS mailer = new etS(new SyncMailOwner(), new object());
+			mailer.UK("127.0.0.1");
+			mailer.Ur(Port("SMTP_PORT"));
+			mailer.Ud("sender@example.org");
+			mailer.Uh("reader@example.org");
+			mailer.Uv("Html " + marker);
+			mailer.gC(true);
+			mailer.gk(NbspHtml(marker));
+			mailer.vU();
+			string message = Assert.Single(Received(marker)).Replace("=\r\n", "").Replace("=\n", "").Replace("=3D", "=");
+			Assert.Contains("a&nbsp;&nbsp;b", message);
+			Assert.Contains("title=\"x&nbsp;y\"", message);
 		}
 
 		/// <summary>Hands a message to the IMAP/POP server's mailbox of user (the server's own delivery tool).</summary>

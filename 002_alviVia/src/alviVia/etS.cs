@@ -1013,7 +1013,7 @@ namespace alviVia
 				    // <nbsp>
                     plainTextBuff.fx(' ');
 				    ignoreSpace = true;
-				    HTMLTextBuff.fx("");
+				    HTMLTextBuff.fx("&nbsp;");
 				    break;
 
 			    case '\u0005':
@@ -1186,7 +1186,7 @@ namespace alviVia
 
                                 case '\u0004':
                                     // <nbsp>
-                                    HTMLTextBuff.fx("");
+                                    HTMLTextBuff.fx("&nbsp;");
                                     break;
 
                                 case '\u0005':

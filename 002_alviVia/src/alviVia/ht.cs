@@ -912,7 +912,7 @@ namespace alviVia {
         case '\u0004':
           m_PlainText.mQ(' ');
           didLastCharacterEscapeAlreadyEmitSpace = true;
-          m_HtmlText.mQ("");
+          m_HtmlText.mQ("&nbsp;");
           break;
 
         case '\u0005':
@@ -1064,7 +1064,7 @@ namespace alviVia {
                 m_HtmlText.mQ("&amp;");
                 break;
               case '\u0004':
-                m_HtmlText.mQ("");
+                m_HtmlText.mQ("&nbsp;");
                 break;
               case '\u0005':
                 m_HtmlText.mQ("&quot;");
