@@ -803,7 +803,8 @@ namespace alviVia {
           try {
             await this.r(base.v, 2, 1, false, this.outputStream);
           }
-          catch (System.Exception) {
+          catch (System.IO.IOException e) {
+            throw new alviVia.Jqo(e, 305, e.Message);
           }
         }
         this.FireEndTransfer(0);
