@@ -179,6 +179,24 @@ namespace alviVia.Tests {
 			Assert.Empty(Received(marker));
 		}
 
+		[Fact]
+		public async Task AsyncSmtpQueueGivesTheQueuedFileName() {
+			string folder = Path.Combine(Path.GetTempPath(), "queue-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			try {
+				qJ smtp = new qJ(new SmtpOwner(), new object());
+				smtp.ox("sender@example.org");
+				smtp.ov("reader@example.org");
+				smtp.oG("Queued");
+				smtp.Qr("Body");
+				string queued = await smtp.w(folder);
+				Assert.Equal(Assert.Single(Directory.GetFiles(folder)), queued);
+				Assert.EndsWith(".queued", queued);
+			} finally {
+				Directory.Delete(folder, true);
+			}
+		}
+
 		/// <summary>The component side of the sync HTML mailer engine.</summary>
 		internal sealed class SyncMailOwner : eio {
 			public void FireConnectionStatus(string connectionEvent, int statusCode, string description) { }

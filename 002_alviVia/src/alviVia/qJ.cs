@@ -431,7 +431,7 @@ namespace alviVia {
                     + n.ToString()));
         n = (n + 1);
       }
-      return file.fX();
+      return (baseName + ".queued");
     }
     
     public async System.Threading.Tasks.Task D() {
