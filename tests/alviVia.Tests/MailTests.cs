@@ -154,15 +154,6 @@ namespace alviVia.Tests {
 			Assert.DoesNotContain("Body " + first, Assert.Single(Received(second)));
 		}
 
-		/// <summary>A message source that gives its bytes and then fails.</summary>
-		private sealed class FailingStream : MemoryStream {
-			public FailingStream(byte[] data) : base(data) { }
-			public override int Read(byte[] buffer, int offset, int count) {
-				if (Position == Length) throw new IOException("the source failed");
-				return base.Read(buffer, offset, count);
-			}
-		}
-
 		/// <summary>A message whose text stream fails part way is not sent as if it were whole.</summary>
 		[Fact]
 		public async Task AsyncSmtpFailsWhenTheMessageStreamFails() {
@@ -174,7 +165,7 @@ namespace alviVia.Tests {
 			smtp.ov("reader@example.org");
 			smtp.oG("Plain " + marker);
 			smtp.cv(2); // the server, still reading the text, does not answer the QUIT that ends the connection
-			await smtp.S(new JaJ(new FailingStream(Encoding.ASCII.GetBytes("First part of the text\r\n"))));
+			await smtp.S(new JaJ(new CargoTests.FailingStream("First part of the text\r\n")));
 			await Assert.ThrowsAsync<Jqo>(() => smtp.KI());
 			Assert.Empty(Received(marker));
 		}
