@@ -120,6 +120,16 @@ namespace alviVia.Tests {
 			Assert.Equal("X", copy.E(1));
 		}
 
+		[Fact]
+		public async Task PathWithAnEmptyQuotedValueFindsTheEmptyField() {
+			JBN reader = new JBN(new Owner(), new object());
+			reader.j(Hl7Doc);
+			await reader.Bm();
+			await reader.Bc();
+			Assert.True(await reader.H("/IX/TX/PID[@PID02=\"\"]"));
+			Assert.False(await reader.H("/IX/TX/PID[PID01='']"));
+		}
+
 		// ---- validator ----
 
 		[Fact]

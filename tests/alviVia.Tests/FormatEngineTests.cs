@@ -163,6 +163,15 @@ namespace alviVia.Tests {
 			Assert.Equal("C", copy.g(1));
 		}
 
+		[Fact]
+		public void PathWithAnEmptyQuotedValueFindsTheEmptyElement() {
+			Bxu reader = new Bxu(new Owner(), new object());
+			reader.H(X12Doc.Replace("INV1~SE*3", "INV1~REF*ZZ**X~SE*4"));
+			reader.uK();
+			Assert.True(reader.q("/IX/FG/TX/REF[@REF02=\"\"]"));
+			Assert.False(reader.q("/IX/FG/TX/REF[REF01='']"));
+		}
+
 		// ---- validators: each document carries one error ----
 
 		[Fact]

@@ -138,13 +138,13 @@ namespace alviVia {
               i++;
               j = aa.Length - 1;
               if (aa[j] == '"' || aa[j] == '\'') {
-                while (aa[i] == aa[j]) {
+                while (i < j && aa[i] == aa[j]) {
                   i++;
                 }
               }
               if (aa[j] == '"' || aa[j] == '\'') {
                 char q = aa[j];
-                while (aa[j] == q) {
+                while (j >= i && aa[j] == q) {
                   j--;
                 }
               }
@@ -204,13 +204,13 @@ namespace alviVia {
               i++;
               j = aa.Length - 1;
               if (aa[j] == '"' || aa[j] == '\'') {
-                while (aa[i] == aa[j]) {
+                while (i < j && aa[i] == aa[j]) {
                   i++;
                 }
               }
               if (aa[j] == '"' || aa[j] == '\'') {
                 char q = aa[j];
-                while (aa[j] == q) {
+                while (j >= i && aa[j] == q) {
                   j--;
                 }
               }

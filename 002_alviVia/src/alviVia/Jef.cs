@@ -136,14 +136,14 @@ ix2 = cond.Length - 1;
 char quote = cond[ix2];
 if(quote == '\"'
 || quote == '\''){
-while(cond[ix] == quote){
+while(ix < ix2 && cond[ix] == quote){
 ix++;
 }
 }
 quote = cond[ix2];
 if(quote == '\"'
 || quote == '\''){
-while(cond[ix2] == quote){
+while(ix2 >= ix && cond[ix2] == quote){
 ix2--;
 }
 }
@@ -198,14 +198,14 @@ ix2 = cond.Length - 1;
 char quote = cond[ix2];
 if(quote == '\"'
 || quote == '\''){
-while(cond[ix] == quote){
+while(ix < ix2 && cond[ix] == quote){
 ix++;
 }
 }
 quote = cond[ix2];
 if(quote == '\"'
 || quote == '\''){
-while(cond[ix2] == quote){
+while(ix2 >= ix && cond[ix2] == quote){
 ix2--;
 }
 }
