@@ -121,6 +121,22 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public async Task RepetitionAddedToASelectedFieldTakesTheNextValue() {
+			JBN reader = new JBN(new Owner(), new object());
+			reader.j(Hl7Doc.Replace("12345", "12345~67890"));
+			await reader.Bm();
+			await reader.Bc();
+			reader.S("/IX/TX/PID");
+			JeL field = (JeL)reader.BF()[2];
+			field.gi();
+			field.F("X");
+			field.t(1);
+			Assert.Equal("67890", field.C());
+			field.t(2);
+			Assert.Equal("X", field.C());
+		}
+
+		[Fact]
 		public async Task PathWithAnEmptyQuotedValueFindsTheEmptyField() {
 			JBN reader = new JBN(new Owner(), new object());
 			reader.j(Hl7Doc);

@@ -164,6 +164,21 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public void RepetitionAddedToASelectedElementTakesTheNextValue() {
+			Bxu reader = new Bxu(new Owner(), new object());
+			reader.H(X12Doc.Replace("*U*00401*", "*^*00501*").Replace("INV1~SE*3", "INV1~REF*ZZ*A^B~SE*4"));
+			reader.uK();
+			reader.M("/IX/FG/TX/REF");
+			Bdh element = (Bdh)reader.uY()[1];
+			element.Bg();
+			element.k("C");
+			element.E(1);
+			Assert.Equal("B", element.F());
+			element.E(2);
+			Assert.Equal("C", element.F());
+		}
+
+		[Fact]
 		public void PathWithAnEmptyQuotedValueFindsTheEmptyElement() {
 			Bxu reader = new Bxu(new Owner(), new object());
 			reader.H(X12Doc.Replace("INV1~SE*3", "INV1~REF*ZZ**X~SE*4"));

@@ -301,7 +301,7 @@ namespace alviVia {
       _chld.Add(h);
       _valueList.Add("");
       _repeatCnt++;
-      _index++;
+      _index = _repeatCnt - 1;
     }
     public void BU() {
       if (_repeatCnt > 1) {

@@ -314,7 +314,7 @@ Jet tempRepetition0 = new Jet();
 repetitions.Add(tempRepetition0);
 this.repetitionValues.Add("");
 repetitionCount++;
-currentRepetition++;
+currentRepetition = repetitionCount - 1;
 }
 public void ga(){
 if(repetitionCount > 1){
