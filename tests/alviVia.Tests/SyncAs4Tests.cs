@@ -56,6 +56,21 @@ namespace alviVia.Tests {
 			Assert.Equal("<a>2</a>", JMa.n(document, "/a[2]", c14n, ""));
 		}
 
+		/// <summary>An unsigned, unencrypted message with a timestamp keeps its Security header, in both trees.</summary>
+		[Fact]
+		public async Task TimestampWithoutCertificatesIsSent() {
+			BxM message = new BxM(null, new object());
+			message.ej(As4Tests.Folder());
+			message.fn(300);
+			message.of();
+			Assert.Contains(":Timestamp", message.TO("RootSoapContent"));
+			JwP twin = new JwP(null, new object());
+			twin.pp(As4Tests.Folder());
+			twin.gy(300);
+			await twin.OP();
+			Assert.Contains(":Timestamp", await twin.U("RootSoapContent"));
+		}
+
 		/// <summary>A sync server engine decrypting and signing with the receiver's key and checking the sender's signatures.</summary>
 		private static AS4ServerI Server(string folder) {
 			AS4ServerI server = new AS4ServerI(null, new object());

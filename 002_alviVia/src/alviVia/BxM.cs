@@ -2002,11 +2002,13 @@ namespace alviVia {
 			security.M(securityBeginPlain);
 			if (!ewa.lP(timestamp)) {
 				security.M(timestamp);
+				hasSecurityContent = true;
 			}
 			for (int index = 0; index < this.securityElements.Count; index++) {
 				string element = (string)this.securityElements[index];
 				if (!ewa.lP(element)) {
 					security.M(element);
+					hasSecurityContent = true;
 				}
 			}
 			if (encryptedKeys.Count > 0) {

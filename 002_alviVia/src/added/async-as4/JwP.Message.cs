@@ -1098,9 +1098,12 @@ namespace alviVia {
 				usernameSection.Append(securityBegin).Append(UsernameToken()).Append(securityEnd);
 			}
 			StringBuilder security = new StringBuilder(securityBeginPlain);
-			bool hasSecurityContent = false;
+			bool hasSecurityContent = timestamp.Length > 0;
 			security.Append(timestamp);
-			foreach (object element in securityElements) security.Append(element);
+			foreach (object element in securityElements) {
+				security.Append(element);
+				hasSecurityContent |= !JqY.bL((string)element);
+			}
 			for (int index = 0; index < encryptedKeys.Count; index++) {
 				if (index < encryptedKeyTokens.Count) security.Append(Token(encryptedKeyTokens[index]));
 				security.Append(encryptedKeys[index]);
