@@ -71,6 +71,27 @@ namespace alviVia.Tests {
 			Assert.Contains(":Timestamp", await twin.U("RootSoapContent"));
 		}
 
+		/// <summary>A SOAP 1.1 username token's Security header names its actor with the actor attribute, in both trees.</summary>
+		[Fact]
+		public async Task Soap11SecurityHeaderNamesItsActor() {
+			BxM message = new BxM(null, new object());
+			message.ej(As4Tests.Folder());
+			message.et(1);
+			message.vg("ebms");
+			message.vt("user");
+			message.vu("pw");
+			message.of();
+			Assert.Contains(":actor=\"ebms\"", message.TO("RootSoapContent"));
+			JwP twin = new JwP(null, new object());
+			twin.pp(As4Tests.Folder());
+			twin.pR(1);
+			twin.pu("ebms");
+			twin.pa("user");
+			twin.px("pw");
+			await twin.OP();
+			Assert.Contains(":actor=\"ebms\"", await twin.U("RootSoapContent"));
+		}
+
 		/// <summary>A sync server engine decrypting and signing with the receiver's key and checking the sender's signatures.</summary>
 		private static AS4ServerI Server(string folder) {
 			AS4ServerI server = new AS4ServerI(null, new object());

@@ -1643,8 +1643,8 @@ namespace alviVia {
 			string securityBegin = BxP.x("<{3}:Security xmlns:{3}=\"{0}\" xmlns:{4}=\"{1}\" {2}:mustUnderstand=\"{5}\" >",
 			                             WsseNs, WsuNs, this.soapPrefix, this.wssePrefix, this.wsuPrefix, mustUnderstand);
 			if (!ewa.lP(this.actor)) {
-				securityBegin = BxP.x("<{3}:Security xmlns:{3}=\"{0}\" xmlns:{4}=\"{1}\" {2}:mustUnderstand=\"{5}\" {2}:role=\"" +
-				                      this.actor + "\">",
+				securityBegin = BxP.x("<{3}:Security xmlns:{3}=\"{0}\" xmlns:{4}=\"{1}\" {2}:mustUnderstand=\"{5}\" {2}:" +
+				                      (this.soapVersion == 1 ? "actor" : "role") + "=\"" + this.actor + "\">",
 				                      WsseNs, WsuNs, this.soapPrefix, this.wssePrefix, this.wsuPrefix, mustUnderstand);
 			}
 			string securityBeginPlain = BxP.x("<{3}:Security xmlns:{3}=\"{0}\" xmlns:{4}=\"{1}\" {2}:mustUnderstand=\"{5}\">",

@@ -917,7 +917,7 @@ namespace alviVia {
 			string securityBegin = JMa.f("<{3}:Security xmlns:{3}=\"{0}\" xmlns:{4}=\"{1}\" {2}:mustUnderstand=\"{5}\">",
 				WsseNs, WsuNs, soapPrefix, "wsse", "wsu", mustUnderstand);
 			if (!JqY.bL(actor)) {
-				securityBegin = JMa.f("<{3}:Security xmlns:{3}=\"{0}\" xmlns:{4}=\"{1}\" {2}:mustUnderstand=\"{5}\" {2}:role=\"" + actor + "\">",
+				securityBegin = JMa.f("<{3}:Security xmlns:{3}=\"{0}\" xmlns:{4}=\"{1}\" {2}:mustUnderstand=\"{5}\" {2}:" + (soapVersion == 1 ? "actor" : "role") + "=\"" + actor + "\">",
 					WsseNs, WsuNs, soapPrefix, "wsse", "wsu", mustUnderstand);
 			}
 			string securityBeginPlain = JMa.f("<{3}:Security xmlns:{3}=\"{0}\" xmlns:{4}=\"{1}\" {2}:mustUnderstand=\"{5}\">",
