@@ -2226,8 +2226,9 @@ namespace alviVia {
 			string dsig11 = "dsig11";
 			writer.B(dsig11 + ":ECKeyValue", XmlDsig11Ns);
 			writer.B(dsig11 + ":NamedCurve", XmlDsig11Ns);
-			JzK ownKey = (JzK)egw.R(this.certificate);
-			string curveUri = "urn:oid:" + ownKey.u();
+			JzK ephemeralCurve = new JzK();
+			ephemeralKey.R(ref ephemeralCurve, false);
+			string curveUri = "urn:oid:" + ephemeralCurve.u();
 			writer.Y("URI", "", curveUri);
 			// </NamedCurve>
 			writer.n();
