@@ -2087,7 +2087,7 @@ namespace alviVia {
 			edM keyBytes = new edM();
 			if (IsAesKeyWrap(this.keyEncryptionAlgorithm)) {
 				edM keyEncryptionKey = new edM();
-				BMB.n(keyBytes, GetKeyLength(this.keyEncryptionAlgorithm, this.encryptionAlgorithm));
+				BMB.n(keyBytes, BxP.g(this.encryptionAlgorithm));
 				keyEncryptionKey.B(derivedKey);
 				JrP keyWrap = new JrP();
 				try {
