@@ -48,6 +48,16 @@ namespace alviVia.Tests {
 			AssertCanonicalAsDotNet((document, transform, prefixes) => JMa.n(document, "", transform, prefixes));
 		}
 
+		/// <summary>Exclusive canonical XML with inclusive prefixes on elements that render no namespace of their own: the default namespace such an element declares, and a prefix declared above the selected element, are rendered there once, in both pipes.</summary>
+		[Fact]
+		public void InclusivePrefixesOfElementsRenderingNothingElse() {
+			string exc = new XmlDsigExcC14NTransform().Algorithm, document = "<p:a xmlns:p=\"urn:p\"><p:b xmlns=\"urn:d\"><c/></p:b></p:a>", inner = "<s:E xmlns:s=\"urn:s\"><s:B><D><s:X/></D></s:B></s:E>";
+			foreach (Func<string, string, string> canonicalize in new Func<string, string, string>[] { (path, prefixes) => BxP.E(path == "" ? document : inner, path, exc, prefixes), (path, prefixes) => JMa.n(path == "" ? document : inner, path, exc, prefixes) }) {
+				Assert.Equal("<p:a xmlns:p=\"urn:p\"><p:b xmlns=\"urn:d\"><c></c></p:b></p:a>", canonicalize("", "#default"));
+				Assert.Equal("<D xmlns:s=\"urn:s\"><s:X></s:X></D>", canonicalize("/E/B/D", "s"));
+			}
+		}
+
 		/// <summary>A path whose first step has a position counts that step's namesakes among the root's children, in both pipes.</summary>
 		[Fact]
 		public void FirstStepPositionCountsItsOwnName() {

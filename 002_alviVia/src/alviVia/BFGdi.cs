@@ -295,8 +295,14 @@ internal sealed class SyncXmlCanonicalizer : BBo {
     if (IsExclusive()) {// LOOK AT THE NAMESPACE WELL
       BBS well = FindWell(elementCounter);
       if (well == null) {
-        // REMOVE ALL
+        // REMOVE ALL, AND GIVE THE ELEMENT A WELL (IN DOCUMENT ORDER) FOR THE INCLUSIVE PREFIXES IT RENDERS
         names.C();
+        well = new BBS();
+        well.n(elementCounter);
+        well.S(element);
+        int at = 0;
+        while (at < namespaceWells.Count && ((BBS)namespaceWells[at]).w() < elementCounter) at++;
+        namespaceWells.Insert(at, well);
       }
       else {
         well.E(names);

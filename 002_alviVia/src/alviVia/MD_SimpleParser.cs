@@ -390,6 +390,12 @@ namespace alviVia {
 				if (scope == null)
 				{
 					names.w();
+					scope = new MD_NamespaceScope();
+					scope.setId(mElementIndex);
+					scope.setLevel(xmlLevel);
+					int at = 0;
+					while (at < namespaceScopes.Count && ((MD_NamespaceScope)namespaceScopes[at]).getId() < mElementIndex) at++;
+					namespaceScopes.Insert(at, scope);
 				}
 				else
 				{
