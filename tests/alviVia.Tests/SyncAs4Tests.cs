@@ -58,6 +58,14 @@ namespace alviVia.Tests {
 			}
 		}
 
+		/// <summary>A character reference in text above U+00FF, which the canonical text (one byte a char) cannot hold, is kept as written alike in hex and decimal, not cut to its low byte, in both pipes.</summary>
+		[Fact]
+		public void CharacterReferencesAboveLatin1AreKeptAsWritten() {
+			string document = "<a>&#233;&#xE9;&#8364;&#x20AC;</a>", c14n = new XmlDsigC14NTransform().Algorithm;
+			Assert.Equal("<a>\u00E9\u00E9&#8364;&#x20AC;</a>", BxP.E(document, "", c14n, ""));
+			Assert.Equal("<a>\u00E9\u00E9&#8364;&#x20AC;</a>", JMa.n(document, "", c14n, ""));
+		}
+
 		/// <summary>A path whose first step has a position counts that step's namesakes among the root's children, in both pipes.</summary>
 		[Fact]
 		public void FirstStepPositionCountsItsOwnName() {

@@ -430,7 +430,7 @@ internal sealed class SyncXmlCanonicalizer : BBo {
           return -1;
         }
       }
-      if (code <= 0xffff) {
+      if (code <= 0x00ff) {
         decoded.k();
         decoded.aM((char)code);
         return end+1;

@@ -568,7 +568,7 @@ namespace alviVia {
 						return -1;
 					}
 				}
-				if (code > 65535)
+				if (code > 255)
 				{
 					return -1;
 				}
