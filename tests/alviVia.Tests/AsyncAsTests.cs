@@ -90,6 +90,30 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public async Task As2ReceiptSignedWithSecondaryIsSignedByTheRolloverCertificate() {
+			byte[] pfx, der;
+			AsTestCerts.Make("CN=AS Receiver Rollover, O=Test", out pfx, out der);
+			using (SyncAsTests.Host host = new SyncAsTests.Host((h, b) => {
+				AsyncAs2ReceiverEngine receiver = new AsyncAs2ReceiverEngine(null, new object());
+				receiver.B(new No(3, AsTestCerts.ReceiverPfx, "pw", "*"));
+				receiver.n(new No(3, pfx, "pw", "*"));
+				receiver.xy(new No(AsTestCerts.SenderDer));
+				receiver.xv(h);
+				receiver.xT(b);
+				receiver.oI().GetAwaiter().GetResult();
+				receiver.U(new Jqu("SignWithSecondary=true")).GetAwaiter().GetResult(); // after the parse, which clears it
+				receiver.F("", "", "").GetAwaiter().GetResult();
+				return new KeyValuePair<string, byte[]>(receiver.Yp().o(), receiver.Yp().B());
+			})) {
+				AsyncAs2SenderEngine sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
+				sender.Yo(new No(der));
+				await sender.Ly();
+				Assert.Null(host.Error);
+				Assert.True(sender.wd().X()); // signed
+			}
+		}
+
+		[Fact]
 		public async Task CemResponseKeepsAnIssuerNameWithMarkup() {
 			List<AsyncAs2ReceiverEngine> received = new List<AsyncAs2ReceiverEngine>();
 			using (SyncAsTests.Host host = new SyncAsTests.Host((h, b) => Receive(h, b, received, false))) {

@@ -119,6 +119,30 @@ namespace alviVia.Tests {
 		}
 
 		[Fact]
+		public void As2ReceiptSignedWithSecondaryIsSignedByTheRolloverCertificate() {
+			byte[] pfx, der;
+			AsTestCerts.Make("CN=AS Receiver Rollover, O=Test", out pfx, out der);
+			using (Host host = new Host((h, b) => {
+				SyncAs2ReceiverEngine receiver = new SyncAs2ReceiverEngine(null, new object());
+				receiver.j(new etP(3, AsTestCerts.ReceiverPfx, "pw", "*"));
+				receiver.a(new etP(3, pfx, "pw", "*"));
+				receiver.hc(new etP(AsTestCerts.SenderDer));
+				receiver.hE(h);
+				receiver.hb(b);
+				receiver.xa();
+				receiver.TO("SignWithSecondary=true"); // after the parse, which clears it
+				receiver.C("", "", "");
+				return new KeyValuePair<string, byte[]>(receiver.af().j(), receiver.af().w());
+			})) {
+				SyncAs2SenderEngine sender = Sender("http://127.0.0.1:" + host.Port + "/as2");
+				sender.UF(new etP(der));
+				sender.Wk();
+				Assert.Null(host.Error);
+				Assert.True(sender.ap().M()); // signed
+			}
+		}
+
+		[Fact]
 		public void CemResponseKeepsAnIssuerNameWithMarkup() {
 			List<SyncAs2ReceiverEngine> received = new List<SyncAs2ReceiverEngine>();
 			using (Host host = new Host((h, b) => Receive(h, b, received, false))) {

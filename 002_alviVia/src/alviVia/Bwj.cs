@@ -4150,7 +4150,7 @@ namespace alviVia
 				}
 				else
 				{
-					signer.H(secondaryCert);
+					signer.H(altRolloverCert == null ? rolloverCert : altRolloverCert);
 				}
 				signer.tM(mime.fO());
 				signer.i(contentTypeHeader);

@@ -1792,7 +1792,7 @@ namespace alviVia
           await bg.U("UseCryptoAPI=true");
         }
         bg.Ur(usePss);
-        // Prefers the typed certificate slots. When signing with the secondary certificate, only
+        // Prefers the typed certificate slots. When signing with the secondary (rollover) certificate, only
         // that one certificate is given to the signer.
         if (!signWithSecondary)
         {
@@ -1801,7 +1801,7 @@ namespace alviVia
         }
         else
         {
-          bg.M(secondaryCert);
+          bg.M(certificate2 == null ? rolloverCert : certificate2);
         }
         bg.UF(al.nO());
         bg.US(am);
@@ -1882,7 +1882,7 @@ namespace alviVia
         }
         else
         {
-          bg.M(secondaryCert);
+          bg.M(certificate2 == null ? rolloverCert : certificate2);
         }
         bg.UF(al.nO());
         bg.US(am);
