@@ -27,5 +27,15 @@ namespace alviVia.Tests {
 			await manager.ExportCertificateAsync("", "");
 			Assert.StartsWith("ssh-rsa AAAAB3NzaC1yc2E", JqY.UQ(manager.GetExportedCert()));
 		}
+
+		[Fact]
+		public async Task UsageNamesSetBeforeACertificateIsCreatedGoIntoIt() {
+			AsyncCertManagerEngine manager = new AsyncCertManagerEngine(null, new object());
+			manager.SetStoreType(7);
+			manager.SetStore(new byte[0]);
+			await manager.U(new Jqu("CertUsage=digitalSignature, keyEncipherment"));
+			await manager.CreateCertificateAsync("CN=Usage Test", 8);
+			Assert.Equal("digitalSignature, keyEncipherment", Na.oc(Na.oo(manager.GetCertificate().S("2.5.29.15"))));
+		}
 	}
 }

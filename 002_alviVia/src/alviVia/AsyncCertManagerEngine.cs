@@ -897,10 +897,10 @@ namespace alviVia {
 					else
 					{
 						byte[] usage = null;
-						if (propName.mZ() != 0)
+						if (Na.oU(propName.mJ()) != 0)
 						{
 							NN bits = new NN();
-							bits.s = JqY.QO(propName.mZ(), 2);
+							bits.s = JqY.QO(Na.oU(propName.mJ()), 2);
 							usage = bits.L();
 							bits = null;
 						}

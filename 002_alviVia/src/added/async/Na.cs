@@ -377,6 +377,18 @@ namespace alviVia
             return string.Join(", ", names.ToArray());
         }
 
+        /// <summary>The key usage flags of names separated by commas or semicolons (as oc writes them).</summary>
+        public static int oU(string names)
+        {
+            int flags = 0;
+            foreach (string part in (names ?? "").Split(',', ';'))
+            {
+                int index = Array.FindIndex(Usages, n => string.Equals(n, part.Trim(), StringComparison.OrdinalIgnoreCase));
+                if (index >= 0) flags |= 0x8000 >> index;
+            }
+            return flags;
+        }
+
         /// <summary>The purposes of an encoded extended key usage extension value, as dotted OIDs joined by ", ".</summary>
         public static string oh(byte[] extKeyUsage)
         {
