@@ -141,16 +141,9 @@ namespace alviVia {
 			p("2.5.29.15", flags == 0 ? null : bits.L());
 		}
 
-		private static readonly string[] UsageNames = { "digitalSignature", "nonRepudiation", "keyEncipherment", "dataEncipherment", "keyAgreement", "keyCertSign", "cRLSign", "encipherOnly", "decipherOnly" };
-
 		/// <summary>Sets the key usage by names (as Na.oc writes them, separated by commas).</summary>
 		public void ww(string usage) {
-			int flags = 0;
-			foreach (string part in (usage ?? "").Split(',', ';')) {
-				int index = Array.FindIndex(UsageNames, n => string.Equals(n, part.Trim(), StringComparison.OrdinalIgnoreCase));
-				if (index >= 0) flags |= 0x8000 >> index;
-			}
-			wL(flags);
+			wL(Na.oU(usage));
 		}
 
 		/// <summary>Sets the subject alternative names.</summary>
