@@ -170,6 +170,18 @@ namespace alviVia.Tests {
 			Assert.Empty(Received(marker));
 		}
 
+		/// <summary>With no charset set, a message queued to memory and message bytes set directly read back as text.</summary>
+		[Fact]
+		public async Task AsyncSmtpGivesTextBackWithNoCharsetSet() {
+			qJ smtp = new qJ(new SmtpOwner(), new object());
+			smtp.ox("sender@example.org");
+			smtp.ov("reader@example.org");
+			smtp.Qr("Body");
+			Assert.EndsWith("\r\nBody\r\n", await smtp.w("*"));
+			smtp.ok(Encoding.UTF8.GetBytes("Bytes"));
+			Assert.Equal("Bytes", smtp.KN());
+		}
+
 		[Fact]
 		public async Task AsyncSmtpQueueGivesTheQueuedFileName() {
 			string folder = Path.Combine(Path.GetTempPath(), "queue-" + Guid.NewGuid().ToString("N"));

@@ -411,7 +411,7 @@ namespace alviVia {
         finally {
           this.CloseOutput();
         }
-        return alviVia.JqY.Ke(data, this.bit.mJ());
+        return alviVia.JqY.Ke(data, this.bit.mf());
       }
       alviVia.Jox file = alviVia.Jox.H(ab);
       string path = file.fX();
@@ -1244,7 +1244,7 @@ namespace alviVia {
     public virtual string KN() {
       if ((this.messageBytes != null)) {
         try {
-          return alviVia.JqY.Ke(this.messageBytes, this.bit.mJ());
+          return alviVia.JqY.Ke(this.messageBytes, this.bit.mf());
         }
         catch (alviVia.Jqo) {
           return alviVia.JqY.Uj(this.messageBytes);
