@@ -182,6 +182,17 @@ namespace alviVia.Tests {
 			Assert.Equal("Bytes", smtp.KN());
 		}
 
+		/// <summary>A message id cleared with null leaves the message without a Message-Id header.</summary>
+		[Fact]
+		public async Task AsyncSmtpMessageIdClearedWithNullIsLeftOut() {
+			qJ smtp = new qJ(new SmtpOwner(), new object());
+			smtp.ox("sender@example.org");
+			smtp.ov("reader@example.org");
+			smtp.oZ(null);
+			smtp.Qr("Body");
+			Assert.DoesNotContain("Message-Id:", await smtp.w("*"));
+		}
+
 		[Fact]
 		public async Task AsyncSmtpQueueGivesTheQueuedFileName() {
 			string folder = Path.Combine(Path.GetTempPath(), "queue-" + Guid.NewGuid().ToString("N"));

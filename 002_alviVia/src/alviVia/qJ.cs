@@ -1387,7 +1387,7 @@ namespace alviVia {
         ab = alviVia.JqY.UO(ab, ak, al);
         ab = ("<" + (alviVia.Nu.J(ab, this.from) + ">"));
       }
-      this.messageId = ab;
+      this.messageId = alviVia.JqY.C(ab);
     }
     
     public string Dz() {
