@@ -193,6 +193,17 @@ namespace alviVia.Tests {
 			Assert.DoesNotContain("Message-Id:", await smtp.w("*"));
 		}
 
+		/// <summary>A date cleared with null leaves the message without a Date header.</summary>
+		[Fact]
+		public async Task AsyncSmtpDateClearedWithNullIsLeftOut() {
+			qJ smtp = new qJ(new SmtpOwner(), new object());
+			smtp.ox("sender@example.org");
+			smtp.ov("reader@example.org");
+			smtp.oQ(null);
+			smtp.Qr("Body");
+			Assert.DoesNotContain("Date:", await smtp.w("*"));
+		}
+
 		[Fact]
 		public async Task AsyncSmtpQueueGivesTheQueuedFileName() {
 			string folder = Path.Combine(Path.GetTempPath(), "queue-" + Guid.NewGuid().ToString("N"));

@@ -1200,7 +1200,7 @@ namespace alviVia {
     }
     
     public void oQ(string ab) {
-      this.date = ab;
+      this.date = alviVia.JqY.C(ab);
     }
     
     public string Ds() {
