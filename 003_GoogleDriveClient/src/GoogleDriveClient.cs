@@ -194,7 +194,10 @@ namespace GoogleDriveClient
                 Parents = new List<string>()
             };
 
-            File toExists = getFileNoThrow( to );
+            // Only a name not found in the folder makes a new file: a failed lookup fails the upload, and
+            // so does a name held more than once, as in getFile.
+            List<File> found = list( folder, new ListReqParams { onlyFiles = true, name = nameTo } );
+            File toExists = found.Count == 0 ? null : found.Count == 1 ? found[ 0 ] : throw new InvalidOperationException( "failed to get file" );
             // The parent is set only when a new file is created. An existing file is updated in
             // place and keeps its current folder.
             if( toExists == null && !string.IsNullOrEmpty( folder.Id ) )
@@ -378,7 +381,10 @@ namespace GoogleDriveClient
                     Parents = new List<string>()
                 };
 
-                File toExists = getFileNoThrow( path );
+                // Only a name not found in the folder makes a new file: a failed lookup fails the upload, and
+                // so does a name held more than once, as in getFile.
+                List<File> found = list( folder, new ListReqParams { onlyFiles = true, name = nameTo } );
+                File toExists = found.Count == 0 ? null : found.Count == 1 ? found[ 0 ] : throw new InvalidOperationException( "failed to get file" );
                 if( toExists == null && !string.IsNullOrEmpty( folder.Id ) )
                 {
                     requestBody.Parents.Add( folder.Id );

@@ -82,6 +82,50 @@ public class GoogleDriveClientTests : IDisposable
         File.Delete( local );
     }
 
+    // A name held twice is refused as the other lookups refuse it, and no third file is made.
+    [Fact]
+    public void UploadToANameHeldTwiceFailsWithoutAddingAFile()
+    {
+        client.UploadFile( Bytes( 1 ), top + "a.bin" );
+        client.CopyFile( top + "a.bin", top + "b.bin" );
+        client.CopyFile( top + "a.bin", top + "b.bin" );
+        Assert.Throws<InvalidOperationException>( () => client.UploadFile( Bytes( 2 ), top + "b.bin" ) );
+        Assert.Throws<InvalidOperationException>( () => client.InitRangedUpload( top + "b.bin" ) );
+        Assert.Equal( 3, client.GetListing( top ).Count );
+    }
+
+    // Through a proxy that drops its first connection, the lookup before the upload fails: the upload
+    // fails with it instead of making a second file of the name (a client with the same client id
+    // starts from the shared cache, with no request).
+    [Fact]
+    public void UploadFailsWhenTheLookupOfAnExistingFileFails()
+    {
+        client.UploadFile( Bytes( 1 ), top + "u.bin" );
+        var proxy = new TcpListener( IPAddress.Loopback, 0 );
+        proxy.Start();
+        Task.Run( async () =>
+        {
+            ( await proxy.AcceptTcpClientAsync() ).Close();
+            while( true )
+            {
+                TcpClient a = await proxy.AcceptTcpClientAsync(), b = new TcpClient( "127.0.0.1", int.Parse( Environment.GetEnvironmentVariable( "CLOUD_STANDIN_PORT" ) ) );
+                _ = a.GetStream().CopyToAsync( b.GetStream() );
+                _ = b.GetStream().CopyToAsync( a.GetStream() );
+            }
+        } );
+        InitConfig config = Config( Environment.GetEnvironmentVariable( "CLOUD_STANDIN_DRIVE_ROOT" ) );
+        config.proxy.port = ( (IPEndPoint)proxy.LocalEndpoint ).Port;
+        config.timeout.retries = 1;
+        using( var other = new Client() )
+        {
+            other.Init( config );
+            Assert.ThrowsAny<Exception>( () => other.UploadFile( Bytes( 2 ), top + "u.bin" ) );
+            other.UploadFile( Bytes( 3 ), top + "u.bin" );
+        }
+        proxy.Stop();
+        Assert.Equal( 3, client.GetListing( top ).Single().fileSize );
+    }
+
     [Fact]
     public void DownloadFileToANativeWriteCallbackGivesTheBytes()
     {
