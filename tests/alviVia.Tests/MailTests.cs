@@ -182,26 +182,18 @@ namespace alviVia.Tests {
 			Assert.Equal("Bytes", smtp.KN());
 		}
 
-		/// <summary>A message id cleared with null leaves the message without a Message-Id header.</summary>
+		/// <summary>A message id and a date cleared with null leave the message without those headers.</summary>
 		[Fact]
-		public async Task AsyncSmtpMessageIdClearedWithNullIsLeftOut() {
+		public async Task AsyncSmtpMessageIdAndDateClearedWithNullAreLeftOut() {
 			qJ smtp = new qJ(new SmtpOwner(), new object());
 			smtp.ox("sender@example.org");
 			smtp.ov("reader@example.org");
 			smtp.oZ(null);
-			smtp.Qr("Body");
-			Assert.DoesNotContain("Message-Id:", await smtp.w("*"));
-		}
-
-		/// <summary>A date cleared with null leaves the message without a Date header.</summary>
-		[Fact]
-		public async Task AsyncSmtpDateClearedWithNullIsLeftOut() {
-			qJ smtp = new qJ(new SmtpOwner(), new object());
-			smtp.ox("sender@example.org");
-			smtp.ov("reader@example.org");
 			smtp.oQ(null);
 			smtp.Qr("Body");
-			Assert.DoesNotContain("Date:", await smtp.w("*"));
+			string text = await smtp.w("*");
+			Assert.DoesNotContain("Message-Id:", text);
+			Assert.DoesNotContain("Date:", text);
 		}
 
 		[Fact]
