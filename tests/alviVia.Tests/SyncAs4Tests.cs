@@ -48,14 +48,16 @@ namespace alviVia.Tests {
 			AssertCanonicalAsDotNet((document, transform, prefixes) => JMa.n(document, "", transform, prefixes));
 		}
 
-		/// <summary>Exclusive canonical XML with inclusive prefixes on elements that render no namespace of their own: the default namespace such an element declares, and a prefix declared above the selected element, are rendered there once, in both pipes.</summary>
+		/// <summary>Exclusive canonical XML with inclusive prefixes on elements that render no namespace of their own, in both pipes.</summary>
 		[Fact]
 		public void InclusivePrefixesOfElementsRenderingNothingElse() {
-			string exc = new XmlDsigExcC14NTransform().Algorithm, document = "<p:a xmlns:p=\"urn:p\"><p:b xmlns=\"urn:d\"><c/></p:b></p:a>", inner = "<s:E xmlns:s=\"urn:s\"><s:B><D><s:X/></D></s:B></s:E>";
-			foreach (Func<string, string, string> canonicalize in new Func<string, string, string>[] { (path, prefixes) => BxP.E(path == "" ? document : inner, path, exc, prefixes), (path, prefixes) => JMa.n(path == "" ? document : inner, path, exc, prefixes) }) {
-				Assert.Equal("<p:a xmlns:p=\"urn:p\"><p:b xmlns=\"urn:d\"><c></c></p:b></p:a>", canonicalize("", "#default"));
-				Assert.Equal("<D xmlns:s=\"urn:s\"><s:X></s:X></D>", canonicalize("/E/B/D", "s"));
-			}
+			string exc = new XmlDsigExcC14NTransform().Algorithm;
+			string document = "<p:a xmlns:p=\"urn:p\"><p:b xmlns=\"urn:d\"><c/></p:b></p:a>";
+			string inner = "<s:E xmlns:s=\"urn:s\"><s:B><D><s:X/></D></s:B></s:E>";
+			Assert.Equal("<p:a xmlns:p=\"urn:p\"><p:b xmlns=\"urn:d\"><c></c></p:b></p:a>", BxP.E(document, "", exc, "#default"));
+			Assert.Equal("<p:a xmlns:p=\"urn:p\"><p:b xmlns=\"urn:d\"><c></c></p:b></p:a>", JMa.n(document, "", exc, "#default"));
+			Assert.Equal("<D xmlns:s=\"urn:s\"><s:X></s:X></D>", BxP.E(inner, "/E/B/D", exc, "s"));
+			Assert.Equal("<D xmlns:s=\"urn:s\"><s:X></s:X></D>", JMa.n(inner, "/E/B/D", exc, "s"));
 		}
 
 		/// <summary>A character reference in text above U+00FF, which the canonical text (one byte a char) cannot hold, is kept as written alike in hex and decimal, not cut to its low byte, in both pipes.</summary>
